@@ -1,0 +1,663 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Legacy.Wellezo.Dravalin;
+using Legacy.Wellezo.Dravalin.ZLocalization;
+using UnityEngine;
+
+/// <summary>
+/// One row of the achievements list. It shows the locked, in-progress, ready or earned state, a
+/// draining progress meter, the reward and tooltips, and collects the reward on click.
+/// </summary>
+public class AchievementCell : MonoBehaviour
+{
+	public GameObject Locked;
+
+	public GameObject InProgress;
+
+	public GameObject Ready;
+
+	public GameObject Earned;
+
+	public UILabel[] Name;
+
+	public UILabel[] Description;
+
+	public UILabel[] Progress;
+
+	public UISprite[] Icon;
+
+	public UILabel[] RewardLabel;
+
+	public UISprite[] RewardIcon;
+
+	public UISlider[] Meter;
+
+	public UISprite[] PlatformBackground;
+
+	public UISprite[] GameCenterIcon;
+
+	public UISprite[] GooglePlayIcon;
+
+	public UIWidget[] Banners;
+
+	public UIWidget[] Groups;
+
+	public UILabel[] GroupLabels;
+
+	public SVTooltip TooltipPrefab;
+
+	public GameObject TooltipIconAnchor;
+
+	public GameObject TooltipPlatformAnchor;
+
+	public GameObject TooltipPlatformAnchorEarned;
+
+	private SVTooltip _tooltip;
+
+	private ProtoAchievement achievement;
+
+	private float targetMeterValue = 1f;
+
+	private float meterValue = 1f;
+
+	private float bannerAlpha = 1f;
+
+	/// <summary>
+	/// Variant 3 draws on the alternate loot table. Peeking, rolling and the storage check all read
+	/// this same table, so the label, the overflow check and the drop stay consistent.
+	/// </summary>
+	private string LootTableId
+	{
+		get
+		{
+			return (CastleKeepDialog.AchievementVariant != 3) ? achievement.loot : achievement.altLoot;
+		}
+	}
+
+	/// <summary>
+	/// The colour is read as hex text in AARRGGBB order, so "FF336699" gives alpha 255, red 0x33,
+	/// green 0x66 and blue 0x99. If the text won't parse, argb stays 0 and the group comes out
+	/// fully transparent black.
+	/// </summary>
+	private Color32 GroupColor()
+	{
+		int argb = 0;
+		string colorText = ZLoc.T("Dialogs", "Achievements_Group_Color_" + achievement.group);
+		int.TryParse(colorText, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out argb);
+		int alpha = (argb >> 24) & 0xFF;
+		int red = (argb >> 16) & 0xFF;
+		int green = (argb >> 8) & 0xFF;
+		int blue = (argb >> 0) & 0xFF;
+		return new Color32((byte)red, (byte)green, (byte)blue, (byte)alpha);
+	}
+
+	/// <summary>
+	/// Called again whenever the streaming list reuses this cell, so the animation state is reset
+	/// first. The meter and banner are then shown at rest, not animating in from the previous
+	/// achievement.
+	/// </summary>
+	public void Setup(GameObject panel, ProtoAchievement a)
+	{
+		meterValue = 1f;
+		targetMeterValue = 1f;
+		bannerAlpha = 1f;
+		ItemManager instance = ItemManager.Instance;
+		if (instance == null)
+		{
+			return;
+		}
+		if (a == null)
+		{
+			return;
+		}
+		achievement = a;
+		if (Name != null)
+		{
+			UILabel[] name = Name;
+			foreach (UILabel uILabel in name)
+			{
+				if ((bool)uILabel)
+				{
+					uILabel.text = ZLoc.T("Dialogs", "Achievements_Title_" + a.id);
+				}
+			}
+		}
+		if (Description != null)
+		{
+			UILabel[] description = Description;
+			foreach (UILabel uILabel2 in description)
+			{
+				if ((bool)uILabel2)
+				{
+					uILabel2.text = ZLoc.T("Dialogs", "Achievements_Description_" + a.id);
+				}
+			}
+		}
+		// Without a known reward item the method returns here, which leaves the icons, meter,
+		// group and progress state untouched.
+		ProtoInventoryItem item = instance.GetItem(a.rewardItem);
+		if (item == null)
+		{
+			return;
+		}
+		if (RewardLabel != null)
+		{
+			Dictionary<string, int> peekedLoot = LootTableManager.Instance.PeekDoobers(LootTableId);
+			int count = 0;
+			peekedLoot.TryGetValue(a.rewardItem, out count);
+			Dictionary<string, object> tokens = new Dictionary<string, object>();
+			tokens["count"] = WellezoConvert.ToStringInvariant(count);
+			// When the peek yields no count, int.MinValue goes to the name token in place of the
+			// count.
+			tokens["itemName"] = item.GetItemNameToken((count <= 0) ? int.MinValue : count);
+			UILabel[] rewardLabel = RewardLabel;
+			foreach (UILabel uILabel3 in rewardLabel)
+			{
+				if ((bool)uILabel3)
+				{
+					uILabel3.text = ZLoc.T("Dialogs", "Achievements_RewardDescriptions", tokens);
+				}
+			}
+		}
+		if (Icon != null)
+		{
+			UIAtlas atlasForSpriteName = SVUIManager.Instance.GetAtlasForSpriteName(a.icon);
+			UISprite[] icon = Icon;
+			foreach (UISprite uISprite in icon)
+			{
+				if ((bool)uISprite)
+				{
+					if ((bool)atlasForSpriteName)
+					{
+						uISprite.atlas = atlasForSpriteName;
+						uISprite.spriteName = a.icon;
+						uISprite.MakePixelPerfect();
+						Vector2 targetSize = new Vector2(128f, 128f);
+						Vector2 localSize = uISprite.localSize;
+						float scale = 1f;
+						// Scale to fit a 128x128 box while keeping aspect ratio. A 256x64 sprite
+						// is wider than square, so the scale is 128/256 = 0.5, giving 128x32.
+						if (localSize.x / localSize.y > targetSize.x / targetSize.y)
+						{
+							scale = targetSize.x / localSize.x;
+						}
+						else
+						{
+							scale = targetSize.y / localSize.y;
+						}
+						uISprite.width = (int)((float)uISprite.width * scale);
+						uISprite.height = (int)((float)uISprite.height * scale);
+					}
+					// These components are added on every Setup. A recycled cell therefore gathers
+					// extra colliders and message senders on the same sprite.
+					uISprite.gameObject.AddComponent<BoxCollider>();
+					UIButtonMessage uIButtonMessage = uISprite.gameObject.AddComponent<UIButtonMessage>();
+					uIButtonMessage.target = base.gameObject;
+					uIButtonMessage.functionName = "ShowIconTooltip";
+					uIButtonMessage.trigger = UIButtonMessage.Trigger.OnRelease;
+					// Press and drag are forwarded so that dragging on the icon still scrolls the
+					// list rather than being swallowed by the button.
+					UIForwardEvents uIForwardEvents = uISprite.gameObject.AddComponent<UIForwardEvents>();
+					bool forward = (uIForwardEvents.onPress = true);
+					uIForwardEvents.onDrag = forward;
+					uIForwardEvents.target = base.gameObject;
+				}
+			}
+		}
+		if (RewardIcon != null)
+		{
+			UIAtlas atlasForSpriteName2 = SVUIManager.Instance.GetAtlasForSpriteName(item.Icon);
+			if ((bool)atlasForSpriteName2)
+			{
+				UISprite[] rewardIcon = RewardIcon;
+				foreach (UISprite uISprite2 in rewardIcon)
+				{
+					if ((bool)uISprite2)
+					{
+						uISprite2.atlas = atlasForSpriteName2;
+						uISprite2.spriteName = item.Icon;
+						uISprite2.MakePixelPerfect();
+					}
+				}
+			}
+		}
+		if (GameCenterIcon != null)
+		{
+			UISprite[] gameCenterIcon = GameCenterIcon;
+			foreach (UISprite uISprite3 in gameCenterIcon)
+			{
+				if ((bool)uISprite3)
+				{
+					uISprite3.gameObject.SetActive(false);
+				}
+			}
+		}
+		if (GooglePlayIcon != null)
+		{
+			UISprite[] googlePlayIcon = GooglePlayIcon;
+			foreach (UISprite uISprite4 in googlePlayIcon)
+			{
+				if ((bool)uISprite4)
+				{
+					// Shown only for system achievements, and never on the Kindle client.
+					uISprite4.gameObject.SetActive(SVAchievementManager.IsSystem(a.id) && WellezoConstants.ClientId != DRAVALINClientID.Kindle);
+				}
+			}
+		}
+		if (PlatformBackground != null)
+		{
+			UISprite[] platformBackground = PlatformBackground;
+			foreach (UISprite uISprite5 in platformBackground)
+			{
+				if ((bool)uISprite5)
+				{
+					uISprite5.gameObject.SetActive(SVAchievementManager.IsSystem(a.id) && WellezoConstants.ClientId != DRAVALINClientID.Kindle);
+					BoxCollider boxCollider = uISprite5.gameObject.AddComponent<BoxCollider>();
+					// The collider is offset and enlarged so the tap area extends below the badge
+					// sprite.
+					boxCollider.center = new Vector3(0f, -0.5f, 0f);
+					boxCollider.size = new Vector3(1.28f, 1.45f, 1f);
+					UIButtonMessage uIButtonMessage2 = uISprite5.gameObject.AddComponent<UIButtonMessage>();
+					uIButtonMessage2.target = base.gameObject;
+					uIButtonMessage2.functionName = "ShowPlatformTooltip";
+					uIButtonMessage2.trigger = UIButtonMessage.Trigger.OnRelease;
+					UIForwardEvents uIForwardEvents2 = uISprite5.gameObject.AddComponent<UIForwardEvents>();
+					bool forward = (uIForwardEvents2.onPress = true);
+					uIForwardEvents2.onDrag = forward;
+					uIForwardEvents2.target = base.gameObject;
+				}
+			}
+		}
+		if (Meter != null)
+		{
+			UISlider[] meter = Meter;
+			foreach (UISlider uISlider in meter)
+			{
+				if ((bool)uISlider)
+				{
+					uISlider.value = targetMeterValue;
+				}
+			}
+		}
+		if (Banners != null)
+		{
+			UIWidget[] banners = Banners;
+			foreach (UIWidget uIWidget in banners)
+			{
+				if ((bool)uIWidget)
+				{
+					uIWidget.alpha = bannerAlpha;
+				}
+			}
+		}
+		if (Groups != null)
+		{
+			UIWidget[] groups = Groups;
+			foreach (UIWidget uIWidget2 in groups)
+			{
+				if ((bool)uIWidget2)
+				{
+					uIWidget2.color = GroupColor();
+				}
+			}
+		}
+		if (GroupLabels != null)
+		{
+			UILabel[] groupLabels = GroupLabels;
+			foreach (UILabel uILabel4 in groupLabels)
+			{
+				if ((bool)uILabel4)
+				{
+					uILabel4.text = ZLoc.T2("Dialogs", "Achievements_Group_Label_" + achievement.group, new object[]
+					{
+						"num", achievement.sequence
+					});
+				}
+			}
+		}
+		// Removing before adding keeps a reused cell down to one subscription. Without it, each
+		// Setup would add another handler.
+		TormeVexNotifications.AchievementProgress -= OnAchievementProgress;
+		TormeVexNotifications.AchievementProgress += OnAchievementProgress;
+		UIForwardEvents uIForwardEvents3 = base.gameObject.AddComponent<UIForwardEvents>();
+		bool forwardToPanel = (uIForwardEvents3.onPress = true);
+		uIForwardEvents3.onDrag = forwardToPanel;
+		// Forwarding to the drag panel lets a press-drag on the cell scroll the list.
+		uIForwardEvents3.target = panel;
+		FinalizeAchievement();
+	}
+
+	private void OnDestroy()
+	{
+		TormeVexNotifications.AchievementProgress -= OnAchievementProgress;
+	}
+
+	private void OnAchievementProgress(string id, float amount)
+	{
+		if (achievement != null && achievement.id == id)
+		{
+			FinalizeAchievement();
+		}
+	}
+
+	private void Update()
+	{
+		if (Meter != null)
+		{
+			float meterDelta = targetMeterValue - meterValue;
+			// The squared gap is compared with 1e-5, so an absolute gap below about 0.003 counts
+			// as settled and the slider is no longer written.
+			if (meterDelta * meterDelta > 1E-05f)
+			{
+				// The meter stores the remaining fraction (1 = empty progress), and the step
+				// scales with how much is filled. At target 0.2 the maximum step is 0.8 * dt / 2,
+				// so the meter moves about 0.4 per second and slows as the target nears 1.
+				float maxStep = (1f - targetMeterValue) * Time.deltaTime / 2f;
+				meterDelta = Mathf.Clamp(meterDelta, 0f - maxStep, maxStep);
+				meterValue = meterDelta + meterValue;
+				UISlider[] meter = Meter;
+				foreach (UISlider uISlider in meter)
+				{
+					if ((bool)uISlider)
+					{
+						uISlider.value = meterValue;
+					}
+				}
+			}
+		}
+		if (Banners != null)
+		{
+			// Banner alpha always heads toward 1 at 1 per second. CollectReward sets it to -1, so
+			// the banner stays invisible (clamped at 0) for about a second, then fades in over the
+			// next.
+			float alphaDelta = 1f - bannerAlpha;
+			if (alphaDelta * alphaDelta > 0.001f)
+			{
+				float alphaStep = Time.deltaTime / 1f;
+				alphaDelta = Mathf.Clamp(alphaDelta, 0f - alphaStep, alphaStep);
+				bannerAlpha = alphaDelta + bannerAlpha;
+				float alpha = Mathf.Max(0f, bannerAlpha);
+				UIWidget[] banners = Banners;
+				foreach (UIWidget uIWidget in banners)
+				{
+					if ((bool)uIWidget)
+					{
+						uIWidget.alpha = alpha;
+					}
+				}
+			}
+		}
+	}
+
+	private void FinalizeAchievement()
+	{
+		float progress = SVAchievementManager.GetProgress(achievement.id);
+		// Progress runs from 0 to 100 and is mapped to rounded steps. At 37.5% of 8 steps, 3.0 +
+		// 0.5 gives 3.
+		int currentSteps = Mathf.Clamp((int)(progress * (float)(int)achievement.steps * 0.01f + 0.5f), 0, achievement.steps);
+		// The percent is capped at 99 so an incomplete label never reads 100.
+		int percent = Mathf.Clamp((int)(progress + 0.5f), 0, 99);
+		if (Progress != null)
+		{
+			UILabel[] progress2 = Progress;
+			foreach (UILabel uILabel in progress2)
+			{
+				if ((bool)uILabel)
+				{
+					uILabel.text = ZLoc.T2("Dialogs", "Achievements_Progress_" + achievement.id, new object[]
+					{
+						"current", currentSteps,
+						"max", achievement.steps,
+						"percent", percent
+					});
+				}
+			}
+		}
+		// Inverted because the meter shows what remains: 30% progress gives 0.7.
+		targetMeterValue = Mathf.Clamp(1f - progress / 100f, 0f, 1f);
+		SVAchievementManager instance = SVAchievementManager.Instance;
+		if (instance == null)
+		{
+			return;
+		}
+		// Exactly one state object is active. Unlocked-but-incomplete shows in progress, complete
+		// and collected shows earned, and complete but uncollected shows ready.
+		if (!instance.IsUnlocked(achievement.id))
+		{
+			if ((bool)Locked)
+			{
+				Locked.SetActive(true);
+			}
+			if ((bool)InProgress)
+			{
+				InProgress.SetActive(false);
+			}
+			if ((bool)Ready)
+			{
+				Ready.SetActive(false);
+			}
+			if ((bool)Earned)
+			{
+				Earned.SetActive(false);
+			}
+		}
+		else if (!instance.IsComplete(achievement.id))
+		{
+			if ((bool)Locked)
+			{
+				Locked.SetActive(false);
+			}
+			if ((bool)InProgress)
+			{
+				InProgress.SetActive(true);
+			}
+			if ((bool)Ready)
+			{
+				Ready.SetActive(false);
+			}
+			if ((bool)Earned)
+			{
+				Earned.SetActive(false);
+			}
+		}
+		else if (instance.IsCollected(achievement.id))
+		{
+			if ((bool)Locked)
+			{
+				Locked.SetActive(false);
+			}
+			if ((bool)InProgress)
+			{
+				InProgress.SetActive(false);
+			}
+			if ((bool)Ready)
+			{
+				Ready.SetActive(false);
+			}
+			if ((bool)Earned)
+			{
+				Earned.SetActive(true);
+			}
+		}
+		else
+		{
+			if ((bool)Locked)
+			{
+				Locked.SetActive(false);
+			}
+			if ((bool)InProgress)
+			{
+				InProgress.SetActive(false);
+			}
+			if ((bool)Ready)
+			{
+				Ready.SetActive(true);
+			}
+			if ((bool)Earned)
+			{
+				Earned.SetActive(false);
+			}
+		}
+		// Applies one animation step immediately so the meter and banner move in the same frame.
+		Update();
+	}
+
+	private void OnClick()
+	{
+		if (achievement == null)
+		{
+			return;
+		}
+		SVAchievementManager instance = SVAchievementManager.Instance;
+		if (instance == null)
+		{
+			return;
+		}
+		TormeVexNotifications.RaiseSound("sndTap");
+		// The storage check runs first, so the manager marks nothing collected when the barn would
+		// overflow. Collect must also succeed before the doobers drop.
+		if (CheckOverflow() && instance.Collect(achievement.id, false))
+		{
+			CollectReward();
+		}
+	}
+
+	private void DropDoober()
+	{
+		Transform transform = null;
+		// The last active reward icon is the origin for the flying doobers. If none is active,
+		// nothing is rolled.
+		UISprite[] rewardIcon = RewardIcon;
+		foreach (UISprite uISprite in rewardIcon)
+		{
+			if ((bool)uISprite && uISprite.gameObject.activeInHierarchy)
+			{
+				transform = uISprite.transform;
+			}
+		}
+		if (transform == null)
+		{
+			return;
+		}
+		int hardCurrencyCount = 0;
+		string hardCurrency = (string)PelneVexDatabase.GetSetting("HardCostCurrency");
+		// Rolling happens here, separately from the peek in CheckOverflow, so the amounts dropped
+		// may differ from those checked.
+		Dictionary<string, int> rolledLoot = LootTableManager.Instance.RollDoobers(LootTableId);
+		foreach (KeyValuePair<string, int> item in rolledLoot)
+		{
+			for (int j = 0; j < item.Value; j++)
+			{
+				GameObject gameObject = SVUIManager.Instance.CreateDooberForResource(item.Key, 1, transform.position);
+				if ((bool)gameObject)
+				{
+					SVDoober component = gameObject.GetComponent<SVDoober>();
+					if ((bool)component)
+					{
+						component.transform.position = transform.position;
+						component.customSize = transform.localScale.x;
+						// Each unit of a resource waits 0.2 s longer than the one before (0.5,
+						// 0.7, 0.9 s) so they fly out one after another.
+						component.PauseTime = 0.5f + (float)j * 0.2f;
+						component.DisperseOnMap = false;
+						component.TextColor = new Color(0f, 0f, 0f);
+					}
+				}
+			}
+			if (item.Key == hardCurrency)
+			{
+				hardCurrencyCount += item.Value;
+			}
+		}
+		if (hardCurrencyCount > 0)
+		{
+			StatManager.Instance.TrackEconomy(hardCurrencyCount, hardCurrency, "inflow", "achievement");
+			StatManager.Instance.TrackCount("hud_clicks", "farm_house", "achievements", "collect", achievement.id, hardCurrencyCount);
+		}
+	}
+
+	private bool CheckOverflow()
+	{
+		Dictionary<string, int> inventory = LootTableManager.Instance.PeekDoobers(LootTableId);
+		StorageCheckResult storageCheckResult = FarmStorageManager.Instance.CheckForOverflow(inventory);
+		// During the FTUE an overflow is ignored and the collect goes ahead.
+		if (!storageCheckResult.success && !FTUEManager.IsFTUEActive())
+		{
+			FarmStorageManager.ShowUpgradeDialog(storageCheckResult, FarmStorageType.Barn);
+			return false;
+		}
+		return true;
+	}
+
+	private void CollectReward()
+	{
+		// A negative alpha holds the banner hidden for a while before Update fades it back in.
+		bannerAlpha = -1f;
+		TormeVexNotifications.RaiseSound("sndCollectAchievement");
+		DropDoober();
+		FinalizeAchievement();
+		Animation component = GetComponent<Animation>();
+		if ((bool)component)
+		{
+			component.Play();
+		}
+	}
+
+	public void ShowIconTooltip()
+	{
+		SVAchievementManager instance = SVAchievementManager.Instance;
+		if (instance == null)
+		{
+			return;
+		}
+		// Completed achievements get no icon tooltip.
+		if (SVAchievementManager.Instance.IsComplete(achievement.id))
+		{
+			return;
+		}
+		// The key names look reversed: an unlocked achievement uses the Locked key, and a locked
+		// one uses the Unlocked key.
+		string tooltipKey = "Achievements_Unlocked_Tooltip_";
+		if (SVAchievementManager.Instance.IsUnlocked(achievement.id))
+		{
+			tooltipKey = "Achievements_Locked_Tooltip_";
+		}
+		if (achievement != null && TooltipPrefab != null && TooltipIconAnchor != null)
+		{
+			string tooltipText = ZLoc.T2("Dialogs", tooltipKey + achievement.id, new object[]
+			{
+				"level", achievement.levelUnlock
+			});
+			_tooltip = SVTooltip.AddTooltip(TooltipIconAnchor, TooltipPrefab.gameObject, tooltipText);
+		}
+	}
+
+	public void ShowPlatformTooltip()
+	{
+		SVAchievementManager instance = SVAchievementManager.Instance;
+		if (instance == null)
+		{
+			return;
+		}
+		GameObject tooltipParent = TooltipPlatformAnchor;
+		if (instance.IsCollected(achievement.id))
+		{
+			tooltipParent = TooltipPlatformAnchorEarned;
+		}
+		if (achievement != null && TooltipPrefab != null && tooltipParent != null)
+		{
+			string tooltipText = ZLoc.T2("Dialogs", "Achievements_Platform_GooglePlay", new object[0]);
+			_tooltip = SVTooltip.AddTooltip(tooltipParent, TooltipPrefab.gameObject, tooltipText);
+		}
+	}
+
+	public void HideTooltip()
+	{
+		if ((bool)_tooltip)
+		{
+			_tooltip.Hide();
+			_tooltip = null;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker attribute; it carries no data of its own.
+/// </summary>
+public class ColorHexPropertyAttribute : PropertyAttribute
+{
+}

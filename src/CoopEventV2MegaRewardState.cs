@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// Final state of a co-op event: entering opens the reward dialog, and leaving it grants the mega
+/// reward loot.
+/// </summary>
+public class CoopEventV2MegaRewardState : EventV2State<CoopEventV2Manager.Trigger, CoopEventV2Manager.EventContext>
+{
+	public CoopEventV2MegaRewardState()
+	{
+	}
+
+	public override bool IsActiveForMeState
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	public override bool IsActiveForAllState
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	/// <summary>
+	/// A restore from a save reopens the dialog as well, so a player who quit before closing it
+	/// still gets the reward.
+	/// </summary>
+	protected override void DoEnteringFromStorage()
+	{
+		this.Log("DoEnteringFromStorage()");
+		this.OpenRewardDialog();
+	}
+
+	protected override void DoEntering()
+	{
+		this.Log("DoEntering()");
+		this.OpenRewardDialog();
+	}
+
+	protected override void DoExiting()
+	{
+		this.Log("DoExiting()");
+		// The loot is granted on exit, not on entry, so it drops only once the dialog has moved
+		// the machine on to EndEvent.
+		bool flag = this._context != null && this._context.ProtoEventV2 is ProtoCoopEventV2;
+		if (flag)
+		{
+			ProtoLootTable dataByTypeAndId = PelneVexDatabase.GetDataByTypeAndId<ProtoLootTable>((this._context.ProtoEventV2 as ProtoCoopEventV2).megaRewardLootTableId);
+			bool flag2 = dataByTypeAndId != null && LootTableManager.Instance != null;
+			if (flag2)
+			{
+				LootArgs lootArgs = new LootArgs(dataByTypeAndId.id);
+				// The doobers spawn at the centre of the main camera's view, 10 units in front of
+				// it.
+				Dictionary<string, int> rewards = LootTableManager.Instance.SpawnDoobersAt(lootArgs, Camera.main.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, 10f)), 0f, null, false, null);
+				this.TrackExitingStats(rewards);
+				// A save is asked for straight after the grant so a restart does not lose the
+				// grant.
+				SVGameManager.RequestSaveUserBlob();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Every path fires EndEvent, so a missing dialog or view model still ends the event instead of
+	/// leaving it stuck in this state.
+	/// </summary>
+	protected void OpenRewardDialog()
+	{
+		bool flag = this._context != null && this._context.ProtoEventV2 is ProtoCoopEventV2;
+		if (flag)
+		{
+			string rewardDialog = (this._context.ProtoEventV2 as ProtoCoopEventV2).RewardDialog;
+			GameObject gameObject = SVUIManager.Instance.OpenDialogByName(rewardDialog);
+			CoopEventV2_MegaRewardViewModel coopEventV2_MegaRewardViewModel = (gameObject != null) ? gameObject.GetComponent<CoopEventV2_MegaRewardViewModel>() : null;
+			bool flag2 = coopEventV2_MegaRewardViewModel != null;
+			if (flag2)
+			{
+				coopEventV2_MegaRewardViewModel.Setup(this._context, delegate
+				{
+					this._machine.Trigger(CoopEventV2Manager.Trigger.EndEvent);
+				});
+			}
+			else
+			{
+				this._machine.Trigger(CoopEventV2Manager.Trigger.EndEvent);
+			}
+		}
+		else
+		{
+			this._machine.Trigger(CoopEventV2Manager.Trigger.EndEvent);
+		}
+	}
+
+	private void TrackExitingStats(Dictionary<string, int> rewards)
+	{
+		bool flag = this._context == null;
+		if (!flag)
+		{
+			StringBuilder stringBuilder = new StringBuilder();
+			// Builds a string like "coins(50);gems(2);" for the stats calls.
+			foreach (KeyValuePair<string, int> keyValuePair in rewards)
+			{
+				stringBuilder.Append(keyValuePair.Key);
+				stringBuilder.Append("(");
+				stringBuilder.Append(keyValuePair.Value);
+				stringBuilder.Append(");");
+			}
+			StatManager.Instance.TrackMilestone(this._context.ID + "_reward_redeemed", stringBuilder.ToString());
+			StatManager.Instance.TrackCount("game_stats", "num_event_finalreward", this._context.ID, stringBuilder.ToString(), 1);
+		}
+	}
+}

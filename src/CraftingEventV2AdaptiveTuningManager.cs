@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Tracks, per item, how much premium currency the player spent, and saves it with the event.
+/// </summary>
+public class CraftingEventV2AdaptiveTuningManager
+{
+	public CraftingEventV2AdaptiveTuningManager(CraftingEventV2Manager manager)
+	{
+		this._manager = manager;
+		bool flag = this._manager != null;
+		if (flag)
+		{
+			this._context = (this._manager.Context as CraftingEventV2Manager.EventContext);
+		}
+	}
+
+	public int GetPPPHistory(string item)
+	{
+		bool flag = this._pppResourceCounts != null && this._pppResourceCounts.ContainsKey(item);
+		int result;
+		if (flag)
+		{
+			result = this._pppResourceCounts[item];
+		}
+		else
+		{
+			result = 0;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Creates the history on first use; with reset set, it clears an existing history.
+	/// </summary>
+	private void InitPPPHistory(bool reset = false)
+	{
+		bool flag = this._pppResourceCounts == null;
+		if (flag)
+		{
+			this._pppResourceCounts = new SODictionary<int>();
+		}
+		else if (reset)
+		{
+			this._pppResourceCounts.Clear();
+		}
+	}
+
+	public void UpdatePPPHistory(string inventoryName, string item, int delta)
+	{
+		// Only gains in the currency inventory count; spends and other inventories are ignored.
+		bool flag = inventoryName != InventoryHelper.Currency.GetName() || delta <= 0;
+		if (!flag)
+		{
+			this.InitPPPHistory(false);
+			bool flag2 = this._pppResourceCounts.ContainsKey(item);
+			if (flag2)
+			{
+				this._pppResourceCounts[item] += delta;
+			}
+			else
+			{
+				// An item not yet tracked counts through its purchase costs, and only when the
+				// gain is not a prize box grant. With costs {gems: 5} and delta 2, gems grows by
+				// 10, but only if gems is already a key.
+				bool isGranting = PrizeBoxManager.IsGranting;
+				if (!isGranting)
+				{
+					ProtoInventoryItem dataByTypeAndId = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(item);
+					bool flag3 = dataByTypeAndId != null && dataByTypeAndId.purchaseCosts != null;
+					if (flag3)
+					{
+						foreach (KeyValuePair<string, int> keyValuePair in dataByTypeAndId.purchaseCosts)
+						{
+							bool flag4 = this._pppResourceCounts.ContainsKey(keyValuePair.Key);
+							if (flag4)
+							{
+								this._pppResourceCounts[keyValuePair.Key] += keyValuePair.Value * delta;
+							}
+						}
+					}
+				}
+			}
+		}
+	}
+
+	public BlobSaveDictionary GetSaveData()
+	{
+		BlobSaveDictionary blobSaveDictionary = null;
+		// Returns null when the player is not in the event, so no history is saved for them.
+		bool flag = this._pppResourceCounts != null && this._context != null && this._manager != null && this._manager.IsActiveForMe();
+		if (flag)
+		{
+			blobSaveDictionary = new BlobSaveDictionary();
+			foreach (KeyValuePair<string, object> keyValuePair in this._pppResourceCounts)
+			{
+				blobSaveDictionary.Add(keyValuePair.Key, (int)keyValuePair.Value);
+			}
+		}
+		return blobSaveDictionary;
+	}
+
+	public void LoadSaveData(Dictionary<string, object> pppResourceHistory)
+	{
+		bool flag = pppResourceHistory == null;
+		if (!flag)
+		{
+			// An empty saved history leaves the current counts untouched; a non-empty one replaces
+			// them.
+			bool flag2 = pppResourceHistory != null && pppResourceHistory.Count > 0;
+			if (flag2)
+			{
+				this.InitPPPHistory(true);
+				foreach (KeyValuePair<string, object> keyValuePair in pppResourceHistory)
+				{
+					// Convert.ToInt32 accepts whatever numeric type the blob loader produced.
+					this._pppResourceCounts[keyValuePair.Key] = Convert.ToInt32(keyValuePair.Value);
+				}
+			}
+		}
+	}
+
+	private SODictionary<int> _pppResourceCounts;
+
+	private CraftingEventV2Manager _manager;
+
+	private CraftingEventV2Manager.EventContext _context;
+}

@@ -1,0 +1,48 @@
+[Unbindable]
+public class CraftingEventV2BuildingViewModel : EventV2BuildingViewModel
+{
+	public CraftingEventV2BuildingViewModel()
+	{
+	}
+
+	/// <summary>
+	/// Shows the current phase id; once past the last phase, or with no valid current phase, it
+	/// falls back to the final phase's id.
+	/// </summary>
+	[Observe(ObserveFrequency.Second)]
+	public string getEventPhaseName
+	{
+		get
+		{
+			CraftingEventV2Manager.EventContext craftingEventV2Manager = this._eventContext as CraftingEventV2Manager.EventContext;
+			bool flag = craftingEventV2Manager == null;
+			string result;
+			if (flag)
+			{
+				result = string.Empty;
+			}
+			else
+			{
+				bool flag2 = craftingEventV2Manager.CurrentPhase != null && craftingEventV2Manager.CurrentPhase.data != null;
+				if (flag2)
+				{
+					result = craftingEventV2Manager.CurrentPhase.phaseId;
+				}
+				else
+				{
+					ProtoCraftingEventV2 protoCraftingEventV = craftingEventV2Manager.ProtoEventV2 as ProtoCraftingEventV2;
+					bool flag3 = protoCraftingEventV != null && protoCraftingEventV.phases != null && protoCraftingEventV.phases.Length > 0;
+					if (flag3)
+					{
+						result = protoCraftingEventV.phases[protoCraftingEventV.phases.Length - 1].phaseId;
+					}
+					else
+					{
+						result = string.Empty;
+					}
+				}
+			}
+			return result;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using Wellezo.Core.Util;
+using Wellezo.WorldMap;
+
+/// <summary>
+/// Holds a static debugObject field; Start does nothing.
+/// </summary>
+public class DebugMain:MonoBehaviour
+{
+	public static GameObject debugObject=null;
+
+	void Start()
+	{
+	}
+}

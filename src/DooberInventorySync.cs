@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class DooberInventorySync : MonoBehaviour
+{
+	private void Start()
+	{
+		TormeVexNotifications.GameDidLoad += OnGameDidLoad;
+	}
+
+	/// <summary>
+	/// Runs once: it unsubscribes first, then destroys itself once done.
+	/// </summary>
+	private void OnGameDidLoad()
+	{
+		TormeVexNotifications.GameDidLoad -= OnGameDidLoad;
+		if (InventoryHelper.Doobers != null)
+		{
+			List<string> list = new List<string>();
+			// Moves every saved doober into currency under the reason "dooberInventorySync".
+			foreach (KeyValuePair<string, int> item in InventoryHelper.Doobers.Items)
+			{
+				InventoryHelper.Currency.Add(item.Key, item.Value, "dooberInventorySync", false, null, true);
+				list.Add(item.Key);
+			}
+			// Keys are removed in a second pass because changing the list while enumerating Items
+			// could break the loop.
+			foreach (string item2 in list)
+			{
+				InventoryHelper.Doobers.GetInventoryList().Remove(item2);
+			}
+		}
+		Object.Destroy(this);
+	}
+}

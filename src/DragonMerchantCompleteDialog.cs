@@ -1,0 +1,128 @@
+using Legacy.Wellezo.Dravalin.ZLocalization;
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class DragonMerchantCompleteDialog : MonoBehaviour, IHardwareBackButtonHandler
+{
+	public AnimationPlayer CharacterAnimation;
+
+	public SVButtonCallDelegate CollectButton;
+
+	public UISprite[] RewardIcons;
+
+	public UILabel[] RewardLabels;
+
+	private List<KeyValuePair<string, int>> _rewards;
+
+	private Action _callback;
+
+	private void Start()
+	{
+	}
+
+	public void Setup(List<KeyValuePair<string, int>> rewards, Action callback = null)
+	{
+		_rewards = rewards;
+		_callback = callback;
+		ItemManager instance = ItemManager.Instance;
+		if (rewards != null)
+		{
+			for (int i = 0; i < rewards.Count; i++)
+			{
+				ProtoInventoryItem item = instance.GetItem(rewards[i].Key);
+				// Icons are set only for slots that exist. Rewards beyond the icon count still get
+				// labels.
+				if (i < RewardIcons.Length && RewardIcons[i] != null && item != null)
+				{
+					string icon = item.Icon;
+					UIAtlas atlasForSpriteName = SVUIManager.Instance.GetAtlasForSpriteName(icon);
+					Vector3 localScale = RewardIcons[i].transform.localScale;
+					if (atlasForSpriteName != null)
+					{
+						RewardIcons[i].atlas = atlasForSpriteName;
+						RewardIcons[i].spriteName = icon;
+						RewardIcons[i].MakePixelPerfect();
+						RewardIcons[i].transform.localScale = localScale;
+					}
+					UIEventListener.Get(RewardIcons[i].gameObject).onClick += RewardClickCallback;
+					CollectButton.OnActivateMethod = TapClickCallback;
+				}
+				if (i < RewardLabels.Length && RewardLabels[i] != null)
+				{
+					int value = rewards[i].Value;
+					// item comes from the lookup above and is not checked for null here.
+					RewardLabels[i].text = ZLoc.T2("Dialogs", "Wholesaler_Reward", "amount", value, "itemName", item.GetItemNameToken(value));
+				}
+			}
+		}
+	}
+
+	private void OnDialogClosing()
+	{
+		DropDoober();
+		if (_callback != null)
+		{
+			_callback();
+		}
+	}
+
+	private void TapClickCallback(SVButtonCallDelegate d)
+	{
+		SVUIManager.Instance.CloseDialog(base.gameObject);
+	}
+
+	private void RewardClickCallback(GameObject go)
+	{
+		SVUIManager.Instance.CloseDialog(base.gameObject);
+	}
+
+	private void DropDoober()
+	{
+		if (_rewards == null)
+		{
+			return;
+		}
+		HUD component = SVUIManager.Instance.CurrentHud.GetComponent<HUD>();
+		if (component != null)
+		{
+			component.SetDPExpanded(expand: true);
+		}
+		// Rewards with an icon slot fly as doobers from that icon. The rest go straight to
+		// currency, and every reward is tracked and added to its flag.
+		for (int i = 0; i < _rewards.Count; i++)
+		{
+			StatManager.Instance.TrackEconomy(_rewards[i].Value, _rewards[i].Key, "inflow", "merchant");
+			if (i < RewardIcons.Length)
+			{
+				GameObject gameObject = SVUIManager.Instance.CreateDooberForResource(_rewards[i].Key, _rewards[i].Value, RewardIcons[i].transform.position);
+				if (gameObject != null)
+				{
+					SVDoober component2 = gameObject.GetComponent<SVDoober>();
+					if (component2 != null)
+					{
+						component2.transform.position = RewardIcons[i].transform.position;
+						component2.customSize = RewardIcons[i].transform.localScale.x;
+						component2.PauseTime = 1f;
+						component2.DisperseOnMap = false;
+						component2.TextColor = new Color(0f, 0f, 0f);
+					}
+				}
+			}
+			else
+			{
+				InventoryHelper.Currency.Add(_rewards[i].Key, _rewards[i].Value, "heli grant", silent: false);
+			}
+			InventoryHelper.Flags.Add("totalDragonMerchantRewards" + _rewards[i].Key, _rewards[i].Value, "Achievements", false, "Flag", true);
+		}
+	}
+
+	public void OnHardwareBackButtonPressed(ref BackButtonFlags flags)
+	{
+		// Closes through the manager instead of the default engine close, so OnDialogClosing still
+		// grants rewards.
+		flags.BackButtonEnabled = false;
+		flags.CloseDialogInEngine = false;
+		SVUIManager.Instance.CloseDialog(base.gameObject);
+	}
+}

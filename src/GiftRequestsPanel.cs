@@ -1,0 +1,428 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Legacy.Wellezo.Dravalin.ZLocalization;
+using UnityEngine;
+
+/// <summary>
+/// Lists incoming gift requests as checkable friend cells; Send gifts back to the checked friends,
+/// Delete drops their requests, and either path ends by moving to the receive or send gifting tab.
+/// </summary>
+public class GiftRequestsPanel : MonoBehaviour
+{
+	public UIScrollView draggablePanel;
+
+	public UIGrid itemGrid;
+
+	public GameObject scrollHitZone;
+
+	public Transform spinner;
+
+	public GameObject CellPrefab;
+
+	public UILabel DescriptionLabel;
+
+	public UIButton AcceptButton;
+
+	public UIButton DeleteButton;
+
+	public GameObject SelectAllButton;
+
+	public GameObject DeselectAllButton;
+
+	private bool _waitingForSend;
+
+	private bool _isClosing;
+
+	private SchedulerProcess sendTimeoutSchedulerProcess;
+
+	private FacebookGiftingManager _giftingManager;
+
+	private List<FacebookGiftingManager.Gift> _requests;
+
+	private List<FriendCell> _friendCells;
+
+	private long sendStartedTimestamp;
+
+	private void Start()
+	{
+		_giftingManager = FacebookGiftingManager.Instance;
+		_requests = _giftingManager.GetGiftRequests();
+		AcceptButton.isEnabled = false;
+		DeleteButton.isEnabled = false;
+		if (spinner != null)
+		{
+			if (spinner.gameObject.GetComponent<FadeGroup>() == null)
+			{
+				spinner.gameObject.AddComponent<FadeGroup>();
+			}
+			spinner.gameObject.SetActive(true);
+			spinner.gameObject.GetComponent<FadeGroup>().Alpha = 1f;
+		}
+		// Friends may still be loading, so the list is built when the update arrives; SetupFriends
+		// unsubscribes, so it is built from that event at most once.
+		TormeVexNotifications.FriendsDataUpdated += OnFriendsDataUpdated;
+		if (DescriptionLabel != null)
+		{
+			DescriptionLabel.text = string.Empty;
+		}
+		// With friends already known the list is built now, and SetupFriends removes the handler
+		// subscribed just above.
+		if (SocialManager.Instance.SocialFriends.Count > 0)
+		{
+			SetupFriends();
+		}
+		int key = SVAlertManager.NumAlertsForCategory("sendGifts");
+		StatManager.Instance.TrackSocialGifting("gift_requests", "view", key.ToStringInvariant());
+	}
+
+	private void OnDestroy()
+	{
+		TormeVexNotifications.FriendsDataUpdated -= OnFriendsDataUpdated;
+		if (sendTimeoutSchedulerProcess != null)
+		{
+			sendTimeoutSchedulerProcess.Kill();
+		}
+	}
+
+	private void OnFriendsDataUpdated(bool error)
+	{
+		if (error)
+		{
+			SVUIManager.Instance.CloseDialog(base.gameObject);
+			SVGenericDialog.Open(ZLoc.T("Dialogs", "Error"), ZLoc.T("App", "fb_friends_query_error"), ZLoc.T("Dialogs", "OK"));
+		}
+		else
+		{
+			// Requests are fetched again because the list from Start may predate the friend data.
+			_requests = _giftingManager.GetGiftRequests();
+			SetupFriends();
+		}
+	}
+
+	private void SetupFriends()
+	{
+		// Later friend updates must not rebuild the grid and reset the checkboxes the player has
+		// set.
+		TormeVexNotifications.FriendsDataUpdated -= OnFriendsDataUpdated;
+		AcceptButton.isEnabled = true;
+		DeleteButton.isEnabled = true;
+		if (spinner != null)
+		{
+			spinner.gameObject.GetComponent<FadeGroup>().Alpha = 0f;
+			// Clearing the reference makes the spinner fade run only on the first setup, since
+			// Delete calls this method again.
+			spinner = null;
+		}
+		while (itemGrid.transform.childCount > 0)
+		{
+			Transform child = itemGrid.transform.GetChild(0);
+			// Detaching before the destroy drops the child from childCount at once, so the loop
+			// always takes child 0 and ends.
+			child.parent = null;
+			NGUITools.Destroy(child.gameObject);
+		}
+		string fromName = string.Empty;
+		if (_requests.Count > 0 && _requests[0].friend != null)
+		{
+			fromName = _requests[0].friend.FarmName;
+		}
+		// The description names the first requester; the plural text counts the others, so 4
+		// requests read as one name plus 3.
+		if (_requests.Count <= 1)
+		{
+			DescriptionLabel.text = ZLoc.T2("Dialogs", "FriendsGiftRequest_desc_singular", "friendName", fromName);
+		}
+		else
+		{
+			DescriptionLabel.text = ZLoc.T2("Dialogs", "FriendsGiftRequest_desc", "friendName", fromName, "count", _requests.Count - 1);
+		}
+		_friendCells = new List<FriendCell>();
+		foreach (FacebookGiftingManager.Gift _request in _requests)
+		{
+			Friend friendByFBId = _giftingManager.GetFriend(_request.fromId);
+			// Requests from senders not in the friend list get no cell, and Send and Delete skip
+			// them too.
+			if (friendByFBId == null)
+			{
+				continue;
+			}
+			AddFriendCell(friendByFBId, FriendCell.State.SEND_GIFT);
+		}
+		UIHelper.ForceRepositionGrid(base.gameObject, itemGrid);
+		draggablePanel.ResetPosition();
+	}
+
+	private void AddFriendCell(Friend friend, FriendCell.State state)
+	{
+		GameObject gameObject = NGUITools.AddChild(itemGrid.gameObject, CellPrefab.gameObject);
+		FriendCell component = gameObject.GetComponent<FriendCell>();
+		// Every cell starts checked, so Send by default covers all listed requesters.
+		component.GiftingCheckBox.value = true;
+		component.SetupForwardEvents(scrollHitZone);
+		UIButtonMessage uIButtonMessage = component.GiftingCheckBox.gameObject.AddComponent<UIButtonMessage>();
+		uIButtonMessage.target = base.gameObject;
+		uIButtonMessage.functionName = "OnFriendSlotSelected";
+		component.Setup(friend, state, 0);
+		// Names are zero-padded positions such as "0003", so sorting by name keeps the grid in
+		// insertion order.
+		gameObject.name = $"{_friendCells.Count:0000}";
+		_friendCells.Add(component);
+	}
+
+	private void OnFriendSlotSelected(GameObject target)
+	{
+		// During a send, selection changes leave the buttons as they are so Send stays disabled.
+		if (!_waitingForSend)
+		{
+			UpdatedSendButton();
+		}
+	}
+
+	private FriendCell FindFriendCell(string fbid)
+	{
+		foreach (FriendCell _friendCell in _friendCells)
+		{
+			if (_friendCell.Friend.UserId == fbid)
+			{
+				return _friendCell;
+			}
+		}
+		return null;
+	}
+
+	private void OnClickSend(GameObject target)
+	{
+		if (_waitingForSend)
+		{
+			return;
+		}
+		// A leftover timeout would otherwise fire and close the panel in the middle of this new
+		// send.
+		if (sendTimeoutSchedulerProcess != null)
+		{
+			sendTimeoutSchedulerProcess.Kill();
+			SVDebugLog.SplunkLogDynamicSampled("GiftRequestsPanel.OnClickSend sendTimeoutSchedulerProcess!=null, killed", string.Empty, string.Empty, SVDebugLog.SplunkSampleId.GiftRequestPanel_OnClickSend_TimeoutRunning);
+		}
+		List<string> checkedFBIDs = new List<string>();
+		List<FacebookGiftingManager.Gift> list = new List<FacebookGiftingManager.Gift>();
+		foreach (FacebookGiftingManager.Gift _request in _requests)
+		{
+			FriendCell friendCell = FindFriendCell(_request.fromId);
+			if (friendCell == null)
+			{
+				continue;
+			}
+			if (friendCell.GiftingCheckBox.value)
+			{
+				checkedFBIDs.Add(_request.fromId);
+			}
+			else
+			{
+				list.Add(_request);
+			}
+		}
+		if (checkedFBIDs.Count == 0)
+		{
+			return;
+		}
+		_waitingForSend = true;
+		UpdatedSendButton();
+		// The timeout is a runtime setting in seconds, default 60; the scheduler takes
+		// milliseconds, so 60 becomes 60000.
+		int num = SVZRuntime.GetOrDefault("GiftRequestsPanelSendTimeoutSeconds", 60);
+		sendTimeoutSchedulerProcess = SchedulerManager.Instance.Scheduler().CancellableOneTimeCallbackRelative(1000 * num, OnSendTimeout);
+		StatManager.Instance.TrackSocialGifting("gift_send", "click_send", string.Empty + num);
+		sendStartedTimestamp = SVTime.CurrentUnix();
+		_giftingManager.SendGifts(checkedFBIDs, delegate(bool success, List<string> fbids)
+		{
+			// Unity's overloaded equality reports a destroyed panel as null, so a late callback
+			// must touch no fields or UI.
+			if (this == null)
+			{
+				SVDebugLog.SplunkLogDynamicSampled("GiftRequestsPanel.OnClickSend SendGifts callback but this==null (Panel already destroyed)", string.Empty, string.Empty, SVDebugLog.SplunkSampleId.GiftRequestPanel_OnClickSend_Destroyed);
+			}
+			else if (!_isClosing)
+			{
+				_waitingForSend = false;
+				if (sendTimeoutSchedulerProcess == null)
+				{
+					SVDebugLog.SplunkLogDynamicSampled("GiftRequestsPanel.OnClickSend callback sendTimeoutSchedulerProcess=null but not closing", string.Empty, string.Empty, SVDebugLog.SplunkSampleId.GiftRequestPanel_OnClickSend_FinishNoTimeout);
+				}
+				else
+				{
+					sendTimeoutSchedulerProcess.Kill();
+				}
+				if (success)
+				{
+					// Whole seconds from click to reply, both stamps from SVTime.CurrentUnix.
+					long key = SVTime.CurrentUnix() - sendStartedTimestamp;
+					StatManager.Instance.TrackSocialGifting("gift_send", "time_to_send", string.Empty + key);
+					foreach (string item in checkedFBIDs)
+					{
+						FriendCell friendCell2 = FindFriendCell(item);
+						if (!(friendCell2 == null))
+						{
+							friendCell2.SetState(FriendCell.State.SENT_GIFT);
+							friendCell2.GiftingCheckBox.value = false;
+						}
+					}
+					// Setting this first makes a timeout firing during the close delay do nothing.
+					_isClosing = true;
+					StartCoroutine(CloseAfterDelay());
+				}
+				else
+				{
+					SVDebugLog.SplunkLogDynamicSampled("GiftRequestsPanel.OnClickSend success=false", string.Empty, string.Empty, SVDebugLog.SplunkSampleId.GiftRequestPanel_OnClickSend_FinishFail);
+				}
+				UpdatedSendButton();
+			}
+		});
+	}
+
+	public void OnSendTimeout(SchedulerProcess process)
+	{
+		// A callback from an older process is only logged; the current timeout is still killed and
+		// the panel closed.
+		if (process != sendTimeoutSchedulerProcess)
+		{
+			SVDebugLog.SplunkLogDynamicSampled("GiftRequestsPanel.OnSendTimeout process != sendTimeoutSchedulerProcess", string.Empty, string.Empty, SVDebugLog.SplunkSampleId.GiftRequestPanel_OnSendTimeout);
+		}
+		if (sendTimeoutSchedulerProcess != null)
+		{
+			sendTimeoutSchedulerProcess.Kill();
+			sendTimeoutSchedulerProcess = null;
+		}
+		else
+		{
+			SVDebugLog.SplunkLogDynamicSampled("GiftRequestsPanel.OnSendTimeout sendTimeoutSchedulerProcess=null", string.Empty, string.Empty, SVDebugLog.SplunkSampleId.GiftRequestPanel_OnSendTimeout);
+		}
+		if (this == null)
+		{
+			SVDebugLog.SplunkLogDynamicSampled("GiftRequestsPanel.OnSendTimeout this==null", string.Empty, string.Empty, SVDebugLog.SplunkSampleId.GiftRequestPanel_OnSendTimeout);
+			return;
+		}
+		// When a send reply has already started closing, a second close is not scheduled.
+		if (!_isClosing)
+		{
+			_isClosing = true;
+			_waitingForSend = false;
+			SVDebugLog.SplunkLogDynamicSampled("GiftRequestsPanel.OnSendTimeout closing", string.Empty, string.Empty, SVDebugLog.SplunkSampleId.GiftRequestPanel_OnSendTimeout);
+			int key = SVZRuntime.GetOrDefault("GiftRequestsPanelSendTimeoutSeconds", 60);
+			StatManager.Instance.TrackSocialGifting("gift_send", "send_timeout", string.Empty + key);
+			StartCoroutine(CloseAfterDelay());
+		}
+	}
+
+	private IEnumerator CloseAfterDelay()
+	{
+		// The short pause lets the player see the sent state before the tab changes.
+		yield return new WaitForSeconds(0.7f);
+		TransitionToNextScreen();
+	}
+
+	private void OnClickDelete(GameObject target)
+	{
+		List<FacebookGiftingManager.Gift> list = new List<FacebookGiftingManager.Gift>();
+		foreach (FacebookGiftingManager.Gift _request in _requests)
+		{
+			FriendCell friendCell = FindFriendCell(_request.fromId);
+			// Unchecking here keeps the shared checkboxes consistent before SetupFriends rebuilds
+			// the cells.
+			if (!(friendCell == null) && friendCell.GiftingCheckBox.value)
+			{
+				friendCell.GiftingCheckBox.value = false;
+				list.Add(_request);
+			}
+		}
+		if (list.Count == 0)
+		{
+			return;
+		}
+		_giftingManager.DeleteRequests(list);
+		foreach (FacebookGiftingManager.Gift item in list)
+		{
+			_requests.Remove(item);
+		}
+		SetupFriends();
+		// With no requests left the panel has nothing to show, so it moves on to the next tab.
+		if (_requests.Count == 0)
+		{
+			StartCoroutine(CloseAfterDelay());
+		}
+	}
+
+	private void TransitionToNextScreen()
+	{
+		CommunityDialog communityDialog = NGUITools.FindInParents<CommunityDialog>(base.gameObject);
+		// Gifts waiting to be accepted take priority over sending.
+		if (_giftingManager.AnyGiftsToAccept())
+		{
+			communityDialog.TransitionToGiftingTab(communityDialog.GiftingReceiveTab);
+		}
+		else
+		{
+			communityDialog.TransitionToGiftingTab(communityDialog.GiftingSendTab);
+		}
+	}
+
+	public void OnClickSelectAll()
+	{
+		SelectAll(enabled: true);
+	}
+
+	public void OnClickDeselectAll()
+	{
+		SelectAll(enabled: false);
+	}
+
+	private void SelectAll(bool enabled)
+	{
+		foreach (FriendCell _friendCell in _friendCells)
+		{
+			if (_friendCell != null && _friendCell.GiftingCheckBox != null)
+			{
+				_friendCell.GiftingCheckBox.value = enabled;
+			}
+		}
+		if (SelectAllButton != null && SelectAllButton.gameObject != null)
+		{
+			SelectAllButton.gameObject.SetActive(!enabled);
+		}
+		if (DeselectAllButton != null && DeselectAllButton.gameObject != null)
+		{
+			DeselectAllButton.gameObject.SetActive(enabled);
+		}
+		UpdatedSendButton();
+	}
+
+	private void UpdatedSendButton()
+	{
+		bool flag = false;
+		bool flag2 = false;
+		foreach (FriendCell _friendCell in _friendCells)
+		{
+			if (!(_friendCell == null) && !(_friendCell.GiftingCheckBox == null))
+			{
+				if (_friendCell.GiftingCheckBox.value)
+				{
+					flag = true;
+				}
+				else
+				{
+					flag2 = true;
+				}
+			}
+		}
+		AcceptButton.isEnabled = (flag && !_waitingForSend);
+		DeleteButton.isEnabled = flag;
+		if (SelectAllButton != null && SelectAllButton.gameObject != null)
+		{
+			SelectAllButton.gameObject.SetActive(flag2);
+		}
+		if (DeselectAllButton != null && DeselectAllButton.gameObject != null)
+		{
+			DeselectAllButton.gameObject.SetActive(!flag2);
+		}
+	}
+}

@@ -1,0 +1,7 @@
+public interface IPollutableCallbacks
+{
+	/// <summary>
+	/// Reports the new pollution state as a single bool.
+	/// </summary>
+	void OnPolluteChange(bool isPollute);
+}

@@ -1,0 +1,7 @@
+public interface IUserBlobCallbackWithLegacyData
+{
+	/// <summary>
+	/// Returns the key under which legacy data is found.
+	/// </summary>
+	string GetLegacyKey();
+}

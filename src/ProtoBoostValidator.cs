@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty body, so it adds no checks beyond what DataValidatorAttribute gives.
+/// </summary>
+public class ProtoBoostValidator : DataValidatorAttribute
+{
+}

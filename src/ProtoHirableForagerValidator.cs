@@ -1,0 +1,6 @@
+/// <summary>
+/// Empty body, so it adds no checks beyond what DataValidatorAttribute gives.
+/// </summary>
+public class ProtoHirableForagerValidator : DataValidatorAttribute
+{
+}

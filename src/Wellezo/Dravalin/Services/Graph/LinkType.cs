@@ -1,0 +1,10 @@
+namespace Wellezo.Dravalin.Services.Graph
+{
+    public enum LinkType
+    {
+      Follow,
+      Likes,
+      Knows,
+      Contact
+    }
+}
