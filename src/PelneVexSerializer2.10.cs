@@ -2,7 +2,6 @@ using ProtoBuf.Meta;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using StaticDataTable;
 
 public partial class PelneVexSerializer2 : TypeModel
 {

@@ -3,11 +3,9 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using IdleAdventure;
 using ProtoBuf;
 using ProtoBuf.Meta;
 using Facebook.Unity;
-using PrileRen;
 
 public partial class PelneVexSerializer2 : TypeModel
 {

@@ -1,11 +1,4 @@
-using piCommon.Proto;
-using piCommonClient;
-using SRFoundation.PlayerMessaging.Tournament;
 using SRTools;
-using svCommon.v1;
-using svCommon.v2;
-using svCommon.v2.Serializer;
-using svCommon.v3;
 using System;
 using System.Globalization;
 

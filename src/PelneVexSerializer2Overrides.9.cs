@@ -1,4 +1,3 @@
-using GalneZa.NorneVel;
 using System.Collections.Generic;
 using System.Globalization;
 using System;

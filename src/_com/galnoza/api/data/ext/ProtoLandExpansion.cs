@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-namespace _com.galnoza.api.data.ext
-{
 	[ProtoContract]
 	[ProtoDerivedFromData(207, typeof(ProtoData))]
 	[ProtoLandExpansionValidator()]
@@ -153,4 +151,3 @@ namespace _com.galnoza.api.data.ext
 			return (aSymPartRareAmount > 0) && (aSymPartUncommonAmount > 0) && (aSymPartCommonAmount > 0);
 		}
 	}
-}

@@ -1,7 +1,5 @@
 using ProtoBuf;
 
-namespace _com.galnoza.api.data.ext
-{
 	/// <summary>
 	/// Plain contract with no validation attributes; masteryLevel ordering is whatever the data
 	/// supplies.
@@ -21,4 +19,3 @@ namespace _com.galnoza.api.data.ext
 		[ProtoMember(4, IsRequired = false)]
 		public string lootTableId { get; set; }
 	}
-}

@@ -1,7 +1,5 @@
 using ProtoBuf;
 
-namespace _com.galnoza.api.data.ext
-{
 	/// <summary>
 	/// Fields 4 to 6 are public fields rather than properties; protobuf-net serializes both the
 	/// same way.
@@ -33,4 +31,3 @@ namespace _com.galnoza.api.data.ext
 		public string powerPinItem;
 
 	}
-}

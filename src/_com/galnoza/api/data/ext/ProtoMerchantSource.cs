@@ -1,7 +1,5 @@
 using ProtoBuf;
 
-namespace _com.galnoza.api.data.ext
-{
 	/// <summary>
 	/// Points settings are public fields while the earlier members are properties; both kinds are
 	/// serialized.
@@ -83,4 +81,3 @@ namespace _com.galnoza.api.data.ext
 		[ProtoMember(10, IsRequired = false)]
 		public int max {get; set;}
 	}
-}

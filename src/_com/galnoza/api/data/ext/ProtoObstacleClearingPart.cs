@@ -1,8 +1,6 @@
 using ProtoBuf;
 using System.Collections.Generic;
 
-namespace _com.galnoza.api.data.ext
-{
 	/// <summary>
 	/// Prototype class for clearingpart object of ProtoObstacles.
 	/// </summary>
@@ -51,4 +49,3 @@ namespace _com.galnoza.api.data.ext
 		[ProtoMember(5, IsRequired = false)]
 		public string showRewardTooltipPrefix {get; set;}
 	}
-}

@@ -5,8 +5,6 @@ using ProtoBuf;
 /// Prototype class for a data driven object.
 /// Item that prevents aspects of gameplay until cleared, generally through some means of utilizing stamina.
 /// </summary>
-namespace _com.galnoza.api.data.ext
-{
 	/// <summary>
 	/// Subtype 208 of ProtoMarketItem; the tag must stay unique among that base's derived types.
 	/// </summary>
@@ -148,4 +146,3 @@ namespace _com.galnoza.api.data.ext
 		[ProtoMember(26, IsRequired = false)]
 		public bool showNumUsesLeft { get; set; }
 	}
-}

@@ -2,8 +2,6 @@ using ProtoBuf;
 using System;
 using UnityEngine;
 
-namespace _com.galnoza.api.data.ext
-{
 	/// <summary>
 	/// The enum is serialized by value, so reordering or inserting members changes what stored
 	/// schemas mean.
@@ -307,4 +305,3 @@ namespace _com.galnoza.api.data.ext
 		[ProtoMember(32, IsRequired = false)]
 		public float lootTableChance {get; set;}
 	}
-}

@@ -3,8 +3,6 @@ using System;
 using System.Linq;
 
 
-namespace _com.galnoza.api.data.ext
-{
 	/// <summary>
 	/// Ruin item that disappears from the shop and becomes a visual landmark. Type split to add extensibility (Pets De-fanged).
 	/// </summary>
@@ -165,4 +163,3 @@ namespace _com.galnoza.api.data.ext
 			return (this.levelUnlock < 0);
 		}
 	}
-}

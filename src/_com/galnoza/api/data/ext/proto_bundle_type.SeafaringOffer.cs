@@ -1,8 +1,6 @@
 using ProtoBuf;
 
 
-namespace _com.galnoza.api.data.ext
-{
 	/// <summary>
 	/// Subtype 213 under ProtoData.
 	/// </summary>
@@ -33,4 +31,3 @@ namespace _com.galnoza.api.data.ext
 			expiration = 0;
 		}
 	}
-}

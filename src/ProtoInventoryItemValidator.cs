@@ -1,0 +1,6 @@
+/// <summary>
+/// Checks a whole ProtoInventoryItem; adds no checks beyond what DataValidatorAttribute gives.
+/// </summary>
+public class ProtoInventoryItemValidator : DataValidatorAttribute
+{
+}

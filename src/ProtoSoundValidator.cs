@@ -1,0 +1,6 @@
+/// <summary>
+/// Checks a whole ProtoSound; adds no checks beyond what DataValidatorAttribute gives.
+/// </summary>
+public class ProtoSoundValidator : DataValidatorAttribute
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Checks a list of sound names; adds no checks beyond what DataValidatorAttribute gives.
+/// </summary>
+public class SoundListValidator : DataValidatorAttribute
+{
+}
