@@ -11,7 +11,7 @@ public class BoostModAsymDrop : ProtoBoostModifier
 {
 	public BoostModAsymDrop()
 	{
-		this.type = ProtoBoostModifier.BoostModifierType.AsymPartDrop;
+		this.type = BoostModifierType.AsymPartDrop;
 	}
 	
 	public override string ApplyModifier(string valueToBoost, params System.Object[] parameters)

@@ -6,7 +6,7 @@ using ProtoBuf;
 public class ProtoBoostTemplate : ProtoData
 {
 	[ProtoMember(2, IsRequired = true)]
-	public ProtoBoostModifier.BoostModifierType type;
+	public BoostModifierType type;
 	[ProtoMember(3, IsRequired = true)]
 	public Dictionary<string, string> template;
 	/// <summary>

@@ -1,0 +1,7 @@
+/// <summary>
+/// One tab of an event's gem dialog (ProtoEvent.gemTabs).
+/// </summary>
+[ProtoBuf.ProtoContract]
+public class ProtoEventGemTab
+{
+}

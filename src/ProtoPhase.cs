@@ -1,0 +1,7 @@
+/// <summary>
+/// One phase of an event (ProtoEvent.phases).
+/// </summary>
+[ProtoBuf.ProtoContract]
+public class ProtoPhase
+{
+}
