@@ -1,0 +1,31 @@
+// Stands in for the Unity engine's SystemInfo: fixed values describing the device.
+namespace UnityEngine
+{
+	public static class SystemInfo
+	{
+		public static bool supportsImageEffects
+		{
+			get { return true; }
+		}
+
+		public static string graphicsDeviceName
+		{
+			get { return "Stand-in graphics device"; }
+		}
+
+		public static int systemMemorySize
+		{
+			get { return 2048; }
+		}
+
+		public static string operatingSystem
+		{
+			get { return System.Environment.OSVersion.ToString(); }
+		}
+
+		public static string deviceModel
+		{
+			get { return "Stand-in device"; }
+		}
+	}
+}
