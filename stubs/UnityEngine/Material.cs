@@ -1,0 +1,219 @@
+// Stands in for the Unity engine's Material. Nothing is drawn here: a material holds its shader,
+// the property values set on it (colors, floats, vectors, textures, matrices, offsets) and its
+// keywords, and answers them back.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Material : Object
+	{
+		static readonly int s_color = Shader.PropertyToID("_Color");
+		static readonly int s_mainTex = Shader.PropertyToID("_MainTex");
+
+		Dictionary<int, object> m_values = new Dictionary<int, object>();
+		HashSet<string> m_keywords = new HashSet<string>();
+		// The material the two sets above were made for: a field-by-field copy of a material
+		// (Instantiate) takes its own sets before its first change.
+		Material m_setsOwner;
+
+		public Material(Shader shader)
+		{
+			this.shader = shader;
+			name = "";
+			m_setsOwner = this;
+		}
+
+		public Material(Material source)
+		{
+			shader = source.shader;
+			name = source.name;
+			renderQueue = source.renderQueue;
+			m_values = new Dictionary<int, object>(source.m_values);
+			m_keywords = new HashSet<string>(source.m_keywords);
+			m_setsOwner = this;
+		}
+
+		void OwnSets()
+		{
+			if (m_setsOwner != (object)this)
+			{
+				m_values = new Dictionary<int, object>(m_values);
+				m_keywords = new HashSet<string>(m_keywords);
+				m_setsOwner = this;
+			}
+		}
+
+		void Set(int nameID, object value)
+		{
+			OwnSets();
+			m_values[nameID] = value;
+		}
+
+		public Shader shader { get; set; }
+
+		public int renderQueue { get; set; }
+
+		public Color color
+		{
+			get { return GetColor(s_color); }
+			set { SetColor(s_color, value); }
+		}
+
+		public Texture mainTexture
+		{
+			get { return GetTexture(s_mainTex); }
+			set { SetTexture(s_mainTex, value); }
+		}
+
+		T Get<T>(int nameID)
+		{
+			object value;
+			if (m_values.TryGetValue(nameID, out value) && value is T)
+			{
+				return (T)value;
+			}
+			return default(T);
+		}
+
+		public bool HasProperty(string name)
+		{
+			return m_values.ContainsKey(Shader.PropertyToID(name));
+		}
+
+		public bool HasProperty(int nameID)
+		{
+			return m_values.ContainsKey(nameID);
+		}
+
+		public void SetColor(string name, Color value)
+		{
+			SetColor(Shader.PropertyToID(name), value);
+		}
+
+		public void SetColor(int nameID, Color value)
+		{
+			Set(nameID, value);
+		}
+
+		public Color GetColor(string name)
+		{
+			return GetColor(Shader.PropertyToID(name));
+		}
+
+		/// <summary>A color set as a vector reads back as that color.</summary>
+		public Color GetColor(int nameID)
+		{
+			object value;
+			if (m_values.TryGetValue(nameID, out value) && value is Vector4)
+			{
+				Vector4 v = (Vector4)value;
+				return new Color(v.x, v.y, v.z, v.w);
+			}
+			return Get<Color>(nameID);
+		}
+
+		public void SetFloat(string name, float value)
+		{
+			SetFloat(Shader.PropertyToID(name), value);
+		}
+
+		public void SetFloat(int nameID, float value)
+		{
+			Set(nameID, value);
+		}
+
+		public float GetFloat(string name)
+		{
+			return GetFloat(Shader.PropertyToID(name));
+		}
+
+		public float GetFloat(int nameID)
+		{
+			return Get<float>(nameID);
+		}
+
+		public void SetVector(string name, Vector4 value)
+		{
+			SetVector(Shader.PropertyToID(name), value);
+		}
+
+		public void SetVector(int nameID, Vector4 value)
+		{
+			Set(nameID, value);
+		}
+
+		public Vector4 GetVector(string name)
+		{
+			return GetVector(Shader.PropertyToID(name));
+		}
+
+		/// <summary>A vector set as a color reads back as that color's components.</summary>
+		public Vector4 GetVector(int nameID)
+		{
+			object value;
+			if (m_values.TryGetValue(nameID, out value) && value is Color)
+			{
+				Color c = (Color)value;
+				return new Vector4(c.r, c.g, c.b, c.a);
+			}
+			return Get<Vector4>(nameID);
+		}
+
+		public void SetTexture(string name, Texture value)
+		{
+			SetTexture(Shader.PropertyToID(name), value);
+		}
+
+		public void SetTexture(int nameID, Texture value)
+		{
+			Set(nameID, value);
+		}
+
+		public Texture GetTexture(string name)
+		{
+			return GetTexture(Shader.PropertyToID(name));
+		}
+
+		public Texture GetTexture(int nameID)
+		{
+			return Get<Texture>(nameID);
+		}
+
+		public void SetMatrix(string name, Matrix4x4 value)
+		{
+			SetMatrix(Shader.PropertyToID(name), value);
+		}
+
+		public void SetMatrix(int nameID, Matrix4x4 value)
+		{
+			Set(nameID, value);
+		}
+
+		public void SetTextureOffset(string name, Vector2 value)
+		{
+			m_values[Shader.PropertyToID(name + "_ST.offset")] = value;
+		}
+
+		public Vector2 GetTextureOffset(string name)
+		{
+			return Get<Vector2>(Shader.PropertyToID(name + "_ST.offset"));
+		}
+
+		public void EnableKeyword(string keyword)
+		{
+			OwnSets();
+			m_keywords.Add(keyword);
+		}
+
+		public void DisableKeyword(string keyword)
+		{
+			OwnSets();
+			m_keywords.Remove(keyword);
+		}
+
+		public bool IsKeywordEnabled(string keyword)
+		{
+			return m_keywords.Contains(keyword);
+		}
+	}
+}
