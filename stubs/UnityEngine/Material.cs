@@ -191,7 +191,7 @@ namespace UnityEngine
 
 		public void SetTextureOffset(string name, Vector2 value)
 		{
-			m_values[Shader.PropertyToID(name + "_ST.offset")] = value;
+			Set(Shader.PropertyToID(name + "_ST.offset"), value);
 		}
 
 		public Vector2 GetTextureOffset(string name)

@@ -1,0 +1,7 @@
+// Stands in for the Unity engine's GUIContent: what an immediate-mode GUI element shows.
+namespace UnityEngine
+{
+	public class GUIContent
+	{
+	}
+}
