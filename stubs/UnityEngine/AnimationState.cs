@@ -22,6 +22,12 @@ namespace UnityEngine
 			m_wrapMode = clip != null ? clip.wrapMode : WrapMode.Default;
 		}
 
+		/// <summary>True for a state that exists.</summary>
+		public static implicit operator bool(AnimationState state)
+		{
+			return state != null;
+		}
+
 		public AnimationClip clip { get; private set; }
 
 		public string name { get; set; }

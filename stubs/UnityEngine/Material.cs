@@ -65,6 +65,16 @@ namespace UnityEngine
 			set { SetTexture(s_mainTex, value); }
 		}
 
+		public Vector2 mainTextureScale
+		{
+			get
+			{
+				object value;
+				return m_values.TryGetValue(Shader.PropertyToID("_MainTex_ST.scale"), out value) && value is Vector2 ? (Vector2)value : new Vector2(1f, 1f);
+			}
+			set { Set(Shader.PropertyToID("_MainTex_ST.scale"), value); }
+		}
+
 		T Get<T>(int nameID)
 		{
 			object value;

@@ -34,6 +34,12 @@ namespace UnityEngine
 
 		public int subMeshCount { get; set; }
 
+		/// <summary>True: every mesh's data is held in memory here.</summary>
+		public bool isReadable
+		{
+			get { return true; }
+		}
+
 		public Bounds bounds { get; set; }
 
 		public int vertexCount
