@@ -1,0 +1,71 @@
+// Stands in for the Unity engine: a loaded scene, named as it was registered.
+namespace UnityEngine.SceneManagement
+{
+	public struct Scene
+	{
+		readonly string m_name;
+
+		internal Scene(string name)
+		{
+			m_name = name;
+		}
+
+		public string name
+		{
+			get { return m_name; }
+		}
+
+		public string path
+		{
+			get { return m_name; }
+		}
+
+		public int buildIndex
+		{
+			get { return SceneManager.IndexOf(m_name); }
+		}
+
+		public bool isLoaded
+		{
+			get { return m_name != null && SceneManager.s_loaded.Contains(m_name); }
+		}
+
+		public bool IsValid()
+		{
+			return m_name != null;
+		}
+
+		public GameObject[] GetRootGameObjects()
+		{
+			System.Collections.Generic.List<GameObject> list = new System.Collections.Generic.List<GameObject>();
+			foreach (GameObject go in EngineLoop.Roots())
+			{
+				if (go.m_scene == m_name)
+				{
+					list.Add(go);
+				}
+			}
+			return list.ToArray();
+		}
+
+		public static bool operator ==(Scene a, Scene b)
+		{
+			return a.m_name == b.m_name;
+		}
+
+		public static bool operator !=(Scene a, Scene b)
+		{
+			return a.m_name != b.m_name;
+		}
+
+		public override bool Equals(object other)
+		{
+			return other is Scene s && s == this;
+		}
+
+		public override int GetHashCode()
+		{
+			return m_name == null ? 0 : m_name.GetHashCode();
+		}
+	}
+}

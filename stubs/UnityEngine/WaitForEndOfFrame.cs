@@ -1,0 +1,7 @@
+// Stands in for the Unity engine: a coroutine waits until the end of the frame.
+namespace UnityEngine
+{
+	public sealed class WaitForEndOfFrame : YieldInstruction
+	{
+	}
+}

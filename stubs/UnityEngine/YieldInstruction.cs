@@ -1,0 +1,7 @@
+// Stands in for the Unity engine: the base of what a coroutine yields to wait.
+namespace UnityEngine
+{
+	public class YieldInstruction
+	{
+	}
+}
