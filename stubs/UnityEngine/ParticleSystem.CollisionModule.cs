@@ -18,6 +18,22 @@ namespace UnityEngine
 				get { return m_system.m_collisionEnabled; }
 				set { m_system.m_collisionEnabled = value; }
 			}
+
+			/// <summary>Sets the transform whose plane the particles collide with, at that slot.</summary>
+			public void SetPlane(int index, Transform transform)
+			{
+				Transform[] planes = m_system.m_collisionPlanes;
+				if (index >= planes.Length)
+				{
+					System.Array.Resize(ref planes, index + 1);
+				}
+				else
+				{
+					planes = (Transform[])planes.Clone();
+				}
+				planes[index] = transform;
+				m_system.m_collisionPlanes = planes;
+			}
 		}
 	}
 }

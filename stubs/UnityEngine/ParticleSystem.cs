@@ -25,6 +25,7 @@ namespace UnityEngine
 		internal bool m_emissionEnabled = true;
 		internal MinMaxCurve m_emissionRate = new MinMaxCurve(10f);
 		internal bool m_collisionEnabled;
+		internal Transform[] m_collisionPlanes = new Transform[0];
 		internal Vector3 m_shapeBox = Vector3.one;
 		internal bool m_forceEnabled;
 		internal ParticleSystemSimulationSpace m_forceSpace;
