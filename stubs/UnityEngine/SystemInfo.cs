@@ -23,6 +23,16 @@ namespace UnityEngine
 			get { return System.Environment.OSVersion.ToString(); }
 		}
 
+		/// <summary>This machine's own identifier: a hash of its name, the same on every run.</summary>
+		public static string deviceUniqueIdentifier
+		{
+			get
+			{
+				byte[] hash = System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(System.Environment.MachineName));
+				return System.Convert.ToHexString(hash).ToLowerInvariant();
+			}
+		}
+
 		public static string deviceModel
 		{
 			get { return "Stand-in device"; }
