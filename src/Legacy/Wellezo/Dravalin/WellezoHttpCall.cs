@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 
 using Legacy.Wellezo.Dravalin;
-using Legacy.Wellezo.Dravalin.HTTP;
+using HTTP;
 using Legacy.Wellezo.Dravalin.ZMiniJSON;
 
 namespace Legacy.Wellezo.Dravalin {
