@@ -1,5 +1,4 @@
 using UnityEngine;
-using BranchSDK.MiniJSON;
 using System.Diagnostics;
 using Legacy.Wellezo.Dravalin;
 
