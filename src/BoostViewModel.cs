@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
 using UnityEngine;
-using SimpleJson;
 
 /// <summary>
 /// This class is created by the view: boosttable.prefab

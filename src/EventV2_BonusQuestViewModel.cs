@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq;
 using System.Timers;
-using SimpleJson;
 
 /// <summary>
 /// This class is created by the view: staticcompletebar.prefab

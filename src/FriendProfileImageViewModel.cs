@@ -5,8 +5,6 @@ using Wellezo.Core.Social;
 using Wellezo.Core.Social.Avatar.Api;
 using Wellezo.Core.Util;
 using Wellezo.Core.Util.Ids;
-using Facebook;
-using Facebook.Unity;
 
 /// <summary>
 /// View model for a friend's avatar, level and club banner.

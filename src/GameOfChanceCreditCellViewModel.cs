@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Wellezo.Dravalin.LitJson;
 
 /**
  * Description: ViewModel for the credit cell template

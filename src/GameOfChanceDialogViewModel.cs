@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Wellezo.Dravalin.LitJson;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 
 /**

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Wellezo.Dravalin.LitJson;
 
 /**
  * Description: GameOfChance Redeem dialog view model

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 /*
 	This class is a container class for all the randomly placed non-ProtoLandExpansionPiece

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using Facebook;
-using Facebook.MiniJSON;
 using Wellezo.Core.Util;
 using Wellezo.Mafia3;
 using Legacy.Wellezo.Dravalin;

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using SimpleJSON;
-using FullInspector;
 
 /// <summary>
 /// Drives a building through its construction stages, saves and restores progress through the user

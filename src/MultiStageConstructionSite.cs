@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using SimpleJSON;
 
 /// <summary>
 /// Runs a building's stages in list order, one at a time, and finishes the building when the list

@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 using IdleAdventure;
 using ProtoBuf;
 using ProtoBuf.Meta;
-using Facebook.Unity;
 using PrileRen;
 
 public partial class PelneVexSerializer2 : TypeModel

@@ -1,7 +1,6 @@
 using piCommon.Proto;
 using piCommonClient;
 using SRFoundation.PlayerMessaging.Tournament;
-using SRTools;
 using svCommon.v1;
 using svCommon.v2;
 using svCommon.v2.Serializer;

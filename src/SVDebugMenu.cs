@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using ModestTree;
 using Random = UnityEngine.Random;
 using SaberVerse.Core;
 

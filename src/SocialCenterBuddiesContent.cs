@@ -1,7 +1,6 @@
 using UnityEngine;
 using Wellezo.Dravalin;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Facebook.Unity;
 
 // ------
 // the content-area for the Social Center's buddies dialog

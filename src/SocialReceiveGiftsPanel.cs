@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Wellezo.Dravalin.Services.Social;
-using SimpleJSON;
 using Wellezo.Core.JsonAdapter;
 using Legacy.Wellezo.Dravalin.MarketV2Entity;
 

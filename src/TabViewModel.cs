@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Timers;
-using SimpleJson;
 
 //This class is for the Tab View model
 public class TabViewModel : ViewModelBase

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Timers;
-using SimpleJson;
 
 public class WCTournament_BuffsViewModel : ViewModelBase
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
-using SimpleJson;
 
 public class WCTournament_LastWeekResultViewModel : ViewModelBase
 {

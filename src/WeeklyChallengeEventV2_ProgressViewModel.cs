@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using TMPro;
 using UnityEngine;
 using Wellezo.Core.Util;
 

@@ -1,4 +1,3 @@
-using Facebook.Unity;
 
 using Wellezo.Core.JsonUtil;
 using Wellezo.Core.Net.WWWImplementation;
