@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using ProtoBuf;
 using ProtoBuf.Meta;
-using Facebook.Unity;
 
 public partial class PelneVexSerializer2 : TypeModel
 {
