@@ -16,7 +16,7 @@ public class Connect4EventV2_RewardViewModel : ViewModelBase, IHardwareBackButto
 	/// </summary>
 	public void OnHardwareBackButtonPressed(ref BackButtonFlags flags)
 	{
-		ToasterHelper.ShowInfoToaster(Z.T2("Dialogs", "Toaster_BackButtonDisabled"));
+		ToasterHelper.ShowInfoToaster(Legacy.Wellezo.Dravalin.ZLocalization.ZLoc.T2("Dialogs", "Toaster_BackButtonDisabled"));
 		flags.BackButtonEnabled = false;
 		flags.CloseDialogInEngine = false;
 	}

@@ -954,7 +954,7 @@ public sealed class LocalNotificationManager : UnityEngine.MonoBehaviour
 		LocalNotifBatch batchedList;
 
 		string batchKey = GetBatchKey(groupId, tier);
-		if (!System.Collections.Generic.ZyngaUtil.TryGetValueOfType<LocalNotifBatch>(_notifBatches, batchKey, out batchedList))
+		if (!System.Collections.Generic.WellezoUtil.TryGetValueOfType<LocalNotifBatch>(_notifBatches, batchKey, out batchedList))
 		{
 			batchedList = new LocalNotifBatch(groupId, tier);
 			_notifBatches[batchKey] = batchedList;
@@ -977,7 +977,7 @@ public sealed class LocalNotificationManager : UnityEngine.MonoBehaviour
 		LocalNotifBatch batchedList;
 
 		string batchKey = GetBatchKey(groupId, tier);
-		if (System.Collections.Generic.ZyngaUtil.TryGetValueOfType<LocalNotifBatch>(_notifBatches, batchKey, out batchedList))
+		if (System.Collections.Generic.WellezoUtil.TryGetValueOfType<LocalNotifBatch>(_notifBatches, batchKey, out batchedList))
 		{
 			if (batchedList != null)
 			{

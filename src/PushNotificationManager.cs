@@ -265,7 +265,7 @@ public sealed class PushNotificationManager : MonoBehaviour, IUserBlobCallbacks2
 			
 			// The send is skipped when the chosen loc key is missing, so no blank notification
 			// goes out.
-			if (!ZLocalization.ZLoc.Exists("App", notifKey))
+			if (!Legacy.Wellezo.Dravalin.ZLocalization.ZLoc.Exists("App", notifKey))
 			{
 				return;
 			}
@@ -292,14 +292,14 @@ public sealed class PushNotificationManager : MonoBehaviour, IUserBlobCallbacks2
 		// Expansion ids use commas, which are not valid in the key, so an id like "3,4" maps to
 		// the key "3_4_Expansion_Unlock_Notif".
 		var notifKey = id.Replace(',', '_') + "_Expansion_Unlock_Notif";
-		if (ZLocalization.ZLoc.Exists("App", notifKey)) _allFriendsPushNotificationHelper.SendPushNotifToAllFriends(FRIEND_UNLOCK_EXPANSION_ID, "expansion_unlock", notifKey);
+		if (Legacy.Wellezo.Dravalin.ZLocalization.ZLoc.Exists("App", notifKey)) _allFriendsPushNotificationHelper.SendPushNotifToAllFriends(FRIEND_UNLOCK_EXPANSION_ID, "expansion_unlock", notifKey);
 	}
 
 	void HandleMarketBuyComplete(string itemId, IProtoMarketItem buyableItem, string category, bool isGranted, bool wasStored)
 	{
 		// Only items that have a "<itemId>_Buy_Notif" loc key trigger a notification.
 		var notifKey = itemId+"_Buy_Notif";
-		var locExists = ZLocalization.ZLoc.Exists("App", notifKey);
+		var locExists = Legacy.Wellezo.Dravalin.ZLocalization.ZLoc.Exists("App", notifKey);
 
 		if (!locExists) return;
 		
@@ -566,7 +566,7 @@ public sealed class PushNotificationManager : MonoBehaviour, IUserBlobCallbacks2
 				// the default of 1 set here never survives.
 				var count = 1;
 				System.Int32.TryParse(countString, out count);
-				replacements[key] = ZLocalization.ZLoc.TK(package, localizationKey, attribute, count);
+				replacements[key] = Legacy.Wellezo.Dravalin.ZLocalization.ZLoc.TK(package, localizationKey, attribute, count);
 			}
 		}
 	}
@@ -651,12 +651,12 @@ public sealed class PushNotificationManager : MonoBehaviour, IUserBlobCallbacks2
 		// The message is rendered on this device only when the recipient's locale matches the
 		// current one: the friend's locale wins when the friend is known, otherwise the passed
 		// locale is used. Any other recipient gets a server-side localization request instead.
-		if ((friend == null && locale == ZLocalization.ZLoc.instance.LocaleCode)
-		    || (friend != null && friend.LanguageLocale == ZLocalization.ZLoc.instance.LocaleCode)
+		if ((friend == null && locale == Legacy.Wellezo.Dravalin.ZLocalization.ZLoc.instance.LocaleCode)
+		    || (friend != null && friend.LanguageLocale == Legacy.Wellezo.Dravalin.ZLocalization.ZLoc.instance.LocaleCode)
 		    )
 		{
 			ProcessTokenizedReplacements(replacements);
-			message = ZLocalization.ZLoc.T(package, key, replacements);
+			message = Legacy.Wellezo.Dravalin.ZLocalization.ZLoc.T(package, key, replacements);
 			PushNotificationSameLanguage(destinationId, eventType, message, eventName, trackData);
 		}
 		else
@@ -666,7 +666,7 @@ public sealed class PushNotificationManager : MonoBehaviour, IUserBlobCallbacks2
 			// which reads both dictionaries.
 			Dictionary<string, object> objects = new Dictionary<string, object>();
 			ProcessTokenizedReplacementsForServer(replacements, objects);
-			message = ZLocalization.ZLoc.T(package, key, replacements);
+			message = Legacy.Wellezo.Dravalin.ZLocalization.ZLoc.T(package, key, replacements);
 			PushNotificationDifferentLanguage(destinationId, eventType, (friend != null) ? friend.LanguageLocale : locale, package, key, replacements, objects, eventName, trackData);
 		}
 	}

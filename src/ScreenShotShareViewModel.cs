@@ -76,8 +76,8 @@ public class ScreenShotShareViewModel : ViewModelBase
         if (!string.IsNullOrEmpty(_screenshotPath))
         {
             string farmName = SocialManager.Instance.FarmName;
-            string genericDesc = ZLocalization.ZLoc.T2("Dialogs", "SharePanel_Generic_ShareText");
-            string twitterDesc = ZLocalization.ZLoc.T2("Dialogs", "SharePanel_Twitter_ShareText");
+            string genericDesc = Legacy.Wellezo.Dravalin.ZLocalization.ZLoc.T2("Dialogs", "SharePanel_Generic_ShareText");
+            string twitterDesc = Legacy.Wellezo.Dravalin.ZLocalization.ZLoc.T2("Dialogs", "SharePanel_Twitter_ShareText");
             
             // Registers OnShareCompleteCallback and passes its key along with the share.
             string callbackKey = WellezoCallbackHelper.AddCallbackObjectToCallbackDictionary(new BFCallback(OnShareCompleteCallback));

@@ -1,0 +1,151 @@
+using System.Collections;
+using System.Globalization;
+
+namespace System.Collections.Generic
+{
+	/// <summary>
+	/// Typed reads from the loosely typed dictionaries that JSON and the save blob give
+	/// (Dictionary&lt;string, object&gt; with long, double, string, bool, List&lt;object&gt; values).
+	/// </summary>
+	public static class WellezoUtil
+	{
+		/// <summary>
+		/// The value under key as a T: the value itself when it is one, else converted (a long
+		/// read as an int, a double as a float...); defaultValue when the key is missing, the
+		/// value is null or it does not convert.
+		/// </summary>
+		public static T GetOrDefault<T>(this Dictionary<string, object> dict, string key, T defaultValue)
+		{
+			return GetOrDefault<string, T>(dict, key, defaultValue);
+		}
+
+		public static TValue GetOrDefault<TKey, TValue>(this IDictionary<TKey, object> dict, TKey key, TValue defaultValue)
+		{
+			object value;
+			if (dict == null || key == null || !dict.TryGetValue(key, out value) || value == null)
+			{
+				return defaultValue;
+			}
+
+			TValue converted;
+			return TryConvert(value, out converted) ? converted : defaultValue;
+		}
+
+		/// <summary>
+		/// The value under key when it is a T.
+		/// </summary>
+		public static bool TryGetValueOfType<T>(this IDictionary dict, string key, out T value)
+		{
+			if (dict != null && key != null && dict.Contains(key) && dict[key] is T)
+			{
+				value = (T)dict[key];
+				return true;
+			}
+
+			value = default(T);
+			return false;
+		}
+
+		/// <summary>
+		/// The object under key, or null when it is missing or not an object.
+		/// </summary>
+		public static Dictionary<string, object> GetDictionary(Dictionary<string, object> dict, string key)
+		{
+			object value;
+			if (dict != null && key != null && dict.TryGetValue(key, out value))
+			{
+				return value as Dictionary<string, object>;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The list of objects under key, or null when it is missing or not a list.
+		/// </summary>
+		public static List<Dictionary<string, object>> GetList(Dictionary<string, object> dict, string key)
+		{
+			return GetList<Dictionary<string, object>>(dict, key);
+		}
+
+		/// <summary>
+		/// The list under key with each element as a T (elements that do not convert are left
+		/// out), or null when it is missing or not a list.
+		/// </summary>
+		public static List<T> GetList<T>(Dictionary<string, object> dict, string key)
+		{
+			object value;
+			if (dict == null || key == null || !dict.TryGetValue(key, out value))
+			{
+				return null;
+			}
+
+			if (value is List<T>)
+			{
+				return (List<T>)value;
+			}
+
+			IList list = value as IList;
+			if (list == null)
+			{
+				return null;
+			}
+
+			List<T> result = new List<T>(list.Count);
+			foreach (object element in list)
+			{
+				T converted;
+				if (element != null && TryConvert(element, out converted))
+				{
+					result.Add(converted);
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Seconds since 1970-01-01 UTC.
+		/// </summary>
+		public static long CurrentUnix()
+		{
+			return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		}
+
+		/// <summary>
+		/// Writes the request (and its response, if any) to the log.
+		/// </summary>
+		public static void DiagnoseRequestResponse(object request)
+		{
+			UnityEngine.Debug.Log("Request: " + request);
+		}
+
+		static bool TryConvert<T>(object value, out T converted)
+		{
+			if (value is T)
+			{
+				converted = (T)value;
+				return true;
+			}
+
+			try
+			{
+				Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+				if (type.IsEnum)
+				{
+					converted = (T)Enum.ToObject(type, Convert.ToInt64(value, CultureInfo.InvariantCulture));
+					return true;
+				}
+				if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
+				{
+					converted = (T)Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+					return true;
+				}
+			}
+			catch (Exception)
+			{
+			}
+
+			converted = default(T);
+			return false;
+		}
+	}
+}
