@@ -27,7 +27,7 @@ public class Farm2CloudSyncPlayerIdConflict : Farm2CloudSync {
             return;
         }
         LogVerbose("NormalSync: Skipping upload.  Calling HandleCASFailure.");
-        LocalBlobStore.ReadContentsFromLocalStorageImmediate(refresh: false);
+        LocalBlobStore.ReadContentsFromLocalStorageImmediate(decompress: false);
         HandleCASFailure(callback);
     }
 
@@ -44,7 +44,7 @@ public class Farm2CloudSyncPlayerIdConflict : Farm2CloudSync {
             {
                 localBlob.AdminModificationCounter = remoteBlob.AdminModificationCounter;
                 SVGameManager.Instance.LocalCloudSyncInfo.AdminModificationCounter = localBlob.AdminModificationCounter;
-                LocalBlobStore.ReadContentsFromLocalStorageImmediate(refresh: true);
+                LocalBlobStore.ReadContentsFromLocalStorageImmediate(decompress: true);
                 //It will always be a dictionary.
                 var localBlobContent = ZMiniJSON.Json.Deserialize(LocalBlobStore.Contents) as Dictionary<string, object>;
                 //It will always be present, otherwise, this blob would be corrupt.
