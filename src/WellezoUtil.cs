@@ -49,7 +49,7 @@ namespace System.Collections.Generic
 		/// <summary>
 		/// The object under key, or null when it is missing or not an object.
 		/// </summary>
-		public static Dictionary<string, object> GetDictionary(Dictionary<string, object> dict, string key)
+		public static Dictionary<string, object> GetDictionary(this Dictionary<string, object> dict, string key)
 		{
 			object value;
 			if (dict != null && key != null && dict.TryGetValue(key, out value))
@@ -62,7 +62,7 @@ namespace System.Collections.Generic
 		/// <summary>
 		/// The list of objects under key, or null when it is missing or not a list.
 		/// </summary>
-		public static List<Dictionary<string, object>> GetList(Dictionary<string, object> dict, string key)
+		public static List<Dictionary<string, object>> GetList(this Dictionary<string, object> dict, string key)
 		{
 			return GetList<Dictionary<string, object>>(dict, key);
 		}
@@ -71,7 +71,7 @@ namespace System.Collections.Generic
 		/// The list under key with each element as a T (elements that do not convert are left
 		/// out), or null when it is missing or not a list.
 		/// </summary>
-		public static List<T> GetList<T>(Dictionary<string, object> dict, string key)
+		public static List<T> GetList<T>(this Dictionary<string, object> dict, string key)
 		{
 			object value;
 			if (dict == null || key == null || !dict.TryGetValue(key, out value))
