@@ -1,0 +1,820 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Legacy.Wellezo.Dravalin;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Loads and saves the player's game (the user blob). Scripts register for the blob in Awake; once
+/// the start-up initializers it depends on are done, the blob is read from local storage, the
+/// game-will-load notification goes out, each registered script gets its part back, the world
+/// entities are created, the game-did-load notification goes out and the default game state is
+/// pushed. Changes are saved at the end of a frame after a save is requested, unless a pause handle
+/// is held or a neighbour's farm is being visited.
+/// </summary>
+public sealed class SVGameManager : MonoBehaviour
+{
+	const string kLogGroup = "SVGameManager";
+	const string kBlobFileName = "UserBlob";
+	const string kBlobType = "v2";
+	const string kPlayerIdPref = "SVGameManager.PlayerID";
+	const string kMetaDataKey = "MetaData";
+	const string kDetailsKey = "Details";
+	const string kCloudSyncInfoKey = "CloudSyncInfo";
+	const string kEntitiesKey = "Entities";
+	const string kUnloadedEntitiesKey = "UnloadedEntities";
+	const string kSummaryKey = "Summary";
+	const string kMiscVisitDataKey = "MiscVisitDataManager";
+	const string kLandExpansionKey = "LandExpansionManager";
+	const float kPeriodicUpdate3 = 3f;
+	const float kPeriodicUpdate9 = 9f;
+
+	public delegate void VisitModeHandler(bool visitMode);
+
+	/// <summary>
+	/// A blob restore of one part of a neighbour's game while visiting.
+	/// </summary>
+	public delegate void VisitBlobRestoreHandler(Dictionary<string, object> membersAndValues);
+
+	/// <summary>
+	/// Keeps the blob from being saved until disposed.
+	/// </summary>
+	sealed class BlobSavePauseHandle : IDisposable
+	{
+		bool _disposed;
+
+		public BlobSavePauseHandle()
+		{
+			_blobSavePauseCount++;
+		}
+
+		public void Dispose()
+		{
+			if (!_disposed)
+			{
+				_disposed = true;
+				_blobSavePauseCount--;
+			}
+		}
+	}
+
+	/// <summary>
+	/// A script registered for the blob, with the key its part is kept under.
+	/// </summary>
+	sealed class Registration
+	{
+		public IUserBlobCallbacksSimple component;
+		public object priority;
+		public bool optional;
+	}
+
+	public static SVGameManager Instance { get; private set; }
+
+	#region Static state
+
+	/// <summary>
+	/// True while a neighbour's farm is shown instead of the player's.
+	/// </summary>
+	public static bool VisitMode { get; private set; }
+
+	/// <summary>
+	/// True while a neighbour's farm is being fetched for a visit.
+	/// </summary>
+	public static bool VisitModeLoading { get; set; }
+
+	/// <summary>
+	/// Raised before visit mode changes, with the new value.
+	/// </summary>
+	public static event VisitModeHandler VisitModeChanging;
+
+	/// <summary>
+	/// Raised after visit mode changed, with the new value.
+	/// </summary>
+	public static event VisitModeHandler VisitModeChanged;
+
+	/// <summary>
+	/// Raised with the visited neighbour's misc visit data.
+	/// </summary>
+	public static event VisitBlobRestoreHandler MiscVisitDataBlobRestore;
+
+	/// <summary>
+	/// Raised with the visited neighbour's land expansions.
+	/// </summary>
+	public static event VisitBlobRestoreHandler LandExpansionVisitBlobRestore;
+
+	/// <summary>
+	/// Set when the stored blob could not be read; nothing is written or deleted while it is set.
+	/// </summary>
+	public static bool CorruptBlobDetected { get; private set; }
+
+	static long _playerId;
+
+	/// <summary>
+	/// The player's id; 0 until a session gives one.
+	/// </summary>
+	public static long PlayerID
+	{
+		get { return _playerId; }
+	}
+
+	public static string PlayerIDString
+	{
+		get { return _playerId.ToStringInvariant(); }
+	}
+
+	/// <summary>
+	/// How long it was from the last save of the previous session to this load.
+	/// </summary>
+	public static TimeSpan TimeSinceLastPlayed { get; private set; }
+
+	static int _blobSavePauseCount;
+	static bool _saveRequested;
+
+	#endregion
+
+	#region Instance state
+
+	/// <summary>
+	/// True once the player's game has loaded.
+	/// </summary>
+	public bool GameDidLoad { get; private set; }
+
+	/// <summary>
+	/// Raised when the cloud sync uploaded the blob.
+	/// </summary>
+	public event Action CloudSyncUploadedSuccessfully;
+
+	/// <summary>
+	/// The cloud sync of the player's blob.
+	/// </summary>
+	public SVCloudSyncV2 CloudSyncInstance { get; private set; }
+
+	/// <summary>
+	/// What the loaded blob says about itself (progress and the admin modification counter).
+	/// </summary>
+	public SVCloudSyncV2.CloudSyncInfo LocalCloudSyncInfo { get; private set; }
+
+	/// <summary>
+	/// Entities to place once the blob is upgraded to the given version: prefab path and position.
+	/// </summary>
+	public Dictionary<int, List<KeyValuePair<string, Vector3>>> BlobUpgradeEntities { get; private set; }
+
+	/// <summary>
+	/// Entity lists of the blob whose chunk has not been loaded yet, by chunk.
+	/// </summary>
+	public Dictionary<string, object> UnloadedEntities { get; private set; }
+
+	readonly List<Registration> _registrations = new List<Registration>();
+	IUserBlobSummaryCallbacks _summaryObject;
+	SVBlobIO _blobIO;
+	Dictionary<string, object> _loadedBlob;
+	float _nextPeriodic3;
+	float _nextPeriodic9;
+
+	#endregion
+
+	public SVGameManager()
+	{
+		BlobUpgradeEntities = new Dictionary<int, List<KeyValuePair<string, Vector3>>>();
+		UnloadedEntities = new Dictionary<string, object>();
+		LocalCloudSyncInfo = new SVCloudSyncV2.CloudSyncInfo();
+	}
+
+	void Awake()
+	{
+		Instance = this;
+		_playerId = long.Parse(PlayerPrefs.GetString(kPlayerIdPref, "0"), System.Globalization.CultureInfo.InvariantCulture);
+		_blobIO = new SVBlobIO(kBlobFileName, true);
+		CloudSyncInstance = new Farm2CloudSync(() => PlayerIDString, kBlobType, _blobIO, new SVCloudSyncV2.UniqueIDTracker());
+		// The player's game loads once the session (player id) and the runtime settings are there.
+		SVStartupManager.AddInitializer(LoadUserInitializer, typeof(SVWellezoAuthInitializer), typeof(SVZRuntime));
+	}
+
+	void OnDestroy()
+	{
+		if (Instance == this)
+		{
+			Instance = null;
+			VisitMode = false;
+			VisitModeLoading = false;
+			_saveRequested = false;
+			_blobSavePauseCount = 0;
+		}
+	}
+
+	void Update()
+	{
+		if (!GameDidLoad)
+		{
+			return;
+		}
+		float now = Time.time;
+		if (now >= _nextPeriodic3)
+		{
+			_nextPeriodic3 = now + kPeriodicUpdate3;
+			SVGameNotifications.RaisePeriodicUpdate3Sec();
+			TormeVexNotifications.RaisePeriodicUpdate3Sec();
+		}
+		if (now >= _nextPeriodic9)
+		{
+			_nextPeriodic9 = now + kPeriodicUpdate9;
+			SVGameNotifications.RaisePeriodicUpdate9Sec();
+		}
+	}
+
+	void LateUpdate()
+	{
+		if (_saveRequested && _blobSavePauseCount <= 0 && GameDidLoad && !VisitMode)
+		{
+			SaveUserBlob();
+		}
+	}
+
+	void OnApplicationPause(bool paused)
+	{
+		if (paused && GameDidLoad && !VisitMode)
+		{
+			SaveUserBlob();
+		}
+	}
+
+	void OnApplicationQuit()
+	{
+		if (GameDidLoad && !VisitMode)
+		{
+			SaveUserBlob();
+		}
+	}
+
+	#region Registration
+
+	/// <summary>
+	/// Registers a script for the blob: its part is restored when the game loads and saved with the
+	/// blob. A script registered after the load gets its part at once.
+	/// </summary>
+	public void RegisterComponentForUserBlob(IUserBlobCallbacksSimple component, object priority = null, bool optional = false)
+	{
+		if (component == null)
+		{
+			return;
+		}
+		foreach (Registration registered in _registrations)
+		{
+			if (registered.component == component)
+			{
+				return;
+			}
+		}
+		_registrations.Add(new Registration { component = component, priority = priority, optional = optional });
+		if (GameDidLoad && _loadedBlob != null && !IsEntity(component))
+		{
+			Restore(component, _loadedBlob);
+		}
+	}
+
+	/// <summary>
+	/// The script that gives the blob's summary (what friends see of this player).
+	/// </summary>
+	public void SetSingleUserBlobSummaryObject(IUserBlobSummaryCallbacks summaryObject)
+	{
+		_summaryObject = summaryObject;
+	}
+
+	static string KeyOf(IUserBlobCallbacksSimple component)
+	{
+		string key = component.GetType().Name;
+		IUserBlobCallbacksUniqueIdentifier unique = component as IUserBlobCallbacksUniqueIdentifier;
+		if (unique != null && !string.IsNullOrEmpty(unique.UniqueIdentifier))
+		{
+			key += "." + unique.UniqueIdentifier;
+		}
+		return key;
+	}
+
+	/// <summary>
+	/// World entities are saved and restored with their entity, not on their own.
+	/// </summary>
+	static bool IsEntity(IUserBlobCallbacksSimple component)
+	{
+		Component behaviour = component as Component;
+		return behaviour != null && behaviour.GetComponentInParent<SVDataScript>() != null && SVEntitiesManager.Instance != null
+			&& behaviour.transform.IsChildOf(SVEntitiesManager.Instance.transform);
+	}
+
+	static void Restore(IUserBlobCallbacksSimple component, Dictionary<string, object> blob)
+	{
+		object part;
+		string key = KeyOf(component);
+		if (!blob.TryGetValue(key, out part))
+		{
+			IUserBlobCallbackWithLegacyData legacy = component as IUserBlobCallbackWithLegacyData;
+			if (legacy == null || !blob.TryGetValue(legacy.GetLegacyKey(), out part))
+			{
+				return;
+			}
+		}
+		Dictionary<string, object> membersAndValues = part as Dictionary<string, object>;
+		if (membersAndValues != null)
+		{
+			component.RestoreFromBlobData(membersAndValues);
+		}
+	}
+
+	#endregion
+
+	#region Loading
+
+	IEnumerator LoadUserInitializer()
+	{
+		SVTimers.SetMilestone("LoadUser", "Startup", string.Empty);
+		Dictionary<string, object> blob = ReadLocalBlob();
+		Debug.Log(kLogGroup + ": loading " + (blob.Count == 0 ? "a new game" : "the saved game") + " of player " + PlayerIDString);
+		yield return null;
+
+		TormeVexNotifications.RaiseGameWillLoad();
+		foreach (IEnumerator step in LoadBlob(blob))
+		{
+			yield return step;
+		}
+
+		GameDidLoad = true;
+		SVTimers.SetMilestone("GameDidLoad", "Startup", string.Empty);
+		TormeVexNotifications.RaiseGameDidLoad();
+		if (SVGameStateManager.Instance != null)
+		{
+			SVGameStateManager.Instance.PushDefaultGameState();
+		}
+		RequestSaveUserBlob();
+	}
+
+	Dictionary<string, object> ReadLocalBlob()
+	{
+		CorruptBlobDetected = false;
+		if (!_blobIO.IsValid())
+		{
+			return new Dictionary<string, object>();
+		}
+		try
+		{
+			_blobIO.ReadContentsFromLocalStorageImmediate(true);
+			Dictionary<string, object> blob = ZMiniJSON.Json.Deserialize(_blobIO.Contents) as Dictionary<string, object>;
+			if (blob != null)
+			{
+				return blob;
+			}
+		}
+		catch (Exception e)
+		{
+			Debug.LogError(kLogGroup + ": the stored blob could not be read: " + e.Message);
+		}
+		CorruptBlobDetected = true;
+		return new Dictionary<string, object>();
+	}
+
+	IEnumerable<IEnumerator> LoadBlob(Dictionary<string, object> blob)
+	{
+		_loadedBlob = blob;
+		LocalCloudSyncInfo = SVCloudSyncV2.CloudSyncInfo.FromBlob(blob);
+		TimeSinceLastPlayed = LocalCloudSyncInfo.LastPlayed.HasValue
+			? TimeSpan.FromSeconds(Math.Max(0L, SVTime.CurrentUnix() - LocalCloudSyncInfo.LastPlayed.Value))
+			: TimeSpan.Zero;
+
+		// Registered scripts without a priority are restored after those with one, each group in
+		// the order the scripts registered.
+		List<Registration> ordered = new List<Registration>(_registrations);
+		ordered.Sort((a, b) => (a.priority == null).CompareTo(b.priority == null));
+		foreach (Registration registration in ordered)
+		{
+			if (!IsEntity(registration.component))
+			{
+				Restore(registration.component, blob);
+			}
+		}
+		yield return null;
+
+		UnloadedEntities.Clear();
+		Dictionary<string, object> entities = blob.GetOrDefault(kEntitiesKey, null as Dictionary<string, object>);
+		if (entities != null)
+		{
+			foreach (KeyValuePair<string, object> chunk in entities)
+			{
+				List<object> list = chunk.Value as List<object>;
+				if (list == null)
+				{
+					continue;
+				}
+				IEnumerator steps = AddEntities(chunk.Key, list).GetEnumerator();
+				while (steps.MoveNext())
+				{
+					yield return null;
+				}
+			}
+		}
+		Dictionary<string, object> unloaded = blob.GetOrDefault(kUnloadedEntitiesKey, null as Dictionary<string, object>);
+		if (unloaded != null)
+		{
+			foreach (KeyValuePair<string, object> pair in unloaded)
+			{
+				UnloadedEntities[pair.Key] = pair.Value;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Creates the entities of a chunk from their saved data (proto id, position and the parts of
+	/// their scripts), one a step. An entity whose prefab is missing is reported and skipped.
+	/// </summary>
+	public IEnumerable<object> AddEntities(string chunk, List<object> entities)
+	{
+		foreach (object entry in entities)
+		{
+			Dictionary<string, object> saved = entry as Dictionary<string, object>;
+			if (saved == null)
+			{
+				continue;
+			}
+			TormeVexNotifications.RaiseEntityBeforeLoad(saved);
+			string protoId = saved.GetOrDefault("id", null as string);
+			ProtoData proto = protoId == null ? null : PelneVexDatabase.GetDataByID(protoId);
+			IProtoPrefab prefabData = proto as IProtoPrefab;
+			string prefabPath = saved.GetOrDefault("prefab", prefabData != null ? prefabData.prefab : null);
+			GameObject prefab = SVAssetManager.Load<GameObject>(prefabPath);
+			if (prefab == null)
+			{
+				TormeVexNotifications.RaiseMissingEntityDuringLoad(prefabPath ?? protoId);
+				continue;
+			}
+			Vector3 position = new Vector3(saved.GetOrDefault("x", 0f), saved.GetOrDefault("y", 0f), saved.GetOrDefault("z", 0f));
+			GameObject entity = SVEntitiesManager.CreateEntity(prefab, position, 1);
+			SVDataScript dataScript = entity.GetComponent<SVDataScript>();
+			if (dataScript != null && !string.IsNullOrEmpty(protoId))
+			{
+				dataScript.ProtoInstanceName = protoId;
+			}
+			TormeVexNotifications.RaiseEntityWillLoad(entity);
+			Dictionary<string, object> parts = saved.GetOrDefault("data", null as Dictionary<string, object>);
+			if (parts != null)
+			{
+				foreach (IUserBlobCallbacksSimple component in entity.GetComponentsInChildren<IUserBlobCallbacksSimple>())
+				{
+					Restore(component, parts);
+				}
+			}
+			TormeVexNotifications.RaiseEntityDidLoad(entity);
+			yield return entity;
+		}
+	}
+
+	/// <summary>
+	/// Places an entity when the blob reaches the given version.
+	/// </summary>
+	public void AddNewBlobVersionEntity(int version, KeyValuePair<string, Vector3> entity)
+	{
+		List<KeyValuePair<string, Vector3>> list;
+		if (!BlobUpgradeEntities.TryGetValue(version, out list))
+		{
+			list = new List<KeyValuePair<string, Vector3>>();
+			BlobUpgradeEntities[version] = list;
+		}
+		list.Add(entity);
+	}
+
+	/// <summary>
+	/// The world entities whose object name is the given one.
+	/// </summary>
+	public List<GameObject> FindExNames(string name)
+	{
+		List<GameObject> found = new List<GameObject>();
+		if (SVEntitiesManager.Instance == null)
+		{
+			return found;
+		}
+		foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>())
+		{
+			GameObject entity = dataScript.gameObject;
+			if (entity.name == name || entity.name == name + "(Clone)")
+			{
+				found.Add(entity);
+			}
+		}
+		return found;
+	}
+
+	#endregion
+
+	#region Saving
+
+	/// <summary>
+	/// Asks for the blob to be saved at the end of this frame.
+	/// </summary>
+	public static void RequestSaveUserBlob()
+	{
+		_saveRequested = true;
+	}
+
+	/// <summary>
+	/// Holds saving back until the handle is disposed.
+	/// </summary>
+	public static IDisposable GetBlobSavePauseHandle()
+	{
+		return new BlobSavePauseHandle();
+	}
+
+	/// <summary>
+	/// Saves the blob now, through any pause; false when there is nothing of the player's to save
+	/// (before the load, or while visiting).
+	/// </summary>
+	public bool InterruptAndSaveUserBlob()
+	{
+		if (!GameDidLoad || VisitMode)
+		{
+			return false;
+		}
+		SaveUserBlob();
+		return true;
+	}
+
+	/// <summary>
+	/// Writes the blob to local storage: the meta data, each registered script's part and the world
+	/// entities.
+	/// </summary>
+	public void SaveUserBlob()
+	{
+		_saveRequested = false;
+		if (CorruptBlobDetected || VisitMode)
+		{
+			return;
+		}
+		Dictionary<string, object> blob = BuildBlob();
+		_loadedBlob = blob;
+		_blobIO.CompressedContents = null;
+		_blobIO.Contents = ZMiniJSON.Json.Serialize(blob);
+		_blobIO.WriteContentsToLocalStorageImmediate();
+	}
+
+	Dictionary<string, object> BuildBlob()
+	{
+		Dictionary<string, object> blob = new Dictionary<string, object>();
+		foreach (Registration registration in _registrations)
+		{
+			if (registration.component is UnityEngine.Object && (UnityEngine.Object)registration.component == null)
+			{
+				continue;
+			}
+			if (IsEntity(registration.component))
+			{
+				continue;
+			}
+			BlobSaveDictionary part = registration.component.GetBlobDataToSave();
+			if (part != null)
+			{
+				blob[KeyOf(registration.component)] = part.InternalDictionary;
+			}
+		}
+		blob[kEntitiesKey] = SaveEntities();
+		if (UnloadedEntities.Count > 0)
+		{
+			blob[kUnloadedEntitiesKey] = new Dictionary<string, object>(UnloadedEntities);
+		}
+		if (_summaryObject != null)
+		{
+			blob[kSummaryKey] = _summaryObject.GetBlobSummaryDataToSave();
+		}
+		blob[kMetaDataKey] = BuildMetaData();
+		return blob;
+	}
+
+	Dictionary<string, object> BuildMetaData()
+	{
+		long now = SVTime.CurrentUnix();
+		Dictionary<string, object> details = new Dictionary<string, object>();
+		if (SVLevelManager.Instance != null)
+		{
+			details["xp"] = (long)SVLevelManager.Instance.XP;
+			details["level"] = (long)SVLevelManager.Instance.Level;
+		}
+		SVInventory currency = SVPlayer.Instance != null ? SVPlayer.Instance.GetInventory("currency") : null;
+		if (currency != null)
+		{
+			details["coins"] = (long)currency.GetCount(SVInventory.SoftCurrency);
+		}
+		details["lastPlayed"] = now;
+		LocalCloudSyncInfo.LastPlayed = now;
+		Dictionary<string, object> cloudSyncInfo = new Dictionary<string, object>();
+		cloudSyncInfo["AdminModificationCounter"] = LocalCloudSyncInfo.AdminModificationCounter;
+		Dictionary<string, object> metaData = new Dictionary<string, object>();
+		metaData[kDetailsKey] = details;
+		metaData[kCloudSyncInfoKey] = cloudSyncInfo;
+		metaData["PlayerID"] = PlayerIDString;
+		return metaData;
+	}
+
+	static Dictionary<string, object> SaveEntities()
+	{
+		Dictionary<string, object> chunks = new Dictionary<string, object>();
+		if (SVEntitiesManager.Instance == null)
+		{
+			return chunks;
+		}
+		foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>())
+		{
+			GameObject entity = dataScript.gameObject;
+			if (string.IsNullOrEmpty(dataScript.ProtoInstanceName) || entity.transform.parent == null
+				|| entity.transform.parent.GetComponentInParent<SVDataScript>() != null)
+			{
+				continue;
+			}
+			TormeVexNotifications.RaiseEntityWillSave(entity);
+			Dictionary<string, object> saved = new Dictionary<string, object>();
+			Vector3 position = entity.transform.position;
+			saved["id"] = dataScript.ProtoInstanceName;
+			saved["x"] = position.x;
+			saved["y"] = position.y;
+			saved["z"] = position.z;
+			Dictionary<string, object> parts = new Dictionary<string, object>();
+			foreach (IUserBlobCallbacksSimple component in entity.GetComponentsInChildren<IUserBlobCallbacksSimple>())
+			{
+				BlobSaveDictionary part = component.GetBlobDataToSave();
+				if (part != null)
+				{
+					parts[KeyOf(component)] = part.InternalDictionary;
+				}
+			}
+			saved["data"] = parts;
+			string chunk = "static";
+			object list;
+			if (!chunks.TryGetValue(chunk, out list))
+			{
+				list = new List<object>();
+				chunks[chunk] = list;
+			}
+			((List<object>)list).Add(saved);
+		}
+		return chunks;
+	}
+
+	/// <summary>
+	/// The summary part of the stored blob as text, or null when there is none.
+	/// </summary>
+	public static string ReadBlobSummaryContents()
+	{
+		if (Instance == null || Instance._summaryObject == null)
+		{
+			return null;
+		}
+		return ZMiniJSON.Json.Serialize(Instance._summaryObject.GetBlobSummaryDataToSave());
+	}
+
+	/// <summary>
+	/// Deletes the stored blob, so the next load starts a new game.
+	/// </summary>
+	public static void ResetUserBlob()
+	{
+		CorruptBlobDetected = false;
+		_saveRequested = false;
+		if (Instance != null)
+		{
+			Instance._loadedBlob = null;
+			Instance.GameDidLoad = false;
+			Instance._blobIO.DeleteBlobFromLocalStorage();
+		}
+		else
+		{
+			new SVBlobIO(kBlobFileName, true).DeleteBlobFromLocalStorage();
+		}
+	}
+
+	#endregion
+
+	#region Player and cloud
+
+	public static void SetPlayerId(string playerId)
+	{
+		long id;
+		if (long.TryParse(playerId, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out id))
+		{
+			_playerId = id;
+			PlayerPrefs.SetString(kPlayerIdPref, PlayerIDString);
+			PlayerPrefs.Save();
+		}
+	}
+
+	public static void ResetPlayerID()
+	{
+		_playerId = 0;
+		PlayerPrefs.DeleteKey(kPlayerIdPref);
+	}
+
+	/// <summary>
+	/// Syncs the blob with the server now, through the given sync or the player's own.
+	/// </summary>
+	public static void CloudSyncNow(SVCloudSyncV2 cloudSync)
+	{
+		SVCloudSyncV2 sync = cloudSync ?? (Instance != null ? Instance.CloudSyncInstance : null);
+		if (sync == null)
+		{
+			return;
+		}
+		if (Instance != null && Instance.GameDidLoad && !VisitMode)
+		{
+			Instance.SaveUserBlob();
+		}
+		sync.NormalSync((result, extraData) =>
+		{
+			if (result == SVCloudSyncV2.SyncResult.Uploaded && Instance != null && Instance.CloudSyncUploadedSuccessfully != null)
+			{
+				Instance.CloudSyncUploadedSuccessfully();
+			}
+		});
+	}
+
+	/// <summary>
+	/// Starts the game again from its first scene.
+	/// </summary>
+	public static void Reload(string reason)
+	{
+		Debug.Log(kLogGroup + ": reload (" + reason + ")");
+		if (Instance != null && Instance.GameDidLoad && !VisitMode && !CorruptBlobDetected && Instance._loadedBlob != null)
+		{
+			Instance.SaveUserBlob();
+		}
+		SceneManager.LoadScene(0);
+	}
+
+	#endregion
+
+	#region Visits
+
+	/// <summary>
+	/// Shows a neighbour's farm (the blob fetched for that player id), or the player's own again
+	/// when the id is null.
+	/// </summary>
+	public static void ChangeVisitMode(string playerId)
+	{
+		bool visit = !string.IsNullOrEmpty(playerId);
+		if (Instance == null)
+		{
+			return;
+		}
+		if (!visit && !VisitMode)
+		{
+			return;
+		}
+		if (visit && !VisitMode)
+		{
+			Instance.SaveUserBlob();
+		}
+		if (VisitModeChanging != null)
+		{
+			VisitModeChanging(visit);
+		}
+		VisitMode = visit;
+		VisitModeLoading = false;
+		Dictionary<string, object> blob = visit ? ReadFriendBlob(playerId) : Instance._loadedBlob;
+		if (blob != null)
+		{
+			if (visit)
+			{
+				RaiseVisitRestore(MiscVisitDataBlobRestore, blob, kMiscVisitDataKey);
+				RaiseVisitRestore(LandExpansionVisitBlobRestore, blob, kLandExpansionKey);
+			}
+			else
+			{
+				foreach (Registration registration in Instance._registrations)
+				{
+					if (!IsEntity(registration.component))
+					{
+						Restore(registration.component, blob);
+					}
+				}
+			}
+		}
+		if (VisitModeChanged != null)
+		{
+			VisitModeChanged(visit);
+		}
+	}
+
+	static Dictionary<string, object> ReadFriendBlob(string playerId)
+	{
+		SVBlobIO friendBlob = new SVBlobIO("FriendBlob" + playerId, false);
+		if (!friendBlob.IsValid())
+		{
+			return null;
+		}
+		friendBlob.ReadContentsFromLocalStorageImmediate(true);
+		return ZMiniJSON.Json.Deserialize(friendBlob.Contents) as Dictionary<string, object>;
+	}
+
+	static void RaiseVisitRestore(VisitBlobRestoreHandler handler, Dictionary<string, object> blob, string key)
+	{
+		Dictionary<string, object> part = blob.GetOrDefault(key, null as Dictionary<string, object>);
+		if (handler != null && part != null)
+		{
+			handler(part);
+		}
+	}
+
+	#endregion
+}
