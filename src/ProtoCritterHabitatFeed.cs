@@ -22,4 +22,43 @@ public class ProtoCritterHabitatFeed
 
 	[ProtoBuf.ProtoMember(5, IsRequired = false)]
 	public int uiPhotos;
+
+	/// <summary>
+	/// Each critter's weight now: its weight expression evaluated, for the critters whose filter
+	/// expression (when there is one) holds. Keyed by critter id.
+	/// </summary>
+	public Dictionary<string, float> CritterWeights
+	{
+		get
+		{
+			Dictionary<string, float> weights = new Dictionary<string, float>();
+			if (critterWeightExpressions == null)
+			{
+				return weights;
+			}
+			foreach (KeyValuePair<string, ProtoExpression> weight in critterWeightExpressions)
+			{
+				ProtoExpression filter;
+				if (critterFilterExpressions != null && critterFilterExpressions.TryGetValue(weight.Key, out filter) && !filter.EvaluateOrDefault(true))
+				{
+					continue;
+				}
+				weights[weight.Key] = weight.Value.EvaluateOrDefault(0f);
+			}
+			return weights;
+		}
+	}
+
+	/// <summary>
+	/// The sum of CritterWeights.
+	/// </summary>
+	public float getTotalWeights()
+	{
+		float total = 0f;
+		foreach (float weight in CritterWeights.Values)
+		{
+			total += weight;
+		}
+		return total;
+	}
 }

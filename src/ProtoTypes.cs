@@ -56,11 +56,6 @@ public enum ReplacementType
     DateTime,
 };
 
-public enum RewardCalculatorType
-{
-    CoinXP,
-};
-
 public enum RuinType
 {
     FarmScene,
