@@ -1,0 +1,136 @@
+// Stands in for the Unity engine: an axis-aligned box (centre and extents).
+using System;
+
+namespace UnityEngine
+{
+	public struct Bounds : IEquatable<Bounds>
+	{
+		Vector3 m_Center;
+		Vector3 m_Extents;
+
+		public Bounds(Vector3 center, Vector3 size)
+		{
+			m_Center = center;
+			m_Extents = size * 0.5f;
+		}
+
+		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+		public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
+		public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
+		public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
+		public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
+
+		public void SetMinMax(Vector3 min, Vector3 max)
+		{
+			m_Extents = (max - min) * 0.5f;
+			m_Center = min + m_Extents;
+		}
+
+		public void Encapsulate(Vector3 point)
+		{
+			SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+		}
+
+		public void Encapsulate(Bounds bounds)
+		{
+			Encapsulate(bounds.center - bounds.extents);
+			Encapsulate(bounds.center + bounds.extents);
+		}
+
+		public void Expand(float amount)
+		{
+			amount *= 0.5f;
+			m_Extents += new Vector3(amount, amount, amount);
+		}
+
+		public void Expand(Vector3 amount)
+		{
+			m_Extents += amount * 0.5f;
+		}
+
+		public bool Contains(Vector3 point)
+		{
+			Vector3 lo = min;
+			Vector3 hi = max;
+			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
+		}
+
+		public bool Intersects(Bounds bounds)
+		{
+			Vector3 a = min, b = max, c = bounds.min, d = bounds.max;
+			return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
+		}
+
+		public Vector3 ClosestPoint(Vector3 point)
+		{
+			return Vector3.Max(min, Vector3.Min(max, point));
+		}
+
+		public float SqrDistance(Vector3 point)
+		{
+			return (ClosestPoint(point) - point).sqrMagnitude;
+		}
+
+		/// <summary>Slab test: whether the ray meets the box, and at what distance along it.</summary>
+		public bool IntersectRay(Ray ray, out float distance)
+		{
+			float tmin = float.NegativeInfinity;
+			float tmax = float.PositiveInfinity;
+			Vector3 lo = min;
+			Vector3 hi = max;
+			for (int i = 0; i < 3; i++)
+			{
+				float o = ray.origin[i];
+				float d = ray.direction[i];
+				if (Mathf.Abs(d) < 1E-12f)
+				{
+					if (o < lo[i] || o > hi[i])
+					{
+						distance = 0f;
+						return false;
+					}
+					continue;
+				}
+				float t1 = (lo[i] - o) / d;
+				float t2 = (hi[i] - o) / d;
+				if (t1 > t2)
+				{
+					float t = t1;
+					t1 = t2;
+					t2 = t;
+				}
+				tmin = Mathf.Max(tmin, t1);
+				tmax = Mathf.Min(tmax, t2);
+				if (tmin > tmax)
+				{
+					distance = 0f;
+					return false;
+				}
+			}
+			if (tmax < 0f)
+			{
+				distance = 0f;
+				return false;
+			}
+			distance = tmin < 0f ? 0f : tmin;
+			return true;
+		}
+
+		public bool IntersectRay(Ray ray)
+		{
+			float d;
+			return IntersectRay(ray, out d);
+		}
+
+		public static bool operator ==(Bounds a, Bounds b) { return a.m_Center == b.m_Center && a.m_Extents == b.m_Extents; }
+		public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
+		public bool Equals(Bounds other) { return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents); }
+		public override bool Equals(object other) { return other is Bounds b && Equals(b); }
+		public override int GetHashCode() { return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2); }
+
+		public override string ToString()
+		{
+			return "Center: " + m_Center + ", Extents: " + m_Extents;
+		}
+	}
+}

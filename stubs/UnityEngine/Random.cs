@@ -1,0 +1,76 @@
+// Stands in for the Unity engine: the shared random number generator.
+namespace UnityEngine
+{
+	public static class Random
+	{
+		static System.Random s_random = new System.Random();
+		static int s_seed;
+
+		public static int seed
+		{
+			get { return s_seed; }
+			set
+			{
+				s_seed = value;
+				s_random = new System.Random(value);
+			}
+		}
+
+		public static void InitState(int seed)
+		{
+			Random.seed = seed;
+		}
+
+		/// <summary>A float in [0, 1].</summary>
+		public static float value
+		{
+			get { return (float)(s_random.Next(0, 16777217) / 16777216.0); }
+		}
+
+		/// <summary>A float in [min, max].</summary>
+		public static float Range(float min, float max)
+		{
+			return min + (max - min) * value;
+		}
+
+		/// <summary>An int in [min, max); min when max is not above min.</summary>
+		public static int Range(int min, int max)
+		{
+			return max > min ? s_random.Next(min, max) : min;
+		}
+
+		public static Vector2 insideUnitCircle
+		{
+			get
+			{
+				float angle = Range(0f, 2f * Mathf.PI);
+				float r = Mathf.Sqrt(value);
+				return new Vector2(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r);
+			}
+		}
+
+		public static Vector3 insideUnitSphere
+		{
+			get
+			{
+				return onUnitSphere * Mathf.Pow(value, 1f / 3f);
+			}
+		}
+
+		public static Vector3 onUnitSphere
+		{
+			get
+			{
+				float z = Range(-1f, 1f);
+				float angle = Range(0f, 2f * Mathf.PI);
+				float r = Mathf.Sqrt(1f - z * z);
+				return new Vector3(r * Mathf.Cos(angle), r * Mathf.Sin(angle), z);
+			}
+		}
+
+		public static Quaternion rotation
+		{
+			get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); }
+		}
+	}
+}
