@@ -20,6 +20,16 @@ namespace UnityEngine
 		/// <summary>Set by Application.Quit.</summary>
 		public static bool QuitRequested { get; internal set; }
 
+		/// <summary>Application.persistentDataPath (PlayerPrefs live there); when null the GAME_DATA_PATH
+		/// environment variable names it, else a folder under the temp folder.</summary>
+		public static string DataPath;
+
+		/// <summary>The folder Resources.Load reads; when null, Resources/ beside the assembly.</summary>
+		public static string ResourcesPath;
+
+		/// <summary>What Application.internetReachability answers.</summary>
+		public static NetworkReachability InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+
 		internal static bool s_buildingTemplate;
 		internal static int s_frameCount;
 		internal static float s_time;

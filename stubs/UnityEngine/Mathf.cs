@@ -231,6 +231,66 @@ namespace UnityEngine
 			return result;
 		}
 
+		static readonly int[] s_perm = BuildPermutation();
+
+		static int[] BuildPermutation()
+		{
+			// A fixed shuffle of 0..255 (seeded), repeated once so lookups need no wrapping.
+			int[] p = new int[256];
+			for (int i = 0; i < 256; i++)
+			{
+				p[i] = i;
+			}
+			System.Random r = new System.Random(1234);
+			for (int i = 255; i > 0; i--)
+			{
+				int j = r.Next(i + 1);
+				int t = p[i];
+				p[i] = p[j];
+				p[j] = t;
+			}
+			int[] perm = new int[512];
+			for (int i = 0; i < 512; i++)
+			{
+				perm[i] = p[i & 255];
+			}
+			return perm;
+		}
+
+		static float Fade(float t)
+		{
+			return t * t * t * (t * (t * 6f - 15f) + 10f);
+		}
+
+		static float Grad(int hash, float x, float y)
+		{
+			switch (hash & 3)
+			{
+				case 0: return x + y;
+				case 1: return -x + y;
+				case 2: return x - y;
+				default: return -x - y;
+			}
+		}
+
+		/// <summary>2D gradient noise, about 0..1, smooth in x and y.</summary>
+		public static float PerlinNoise(float x, float y)
+		{
+			int xi = FloorToInt(x) & 255;
+			int yi = FloorToInt(y) & 255;
+			float xf = x - Floor(x);
+			float yf = y - Floor(y);
+			float u = Fade(xf);
+			float v = Fade(yf);
+			int aa = s_perm[s_perm[xi] + yi];
+			int ab = s_perm[s_perm[xi] + yi + 1];
+			int ba = s_perm[s_perm[xi + 1] + yi];
+			int bb = s_perm[s_perm[xi + 1] + yi + 1];
+			float x1 = LerpUnclamped(Grad(aa, xf, yf), Grad(ba, xf - 1f, yf), u);
+			float x2 = LerpUnclamped(Grad(ab, xf, yf - 1f), Grad(bb, xf - 1f, yf - 1f), u);
+			return Clamp01((LerpUnclamped(x1, x2, v) + 1f) * 0.5f);
+		}
+
 		public static bool Approximately(float a, float b)
 		{
 			return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);

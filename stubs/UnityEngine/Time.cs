@@ -56,6 +56,9 @@ namespace UnityEngine
 			get { return EngineLoop.s_frameCount; }
 		}
 
+		/// <summary>Kept only: the frame loop always advances the fixed frame time.</summary>
+		public static int captureFramerate { get; set; }
+
 		public static float timeScale
 		{
 			get { return EngineLoop.s_timeScale; }

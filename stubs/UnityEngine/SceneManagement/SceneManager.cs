@@ -37,6 +37,12 @@ namespace UnityEngine.SceneManagement
 			s_builders[name] = build;
 		}
 
+		/// <summary>Whether a scene load waits for the next frame.</summary>
+		internal static bool IsLoading
+		{
+			get { return s_pending.Count > 0; }
+		}
+
 		internal static int IndexOf(string name)
 		{
 			return s_order.IndexOf(name);
