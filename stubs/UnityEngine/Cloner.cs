@@ -179,7 +179,19 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
+			return f.IsPublic || f.IsDefined(typeof(SerializeField), false) || IsPublicAutoProperty(f);
+		}
+
+		/// <summary>The hidden field of a public auto-property (what a prefab file or a caller set through it travels too).</summary>
+		static bool IsPublicAutoProperty(FieldInfo f)
+		{
+			if (!f.Name.StartsWith("<", StringComparison.Ordinal) || !f.Name.EndsWith(">k__BackingField", StringComparison.Ordinal))
+			{
+				return false;
+			}
+			string name = f.Name.Substring(1, f.Name.IndexOf('>') - 1);
+			PropertyInfo p = f.DeclaringType.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+			return p != null && p.GetMethod != null && p.GetMethod.IsPublic;
 		}
 
 		static void CopyFields(object from, object to, Dictionary<Object, Object> map)
@@ -259,7 +271,28 @@ namespace UnityEngine
 				result = dst;
 				return true;
 			}
-			bool serializable = vt.IsDefined(typeof(SerializableAttribute), false) || vt.Namespace == "UnityEngine" && vt.IsValueType;
+			bool engineType = vt.Namespace != null && vt.Namespace.StartsWith("UnityEngine", StringComparison.Ordinal);
+			if (v is IDictionary dict && !vt.IsArray)
+			{
+				ConstructorInfo dctor = vt.GetConstructor(Type.EmptyTypes);
+				if (dctor == null || !any)
+				{
+					return false;
+				}
+				IDictionary copyDict = (IDictionary)dctor.Invoke(null);
+				foreach (DictionaryEntry entry in dict)
+				{
+					object value;
+					if (!CopyValue(entry.Value, typeof(object), map, depth + 1, any, out value))
+					{
+						value = entry.Value;
+					}
+					copyDict[entry.Key] = value;
+				}
+				result = copyDict;
+				return true;
+			}
+			bool serializable = vt.IsDefined(typeof(SerializableAttribute), false) || engineType;
 			if (serializable && !typeof(Delegate).IsAssignableFrom(vt))
 			{
 				object copy = vt.IsValueType ? v : RuntimeHelpers.GetUninitializedObject(vt);
@@ -272,7 +305,7 @@ namespace UnityEngine
 				{
 					foreach (FieldInfo f in t.GetFields(Flags))
 					{
-						if (f.IsStatic || f.IsLiteral || !(vt.IsValueType || IsSerialized(f)))
+						if (f.IsStatic || f.IsLiteral || !(vt.IsValueType || engineType || IsSerialized(f)))
 						{
 							continue;
 						}
