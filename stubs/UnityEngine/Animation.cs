@@ -10,10 +10,9 @@ namespace UnityEngine
 	{
 		AnimationClip m_clip;
 		AnimationClip[] m_clips = new AnimationClip[0];
+		// A field-by-field copy of this animation (Instantiate) holds the states of the original,
+		// which belong to it: the copy makes its own from the clips.
 		List<AnimationState> m_states;
-		// The animation the states above were made for: a field-by-field copy of this animation
-		// (Instantiate) makes its own states from the clips.
-		Animation m_statesOwner;
 
 		public Animation()
 		{
@@ -43,10 +42,9 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (m_statesOwner != (object)this || m_states == null)
+				if (m_states == null || m_states.Exists(state => !state.BelongsTo(this)))
 				{
 					m_states = new List<AnimationState>();
-					m_statesOwner = this;
 					if (m_clip != null)
 					{
 						m_states.Add(new AnimationState(this, m_clip, m_clip.name));

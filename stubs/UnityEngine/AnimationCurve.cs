@@ -1,10 +1,14 @@
 // Stands in for the Unity engine's AnimationCurve: a curve through keys, evaluated for real as a
 // cubic Hermite spline between neighbouring keys (each key's out slope to the next key's in
 // slope), and held at the first and last key's value outside them.
+using System;
+
 namespace UnityEngine
 {
+	[Serializable]
 	public class AnimationCurve
 	{
+		[SerializeField]
 		Keyframe[] m_keys;
 
 		public AnimationCurve(params Keyframe[] keys)
@@ -19,7 +23,7 @@ namespace UnityEngine
 			set
 			{
 				m_keys = value != null ? (Keyframe[])value.Clone() : new Keyframe[0];
-				System.Array.Sort(m_keys, (a, b) => a.time.CompareTo(b.time));
+				Array.Sort(m_keys, (a, b) => a.time.CompareTo(b.time));
 			}
 		}
 

@@ -28,6 +28,11 @@ namespace UnityEngine
 			return state != null;
 		}
 
+		internal bool BelongsTo(Animation animation)
+		{
+			return ReferenceEquals(m_animation, animation);
+		}
+
 		public AnimationClip clip { get; private set; }
 
 		public string name { get; set; }
