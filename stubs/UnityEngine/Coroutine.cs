@@ -21,7 +21,7 @@ namespace UnityEngine
 		internal IEnumerator m_routine;
 		internal string m_methodName;
 		internal Wait m_wait;
-		internal float m_until;
+		internal double m_until;
 		internal Coroutine m_waitOn;
 		internal AsyncOperation m_operation;
 		internal int m_frame;

@@ -32,11 +32,11 @@ namespace UnityEngine
 
 		internal static bool s_buildingTemplate;
 		internal static int s_frameCount;
-		internal static float s_time;
-		internal static float s_unscaledTime;
-		internal static float s_fixedTime;
+		internal static double s_time;
+		internal static double s_unscaledTime;
+		internal static double s_fixedTime;
 		internal static float s_timeScale = 1f;
-		internal static float s_levelLoadTime;
+		internal static double s_levelLoadTime;
 		internal static bool s_inFrame;
 
 		static readonly List<GameObject> s_objects = new List<GameObject>();
@@ -44,7 +44,7 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> s_pendingStart = new List<MonoBehaviour>();
 		static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
-		static readonly List<KeyValuePair<Object, float>> s_delayedDestroy = new List<KeyValuePair<Object, float>>();
+		static readonly List<KeyValuePair<Object, double>> s_delayedDestroy = new List<KeyValuePair<Object, double>>();
 		static readonly List<Object> s_destroyQueue = new List<Object>();
 		static readonly List<Task> s_pendingTasks = new List<Task>();
 		static readonly List<Action> s_resetHooks = new List<Action>();
@@ -53,7 +53,7 @@ namespace UnityEngine
 		{
 			public MonoBehaviour target;
 			public string name;
-			public float due;
+			public double due;
 			public float repeat;
 		}
 
@@ -118,7 +118,7 @@ namespace UnityEngine
 		/// <summary>Runs frames for this many seconds of game time.</summary>
 		public static void RunSeconds(float seconds)
 		{
-			float end = s_time + seconds;
+			double end = s_time + seconds - 1E-06;
 			while (s_time < end && !QuitRequested)
 			{
 				Step();
@@ -590,7 +590,7 @@ namespace UnityEngine
 				if (y is WaitForSeconds w)
 				{
 					c.m_wait = Coroutine.Wait.Seconds;
-					c.m_until = s_time + w.m_Seconds;
+					c.m_until = s_time + w.m_Seconds - 1E-06;
 					return;
 				}
 				if (y is WaitForEndOfFrame)
@@ -670,7 +670,7 @@ namespace UnityEngine
 
 		internal static void AddInvoke(MonoBehaviour target, string name, float time, float repeat)
 		{
-			s_invokes.Add(new InvokeEntry { target = target, name = name, due = s_time + time, repeat = repeat });
+			s_invokes.Add(new InvokeEntry { target = target, name = name, due = s_time + time - 1E-06, repeat = repeat });
 		}
 
 		internal static void CancelInvoke(MonoBehaviour target, string name)
@@ -750,7 +750,7 @@ namespace UnityEngine
 		{
 			if (t > 0f)
 			{
-				s_delayedDestroy.Add(new KeyValuePair<Object, float>(obj, s_time + t));
+				s_delayedDestroy.Add(new KeyValuePair<Object, double>(obj, s_time + t - 1E-06));
 			}
 			else if (!s_destroyQueue.Contains(obj))
 			{

@@ -45,6 +45,7 @@ namespace UnityEngine
 			m_components.Add(m_transform);
 			if (!template)
 			{
+				m_activeSeen = !building;
 				m_scene = SceneManagement.SceneManager.s_loadingScene;
 				EngineLoop.Register(this);
 			}

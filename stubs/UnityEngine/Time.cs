@@ -27,28 +27,28 @@ namespace UnityEngine
 
 		public static float time
 		{
-			get { return EngineLoop.s_time; }
+			get { return (float)EngineLoop.s_time; }
 		}
 
 		public static float fixedTime
 		{
-			get { return EngineLoop.s_fixedTime; }
+			get { return (float)EngineLoop.s_fixedTime; }
 		}
 
 		public static float unscaledTime
 		{
-			get { return EngineLoop.s_unscaledTime; }
+			get { return (float)EngineLoop.s_unscaledTime; }
 		}
 
 		/// <summary>The unscaled clock of the frame loop (frames times the frame time).</summary>
 		public static float realtimeSinceStartup
 		{
-			get { return EngineLoop.s_unscaledTime; }
+			get { return (float)EngineLoop.s_unscaledTime; }
 		}
 
 		public static float timeSinceLevelLoad
 		{
-			get { return EngineLoop.s_time - EngineLoop.s_levelLoadTime; }
+			get { return (float)(EngineLoop.s_time - EngineLoop.s_levelLoadTime); }
 		}
 
 		public static int frameCount
