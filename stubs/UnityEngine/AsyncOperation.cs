@@ -25,8 +25,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool allowSceneActivation { get; set; } = true;
-
 		public int priority { get; set; }
 	}
 }

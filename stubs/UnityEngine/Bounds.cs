@@ -61,67 +61,6 @@ namespace UnityEngine
 			return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
 		}
 
-		public Vector3 ClosestPoint(Vector3 point)
-		{
-			return Vector3.Max(min, Vector3.Min(max, point));
-		}
-
-		public float SqrDistance(Vector3 point)
-		{
-			return (ClosestPoint(point) - point).sqrMagnitude;
-		}
-
-		/// <summary>Slab test: whether the ray meets the box, and at what distance along it.</summary>
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			float tmin = float.NegativeInfinity;
-			float tmax = float.PositiveInfinity;
-			Vector3 lo = min;
-			Vector3 hi = max;
-			for (int i = 0; i < 3; i++)
-			{
-				float o = ray.origin[i];
-				float d = ray.direction[i];
-				if (Mathf.Abs(d) < 1E-12f)
-				{
-					if (o < lo[i] || o > hi[i])
-					{
-						distance = 0f;
-						return false;
-					}
-					continue;
-				}
-				float t1 = (lo[i] - o) / d;
-				float t2 = (hi[i] - o) / d;
-				if (t1 > t2)
-				{
-					float t = t1;
-					t1 = t2;
-					t2 = t;
-				}
-				tmin = Mathf.Max(tmin, t1);
-				tmax = Mathf.Min(tmax, t2);
-				if (tmin > tmax)
-				{
-					distance = 0f;
-					return false;
-				}
-			}
-			if (tmax < 0f)
-			{
-				distance = 0f;
-				return false;
-			}
-			distance = tmin < 0f ? 0f : tmin;
-			return true;
-		}
-
-		public bool IntersectRay(Ray ray)
-		{
-			float d;
-			return IntersectRay(ray, out d);
-		}
-
 		public static bool operator ==(Bounds a, Bounds b) { return a.m_Center == b.m_Center && a.m_Extents == b.m_Extents; }
 		public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
 		public bool Equals(Bounds other) { return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents); }

@@ -119,26 +119,6 @@ namespace UnityEngine
 			m_gameObject.GetComponentsInChildren<T>(false, result);
 		}
 
-		public Component[] GetComponentsInParent(Type t)
-		{
-			return m_gameObject.GetComponentsInParent(t);
-		}
-
-		public Component[] GetComponentsInParent(Type t, bool includeInactive)
-		{
-			return m_gameObject.GetComponentsInParent(t, includeInactive);
-		}
-
-		public T[] GetComponentsInParent<T>()
-		{
-			return m_gameObject.GetComponentsInParent<T>();
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			return m_gameObject.GetComponentsInParent<T>(includeInactive);
-		}
-
 		public void SendMessage(string methodName)
 		{
 			m_gameObject.SendMessage(methodName);
@@ -157,26 +137,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			m_gameObject.SendMessage(methodName, value, options);
-		}
-
-		public void SendMessageUpwards(string methodName)
-		{
-			m_gameObject.SendMessageUpwards(methodName);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			m_gameObject.SendMessageUpwards(methodName, value);
-		}
-
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			m_gameObject.SendMessageUpwards(methodName, options);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			m_gameObject.SendMessageUpwards(methodName, value, options);
 		}
 
 		public void BroadcastMessage(string methodName)

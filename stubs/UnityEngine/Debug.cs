@@ -26,11 +26,6 @@ namespace UnityEngine
 			Write("", message, context);
 		}
 
-		public static void LogFormat(string format, params object[] args)
-		{
-			Write("", string.Format(format, args), null);
-		}
-
 		public static void LogWarning(object message)
 		{
 			Write("Warning", message, null);
@@ -41,11 +36,6 @@ namespace UnityEngine
 			Write("Warning", message, context);
 		}
 
-		public static void LogWarningFormat(string format, params object[] args)
-		{
-			Write("Warning", string.Format(format, args), null);
-		}
-
 		public static void LogError(object message)
 		{
 			Write("Error", message, null);
@@ -54,11 +44,6 @@ namespace UnityEngine
 		public static void LogError(object message, Object context)
 		{
 			Write("Error", message, context);
-		}
-
-		public static void LogErrorFormat(string format, params object[] args)
-		{
-			Write("Error", string.Format(format, args), null);
 		}
 
 		public static void LogException(Exception exception)
@@ -103,10 +88,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void Break()
-		{
-		}
-
 		public static void DrawLine(Vector3 start, Vector3 end)
 		{
 		}
@@ -116,18 +97,6 @@ namespace UnityEngine
 		}
 
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration)
 		{
 		}
 	}

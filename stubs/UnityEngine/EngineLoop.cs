@@ -211,11 +211,6 @@ namespace UnityEngine
 			return roots;
 		}
 
-		internal static int RootIndex(Transform t)
-		{
-			return Roots().IndexOf(t.m_gameObject);
-		}
-
 		internal static List<Object> FindObjects(Type type, bool includeInactive)
 		{
 			List<Object> found = new List<Object>();

@@ -124,15 +124,6 @@ namespace UnityEngine
 			EngineLoop.RefreshActivation(this);
 		}
 
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform t in m_transform.AllInTree())
-			{
-				t.m_gameObject.m_activeSelf = state;
-			}
-			EngineLoop.RefreshActivation(this);
-		}
-
 		public bool CompareTag(string tag)
 		{
 			return m_tag == tag;
@@ -341,40 +332,6 @@ namespace UnityEngine
 			return c == null ? default(T) : (T)c;
 		}
 
-		public Component[] GetComponentsInParent(Type type)
-		{
-			return GetComponentsInParent(type, false);
-		}
-
-		public Component[] GetComponentsInParent(Type type, bool includeInactive)
-		{
-			List<Component> list = new List<Component>();
-			for (Transform t = m_transform; t != null; t = t.m_parent)
-			{
-				if (includeInactive || t.m_gameObject.ChainActive)
-				{
-					list.AddRange(t.m_gameObject.GetComponents(type));
-				}
-			}
-			return list.ToArray();
-		}
-
-		public T[] GetComponentsInParent<T>()
-		{
-			return GetComponentsInParent<T>(false);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			Component[] found = GetComponentsInParent(typeof(T), includeInactive);
-			T[] result = new T[found.Length];
-			for (int i = 0; i < found.Length; i++)
-			{
-				result[i] = (T)(object)found[i];
-			}
-			return result;
-		}
-
 		// ---- messages ----
 
 		public void SendMessage(string methodName)
@@ -395,34 +352,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = Messages.Send(this, methodName, value, true);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-			}
-		}
-
-		public void SendMessageUpwards(string methodName)
-		{
-			SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			SendMessageUpwards(methodName, null, options);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			for (Transform t = m_transform; t != null; t = t.m_parent)
-			{
-				received |= Messages.Send(t.m_gameObject, methodName, value, true);
-			}
 			if (!received && options == SendMessageOptions.RequireReceiver)
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
@@ -494,36 +423,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in EngineLoop.LiveObjects())
-			{
-				if (go.activeInHierarchy && go.m_tag == tag)
-				{
-					return go;
-				}
-			}
-			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in EngineLoop.LiveObjects())
-			{
-				if (go.activeInHierarchy && go.m_tag == tag)
-				{
-					list.Add(go);
-				}
-			}
-			return list.ToArray();
 		}
 
 		internal override void DestroyInternal()

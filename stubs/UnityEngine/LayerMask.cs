@@ -49,24 +49,5 @@ namespace UnityEngine
 			s_names.Add(layerName);
 			return s_names.Count - 1;
 		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < s_names.Count ? s_names[layer] : "";
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string name in layerNames)
-			{
-				int layer = NameToLayer(name);
-				if (layer != -1)
-				{
-					mask |= 1 << layer;
-				}
-			}
-			return mask;
-		}
 	}
 }

@@ -99,14 +99,6 @@ namespace UnityEngine
 			this[3, i] = v.w;
 		}
 
-		public void SetRow(int i, Vector4 v)
-		{
-			this[i, 0] = v.x;
-			this[i, 1] = v.y;
-			this[i, 2] = v.z;
-			this[i, 3] = v.w;
-		}
-
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
 			Vector3 r = q * new Vector3(s.x, 0f, 0f);
@@ -118,11 +110,6 @@ namespace UnityEngine
 			m.SetColumn(2, new Vector4(f.x, f.y, f.z, 0f));
 			m.SetColumn(3, new Vector4(pos.x, pos.y, pos.z, 1f));
 			return m;
-		}
-
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-		{
-			this = TRS(pos, q, s);
 		}
 
 		public static Matrix4x4 Translate(Vector3 vector)
@@ -165,45 +152,6 @@ namespace UnityEngine
 				m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
 				m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
 				m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-		}
-
-		public Vector3 MultiplyPoint(Vector3 v)
-		{
-			Vector4 r = this * new Vector4(v.x, v.y, v.z, 1f);
-			float w = r.w != 0f ? 1f / r.w : 1f;
-			return new Vector3(r.x * w, r.y * w, r.z * w);
-		}
-
-		public Vector3 MultiplyPoint3x4(Vector3 v)
-		{
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z + m03,
-				m10 * v.x + m11 * v.y + m12 * v.z + m13,
-				m20 * v.x + m21 * v.y + m22 * v.z + m23);
-		}
-
-		public Vector3 MultiplyVector(Vector3 v)
-		{
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z,
-				m10 * v.x + m11 * v.y + m12 * v.z,
-				m20 * v.x + m21 * v.y + m22 * v.z);
-		}
-
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 r = new Matrix4x4();
-				for (int i = 0; i < 4; i++)
-				{
-					for (int j = 0; j < 4; j++)
-					{
-						r[i, j] = this[j, i];
-					}
-				}
-				return r;
-			}
 		}
 
 		public Matrix4x4 inverse

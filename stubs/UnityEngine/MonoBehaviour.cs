@@ -15,8 +15,6 @@ namespace UnityEngine
 		internal Action m_lateUpdate;
 		internal Action m_fixedUpdate;
 
-		public bool useGUILayout { get; set; }
-
 		public static void print(object message)
 		{
 			Debug.Log(message);
@@ -27,11 +25,6 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			return EngineLoop.StartCoroutine(this, routine, null);
-		}
-
-		public Coroutine StartCoroutine_Auto(IEnumerator routine)
-		{
-			return StartCoroutine(routine);
 		}
 
 		public Coroutine StartCoroutine(string methodName)

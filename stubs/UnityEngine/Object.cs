@@ -43,11 +43,6 @@ namespace UnityEngine
 
 		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID()
-		{
-			return m_id;
-		}
-
 		public override int GetHashCode()
 		{
 			return m_id;
@@ -119,16 +114,6 @@ namespace UnityEngine
 				return;
 			}
 			EngineLoop.DestroyNow(obj);
-		}
-
-		public static void DestroyObject(Object obj)
-		{
-			Destroy(obj, 0f);
-		}
-
-		public static void DestroyObject(Object obj, float t)
-		{
-			Destroy(obj, t);
 		}
 
 		public static void DontDestroyOnLoad(Object target)

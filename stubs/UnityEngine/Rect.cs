@@ -25,11 +25,6 @@ namespace UnityEngine
 
 		public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
 
-		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
-		{
-			return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-		}
-
 		public float x { get { return m_XMin; } set { m_XMin = value; } }
 		public float y { get { return m_YMin; } set { m_YMin = value; } }
 		public float width { get { return m_Width; } set { m_Width = value; } }
@@ -88,11 +83,6 @@ namespace UnityEngine
 		public bool Contains(Vector3 point)
 		{
 			return Contains(new Vector2(point.x, point.y));
-		}
-
-		public bool Overlaps(Rect other)
-		{
-			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
 		}
 
 		public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }

@@ -51,66 +51,9 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static Object[] LoadAll(string path)
-		{
-			return LoadAll(path, typeof(Object));
-		}
-
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			Object[] all = LoadAll(path, typeof(T));
-			T[] result = new T[all.Length];
-			for (int i = 0; i < all.Length; i++)
-			{
-				result[i] = (T)all[i];
-			}
-			return result;
-		}
-
-		/// <summary>Every asset of the type in the folder (and the folders below it), or the asset at the path.</summary>
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			List<Object> list = new List<Object>();
-			string dir = Path.Combine(Root, path ?? "");
-			if (Directory.Exists(dir))
-			{
-				List<string> files = new List<string>(Directory.GetFiles(dir, "*", SearchOption.AllDirectories));
-				files.Sort(StringComparer.Ordinal);
-				foreach (string file in files)
-				{
-					Object asset = FromFile(file, systemTypeInstance);
-					if (asset != null)
-					{
-						list.Add(asset);
-					}
-				}
-			}
-			else
-			{
-				Object asset = Load(path, systemTypeInstance);
-				if (asset != null)
-				{
-					list.Add(asset);
-				}
-			}
-			return list.ToArray();
-		}
-
 		public static AsyncOperation UnloadUnusedAssets()
 		{
 			return new AsyncOperation();
-		}
-
-		public static void UnloadAsset(Object assetToUnload)
-		{
-			foreach (KeyValuePair<string, Object> pair in s_cache)
-			{
-				if ((object)pair.Value == assetToUnload)
-				{
-					s_cache.Remove(pair.Key);
-					break;
-				}
-			}
 		}
 
 		/// <summary>The files whose name without its last extension is the path's last part; prefabs first.</summary>

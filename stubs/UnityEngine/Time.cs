@@ -9,22 +9,6 @@ namespace UnityEngine
 			get { return EngineLoop.FrameTime * EngineLoop.s_timeScale; }
 		}
 
-		public static float unscaledDeltaTime
-		{
-			get { return EngineLoop.FrameTime; }
-		}
-
-		public static float smoothDeltaTime
-		{
-			get { return deltaTime; }
-		}
-
-		public static float fixedDeltaTime
-		{
-			get { return EngineLoop.FrameTime; }
-			set { }
-		}
-
 		public static float time
 		{
 			get { return (float)EngineLoop.s_time; }
@@ -33,11 +17,6 @@ namespace UnityEngine
 		public static float fixedTime
 		{
 			get { return (float)EngineLoop.s_fixedTime; }
-		}
-
-		public static float unscaledTime
-		{
-			get { return (float)EngineLoop.s_unscaledTime; }
 		}
 
 		/// <summary>The unscaled clock of the frame loop (frames times the frame time).</summary>

@@ -101,14 +101,6 @@ namespace UnityEngine
 			return b == 0f ? a : a / b;
 		}
 
-		public void DetachChildren()
-		{
-			foreach (Transform child in m_children.ToArray())
-			{
-				child.SetParent(null, true);
-			}
-		}
-
 		public Transform Find(string name)
 		{
 			Transform t = this;
@@ -151,32 +143,6 @@ namespace UnityEngine
 				}
 			}
 			return false;
-		}
-
-		public int GetSiblingIndex()
-		{
-			return m_parent != null ? m_parent.m_children.IndexOf(this) : EngineLoop.RootIndex(this);
-		}
-
-		public void SetSiblingIndex(int index)
-		{
-			if (m_parent == null)
-			{
-				return;
-			}
-			List<Transform> list = m_parent.m_children;
-			list.Remove(this);
-			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
 		}
 
 		public IEnumerator GetEnumerator()
@@ -320,16 +286,6 @@ namespace UnityEngine
 			return rotation * direction;
 		}
 
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
-		}
-
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			return TransformPoint(vector) - TransformPoint(Vector3.zero);
-		}
-
 		public Vector3 InverseTransformVector(Vector3 vector)
 		{
 			return InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero);
@@ -360,13 +316,6 @@ namespace UnityEngine
 		public void Rotate(Vector3 axis, float angle)
 		{
 			localRotation = m_localRotation * Quaternion.AngleAxis(angle, axis);
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 
 		public void LookAt(Transform target)

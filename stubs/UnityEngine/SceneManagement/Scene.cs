@@ -20,11 +20,6 @@ namespace UnityEngine.SceneManagement
 			get { return m_name; }
 		}
 
-		public int buildIndex
-		{
-			get { return SceneManager.IndexOf(m_name); }
-		}
-
 		public bool isLoaded
 		{
 			get { return m_name != null && SceneManager.s_loaded.Contains(m_name); }
@@ -33,19 +28,6 @@ namespace UnityEngine.SceneManagement
 		public bool IsValid()
 		{
 			return m_name != null;
-		}
-
-		public GameObject[] GetRootGameObjects()
-		{
-			System.Collections.Generic.List<GameObject> list = new System.Collections.Generic.List<GameObject>();
-			foreach (GameObject go in EngineLoop.Roots())
-			{
-				if (go.m_scene == m_name)
-				{
-					list.Add(go);
-				}
-			}
-			return list.ToArray();
 		}
 
 		public static bool operator ==(Scene a, Scene b)

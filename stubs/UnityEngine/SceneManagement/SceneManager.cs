@@ -48,29 +48,9 @@ namespace UnityEngine.SceneManagement
 			return s_order.IndexOf(name);
 		}
 
-		public static int sceneCount
-		{
-			get { return s_loaded.Count; }
-		}
-
-		public static int sceneCountInBuildSettings
-		{
-			get { return s_order.Count; }
-		}
-
 		public static Scene GetActiveScene()
 		{
 			return new Scene(s_active);
-		}
-
-		public static Scene GetSceneAt(int index)
-		{
-			return new Scene(s_loaded[index]);
-		}
-
-		public static Scene GetSceneByName(string name)
-		{
-			return new Scene(s_loaded.Contains(name) ? name : null);
 		}
 
 		public static void LoadScene(string sceneName)
@@ -98,25 +78,6 @@ namespace UnityEngine.SceneManagement
 				return;
 			}
 			s_pending.Add(new KeyValuePair<string, LoadSceneMode>(name, mode));
-		}
-
-		public static AsyncOperation LoadSceneAsync(string sceneName)
-		{
-			return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-		}
-
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
-		{
-			string name = Resolve(sceneName);
-			LoadScene(sceneName, mode);
-			AsyncOperation op = new AsyncOperation();
-			op.m_isDone = () => name == null || s_loaded.Contains(name) && !IsPending(name);
-			return op;
-		}
-
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-		{
-			return LoadSceneAsync(s_order[sceneBuildIndex], LoadSceneMode.Single);
 		}
 
 		static bool IsPending(string name)
