@@ -83,11 +83,6 @@ namespace UnityEngine
 			return new List<AnimationState>(States).GetEnumerator();
 		}
 
-		public int GetClipCount()
-		{
-			return States.Count;
-		}
-
 		public AnimationClip GetClip(string name)
 		{
 			AnimationState state = GetState(name);
@@ -174,7 +169,7 @@ namespace UnityEngine
 
 		/// <summary>Plays a state from its start, or on from where it is if it already plays, and
 		/// stops the others (all of them: every state is on one layer here).</summary>
-		public bool Play(string animation, PlayMode mode)
+		bool Play(string animation, PlayMode mode)
 		{
 			AnimationState target = GetState(animation);
 			if (target == null)
@@ -196,7 +191,6 @@ namespace UnityEngine
 				target.time = 0f;
 				target.enabled = true;
 			}
-			target.weight = 1f;
 			return true;
 		}
 
@@ -221,18 +215,13 @@ namespace UnityEngine
 			return PlayQueued(animation, QueueMode.CompleteOthers);
 		}
 
-		public AnimationState CrossFadeQueued(string animation, float fadeLength)
-		{
-			return PlayQueued(animation, QueueMode.CompleteOthers);
-		}
-
 		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue)
 		{
 			return PlayQueued(animation, queue);
 		}
 
 		/// <summary>Plays a state after the playing ones have finished (CompleteOthers), or now (PlayNow).</summary>
-		public AnimationState PlayQueued(string animation, QueueMode queue)
+		AnimationState PlayQueued(string animation, QueueMode queue)
 		{
 			AnimationState target = GetState(animation);
 			if (target == null)
@@ -252,17 +241,6 @@ namespace UnityEngine
 		public void Stop()
 		{
 			foreach (AnimationState state in States)
-			{
-				state.queued = false;
-				state.enabled = false;
-				state.time = 0f;
-			}
-		}
-
-		public void Stop(string name)
-		{
-			AnimationState state = GetState(name);
-			if (state != null)
 			{
 				state.queued = false;
 				state.enabled = false;

@@ -11,6 +11,6 @@ namespace UnityEngine
 
 		public float length { get; set; }
 
-		public WrapMode wrapMode { get; set; }
+		internal WrapMode wrapMode { get; set; }
 	}
 }

@@ -18,7 +18,6 @@ namespace UnityEngine
 			m_animation = animation;
 			this.clip = clip;
 			this.name = name;
-			weight = 1f;
 			m_wrapMode = clip != null ? clip.wrapMode : WrapMode.Default;
 		}
 
@@ -36,10 +35,6 @@ namespace UnityEngine
 		public AnimationClip clip { get; private set; }
 
 		public string name { get; set; }
-
-		public float weight { get; set; }
-
-		public int layer { get; set; }
 
 		/// <summary>Set by CrossFadeQueued/PlayQueued: starts when the others have finished.</summary>
 		internal bool queued { get; set; }

@@ -96,11 +96,6 @@ namespace UnityEngine
 			Play(stateNameHash, layer, normalizedTime);
 		}
 
-		public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity)
-		{
-			Play(stateName, layer, normalizedTime);
-		}
-
 		float StateLength(int stateNameHash)
 		{
 			if (runtimeAnimatorController != null)

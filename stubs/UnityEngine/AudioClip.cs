@@ -9,7 +9,7 @@ namespace UnityEngine
 			name = "";
 		}
 
-		public float length { get; set; }
+		internal float length { get; set; }
 
 		public AudioDataLoadState loadState
 		{

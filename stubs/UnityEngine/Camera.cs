@@ -47,7 +47,7 @@ namespace UnityEngine
 
 		public float nearClipPlane { get; set; }
 
-		public float farClipPlane { get; set; }
+		internal float farClipPlane { get; set; }
 
 		public RenderTexture targetTexture { get; set; }
 
@@ -68,7 +68,7 @@ namespace UnityEngine
 			get { return new Rect(0f, 0f, pixelWidth, pixelHeight); }
 		}
 
-		public float aspect
+		float aspect
 		{
 			get { return pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; }
 		}

@@ -3,7 +3,7 @@ namespace UnityEngine
 {
 	public class GUISkin : Object
 	{
-		public GUISkin()
+		internal GUISkin()
 		{
 			box = new GUIStyle();
 		}

@@ -3,7 +3,7 @@ namespace UnityEngine
 {
 	public class GUIStyle
 	{
-		public GUIStyle()
+		internal GUIStyle()
 		{
 			normal = new GUIStyleState();
 		}

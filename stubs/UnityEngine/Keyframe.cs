@@ -8,7 +8,7 @@ namespace UnityEngine
 		{
 		}
 
-		public Keyframe(float time, float value, float inTangent, float outTangent)
+		internal Keyframe(float time, float value, float inTangent, float outTangent)
 		{
 			this.time = time;
 			this.value = value;
@@ -16,12 +16,12 @@ namespace UnityEngine
 			this.outTangent = outTangent;
 		}
 
-		public float time { get; set; }
+		internal float time { get; set; }
 
-		public float value { get; set; }
+		internal float value { get; set; }
 
-		public float inTangent { get; set; }
+		internal float inTangent { get; set; }
 
-		public float outTangent { get; set; }
+		internal float outTangent { get; set; }
 	}
 }

@@ -7,13 +7,13 @@ namespace UnityEngine
 
 		public bool useWorldSpace { get; set; }
 
-		public float startWidth { get; set; }
+		float startWidth;
 
-		public float endWidth { get; set; }
+		float endWidth;
 
-		public Color startColor { get; set; }
+		Color startColor;
 
-		public Color endColor { get; set; }
+		Color endColor;
 
 		public void SetPosition(int index, Vector3 position)
 		{
@@ -25,11 +25,6 @@ namespace UnityEngine
 			}
 			positions[index] = position;
 			m_positions = positions;
-		}
-
-		public Vector3 GetPosition(int index)
-		{
-			return m_positions[index];
 		}
 
 		public void SetWidth(float start, float end)

@@ -62,7 +62,7 @@ namespace UnityEngine
 		public Texture mainTexture
 		{
 			get { return GetTexture(s_mainTex); }
-			set { SetTexture(s_mainTex, value); }
+			set { Set(s_mainTex, value); }
 		}
 
 		public Vector2 mainTextureScale
@@ -88,11 +88,6 @@ namespace UnityEngine
 		public bool HasProperty(string name)
 		{
 			return m_values.ContainsKey(Shader.PropertyToID(name));
-		}
-
-		public bool HasProperty(int nameID)
-		{
-			return m_values.ContainsKey(nameID);
 		}
 
 		public void SetColor(string name, Color value)
@@ -132,16 +127,6 @@ namespace UnityEngine
 			Set(nameID, value);
 		}
 
-		public float GetFloat(string name)
-		{
-			return GetFloat(Shader.PropertyToID(name));
-		}
-
-		public float GetFloat(int nameID)
-		{
-			return Get<float>(nameID);
-		}
-
 		public void SetVector(string name, Vector4 value)
 		{
 			SetVector(Shader.PropertyToID(name), value);
@@ -152,46 +137,14 @@ namespace UnityEngine
 			Set(nameID, value);
 		}
 
-		public Vector4 GetVector(string name)
-		{
-			return GetVector(Shader.PropertyToID(name));
-		}
-
-		/// <summary>A vector set as a color reads back as that color's components.</summary>
-		public Vector4 GetVector(int nameID)
-		{
-			object value;
-			if (m_values.TryGetValue(nameID, out value) && value is Color)
-			{
-				Color c = (Color)value;
-				return new Vector4(c.r, c.g, c.b, c.a);
-			}
-			return Get<Vector4>(nameID);
-		}
-
 		public void SetTexture(string name, Texture value)
 		{
-			SetTexture(Shader.PropertyToID(name), value);
+			Set(Shader.PropertyToID(name), value);
 		}
 
-		public void SetTexture(int nameID, Texture value)
-		{
-			Set(nameID, value);
-		}
-
-		public Texture GetTexture(string name)
-		{
-			return GetTexture(Shader.PropertyToID(name));
-		}
-
-		public Texture GetTexture(int nameID)
+		Texture GetTexture(int nameID)
 		{
 			return Get<Texture>(nameID);
-		}
-
-		public void SetMatrix(string name, Matrix4x4 value)
-		{
-			SetMatrix(Shader.PropertyToID(name), value);
 		}
 
 		public void SetMatrix(int nameID, Matrix4x4 value)
@@ -202,11 +155,6 @@ namespace UnityEngine
 		public void SetTextureOffset(string name, Vector2 value)
 		{
 			Set(Shader.PropertyToID(name + "_ST.offset"), value);
-		}
-
-		public Vector2 GetTextureOffset(string name)
-		{
-			return Get<Vector2>(Shader.PropertyToID(name + "_ST.offset"));
 		}
 
 		public void EnableKeyword(string keyword)
@@ -221,9 +169,5 @@ namespace UnityEngine
 			m_keywords.Remove(keyword);
 		}
 
-		public bool IsKeywordEnabled(string keyword)
-		{
-			return m_keywords.Contains(keyword);
-		}
 	}
 }

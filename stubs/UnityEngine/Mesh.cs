@@ -40,7 +40,7 @@ namespace UnityEngine
 			get { return true; }
 		}
 
-		public Bounds bounds { get; set; }
+		internal Bounds bounds { get; set; }
 
 		public int vertexCount
 		{

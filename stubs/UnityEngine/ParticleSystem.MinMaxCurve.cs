@@ -11,7 +11,7 @@ namespace UnityEngine
 				this.constant = constant;
 			}
 
-			public float constant { get; set; }
+			internal float constant { get; set; }
 
 			public float constantMax
 			{

@@ -5,17 +5,17 @@ namespace UnityEngine
 	{
 		public struct Particle
 		{
-			public Vector3 position { get; set; }
+			internal Vector3 position { get; set; }
 
 			public Vector3 rotation3D { get; set; }
 
-			public float startSize { get; set; }
+			internal float startSize { get; set; }
 
-			public Color startColor { get; set; }
+			internal Color startColor { get; set; }
 
-			public float startLifetime { get; set; }
+			internal float startLifetime { get; set; }
 
-			public float remainingLifetime { get; set; }
+			internal float remainingLifetime { get; set; }
 		}
 	}
 }

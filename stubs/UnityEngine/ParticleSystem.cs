@@ -206,17 +206,12 @@ namespace UnityEngine
 			Clear(true);
 		}
 
-		public void Clear(bool withChildren)
+		void Clear(bool withChildren)
 		{
 			foreach (ParticleSystem system in Systems(withChildren))
 			{
 				system.m_particles = new List<Living>();
 			}
-		}
-
-		public bool IsAlive()
-		{
-			return IsAlive(true);
 		}
 
 		public bool IsAlive(bool withChildren)

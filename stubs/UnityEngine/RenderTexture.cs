@@ -22,9 +22,9 @@ namespace UnityEngine
 
 		public static RenderTexture active { get; set; }
 
-		public int depth { get; set; }
+		int depth;
 
-		public RenderTextureFormat format { get; set; }
+		RenderTextureFormat format;
 
 		/// <summary>A target of that size from the pool of released ones, or a new one.</summary>
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer)

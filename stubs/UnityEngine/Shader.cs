@@ -47,19 +47,9 @@ namespace UnityEngine
 			s_globals[PropertyToID(name)] = value;
 		}
 
-		public static void SetGlobalFloat(int nameID, float value)
-		{
-			s_globals[nameID] = value;
-		}
-
 		public static void SetGlobalVector(string name, Vector4 value)
 		{
 			s_globals[PropertyToID(name)] = value;
-		}
-
-		public static void SetGlobalVector(int nameID, Vector4 value)
-		{
-			s_globals[nameID] = value;
 		}
 
 		public static void SetGlobalColor(string name, Color value)
@@ -67,29 +57,14 @@ namespace UnityEngine
 			s_globals[PropertyToID(name)] = value;
 		}
 
-		public static void SetGlobalColor(int nameID, Color value)
-		{
-			s_globals[nameID] = value;
-		}
-
 		public static void SetGlobalTexture(string name, Texture value)
 		{
 			s_globals[PropertyToID(name)] = value;
 		}
 
-		public static void SetGlobalTexture(int nameID, Texture value)
-		{
-			s_globals[nameID] = value;
-		}
-
 		public static void SetGlobalMatrix(string name, Matrix4x4 value)
 		{
 			s_globals[PropertyToID(name)] = value;
-		}
-
-		public static void SetGlobalMatrix(int nameID, Matrix4x4 value)
-		{
-			s_globals[nameID] = value;
 		}
 
 		public static void EnableKeyword(string keyword)

@@ -13,21 +13,14 @@ namespace UnityEngine
 		int m_width;
 		int m_height;
 
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true)
-		{
-		}
-
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			m_width = width;
 			m_height = height;
-			this.format = format;
 			m_pixels = new Color[width * height];
 			filterMode = FilterMode.Bilinear;
 			anisoLevel = 1;
 		}
-
-		public TextureFormat format { get; private set; }
 
 		public override int width
 		{
@@ -83,11 +76,6 @@ namespace UnityEngine
 				}
 			}
 			return block;
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			Array.Copy(colors, m_pixels, Math.Min(colors.Length, m_pixels.Length));
 		}
 
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)

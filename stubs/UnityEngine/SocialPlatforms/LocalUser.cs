@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine.SocialPlatforms
 {
-	public class LocalUser : ILocalUser
+	internal class LocalUser : ILocalUser
 	{
 		public bool authenticated
 		{
