@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Events;
 
 /// <summary>
 /// Sequentially plays each animation passed in in the Animations list

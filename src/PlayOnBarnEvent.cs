@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Fibers;
 using System;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Linq;
 using System;
 using UnityEngine;
-using UnityEngine.Events;
 
 /// <summary>
 /// Bridges gameplay events to quest tasks. Each handler fetches the tasks registered for one
