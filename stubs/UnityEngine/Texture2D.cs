@@ -13,6 +13,10 @@ namespace UnityEngine
 		int m_width;
 		int m_height;
 
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true)
+		{
+		}
+
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			m_width = width;
