@@ -6,6 +6,7 @@ namespace UnityEngine
 	{
 		static int s_width = 1136;
 		static int s_height = 640;
+		static bool s_fullScreen;
 
 		public static int width
 		{
@@ -21,8 +22,6 @@ namespace UnityEngine
 		{
 			get { return 326f; }
 		}
-
-		static bool s_fullScreen;
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
