@@ -1,50 +1,10 @@
-// Stands in for the Unity engine's SystemLanguage: the language the device is set to.
+// Stands in for the Unity engine's SystemLanguage: the language the device is set to (this
+// stand-in's device is set to English).
 namespace UnityEngine
 {
 	public enum SystemLanguage
 	{
-		Afrikaans,
-		Arabic,
-		Basque,
-		Belarusian,
-		Bulgarian,
-		Catalan,
-		Chinese,
-		Czech,
-		Danish,
-		Dutch,
 		English,
-		Estonian,
-		Faroese,
-		Finnish,
-		French,
-		German,
-		Greek,
-		Hebrew,
-		Hungarian,
-		Icelandic,
-		Indonesian,
-		Italian,
-		Japanese,
-		Korean,
-		Latvian,
-		Lithuanian,
-		Norwegian,
-		Polish,
-		Portuguese,
-		Romanian,
-		Russian,
-		SerboCroatian,
-		Slovak,
-		Slovenian,
-		Spanish,
-		Swedish,
-		Thai,
-		Turkish,
-		Ukrainian,
-		Vietnamese,
-		ChineseSimplified,
-		ChineseTraditional,
 		Unknown
 	}
 }
