@@ -188,7 +188,8 @@ namespace UnityEngine
 			}
 			if (!target.RawEnabled)
 			{
-				target.time = 0f;
+				// A state played backwards starts from its end.
+				target.time = target.speed < 0f ? target.length : 0f;
 				target.enabled = true;
 			}
 			return true;
@@ -231,7 +232,7 @@ namespace UnityEngine
 			if (queue == QueueMode.PlayNow || !isPlaying)
 			{
 				Play(animation, PlayMode.StopSameLayer);
-				target.time = 0f;
+				target.time = target.speed < 0f ? target.length : 0f;
 				return target;
 			}
 			target.queued = true;

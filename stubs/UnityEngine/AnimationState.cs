@@ -1,7 +1,7 @@
 // Stands in for the Unity engine's AnimationState: one clip of an Animation and where it is in
 // it. No pose is applied; while enabled, the state's time runs on with the game clock (Time.time)
-// times its speed. A state that plays once stops and rewinds at the clip's end; ClampForever
-// stays on at the end; Loop runs on.
+// times its speed (backwards for a negative speed). A state that plays once stops and rewinds at
+// the clip's end (at its start, backwards); ClampForever stays on at the end; Loop runs on.
 namespace UnityEngine
 {
 	public class AnimationState
@@ -120,17 +120,29 @@ namespace UnityEngine
 			set { time = value * length; }
 		}
 
-		/// <summary>The game time at which a state playing once reaches its end.</summary>
+		/// <summary>The game time at which a state playing once reaches its end (its start, when
+		/// played backwards).</summary>
 		internal float EndsAt
 		{
-			get { return m_speed > 0f ? m_stamp + (length - m_time) / m_speed : float.PositiveInfinity; }
+			get
+			{
+				if (m_speed > 0f)
+				{
+					return m_stamp + (length - m_time) / m_speed;
+				}
+				return m_speed < 0f ? m_stamp + m_time / -m_speed : float.PositiveInfinity;
+			}
 		}
 
 		/// <summary>Stops a state playing once that has passed its end; answers the time it ended.</summary>
 		internal bool EndIfDone(out float endedAt)
 		{
 			endedAt = 0f;
-			if (!m_enabled || !PlaysOnce || m_speed <= 0f || RawTime < length)
+			if (!m_enabled || !PlaysOnce || m_speed == 0f)
+			{
+				return false;
+			}
+			if (m_speed > 0f ? RawTime < length : RawTime > 0f)
 			{
 				return false;
 			}
@@ -146,7 +158,7 @@ namespace UnityEngine
 		{
 			queued = false;
 			m_enabled = true;
-			m_time = 0f;
+			m_time = m_speed < 0f ? length : 0f;
 			m_stamp = startTime;
 		}
 	}
