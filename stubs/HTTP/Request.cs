@@ -11,7 +11,7 @@ namespace HTTP
 	/// <summary>
 	/// One HTTP request. Send starts it in the background; isDone turns true when it has finished,
 	/// with response set (any status) or exception set (no answer). A callback given to Send runs
-	/// once it has finished, on the synchronization context Send was called on when there is one.
+	/// on the frame loop after it has finished, as the library's callbacks run on the game's thread.
 	/// At most MaxSimultaneousRequests requests run at once; low priority requests wait behind the
 	/// others.
 	/// </summary>
@@ -65,7 +65,6 @@ namespace HTTP
 
 		private volatile bool done;
 		private Action<Request> completed;
-		private SynchronizationContext callbackContext;
 
 		public Request(string method, string uri)
 		{
@@ -100,7 +99,10 @@ namespace HTTP
 		public void Send(Action<Request> callback)
 		{
 			completed = callback;
-			callbackContext = SynchronizationContext.Current;
+			if (callback != null)
+			{
+				ResponseDispatcher.EnsureExists();
+			}
 			lock (QueueLock)
 			{
 				Waiting.Add(this);
@@ -252,14 +254,7 @@ namespace HTTP
 			{
 				return;
 			}
-			if (callbackContext != null)
-			{
-				callbackContext.Post(_ => callback(this), null);
-			}
-			else
-			{
-				callback(this);
-			}
+			ResponseDispatcher.Post(() => callback(this));
 		}
 	}
 }
