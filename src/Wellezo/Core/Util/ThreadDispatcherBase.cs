@@ -6,7 +6,9 @@ namespace Wellezo.Core.Util
 	/// Forwards callbacks to one thread (usually the engine's main thread), so that work started
 	/// elsewhere runs there; also starts delayed calls and heart beats on that thread.
 	/// </summary>
-	public abstract class ThreadDispatcherBase : IDisposable
+#pragma warning disable 618
+	public abstract class ThreadDispatcherBase : IThreadDispatcher
+#pragma warning restore 618
 	{
 		/// <summary>
 		/// Runs the action on the dispatcher's thread.
