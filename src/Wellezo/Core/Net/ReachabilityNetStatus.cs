@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Wellezo.Core.Util;
-using Wellezo.Core.Util.NetworkUtil;
 using Wellezo.Core.Tasks;
 
 namespace Wellezo.Core.Net

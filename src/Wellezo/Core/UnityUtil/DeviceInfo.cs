@@ -99,7 +99,7 @@ namespace Wellezo.Core.UnityUtil {
 		/// If this value is not null, then 'ClientId' will just
 		/// return this value.
 		/// </summary>
-		public static ClientId? OverrideClientId { get; set; }
+		public static Wellezo.Core.Util.ClientId? OverrideClientId { get; set; }
 		
 		/// <summary>
 		/// If this value is not null, then 'OperatingSystem' will just 
@@ -195,9 +195,9 @@ namespace Wellezo.Core.UnityUtil {
 		/// local FormFactor enum.
 		/// </summary>
 		public static FormFactor FormFactor { get { return (FormFactor) (Wellezo.Core.Platform.DeviceInfo.FormFactor == Wellezo.Core.Platform.FormFactor.Phone ? 1 : 0); } }
-		public static ClientId ClientId { get { 
+		public static Wellezo.Core.Util.ClientId ClientId { get { 
 				if (OverrideClientId.HasValue) { return OverrideClientId.Value; }
-				return (ClientId) Wellezo.Core.Platform.DeviceInfo.ClientId; 
+				return (Wellezo.Core.Util.ClientId) Wellezo.Core.Platform.DeviceInfo.ClientId; 
 			} 
 		}
 		public static string OperatingSystem { get { 

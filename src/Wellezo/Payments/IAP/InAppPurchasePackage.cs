@@ -1,7 +1,6 @@
 using Wellezo.Core.CustomCoroutines;
 using Wellezo.Core.Net;
 using Wellezo.Core.Util;
-using Wellezo.Payments.IAP.Event;
 using Wellezo.Payments.IAP.Impl;
 using Wellezo.Dravalin.Services.Common;
 using Wellezo.Dravalin.Services.Log;

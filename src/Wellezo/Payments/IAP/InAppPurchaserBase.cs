@@ -4,9 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Wellezo.Core.ZLogger;
-using Wellezo.Payments.IAP.Event;
 using Wellezo.Payments.IAP.Impl;
-using Wellezo.Payments.IAP.Util;
 
 namespace Wellezo.Payments.IAP
 {

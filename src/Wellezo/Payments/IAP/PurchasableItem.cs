@@ -4,8 +4,6 @@ using Wellezo.Payments.IAP.Impl;
 using System.Globalization;
 using Wellezo.Core.Util;
 using Wellezo.Core.JsonUtil;
-using Wellezo.Core.ZJson.Impl;
-using Wellezo.Core.ZJson;
 using Wellezo.Core.ZLogger;
 
 namespace Wellezo.Payments.IAP

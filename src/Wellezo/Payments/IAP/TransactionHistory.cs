@@ -1,5 +1,4 @@
 using System;
-using Wellezo.Core.ZJson;
 
 namespace Wellezo.Payments.IAP
 {

@@ -2,11 +2,7 @@ using UnityEngine;
 using Wellezo.Dravalin;
 using Wellezo.Core.Platform;
 using Wellezo.Dravalin.Services.Common;
-using Wellezo.Core.Platform.Impl;
-using Wellezo.ZADP;
-using Wellezo.Dravalin.Log;
 using Wellezo.Dravalin.Services.Track;
-using Wellezo.Core.Threads;
 using Wellezo.Core.Util;
 
 namespace Wellezo.ZAP.Unity

@@ -1,7 +1,4 @@
-using Wellezo.Dravalin.Services.InAppPurchase;
 using Wellezo.Dravalin.Services.Log;
-using Wellezo.Dravalin.Services.Player;
-using Wellezo.Dravalin.Services.Tables;
 using Wellezo.Dravalin.Services.Track;
 
 namespace Wellezo.Payments.IAP.Impl

@@ -1,7 +1,6 @@
 using System;
 using Wellezo.Core.Net;
 using UnityEngine;
-using Wellezo.Core.Promise;
 using Wellezo.Core.Tasks;
 using System.Collections.Generic;
 using Wellezo.Core.JsonUtil;

@@ -4,7 +4,6 @@ using System.Threading;
 using Wellezo.Core.Tasks;
 using Wellezo.Core.ZLogger;
 using Wellezo.Core.Util;
-using Wellezo.Dravalin.Api;
 
 namespace Wellezo.Payments.IAP.Impl
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Wellezo.Core.JsonUtil;
 using Wellezo.Core.Tasks;
-using Wellezo.Dravalin.Api;
 using Wellezo.Core.UnityUtil;
 using Wellezo.Core.Util;
 using System;

@@ -4,12 +4,10 @@ using Wellezo.Core.JsonUtil;
 using Wellezo.Core.Tasks;
 using Wellezo.Core.Util;
 using Wellezo.Core.ZLogger;
-using Wellezo.Dravalin.Api;
 using Wellezo.Dravalin.Services.Common;
 using Wellezo.Dravalin.Services.Log;
 using Wellezo.Dravalin.Services.Track;
 using Wellezo.Core.UnityUtil;
-using Wellezo.Core.Util.Impl;
 
 namespace Wellezo.Payments.IAP.Impl
 {
