@@ -35,4 +35,18 @@ public partial class ViewModelCacheManager : MonoBehaviour
     public MethodInfo GetPropertyInfo(ViewModelBase caller, string propertyName){
         return methodCache.GetPropertyInfo(caller, propertyName);
     }
+
+    private System.Collections.Generic.List<Type> _viewModelTypes = new System.Collections.Generic.List<Type>();
+
+    private void RegisterFunctionTypes() {
+        foreach (Type type in typeof(ViewModelBase).Assembly.GetTypes()) {
+            if (typeof(ViewModelBase).IsAssignableFrom(type)) {
+                _viewModelTypes.Add(type);
+            }
+        }
+    }
+
+    private void BuildMethodInfoCache() {
+        methodCache.Build(_viewModelTypes);
+    }
 }
