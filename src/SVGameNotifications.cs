@@ -92,7 +92,7 @@ public static class SVGameNotifications
 		AdventureEventHandler handler = AdventureEvent;
 		if (handler != null)
 		{
-			handler(itemId, eventId, heroes, Dictionary<string, rewards, soundID);
+			handler(itemId, eventId, heroes, rewards, soundID);
 		}
 	}
 
