@@ -1,0 +1,36 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds the game's scheduler, where timed callbacks are queued (in milliseconds from now).
+/// </summary>
+public sealed class SchedulerManager : MonoBehaviour
+{
+	public static SchedulerManager Instance { get; private set; }
+
+	Scheduler _scheduler;
+
+	void Awake()
+	{
+		Instance = this;
+	}
+
+	void OnDestroy()
+	{
+		if (Instance == this)
+		{
+			Instance = null;
+		}
+	}
+
+	/// <summary>
+	/// The game's scheduler, made on first use.
+	/// </summary>
+	public Scheduler Scheduler()
+	{
+		if (_scheduler == null)
+		{
+			_scheduler = new Scheduler();
+		}
+		return _scheduler;
+	}
+}
