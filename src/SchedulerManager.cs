@@ -7,7 +7,7 @@ public sealed class SchedulerManager : MonoBehaviour
 {
 	public static SchedulerManager Instance { get; private set; }
 
-	Scheduler _scheduler;
+	global::Scheduler _scheduler;
 
 	void Awake()
 	{
@@ -25,11 +25,11 @@ public sealed class SchedulerManager : MonoBehaviour
 	/// <summary>
 	/// The game's scheduler, made on first use.
 	/// </summary>
-	public Scheduler Scheduler()
+	public global::Scheduler Scheduler()
 	{
 		if (_scheduler == null)
 		{
-			_scheduler = new Scheduler();
+			_scheduler = new global::Scheduler();
 		}
 		return _scheduler;
 	}
