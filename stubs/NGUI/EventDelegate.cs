@@ -1,0 +1,200 @@
+// Stands in for the NGUI interface kit's EventDelegate: a callback that a widget's event list
+// (UIButton.onClick, UITweener.onFinished, UIInput.onChange...) runs.
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// A callback held either as a delegate or as a target component and the name of one of its
+/// methods without parameters, found by reflection when it first runs.
+/// </summary>
+public class EventDelegate
+{
+	public delegate void Callback();
+
+	/// <summary>
+	/// Removed from its list after it has run once.
+	/// </summary>
+	public bool oneShot;
+
+	private MonoBehaviour mTarget;
+	private string mMethodName;
+	private Callback mCallback;
+
+	public EventDelegate(Callback call)
+	{
+		mCallback = call;
+	}
+
+	public EventDelegate(Callback call, bool oneShot)
+	{
+		mCallback = call;
+		this.oneShot = oneShot;
+	}
+
+	public EventDelegate(MonoBehaviour target, string methodName)
+	{
+		mTarget = target;
+		mMethodName = methodName;
+	}
+
+	/// <summary>
+	/// Has a delegate, or a living target and a method name.
+	/// </summary>
+	public bool isValid
+	{
+		get
+		{
+			if (mCallback != null)
+			{
+				return true;
+			}
+			return mTarget != null && !string.IsNullOrEmpty(mMethodName);
+		}
+	}
+
+	private Callback Resolve()
+	{
+		if (mCallback == null && mTarget != null && !string.IsNullOrEmpty(mMethodName))
+		{
+			MethodInfo method = mTarget.GetType().GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
+			if (method != null)
+			{
+				mCallback = (Callback)System.Delegate.CreateDelegate(typeof(Callback), mTarget, method);
+			}
+		}
+		return mCallback;
+	}
+
+	/// <summary>
+	/// Runs the callback; false when there is none to run.
+	/// </summary>
+	public bool Execute()
+	{
+		if (mMethodName != null && mTarget == null)
+		{
+			// the target was destroyed
+			return false;
+		}
+		Callback call = Resolve();
+		if (call == null)
+		{
+			return false;
+		}
+		call();
+		return true;
+	}
+
+	private bool Holds(Callback call)
+	{
+		return mCallback != null && mCallback == call;
+	}
+
+	/// <summary>
+	/// Runs every delegate of the list in order; one-shot delegates leave the list after running.
+	/// </summary>
+	public static void Execute(List<EventDelegate> list)
+	{
+		if (list == null)
+		{
+			return;
+		}
+		// a callback may change the list: run what it held when the run began
+		foreach (EventDelegate del in list.ToArray())
+		{
+			if (del == null || !list.Contains(del))
+			{
+				continue;
+			}
+			if (del.oneShot)
+			{
+				list.Remove(del);
+			}
+			del.Execute();
+		}
+		list.RemoveAll(d => d == null);
+	}
+
+	/// <summary>
+	/// True when the list holds at least one delegate that can run.
+	/// </summary>
+	public static bool IsValid(List<EventDelegate> list)
+	{
+		if (list != null)
+		{
+			foreach (EventDelegate del in list)
+			{
+				if (del != null && del.isValid)
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
+	{
+		return Add(list, callback, false);
+	}
+
+	/// <summary>
+	/// Adds the callback unless the list already holds it; returns the list's delegate for it.
+	/// </summary>
+	public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
+	{
+		if (list == null)
+		{
+			return null;
+		}
+		foreach (EventDelegate del in list)
+		{
+			if (del != null && del.Holds(callback))
+			{
+				return del;
+			}
+		}
+		EventDelegate added = new EventDelegate(callback, oneShot);
+		list.Add(added);
+		return added;
+	}
+
+	public static void Add(List<EventDelegate> list, EventDelegate ev)
+	{
+		if (list != null && ev != null && !list.Contains(ev))
+		{
+			list.Add(ev);
+		}
+	}
+
+	/// <summary>
+	/// Makes the callback the only delegate of the list.
+	/// </summary>
+	public static void Set(List<EventDelegate> list, Callback callback)
+	{
+		if (list != null)
+		{
+			list.Clear();
+			list.Add(new EventDelegate(callback));
+		}
+	}
+
+	/// <summary>
+	/// Takes the callback out of the list; true when it was there.
+	/// </summary>
+	public static bool Remove(List<EventDelegate> list, Callback callback)
+	{
+		if (list != null)
+		{
+			for (int i = 0; i < list.Count; i++)
+			{
+				if (list[i] != null && list[i].Holds(callback))
+				{
+					list.RemoveAt(i);
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+}
