@@ -119,11 +119,11 @@ public static class NGUITools
 	}
 
 	/// <summary>
-	/// The camera that draws the layer, or null.
+	/// The camera for the layer, or null: the interface camera for it, else a camera on an
+	/// object of that layer.
 	/// </summary>
 	public static Camera FindCameraForLayer(int layer)
 	{
-		int mask = 1 << layer;
 		UICamera uiCam = UICamera.FindCameraForLayer(layer);
 		if (uiCam != null && uiCam.cachedCamera != null)
 		{
@@ -131,7 +131,7 @@ public static class NGUITools
 		}
 		foreach (Camera cam in Object.FindObjectsOfType<Camera>())
 		{
-			if ((cam.cullingMask & mask) != 0)
+			if (cam.gameObject.layer == layer)
 			{
 				return cam;
 			}

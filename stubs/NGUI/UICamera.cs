@@ -124,7 +124,8 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The interface camera that draws the layer, or null.
+	/// The interface camera for the layer, or null: the one on an object of that layer, else
+	/// the first whose eventReceiverMask holds the layer.
 	/// </summary>
 	public static UICamera FindCameraForLayer(int layer)
 	{
@@ -132,8 +133,14 @@ public class UICamera : MonoBehaviour
 		mList.RemoveAll(c => c == null);
 		foreach (UICamera cam in mList)
 		{
-			Camera c = cam.cachedCamera;
-			if (c != null && (c.cullingMask & mask) != 0)
+			if (cam.gameObject.layer == layer)
+			{
+				return cam;
+			}
+		}
+		foreach (UICamera cam in mList)
+		{
+			if ((cam.eventReceiverMask.value & mask) != 0)
 			{
 				return cam;
 			}
