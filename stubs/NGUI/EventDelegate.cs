@@ -8,6 +8,7 @@ using UnityEngine;
 /// A callback held either as a delegate or as a target component and the name of one of its
 /// methods without parameters, found by reflection when it first runs.
 /// </summary>
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
@@ -17,18 +18,27 @@ public class EventDelegate
 	/// </summary>
 	public bool oneShot;
 
-	private MonoBehaviour mTarget;
-	private string mMethodName;
+	[SerializeField] private MonoBehaviour mTarget;
+	[SerializeField] private string mMethodName;
 	private Callback mCallback;
 
+	/// <summary>
+	/// A delegate for the callback; a method of a script also keeps its target and name, so that
+	/// copies of the script's object call the copy.
+	/// </summary>
 	public EventDelegate(Callback call)
 	{
 		mCallback = call;
+		MonoBehaviour target = call != null ? call.Target as MonoBehaviour : null;
+		if (target != null)
+		{
+			mTarget = target;
+			mMethodName = call.Method.Name;
+		}
 	}
 
-	public EventDelegate(Callback call, bool oneShot)
+	public EventDelegate(Callback call, bool oneShot) : this(call)
 	{
-		mCallback = call;
 		this.oneShot = oneShot;
 	}
 

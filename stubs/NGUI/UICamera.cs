@@ -178,12 +178,26 @@ public class UICamera : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The object a touch on go reaches: go when it is active and its collider (if it has one) is
+	/// enabled, else fallThrough. It becomes the hovered object and the last hit; the event's
+	/// camera is the interface camera of its layer.
+	/// </summary>
 	private static GameObject Target(GameObject go)
 	{
+		if (go != null)
+		{
+			Collider col = go.GetComponent<Collider>();
+			if (!go.activeInHierarchy || (col != null && !col.enabled))
+			{
+				go = null;
+			}
+		}
 		if (go == null)
 		{
 			go = fallThrough;
 		}
+		hoveredObject = go;
 		if (go != null)
 		{
 			UICamera cam = FindCameraForLayer(go.layer);
@@ -191,8 +205,15 @@ public class UICamera : MonoBehaviour
 			{
 				currentCamera = cam.cachedCamera;
 			}
+			RaycastHit hit = new RaycastHit();
+			hit.point = go.transform.position;
+			hit.collider = go.GetComponent<Collider>();
+			lastHit = hit;
+			if (currentCamera != null)
+			{
+				lastTouchPosition = currentCamera.WorldToScreenPoint(hit.point);
+			}
 		}
-		hoveredObject = go;
 		return go;
 	}
 
@@ -208,7 +229,8 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Delivers a tap on the object (null: on fallThrough) the way a touch does: OnPress(true),
+	/// Delivers a tap on the object the way a touch does (to fallThrough when the object is null,
+	/// inactive or has a disabled collider): OnPress(true),
 	/// OnSelect(true) when the selection moves to it, OnPress(false), OnClick, then onClick.
 	/// </summary>
 	public static void Tap(GameObject go)
@@ -229,7 +251,8 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Delivers a drag of the object by delta (screen units): OnPress(true), OnDrag(delta) and
+	/// Delivers a drag of the object by delta (screen units), reaching it as a tap does:
+	/// OnPress(true), OnDrag(delta) and
 	/// onDrag, OnPress(false).
 	/// </summary>
 	public static void Drag(GameObject go, Vector2 delta)

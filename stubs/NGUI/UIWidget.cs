@@ -33,10 +33,11 @@ public class UIWidget : MonoBehaviour
 	[SerializeField] protected int mHeight = 100;
 	[SerializeField] protected int mDepth = 0;
 
+	[SerializeField] private AspectRatioSource mKeepAspectRatio = AspectRatioSource.Free;
+
 	/// <summary>
-	/// With BasedOnWidth the height follows the width by aspectRatio, with BasedOnHeight the other way.
+	/// Width over height kept while keepAspectRatio is not Free.
 	/// </summary>
-	public AspectRatioSource keepAspectRatio = AspectRatioSource.Free;
 	public float aspectRatio = 1f;
 
 	/// <summary>
@@ -93,6 +94,9 @@ public class UIWidget : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The point of the rectangle that sits at the transform's position.
+	/// </summary>
 	public Pivot pivot
 	{
 		get { return mPivot; }
@@ -100,12 +104,28 @@ public class UIWidget : MonoBehaviour
 		{
 			if (mPivot != value)
 			{
-				// the corners stay where they were: the position moves with the pivot
-				Vector3 before = PivotPoint(mPivot);
 				mPivot = value;
-				Vector3 after = PivotPoint(mPivot);
-				transform.localPosition += Vector3.Scale(after - before, transform.localScale);
 				mChanged = true;
+			}
+		}
+	}
+
+	/// <summary>
+	/// With BasedOnWidth the height follows the width by aspectRatio, with BasedOnHeight the
+	/// other way; choosing one takes the widget's proportions at that moment as aspectRatio.
+	/// </summary>
+	public AspectRatioSource keepAspectRatio
+	{
+		get { return mKeepAspectRatio; }
+		set
+		{
+			if (mKeepAspectRatio != value)
+			{
+				mKeepAspectRatio = value;
+				if (value != AspectRatioSource.Free && mHeight > 0)
+				{
+					aspectRatio = (float)mWidth / mHeight;
+				}
 			}
 		}
 	}
@@ -166,15 +186,6 @@ public class UIWidget : MonoBehaviour
 				default: return new Vector2(0.5f, 0.5f);
 			}
 		}
-	}
-
-	private Vector3 PivotPoint(Pivot p)
-	{
-		Pivot keep = mPivot;
-		mPivot = p;
-		Vector2 po = pivotOffset;
-		mPivot = keep;
-		return new Vector3(po.x * mWidth, po.y * mHeight, 0f);
 	}
 
 	/// <summary>
