@@ -1,0 +1,212 @@
+#!/usr/bin/env python3
+"""Writes Resources/ProtoDB/ProtoDB.bytes, the game data GameProtoDatabase loads at start.
+
+The file is a ProtoDatabase in protobuf's wire format, laid out as protobuf-net lays out the
+game's [ProtoContract] classes and as PelneVexSerializer2 reads them back: field 1 of the
+database repeats one message per entry, {1: id, 2: the ProtoData message}; in the ProtoData
+message the field number of the entry's kind ([ProtoInclude]/[ProtoDerivedFromData] on the class)
+holds the entry's own message, whose fields are the class's [ProtoMember] numbers. A subtype's
+message comes first in its base's message (ProtoMarketItem 1001 > ProtoMerchant 206).
+Expressions are ProtoExpression messages, field 1 repeating the tokens (see ProtoExpression).
+
+    python3 tools/make_protodb.py            (from the project root)
+"""
+import os
+import struct
+
+# --- protobuf wire format -------------------------------------------------------------------
+
+def varint(n):
+    n &= (1 << 64) - 1          # negative int32 values go out as ten-byte two's complement
+    out = bytearray()
+    while True:
+        b = n & 0x7F
+        n >>= 7
+        if n:
+            out.append(b | 0x80)
+        else:
+            out.append(b)
+            return bytes(out)
+
+def key(field, wire):
+    return varint((field << 3) | wire)
+
+def msg(*fields):
+    """A message from (number, value) pairs; None values are left out, lists repeat the field."""
+    out = bytearray()
+    for number, value in fields:
+        for v in (value if isinstance(value, list) else [value]):
+            if v is None:
+                continue
+            if isinstance(v, bool):
+                out += key(number, 0) + varint(int(v))
+            elif isinstance(v, int):
+                out += key(number, 0) + varint(v)
+            elif isinstance(v, float):
+                out += key(number, 5) + struct.pack('<f', v)
+            elif isinstance(v, str):
+                data = v.encode('utf-8')
+                out += key(number, 2) + varint(len(data)) + data
+            elif isinstance(v, (bytes, bytearray)):
+                out += key(number, 2) + varint(len(v)) + bytes(v)
+            else:
+                raise TypeError(v)
+    return bytes(out)
+
+def expr(*tokens):
+    """ProtoExpression: 1 rpnStream."""
+    return msg((1, list(tokens)))
+
+def pair(k, v):
+    """KeyValuePair<string, int>: 1 key, 2 value."""
+    return msg((1, k), (2, v))
+
+# --- entry kinds: the number each kind has under ProtoData, and its fields ---------------------
+
+def setting(value=None, expression=None):
+    """ProtoSetting (113): 2 stringValue, 3 expressionValue."""
+    return msg((113, msg((2, value), (3, expression))))
+
+def item(icon, sell_price=0, show_in_barn=False, show_in_silo=False, level_unlock=None):
+    """ProtoInventoryItem (110): 15 icon, 9 levelUnlock, 16 showInBarn, 17 showInSilo, 24 sellPrice."""
+    return msg((110, msg((15, icon), (9, level_unlock), (16, show_in_barn or None), (17, show_in_silo or None), (24, sell_price or None))))
+
+def level(number, xp, crate_size=None):
+    """ProtoLevel (111): 2 level, 3 xpRequirement, 7 crateSize."""
+    return msg((111, msg((2, number), (3, xp), (7, crate_size))))
+
+def crop(level_unlock, prefab, icon, loot_table, loot_item, wait_time, cost_type, cost_amount):
+    """ProtoCrop (133): 2 levelUnlock, 3 prefab, 4 icon, 5 lootTableId, 6 lootItem, 8 waitTime,
+    9 costType, 10 costAmount."""
+    return msg((133, msg((2, level_unlock), (3, prefab), (4, icon), (5, loot_table), (6, loot_item),
+                         (8, wait_time), (9, cost_type), (10, cost_amount))))
+
+def building(prefab, level_unlock, construction_seconds, open_expression=None):
+    """ProtoBuilding (218): 2 prefab, 8 levelUnlock, 3 constructionTimeSeconds, 9 openExpression."""
+    return msg((218, msg((2, prefab), (8, level_unlock), (3, construction_seconds), (9, open_expression))))
+
+def market(subtype, market_icon, costs, level_unlock, show_in_market=True, priority=None, sell_price=None):
+    """ProtoMarketItem (1001): the subtype's message first, then 102 marketIcon, 103 purchaseCosts,
+    104 levelUnlock, 105 showInMarket, 108 marketPriority, 114 sellPrice."""
+    return msg((1001, subtype + msg((102, market_icon), (103, [pair(k, v) for k, v in costs]),
+                                    (104, level_unlock), (105, show_in_market), (108, priority), (114, sell_price))))
+
+def decoration(icon, prefab):
+    """ProtoDecoration (202 under ProtoMarketItem): 2 icon, 3 prefab."""
+    return msg((202, msg((2, icon), (3, prefab))))
+
+def merchant(prefab, icon, min_offers, max_offers, offer_wait, active_seconds, wait_seconds, sources):
+    """ProtoMerchant (206 under ProtoMarketItem): 17 prefab, 19 icon, 34 maxOffers, 35 minOffers,
+    36 offerWaitSeconds, 38 activeSeconds, 39 waitSeconds, 46 sources (ProtoMerchantSource:
+    1 merchantId, 2 itemId, 3 chance, 4 maxSlots)."""
+    return msg((206, msg((17, prefab), (19, icon), (34, max_offers), (35, min_offers), (36, offer_wait),
+                         (38, active_seconds), (39, wait_seconds),
+                         (46, [msg((1, m), (2, i), (3, c), (4, s)) for m, i, c, s in sources]))))
+
+def fixed_drop(item_id, amount):
+    """ProtoFixedLootInfo: 1 item, 2 amount."""
+    return msg((1, item_id), (2, amount))
+
+def random_drop(item_id, amount, drop_rate):
+    """ProtoRandomLootInfo: its message nests in ProtoBaseRandomLootInfo's (411), which nests in
+    ProtoFixedLootInfo's (401); 11 dropRate is the middle level's, 1 item and 2 amount the top's."""
+    return msg((401, msg((411, b''), (11, drop_rate))), (1, item_id), (2, amount))
+
+def loot_table(fixed, random):
+    """ProtoLootTable (201): 2 fixedDrops, 3 randomDrops."""
+    return msg((201, msg((2, fixed), (3, random))))
+
+# QuestTaskType.ResourceChanged (src/QuestTypes.cs, counted from 0)
+RESOURCE_CHANGED = 10
+
+def quest(quest_line, tasks, auto_start=True, requirements=None):
+    """ProtoQuest (115): 2 visible, 3 requirements, 5 questLine, 12 tasks (ProtoQuestTask: 1 id,
+    2 quest, 3 type, 5 param, 6 amount), 26 autoStart."""
+    return msg((115, msg((2, True), (3, requirements), (5, quest_line),
+                         (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a)) for t, q, kind, p, a in tasks]),
+                         (26, auto_start))))
+
+# OrderItemSourceType.crop (src/Orderboard.cs, counted from 0)
+SOURCE_CROP = 4
+
+def orderboard(item_sources, reward_multiplier, slots_expression):
+    """ProtoOrderboard (253): 2 defaultItemSources (ProtoOrderItemSource: 1 itemId, 2 type),
+    4 rewardMultiplier, 24 numOrderSlotsExpression."""
+    return msg((253, msg((2, [msg((1, i), (2, t)) for i, t in item_sources]), (4, reward_multiplier),
+                         (24, slots_expression))))
+
+def event_v2(start, end, level_unlock):
+    """ProtoEventV2 (237): 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock."""
+    return msg((237, msg((2, 0), (3, start), (4, end), (6, level_unlock))))
+
+# --- the entries -------------------------------------------------------------------------------
+
+ENTRIES = [
+    # Settings the start reads (GameProtoDatabase, SVPlayer, HeroManager, the currency checks).
+    ('SoftCostCurrency', setting('coins')),
+    ('HardCostCurrency', setting('cash')),
+    ('ConsumablesCurrency', setting('consumables')),
+    ('SpecialCostCurrency', setting('keys')),
+    ('SpecialCostCurrencyNames', setting('keys;tickets')),
+    ('SpecialCurrencyDeckOfCardsKey', setting('keys')),
+    ('LoggedCurrencies', setting('coins;cash')),
+    ('FarmPlot', setting('plot')),
+    ('MaxLevelLootTable', setting('maxlevel_loot')),
+    ('MaxHeroesToRender', setting('4')),
+    ('FBConnectPromptLevel', setting('5')),
+    ('testInt', setting('127')),
+    ('testFloat', setting('0.56')),
+    ('testString', setting('Once upon a time')),
+    ('ShowAltPlayerCard', setting(expression=expr('1', '2', '>'))),
+
+    # Items: the currencies, xp and farm goods.
+    ('coins', item('icon_coins')),
+    ('cash', item('icon_cash')),
+    ('keys', item('icon_keys')),
+    ('xp', item('icon_xp')),
+    ('wheat', item('icon_wheat', sell_price=3, show_in_silo=True)),
+    ('corn', item('icon_corn', sell_price=5, show_in_silo=True, level_unlock=2)),
+    ('eggs', item('icon_eggs', sell_price=8, show_in_barn=True, level_unlock=3)),
+
+    # Levels.
+    ('level_1', level(1, 0, 2)),
+    ('level_2', level(2, 100, 2)),
+    ('level_3', level(3, 250, 3)),
+    ('level_4', level(4, 500, 3)),
+    ('level_5', level(5, 1000, 4)),
+
+    # Crops and what harvesting them drops.
+    ('crop_wheat', crop(1, 'Crops/crop_wheat', 'icon_wheat', 'crop_wheat_harvest', 'wheat', 120, 'coins', 5)),
+    ('crop_corn', crop(2, 'Crops/crop_corn', 'icon_corn', 'crop_corn_harvest', 'corn', 300, 'coins', 10)),
+    ('crop_wheat_harvest', loot_table([fixed_drop('wheat', 2)], [random_drop('xp', 1, 0.5)])),
+    ('crop_corn_harvest', loot_table([fixed_drop('corn', 2)], [random_drop('xp', 2, 0.5)])),
+    ('maxlevel_loot', loot_table([fixed_drop('cash', 1)], [])),
+
+    # Buildings and market items.
+    ('building_barn', building('Buildings/building_barn', 1, 0)),
+    ('building_silo', building('Buildings/building_silo', 1, 0)),
+    ('deco_fence', market(decoration('icon_fence', 'Decorations/deco_fence'), 'icon_fence', [('coins', 10)], 1, priority=1, sell_price=2)),
+    ('merchant_pike', market(merchant('Merchants/merchant_pike', 'icon_pike', 1, 3, 600, 3600, 7200,
+                                      [('merchant_pike', 'wheat', 60, 1), ('merchant_pike', 'corn', 40, 1)]),
+                             'icon_pike', [('coins', 100)], 3)),
+
+    # A quest, the orderboard and an event.
+    ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)])),
+    ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'))),
+    ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
+]
+
+def database(entries):
+    """ProtoDatabase: 1 datas, one {1: id, 2: entry} message per entry."""
+    return msg((1, [msg((1, entry_id), (2, entry)) for entry_id, entry in entries]))
+
+def main():
+    root = os.path.dirname(os.path.dirname(os.path.abspath(__file__)))
+    path = os.path.join(root, 'Resources', 'ProtoDB', 'ProtoDB.bytes')
+    os.makedirs(os.path.dirname(path), exist_ok=True)
+    with open(path, 'wb') as f:
+        f.write(database(ENTRIES))
+    print('%s: %d entries' % (os.path.relpath(path, root), len(ENTRIES)))
+
+if __name__ == '__main__':
+    main()
