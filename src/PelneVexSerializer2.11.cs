@@ -631,7 +631,7 @@ public partial class PelneVexSerializer2 : TypeModel
 			}
 			else if (members.TryGetValue(num, out member))
 			{
-				if (retval == null) retval = Activator.CreateInstance(level, true);
+				if (retval == null) retval = CreateContractInstance(level);
 				Type memberType = member is FieldInfo ? ((FieldInfo)member).FieldType : ((PropertyInfo)member).PropertyType;
 				object value = ReadMemberValue(reader, memberType);
 				if (member is FieldInfo)
@@ -648,8 +648,30 @@ public partial class PelneVexSerializer2 : TypeModel
 				reader.SkipField();
 			}
 		}
-		if (retval == null) retval = Activator.CreateInstance(level, true);
+		if (retval == null) retval = CreateContractInstance(level);
 		return retval;
+	}
+
+	/// <summary>
+	/// A new object of the class: by its parameterless constructor, else by a constructor whose
+	/// parameters all have defaults (given those defaults).
+	/// </summary>
+	private static object CreateContractInstance(Type type)
+	{
+		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		if (type.IsValueType || type.GetConstructor(flags, null, Type.EmptyTypes, null) != null)
+		{
+			return Activator.CreateInstance(type, true);
+		}
+		foreach (ConstructorInfo constructor in type.GetConstructors(flags))
+		{
+			ParameterInfo[] parameters = constructor.GetParameters();
+			if (Array.TrueForAll(parameters, parameter => parameter.IsOptional))
+			{
+				return constructor.Invoke(Array.ConvertAll(parameters, parameter => parameter.DefaultValue));
+			}
+		}
+		throw new MissingMethodException(type.FullName, ".ctor");
 	}
 
 	/// <summary>
