@@ -1,4 +1,6 @@
+using Legacy.Wellezo.Dravalin.ZLocalization;
 using ProtoBuf;
+using UnityEngine;
 
 /// <summary>
 /// A boost sold in the market: how long it lasts, what it costs, and the modifiers it applies
@@ -73,6 +75,36 @@ public class ProtoBoost : ProtoMarketItem
 
 	[ProtoMember(22, IsRequired = false)]
 	public int applyOrder { get; set; }
+
+	/// <summary>
+	/// What the boost costs in its currency: the price less the buy discount (a fraction of it).
+	/// </summary>
+	public int GetPrice()
+	{
+		return Mathf.RoundToInt(price * (1f - buyDiscount));
+	}
+
+	/// <summary>
+	/// The kind of boost (quests match it against their task's subtype).
+	/// </summary>
+	public string GetTypeId()
+	{
+		return typeID;
+	}
+
+	/// <summary>
+	/// How long the boost lasts, as text in the time format given (for example "dhms%"); with a
+	/// key, the "Dialogs" text under it with the duration as its "time" token.
+	/// </summary>
+	public string GetLocalizedTempDurationText(string key, string format)
+	{
+		string time = SVTime.SecondsAsFormattedString(duration, 2, format);
+		if (string.IsNullOrEmpty(key))
+		{
+			return time;
+		}
+		return ZLoc.T2("Dialogs", key, "time", time);
+	}
 
 	/// <summary>
 	/// True when a modifier of the type applies to the given parameters (as DoesApply answers

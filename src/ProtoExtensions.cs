@@ -12,12 +12,12 @@ public static class ProtoExtensions
 		return ZLoc.T("Item", data.id + "_name", null);
 	}
 
-	public static string GetItemDescription(this ProtoData data, Dictionary<string, object> tokens = null)
+	public static string GetItemDescription(this ProtoData data, IDictionary<string, object> tokens = null)
 	{
 		return ZLoc.T("Item", data.id + "_description", tokens);
 	}
 
-	public static string GetHintText(this ProtoData data, Dictionary<string, object> tokens = null)
+	public static string GetHintText(this ProtoData data, IDictionary<string, object> tokens = null)
 	{
 		return ZLoc.T("Item", data.id + "_hint", tokens);
 	}
@@ -25,7 +25,7 @@ public static class ProtoExtensions
 	/// <summary>
 	/// The text under a key of the caller's choosing (for example "&lt;id&gt;_description_goc").
 	/// </summary>
-	public static string GetHintTextForCustomKey(this ProtoData data, string key, Dictionary<string, object> tokens = null)
+	public static string GetHintTextForCustomKey(this ProtoData data, string key, IDictionary<string, object> tokens = null)
 	{
 		return ZLoc.T("Item", key, tokens);
 	}

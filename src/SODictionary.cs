@@ -40,6 +40,16 @@ public class SODictionary<T> : Dictionary<string, object>
 	}
 
 	/// <summary>
+	/// The value under the key, or the type's default when there is none.
+	/// </summary>
+	public T GetOrDefault(string key)
+	{
+		T value;
+		TryGetValue(key, out value);
+		return value;
+	}
+
+	/// <summary>
 	/// A copy of a typed dictionary (as the database's lookups by type give it); null stays null.
 	/// </summary>
 	public static implicit operator SODictionary<T>(Dictionary<string, T> source)
