@@ -103,6 +103,25 @@ def merchant(prefab, icon, min_offers, max_offers, offer_wait, active_seconds, w
                          (38, active_seconds), (39, wait_seconds),
                          (46, [msg((1, m), (2, i), (3, c), (4, s)) for m, i, c, s in sources]))))
 
+def mill(prefab, icon, recipes):
+    """ProtoMill (204 under ProtoMarketItem): 2 recipeList (ProtoMillRecipe: 1 costs, 2 waitTime,
+    3 lootTableId, 4 lootItem, 5 levelUnlock), 17 prefab, 19 icon."""
+    return msg((204, msg((2, [msg((1, [pair(k, v) for k, v in costs]), (2, wait), (3, table), (4, loot), (5, unlock))
+                              for costs, wait, table, loot, unlock in recipes]),
+                         (17, prefab), (19, icon))))
+
+def workshop(prefab, name, icon, starting_level, free_slots):
+    """ProtoWorkshop (210 under ProtoMarketItem): 17 prefab, 18 name, 19 icon, 46 startingLevel,
+    48 freeSlots."""
+    return msg((210, msg((17, prefab), (18, name), (19, icon), (46, starting_level), (48, free_slots))))
+
+# FarmStorageType (src/FarmStorageType.cs, counted from 0)
+BARN, SILO = 0, 1
+
+def storage_level(number, total_items, costs, storage_type):
+    """ProtoStorageLevel (211): 2 level, 3 totalItems, 4 upgrade costs, 5 type."""
+    return msg((211, msg((2, number), (3, total_items), (4, [pair(k, v) for k, v in costs]), (5, storage_type))))
+
 def fixed_drop(item_id, amount):
     """ProtoFixedLootInfo: 1 item, 2 amount."""
     return msg((1, item_id), (2, amount))
@@ -189,6 +208,17 @@ ENTRIES = [
     ('merchant_pike', market(merchant('Merchants/merchant_pike', 'icon_pike', 1, 3, 600, 3600, 7200,
                                       [('merchant_pike', 'wheat', 60, 1), ('merchant_pike', 'corn', 40, 1)]),
                              'icon_pike', [('coins', 100)], 3)),
+
+    ('mill_flour', market(mill('Mills/mill_flour', 'icon_mill_flour',
+                               [([('wheat', 3)], 300, 'mill_flour_output', 'flour', 2)]),
+                          'icon_mill_flour', [('coins', 50)], 2)),
+    ('flour', item('icon_flour', sell_price=12, show_in_barn=True, level_unlock=2)),
+    ('mill_flour_output', loot_table([fixed_drop('flour', 1)], [])),
+    ('workshop_kitchen', market(workshop('Workshops/workshop_kitchen', 'kitchen', 'icon_kitchen', 1, 2),
+                                'icon_kitchen', [('coins', 200)], 4)),
+    ('storage_barn_1', storage_level(1, 50, [], BARN)),
+    ('storage_barn_2', storage_level(2, 75, [('coins', 100)], BARN)),
+    ('storage_silo_1', storage_level(1, 50, [], SILO)),
 
     # A quest, the orderboard and an event.
     ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)])),

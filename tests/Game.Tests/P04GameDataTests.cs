@@ -40,6 +40,9 @@ public class P04GameDataTests
 		Assert.Equal(2, pike.sources.Length);
 		Assert.Equal("coins", pike.purchaseCosts[0].Key);
 
+		ProtoMill mill = PelneVexDatabase.GetDataByTypeAndId<ProtoMill>("mill_flour");
+		Assert.Equal("wheat", mill.recipeList[0].costs[0].Key);
+
 		Assert.Equal(5, PelneVexDatabase.GetDataByType<ProtoLevel>().Count);
 		Assert.Equal(3, PelneVexDatabase.GetProtoLevelForXp(300).level);
 		Assert.Equal("quest_first_harvest", PelneVexDatabase.GetDataByTypeAndId<ProtoQuest>("quest_first_harvest").tasks[0].quest);
