@@ -11,9 +11,10 @@ namespace UnityEngine.SocialPlatforms
 			get { return false; }
 		}
 
+		/// <summary>Empty: no player is signed in.</summary>
 		public string id
 		{
-			get { return "0"; }
+			get { return string.Empty; }
 		}
 
 		public void Authenticate(Action<bool> callback)
