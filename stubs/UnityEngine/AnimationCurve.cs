@@ -17,7 +17,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>The keys, in time order.</summary>
-		public Keyframe[] keys
+		internal Keyframe[] keys
 		{
 			get { return (Keyframe[])m_keys.Clone(); }
 			set
@@ -25,11 +25,6 @@ namespace UnityEngine
 				m_keys = value != null ? (Keyframe[])value.Clone() : new Keyframe[0];
 				Array.Sort(m_keys, (a, b) => a.time.CompareTo(b.time));
 			}
-		}
-
-		public int length
-		{
-			get { return m_keys.Length; }
 		}
 
 		public float Evaluate(float time)

@@ -4,24 +4,17 @@ namespace UnityEngine
 {
 	public struct Keyframe
 	{
-		public Keyframe(float time, float value) : this(time, value, 0f, 0f)
-		{
-		}
+		internal float time;
+		internal float value;
+		internal float inTangent;
+		internal float outTangent;
 
-		internal Keyframe(float time, float value, float inTangent, float outTangent)
+		public Keyframe(float time, float value)
 		{
 			this.time = time;
 			this.value = value;
-			this.inTangent = inTangent;
-			this.outTangent = outTangent;
+			inTangent = 0f;
+			outTangent = 0f;
 		}
-
-		internal float time { get; set; }
-
-		internal float value { get; set; }
-
-		internal float inTangent { get; set; }
-
-		internal float outTangent { get; set; }
 	}
 }
