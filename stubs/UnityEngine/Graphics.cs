@@ -4,10 +4,6 @@ namespace UnityEngine
 {
 	public static class Graphics
 	{
-		public static void Blit(Texture source, RenderTexture dest)
-		{
-		}
-
 		public static void Blit(Texture source, RenderTexture dest, Material mat)
 		{
 		}
