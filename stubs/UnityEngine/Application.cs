@@ -18,6 +18,16 @@ namespace UnityEngine
 			get { return false; }
 		}
 
+		/// <summary>The game's version: the version of its assembly.</summary>
+		public static string version
+		{
+			get
+			{
+				Version v = typeof(Application).Assembly.GetName().Version;
+				return v == null ? "0.0" : v.ToString(3);
+			}
+		}
+
 		public static RuntimePlatform platform
 		{
 			get { return RuntimePlatform.LinuxPlayer; }

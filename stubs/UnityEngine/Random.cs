@@ -39,6 +39,30 @@ namespace UnityEngine
 			return max > min ? s_random.Next(min, max) : min;
 		}
 
+		/// <summary>A point inside the circle of radius 1, evenly spread.</summary>
+		public static Vector2 insideUnitCircle
+		{
+			get
+			{
+				float angle = Range(0f, 2f * Mathf.PI);
+				float r = Mathf.Sqrt(value);
+				return new Vector2(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r);
+			}
+		}
+
+		/// <summary>A point inside the sphere of radius 1, evenly spread.</summary>
+		public static Vector3 insideUnitSphere
+		{
+			get
+			{
+				float z = Range(-1f, 1f);
+				float angle = Range(0f, 2f * Mathf.PI);
+				float r = Mathf.Sqrt(1f - z * z);
+				Vector3 onSphere = new Vector3(r * Mathf.Cos(angle), r * Mathf.Sin(angle), z);
+				return onSphere * Mathf.Pow(value, 1f / 3f);
+			}
+		}
+
 		public static Quaternion rotation
 		{
 			get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); }
