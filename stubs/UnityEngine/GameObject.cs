@@ -16,7 +16,6 @@ namespace UnityEngine
 		internal bool m_template;
 		/// <summary>Under construction (Instantiate): the life cycle waits until the copy is complete.</summary>
 		internal bool m_building;
-		internal string m_scene;
 		string m_tag = "Untagged";
 
 		public GameObject() : this("New Game Object")
@@ -46,7 +45,6 @@ namespace UnityEngine
 			if (!template)
 			{
 				m_activeSeen = !building;
-				m_scene = SceneManagement.SceneManager.s_loadingScene;
 				EngineLoop.Register(this);
 			}
 		}
@@ -69,11 +67,6 @@ namespace UnityEngine
 		{
 			get { return m_tag; }
 			set { m_tag = value; }
-		}
-
-		public SceneManagement.Scene scene
-		{
-			get { return new SceneManagement.Scene(m_scene); }
 		}
 
 		public bool activeSelf

@@ -31,7 +31,7 @@ namespace UnityEngine
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
-		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
+		internal static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
@@ -155,7 +155,7 @@ namespace UnityEngine
 			return length - Abs(t - length);
 		}
 
-		public static float DeltaAngle(float current, float target)
+		internal static float DeltaAngle(float current, float target)
 		{
 			float d = Repeat(target - current, 360f);
 			if (d > 180f)

@@ -10,13 +10,13 @@ namespace UnityEngine
 		public float m02, m12, m22, m32;
 		public float m03, m13, m23, m33;
 
-		public float this[int row, int column]
+		float this[int row, int column]
 		{
 			get { return this[row + column * 4]; }
 			set { this[row + column * 4] = value; }
 		}
 
-		public float this[int index]
+		float this[int index]
 		{
 			get
 			{
@@ -81,17 +81,17 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector4 GetColumn(int i)
+		Vector4 GetColumn(int i)
 		{
 			return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]);
 		}
 
-		public Vector4 GetRow(int i)
+		Vector4 GetRow(int i)
 		{
 			return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]);
 		}
 
-		public void SetColumn(int i, Vector4 v)
+		void SetColumn(int i, Vector4 v)
 		{
 			this[0, i] = v.x;
 			this[1, i] = v.y;

@@ -70,11 +70,6 @@ namespace UnityEngine
 			EngineLoop.AddInvoke(this, methodName, time, -1f);
 		}
 
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			EngineLoop.AddInvoke(this, methodName, time, repeatRate);
-		}
-
 		public void CancelInvoke()
 		{
 			EngineLoop.CancelInvoke(this, null);

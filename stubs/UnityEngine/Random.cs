@@ -62,10 +62,5 @@ namespace UnityEngine
 				return onSphere * Mathf.Pow(value, 1f / 3f);
 			}
 		}
-
-		public static Quaternion rotation
-		{
-			get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); }
-		}
 	}
 }

@@ -281,7 +281,7 @@ namespace UnityEngine
 			return InverseTransformPoint(new Vector3(x, y, z));
 		}
 
-		public Vector3 TransformDirection(Vector3 direction)
+		internal Vector3 TransformDirection(Vector3 direction)
 		{
 			return rotation * direction;
 		}

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public struct Vector3 : IEquatable<Vector3>
 	{
-		public const float kEpsilon = 1E-05f;
+		const float kEpsilon = 1E-05f;
 
 		public float x;
 		public float y;
@@ -25,6 +25,7 @@ namespace UnityEngine
 			this.y = y;
 			z = 0f;
 		}
+
 
 		public float this[int index]
 		{

@@ -10,11 +10,7 @@ namespace UnityEngine.SceneManagement
 		static readonly List<string> s_order = new List<string>();
 		static readonly Dictionary<string, Action> s_builders = new Dictionary<string, Action>();
 		static readonly List<KeyValuePair<string, LoadSceneMode>> s_pending = new List<KeyValuePair<string, LoadSceneMode>>();
-		internal static readonly List<string> s_loaded = new List<string>();
-		static string s_active;
-
-		/// <summary>The scene whose objects are being created now (new game objects belong to it).</summary>
-		internal static string s_loadingScene;
+		static readonly List<string> s_loaded = new List<string>();
 
 		static SceneManager()
 		{
@@ -22,8 +18,6 @@ namespace UnityEngine.SceneManagement
 			{
 				s_pending.Clear();
 				s_loaded.Clear();
-				s_active = null;
-				s_loadingScene = null;
 			});
 		}
 
@@ -46,11 +40,6 @@ namespace UnityEngine.SceneManagement
 		internal static int IndexOf(string name)
 		{
 			return s_order.IndexOf(name);
-		}
-
-		public static Scene GetActiveScene()
-		{
-			return new Scene(s_active);
 		}
 
 		public static void LoadScene(string sceneName)
@@ -146,13 +135,7 @@ namespace UnityEngine.SceneManagement
 				s_loaded.Clear();
 			}
 			s_loaded.Add(name);
-			if (mode == LoadSceneMode.Single || s_active == null)
-			{
-				s_active = name;
-			}
 			EngineLoop.s_levelLoadTime = EngineLoop.s_time;
-			string previous = s_loadingScene;
-			s_loadingScene = name;
 			try
 			{
 				s_builders[name]();
@@ -160,10 +143,6 @@ namespace UnityEngine.SceneManagement
 			catch (Exception e)
 			{
 				EngineLoop.Report(e, null);
-			}
-			finally
-			{
-				s_loadingScene = previous;
 			}
 		}
 	}
