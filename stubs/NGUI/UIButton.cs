@@ -16,14 +16,14 @@ public class UIButton : UIButtonColor
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
 	/// <summary>
-	/// Enabled, on an active object, and with its collider (if any) enabled. Setting it turns the
-	/// collider on or off and shows the normal or disabled state.
+	/// Enabled, with its collider (if any) enabled. Setting it turns the collider (or, without
+	/// one, the button) on or off and shows the normal or disabled state.
 	/// </summary>
 	public override bool isEnabled
 	{
 		get
 		{
-			if (!enabled || !gameObject.activeInHierarchy)
+			if (!enabled)
 			{
 				return false;
 			}
@@ -32,19 +32,16 @@ public class UIButton : UIButtonColor
 		}
 		set
 		{
-			if (isEnabled != value)
+			Collider col = GetComponent<Collider>();
+			if (col != null)
 			{
-				Collider col = GetComponent<Collider>();
-				if (col != null)
-				{
-					col.enabled = value;
-				}
-				else
-				{
-					enabled = value;
-				}
-				SetState(value ? State.Normal : State.Disabled, false);
+				col.enabled = value;
 			}
+			else
+			{
+				enabled = value;
+			}
+			SetState(value ? State.Normal : State.Disabled, false);
 		}
 	}
 
