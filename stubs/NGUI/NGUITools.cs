@@ -75,7 +75,7 @@ public static class NGUITools
 	/// <summary>
 	/// One more than the highest depth of the widgets under go's panel (under go without one).
 	/// </summary>
-	public static int CalculateNextDepth(GameObject go)
+	internal static int CalculateNextDepth(GameObject go)
 	{
 		UIPanel panel = UIPanel.Find(go.transform);
 		Transform root = panel != null ? panel.transform : go.transform;

@@ -77,7 +77,7 @@ public class UIAtlas : MonoBehaviour
 	/// An atlas that holds the sprite: first the one of the preferred name, then any other
 	/// atlas that exists.
 	/// </summary>
-	public static UIAtlas FindHolding(string spriteName, string preferredAtlasName)
+	internal static UIAtlas FindHolding(string spriteName, string preferredAtlasName)
 	{
 		mLoaded.RemoveAll(a => a == null);
 		if (!string.IsNullOrEmpty(preferredAtlasName))

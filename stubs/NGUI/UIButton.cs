@@ -11,7 +11,7 @@ public class UIButton : UIButtonColor
 	/// <summary>
 	/// The button whose onClick list is running.
 	/// </summary>
-	public static UIButton current;
+	private static UIButton current;
 
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 

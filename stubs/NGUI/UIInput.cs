@@ -17,11 +17,6 @@ public class UIInput : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The input whose onChange list is running.
-	/// </summary>
-	public static UIInput current;
-
-	/// <summary>
 	/// The input that has the selection.
 	/// </summary>
 	public static UIInput selection;
@@ -49,16 +44,7 @@ public class UIInput : MonoBehaviour
 			{
 				mValue = v;
 				UpdateLabel();
-				UIInput previous = current;
-				current = this;
-				try
-				{
-					EventDelegate.Execute(onChange);
-				}
-				finally
-				{
-					current = previous;
-				}
+				EventDelegate.Execute(onChange);
 			}
 		}
 	}

@@ -105,7 +105,7 @@ public class UIPanel : MonoBehaviour
 	/// <summary>
 	/// The widgets this panel owns: those below it with no nearer panel.
 	/// </summary>
-	public List<UIWidget> widgets
+	internal List<UIWidget> widgets
 	{
 		get
 		{

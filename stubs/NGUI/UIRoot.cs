@@ -20,7 +20,7 @@ public class UIRoot : MonoBehaviour
 	/// <summary>
 	/// Virtual units per screen pixel.
 	/// </summary>
-	public float pixelSizeAdjustment
+	internal float pixelSizeAdjustment
 	{
 		get
 		{

@@ -41,7 +41,7 @@ public class UIScrollView : MonoBehaviour
 	/// <summary>
 	/// The content's bounds in the view's own space.
 	/// </summary>
-	public Bounds bounds
+	internal Bounds bounds
 	{
 		get { return NGUIMath.CalculateRelativeWidgetBounds(transform, transform); }
 	}
@@ -113,7 +113,7 @@ public class UIScrollView : MonoBehaviour
 	/// <summary>
 	/// Drags the content by delta along the axes the view moves on.
 	/// </summary>
-	public void Drag(Vector2 delta)
+	internal void Drag(Vector2 delta)
 	{
 		if (!enabled)
 		{
@@ -134,7 +134,7 @@ public class UIScrollView : MonoBehaviour
 	/// <summary>
 	/// The end of a press on the view ends a drag.
 	/// </summary>
-	public void Press(bool pressed)
+	internal void Press(bool pressed)
 	{
 		if (!pressed && enabled && onDragFinished != null)
 		{

@@ -57,7 +57,7 @@ public class UISprite : UIWidget
 	/// <summary>
 	/// The sprite's data in the atlas, or null.
 	/// </summary>
-	public UISpriteData GetAtlasSprite()
+	internal UISpriteData GetAtlasSprite()
 	{
 		return mAtlas != null ? mAtlas.GetSprite(mSpriteName) : null;
 	}

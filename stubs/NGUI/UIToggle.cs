@@ -9,11 +9,6 @@ using UnityEngine;
 /// </summary>
 public class UIToggle : MonoBehaviour
 {
-	/// <summary>
-	/// The toggle whose onChange list is running.
-	/// </summary>
-	public static UIToggle current;
-
 	private static readonly List<UIToggle> mList = new List<UIToggle>();
 
 	public int group = 0;
@@ -106,15 +101,6 @@ public class UIToggle : MonoBehaviour
 		{
 			activeSprite.alpha = state ? 1f : 0f;
 		}
-		UIToggle previous = current;
-		current = this;
-		try
-		{
-			EventDelegate.Execute(onChange);
-		}
-		finally
-		{
-			current = previous;
-		}
+		EventDelegate.Execute(onChange);
 	}
 }

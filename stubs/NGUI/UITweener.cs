@@ -25,11 +25,6 @@ public abstract class UITweener : MonoBehaviour
 		PingPong,
 	}
 
-	/// <summary>
-	/// The tween whose onFinished list is running.
-	/// </summary>
-	public static UITweener current;
-
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
 	public float delay = 0f;
@@ -110,16 +105,7 @@ public abstract class UITweener : MonoBehaviour
 			mFactor = Mathf.Clamp01(mFactor);
 			Sample(mFactor, true);
 			enabled = false;
-			UITweener previous = current;
-			current = this;
-			try
-			{
-				EventDelegate.Execute(onFinished);
-			}
-			finally
-			{
-				current = previous;
-			}
+			EventDelegate.Execute(onFinished);
 		}
 		else
 		{

@@ -169,7 +169,7 @@ public class UIWidget : MonoBehaviour
 	/// <summary>
 	/// Where the pivot sits inside the rectangle: (0,0) bottom left to (1,1) top right.
 	/// </summary>
-	public Vector2 pivotOffset
+	internal Vector2 pivotOffset
 	{
 		get
 		{
@@ -213,7 +213,7 @@ public class UIWidget : MonoBehaviour
 	/// <summary>
 	/// The corners in world space, in the order of localCorners.
 	/// </summary>
-	public Vector3[] worldCorners
+	internal Vector3[] worldCorners
 	{
 		get
 		{
@@ -235,7 +235,7 @@ public class UIWidget : MonoBehaviour
 	/// <summary>
 	/// The panel the widget belongs to: the nearest one up the tree.
 	/// </summary>
-	public UIPanel panel
+	internal UIPanel panel
 	{
 		get
 		{
@@ -250,7 +250,7 @@ public class UIWidget : MonoBehaviour
 	/// <summary>
 	/// True once something changed since the last draw-call refresh.
 	/// </summary>
-	public bool hasChanged
+	internal bool hasChanged
 	{
 		get { return mChanged; }
 		set { mChanged = value; }
@@ -300,7 +300,7 @@ public class UIWidget : MonoBehaviour
 	/// <summary>
 	/// Gives a box collider on the widget's object the widget's rectangle.
 	/// </summary>
-	public void ResizeCollider()
+	internal void ResizeCollider()
 	{
 		BoxCollider box = GetComponent<BoxCollider>();
 		if (box != null)
