@@ -17,8 +17,8 @@ namespace UnityEngine
 		/// <summary>Every exception a script threw inside the loop (also logged, as the engine does).</summary>
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 
-		/// <summary>Set by Application.Quit.</summary>
-		public static bool QuitRequested { get; internal set; }
+		/// <summary>Set by Quit: Run stops.</summary>
+		public static bool QuitRequested { get; private set; }
 
 		/// <summary>Application.persistentDataPath (PlayerPrefs live there); when null the GAME_DATA_PATH
 		/// environment variable names it, else a folder under the temp folder.</summary>
@@ -122,6 +122,39 @@ namespace UnityEngine
 			while (s_time < end && !QuitRequested)
 			{
 				Step();
+			}
+		}
+
+		/// <summary>The application goes to the background (true) or comes back (false): every live script
+		/// gets OnApplicationPause(paused), then OnApplicationFocus(!paused).</summary>
+		public static void Pause(bool paused)
+		{
+			Broadcast("OnApplicationPause", paused);
+			Broadcast("OnApplicationFocus", !paused);
+		}
+
+		/// <summary>The application ends: every live script gets OnApplicationQuit, and Run stops.</summary>
+		public static void Quit()
+		{
+			Broadcast("OnApplicationQuit", null);
+			QuitRequested = true;
+		}
+
+		static void Broadcast(string message, object value)
+		{
+			foreach (GameObject go in s_objects.ToArray())
+			{
+				if (go.m_destroyed || !go.m_activeSeen)
+				{
+					continue;
+				}
+				foreach (Component c in go.m_components.ToArray())
+				{
+					if (c is MonoBehaviour mb && !mb.m_destroyed)
+					{
+						Messages.Call(mb, message, value, value != null);
+					}
+				}
 			}
 		}
 

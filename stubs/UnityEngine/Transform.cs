@@ -94,6 +94,10 @@ namespace UnityEngine
 			}
 			Changed();
 			EngineLoop.RefreshActivation(m_gameObject);
+			foreach (Transform t in AllInTree())
+			{
+				Messages.Send(t.m_gameObject, "OnTransformParentChanged", null, false);
+			}
 		}
 
 		static float Div(float a, float b)
