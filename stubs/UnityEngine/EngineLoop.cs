@@ -275,36 +275,56 @@ namespace UnityEngine
 			return found;
 		}
 
+		static readonly Dictionary<string, Type> s_typeCache = new Dictionary<string, Type>();
+
+		/// <summary>A class by full name, else by simple name (a component class first; the global namespace,
+		/// then the engine's, then any other).</summary>
 		internal static Type FindType(string name)
 		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			Type found;
+			if (s_typeCache.TryGetValue(name, out found))
 			{
-				Type t = a.GetType(name, false);
-				if (t != null)
-				{
-					return t;
-				}
+				return found;
 			}
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 			{
-				Type[] types;
-				try
+				found = a.GetType(name, false);
+				if (found != null)
 				{
-					types = a.GetTypes();
+					break;
 				}
-				catch (ReflectionTypeLoadException e)
+			}
+			if (found == null)
+			{
+				int best = int.MaxValue;
+				foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 				{
-					types = e.Types;
-				}
-				foreach (Type t in types)
-				{
-					if (t != null && t.Name == name)
+					Type[] types;
+					try
 					{
-						return t;
+						types = a.GetTypes();
+					}
+					catch (ReflectionTypeLoadException e)
+					{
+						types = e.Types;
+					}
+					foreach (Type t in types)
+					{
+						if (t == null || t.Name != name)
+						{
+							continue;
+						}
+						int rank = (typeof(Component).IsAssignableFrom(t) ? 0 : 3) + (t.Namespace == null ? 0 : t.Namespace == "UnityEngine" ? 1 : 2);
+						if (rank < best)
+						{
+							best = rank;
+							found = t;
+						}
 					}
 				}
 			}
-			return null;
+			s_typeCache[name] = found;
+			return found;
 		}
 
 		// ---- components and the life cycle ----
