@@ -55,49 +55,5 @@ namespace UnityEngine
 		{
 			Write("Exception", exception, context);
 		}
-
-		public static void Assert(bool condition)
-		{
-			if (!condition)
-			{
-				Write("Assertion failed", "", null);
-			}
-		}
-
-		public static void Assert(bool condition, object message)
-		{
-			if (!condition)
-			{
-				Write("Assertion failed", message, null);
-			}
-		}
-
-		public static void Assert(bool condition, string message)
-		{
-			if (!condition)
-			{
-				Write("Assertion failed", message, null);
-			}
-		}
-
-		public static void Assert(bool condition, object message, Object context)
-		{
-			if (!condition)
-			{
-				Write("Assertion failed", message, context);
-			}
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
-		{
-		}
 	}
 }

@@ -66,9 +66,9 @@ namespace UnityEngine
 			}
 		}
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
+		static Matrix4x4 zero { get { return new Matrix4x4(); } }
 
-		public static Matrix4x4 identity
+		static Matrix4x4 identity
 		{
 			get
 			{
@@ -112,19 +112,9 @@ namespace UnityEngine
 			return m;
 		}
 
-		public static Matrix4x4 Translate(Vector3 vector)
-		{
-			return TRS(vector, Quaternion.identity, Vector3.one);
-		}
-
 		public static Matrix4x4 Scale(Vector3 vector)
 		{
 			return TRS(Vector3.zero, Quaternion.identity, vector);
-		}
-
-		public static Matrix4x4 Rotate(Quaternion q)
-		{
-			return TRS(Vector3.zero, q, Vector3.one);
 		}
 
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
@@ -159,7 +149,7 @@ namespace UnityEngine
 			get { return Inverse(this); }
 		}
 
-		public static Matrix4x4 Inverse(Matrix4x4 m)
+		static Matrix4x4 Inverse(Matrix4x4 m)
 		{
 			// Gauss-Jordan elimination with partial pivoting.
 			float[,] a = new float[4, 8];

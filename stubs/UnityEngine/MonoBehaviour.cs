@@ -15,11 +15,6 @@ namespace UnityEngine
 		internal Action m_lateUpdate;
 		internal Action m_fixedUpdate;
 
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
-
 		// ---- coroutines ----
 
 		public Coroutine StartCoroutine(IEnumerator routine)

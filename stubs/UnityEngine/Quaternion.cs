@@ -175,12 +175,12 @@ namespace UnityEngine
 			return new Quaternion(-rotation.x / n, -rotation.y / n, -rotation.z / n, rotation.w / n);
 		}
 
-		public static float Dot(Quaternion a, Quaternion b)
+		internal static float Dot(Quaternion a, Quaternion b)
 		{
 			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 		}
 
-		public static Quaternion Normalize(Quaternion q)
+		internal static Quaternion Normalize(Quaternion q)
 		{
 			float m = Mathf.Sqrt(Dot(q, q));
 			if (m < Mathf.Epsilon)
@@ -200,7 +200,7 @@ namespace UnityEngine
 			return LerpUnclamped(a, b, Mathf.Clamp01(t));
 		}
 
-		public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
+		internal static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
 		{
 			if (Dot(a, b) < 0f)
 			{

@@ -16,11 +16,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void InitState(int seed)
-		{
-			Random.seed = seed;
-		}
-
 		/// <summary>A float in [0, 1].</summary>
 		public static float value
 		{

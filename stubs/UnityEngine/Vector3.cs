@@ -107,7 +107,7 @@ namespace UnityEngine
 			return LerpUnclamped(a, b, Mathf.Clamp01(t));
 		}
 
-		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
+		internal static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
 		{
 			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 		}
