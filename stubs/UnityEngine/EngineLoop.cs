@@ -17,8 +17,8 @@ namespace UnityEngine
 		/// <summary>Every exception a script threw inside the loop (also logged, as the engine does).</summary>
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 
-		/// <summary>Set by Application.Quit.</summary>
-		public static bool QuitRequested { get; internal set; }
+		/// <summary>Set by Quit: Run stops.</summary>
+		public static bool QuitRequested { get; private set; }
 
 		/// <summary>Application.persistentDataPath (PlayerPrefs live there); when null the GAME_DATA_PATH
 		/// environment variable names it, else a folder under the temp folder.</summary>
@@ -122,6 +122,39 @@ namespace UnityEngine
 			while (s_time < end && !QuitRequested)
 			{
 				Step();
+			}
+		}
+
+		/// <summary>The application goes to the background (true) or comes back (false): every live script
+		/// gets OnApplicationPause(paused), then OnApplicationFocus(!paused).</summary>
+		public static void Pause(bool paused)
+		{
+			Broadcast("OnApplicationPause", paused);
+			Broadcast("OnApplicationFocus", !paused);
+		}
+
+		/// <summary>The application ends: every live script gets OnApplicationQuit, and Run stops.</summary>
+		public static void Quit()
+		{
+			Broadcast("OnApplicationQuit", null);
+			QuitRequested = true;
+		}
+
+		static void Broadcast(string message, object value)
+		{
+			foreach (GameObject go in s_objects.ToArray())
+			{
+				if (go.m_destroyed || !go.m_activeSeen)
+				{
+					continue;
+				}
+				foreach (Component c in go.m_components.ToArray())
+				{
+					if (c is MonoBehaviour mb && !mb.m_destroyed)
+					{
+						Messages.Call(mb, message, value, value != null);
+					}
+				}
 			}
 		}
 
@@ -242,36 +275,56 @@ namespace UnityEngine
 			return found;
 		}
 
+		static readonly Dictionary<string, Type> s_typeCache = new Dictionary<string, Type>();
+
+		/// <summary>A class by full name, else by simple name (a component class first; the global namespace,
+		/// then the engine's, then any other).</summary>
 		internal static Type FindType(string name)
 		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			Type found;
+			if (s_typeCache.TryGetValue(name, out found))
 			{
-				Type t = a.GetType(name, false);
-				if (t != null)
-				{
-					return t;
-				}
+				return found;
 			}
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 			{
-				Type[] types;
-				try
+				found = a.GetType(name, false);
+				if (found != null)
 				{
-					types = a.GetTypes();
+					break;
 				}
-				catch (ReflectionTypeLoadException e)
+			}
+			if (found == null)
+			{
+				int best = int.MaxValue;
+				foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 				{
-					types = e.Types;
-				}
-				foreach (Type t in types)
-				{
-					if (t != null && t.Name == name)
+					Type[] types;
+					try
 					{
-						return t;
+						types = a.GetTypes();
+					}
+					catch (ReflectionTypeLoadException e)
+					{
+						types = e.Types;
+					}
+					foreach (Type t in types)
+					{
+						if (t == null || t.Name != name)
+						{
+							continue;
+						}
+						int rank = (typeof(Component).IsAssignableFrom(t) ? 0 : 3) + (t.Namespace == null ? 0 : t.Namespace == "UnityEngine" ? 1 : 2);
+						if (rank < best)
+						{
+							best = rank;
+							found = t;
+						}
 					}
 				}
 			}
-			return null;
+			s_typeCache[name] = found;
+			return found;
 		}
 
 		// ---- components and the life cycle ----

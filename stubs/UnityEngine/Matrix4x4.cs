@@ -10,13 +10,13 @@ namespace UnityEngine
 		public float m02, m12, m22, m32;
 		public float m03, m13, m23, m33;
 
-		public float this[int row, int column]
+		float this[int row, int column]
 		{
 			get { return this[row + column * 4]; }
 			set { this[row + column * 4] = value; }
 		}
 
-		public float this[int index]
+		float this[int index]
 		{
 			get
 			{
@@ -66,9 +66,9 @@ namespace UnityEngine
 			}
 		}
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
+		static Matrix4x4 zero { get { return new Matrix4x4(); } }
 
-		public static Matrix4x4 identity
+		static Matrix4x4 identity
 		{
 			get
 			{
@@ -81,17 +81,17 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector4 GetColumn(int i)
+		Vector4 GetColumn(int i)
 		{
 			return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]);
 		}
 
-		public Vector4 GetRow(int i)
+		Vector4 GetRow(int i)
 		{
 			return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]);
 		}
 
-		public void SetColumn(int i, Vector4 v)
+		void SetColumn(int i, Vector4 v)
 		{
 			this[0, i] = v.x;
 			this[1, i] = v.y;
@@ -112,19 +112,9 @@ namespace UnityEngine
 			return m;
 		}
 
-		public static Matrix4x4 Translate(Vector3 vector)
-		{
-			return TRS(vector, Quaternion.identity, Vector3.one);
-		}
-
 		public static Matrix4x4 Scale(Vector3 vector)
 		{
 			return TRS(Vector3.zero, Quaternion.identity, vector);
-		}
-
-		public static Matrix4x4 Rotate(Quaternion q)
-		{
-			return TRS(Vector3.zero, q, Vector3.one);
 		}
 
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
@@ -159,7 +149,7 @@ namespace UnityEngine
 			get { return Inverse(this); }
 		}
 
-		public static Matrix4x4 Inverse(Matrix4x4 m)
+		static Matrix4x4 Inverse(Matrix4x4 m)
 		{
 			// Gauss-Jordan elimination with partial pivoting.
 			float[,] a = new float[4, 8];

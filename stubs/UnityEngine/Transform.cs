@@ -94,6 +94,10 @@ namespace UnityEngine
 			}
 			Changed();
 			EngineLoop.RefreshActivation(m_gameObject);
+			foreach (Transform t in AllInTree())
+			{
+				Messages.Send(t.m_gameObject, "OnTransformParentChanged", null, false);
+			}
 		}
 
 		static float Div(float a, float b)
@@ -281,7 +285,7 @@ namespace UnityEngine
 			return InverseTransformPoint(new Vector3(x, y, z));
 		}
 
-		public Vector3 TransformDirection(Vector3 direction)
+		internal Vector3 TransformDirection(Vector3 direction)
 		{
 			return rotation * direction;
 		}
