@@ -53,6 +53,9 @@ public class UIWidget : MonoBehaviour
 	/// </summary>
 	public UIDrawCall drawCall { get; set; }
 
+	/// <summary>
+	/// Nothing to set up here; widget kinds of the game set themselves up in their own Awake.
+	/// </summary>
 	protected virtual void Awake()
 	{
 	}
