@@ -9,7 +9,8 @@ using System.Threading.Tasks;
 namespace HTTP
 {
 	/// <summary>
-	/// One HTTP request. Send starts it in the background; isDone turns true when it has finished,
+	/// One HTTP request. Send starts it in the background (the next frame of the engine's loop waits
+	/// for it); isDone turns true when it has finished,
 	/// with response set (any status) or exception set (no answer). A callback given to Send runs
 	/// on the frame loop after it has finished, as the library's callbacks run on the game's thread.
 	/// At most MaxSimultaneousRequests requests run at once; low priority requests wait behind the
@@ -126,7 +127,7 @@ namespace HTTP
 					running++;
 				}
 				Request started = next;
-				Task.Run(() => started.Run());
+				UnityEngine.EngineLoop.AddPending(Task.Run(() => started.Run()));
 			}
 		}
 
