@@ -17,7 +17,6 @@ namespace UnityEngine
 		public static float Tan(float f) { return (float)Math.Tan(f); }
 		public static float Asin(float f) { return (float)Math.Asin(f); }
 		public static float Acos(float f) { return (float)Math.Acos(f); }
-		public static float Atan(float f) { return (float)Math.Atan(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Abs(float f) { return Math.Abs(f); }
@@ -26,7 +25,6 @@ namespace UnityEngine
 		public static float Exp(float power) { return (float)Math.Exp(power); }
 		public static float Log(float f, float p) { return (float)Math.Log(f, p); }
 		public static float Log(float f) { return (float)Math.Log(f); }
-		public static float Log10(float f) { return (float)Math.Log10(f); }
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
@@ -181,16 +179,6 @@ namespace UnityEngine
 			return current + Sign(target - current) * maxDelta;
 		}
 
-		public static float MoveTowardsAngle(float current, float target, float maxDelta)
-		{
-			float d = DeltaAngle(current, target);
-			if (-maxDelta < d && d < maxDelta)
-			{
-				return target;
-			}
-			return MoveTowards(current, current + d, maxDelta);
-		}
-
 		public static float SmoothStep(float from, float to, float t)
 		{
 			t = Clamp01(t);
@@ -231,31 +219,69 @@ namespace UnityEngine
 			return result;
 		}
 
+		static readonly int[] s_perm = BuildPermutation();
+
+		static int[] BuildPermutation()
+		{
+			// A fixed shuffle of 0..255 (seeded), repeated once so lookups need no wrapping.
+			int[] p = new int[256];
+			for (int i = 0; i < 256; i++)
+			{
+				p[i] = i;
+			}
+			System.Random r = new System.Random(1234);
+			for (int i = 255; i > 0; i--)
+			{
+				int j = r.Next(i + 1);
+				int t = p[i];
+				p[i] = p[j];
+				p[j] = t;
+			}
+			int[] perm = new int[512];
+			for (int i = 0; i < 512; i++)
+			{
+				perm[i] = p[i & 255];
+			}
+			return perm;
+		}
+
+		static float Fade(float t)
+		{
+			return t * t * t * (t * (t * 6f - 15f) + 10f);
+		}
+
+		static float Grad(int hash, float x, float y)
+		{
+			switch (hash & 3)
+			{
+				case 0: return x + y;
+				case 1: return -x + y;
+				case 2: return x - y;
+				default: return -x - y;
+			}
+		}
+
+		/// <summary>2D gradient noise, about 0..1, smooth in x and y.</summary>
+		public static float PerlinNoise(float x, float y)
+		{
+			int xi = FloorToInt(x) & 255;
+			int yi = FloorToInt(y) & 255;
+			float xf = x - Floor(x);
+			float yf = y - Floor(y);
+			float u = Fade(xf);
+			float v = Fade(yf);
+			int aa = s_perm[s_perm[xi] + yi];
+			int ab = s_perm[s_perm[xi] + yi + 1];
+			int ba = s_perm[s_perm[xi + 1] + yi];
+			int bb = s_perm[s_perm[xi + 1] + yi + 1];
+			float x1 = LerpUnclamped(Grad(aa, xf, yf), Grad(ba, xf - 1f, yf), u);
+			float x2 = LerpUnclamped(Grad(ab, xf, yf - 1f), Grad(bb, xf - 1f, yf - 1f), u);
+			return Clamp01((LerpUnclamped(x1, x2, v) + 1f) * 0.5f);
+		}
+
 		public static bool Approximately(float a, float b)
 		{
 			return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-		}
-
-		public static bool IsPowerOfTwo(int value)
-		{
-			return value > 0 && (value & (value - 1)) == 0;
-		}
-
-		public static int NextPowerOfTwo(int value)
-		{
-			int p = 1;
-			while (p < value)
-			{
-				p <<= 1;
-			}
-			return p;
-		}
-
-		public static int ClosestPowerOfTwo(int value)
-		{
-			int next = NextPowerOfTwo(value);
-			int prev = next >> 1;
-			return value - prev < next - value ? prev : next;
 		}
 	}
 }
