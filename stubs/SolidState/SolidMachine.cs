@@ -138,20 +138,17 @@ namespace Solid.State
 
 		/// <summary>
 		/// Fires a trigger: the current state's transition for it runs. A trigger with no
-		/// transition from the current state goes to the invalid trigger handler.
+		/// transition from the current state (or fired while the machine is stopped, with no
+		/// current state) goes to the invalid trigger handler.
 		/// </summary>
 		public void Trigger(TTrigger trigger)
 		{
-			if (!_isStarted)
-			{
-				throw new InvalidOperationException("SolidMachine is not started; trigger " + trigger);
-			}
 			_pendingTriggers.Enqueue(trigger);
 			if (_isTransitioning)
 			{
 				return;
 			}
-			while (_pendingTriggers.Count > 0 && _isStarted)
+			while (_pendingTriggers.Count > 0)
 			{
 				TTrigger next = _pendingTriggers.Dequeue();
 				Type from = CurrentState != null ? CurrentState.GetType() : null;
