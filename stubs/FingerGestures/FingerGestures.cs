@@ -95,7 +95,7 @@ public static class FingerGestures
 	}
 
 	/// <summary>
-	/// One finger: whether it is down, and where it is, was last frame and went down.
+	/// One finger: whether it is down, and where it is and was last frame.
 	/// </summary>
 	public class Finger
 	{
@@ -126,16 +126,6 @@ public static class FingerGestures
 		/// </summary>
 		public Vector2 PreviousPosition { get; private set; }
 
-		/// <summary>
-		/// Where the finger went down.
-		/// </summary>
-		public Vector2 StartPosition { get; private set; }
-
-		/// <summary>
-		/// When the finger went down (Time.time).
-		/// </summary>
-		public float StarTime { get; private set; }
-
 		internal void Update(bool down, Vector2 position)
 		{
 			WasDown = IsDown;
@@ -149,8 +139,6 @@ public static class FingerGestures
 			if (!WasDown)
 			{
 				PreviousPosition = position;
-				StartPosition = position;
-				StarTime = Time.time;
 			}
 		}
 	}

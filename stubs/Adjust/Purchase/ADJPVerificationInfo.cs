@@ -7,7 +7,5 @@ namespace com.adjust.sdk.purchase
 	public class ADJPVerificationInfo
 	{
 		public ADJPVerificationState VerificationState { get; set; }
-
-		public string Message { get; set; }
 	}
 }

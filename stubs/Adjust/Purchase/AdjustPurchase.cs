@@ -34,7 +34,6 @@ namespace com.adjust.sdk.purchase
 			}
 			ADJPVerificationInfo info = new ADJPVerificationInfo();
 			info.VerificationState = ADJPVerificationState.ADJPVerificationStateNotVerified;
-			info.Message = config == null ? "AdjustPurchase not initialised" : "No verification service";
 			verificationInfoCallback(info);
 		}
 	}
