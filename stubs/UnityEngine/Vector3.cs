@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public struct Vector3 : IEquatable<Vector3>
 	{
-		public const float kEpsilon = 1E-05f;
+		const float kEpsilon = 1E-05f;
 
 		public float x;
 		public float y;
@@ -25,6 +25,7 @@ namespace UnityEngine
 			this.y = y;
 			z = 0f;
 		}
+
 
 		public float this[int index]
 		{
@@ -106,7 +107,7 @@ namespace UnityEngine
 			return LerpUnclamped(a, b, Mathf.Clamp01(t));
 		}
 
-		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
+		internal static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
 		{
 			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 		}
