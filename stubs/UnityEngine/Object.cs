@@ -10,6 +10,8 @@ namespace UnityEngine
 		static int s_nextId = 1;
 
 		int m_id = s_nextId++;
+		string m_name;
+		internal bool m_destroyed;
 
 		/// <summary>A copy made field by field takes a new identity.</summary>
 		internal void NewIdentity()
@@ -17,8 +19,6 @@ namespace UnityEngine
 			m_id = s_nextId++;
 			m_destroyed = false;
 		}
-		string m_name;
-		internal bool m_destroyed;
 
 		public string name
 		{
