@@ -69,7 +69,7 @@ namespace UnityEngine
 				}
 				if (m_transfer.responseCode >= 400)
 				{
-					return m_transfer.responseCode + " " + ((HttpStatusCode)m_transfer.responseCode);
+					return m_transfer.responseCode + " " + m_transfer.reason;
 				}
 				return null;
 			}

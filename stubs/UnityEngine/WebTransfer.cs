@@ -15,6 +15,7 @@ namespace UnityEngine
 		public string error;
 		public long responseCode;
 		public string statusLine;
+		public string reason;
 		public byte[] body;
 		public readonly Dictionary<string, string> headers = new Dictionary<string, string>();
 		public Task task;
@@ -78,6 +79,7 @@ namespace UnityEngine
 				{
 					body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
 					responseCode = (long)response.StatusCode;
+					reason = response.ReasonPhrase;
 					statusLine = "HTTP/" + response.Version.ToString(2) + " " + responseCode + " " + response.ReasonPhrase;
 					foreach (KeyValuePair<string, IEnumerable<string>> h in response.Headers)
 					{
