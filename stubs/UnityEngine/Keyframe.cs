@@ -4,24 +4,17 @@ namespace UnityEngine
 {
 	public struct Keyframe
 	{
-		public Keyframe(float time, float value) : this(time, value, 0f, 0f)
-		{
-		}
+		internal float time;
+		internal float value;
+		internal float inTangent;
+		internal float outTangent;
 
-		public Keyframe(float time, float value, float inTangent, float outTangent)
+		public Keyframe(float time, float value)
 		{
 			this.time = time;
 			this.value = value;
-			this.inTangent = inTangent;
-			this.outTangent = outTangent;
+			inTangent = 0f;
+			outTangent = 0f;
 		}
-
-		public float time { get; set; }
-
-		public float value { get; set; }
-
-		public float inTangent { get; set; }
-
-		public float outTangent { get; set; }
 	}
 }
