@@ -44,7 +44,7 @@ namespace Wellezo.Payments.IAP
             var catalogSerializer = new FileCatalogSerializer(this.Settings.CachedCatalogFilePath);
             // The purchaser is seeded from the catalogue file at CachedCatalogFilePath; the null
             // argument is passed through as given.
-            this.InAppPurchaser = InAppPurchaser.CreateWithCatalogFromFile(catalogService, inAppPurchaseService, trackPkg.Service, this.Settings, transactionQueue, logService, catalogSerializer, null, commonPkg.Client);
+            this.InAppPurchaser = Wellezo.Payments.IAP.InAppPurchaser.CreateWithCatalogFromFile(catalogService, inAppPurchaseService, trackPkg.Service, this.Settings, transactionQueue, logService, catalogSerializer, null, commonPkg.Client);
             this.InAppPurchase = new InAppPurchase(this.InAppPurchaser, trackPkg.Service, logService);
             // The last constructed package wins: a second construction replaces Instance without
             // disposing the first.

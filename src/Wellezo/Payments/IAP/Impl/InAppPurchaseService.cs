@@ -7,6 +7,7 @@ using Wellezo.Core.Util;
 using Wellezo.Core.Tasks;
 using Wellezo.Core.UnityUtil;
 using Wellezo.Dravalin.Services.Common;
+using ZLogger = Wellezo.Core.ZLogger;
 
 /// <summary>
 /// Wellezo Dravalin: Payments.IAP namespace

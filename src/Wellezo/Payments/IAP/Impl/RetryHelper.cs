@@ -49,7 +49,7 @@ namespace Wellezo.Payments.IAP.Impl
 			this.initialDelay = initialDelay;
 			this.retryIntervalMultiplier = retryIntervalMultiplier;
 			this.maxRetryDelay = maxRetryDelay;
-			this.log = log ?? Log<RetryHelper>.Instance;
+			this.log = log ?? Log<RetryHelper<T>>.Instance;
 			this.threadDispatcher = threadDispatcher;
 		}
 		
