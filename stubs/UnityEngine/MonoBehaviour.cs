@@ -15,8 +15,6 @@ namespace UnityEngine
 		internal Action m_lateUpdate;
 		internal Action m_fixedUpdate;
 
-		public bool useGUILayout { get; set; }
-
 		public static void print(object message)
 		{
 			Debug.Log(message);
@@ -27,11 +25,6 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			return EngineLoop.StartCoroutine(this, routine, null);
-		}
-
-		public Coroutine StartCoroutine_Auto(IEnumerator routine)
-		{
-			return StartCoroutine(routine);
 		}
 
 		public Coroutine StartCoroutine(string methodName)
@@ -75,11 +68,6 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time)
 		{
 			EngineLoop.AddInvoke(this, methodName, time, -1f);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			EngineLoop.AddInvoke(this, methodName, time, repeatRate);
 		}
 
 		public void CancelInvoke()

@@ -39,6 +39,7 @@ namespace UnityEngine
 			return max > min ? s_random.Next(min, max) : min;
 		}
 
+		/// <summary>A point inside the circle of radius 1, evenly spread.</summary>
 		public static Vector2 insideUnitCircle
 		{
 			get
@@ -49,28 +50,17 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>A point inside the sphere of radius 1, evenly spread.</summary>
 		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				return onUnitSphere * Mathf.Pow(value, 1f / 3f);
-			}
-		}
-
-		public static Vector3 onUnitSphere
 		{
 			get
 			{
 				float z = Range(-1f, 1f);
 				float angle = Range(0f, 2f * Mathf.PI);
 				float r = Mathf.Sqrt(1f - z * z);
-				return new Vector3(r * Mathf.Cos(angle), r * Mathf.Sin(angle), z);
+				Vector3 onSphere = new Vector3(r * Mathf.Cos(angle), r * Mathf.Sin(angle), z);
+				return onSphere * Mathf.Pow(value, 1f / 3f);
 			}
-		}
-
-		public static Quaternion rotation
-		{
-			get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); }
 		}
 	}
 }
