@@ -186,7 +186,7 @@ namespace Wellezo.Core.Net.WWWImplementation
             // A request counts as a plain GET only when it has no payload, no headers and the GET
             // method; anything else is sent with a payload and the override header, even a GET
             // that has headers.
-            if (Bytes == null && Headers.Count == 0 && Method == WebMethod.GET)
+            if (Bytes == null && Headers.Count == 0 && Method == WebMethod.Get)
             {
                 // Setup payload for GET; this setting prevents the request from trying to use POST.
                 useGetRequest = true;
@@ -197,7 +197,7 @@ namespace Wellezo.Core.Net.WWWImplementation
                 Headers[HttpMethodOverrideHeader] = Method.ToString().ToUpperInvariant();
                 // This inner check is reached only for non-plain requests, so a GET with headers
                 // keeps a null payload while every other method gets the two-byte body.
-                if (Method != WebMethod.GET && Bytes == null)
+                if (Method != WebMethod.Get && Bytes == null)
                 {
                     // If this method requires a payload but none is present, set an empty JSON object (for the APIs).
                     Bytes = Encoding.UTF8.GetBytes("{}");
