@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Wellezo.Dravalin.CoreInterface.Meta.Social.Blob;
 
 /// <summary>
 /// Brings saved farm data up to version 5 by running configured upgrade steps once the added

@@ -1,4 +1,3 @@
-using Legacy.Wellezo.Core.Util;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

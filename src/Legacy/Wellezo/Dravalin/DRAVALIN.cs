@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Legacy.Wellezo.Core.Util;
-using Legacy.Wellezo.Service.Dapi.Common;
 using UnityEngine;
 
 namespace Legacy.Wellezo.Dravalin

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Legacy.Wellezo.Service.Dapi.Common;
-using Legacy.Wellezo.Service.Dapi.Callback;
-using Legacy.Wellezo.Core.Util;
 
 namespace Legacy.Wellezo.Dravalin
 {

@@ -1,9 +1,6 @@
 using System;
 using System.Text;
 
-using Legacy.Wellezo.Core.Util;
-using Legacy.Wellezo.Service.Dapi.Callback;
-using Legacy.Wellezo.Service.Dapi.Common;
 
 namespace Legacy.Wellezo.Dravalin
 {

@@ -2,7 +2,6 @@
 
 using System;
 using System.Collections.Generic;
-using Legacy.Wellezo.Dravalin.Numerics;
 using Legacy.Wellezo.Dravalin.MarketV2Model;
 
 namespace Legacy.Wellezo.Dravalin.MarketV2Entity

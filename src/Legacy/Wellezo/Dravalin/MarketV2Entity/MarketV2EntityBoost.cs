@@ -1,9 +1,7 @@
 #pragma warning disable 0618
 
 using System.Collections.Generic;
-using Legacy.Wellezo.Dravalin.Numerics;
 using Legacy.Wellezo.Dravalin.MarketV2Model;
-using Legacy.Wellezo.Versioning;
 using UnityEngine;
 
 namespace Legacy.Wellezo.Dravalin.MarketV2Entity
