@@ -102,6 +102,26 @@ namespace System.Collections.Generic
 			return result;
 		}
 
+		public static int? GetNullableInt32(this Dictionary<string, object> dict, string key, int? defaultValue = null)
+		{
+			return GetOrDefault<string, int?>(dict, key, defaultValue);
+		}
+
+		public static long? GetNullableInt64(this Dictionary<string, object> dict, string key, long? defaultValue = null)
+		{
+			return GetOrDefault<string, long?>(dict, key, defaultValue);
+		}
+
+		public static long? GetNullableLong(this Dictionary<string, object> dict, string key, long? defaultValue = null)
+		{
+			return GetOrDefault<string, long?>(dict, key, defaultValue);
+		}
+
+		public static bool? GetNullableBoolean(this Dictionary<string, object> dict, string key, bool? defaultValue = null)
+		{
+			return GetOrDefault<string, bool?>(dict, key, defaultValue);
+		}
+
 		/// <summary>
 		/// Seconds since 1970-01-01 UTC.
 		/// </summary>

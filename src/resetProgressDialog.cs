@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Legacy.Wellezo.Dravalin;
-using Legacy.Wellezo.Dravalin.GuildsV2;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
 

@@ -54,7 +54,7 @@ namespace Legacy.Wellezo.Dravalin
 		/// <summary>
 		/// The numeric values of values as longs (others are left out); null when values is null.
 		/// </summary>
-		public static Dictionary<string, long> ConvertDictionaryValuesToLong(Dictionary<string, object> values)
+		public static Dictionary<string, long> ConvertDictionaryValuesToLong(this Dictionary<string, object> values)
 		{
 			if (values == null)
 			{

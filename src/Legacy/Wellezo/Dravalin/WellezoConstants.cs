@@ -53,7 +53,7 @@ namespace Legacy.Wellezo.Dravalin
 		/// </summary>
 		public static string LocaleCode
 		{
-			get { return (ZLocManager.Instance != null && ZLocManager.Instance.Locale != null) ? ZLocManager.Instance.Locale : ZLocManager.DefaultLocale; }
+			get { return ZLocalization.ZLoc.instance != null ? ZLocalization.ZLoc.instance.LocaleCode : "en_US"; }
 		}
 	}
 }

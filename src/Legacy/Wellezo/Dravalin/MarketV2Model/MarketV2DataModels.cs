@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Text;
 using System.Collections.Generic;
-using ZSerializer;
-using ZSerializerHelpers;
 using Legacy.Wellezo.Dravalin;
 
 /// <summary>
