@@ -26,11 +26,6 @@ namespace UnityEngine
 			Write("", message, context);
 		}
 
-		public static void LogFormat(string format, params object[] args)
-		{
-			Write("", string.Format(format, args), null);
-		}
-
 		public static void LogWarning(object message)
 		{
 			Write("Warning", message, null);
@@ -39,11 +34,6 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context)
 		{
 			Write("Warning", message, context);
-		}
-
-		public static void LogWarningFormat(string format, params object[] args)
-		{
-			Write("Warning", string.Format(format, args), null);
 		}
 
 		public static void LogError(object message)
@@ -56,11 +46,6 @@ namespace UnityEngine
 			Write("Error", message, context);
 		}
 
-		public static void LogErrorFormat(string format, params object[] args)
-		{
-			Write("Error", string.Format(format, args), null);
-		}
-
 		public static void LogException(Exception exception)
 		{
 			Write("Exception", exception, null);
@@ -69,66 +54,6 @@ namespace UnityEngine
 		public static void LogException(Exception exception, Object context)
 		{
 			Write("Exception", exception, context);
-		}
-
-		public static void Assert(bool condition)
-		{
-			if (!condition)
-			{
-				Write("Assertion failed", "", null);
-			}
-		}
-
-		public static void Assert(bool condition, object message)
-		{
-			if (!condition)
-			{
-				Write("Assertion failed", message, null);
-			}
-		}
-
-		public static void Assert(bool condition, string message)
-		{
-			if (!condition)
-			{
-				Write("Assertion failed", message, null);
-			}
-		}
-
-		public static void Assert(bool condition, object message, Object context)
-		{
-			if (!condition)
-			{
-				Write("Assertion failed", message, context);
-			}
-		}
-
-		public static void Break()
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration)
-		{
 		}
 	}
 }

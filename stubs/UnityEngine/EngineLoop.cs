@@ -17,16 +17,26 @@ namespace UnityEngine
 		/// <summary>Every exception a script threw inside the loop (also logged, as the engine does).</summary>
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 
-		/// <summary>Set by Application.Quit.</summary>
-		public static bool QuitRequested { get; internal set; }
+		/// <summary>Set by Quit: Run stops.</summary>
+		public static bool QuitRequested { get; private set; }
+
+		/// <summary>Application.persistentDataPath (PlayerPrefs live there); when null the GAME_DATA_PATH
+		/// environment variable names it, else a folder under the temp folder.</summary>
+		public static string DataPath;
+
+		/// <summary>The folder Resources.Load reads; when null, Resources/ beside the assembly.</summary>
+		public static string ResourcesPath;
+
+		/// <summary>What Application.internetReachability answers.</summary>
+		public static NetworkReachability InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		internal static bool s_buildingTemplate;
 		internal static int s_frameCount;
-		internal static float s_time;
-		internal static float s_unscaledTime;
-		internal static float s_fixedTime;
+		internal static double s_time;
+		internal static double s_unscaledTime;
+		internal static double s_fixedTime;
 		internal static float s_timeScale = 1f;
-		internal static float s_levelLoadTime;
+		internal static double s_levelLoadTime;
 		internal static bool s_inFrame;
 
 		static readonly List<GameObject> s_objects = new List<GameObject>();
@@ -34,7 +44,7 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> s_pendingStart = new List<MonoBehaviour>();
 		static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
-		static readonly List<KeyValuePair<Object, float>> s_delayedDestroy = new List<KeyValuePair<Object, float>>();
+		static readonly List<KeyValuePair<Object, double>> s_delayedDestroy = new List<KeyValuePair<Object, double>>();
 		static readonly List<Object> s_destroyQueue = new List<Object>();
 		static readonly List<Task> s_pendingTasks = new List<Task>();
 		static readonly List<Action> s_resetHooks = new List<Action>();
@@ -43,7 +53,7 @@ namespace UnityEngine
 		{
 			public MonoBehaviour target;
 			public string name;
-			public float due;
+			public double due;
 			public float repeat;
 		}
 
@@ -108,10 +118,43 @@ namespace UnityEngine
 		/// <summary>Runs frames for this many seconds of game time.</summary>
 		public static void RunSeconds(float seconds)
 		{
-			float end = s_time + seconds;
+			double end = s_time + seconds - 1E-06;
 			while (s_time < end && !QuitRequested)
 			{
 				Step();
+			}
+		}
+
+		/// <summary>The application goes to the background (true) or comes back (false): every live script
+		/// gets OnApplicationPause(paused), then OnApplicationFocus(!paused).</summary>
+		public static void Pause(bool paused)
+		{
+			Broadcast("OnApplicationPause", paused);
+			Broadcast("OnApplicationFocus", !paused);
+		}
+
+		/// <summary>The application ends: every live script gets OnApplicationQuit, and Run stops.</summary>
+		public static void Quit()
+		{
+			Broadcast("OnApplicationQuit", null);
+			QuitRequested = true;
+		}
+
+		static void Broadcast(string message, object value)
+		{
+			foreach (GameObject go in s_objects.ToArray())
+			{
+				if (go.m_destroyed || !go.m_activeSeen)
+				{
+					continue;
+				}
+				foreach (Component c in go.m_components.ToArray())
+				{
+					if (c is MonoBehaviour mb && !mb.m_destroyed)
+					{
+						Messages.Call(mb, message, value, value != null);
+					}
+				}
 			}
 		}
 
@@ -201,11 +244,6 @@ namespace UnityEngine
 			return roots;
 		}
 
-		internal static int RootIndex(Transform t)
-		{
-			return Roots().IndexOf(t.m_gameObject);
-		}
-
 		internal static List<Object> FindObjects(Type type, bool includeInactive)
 		{
 			List<Object> found = new List<Object>();
@@ -237,36 +275,56 @@ namespace UnityEngine
 			return found;
 		}
 
+		static readonly Dictionary<string, Type> s_typeCache = new Dictionary<string, Type>();
+
+		/// <summary>A class by full name, else by simple name (a component class first; the global namespace,
+		/// then the engine's, then any other).</summary>
 		internal static Type FindType(string name)
 		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			Type found;
+			if (s_typeCache.TryGetValue(name, out found))
 			{
-				Type t = a.GetType(name, false);
-				if (t != null)
-				{
-					return t;
-				}
+				return found;
 			}
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 			{
-				Type[] types;
-				try
+				found = a.GetType(name, false);
+				if (found != null)
 				{
-					types = a.GetTypes();
+					break;
 				}
-				catch (ReflectionTypeLoadException e)
+			}
+			if (found == null)
+			{
+				int best = int.MaxValue;
+				foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 				{
-					types = e.Types;
-				}
-				foreach (Type t in types)
-				{
-					if (t != null && t.Name == name)
+					Type[] types;
+					try
 					{
-						return t;
+						types = a.GetTypes();
+					}
+					catch (ReflectionTypeLoadException e)
+					{
+						types = e.Types;
+					}
+					foreach (Type t in types)
+					{
+						if (t == null || t.Name != name)
+						{
+							continue;
+						}
+						int rank = (typeof(Component).IsAssignableFrom(t) ? 0 : 3) + (t.Namespace == null ? 0 : t.Namespace == "UnityEngine" ? 1 : 2);
+						if (rank < best)
+						{
+							best = rank;
+							found = t;
+						}
 					}
 				}
 			}
-			return null;
+			s_typeCache[name] = found;
+			return found;
 		}
 
 		// ---- components and the life cycle ----
@@ -580,7 +638,7 @@ namespace UnityEngine
 				if (y is WaitForSeconds w)
 				{
 					c.m_wait = Coroutine.Wait.Seconds;
-					c.m_until = s_time + w.m_Seconds;
+					c.m_until = s_time + w.m_Seconds - 1E-06;
 					return;
 				}
 				if (y is WaitForEndOfFrame)
@@ -660,7 +718,7 @@ namespace UnityEngine
 
 		internal static void AddInvoke(MonoBehaviour target, string name, float time, float repeat)
 		{
-			s_invokes.Add(new InvokeEntry { target = target, name = name, due = s_time + time, repeat = repeat });
+			s_invokes.Add(new InvokeEntry { target = target, name = name, due = s_time + time - 1E-06, repeat = repeat });
 		}
 
 		internal static void CancelInvoke(MonoBehaviour target, string name)
@@ -740,7 +798,7 @@ namespace UnityEngine
 		{
 			if (t > 0f)
 			{
-				s_delayedDestroy.Add(new KeyValuePair<Object, float>(obj, s_time + t));
+				s_delayedDestroy.Add(new KeyValuePair<Object, double>(obj, s_time + t - 1E-06));
 			}
 			else if (!s_destroyQueue.Contains(obj))
 			{

@@ -9,52 +9,34 @@ namespace UnityEngine
 			get { return EngineLoop.FrameTime * EngineLoop.s_timeScale; }
 		}
 
-		public static float unscaledDeltaTime
-		{
-			get { return EngineLoop.FrameTime; }
-		}
-
-		public static float smoothDeltaTime
-		{
-			get { return deltaTime; }
-		}
-
-		public static float fixedDeltaTime
-		{
-			get { return EngineLoop.FrameTime; }
-			set { }
-		}
-
 		public static float time
 		{
-			get { return EngineLoop.s_time; }
+			get { return (float)EngineLoop.s_time; }
 		}
 
 		public static float fixedTime
 		{
-			get { return EngineLoop.s_fixedTime; }
-		}
-
-		public static float unscaledTime
-		{
-			get { return EngineLoop.s_unscaledTime; }
+			get { return (float)EngineLoop.s_fixedTime; }
 		}
 
 		/// <summary>The unscaled clock of the frame loop (frames times the frame time).</summary>
 		public static float realtimeSinceStartup
 		{
-			get { return EngineLoop.s_unscaledTime; }
+			get { return (float)EngineLoop.s_unscaledTime; }
 		}
 
 		public static float timeSinceLevelLoad
 		{
-			get { return EngineLoop.s_time - EngineLoop.s_levelLoadTime; }
+			get { return (float)(EngineLoop.s_time - EngineLoop.s_levelLoadTime); }
 		}
 
 		public static int frameCount
 		{
 			get { return EngineLoop.s_frameCount; }
 		}
+
+		/// <summary>Kept only: the frame loop always advances the fixed frame time.</summary>
+		public static int captureFramerate { get; set; }
 
 		public static float timeScale
 		{

@@ -94,19 +94,15 @@ namespace UnityEngine
 			}
 			Changed();
 			EngineLoop.RefreshActivation(m_gameObject);
+			foreach (Transform t in AllInTree())
+			{
+				Messages.Send(t.m_gameObject, "OnTransformParentChanged", null, false);
+			}
 		}
 
 		static float Div(float a, float b)
 		{
 			return b == 0f ? a : a / b;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in m_children.ToArray())
-			{
-				child.SetParent(null, true);
-			}
 		}
 
 		public Transform Find(string name)
@@ -151,32 +147,6 @@ namespace UnityEngine
 				}
 			}
 			return false;
-		}
-
-		public int GetSiblingIndex()
-		{
-			return m_parent != null ? m_parent.m_children.IndexOf(this) : EngineLoop.RootIndex(this);
-		}
-
-		public void SetSiblingIndex(int index)
-		{
-			if (m_parent == null)
-			{
-				return;
-			}
-			List<Transform> list = m_parent.m_children;
-			list.Remove(this);
-			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
 		}
 
 		public IEnumerator GetEnumerator()
@@ -315,19 +285,9 @@ namespace UnityEngine
 			return InverseTransformPoint(new Vector3(x, y, z));
 		}
 
-		public Vector3 TransformDirection(Vector3 direction)
+		internal Vector3 TransformDirection(Vector3 direction)
 		{
 			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
-		}
-
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			return TransformPoint(vector) - TransformPoint(Vector3.zero);
 		}
 
 		public Vector3 InverseTransformVector(Vector3 vector)
@@ -360,13 +320,6 @@ namespace UnityEngine
 		public void Rotate(Vector3 axis, float angle)
 		{
 			localRotation = m_localRotation * Quaternion.AngleAxis(angle, axis);
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 
 		public void LookAt(Transform target)

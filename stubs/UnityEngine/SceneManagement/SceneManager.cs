@@ -10,11 +10,7 @@ namespace UnityEngine.SceneManagement
 		static readonly List<string> s_order = new List<string>();
 		static readonly Dictionary<string, Action> s_builders = new Dictionary<string, Action>();
 		static readonly List<KeyValuePair<string, LoadSceneMode>> s_pending = new List<KeyValuePair<string, LoadSceneMode>>();
-		internal static readonly List<string> s_loaded = new List<string>();
-		static string s_active;
-
-		/// <summary>The scene whose objects are being created now (new game objects belong to it).</summary>
-		internal static string s_loadingScene;
+		static readonly List<string> s_loaded = new List<string>();
 
 		static SceneManager()
 		{
@@ -22,8 +18,6 @@ namespace UnityEngine.SceneManagement
 			{
 				s_pending.Clear();
 				s_loaded.Clear();
-				s_active = null;
-				s_loadingScene = null;
 			});
 		}
 
@@ -37,34 +31,15 @@ namespace UnityEngine.SceneManagement
 			s_builders[name] = build;
 		}
 
+		/// <summary>Whether a scene load waits for the next frame.</summary>
+		internal static bool IsLoading
+		{
+			get { return s_pending.Count > 0; }
+		}
+
 		internal static int IndexOf(string name)
 		{
 			return s_order.IndexOf(name);
-		}
-
-		public static int sceneCount
-		{
-			get { return s_loaded.Count; }
-		}
-
-		public static int sceneCountInBuildSettings
-		{
-			get { return s_order.Count; }
-		}
-
-		public static Scene GetActiveScene()
-		{
-			return new Scene(s_active);
-		}
-
-		public static Scene GetSceneAt(int index)
-		{
-			return new Scene(s_loaded[index]);
-		}
-
-		public static Scene GetSceneByName(string name)
-		{
-			return new Scene(s_loaded.Contains(name) ? name : null);
 		}
 
 		public static void LoadScene(string sceneName)
@@ -92,25 +67,6 @@ namespace UnityEngine.SceneManagement
 				return;
 			}
 			s_pending.Add(new KeyValuePair<string, LoadSceneMode>(name, mode));
-		}
-
-		public static AsyncOperation LoadSceneAsync(string sceneName)
-		{
-			return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-		}
-
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
-		{
-			string name = Resolve(sceneName);
-			LoadScene(sceneName, mode);
-			AsyncOperation op = new AsyncOperation();
-			op.m_isDone = () => name == null || s_loaded.Contains(name) && !IsPending(name);
-			return op;
-		}
-
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-		{
-			return LoadSceneAsync(s_order[sceneBuildIndex], LoadSceneMode.Single);
 		}
 
 		static bool IsPending(string name)
@@ -179,13 +135,7 @@ namespace UnityEngine.SceneManagement
 				s_loaded.Clear();
 			}
 			s_loaded.Add(name);
-			if (mode == LoadSceneMode.Single || s_active == null)
-			{
-				s_active = name;
-			}
 			EngineLoop.s_levelLoadTime = EngineLoop.s_time;
-			string previous = s_loadingScene;
-			s_loadingScene = name;
 			try
 			{
 				s_builders[name]();
@@ -193,10 +143,6 @@ namespace UnityEngine.SceneManagement
 			catch (Exception e)
 			{
 				EngineLoop.Report(e, null);
-			}
-			finally
-			{
-				s_loadingScene = previous;
 			}
 		}
 	}
