@@ -1,0 +1,319 @@
+// The engine's part of the start: what the game's two scenes hold. The engine would read them from
+// the scene files; here each scene is a list of objects, each with its components (by class name)
+// and the values the scene file gives their fields. Loading a scene creates its objects in order:
+// an object is made inactive, gets its components and their field values, and is then activated,
+// so its components wake (Awake, OnEnable) with their values set, as the engine does.
+//
+// The host and the tests start the game the same way: GameScenes.Start() registers both scenes
+// and loads the bootstrap scene; the frame loop (EngineLoop.Step) does the rest.
+//
+// Parts add their managers to Globals below. A class that is not in the build is skipped (and
+// logged), so the list can name managers before they compile.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class GameScenes
+{
+	/// <summary>
+	/// The first scene: one object with SVBootstrap, which loads Globals.
+	/// </summary>
+	public const string BootstrapScene = "Assets/Scenes/Bootstrap.unity";
+
+	/// <summary>
+	/// The scene holding every manager.
+	/// </summary>
+	public const string GlobalsScene = "Assets/Scenes/Globals.unity";
+
+	/// <summary>
+	/// The layer of the interface (its camera draws only this layer).
+	/// </summary>
+	public const int UILayer = 5;
+
+	/// <summary>
+	/// The prefab of the play HUD, under Resources.
+	/// </summary>
+	public const string PlayHudPrefab = "Prefabs/UI/HUD";
+
+	/// <summary>
+	/// The slides of the first-time intro, under Resources.
+	/// </summary>
+	public static readonly string[] FirstTimeIntroSlides = { "Prefabs/FTUE/FirstTimeIntro" };
+
+	/// <summary>
+	/// The bootstrap scene's objects.
+	/// </summary>
+	public static readonly List<SceneObject> Bootstrap = new List<SceneObject>
+	{
+		new SceneObject("Bootstrap").With("SVBootstrap"),
+	};
+
+	/// <summary>
+	/// The Globals scene's objects, in the order they are created.
+	/// </summary>
+	public static readonly List<SceneObject> Globals = new List<SceneObject>
+	{
+		// The game data, first: most managers read it when they wake.
+		new SceneObject("GameProtoDatabase").With("GameProtoDatabase"),
+		// Loads and saves the player's game; managers register for it when they wake.
+		new SceneObject("SVGameManager").With("SVGameManager"),
+		new SceneObject("SchedulerManager").With("SchedulerManager"),
+		new SceneObject("StatManager").With("StatManager"),
+		// The interface: an NGUI root with its panel and the interface manager, and its camera.
+		new SceneObject("UI Root", UILayer)
+			.With("UIRoot")
+			.With("UIPanel")
+			.With("SVUIManager", "FirstTimeIntroPrefabPaths", FirstTimeIntroSlides)
+			.Child(new SceneObject("UI Camera", UILayer)
+				.With("Camera", "orthographic", true, "cullingMask", 1 << UILayer)
+				.With("UICamera")),
+		new SceneObject("SVTouchManager").With("SVTouchManager"),
+		// The game states; play is the default state, with the play HUD.
+		new SceneObject("GameStateManager")
+			.With("SVGameStateManager", "defaultGameState", new SceneRef("GameStateManager", "PlayState"))
+			.With("PlayState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
+			.With("MiniHudState", "isPersistent", true)
+			.With("MarketState", "isPersistent", true)
+			.With("VisitState", "isPersistent", true)
+			.With("TreasureHuntingMode", "isPersistent", true)
+			.With("ForcedQuestZaldeLin", "isPersistent", true),
+		// The player and the inventories.
+		new SceneObject("Player")
+			.With("SVPlayer")
+			.With("SVInventory", "_name", "currency", "_initialKeys", new List<string>(), "_initialValues", new List<int>())
+			.With("SVInventory", "_name", "flags", "_initialKeys", new List<string>(), "_initialValues", new List<int>())
+			.With("SVInventory", "_name", "items", "_initialKeys", new List<string>(), "_initialValues", new List<int>())
+			.With("SVInventory", "_name", "doobers", "_initialKeys", new List<string>(), "_initialValues", new List<int>())
+			.With("SVInventory", "_name", "grantedItem", "_initialKeys", new List<string>(), "_initialValues", new List<int>()),
+		new SceneObject("ZLocManager").With("ZLocManager"),
+		new SceneObject("SVLevelManager").With("SVLevelManager"),
+		new SceneObject("PlayerManager").With("PlayerManager"),
+		new SceneObject("DialogManager").With("DialogManager"),
+		new SceneObject("LootTableManager").With("LootTableManager"),
+		new SceneObject("TuningManager").With("TuningManager", "initialTuning", null),
+		new SceneObject("ItemManager").With("ItemManager"),
+		new SceneObject("SVQuestManager").With("SVQuestManager"),
+		// The world the entities live in.
+		new SceneObject("Entities").With("SVEntitiesManager"),
+		// The gesture listeners of the play state, in its order; the farm camera is the main camera.
+		new SceneObject("SVSpecialEventManager").With("SVSpecialEventManager"),
+		new SceneObject("PickWindowManager").With("PickWindowManager"),
+		new SceneObject("ToolInteractController").With("ToolInteractController"),
+		new SceneObject("HarvestDragController").With("HarvestDragController"),
+		new SceneObject("SeedDragController").With("SeedDragController"),
+		new SceneObject("MillRecipeDragController").With("MillRecipeDragController"),
+		new SceneObject("CritterHabitatDragController").With("CritterHabitatDragController"),
+		new SceneObject("ObstacleDragController").With("ObstacleDragController"),
+		new SceneObject("GloomVacuumController").With("GloomVacuumController"),
+		new SceneObject("EntityTouchController").With("EntityTouchController"),
+		new SceneObject("LandExpansionManager").With("LandExpansionManager"),
+		new SceneObject("TreasureHuntingManager").With("TreasureHuntingManager"),
+		new SceneObject("GroundInteractionController").With("GroundInteractionController"),
+		new SceneObject("Main Camera") { Tag = "MainCamera" }
+			.With("Camera")
+			.With("SVRtsCameraController"),
+		// The start-up initializers (each registers with SVStartupManager when it wakes).
+		new SceneObject("SVZDKInitializer").With("SVZDKInitializer"),
+		new SceneObject("SVWellezoAuthInitializer").With("SVWellezoAuthInitializer"),
+		new SceneObject("SVZRuntime").With("SVZRuntime"),
+		new SceneObject("EosManager").With("EosManager"),
+	};
+
+	/// <summary>
+	/// Registers both scenes with the engine.
+	/// </summary>
+	public static void Register()
+	{
+		SceneManager.Register(BootstrapScene, () => Build(Bootstrap));
+		SceneManager.Register(GlobalsScene, () => Build(Globals));
+	}
+
+	/// <summary>
+	/// Starts the game as the engine does: the bootstrap scene loads (at the next frame).
+	/// </summary>
+	public static void Start()
+	{
+		Register();
+		SceneManager.LoadScene(BootstrapScene);
+	}
+
+	/// <summary>
+	/// Creates the objects in order.
+	/// </summary>
+	public static void Build(IEnumerable<SceneObject> objects)
+	{
+		Dictionary<string, GameObject> built = new Dictionary<string, GameObject>();
+		foreach (SceneObject sceneObject in objects)
+		{
+			sceneObject.Create(null, built);
+		}
+	}
+}
+
+/// <summary>
+/// One object of a scene: its name, layer and tag, its components with their field values, and
+/// its children.
+/// </summary>
+public sealed class SceneObject
+{
+	const BindingFlags kFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+	public readonly string Name;
+	public readonly int Layer;
+	public string Tag;
+	public readonly List<KeyValuePair<string, object[]>> Components = new List<KeyValuePair<string, object[]>>();
+	public readonly List<SceneObject> Children = new List<SceneObject>();
+
+	public SceneObject(string name, int layer = 0)
+	{
+		Name = name;
+		Layer = layer;
+	}
+
+	/// <summary>
+	/// Adds a component of the named class, with field names and values in pairs.
+	/// </summary>
+	public SceneObject With(string className, params object[] fieldsAndValues)
+	{
+		Components.Add(new KeyValuePair<string, object[]>(className, fieldsAndValues));
+		return this;
+	}
+
+	public SceneObject Child(SceneObject child)
+	{
+		Children.Add(child);
+		return this;
+	}
+
+	internal GameObject Create(Transform parent, Dictionary<string, GameObject> built)
+	{
+		GameObject go = new GameObject(Name);
+		go.SetActive(false);
+		go.layer = Layer;
+		if (Tag != null)
+		{
+			go.tag = Tag;
+		}
+		if (parent != null)
+		{
+			go.transform.parent = parent;
+		}
+		built[Name] = go;
+
+		List<KeyValuePair<Component, object[]>> added = new List<KeyValuePair<Component, object[]>>();
+		foreach (KeyValuePair<string, object[]> spec in Components)
+		{
+			Component component = go.AddComponent(spec.Key);
+			if (component == null)
+			{
+				Debug.LogWarning("Scene object " + Name + ": no class " + spec.Key + " in the build; left out");
+				continue;
+			}
+			added.Add(new KeyValuePair<Component, object[]>(component, spec.Value));
+		}
+		foreach (SceneObject child in Children)
+		{
+			child.Create(go.transform, built);
+		}
+		foreach (KeyValuePair<Component, object[]> pair in added)
+		{
+			SetFields(pair.Key, pair.Value, built);
+		}
+		// A child under a not yet active parent wakes when the parent is activated.
+		go.SetActive(true);
+		return go;
+	}
+
+	static void SetFields(Component component, object[] fieldsAndValues, Dictionary<string, GameObject> built)
+	{
+		for (int i = 0; i + 1 < fieldsAndValues.Length; i += 2)
+		{
+			string name = (string)fieldsAndValues[i];
+			object value = fieldsAndValues[i + 1];
+			Type type = component.GetType();
+			FieldInfo field = null;
+			PropertyInfo property = null;
+			for (Type t = type; t != null && field == null && property == null; t = t.BaseType)
+			{
+				field = t.GetField(name, kFields | BindingFlags.DeclaredOnly);
+				if (field == null)
+				{
+					property = t.GetProperty(name, kFields | BindingFlags.DeclaredOnly);
+				}
+			}
+			Type valueType = field != null ? field.FieldType : property != null ? property.PropertyType : null;
+			if (valueType == null)
+			{
+				Debug.LogWarning("Scene object " + component.gameObject.name + ": " + type.Name + " has no field " + name);
+				continue;
+			}
+			object resolved = Resolve(value, valueType, built);
+			if (field != null)
+			{
+				field.SetValue(component, resolved);
+			}
+			else
+			{
+				property.SetValue(component, resolved);
+			}
+		}
+	}
+
+	static object Resolve(object value, Type type, Dictionary<string, GameObject> built)
+	{
+		SceneAsset asset = value as SceneAsset;
+		if (asset != null)
+		{
+			return Resources.Load(asset.Path, type == typeof(object) ? typeof(UnityEngine.Object) : type);
+		}
+		SceneRef reference = value as SceneRef;
+		if (reference != null)
+		{
+			GameObject target;
+			if (!built.TryGetValue(reference.ObjectName, out target))
+			{
+				return null;
+			}
+			return reference.ComponentName == null ? (object)target : target.GetComponent(reference.ComponentName);
+		}
+		if (value != null && type.IsEnum && !(value.GetType().IsEnum))
+		{
+			return Enum.ToObject(type, value);
+		}
+		if (value is IConvertible && type.IsPrimitive && value.GetType() != type)
+		{
+			return Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+		}
+		return value;
+	}
+}
+
+/// <summary>
+/// A field value that is an asset loaded from Resources by path.
+/// </summary>
+public sealed class SceneAsset
+{
+	public readonly string Path;
+
+	public SceneAsset(string path)
+	{
+		Path = path;
+	}
+}
+
+/// <summary>
+/// A field value that is an object of the scene made before (or its component of the named class).
+/// </summary>
+public sealed class SceneRef
+{
+	public readonly string ObjectName;
+	public readonly string ComponentName;
+
+	public SceneRef(string objectName, string componentName = null)
+	{
+		ObjectName = objectName;
+		ComponentName = componentName;
+	}
+}
