@@ -15,11 +15,6 @@ namespace UnityEngine
 		internal Action m_lateUpdate;
 		internal Action m_fixedUpdate;
 
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
-
 		// ---- coroutines ----
 
 		public Coroutine StartCoroutine(IEnumerator routine)
@@ -68,11 +63,6 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time)
 		{
 			EngineLoop.AddInvoke(this, methodName, time, -1f);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			EngineLoop.AddInvoke(this, methodName, time, repeatRate);
 		}
 
 		public void CancelInvoke()
