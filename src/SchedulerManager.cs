@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds the game's scheduler, where timed callbacks are queued (in milliseconds from now).
+/// Holds the game's scheduler, where timed callbacks are queued (in milliseconds from now), and
+/// runs the due ones every frame.
 /// </summary>
 public sealed class SchedulerManager : MonoBehaviour
 {
@@ -19,6 +20,14 @@ public sealed class SchedulerManager : MonoBehaviour
 		if (Instance == this)
 		{
 			Instance = null;
+		}
+	}
+
+	void Update()
+	{
+		if (_scheduler != null)
+		{
+			_scheduler.Update();
 		}
 	}
 
