@@ -2,10 +2,8 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using ProtoBuf;
 using ProtoBuf.Meta;
-using Facebook.Unity;
 
 public partial class PelneVexSerializer2 : TypeModel
 {

@@ -1,4 +1,3 @@
-using SRTools;
 using System;
 using System.Globalization;
 
