@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ZTween;
+using static ZTween;
 
 [ExecuteInEditMode]
 public class SVDialog : MonoBehaviour {
