@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-using Legacy.Wellezo.Lib.Framework.Json;
 using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using Legacy.Wellezo.Dravalin;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Legacy.Wellezo.ZToolkit.Common;
 
 public class Friend
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Wellezo.Dravalin;
-using Wellezo.Dravalin.Services.Social;
 using Legacy.Wellezo.Dravalin;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 

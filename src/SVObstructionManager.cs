@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Legacy.Zygl;
 using UnityEngine;
 
 /// <summary>
