@@ -250,7 +250,12 @@ public sealed class ItemManager : MonoBehaviour, IUserBlobCallbacks2
 	public BlobSaveDictionary GetBlobDataToSave()
 	{
 		BlobSaveDictionary data = new BlobSaveDictionary();
-		data.Add(kSeenItemsKey, new List<object>(_seenItemIds));
+		BlobSaveList seen = new BlobSaveList();
+		foreach (string id in _seenItemIds)
+		{
+			seen.Add(id);
+		}
+		data.Add(kSeenItemsKey, seen);
 		return data;
 	}
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Legacy.Wellezo.Dravalin;
+using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -358,7 +358,7 @@ public sealed class SVGameManager : MonoBehaviour
 		try
 		{
 			_blobIO.ReadContentsFromLocalStorageImmediate(true);
-			Dictionary<string, object> blob = ZMiniJSON.Json.Deserialize(_blobIO.Contents) as Dictionary<string, object>;
+			Dictionary<string, object> blob = Json.Deserialize(_blobIO.Contents) as Dictionary<string, object>;
 			if (blob != null)
 			{
 				return blob;
@@ -549,7 +549,7 @@ public sealed class SVGameManager : MonoBehaviour
 		Dictionary<string, object> blob = BuildBlob();
 		_loadedBlob = blob;
 		_blobIO.CompressedContents = null;
-		_blobIO.Contents = ZMiniJSON.Json.Serialize(blob);
+		_blobIO.Contents = Json.Serialize(blob);
 		_blobIO.WriteContentsToLocalStorageImmediate();
 	}
 
@@ -663,7 +663,7 @@ public sealed class SVGameManager : MonoBehaviour
 		{
 			return null;
 		}
-		return ZMiniJSON.Json.Serialize(Instance._summaryObject.GetBlobSummaryDataToSave());
+		return Json.Serialize(Instance._summaryObject.GetBlobSummaryDataToSave());
 	}
 
 	/// <summary>
@@ -804,7 +804,7 @@ public sealed class SVGameManager : MonoBehaviour
 			return null;
 		}
 		friendBlob.ReadContentsFromLocalStorageImmediate(true);
-		return ZMiniJSON.Json.Deserialize(friendBlob.Contents) as Dictionary<string, object>;
+		return Json.Deserialize(friendBlob.Contents) as Dictionary<string, object>;
 	}
 
 	static void RaiseVisitRestore(VisitBlobRestoreHandler handler, Dictionary<string, object> blob, string key)

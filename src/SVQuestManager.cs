@@ -672,7 +672,7 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 			state.Add(kStateKey, (int)quest.runtimeState);
 			state.Add(kStartKey, quest.runtimeStartTime);
 			state.Add(kVisibleKey, quest.visibleTime);
-			List<object> progress = new List<object>();
+			BlobSaveList progress = new BlobSaveList();
 			if (quest.tasks != null)
 			{
 				foreach (ProtoQuestTask task in quest.tasks)
@@ -684,7 +684,7 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 			quests.Add(quest.id, state);
 		}
 		data.Add(kQuestsKey, quests);
-		List<object> dynamicQuests = new List<object>();
+		BlobSaveList dynamicQuests = new BlobSaveList();
 		foreach (ProtoQuest quest in _dynamicQuests.Values)
 		{
 			dynamicQuests.Add(quest.GetQuestBlobData());
