@@ -6,7 +6,8 @@ using UnityEngine;
 /// A reward drop (doober): it pops out where it was made, rests for PauseTime seconds, then flies
 /// to its target (the HUD counter or the storage that takes its resource, else the fallback) over
 /// CollectionTime seconds and grants its amount to the player's currency inventory on arrival
-/// (unless granted when made, or not to be granted). The drop, collection and arrival are announced.
+/// (unless granted when made, or not to be granted), with its description. It takes its custom size
+/// when that is enabled. The drop, collection and arrival are announced.
 /// </summary>
 public class SVDoober : MonoBehaviour
 {
@@ -34,6 +35,8 @@ public class SVDoober : MonoBehaviour
 	public bool DisperseOnMap = true;
 	public Color TextColor = Color.white;
 	public float customSize = 1f;
+	public bool EnableDooberSize = true;
+	public string description;
 	public bool DestinationIsHud;
 	public GameObject DooberTargetFallback;
 
@@ -100,7 +103,10 @@ public class SVDoober : MonoBehaviour
 
 	IEnumerator Run()
 	{
-		transform.localScale = Vector3.one * customSize;
+		if (EnableDooberSize)
+		{
+			transform.localScale = Vector3.one * customSize;
+		}
 		if (DisperseOnMap)
 		{
 			Vector2 spread = UnityEngine.Random.insideUnitCircle * DisperseRadius;
@@ -165,7 +171,7 @@ public class SVDoober : MonoBehaviour
 		SVInventory currency = InventoryHelper.Currency;
 		if (currency != null)
 		{
-			currency.Add(ResourceType, Amount, "doober", AllowMaxOverflow);
+			currency.Add(ResourceType, Amount, "doober", AllowMaxOverflow, description);
 		}
 	}
 }

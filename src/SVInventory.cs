@@ -189,6 +189,15 @@ public partial class SVInventory : UnityEngine.MonoBehaviour, IUserBlobCallbacks
         }
     }
 
+    /// <summary>
+    /// How many of the item the inventory holds; 0 for an item it never held.
+    /// </summary>
+    public int GetCount(string itemName)
+    {
+        int count;
+        return itemName != null && _inventory != null && _inventory.TryGetValue(itemName, out count) ? count : 0;
+    }
+
     public System.Collections.Generic.List<string> GetAllItems()
     {
         return new System.Collections.Generic.List<string>(_inventory.Keys);

@@ -145,7 +145,7 @@ public static class UIHelper
   /// <summary>
   /// Builds "root.parent.child" by prepending each ancestor's name while walking up.
   /// </summary>
-  public static string FullyQualifiedName(GameObject gameObject)
+  public static string FullyQualifiedName(this GameObject gameObject)
   {
     string result = null;
     Transform worker = gameObject.transform;

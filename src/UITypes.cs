@@ -48,4 +48,5 @@ public enum UITransitionStyle
     Default,
     Zoom,
     Slide,
+    None,
 };
