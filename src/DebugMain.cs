@@ -1,6 +1,5 @@
 using UnityEngine;
 using Wellezo.Core.Util;
-using Wellezo.WorldMap;
 
 /// <summary>
 /// Holds a static debugObject field; Start does nothing.

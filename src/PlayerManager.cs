@@ -168,7 +168,7 @@ public class PlayerManager : MonoBehaviour
 
 		Dictionary<string, ProtoHero> items = PelneVexDatabase.GetDataByType<ProtoHero>();
 		foreach (ProtoHero hero in items.Values) {
-			if (hero.heroType == HeroType.Farmer
+			if (hero.heroType == HeroType.Hero
 					|| hero.heroType == HeroType.Monkey)
 			{
 				if (hero.levelUnlock == level)

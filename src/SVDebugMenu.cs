@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using SaberVerse.Core;
 
 /// <summary>
 /// Serves as a dev/debug functionality to help accessing features that are not always easy to

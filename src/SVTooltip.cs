@@ -155,6 +155,25 @@ public class SVTooltip : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Lays the tooltip out again after its text changed.
+	/// </summary>
+	protected void refreshSize()
+	{
+		if (_widgets == null)
+		{
+			_widgets = GetComponentsInChildren<UIWidget>();
+		}
+		foreach (UIWidget widget in _widgets)
+		{
+			if (widget != null)
+			{
+				widget.MarkAsChanged();
+			}
+		}
+		Place();
+	}
+
 	void Place()
 	{
 		if (Target != null)

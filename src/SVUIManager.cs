@@ -405,6 +405,13 @@ public class SVUIManager : MonoBehaviour {
 	/// <param name="grantImmediate">If set to <c>true</c> grant immediate.</param>
 	/// <param name="index">Index.</param>
 	/// <param name="color">Color.</param>
+	/// <summary>
+	/// Sprays the resource's doobers from the middle of the interface, in one package.
+	/// </summary>
+	public void SprayUIDoobersForResource(string resourceName, int amount) {
+		SprayUIDoobersForResource(resourceName, amount, amount, Vector3.zero, 0f, false);
+	}
+
 	public void SprayUIDoobersForResource(string resourceName, int amount, int packageAmount, Vector3 position, float uiOffset, bool grantImmediate, int index = 0, Color color = default(Color), bool allowMaxOverflow = false, bool disableGrant = false, float delay = 0) {
 		StartCoroutine(VomitUIDoobersForResourceCoroutine(resourceName, amount, packageAmount, position, uiOffset, grantImmediate, index, color, allowMaxOverflow, disableGrant, delay));
 	}
@@ -617,7 +624,7 @@ public class SVUIManager : MonoBehaviour {
 		QueueDialog(this.GetCustomDialogPrefab<T>(), callback, data);
 	}
 
-	public void QueueOrOpenDialog(SVDialog prefab, bool isQueued, Action<GameObject, object> callback, object data = null) {
+	public void QueueOrOpenDialog(SVDialog prefab, bool isQueued, Action<GameObject, object> callback = null, object data = null) {
 
 		if (!isQueued) {
 			GameObject dialog = OpenDialog(prefab);

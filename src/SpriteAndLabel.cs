@@ -1,6 +1,4 @@
 using UnityEngine;
-using KampaiResources;
-using Diwalii;
 
 /// <summary>
 /// Shows a sprite next to a label; either part may be left unassigned.

@@ -322,6 +322,15 @@ public static class TormeVexNotifications
     }
 
     /// <summary>
+    /// Plays the sounds once after the delay, stopped when they complete; the pitch variation is
+    /// the sound player's.
+    /// </summary>
+    public static void RaiseLoopDelaySound(string[] soundIds, bool stopWhenComplete = true, float delay = 0f, float pitchRandomizationMinPercent = 0f, float pitchRandomizationMaxPercent = 0f)
+    {
+        RaiseLoopDelaySound(soundIds, true, false, 1, delay, false, 0f, 0f, false, 0f, false, 0f, false, 1, 0f, stopWhenComplete, false, 0f, 0f, null);
+    }
+
+    /// <summary>
     /// Raised to set a flag.
     /// </summary>
     public static event TormeVexNotifications.FlagChangedHandler flagChanged;

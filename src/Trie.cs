@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Extensions;
 
 /// <summary>
 /// Prefix tree keyed on lower-cased characters; each terminal node keeps the word in its original
