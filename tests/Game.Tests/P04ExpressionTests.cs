@@ -41,9 +41,9 @@ public class P04ExpressionTests
 	[Fact]
 	public void AnEntrysExpressionSeesTheEntrysFields()
 	{
-		ProtoQuestTask task = new ProtoQuestTask { amount = 4 };
-		ProtoExpression expression = new ProtoExpression { rpnStream = new[] { "amount", "3", ">" } };
+		ProtoRewardReel reel = new ProtoRewardReel { spinCostAmount = 4 };
+		ProtoExpression expression = new ProtoExpression { rpnStream = new[] { "spinCostAmount", "3", ">" } };
 
-		Assert.True(expression.EvaluateOrDefault(false, new ProtoExpressionAutoEvalContext(task)));
+		Assert.True(expression.EvaluateOrDefault(false, new ProtoExpressionAutoEvalContext(reel)));
 	}
 }
