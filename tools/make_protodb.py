@@ -122,6 +122,25 @@ def storage_level(number, total_items, costs, storage_type):
     """ProtoStorageLevel (211): 2 level, 3 totalItems, 4 upgrade costs, 5 type."""
     return msg((211, msg((2, number), (3, total_items), (4, [pair(k, v) for k, v in costs]), (5, storage_type))))
 
+# BoostModifierType.GrowTime (src/BoostModifierType.cs: Invalid is -1, EventPoints 0, ...)
+GROW_TIME = 5
+
+def boost(type_id, icon, currency, price, duration, mods):
+    """ProtoBoost (242 under ProtoMarketItem): 2 typeID, 3 icon, 5 currency, 6 price, 7 duration,
+    10 mods (ProtoBoostModifier: the modifier kind's message first, BoostModGrowTime 784 with
+    8 itemId; then 1 id, 2 boostId, 3 type, 4 amount)."""
+    return msg((242, msg((2, type_id), (3, icon), (5, currency), (6, price), (7, duration),
+                         (10, [msg((784, msg((8, item_id))), (1, mod_id), (2, boost_id), (3, GROW_TIME), (4, amount))
+                               for mod_id, boost_id, item_id, amount in mods]))))
+
+# MotdCardType.RateThisGame (src/MotdCardType.cs, counted from 0)
+RATE_THIS_GAME = 3
+
+def motd(prefab, card_type, level_requirement, cooldown_seconds, requirements=None):
+    """ProtoMotd (216): 4 levelRequirement, 5 customRequirements, 6 prefab, 7 cooldownSeconds,
+    10 cardType."""
+    return msg((216, msg((4, level_requirement), (5, requirements), (6, prefab), (7, cooldown_seconds), (10, card_type))))
+
 def fixed_drop(item_id, amount):
     """ProtoFixedLootInfo: 1 item, 2 amount."""
     return msg((1, item_id), (2, amount))
@@ -219,6 +238,11 @@ ENTRIES = [
     ('storage_barn_1', storage_level(1, 50, [], BARN)),
     ('storage_barn_2', storage_level(2, 75, [('coins', 100)], BARN)),
     ('storage_silo_1', storage_level(1, 50, [], SILO)),
+
+    ('boost_fast_wheat', market(boost('grow', 'icon_boost_grow', 'cash', 5, 3600,
+                                      [('boost_fast_wheat_mod', 'boost_fast_wheat', 'wheat', 20)]),
+                                'icon_boost_grow', [('cash', 5)], 3)),
+    ('motd_rate_game', motd('Dialogs/RateThisGame', RATE_THIS_GAME, 5, 86400)),
 
     # A quest, the orderboard and an event.
     ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)])),

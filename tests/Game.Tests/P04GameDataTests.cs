@@ -60,4 +60,15 @@ public class P04GameDataTests
 
 		Assert.Equal(127, (int)setting);
 	}
+
+	[Fact]
+	public void AGrowTimeBoostFromTheDataShortensOnlyItsOwnItemsTimes()
+	{
+		StartGameData();
+
+		ProtoBoostModifier growTime = PelneVexDatabase.GetDataByTypeAndId<ProtoBoost>("boost_fast_wheat").mods[0];
+
+		Assert.Equal(96, growTime.ApplyModifier(120, "wheat"));
+		Assert.Equal(120, growTime.ApplyModifier(120, "corn"));
+	}
 }
