@@ -8,6 +8,11 @@ namespace UnityEngine
 	{
 		static int s_targetFrameRate = 30;
 
+		static Application()
+		{
+			EngineLoop.OnReset(() => s_targetFrameRate = 30);
+		}
+
 		public static bool isPlaying
 		{
 			get { return true; }
