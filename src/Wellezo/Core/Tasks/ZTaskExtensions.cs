@@ -173,6 +173,17 @@ namespace Wellezo.Core.Tasks
 		}
 
 		/// <summary>
+		/// For a task with no result: when it succeeds, the returned task gets the function's
+		/// value; faults are logged and passed on.
+		/// </summary>
+		public static Task<TNew> CallbackOrLogErrors<TNew>(this Task task, Logger log, string name, Func<Task, TNew> onSuccess)
+		{
+			var source = new TaskCompletionSource<TNew>();
+			task.ContinueWith(antecedent => Complete(source, antecedent, () => onSuccess(antecedent), log, name), CancellationToken.None, Synchronous, TaskScheduler.Default);
+			return source.Task;
+		}
+
+		/// <summary>
 		/// For a task with no result: when it succeeds, the returned task stands for the task the
 		/// function starts; faults are logged and passed on.
 		/// </summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 
 namespace Wellezo.Core.Util
 {
@@ -178,6 +179,132 @@ namespace Wellezo.Core.Util
 				return result;
 			}
 			throw new InvalidCastException("Value of '" + key + "' is not a list of " + typeof(T).Name + ".");
+		}
+
+		public static decimal GetDecimal(this IDictionary<string, object> dict, string key, decimal defaultValue = 0m)
+		{
+			object value = GetObject(dict, key);
+			decimal result;
+			if (value is string)
+			{
+				return decimal.TryParse((string)value, NumberStyles.Number, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
+			}
+			if (value is IConvertible && !(value is bool))
+			{
+				try
+				{
+					return Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+				}
+				catch (Exception)
+				{
+					return defaultValue;
+				}
+			}
+			return defaultValue;
+		}
+
+		/// <summary>
+		/// The whole number under the key; null if the key is missing or the value is not one.
+		/// </summary>
+		public static long? GetNullableLong(this IDictionary<string, object> dict, string key)
+		{
+			long result;
+			return TryConvert(GetObject(dict, key), out result) ? result : (long?)null;
+		}
+
+		/// <summary>
+		/// Calls the action with each entry whose value is (or converts to) a TValue; other entries,
+		/// and a null dictionary, are skipped.
+		/// </summary>
+		public static void SafeForEach<TValue>(this IDictionary<string, object> dict, Action<string, TValue> action)
+		{
+			if (dict == null)
+			{
+				return;
+			}
+			foreach (var pair in new List<KeyValuePair<string, object>>(dict))
+			{
+				TValue value;
+				if (TryCast(pair.Value, out value))
+				{
+					action(pair.Key, value);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Calls the action with each element that is a T; other elements, and a null collection,
+		/// are skipped.
+		/// </summary>
+		public static void SafeForEach<T>(this IEnumerable collection, Action<T> action)
+		{
+			if (collection == null)
+			{
+				return;
+			}
+			foreach (object item in new List<object>(collection.Cast<object>()))
+			{
+				if (item is T)
+				{
+					action((T)item);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The elements as text, e.g. "[a, b, c]"; "null" for a null collection.
+		/// </summary>
+		public static string GetCollectionAsString(this IEnumerable collection)
+		{
+			if (collection == null)
+			{
+				return "null";
+			}
+			var parts = new List<string>();
+			foreach (object item in collection)
+			{
+				parts.Add(item == null ? "null" : Convert.ToString(item, CultureInfo.InvariantCulture));
+			}
+			return "[" + string.Join(", ", parts.ToArray()) + "]";
+		}
+
+		/// <summary>
+		/// How many elements the sequence has.
+		/// </summary>
+		public static int CountElements<T>(this IEnumerable<T> collection)
+		{
+			return collection.Count();
+		}
+
+		/// <summary>
+		/// count elements from index on, as a list.
+		/// </summary>
+		public static List<T> GetRange<T>(this IEnumerable<T> collection, int index, int count)
+		{
+			return collection.Skip(index).Take(count).ToList();
+		}
+
+		private static bool TryCast<T>(object value, out T result)
+		{
+			result = default(T);
+			if (value is T)
+			{
+				result = (T)value;
+				return true;
+			}
+			if (value is IConvertible && !(value is bool) && typeof(IConvertible).IsAssignableFrom(typeof(T)))
+			{
+				try
+				{
+					result = (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+					return true;
+				}
+				catch (Exception)
+				{
+					return false;
+				}
+			}
+			return false;
 		}
 
 		private static object GetOrThrow(IDictionary<string, object> dict, string key)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Wellezo.Payments.IAP.Impl;
 using System.Globalization;
+using System.Linq;
 using Wellezo.Core.Util;
 using Wellezo.Core.JsonUtil;
 using Wellezo.Core.ZLogger;

@@ -5,6 +5,7 @@ using Wellezo.Payments.IAP.Impl;
 using UnityEngine;
 using System.IO;
 using Wellezo.Core.JsonUtil;
+using Wellezo.Core.Util;
 using Wellezo.Core.ZLogger;
 using Wellezo.Dravalin.Services.Log;
 using System.Linq;

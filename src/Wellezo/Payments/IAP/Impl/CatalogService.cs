@@ -249,7 +249,7 @@ namespace Wellezo.Payments.IAP.Impl
         /// </summary>
         private void FetchCatalogAndRetry(TaskCompletionSource<Wellezo.Core.Net.WebResult> fetchCompletionSource, int retryCount)
         {
-            IWebRequest request = webClient.CreateRequest(WebMethod.Get, url);
+            IWebRequest request = webClient.CreateRequest(WebMethod.Get, url, null);
             request.TimeoutTimeSpan = timeout;
             
             request.Send().CallbackOrLogErrors<Wellezo.Core.Net.WebResult, Wellezo.Core.Net.WebResult>(Log<CatalogService>.Instance, "FetchCatalogAndRetry"
@@ -273,7 +273,7 @@ namespace Wellezo.Payments.IAP.Impl
         /// </summary>
         private Task<WebResult> CreateRequestAndSend()
         {
-            IWebRequest request = webClient.CreateRequest(WebMethod.Get, url);
+            IWebRequest request = webClient.CreateRequest(WebMethod.Get, url, null);
             request.TimeoutTimeSpan = timeout;
             
             return request.Send();

@@ -213,7 +213,7 @@ namespace Wellezo.Payments.IAP.Impl
 					if (nativeFetchTask.Result == null)
 					{
 						// A null result also comes from asking for no product ids at all.
-						return new FetchStoreProductsResult(FetchStoreProductsError.EmptyResponse, message: null, errorInfo: null, exception: null);
+						return new FetchStoreProductsResult(FetchStoreProductsError.EmptyResponse, message: null, innerError: null, e: null);
 					}
 
 					// De-serialize the json response. If the status is not true, return and Invalid response error
@@ -241,7 +241,7 @@ namespace Wellezo.Payments.IAP.Impl
 					// InvalidResponse.
 					if (jsonDict == null || !jsonDict.GetBool("status", false))
 					{
-						return new FetchStoreProductsResult(FetchStoreProductsError.InvalidResponse, message: null, errorInfo: null, exception: null);
+						return new FetchStoreProductsResult(FetchStoreProductsError.InvalidResponse, message: null, innerError: null, e: null);
 					}
 
 					// Dig into the Json looking for a list of products array
@@ -257,7 +257,7 @@ namespace Wellezo.Payments.IAP.Impl
 							{ "message", "products_list_missing" },
 							{ "response_string", jsonDict.GetString("products", string.Empty) }
 						}).IgnoreErrors();
-						return new FetchStoreProductsResult(FetchStoreProductsError.InvalidResponse, message: null, errorInfo: null, exception: null);
+						return new FetchStoreProductsResult(FetchStoreProductsError.InvalidResponse, message: null, innerError: null, e: null);
 					}
 
 					// Looping through all the products, add them to the storeProducts to return
@@ -294,11 +294,11 @@ namespace Wellezo.Payments.IAP.Impl
 
 						var storeProduct = new StoreProduct(
 							productId: productDict.GetString("productId"),
-							storeTitle: productDict.GetString("title"),
-							storeDescription: productDict.GetString("description"),
-							localPriceString: productDict.GetString("price"),
-							localCurrencyCode: productDict.GetString("price_currency_code"),
-							localPriceDecimal: localPrice);
+							name: productDict.GetString("title"),
+							description: productDict.GetString("description"),
+							displayPrice: productDict.GetString("price"),
+							currency: productDict.GetString("price_currency_code"),
+							priceAmount: localPrice);
 						if (storeProduct.IsValid())
 						{
 							storeProducts.Add(storeProduct);
