@@ -21,5 +21,16 @@ namespace Wellezo.Ads.UnityAdsWrapper
       var taxonomy = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters, kingdom, phylum, clazz, family, genus);
       trackServiceBase.LogCount(counter:"w2e", value:1, taxonomy:taxonomy, attribute:attribute, onSuccess:null);
     }
+
+    /// <summary>
+    /// A failed ad call is logged the same way, as one "w2e" count with the taxonomy
+    /// "failure" / what was asked for / the outcome / the placement / the note, and the attempt
+    /// id as the attribute.
+    /// </summary>
+    internal static void WrappedLogCount(this TrackServiceBase trackServiceBase, ParamEnforcer first = ParamEnforcer.UseNamedParameters, string failureRequested = null,
+      string result = null, string note = null, string placementId = null, string attemptId = null)
+    {
+      trackServiceBase.WrappedLogCount(kingdom:"failure", phylum:failureRequested, clazz:result, family:placementId, genus:note, attribute:attemptId);
+    }
   }
 }

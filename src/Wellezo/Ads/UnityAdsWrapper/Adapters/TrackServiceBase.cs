@@ -8,6 +8,14 @@ namespace Wellezo.Ads.UnityAdsWrapper.Adapters
   public abstract class TrackServiceBase
   {
     public abstract void LogCount(string counter, int value, Taxonomy taxonomy, string attribute, Action onSuccess);
+
+    /// <summary>
+    /// A count of a subsystem's events, with details as the attribute and no success callback.
+    /// </summary>
+    public void LogCount(string subsystem, int count, Taxonomy taxonomy, string details)
+    {
+      LogCount(subsystem, count, taxonomy, details, null);
+    }
   }
 
   public class Taxonomy

@@ -91,11 +91,11 @@ namespace Wellezo.Ads.UnityAdsWrapper.Implementations {
 			// Track the accumulated fill rate data once per FillRateUpdate interval.
 			if (fillRateData.TimeLastSent.Add(mSettings.FillRateUpdate) < dateTimeNow) {
 				Taxonomy taxonomy = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters,
-				                                 failureRequested: "can_propose_reward",
-				                                 readyState: fillRateData.ReadyCounter.ToString(),
-				                                 noFillState: fillRateData.NoFillCounter.ToString(),
-				                                 placementId: sanitizedPlacementId,
-				                                 waitingState: fillRateData.WaitingCounter.ToString());
+				                                 kingdom: "can_propose_reward",
+				                                 phylum: fillRateData.ReadyCounter.ToString(),
+				                                 clazz: fillRateData.NoFillCounter.ToString(),
+				                                 family: sanitizedPlacementId,
+				                                 genus: fillRateData.WaitingCounter.ToString());
 				// NotAvailableCounter is never sent, and the disabled count travels in details
 				// rather than in the taxonomy.
 				mTrackService.LogCount(subsystem: "w2e", count: fillRateData.CanProposeRewardCounter, taxonomy: taxonomy, details: fillRateData.DisabledCounter.ToString());
