@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using Wellezo.Payments.IAP.Impl;
 using System.Globalization;
+using System.Linq;
 using Wellezo.Core.Util;
 using Wellezo.Core.JsonUtil;
-using Wellezo.Core.ZJson.Impl;
-using Wellezo.Core.ZJson;
 using Wellezo.Core.ZLogger;
 
 namespace Wellezo.Payments.IAP

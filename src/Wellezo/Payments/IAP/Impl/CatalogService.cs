@@ -1,7 +1,6 @@
 using System;
 using Wellezo.Core.Net;
 using UnityEngine;
-using Wellezo.Core.Promise;
 using Wellezo.Core.Tasks;
 using System.Collections.Generic;
 using Wellezo.Core.JsonUtil;
@@ -250,7 +249,7 @@ namespace Wellezo.Payments.IAP.Impl
         /// </summary>
         private void FetchCatalogAndRetry(TaskCompletionSource<Wellezo.Core.Net.WebResult> fetchCompletionSource, int retryCount)
         {
-            IWebRequest request = webClient.CreateRequest(WebMethod.Get, url);
+            IWebRequest request = webClient.CreateRequest(WebMethod.Get, url, null);
             request.TimeoutTimeSpan = timeout;
             
             request.Send().CallbackOrLogErrors<Wellezo.Core.Net.WebResult, Wellezo.Core.Net.WebResult>(Log<CatalogService>.Instance, "FetchCatalogAndRetry"
@@ -274,7 +273,7 @@ namespace Wellezo.Payments.IAP.Impl
         /// </summary>
         private Task<WebResult> CreateRequestAndSend()
         {
-            IWebRequest request = webClient.CreateRequest(WebMethod.Get, url);
+            IWebRequest request = webClient.CreateRequest(WebMethod.Get, url, null);
             request.TimeoutTimeSpan = timeout;
             
             return request.Send();
