@@ -377,7 +377,7 @@ namespace Legacy.Wellezo.Dravalin
 	                string reslt= ServiceCallJson("PUT", pathAndQuery, postBody, false, request => CommonCallback<LeaderboardsV2Model.GenericDataModel>(request, result =>
 													{
 														if (callback == null) return;
-														if (result.Result != LeaderboardsV2.ResultCode.Success) {
+														if (result.Result != LeaderboardsV2.Result.Ok) {
 															callback( null , "Unsuccessful result from RegisterDeviceToken: " + result);
 														} else {
 				                                        	// Success is passed on only when the response data
