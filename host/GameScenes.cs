@@ -95,6 +95,20 @@ public static class GameScenes
 		new SceneObject("TuningManager").With("TuningManager", "initialTuning", null),
 		new SceneObject("ItemManager").With("ItemManager"),
 		new SceneObject("SVQuestManager").With("SVQuestManager"),
+		// The interface's helpers: view-model method cache, HUD tweens, alerts, fly-off texts,
+		// sounds, settings and toasts.
+		new SceneObject("ViewModelCacheManager").With("ViewModelCacheManager"),
+		new SceneObject("HUDTweenManager").With("HUDTweenManager"),
+		new SceneObject("SVAlertManager").With("SVAlertManager"),
+		new SceneObject("SVFlyOffTextManager").With("SVFlyOffTextManager"),
+		new SceneObject("SVSoundManager").With("SVSoundManager").With("GameSounds"),
+		new SceneObject("SettingsManager").With("SettingsManager"),
+		new SceneObject("ToasterHelper").With("ToasterHelper",
+			"infoToasterPrefab", new SceneAsset("Prefabs/UI/InfoToaster"),
+			"infoToasterWithBuyoutPrefab", new SceneAsset("Prefabs/UI/InfoToasterWithBuyout"),
+			"genericActionToasterPrefab", new SceneAsset("Prefabs/UI/GenericActionToaster"),
+			"buyoutToasterPrefab", new SceneAsset("Prefabs/UI/BuyoutToaster"),
+			"buyoutToasterTopPrefab", new SceneAsset("Prefabs/UI/BuyoutToasterTop")),
 		// The world the entities live in.
 		new SceneObject("Entities").With("SVEntitiesManager"),
 		// The gesture listeners of the play state, in its order; the farm camera is the main camera.
@@ -119,6 +133,7 @@ public static class GameScenes
 		new SceneObject("SVWellezoAuthInitializer").With("SVWellezoAuthInitializer"),
 		new SceneObject("SVZRuntime").With("SVZRuntime"),
 		new SceneObject("EosManager").With("EosManager"),
+		new SceneObject("ExperimentManager").With("ExperimentManager"),
 	};
 
 	/// <summary>
