@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.ComponentModel;
-using TuneCore;
 
 /// <summary>
 /// Shows or hides every listed object to match a bool property, optionally enabling or disabling

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.ComponentModel;
-using TuneCore;
 
 /// <summary>
 /// The BoxCollider lets this object receive the mouse down and up that show and dismiss the

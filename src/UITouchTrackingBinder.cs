@@ -1,5 +1,4 @@
 using UnityEngine;
-using TuneCore;
 
 /// <summary>
 /// One token of a stat event, either a literal string or a property read from the host view model.

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.ComponentModel;
-using TuneCore;
 
 [System.Serializable]
 public class TransformComponentBind

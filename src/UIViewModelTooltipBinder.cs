@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.ComponentModel;
-using TuneCore;
 
 public class UIViewModelTooltipBinder : UITooltipBinder
 {

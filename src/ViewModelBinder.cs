@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.ComponentModel;
-using TuneCore;
 
 [Serializable]
 public class PropertiesIndexPair

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Wellezo.Dravalin.Log;
 
 /**
  * Tooltip class for Tooltips that use the view model framework
