@@ -5,8 +5,9 @@ using UnityEngine;
 /// <summary>
 /// The farm camera: it looks down at a focus point on the ground from a distance along a fixed
 /// tilt. A drag pans the focus, a pinch zooms between the minimum and maximum distance, and focus
-/// moves glide there over a time and then call back. As the last gesture listener of the play
-/// state it gets the gestures nothing else took.
+/// moves glide there over a time and then call back (RestorePreFocus glides back to where the camera
+/// was before). While bounds are on, the focus stays within the farm's bounds. As the last gesture
+/// listener of the play state it gets the gestures nothing else took.
 /// </summary>
 public class SVRtsCameraController : MonoBehaviour, IGestureListener
 {
@@ -26,11 +27,17 @@ public class SVRtsCameraController : MonoBehaviour, IGestureListener
 	public float zoomSpeed = 0.1f;
 	public float shakeSeconds = 0.4f;
 	public float shakeAmount = 1f;
+	public Vector2 boundsMin = new Vector2(-500f, -500f);
+	public Vector2 boundsMax = new Vector2(500f, 500f);
 
 	Vector3 _focus = Vector3.zero;
 	float _distance;
 	Coroutine _move;
 	float _shakeLeft;
+	bool _boundsEnabled = true;
+	bool _hasPreFocus;
+	Vector3 _preFocus;
+	float _preDistance;
 
 	void Awake()
 	{
@@ -71,13 +78,37 @@ public class SVRtsCameraController : MonoBehaviour, IGestureListener
 	}
 
 	/// <summary>
-	/// Puts the focus at the position at once.
+	/// Puts the camera at the position at once, at its distance from the focus.
 	/// </summary>
 	public void SetPosition(Vector3 position)
 	{
 		StopMove();
-		_focus = position;
+		_focus = position + viewDirection.normalized * _distance;
 		Place();
+	}
+
+	/// <summary>
+	/// Keeps the focus within the farm's bounds, or lets it go anywhere.
+	/// </summary>
+	public void SetBounds(bool enabled)
+	{
+		_boundsEnabled = enabled;
+		Place();
+	}
+
+	/// <summary>
+	/// Glides back to the focus and distance from before the last focus move.
+	/// </summary>
+	public void RestorePreFocus()
+	{
+		if (_hasPreFocus)
+		{
+			_hasPreFocus = false;
+			Vector3 focus = _preFocus;
+			float distance = _preDistance;
+			FocusAtLocation(focus, distance, 1f, true);
+			_hasPreFocus = false;
+		}
 	}
 
 	public void FocusAtLocation(Vector3 position)
@@ -92,6 +123,9 @@ public class SVRtsCameraController : MonoBehaviour, IGestureListener
 	public void FocusAtLocation(Vector3 position, float distance, float seconds = 1f, bool animate = true, Action callback = null, bool clamp = false, bool interruptible = false)
 	{
 		StopMove();
+		_preFocus = _focus;
+		_preDistance = _distance;
+		_hasPreFocus = true;
 		if (clamp)
 		{
 			distance = Mathf.Clamp(distance, minPerspectiveDistance, maxPerspectiveDistance);
@@ -230,6 +264,11 @@ public class SVRtsCameraController : MonoBehaviour, IGestureListener
 
 	void Place()
 	{
+		if (_boundsEnabled)
+		{
+			_focus.x = Mathf.Clamp(_focus.x, boundsMin.x, boundsMax.x);
+			_focus.z = Mathf.Clamp(_focus.z, boundsMin.y, boundsMax.y);
+		}
 		Vector3 look = viewDirection.normalized;
 		transform.position = _focus - look * _distance;
 		transform.rotation = Quaternion.LookRotation(look);

@@ -85,16 +85,14 @@ public class StatManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A count in the counter's taxonomy (kingdom, phylum, then class, family, genus), with the
-	/// value last when the caller gives one.
+	/// A count in the counter's taxonomy (kingdom, phylum, class, family, genus), with the value
+	/// last when the caller gives one.
 	/// </summary>
-	public void TrackCount(string counter, string kingdom, string phylum, params object[] taxonomyAndValue)
+	public void TrackCount(string counter, params object[] taxonomyAndValue)
 	{
-		object[] fields = new object[taxonomyAndValue.Length + 3];
+		object[] fields = new object[taxonomyAndValue.Length + 1];
 		fields[0] = counter;
-		fields[1] = kingdom;
-		fields[2] = phylum;
-		Array.Copy(taxonomyAndValue, 0, fields, 3, taxonomyAndValue.Length);
+		Array.Copy(taxonomyAndValue, 0, fields, 1, taxonomyAndValue.Length);
 		Record("count", fields);
 	}
 
@@ -116,7 +114,10 @@ public class StatManager : MonoBehaviour
 		Record("milestone", milestone, value);
 	}
 
-	public void TrackSocialGifting(string kingdom, string phylum, string classs = "")
+	/// <summary>
+	/// A gifting event: its kind (a name or a request type), what happened and a detail.
+	/// </summary>
+	public void TrackSocialGifting(object kingdom, string phylum, object classs = null)
 	{
 		Record("social_gifting", kingdom, phylum, classs);
 	}
