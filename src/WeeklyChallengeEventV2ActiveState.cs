@@ -1,6 +1,6 @@
 using UnityEngine;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using QuestEventType = SVQuestManager.SVQuestEventType;
+using QuestEventType = SVQuestEventType;
 
 public class WeeklyChallengeEventV2ActiveState : EventV2State<WeeklyChallengeEventV2Manager.Trigger, WeeklyChallengeEventV2Manager.EventContext>
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using QuestEventType = SVQuestManager.SVQuestEventType;
+using QuestEventType = SVQuestEventType;
 
 /// <summary>
 /// Runs the intro tutorial and prepares the first week's thresholds.
