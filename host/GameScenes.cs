@@ -2,7 +2,9 @@
 // the scene files; here each scene is a list of objects, each with its components (by class name)
 // and the values the scene file gives their fields. Loading a scene creates its objects in order:
 // an object is made inactive, gets its components and their field values, and is then activated,
-// so its components wake (Awake, OnEnable) with their values set, as the engine does.
+// so its components wake (Awake, OnEnable) with their values set, as the engine does. As the
+// engine's scene loading does, a serialized text, list or array field the scene gives no value is
+// empty, not null.
 //
 // The host and the tests start the game the same way: GameScenes.Start() registers both scenes
 // and loads the bootstrap scene; the frame loop (EngineLoop.Step) does the rest.
@@ -82,17 +84,17 @@ public static class GameScenes
 		// The player and the inventories.
 		new SceneObject("Player")
 			.With("SVPlayer")
-			.With("SVInventory", "_name", "currency", "_initialKeys", new List<string>(), "_initialValues", new List<int>())
-			.With("SVInventory", "_name", "flags", "_initialKeys", new List<string>(), "_initialValues", new List<int>())
-			.With("SVInventory", "_name", "items", "_initialKeys", new List<string>(), "_initialValues", new List<int>())
-			.With("SVInventory", "_name", "doobers", "_initialKeys", new List<string>(), "_initialValues", new List<int>())
-			.With("SVInventory", "_name", "grantedItem", "_initialKeys", new List<string>(), "_initialValues", new List<int>()),
+			.With("SVInventory", "_name", "currency")
+			.With("SVInventory", "_name", "flags")
+			.With("SVInventory", "_name", "items")
+			.With("SVInventory", "_name", "doobers")
+			.With("SVInventory", "_name", "grantedItem"),
 		new SceneObject("ZLocManager").With("ZLocManager"),
 		new SceneObject("SVLevelManager").With("SVLevelManager"),
 		new SceneObject("PlayerManager").With("PlayerManager"),
 		new SceneObject("DialogManager").With("DialogManager"),
 		new SceneObject("LootTableManager").With("LootTableManager"),
-		new SceneObject("TuningManager").With("TuningManager", "initialTuning", null),
+		new SceneObject("TuningManager").With("TuningManager"),
 		new SceneObject("ItemManager").With("ItemManager"),
 		new SceneObject("SVQuestManager").With("SVQuestManager"),
 		// The interface's helpers: view-model method cache, HUD tweens, alerts, fly-off texts,
@@ -234,11 +236,44 @@ public sealed class SceneObject
 		}
 		foreach (KeyValuePair<Component, object[]> pair in added)
 		{
+			EmptySerializedFields(pair.Key);
 			SetFields(pair.Key, pair.Value, built);
 		}
 		// A child under a not yet active parent wakes when the parent is activated.
 		go.SetActive(true);
 		return go;
+	}
+
+	/// <summary>
+	/// Serialized fields (public, or marked SerializeField) of the game's classes that are texts,
+	/// lists or arrays start empty instead of null.
+	/// </summary>
+	static void EmptySerializedFields(Component component)
+	{
+		for (Type t = component.GetType(); t != null && t.Namespace != "UnityEngine"; t = t.BaseType)
+		{
+			foreach (FieldInfo field in t.GetFields(kFields | BindingFlags.DeclaredOnly))
+			{
+				bool serialized = (field.IsPublic && !field.IsNotSerialized) || field.IsDefined(typeof(SerializeField), true);
+				if (!serialized || field.IsInitOnly || field.GetValue(component) != null)
+				{
+					continue;
+				}
+				Type type = field.FieldType;
+				if (type == typeof(string))
+				{
+					field.SetValue(component, string.Empty);
+				}
+				else if (type.IsArray && type.GetArrayRank() == 1)
+				{
+					field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
+				}
+				else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+				{
+					field.SetValue(component, Activator.CreateInstance(type));
+				}
+			}
+		}
 	}
 
 	static void SetFields(Component component, object[] fieldsAndValues, Dictionary<string, GameObject> built)
