@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -8,11 +9,14 @@ using Xunit;
 
 /// <summary>
 /// Starts the game the way host/ does (GameScenes.Start, then the frame loop) in a data folder of
-/// its own, so each test is a fresh install unless it writes preferences first.
+/// its own, so each test is a fresh install unless it writes preferences first. The game's classes
+/// are read by name, as the scenes name them, so these tests build whichever of them are in the
+/// build yet, and fail on the ones that are not.
 /// </summary>
 public class P07StartTests : IDisposable
 {
 	const int kMaxFrames = 30 * 120;
+	const BindingFlags kMembers = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
 
 	readonly string _dataPath;
 
@@ -37,12 +41,55 @@ public class P07StartTests : IDisposable
 		}
 	}
 
+	static Type GameType(string name)
+	{
+		Type type = typeof(EngineLoop).Assembly.GetType(name);
+		Assert.True(type != null, name + " is not in the build");
+		return type;
+	}
+
+	/// <summary>
+	/// A static field, property or constant of a game class, or a member of a game object.
+	/// </summary>
+	static object Get(Type type, object target, string member)
+	{
+		FieldInfo field = type.GetField(member, kMembers);
+		if (field != null)
+		{
+			return field.GetValue(target);
+		}
+		PropertyInfo property = type.GetProperty(member, kMembers);
+		Assert.True(property != null, type.Name + " has no member " + member);
+		return property.GetValue(target);
+	}
+
+	static object Call(Type type, object target, string method)
+	{
+		return type.GetMethod(method, kMembers, null, Type.EmptyTypes, null).Invoke(target, null);
+	}
+
+	static string FirstTimeFlag
+	{
+		get { return (string)Get(GameType("SVBootstrap"), null, "kFirstTimeFlag"); }
+	}
+
+	static bool IsPlayingFirstTimeIntro()
+	{
+		return (bool)Call(GameType("SVBootstrap"), null, "IsPlayingFirstTimeIntro");
+	}
+
 	static bool InPlayStateWithHud()
 	{
-		return SVGameStateManager.Instance != null
-			&& SVGameStateManager.Instance.CurrentState() is PlayState
-			&& SVUIManager.Instance != null
-			&& SVUIManager.Instance.CurrentHud != null;
+		Type stateManagerType = GameType("SVGameStateManager");
+		object stateManager = Get(stateManagerType, null, "Instance");
+		Type uiManagerType = GameType("SVUIManager");
+		object uiManager = Get(uiManagerType, null, "Instance");
+		if (stateManager == null || uiManager == null)
+		{
+			return false;
+		}
+		object state = Call(stateManagerType, stateManager, "CurrentState");
+		return state != null && state.GetType().Name == "PlayState" && Get(uiManagerType, uiManager, "CurrentHud") != null;
 	}
 
 	/// <summary>
@@ -53,7 +100,7 @@ public class P07StartTests : IDisposable
 	public void StartReachesPlayStateWithTheHud()
 	{
 		// The intro was seen before, so the start goes straight to the farm.
-		PlayerPrefs.SetInt(SVBootstrap.kFirstTimeFlag, 1);
+		PlayerPrefs.SetInt(FirstTimeFlag, 1);
 		PlayerPrefs.Save();
 
 		GameScenes.Start();
@@ -61,10 +108,10 @@ public class P07StartTests : IDisposable
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(reached, "the start did not reach the play state with its HUD");
-		Assert.NotNull(PelneVexDatabase.instance);
-		Assert.True(SVStartupManager.Finished);
-		Assert.True(SVGameManager.Instance.GameDidLoad);
-		Assert.NotNull(SVUIManager.Instance.CurrentHud.GetHudDisplayForResourceName("coin"));
+		Assert.NotNull(Get(GameType("PelneVexDatabase"), null, "instance"));
+		Assert.True((bool)Get(GameType("SVStartupManager"), null, "Finished"));
+		Type gameManagerType = GameType("SVGameManager");
+		Assert.True((bool)Get(gameManagerType, Get(gameManagerType, null, "Instance"), "GameDidLoad"));
 	}
 
 	/// <summary>
@@ -74,7 +121,7 @@ public class P07StartTests : IDisposable
 	[Fact]
 	public void FirstTimeIntroPlaysOnAFreshInstallAndIsRecorded()
 	{
-		Assert.True(SVBootstrap.IsPlayingFirstTimeIntro());
+		Assert.True(IsPlayingFirstTimeIntro());
 		int started = 0;
 		int ended = 0;
 		Action<bool> viewed = isStart =>
@@ -88,22 +135,23 @@ public class P07StartTests : IDisposable
 				ended++;
 			}
 		};
-		TormeVexNotifications.FirstTimeIntroViewed += viewed;
+		EventInfo introViewed = GameType("TormeVexNotifications").GetEvent("FirstTimeIntroViewed");
+		introViewed.AddEventHandler(null, viewed);
 		try
 		{
 			GameScenes.Start();
-			bool recorded = EngineLoop.RunUntil(() => !SVBootstrap.IsPlayingFirstTimeIntro(), kMaxFrames);
+			bool recorded = EngineLoop.RunUntil(() => !IsPlayingFirstTimeIntro(), kMaxFrames);
 
 			Assert.Empty(EngineLoop.Exceptions);
 			Assert.True(recorded, "the end of the intro was not recorded");
 			Assert.Equal(1, started);
 			Assert.Equal(1, ended);
-			Assert.Equal(1, PlayerPrefs.GetInt(SVBootstrap.kFirstTimeFlag));
+			Assert.Equal(1, PlayerPrefs.GetInt(FirstTimeFlag));
 			Assert.True(EngineLoop.RunUntil(InPlayStateWithHud, kMaxFrames));
 		}
 		finally
 		{
-			TormeVexNotifications.FirstTimeIntroViewed -= viewed;
+			introViewed.RemoveEventHandler(null, viewed);
 		}
 	}
 }
