@@ -16,19 +16,6 @@ public enum SVButtonTrigger
 /// </summary>
 public delegate IEnumerator SVInitializerCoroutine();
 
-public enum TargetElementType
-{
-    GameObj,
-    Pick,
-    UITool,
-    HUDElem,
-    DialogButton,
-    GameBoard,
-    LandExpansion,
-    None,
-    Any,
-};
-
 /// <summary>
 /// Default and None are separate members, 0 and 1.
 /// </summary>

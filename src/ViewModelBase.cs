@@ -78,7 +78,7 @@ public class ViewModelBase : MonoBehaviour, INotifyPropertyChanged
 		
 	public bool IsInitialized { get; private set; }
 
-	virtual public void Initialize(ViewModelBase parent, params object[] models)
+	virtual public void Initialize(ViewModelBase parent = null, params object[] models)
 	{
 		// Unity's equality reports a destroyed object as null, so this stops a call on a destroyed
 		// component.
