@@ -27,7 +27,7 @@ public sealed class SVFlyOffTextManager : MonoBehaviour
         Instance = null;
     }
 
-    public UILabel SpawnText(string text, Vector3 position, float time, float delay = 0f, Transform parent = null, Color? textColor = null, 
+    public UILabel SpawnText(string text, Vector3 position, float time = 1.5f, float delay = 0f, Transform parent = null, Color? textColor = null, 
                              string spriteName = null, Vector3? spriteOffset = null, float scaleFactor = 1f, bool ignoreTextCollision = false)
     {
         // Comparing this to null catches a destroyed manager that is still being called through a

@@ -196,7 +196,7 @@ public class SVUIManager : MonoBehaviour {
 	}
 
 	// Main method for creating doobers
-	public GameObject CreateDooberForResource(string resourceName, int amount, Vector3 position, float uiOffset, int index = 0, bool IsBoosted = false, string overridePath = null) {
+	public GameObject CreateDooberForResource(string resourceName, int amount, Vector3 position, float uiOffset = 0f, int index = 0, bool IsBoosted = false, string overridePath = null) {
 		return CreateDooberForResource(resourceName, amount, position, uiOffset, false, index, false, 0, 0, IsBoosted, overridePath);
 	}
 
@@ -303,7 +303,7 @@ public class SVUIManager : MonoBehaviour {
 		return null;
 	}
 
-	public void SprayDoobersForResource(string resourceName, int amount, int packageAmount, Vector3 position, float uiOffset, int index = 0, bool allowMaxOverflow = false, bool isBoosted = false, string overridePath = null) {
+	public void SprayDoobersForResource(string resourceName, int amount, int packageAmount, Vector3 position, float uiOffset = 0f, int index = 0, bool allowMaxOverflow = false, bool isBoosted = false, string overridePath = null) {
 		SprayDoobersForResource(resourceName, amount, packageAmount, position, uiOffset, false, index, allowMaxOverflow, isBoosted, overridePath);
 	}
 
@@ -384,7 +384,7 @@ public class SVUIManager : MonoBehaviour {
 	/// <param name="grantImmediate">If set to <c>true</c> grant immediate.</param>
 	/// <param name="index">Index.</param>
 	/// <param name="color">Color.</param>
-	public void SprayUIDoobersForResource(string resourceName, int amount, int packageAmount, string markerName, float uiOffset, bool grantImmediate, int index = 0, Color color = default(Color)) {
+	public void SprayUIDoobersForResource(string resourceName, int amount, int packageAmount, string markerName, float uiOffset = 0f, bool grantImmediate = false, int index = 0, Color color = default(Color)) {
 		// Pulls one unit toward negative z from the marker. With no marker, it uses the main
 		// camera's viewport center 10 units out.
 		if (DooberMarker.markersList.ContainsKey(markerName)) {
@@ -412,7 +412,7 @@ public class SVUIManager : MonoBehaviour {
 		SprayUIDoobersForResource(resourceName, amount, amount, Vector3.zero, 0f, false);
 	}
 
-	public void SprayUIDoobersForResource(string resourceName, int amount, int packageAmount, Vector3 position, float uiOffset, bool grantImmediate, int index = 0, Color color = default(Color), bool allowMaxOverflow = false, bool disableGrant = false, float delay = 0) {
+	public void SprayUIDoobersForResource(string resourceName, int amount, int packageAmount, Vector3 position, float uiOffset = 0f, bool grantImmediate = false, int index = 0, Color color = default(Color), bool allowMaxOverflow = false, bool disableGrant = false, float delay = 0) {
 		StartCoroutine(VomitUIDoobersForResourceCoroutine(resourceName, amount, packageAmount, position, uiOffset, grantImmediate, index, color, allowMaxOverflow, disableGrant, delay));
 	}
 

@@ -400,7 +400,7 @@ public class ToasterHelper : MonoBehaviour
 	/// Does nothing when no helper exists, because the coroutine needs a live MonoBehaviour to run
 	/// on.
 	/// </summary>
-	public static void WaitAndShowMDSToaster(float waitTime, float timeoutSeconds)
+	public static void WaitAndShowMDSToaster(float waitTime = 0.25f, float timeoutSeconds = 5f)
 	{
 		if (_instance != null)
 		{
@@ -415,7 +415,7 @@ public class ToasterHelper : MonoBehaviour
 		ShowMDSToaster(timeoutSeconds);
 	}
 
-	public static SVToaster ShowMDSToaster(float timeoutSeconds, string overrideLocKey = null)
+	public static SVToaster ShowMDSToaster(float timeoutSeconds = 5f, string overrideLocKey = null)
 	{
 		if (_instance != null && _instance.infoToasterPrefab != null)
 		{

@@ -446,7 +446,7 @@ public static class UIHelper
   /// <summary>
   /// allowMaxOverflow is accepted but never passed on here.
   /// </summary>
-  public static void SimpleDooberReward(string item, int amount, UnityEngine.Vector3 initialDooberPosition, int index, float delay, bool allowMaxOverflow = false, bool disableGrant = false)
+  public static void SimpleDooberReward(string item, int amount, UnityEngine.Vector3 initialDooberPosition, int index, float delay = 0f, bool allowMaxOverflow = false, bool disableGrant = false)
   {
     Vector3 targetPosition = initialDooberPosition + new Vector3(0f, 0f, -1f);
     int scoreValue = amount;
