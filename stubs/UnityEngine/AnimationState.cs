@@ -1,7 +1,7 @@
 // Stands in for the Unity engine's AnimationState: one clip of an Animation and where it is in
 // it. No pose is applied; while enabled, the state's time runs on with the game clock (Time.time)
-// times its speed. A state that plays once stops and rewinds at the clip's end; ClampForever
-// stays on at the end; Loop runs on.
+// times its speed (backwards for a negative speed). A state that plays once stops and rewinds at
+// the clip's end (at its start, backwards); ClampForever stays on at the end; Loop runs on.
 namespace UnityEngine
 {
 	public class AnimationState
@@ -18,7 +18,6 @@ namespace UnityEngine
 			m_animation = animation;
 			this.clip = clip;
 			this.name = name;
-			weight = 1f;
 			m_wrapMode = clip != null ? clip.wrapMode : WrapMode.Default;
 		}
 
@@ -36,10 +35,6 @@ namespace UnityEngine
 		public AnimationClip clip { get; private set; }
 
 		public string name { get; set; }
-
-		public float weight { get; set; }
-
-		public int layer { get; set; }
 
 		/// <summary>Set by CrossFadeQueued/PlayQueued: starts when the others have finished.</summary>
 		internal bool queued { get; set; }
@@ -125,17 +120,29 @@ namespace UnityEngine
 			set { time = value * length; }
 		}
 
-		/// <summary>The game time at which a state playing once reaches its end.</summary>
+		/// <summary>The game time at which a state playing once reaches its end (its start, when
+		/// played backwards).</summary>
 		internal float EndsAt
 		{
-			get { return m_speed > 0f ? m_stamp + (length - m_time) / m_speed : float.PositiveInfinity; }
+			get
+			{
+				if (m_speed > 0f)
+				{
+					return m_stamp + (length - m_time) / m_speed;
+				}
+				return m_speed < 0f ? m_stamp + m_time / -m_speed : float.PositiveInfinity;
+			}
 		}
 
 		/// <summary>Stops a state playing once that has passed its end; answers the time it ended.</summary>
 		internal bool EndIfDone(out float endedAt)
 		{
 			endedAt = 0f;
-			if (!m_enabled || !PlaysOnce || m_speed <= 0f || RawTime < length)
+			if (!m_enabled || !PlaysOnce || m_speed == 0f)
+			{
+				return false;
+			}
+			if (m_speed > 0f ? RawTime < length : RawTime > 0f)
 			{
 				return false;
 			}
@@ -151,7 +158,7 @@ namespace UnityEngine
 		{
 			queued = false;
 			m_enabled = true;
-			m_time = 0f;
+			m_time = m_speed < 0f ? length : 0f;
 			m_stamp = startTime;
 		}
 	}

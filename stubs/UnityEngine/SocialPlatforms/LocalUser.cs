@@ -4,16 +4,17 @@ using System;
 
 namespace UnityEngine.SocialPlatforms
 {
-	public class LocalUser : ILocalUser
+	internal class LocalUser : ILocalUser
 	{
 		public bool authenticated
 		{
 			get { return false; }
 		}
 
+		/// <summary>Empty: no player is signed in.</summary>
 		public string id
 		{
-			get { return "0"; }
+			get { return string.Empty; }
 		}
 
 		public void Authenticate(Action<bool> callback)
