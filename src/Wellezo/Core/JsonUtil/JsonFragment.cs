@@ -88,6 +88,15 @@ namespace Wellezo.Core.JsonUtil
 		}
 
 		/// <summary>
+		/// Writes a whole member, "key":value, the value as <see cref="Value"/> writes it.
+		/// </summary>
+		public void Put(string key, object value)
+		{
+			ObjectKey(key);
+			Value(value);
+		}
+
+		/// <summary>
 		/// Writes the contents of another fragment at this point, as one more element of the
 		/// current level.
 		/// </summary>

@@ -13,7 +13,7 @@ namespace Wellezo.Dravalin.Services.Common
 	{
 		public static bool? OverrideIsTablet { get { return DeviceInfo.OverrideIsTablet; } }
 
-		public ClientId ClientId { get { return (ClientId)DeviceInfo.ClientId; } }
+		public Wellezo.Core.Util.ClientId ClientId { get { return (Wellezo.Core.Util.ClientId)DeviceInfo.ClientId; } }
 
 		public string OperatingSystem { get { return DeviceInfo.OperatingSystem; } }
 
