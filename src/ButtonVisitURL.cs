@@ -1,5 +1,4 @@
 using UnityEngine;
-using Legacy.Wellezo.Dravalin.Runtime;
 
 public class ButtonVisitURL : MonoBehaviour
 {

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Text;
 using Wellezo.Dravalin.Services.Common;
 
-using Legacy.Wellezo.Vendor.CodeHaus.Jackson;
 
 using Legacy.Wellezo.Dravalin;
-using Legacy.Wellezo.Dravalin.Environment;
 
 using LambdaModel = Legacy.Wellezo.Dravalin.LambdaModel;
 

@@ -7,10 +7,7 @@ using Legacy.Wellezo.Dravalin.ZLocalization;
 using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
 using Wellezo.Core.Util;
-using Wellezo.Dravalin.Service.Parameter;
-using Wellezo.Dravalin.Service.Stats;
 using Wellezo.Dravalin.Services;
-using Annotation;
 
 public sealed class LocalNotificationManager : UnityEngine.MonoBehaviour
 {

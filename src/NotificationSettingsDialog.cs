@@ -1,5 +1,4 @@
 using UnityEngine;
-using Wellezo.Dravalin.DeviceInfo;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 
 public class NotificationSettingsDialog : MonoBehaviour

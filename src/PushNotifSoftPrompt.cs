@@ -1,5 +1,4 @@
 using UnityEngine;
-using Wellezo.Foundation;
 using Wellezo.Core.Util;
 
 /// <summary>

@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using UnityEngine;
 using Wellezo;
 using Wellezo.Core.Util;
-using Wellezo.Core.UnityApiWrapper;
 using Legacy.Wellezo.Dravalin.ZMiniJSON;
 
 /// <summary>

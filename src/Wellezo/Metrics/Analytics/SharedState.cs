@@ -2,13 +2,11 @@ using System;
 
 using Wellezo;
 using Wellezo.Core;
-using Wellezo.Application;
 using Wellezo.Core.Util;
 using Wellezo.Core.UnityUtil;
 using Wellezo.Core.ZLogger;
 using Wellezo.Metrics.Analytics.ExternalFacades;
 
-using LogDravalinExtensions = Wellezo.Dravalin.Services.Log.Extensions;
 
 namespace Wellezo.Metrics.Analytics
 {

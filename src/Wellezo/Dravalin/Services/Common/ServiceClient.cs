@@ -2,7 +2,6 @@ using System;
 using Wellezo.Core.Net;
 using Wellezo.Core.Tasks;
 using Wellezo.Core.Util;
-using Wellezo.Core.ZMetrics;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 

@@ -5,7 +5,6 @@ using Wellezo.Core.JsonUtil;
 using Wellezo.Core.Net;
 using Wellezo.Core.Tasks;
 using Wellezo.Core.Util;
-using Wellezo.Core.ZMetrics;
 using Wellezo.Core.ZLogger;
 
 namespace Wellezo.Dravalin.Services.Common

@@ -1,6 +1,4 @@
-using Wellezo.Core.Analytics;
 using Wellezo.Dravalin.Services.Common;
-using Wellezo.Dravalin.Services.Session;
 
 namespace Wellezo.Dravalin.Services.Graph
 {

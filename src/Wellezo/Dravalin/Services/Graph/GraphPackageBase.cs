@@ -1,5 +1,4 @@
 using Wellezo.Dravalin.Services.Common;
-using Wellezo.Dravalin.Services.Session;
 
 namespace Wellezo.Dravalin.Services.Graph
 {

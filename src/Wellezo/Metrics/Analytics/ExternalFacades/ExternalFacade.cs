@@ -3,7 +3,6 @@ using Wellezo;
 using Wellezo.Core.Util;
 using Wellezo.Dravalin.Services.Common;
 using Wellezo.Dravalin.Services.Log;
-using LogDravalinExtensions = Wellezo.Dravalin.Services.Log.Extensions;
 
 namespace Wellezo.Metrics.Analytics.ExternalFacades
 {
