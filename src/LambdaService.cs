@@ -40,7 +40,7 @@ public static class LambdaService
 
         public Result Result { get; protected set; }
 
-        public IWebResponse HttpResponse { get; protected set; }
+        public Wellezo.Core.Net.IWebResponse HttpResponse { get; protected set; }
 
         public int HttpStatus { get; protected set; }
 
