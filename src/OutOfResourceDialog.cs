@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using Legacy.Wellezo.Dravalin.ZLocalization;
+using UnityEngine;
+
+/// <summary>
+/// Tells the player an item is missing and offers to buy what is missing for premium currency:
+/// the buy button runs the buy action, the close button the cancel action.
+/// </summary>
+public class OutOfResourceDialog : MonoBehaviour
+{
+	/// <summary>
+	/// The amount offered when the caller has no amount of its own.
+	/// </summary>
+	public const int DEFAULT_AMOUNT = 1;
+
+	public UILabel TitleLabel;
+	public UILabel DescriptionLabel;
+	public UISprite ItemIcon;
+	public UILabel AmountLabel;
+	public UILabel BuyButtonLabel;
+	public UILabel CostLabel;
+	public SVButtonCallDelegate BuyButton;
+	public SVButtonCallDelegate CancelButton;
+
+	/// <summary>
+	/// For dialogs that list several items: the grid and its cell, a sprite and a label.
+	/// </summary>
+	public UIGrid ItemGrid;
+	public GameObject ItemCellPrefab;
+
+	private Action _onBuy;
+	private Action _onCancel;
+	private bool _answered;
+
+	/// <summary>
+	/// The title for one missing item, naming it.
+	/// </summary>
+	public static string GetTitleText(ILocalizerToken itemName)
+	{
+		return ZLoc.T2("Dialogs", "OOR_Title", "item", itemName);
+	}
+
+	/// <summary>
+	/// Opens the dialog for one missing item.
+	/// </summary>
+	public static OutOfResourceDialog Open(string title, string message, string icon, string amount, string buttonText, string cost, Action onBuy, Action onCancel)
+	{
+		OutOfResourceDialog dialog = SVUIManager.Instance.OpenCustomDialog<OutOfResourceDialog>();
+		if (dialog != null)
+		{
+			dialog.Setup(title, message, icon, amount, buttonText, cost, onBuy, onCancel);
+		}
+		return dialog;
+	}
+
+	/// <summary>
+	/// Opens the dialog for the missing items (item id to missing count); the cost is what they
+	/// cost in premium currency.
+	/// </summary>
+	public static OutOfResourceDialog Open(Dictionary<string, int> missingItems, Action onBuy, Action onCancel)
+	{
+		OutOfResourceDialog dialog = SVUIManager.Instance.OpenCustomDialog<OutOfResourceDialog>();
+		if (dialog == null)
+		{
+			return null;
+		}
+		int cost = 0;
+		foreach (KeyValuePair<string, int> missing in missingItems)
+		{
+			cost += ItemManager.Instance.GetItemCost(missing.Key, missing.Value);
+		}
+		if (missingItems.Count == 1)
+		{
+			foreach (KeyValuePair<string, int> missing in missingItems)
+			{
+				ProtoInventoryItem item = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(missing.Key);
+				string title = item != null ? GetTitleText(HeroItemExtensions.GetItemNameToken(item, missing.Value)) : missing.Key;
+				string message = item != null ? item.GetHintText() : string.Empty;
+				dialog.Setup(title, message, item != null ? item.icon : string.Empty, WellezoConvert.ToStringInvariant(missing.Value), ZLoc.T("App", "BuyEm", null), WellezoConvert.ToStringInvariant(cost), onBuy, onCancel);
+			}
+		}
+		else
+		{
+			dialog.Setup(ZLoc.T("Dialogs", "Orderboard_OORMany_Title", null), ZLoc.T("Dialogs", "Orderboard_OORMany_Description", null), missingItems, ZLoc.T("App", "BuyEm", null), WellezoConvert.ToStringInvariant(cost), onBuy, onCancel);
+		}
+		return dialog;
+	}
+
+	/// <summary>
+	/// Shows one missing item.
+	/// </summary>
+	public void Setup(string title, string message, string icon, string amount, string buttonText, string cost, Action onBuy, Action onCancel)
+	{
+		SetTexts(title, message, buttonText, cost, onBuy, onCancel);
+		if (ItemIcon != null)
+		{
+			ItemIcon.spriteName = icon;
+		}
+		if (AmountLabel != null)
+		{
+			AmountLabel.text = amount;
+		}
+	}
+
+	/// <summary>
+	/// Shows several items (item id to count), one cell each.
+	/// </summary>
+	public void Setup(string title, string message, Dictionary<string, int> items, string buttonText, string cost, Action onBuy, Action onCancel)
+	{
+		SetTexts(title, message, buttonText, cost, onBuy, onCancel);
+		if (ItemGrid == null || ItemCellPrefab == null || items == null)
+		{
+			return;
+		}
+		foreach (KeyValuePair<string, int> pair in items)
+		{
+			GameObject cell = NGUITools.AddChild(ItemGrid.gameObject, ItemCellPrefab);
+			cell.name = "item_" + pair.Key;
+			ProtoInventoryItem item = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(pair.Key);
+			UISprite sprite = cell.GetComponentInChildren<UISprite>();
+			if (sprite != null && item != null)
+			{
+				sprite.spriteName = item.icon;
+			}
+			UILabel label = cell.GetComponentInChildren<UILabel>();
+			if (label != null)
+			{
+				label.text = WellezoConvert.ToStringInvariant(pair.Value);
+			}
+		}
+		ItemGrid.Reposition();
+	}
+
+	private void SetTexts(string title, string message, string buttonText, string cost, Action onBuy, Action onCancel)
+	{
+		_onBuy = onBuy;
+		_onCancel = onCancel;
+		_answered = false;
+		if (TitleLabel != null)
+		{
+			TitleLabel.text = title;
+		}
+		if (DescriptionLabel != null)
+		{
+			DescriptionLabel.text = message;
+		}
+		if (BuyButtonLabel != null)
+		{
+			BuyButtonLabel.text = buttonText;
+		}
+		if (CostLabel != null)
+		{
+			CostLabel.text = cost;
+		}
+		if (BuyButton != null)
+		{
+			BuyButton.OnActivateMethod = OnBuyClick;
+		}
+		if (CancelButton != null)
+		{
+			CancelButton.OnActivateMethod = OnCancelClick;
+		}
+	}
+
+	/// <summary>
+	/// Buy: closes the dialog, then runs the buy action.
+	/// </summary>
+	public void OnBuyClick(SVButtonCallDelegate dispatchingComponent)
+	{
+		if (_answered)
+		{
+			return;
+		}
+		_answered = true;
+		SVUIManager.Instance.CloseDialog(gameObject, false);
+		if (_onBuy != null)
+		{
+			_onBuy();
+		}
+	}
+
+	/// <summary>
+	/// Close: closes the dialog, then runs the cancel action.
+	/// </summary>
+	public void OnCancelClick(SVButtonCallDelegate dispatchingComponent)
+	{
+		if (_answered)
+		{
+			return;
+		}
+		_answered = true;
+		SVUIManager.Instance.CloseDialog(gameObject, true);
+		if (_onCancel != null)
+		{
+			_onCancel();
+		}
+	}
+}
