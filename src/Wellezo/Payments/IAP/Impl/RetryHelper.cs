@@ -4,7 +4,6 @@ using System.Threading;
 using Wellezo.Core.Tasks;
 using Wellezo.Core.ZLogger;
 using Wellezo.Core.Util;
-using Wellezo.Dravalin.Api;
 
 namespace Wellezo.Payments.IAP.Impl
 {
@@ -50,7 +49,7 @@ namespace Wellezo.Payments.IAP.Impl
 			this.initialDelay = initialDelay;
 			this.retryIntervalMultiplier = retryIntervalMultiplier;
 			this.maxRetryDelay = maxRetryDelay;
-			this.log = log ?? Log<RetryHelper>.Instance;
+			this.log = log ?? Log<RetryHelper<T>>.Instance;
 			this.threadDispatcher = threadDispatcher;
 		}
 		
