@@ -7,10 +7,7 @@ using Legacy.Wellezo.Dravalin.ZLocalization;
 using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
 using Wellezo.Core.Util;
-using Wellezo.Dravalin.Service.Parameter;
-using Wellezo.Dravalin.Service.Stats;
 using Wellezo.Dravalin.Services;
-using Annotation;
 
 public sealed class LocalNotificationManager : UnityEngine.MonoBehaviour
 {
@@ -954,7 +951,7 @@ public sealed class LocalNotificationManager : UnityEngine.MonoBehaviour
 		LocalNotifBatch batchedList;
 
 		string batchKey = GetBatchKey(groupId, tier);
-		if (!System.Collections.Generic.ZyngaUtil.TryGetValueOfType<LocalNotifBatch>(_notifBatches, batchKey, out batchedList))
+		if (!System.Collections.Generic.WellezoUtil.TryGetValueOfType<LocalNotifBatch>(_notifBatches, batchKey, out batchedList))
 		{
 			batchedList = new LocalNotifBatch(groupId, tier);
 			_notifBatches[batchKey] = batchedList;
@@ -977,7 +974,7 @@ public sealed class LocalNotificationManager : UnityEngine.MonoBehaviour
 		LocalNotifBatch batchedList;
 
 		string batchKey = GetBatchKey(groupId, tier);
-		if (System.Collections.Generic.ZyngaUtil.TryGetValueOfType<LocalNotifBatch>(_notifBatches, batchKey, out batchedList))
+		if (System.Collections.Generic.WellezoUtil.TryGetValueOfType<LocalNotifBatch>(_notifBatches, batchKey, out batchedList))
 		{
 			if (batchedList != null)
 			{
