@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using UnityEngine;
-using DiskType = RuinBehavior.DiskType;
 
 /// <summary>
 /// Dynamic Farm Tends Changer

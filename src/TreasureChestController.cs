@@ -252,8 +252,8 @@ public class TreasureChestController : SVTouchBehavior, IArtScheduleCallbacks
 		_dooberBatch = new DooberBatch();
 		_dooberBatch.Doobers = rewards;
 		
-		DooberBatch.EProgressionValidationResult result = _dooberBatch.TestDooberAttempt(true);
-		if (result == DooberBatch.EProgressionValidationResult.Success)
+		DooberBatch.Result result = _dooberBatch.TestDooberAttempt(true);
+		if (result == DooberBatch.Result.Success)
 		{
 			// Opening starts only if the doober batch passes validation; otherwise nothing visible
 			// changes.
