@@ -1,5 +1,5 @@
 using UnityEngine;
-using ZTween;
+using static ZTween;
 
 [ExecuteInEditMode]
 [AddComponentMenu("Image Effects/Grayscale Effect")]

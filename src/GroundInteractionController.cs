@@ -1,4 +1,3 @@
-using Core;
 using UnityEngine;
 
 public sealed class GroundInteractionController : MonoBehaviour, IGestureListener 

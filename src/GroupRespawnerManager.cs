@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core;
-using LinqTools;
 using UnityEngine;
 
 public sealed class GroupRespawnerManager : MonoBehaviour, IUserBlobCallbacks2

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using UnityEngine;
-using Wellezo.Dravalin.Log;
 using Wellezo.Core.Util;
 
 using Legacy.Wellezo.Dravalin.ZLocalization;

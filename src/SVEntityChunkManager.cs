@@ -8,16 +8,6 @@ using Legacy.Wellezo.Dravalin;
 using System.Linq;
 
 
-/// <summary>
-/// Receives a progress fraction from 0 to 1 plus extra key/value arguments, such as "percent" and
-/// the same value times 100.
-/// </summary>
-public delegate void LoadingScreenProgressFunc( string type, float progress, params object[] args );
-/// <summary>
-/// Handlers may set isVisible to false to skip a chunk; it starts as true, so with no handler every
-/// chunk loads.
-/// </summary>
-public delegate void IsMapChunkVisibleHandler( string chunkId, ref bool isVisible );
 
 /// <summary>
 /// Decompresses saved entity chunks and feeds them to the game manager in ring order, yielding so

@@ -1,6 +1,5 @@
 #region NAMESPACES
 using Wellezo.Core.Util;
-using Wellezo.WorldMap;
 
 #endregion
 

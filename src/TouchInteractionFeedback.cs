@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using Wellezo.Core.Util;
-using Blaze.Animations;
 
 /// <summary>
 /// Central tap feedback: animation parameters, tap reactions, default squash, sounds and a finger
