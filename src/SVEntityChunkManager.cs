@@ -8,11 +8,6 @@ using Legacy.Wellezo.Dravalin;
 using System.Linq;
 
 
-/// <summary>
-/// Handlers may set isVisible to false to skip a chunk; it starts as true, so with no handler every
-/// chunk loads.
-/// </summary>
-public delegate void IsMapChunkVisibleHandler( string chunkId, ref bool isVisible );
 
 /// <summary>
 /// Decompresses saved entity chunks and feeds them to the game manager in ring order, yielding so
