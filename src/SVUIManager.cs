@@ -303,6 +303,14 @@ public class SVUIManager : MonoBehaviour {
 		return null;
 	}
 
+	/// <summary>
+	/// Sprays the resource's doobers in one package where the farm camera looks.
+	/// </summary>
+	public void SprayDoobersForResource(string resourceName, int amount) {
+		Vector3 focus = SVRtsCameraController.Instance != null ? SVRtsCameraController.Instance.GetCameraFocus() : Vector3.zero;
+		SprayDoobersForResource(resourceName, amount, amount, focus);
+	}
+
 	public void SprayDoobersForResource(string resourceName, int amount, int packageAmount, Vector3 position, float uiOffset = 0f, int index = 0, bool allowMaxOverflow = false, bool isBoosted = false, string overridePath = null) {
 		SprayDoobersForResource(resourceName, amount, packageAmount, position, uiOffset, false, index, allowMaxOverflow, isBoosted, overridePath);
 	}
@@ -410,6 +418,13 @@ public class SVUIManager : MonoBehaviour {
 	/// </summary>
 	public void SprayUIDoobersForResource(string resourceName, int amount) {
 		SprayUIDoobersForResource(resourceName, amount, amount, Vector3.zero, 0f, false);
+	}
+
+	/// <summary>
+	/// Sprays the resource's doobers from the middle of the interface, in packages of the given size.
+	/// </summary>
+	public void SprayUIDoobersForResource(string resourceName, int amount, int packageAmount) {
+		SprayUIDoobersForResource(resourceName, amount, packageAmount, Vector3.zero, 0f, false);
 	}
 
 	public void SprayUIDoobersForResource(string resourceName, int amount, int packageAmount, Vector3 position, float uiOffset = 0f, bool grantImmediate = false, int index = 0, Color color = default(Color), bool allowMaxOverflow = false, bool disableGrant = false, float delay = 0) {
@@ -612,7 +627,7 @@ public class SVUIManager : MonoBehaviour {
 		return SpawnDialog(prefab, layer);
 	}
 
-	public void QueueDialog(SVDialog prefab, Action<GameObject, object> callback, object data = null) {
+	public void QueueDialog(SVDialog prefab, Action<GameObject, object> callback = null, object data = null) {
 		_queuedDialogs.Add(new QueuedDialog(prefab, callback, data));
 
 		// Spawns right away if no dialog is active, so the callback may run before this call
@@ -624,7 +639,7 @@ public class SVUIManager : MonoBehaviour {
 		QueueDialog(this.GetCustomDialogPrefab<T>(), callback, data);
 	}
 
-	public void QueueOrOpenDialog(SVDialog prefab, bool isQueued, Action<GameObject, object> callback = null, object data = null) {
+	public void QueueOrOpenDialog(SVDialog prefab, bool isQueued = true, Action<GameObject, object> callback = null, object data = null) {
 
 		if (!isQueued) {
 			GameObject dialog = OpenDialog(prefab);

@@ -278,7 +278,7 @@ public class ToasterHelper : MonoBehaviour
 		return ShowInfoToaster(description, timeoutSeconds, null, false, null, null);
 	}
 	
-	public static SVToaster ShowInfoToaster(string description, float timeoutSeconds, string iconName, bool isHero,
+	public static SVToaster ShowInfoToaster(string description, float timeoutSeconds, string iconName, bool isHero = false,
 	                                        string customText = null, string customIcon = null)
 	{
 		if (_instance != null && _instance.infoToasterPrefab != null)
