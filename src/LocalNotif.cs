@@ -48,6 +48,15 @@ public class LocalNotif
 		
 		public readonly int		Tier;
 
+		/// <summary>
+		/// The tiers called by name; the others are given by number. Re-engagement notices, days ahead,
+		/// go in the last tier of LocalNotificationManager's tables: no count limit, an 18-hour floor.
+		/// </summary>
+		public enum MessageTier
+		{
+			ReEngagement = 9
+		}
+
 		// In situations where there are multiple different notifs of the same type that show up in the same bar at the same time,
 		// we need to make one Android notification for each, so that they do not overwrite each other.  Generate a new unique
 		// one every time so that we don't infringe on push id space needed by iOS.

@@ -68,7 +68,7 @@ public sealed class LocalNotificationManager : UnityEngine.MonoBehaviour
 
 	public void Awake()
 	{
-		ZyngaUnityCallbacks.OnLocalNotificationReceived += HandleLocalNotificationReceived;
+		WellezoUnityCallbacks.OnLocalNotificationReceived += HandleLocalNotificationReceived;
 	}
 
 	void EosManager_OnNewExperimentOverrides()
@@ -96,7 +96,7 @@ public sealed class LocalNotificationManager : UnityEngine.MonoBehaviour
 		// analytics may not be able to send at this point.
 		ScheduleNotifications();
 		StatNotifChanges(true);
-		ZyngaUnityCallbacks.OnLocalNotificationReceived -= HandleLocalNotificationReceived;
+		WellezoUnityCallbacks.OnLocalNotificationReceived -= HandleLocalNotificationReceived;
 
 		SVExperimentManagerBase.OnNewExperimentOverrides -= EosManager_OnNewExperimentOverrides;
 
@@ -146,8 +146,8 @@ public sealed class LocalNotificationManager : UnityEngine.MonoBehaviour
 
 	void ClearNotificationsFromOS()
 	{
-		ZyngaLocalNotifications.ClearNotifications();
-		ZyngaLocalNotifications.CancelAllLocalNotifications();
+		WellezoLocalNotifications.ClearNotifications();
+		WellezoLocalNotifications.CancelAllLocalNotifications();
 	}
 
 	int CompareNotifsForSchedule(LocalNotif a, LocalNotif b)
@@ -167,7 +167,7 @@ public sealed class LocalNotificationManager : UnityEngine.MonoBehaviour
 
 	void ScheduleNotifications()
 	{
-		ZyngaLocalNotifications.EnableBadging(true);
+		WellezoLocalNotifications.EnableBadging(true);
 		SyncDailyBuckets();
 
 		lastScheduledNotifs = GetLocalNotifsForBatches();
@@ -757,7 +757,7 @@ public sealed class LocalNotificationManager : UnityEngine.MonoBehaviour
 		// suffix is missing, the suffix is cleared for this and every later day in the loop.
 		if( exp_notifText > 1 )
 		{
-			exp_notifSuffix = "_V" + ZyngaConvert.ToStringInvariant(exp_notifText);
+			exp_notifSuffix = "_V" + WellezoConvert.ToStringInvariant(exp_notifText);
 		}
 		for (int index = 0; index < daysToNotify.Length; index++)
 		{
@@ -1014,7 +1014,7 @@ public sealed class LocalNotificationManager : UnityEngine.MonoBehaviour
 					if (buckets[i] > 0)
 					{
 						long windowEnd = now + buckets[i];
-						LocalNotif notif = batch.GetBatchedLocalNotif(floor, windowEnd, ZyngaConvert.ToStringInvariant(buckets[i]));
+						LocalNotif notif = batch.GetBatchedLocalNotif(floor, windowEnd, WellezoConvert.ToStringInvariant(buckets[i]));
 						if (notif != null)
 						{
 							list.Add(notif);

@@ -123,6 +123,19 @@ namespace Wellezo.Core.Tasks
 		}
 
 		/// <summary>
+		/// When the task succeeds, the action runs and then the returned task completes; when it
+		/// faults or is canceled, the returned task does the same and the action does not run.
+		/// </summary>
+		public static Task CallbackOrForwardErrors<T>(this Task<T> task, Action<Task<T>> onSuccess)
+		{
+			return task.CallbackOrForwardErrors<T, bool>(antecedent =>
+			{
+				onSuccess(antecedent);
+				return true;
+			});
+		}
+
+		/// <summary>
 		/// Like <see cref="CallbackOrForwardErrors{T, TNew}(Task{T}, Func{Task{T}, TNew})"/>, but
 		/// completes the given source.
 		/// </summary>

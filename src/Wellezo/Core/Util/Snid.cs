@@ -35,6 +35,17 @@ namespace Wellezo.Core.Util
         WellezoLogin = 40,
 		WellezoWithFriends = 104,
 		
+		/// <summary>
+		/// No network: what the services send when there is no session to take a network from.
+		/// </summary>
+		Invalid = 0,
+		
+		/// <summary>
+		/// The network the track calls name as their override network (overrideSnid); no other value
+		/// uses this number.
+		/// </summary>
+		WEB = 100,
+		
 		// We keep some old enum values here for backwards compatibility.
 		[Obsolete("Use Snid.GooglePlus instead.")]
 		GooglePlay = 21, // Google Play is the old name of Google+ (snid 21)

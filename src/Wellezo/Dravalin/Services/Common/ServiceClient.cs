@@ -124,7 +124,7 @@ namespace Wellezo.Dravalin.Services.Common
 
 					src.SetResult(new ServiceClientResult<string>(task.Result.Response.Text, request, task.Result.Response));
 				}
-			}, settings.ServiceTimeout);
+			}, settings.ServiceTimeoutTimeSpan);
             return src.Task;
 		}
 

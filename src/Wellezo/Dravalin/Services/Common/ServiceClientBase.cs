@@ -18,7 +18,7 @@ namespace Wellezo.Dravalin.Services.Common
         /// The overloads that take overrideSession use the given session for this call only, in
         /// place of Session.
         /// </summary>
-        public abstract Task<ServiceClientResult<Dictionary<string, object>>> RequestJson(string uri, WebMethod method, Dictionary<string, object> requestParams);
+        public abstract Task<ServiceClientResult<Dictionary<string, object>>> RequestJson(string uri, WebMethod method, Dictionary<string, object> requestParams = null);
 
         public abstract Task<ServiceClientResult<Dictionary<string, object>>> RequestJson(string uri, WebMethod method, Dictionary<string, object> requestParams, ServiceSession overrideSession);
 

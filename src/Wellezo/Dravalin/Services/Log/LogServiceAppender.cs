@@ -86,13 +86,13 @@ namespace Wellezo.Dravalin.Services.Log
 					AggregateException flattenedAggregateException = aggregateException.Flatten();
 					foreach (Exception innerException in flattenedAggregateException.InnerExceptions)
 					{
-						LogMessage logMessage = new LogMessage(level, name, message, innerException, null, TimeUtil.CurrentDateTime());
+						LogMessage logMessage = new LogMessage(level, name, message, innerException, (string)null, TimeUtil.CurrentDateTime());
 						this.Send(logMessage);
 					}
 				}
 				else
 				{
-					LogMessage logMessage = new LogMessage(level, name, message, e, null, TimeUtil.CurrentDateTime());
+					LogMessage logMessage = new LogMessage(level, name, message, e, (string)null, TimeUtil.CurrentDateTime());
 					this.Send(logMessage);
 				}
 			}
