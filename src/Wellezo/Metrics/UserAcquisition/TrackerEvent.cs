@@ -55,6 +55,11 @@ namespace Wellezo.Metrics.UserAcquisition
 		/// The client only determined a verified IAB receipt.  
 		/// Purchase and PurchaseUnknown can be sent with or without IAB verification.
 		
+		/// <summary>
+		/// Divides the events: those at or below it need no event token of their own.
+		/// </summary>
+		__Optional                      = 0,
+		
 		TutorialComplete                = -1000,	// Not Used
 		/// <summary>
 		/// The unused events sit in a negative block counting up from -1000, so they can never
