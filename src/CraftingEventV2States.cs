@@ -266,7 +266,7 @@ public class CraftingEventV2LastChanceState :
 		// The end time is set only once, so restoring from a save keeps the original deadline.
 		if (!_context.HasStartedLastChance())
 		{
-			_context.LastChanceEndTime = Wellezo.Dravalin.SVTime.CurrentUnix() + _context.ProtoCraftingEvent.lastChanceTimeSeconds;
+			_context.LastChanceEndTime = SVTime.CurrentUnix() + _context.ProtoCraftingEvent.lastChanceTimeSeconds;
 		}
 	}
 	
