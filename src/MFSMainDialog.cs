@@ -211,7 +211,7 @@ public class MFSMainDialog : MFSDialog
             }
 
             // Only Facebook friends are returned, whatever the filters above kept.
-            if (friend.SnId == WellezoConvert.ToStringInvariant((int)WellezoSNID.Facebook))
+            if (friend.SnId == WellezoConvert.ToStringInvariant((int)Legacy.Wellezo.Dravalin.ZDKSNID.Facebook))
             {
                 list.Add(friend);
             }
@@ -292,7 +292,7 @@ public class MFSMainDialog : MFSDialog
         // than the number sent, or empty.
         foreach (string snuid in snuids)
         {
-            Friend friend = smInstance.GetFriendBySnIdAndUserId(WellezoConvert.ToStringInvariant((int)WellezoSNID.Facebook), snuid);
+            Friend friend = smInstance.GetFriendBySnIdAndUserId(WellezoConvert.ToStringInvariant((int)Legacy.Wellezo.Dravalin.ZDKSNID.Facebook), snuid);
             if (friend != null)
             {
                 TrackRequestSent(friend.ZID, source, sourceArgName, sourceArgValue);

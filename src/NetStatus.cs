@@ -1,12 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Net.NetworkInformation;
+using UnityEngine;
 
 /// <summary>
-/// Whether the device is online, with events when that changes. Times are Unix seconds.
+/// Whether the device is online, with events when that changes. Times are Unix seconds. As a
+/// component it checks the network every few seconds.
 /// </summary>
-public static class NetStatus
+public class NetStatus : MonoBehaviour
 {
+	const float kCheckSeconds = 5f;
+
+	float _nextCheck;
+
 	/// <summary>
 	/// How far (seconds) the device clock may be off the server's before server-timed offers
 	/// count as not started.
@@ -74,6 +80,15 @@ public static class NetStatus
 		else
 		{
 			_whenOnline.Add(action);
+		}
+	}
+
+	void Update()
+	{
+		if (Time.realtimeSinceStartup >= _nextCheck)
+		{
+			_nextCheck = Time.realtimeSinceStartup + kCheckSeconds;
+			CheckNow();
 		}
 	}
 

@@ -709,7 +709,7 @@ public class SocialBoostManager : MonoBehaviour, IUserBlobCallbacks2
                             delegate(LambdaService.CallbackArgs<BoostResponseModel> response)
                             {
                                 ActivationResult lambdaResult = ActivationResult.ServerError;
-                                if (response != null && response.Result == LambdaReturnCode.OK
+                                if (response != null && response.Result == LambdaService.Result.Success
                                     && response.ResponseContainer != null && response.ResponseContainer.Data != null)
                                 {
                                     lambdaResult = ActivationResult.Success;
