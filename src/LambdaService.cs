@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Text;
 using Wellezo.Dravalin.Services.Common;
 
-using Legacy.Wellezo.Vendor.CodeHaus.Jackson;
 
 using Legacy.Wellezo.Dravalin;
-using Legacy.Wellezo.Dravalin.Environment;
 
 using LambdaModel = Legacy.Wellezo.Dravalin.LambdaModel;
 
@@ -42,7 +40,7 @@ public static class LambdaService
 
         public Result Result { get; protected set; }
 
-        public IWebResponse HttpResponse { get; protected set; }
+        public Wellezo.Core.Net.IWebResponse HttpResponse { get; protected set; }
 
         public int HttpStatus { get; protected set; }
 
