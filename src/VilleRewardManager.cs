@@ -1,0 +1,225 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Rewards shared with the maker's partner games: the rewards earned here to redeem, the partner
+/// games (their names, icons and whether they are installed), the install bonus of a partner game
+/// installed from here, and sending the player to the partner game. The partner games, their
+/// icons and store links come from the game settings.
+/// </summary>
+public class VilleRewardManager : MonoBehaviour, IUserBlobCallbacks2
+{
+	private const string EarnedKey = "earned";
+	private const string InstallsKey = "installs";
+
+	/// <summary>
+	/// The app key of the partner game the player is sent to (setting).
+	/// </summary>
+	private static string PartnerAppKey
+	{
+		get { return PelneVexDatabase.GetSettingOrDefault("VilleRewards_PartnerAppKey", string.Empty); }
+	}
+
+	public static VilleRewardManager Instance { get; private set; }
+
+	private static Dictionary<string, string> _appIcons;
+
+	/// <summary>
+	/// The icon of each partner game, by app key (setting "VilleRewards_AppIcons":
+	/// "key:icon;key:icon").
+	/// </summary>
+	public static Dictionary<string, string> AppIcons
+	{
+		get
+		{
+			if (_appIcons == null)
+			{
+				_appIcons = new Dictionary<string, string>();
+				foreach (string pair in PelneVexDatabase.GetSettingOrDefault("VilleRewards_AppIcons", string.Empty).Split(';'))
+				{
+					string[] parts = pair.Split(':');
+					if (parts.Length == 2)
+					{
+						_appIcons[parts[0]] = parts[1];
+					}
+				}
+			}
+			return _appIcons;
+		}
+	}
+
+	/// <summary>
+	/// The rewards earned and not redeemed yet.
+	/// </summary>
+	public List<VilleReward> EarnedSharedRewards { get; private set; }
+
+	/// <summary>
+	/// Whether each partner game is installed, by app key; null until fetched.
+	/// </summary>
+	public Dictionary<string, bool> InstallStatusForApp { get; private set; }
+
+	/// <summary>
+	/// Partner games installed from here.
+	/// </summary>
+	private readonly HashSet<string> _registeredInstalls = new HashSet<string>();
+
+	/// <summary>
+	/// What installing the partner game gives here.
+	/// </summary>
+	public VilleReward DonorInstallReward
+	{
+		get
+		{
+			return new VilleReward
+			{
+				appKey = PartnerAppKey,
+				senderAppKey = PartnerAppKey,
+				serverId = PelneVexDatabase.GetSettingOrDefault("VilleRewards_InstallRewardItem", string.Empty),
+				quantity = PelneVexDatabase.GetSettingOrDefault("VilleRewards_InstallRewardAmount", 0),
+				isInstallIncentive = _registeredInstalls.Contains(PartnerAppKey),
+			};
+		}
+	}
+
+	public void Awake()
+	{
+		Instance = this;
+		EarnedSharedRewards = new List<VilleReward>();
+		SVGameManager.Instance.RegisterComponentForUserBlob(this);
+	}
+
+	private void OnDestroy()
+	{
+		if (Instance == this)
+		{
+			Instance = null;
+		}
+	}
+
+	public static string GetAppName(string appKey)
+	{
+		return ZLoc.T("Dialogs", "VilleRewards_AppName_" + appKey);
+	}
+
+	/// <summary>
+	/// Shared rewards are offered when the player has rewards to redeem.
+	/// </summary>
+	public bool isEligible()
+	{
+		return EarnedSharedRewards.Count > 0;
+	}
+
+	/// <summary>
+	/// Finds which partner games are installed: a partner game counts as installed once an install
+	/// from here was registered.
+	/// </summary>
+	public void FetchInstallData(Action<bool> callback)
+	{
+		InstallStatusForApp = new Dictionary<string, bool>();
+		foreach (string appKey in AppIcons.Keys)
+		{
+			InstallStatusForApp[appKey] = _registeredInstalls.Contains(appKey);
+		}
+		if (callback != null)
+		{
+			callback(true);
+		}
+	}
+
+	public bool CanSendToHS()
+	{
+		bool installed;
+		return InstallStatusForApp != null && InstallStatusForApp.TryGetValue(PartnerAppKey, out installed) && installed;
+	}
+
+	public void RegisterInstall(string appKey)
+	{
+		_registeredInstalls.Add(appKey);
+		SVGameManager.RequestSaveUserBlob();
+	}
+
+	/// <summary>
+	/// Opens the partner game's store page (or the game, when installed).
+	/// </summary>
+	public void SendToHarvestSwap(bool track)
+	{
+		if (track && StatManager.Instance != null)
+		{
+			StatManager.Instance.TrackCount("game_actions", "social_dailybonus", "send_to_partner", 1);
+		}
+		string url = PelneVexDatabase.GetSettingOrDefault("VilleRewards_PartnerUrl", string.Empty);
+		if (!string.IsNullOrEmpty(url))
+		{
+			Application.OpenURL(url);
+		}
+	}
+
+	private static void Grant(VilleReward reward)
+	{
+		if (reward != null && reward.GetAmount() > 0)
+		{
+			InventoryHelper.AddItem("currency", reward.ItemId, reward.GetAmount(), "VilleReward");
+		}
+	}
+
+	public void RedeemAllSharedRewards(Action<bool> callback)
+	{
+		foreach (VilleReward reward in EarnedSharedRewards)
+		{
+			Grant(reward);
+		}
+		EarnedSharedRewards.Clear();
+		SVGameManager.RequestSaveUserBlob();
+		if (callback != null)
+		{
+			callback(true);
+		}
+	}
+
+	public void RedeemInstallReward(VilleReward reward, Action<bool> callback)
+	{
+		Grant(reward);
+		SVGameManager.RequestSaveUserBlob();
+		if (callback != null)
+		{
+			callback(true);
+		}
+	}
+
+	public BlobSaveDictionary GetBlobDataToSave()
+	{
+		BlobSaveDictionary blob = new BlobSaveDictionary();
+		BlobSaveList earned = new BlobSaveList();
+		foreach (VilleReward reward in EarnedSharedRewards)
+		{
+			earned.Add(new BlobSaveDictionary(reward.ToDictionary().GetEnumerator()));
+		}
+		blob[EarnedKey] = earned;
+		blob[InstallsKey] = new BlobSaveList(_registeredInstalls.GetEnumerator());
+		return blob;
+	}
+
+	public void RestoreFromBlobData(Dictionary<string, object> membersAndValues)
+	{
+		EarnedSharedRewards.Clear();
+		_registeredInstalls.Clear();
+		List<object> earned = membersAndValues.GetList<object>(EarnedKey);
+		if (earned != null)
+		{
+			foreach (object item in earned)
+			{
+				VilleReward reward = VilleReward.FromJson(item as Dictionary<string, object>);
+				if (reward != null)
+				{
+					EarnedSharedRewards.Add(reward);
+				}
+			}
+		}
+		List<string> installs = membersAndValues.GetList<string>(InstallsKey);
+		if (installs != null)
+		{
+			_registeredInstalls.UnionWith(installs);
+		}
+	}
+}
