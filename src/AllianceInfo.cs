@@ -169,6 +169,42 @@ public class AllianceInfo
 	}
 
 	/// <summary>
+	/// Fetches the alliance again (its attributes and member roles).
+	/// </summary>
+	public void Refresh(AllianceResultCallback callback)
+	{
+		GuildsV2.Guild.GetWithFullInformation(Id, delegate(GuildsV2.CallbackArgs<FullGuildDataModel> args)
+		{
+			FullGuildDataModel full = args.ResponseContainer != null ? args.ResponseContainer.SingleItem : null;
+			if (args.Result == GuildsV2.Result.Success && full != null && full.Guild != null)
+			{
+				SetAttributes(full.Guild.Attributes);
+				SetMemberRoles(full.Members);
+			}
+			if (callback != null)
+			{
+				callback(args);
+			}
+		});
+	}
+
+	/// <summary>
+	/// Loads the members' game data (their summaries); calls back when done, failed or not.
+	/// </summary>
+	public void RefreshMemberSummaryBlobs(Action done)
+	{
+		if (SocialManager.Instance == null || MemberRoles.Count == 0)
+		{
+			if (done != null)
+			{
+				done();
+			}
+			return;
+		}
+		SocialManager.Instance.GetGameDataForFriends(new List<string>(MemberRoles.Keys), done, done, false);
+	}
+
+	/// <summary>
 	/// Leaves the alliance; on success the player has no alliance any more.
 	/// </summary>
 	public void Leave(AllianceResultCallback callback)

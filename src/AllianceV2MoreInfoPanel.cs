@@ -204,7 +204,7 @@ public class AllianceV2MoreInfoPanel : AllianceV2CommonInfoPanel
 						{
 							if (!Manager.HandleFatalError(result))
 							{
-								if (result.Result == Legacy.Wellezo.Dravalin.GuildsV2.GuildCallResult.OK)
+								if (result.Result == Legacy.Wellezo.Dravalin.GuildsV2.Result.Success)
 								{
 									JoinAlliance(chosenAlliance.AllianceInfo);
 								}
@@ -239,7 +239,7 @@ public class AllianceV2MoreInfoPanel : AllianceV2CommonInfoPanel
 		{
 			if (!Manager.HandleFatalError(result))
 			{
-				if (result.Result == Legacy.Wellezo.Dravalin.GuildsV2.GuildCallResult.OK)
+				if (result.Result == Legacy.Wellezo.Dravalin.GuildsV2.Result.Success)
 				{
 					JoinAlliance(allianceInfo);
 				}
@@ -263,7 +263,7 @@ public class AllianceV2MoreInfoPanel : AllianceV2CommonInfoPanel
 		{
 			JoinClicked(allianceInfo, delegate(Legacy.Wellezo.Dravalin.GuildsV2.CallbackArgs result)
 			{
-				if (result.Result == Legacy.Wellezo.Dravalin.GuildsV2.GuildCallResult.OK && BackClicked != null)
+				if (result.Result == Legacy.Wellezo.Dravalin.GuildsV2.Result.Success && BackClicked != null)
 				{
 					BackClicked();
 				}

@@ -1,4 +1,4 @@
-using Legacy.Wellezo.Dravalin.GuildsV2;
+using static Legacy.Wellezo.Dravalin.GuildsV2;
 using System;
 using UnityEngine;
 using Wellezo.Core.Util;

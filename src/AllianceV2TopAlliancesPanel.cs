@@ -1,5 +1,3 @@
-using Legacy.Wellezo.Dravalin.GuildsV2;
-
 public class AllianceV2TopAlliancesPanel : AllianceV2BrowsePanel
 {
     #region Implementation of SVStreamingScrollPanelDataManager.DataProvider

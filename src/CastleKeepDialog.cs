@@ -391,7 +391,7 @@ public class CastleKeepDialog : MonoBehaviour
 
     public void ShowAllianceContents()
     {
-        if(AllianceManager.CurrentAllianceZaldeLin == AllianceManager.CurrentAllianceWorkzaldeLin.NoEmbassy)
+        if(AllianceManager.CurrentAllianceZaldeLin == AllianceZaldeLin.NotStarted)
         {
             SetKnightsActive(false);
             knightLockedLabel.LocKey = "CastleKeep_Knights_EmbassyLocked";
