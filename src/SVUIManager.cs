@@ -196,7 +196,7 @@ public class SVUIManager : MonoBehaviour {
 	}
 
 	// Main method for creating doobers
-	public GameObject CreateDooberForResource(string resourceName, int amount, Vector3 position, float uiOffset, int index = 0, bool IsBoosted = false, string overridePath = null) {
+	public GameObject CreateDooberForResource(string resourceName, int amount, Vector3 position, float uiOffset = 0f, int index = 0, bool IsBoosted = false, string overridePath = null) {
 		return CreateDooberForResource(resourceName, amount, position, uiOffset, false, index, false, 0, 0, IsBoosted, overridePath);
 	}
 
@@ -303,7 +303,15 @@ public class SVUIManager : MonoBehaviour {
 		return null;
 	}
 
-	public void SprayDoobersForResource(string resourceName, int amount, int packageAmount, Vector3 position, float uiOffset, int index = 0, bool allowMaxOverflow = false, bool isBoosted = false, string overridePath = null) {
+	/// <summary>
+	/// Sprays the resource's doobers in one package where the farm camera looks.
+	/// </summary>
+	public void SprayDoobersForResource(string resourceName, int amount) {
+		Vector3 focus = SVRtsCameraController.Instance != null ? SVRtsCameraController.Instance.GetCameraFocus() : Vector3.zero;
+		SprayDoobersForResource(resourceName, amount, amount, focus);
+	}
+
+	public void SprayDoobersForResource(string resourceName, int amount, int packageAmount, Vector3 position, float uiOffset = 0f, int index = 0, bool allowMaxOverflow = false, bool isBoosted = false, string overridePath = null) {
 		SprayDoobersForResource(resourceName, amount, packageAmount, position, uiOffset, false, index, allowMaxOverflow, isBoosted, overridePath);
 	}
 
@@ -384,7 +392,7 @@ public class SVUIManager : MonoBehaviour {
 	/// <param name="grantImmediate">If set to <c>true</c> grant immediate.</param>
 	/// <param name="index">Index.</param>
 	/// <param name="color">Color.</param>
-	public void SprayUIDoobersForResource(string resourceName, int amount, int packageAmount, string markerName, float uiOffset, bool grantImmediate, int index = 0, Color color = default(Color)) {
+	public void SprayUIDoobersForResource(string resourceName, int amount, int packageAmount, string markerName, float uiOffset = 0f, bool grantImmediate = false, int index = 0, Color color = default(Color)) {
 		// Pulls one unit toward negative z from the marker. With no marker, it uses the main
 		// camera's viewport center 10 units out.
 		if (DooberMarker.markersList.ContainsKey(markerName)) {
@@ -412,7 +420,14 @@ public class SVUIManager : MonoBehaviour {
 		SprayUIDoobersForResource(resourceName, amount, amount, Vector3.zero, 0f, false);
 	}
 
-	public void SprayUIDoobersForResource(string resourceName, int amount, int packageAmount, Vector3 position, float uiOffset, bool grantImmediate, int index = 0, Color color = default(Color), bool allowMaxOverflow = false, bool disableGrant = false, float delay = 0) {
+	/// <summary>
+	/// Sprays the resource's doobers from the middle of the interface, in packages of the given size.
+	/// </summary>
+	public void SprayUIDoobersForResource(string resourceName, int amount, int packageAmount) {
+		SprayUIDoobersForResource(resourceName, amount, packageAmount, Vector3.zero, 0f, false);
+	}
+
+	public void SprayUIDoobersForResource(string resourceName, int amount, int packageAmount, Vector3 position, float uiOffset = 0f, bool grantImmediate = false, int index = 0, Color color = default(Color), bool allowMaxOverflow = false, bool disableGrant = false, float delay = 0) {
 		StartCoroutine(VomitUIDoobersForResourceCoroutine(resourceName, amount, packageAmount, position, uiOffset, grantImmediate, index, color, allowMaxOverflow, disableGrant, delay));
 	}
 
@@ -612,7 +627,7 @@ public class SVUIManager : MonoBehaviour {
 		return SpawnDialog(prefab, layer);
 	}
 
-	public void QueueDialog(SVDialog prefab, Action<GameObject, object> callback, object data = null) {
+	public void QueueDialog(SVDialog prefab, Action<GameObject, object> callback = null, object data = null) {
 		_queuedDialogs.Add(new QueuedDialog(prefab, callback, data));
 
 		// Spawns right away if no dialog is active, so the callback may run before this call
@@ -624,7 +639,7 @@ public class SVUIManager : MonoBehaviour {
 		QueueDialog(this.GetCustomDialogPrefab<T>(), callback, data);
 	}
 
-	public void QueueOrOpenDialog(SVDialog prefab, bool isQueued, Action<GameObject, object> callback = null, object data = null) {
+	public void QueueOrOpenDialog(SVDialog prefab, bool isQueued = true, Action<GameObject, object> callback = null, object data = null) {
 
 		if (!isQueued) {
 			GameObject dialog = OpenDialog(prefab);
