@@ -235,7 +235,7 @@ public sealed class SVGameManager : MonoBehaviour
 	{
 		if (paused && GameDidLoad && !VisitMode)
 		{
-			SaveUserBlob();
+			SaveUserBlob(true);
 		}
 	}
 
@@ -243,7 +243,7 @@ public sealed class SVGameManager : MonoBehaviour
 	{
 		if (GameDidLoad && !VisitMode)
 		{
-			SaveUserBlob();
+			SaveUserBlob(true);
 		}
 	}
 
@@ -531,16 +531,21 @@ public sealed class SVGameManager : MonoBehaviour
 		{
 			return false;
 		}
-		SaveUserBlob();
+		SaveUserBlob(true);
 		return true;
 	}
 
 	/// <summary>
 	/// Writes the blob to local storage: the meta data, each registered script's part and the world
-	/// entities.
+	/// entities. While a pause handle is held the save waits for its release, unless forced.
 	/// </summary>
-	public void SaveUserBlob()
+	public void SaveUserBlob(bool force = false)
 	{
+		if (!force && _blobSavePauseCount > 0)
+		{
+			_saveRequested = true;
+			return;
+		}
 		_saveRequested = false;
 		if (CorruptBlobDetected || VisitMode)
 		{
@@ -718,7 +723,7 @@ public sealed class SVGameManager : MonoBehaviour
 		}
 		if (Instance != null && Instance.GameDidLoad && !VisitMode)
 		{
-			Instance.SaveUserBlob();
+			Instance.SaveUserBlob(true);
 		}
 		sync.NormalSync((result, extraData) =>
 		{
@@ -737,7 +742,7 @@ public sealed class SVGameManager : MonoBehaviour
 		Debug.Log(kLogGroup + ": reload (" + reason + ")");
 		if (Instance != null && Instance.GameDidLoad && !VisitMode && !CorruptBlobDetected && Instance._loadedBlob != null)
 		{
-			Instance.SaveUserBlob();
+			Instance.SaveUserBlob(true);
 		}
 		SceneManager.LoadScene(0);
 	}
@@ -763,7 +768,7 @@ public sealed class SVGameManager : MonoBehaviour
 		}
 		if (visit && !VisitMode)
 		{
-			Instance.SaveUserBlob();
+			Instance.SaveUserBlob(true);
 		}
 		if (VisitModeChanging != null)
 		{
