@@ -1,6 +1,4 @@
 using UnityEngine;
-using KampaiResources;
-using Diwalii;
 using System;
 
 public class WorkshopLevelUpDialog : MonoBehaviour 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using KampaiResources;
 using Legacy.Wellezo;
 
 /// <summary>
