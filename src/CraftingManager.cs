@@ -455,7 +455,7 @@ public sealed class CraftingManager : MonoBehaviour, IUserBlobCallbacks2
 		Dictionary<string, int> deductedAmounts = new Dictionary<string, int>();
 		// The job is queued even if deduction fails; the return value only gates the buyout event.
 		// The cap is scaled by rewardCount.
-		if (InventoryHelper.DeductRequirements(recipe, inventory, out crownCost, deductedAmounts, "CraftStart- " + jobName, cap*rewardCount, rewardName))
+		if (InventoryHelper.DeductRequirements(recipe, inventory, ref crownCost, deductedAmounts, "CraftStart- " + jobName, cap*rewardCount, rewardName))
 		{
 			if (crownCost > 0)
 			{
