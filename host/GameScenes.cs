@@ -119,6 +119,18 @@ public static class GameScenes
 		new SceneObject("SVWellezoAuthInitializer").With("SVWellezoAuthInitializer"),
 		new SceneObject("SVZRuntime").With("SVZRuntime"),
 		new SceneObject("EosManager").With("EosManager"),
+		// ---- World and effects (P09): the shared updater, the world's managers, the edit state.
+		// EntityPlacementController is reached as a child of "Entities" (see its Instance).
+		new SceneObject("GameUpdateBehaviour").With("GameUpdateBehaviour"),
+		new SceneObject("SVObstructionManager").With("SVObstructionManager"),
+		new SceneObject("PollutableEntityManager").With("PollutableEntityManager"),
+		new SceneObject("GroupRespawnerManager").With("GroupRespawnerManager"),
+		new SceneObject("SVParticleEffectManager").With("SVParticleEffectManager"),
+		new SceneObject("VertexAnimatorManager").With("VertexAnimatorManager"),
+		new SceneObject("PeepManager").With("PeepManager"),
+		new SceneObject("GameHardwareManager").With("GameHardwareManager"),
+		new SceneObject("EditState").With("EditState", "isPersistent", true),
+		// ---- end of world and effects
 	};
 
 	/// <summary>
