@@ -96,7 +96,7 @@ public static class GameScenes
 		new SceneObject("ItemManager").With("ItemManager"),
 		new SceneObject("SVQuestManager").With("SVQuestManager"),
 		// The world the entities live in.
-		new SceneObject("Entities").With("SVEntitiesManager"),
+		new SceneObject("Entities").With("SVEntitiesManager").Child(EntityPlacement()),
 		// The gesture listeners of the play state, in its order; the farm camera is the main camera.
 		new SceneObject("SVSpecialEventManager").With("SVSpecialEventManager"),
 		new SceneObject("PickWindowManager").With("PickWindowManager"),
@@ -120,7 +120,7 @@ public static class GameScenes
 		new SceneObject("SVZRuntime").With("SVZRuntime"),
 		new SceneObject("EosManager").With("EosManager"),
 		// ---- World and effects (P09): the shared updater, the world's managers, the edit state.
-		// EntityPlacementController is reached as a child of "Entities" (see its Instance).
+		// The placement controller is a child of "Entities" (EntityPlacement below).
 		new SceneObject("GameUpdateBehaviour").With("GameUpdateBehaviour"),
 		new SceneObject("SVObstructionManager").With("SVObstructionManager"),
 		new SceneObject("PollutableEntityManager").With("PollutableEntityManager"),
@@ -132,6 +132,24 @@ public static class GameScenes
 		new SceneObject("EditState").With("EditState", "isPersistent", true),
 		// ---- end of world and effects
 	};
+
+	/// <summary>
+	/// World and effects (P09): the controller that moves an entity in edit mode, reached as a
+	/// child of the entities manager, with its slam object, footprint and placement HUDs.
+	/// </summary>
+	static SceneObject EntityPlacement()
+	{
+		return new SceneObject("EntityPlacementController")
+			.With("BoxCollider")
+			.With("EntityPlacementController",
+				"MoveSell_PlacementHUDPrefab", new SceneAsset("Prefabs/UI/PlacementHUD_MoveSell"),
+				"MoveOnly_PlacementHUDPrefab", new SceneAsset("Prefabs/UI/PlacementHUD_MoveOnly"),
+				"FootprintObject", new SceneRef("EntityFootprint", "EntityFootprint"),
+				"SlamAnimationObject", new SceneRef("EntityPlacementController", "SlamAnimation"))
+			.With("SlamAnimation", "SlamObject", new SceneRef("SlamObject"))
+			.Child(new SceneObject("SlamObject"))
+			.Child(new SceneObject("EntityFootprint").With("EntityFootprint"));
+	}
 
 	/// <summary>
 	/// Registers both scenes with the engine.
