@@ -145,7 +145,7 @@ public static class UIHelper
   /// <summary>
   /// Builds "root.parent.child" by prepending each ancestor's name while walking up.
   /// </summary>
-  public static string FullyQualifiedName(GameObject gameObject)
+  public static string FullyQualifiedName(this GameObject gameObject)
   {
     string result = null;
     Transform worker = gameObject.transform;
@@ -446,7 +446,7 @@ public static class UIHelper
   /// <summary>
   /// allowMaxOverflow is accepted but never passed on here.
   /// </summary>
-  public static void SimpleDooberReward(string item, int amount, UnityEngine.Vector3 initialDooberPosition, int index, float delay, bool allowMaxOverflow = false, bool disableGrant = false)
+  public static void SimpleDooberReward(string item, int amount, UnityEngine.Vector3 initialDooberPosition, int index, float delay = 0f, bool allowMaxOverflow = false, bool disableGrant = false)
   {
     Vector3 targetPosition = initialDooberPosition + new Vector3(0f, 0f, -1f);
     int scoreValue = amount;
