@@ -2,11 +2,8 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using IdleAdventure;
 using ProtoBuf;
 using ProtoBuf.Meta;
-using PrileRen;
 
 public partial class PelneVexSerializer2 : TypeModel
 {
