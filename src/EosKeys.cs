@@ -1,0 +1,1 @@
+public enum EosKeys { status_code, data }
