@@ -27,3 +27,81 @@ public enum OrderBuilderType
     Default,
     TimeLimited,
 };
+
+/// <summary>
+/// The plain orderboard. After each delivery its truck is away for the board's delivery wait, and
+/// no order can be filled until it is back.
+/// </summary>
+public class Orderboard : AbstractOrderboard
+{
+    private const string FILL_COOLDOWN_END_KEY = "fillCooldownEnd";
+
+    public static event OrderboardOrderEvent OrdersAdjusted;
+
+    private long _fillCooldownEndTimeSeconds;
+
+    private bool _isInFillCooldown;
+
+    public Orderboard(ProtoOrderboard data) : base(data)
+    {
+    }
+
+    /// <summary>
+    /// When the truck is back; 0 when it is not away.
+    /// </summary>
+    public long FillCooldownEndTimeSeconds
+    {
+        get { return _fillCooldownEndTimeSeconds; }
+    }
+
+    public override bool CanFillOrders()
+    {
+        return base.CanFillOrders() && SVTime.CurrentUnix() >= _fillCooldownEndTimeSeconds;
+    }
+
+    protected override void OnOrderFilled(int index, Order order)
+    {
+        base.OnOrderFilled(index, order);
+        if (_data.deliveryWaitSeconds > 0f)
+        {
+            _fillCooldownEndTimeSeconds = SVTime.CurrentUnix() + (long)_data.deliveryWaitSeconds;
+            _isInFillCooldown = true;
+        }
+    }
+
+    public override void UpdateOrderboard()
+    {
+        base.UpdateOrderboard();
+        if (_isInFillCooldown && SVTime.CurrentUnix() >= _fillCooldownEndTimeSeconds)
+        {
+            EndFillCooldown();
+        }
+    }
+
+    /// <summary>
+    /// Brings the truck back now.
+    /// </summary>
+    public void EndFillCooldown()
+    {
+        _fillCooldownEndTimeSeconds = 0;
+        if (_isInFillCooldown)
+        {
+            _isInFillCooldown = false;
+            RaiseCooldownEnded(Id);
+        }
+    }
+
+    public override BlobSaveDictionary GetBlobDataToSave()
+    {
+        BlobSaveDictionary blob = base.GetBlobDataToSave();
+        blob.Add(FILL_COOLDOWN_END_KEY, _fillCooldownEndTimeSeconds);
+        return blob;
+    }
+
+    public override void RestoreFromBlobData(System.Collections.Generic.Dictionary<string, object> membersAndValues)
+    {
+        base.RestoreFromBlobData(membersAndValues);
+        _fillCooldownEndTimeSeconds = membersAndValues.GetOrDefault<long>(FILL_COOLDOWN_END_KEY, 0L);
+        _isInFillCooldown = _fillCooldownEndTimeSeconds > 0;
+    }
+}
