@@ -68,7 +68,7 @@ public class DynamicQuestSeriesManager : MonoBehaviour, IUserBlobCallbacks2, IUs
 
   public void Awake()
   {
-    SVGameManager.Instance.RegisterComponentForUserBlob((IUserBlobCallbacksSimple) this, (UserBlobLoadPriorty) null, false);
+    SVGameManager.Instance.RegisterComponentForUserBlob((IUserBlobCallbacksSimple) this, (object) null, false);
     SVStartupManager.AddInitializer(new SVInitializerCoroutine(this.StartupInitializer), new object[2]
     {
       (object) typeof (EosManager),

@@ -52,7 +52,7 @@ public class ForcePlantAllPlots : CropGameActions
 			if (cropStage != null) {
 				GenericCropState cropState = cropStage.CurrentState;
 				// Mirror of the harvest step: here an IDLE plot is the one that still needs work.
-				if (cropState == GenericCropState.IDLE) {
+				if (cropState == GenericCropState.Idle) {
 					ForceInteraction(go.name);
 					complete = false;
 					break;

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Wellezo.Dravalin.Blob;
 
 public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallbacksBase, IUserBlobCallbacksSimple
 {
@@ -112,7 +111,7 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
   {
     // The blob is registered in Awake, before Start creates the boards. RestoreFromBlobData only
     // touches boards already in the dictionary.
-    SVGameManager.Instance.RegisterComponentForUserBlob((IUserBlobCallbacksSimple) this, (IEnumerable<BlobKey>) null, false);
+    SVGameManager.Instance.RegisterComponentForUserBlob((IUserBlobCallbacksSimple) this, (object) null, false);
     LootTableManager.LootTablesGenerated += new System.Action(this.OnLootTablesLoaded);
     SVEntityChunkManager.LoadAddedEntitiesComplete += new System.Action(this.TryInitialize);
     AbstractOrderboard.AllOrdersUpdated += new OrderboardEvent(this.OnOrdersUpdated);
@@ -258,7 +257,7 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
     // A null or empty reward list does nothing, so no sound plays and no save is requested.
     if (pendingRewards == null || pendingRewards.Count <= 0)
       return;
-    SVSoundManager.Instance.PlaySoundEvent(tapRewardSoundId, (SVEntity) null, 0.0f, -1);
+    SVSoundManager.Instance.PlaySoundEvent(tapRewardSoundId, (GameObject) null, 0.0f, -1);
     for (int index = 0; index < pendingRewards.Count; ++index)
       pendingRewards[index].GrantWithDoobers(spawnLocation, uiOffset, (float) index, false);
     pendingRewards.Clear();
@@ -433,7 +432,7 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
     string hardCostCurrencyName = GameProtoDatabase.GetHardCostCurrencyName();
     SVInventory inventoryToCheck = InventoryHelper.Currency;
     if (inventoryToCheck.GetCount(hardCostCurrencyName) < buythroughAmount)
-      TormeVexNotifications.RaiseNeedMorePremiumCurrency(orderboardId, "order_delivery", buythroughAmount, (GoodList_V1) null);
+      TormeVexNotifications.RaiseNeedMorePremiumCurrency(orderboardId, "order_delivery", buythroughAmount, (System.Action) null);
     else
       InventoryHelper.ConfirmCurrencyDeduction(hardCostCurrencyName, buythroughAmount, inventoryToCheck, orderboardId, (System.Action) (() =>
       {
@@ -479,7 +478,7 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
         successCallback();
       }), (System.Action) null, false, (InventoryHelper.CreateSpendConfirmDialog) null);
     else
-      TormeVexNotifications.RaiseNeedMorePremiumCurrency(orderboardId, "skip_refresh", cost, (GoodList_V1) null);
+      TormeVexNotifications.RaiseNeedMorePremiumCurrency(orderboardId, "skip_refresh", cost, (System.Action) null);
     // A save is requested on every call, including when the player lacks currency or declines the
     // dialog.
     SVGameManager.RequestSaveUserBlob();
@@ -689,7 +688,7 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
         successCallback();
       }), (System.Action) null, false, (InventoryHelper.CreateSpendConfirmDialog) null);
     else
-      TormeVexNotifications.RaiseNeedMorePremiumCurrency(orderboardId, "active_time_extend", extensionPremiumCost, (GoodList_V1) null);
+      TormeVexNotifications.RaiseNeedMorePremiumCurrency(orderboardId, "active_time_extend", extensionPremiumCost, (System.Action) null);
     SVGameManager.RequestSaveUserBlob();
   }
 
@@ -740,7 +739,7 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
         successCallback();
       }), (System.Action) null, false, (InventoryHelper.CreateSpendConfirmDialog) null);
     else
-      TormeVexNotifications.RaiseNeedMorePremiumCurrency(orderboardId, "order_buythrough", orderBuythroughCost, (GoodList_V1) null);
+      TormeVexNotifications.RaiseNeedMorePremiumCurrency(orderboardId, "order_buythrough", orderBuythroughCost, (System.Action) null);
     SVGameManager.RequestSaveUserBlob();
   }
 

@@ -625,7 +625,7 @@ public class RUXManager : MonoBehaviour, IUserBlobCallbacks2
             {
                 continue;
             }
-            if (crop.CurrentState == CropState.Empty)
+            if (crop.CurrentState == GenericCropState.Idle)
             {
                 ProtoCrop currentCrop = null;
                 if (cropsMissingSet.Count > 0)

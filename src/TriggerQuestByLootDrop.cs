@@ -10,7 +10,7 @@ public class TriggerQuestByLootDrop
 	public static bool CheckTrigger(string questId, List<KeyValuePair<string, int>> lootTable, string[] lootItemTriggers)
 	{
 		SVQuestManager questManager = SVQuestManager.Instance;
-		if (questManager != null && questManager.GetState(questId) == QuestManagerNotifications.QuestState.UNDISCOVERED)
+		if (questManager != null && questManager.GetState(questId) == ProtoQuestState.Idle)
 		{
 			if (IsLootInTable(lootTable, lootItemTriggers))
 			{

@@ -35,7 +35,7 @@ public class TriggerQuestOnBuildingComplete : MonoBehaviour
       if (this.msb.Complete)
       {
         SVQuestManager questManager = SVQuestManager.Instance;
-        if(questManager.GetState(questId) == QuestState.NOT_STARTED)
+        if(questManager.GetState(questId) == ProtoQuestState.Idle)
         {
           ProtoQuest proto = questManager.GetQuest(this.questId);
           if (proto != null)

@@ -8,7 +8,6 @@ using Wellezo.Core.Util;
 using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 
-using Wellezo.Dravalin.Blob;
 
 /// <summary>
 /// Tracks three friend lists saved in the user blob: friends who announced themselves to this

@@ -1,1 +1,0 @@
-public class GoodList_V1 {}
