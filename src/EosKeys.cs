@@ -1,1 +1,1 @@
-public enum EosKeys { status_code, data }
+public enum EosKeys { status_code, data, blob }
