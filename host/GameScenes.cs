@@ -136,6 +136,24 @@ public static class GameScenes
 		new SceneObject("SVZRuntime").With("SVZRuntime"),
 		new SceneObject("EosManager").With("EosManager"),
 		new SceneObject("ExperimentManager").With("ExperimentManager"),
+		// Quests and progression (P12): scripted actions, orderboards, quest hooks and rewards,
+		// dynamic quests, achievements, mid-level rewards, returning users, welcome wagon, the
+		// tutorial, messages of the day, guitar picks, cross-promo and news.
+		new SceneObject("SVActionManager").With("SVActionManager"),
+		new SceneObject("OrderboardManager").With("OrderboardManager"),
+		new SceneObject("QuestHooks").With("QuestHooks").With("SVQuestHooks"),
+		new SceneObject("QuestRewardManager").With("QuestRewardManager"),
+		new SceneObject("DynamicQuestSeriesManager").With("DynamicQuestSeriesManager"),
+		new SceneObject("SVAchievementManager").With("SVAchievementManager"),
+		new SceneObject("MidLevelManager").With("MidLevelManager"),
+		new SceneObject("RUXManager").With("RUXManager"),
+		new SceneObject("WelcomeWagonManager").With("WelcomeWagonManager"),
+		new SceneObject("FTUEManager").With("FTUEManager"),
+		new SceneObject("MotdManager").With("MotdManager"),
+		new SceneObject("SVGuitarPickManager").With("SVGuitarPickManager"),
+		new SceneObject("XPromoHooks").With("XPromoHooks"),
+		new SceneObject("GameNewsManager").With("GameNewsManager"),
+		new SceneObject("TwiceIsNiceManager").With("TwiceIsNiceManager"),
 	};
 
 	/// <summary>
