@@ -1,6 +1,5 @@
 using UnityEngine;
 
-public delegate void LevelUpHandler (SVLevelManager levelManager, ProtoLevel protoLevel);
 
 /// <summary>
 /// Provides storage and notification of the current level.
