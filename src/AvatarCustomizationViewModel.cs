@@ -1,7 +1,6 @@
 using UnityEngine;
 using Wellezo.Core.Util;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Wellezo.WsdkDeluxe;
 
 public class AvatarCustomizationViewModel : ViewModelBase 
 {

@@ -1,20 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Legacy.Wellezo.PolyLib;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
-using Wellezo.FarmVille;
-using Wellezo.FarmVille.Decorations;
-using Wellezo.FarmVille.Decorations.Filters;
-using Wellezo.FarmVille.Decorations.Interface;
-using Wellezo.FarmVille.Display;
-using Wellezo.FarmVille.Display.HudManager;
-using Wellezo.FarmVille.Game;
-using Wellezo.FarmVille.Game.Ruins;
-using Wellezo.Framework.Graphics;
-using Wellezo.Dravalin.Services.In_App_Purchase;
-using Wellezo.FarmVille.Rewards.Dialog;
 /// <summary>
 /// Dialog listing farmhands, visiting knights, prized animals and friend likes; Setup must be
 /// called after it is opened so the grids and tabs are filled.

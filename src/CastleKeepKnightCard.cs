@@ -2,11 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
-using Wellezo.FarmVille;
-using Wellezo.FarmVille.Display;
-using Wellezo.FarmVille.Game;
-using Wellezo.FarmVille.Game.Ruins;
-using Wellezo.FarmVille.UI;
 
 /// <summary>
 /// Card for one visiting knight, showing its name, owner picture and a busy, dormant or expired

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Wellezo.FarmVille;
-using Wellezo.FarmVille.Display;
 
 /// <summary>
 /// Tap target on the castle. It shows the achievement pick and opens the castle dialog on a tap or

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Wellezo.FarmVille.Display.HudManager;
 
 ///Custom class to swap out guest book for a locked variation if no alliance.
 [RequireComponent(typeof(SVTab))]

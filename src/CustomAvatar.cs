@@ -1,5 +1,4 @@
 using UnityEngine;
-using Wellezo.Client.Proto;
 
 public class CustomAvatar
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using Wellezo.Core.Util;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 using Wellezo.Dravalin.Services.Graph;
-using Wellezo.WsdkDeluxe;
 
 public class EnterFriendCodeViewModel : ViewModelBase
 {

@@ -1,10 +1,6 @@
 using UnityEngine;
-using Com.Scheduler;
 using Wellezo.Core.Platform;
-using Wellezo.Core.Social;
-using Wellezo.Core.Social.Avatar.Api;
 using Wellezo.Core.Util;
-using Wellezo.Core.Util.Ids;
 
 /// <summary>
 /// View model for a friend's avatar, level and club banner.

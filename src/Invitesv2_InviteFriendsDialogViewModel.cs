@@ -1,10 +1,6 @@
 using UnityEngine;
-using SpinCompilerAttributes;
-using Game.Debug;
-using Wellezo.ClientComponent.GS.Platform;
 using Wellezo.Core.Platform;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using WellezoInternal.GAME.Platform;
 
 public class Invitesv2_InviteFriendsDialogViewModel : GenericMOTDViewModel 
 {	

@@ -1,7 +1,4 @@
 using UnityEngine;
-using SpinCompilerAttributes;
-using Game.Debug;
-using Wellezo.ClientComponent.GS.Platform;
 using Wellezo.Core.Platform;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using Wellezo.Core.Util;
-using Wellezo.Mafia3;
 using Legacy.Wellezo.Dravalin;
 using Wellezo.Core.Platform;
 

@@ -2,8 +2,6 @@ using Legacy.Wellezo.Dravalin;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
 using Wellezo.Dravalin;
-using Wellezo.Dravalin.Services.Social;
-using Wellezo.Dravalin.Services.Stats;
 
 public class NeighborCell : MonoBehaviour {
     public GameObject addFriendFrame;

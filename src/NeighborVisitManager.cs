@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Legacy.Wellezo.Vendor.SimpleJson;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 
 // doer person for visiting

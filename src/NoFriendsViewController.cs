@@ -1,6 +1,5 @@
 using UnityEngine;
 using Wellezo.Dravalin;
-using Wellezo.Dravalin.DeviceInfo;
 using Wellezo.Dravalin.Services.Graph;
 
 public class NoFriendsViewController : MonoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Wellezo.WWI.Protogen;
 
 /// <summary>
 /// Speed seed card: sends the player to friend requests, or to a Facebook connect dialog first.

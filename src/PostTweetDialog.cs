@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 
 using UnityEngine;
-using Legacy.Wellezo.Dravalin.Services;
 
 [RequireComponent(typeof(SVDialog))]
 public class PostTweetDialog : MonoBehaviour {

@@ -1,5 +1,4 @@
 using System;
-using Legacy.Wellezo.Dravalin.DataStore;
 using UnityEngine;
 
 /// <summary>

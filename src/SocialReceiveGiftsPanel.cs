@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Wellezo.Dravalin.Services.Social;
-using Wellezo.Core.JsonAdapter;
 using Legacy.Wellezo.Dravalin.MarketV2Entity;
 
 /// <summary>
