@@ -136,6 +136,27 @@ public static class GameScenes
 		new SceneObject("SVZRuntime").With("SVZRuntime"),
 		new SceneObject("EosManager").With("EosManager"),
 		new SceneObject("ExperimentManager").With("ExperimentManager"),
+		// Social (part P06): friends, visits, gifts, alliances, boosts, invites, sharing.
+		new SceneObject("SocialManager").With("SocialManager"),
+		new SceneObject("GraphManager").With("GraphManager"),
+		new SceneObject("NeighborVisitManager").With("NeighborVisitManager"),
+		new SceneObject("SocialGiftManager").With("SocialGiftManager"),
+		new SceneObject("FacebookGiftingManager").With("FacebookGiftingManager"),
+		new SceneObject("SocialHelpManager").With("SocialHelpManager"),
+		new SceneObject("AllianceManager").With("AllianceManager"),
+		new SceneObject("AllianceMarketV2Manager").With("AllianceMarketV2Manager"),
+		new SceneObject("DynamicBoostManager").With("DynamicBoostManager"),
+		new SceneObject("SocialBoostManager").With("SocialBoostManager"),
+		new SceneObject("SocialCenterCacheManager").With("SocialCenterCacheManager"),
+		new SceneObject("SocialCenterNewsManager").With("SocialCenterNewsManager"),
+		new SceneObject("Invitesv2Manager").With("Invitesv2Manager"),
+		new SceneObject("PlayerPurchaseTracker").With("PlayerPurchaseTracker"),
+		new SceneObject("AvatarManager").With("AvatarManager"),
+		new SceneObject("EngagementTracker").With("EngagementTracker"),
+		new SceneObject("VilleRewardManager").With("VilleRewardManager"),
+		new SceneObject("TwitterManager").With("TwitterManager"),
+		new SceneObject("FacebookStoryManager").With("FacebookStoryManager"),
+		// End of social (part P06).
 	};
 
 	/// <summary>
