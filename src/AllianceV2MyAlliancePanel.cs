@@ -195,7 +195,7 @@ public class AllianceV2MyAlliancePanel : AllianceV2CommonInfoPanel
 	{
 		if (!PlayerPurchaseTracker.IsMarkedAsCheater())
 		{
-			SVUIManager.Instance.CloseDialog(NGUITools.FindInParents<SVDialog>(base.gameObject).gameObject, playCloseSound: false);
+			SVUIManager.Instance.CloseDialog(NGUITools.FindInParents<SVDialog>(base.gameObject).gameObject, false);
 			CommunityDialog communityDialog = SVUIManager.Instance.OpenCustomDialog<CommunityDialog>();
 			if (communityDialog != null)
 			{

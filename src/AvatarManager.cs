@@ -91,7 +91,7 @@ public class AvatarManager : MonoBehaviour, IUserBlobCallbacks2
 	public BlobSaveDictionary GetBlobDataToSave()
 	{
 		BlobSaveDictionary blob = new BlobSaveDictionary();
-		blob[CurrentAvatarKey] = CurrentAvatar ?? string.Empty;
+		blob.Add(CurrentAvatarKey, CurrentAvatar ?? string.Empty);
 		return blob;
 	}
 

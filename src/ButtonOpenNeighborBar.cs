@@ -143,7 +143,7 @@ public class ButtonOpenNeighborBar : SVButtonAction
                 SocialCenterDialog socialCenterDialog = dialog.GetComponent<SocialCenterDialog>();
                 if (socialCenterDialog != null)
                 {
-                    socialCenterDialog.Initialize();
+                    socialCenterDialog.Initialize(null);
                 }
             }
         });

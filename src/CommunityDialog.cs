@@ -32,6 +32,11 @@ public class CommunityDialog : MonoBehaviour
 
 	private GameSettingsTab _defaultTab;
 
+	/// <summary>
+	/// The name of the tab to open on, when set by name.
+	/// </summary>
+	public string DefaultTabName;
+
 	private bool _started;
 
 	private void Awake()
@@ -43,9 +48,13 @@ public class CommunityDialog : MonoBehaviour
 	{
 		_started = true;
 		GameSettingsTab tab = _defaultTab;
+		GameSettingsTab[] tabs = GetComponentsInChildren<GameSettingsTab>(true);
+		if (tab == null && !string.IsNullOrEmpty(DefaultTabName))
+		{
+			tab = Array.Find(tabs, t => t.name == DefaultTabName);
+		}
 		if (tab == null)
 		{
-			GameSettingsTab[] tabs = GetComponentsInChildren<GameSettingsTab>(true);
 			tab = tabs.Length > 0 ? tabs[0] : null;
 		}
 		if (tab != null)
@@ -76,6 +85,14 @@ public class CommunityDialog : MonoBehaviour
 		{
 			tab.Select();
 		}
+	}
+
+	/// <summary>
+	/// The tab to open on, by its object's name (set on the prefab before the dialog opens).
+	/// </summary>
+	public void SetDefaultTab(string tabName)
+	{
+		DefaultTabName = tabName;
 	}
 
 	/// <summary>

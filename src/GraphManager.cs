@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
+using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
 using Wellezo.Core.Tasks;
 using Wellezo.Dravalin.Services.Common;

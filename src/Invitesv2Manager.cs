@@ -173,8 +173,8 @@ public class Invitesv2Manager : MonoBehaviour, IUserBlobCallbacks2
 	public BlobSaveDictionary GetBlobDataToSave()
 	{
 		BlobSaveDictionary blob = new BlobSaveDictionary();
-		blob[InviterKey] = _inviterPlayerId ?? string.Empty;
-		blob[ThanksGrantedKey] = _thanksGranted;
+		blob.Add(InviterKey, _inviterPlayerId ?? string.Empty);
+		blob.Add(ThanksGrantedKey, _thanksGranted);
 		return blob;
 	}
 

@@ -527,7 +527,7 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
         List<Friend> friendsAffected = new List<Friend>(0);
         // For gifts, the cooldown is set for every pending friend, whatever ids come back. Other
         // request types only update the friends whose returned snuid matches a pending entry.
-        if (_requestType == SocialManager.RequestType.SendGift)
+        if (_requestType == SocialManager.RequestType.SendSpeedSeed)
         {
             // we requested gifts, can track individually
             foreach (string snuid in snuids)

@@ -185,15 +185,15 @@ public class PlayerPurchaseTracker : MonoBehaviour, IUserBlobCallbacks2
 		foreach (Purchase purchase in _purchases)
 		{
 			BlobSaveDictionary entry = new BlobSaveDictionary();
-			entry[ItemCodeKey] = purchase.ItemCode;
-			entry[PriceKey] = purchase.Price;
-			entry[TimestampKey] = purchase.Timestamp;
+			entry.Add(ItemCodeKey, purchase.ItemCode);
+			entry.Add(PriceKey, purchase.Price);
+			entry.Add(TimestampKey, purchase.Timestamp);
 			purchases.Add(entry);
 		}
-		blob[PurchasesKey] = purchases;
-		blob[GrantedKey] = new BlobSaveList(_grantedTransactions.GetEnumerator());
-		blob[CheaterKey] = _markedAsCheater;
-		blob[SocialBuyOfferKey] = LastSocialBuyOfferTimestamp;
+		blob.Add(PurchasesKey, purchases);
+		blob.Add(GrantedKey, new BlobSaveList(_grantedTransactions.GetEnumerator()));
+		blob.Add(CheaterKey, _markedAsCheater);
+		blob.Add(SocialBuyOfferKey, LastSocialBuyOfferTimestamp);
 		return blob;
 	}
 

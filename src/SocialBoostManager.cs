@@ -1020,7 +1020,7 @@ public class SocialBoostManager : MonoBehaviour, IUserBlobCallbacks2
         }
 
         BlobSaveDictionary blobData = new BlobSaveDictionary();
-        blobData[BOOSTS_COLLECTED_KEY] = new BlobSaveList(boostsCollected.Keys.GetEnumerator());
+        blobData.Add(BOOSTS_COLLECTED_KEY, new BlobSaveList(boostsCollected.Keys.GetEnumerator()));
         return blobData;
     }
 

@@ -124,7 +124,7 @@ public class SocialBoostsViewModel : ViewModelBase
 		// add new boosts, don't duplicate ones that are already displaying.
 		bool hadChanges = false;
 		List<T> newModels = new List<T>();
-		List<MarketV2EntityBoost> boostList = SocialBoostManager.Instance.GetActiveMarketBoosts();
+		List<MarketV2EntityBoost> boostList = new List<MarketV2EntityBoost>(SocialBoostManager.Instance.GetActiveMarketBoosts());
 		for (int loop = 0; loop < boostList.Count; ++loop)
 		{
 			MarketV2EntityBoost boost = boostList[loop];

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
 
 /// <summary>
@@ -195,8 +196,8 @@ public class VilleRewardManager : MonoBehaviour, IUserBlobCallbacks2
 		{
 			earned.Add(new BlobSaveDictionary(reward.ToDictionary().GetEnumerator()));
 		}
-		blob[EarnedKey] = earned;
-		blob[InstallsKey] = new BlobSaveList(_registeredInstalls.GetEnumerator());
+		blob.Add(EarnedKey, earned);
+		blob.Add(InstallsKey, new BlobSaveList(_registeredInstalls.GetEnumerator()));
 		return blob;
 	}
 
