@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The rules the social jobs rest on, on the parts of the social code in the build: the tabs of
+/// the community dialog (one shown at a time), the tweet order of the birdhouse (each tweet once
+/// a round, the same order for the same seed), and the profile picture cache (one download a
+/// picture, kept while shown).
+/// </summary>
+public class P06SocialTests : IDisposable
+{
+	readonly string _dataPath;
+
+	public P06SocialTests()
+	{
+		EngineLoop.Reset();
+		_dataPath = Path.Combine(Path.GetTempPath(), "p06-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(_dataPath);
+		EngineLoop.DataPath = _dataPath;
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		EngineLoop.DataPath = null;
+		try
+		{
+			Directory.Delete(_dataPath, true);
+		}
+		catch (IOException)
+		{
+		}
+	}
+
+	static GameSettingsTab AddTab(GameObject group, string name, GameObject content)
+	{
+		GameObject tabObject = new GameObject(name);
+		tabObject.transform.parent = group.transform;
+		tabObject.AddComponent<SVTab>();
+		GameSettingsTab tab = tabObject.AddComponent<GameSettingsTab>();
+		tab.target = content;
+		return tab;
+	}
+
+	/// <summary>
+	/// Selecting a tab of the community dialog (jobs 49, 50, 52: the gifting, club and boost tabs)
+	/// shows its content and hides the other tabs' content, and announces the selection.
+	/// </summary>
+	[Fact]
+	public void SelectingATabShowsOnlyItsContent()
+	{
+		// The tabs wake together, as a dialog's prefab makes them.
+		GameObject group = new GameObject("Tabs");
+		group.SetActive(false);
+		GameObject clubContent = new GameObject("ClubContent");
+		GameObject boostContent = new GameObject("BoostContent");
+		GameSettingsTab club = AddTab(group, "FarmClubTab", clubContent);
+		GameSettingsTab boost = AddTab(group, "BoostTab", boostContent);
+		ToggleTab selected = null;
+		boost.Selected += t => selected = t;
+		group.SetActive(true);
+		EngineLoop.Step();
+
+		club.Select();
+		Assert.True(club.IsActive);
+		Assert.True(clubContent.activeSelf);
+		Assert.False(boostContent.activeSelf);
+
+		boost.Select();
+		Assert.True(boost.IsActive);
+		Assert.False(club.IsActive);
+		Assert.True(boostContent.activeSelf);
+		Assert.False(clubContent.activeSelf);
+		Assert.Same(boost, selected);
+	}
+
+	/// <summary>
+	/// Job 54 (the birdhouse tweets in turn): a round gives every tweet once, and the same seed and
+	/// position give the same next tweet, so the order survives a restart.
+	/// </summary>
+	[Fact]
+	public void TweetOrderGivesEachTweetOnceARoundAndRepeatsForTheSameSeed()
+	{
+		const int length = 7;
+		HashSet<int> round = new HashSet<int>();
+		for (int position = 0; position < length; position++)
+		{
+			int next = new FullCycle(42, length, position, true).NextInt(1);
+			Assert.InRange(next, 0, length - 1);
+			Assert.True(round.Add(next), "tweet " + next + " came twice in one round");
+			Assert.Equal(next, new FullCycle(42, length, position, true).NextInt(1));
+		}
+		Assert.Equal(length, round.Count);
+
+		FullCycle cycle = new FullCycle(42, length, 0, true);
+		List<int> twoRounds = new List<int>();
+		for (int i = 0; i < 2 * length; i++)
+		{
+			twoRounds.Add(cycle.NextInt(1));
+		}
+		Assert.Equal(twoRounds.GetRange(0, length), twoRounds.GetRange(length, length));
+	}
+
+	/// <summary>
+	/// Job 47/48 (friends' pictures in the lists and the visit HUD): one handle a picture, shared by
+	/// every view showing it; an empty address has none.
+	/// </summary>
+	[Fact]
+	public void ProfilePicturesShareOneHandleAPicture()
+	{
+		SVSocialPictureCache.Handle first = SVSocialPictureCache.Handle.GetHandle("http://pictures.invalid/p06-a.png");
+		Assert.Same(first, SVSocialPictureCache.Handle.GetHandle("http://pictures.invalid/p06-a.png"));
+		Assert.NotSame(first, SVSocialPictureCache.Handle.GetHandle("http://pictures.invalid/p06-b.png"));
+		Assert.Null(SVSocialPictureCache.Handle.GetHandle(string.Empty));
+		Assert.False(first.IsLoadComplete());
+	}
+}
