@@ -148,6 +148,15 @@ public static class GameScenes
 		new SceneObject("GameHardwareManager").With("GameHardwareManager"),
 		new SceneObject("EditState").With("EditState", "isPersistent", true),
 		// ---- end of world and effects
+		// ---- Farm production and creatures (P08): storage, crafting and workshops, item mastery,
+		// heroes and their adventures, the back forty truck.
+		new SceneObject("FarmStorageManager").With("FarmStorageManager"),
+		new SceneObject("CraftingManager").With("CraftingManager"),
+		new SceneObject("WorkshopManager").With("WorkshopManager"),
+		new SceneObject("MasteryManager").With("MasteryManager"),
+		new SceneObject("HeroManager").With("HeroManager"),
+		new SceneObject("BackFortyManager").With("BackFortyManager"),
+		// ---- end of farm production and creatures
 	};
 
 	/// <summary>
