@@ -187,6 +187,15 @@ public static class GameScenes
 		new SceneObject("TwitterManager").With("TwitterManager"),
 		new SceneObject("FacebookStoryManager").With("FacebookStoryManager"),
 		// End of social (part P06).
+		// ---- Farm production and creatures (P08): storage, crafting and workshops, item mastery,
+		// heroes and their adventures, the back forty truck.
+		new SceneObject("FarmStorageManager").With("FarmStorageManager"),
+		new SceneObject("CraftingManager").With("CraftingManager"),
+		new SceneObject("WorkshopManager").With("WorkshopManager"),
+		new SceneObject("MasteryManager").With("MasteryManager"),
+		new SceneObject("HeroManager").With("HeroManager"),
+		new SceneObject("BackFortyManager").With("BackFortyManager"),
+		// ---- end of farm production and creatures
 	};
 
 	/// <summary>
