@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Wellezo.Core.ZLogger;
 
 /// <summary>
 /// Searches advertised offers one range of server segments at a time, starting at a random segment

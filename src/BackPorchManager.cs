@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Wellezo.Dravalin.CoreInterface.Meta.Social.Blob;
 
 /// <summary>
 /// Back porch storage holding a flat list of item names, one entry per stored copy, saved in the

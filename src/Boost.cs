@@ -1,8 +1,6 @@
-using AssetBundles;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Wellezo.Dravalin.CoreInterface.Meta.Social.Blob;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 
 /// <summary>

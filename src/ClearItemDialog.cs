@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Wellezo.FarmVille;
 
 public class ClearItemDialog : MonoBehaviour
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Legacy.Wellezo.Games.Smith.Event;
 using UnityEngine;
 
 /// <summary>

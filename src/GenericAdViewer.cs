@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using NorriDor;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Legacy.Wellezo.Platform;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
 

@@ -1,12 +1,7 @@
-using Legacy.Wellezo.Platform.Torii;
-using Legacy.Wellezo.Versioning;
 using System;
 using System.Collections.Generic;
-using Legacy.Wellezo.Game.ScreenTransitions;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Legacy.Wellezo.Platform.Facebook.Exceptions;
 using UnityEngine;
-using Legacy.Wellezo.Dravalin.EventGenesis;
 
 /// <summary>
 /// Drives the market buy flow: a bought item is spawned as a preview, dragged into place, then paid

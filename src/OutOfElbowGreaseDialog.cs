@@ -1,6 +1,5 @@
 using UnityEngine;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Wellezo.WWI.Protogen;
 
 /// <summary>
 /// Golden glove card: first view gifts the starting elbow grease, later views show only the info

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Wellezo.WWI.Protogen;
 
 /// <summary>
 /// Premium helper card: shows the market item named by the card and buys it with hard currency.

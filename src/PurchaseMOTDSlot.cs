@@ -1,10 +1,7 @@
 using UnityEngine;
 using System;
-using Legacy.Wellezo.Common;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using KampaiResources;
 using System.Collections.Generic;
-using Diwalii;
 
 /// <summary>
 /// Card for one purchasable item in a purchase-collection screen: resolves the item against several

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Legacy.Wellezo.Dravalin;
-using ToyTown.FarmHeroCaptainQuest;
 using Wellezo.Payments.IAP;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Farmville.UI;
 using UnityEngine;
 
 public class TapOpenSilo : SVTouchBehavior

@@ -4,9 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 // limit the scope of references to DRAVALIN to the purchasing service to limit having to replace DRAVALIN at a later date.
-using Purchase = Wellezo.Dravalin.Services.Purchase;
 
-using ZMath=Wellezo.Core.Util.DRAVALINCoreUtilityMath;
 
 public class TradingManager : MonoBehaviour
 {

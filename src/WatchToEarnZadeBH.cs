@@ -1,7 +1,5 @@
 using System;
 using Wellezo.ZAP.Unity;
-using Wellezo.DRAVALIN;
-using Wellezo.DRAVALIN.Plugins;
 
 /// <summary>
 /// Wraps one interstitial for the HUD cross-promo slot; it is offered at most once per session and
