@@ -1,0 +1,31 @@
+using System;
+using Wellezo.Payments.IAP;
+
+/// <summary>
+/// A purchase cell for a currency package on sale: its name, the amount it gives, the price from
+/// the store, and its button buys it.
+/// </summary>
+public class InAppPurchaseCurrencySaleCell : InAppPurchaseCell
+{
+	public override void Setup(PurchasableItem item, ProtoInAppPurchase protoPurchase, Action purchaseDelegate, float iconScale = 1f)
+	{
+		if (nameLabel != null && protoPurchase != null)
+		{
+			nameLabel.text = protoPurchase.GetItemName();
+		}
+		if (priceLabel != null && item != null)
+		{
+			priceLabel.text = item.DisplayPrice;
+		}
+		if (purchaseButton != null)
+		{
+			purchaseButton.OnActivateMethod = button =>
+			{
+				if (purchaseDelegate != null)
+				{
+					purchaseDelegate();
+				}
+			};
+		}
+	}
+}
