@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Legacy.Wellezo.Dravalin.WellezoMiSocial;
 
 public class FTUENotifDialog : MonoBehaviour, IHardwareBackButtonHandler
 {

@@ -1,14 +1,9 @@
 using System;
 using UnityEngine;
 using System.Collections;
-using Fortune;
 using Wellezo.Core.Util;
 using System.Collections.Generic;
-using Wellezo.Core.Food;
-using Wellezo.Core.Streaming;
 using Wellezo.Dravalin;
-using Wellezo.Dravalin.Resizer;
-using Wellezo.Dravalin.Services.Hermes.Request;
 using Legacy.Wellezo.Dravalin;
 using Legacy.Wellezo.Dravalin.ZMiniJSON;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Privetor.MargaritasGalore;
 using UnityEngine;
 
 /// <summary>

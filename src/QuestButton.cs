@@ -1,5 +1,4 @@
 using UnityEngine;
-using Legacy.Wellezo.Runtime.ZynSerialization;
 
 /// <summary>
 /// HUD quest button that animates progress, or shows a completion banner for a fixed time.

@@ -1,5 +1,4 @@
 using System;
-using Legacy.Wellezo.Runtime.ZynSerialization;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
 using System.Collections.Generic;

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Legacy.Wellezo.Dravalin.WellezoMiSocial;
-using SVNet.Data.Message;
 using UnityEngine;
-using Debug=XDebug;
+using Debug=UnityEngine.Debug;
 
 
 

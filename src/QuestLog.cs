@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Debug=XDebug;
+using Debug=UnityEngine.Debug;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 
 

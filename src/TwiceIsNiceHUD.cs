@@ -1,7 +1,6 @@
 using System;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 using Wellezo.Payments.IAP;
-using Extensions.Layout;
 using UnityEngine;
 using Wellezo.Core.Util;
 

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Legacy.Wellezo.Common;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 using System.Collections;
-using Diwalii;
 
 
 /// <summary>

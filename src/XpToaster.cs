@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
 using Wellezo.Core.Util;
-using Wellezo.FrameworkLegacy;
 
 /// <summary>
 /// Level-up toast that fills reward grids, picks which group to show, and dismisses itself after a
