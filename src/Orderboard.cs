@@ -1,5 +1,6 @@
 #region Using Directives
 
+using System.Collections.Generic;
 
 #endregion // Using Directives
 
@@ -98,7 +99,7 @@ public class Orderboard : AbstractOrderboard
         return blob;
     }
 
-    public override void RestoreFromBlobData(System.Collections.Generic.Dictionary<string, object> membersAndValues)
+    public override void RestoreFromBlobData(Dictionary<string, object> membersAndValues)
     {
         base.RestoreFromBlobData(membersAndValues);
         _fillCooldownEndTimeSeconds = membersAndValues.GetOrDefault<long>(FILL_COOLDOWN_END_KEY, 0L);
