@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public abstract class EventV2StateBase
+public abstract class EventV2StateBase : IEventTypeV2BaseState
 {
     /// <summary>
     /// Placeholder name for a state with no defined value.
