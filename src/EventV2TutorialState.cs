@@ -77,7 +77,7 @@ public abstract class EventV2TutorialState<TriggerType, ContextType> : EventV2St
             return;
         }
 
-        if (quest.runtimeState == QuestRuntimeState.READY)
+        if (quest.runtimeState == ProtoQuestState.Idle)
         {
             SVQuestManager.Instance.StartQuest(quest, false);
         }
