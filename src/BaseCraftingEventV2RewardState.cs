@@ -1,6 +1,5 @@
 using Branch = Legacy.Wellezo.Dravalin.ZLocalization.ZLoc;
 using Wellezo.Framework.Editor;
-using Wellezo.Dravalin.ZEvents;
 
 public abstract class BaseCraftingEventV2RewardState<TriggerType, ContextType> : EventV2State<TriggerType, ContextType>
     where ContextType : class, IEventTypeV2Context

@@ -1,4 +1,3 @@
-using Com.Scheduler;
 using UnityEngine;
 using System;
 using Legacy.Wellezo.Dravalin.ZLocalization;

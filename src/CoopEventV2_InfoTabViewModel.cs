@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Com.Scheduler;
 using UnityEngine;
 
 [Unbindable]

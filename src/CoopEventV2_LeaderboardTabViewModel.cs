@@ -1,5 +1,4 @@
 using System.Linq;
-using Com.Scheduler;
 using UnityEngine;
 using System.Collections.Generic;
 

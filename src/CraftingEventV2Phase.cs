@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Wellezo.Dravalin.LocationTriggers;
-using DataExpression;
 
 /// <summary>
 /// Wraps one event phase: its proto data, the phase quest's tasks as view objects, and the optional

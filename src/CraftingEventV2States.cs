@@ -1,6 +1,5 @@
 using Branch = Legacy.Wellezo.Dravalin.ZLocalization.ZLoc;
 using Wellezo.Framework.Editor;
-using Wellezo.Dravalin.ZEvents;
 using Wellezo.Dravalin;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Wellezo.Core.Util;
-using Wellezo.Dravalin.Services.Generated;
 
 public class JoinSelectedCoopViewModel : ViewModelBase
 {

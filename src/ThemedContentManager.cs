@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using Wellezo.Core.Platform;
 
-using WellezoLogMessage;
 
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Wellezo.Dravalin.Analytics;
 using UnityEngine;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 
