@@ -1,0 +1,101 @@
+using UnityEngine;
+
+/// <summary>
+/// Base of an event's merchant offer slot: it holds the event's context and the slot's offer,
+/// shows the offer's cooldown and costs, and routes the slot's taps (sell, pay to complete,
+/// skip, skip the cooldown) to the event type's merchant.
+/// </summary>
+[Unbindable]
+public abstract class EventV2_OfferSlotViewModel : ViewModelBase
+{
+	/// <summary>
+	/// The model of a slot: the event's context and the offer shown.
+	/// </summary>
+	public class ContextAndOffer
+	{
+		public IEventTypeV2Context Context;
+		public MerchantOffer Offer;
+
+		public ContextAndOffer(IEventTypeV2Context context, MerchantOffer offer)
+		{
+			Context = context;
+			Offer = offer;
+		}
+	}
+
+	protected ContextAndOffer _contextAndOffer;
+	protected MerchantOffer _offer;
+
+	public override void Initialize(ViewModelBase parent, params object[] models)
+	{
+		base.Initialize(parent, models);
+		if (models == null || models.Length == 0 || !(models[0] is ContextAndOffer))
+		{
+			LogError("Expecting 1 argument: [ContextAndOffer]");
+			return;
+		}
+		_contextAndOffer = models[0] as ContextAndOffer;
+		_offer = _contextAndOffer.Offer;
+	}
+
+	protected abstract string getEventId { get; }
+
+	protected abstract void Sell(bool isPayToComplete);
+
+	protected abstract void SkipOffer();
+
+	protected abstract void SkipCooldown();
+
+	/// <summary>
+	/// Seconds until the offer's cooldown ends (its dismiss time), 0 when it is not cooling
+	/// down.
+	/// </summary>
+	[Observe(ObserveFrequency.Second)]
+	public long getCooldownSecondsLeft
+	{
+		get
+		{
+			if (_offer == null)
+			{
+				return 0;
+			}
+			return (long)Mathf.Max(0, _offer.dismissTime - SVTime.CurrentUnix());
+		}
+	}
+
+	/// <summary>
+	/// The premium cost of the items the player still lacks for the offer.
+	/// </summary>
+	public int getPayToCompleteCost
+	{
+		get
+		{
+			if (_offer == null || InventoryHelper.Currency == null)
+			{
+				return 0;
+			}
+			int missing = Mathf.Max(0, _offer.amount - InventoryHelper.Currency.GetCount(_offer.itemId));
+			return missing > 0 ? SVFastFinish.GetFastFinishCost(missing * 60) : 0;
+		}
+	}
+
+	public void OnSellClick()
+	{
+		Sell(false);
+	}
+
+	public void OnPayToCompleteClick()
+	{
+		Sell(true);
+	}
+
+	public void OnSkipClick()
+	{
+		SkipOffer();
+	}
+
+	public void OnSkipCooldownClick()
+	{
+		SkipCooldown();
+	}
+}
