@@ -1,5 +1,4 @@
 using Branch = Legacy.Wellezo.Dravalin.ZLocalization.ZLoc;
-using Wellezo.Framework.Editor;
 
 public abstract class BaseCraftingEventV2RewardState<TriggerType, ContextType> : EventV2State<TriggerType, ContextType>
     where ContextType : class, IEventTypeV2Context

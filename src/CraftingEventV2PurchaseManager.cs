@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Wellezo.Framework.Editor;
 using Wellezo.Dravalin;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using Branch = Legacy.Wellezo.Dravalin.ZLocalization.ZLoc;
-using Wellezo.Framework.Editor;
 using Wellezo.Dravalin;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenlevel;
 
 public class HudEventBoardButton : ViewModelBase 
 {

@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Legacy.Wellezo.DatAPI.Dotcom.LeaderboardService;
-using Legacy.Wellezo.Dravalin.DatAPI.Dotcom.Data.Leaderboards;
-using Legacy.Wellezo.Dravalin.QoS;
 using UnityEngine;
 using Wellezo.Core.Util;
 using Wellezo.Dravalin;
