@@ -196,6 +196,17 @@ public static class GameScenes
 		new SceneObject("HeroManager").With("HeroManager"),
 		new SceneObject("BackFortyManager").With("BackFortyManager"),
 		// ---- end of farm production and creatures
+		// ---- Events and leaderboards (P05): the event V2 managers' holder, leaderboards and their
+		// results, co-op challenges, decks of cards, themed content, the event board, art schedules.
+		new SceneObject("EventV2Manager").With("EventV2Manager"),
+		new SceneObject("LeaderboardManager").With("LeaderboardManager"),
+		new SceneObject("LeaderboardResultManager").With("LeaderboardResultManager"),
+		new SceneObject("CoopChallengeManager").With("CoopChallengeManager"),
+		new SceneObject("DecksOfCardsManager").With("DecksOfCardsManager"),
+		new SceneObject("ThemedContentManager").With("ThemedContentManager"),
+		new SceneObject("EventBoardManager").With("EventBoardManager"),
+		new SceneObject("ArtScheduleManager").With("ArtScheduleManager"),
+		// ---- end of events and leaderboards
 	};
 
 	/// <summary>
