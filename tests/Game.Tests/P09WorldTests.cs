@@ -172,17 +172,26 @@ public class P09WorldTests : IDisposable
 	}
 
 	/// <summary>
-	/// Job 13: buying a plot pays its coins, owns the plot and reports the purchase.
+	/// Job 13: buying a plot (with the coins it asks for) pays its expansion parts, owns the plot
+	/// and reports the purchase.
 	/// </summary>
 	[Fact]
-	public void ExpandingLandPaysItsCoinsAndOwnsThePlot()
+	public void ExpandingLandPaysItsPartsAndOwnsThePlot()
 	{
 		StartGame();
 		LandExpansionManager manager = LandExpansionManager.Instance;
 		ProtoLandExpansion expansion = BuyableExpansion();
 		string coinName = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
 		InventoryHelper.Currency.Add(coinName, expansion.unlockCoins, "test");
-		int coins = InventoryHelper.Currency.GetCount(coinName);
+		Dictionary<string, int> costs = expansion.GetCostRequirements()
+			.GroupBy(cost => cost.Key)
+			.ToDictionary(group => group.Key, group => group.Sum(cost => cost.Value));
+		Dictionary<string, int> before = new Dictionary<string, int>();
+		foreach (KeyValuePair<string, int> cost in costs)
+		{
+			InventoryHelper.Currency.Add(cost.Key, cost.Value, "test");
+			before[cost.Key] = InventoryHelper.Currency.GetCount(cost.Key);
+		}
 		ProtoLandExpansion purchased = null;
 		LandExpansionManager.CoinExpansionPurchasedHandler handler = (e, price) => purchased = e;
 		LandExpansionManager.OnExpansionPurchased += handler;
@@ -193,7 +202,10 @@ public class P09WorldTests : IDisposable
 			Assert.Empty(EngineLoop.Exceptions);
 			Assert.True(manager.IsPurchased(expansion.id));
 			Assert.Same(expansion, purchased);
-			Assert.Equal(coins - expansion.unlockCoins, InventoryHelper.Currency.GetCount(coinName));
+			foreach (KeyValuePair<string, int> cost in costs)
+			{
+				Assert.Equal(before[cost.Key] - cost.Value, InventoryHelper.Currency.GetCount(cost.Key));
+			}
 		}
 		finally
 		{
