@@ -4,9 +4,6 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The engine stand-in is one static world: tests that start the game must not run side by side.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 /// <summary>
 /// Starts the game the way host/ does (GameScenes.Start, then the frame loop) in a data folder of
 /// its own, so each test is a fresh install unless it writes preferences first. The game's classes
