@@ -196,7 +196,7 @@ public abstract class CropToolBase : MonoBehaviour
 				continue;
 			}
 			Vector3 onScreen = worldCamera.WorldToScreenPoint(mapObject.transform.position);
-			if (Vector2.Distance(new Vector2(onScreen.x, onScreen.y), screenPosition) > HitRadius)
+			if ((new Vector2(onScreen.x, onScreen.y) - screenPosition).magnitude > HitRadius)
 			{
 				continue;
 			}

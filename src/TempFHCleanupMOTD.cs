@@ -31,9 +31,10 @@ public class TempFHCleanupMOTD : MonoBehaviour
 		{
 			NameLabel.text = data.GetItemName();
 		}
-		if (Icon != null)
+		IProtoItem item = data as IProtoItem;
+		if (Icon != null && item != null)
 		{
-			Icon.spriteName = data.icon;
+			Icon.spriteName = item.icon;
 		}
 	}
 }
