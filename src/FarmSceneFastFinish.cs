@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Metric.FactoryTracking;
-using Wellezo.Core.Tracking;
 using UnityEngine;
 using Wellezo.Core.Util;
 

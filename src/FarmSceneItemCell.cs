@@ -1,10 +1,8 @@
 using System.Linq;
 using System.Collections.Generic;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Metric.FactoryTracking;
 using Wellezo.Core.Util;
 using UnityEngine;
-using Wellezo.Core.Tracking;
 
 /// <summary>
 /// One required-item cell in the adventure setup dialog: shows held versus needed and lets the

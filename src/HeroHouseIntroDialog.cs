@@ -1,5 +1,4 @@
 using UnityEngine;
-using FarmHero;
 
 using Legacy.Wellezo.Dravalin.ZLocalization;
 [RequireComponent(typeof(SVDialog))]
