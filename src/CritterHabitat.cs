@@ -476,6 +476,21 @@ public class CritterHabitat : MonoBehaviour, IToolInteractDelegate, IUserBlobCal
 	}
 
 	/// <summary>
+	/// The critter was seen in the album: it is no longer new.
+	/// </summary>
+	public void RemoveNewCritter(string critterId)
+	{
+		if (newCritters.Remove(critterId))
+		{
+			if (NewCrittersChanged != null)
+			{
+				NewCrittersChanged(this, false);
+			}
+			SVGameManager.RequestSaveUserBlob();
+		}
+	}
+
+	/// <summary>
 	/// Pans the farm camera to the habitat.
 	/// </summary>
 	public void PanTo()

@@ -265,6 +265,18 @@ public class WorkshopCollect : ViewModelBase
 	}
 
 	/// <summary>
+	/// What the next level costs; empty past the last level.
+	/// </summary>
+	public KeyValuePair<string, int>[] LevelUpRequirements
+	{
+		get
+		{
+			ProtoWorkshopLevel next = LevelData(GetLevel() + 1);
+			return next != null && next.upgradeCosts != null ? next.upgradeCosts : new KeyValuePair<string, int>[0];
+		}
+	}
+
+	/// <summary>
 	/// Buys the next level when the player has what it costs.
 	/// </summary>
 	public void PurchaseUpgrade()
