@@ -66,7 +66,7 @@ public class HirableForagerHireOptionSlot : ViewModelBase
 	{
 		// A TRIAL option goes through HireTrial, which takes no option argument; every other state
 		// passes the option to Hire.
-		if (_hireOption.State == HirableForagerHireOptionState.TRIAL)
+		if (_hireOption.State == HirableForagerHireOptionState.TrialHire)
 		{
 			_dialog.HirableForagerModel.HireTrial();
 		}
