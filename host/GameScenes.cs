@@ -148,6 +148,22 @@ public static class GameScenes
 		new SceneObject("GameHardwareManager").With("GameHardwareManager"),
 		new SceneObject("EditState").With("EditState", "isPersistent", true),
 		// ---- end of world and effects
+		// ---- Market, purchases, boosts (P10): the running boosts, watch-to-earn ads and its wheel,
+		// the market's buy flow, real-money purchases, trading, storage and expiring items.
+		new SceneObject("BoostManager").With("BoostManager"),
+		new SceneObject("AdsPlatformManager").With("AdsPlatformManager"),
+		new SceneObject("RewardWheelManager").With("RewardWheelManager"),
+		new SceneObject("MarketController").With("MarketController"),
+		new SceneObject("MarketV2Manager").With("MarketV2Manager"),
+		new SceneObject("IAPManager").With("IAPManager"),
+		new SceneObject("InAppPurchaseInitializer").With("InAppPurchaseInitializer"),
+		new SceneObject("IAPCurrencyAmountConversion").With("IAPCurrencyAmountConversion"),
+		new SceneObject("TradingManager").With("TradingManager"),
+		new SceneObject("SelfDestructingItems").With("SelfDestructingItems"),
+		new SceneObject("SiloManager").With("SiloManager"),
+		new SceneObject("VaultManager").With("VaultManager"),
+		new SceneObject("BackPorchManager").With("BackPorchManager"),
+		// ---- end of market, purchases, boosts
 	};
 
 	/// <summary>
