@@ -185,7 +185,7 @@ public class AdsPlatformManager : MonoBehaviour, IUserBlobCallbacks2
 			platform = CURRENT_PLATFORM;
 		}
 		string slotId = GetSlotIDForType(type);
-		if (!HasViews() || !CanShowVideoAd(slotId, platform))
+		if (!CanShowVideoAd(slotId, platform) || !HasViews())
 		{
 			Debug.Log("[AdsPlatformManager] No video to show for " + slotId);
 			return;

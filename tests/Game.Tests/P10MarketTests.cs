@@ -1,0 +1,316 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Market, purchases, boosts (jobs 17-22) from the start, as host/ starts the game: buying from the
+/// market, real-money purchases on the store stand-in, boosts, trading and watch-to-earn ads on the
+/// ad stand-in.
+/// </summary>
+public class P10MarketTests : IDisposable
+{
+	const int kMaxFrames = 30 * 120;
+
+	const string kFence = "deco_fence";
+	const string kMill = "mill_flour";
+	const string kWheatBoost = "boost_fast_wheat";
+
+	readonly string _dataPath;
+
+	public P10MarketTests()
+	{
+		EngineLoop.Reset();
+		_dataPath = Path.Combine(Path.GetTempPath(), "p10-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(_dataPath);
+		EngineLoop.DataPath = _dataPath;
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		EngineLoop.DataPath = null;
+		try
+		{
+			Directory.Delete(_dataPath, true);
+		}
+		catch (IOException)
+		{
+		}
+	}
+
+	/// <summary>
+	/// Starts the game (intro already seen) and runs it to the play state.
+	/// </summary>
+	static void StartGame()
+	{
+		PlayerPrefs.SetInt(SVBootstrap.kFirstTimeFlag, 1);
+		PlayerPrefs.Save();
+		GameScenes.Start();
+		bool reached = EngineLoop.RunUntil(() => SVGameStateManager.Instance != null
+			&& SVGameStateManager.Instance.CurrentState() is PlayState
+			&& SVGameManager.Instance.GameDidLoad, kMaxFrames);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(reached, "the start did not reach the play state");
+	}
+
+	static MarketCard Card(string itemId)
+	{
+		MarketCard card = new GameObject("card_" + itemId).AddComponent<MarketCard>();
+		card.SetMarketItem(PelneVexDatabase.GetDataByTypeAndId<IProtoMarketItem>(itemId));
+		return card;
+	}
+
+	/// <summary>
+	/// Job 17: dragging an unlocked card out of the market buys its item: the market buy reaches
+	/// the market controller, which puts the item in the player's items to place.
+	/// </summary>
+	[Fact]
+	public void DraggingAnUnlockedMarketCardBuysItsItem()
+	{
+		StartGame();
+		Assert.NotNull(MarketController.Instance);
+		string bought = null;
+		SVGameNotifications.MarketBuyHandler onBuy = (itemId, item, category) => bought = itemId;
+		SVGameNotifications.MarketBuy += onBuy;
+		try
+		{
+			MarketCard card = Card(kFence);
+			Assert.False(card.IsLocked);
+
+			UICamera.Drag(card.gameObject, new Vector2(0f, 40f));
+
+			Assert.Equal(kFence, bought);
+			Assert.Equal(1, SVPlayer.Instance.GetInventory("items").GetCount(kFence));
+		}
+		finally
+		{
+			SVGameNotifications.MarketBuy -= onBuy;
+		}
+	}
+
+	/// <summary>
+	/// A card whose item unlocks at a later level is locked, and dragging it buys nothing.
+	/// </summary>
+	[Fact]
+	public void ALockedMarketCardDoesNotBuy()
+	{
+		StartGame();
+		int bought = 0;
+		SVGameNotifications.MarketBuyHandler onBuy = (itemId, item, category) => bought++;
+		SVGameNotifications.MarketBuy += onBuy;
+		try
+		{
+			MarketCard card = Card(kMill);
+			Assert.True(card.IsLocked);
+
+			UICamera.Drag(card.gameObject, new Vector2(0f, 40f));
+
+			Assert.Equal(0, bought);
+			Assert.Equal(0, SVPlayer.Instance.GetInventory("items").GetCount(kMill));
+		}
+		finally
+		{
+			SVGameNotifications.MarketBuy -= onBuy;
+		}
+	}
+
+	/// <summary>
+	/// Job 18: the buy button of the purchase dialog, on the stand-ins (no sign-in, so no store
+	/// connection): the player is told the store can't be reached and nothing is paid or granted.
+	/// </summary>
+	[Fact]
+	public void ARealMoneyPurchaseEndsUnpaidOnTheStoreStandIn()
+	{
+		StartGame();
+		int cash = InventoryHelper.Currency.GetCount("cash");
+		GameObject button = new GameObject("buy cash");
+		button.AddComponent<BoxCollider>();
+		ButtonOpenInAppPurchaseDialog open = button.AddComponent<ButtonOpenInAppPurchaseDialog>();
+		open.trigger = SVButtonTrigger.OnClick;
+		open.pageName = IAPPageCurrencyType.HardCurrency;
+
+		UICamera.Tap(button);
+		EngineLoop.Run(10);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(SVUIManager.Instance.AnyOpenDialogs(), "the player was not told the store can't be reached");
+		Assert.False(IAPv2Dialog.IsDialogUp);
+		Assert.Equal(cash, InventoryHelper.Currency.GetCount("cash"));
+	}
+
+	/// <summary>
+	/// Job 20: activating a boost from the game data runs it: the grow time of its own item (wheat)
+	/// is shortened, other items' are not, the activation is counted, and deactivating it ends it.
+	/// </summary>
+	[Fact]
+	public void ABoostShortensItsItemsGrowTimeWhileItRuns()
+	{
+		StartGame();
+		Boost activated = null;
+		Boost expired = null;
+		Action<Boost> onActivated = b => activated = b;
+		Action<Boost> onExpired = b => expired = b;
+		BoostManager.OnBoostActivated += onActivated;
+		BoostManager.OnBoostExpired += onExpired;
+		try
+		{
+			ProtoBoost boost = BoostManager.GetProtoBoostByID(kWheatBoost);
+
+			BoostManager.ActivateBoost(kWheatBoost);
+
+			Assert.NotNull(activated);
+			Assert.Same(boost, activated.Data);
+			Assert.True(activated.IsActive());
+			Assert.Equal(96, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "wheat"));
+			Assert.Equal(120, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "corn"));
+			Assert.Equal(1, BoostManager.GetUsedBoostCount(boost.GetTypeId()));
+
+			BoostManager.Instance.DeactivateBoost(kWheatBoost);
+
+			Assert.Same(activated, expired);
+			Assert.Null(BoostManager.GetActiveBoostById(kWheatBoost));
+			Assert.Equal(120, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "wheat"));
+		}
+		finally
+		{
+			BoostManager.OnBoostActivated -= onActivated;
+			BoostManager.OnBoostExpired -= onExpired;
+		}
+	}
+
+	static Dictionary<string, object> SavedBoost(long startTime, long endTime)
+	{
+		return new Dictionary<string, object>
+		{
+			{ "startTime", startTime },
+			{ "duration", endTime - startTime },
+			{ "isScheduled", false },
+			{ "endTime", endTime }
+		};
+	}
+
+	/// <summary>
+	/// A saved boost runs again after a load while its time is left; one whose time is up is
+	/// dropped; the activation counts come back.
+	/// </summary>
+	[Fact]
+	public void SavedBoostsRunAgainUnlessTheirTimeIsUp()
+	{
+		StartGame();
+		long now = SVTime.CurrentUnix();
+		Dictionary<string, object> blob = new Dictionary<string, object>
+		{
+			{ "activeBoosts", new Dictionary<string, object> { { kWheatBoost, SavedBoost(now - 100, now + 3500) } } },
+			{ "usedBoostCounts", new Dictionary<string, object> { { "grow", 2 } } }
+		};
+
+		BoostManager.Instance.RestoreFromBlobData(blob);
+
+		Assert.NotNull(BoostManager.GetActiveBoostById(kWheatBoost));
+		Assert.Equal(96, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "wheat"));
+		Assert.Equal(2, BoostManager.GetUsedBoostCount("grow"));
+
+		blob["activeBoosts"] = new Dictionary<string, object> { { kWheatBoost, SavedBoost(now - 3700, now - 100) } };
+		BoostManager.Instance.RestoreFromBlobData(blob);
+
+		Assert.Null(BoostManager.GetActiveBoostById(kWheatBoost));
+		Assert.Equal(120, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "wheat"));
+	}
+
+	/// <summary>
+	/// The breakdown credits each boost with what it changed: the wheat boost takes 24 seconds off
+	/// a 120 second grow time, and is credited nothing for corn, which it does not boost.
+	/// </summary>
+	[Fact]
+	public void TheBoostBreakdownCreditsEachBoostWithWhatItChanged()
+	{
+		StartGame();
+		BoostManager.ActivateBoost(kWheatBoost);
+		Boost boost = BoostManager.GetActiveBoostById(kWheatBoost);
+		Dictionary<Boost, int> breakdown = new Dictionary<Boost, int>();
+
+		int value = BoostManager.ApplyBoostOverrideBreakdown(null, 120, BoostModifierType.GrowTime, breakdown, "wheat");
+		int untouched = BoostManager.ApplyBoostOverrideBreakdown(null, 120, BoostModifierType.GrowTime, breakdown, "corn");
+
+		Assert.Equal(96, value);
+		Assert.Equal(120, untouched);
+		Assert.Single(breakdown);
+		Assert.Equal(-24, breakdown[boost]);
+	}
+
+	/// <summary>
+	/// Job 21: posting an offer while the trading service has no connection fails back to the
+	/// caller, tells the game the offer could not be made, and leaves no offer pending.
+	/// </summary>
+	[Fact]
+	public void AnOfferPostedWithoutATradingConnectionFailsBack()
+	{
+		StartGame();
+		Assert.NotNull(TradingManager.Instance);
+		TradingService service = new TradingService();
+		TradingOffer offer = TradingOffer.CreateOffer(service.GetNextOfferID(), "wheat", new List<string>(), 2, 10, "coins", false, false, false, 0, 1);
+		TradingOffer failed = null;
+		TradingService.AuctionError error = null;
+		TradingOffer notified = null;
+		TradingNotifications.OnTradingOfferCreateFailure onFailure = o => notified = o;
+		TradingNotifications.CreateFailureNotification += onFailure;
+		try
+		{
+			service.PostOffer(offer, null, (o, e) =>
+			{
+				failed = o;
+				error = e;
+				return true;
+			}, "simple");
+		}
+		finally
+		{
+			TradingNotifications.CreateFailureNotification -= onFailure;
+		}
+
+		Assert.Same(offer, failed);
+		Assert.Same(offer, notified);
+		Assert.Equal("offline", error.Category);
+		Assert.Empty(service.GetPendingCreateOffers());
+	}
+
+	/// <summary>
+	/// Job 22: watch-to-earn on the ad stand-in: no ad is ready in any slot, so asking for one
+	/// shows nothing and grants nothing.
+	/// </summary>
+	[Fact]
+	public void WatchToEarnFindsNoAdOnTheAdStandIn()
+	{
+		StartGame();
+		AdsPlatformManager ads = AdsPlatformManager.Instance;
+		Assert.NotNull(ads);
+		int coins = InventoryHelper.Currency.GetCount("coins");
+		int cash = InventoryHelper.Currency.GetCount("cash");
+
+		Assert.False(ads.CanShowVideoAd(AdsPlatformManager.QUEST_SLOT_ID));
+		Assert.False(ads.CanShowVideoAd(AdsPlatformManager.GAMEBOARD_SLOT_ID));
+		ads.ShowVideoAd("quest", true, AdsPlatformManager.CURRENT_PLATFORM);
+		EngineLoop.Run(30);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.False(SVUIManager.Instance.AnyOpenDialogs());
+		Assert.Equal(coins, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(cash, InventoryHelper.Currency.GetCount("cash"));
+	}
+
+	/// <summary>
+	/// Claiming a watched video's reward puts it in the player's inventory.
+	/// </summary>
+	[Fact]
+	public void ClaimingAWatchToEarnRewardGrantsIt()
+	{
+		StartGame();
+		int coins = InventoryHelper.Currency.GetCount("coins");
+
+		AdsPlatformManager.Instance.ClaimReward(AdsPlatformManager.CURRENT_PLATFORM, new WatchToEarnRewards("coins", 25));
+
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coins"));
+	}
+}
