@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections;
 using Legacy.Wellezo.Dravalin;
 using Solid.State;
-using Legacy.Wellezo.Dravalin.MarketV2;
 
 /// <summary>
 /// Manager in charge of managing/initializing/tracking various things related
