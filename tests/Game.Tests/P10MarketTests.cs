@@ -55,6 +55,21 @@ public class P10MarketTests : IDisposable
 		Assert.True(reached, "the start did not reach the play state");
 	}
 
+	/// <summary>
+	/// The grow-time boost of the game data (wheat grows 20 percent faster for an hour). The data
+	/// names no prefabs for it; a boost with none spawns nothing.
+	/// </summary>
+	static ProtoBoost WheatBoost()
+	{
+		ProtoBoost boost = BoostManager.GetProtoBoostByID(kWheatBoost);
+		Assert.NotNull(boost);
+		if (boost.prefabs == null)
+		{
+			boost.prefabs = string.Empty;
+		}
+		return boost;
+	}
+
 	static MarketCard Card(string itemId)
 	{
 		MarketCard card = new GameObject("card_" + itemId).AddComponent<MarketCard>();
@@ -156,7 +171,7 @@ public class P10MarketTests : IDisposable
 		BoostManager.OnBoostExpired += onExpired;
 		try
 		{
-			ProtoBoost boost = BoostManager.GetProtoBoostByID(kWheatBoost);
+			ProtoBoost boost = WheatBoost();
 
 			BoostManager.ActivateBoost(kWheatBoost);
 
@@ -199,6 +214,7 @@ public class P10MarketTests : IDisposable
 	public void SavedBoostsRunAgainUnlessTheirTimeIsUp()
 	{
 		StartGame();
+		WheatBoost();
 		long now = SVTime.CurrentUnix();
 		Dictionary<string, object> blob = new Dictionary<string, object>
 		{
@@ -227,6 +243,7 @@ public class P10MarketTests : IDisposable
 	public void TheBoostBreakdownCreditsEachBoostWithWhatItChanged()
 	{
 		StartGame();
+		WheatBoost();
 		BoostManager.ActivateBoost(kWheatBoost);
 		Boost boost = BoostManager.GetActiveBoostById(kWheatBoost);
 		Dictionary<Boost, int> breakdown = new Dictionary<Boost, int>();
