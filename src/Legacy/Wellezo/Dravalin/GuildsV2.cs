@@ -59,7 +59,7 @@ namespace Legacy.Wellezo.Dravalin
 			public GuildsV2.Result Result { get; protected set; }
 
 			/// <summary>Access to undecoded response object (headers, raw data).</summary>
-			public IWebResponse HttpResponse { get; protected set; }
+			public global::Wellezo.Core.Net.IWebResponse HttpResponse { get; protected set; }
 
 			/// <summary>HTTP status code or zero if not available.</summary>
 			public int HttpStatus { get; protected set; }

@@ -55,7 +55,7 @@ namespace Legacy.Wellezo.Dravalin
 
             public Result Result { get; protected set; }
 
-            public IWebResponse HttpResponse { get; protected set; }
+            public global::Wellezo.Core.Net.IWebResponse HttpResponse { get; protected set; }
 
             public int HttpStatus { get; protected set; }
 
