@@ -166,6 +166,22 @@ public static class GameScenes
 		new SceneObject("XPromoHooks").With("XPromoHooks"),
 		new SceneObject("GameNewsManager").With("GameNewsManager"),
 		new SceneObject("TwiceIsNiceManager").With("TwiceIsNiceManager"),
+		// ---- Market, purchases, boosts (P10): the running boosts, watch-to-earn ads and its wheel,
+		// the market's buy flow, real-money purchases, trading, storage and expiring items.
+		new SceneObject("BoostManager").With("BoostManager"),
+		new SceneObject("AdsPlatformManager").With("AdsPlatformManager"),
+		new SceneObject("RewardWheelManager").With("RewardWheelManager"),
+		new SceneObject("MarketController").With("MarketController"),
+		new SceneObject("MarketV2Manager").With("MarketV2Manager"),
+		new SceneObject("IAPManager").With("IAPManager"),
+		new SceneObject("InAppPurchaseInitializer").With("InAppPurchaseInitializer"),
+		new SceneObject("IAPCurrencyAmountConversion").With("IAPCurrencyAmountConversion"),
+		new SceneObject("TradingManager").With("TradingManager"),
+		new SceneObject("SelfDestructingItems").With("SelfDestructingItems"),
+		new SceneObject("SiloManager").With("SiloManager"),
+		new SceneObject("VaultManager").With("VaultManager"),
+		new SceneObject("BackPorchManager").With("BackPorchManager"),
+		// ---- end of market, purchases, boosts
 		// Social (part P06): friends, visits, gifts, alliances, boosts, invites, sharing.
 		new SceneObject("SocialManager").With("SocialManager"),
 		new SceneObject("GraphManager").With("GraphManager"),
