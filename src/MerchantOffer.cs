@@ -1,6 +1,10 @@
 using UnityEngine;
 public class MerchantOffer
 {
+    public const string STATE_WAIT = "wait";
+
+    public const string STATE_COMPLETE = "complete";
+
     public string id;
 
     public int minLevel;
