@@ -166,6 +166,22 @@ public static class GameScenes
 		new SceneObject("XPromoHooks").With("XPromoHooks"),
 		new SceneObject("GameNewsManager").With("GameNewsManager"),
 		new SceneObject("TwiceIsNiceManager").With("TwiceIsNiceManager"),
+		// ---- Market, purchases, boosts (P10): the running boosts, watch-to-earn ads and its wheel,
+		// the market's buy flow, real-money purchases, trading, storage and expiring items.
+		new SceneObject("BoostManager").With("BoostManager"),
+		new SceneObject("AdsPlatformManager").With("AdsPlatformManager"),
+		new SceneObject("RewardWheelManager").With("RewardWheelManager"),
+		new SceneObject("MarketController").With("MarketController"),
+		new SceneObject("MarketV2Manager").With("MarketV2Manager"),
+		new SceneObject("IAPManager").With("IAPManager"),
+		new SceneObject("InAppPurchaseInitializer").With("InAppPurchaseInitializer"),
+		new SceneObject("IAPCurrencyAmountConversion").With("IAPCurrencyAmountConversion"),
+		new SceneObject("TradingManager").With("TradingManager"),
+		new SceneObject("SelfDestructingItems").With("SelfDestructingItems"),
+		new SceneObject("SiloManager").With("SiloManager"),
+		new SceneObject("VaultManager").With("VaultManager"),
+		new SceneObject("BackPorchManager").With("BackPorchManager"),
+		// ---- end of market, purchases, boosts
 		// Social (part P06): friends, visits, gifts, alliances, boosts, invites, sharing.
 		new SceneObject("SocialManager").With("SocialManager"),
 		new SceneObject("GraphManager").With("GraphManager"),
@@ -187,6 +203,15 @@ public static class GameScenes
 		new SceneObject("TwitterManager").With("TwitterManager"),
 		new SceneObject("FacebookStoryManager").With("FacebookStoryManager"),
 		// End of social (part P06).
+		// ---- Farm production and creatures (P08): storage, crafting and workshops, item mastery,
+		// heroes and their adventures, the back forty truck.
+		new SceneObject("FarmStorageManager").With("FarmStorageManager"),
+		new SceneObject("CraftingManager").With("CraftingManager"),
+		new SceneObject("WorkshopManager").With("WorkshopManager"),
+		new SceneObject("MasteryManager").With("MasteryManager"),
+		new SceneObject("HeroManager").With("HeroManager"),
+		new SceneObject("BackFortyManager").With("BackFortyManager"),
+		// ---- end of farm production and creatures
 	};
 
 	/// <summary>
