@@ -133,7 +133,8 @@ public class Order
 	}
 
 	/// <summary>
-	/// The rewards to grant: coins and xp at their boosted amounts, the rest as they are.
+	/// The rewards to grant: coins and xp at their boosted amounts (the boost's part recorded), the
+	/// rest as they are.
 	/// </summary>
 	public List<ItemReward> GetBoostedRewards()
 	{
@@ -144,11 +145,11 @@ public class Order
 			ItemReward reward = Rewards[i];
 			if (reward.ItemId == coins && _coinAmt != UnboostedCoinAmt)
 			{
-				rewards.Add(new ItemReward(coins, reward.Quantity + _coinAmt - UnboostedCoinAmt));
+				rewards.Add(new ItemReward(coins, reward.Quantity + _coinAmt - UnboostedCoinAmt, _coinAmt - UnboostedCoinAmt));
 			}
 			else if (reward.ItemId == XP_ITEM_ID && _xpAmt != UnboostedXpAmt)
 			{
-				rewards.Add(new ItemReward(XP_ITEM_ID, reward.Quantity + _xpAmt - UnboostedXpAmt));
+				rewards.Add(new ItemReward(XP_ITEM_ID, reward.Quantity + _xpAmt - UnboostedXpAmt, _xpAmt - UnboostedXpAmt));
 			}
 			else
 			{
