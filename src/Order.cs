@@ -140,16 +140,21 @@ public class Order
 	{
 		string coins = GameProtoDatabase.GetSoftCostCurrencyName();
 		List<ItemReward> rewards = new List<ItemReward>(Rewards.Count);
+		// The boost's part goes on the first coin reward and the first xp reward only.
+		int coinBoost = _coinAmt - UnboostedCoinAmt;
+		int xpBoost = _xpAmt - UnboostedXpAmt;
 		for (int i = 0; i < Rewards.Count; i++)
 		{
 			ItemReward reward = Rewards[i];
-			if (reward.ItemId == coins && _coinAmt != UnboostedCoinAmt)
+			if (reward.ItemId == coins && coinBoost != 0)
 			{
-				rewards.Add(new ItemReward(coins, reward.Quantity + _coinAmt - UnboostedCoinAmt, _coinAmt - UnboostedCoinAmt));
+				rewards.Add(new ItemReward(coins, reward.Quantity + coinBoost, coinBoost));
+				coinBoost = 0;
 			}
-			else if (reward.ItemId == XP_ITEM_ID && _xpAmt != UnboostedXpAmt)
+			else if (reward.ItemId == XP_ITEM_ID && xpBoost != 0)
 			{
-				rewards.Add(new ItemReward(XP_ITEM_ID, reward.Quantity + _xpAmt - UnboostedXpAmt, _xpAmt - UnboostedXpAmt));
+				rewards.Add(new ItemReward(XP_ITEM_ID, reward.Quantity + xpBoost, xpBoost));
+				xpBoost = 0;
 			}
 			else
 			{
