@@ -223,4 +223,74 @@ public class P12ProgressionTests : IDisposable
 		EngineLoop.Run(1);
 		Assert.True(pick == null, "the removed pick is still there");
 	}
+	static OrderItemSourcePool Pool(params ProtoOrderItemSource[] sources)
+	{
+		OrderItemSourcePool pool = new OrderItemSourcePool();
+		pool.AddAllItemSources(sources);
+		return pool;
+	}
+
+	static ProtoOrderItemSource Source(string itemId, OrderItemSourceType type)
+	{
+		return new ProtoOrderItemSource { itemId = itemId, type = type, chooseWeight = Constant("1") };
+	}
+
+	/// <summary>
+	/// Order generation: a task's quantity is rolled by the builder's weights (index i asks for
+	/// i + 1), and a cap lowers it.
+	/// </summary>
+	[Fact]
+	public void ATaskAsksForTheWeightedQuantityAndTheCapLowersIt()
+	{
+		ProtoOrderTaskBuilder data = new ProtoOrderTaskBuilder { quantityWeights = new[] { 0, 0, 1 } };
+		OrderTask task = AbstractOrderTaskBuilder.InitializeTaskBuilderFromData(data).BuildTask(Pool(Source("wheat", OrderItemSourceType.crop)));
+		Assert.Equal("wheat", task.ItemId);
+		Assert.Equal(3, task.Quantity);
+
+		data.capValueExpression = Constant("2");
+		OrderTask capped = AbstractOrderTaskBuilder.InitializeTaskBuilderFromData(data).BuildTask(Pool(Source("wheat", OrderItemSourceType.crop)));
+		Assert.Equal(2, capped.Quantity);
+	}
+
+	/// <summary>
+	/// Order generation by system ranges: a source type whose range is empty is not chosen, so a
+	/// pool of only such sources gives no task.
+	/// </summary>
+	[Fact]
+	public void ASourceTypeWithAnEmptyRangeIsNotChosen()
+	{
+		ProtoOrderTaskBuilder data = new ProtoOrderTaskBuilder
+		{
+			craftTaskQuantityRange = new Range<int>(4, 4),
+			millTaskQuantityRange = new Range<int>(0, 0),
+			poiTaskQuantityRange = new Range<int>(0, 0),
+		};
+
+		Assert.Null(AbstractOrderTaskBuilder.InitializeTaskBuilderFromData(data).BuildTask(Pool(Source("wheat", OrderItemSourceType.crop))));
+		OrderTask task = AbstractOrderTaskBuilder.InitializeTaskBuilderFromData(data).BuildTask(Pool(Source("wheat", OrderItemSourceType.crop), Source("bread", OrderItemSourceType.craft)));
+		Assert.Equal("bread", task.ItemId);
+		Assert.Equal(4, task.Quantity);
+	}
+
+	/// <summary>
+	/// Job 34, a scripted order: its tasks, rewards and recipient come from the action's strings;
+	/// a string without a valid entry gives no order.
+	/// </summary>
+	[Fact]
+	public void AScriptedOrderIsReadFromTheActionsStrings()
+	{
+		StartGame();
+		ForceOrderboardOrderAction action = new ForceOrderboardOrderAction(new PelneVexAction
+		{
+			param1 = kBoardId, param2 = "0", param3 = "wheat:2,corn:1", param4 = "coins:10,xp:3", param5 = "granny",
+		});
+		Assert.Equal("wheat:2,corn:1", action.order.GetTaskItemString());
+		Assert.Equal(10, action.order.UnboostedCoinAmt);
+		Assert.Equal(3, action.order.UnboostedXpAmt);
+		Assert.Equal("granny", action.order.OrderRecipientId);
+		Assert.Equal(new Dictionary<string, int> { { "wheat", 2 }, { "corn", 1 } }, action.order.GetTaskCostDictionary());
+
+		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat", param4 = "coins:10" }).order);
+		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat:2", param4 = "coins:0" }).order);
+	}
 }
