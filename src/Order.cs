@@ -133,22 +133,28 @@ public class Order
 	}
 
 	/// <summary>
-	/// The rewards to grant: coins and xp at their boosted amounts, the rest as they are.
+	/// The rewards to grant: coins and xp at their boosted amounts (the boost's part recorded), the
+	/// rest as they are.
 	/// </summary>
 	public List<ItemReward> GetBoostedRewards()
 	{
 		string coins = GameProtoDatabase.GetSoftCostCurrencyName();
 		List<ItemReward> rewards = new List<ItemReward>(Rewards.Count);
+		// The boost's part goes on the first coin reward and the first xp reward only.
+		int coinBoost = _coinAmt - UnboostedCoinAmt;
+		int xpBoost = _xpAmt - UnboostedXpAmt;
 		for (int i = 0; i < Rewards.Count; i++)
 		{
 			ItemReward reward = Rewards[i];
-			if (reward.ItemId == coins && _coinAmt != UnboostedCoinAmt)
+			if (reward.ItemId == coins && coinBoost != 0)
 			{
-				rewards.Add(new ItemReward(coins, reward.Quantity + _coinAmt - UnboostedCoinAmt));
+				rewards.Add(new ItemReward(coins, reward.Quantity + coinBoost, coinBoost));
+				coinBoost = 0;
 			}
-			else if (reward.ItemId == XP_ITEM_ID && _xpAmt != UnboostedXpAmt)
+			else if (reward.ItemId == XP_ITEM_ID && xpBoost != 0)
 			{
-				rewards.Add(new ItemReward(XP_ITEM_ID, reward.Quantity + _xpAmt - UnboostedXpAmt));
+				rewards.Add(new ItemReward(XP_ITEM_ID, reward.Quantity + xpBoost, xpBoost));
+				xpBoost = 0;
 			}
 			else
 			{
