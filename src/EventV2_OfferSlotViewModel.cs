@@ -64,7 +64,8 @@ public abstract class EventV2_OfferSlotViewModel : ViewModelBase
 	}
 
 	/// <summary>
-	/// The premium cost of the items the player still lacks for the offer.
+	/// The premium cost of the offer's items the player still lacks (the game's buy-through
+	/// price of missing items).
 	/// </summary>
 	public int getPayToCompleteCost
 	{
@@ -74,8 +75,9 @@ public abstract class EventV2_OfferSlotViewModel : ViewModelBase
 			{
 				return 0;
 			}
-			int missing = Mathf.Max(0, _offer.amount - InventoryHelper.Currency.GetCount(_offer.itemId));
-			return missing > 0 ? SVFastFinish.GetFastFinishCost(missing * 60) : 0;
+			System.Collections.Generic.Dictionary<string, int> costs = new System.Collections.Generic.Dictionary<string, int>();
+			costs[_offer.itemId] = _offer.amount;
+			return InventoryHelper.GetRemainingItemsCost(costs, InventoryHelper.Currency);
 		}
 	}
 
