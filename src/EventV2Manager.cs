@@ -82,29 +82,29 @@ public class EventV2Manager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The manager of each event type, by the type name of its proto (ProtoCoopEventV2 is run by
+	/// CoopEventV2Manager...). Found by name, so an event type whose manager is not in the
+	/// game is skipped.
+	/// </summary>
+	private static readonly Dictionary<string, string> ManagerTypeNames = new Dictionary<string, string>
+	{
+		{ "ProtoConnect4EventV2", "Connect4EventV2Manager" },
+		{ "ProtoCoopEventV2", "CoopEventV2Manager" },
+		{ "ProtoCraftingEventV2", "CraftingEventV2Manager" },
+		{ "ProtoLeaderboardEventV2", "LeaderboardEventV2Manager" },
+		{ "ProtoWeeklyChallengeEventV2", "WeeklyChallengeEventV2Manager" },
+	};
+
 	private static Type GetManagerType(ProtoEventV2 proto)
 	{
-		if (proto is ProtoConnect4EventV2)
+		string managerName;
+		if (!ManagerTypeNames.TryGetValue(proto.GetType().Name, out managerName))
 		{
-			return typeof(Connect4EventV2Manager);
+			return null;
 		}
-		if (proto is ProtoCoopEventV2)
-		{
-			return typeof(CoopEventV2Manager);
-		}
-		if (proto is ProtoCraftingEventV2)
-		{
-			return typeof(CraftingEventV2Manager);
-		}
-		if (proto is ProtoLeaderboardEventV2)
-		{
-			return typeof(LeaderboardEventV2Manager);
-		}
-		if (proto is ProtoWeeklyChallengeEventV2)
-		{
-			return typeof(WeeklyChallengeEventV2Manager);
-		}
-		return null;
+		Type managerType = typeof(EventV2Manager).Assembly.GetType(managerName);
+		return managerType != null && typeof(EventTypeV2Manager).IsAssignableFrom(managerType) ? managerType : null;
 	}
 
 	public EventTypeV2Manager GetEventManager(string eventId)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Legacy.Wellezo.Dravalin.ZLocalization;
 using Solid.State;
 using UnityEngine;
 
