@@ -38,6 +38,15 @@ public abstract class AbstractLeaderboard : IUserBlobCallbacksSimple
 		get { return _members; }
 	}
 
+	/// <summary>
+	/// The members in rank order.
+	/// </summary>
+	public List<BaseLeaderboardMember> GetMembers()
+	{
+		SortBoard();
+		return _members;
+	}
+
 	public virtual long StartTimestamp
 	{
 		get { return _leaderboardData.startDateTimestamp; }

@@ -68,6 +68,14 @@ public abstract class EventTypeV2Context : IEventTypeV2Context
 		return this.ID;
 	}
 
+	/// <summary>
+	/// The event has bonus quests.
+	/// </summary>
+	public bool HasBonusQuests()
+	{
+		return this.ProtoEventV2 != null && this.ProtoEventV2.bonusQuests != null && this.ProtoEventV2.bonusQuests.Length > 0;
+	}
+
 	public abstract BlobSaveDictionary GetBlobDataToSave();
 
 	public abstract void RestoreFromBlobData(Dictionary<string, object> savedData);

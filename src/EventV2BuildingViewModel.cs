@@ -14,6 +14,14 @@ public class EventV2BuildingViewModel : EventV2_ContextViewModel
 		}
 	}
 
+	/// <summary>
+	/// The name of the event's current state, empty without an event.
+	/// </summary>
+	public string getEventStateName
+	{
+		get { return EventV2Manager.GetEventStateNameStatic(getEventID); }
+	}
+
 	public bool isEventActiveForMe
 	{
 		get { return _eventContext != null && EventV2Manager.IsEventActiveForMeStatic(_eventContext.ID); }

@@ -172,6 +172,36 @@ public class WeeklyChallengeEventV2Manager : EventTypeV2Manager
 		EventV2Manager.Instance.RaiseEventTransition(this.Context, machine.CurrentState as EventV2StateBase);
 	}
 
+	/// <summary>
+	/// The tier thresholds a threshold's data gives: its base value times each tier's
+	/// multiplier.
+	/// </summary>
+	public int[] CalculateArbitraryTierValues(ProtoWeeklyChallengeEventV2Threshold threshold)
+	{
+		if (threshold == null || threshold.tierMultipliers == null)
+		{
+			return null;
+		}
+		float baseValue = threshold.tierBaseValue != null ? threshold.tierBaseValue.EvaluateOrDefault(0f) : 0f;
+		int[] values = new int[threshold.tierMultipliers.Length];
+		for (int i = 0; i < values.Length; i++)
+		{
+			values[i] = Mathf.RoundToInt(baseValue * threshold.tierMultipliers[i]);
+		}
+		return values;
+	}
+
+	/// <summary>
+	/// Counts a tier the player just reached this week.
+	/// </summary>
+	public void AddNewlyAttainedTier(int tier)
+	{
+		if (StatManager.Instance != null)
+		{
+			StatManager.Instance.TrackCount("game_actions", "wpc", "tier_attained", tier.ToString(), 1);
+		}
+	}
+
 	public void RaiseResetState(IEventTypeV2Context context)
 	{
 		if (OnResetState != null)
@@ -373,13 +403,11 @@ public class WeeklyChallengeEventV2Manager : EventTypeV2Manager
 				_thresholds = null;
 				return;
 			}
-			ProtoWeeklyChallengeEventV2Threshold threshold = proto.thresholds[0];
-			float baseValue = threshold.tierBaseValue != null ? threshold.tierBaseValue.EvaluateOrDefault(0f) : 0f;
-			float[] multipliers = threshold.tierMultipliers ?? new float[0];
-			_thresholds = new int[multipliers.Length];
-			for (int i = 0; i < multipliers.Length; i++)
+			WeeklyChallengeEventV2Manager weeklyManager = this.manager as WeeklyChallengeEventV2Manager;
+			_thresholds = weeklyManager != null ? weeklyManager.CalculateArbitraryTierValues(proto.thresholds[0]) : null;
+			if (_thresholds == null)
 			{
-				_thresholds[i] = Mathf.RoundToInt(baseValue * multipliers[i]);
+				_thresholds = new int[0];
 			}
 			RollRewardCards();
 		}
