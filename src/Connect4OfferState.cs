@@ -6,5 +6,6 @@ public enum Connect4OfferState
 	Incomplete,
 	Fulfilled,
 	Complete,
-	Disabled
+	Disabled,
+	None
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 using Wellezo.Dravalin;
+using UnityEngine;
 
 /// <summary>
 /// Premium purchases for the event: finishing the current phase, unlocking the next one early, and

@@ -94,6 +94,17 @@ public class ThemedContentHistory
 		Complete
 	}
 
+	/// <summary>
+	/// The statuses of a theme in the order it goes through them; Status only moves forward.
+	/// </summary>
+	public const int ACTIVE = 0;
+
+	public const int ACTIVEANDSHOWN = 1;
+
+	public const int FINISHEDBUTNOTSHOWN = 2;
+
+	public const int FINISHED = 3;
+
 	private const string BLOB_KEY_ID = "id";
 
 	private const string BLOB_KEY_PHASES_LIST = "qst";
