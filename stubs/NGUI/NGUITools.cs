@@ -24,7 +24,7 @@ public static class NGUITools
 	/// <summary>
 	/// A copy of prefab made a child of parent: on its layer, at its origin, unrotated and unscaled.
 	/// </summary>
-	public static GameObject AddChild(GameObject parent, GameObject prefab)
+	public static GameObject AddChild(this GameObject parent, GameObject prefab)
 	{
 		GameObject go = (GameObject)Object.Instantiate(prefab);
 		Attach(parent, go);
