@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using Legacy.Wellezo.Dravalin.Ui;
-using Legacy.Wellezo.Dravalin.Ui.Data;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Legacy.Wellezo.Dravalin.Logger;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 
 /// <summary>

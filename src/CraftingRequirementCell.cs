@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Legacy.Wellezo.Dravalin.Logger;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 
 /// <summary>

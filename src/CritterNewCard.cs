@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Legacy.Wellezo.VglLib;
 
 /// <summary>
 /// Card shown when a new critter is found; clicks are ignored for ClickDelay seconds so a tap left

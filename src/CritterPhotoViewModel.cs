@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Legacy.Wellezo.VglLib;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 
 /// <summary>

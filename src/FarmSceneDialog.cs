@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Com.Scheduler;
 
 public class FarmSceneDialog : ViewModelBase
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Wellezo.WWI.Protogen;
 
 /// <summary>
 /// Prized animal card: shows the card's market item and opens the market on it.

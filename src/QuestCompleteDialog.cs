@@ -2,7 +2,6 @@ using System;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
 using System.Collections.Generic;
-using Wellezo.ZTween;
 using Object=UnityEngine.Object;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Wellezo.ZTween;
 using System.Collections.Generic;
 
 /// <summary>
