@@ -212,6 +212,14 @@ public static class GameScenes
 		new SceneObject("HeroManager").With("HeroManager"),
 		new SceneObject("BackFortyManager").With("BackFortyManager"),
 		// ---- end of farm production and creatures
+		// ---- Merchants, minigames, rewards (P11): the merchants' offers, the seafarer, prize
+		// boxes (both kinds) and the game of chance.
+		new SceneObject("MerchantManager").With("MerchantManager"),
+		new SceneObject("SeafarerManager").With("SeafarerManager"),
+		new SceneObject("PrizeBoxManager").With("PrizeBoxManager"),
+		new SceneObject("PrizeBoxV2Manager").With("PrizeBoxV2Manager"),
+		new SceneObject("GameOfChanceManager").With("GameOfChanceManager"),
+		// ---- end of merchants, minigames, rewards
 	};
 
 	/// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Legacy.Wellezo.Core.Util;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 
 /// <summary>

@@ -4,15 +4,6 @@ using System.Linq;
 
 using Legacy.Wellezo.Dravalin.ZLocalization;
 
-using EasyAccess;
-using EasyAccess.FTUE;
-using FTUETriggers;
-using EasyAccess.AvatarAbilities;
-using EasyAccess.AssetExchange;
-using EasyAccess.BoltLoot;
-using PromotionalSales;
-using ZynUI;
-using ZyLooper;
 
 public class MerchantDialog : MonoBehaviour, IHardwareBackButtonHandler
 {

@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using Com.Scheduler;
 
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Legacy.Wellezo.Dravalin.ZLocalization.ZLocTokens;
 
 using Wellezo.Core.Util;
 

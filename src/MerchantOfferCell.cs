@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Wellezo.Core.Util;
-using Wellezo.Core.UI;
 
 /// <summary>
 /// A single merchant offer row. It shows up to three required goods against current stock, and lets

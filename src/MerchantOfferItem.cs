@@ -1,6 +1,5 @@
 using Wellezo.Core.Util;
 using UnityEngine;
-using Wellezo.Core.UI;
 
 /// <summary>
 /// One required good in an offer: an item id and the amount required.

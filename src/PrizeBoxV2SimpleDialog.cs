@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Legacy.Wellezo.Runtime.ZynSerialization;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Farmville.UI;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

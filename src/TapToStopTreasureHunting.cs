@@ -1,4 +1,3 @@
-using Farmville.UI;
 
 public class TapToStopTreasureHunting : SVButtonAction
 {

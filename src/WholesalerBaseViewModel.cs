@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System;
-using ObserveAttributes;
 
 public class WholesalerBaseViewModel : ViewModelBase 
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ObserveAttributes;
 using UnityEngine;
 
 public class WholesalerVisitViewModel : ViewModelBase 
