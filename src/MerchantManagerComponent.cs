@@ -203,11 +203,18 @@ public class MerchantManagerComponent : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The first offer of the pool that differs from the replaced one and passes ValidateOffer;
-	/// null when none does. onlySchedule is for subclasses that schedule rather than offer.
+	/// A merchant whose offers MerchantManager keeps gets its new offer from MerchantManager
+	/// (onlySchedule passed on as its dismiss flag). Otherwise: the first offer of the pool that
+	/// differs from the replaced one and passes ValidateOffer; null when none does.
 	/// </summary>
 	public virtual MerchantOffer GetNewOffer(int oldOfferIndex = -1, bool onlySchedule = false)
 	{
+		MerchantManager manager = MerchantManager.Instance;
+		List<MerchantOffer> managerOffers;
+		if (manager != null && !string.IsNullOrEmpty(merchantId) && manager.MerchantOffers.TryGetValue(merchantId, out managerOffers) && managerOffers == _merchantOffers)
+		{
+			return manager.GetNewOffer(merchantId, oldOfferIndex, onlySchedule);
+		}
 		MerchantOffer oldOffer = (oldOfferIndex >= 0 && oldOfferIndex < _merchantOffers.Count) ? _merchantOffers[oldOfferIndex] : null;
 		foreach (MerchantOffer offer in BuildOfferPool())
 		{
