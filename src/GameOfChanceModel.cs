@@ -9,7 +9,8 @@ public class GameOfChanceModel
 		INITIALIZE,
 		INITIAL_SHOW_ALL,
 		SHUFFLED_GAME_IN_PROGRESS,
-		DONE
+		DONE,
+		NOT_SHUFFLED
 	}
 
 	/// <summary>

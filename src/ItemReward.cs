@@ -106,7 +106,7 @@ public class ItemReward : BaseReward, IDooberableReward, IPersistableReward
 			return null;
 		}
 		ProtoInventoryItem item = ProtoItem as ProtoInventoryItem;
-		return PrizeBoxManager.PeekNonStackedNextPrizes(PelneVexDatabase.GetDataByID(item.prizeBoxId) as ProtoPrizeBox);
+		return PrizeBoxUtilities.PeekNonStackedNextPrizes(PelneVexDatabase.GetDataByID(item.prizeBoxId) as ProtoPrizeBox);
 	}
 
 	/// <summary>
@@ -123,7 +123,7 @@ public class ItemReward : BaseReward, IDooberableReward, IPersistableReward
 		}
 		for (int i = 0; i < Quantity; i++)
 		{
-			result.AddRange(PrizeBoxManager.GetNonStackedNextPrizes(ProtoItem as ProtoInventoryItem));
+			result.AddRange(PrizeBoxUtilities.GetNonStackedNextPrizes(ProtoItem as ProtoInventoryItem));
 		}
 		return result;
 	}

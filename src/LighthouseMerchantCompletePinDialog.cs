@@ -35,7 +35,7 @@ public class LighthouseMerchantCompletePinDialog : MonoBehaviour, IHardwareBackB
 		CharacterAnimation.CrossFade("idle_01");
 	}
 
-	public void Setup(string pinName, System.Action callback)
+	public void Setup(string pinName, System.Action callback = null)
 	{
 		_callback = callback;		
 		ItemManager im = ItemManager.Instance;

@@ -413,7 +413,7 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 		return list;
 	}
 
-	public Dictionary<string, int> SpawnDoobersAt(LootArgs args, Vector3 spawnLocation, float uiOffset, Dictionary<string, int> bonuses = null, bool grantImmediate = false, string boostTargetId = null)
+	public Dictionary<string, int> SpawnDoobersAt(LootArgs args, Vector3 spawnLocation, float uiOffset = 0f, Dictionary<string, int> bonuses = null, bool grantImmediate = false, string boostTargetId = null)
 	{
 		// The boost breakdown is filled by the roll, and those boosted amounts are subtracted from
 		// the first spray. They are then sprayed separately in a callback scheduled with zero
@@ -685,7 +685,7 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 				}
 				else
 				{
-					string[] exploreHeroes = HeroManager.Instance.ExploreHeroes;
+					HashSet<string> exploreHeroes = HeroManager.Instance.ExploreHeroes;
 					foreach (string heroId in exploreHeroes)
 					{
 						if (value.FindHeroDrop(itemName, heroId) is ProtoHeroLootInfo protoHeroLootInfo)

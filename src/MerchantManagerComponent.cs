@@ -12,6 +12,8 @@ public class MerchantManagerComponent : MonoBehaviour
 {
 	public const string WAIT_STATE = MerchantOffer.STATE_WAIT;
 
+	private const string OFFERS_KEY = "offers";
+
 	/// <summary>
 	/// Any merchant's offers changed.
 	/// </summary>
@@ -336,20 +338,22 @@ public class MerchantManagerComponent : MonoBehaviour
 	public virtual BlobSaveDictionary GetBlobDataToSave()
 	{
 		BlobSaveDictionary blob = new BlobSaveDictionary();
-		for (int i = 0; i < _merchantOffers.Count; i++)
-		{
-			blob.Add(i.ToString(), MerchantManager.Instance.GetSaveDataForProtoOffer(_merchantOffers[i]));
-		}
+		blob.Add(OFFERS_KEY, new BlobSaveList((from offer in _merchantOffers select MerchantManager.Instance.GetSaveDataForProtoOffer(offer)).GetEnumerator(), true));
 		return blob;
 	}
 
 	public virtual void RestoreFromBlobData(Dictionary<string, object> membersAndValues)
 	{
 		_merchantOffers = new List<MerchantOffer>();
-		for (int i = 0; membersAndValues.ContainsKey(i.ToString()); i++)
+		List<object> offers = membersAndValues.GetOrDefault<List<object>>(OFFERS_KEY, null);
+		if (offers == null)
+		{
+			return;
+		}
+		for (int i = 0; i < offers.Count; i++)
 		{
 			MerchantOffer offer = new MerchantOffer();
-			MerchantManager.Instance.RestoreProtoOffer(offer, membersAndValues[i.ToString()] as Dictionary<string, object>);
+			MerchantManager.Instance.RestoreProtoOffer(offer, offers[i] as Dictionary<string, object>);
 			offer.index = i;
 			_merchantOffers.Add(offer);
 		}

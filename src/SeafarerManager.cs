@@ -172,7 +172,7 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacksSimple
 	public BlobSaveDictionary GetBlobDataToSave()
 	{
 		BlobSaveDictionary blob = new BlobSaveDictionary();
-		List<object> offers = new List<object>();
+		BlobSaveList offers = new BlobSaveList();
 		foreach (SeafarerOffer offer in _offers)
 		{
 			if (offer.status != SeafarerOffer.STATUS_DELETED)
