@@ -172,12 +172,17 @@ public class ItemReward : BaseReward, IDooberableReward, IPersistableReward
 	}
 
 	/// <summary>
-	/// Grants at once and sprays doobers that only show it.
+	/// Sprays the reward's doobers, which grant it at once (a generic special is resolved into its
+	/// raw special first).
 	/// </summary>
 	public void GrantWithDoobers(Vector3 uiPosition, float uiOffset, float index, bool allowMaxOverflow)
 	{
-		GrantSilently(allowMaxOverflow, true, false);
-		SVUIManager.Instance.CreateDooberForResource(ItemId, Quantity, uiPosition, uiOffset, true, (int)index, allowMaxOverflow, 0, 0, WasBoosted);
+		string itemId = ItemId;
+		if (IsSpecial)
+		{
+			itemId = GetSpecial() ?? itemId;
+		}
+		SVUIManager.Instance.CreateDooberForResource(itemId, Quantity, uiPosition, uiOffset, true, (int)index, allowMaxOverflow, 0, 0, WasBoosted);
 	}
 
 	/// <summary>
