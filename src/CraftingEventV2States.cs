@@ -1,6 +1,4 @@
 using Branch = Legacy.Wellezo.Dravalin.ZLocalization.ZLoc;
-using Wellezo.Framework.Editor;
-using Wellezo.Dravalin.ZEvents;
 using Wellezo.Dravalin;
 
 /// <summary>

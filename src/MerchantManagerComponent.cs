@@ -12,6 +12,8 @@ public class MerchantManagerComponent : MonoBehaviour
 {
 	public const string WAIT_STATE = MerchantOffer.STATE_WAIT;
 
+	private const string OFFERS_KEY = "offers";
+
 	/// <summary>
 	/// Any merchant's offers changed.
 	/// </summary>
@@ -203,11 +205,18 @@ public class MerchantManagerComponent : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The first offer of the pool that differs from the replaced one and passes ValidateOffer;
-	/// null when none does. onlySchedule is for subclasses that schedule rather than offer.
+	/// A merchant whose offers MerchantManager keeps gets its new offer from MerchantManager
+	/// (onlySchedule passed on as its dismiss flag). Otherwise: the first offer of the pool that
+	/// differs from the replaced one and passes ValidateOffer; null when none does.
 	/// </summary>
 	public virtual MerchantOffer GetNewOffer(int oldOfferIndex = -1, bool onlySchedule = false)
 	{
+		MerchantManager manager = MerchantManager.Instance;
+		List<MerchantOffer> managerOffers;
+		if (manager != null && !string.IsNullOrEmpty(merchantId) && manager.MerchantOffers.TryGetValue(merchantId, out managerOffers) && managerOffers == _merchantOffers)
+		{
+			return manager.GetNewOffer(merchantId, oldOfferIndex, onlySchedule);
+		}
 		MerchantOffer oldOffer = (oldOfferIndex >= 0 && oldOfferIndex < _merchantOffers.Count) ? _merchantOffers[oldOfferIndex] : null;
 		foreach (MerchantOffer offer in BuildOfferPool())
 		{
@@ -329,20 +338,22 @@ public class MerchantManagerComponent : MonoBehaviour
 	public virtual BlobSaveDictionary GetBlobDataToSave()
 	{
 		BlobSaveDictionary blob = new BlobSaveDictionary();
-		for (int i = 0; i < _merchantOffers.Count; i++)
-		{
-			blob.Add(i.ToString(), MerchantManager.Instance.GetSaveDataForProtoOffer(_merchantOffers[i]));
-		}
+		blob.Add(OFFERS_KEY, new BlobSaveList((from offer in _merchantOffers select MerchantManager.Instance.GetSaveDataForProtoOffer(offer)).GetEnumerator(), true));
 		return blob;
 	}
 
 	public virtual void RestoreFromBlobData(Dictionary<string, object> membersAndValues)
 	{
 		_merchantOffers = new List<MerchantOffer>();
-		for (int i = 0; membersAndValues.ContainsKey(i.ToString()); i++)
+		List<object> offers = membersAndValues.GetOrDefault<List<object>>(OFFERS_KEY, null);
+		if (offers == null)
+		{
+			return;
+		}
+		for (int i = 0; i < offers.Count; i++)
 		{
 			MerchantOffer offer = new MerchantOffer();
-			MerchantManager.Instance.RestoreProtoOffer(offer, membersAndValues[i.ToString()] as Dictionary<string, object>);
+			MerchantManager.Instance.RestoreProtoOffer(offer, offers[i] as Dictionary<string, object>);
 			offer.index = i;
 			_merchantOffers.Add(offer);
 		}
