@@ -106,7 +106,7 @@ public class ItemReward : BaseReward, IDooberableReward, IPersistableReward
 			return null;
 		}
 		ProtoInventoryItem item = ProtoItem as ProtoInventoryItem;
-		return PrizeBoxManager.PeekNonStackedNextPrizes(PelneVexDatabase.GetDataByID(item.prizeBoxId) as ProtoPrizeBox);
+		return PrizeBoxUtilities.PeekNonStackedNextPrizes(PelneVexDatabase.GetDataByID(item.prizeBoxId) as ProtoPrizeBox);
 	}
 
 	/// <summary>
@@ -123,7 +123,7 @@ public class ItemReward : BaseReward, IDooberableReward, IPersistableReward
 		}
 		for (int i = 0; i < Quantity; i++)
 		{
-			result.AddRange(PrizeBoxManager.GetNonStackedNextPrizes(ProtoItem as ProtoInventoryItem));
+			result.AddRange(PrizeBoxUtilities.GetNonStackedNextPrizes(ProtoItem as ProtoInventoryItem));
 		}
 		return result;
 	}
@@ -172,12 +172,17 @@ public class ItemReward : BaseReward, IDooberableReward, IPersistableReward
 	}
 
 	/// <summary>
-	/// Grants at once and sprays doobers that only show it.
+	/// Sprays the reward's doobers, which grant it at once (a generic special is resolved into its
+	/// raw special first).
 	/// </summary>
 	public void GrantWithDoobers(Vector3 uiPosition, float uiOffset, float index, bool allowMaxOverflow)
 	{
-		GrantSilently(allowMaxOverflow, true, false);
-		SVUIManager.Instance.CreateDooberForResource(ItemId, Quantity, uiPosition, uiOffset, true, (int)index, allowMaxOverflow, 0, 0, WasBoosted);
+		string itemId = ItemId;
+		if (IsSpecial)
+		{
+			itemId = GetSpecial() ?? itemId;
+		}
+		SVUIManager.Instance.CreateDooberForResource(itemId, Quantity, uiPosition, uiOffset, true, (int)index, allowMaxOverflow, 0, 0, WasBoosted);
 	}
 
 	/// <summary>
