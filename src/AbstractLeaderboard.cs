@@ -39,11 +39,14 @@ public abstract class AbstractLeaderboard : IUserBlobCallbacksSimple
 	}
 
 	/// <summary>
-	/// The members in rank order.
+	/// The members, in rank order when sorted first.
 	/// </summary>
-	public List<BaseLeaderboardMember> GetMembers()
+	public List<BaseLeaderboardMember> GetMembers(bool sortFirst = true)
 	{
-		SortBoard();
+		if (sortFirst)
+		{
+			SortBoard();
+		}
 		return _members;
 	}
 

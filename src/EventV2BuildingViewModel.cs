@@ -22,6 +22,14 @@ public class EventV2BuildingViewModel : EventV2_ContextViewModel
 		get { return EventV2Manager.GetEventStateNameStatic(getEventID); }
 	}
 
+	/// <summary>
+	/// The event's main (gem) dialog, empty without an event.
+	/// </summary>
+	public string getGEMDialogName
+	{
+		get { return _eventContext != null && _eventContext.ProtoEventV2 != null ? _eventContext.ProtoEventV2.GemDialog : string.Empty; }
+	}
+
 	public bool isEventActiveForMe
 	{
 		get { return _eventContext != null && EventV2Manager.IsEventActiveForMeStatic(_eventContext.ID); }

@@ -191,14 +191,44 @@ public class WeeklyChallengeEventV2Manager : EventTypeV2Manager
 		return values;
 	}
 
+	private readonly List<int> _newlyAttainedTiers = new List<int>();
+
 	/// <summary>
-	/// Counts a tier the player just reached this week.
+	/// Raised when the player picks a reward card: the context, its tier and its slot.
+	/// </summary>
+	public static event Action<IEventTypeV2Context, int, int> OnRewardSelected;
+
+	/// <summary>
+	/// Keeps a tier the player just reached this week, until its cards were shown.
 	/// </summary>
 	public void AddNewlyAttainedTier(int tier)
 	{
-		if (StatManager.Instance != null)
+		if (!_newlyAttainedTiers.Contains(tier))
 		{
-			StatManager.Instance.TrackCount("game_actions", "wpc", "tier_attained", tier.ToString(), 1);
+			_newlyAttainedTiers.Add(tier);
+		}
+	}
+
+	public List<int> GetNewlyAttainedTier()
+	{
+		return _newlyAttainedTiers;
+	}
+
+	public void RemoveAllNewlyAttainedTiers()
+	{
+		_newlyAttainedTiers.Clear();
+	}
+
+	public void RaiseSpinRewardsEvent(IEventTypeV2Context context, bool isSpinning)
+	{
+		RaiseSpinRewards(context, isSpinning);
+	}
+
+	public void RaiseRewardSelected(IEventTypeV2Context context, int tierIdx, int slotIdx)
+	{
+		if (OnRewardSelected != null)
+		{
+			OnRewardSelected(context, tierIdx, slotIdx);
 		}
 	}
 
