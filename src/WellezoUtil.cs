@@ -32,6 +32,23 @@ namespace System.Collections.Generic
 		}
 
 		/// <summary>
+		/// The value under key, or the type's default when the key is missing.
+		/// </summary>
+		public static TValue GetOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> dict, TKey key)
+		{
+			TValue value;
+			return dict != null && key != null && dict.TryGetValue(key, out value) ? value : default(TValue);
+		}
+
+		/// <summary>
+		/// The value under key as text, or null when it is missing.
+		/// </summary>
+		public static string GetOrDefault(this Dictionary<string, object> dict, string key)
+		{
+			return GetOrDefault<string, string>(dict, key, null);
+		}
+
+		/// <summary>
 		/// The value under key when it is a T.
 		/// </summary>
 		public static bool TryGetValueOfType<T>(this IDictionary dict, string key, out T value)
