@@ -79,7 +79,16 @@ public class ProtoEventV2BonusQuest
 	[ProtoMember(3, IsRequired=false)]
 	public bool autoGrantReward;
 	[ProtoMember(4, IsRequired=false)]
-	public int questType;
+	public QuestType questType;
+
+	/// <summary>
+	/// How a bonus quest starts: on its own (the zero default), or only when the player triggers it.
+	/// </summary>
+	public enum QuestType
+	{
+		Automatic,
+		ManualActivate
+	}
 }
 
 [ProtoContract]
