@@ -168,6 +168,15 @@ public static class SVGameNotifications
 		}
 	}
 
+	public static void RaiseMarketBuy(string itemId, IProtoMarketItem buyableItem, string category)
+	{
+		MarketBuyHandler handler = MarketBuy;
+		if (handler != null)
+		{
+			handler(itemId, buyableItem, category);
+		}
+	}
+
 	public static void RaiseMarketBuyComplete(string itemId, IProtoMarketItem buyableItem, string category, bool isGranted = true, bool wasStored = false)
 	{
 		MarketBuyCompleteHandler handler = MarketBuyComplete;
