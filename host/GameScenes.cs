@@ -235,17 +235,18 @@ public static class GameScenes
 
 	/// <summary>
 	/// World and effects (P09): the controller that moves an entity in edit mode, reached as a
-	/// child of the entities manager, with its slam object, footprint and placement HUDs.
+	/// child of the entities manager and by its name "EntityPlacement" (MarketController), with
+	/// its slam object, footprint and placement HUDs.
 	/// </summary>
 	static SceneObject EntityPlacement()
 	{
-		return new SceneObject("EntityPlacementController")
+		return new SceneObject("EntityPlacement")
 			.With("BoxCollider")
 			.With("EntityPlacementController",
 				"MoveSell_PlacementHUDPrefab", new SceneAsset("Prefabs/UI/PlacementHUD_MoveSell"),
 				"MoveOnly_PlacementHUDPrefab", new SceneAsset("Prefabs/UI/PlacementHUD_MoveOnly"),
 				"FootprintObject", new SceneRef("EntityFootprint", "EntityFootprint"),
-				"SlamAnimationObject", new SceneRef("EntityPlacementController", "SlamAnimation"))
+				"SlamAnimationObject", new SceneRef("EntityPlacement", "SlamAnimation"))
 			.With("SlamAnimation", "SlamObject", new SceneRef("SlamObject"))
 			.Child(new SceneObject("SlamObject"))
 			.Child(new SceneObject("EntityFootprint").With("EntityFootprint"));
