@@ -1,16 +1,23 @@
 // Stands in for the Unity engine's AndroidJavaObject: the bridge to a Java object on an Android
-// device. There is no Java side here, so every call does nothing and answers the default value.
+// device. There is no Java side here, so every call does nothing and answers the default value;
+// the one exception is java.util.Locale.getDefault(), which answers this machine's locale (en_US when
+// it has none), as a device always has one.
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
 	public class AndroidJavaObject : IDisposable
 	{
+		const string kLocaleClass = "java/util/Locale";
+
 		string className;
+		object[] args;
 
 		public AndroidJavaObject(string className, params object[] args)
 		{
 			this.className = className;
+			this.args = args;
 		}
 
 		public void Call(string methodName, params object[] args)
@@ -19,6 +26,10 @@ namespace UnityEngine
 
 		public T Call<T>(string methodName, params object[] args)
 		{
+			if (className == kLocaleClass && methodName == "toString" && typeof(T) == typeof(string))
+			{
+				return (T)this.args[0];
+			}
 			return default(T);
 		}
 
@@ -28,6 +39,11 @@ namespace UnityEngine
 
 		public T CallStatic<T>(string methodName, params object[] args)
 		{
+			if (className == kLocaleClass && methodName == "getDefault" && typeof(T) == typeof(AndroidJavaObject))
+			{
+				string name = CultureInfo.CurrentCulture.Name;
+				return (T)(object)new AndroidJavaObject(kLocaleClass, string.IsNullOrEmpty(name) ? "en_US" : name.Replace('-', '_'));
+			}
 			return default(T);
 		}
 
