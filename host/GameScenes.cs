@@ -130,12 +130,24 @@ public static class GameScenes
 		new SceneObject("Main Camera") { Tag = "MainCamera" }
 			.With("Camera")
 			.With("SVRtsCameraController"),
+		// The SDK's packages (net, track, purchase), built before the initializers need them (P02).
+		new SceneObject("DRAVALINPackageManager").With("DRAVALINPackageManager"),
 		// The start-up initializers (each registers with SVStartupManager when it wakes).
 		new SceneObject("SVZDKInitializer").With("SVZDKInitializer"),
 		new SceneObject("SVWellezoAuthInitializer").With("SVWellezoAuthInitializer"),
 		new SceneObject("SVZRuntime").With("SVZRuntime"),
 		new SceneObject("EosManager").With("EosManager"),
 		new SceneObject("ExperimentManager").With("ExperimentManager"),
+		// ---- SDK services and platform managers (P02), after the experiments they read; and the
+		// legacy SDK's player storage and messages (P03).
+		new SceneObject("DRAVALINConfigManager").With("DRAVALINConfigManager"),
+		new SceneObject("LocalNotificationManager").With("LocalNotificationManager"),
+		new SceneObject("PushNotificationManager").With("PushNotificationManager"),
+		new SceneObject("SVBranchManager").With("SVBranchManager"),
+		new SceneObject("SVInventoryTransactionLogger").With("SVInventoryTransactionLogger"),
+		new SceneObject("MobileStorageManager").With("MobileStorageManager"),
+		new SceneObject("SVZoomClient").With("SVZoomClient"),
+		// ---- end of SDK services
 		// ---- World and effects (P09): the shared updater, the world's managers, the edit state.
 		// The placement controller is a child of "Entities" (EntityPlacement below).
 		new SceneObject("GameUpdateBehaviour").With("GameUpdateBehaviour"),
