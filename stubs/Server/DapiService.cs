@@ -1,0 +1,235 @@
+// Stands in for the game's server: the batched API at {DapiUrl} (sign-in, player ids, tracking,
+// experiments, levels).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace Server
+{
+	/// <summary>
+	/// POST {DapiUrl} with the form v (version) and p ({"t": token, "c": [{"m": method, "al":
+	/// arguments}]}); answers {"calls": [...]} with one {"result": "ok", "data": ...} or
+	/// {"result": "error", "error": {"type", "message"}} per call, in the calls' order.
+	/// A device registers with its key and gets a user id and a zid; a token is issued for the
+	/// key; accounts (email, password) get a zid and log in to a token; player ids are assigned to
+	/// zids per app and read back.
+	/// </summary>
+	public class DapiService
+	{
+		const long kTokenSeconds = 24 * 3600;
+
+		class User
+		{
+			public long Zid;
+			public string UserId;
+			public string Password;
+		}
+
+		readonly Dictionary<string, User> m_devices = new Dictionary<string, User>();
+		readonly Dictionary<string, User> m_accounts = new Dictionary<string, User>();
+		readonly Dictionary<string, long> m_tokens = new Dictionary<string, long>();
+		readonly Dictionary<string, Dictionary<string, string>> m_playerIds = new Dictionary<string, Dictionary<string, string>>();
+		readonly Dictionary<string, long> m_counts = new Dictionary<string, long>();
+		readonly Dictionary<string, object> m_levels = new Dictionary<string, object>();
+		readonly Dictionary<string, long> m_variants = new Dictionary<string, long>();
+		readonly List<object> m_goals = new List<object>();
+		long m_lastZid = 1000;
+
+		public void Answer(ServerExchange exchange)
+		{
+			Dictionary<string, string> form = exchange.Form();
+			string payloadText;
+			Dictionary<string, object> payload = form.TryGetValue("p", out payloadText) ? ServerJson.Parse(payloadText) as Dictionary<string, object> : null;
+			object callsValue = null;
+			if (payload == null || !payload.TryGetValue("c", out callsValue) || !(callsValue is List<object>))
+			{
+				exchange.ReplyJson(200, new Dictionary<string, object> { { "error", new Dictionary<string, object> { { "type", "badRequest" }, { "message", "no calls" } } } });
+				return;
+			}
+			object token;
+			payload.TryGetValue("t", out token);
+			List<object> results = new List<object>();
+			foreach (object call in (List<object>)callsValue)
+			{
+				Dictionary<string, object> callObject = call as Dictionary<string, object>;
+				string method = ServerJson.Text(callObject, "m");
+				object arguments;
+				Dictionary<string, object> args = callObject != null && callObject.TryGetValue("al", out arguments) ? arguments as Dictionary<string, object> : null;
+				results.Add(Call(method, args ?? new Dictionary<string, object>(), token as Dictionary<string, object>));
+			}
+			exchange.ReplyJson(200, new Dictionary<string, object> { { "calls", results } });
+		}
+
+		Dictionary<string, object> Call(string method, Dictionary<string, object> args, Dictionary<string, object> token)
+		{
+			switch (method)
+			{
+				case "auth.registerDevice":
+				{
+					string key = ServerJson.Text(args, "password");
+					if (string.IsNullOrEmpty(key))
+					{
+						return Error("badArguments", "no device key");
+					}
+					User user;
+					if (!m_devices.TryGetValue(key, out user))
+					{
+						user = NewUser(key);
+						m_devices[key] = user;
+					}
+					return Ok(new Dictionary<string, object> { { "zid", user.Zid }, { "userId", user.UserId } });
+				}
+				case "auth.issueToken":
+				{
+					User user;
+					if (!m_devices.TryGetValue(ServerJson.Text(args, "password") ?? string.Empty, out user))
+					{
+						return Error("authFailed", "unknown device key");
+					}
+					return Ok(IssueToken(user));
+				}
+				case "account.createAndLogin":
+				{
+					string email = ServerJson.Text(args, "email");
+					string password = ServerJson.Text(args, "password");
+					if (string.IsNullOrEmpty(email) || string.IsNullOrEmpty(password))
+					{
+						return Error("badArguments", "email and password are needed");
+					}
+					if (m_accounts.ContainsKey(email))
+					{
+						return Error("accountExists", "an account has this email");
+					}
+					User user = NewUser(password);
+					m_accounts[email] = user;
+					return Ok(new Dictionary<string, object> { { "zid", user.Zid } });
+				}
+				case "account.getOrMigrateAndLogin":
+				{
+					User user;
+					if (!m_accounts.TryGetValue(ServerJson.Text(args, "email") ?? string.Empty, out user) || user.Password != ServerJson.Text(args, "password"))
+					{
+						return Error("authFailed", "wrong email or password");
+					}
+					return Ok(IssueToken(user));
+				}
+				case "PlayerId.assign":
+				{
+					string zid = ServerJson.Text(args, "networkId") ?? ServerJson.Text(token, "u");
+					string playerId = ServerJson.Text(args, "playerId");
+					if (string.IsNullOrEmpty(zid) || string.IsNullOrEmpty(playerId))
+					{
+						return Error("badArguments", "networkId and playerId are needed");
+					}
+					PlayerIdsOf(zid)[ServerJson.Text(args, "appId") ?? AppOf(token)] = playerId;
+					return Ok(new Dictionary<string, object> { { "zid", zid }, { "playerId", playerId } });
+				}
+				case "PlayerId.remove":
+				{
+					string playerId = ServerJson.Text(args, "playerId");
+					string appId = ServerJson.Text(args, "appId") ?? AppOf(token);
+					foreach (Dictionary<string, string> byApp in m_playerIds.Values)
+					{
+						string assigned;
+						if (byApp.TryGetValue(appId, out assigned) && assigned == playerId)
+						{
+							byApp.Remove(appId);
+						}
+					}
+					return Ok(new Dictionary<string, object>());
+				}
+				case "PlayerId.get":
+				{
+					List<object> list = new List<object>();
+					object networkIds;
+					if (args.TryGetValue("networkIds", out networkIds) && networkIds is List<object>)
+					{
+						foreach (object zidValue in (List<object>)networkIds)
+						{
+							string zid = Convert.ToString(zidValue, CultureInfo.InvariantCulture);
+							Dictionary<string, object> byApp = new Dictionary<string, object>();
+							foreach (KeyValuePair<string, string> assigned in PlayerIdsOf(zid))
+							{
+								byApp[assigned.Key] = new Dictionary<string, object> { { zid, new Dictionary<string, object> { { "playerId", assigned.Value } } } };
+							}
+							list.Add(new Dictionary<string, object> { { "networkId", new Dictionary<string, object> { { "zid", zid } } }, { "playerIds", byApp } });
+						}
+					}
+					return Ok(new Dictionary<string, object> { { "list", list } });
+				}
+				case "track.logMultiCount":
+				{
+					string counter = string.Join("|", ServerJson.Text(args, "counter"), ServerJson.Text(args, "kingdom"), ServerJson.Text(args, "phylum"), ServerJson.Text(args, "zid"));
+					long value;
+					long.TryParse(ServerJson.Text(args, "value"), NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
+					long count;
+					m_counts.TryGetValue(counter, out count);
+					m_counts[counter] = count + Math.Max(1, value);
+					return Ok(new Dictionary<string, object>());
+				}
+				case "UserData.setLevel":
+				{
+					string zid = ServerJson.Text(args, "zid") ?? ServerJson.Text(token, "u") ?? string.Empty;
+					object level;
+					args.TryGetValue("level", out level);
+					m_levels[zid] = level;
+					return Ok(new Dictionary<string, object>());
+				}
+				case "experiment.get":
+				case "experiment.logAndGet":
+				{
+					// An experiment nobody set up has every player in its control group (variant 0).
+					long variant;
+					m_variants.TryGetValue(ServerJson.Text(args, "experimentName") ?? ServerJson.Text(args, "name") ?? string.Empty, out variant);
+					return Ok(variant);
+				}
+				case "experiment.exists":
+					return Ok(m_variants.ContainsKey(ServerJson.Text(args, "experimentName") ?? ServerJson.Text(args, "name") ?? string.Empty));
+				case "experiment.logGoal":
+					m_goals.Add(args);
+					return Ok(new Dictionary<string, object>());
+				default:
+					return Error("methodNotFound", "no such method: " + method);
+			}
+		}
+
+		User NewUser(string password)
+		{
+			long zid = ++m_lastZid;
+			return new User { Zid = zid, UserId = "u" + zid.ToString(CultureInfo.InvariantCulture), Password = password };
+		}
+
+		Dictionary<string, object> IssueToken(User user)
+		{
+			string token = Guid.NewGuid().ToString("N");
+			m_tokens[token] = user.Zid;
+			return new Dictionary<string, object> { { "zid", user.Zid }, { "token", token }, { "expires", DateTimeOffset.UtcNow.ToUnixTimeSeconds() + kTokenSeconds } };
+		}
+
+		Dictionary<string, string> PlayerIdsOf(string zid)
+		{
+			Dictionary<string, string> byApp;
+			if (!m_playerIds.TryGetValue(zid, out byApp))
+			{
+				byApp = new Dictionary<string, string>();
+				m_playerIds[zid] = byApp;
+			}
+			return byApp;
+		}
+
+		static string AppOf(Dictionary<string, object> token)
+		{
+			return ServerJson.Text(token, "a") ?? string.Empty;
+		}
+
+		static Dictionary<string, object> Ok(object data)
+		{
+			return new Dictionary<string, object> { { "result", "ok" }, { "data", data } };
+		}
+
+		static Dictionary<string, object> Error(string type, string message)
+		{
+			return new Dictionary<string, object> { { "result", "error" }, { "error", new Dictionary<string, object> { { "type", type }, { "message", message } } } };
+		}
+	}
+}

@@ -1,0 +1,165 @@
+// Stands in for the game's server: a small HTTP server on this machine (127.0.0.1) that answers
+// the client's calls from state kept in memory. Nothing is canned: what is sent is stored, what is
+// asked for is read from what was stored.
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Legacy.Wellezo.Dravalin;
+
+namespace Server
+{
+	/// <summary>
+	/// The game's server on 127.0.0.1. The port is the Port setting (from the GAME_SERVER_PORT
+	/// environment setting when set; 0 picks a free port). Start listens and points the client's
+	/// server addresses (WellezoConstants and the GAME_SERVER_URL setting) at it; Stop ends it and
+	/// forgets what it kept.
+	/// </summary>
+	public static class GameServer
+	{
+		/// <summary>
+		/// The port to listen on; 0 picks a free one.
+		/// </summary>
+		public static int Port = ParsePort(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"));
+
+		static readonly object s_lock = new object();
+		static HttpListener s_listener;
+		static Thread s_thread;
+		static ServerState s_state;
+
+		/// <summary>
+		/// The address the server answers at ("http://127.0.0.1:port"), or null while stopped.
+		/// </summary>
+		public static string Url { get; private set; }
+
+		/// <summary>
+		/// True while the server is listening.
+		/// </summary>
+		public static bool IsRunning
+		{
+			get { return s_listener != null; }
+		}
+
+		/// <summary>
+		/// Starts listening (once) and points the client at the server. Returns its address.
+		/// </summary>
+		public static string Start()
+		{
+			lock (s_lock)
+			{
+				if (s_listener != null)
+				{
+					return Url;
+				}
+				int port = Port != 0 ? Port : FreePort();
+				HttpListener listener = new HttpListener();
+				listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+				listener.Start();
+				s_listener = listener;
+				s_state = new ServerState();
+				Url = "http://127.0.0.1:" + port;
+				s_thread = new Thread(() => Listen(listener));
+				s_thread.IsBackground = true;
+				s_thread.Name = "GameServer";
+				s_thread.Start();
+				PointClientAt(Url);
+				return Url;
+			}
+		}
+
+		/// <summary>
+		/// Stops listening; what the server kept is dropped.
+		/// </summary>
+		public static void Stop()
+		{
+			HttpListener listener;
+			lock (s_lock)
+			{
+				listener = s_listener;
+				s_listener = null;
+				s_state = null;
+				Url = null;
+			}
+			if (listener != null)
+			{
+				listener.Close();
+			}
+			if (s_thread != null && s_thread != Thread.CurrentThread)
+			{
+				s_thread.Join(2000);
+			}
+			s_thread = null;
+		}
+
+		/// <summary>
+		/// The client's server addresses all lie under url.
+		/// </summary>
+		static void PointClientAt(string url)
+		{
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+			WellezoConstants.ServerUrl = url;
+			WellezoConstants.DapiUrl = url + "/dapi";
+			WellezoConstants.AuctionUrl = url + "/auction";
+			WellezoConstants.LambdaUrl = url + "/lambda";
+			WellezoConstants.GuildsUrlV2 = url + "/guilds";
+			WellezoConstants.FinderUrl = url + "/finder";
+			WellezoConstants.LocalizationUrl = url + "/localization";
+			WellezoConstants.PbrHostURI = url + "/pbr/";
+		}
+
+		static void Listen(HttpListener listener)
+		{
+			while (true)
+			{
+				HttpListenerContext context;
+				try
+				{
+					context = listener.GetContext();
+				}
+				catch (Exception)
+				{
+					return;
+				}
+				ThreadPool.QueueUserWorkItem(_ => Answer(context));
+			}
+		}
+
+		static void Answer(HttpListenerContext context)
+		{
+			ServerExchange exchange = new ServerExchange(context);
+			try
+			{
+				ServerState state = s_state;
+				if (state == null)
+				{
+					exchange.ReplyError(503, "stopping");
+					return;
+				}
+				lock (state)
+				{
+					state.Route(exchange);
+				}
+			}
+			catch (Exception e)
+			{
+				exchange.ReplyError(500, e.Message);
+			}
+		}
+
+		static int ParsePort(string text)
+		{
+			int port;
+			return int.TryParse(text, out port) ? port : 0;
+		}
+
+		static int FreePort()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+	}
+}
