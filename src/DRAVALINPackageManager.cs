@@ -254,7 +254,7 @@ public class DRAVALINPackageManager : MonoBehaviour
                 try
                 {
                     // Same AppId as ServicesSettings. Only the host differs.
-                    _servicesSettingsAppAuth = new ServicesSettings(Legacy.Wellezo.Dravalin.WellezoConstants.AppId, "https://internal.api.example/", (float)10);
+                    _servicesSettingsAppAuth = new ServicesSettings(Legacy.Wellezo.Dravalin.WellezoConstants.AppId, Legacy.Wellezo.Dravalin.WellezoConstants.ServerUrl + "/internal/", (float)10);
                 }
                 catch (Exception) { }
             }

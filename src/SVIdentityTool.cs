@@ -167,7 +167,7 @@ public class SVIdentityTool {
     public void GetNetworkIds(List<string> playerIds, Action<HashSet<Legacy.Wellezo.Dravalin.ZidSnid>> callback) {
         var playerIdsString = ZMiniJSON.Json.Serialize(playerIds.Select(x => new Dictionary<string, object>() { {"appId", this.appId}, { "playerId", x}}).ToList());
 
-        var request = new Request("POST", "https://api.identity-service.example/");
+        var request = new Request("POST", Legacy.Wellezo.Dravalin.WellezoConstants.ServerUrl + "/identity/");
         string dapiCall =
             "v=1.2&p={\"c\":[{\"m\":\"playerId.getNetworkIds\",\"al\":{\"playerIds\":"+playerIdsString+"}}],\"t\":"+this.accessToken+"}";
         request.bytes = Encoding.UTF8.GetBytes(dapiCall);
@@ -208,7 +208,7 @@ public class SVIdentityTool {
     }
 
     public void PlayerIdGet(List<string> zids, Action<HashSet<Legacy.Wellezo.Dravalin.ZidSnid>> callback) {
-        var request = new Request("POST", "https://api.identity-service.example/");
+        var request = new Request("POST", Legacy.Wellezo.Dravalin.WellezoConstants.ServerUrl + "/identity/");
         string dapiCall =
             "v=1.2&p={\"c\":[{\"m\":\"playerId.get\",\"al\":{\"networkIds\":" + ZMiniJSON.Json.Serialize(zids) + "}}],\"t\":"+this.accessToken+"}";
         request.bytes = Encoding.UTF8.GetBytes(dapiCall);
@@ -266,7 +266,7 @@ public class SVIdentityTool {
 
     public void Disassociate(string primary, string secondary, Action callback) {
         Diag("Disassociating "+primary+" from "+secondary+"...");
-        var request = new Request("POST", "https://api.identity-service.example/");
+        var request = new Request("POST", Legacy.Wellezo.Dravalin.WellezoConstants.ServerUrl + "/identity/");
         string dapiCall =
             "v=1.2&p={\"c\":[{\"m\":\"identities.appDisassociate\",\"al\":{\"zids\":[\""+primary+"\",\""+secondary+"\"]}}],\"t\":"+this.accessToken+"}";
         request.bytes = Encoding.UTF8.GetBytes(dapiCall);
@@ -287,7 +287,7 @@ public class SVIdentityTool {
         var playerIdString = ZMiniJSON.Json.Serialize(playerId);
         var networkIdString = ZMiniJSON.Json.Serialize(zid);
 
-        var request = new Request("POST", "https://api.identity-service.example/");
+        var request = new Request("POST", Legacy.Wellezo.Dravalin.WellezoConstants.ServerUrl + "/identity/");
         string dapiCall =
             "v=1.2&p={\"c\":[{\"m\":\"playerId.assign\",\"al\":{\"playerId\":"+playerIdString+",\"networkId\":"+networkIdString+"}}],\"t\":"+this.accessToken+"}";
         request.bytes = Encoding.UTF8.GetBytes(dapiCall);
@@ -305,7 +305,7 @@ public class SVIdentityTool {
     public void PlayerIdRemove(string zid, Action callback) {
         Diag("Removing PlayerId "+zid+"...");
 
-        var request = new Request("POST", "https://api.identity-service.example/");
+        var request = new Request("POST", Legacy.Wellezo.Dravalin.WellezoConstants.ServerUrl + "/identity/");
         string dapiCall =
             "v=1.2&p={\"c\":[{\"m\":\"playerId.remove\",\"al\":{\"networkId\":\""+zid+"\"}}],\"t\":"+this.accessToken+"}";
         request.bytes = Encoding.UTF8.GetBytes(dapiCall);

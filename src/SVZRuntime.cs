@@ -27,7 +27,7 @@ public sealed class SVZRuntime : MonoBehaviour
 	/// <summary>
 	/// Where the runtime settings are fetched from.
 	/// </summary>
-	public static string ZRuntimeUrl = "http://localhost:8080/zruntime";
+	public static string ZRuntimeUrl = WellezoConstants.ServerUrl + "/zruntime";
 
 	static Dictionary<string, object> _values;
 	bool _checking;

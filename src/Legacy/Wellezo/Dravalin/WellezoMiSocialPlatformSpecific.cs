@@ -101,7 +101,7 @@ namespace Legacy.Wellezo.Dravalin
         // Cal issueToken service and callback with response
         private void IssueTokenServiceCall(string authCode, Action<HTTP.Request> callback)
         {
-            string url = "https://api.gameplatform.example/issueToken";
+            string url = WellezoConstants.ServerUrl + "/issueToken";
             HTTP.Request request = new HTTP.Request("GET", url);
             request.headers.Add("app-id", WellezoConstants.AppId);
             request.headers.Add("network-id", ((int)ZDKSNID.GoogleGames).ToString());

@@ -196,7 +196,7 @@ namespace Legacy.Wellezo.Dravalin
         /// ServiceCall checks the request host against this address to choose token auth or
         /// player-header auth. If the value changes, that check must change with it.
         /// </summary>
-        public static string ServiceUrl = "https://api.pushservice.example/messaging/v1";
+        public static string ServiceUrl = WellezoConstants.ServerUrl + "/messaging/v1";
 
         // Debug to track the push notification request & Response
         public static string DBG_PUSH_DBG_REGISTER_STR= string.Empty;

@@ -33,7 +33,7 @@ namespace Legacy.Wellezo.Dravalin
 			{
 				throw new ArgumentException("illegal format for pluginMethod");
 			}
-			string baseUrl = "https://api.gameplatform.example/" + methodArray[0] + "/"  + methodArray[1];
+			string baseUrl = WellezoConstants.ServerUrl + "/" + methodArray[0] + "/"  + methodArray[1];
 			return new ZSRRequest ("POST", baseUrl, parameters, sessionToken, callback);
 		}
 
