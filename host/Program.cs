@@ -1,7 +1,8 @@
 // The start of the game: does what the engine does and no more. It registers the game's scenes
 // (GameScenes), loads the first one and runs the engine stand-in's frame loop in real time until
 // the game quits, or for the seconds of game time given (--seconds N). The game's data folder
-// (saved game, preferences) is the engine stand-in's: the GAME_DATA_PATH setting.
+// (saved game, preferences) is the engine stand-in's: the GAME_DATA_PATH setting. The game's server
+// is the stand-in in stubs/Server, started first on 127.0.0.1 (GAME_SERVER_PORT).
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -20,6 +21,7 @@ public static class Program
 				seconds = float.Parse(args[i + 1], CultureInfo.InvariantCulture);
 			}
 		}
+		Server.GameServer.Start();
 		GameScenes.Start();
 
 		Stopwatch clock = Stopwatch.StartNew();
@@ -35,6 +37,7 @@ public static class Program
 				Thread.Sleep((int)wait);
 			}
 		}
+		Server.GameServer.Stop();
 		return 0;
 	}
 }
