@@ -107,6 +107,19 @@ public class BlobSaveDictionary : IDictionary
     }
     
     /// <summary>
+    /// Setting a key replaces its value, checked and converted as AddObject does.
+    /// </summary>
+    public object this[string key]
+    {
+        get{return this.internalDictionary[key];}
+        set
+        {
+            this.internalDictionary.Remove(key);
+            AddObject(key, value, true);
+        }
+    }
+    
+    /// <summary>
     /// Supported values are stored as they are; only the two plain container types are converted,
     /// recursively.
     /// </summary>

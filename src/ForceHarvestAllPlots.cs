@@ -41,7 +41,7 @@ public class ForceHarvestAllPlots : CropGameActions
 			var cropStage = go.GetComponent<GenericCropStage>();
 			if (cropStage != null) {
 				GenericCropState cropState = cropStage.CurrentState;
-				if (cropState != GenericCropState.IDLE) {
+				if (cropState != GenericCropState.Idle) {
 					ForceInteraction(go.name);
 					complete = false;
 					// Only one plot is forced at a time; the next end-of-interaction event moves

@@ -14,4 +14,6 @@ public enum HeroType
 	Monkey,
 	All,
 	Unique,
+	Human,
+	Major,
 }

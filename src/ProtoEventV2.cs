@@ -79,15 +79,16 @@ public class ProtoEventV2BonusQuest
 	[ProtoMember(3, IsRequired=false)]
 	public bool autoGrantReward;
 	[ProtoMember(4, IsRequired=false)]
-	public QuestType questType;
+	public int questType;
 
 	/// <summary>
-	/// How a bonus quest starts: on its own (the zero default), or only when the player triggers it.
+	/// The values of questType: a bonus quest starts on its own (the zero default), or only when the
+	/// player triggers it.
 	/// </summary>
-	public enum QuestType
+	public static class QuestType
 	{
-		Automatic,
-		ManualActivate
+		public const int Automatic = 0;
+		public const int ManualActivate = 1;
 	}
 }
 

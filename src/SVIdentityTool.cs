@@ -10,7 +10,6 @@ using HTTP;
 
 using Legacy.Wellezo.Dravalin;
 
-using ZMiniJSON = Legacy.Wellezo.Dravalin.ZMiniJSON;
 
 public class SVIdentityTool {
     public struct PlayerIdEdge {

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 [PreserveAttribute(AllMembers = true)]
 public class WaitForSecondsAction : PelneVexActionController
 {

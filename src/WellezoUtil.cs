@@ -77,6 +77,31 @@ namespace System.Collections.Generic
 		}
 
 		/// <summary>
+		/// The object under key with its keys and values cast to TKey and TValue, or null when it is
+		/// missing or not an object.
+		/// </summary>
+		public static Dictionary<TKey, TValue> GetDictionary<TKey, TValue>(this Dictionary<string, object> dict, string key)
+		{
+			object value;
+			if (dict == null || key == null || !dict.TryGetValue(key, out value))
+			{
+				return null;
+			}
+			Dictionary<TKey, TValue> typed = value as Dictionary<TKey, TValue>;
+			System.Collections.IDictionary plain = value as System.Collections.IDictionary;
+			if (typed != null || plain == null)
+			{
+				return typed;
+			}
+			typed = new Dictionary<TKey, TValue>();
+			foreach (System.Collections.DictionaryEntry entry in plain)
+			{
+				typed[(TKey)entry.Key] = (TValue)entry.Value;
+			}
+			return typed;
+		}
+
+		/// <summary>
 		/// The list of objects under key, or null when it is missing or not a list.
 		/// </summary>
 		public static List<Dictionary<string, object>> GetList(this Dictionary<string, object> dict, string key)

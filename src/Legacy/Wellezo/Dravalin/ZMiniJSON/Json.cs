@@ -1,3 +1,4 @@
+global using ZMiniJSON = Legacy.Wellezo.Dravalin.ZMiniJSON;
 using System;
 using System.Collections;
 using System.Collections.Generic;
