@@ -38,6 +38,15 @@ namespace UnityEngine
 			set { }
 		}
 
+		/// <summary>New size with undefined (here: cleared) pixels, as the engine does.</summary>
+		public bool Resize(int width, int height)
+		{
+			m_width = width;
+			m_height = height;
+			m_pixels = new Color[width * height];
+			return true;
+		}
+
 		int Index(int x, int y)
 		{
 			x = Math.Max(0, Math.Min(m_width - 1, x));
