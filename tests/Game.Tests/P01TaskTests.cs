@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using Wellezo.Core.Tasks;
+using Wellezo.Core.UnityUtil;
 using Xunit;
 
 /// <summary>
@@ -103,7 +104,9 @@ public class P01TaskTests : IDisposable
 		int engineThread = Thread.CurrentThread.ManagedThreadId;
 		int finishedOn = -1;
 
-		Task delay = TaskUtil.Delay(TimeSpan.FromMilliseconds(20));
+		// A dispatcher of its own: the one TaskUtil caches lives on an object that an earlier
+		// test's EngineLoop.Reset may have destroyed.
+		Task delay = TaskUtil.Delay(TimeSpan.FromMilliseconds(20), new UnityThreadDispatcher());
 		delay.Callback(t => finishedOn = Thread.CurrentThread.ManagedThreadId);
 
 		bool done = EngineLoop.RunUntil(() =>
