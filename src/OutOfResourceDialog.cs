@@ -5,33 +5,23 @@ using UnityEngine;
 
 /// <summary>
 /// Tells the player an item is missing and offers to buy what is missing for premium currency:
-/// the buy button runs the buy action, the close button the cancel action.
+/// the buy button runs the buy action, the close button the cancel action (as BuyThroughDialog).
 /// </summary>
-public class OutOfResourceDialog : MonoBehaviour
+public class OutOfResourceDialog : BuyThroughDialog
 {
 	/// <summary>
 	/// The amount offered when the caller has no amount of its own.
 	/// </summary>
 	public const int DEFAULT_AMOUNT = 1;
 
-	public UILabel TitleLabel;
-	public UILabel DescriptionLabel;
 	public UISprite ItemIcon;
 	public UILabel AmountLabel;
-	public UILabel BuyButtonLabel;
-	public UILabel CostLabel;
-	public SVButtonCallDelegate BuyButton;
-	public SVButtonCallDelegate CancelButton;
 
 	/// <summary>
 	/// For dialogs that list several items: the grid and its cell, a sprite and a label.
 	/// </summary>
 	public UIGrid ItemGrid;
 	public GameObject ItemCellPrefab;
-
-	private Action _onBuy;
-	private Action _onCancel;
-	private bool _answered;
 
 	/// <summary>
 	/// The title for one missing item, naming it.
@@ -92,7 +82,7 @@ public class OutOfResourceDialog : MonoBehaviour
 	/// </summary>
 	public void Setup(string title, string message, string icon, string amount, string buttonText, string cost, Action onBuy, Action onCancel)
 	{
-		SetTexts(title, message, buttonText, cost, onBuy, onCancel);
+		Setup(title, message, buttonText, cost, onBuy, onCancel);
 		if (ItemIcon != null)
 		{
 			ItemIcon.spriteName = icon;
@@ -108,7 +98,7 @@ public class OutOfResourceDialog : MonoBehaviour
 	/// </summary>
 	public void Setup(string title, string message, Dictionary<string, int> items, string buttonText, string cost, Action onBuy, Action onCancel)
 	{
-		SetTexts(title, message, buttonText, cost, onBuy, onCancel);
+		Setup(title, message, buttonText, cost, onBuy, onCancel);
 		if (ItemGrid == null || ItemCellPrefab == null || items == null)
 		{
 			return;
@@ -130,70 +120,5 @@ public class OutOfResourceDialog : MonoBehaviour
 			}
 		}
 		ItemGrid.Reposition();
-	}
-
-	private void SetTexts(string title, string message, string buttonText, string cost, Action onBuy, Action onCancel)
-	{
-		_onBuy = onBuy;
-		_onCancel = onCancel;
-		_answered = false;
-		if (TitleLabel != null)
-		{
-			TitleLabel.text = title;
-		}
-		if (DescriptionLabel != null)
-		{
-			DescriptionLabel.text = message;
-		}
-		if (BuyButtonLabel != null)
-		{
-			BuyButtonLabel.text = buttonText;
-		}
-		if (CostLabel != null)
-		{
-			CostLabel.text = cost;
-		}
-		if (BuyButton != null)
-		{
-			BuyButton.OnActivateMethod = OnBuyClick;
-		}
-		if (CancelButton != null)
-		{
-			CancelButton.OnActivateMethod = OnCancelClick;
-		}
-	}
-
-	/// <summary>
-	/// Buy: closes the dialog, then runs the buy action.
-	/// </summary>
-	public void OnBuyClick(SVButtonCallDelegate dispatchingComponent)
-	{
-		if (_answered)
-		{
-			return;
-		}
-		_answered = true;
-		SVUIManager.Instance.CloseDialog(gameObject, false);
-		if (_onBuy != null)
-		{
-			_onBuy();
-		}
-	}
-
-	/// <summary>
-	/// Close: closes the dialog, then runs the cancel action.
-	/// </summary>
-	public void OnCancelClick(SVButtonCallDelegate dispatchingComponent)
-	{
-		if (_answered)
-		{
-			return;
-		}
-		_answered = true;
-		SVUIManager.Instance.CloseDialog(gameObject, true);
-		if (_onCancel != null)
-		{
-			_onCancel();
-		}
 	}
 }
