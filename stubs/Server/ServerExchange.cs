@@ -13,12 +13,14 @@ namespace Server
 	public class ServerExchange
 	{
 		readonly HttpListenerContext m_context;
+		readonly string m_queryText;
 		bool m_answered;
 
 		public ServerExchange(HttpListenerContext context)
 		{
 			m_context = context;
-			Method = context.Request.HttpMethod.ToUpperInvariant();
+			// A client that can only POST names the method it means in X-HTTP-Method-Override.
+			Method = (context.Request.Headers["X-HTTP-Method-Override"] ?? context.Request.HttpMethod).ToUpperInvariant();
 			string path = context.Request.Url.AbsolutePath.Trim('/');
 			List<string> parts = new List<string>();
 			foreach (string part in path.Split('/'))
@@ -29,7 +31,8 @@ namespace Server
 				}
 			}
 			Path = parts;
-			Query = ParseForm(context.Request.Url.Query.TrimStart('?'));
+			m_queryText = context.Request.Url.Query.TrimStart('?');
+			Query = ParseForm(m_queryText);
 			using (MemoryStream body = new MemoryStream())
 			{
 				context.Request.InputStream.CopyTo(body);
@@ -59,6 +62,23 @@ namespace Server
 		public string Part(int index)
 		{
 			return index < Path.Count ? Path[index] : null;
+		}
+
+		/// <summary>
+		/// Every value the query gives a name, in order ("to=a&amp;to=b" gives a, b).
+		/// </summary>
+		public List<string> QueryValues(string name)
+		{
+			List<string> values = new List<string>();
+			foreach (string pair in m_queryText.Split('&'))
+			{
+				int eq = pair.IndexOf('=');
+				if (eq > 0 && WebUtility.UrlDecode(pair.Substring(0, eq)) == name)
+				{
+					values.Add(WebUtility.UrlDecode(pair.Substring(eq + 1)));
+				}
+			}
+			return values;
 		}
 
 		public string Header(string name)

@@ -15,6 +15,7 @@ namespace Server
 		public readonly StorageService Storage = new StorageService();
 		public readonly MessageService Messages = new MessageService();
 		public readonly LeaderboardService Leaderboards = new LeaderboardService();
+		public readonly PlayerGraphService Graph = new PlayerGraphService();
 
 		/// <summary>
 		/// Runtime settings by name, as the service would send them; none are set here.
@@ -57,6 +58,10 @@ namespace Server
 			else if (root == "dapi" && service == "profanity")
 			{
 				AnswerProfanity(exchange);
+			}
+			else if (root == "pbr" && service == "graph")
+			{
+				Graph.Answer(exchange);
 			}
 			else if (root == "zruntime")
 			{
