@@ -30,6 +30,13 @@ namespace Server
 					parts.Add(Uri.UnescapeDataString(part));
 				}
 			}
+			// A client that puts a full address after its base address ("/pbr/" +
+			// "http://host/guilds/...") means the inner address: its path is what is asked for.
+			int scheme = parts.FindLastIndex(part => part == "http:" || part == "https:");
+			if (scheme > 0 && scheme + 1 < parts.Count)
+			{
+				parts.RemoveRange(0, scheme + 2);
+			}
 			Path = parts;
 			m_queryText = context.Request.Url.Query.TrimStart('?');
 			Query = ParseForm(m_queryText);
@@ -43,7 +50,8 @@ namespace Server
 		public string Method { get; private set; }
 
 		/// <summary>
-		/// The path's parts, unescaped ("/dapi/blob/7/farm" is dapi, blob, 7, farm).
+		/// The path's parts, unescaped ("/dapi/blob/7/farm" is dapi, blob, 7, farm; a full address
+		/// after the base, "/pbr/http://host/guilds/app/1", is guilds, app, 1).
 		/// </summary>
 		public List<string> Path { get; private set; }
 

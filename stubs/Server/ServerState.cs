@@ -16,6 +16,7 @@ namespace Server
 		public readonly MessageService Messages = new MessageService();
 		public readonly LeaderboardService Leaderboards = new LeaderboardService();
 		public readonly PlayerGraphService Graph = new PlayerGraphService();
+		public readonly GuildService Guilds = new GuildService();
 
 		/// <summary>
 		/// Runtime settings by name, as the service would send them; none are set here.
@@ -62,6 +63,10 @@ namespace Server
 			else if (root == "pbr" && service == "graph")
 			{
 				Graph.Answer(exchange);
+			}
+			else if (root == "guilds")
+			{
+				Guilds.Answer(exchange);
 			}
 			else if (root == "zruntime")
 			{
