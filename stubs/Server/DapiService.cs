@@ -193,6 +193,33 @@ namespace Server
 			}
 		}
 
+		/// <summary>
+		/// The player a request comes from, by the token its Authorization header carries ("token
+		/// X"): the player id assigned to the token's zid in the app, else the zid; null for a
+		/// token this server did not issue.
+		/// </summary>
+		public string PlayerOf(ServerExchange exchange, string appId)
+		{
+			string header = exchange.Header("Authorization") ?? string.Empty;
+			int space = header.IndexOf(' ');
+			long zid;
+			if (!m_tokens.TryGetValue(space < 0 ? header : header.Substring(space + 1), out zid))
+			{
+				return null;
+			}
+			string key = zid.ToString(CultureInfo.InvariantCulture);
+			string playerId;
+			if (appId != null && PlayerIdsOf(key).TryGetValue(appId, out playerId))
+			{
+				return playerId;
+			}
+			foreach (string assigned in PlayerIdsOf(key).Values)
+			{
+				return assigned;
+			}
+			return key;
+		}
+
 		User NewUser(string password)
 		{
 			long zid = ++m_lastZid;

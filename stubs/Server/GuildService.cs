@@ -437,7 +437,10 @@ namespace Server
 			return member;
 		}
 
-		string GuildOf(string playerId)
+		/// <summary>
+		/// The guild the player is in, or null.
+		/// </summary>
+		public string GuildOf(string playerId)
 		{
 			string guildId;
 			return m_playerGuild.TryGetValue(playerId, out guildId) ? guildId : null;

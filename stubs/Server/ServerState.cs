@@ -17,6 +17,7 @@ namespace Server
 		public readonly LeaderboardService Leaderboards = new LeaderboardService();
 		public readonly PlayerGraphService Graph = new PlayerGraphService();
 		public readonly GuildService Guilds = new GuildService();
+		public readonly TradeService Trades;
 
 		/// <summary>
 		/// Runtime settings by name, as the service would send them; none are set here.
@@ -27,6 +28,11 @@ namespace Server
 		/// Words the profanity check refuses; none are set here.
 		/// </summary>
 		public readonly List<string> ProfaneWords = new List<string>();
+
+		public ServerState()
+		{
+			Trades = new TradeService(Dapi, Guilds);
+		}
 
 		public void Route(ServerExchange exchange)
 		{
@@ -63,6 +69,10 @@ namespace Server
 			else if (root == "pbr" && service == "graph")
 			{
 				Graph.Answer(exchange);
+			}
+			else if (root == "pbr" && service == "auction")
+			{
+				Trades.Answer(exchange);
 			}
 			else if (root == "guilds")
 			{
