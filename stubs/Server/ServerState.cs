@@ -18,6 +18,7 @@ namespace Server
 		public readonly PlayerGraphService Graph = new PlayerGraphService();
 		public readonly GuildService Guilds = new GuildService();
 		public readonly TradeService Trades;
+		public readonly MarketService Market = new MarketService();
 
 		/// <summary>
 		/// Runtime settings by name, as the service would send them; none are set here.
@@ -73,6 +74,10 @@ namespace Server
 			else if (root == "pbr" && service == "auction")
 			{
 				Trades.Answer(exchange);
+			}
+			else if (root == "auction")
+			{
+				Market.Answer(exchange);
 			}
 			else if (root == "guilds")
 			{
