@@ -446,6 +446,15 @@ namespace Server
 			return m_playerGuild.TryGetValue(playerId, out guildId) ? guildId : null;
 		}
 
+		/// <summary>
+		/// The guild's members, or none.
+		/// </summary>
+		public List<string> MembersOf(string guildId)
+		{
+			Guild guild;
+			return guildId != null && m_guilds.TryGetValue(guildId, out guild) ? new List<string>(guild.MemberOrder) : new List<string>();
+		}
+
 		static Dictionary<string, object> GuildData(Guild guild)
 		{
 			return new Dictionary<string, object> { { "guildId", guild.Id }, { "attributes", guild.Attributes } };

@@ -251,6 +251,36 @@ namespace Server
 			Succeed(exchange, string.Join(",", sorted));
 		}
 
+		/// <summary>
+		/// Opens an item for the owner holding the entity for seconds (the boosts the functions
+		/// service sends); its id.
+		/// </summary>
+		public string Open(string appId, string ownerId, string style, Dictionary<string, object> entity, long seconds)
+		{
+			long now = Now();
+			Item item = new Item { Id = Guid.NewGuid().ToString("N"), AppId = appId, Owner = ownerId, Style = style, Quantity = 1, Start = now, End = now + seconds, Entity = entity };
+			m_items[item.Id] = item;
+			m_order.Add(item.Id);
+			return item.Id;
+		}
+
+		/// <summary>
+		/// How many open items of the owners hold an entity of the type.
+		/// </summary>
+		public int CountOpen(ICollection<string> owners, long entityType)
+		{
+			int count = 0;
+			long now = Now();
+			foreach (Item item in m_items.Values)
+			{
+				if (owners.Contains(item.Owner) && item.State == kActive && (item.End == 0 || item.End > now) && Number(ServerJson.Text(item.Entity, "entityType")) == entityType)
+				{
+					count++;
+				}
+			}
+			return count;
+		}
+
 		static Dictionary<string, object> Record(Item item)
 		{
 			Dictionary<string, object> record = new Dictionary<string, object>

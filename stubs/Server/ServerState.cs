@@ -19,6 +19,7 @@ namespace Server
 		public readonly GuildService Guilds = new GuildService();
 		public readonly TradeService Trades;
 		public readonly MarketService Market = new MarketService();
+		public readonly FunctionService Functions;
 
 		/// <summary>
 		/// Runtime settings by name, as the service would send them; none are set here.
@@ -33,6 +34,7 @@ namespace Server
 		public ServerState()
 		{
 			Trades = new TradeService(Dapi, Guilds);
+			Functions = new FunctionService(Dapi, Guilds, Market);
 		}
 
 		public void Route(ServerExchange exchange)
@@ -78,6 +80,10 @@ namespace Server
 			else if (root == "auction")
 			{
 				Market.Answer(exchange);
+			}
+			else if (root == "lambda")
+			{
+				Functions.Answer(exchange);
 			}
 			else if (root == "guilds")
 			{
