@@ -16,7 +16,7 @@ public class CoopChallenge : ICoopChallenge {
 
   private AllianceInfo _currentCoop;
 
-  public CoopChallenge(ProtoCoopChallenge protoData, string challengeGroup, long goalScore) {
+  public CoopChallenge(ProtoCoopChallenge protoData, string challengeGroup, long goalScore = -1) {
     this.protoData = protoData;
     this.challengeGroup = challengeGroup;
     this.goalScore = goalScore;

@@ -135,10 +135,13 @@ public class ItemReward : BaseReward, IDooberableReward, IPersistableReward
 
 	/// <summary>
 	/// Adds the reward to the currency inventory with no doobers. A generic special is resolved
-	/// first when resolveSpecial is set; a prize box is opened when unwrapPrizeboxes is set.
+	/// first when resolveSpecial is set; a prize box is opened when unwrapPrizeboxes is set. The
+	/// inventory change is recorded as bought (sku) or as won for free (wonFree), else as an item
+	/// reward.
 	/// </summary>
-	public bool GrantSilently(bool allowMaxOverflow, bool resolveSpecial, bool unwrapPrizeboxes)
+	public bool GrantSilently(bool allowMaxOverflow = false, bool resolveSpecial = false, bool unwrapPrizeboxes = false, bool sku = false, bool wonFree = false)
 	{
+		string reason = sku ? "sku" : wonFree ? "won_free" : "ItemReward";
 		SVInventory currency = InventoryHelper.Currency;
 		if (currency == null || string.IsNullOrEmpty(ItemId) || Quantity == 0)
 		{
@@ -161,7 +164,7 @@ public class ItemReward : BaseReward, IDooberableReward, IPersistableReward
 			{
 				itemId = GetSpecial() ?? itemId;
 			}
-			currency.Add(itemId, entry.Value, "ItemReward", allowMaxOverflow);
+			currency.Add(itemId, entry.Value, reason, allowMaxOverflow);
 		}
 		return true;
 	}

@@ -69,7 +69,7 @@ public class LeaderboardResultManager : MonoBehaviour
 				{
 					Legacy.Wellezo.Dravalin.LeaderboardsV2.GetLeaderboardData(leaderboardName, null, null, null, null, false, false, null, true, delegate (Legacy.Wellezo.Dravalin.LeaderboardsV2.CallbackArgs<Legacy.Wellezo.Dravalin.LeaderboardsV2Model.LeaderboardData> args)
 					{
-						if (args.Result != global::LeaderboardV2.Error.OK)
+						if (args.Result != Legacy.Wellezo.Dravalin.LeaderboardsV2.Result.Ok)
 						{
 							callback(false);
 						}

@@ -30,6 +30,26 @@ public class MotdMainDialog : MonoBehaviour
 
 	private List<ProtoMotd> _cards;
 
+	/// <summary>
+	/// The card views shown now, front card first (the objects that hold each card's IMotdData).
+	/// </summary>
+	public List<GameObject> Cards
+	{
+		get
+		{
+			List<GameObject> cards = new List<GameObject>();
+			for (int i = 0; i < _cardViews.Count; i++)
+			{
+				Component view = _cardViews[i] as Component;
+				if (view != null)
+				{
+					cards.Add(view.gameObject);
+				}
+			}
+			return cards;
+		}
+	}
+
 	private List<IMotdData> _cardViews = new List<IMotdData>();
 
 	/// <summary>

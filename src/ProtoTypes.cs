@@ -30,6 +30,7 @@ public delegate object ProtoExpressionFunction(ProtoExpressionEvalContext evalCo
 public enum ProtoQuestState
 {
     Idle,
+    Available = Idle,
     Active,
     Complete,
 };

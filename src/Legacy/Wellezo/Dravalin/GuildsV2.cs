@@ -35,6 +35,7 @@ namespace Legacy.Wellezo.Dravalin
 		public enum Result
 		{
 			Success,
+			OKAY = Success,
 			MethodFail,
 			NetworkFail
 		}
