@@ -16,6 +16,8 @@ public class LocalNotifBatch
 		resource_ready
     }
 
+	public enum NotifBatchCategory { resource }
+
 	public readonly string TrackCategory;
 	public readonly NotifBatchId GroupId;
 	public readonly int Tier;

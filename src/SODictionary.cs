@@ -40,13 +40,12 @@ public class SODictionary<T> : Dictionary<string, object>
 	}
 
 	/// <summary>
-	/// The value under the key, or the type's default when there is none.
+	/// The value under the key, or defaultValue (the type's default if not given) when there is none.
 	/// </summary>
-	public T GetOrDefault(string key)
+	public T GetOrDefault(string key, T defaultValue = default(T))
 	{
 		T value;
-		TryGetValue(key, out value);
-		return value;
+		return TryGetValue(key, out value) ? value : defaultValue;
 	}
 
 	/// <summary>

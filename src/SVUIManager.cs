@@ -196,8 +196,12 @@ public class SVUIManager : MonoBehaviour {
 	}
 
 	// Main method for creating doobers
-	public GameObject CreateDooberForResource(string resourceName, int amount, Vector3 position, float uiOffset = 0f, int index = 0, bool IsBoosted = false, string overridePath = null) {
-		return CreateDooberForResource(resourceName, amount, position, uiOffset, false, index, false, 0, 0, IsBoosted, overridePath);
+	public GameObject CreateDooberForResource(string resourceName, int amount, Vector3 position, float uiOffset = 0f, int index = 0, bool IsBoosted = false, string overridePath = null, float? delayInSeconds = null) {
+		GameObject doober = CreateDooberForResource(resourceName, amount, position, uiOffset, false, index, false, 0, 0, IsBoosted, overridePath);
+		SVDoober dooberController = (doober != null && delayInSeconds.HasValue) ? doober.GetComponent<SVDoober>() : null;
+		if (dooberController != null)
+			dooberController.PauseTime = delayInSeconds.Value; // how long it rests before flying
+		return doober;
 	}
 
 	// Main method for creating doobers

@@ -106,6 +106,14 @@ public sealed class SVZRuntime : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The named setting as text, or the default (which may be null) when it is missing.
+	/// </summary>
+	public static string GetOrDefault(string key, string defaultValue)
+	{
+		return GetOrDefault<string>(key, defaultValue);
+	}
+
+	/// <summary>
 	/// The named setting as the default's type, or the default when it is missing or of another
 	/// kind.
 	/// </summary>

@@ -97,6 +97,15 @@ public class StatManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A count given by name: context1 is the counter, context2 to context6 its taxonomy and
+	/// accumulateCount the value; recorded as the positional form records it.
+	/// </summary>
+	public void TrackCount(string context1, string context2, string context3, string context4, string context5, string context6, int accumulateCount)
+	{
+		TrackCount(context1, new object[] { context2, context3, context4, context5, context6, accumulateCount });
+	}
+
+	/// <summary>
 	/// An amount of a currency flowing in or out, with where it went.
 	/// </summary>
 	public void TrackEconomy(long amount, string currency, string flow, params object[] taxonomy)

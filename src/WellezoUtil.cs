@@ -12,9 +12,9 @@ namespace System.Collections.Generic
 		/// <summary>
 		/// The value under key as a T: the value itself when it is one, else converted (a long
 		/// read as an int, a double as a float...); defaultValue when the key is missing, the
-		/// value is null or it does not convert.
+		/// value is null or it does not convert (the type's default when none is given).
 		/// </summary>
-		public static T GetOrDefault<T>(this Dictionary<string, object> dict, string key, T defaultValue)
+		public static T GetOrDefault<T>(this Dictionary<string, object> dict, string key, T defaultValue = default(T))
 		{
 			return GetOrDefault<string, T>(dict, key, defaultValue);
 		}
@@ -32,12 +32,47 @@ namespace System.Collections.Generic
 		}
 
 		/// <summary>
-		/// The value under key, or the type's default when the key is missing.
+		/// The value under key, or defaultValue (the type's default when none is given) when the key
+		/// is missing.
 		/// </summary>
-		public static TValue GetOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> dict, TKey key)
+		public static TValue GetOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> dict, TKey key, TValue defaultValue = default(TValue))
 		{
 			TValue value;
-			return dict != null && key != null && dict.TryGetValue(key, out value) ? value : default(TValue);
+			return dict != null && key != null && dict.TryGetValue(key, out value) ? value : defaultValue;
+		}
+
+		/// <summary>
+		/// The value under key as a T; KeyNotFoundException when the key is missing,
+		/// InvalidCastException when the value is null or does not convert.
+		/// </summary>
+		public static T GetOrThrow<T>(this Dictionary<string, object> dict, string key)
+		{
+			object value;
+			if (!dict.TryGetValue(key, out value))
+			{
+				throw new KeyNotFoundException("Key '" + key + "' not found.");
+			}
+			T converted;
+			if (value == null || !TryConvert(value, out converted))
+			{
+				throw new InvalidCastException("Value of '" + key + "' is not a " + typeof(T).Name + ".");
+			}
+			return converted;
+		}
+
+		/// <summary>
+		/// The value under key as a long, parsing it when it is text (ids too large for JSON numbers
+		/// come as strings); throws as GetOrThrow does, FormatException for text that is no number.
+		/// </summary>
+		public static long GetOrParseLongOrThrow(this Dictionary<string, object> dict, string key)
+		{
+			object value;
+			string text = dict.TryGetValue(key, out value) ? value as string : null;
+			if (text != null)
+			{
+				return long.Parse(text, NumberStyles.Integer, CultureInfo.InvariantCulture);
+			}
+			return GetOrThrow<long>(dict, key);
 		}
 
 		/// <summary>

@@ -373,14 +373,14 @@ namespace Legacy.Wellezo.Dravalin
                             SVUIManager.Instance.SprayUIDoobersForResource(
                                 itemID, 
                                 amount, 
-                                delay: 1, 
-                                startGlobalPos: coinTarget, 
-                                rotation: 0, 
-                                isRandom: false, 
-                                rewardIndex: rewardIndex,
-                                trailColor: default(Color),
-                                lerpColors: true,
-                                ignoreStacked: true);
+                                packageAmount: 1, 
+                                position: coinTarget, 
+                                uiOffset: 0, 
+                                grantImmediate: false, 
+                                index: rewardIndex,
+                                color: default(Color),
+                                allowMaxOverflow: true,
+                                disableGrant: true);
 
                             ++rewardIndex;
                         }
@@ -563,8 +563,8 @@ namespace Legacy.Wellezo.Dravalin
 
                     TransactionInfo transactionInfo = new TransactionInfo(
                         transactionId:e.Transaction.TransactionId,
-                        transactionReceiptsString: e.Transaction.ReceiptData,
-                        transactionSignatureString: signature);
+                        receiptData: e.Transaction.ReceiptData,
+                        receiptSignature: signature);
 
                     UATrackerInitializer.TrackPurchase(purchasableItem.Currency, (double)purchasableItem.PriceAmount, transactionInfo);
 

@@ -10,15 +10,8 @@ namespace Legacy.Wellezo.Dravalin
 	/// .../scores/{playerId} removes a player's score. Replies are ResponseContainers; every call
 	/// reports only through its callback.
 	/// </summary>
-	public static class LeaderboardsV2
+	public abstract class LeaderboardsV2 : RequestManager
 	{
-		public enum Result
-		{
-			Ok,
-			MethodFail,
-			NetworkFail
-		}
-
 		/// <summary>
 		/// The service's status codes ("0" success, "1" failure).
 		/// </summary>

@@ -9,6 +9,8 @@ namespace Legacy.Wellezo.Dravalin.LeaderboardsV2Model
 	public class ResponseContainer<T> where T : ILoadJson, new()
 	{
 		public string StatusCode;
+		/// <summary>The reply's error_data as JSON text; null when it has none.</summary>
+		public string ErrorData;
 		public T Data;
 
 		/// <summary>
@@ -33,6 +35,11 @@ namespace Legacy.Wellezo.Dravalin.LeaderboardsV2Model
 
 			ResponseContainer<T> response = new ResponseContainer<T>();
 			response.StatusCode = json.GetOrDefault("status_code", (string)null);
+			object errorData;
+			if (json.TryGetValue("error_data", out errorData) && errorData != null)
+			{
+				response.ErrorData = Json.Serialize(errorData);
+			}
 
 			object rawData;
 			if (json.TryGetValue("data", out rawData))
