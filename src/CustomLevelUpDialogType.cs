@@ -7,5 +7,6 @@ public enum CustomLevelUpDialogType
 	/// UnlockedItems is 0 and the default dialog type when unset.
 	/// </summary>
 	UnlockedItems,
-	UnlockedFeatures
+	UnlockedFeatures,
+	UnlockedContent
 }

@@ -336,7 +336,7 @@ public class DynamicQuestSeriesManager : MonoBehaviour, IUserBlobCallbacks2, IUs
       {
         BlobSaveDictionary questBlobData = current.GetQuestBlobData();
         // Under "a" the active flag is stored alongside each quest's own blob data.
-        questBlobData.Add("a", (object) this._questsStillActive.Contains(current.id));
+        questBlobData.Add("a", this._questsStillActive.Contains(current.id));
         blobSaveList.Add(questBlobData);
       }
       blobSaveDictionary.Add("dq", blobSaveList);

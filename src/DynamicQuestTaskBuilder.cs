@@ -33,7 +33,7 @@ public class DynamicQuestTaskBuilder
   private ProtoQuestTask CreateDefaultTask(int index, ProtoDynamicQuestTask taskData)
   {
     // The task starts with no quest or recipe. ApplyQuestDataToTask links it to a quest later.
-    return new ProtoQuestTask((ProtoQuest) null, (ProtoRecipe) null) { dynamicTaskId = taskData.id, isDynamic = true };
+    return new ProtoQuestTask(null, null) { dynamicTaskId = taskData.id, isDynamic = true };
   }
 
   private ProtoQuestTask ApplyTaskData(ProtoQuestTask task, ProtoDynamicQuestTask taskData)

@@ -226,12 +226,15 @@ public class FacebookGiftingManager : MonoBehaviour
 		Send("gift", userIds, callback);
 	}
 
-	public void SendWelcomeGifts(List<string> userIds, Action<bool, List<string>> callback)
+	/// <summary>
+	/// Sends giftCount welcome gifts to each of these friends (Facebook user ids).
+	/// </summary>
+	public void SendWelcomeGifts(List<string> userIds, Action<bool, List<string>> callback, int giftCount = 1)
 	{
-		Send("welcome_gift", userIds, callback);
+		Send("welcome_gift", userIds, callback, giftCount);
 	}
 
-	private void Send(string type, List<string> userIds, Action<bool, List<string>> callback)
+	private void Send(string type, List<string> userIds, Action<bool, List<string>> callback, int giftCount = 1)
 	{
 		if (!SocialManager.IsFacebookAuthenticated || userIds == null || userIds.Count == 0)
 		{
@@ -242,7 +245,7 @@ public class FacebookGiftingManager : MonoBehaviour
 			return;
 		}
 		OnSentGifts(userIds, type == "welcome_gift");
-		GiftSentHandler(type, userIds.Count);
+		GiftSentHandler(type, userIds.Count * giftCount);
 		if (callback != null)
 		{
 			callback(true, userIds);

@@ -60,7 +60,7 @@ public class ForceHarvestAllPlots : CropGameActions
 
 	private void ForceInteraction(string goname)
 	{
-		GameObject go = this.GameActionUtils.FindObjectByName(goname);		
+		GameObject go = GameActionUtils.FindObjectByName(goname);		
 		SeedDragController.CreatePlotHighlight(go, out this.highlight, out this.whiteDiffuseMat);
 		ShowWorldArrowAction.showArrow(goname, 0.0f, 0.0f, this.uiOffsetX, this.uiOffsetY, "tapxl");
 		var fqfs = (ForcedQuestZaldeLin)null;

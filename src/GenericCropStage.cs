@@ -62,6 +62,29 @@ public class GenericCropStage : MillStage
 		}
 	}
 
+	/// <summary>
+	/// A plot is readied only through ReadyForRUX(crop), which knows the crop to plant.
+	/// </summary>
+	public override void ReadyForRUX()
+	{
+	}
+
+	/// <summary>
+	/// A returning player's gameboard is filled: an empty plot gets this crop (free) and a planted
+	/// one is grown at once. A null crop leaves an empty plot empty.
+	/// </summary>
+	public void ReadyForRUX(ProtoCrop crop)
+	{
+		if (crop != null && _state == MillStageState.Idle)
+		{
+			SetProtoCrop(crop, false);
+		}
+		if (_protoCrop != null)
+		{
+			CompleteMill();
+		}
+	}
+
 	protected override int GetTotalWaitTime()
 	{
 		if (WaitTimeOverride != 0)

@@ -322,6 +322,18 @@ public class MillStage : MonoBehaviour, IToolInteractDelegate, IUserBlobCallback
 	}
 
 	/// <summary>
+	/// A returning player's gameboard is filled: a working mill, or an idle one that has recipes,
+	/// is done and ready to harvest.
+	/// </summary>
+	public virtual void ReadyForRUX()
+	{
+		if (_state == MillStageState.Active || (ProtoData != null && ProtoData.recipeList != null && ProtoData.recipeList.Length > 0))
+		{
+			CompleteMill();
+		}
+	}
+
+	/// <summary>
 	/// A visiting friend's speed seed: the work finishes at once.
 	/// </summary>
 	public void FastFinishFromVisit(long playerId)

@@ -193,6 +193,14 @@ public class Order
 	}
 
 	/// <summary>
+	/// True when the player's inventory holds every task's items right now.
+	/// </summary>
+	public bool CanComplete()
+	{
+		return OrderboardViewModel.IsOrderCompletable(this);
+	}
+
+	/// <summary>
 	/// "item:quantity" of each task, joined by commas.
 	/// </summary>
 	public string GetTaskItemString()

@@ -12,7 +12,7 @@ public class QuestRewardCell : MonoBehaviour
 	/// Null or empty iconName keeps whatever icon the sprite already shows; the label is updated
 	/// even when amountText is empty.
 	/// </summary>
-	public void Setup(string amountText, string iconName, BaseReward baseReward)
+	public void Setup(string amountText, string iconName, BaseReward baseReward = null)
 	{
 		if ( _amountLabel != null )
 		{
