@@ -11,7 +11,11 @@ public class CraftingQueueSlotModel
 		EMPTY_FIRST,
 		FULL_WAITING,
 		FULL_CRAFTING,
-		PURCHASE
+		PURCHASE,
+		WORKING = FULL_CRAFTING,
+		QUEUED = FULL_WAITING,
+		FREE = EMPTY_FIRST,
+		LOCKED = EMPTY
 	}
 
 	public STATE state;

@@ -142,7 +142,7 @@ class FarmSceneSlots
         // silhouettes hide.
         foreach (var pair in _uniqueSlots)
         {
-            FarmHandSilhouette silhouette = pair.Value.silhouette;
+            FarmHandSilhouette silhouette = ((Slot)pair.Value).silhouette;
 
             // Silhouttes might be optional
             if (silhouette == null)
@@ -301,7 +301,7 @@ class FarmSceneSlots
         }
 
         // Now turn off the remaining silhouttes
-        foreach (var slot in _uniqueSlots.Values)
+        foreach (Slot slot in _uniqueSlots.Values)
         {
             if(slot.silhouette != null)
                 slot.silhouette.isVisible = false;

@@ -50,6 +50,28 @@ public class ProtoCritterHabitatFeed
 	}
 
 	/// <summary>
+	/// The critters the feed's window shows (uiCritters), looked up by id; ids with no critter
+	/// data are skipped.
+	/// </summary>
+	public ProtoCritter[] GetUICritters()
+	{
+		List<ProtoCritter> critters = new List<ProtoCritter>();
+		if (uiCritters == null)
+		{
+			return critters.ToArray();
+		}
+		foreach (string id in uiCritters)
+		{
+			ProtoCritter critter = PelneVexDatabase.GetDataByTypeAndId<ProtoCritter>(id);
+			if (critter != null)
+			{
+				critters.Add(critter);
+			}
+		}
+		return critters.ToArray();
+	}
+
+	/// <summary>
 	/// The sum of CritterWeights.
 	/// </summary>
 	public float getTotalWeights()

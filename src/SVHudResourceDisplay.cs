@@ -139,7 +139,7 @@ public class SVHudResourceDisplay : MonoBehaviour, ISVHudResourceDisplay
     }
     
     
-    public virtual void SetDisplayAmount(string resource, int totalAmount, int deltaAmount)
+    public virtual void SetDisplayAmount(string resource, int totalAmount, int deltaAmount = 0)
     {
         SetDisplayAmount(resource, totalAmount, deltaAmount, true);
     }

@@ -334,10 +334,15 @@ public class ToasterHelper : MonoBehaviour
 	
 	/// <summary>
 	/// Needs both buyout prefabs assigned even though only one is spawned; extraLowVersion picks
-	/// the regular one, otherwise the top one.
+	/// the regular one, otherwise the top one. With checkInventory, nothing is shown (null) when the
+	/// price, the cost of what the inventory lacks, is 0 or less: the inventory already holds it all.
 	/// </summary>
-	public static SVToaster ShowBuyoutToaster(string topLine, string bottomLine, int price, System.Action callback, bool extraLowVersion = true)
+	public static SVToaster ShowBuyoutToaster(string topLine, string bottomLine, int price, System.Action callback, bool extraLowVersion = true, bool checkInventory = false)
 	{
+		if (checkInventory && price <= 0)
+		{
+			return null;
+		}
 		if (_instance != null && _instance.buyoutToasterPrefab != null && _instance.buyoutToasterTopPrefab != null)
 		{
 			SVToaster newToaster = null;

@@ -69,7 +69,7 @@ public class TreasureHuntingBuyMoreNets : MonoBehaviour
 			}
 			else
 			{
-				resourceDisplay.SetDisplayAmount(resourceDisplay.ResourceName, count, 0, fill: true);
+				resourceDisplay.SetDisplayAmount(resourceDisplay.ResourceName, count, 0, instantTween: true);
 			}
 		}
 		MTIWindow = SVUIManager.Instance.GetComponentInChildren<MultiToolInteractionWindow>();

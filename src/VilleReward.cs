@@ -41,7 +41,7 @@ public class VilleReward : IReward
     /// <summary>
     /// Parse a reward data dictionary and create a VilleReward object. Returned object may be null. Caller is responsible to check for that.
     /// </summary>
-    public static VilleReward FromJson(Dictionary<string, object> data, int weight = 0, string senderAppId = "")
+    public static VilleReward FromJson(Dictionary<string, object> data, int weight = 0, string sender = "")
     {
         if (data == null)
         {
@@ -54,7 +54,7 @@ public class VilleReward : IReward
             serverId = data.GetOrDefault("id", String.Empty),
             quantity = data.GetOrDefault("quantity", 0),
             weight = weight,
-            senderAppKey = senderAppId
+            senderAppKey = sender
         };
 
         // Rewards without an id or with a quantity of 0 or less are dropped as null.
