@@ -484,7 +484,7 @@ public class ForcedQuestZaldeLin : SVGameState
 			foreach (SVHudResourceDisplay rDisplay in hud.ResourceDisplays)
 			{
 				int amount = sInv.GetCount(rDisplay.ResourceName);
-				rDisplay.SetDisplayAmount(rDisplay.ResourceName, amount, 0.0f);
+				rDisplay.SetDisplayAmount(rDisplay.ResourceName, amount, 0);
 			}
 		}
     }
