@@ -218,6 +218,22 @@ public abstract class AbstractOrderboard
 		return TuningManager.Instance.GetTuningValue(_data.tuningsPrefix + key);
 	}
 
+	/// <summary>
+	/// The recipient of the order filled last, null when no filled order is on record or it had
+	/// no recipient of this board.
+	/// </summary>
+	public ProtoOrderRecipient LastOrderFilledRecipient
+	{
+		get
+		{
+			if (_orderHistory.Count == 0)
+			{
+				return null;
+			}
+			return GetRecipientData(_orderHistory[_orderHistory.Count - 1].Value.OrderRecipientId);
+		}
+	}
+
 	public ProtoOrderRecipient GetRecipientData(string recipientId)
 	{
 		if (_data.possibleRecipients == null)

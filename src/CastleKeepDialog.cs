@@ -109,7 +109,7 @@ public class CastleKeepDialog : MonoBehaviour
         HUDTween.RaiseTween(HUDTweenType.disperse);
 
         // Drop the minihud position since the token stack shifts up
-        Wellezo.FarmVille.Display.HudManager.MiniHudState miniHudState = Wellezo.FarmVille.Display.HudManager.MiniHudState.Instance;
+        MiniHudState miniHudState = MiniHudState.Instance;
         miniHudState.SetPosition(MiniHudState.MiniHudPosition.Left, false);
         // Pushed here and popped in OnDialogClosing, so each open must be matched by a close or
         // the mini HUD state stays on the stack.
@@ -121,7 +121,7 @@ public class CastleKeepDialog : MonoBehaviour
         SVGameStateManager instance = SVGameStateManager.Instance;
         if(instance != null)
         {
-            instance.PopGameState(Wellezo.FarmVille.Display.HudManager.MiniHudState.Instance);
+            instance.PopGameState(MiniHudState.Instance);
             
             HUDTween.RaiseReset(HUDTweenType.disperse);
         }

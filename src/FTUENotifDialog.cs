@@ -199,7 +199,7 @@ public class FTUENotifDialog : MonoBehaviour, IHardwareBackButtonHandler
 		var args = new object[replacements.Length + 2];
 		replacements.CopyTo(args,0);
 		args[args.Length-2] = "farmName";
-		args[args.Length-1] = ZLoc.TN(SocialManager.Instance.FarmName, Gender);
+		args[args.Length-1] = ZLoc.TN(SocialManager.Instance.FarmName, SocialManager.Instance.Gender);
 		BodyText.text = ZLoc.T2 ( locPackage, locKey, args );
 	}
 

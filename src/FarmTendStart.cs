@@ -38,7 +38,7 @@ public class FarmTendStart : MonoBehaviour
     /// <summary>
     /// Same match rules as Find, but searches the node and all its children.
     /// </summary>
-    public static FarmTendStart FindInChildren(GameObject node, ProtoHero protoHero, TendType tendType)
+    public static FarmTendStart FindInChildren(GameObject node, ProtoHero protoHero, TendType tendType = TendType.Default)
     {
         if (node != null)
         {

@@ -32,7 +32,7 @@ public class LandExpansionToasterHelper : MonoBehaviour
 	/// <summary>
 	/// Shows exactly one of four variants: possible or not, and plain or with custom text.
 	/// </summary>
-	public void Setup(ProtoLandExpansion expansion, LandExpansionToaster.BuythroughCallback callback)
+	public void Setup(ProtoLandExpansion expansion, LandExpansionToaster.BuythroughCallback callback = null)
 	{
 		_manager = LandExpansionManager.Instance;
 		_expansion = expansion;

@@ -68,6 +68,7 @@ public sealed class SVObstructionManager : MonoBehaviour {
   public enum TerrainType : int
   {
       None                        = 0,          // Fill space...
+      Free                        = None,       // Nothing obstructs the tile
       Loading                     = 1 << 0,     // Loading
       Land                        = 1 << 1,     // Land
       ElevatedLand                = 1 << 2,     // Land
@@ -611,7 +612,7 @@ public sealed class SVObstructionManager : MonoBehaviour {
   /// <param name="testTerrain"></param>
   /// <returns>A two-dimensial array with where the element value represents what obstructions
   /// exist at the coordinate in relevant space.</returns>
-  public TerrainType[,] GetObstructedArea(Vector3 selectedEntityIsoPos, int sizeX, int sizeZ, TerrainType testTerrain)
+  public TerrainType[,] GetObstructedArea(Vector3 selectedEntityIsoPos, int sizeX, int sizeZ, TerrainType testTerrain = TerrainType.All)
   {
     Vector2 leftTop = GetMinExtentForIso(selectedEntityIsoPos, sizeX, sizeZ);
     int startX = IsoToObstructionX(leftTop.x + 0.5f * tileSize);

@@ -54,9 +54,12 @@ public class SVRtsCameraController : MonoBehaviour, IGestureListener
 		}
 	}
 
-	public Vector3 GetCameraFocus()
+	/// <summary>
+	/// The point on the ground the camera looks at, moved by the offset.
+	/// </summary>
+	public Vector3 GetCameraFocus(Vector3 offset = default(Vector3))
 	{
-		return _focus;
+		return _focus + offset;
 	}
 
 	public float GetPerspectiveDistance()
@@ -182,9 +185,11 @@ public class SVRtsCameraController : MonoBehaviour, IGestureListener
 	}
 
 	/// <summary>
-	/// Focuses so that the position shows at the given screen position instead of the centre.
+	/// Focuses so that the position shows at the given screen position instead of the centre,
+	/// gliding over the given seconds; ignoreBounds lets this glide leave the farm's bounds, which
+	/// hold again once it ends.
 	/// </summary>
-	public static void FocusCameraAtOffset(Vector3 position, Vector2 screenPosition, float distance, Action callback)
+	public static void FocusCameraAtOffset(Vector3 position, Vector2 screenPosition, float distance, Action callback, float seconds = 1f, bool ignoreBounds = false)
 	{
 		SVRtsCameraController camera = Instance;
 		if (camera == null)
@@ -194,7 +199,20 @@ public class SVRtsCameraController : MonoBehaviour, IGestureListener
 		Vector2 fromCentre = screenPosition - new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
 		float unitsPerPixel = distance / Mathf.Max(1f, Screen.height);
 		Vector3 shift = new Vector3(fromCentre.x, 0f, fromCentre.y) * unitsPerPixel;
-		camera.FocusAtLocation(position - shift, distance, callback);
+		if (ignoreBounds && camera._boundsEnabled)
+		{
+			camera._boundsEnabled = false;
+			Action done = callback;
+			callback = delegate
+			{
+				camera.SetBounds(true);
+				if (done != null)
+				{
+					done();
+				}
+			};
+		}
+		camera.FocusAtLocation(position - shift, distance, callback, seconds);
 	}
 
 	/// <summary>

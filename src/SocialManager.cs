@@ -801,6 +801,11 @@ public sealed class SocialManager : MonoBehaviour, IUserBlobSummaryCallbacks, IU
         get{ return WellezoMiSocial.PlayerName; }
     }
 
+    public string Gender
+    {
+        get{ return WellezoMiSocial.Gender; }
+    }
+
     public string FarmName
     {
         get { return _farmName; }

@@ -8,7 +8,7 @@ namespace Wellezo.Dravalin.Services.Graph
 	/// <summary>
 	/// The state the invite reached: created, or bonded at once when the other player had invited this one.
 	/// </summary>
-	public class SendInviteResult : Result
+	public class SendInviteResult : Result<GraphServiceError>
 	{
 		public SendInviteResult(string label, int total, InviteState state)
 		{
@@ -18,8 +18,21 @@ namespace Wellezo.Dravalin.Services.Graph
 		}
 
 		public SendInviteResult(ErrorInfo error)
-			: base(error)
+			: base(AsGraphError(error))
 		{
+		}
+
+		/// <summary>
+		/// The error with its graph error code; an error without one is reported as unknown, with
+		/// its message and the error itself kept as the inner error.
+		/// </summary>
+		private static ErrorInfo<GraphServiceError> AsGraphError(ErrorInfo error)
+		{
+			if (error == null || error is ErrorInfo<GraphServiceError>)
+			{
+				return (ErrorInfo<GraphServiceError>)error;
+			}
+			return new ErrorInfo<GraphServiceError>(GraphServiceError.Unknown, error.Message, error);
 		}
 
 		public string Label { get; private set; }
