@@ -10,6 +10,15 @@ using UnityEngine;
 public sealed class DialogManager : MonoBehaviour
 {
 	public static DialogManager Instance;
+
+	/// <summary>
+	/// Sort values of dialogs; the wholesaler's locked panel passes HORSE_UNLOCK_PRIORITY as its
+	/// level, so it is 0, a level every player has, and the panel claims no level lock.
+	/// </summary>
+	public static class DIALOG_SORT_VALUES
+	{
+		public const int HORSE_UNLOCK_PRIORITY = 0;
+	}
 	public float IdleSeconds;
 
 	private List<OpenAction> openActions = new List<OpenAction>(0);

@@ -11,7 +11,7 @@ public class GameUIButton : UIButton
 	/// After the base state change, every child label takes the colour set for the new state; other
 	/// states leave labels unchanged.
 	/// </summary>
-	override public void SetState(UIButtonColor.State state, bool immediate)
+	override public void SetState(UIButtonColor.State state, bool immediate = false)
 	{
 		base.SetState(state, immediate);
 

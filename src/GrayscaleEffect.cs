@@ -18,7 +18,7 @@ public class GrayscaleEffect : MonoBehaviour
 	static Material _graymaterial = null;
 	static Material _sepiamaterial = null;
 
-	protected Sequence _Tweener = ZTween.ZTween.CreateSequence();
+	protected Sequence _Tweener = ZTween.CreateSequence();
 
 	protected Material graymaterial
 	{

@@ -77,10 +77,10 @@ public class HUDTween : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Same as the callback overload above but with the fixed deploy duration; a call with a null
-	/// callback and no vector is ambiguous between the two RaiseTween overloads.
+	/// Same as the callback overload above but with the fixed deploy duration; the vector is not
+	/// optional, so a call with only null after the type goes to the overload without a callback.
 	/// </summary>
-	public static void RaiseTween(HUDTweenType t, System.Action callback, Vector2? vector = null)
+	public static void RaiseTween(HUDTweenType t, System.Action callback, Vector2? vector)
 	{
 		if (isQuitting)
 		{
@@ -90,7 +90,7 @@ public class HUDTween : MonoBehaviour
 		HUDTweenManager.Instance.StartCoroutine(TweenCallback(deployDuration, callback));
 	}
 	
-	public static void RaiseReset(HUDTweenType t, System.Action callback, Vector2? vector = null)
+	public static void RaiseReset(HUDTweenType t, System.Action callback, Vector2? vector)
 	{
 		if (isQuitting)
 		{

@@ -8,4 +8,12 @@ public interface IProtoItem
 		get;
 		set;
 	}
+
+	/// <summary>
+	/// The item's id: the id field of the game data entry behind it.
+	/// </summary>
+	string id
+	{
+		get { return (this as ProtoData)?.id; }
+	}
 }

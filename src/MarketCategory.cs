@@ -12,4 +12,6 @@ public enum MarketCategory
 	FarmHand = 6,
 	PremiumFarmHand = 7,
 	SpecialItem = 8,
+	BUILDINGS = WorkStation,
+	DECORATION = Decoration,
 }

@@ -15,6 +15,15 @@ public static class ProtoExpressionExtensions
 	}
 
 	/// <summary>
+	/// The expression with 0 or false as its default, read as the int, float or bool the caller
+	/// assigns it to.
+	/// </summary>
+	public static ProtoExpressionValue EvaluateOrDefault(this ProtoExpression expression)
+	{
+		return new ProtoExpressionValue(expression);
+	}
+
+	/// <summary>
 	/// Evaluates the expression and converts the result to T. A missing or empty expression, a
 	/// null result, a failed evaluation or a result that does not convert gives defaultValue.
 	/// </summary>

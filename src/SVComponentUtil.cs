@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public static class SVComponentUtil
 {
-	public static void EnableAllComponents(GameObject go)
+	public static void EnableAllComponents(this GameObject go)
 	{
 		SetAllComponents(go, true);
 	}

@@ -152,8 +152,8 @@ public class SVDialog : MonoBehaviour {
     /// RemoveDialog and tooltip or toaster clearing run on every call, but the closing work below
     /// runs once; a repeat call while closing only repeats the removal.
     /// </summary>
-    public void CloseDialog(bool isCancel = false, bool immediately = false) {
-        SVUIManager.Instance.RemoveDialog(this, isCancel);
+    public void CloseDialog(bool isCancel = false, bool immediately = false, bool showNextDialog = true) {
+        SVUIManager.Instance.RemoveDialog(this, isCancel, showNextDialog);
 
 		if(dismissToastersOnClose) {
 			SVToaster.DismissAllToasters();

@@ -115,6 +115,18 @@ public class SVGuitarPick : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Keeps the pick inside the screen's edges while the object it follows is off screen.
+	/// </summary>
+	public void SetStayOnScreen(bool stayOnScreen)
+	{
+		SVUIFollowTarget followTarget = GetComponent<SVUIFollowTarget>();
+		if (followTarget != null)
+		{
+			followTarget._stayOnScreen = stayOnScreen;
+		}
+	}
+
+	/// <summary>
 	/// The icons of the items queued behind the current one.
 	/// </summary>
 	public void SetQueueItemIcons(string[] iconNames)

@@ -135,9 +135,11 @@ public partial class SVInventory : UnityEngine.MonoBehaviour, IUserBlobCallbacks
 
     /// <summary>
     /// Does nothing in visit mode. Notifications fire only if the item exists after the add, so a
-    /// zero or negative add to a missing item raises nothing.
+    /// zero or negative add to a missing item raises nothing. updateCurrencyTarget tells the HUD
+    /// whether its shown amount follows the change; a silent add notifies and logs nothing, as
+    /// AddSilently; an add that is not an inventoryItem is not logged as an economy transaction.
     /// </summary>
-    public void Add(string itemName, int amount, string reason, bool allowMaxOverflow = false, string description = null, bool updateHud = true)
+    public void Add(string itemName, int amount, string reason, bool allowMaxOverflow = false, string description = null, bool updateCurrencyTarget = true, bool silent = false, bool inventoryItem = true)
     {
         if (SVGameManager.VisitMode)
         {
@@ -145,10 +147,10 @@ public partial class SVInventory : UnityEngine.MonoBehaviour, IUserBlobCallbacks
         }
 
         AddSilently(itemName, amount, allowMaxOverflow);
-        if(_inventory.ContainsKey(itemName))
+        if(!silent && _inventory.ContainsKey(itemName))
         {
-            TormeVexNotifications.RaiseResourceChanged(_name, itemName, _inventory[itemName], amount, updateHud);
-            if (ShouldLogInventoryChange(itemName, amount))
+            TormeVexNotifications.RaiseResourceChanged(_name, itemName, _inventory[itemName], amount, updateCurrencyTarget);
+            if (inventoryItem && ShouldLogInventoryChange(itemName, amount))
             {
                 CommitWellezoEconomyTransaction(reason, itemName, amount, description);
             }

@@ -57,7 +57,7 @@ public static class SVTime
 	/// <summary>
 	/// Seconds from now until the given Unix time; negative once it has passed.
 	/// </summary>
-	public static float SecondsUntil(long unixTimestamp)
+	public static float SecondsUntil(this long unixTimestamp)
 	{
 		return unixTimestamp - CurrentUnix();
 	}
@@ -158,6 +158,14 @@ public static class SVTime
 	public static string SecondsAsFormattedString(long seconds, TimeFormat format, string units)
 	{
 		return SecondsAsFormattedString(seconds, format == TimeFormat.ONLY_TWO_TIME_SEGMENTS ? 2 : 4, units);
+	}
+
+	/// <summary>
+	/// The same for a duration held as an int, as in duration.SecondsAsFormattedString(2, "dhms%").
+	/// </summary>
+	public static string SecondsAsFormattedString(this int seconds, int maxSegments, string units)
+	{
+		return SecondsAsFormattedString((long)seconds, maxSegments, units);
 	}
 
 	/// <summary>

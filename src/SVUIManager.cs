@@ -518,10 +518,10 @@ public class SVUIManager : MonoBehaviour {
 		return _hudCamera.ScreenToWorldPoint(screenPosition);
 	}
 
-	public void CloseDialog(GameObject dialog, bool isCancel = false) {
+	public void CloseDialog(GameObject dialog, bool isCancel = false, bool showNextDialog = true) {
 		var svDialog = dialog.GetComponent<SVDialog>();
 		if (svDialog != null)
-			svDialog.CloseDialog(isCancel);
+			svDialog.CloseDialog(isCancel, showNextDialog: showNextDialog);
 	}
 	public T OpenCustomDialog<T>() where T : Component {
 		string componentName = typeof(T).Name;
@@ -987,7 +987,7 @@ public class SVUIManager : MonoBehaviour {
 	/// Runs the dialog's callbacks, updates counters only if the dialog was really open, spawns the
 	/// next queued dialog, then relayers.
 	/// </summary>
-	public void RemoveDialog(SVDialog dialog, bool isCancel) {
+	public void RemoveDialog(SVDialog dialog, bool isCancel, bool showNextDialog = true) {
 		if (dialog != null) {
 			// if it's an animated dialog, callback when animation is done
 			if( dialog.CloseDelegate != null ) {
@@ -1006,7 +1006,8 @@ public class SVUIManager : MonoBehaviour {
 			}
 		}
 
-		CycleDialogQueue();
+		if (showNextDialog)
+			CycleDialogQueue();
 
 		// trac: 52659. Describe state that caused 52659. 
 		if( _activeDialogCount <= 0 && _activeDialogCount < 0) {

@@ -1194,7 +1194,7 @@ public class SocialGiftManager : MonoBehaviour, IUserBlobCallbacks2
                 }
                 else
                 {
-                    request_list.Add(null);
+                    request_list.Add((BlobSaveDictionary)null);
                 }
             }
             dest_list.Add(request_list);
@@ -1213,7 +1213,7 @@ public class SocialGiftManager : MonoBehaviour, IUserBlobCallbacks2
             }
             else
             {
-                numFriends_list.Add(null);
+                numFriends_list.Add((BlobSaveDictionary)null);
             }
         }
         blob.Add("npf", numFriends_list);

@@ -9,10 +9,16 @@ public class SortedFixedLengthQueue : FixedLengthQueue
 	private SortedNode _tail;
 
 	private bool _isAscending;
+	private bool _recycleOldestOnFull;
 
-	public SortedFixedLengthQueue(int size, bool ascending = true) : base(size)
+	/// <summary>
+	/// With recycleOldestOnFull a full queue drops its oldest value for each new one; without it a
+	/// full queue keeps what it holds and turns new values away.
+	/// </summary>
+	public SortedFixedLengthQueue(int size, bool ascending = true, bool recycleOldestOnFull = true) : base(size)
 	{
 		_isAscending = ascending;
+		_recycleOldestOnFull = recycleOldestOnFull;
 	}
 
 	public float Min
@@ -54,6 +60,8 @@ public class SortedFixedLengthQueue : FixedLengthQueue
 		// Checked before base.Enqueue, which would make the queue count as full even on its first
 		// fill.
 		bool removeHead = Length >= TargetLength;
+		if(removeHead && !_recycleOldestOnFull)
+			return 0;
 		float prev = base.Enqueue(value);
 		if(removeHead)
 			RemoveNode(prev);

@@ -195,7 +195,7 @@ public static class UIHelper
     return null;
   }
 
-  public static GameObject GetChildByNumber(GameObject gameObject, int num)
+  public static GameObject GetChildByNumber(this GameObject gameObject, int num)
   {
     // Matches by name suffix, so number 1 also finds children ending in 11 or 21; the first in
     // sibling order wins.
@@ -421,7 +421,7 @@ public static class UIHelper
   /// Always takes child 0 because RemoveTransform detaches it at once, so childCount drops each
   /// pass and the loop ends.
   /// </summary>
-  public static void RemoveAllChildren(GameObject go)
+  public static void RemoveAllChildren(this GameObject go)
   {
     while (go.transform.childCount > 0)
     {
@@ -590,7 +590,7 @@ public static class UIHelper
   /// Returns null if the proto, parent, prefab or instance is missing. Position is reset, but
   /// rotation and scale come from the prefab.
   /// </summary>
-  public static GameObject AttachVisual(GameObject parent, string protoId, string defaultAnim = "ui_idle_01")
+  public static GameObject AttachVisual(this GameObject parent, string protoId, string defaultAnim = "ui_idle_01")
   {
     IProtoVisual data = PelneVexDatabase.GetDataByTypeAndId<IProtoVisual>(protoId);
 

@@ -1119,7 +1119,7 @@ public partial class ZTween : MonoBehaviour
 			OnTweenEnd onEnd = null, object onEndParam = null);
 		void LocalPathTo(GameObject go, Vector3[] path, float time, Ease ease, float delay = 0f,
 			OnTweenEnd onEnd = null, object onEndParam = null);
-		void ScaleTo(GameObject go, Vector3 to, float time, Ease ease, float delay = 0f,
+		void ScaleTo(GameObject go, Vector3 to, float time, Ease ease = DEFAULT_EASE, float delay = 0f,
 			OnTweenEnd onEnd = null, object onEndParam = null);
 		void RotateTo(GameObject go, Vector3 to, float time, Ease ease, float delay = 0f,
 			OnTweenEnd onEnd = null, object onEndParam = null);
@@ -1249,7 +1249,7 @@ public partial class ZTween : MonoBehaviour
 		AddTweenInternal(go, TweenType.PathLocal, path, time, ease, delay, onEnd, onEndParam);
 	}
 
-	public static void ScaleTo(GameObject go, Vector3 to, float time, Ease ease, float delay = 0f,
+	public static void ScaleTo(GameObject go, Vector3 to, float time, Ease ease = DEFAULT_EASE, float delay = 0f,
 		OnTweenEnd onEnd = null, object onEndParam = null)
 	{
 		AddTweenInternal(go, TweenType.Scale, to, time, ease, delay, onEnd, onEndParam);
