@@ -10,10 +10,10 @@ public interface IProtoItem
 	}
 
 	/// <summary>
-	/// The item's id: the id field of the game data entry behind it.
+	/// The item's id: the public id field every game data entry has (ProtoData.id).
 	/// </summary>
 	string id
 	{
-		get { return (this as ProtoData)?.id; }
+		get { return GetType().GetField("id")?.GetValue(this) as string; }
 	}
 }
