@@ -189,7 +189,7 @@ public class BoostConfig
 			{
 				this.Data.id,
 				dataByTypeAndId.type,
-				Wellezo.ZMiniJSON.Json.SerializeHumanReadable(templateWithReplacements)
+				ZMiniJSON.Json.SerializeHumanReadable(templateWithReplacements)
 			});
 			return;
 		}

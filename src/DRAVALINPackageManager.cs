@@ -389,12 +389,16 @@ public class DRAVALINPackageManager : MonoBehaviour
     // Wellezo.Payments.IAP
     public static IInAppPurchasePackage InAppPurchasePackage { get; set; }
 
+    // The manager that runs coroutines for code that is not a component itself; set in Awake.
+    public static MonoBehaviour CoroutineStarter { get; private set; }
+
     #endregion // Static Properties
 
     private InAppPurchaseSettings inAppPurchaseSettings;
     private Wellezo.Core.ZLogger.Logger logger = new Wellezo.Core.ZLogger.Logger( typeof(DRAVALINPackageManager) );
 
     private void Awake(){
+        CoroutineStarter = this;
         // Awake runs on Unity's main thread. Reading Net, ServicesCommon, TrackPackage and the
         // others here creates them at start-up, before other code touches them.
         inAppPurchaseSettings = new InAppPurchaseSettings.Builder()

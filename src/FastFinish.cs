@@ -85,6 +85,10 @@ public class FastFinish : SVFastFinish, ICustomUpdate
 		private string _readyPickIconName;
 		private AnimationClip _pickIconAnim;
 		private AnimationClip _readyPickIconAnim;
+		// The countdown read through GetTime is the base class's duration and end time, so its finish and cost see it.
+		private ref int currentCountdownDuration { get { return ref _totalDuration; } }
+		private ref long currentCountdownEndTime { get { return ref _endTime; } }
+		private string currencyType { get { return _finishCurrency; } }
 
 		
 		public Action StartPick;
@@ -179,7 +183,7 @@ public class FastFinish : SVFastFinish, ICustomUpdate
 			_pickIconAnim = clip;
 		}
 		
-		public void SetupReadyPick(string iconName, AnimationClip clip)
+		public void SetupReadyPick(string iconName, AnimationClip clip = null)
 		{
 			_readyPickIconName = iconName;
 			_readyPickIconAnim = clip;

@@ -13,7 +13,31 @@ public class GenericMOTDViewModel : ViewModelBase, IMotdData
 		Initialize(null, null);
 	}
 
+	/// <summary>
+	/// The card's limited time in seconds: its expression when it has one, else the plain number;
+	/// 0 without a card.
+	/// </summary>
+	public long getTimeLeft
+	{
+		get
+		{
+			if (MotdData == null)
+			{
+				return 0;
+			}
+			return MotdData.limitedTimeSecondsExpression.EvaluateOrDefault((long)MotdData.limitedTimeSeconds);
+		}
+	}
+
 	public virtual void OnCloseClick()
+	{
+		CloseMainDialog();
+	}
+
+	/// <summary>
+	/// Closes the sign board showing this card, or the card itself when it is shown alone.
+	/// </summary>
+	public void CloseMainDialog()
 	{
 		if (MotdMainDialog != null)
 		{

@@ -7,6 +7,12 @@ using Wellezo.Payments.IAP;
 /// </summary>
 public class InAppPurchaseCurrencySaleCell : InAppPurchaseCell
 {
+	/// <summary>
+	/// The price before the sale and the line struck through it; hidden until a sale shows them.
+	/// </summary>
+	public UILabel oldPriceLabel;
+	public UISprite oldPriceStrike;
+
 	public override void Setup(PurchasableItem item, ProtoInAppPurchase protoPurchase, Action purchaseDelegate, float iconScale = 1f)
 	{
 		if (nameLabel != null && protoPurchase != null)

@@ -22,9 +22,9 @@ public class MarketSaleMOTD : MonoBehaviour, IMotdData
 		else
 		{
 			// Hide all store item groups beforehand, then activate only the group that we need
-			foreach (GameObject storeItemGroup in StoreItemGroups)
+			foreach (GameObject itemGroup in StoreItemGroups)
 			{
-				storeItemGroup.SetActive(false);
+				itemGroup.SetActive(false);
 			}
 
 			// Group n shows n items, so the count is clamped to the available groups; for example

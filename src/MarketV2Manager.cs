@@ -79,7 +79,7 @@ public class MarketV2Manager : MonoBehaviour
       {
          Legacy.Wellezo.Dravalin.MarketV2.Track.UnfollowAllPlayers(cba =>
          {
-            if (cba.Result == Result.Success)
+            if (cba.Result == Legacy.Wellezo.Dravalin.MarketV2.Result.Success)
             {
                _context.Trigger(StateTransitions.Idle);
             }

@@ -25,6 +25,10 @@ public class ProtoBoostModifier {
     public const int BOOSTMOD_CRAFTING_FRENZY = 790;
     public const int BOOSTMOD_DOOBERS = 791;
 
+    /// <summary>Event point boosts, spelled as the event view models compare them with type.</summary>
+    public static class Type { public const BoostModifierType Add = BoostModifierType.EventPoints, BUY = BoostModifierType.EventPoints; }
+    public static class ModifierType { public const BoostModifierType PERCENTAGE = BoostModifierType.EventPoints; }
+
     /*
         Set of parameters per boost modifier for quick value modification based on boosts & special conditions
         Conditions are passed in through ApplyModifier function of the base boost, on each subclassed type

@@ -110,6 +110,8 @@ public enum SVSpecialEventDoubleCheckResult
     INVALID_DROP,
     INVALID_RETRY,
     VALID,
+    Canceled = INVALID_DROP,
+    CanceledReschedule = INVALID_RETRY,
 };
 
 /// <summary>

@@ -19,7 +19,7 @@ public class SpecialAnimalPurchaseConfirm : ViewModelBase {
 		HUDTween.RaiseTween(HUDTweenType.disperse, null, 0.5f);
 	}
 
-	public void Setup(Market market, ViewModelBase parent, string protoId, Action<bool> callback)
+	public void Setup(Market market, ViewModelBase parent, string protoId, Action<bool> callback = null)
 	{
 		_callback = callback;
 		Initialize(parent, protoId);

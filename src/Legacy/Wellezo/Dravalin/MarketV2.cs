@@ -40,6 +40,9 @@ namespace Legacy.Wellezo.Dravalin
             NetworkFail,
         }
 
+        /// <summary>The results as the social gift calls spell them.</summary>
+        public static class ServiceResult { public const Result SUCCESS = Result.Success; }
+
         /// <summary>
         /// HttpStatus is 0 whenever no response was received.
         /// </summary>

@@ -24,7 +24,19 @@ namespace Legacy.Wellezo.Dravalin.ZMiniJSON {
         /// null when enumerating a container fails.
         /// </summary>
         public static string Serialize(object obj) {
+            return Serialize( obj, false );
+        }
+
+        /// <summary>
+        /// Like Serialize, but each key of an object on a line of its own, indented by depth.
+        /// </summary>
+        public static string SerializeHumanReadable(object obj) {
+            return Serialize( obj, true );
+        }
+
+        static string Serialize(object obj, bool makeHumanReadable) {
             JsonCoroutine.Serializer serializer = new JsonCoroutine.Serializer( obj );
+            serializer.makeHumanReadable = makeHumanReadable;
 
             foreach (var o in serializer.Serialize()) {
                 if (o is Exception) {
