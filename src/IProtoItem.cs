@@ -8,4 +8,12 @@ public interface IProtoItem
 		get;
 		set;
 	}
+
+	/// <summary>
+	/// The item's id: the public id field every game data entry has (ProtoData.id).
+	/// </summary>
+	string id
+	{
+		get { return GetType().GetField("id")?.GetValue(this) as string; }
+	}
 }

@@ -196,8 +196,12 @@ public class SVUIManager : MonoBehaviour {
 	}
 
 	// Main method for creating doobers
-	public GameObject CreateDooberForResource(string resourceName, int amount, Vector3 position, float uiOffset = 0f, int index = 0, bool IsBoosted = false, string overridePath = null) {
-		return CreateDooberForResource(resourceName, amount, position, uiOffset, false, index, false, 0, 0, IsBoosted, overridePath);
+	public GameObject CreateDooberForResource(string resourceName, int amount, Vector3 position, float uiOffset = 0f, int index = 0, bool IsBoosted = false, string overridePath = null, float? delayInSeconds = null) {
+		GameObject doober = CreateDooberForResource(resourceName, amount, position, uiOffset, false, index, false, 0, 0, IsBoosted, overridePath);
+		SVDoober dooberController = (doober != null && delayInSeconds.HasValue) ? doober.GetComponent<SVDoober>() : null;
+		if (dooberController != null)
+			dooberController.PauseTime = delayInSeconds.Value; // how long it rests before flying
+		return doober;
 	}
 
 	// Main method for creating doobers
@@ -518,10 +522,10 @@ public class SVUIManager : MonoBehaviour {
 		return _hudCamera.ScreenToWorldPoint(screenPosition);
 	}
 
-	public void CloseDialog(GameObject dialog, bool isCancel = false) {
+	public void CloseDialog(GameObject dialog, bool isCancel = false, bool showNextDialog = true) {
 		var svDialog = dialog.GetComponent<SVDialog>();
 		if (svDialog != null)
-			svDialog.CloseDialog(isCancel);
+			svDialog.CloseDialog(isCancel, showNextDialog: showNextDialog);
 	}
 	public T OpenCustomDialog<T>() where T : Component {
 		string componentName = typeof(T).Name;
@@ -987,7 +991,7 @@ public class SVUIManager : MonoBehaviour {
 	/// Runs the dialog's callbacks, updates counters only if the dialog was really open, spawns the
 	/// next queued dialog, then relayers.
 	/// </summary>
-	public void RemoveDialog(SVDialog dialog, bool isCancel) {
+	public void RemoveDialog(SVDialog dialog, bool isCancel, bool showNextDialog = true) {
 		if (dialog != null) {
 			// if it's an animated dialog, callback when animation is done
 			if( dialog.CloseDelegate != null ) {
@@ -1006,7 +1010,8 @@ public class SVUIManager : MonoBehaviour {
 			}
 		}
 
-		CycleDialogQueue();
+		if (showNextDialog)
+			CycleDialogQueue();
 
 		// trac: 52659. Describe state that caused 52659. 
 		if( _activeDialogCount <= 0 && _activeDialogCount < 0) {
