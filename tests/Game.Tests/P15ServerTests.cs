@@ -10,6 +10,7 @@ using Wellezo.Core.UnityUtil;
 using Wellezo.Core.Util;
 using Wellezo.Dravalin.Services.Common;
 using Wellezo.Dravalin.Services.Graph;
+using Legacy.Wellezo.Dravalin.GuildsModelV2;
 using Xunit;
 using Assert = Xunit.Assert;
 
@@ -97,5 +98,34 @@ public class P15ServerTests : IDisposable
 		BondsResult bonds = Await(alice.GetBonds(BondType.Friend));
 		Assert.True(bonds.IsSuccessful);
 		Assert.Equal(new Pid("2002"), Assert.Single(bonds.Hits).With);
+	}
+
+	static bool RunUntil(Func<bool> condition)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!condition() && clock.Elapsed.TotalSeconds < 20)
+		{
+			EngineLoop.Step();
+			Thread.Sleep(5);
+		}
+		return condition();
+	}
+
+	[Fact]
+	public void GuildCreatedThroughTheClientComesBackWithItsMembers()
+	{
+		DRAVALINPackageManager.NetSettings.ActiveCheckPort = new Uri(GameServer.Url).Port;
+		Legacy.Wellezo.Dravalin.GuildsV2.UseAppAuthentication = true;
+		GuildCreateParameters parameters = new GuildCreateParameters("Sunny Acres", "A farm guild");
+		parameters.CreatorPlayerId = "3001";
+		string guildId = null;
+		Legacy.Wellezo.Dravalin.GuildsV2.Guild.Create(parameters, args => guildId = args.ResponseContainer.SingleItem != null ? args.ResponseContainer.SingleItem.GuildId : "none");
+		Assert.True(RunUntil(() => guildId != null));
+		Legacy.Wellezo.Dravalin.GuildsV2.UseAppAuthentication = false;
+		FullGuildDataModel full = null;
+		Legacy.Wellezo.Dravalin.GuildsV2.Guild.GetWithFullInformation(guildId, args => full = args.ResponseContainer.SingleItem ?? new FullGuildDataModel());
+		Assert.True(RunUntil(() => full != null));
+		Assert.Equal("Sunny Acres", full.Guild.Attributes["name"]);
+		Assert.Equal("3001", Assert.Single(full.Members.Members).PlayerId);
 	}
 }
