@@ -19,7 +19,7 @@ namespace Server
 	public static class GameServer
 	{
 		/// <summary>
-		/// The port to listen on; 0 picks a free one.
+		/// The port to listen on; 0 picks a free one (the same one again at later starts while it is free).
 		/// </summary>
 		public static int Port = ParsePort(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"));
 
@@ -27,6 +27,7 @@ namespace Server
 		static HttpListener s_listener;
 		static Thread s_thread;
 		static ServerState s_state;
+		static int s_pickedPort;
 
 		/// <summary>
 		/// The address the server answers at ("http://127.0.0.1:port"), or null while stopped.
@@ -52,10 +53,30 @@ namespace Server
 				{
 					return Url;
 				}
-				int port = Port != 0 ? Port : FreePort();
+				// A free port, once picked, is kept for later starts, so that addresses the client
+				// read at an earlier start still reach the server.
+				int port = Port != 0 ? Port : (s_pickedPort != 0 ? s_pickedPort : FreePort());
 				HttpListener listener = new HttpListener();
 				listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-				listener.Start();
+				try
+				{
+					listener.Start();
+				}
+				catch (HttpListenerException)
+				{
+					if (Port != 0)
+					{
+						throw;
+					}
+					port = FreePort();
+					listener = new HttpListener();
+					listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+					listener.Start();
+				}
+				if (Port == 0)
+				{
+					s_pickedPort = port;
+				}
 				s_listener = listener;
 				s_state = new ServerState();
 				Url = "http://127.0.0.1:" + port;

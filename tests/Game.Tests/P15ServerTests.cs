@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Net.Http;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Server;
@@ -121,11 +123,66 @@ public class P15ServerTests : IDisposable
 		string guildId = null;
 		Legacy.Wellezo.Dravalin.GuildsV2.Guild.Create(parameters, args => guildId = args.ResponseContainer.SingleItem != null ? args.ResponseContainer.SingleItem.GuildId : "none");
 		Assert.True(RunUntil(() => guildId != null));
-		Legacy.Wellezo.Dravalin.GuildsV2.UseAppAuthentication = false;
 		FullGuildDataModel full = null;
 		Legacy.Wellezo.Dravalin.GuildsV2.Guild.GetWithFullInformation(guildId, args => full = args.ResponseContainer.SingleItem ?? new FullGuildDataModel());
 		Assert.True(RunUntil(() => full != null));
+		Legacy.Wellezo.Dravalin.GuildsV2.UseAppAuthentication = false;
 		Assert.Equal("Sunny Acres", full.Guild.Attributes["name"]);
 		Assert.Equal("3001", Assert.Single(full.Members.Members).PlayerId);
+	}
+
+	/// <summary>
+	/// A services client signed in as the player: a device registered and a token issued at the
+	/// sign-in batch, the player id assigned to its zid.
+	/// </summary>
+	static ServiceClientBase SignedInClient(string playerId)
+	{
+		string batch = "{\"c\":[{\"m\":\"auth.registerDevice\",\"al\":{\"password\":\"device-" + playerId + "\"}},{\"m\":\"auth.issueToken\",\"al\":{\"password\":\"device-" + playerId + "\"}}]}";
+		Dictionary<string, object> issued = (Dictionary<string, object>)((Dictionary<string, object>)((List<object>)Dapi(batch)["calls"])[1])["data"];
+		Dapi("{\"t\":{\"u\":\"" + issued["zid"] + "\"},\"c\":[{\"m\":\"PlayerId.assign\",\"al\":{\"appId\":\"5003\",\"playerId\":\"" + playerId + "\"}}]}");
+		NetSettings netSettings = new NetSettings { ActiveCheckPort = new Uri(GameServer.Url).Port };
+		NetPackage net = new NetPackage(new UnityWebClient(netSettings), new UnityThreadDispatcher(), netSettings);
+		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = "5003", WellezoServiceUrl = GameServer.Url + "/pbr/" }.Build();
+		ServicesCommonPackage common = new ServicesCommonPackage(net, settings);
+		ServiceSession session = new ServiceSession("device-" + playerId, new Zid(issued["zid"].ToString()), Snid.Anonymous, new Snuid(playerId));
+		session.SetToken((string)issued["token"], DateTime.UtcNow.AddHours(1));
+		session.SetPlayerId(new Pid(playerId));
+		common.Client.SetSession(session);
+		return common.Client;
+	}
+
+	static Dictionary<string, object> Dapi(string payload)
+	{
+		using (HttpClient http = new HttpClient())
+		{
+			HttpResponseMessage reply = http.PostAsync(GameServer.Url + "/dapi", new StringContent("v=1&p=" + Uri.EscapeDataString(payload), Encoding.UTF8, "application/x-www-form-urlencoded")).Result;
+			return (Dictionary<string, object>)ServerJson.Parse(reply.Content.ReadAsStringAsync().Result);
+		}
+	}
+
+	[Fact]
+	public void OfferPostedThroughTheClientIsFoundByAnotherPlayersSearch()
+	{
+		TradingService seller = new TradingService();
+		seller.Initialize(SignedInClient("3101"));
+		TradingService buyer = new TradingService();
+		buyer.Initialize(SignedInClient("3102"));
+
+		SVGameManager.SetPlayerId("3101");
+		TradingOffer offer = TradingOffer.CreateOffer(seller.GetNextOfferID(), null, null, 5, 40, null, false, true, false, 0, 0);
+		List<TradingOffer> posted = null;
+		seller.PostOffer(offer, (zid, offers) => posted = offers, null, "standard");
+		Assert.True(RunUntil(() => posted != null));
+		Assert.Equal(TradingOffer.State.ACTIVE, offer.state);
+
+		SVGameManager.SetPlayerId("3102");
+		List<TradingOffer> found = null;
+		AdvertisedOffersSearch search = new AdvertisedOffersSearch(10, 5, 1, offers => found = offers);
+		buyer.Search(search, null, false);
+		Assert.True(RunUntil(() => found != null));
+		TradingOffer seen = Assert.Single(found);
+		Assert.Equal(offer.id, seen.id);
+		Assert.Equal("3101", seen.sellerZid);
+		Assert.Equal(40, seen.price);
 	}
 }
