@@ -14,6 +14,6 @@ public interface IProtoItem
 	/// </summary>
 	string id
 	{
-		get { return GetType().GetField("id")?.GetValue(this) as string; }
+		get { return (this as ProtoData)?.id; }
 	}
 }
