@@ -16,17 +16,16 @@ namespace Legacy.Wellezo.Dravalin
 		public static void Create(string conversationId, string userId, List<string> subscribers, Dictionary<string, object> meta, string title,
 			List<string> readers, string snId, string collapseKey, string identifier, BFCallback callback)
 		{
-			Dictionary<string, object> args = new Dictionary<string, object>();
-			Put(args, "conversationId", conversationId);
-			Put(args, "userId", userId);
-			Put(args, "subscribers", subscribers);
-			Put(args, "meta", meta);
-			Put(args, "title", title);
-			Put(args, "readers", readers);
-			Put(args, "snId", snId);
-			Put(args, "collapseKey", collapseKey);
-			Put(args, "identifier", identifier);
-			Send("Conversations.create", args, callback);
+			Send("Conversations.create", callback,
+				"conversationId", conversationId,
+				"userId", userId,
+				"subscribers", subscribers,
+				"meta", meta,
+				"title", title,
+				"readers", readers,
+				"snId", snId,
+				"collapseKey", collapseKey,
+				"identifier", identifier);
 		}
 
 		/// <summary>
@@ -36,21 +35,20 @@ namespace Legacy.Wellezo.Dravalin
 			List<string> readers, List<string> infoTypes, string snId, string gameId, string startMessageId, string limit,
 			string collapseKey, string identifier, BFCallback callback)
 		{
-			Dictionary<string, object> args = new Dictionary<string, object>();
-			Put(args, "conversationId", conversationId);
-			Put(args, "userId", userId);
-			Put(args, "subscribers", subscribers);
-			Put(args, "meta", meta);
-			Put(args, "title", title);
-			Put(args, "readers", readers);
-			Put(args, "infoTypes", infoTypes);
-			Put(args, "snId", snId);
-			Put(args, "gameId", gameId);
-			Put(args, "startMessageId", startMessageId);
-			Put(args, "limit", limit);
-			Put(args, "collapseKey", collapseKey);
-			Put(args, "identifier", identifier);
-			Send("Conversations.join", args, callback);
+			Send("Conversations.join", callback,
+				"conversationId", conversationId,
+				"userId", userId,
+				"subscribers", subscribers,
+				"meta", meta,
+				"title", title,
+				"readers", readers,
+				"infoTypes", infoTypes,
+				"snId", snId,
+				"gameId", gameId,
+				"startMessageId", startMessageId,
+				"limit", limit,
+				"collapseKey", collapseKey,
+				"identifier", identifier);
 		}
 
 		/// <summary>
@@ -58,13 +56,12 @@ namespace Legacy.Wellezo.Dravalin
 		/// </summary>
 		public static void Unsubscribe(string conversationId, string userId, string snId, string collapseKey, string identifier, BFCallback callback)
 		{
-			Dictionary<string, object> args = new Dictionary<string, object>();
-			Put(args, "conversationId", conversationId);
-			Put(args, "userId", userId);
-			Put(args, "snId", snId);
-			Put(args, "collapseKey", collapseKey);
-			Put(args, "identifier", identifier);
-			Send("Conversations.unsubscribe", args, callback);
+			Send("Conversations.unsubscribe", callback,
+				"conversationId", conversationId,
+				"userId", userId,
+				"snId", snId,
+				"collapseKey", collapseKey,
+				"identifier", identifier);
 		}
 
 		/// <summary>
@@ -74,15 +71,14 @@ namespace Legacy.Wellezo.Dravalin
 		public static void AddMessageToConversation(string conversationId, string text, string userId, string meta, string collapseKey,
 			string identifier, bool append, BFCallback callback)
 		{
-			Dictionary<string, object> args = new Dictionary<string, object>();
-			Put(args, "conversationId", conversationId);
-			Put(args, "message", text);
-			Put(args, "userId", userId);
-			Put(args, "meta", meta);
-			Put(args, "collapseKey", collapseKey);
-			Put(args, "identifier", identifier);
-			args["append"] = append;
-			Send("Conversations.addMessage", args, callback);
+			Send("Conversations.addMessage", callback,
+				"conversationId", conversationId,
+				"message", text,
+				"userId", userId,
+				"meta", meta,
+				"collapseKey", collapseKey,
+				"identifier", identifier,
+				"append", append);
 		}
 
 		/// <summary>
@@ -91,14 +87,13 @@ namespace Legacy.Wellezo.Dravalin
 		public static void EditMessageMetaField(string conversationId, string messageId, string meta, string userId, string collapseKey,
 			string identifier, BFCallback callback)
 		{
-			Dictionary<string, object> args = new Dictionary<string, object>();
-			Put(args, "conversationId", conversationId);
-			Put(args, "messageId", messageId);
-			Put(args, "meta", meta);
-			Put(args, "userId", userId);
-			Put(args, "collapseKey", collapseKey);
-			Put(args, "identifier", identifier);
-			Send("Conversations.editMessageMeta", args, callback);
+			Send("Conversations.editMessageMeta", callback,
+				"conversationId", conversationId,
+				"messageId", messageId,
+				"meta", meta,
+				"userId", userId,
+				"collapseKey", collapseKey,
+				"identifier", identifier);
 		}
 
 		/// <summary>
@@ -109,18 +104,17 @@ namespace Legacy.Wellezo.Dravalin
 		public static void GetConversation(List<string> conversationIds, string userId, List<string> infoTypes, List<string> readerIds,
 			string startMessageId, string endMessageId, string limit, string startTime, string endTime, string snId, BFCallback callback)
 		{
-			Dictionary<string, object> args = new Dictionary<string, object>();
-			Put(args, "conversationIds", conversationIds);
-			Put(args, "userId", userId);
-			Put(args, "infoTypes", infoTypes);
-			Put(args, "readerIds", readerIds);
-			Put(args, "startMessageId", startMessageId);
-			Put(args, "endMessageId", endMessageId);
-			Put(args, "limit", limit);
-			Put(args, "startTime", startTime);
-			Put(args, "endTime", endTime);
-			Put(args, "snId", snId);
-			Send("Conversations.get", args, callback);
+			Send("Conversations.get", callback,
+				"conversationIds", conversationIds,
+				"userId", userId,
+				"infoTypes", infoTypes,
+				"readerIds", readerIds,
+				"startMessageId", startMessageId,
+				"endMessageId", endMessageId,
+				"limit", limit,
+				"startTime", startTime,
+				"endTime", endTime,
+				"snId", snId);
 		}
 
 		/// <summary>
@@ -128,10 +122,9 @@ namespace Legacy.Wellezo.Dravalin
 		/// </summary>
 		public static void RemoveMessage(string conversationId, string messageId, BFCallback callback)
 		{
-			Dictionary<string, object> args = new Dictionary<string, object>();
-			Put(args, "conversationId", conversationId);
-			Put(args, "messageId", messageId);
-			Send("Conversations.removeMessage", args, callback);
+			Send("Conversations.removeMessage", callback,
+				"conversationId", conversationId,
+				"messageId", messageId);
 		}
 
 		/// <summary>
@@ -139,10 +132,9 @@ namespace Legacy.Wellezo.Dravalin
 		/// </summary>
 		public static void MarkRead(string conversationId, string messageId, BFCallback callback)
 		{
-			Dictionary<string, object> args = new Dictionary<string, object>();
-			Put(args, "conversationId", conversationId);
-			Put(args, "messageId", messageId);
-			Send("Conversations.markRead", args, callback);
+			Send("Conversations.markRead", callback,
+				"conversationId", conversationId,
+				"messageId", messageId);
 		}
 
 		/// <summary>
@@ -150,10 +142,9 @@ namespace Legacy.Wellezo.Dravalin
 		/// </summary>
 		public static void HideUser(string conversationId, string userId, BFCallback callback)
 		{
-			Dictionary<string, object> args = new Dictionary<string, object>();
-			Put(args, "conversationId", conversationId);
-			Put(args, "userId", userId);
-			Send("Conversations.hideUser", args, callback);
+			Send("Conversations.hideUser", callback,
+				"conversationId", conversationId,
+				"userId", userId);
 		}
 
 		/// <summary>
@@ -161,10 +152,9 @@ namespace Legacy.Wellezo.Dravalin
 		/// </summary>
 		public static void ShowUser(string conversationId, string userId, BFCallback callback)
 		{
-			Dictionary<string, object> args = new Dictionary<string, object>();
-			Put(args, "conversationId", conversationId);
-			Put(args, "userId", userId);
-			Send("Conversations.showUser", args, callback);
+			Send("Conversations.showUser", callback,
+				"conversationId", conversationId,
+				"userId", userId);
 		}
 
 		/// <summary>
@@ -172,11 +162,10 @@ namespace Legacy.Wellezo.Dravalin
 		/// </summary>
 		public static void ReportUser(string conversationId, string userId, string reason, BFCallback callback)
 		{
-			Dictionary<string, object> args = new Dictionary<string, object>();
-			Put(args, "conversationId", conversationId);
-			Put(args, "userId", userId);
-			Put(args, "reason", reason);
-			Send("Conversations.reportUser", args, callback);
+			Send("Conversations.reportUser", callback,
+				"conversationId", conversationId,
+				"userId", userId,
+				"reason", reason);
 		}
 
 		/// <summary>
@@ -184,26 +173,29 @@ namespace Legacy.Wellezo.Dravalin
 		/// </summary>
 		public static void ReportMessage(string conversationId, string messageId, string reason, BFCallback callback)
 		{
+			Send("Conversations.reportMessage", callback,
+				"conversationId", conversationId,
+				"messageId", messageId,
+				"reason", reason);
+		}
+
+		/// <summary>
+		/// Sends the call with the arguments given as name, value pairs, leaving out those that are
+		/// null or empty.
+		/// </summary>
+		private static void Send(string method, BFCallback callback, params object[] namesAndValues)
+		{
 			Dictionary<string, object> args = new Dictionary<string, object>();
-			Put(args, "conversationId", conversationId);
-			Put(args, "messageId", messageId);
-			Put(args, "reason", reason);
-			Send("Conversations.reportMessage", args, callback);
-		}
-
-		private static void Put(Dictionary<string, object> args, string key, object value)
-		{
-			string text = value as string;
-			ICollection collection = value as ICollection;
-			if (value == null || (text != null && text.Length == 0) || (collection != null && collection.Count == 0))
+			for (int i = 0; i + 1 < namesAndValues.Length; i += 2)
 			{
-				return;
+				object value = namesAndValues[i + 1];
+				string text = value as string;
+				ICollection collection = value as ICollection;
+				if (value != null && (text == null || text.Length > 0) && (collection == null || collection.Count > 0))
+				{
+					args[(string)namesAndValues[i]] = value;
+				}
 			}
-			args[key] = value;
-		}
-
-		private static void Send(string method, Dictionary<string, object> args, BFCallback callback)
-		{
 			DapiClientV2.Singleton.CallImmediate(method, args, delegate(DapiResponse response)
 			{
 				if (callback == null)
