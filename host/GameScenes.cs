@@ -69,8 +69,10 @@ public static class GameScenes
 			.With("UIPanel")
 			.With("SVUIManager", "FirstTimeIntroPrefabPaths", FirstTimeIntroSlides)
 			.Child(new SceneObject("UI Camera", UILayer)
-				.With("Camera", "orthographic", true, "cullingMask", 1 << UILayer)
+				.With("Camera", "orthographic", true)
 				.With("UICamera")),
+		// The tween engine the interface's transitions run on.
+		new SceneObject("ZTween").With("ZTween"),
 		new SceneObject("SVTouchManager").With("SVTouchManager"),
 		// The game states; play is the default state, with the play HUD.
 		new SceneObject("GameStateManager")
@@ -279,7 +281,25 @@ public static class GameScenes
 	public static void Start()
 	{
 		Register();
+		PointNetCheckAtServer();
 		SceneManager.LoadScene(BootstrapScene);
+	}
+
+	/// <summary>
+	/// The connectivity check of the net package connects to the game's server (the GAME_SERVER_URL
+	/// setting) when one is set, as it is once the server stand-in runs.
+	/// </summary>
+	static void PointNetCheckAtServer()
+	{
+		string serverUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+		if (string.IsNullOrEmpty(serverUrl))
+		{
+			return;
+		}
+		Uri server = new Uri(serverUrl);
+		Wellezo.Core.Net.NetSettings settings = DRAVALINPackageManager.NetSettings;
+		settings.ActiveCheckUrl = server.Host;
+		settings.ActiveCheckPort = server.Port;
 	}
 
 	/// <summary>

@@ -37,7 +37,21 @@ public static class Program
 				Thread.Sleep((int)wait);
 			}
 		}
+		ReportWhereTheGameIs();
 		Server.GameServer.Stop();
 		return 0;
+	}
+
+	/// <summary>
+	/// Logs where the run ended: the game state and the HUD shown.
+	/// </summary>
+	static void ReportWhereTheGameIs()
+	{
+		object state = SVGameStateManager.Instance != null ? SVGameStateManager.Instance.CurrentState() : null;
+		SVHud hud = SVUIManager.Instance != null ? SVUIManager.Instance.CurrentHud : null;
+		bool loaded = SVGameManager.Instance != null && SVGameManager.Instance.GameDidLoad;
+		UnityEngine.Debug.Log("Host: after " + Time.time.ToString("0.0", CultureInfo.InvariantCulture) + " s: game "
+			+ (loaded ? "loaded" : "not loaded") + ", state " + (state != null ? state.GetType().Name : "none")
+			+ ", HUD " + (hud != null ? hud.name : "none") + ", " + EngineLoop.Exceptions.Count + " exceptions");
 	}
 }

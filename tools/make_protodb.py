@@ -248,6 +248,15 @@ ENTRIES = [
     ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)])),
     ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'))),
     ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
+
+    # P07: settings the start reads. The level cap (PlayerManager, SVLevelManager): the highest of
+    # the levels above. The local notifications' tier limits and floors and their batch time
+    # buckets (every tier takes the default buckets), as LocalNotificationManager's own starting values.
+    ('MaxLevel', setting('5')),
+    ('LocalNotifTierLimits', setting('-1,-1,-1,1,3,3,3,3,1,-1')),
+    ('LocalNotifTierFloors', setting('180,300,300,300,300,300,300,300,300,64800')),
+    ('DefaultBatchTimeBuckets', setting('1800,5400,10800')),
+    ('LocalNotifBatchTimeBuckets', setting('-;-;-;-;-;-;-;-;-;-')),
 ]
 
 def database(entries):

@@ -1,7 +1,9 @@
 // Stands in for the Unity engine's AndroidJavaObject: the bridge to a Java object on an Android
 // device. There is no Java side here, so every call does nothing and answers the default value;
 // the one exception is java.util.Locale.getDefault(), which answers this machine's locale (en_US when
-// it has none), as a device always has one.
+// it has none), as a device always has one. A call or field whose answer is a Java object answers
+// such an object (the current activity, its context, ...), whose own calls answer defaults in turn,
+// as on a device those objects are there.
 using System;
 using System.Globalization;
 
@@ -30,7 +32,7 @@ namespace UnityEngine
 			{
 				return (T)this.args[0];
 			}
-			return default(T);
+			return Default<T>();
 		}
 
 		public void CallStatic(string methodName, params object[] args)
@@ -44,16 +46,29 @@ namespace UnityEngine
 				string name = CultureInfo.CurrentCulture.Name;
 				return (T)(object)new AndroidJavaObject(kLocaleClass, string.IsNullOrEmpty(name) ? "en_US" : name.Replace('-', '_'));
 			}
-			return default(T);
+			return Default<T>();
 		}
 
 		public T Get<T>(string fieldName)
 		{
-			return default(T);
+			return Default<T>();
 		}
 
 		public T GetStatic<T>(string fieldName)
 		{
+			return Default<T>();
+		}
+
+		/// <summary>
+		/// The answer of a call with no Java side: a plain Java object where an object is asked
+		/// for, else the default value.
+		/// </summary>
+		static T Default<T>()
+		{
+			if (typeof(T) == typeof(AndroidJavaObject))
+			{
+				return (T)(object)new AndroidJavaObject("java/lang/Object");
+			}
 			return default(T);
 		}
 
