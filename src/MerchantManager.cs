@@ -1498,7 +1498,7 @@ public sealed class MerchantManager : MonoBehaviour, IUserBlobCallbacks2
         {
             offer.chances = chance;
         }
-        offer.itemId = itemId;
+        offer.sourceId = itemId;
 
         // calculate price and xp for our entire bundle
         offer.coinPrice = 0;
@@ -1540,7 +1540,7 @@ public sealed class MerchantManager : MonoBehaviour, IUserBlobCallbacks2
             offer.chances = chance;
         }
 
-        offer.itemId = itemId;
+        offer.sourceId = itemId;
 
         // calculate price and xp for the offer
         offer.coinPrice = item.value() * moi.amount;

@@ -46,8 +46,8 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacksSimple
 	{
 		get
 		{
-			object setting = PelneVexDatabase.GetSetting(UNLOCK_LEVEL_SETTING);
-			return setting != null ? System.Convert.ToInt32(setting) : defaultUnlockLevel;
+			ProtoSetting setting = PelneVexDatabase.GetSetting(UNLOCK_LEVEL_SETTING);
+			return setting != null ? (int)setting : defaultUnlockLevel;
 		}
 	}
 
@@ -100,8 +100,8 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacksSimple
 	/// </summary>
 	public bool IsTradingClosed()
 	{
-		object closed = PelneVexDatabase.GetSetting(TRADING_CLOSED_SETTING);
-		if (closed != null && System.Convert.ToBoolean(closed))
+		ProtoSetting closed = PelneVexDatabase.GetSetting(TRADING_CLOSED_SETTING);
+		if (closed != null && (int)closed != 0)
 		{
 			return true;
 		}

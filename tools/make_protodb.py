@@ -177,6 +177,77 @@ def event_v2(start, end, level_unlock):
     """ProtoEventV2 (237): 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock."""
     return msg((237, msg((2, 0), (3, start), (4, end), (6, level_unlock))))
 
+# --- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of chance,
+# prize boxes ------------------------------------------------------------------------------------
+
+def p11_item(icon, source=None, offer_price=0, offer_xp=0, make_seconds=0, level_unlock=None,
+             show_in_barn=True, hide_in_merchant=99, hide_in_dragon=99, prize_box=None):
+    """ProtoInventoryItem (110): 15 icon, 9 levelUnlock, 16 showInBarn, 19 source1,
+    27 creationTimeFromScratchSeconds, 43 hideInMerchantLevel, 45 offerPrice, 46 offerXp,
+    47 hideInDragonMerchantLevel, 83 prizeBoxId."""
+    return msg((110, msg((15, icon), (9, level_unlock), (16, show_in_barn or None), (19, source),
+                         (27, make_seconds or None), (43, hide_in_merchant or None), (45, offer_price or None),
+                         (46, offer_xp or None), (47, hide_in_dragon or None), (83, prize_box))))
+
+def p11_merchant(min_offers, max_offers, offer_wait, active_seconds, wait_seconds, sources, level_unlock=1):
+    """ProtoMerchant (206 under ProtoMarketItem 1001, 104 levelUnlock): 34 maxOffers, 35 minOffers,
+    36 offerWaitSeconds, 38 activeSeconds, 39 waitSeconds, 46 sources (ProtoMerchantSource:
+    1 merchantId, 2 itemId, 3 chance, 4 maxSlots, 5 pikeSpecialChance), 49 goldBonusMultiplier,
+    50 xpBonusMultiplier."""
+    return msg((1001, msg((206, msg((34, max_offers), (35, min_offers), (36, offer_wait), (38, active_seconds),
+                                    (39, wait_seconds),
+                                    (46, [msg((1, m), (2, i), (3, c), (4, s), (5, k)) for m, i, c, s, k in sources]),
+                                    (49, 1.0), (50, 1.0))),
+                          (104, level_unlock))))
+
+def p11_workshop(level_unlock):
+    """ProtoWorkshop (210 under ProtoMarketItem 1001, 104 levelUnlock), no fields of its own."""
+    return msg((1001, msg((210, b''), (104, level_unlock))))
+
+def stack_size_table(difficulty, start_min, start_max, merchant_type):
+    """ProtoMerchantStackSizeCalculationTable (220): 2 difficulty, 3 startMinSize, 4 levelToMaxInc,
+    5 levelToMinInc, 6 minSizeInc, 7 startMaxSize, 8 maxSizeInc, 9 merchantType."""
+    return msg((220, msg((2, difficulty or None), (3, start_min), (4, 1), (5, 1), (6, 0.0), (7, start_max),
+                         (8, 0.0), (9, merchant_type))))
+
+def deck(cards, size):
+    """ProtoDeckOfCards (230): 2 cards (ProtoRandomCard: 1 item, 2 chance, 3 amount), 3 deckSize."""
+    return msg((230, msg((2, [msg((1, i), (2, c), (3, a)) for i, c, a in cards]), (3, size))))
+
+def tuning(value):
+    """ProtoTuning (227): 2 stringValue."""
+    return msg((227, msg((2, value))))
+
+def timed_orderboard(prefix, slots_expression, scripted, bulk_loot, wholesale=True):
+    """ProtoOrderboard (253): 4 rewardMultiplier, 11 tuningsPrefix, 13 scriptedOrderSequences
+    (ProtoScriptedOrder: 2 tasks, 3 rewards), 24 numOrderSlotsExpression, 31 sellOrdersWholesale,
+    51 isTimed, 52 bulkRewardLootTableId."""
+    return msg((253, msg((4, 1.0), (11, prefix), (13, [msg((2, t), (3, r)) for t, r in scripted]),
+                         (24, slots_expression), (31, wholesale), (51, True), (52, bulk_loot))))
+
+def prize_box(loot_ids, amounts):
+    """ProtoPrizeBox (248): 3 lootOrDeckIds, 6 lootOrDeckAmounts."""
+    return msg((248, msg((3, list(loot_ids)), (6, list(amounts)))))
+
+def sea_sector():
+    """ProtoSeaSector (244): no fields needed; its id is its "x,y" key."""
+    return msg((244, b''))
+
+def treasure_hunt(tools):
+    """ProtoTreasureHunt (245): 6 searchTools (ProtoTreasureHuntTool: 1 tool, 2 searchTime,
+    3 lootTableId); experimentVariant 0."""
+    return msg((245, msg((6, [msg((1, t), (2, s), (3, l)) for t, s, l in tools]))))
+
+def weighted_list(entries):
+    """ProtoWeightedListOfProtoIds (250): 2 weightedList (Entry: 1 protoId, 2 weight)."""
+    return msg((250, msg((2, [msg((1, i), (2, w)) for i, w in entries]))))
+
+def game_of_chance(weighted_list_id, free_picks, rewards, purchase_costs, pick_costs):
+    """ProtoGameOfChance (249): 2 weightedListOfLootTables, 4 initialPickCount, 10 pickCosts and
+    11 purchaseCosts (1 itemName, 2 itemAmount), 13 numberOfRewards."""
+    return msg((249, msg((2, weighted_list_id), (4, free_picks), (10, [msg((1, k), (2, v)) for k, v in pick_costs]),
+                         (11, [msg((1, k), (2, v)) for k, v in purchase_costs]), (13, rewards))))
+
 # --- the entries -------------------------------------------------------------------------------
 
 ENTRIES = [
@@ -248,6 +319,75 @@ ENTRIES = [
     ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)])),
     ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'))),
     ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
+    # ---- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of
+    # chance, prize boxes.
+    # Goods the merchants ask for: made at two workshops, quick (jam), middling (pie), slow (cake);
+    # a pearl is the lighthouse's rare treasure.
+    ('p11_bakery', p11_workshop(1)),
+    ('p11_dairy', p11_workshop(1)),
+    ('p11_jam', p11_item('icon_jam', 'p11_bakery', offer_price=20, offer_xp=2, make_seconds=60, level_unlock=1)),
+    ('p11_pie', p11_item('icon_pie', 'p11_bakery', offer_price=40, offer_xp=4, make_seconds=900, level_unlock=1)),
+    ('p11_cheese', p11_item('icon_cheese', 'p11_dairy', offer_price=30, offer_xp=3, make_seconds=120, level_unlock=1)),
+    ('p11_cake', p11_item('icon_cake', 'p11_dairy', offer_price=90, offer_xp=9, make_seconds=7200, level_unlock=1)),
+    ('p11_pearl', p11_item('icon_pearl', offer_price=150, offer_xp=15, level_unlock=1, show_in_barn=False)),
+    ('normal_stack_0', stack_size_table(0, 2, 4, 'normal')),
+    # The visiting merchant: two offers, one from each workshop.
+    ('p11_merchant', p11_merchant(2, 3, 600, 0, 0, [('p11_merchant', 'p11_bakery', 50, 1, 0),
+                                                    ('p11_merchant', 'p11_dairy', 50, 1, 0)])),
+    ('deck_eee_stamps_1', deck([('p11_stamp_gold', 1.0, 1)], 4)),
+    ('p11_stamp_gold', item('icon_stamp_gold')),
+    # The lighthouse merchant: farmland (1) and keepsake (2) goods, the pearl as rare treasure (3);
+    # its order is six goods picked by the tunings' cards.
+    ('p11_lighthouse', p11_merchant(6, 6, 0, 86400, 3600, [('p11_lighthouse', 'p11_jam', 0, 0, 1),
+                                                           ('p11_lighthouse', 'p11_cheese', 0, 0, 2),
+                                                           ('p11_lighthouse', 'p11_pie', 0, 0, 1),
+                                                           ('p11_lighthouse', 'p11_cake', 0, 0, 2),
+                                                           ('p11_lighthouse', 'p11_pearl', 0, 0, 3)])),
+    ('LighthouseIsFeatureEnabled', setting(expression=expr('2', '1', '>'))),
+    ('Map_Piece_01', item('icon_map_piece')),
+    ('LHExtensionDuration', setting('3600')),
+    ('LHExtensionCost', setting('5')),
+    ('LHFarmlandItemCards', tuning('3')),
+    ('LHKeepsakeItemCards', tuning('3')),
+    ('LHEasyItemCards', tuning('2')),
+    ('LHMediumItemCards', tuning('2')),
+    ('LHHardItemCards', tuning('2')),
+    ('LHEasyPureChainTimeThreshold', tuning('5')),
+    ('LHMediumPureChainTimeThreshold', tuning('60')),
+    ('LHEasyMinimumItemStack', tuning('2')),
+    ('LHEasyMaximumItemStack', tuning('4')),
+    ('LHMediumMinimumItemStack', tuning('1')),
+    ('LHMediumMaximumItemStack', tuning('3')),
+    ('LHHardMinimumItemStack', tuning('1')),
+    ('LHHardMaximumItemStack', tuning('2')),
+    # The seafarer opens at level 1, with its free extra slot.
+    ('SeafarerUnlockLevel', setting('1')),
+    ('SeafarerExtraSlotUnlockLevel', setting('1')),
+    # The sea: two sectors of 4 tiles of 10 units, searched with a net that takes a minute.
+    ('tilesPerSeaSector', setting('4')),
+    ('tileSize', setting('10')),
+    ('0,0', sea_sector()),
+    ('1,0', sea_sector()),
+    ('p11_sea', treasure_hunt([('Net_01', 60, 'p11_net_loot')])),
+    ('Net_01', item('icon_net')),
+    ('p11_net_loot', loot_table([fixed_drop('Map_Piece_01', 1), fixed_drop('coins', 25)], [])),
+    # The wholesaler: a timed set of two orders and a bulk reward for filling both.
+    ('p11_wholesaler', timed_orderboard('p11_wh_', expr('2'), [('wheat:2', 'coins:10,xp:3'), ('corn:1', 'coins:5')],
+                                        'p11_bulk_loot')),
+    ('p11_bulk_loot', loot_table([fixed_drop('coins', 50)], [])),
+    # The game of chance: three cards from two loot tables, one free pick, 10 coins a game.
+    ('GameOfChanceUnlockLevel', setting('1')),
+    ('GOC_RevealAllMultiplier', setting('1')),
+    ('p11_goc', game_of_chance('p11_goc_tables', 1, 3, [('coins', 10)], [('cash', 1)])),
+    ('p11_goc_tables', weighted_list([('p11_goc_wheat', 1.0), ('p11_goc_corn', 1.0)])),
+    ('p11_goc_wheat', loot_table([fixed_drop('wheat', 4)], [])),
+    ('p11_goc_corn', loot_table([fixed_drop('corn', 2)], [])),
+    # A prize box: an item whose box rolls the chest's loot table once.
+    ('p11_prizebox', p11_item('icon_prizebox', prize_box='p11_prizebox_def', show_in_barn=False,
+                              hide_in_merchant=None, hide_in_dragon=None)),
+    ('p11_prizebox_def', prize_box(['p11_chest_loot'], [1])),
+    ('p11_chest_loot', loot_table([fixed_drop('coins', 20), fixed_drop('eggs', 1)], [])),
+    # ---- end of P11
 ]
 
 def database(entries):
