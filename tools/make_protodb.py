@@ -189,15 +189,16 @@ def p11_item(icon, source=None, offer_price=0, offer_xp=0, make_seconds=0, level
                          (27, make_seconds or None), (43, hide_in_merchant or None), (45, offer_price or None),
                          (46, offer_xp or None), (47, hide_in_dragon or None), (83, prize_box))))
 
-def p11_merchant(min_offers, max_offers, offer_wait, active_seconds, wait_seconds, sources, level_unlock=1):
+def p11_merchant(min_offers, max_offers, offer_wait, active_seconds, wait_seconds, sources, level_unlock=1,
+                 check_crafting=False):
     """ProtoMerchant (206 under ProtoMarketItem 1001, 104 levelUnlock): 34 maxOffers, 35 minOffers,
     36 offerWaitSeconds, 38 activeSeconds, 39 waitSeconds, 46 sources (ProtoMerchantSource:
     1 merchantId, 2 itemId, 3 chance, 4 maxSlots, 5 pikeSpecialChance), 49 goldBonusMultiplier,
-    50 xpBonusMultiplier."""
+    50 xpBonusMultiplier, 51 checkCraftingAbility."""
     return msg((1001, msg((206, msg((34, max_offers), (35, min_offers), (36, offer_wait), (38, active_seconds),
                                     (39, wait_seconds),
                                     (46, [msg((1, m), (2, i), (3, c), (4, s), (5, k)) for m, i, c, s, k in sources]),
-                                    (49, 1.0), (50, 1.0))),
+                                    (49, 1.0), (50, 1.0), (51, check_crafting or None))),
                           (104, level_unlock))))
 
 def p11_workshop(level_unlock):
@@ -214,9 +215,9 @@ def deck(cards, size):
     """ProtoDeckOfCards (230): 2 cards (ProtoRandomCard: 1 item, 2 chance, 3 amount), 3 deckSize."""
     return msg((230, msg((2, [msg((1, i), (2, c), (3, a)) for i, c, a in cards]), (3, size))))
 
-def tuning(value):
-    """ProtoTuning (227): 2 stringValue."""
-    return msg((227, msg((2, value))))
+def tuning(value=None, expression=None):
+    """ProtoTuning (227): 2 stringValue, 3 expressionValue."""
+    return msg((227, msg((2, value), (3, expression))))
 
 def timed_orderboard(prefix, slots_expression, scripted, bulk_loot, wholesale=True):
     """ProtoOrderboard (253): 4 rewardMultiplier, 11 tuningsPrefix, 13 scriptedOrderSequences
@@ -360,6 +361,19 @@ ENTRIES = [
     ('LHMediumMaximumItemStack', tuning('3')),
     ('LHHardMinimumItemStack', tuning('1')),
     ('LHHardMaximumItemStack', tuning('2')),
+    # The dragon merchant (wholesaler's crates): a quick, a middling and a slow good, the order's
+    # difficulty (E3D) from a tuning.
+    ('p11_dragon', p11_merchant(3, 3, 0, 86400, 3600, [('p11_dragon', 'p11_jam', 0, 0, 0),
+                                                       ('p11_dragon', 'p11_pie', 0, 0, 0),
+                                                       ('p11_dragon', 'p11_cake', 0, 0, 0)], check_crafting=True)),
+    ('E3dTuningId', setting('p11_e3d')),
+    ('p11_e3d', tuning(expression=expr('5'))),
+    ('WholesalerShortTime', tuning('5')),
+    ('WholesalerLongTime', tuning('60')),
+    ('WholesalerShortWorkTime', tuning('10')),
+    ('WholesalerMedWorkTime', tuning('30')),
+    ('WholesalerLongWorkTime', tuning('240')),
+    ('WholesalerItemCapBase', tuning('50')),
     # The seafarer opens at level 1, with its free extra slot.
     ('SeafarerUnlockLevel', setting('1')),
     ('SeafarerExtraSlotUnlockLevel', setting('1')),
