@@ -211,6 +211,15 @@ def stack_size_table(difficulty, start_min, start_max, merchant_type):
     return msg((220, msg((2, difficulty or None), (3, start_min), (4, 1), (5, 1), (6, 0.0), (7, start_max),
                          (8, 0.0), (9, merchant_type))))
 
+def capped_drop(item_id, amount, max_doober):
+    """ProtoFixedLootInfo: 1 item, 2 amount, 5 maxDoober (times it may drop)."""
+    return msg((1, item_id), (2, amount), (5, max_doober))
+
+def xor_drop(item_id, amount, drop_rate, xor_group):
+    """ProtoRandomLootInfo with 15 xorGroup (in its own message, 411): of one group at most one
+    drop comes."""
+    return msg((401, msg((411, msg((15, xor_group))), (11, drop_rate))), (1, item_id), (2, amount))
+
 def deck(cards, size):
     """ProtoDeckOfCards (230): 2 cards (ProtoRandomCard: 1 item, 2 chance, 3 amount), 3 deckSize."""
     return msg((230, msg((2, [msg((1, i), (2, c), (3, a)) for i, c, a in cards]), (3, size))))
@@ -401,6 +410,13 @@ ENTRIES = [
                               hide_in_merchant=None, hide_in_dragon=None)),
     ('p11_prizebox_def', prize_box(['p11_chest_loot'], [1])),
     ('p11_chest_loot', loot_table([fixed_drop('coins', 20), fixed_drop('eggs', 1)], [])),
+    # Loot tables of the reward rules: a peek shows the next roll, an xor group gives one of its
+    # drops, a capped drop stops at its cap, an order's loot bonus.
+    ('p11_peek_loot', loot_table([fixed_drop('coins', 20)], [random_drop('wheat', 3, 0.5), random_drop('corn', 2, 0.5),
+                                                            random_drop('eggs', 1, 0.5)])),
+    ('p11_xor_loot', loot_table([], [xor_drop('wheat', 1, 1.0, 'g'), xor_drop('corn', 1, 1.0, 'g'), random_drop('eggs', 1, 1.0)])),
+    ('p11_capped_loot', loot_table([capped_drop('wheat', 1, 2), fixed_drop('coins', 1)], [])),
+    ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
     # ---- end of P11
 ]
 
