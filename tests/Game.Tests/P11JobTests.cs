@@ -1,0 +1,257 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Merchants, minigames and rewards (jobs 23-30), each from the start as host/ starts the game,
+/// with the part's game data (tools/make_protodb.py, block P11).
+/// </summary>
+public class P11JobTests : GameTest
+{
+	/// <summary>
+	/// A tap at a point of the screen, as the touch manager hands it to a touch behaviour.
+	/// </summary>
+	static SVTapEvent Tap(Vector2 position = default(Vector2))
+	{
+		TapGesture gesture = new TapGesture();
+		typeof(Gesture).GetProperty("Position").SetValue(gesture, position);
+		return new SVTapEvent(gesture);
+	}
+
+	/// <summary>
+	/// The player reaches the level (its count in the currency inventory), as a level-up leaves it.
+	/// </summary>
+	static void AtLevel(int level)
+	{
+		int missing = level - SVLevelManager.Instance.Level;
+		if (missing > 0)
+		{
+			InventoryHelper.Currency.Add(SVLevelManager.LevelCurrencyName, missing, "test");
+		}
+		Assert.Equal(level, SVLevelManager.Instance.Level);
+	}
+
+	static int Count(string item)
+	{
+		return InventoryHelper.Currency.GetCount(item);
+	}
+
+	/// <summary>
+	/// Job 23: a visiting merchant shows the minimum number of offers, each of a good its sources
+	/// make, priced at the good's offer price; a dismissed offer gives way to another good that
+	/// waits, a filled one to a fresh offer.
+	/// </summary>
+	[Fact]
+	public void AVisitingMerchantsOffersAreDismissedAndRenewed()
+	{
+		StartGame();
+		AtLevel(1);
+		GameObject go = new GameObject("p11_merchant");
+		MerchantManagerComponent merchant = go.AddComponent<MerchantManagerComponent>();
+		merchant.merchantId = "p11_merchant";
+
+		List<MerchantOffer> offers = merchant.GetRefreshedOffers();
+
+		string[] goods = { "p11_jam", "p11_pie", "p11_cheese", "p11_cake" };
+		Assert.Equal(2, offers.Count);
+		Assert.Same(offers, MerchantManager.Instance.GetOffers("p11_merchant"));
+		foreach (MerchantOffer offer in offers)
+		{
+			Assert.Contains(offer.itemId, goods);
+			Assert.Equal(2, offer.amount);
+			Assert.Equal(PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(offer.itemId).offerPrice * 2, offer.coinPrice);
+		}
+		string first = offers[0].itemId;
+
+		MerchantOffer waiting = merchant.DismissOffer(0);
+		Assert.Equal(MerchantOffer.STATE_WAIT, waiting.state);
+		Assert.NotEqual(first, waiting.itemId);
+		Assert.Same(waiting, merchant.GetOffers()[0]);
+		Assert.NotEqual(merchant.GetOffers()[1].itemId, waiting.itemId);
+
+		MerchantOffer renewed = merchant.NewOffer(1);
+		Assert.Equal(1, renewed.index);
+		Assert.Same(renewed, merchant.GetOffers()[1]);
+		Assert.Equal("p11_stamp_gold", MerchantManager.Instance.GetStampReward());
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 24: with the journal's map pieces found, a tap on the lighthouse opens its merchant,
+	/// whose order is six of its goods, one of them its rare treasure.
+	/// </summary>
+	[Fact]
+	public void TappingTheLighthouseOpensItsMerchantsOrder()
+	{
+		StartGame();
+		AtLevel(1);
+		InventoryHelper.Currency.Add("Map_Piece_01", 5, "test");
+		GameObject go = new GameObject("Lighthouse_01");
+		LighthouseMerchantBehavior lighthouse = go.AddComponent<LighthouseMerchantBehavior>();
+		lighthouse.Setup("p11_lighthouse");
+
+		Assert.True(lighthouse.OnTouch(Tap()));
+		EngineLoop.Step();
+
+		Assert.True(lighthouse.IsLighthouseMerchantOpen());
+		List<MerchantOffer> order = MerchantManager.Instance.GetLighthouseOffers("p11_lighthouse");
+		Assert.Equal(6, order.Count);
+		Assert.Single(order, o => o.itemId == "p11_pearl");
+		Assert.All(order, o => Assert.Contains(o.itemId, new[] { "p11_jam", "p11_pie", "p11_cheese", "p11_cake", "p11_pearl" }));
+		Assert.All(order, o => Assert.True(o.amount >= 1));
+		Assert.Equal(Enumerable.Range(0, 6), order.Select(o => o.index));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 25: at a level whose crate holds three, the dragon merchant's order is one quick, one
+	/// middling and one slow good, each as many as its work time makes; the order is kept until
+	/// filled, and a filled offer is kept complete.
+	/// </summary>
+	[Fact]
+	public void TheDragonMerchantsOrderAsksForWhatItsWorkTimesMake()
+	{
+		StartGame();
+		AtLevel(3);
+
+		List<MerchantOffer> order = MerchantManager.Instance.GetDragonOffers("p11_dragon");
+
+		Assert.Equal(new[] { "p11_jam", "p11_pie", "p11_cake" }, order.Select(o => o.itemId));
+		// Work times 10, 30 and 240 minutes over make times of 1, 15 and 120 minutes, each at most
+		// half the storage (the cap's base tuning, 50%).
+		int cap = Mathf.Max(1, Mathf.CeilToInt(0.5f * FarmStorageManager.Instance.CurrentItemLimit(FarmStorageType.All)));
+		int[] amounts = { Mathf.Min(10, cap), Mathf.Min(2, cap), Mathf.Min(2, cap) };
+		Assert.Equal(amounts, order.Select(o => o.amount));
+		Assert.Equal(new[] { 20 * amounts[0], 40 * amounts[1], 90 * amounts[2] }, order.Select(o => o.coinPrice));
+		Assert.Same(order, MerchantManager.Instance.GetDragonOffers("p11_dragon"));
+		Assert.Equal((2 + 4 + 9) / 2, MerchantManager.Instance.GetBonusXPAmount("p11_dragon"));
+
+		order[1].state = MerchantOffer.STATE_COMPLETE;
+		MerchantManager.Instance.UpdateOfferData("p11_dragon", 1, order[1]);
+		Assert.Equal(MerchantOffer.STATE_COMPLETE, MerchantManager.Instance.GetDragonOffers("p11_dragon")[1].state);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 26: a tap on the seafarer's boat opens trading (granting the free extra slot at its
+	/// level); an item put up for sale is kept as the player's offer, for sale.
+	/// </summary>
+	[Fact]
+	public void TheSeafarerPutsAnItemUpForSale()
+	{
+		StartGame();
+		AtLevel(1);
+		GameObject go = new GameObject("Seafarer");
+		TapOpenSeafarer boat = go.AddComponent<TapOpenSeafarer>();
+
+		Assert.True(boat.OnTouch(Tap()));
+		Assert.Equal(1, InventoryHelper.GetFlag("given_seafarerFreeSlot"));
+
+		InventoryHelper.Currency.Add("wheat", 5, "test");
+		SeafarerOffer offer = SeafarerManager.Instance.CreateOffer("wheat", 3, 12, false);
+		EngineLoop.RunUntil(() => false, 30);
+
+		Assert.Equal("wheat", offer.itemId);
+		Assert.Contains(offer, SeafarerManager.Instance.Offers);
+		Assert.True(SeafarerManager.Instance.HasOffersForSale());
+		Assert.Equal(1, InventoryHelper.GetFlag("used_seafarerFreeSlot"));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 27: a tap on the boat enters treasure hunting; a sector searched with the net and
+	/// tapped once the search is over pays the net's loot (a map piece) and is searched.
+	/// </summary>
+	[Fact]
+	public void ASearchedSeaSectorPaysTheNetsLoot()
+	{
+		StartGame();
+		TreasureHuntingManager manager = TreasureHuntingManager.Instance;
+		// The mode's HUD (the Globals scene names none for it yet).
+		TreasureHuntingMode.Instance.HudPrefab = Resources.Load<GameObject>("Prefabs/UI/TreasureHuntingHUD");
+		GameObject go = new GameObject("TreasureHuntingBoat");
+		TreasureHuntingBoat boat = go.AddComponent<TreasureHuntingBoat>();
+
+		Assert.True(boat.OnTouch(Tap()));
+		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is TreasureHuntingMode, kMaxFrames),
+			"treasure hunting did not start");
+
+		TreasureHuntingManager.Sector sector = manager.GetSector(1, 0);
+		Assert.True(manager.CanSearch(sector));
+		manager.StartSearch(sector, manager.GetSearchTool("Net_01"));
+		Assert.Equal(TreasureHuntingManager.SearchState.SEARCHING, sector.searchState);
+		Assert.False(manager.CanSearch(sector));
+		SVGameNotifications.RaiseTreasureHuntingSearch("placed", sector);
+		Assert.Equal(60, sector.searchDuration);
+		Assert.True(sector.isSearching);
+
+		// The search's minute goes by.
+		sector.searchTime -= sector.searchDuration;
+		int pieces = Count("Map_Piece_01");
+		int coins = Count("coins");
+		Vector3 screen = Camera.main.WorldToScreenPoint(sector.position);
+		Assert.True(manager.HandleGesture(Tap(new Vector2(screen.x, screen.y))));
+
+		Assert.Equal(TreasureHuntingManager.SearchState.SEARCHED, sector.searchState);
+		Assert.Equal(pieces + 1, Count("Map_Piece_01"));
+		Assert.Equal(coins + 25, Count("coins"));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 29: a game of chance deals its cards from its loot tables; the free pick reveals a card
+	/// and grants it; a further pick needs paying for.
+	/// </summary>
+	[Fact]
+	public void AGameOfChancesFreePickGrantsItsCard()
+	{
+		StartGame();
+		AtLevel(1);
+		ProtoGameOfChance game = GameOfChanceManager.Instance.GetGames().Single(g => g.id == "p11_goc");
+		Assert.True(GameOfChanceManager.Instance.HasFreshGames());
+
+		GameOfChanceModel model = new GameOfChanceModel(game);
+		Assert.Equal(3, model.RewardsList.Count);
+		Assert.True(model.ChangeState());
+		Assert.Equal(GameOfChanceModel.GameState.SHUFFLED_GAME_IN_PROGRESS, model.GetState());
+
+		int wheat = Count("wheat");
+		int corn = Count("corn");
+		bool revealAll;
+		Dictionary<string, int> reward = model.PickReward(0, false, out revealAll);
+		Assert.NotNull(reward);
+		model.GrantRewardsToPlayer(0);
+
+		Dictionary<string, int> gained = new Dictionary<string, int> { { "wheat", Count("wheat") - wheat }, { "corn", Count("corn") - corn } };
+		Assert.True(reward.SequenceEqual(new Dictionary<string, int> { { "wheat", 4 } }) || reward.SequenceEqual(new Dictionary<string, int> { { "corn", 2 } }));
+		foreach (KeyValuePair<string, int> pair in reward)
+		{
+			Assert.Equal(pair.Value, gained[pair.Key]);
+		}
+		Assert.Null(model.PickReward(1, false, out revealAll));
+		Assert.Equal(new Dictionary<string, int> { { "cash", 1 } }, model.GetPickCost());
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 30: a prize box gained opens at once: its loot table is rolled and its contents are
+	/// granted.
+	/// </summary>
+	[Fact]
+	public void AGainedPrizeBoxGrantsItsContents()
+	{
+		StartGame();
+		int coins = Count("coins");
+		int eggs = Count("eggs");
+
+		InventoryHelper.Currency.Add("p11_prizebox", 1, "test");
+		EngineLoop.Step();
+
+		Assert.Equal(coins + 20, Count("coins"));
+		Assert.Equal(eggs + 1, Count("eggs"));
+		Assert.False(PrizeBoxManager.IsGranting);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+}

@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The rules the rewards of jobs 23-30 rest on, from the start as host/ starts the game: the loot
+/// tables that pay prize boxes, chests and orders (game data, block P11).
+/// </summary>
+public class P11RewardTests : GameTest
+{
+	const string kBonusLootId = "p11_bonus_loot";
+
+	/// <summary>
+	/// A chest's loot table rolls through LootTableManager: its fixed drops always come,
+	/// a peek at the next roll shows what the roll then gives, and each roll is used once.
+	/// </summary>
+	[Fact]
+	public void ALootTablesPeekShowsItsNextRoll()
+	{
+		StartGame();
+		LootTableManager manager = LootTableManager.Instance;
+
+		for (int i = 0; i < 8; i++)
+		{
+			Dictionary<string, int> peeked = manager.PeekDoobers("p11_peek_loot");
+			Dictionary<string, int> rolled = manager.RollDoobers("p11_peek_loot");
+			Assert.Equal(peeked, rolled);
+			Assert.Equal(20, rolled["coins"]);
+		}
+		Assert.Equal(8, (int)((BlobSaveDictionary)manager.GetBlobDataToSave()["p11_peek_loot"])["uc"]);
+	}
+
+	/// <summary>
+	/// Random drops of one xor group never come together, and a drop at rate 1 always comes.
+	/// </summary>
+	[Fact]
+	public void AnXorGroupGivesAtMostOneOfItsDrops()
+	{
+		StartGame();
+
+		for (int i = 0; i < 5; i++)
+		{
+			Dictionary<string, int> rolled = LootTableManager.Instance.RollDoobers("p11_xor_loot");
+			Assert.Equal(1, (rolled.ContainsKey("wheat") ? 1 : 0) + (rolled.ContainsKey("corn") ? 1 : 0));
+			Assert.Equal(1, rolled["eggs"]);
+		}
+	}
+
+	/// <summary>
+	/// A drop capped by maxDoober stops once it dropped that many times; the count is saved.
+	/// </summary>
+	[Fact]
+	public void ACappedDropStopsAtItsCap()
+	{
+		StartGame();
+
+		int wheat = 0;
+		for (int i = 0; i < 4; i++)
+		{
+			Dictionary<string, int> rolled = LootTableManager.Instance.RollDoobers("p11_capped_loot");
+			wheat += rolled.TryGetValue("wheat", out int amount) ? amount : 0;
+			Assert.Equal(1, rolled["coins"]);
+		}
+		Assert.Equal(2, wheat);
+	}
+
+	/// <summary>
+	/// An order's rewards: the coins-and-xp split of the tasks' value, with the loot table bonus
+	/// of the schema's calculator added on.
+	/// </summary>
+	[Fact]
+	public void TheRewardCalculatorChainAddsTheLootTableBonus()
+	{
+		StartGame();
+		ProtoOrderRewardCalculator data = new ProtoOrderRewardCalculator();
+		data.type = RewardCalculatorType.LootTableBonus;
+		data.xpRatioRange = new Range<float>(0.5f, 0.5f);
+		data.additionalLootTable = kBonusLootId;
+		data.lootTableChance = 1f;
+		int jamValue = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>("p11_jam").value();
+
+		AbstractRewardCalculator calculator = AbstractRewardCalculator.InitializeRewardCalculatorFromData(data);
+		List<ItemReward> rewards = calculator.CalculateReward(new List<OrderTask> { new OrderTask("p11_jam", 10) });
+
+		int total = 10 * jamValue;
+		Assert.Contains(rewards, r => r.IsXp && r.Quantity == total / 2);
+		Assert.Contains(rewards, r => r.IsCoin && r.Quantity == total - total / 2);
+		Assert.Contains(rewards, r => r.ItemId == "corn" && r.Quantity == 4);
+		Assert.Null(AbstractRewardCalculator.InitializeRewardCalculatorFromData(null));
+	}
+}
