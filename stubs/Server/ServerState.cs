@@ -15,6 +15,11 @@ namespace Server
 		public readonly StorageService Storage = new StorageService();
 		public readonly MessageService Messages = new MessageService();
 		public readonly LeaderboardService Leaderboards = new LeaderboardService();
+		public readonly PlayerGraphService Graph = new PlayerGraphService();
+		public readonly GuildService Guilds = new GuildService();
+		public readonly TradeService Trades;
+		public readonly MarketService Market = new MarketService();
+		public readonly FunctionService Functions;
 
 		/// <summary>
 		/// Runtime settings by name, as the service would send them; none are set here.
@@ -25,6 +30,12 @@ namespace Server
 		/// Words the profanity check refuses; none are set here.
 		/// </summary>
 		public readonly List<string> ProfaneWords = new List<string>();
+
+		public ServerState()
+		{
+			Trades = new TradeService(Dapi, Guilds);
+			Functions = new FunctionService(Dapi, Guilds, Market);
+		}
 
 		public void Route(ServerExchange exchange)
 		{
@@ -57,6 +68,26 @@ namespace Server
 			else if (root == "dapi" && service == "profanity")
 			{
 				AnswerProfanity(exchange);
+			}
+			else if (root == "pbr" && service == "graph")
+			{
+				Graph.Answer(exchange);
+			}
+			else if (root == "pbr" && service == "auction")
+			{
+				Trades.Answer(exchange);
+			}
+			else if (root == "auction")
+			{
+				Market.Answer(exchange);
+			}
+			else if (root == "lambda")
+			{
+				Functions.Answer(exchange);
+			}
+			else if (root == "guilds")
+			{
+				Guilds.Answer(exchange);
 			}
 			else if (root == "zruntime")
 			{
