@@ -254,4 +254,53 @@ public class P11JobTests : GameTest
 		Assert.False(PrizeBoxManager.IsGranting);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
+
+	/// <summary>
+	/// A dismissed offer waits the merchant's offer wait (600 seconds), then opens.
+	/// </summary>
+	[Fact]
+	public void ADismissedOfferOpensOnceTheMerchantsWaitIsOver()
+	{
+		StartGame();
+		AtLevel(1);
+		GameObject go = new GameObject("p11_merchant");
+		MerchantManagerComponent merchant = go.AddComponent<MerchantManagerComponent>();
+		merchant.merchantId = "p11_merchant";
+		merchant.GetRefreshedOffers();
+
+		MerchantOffer waiting = merchant.DismissOffer(0);
+		Assert.Equal(MerchantOffer.STATE_WAIT, merchant.GetRefreshedOffers()[0].state);
+		Assert.False(waiting.shouldUnveil(merchant.GetWaitSeconds()));
+
+		// The wait goes by.
+		waiting.dismissTime -= merchant.GetWaitSeconds();
+		Assert.True(waiting.shouldUnveil(merchant.GetWaitSeconds()));
+		Assert.Equal(string.Empty, merchant.GetRefreshedOffers()[0].state);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Once the free pick is used, a further pick is paid for: its cost is taken and the pick
+	/// reveals a card.
+	/// </summary>
+	[Fact]
+	public void AGameOfChancesPaidPickTakesItsCost()
+	{
+		StartGame();
+		AtLevel(1);
+		ProtoGameOfChance game = GameOfChanceManager.Instance.GetGames().Single(g => g.id == "p11_goc");
+		GameOfChanceModel model = new GameOfChanceModel(game);
+		model.ChangeState();
+		bool revealAll;
+		Assert.NotNull(model.PickReward(0, false, out revealAll));
+		InventoryHelper.Currency.Add("cash", 1, "test");
+		int cash = Count("cash");
+
+		model.PickMoreRewards();
+
+		Assert.Equal(cash - 1, Count("cash"));
+		Assert.NotNull(model.PickReward(1, true, out revealAll));
+		Assert.Equal(2, model.NumberOfRewardsRevealed);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
 }
