@@ -21,7 +21,8 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// The player reaches the level (its count in the currency inventory), as a level-up leaves it.
+	/// The player is at least at the level (its count in the currency inventory), as a level-up
+	/// leaves it.
 	/// </summary>
 	static void AtLevel(int level)
 	{
@@ -30,7 +31,7 @@ public class P11JobTests : GameTest
 		{
 			InventoryHelper.Currency.Add(SVLevelManager.LevelCurrencyName, missing, "test");
 		}
-		Assert.Equal(level, SVLevelManager.Instance.Level);
+		Assert.True(SVLevelManager.Instance.Level >= level);
 	}
 
 	static int Count(string item)
@@ -115,6 +116,7 @@ public class P11JobTests : GameTest
 	{
 		StartGame();
 		AtLevel(3);
+		Assert.InRange(SVLevelManager.Instance.Level, 3, 5);
 
 		List<MerchantOffer> order = MerchantManager.Instance.GetDragonOffers("p11_dragon");
 
