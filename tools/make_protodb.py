@@ -418,6 +418,15 @@ ENTRIES = [
     ('p11_capped_loot', loot_table([capped_drop('wheat', 1, 2), fixed_drop('coins', 1)], [])),
     ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
     # ---- end of P11
+
+    # P07: settings the start reads. The level cap (PlayerManager, SVLevelManager): the highest of
+    # the levels above. The local notifications' tier limits and floors and their batch time
+    # buckets (every tier takes the default buckets), as LocalNotificationManager's own starting values.
+    ('MaxLevel', setting('5')),
+    ('LocalNotifTierLimits', setting('-1,-1,-1,1,3,3,3,3,1,-1')),
+    ('LocalNotifTierFloors', setting('180,300,300,300,300,300,300,300,300,64800')),
+    ('DefaultBatchTimeBuckets', setting('1800,5400,10800')),
+    ('LocalNotifBatchTimeBuckets', setting('-;-;-;-;-;-;-;-;-;-')),
 ]
 
 def database(entries):
