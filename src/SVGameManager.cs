@@ -394,20 +394,16 @@ public sealed class SVGameManager : MonoBehaviour
 		yield return null;
 
 		UnloadedEntities.Clear();
+		Dictionary<string, List<object>> entitiesByChunk = new Dictionary<string, List<object>>();
 		Dictionary<string, object> entities = blob.GetOrDefault(kEntitiesKey, null as Dictionary<string, object>);
 		if (entities != null)
 		{
 			foreach (KeyValuePair<string, object> chunk in entities)
 			{
 				List<object> list = chunk.Value as List<object>;
-				if (list == null)
+				if (list != null)
 				{
-					continue;
-				}
-				IEnumerator steps = AddEntities(chunk.Key, list).GetEnumerator();
-				while (steps.MoveNext())
-				{
-					yield return null;
+					entitiesByChunk[chunk.Key] = list;
 				}
 			}
 		}
@@ -419,6 +415,9 @@ public sealed class SVGameManager : MonoBehaviour
 				UnloadedEntities[pair.Key] = pair.Value;
 			}
 		}
+		// The chunk manager adds the static entities now and the others once the game did load,
+		// then tells the listeners that all entities are loaded.
+		StartCoroutine(SVEntityChunkManager.Initialize(null, entitiesByChunk));
 	}
 
 	/// <summary>

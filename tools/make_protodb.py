@@ -277,6 +277,10 @@ ENTRIES = [
     ('testFloat', setting('0.56')),
     ('testString', setting('Once upon a time')),
     ('ShowAltPlayerCard', setting(expression=expr('1', '2', '>'))),
+    # The entity chunks (SVLoadingCoords): bins of 8 tiles, walked in rings from the bin at 0,0.
+    ('tilesPerExpansion', setting('8')),
+    ('mapChunkCenterX', setting('0')),
+    ('mapChunkCenterZ', setting('0')),
 
     # Items: the currencies, xp and farm goods.
     ('coins', item('icon_coins')),
