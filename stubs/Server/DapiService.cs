@@ -1,5 +1,5 @@
 // Stands in for the game's server: the batched API at {DapiUrl} (sign-in, player ids, tracking,
-// experiments, levels).
+// experiments, levels; the conversations, see ConversationService).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -33,6 +33,7 @@ namespace Server
 		readonly Dictionary<string, object> m_levels = new Dictionary<string, object>();
 		readonly Dictionary<string, long> m_variants = new Dictionary<string, long>();
 		readonly List<object> m_goals = new List<object>();
+		readonly ConversationService m_conversations = new ConversationService();
 		long m_lastZid = 1000;
 
 		public void Answer(ServerExchange exchange)
@@ -189,6 +190,11 @@ namespace Server
 					m_goals.Add(args);
 					return Ok(new Dictionary<string, object>());
 				default:
+					if (method != null && method.StartsWith("Conversations.", StringComparison.Ordinal))
+					{
+						string zid = ServerJson.Text(token, "u");
+						return m_conversations.Call(method.Substring("Conversations.".Length), args, zid == null ? null : PlayerIdsOf(zid).GetValueOrDefault(AppOf(token), zid), AppOf(token));
+					}
 					return Error("methodNotFound", "no such method: " + method);
 			}
 		}
