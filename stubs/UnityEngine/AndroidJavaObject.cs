@@ -1,7 +1,8 @@
 // Stands in for the Unity engine's AndroidJavaObject: the bridge to a Java object on an Android
 // device. There is no Java side here, so every call does nothing and answers the default value;
-// the one exception is java.util.Locale.getDefault(), which answers this machine's locale (en_US when
-// it has none), as a device always has one.
+// the exceptions are java.util.Locale.getDefault(), which answers this machine's locale (en_US when
+// it has none), and UnityPlayer.currentActivity, which answers an activity object, as a device
+// always has both.
 using System;
 using System.Globalization;
 
@@ -54,6 +55,10 @@ namespace UnityEngine
 
 		public T GetStatic<T>(string fieldName)
 		{
+			if (className == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity" && typeof(T) == typeof(AndroidJavaObject))
+			{
+				return (T)(object)new AndroidJavaObject("android.app.Activity");
+			}
 			return default(T);
 		}
 
