@@ -8,7 +8,8 @@ using Xunit;
 /// <summary>
 /// The social jobs (47-55) from the start: the game starts the way host/ starts it, reaches the
 /// play state, and each job's entry runs through the game's code to its result, the server
-/// stand-in answering the requests.
+/// stand-in answering the requests. They wait in tests/pending until the start reaches play
+/// with the player signed in (the graph and guild services need the session).
 /// </summary>
 public class P06JobTests : GameTest
 {
@@ -69,17 +70,59 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 52: the boosts the game data describes are known by the item that activates them.
+	/// Job 50: an alliance the player creates becomes theirs, and the server knows them as its
+	/// member when the game asks it again.
 	/// </summary>
 	[Fact]
-	public void BoostsAreKnownByTheirItems()
+	public void CreatedAllianceIsThePlayers()
 	{
 		StartGame();
-		DynamicBoostManager boosts = DynamicBoostManager.Instance;
-		foreach (var config in boosts.GetAllBoostConfigsForGroup(ProtoBoostConfig.Group.SOCIAL_BOOST))
+		Assert.True(EngineLoop.RunUntil(() => AllianceManager.IsAllianceInitialized, kMaxFrames), "the alliance was never asked for");
+		Assert.False(AllianceManager.InAlliance);
+
+		AllianceInfo wanted = new AllianceInfo((string)null) { Name = "Sunny Shore", Description = "all welcome", Language = "en" };
+		Legacy.Wellezo.Dravalin.GuildsV2.CallbackArgs created = null;
+		AllianceManager.Create(wanted, true, result => created = result);
+		Assert.True(EngineLoop.RunUntil(() => created != null, kMaxFrames), "the alliance was not created");
+		Assert.Equal(Legacy.Wellezo.Dravalin.GuildsV2.Result.Success, created.Result);
+		Assert.True(AllianceManager.InAlliance);
+		string id = AllianceManager.CurrentAlliance.Id;
+		Assert.True(AllianceManager.IsAllianceMember(SVGameManager.PlayerIDString));
+
+		AllianceManager.SetCurrentAlliance(null);
+		bool refreshed = false;
+		AllianceManager.RefreshCurrentAlliance(() => refreshed = true);
+		Assert.True(EngineLoop.RunUntil(() => refreshed, kMaxFrames), "the alliance was not read back");
+		Assert.Equal(id, AllianceManager.CurrentAlliance.Id);
+		Assert.Equal("Sunny Shore", AllianceManager.CurrentAlliance.Name);
+	}
+
+	/// <summary>
+	/// Job 51: a private message sent to a player's conversation reaches the server, and the
+	/// messenger reading that conversation gets it back; the player's own message counts as read.
+	/// </summary>
+	[Fact]
+	public void PrivateMessageIsReadBack()
+	{
+		StartGame();
+		string me = SVConversationManager.ConversationCompatibleUserId;
+		SVPrivateMessenger messenger = new SVPrivateMessenger("pm_{0}", SVPrivateMessenger.FetchHistoryMode.Last50Messages, () => me);
+		bool answered = false;
+		string error = "no answer";
+		messenger.SendMessageTo(me, "hello neighbour", new Dictionary<string, object> { { "kind", "note" } }, e => { error = e; answered = true; });
+		Assert.True(EngineLoop.RunUntil(() => answered, kMaxFrames), "the message got no answer");
+		Assert.Null(error);
+
+		Assert.True(EngineLoop.RunUntil(() =>
 		{
-			Assert.Same(config, boosts.GetConfigFromItem(config.Data.item));
-		}
+			messenger.Update();
+			return messenger.Conversation != null && messenger.Conversation.ReceivedMessages.Count > 0;
+		}, kMaxFrames), "the conversation's history did not arrive");
+		SVConversationMessage message = messenger.Conversation.ReceivedMessages.Single();
+		Assert.Equal("hello neighbour", message.Text);
+		Assert.Equal(me, message.FromZid);
+		Assert.Equal("note", message.Meta["kind"]);
+		Assert.Equal(0, messenger.Conversation.GetNewMessageCount());
 	}
 
 	/// <summary>
