@@ -7,8 +7,9 @@ using Xunit;
 /// <summary>
 /// The rules the social jobs rest on, on the parts of the social code in the build: the tabs of
 /// the community dialog (one shown at a time), the tweet order of the birdhouse (each tweet once
-/// a round, the same order for the same seed), and the profile picture cache (one download a
-/// picture, kept while shown).
+/// a round, the same order for the same seed), the profile picture cache (one download a
+/// picture, kept while shown), and the pushed chat messages (one entry a message id, another
+/// game's kept out).
 /// </summary>
 public class P06SocialTests : IDisposable
 {
@@ -116,5 +117,52 @@ public class P06SocialTests : IDisposable
 		Assert.NotSame(first, SVSocialPictureCache.Handle.GetHandle("http://pictures.invalid/p06-b.png"));
 		Assert.Null(SVSocialPictureCache.Handle.GetHandle(string.Empty));
 		Assert.False(first.IsLoadComplete());
+	}
+
+	static SVConversationMessage Pushed(string conversationId, long messageId, string appId, string text, string metaValue)
+	{
+		string body = "{\"conversationID\":\"" + conversationId + "\",\"messageID\":" + messageId + ",\"creationTime\":" + messageId
+			+ ",\"text\":\"" + text + "\",\"zid\":\"4321\",\"meta\":{\"state\":\"" + metaValue + "\"}}";
+		Dictionary<string, object> json = new Dictionary<string, object> { { "fromzid", "4321" }, { "msg", body } };
+		if (appId != null)
+		{
+			json["appid"] = appId;
+		}
+		return SVConversationMessage.FromZoomJSON(json);
+	}
+
+	/// <summary>
+	/// Job 51 (alliance chat, messages pushed while it is open): a message is kept once a message
+	/// id; pushed again (a help request answered) only its meta changes and it is announced as
+	/// updated, not received; a message of another game stays out of the conversation.
+	/// </summary>
+	[Fact]
+	public void PushedMessageIsKeptOnceAnIdAndOtherGamesStayOut()
+	{
+		string id = "p06-push-" + Guid.NewGuid().ToString("N");
+		List<SVConversationMessage> received = new List<SVConversationMessage>();
+		List<SVConversationMessage> updated = new List<SVConversationMessage>();
+		SVConversationInfo.ConversationMessageReceived onReceived = m => received.Add(m);
+		Action<SVConversationMessage> onUpdated = m => updated.Add(m);
+		SVConversationInfo.OnConversationMessageReceived += onReceived;
+		SVConversationInfo.OnConversationMessageUpdated += onUpdated;
+		try
+		{
+			SVConversationInfo.ZoomMessageReceived(Pushed(id, 1, null, "need wheat", "open"));
+			SVConversationInfo.ZoomMessageReceived(Pushed(id, 1, null, "need wheat", "filled"));
+			SVConversationInfo.ZoomMessageReceived(Pushed(id, 2, "another-game", "elsewhere", "open"));
+		}
+		finally
+		{
+			SVConversationInfo.OnConversationMessageReceived -= onReceived;
+			SVConversationInfo.OnConversationMessageUpdated -= onUpdated;
+		}
+
+		SVConversationMessage kept = Assert.Single(SVConversationInfo.Get(id).ReceivedMessages);
+		Assert.Equal("need wheat", kept.Text);
+		Assert.Equal("4321", kept.FromZid);
+		Assert.Equal("filled", kept.Meta["state"]);
+		Assert.Same(kept, Assert.Single(received));
+		Assert.Same(kept, Assert.Single(updated));
 	}
 }
