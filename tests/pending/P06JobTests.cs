@@ -141,6 +141,21 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 53: the invited player's thanks dialog grants its reward on the first tap only.
+	/// </summary>
+	[Fact]
+	public void InviteThanksRewardIsGrantedOnce()
+	{
+		StartGame();
+		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
+		int before = currency.GetCount("speedseed");
+		Invitesv2_InviteThanksDialogViewModel dialog = new GameObject("InviteThanks").AddComponent<Invitesv2_InviteThanksDialogViewModel>();
+		dialog.OnCTAClick();
+		dialog.OnCTAClick();
+		Assert.Equal(before + dialog.GetInviteThanksLootAmount, currency.GetCount("speedseed"));
+	}
+
+	/// <summary>
 	/// Job 54: with no Twitter account on the device the tweet is not sent.
 	/// </summary>
 	[Fact]
