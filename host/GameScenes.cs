@@ -214,6 +214,10 @@ public static class GameScenes
 		new SceneObject("VilleRewardManager").With("VilleRewardManager"),
 		new SceneObject("TwitterManager").With("TwitterManager"),
 		new SceneObject("FacebookStoryManager").With("FacebookStoryManager"),
+		// A visit loads the neighbour's farm through the blob loader; visits open once the
+		// friends' append log (likes, speed seeds) was first read.
+		new SceneObject("SVBlobLoadingManager").With("SVBlobLoadingManager"),
+		new SceneObject("FriendAppendBlobManager").With("FriendAppendBlobManager"),
 		// End of social (part P06).
 		// ---- Farm production and creatures (P08): storage, crafting and workshops, item mastery,
 		// heroes and their adventures, the back forty truck.

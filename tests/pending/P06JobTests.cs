@@ -40,6 +40,24 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 48: a visit to a neighbour whose farm the server does not hold starts loading it, fails,
+	/// and leaves the player at home, free to visit again.
+	/// </summary>
+	[Fact]
+	public void VisitToAFarmTheServerLacksLeavesThePlayerHome()
+	{
+		StartGame();
+		Assert.True(EngineLoop.RunUntil(() => NeighborVisitManager.VisitsAllowed() && FriendAppendBlobManager.Instance.doneSpinningUp, kMaxFrames), "visits never opened");
+		EngineLoop.Step();
+		Friend neighbour = new Friend(new Dictionary<string, string> { { "playerId", "987654321" }, { "zid", "987654321" }, { "name", "Neighbour" } });
+		NeighborVisitManager.Instance.VisitFriend(neighbour);
+		Assert.True(SVGameManager.VisitModeLoading, "the visit did not start");
+		Assert.True(EngineLoop.RunUntil(() => !SVGameManager.VisitModeLoading, kMaxFrames), "the neighbour's farm never answered");
+		Assert.False(SVGameManager.VisitMode);
+		Assert.True(NeighborVisitManager.VisitsAllowed());
+	}
+
+	/// <summary>
 	/// Job 49: without a Facebook session no gift is sent and none waits to be accepted.
 	/// </summary>
 	[Fact]
