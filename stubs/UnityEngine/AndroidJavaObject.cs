@@ -1,8 +1,9 @@
 // Stands in for the Unity engine's AndroidJavaObject: the bridge to a Java object on an Android
 // device. There is no Java side here, so every call does nothing and answers the default value;
-// the exceptions are java.util.Locale.getDefault(), which answers this machine's locale (en_US when
-// it has none), and UnityPlayer.currentActivity, which answers an activity object, as a device
-// always has both.
+// the one exception is java.util.Locale.getDefault(), which answers this machine's locale (en_US when
+// it has none), as a device always has one. A call or field whose answer is a Java object answers
+// such an object (the current activity, its context, ...), whose own calls answer defaults in turn,
+// as on a device those objects are there.
 using System;
 using System.Globalization;
 
@@ -31,7 +32,7 @@ namespace UnityEngine
 			{
 				return (T)this.args[0];
 			}
-			return default(T);
+			return Default<T>();
 		}
 
 		public void CallStatic(string methodName, params object[] args)
@@ -45,19 +46,28 @@ namespace UnityEngine
 				string name = CultureInfo.CurrentCulture.Name;
 				return (T)(object)new AndroidJavaObject(kLocaleClass, string.IsNullOrEmpty(name) ? "en_US" : name.Replace('-', '_'));
 			}
-			return default(T);
+			return Default<T>();
 		}
 
 		public T Get<T>(string fieldName)
 		{
-			return default(T);
+			return Default<T>();
 		}
 
 		public T GetStatic<T>(string fieldName)
 		{
-			if (className == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity" && typeof(T) == typeof(AndroidJavaObject))
+			return Default<T>();
+		}
+
+		/// <summary>
+		/// The answer of a call with no Java side: a plain Java object where an object is asked
+		/// for, else the default value.
+		/// </summary>
+		static T Default<T>()
+		{
+			if (typeof(T) == typeof(AndroidJavaObject))
 			{
-				return (T)(object)new AndroidJavaObject("android.app.Activity");
+				return (T)(object)new AndroidJavaObject("java/lang/Object");
 			}
 			return default(T);
 		}
