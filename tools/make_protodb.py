@@ -177,6 +177,59 @@ def event_v2(start, end, level_unlock):
     """ProtoEventV2 (237): 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock."""
     return msg((237, msg((2, 0), (3, start), (4, end), (6, level_unlock))))
 
+# --- events and leaderboards (P05) -------------------------------------------------------------
+
+def event_v2_of(kind, fields, start, end, level_unlock=None, intro_quest=None, bonus_quests=None):
+    """A subtype of ProtoEventV2 (237): the subtype's message under its tag first, then the base
+    fields 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock, 8 introFTUEQuestId,
+    10 bonusQuests (ProtoEventV2BonusQuest: 1 questId, 2 lootTableId, 3 autoGrantReward)."""
+    return msg((237, msg((kind, fields)) + msg((2, 0), (3, start), (4, end), (6, level_unlock), (8, intro_quest),
+                                               (10, [msg((1, q), (2, t), (3, g)) for q, t, g in (bonus_quests or [])]))))
+
+def weekly_challenge(start, end, challenge_seconds, points_item, thresholds):
+    """ProtoWeeklyChallengeEventV2 (258 under ProtoEventV2): 1000 challengeTimeSeconds,
+    1002 eventPointsItemId, 1004 thresholds (ProtoWeeklyChallengeEventV2Threshold: 3 tierBaseValue,
+    4 tierMultipliers)."""
+    return event_v2_of(258, msg((1000, challenge_seconds), (1002, points_item),
+                                (1004, [msg((3, base), (4, [float(m) for m in mults])) for base, mults in thresholds])),
+                       start, end)
+
+def leaderboard_event(start, end, points_item):
+    """ProtoLeaderboardEventV2 (240 under ProtoEventV2): 1002 eventPointsItemId; no stages."""
+    return event_v2_of(240, msg((1002, points_item)), start, end)
+
+def connect4_event(start, end, phases, offer_sets, points_item, sub_rewards):
+    """ProtoConnect4EventV2 (246 under ProtoEventV2): 1000 phases (ProtoConnect4EventV2Phase:
+    2 phaseId, 4 phaseQuestId), 1001 offerSets, 1002 eventPointsItem, 1010 subRewards
+    (ProtoConnect4SubReward: 2 pointsId, 3 pointsAmount, 4 prizeBoxId)."""
+    return event_v2_of(246, msg((1000, [msg((2, p), (4, q)) for p, q in phases]), (1001, offer_sets),
+                                (1002, points_item),
+                                (1010, [msg((2, i), (3, a), (4, b)) for i, a, b in sub_rewards])),
+                       start, end)
+
+def connect4_offer_set(buy_through_price, fast_finish_seconds, fast_finish_bonus, offers):
+    """ProtoConnect4OfferSet (247): 5 fastFinishTimeSeconds, 6 fastFinishBonus, 7 buyThroughPrice,
+    10 offers (ProtoConnect4Offer: 1 id, 2 item, 3 amount, 4 points, 5 coins, 6 xp), row by row."""
+    return msg((247, msg((5, fast_finish_seconds), (6, fast_finish_bonus), (7, buy_through_price),
+                         (10, [msg((1, o), (2, i), (3, a), (4, p), (5, c), (6, x)) for o, i, a, p, c, x in offers]))))
+
+def crafting_event(start, end, phases, intro_quest=None, bonus_quests=None):
+    """ProtoCraftingEventV2 (239 under ProtoEventV2): 1000 phases (ProtoCraftingEventV2Phase:
+    2 phaseId, 3 rewardsLootTableId, 4 phaseQuestId)."""
+    return event_v2_of(239, msg((1000, [msg((2, p), (3, t), (4, q)) for p, t, q in phases])),
+                       start, end, intro_quest=intro_quest, bonus_quests=bonus_quests)
+
+def paid_quest(quest_line, tasks, auto_start):
+    """ProtoQuest (115) whose tasks can be bought through: 2 visible, 5 questLine, 12 tasks
+    (ProtoQuestTask: 1 id, 2 quest, 3 type, 5 param, 6 amount, 13 hardCash), 26 autoStart."""
+    return msg((115, msg((2, True), (5, quest_line),
+                         (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a), (13, cash)) for t, q, kind, p, a, cash in tasks]),
+                         (26, auto_start))))
+
+def event_board_event(event_id, start, stop, quest_id):
+    """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId."""
+    return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id))))
+
 # --- the entries -------------------------------------------------------------------------------
 
 ENTRIES = [
@@ -248,6 +301,37 @@ ENTRIES = [
     ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)])),
     ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'))),
     ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
+
+    # ---- Events and leaderboards (P05): a weekly challenge (tiers 100/200/300 points a week), a
+    # leaderboard event, and a Connect-4 event with one phase and one 4x4 offer set of wheat and corn.
+    ('p05_wc_points', item('icon_wc_points')),
+    ('p05_event_points', item('icon_event_points')),
+    ('p05_prize_box', item('icon_prize_box')),
+    ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'p05_wc_points',
+                                           [(expr('100'), [1, 2, 3])])),
+    ('p05_leaderboard_event', leaderboard_event(expr('0'), expr('2000000000'), 'p05_event_points')),
+    ('p05_connect4', connect4_event(expr('0'), expr('2000000000'), [('p05_c4_phase1', 'p05_c4_phase1_quest')],
+                                    ['p05_c4_set1'], 'p05_event_points',
+                                    [('p05_event_points', 50, 'p05_prize_box'), ('p05_event_points', 120, 'p05_prize_box'),
+                                     ('p05_event_points', 200, 'p05_prize_box')])),
+    ('p05_c4_phase1_quest', quest('p05_connect4', [('p05_c4_phase1_task', 'p05_c4_phase1_quest', RESOURCE_CHANGED, 'p05_event_points', 500)],
+                                  auto_start=False)),
+    ('p05_c4_set1', connect4_offer_set(20, 600, 10,
+                                       [('p05_c4_o%d' % n, 'wheat' if n % 2 == 0 else 'corn', 2, 5, 10, 2) for n in range(16)])),
+    # A crafting event of two phases (wheat, then corn), its intro quest (gain a wheat) and a
+    # bonus quest; an event board event counting corn.
+    ('p05_crafting', crafting_event(expr('0'), expr('2000000000'),
+                                    [('p05_cr_phase1', 'p05_cr_reward', 'p05_cr_phase1_quest'),
+                                     ('p05_cr_phase2', 'p05_cr_reward', 'p05_cr_phase2_quest')],
+                                    intro_quest='p05_cr_intro', bonus_quests=[('p05_cr_bonus', 'p05_cr_reward', False)])),
+    ('p05_cr_intro', paid_quest('p05_crafting', [('p05_cr_intro_task', 'p05_cr_intro', RESOURCE_CHANGED, 'wheat', 1, 0)], False)),
+    ('p05_cr_phase1_quest', paid_quest('p05_crafting', [('p05_cr_phase1_task', 'p05_cr_phase1_quest', RESOURCE_CHANGED, 'wheat', 20, 10)], False)),
+    ('p05_cr_phase2_quest', paid_quest('p05_crafting', [('p05_cr_phase2_task', 'p05_cr_phase2_quest', RESOURCE_CHANGED, 'corn', 20, 10)], False)),
+    ('p05_cr_bonus', paid_quest('p05_crafting_bonus', [('p05_cr_bonus_task', 'p05_cr_bonus', RESOURCE_CHANGED, 'flour', 5, 0)], True)),
+    ('p05_cr_reward', loot_table([fixed_drop('coins', 25)], [])),
+    ('p05_board_event', event_board_event(1, expr('0'), expr('2000000000'), 'p05_board_quest')),
+    ('p05_board_quest', paid_quest('p05_board', [('p05_board_task', 'p05_board_quest', RESOURCE_CHANGED, 'corn', 100, 0)], True)),
+    # ---- end of events and leaderboards
 ]
 
 def database(entries):
