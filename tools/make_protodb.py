@@ -219,12 +219,13 @@ def crafting_event(start, end, phases, intro_quest=None, bonus_quests=None):
     return event_v2_of(239, msg((1000, [msg((2, p), (3, t), (4, q)) for p, t, q in phases])),
                        start, end, intro_quest=intro_quest, bonus_quests=bonus_quests)
 
-def paid_quest(quest_line, tasks, auto_start):
+def paid_quest(quest_line, tasks, auto_start, completes_unseen=False):
     """ProtoQuest (115) whose tasks can be bought through: 2 visible, 5 questLine, 12 tasks
-    (ProtoQuestTask: 1 id, 2 quest, 3 type, 5 param, 6 amount, 13 hardCash), 26 autoStart."""
+    (ProtoQuestTask: 1 id, 2 quest, 3 type, 5 param, 6 amount, 13 hardCash), 26 autoStart,
+    48 invisibleAutoComplete (completes by itself, without its dialog, once its tasks are done)."""
     return msg((115, msg((2, True), (5, quest_line),
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a), (13, cash)) for t, q, kind, p, a, cash in tasks]),
-                         (26, auto_start))))
+                         (26, auto_start), (48, completes_unseen or None))))
 
 def event_board_event(event_id, start, stop, quest_id):
     """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId."""
@@ -324,7 +325,7 @@ ENTRIES = [
                                     [('p05_cr_phase1', 'p05_cr_reward', 'p05_cr_phase1_quest'),
                                      ('p05_cr_phase2', 'p05_cr_reward', 'p05_cr_phase2_quest')],
                                     intro_quest='p05_cr_intro', bonus_quests=[('p05_cr_bonus', 'p05_cr_reward', False)])),
-    ('p05_cr_intro', paid_quest('p05_crafting', [('p05_cr_intro_task', 'p05_cr_intro', RESOURCE_CHANGED, 'wheat', 1, 0)], False)),
+    ('p05_cr_intro', paid_quest('p05_crafting', [('p05_cr_intro_task', 'p05_cr_intro', RESOURCE_CHANGED, 'wheat', 1, 0)], False, True)),
     ('p05_cr_phase1_quest', paid_quest('p05_crafting', [('p05_cr_phase1_task', 'p05_cr_phase1_quest', RESOURCE_CHANGED, 'wheat', 20, 10)], False)),
     ('p05_cr_phase2_quest', paid_quest('p05_crafting', [('p05_cr_phase2_task', 'p05_cr_phase2_quest', RESOURCE_CHANGED, 'corn', 20, 10)], False)),
     ('p05_cr_bonus', paid_quest('p05_crafting_bonus', [('p05_cr_bonus_task', 'p05_cr_bonus', RESOURCE_CHANGED, 'flour', 5, 0)], True)),

@@ -26,12 +26,16 @@ public class P05JobTests : GameTest
 	{
 		StartGame();
 		// The start loads the saved entities without SVEntityChunkManager, so nothing raises its
-		// "entities loaded" notice, on which every event machine starts: raised here as it would be.
+		// "entities loaded" notice, on which every event machine starts: each event manager hears
+		// it here as it would.
+		Assert.NotNull(EventV2Manager.Instance);
 		if (!SVEntityChunkManager.AllEntitiesLoaded)
 		{
-			SVEntityChunkManager.RaiseLoadAddedEntitiesComplete();
+			foreach (EventTypeV2Manager manager in EventV2Manager.Instance.GetComponentsInChildren<EventTypeV2Manager>())
+			{
+				manager.SendMessage("OnEntitiesLoaded");
+			}
 		}
-		Assert.NotNull(EventV2Manager.Instance);
 	}
 
 	static void RunToState(string eventId, Type state)
@@ -172,7 +176,7 @@ public class P05JobTests : GameTest
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(40, InventoryHelper.Currency.GetCount(cash));
-		Assert.True(SVQuestManager.isQuestCompleted("p05_cr_phase1_quest"));
+		Assert.True(SVQuestManager.Instance.GetQuest("p05_cr_phase1_quest").AreTasksComplete());
 		Assert.Equal(typeof(CraftingEventV2RewardState).Name, EventV2Manager.GetEventStateNameStatic(kCraftingId));
 	}
 
@@ -193,5 +197,43 @@ public class P05JobTests : GameTest
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(viewModel.HasWouldBeActiveEvent);
+	}
+
+	/// <summary>
+	/// The weekly tiers: each tier takes an equal part of the progress bar, and points between
+	/// two thresholds fill their part in proportion.
+	/// </summary>
+	[Fact]
+	public void WeeklyProgressFillsEachTierInProportion()
+	{
+		StartWithEvents();
+		WeeklyChallengeEventV2Manager.EventContext context = RunWeeklyToActiveForMe();
+		context.SetRewardThresholdSaveData();
+
+		Assert.Equal(0f, context.getTierNormalizedPointsForValue(0), 3);
+		Assert.Equal(1f / 6f, context.getTierNormalizedPointsForValue(50), 3);
+		Assert.Equal(0.5f, context.getTierNormalizedPointsForValue(150), 3);
+		Assert.Equal(1f, context.getTierNormalizedPointsForValue(300), 3);
+	}
+
+	/// <summary>
+	/// The weekly challenge's week and tiers are saved with the game and come back.
+	/// </summary>
+	[Fact]
+	public void TheWeekIsSavedAndRestored()
+	{
+		StartWithEvents();
+		WeeklyChallengeEventV2Manager.EventContext context = RunWeeklyToActiveForMe();
+		context.SetRewardThresholdSaveData();
+		context.TotalCompletions = 2;
+
+		BlobSaveDictionary saved = context.GetBlobDataToSave();
+		WeeklyChallengeEventV2Manager.EventContext restored = new WeeklyChallengeEventV2Manager.EventContext();
+		restored.ProtoEventV2 = context.ProtoEventV2;
+		restored.RestoreFromBlobData(Legacy.Wellezo.Dravalin.ZMiniJSON.Json.Deserialize(Legacy.Wellezo.Dravalin.ZMiniJSON.Json.Serialize(saved)) as System.Collections.Generic.Dictionary<string, object>);
+
+		Assert.Equal(context.ChallengeStartTimestamp, restored.ChallengeStartTimestamp);
+		Assert.Equal(new[] { 100, 200, 300 }, restored.GetRewardThresholdFromSaveData);
+		Assert.Equal(2, restored.TotalCompletions);
 	}
 }
