@@ -3,18 +3,12 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Events and leaderboards (jobs 41-46) from the start, as host/ starts the game: the event
-/// managers EventV2Manager creates from the game data (tools/make_protodb.py, P05 block) and the
-/// states they run, reached through the view models the player's taps reach.
+/// Events whose rewards fly to the HUD as doobers (jobs 41 and 43) from the start, as host/ starts
+/// the game: they wait here until the interface has a doober panel and the "grantedItem" inventory
+/// is a GrantedMarketItemInventory.
 /// </summary>
-public class P05JobTests : GameTest
+public class P05RewardJobTests : GameTest
 {
-	const string kWeeklyId = "WeeklyChallenge_1";
-
-	const string kPointsItem = "p05_wc_points";
-
-	const string kLeaderboardEventId = "p05_leaderboard_event";
-
 	const string kConnect4Id = "p05_connect4";
 
 	const string kCraftingId = "p05_crafting";
@@ -43,57 +37,6 @@ public class P05JobTests : GameTest
 		bool reached = EngineLoop.RunUntil(() => EventV2Manager.GetEventStateNameStatic(eventId) == state.Name, kMaxFrames);
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(reached, eventId + " did not reach " + state.Name + ": " + EventV2Manager.GetEventStateNameStatic(eventId));
-	}
-
-	static WeeklyChallengeEventV2Manager.EventContext RunWeeklyToActiveForMe()
-	{
-		RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2ActiveForMeState));
-		return EventV2Manager.GetEventContextStatic(kWeeklyId) as WeeklyChallengeEventV2Manager.EventContext;
-	}
-
-	/// <summary>
-	/// Job 45: the weekly challenge opens for everybody, then for the player; the intro's start
-	/// button starts the week with its tier thresholds, and points reach the tiers.
-	/// </summary>
-	[Fact]
-	public void StartingTheWeeklyChallengeSetsTheWeekAndItsTiers()
-	{
-		StartWithEvents();
-		WeeklyChallengeEventV2Manager.EventContext context = RunWeeklyToActiveForMe();
-		Assert.Equal(-1, context.getTierAttained());
-
-		GameObject motd = new GameObject("WeeklyIntro");
-		WeeklyChallengeEventV2_IntroMOTDViewModel intro = motd.AddComponent<WeeklyChallengeEventV2_IntroMOTDViewModel>();
-		intro.Initialize(null, context);
-		intro.StartEvent();
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(typeof(WeeklyChallengeEventV2TutorialState).Name, EventV2Manager.GetEventStateNameStatic(kWeeklyId));
-		Assert.Equal(new[] { 100, 200, 300 }, context.GetRewardThresholdFromSaveData);
-		Assert.True(context.ChallengeEndTimestamp > SVTime.CurrentUnix());
-		InventoryHelper.Currency.Add(kPointsItem, 250, "test");
-		Assert.Equal(1, context.getTierAttained());
-		Assert.Equal(250, WeeklyChallengeEventV2Manager.Instance.CurrentPoints);
-	}
-
-	/// <summary>
-	/// Job 44: a live leaderboard event starts for everybody and its building shows no stage
-	/// while no stage leaderboard runs.
-	/// </summary>
-	[Fact]
-	public void TheLeaderboardEventStartsAndItsBuildingShowsItsStage()
-	{
-		StartWithEvents();
-		bool reached = EngineLoop.RunUntil(() => EventV2Manager.IsEventActiveForMeStatic(kLeaderboardEventId), kMaxFrames);
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(reached, "the leaderboard event did not start: " + EventV2Manager.GetEventStateNameStatic(kLeaderboardEventId));
-
-		GameObject building = new GameObject("LeaderboardBuilding");
-		LeaderboardEventV2_BuildingViewModel viewModel = building.AddComponent<LeaderboardEventV2_BuildingViewModel>();
-		viewModel.Initialize(null, kLeaderboardEventId);
-
-		Assert.Equal("NA", viewModel.getStageName);
-		Assert.True(viewModel.isStageCooldownBeforeStart);
 	}
 
 	/// <summary>
@@ -178,62 +121,5 @@ public class P05JobTests : GameTest
 		Assert.Equal(40, InventoryHelper.Currency.GetCount(cash));
 		Assert.True(SVQuestManager.Instance.GetQuest("p05_cr_phase1_quest").AreTasksComplete());
 		Assert.Equal(typeof(CraftingEventV2RewardState).Name, EventV2Manager.GetEventStateNameStatic(kCraftingId));
-	}
-
-	/// <summary>
-	/// Job 46: the event board's running event is found once the game has loaded, and the board's
-	/// view shows that an event would be active.
-	/// </summary>
-	[Fact]
-	public void TheEventBoardShowsTheRunningEvent()
-	{
-		StartWithEvents();
-		Assert.NotNull(EventBoardManager.Instance);
-		Assert.Equal("p05_board_event", EventBoardManager.Instance.CurrentEvent.Data.id);
-
-		GameObject board = new GameObject("EventBoard");
-		EventBoardViewModel viewModel = board.AddComponent<EventBoardViewModel>();
-		EngineLoop.Step();
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(viewModel.HasWouldBeActiveEvent);
-	}
-
-	/// <summary>
-	/// The weekly tiers: each tier takes an equal part of the progress bar, and points between
-	/// two thresholds fill their part in proportion.
-	/// </summary>
-	[Fact]
-	public void WeeklyProgressFillsEachTierInProportion()
-	{
-		StartWithEvents();
-		WeeklyChallengeEventV2Manager.EventContext context = RunWeeklyToActiveForMe();
-		context.SetRewardThresholdSaveData();
-
-		Assert.Equal(0f, context.getTierNormalizedPointsForValue(0), 3);
-		Assert.Equal(1f / 6f, context.getTierNormalizedPointsForValue(50), 3);
-		Assert.Equal(0.5f, context.getTierNormalizedPointsForValue(150), 3);
-		Assert.Equal(1f, context.getTierNormalizedPointsForValue(300), 3);
-	}
-
-	/// <summary>
-	/// The weekly challenge's week and tiers are saved with the game and come back.
-	/// </summary>
-	[Fact]
-	public void TheWeekIsSavedAndRestored()
-	{
-		StartWithEvents();
-		WeeklyChallengeEventV2Manager.EventContext context = RunWeeklyToActiveForMe();
-		context.SetRewardThresholdSaveData();
-		context.TotalCompletions = 2;
-
-		BlobSaveDictionary saved = context.GetBlobDataToSave();
-		WeeklyChallengeEventV2Manager.EventContext restored = new WeeklyChallengeEventV2Manager.EventContext();
-		restored.ProtoEventV2 = context.ProtoEventV2;
-		restored.RestoreFromBlobData(Legacy.Wellezo.Dravalin.ZMiniJSON.Json.Deserialize(Legacy.Wellezo.Dravalin.ZMiniJSON.Json.Serialize(saved)) as System.Collections.Generic.Dictionary<string, object>);
-
-		Assert.Equal(context.ChallengeStartTimestamp, restored.ChallengeStartTimestamp);
-		Assert.Equal(new[] { 100, 200, 300 }, restored.GetRewardThresholdFromSaveData);
-		Assert.Equal(2, restored.TotalCompletions);
 	}
 }
