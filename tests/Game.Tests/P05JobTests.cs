@@ -148,4 +148,35 @@ public class P05JobTests : GameTest
 		Assert.Equal(new[] { 100, 200, 300 }, restored.GetRewardThresholdFromSaveData);
 		Assert.Equal(2, restored.TotalCompletions);
 	}
+
+	/// <summary>
+	/// The Connect-4 board's rule: three completed offers of a line make its fourth offer hot,
+	/// and completing that one solves the set on that line, with it as the final offer; the
+	/// line is counted in the player's flags.
+	/// </summary>
+	[Fact]
+	public void TheFourthOfferOfALineIsHotAndSolvesTheSet()
+	{
+		StartWithEvents();
+		RunToState("p05_connect4", typeof(Connect4EventV2ActiveForAllState));
+		Connect4EventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic("p05_connect4") as Connect4EventV2Manager.EventContext;
+		context.OfferSetManager.GetNextOfferSet();
+		Connect4OfferSet offerSet = context.OfferSetManager.ActiveOfferSet;
+
+		for (int x = 0; x < Connect4OfferSet.GRID_SIZE - 1; x++)
+		{
+			offerSet.GetOfferByCoordinates(x, Connect4OfferSet.GRID_SIZE - 1 - x).Complete();
+		}
+		Connect4Offer last = offerSet.GetOfferByCoordinates(Connect4OfferSet.GRID_SIZE - 1, 0);
+		Assert.True(last.IsHot);
+		Assert.Equal(0, offerSet.NumConnect4s);
+
+		last.Complete();
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(1, offerSet.NumConnect4s);
+		Assert.True(offerSet.IsComplete);
+		Assert.Same(last, offerSet.FinalOffer);
+		Assert.Equal(1, InventoryHelper.Flags.GetCount("p05_connect4_connect4_1x"));
+	}
 }
