@@ -179,4 +179,25 @@ public class P05JobTests : GameTest
 		Assert.Same(last, offerSet.FinalOffer);
 		Assert.Equal(1, InventoryHelper.Flags.GetCount("p05_connect4_connect4_1x"));
 	}
+
+	/// <summary>
+	/// An event is over once its end time has passed: the leaderboard event leaves its running
+	/// state for its end, and its building no longer counts down to a stage.
+	/// </summary>
+	[Fact]
+	public void TheLeaderboardEventEndsWhenItsTimeIsUp()
+	{
+		StartWithEvents();
+		Assert.True(EngineLoop.RunUntil(() => EventV2Manager.IsEventActiveForMeStatic(kLeaderboardEventId), kMaxFrames));
+		IEventTypeV2Context context = EventV2Manager.GetEventContextStatic(kLeaderboardEventId);
+
+		context.EndTimestamp = SVTime.CurrentUnix() - 1;
+		RunToState(kLeaderboardEventId, typeof(LeaderboardEventV2EndState));
+
+		Assert.True(EventV2Manager.GetEventStateStatic(kLeaderboardEventId).IsEventOver);
+		GameObject building = new GameObject("LeaderboardBuilding");
+		LeaderboardEventV2_BuildingViewModel viewModel = building.AddComponent<LeaderboardEventV2_BuildingViewModel>();
+		viewModel.Initialize(null, kLeaderboardEventId);
+		Assert.False(viewModel.isStageCooldownBeforeStart);
+	}
 }
