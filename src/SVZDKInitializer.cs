@@ -4,8 +4,9 @@ using UnityEngine;
 
 /// <summary>
 /// Start-up initializer that sets up the maker's SDK (DRAVALIN): its constants, web requests,
-/// preferences and the service singletons (API client, key store, session manager, auth) that the
-/// other initializers use. It depends on nothing.
+/// preferences and the service singletons (API client, key store, session manager, auth, and the
+/// identity and experiment services that the sign-in and the experiments call) that the other
+/// initializers use. It depends on nothing.
 /// </summary>
 public sealed class SVZDKInitializer : MonoBehaviour
 {
@@ -26,6 +27,8 @@ public sealed class SVZDKInitializer : MonoBehaviour
 			Sdk = new DRAVALIN(this);
 		}
 		Sdk.SetUp();
+		WellezoIdentityManager.Initialize(Sdk.Dapi);
+		WellezoExperimentManager.Initialize(Sdk.Dapi);
 		SVTimers.SetMilestone("ZDK set up", "Startup", string.Empty);
 		yield break;
 	}

@@ -1,7 +1,8 @@
 // Stands in for the Unity engine's AndroidJavaObject: the bridge to a Java object on an Android
 // device. There is no Java side here, so every call does nothing and answers the default value;
 // the one exception is java.util.Locale.getDefault(), which answers this machine's locale (en_US when
-// it has none), as a device always has one. A call or field whose answer is a Java object answers
+// it has none), as a device always has one, and android.os.Build.SERIAL, which answers this
+// machine's id (SystemInfo.deviceUniqueIdentifier), as a device has a serial number. A call or field whose answer is a Java object answers
 // such an object (the current activity, its context, ...), whose own calls answer defaults in turn,
 // as on a device those objects are there.
 using System;
@@ -12,6 +13,7 @@ namespace UnityEngine
 	public class AndroidJavaObject : IDisposable
 	{
 		const string kLocaleClass = "java/util/Locale";
+		const string kBuildClass = "android.os.Build";
 
 		string className;
 		object[] args;
@@ -56,6 +58,10 @@ namespace UnityEngine
 
 		public T GetStatic<T>(string fieldName)
 		{
+			if (className == kBuildClass && fieldName == "SERIAL" && typeof(T) == typeof(string))
+			{
+				return (T)(object)SystemInfo.deviceUniqueIdentifier;
+			}
 			return Default<T>();
 		}
 
