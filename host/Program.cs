@@ -50,8 +50,8 @@ public static class Program
 		object state = SVGameStateManager.Instance != null ? SVGameStateManager.Instance.CurrentState() : null;
 		SVHud hud = SVUIManager.Instance != null ? SVUIManager.Instance.CurrentHud : null;
 		bool loaded = SVGameManager.Instance != null && SVGameManager.Instance.GameDidLoad;
-		UnityEngine.Debug.Log("Host: after " + Time.time.ToString("0.0", CultureInfo.InvariantCulture) + " s: game "
-			+ (loaded ? "loaded" : "not loaded") + ", state " + (state != null ? state.GetType().Name : "none")
+		UnityEngine.Debug.Log("Host: after " + Time.time.ToString("0.0", CultureInfo.InvariantCulture) + " s: start-up "
+			+ (SVStartupManager.Finished ? "finished" : "not finished") + ", game " + (loaded ? "loaded" : "not loaded") + ", state " + (state != null ? state.GetType().Name : "none")
 			+ ", HUD " + (hud != null ? hud.name : "none") + ", " + EngineLoop.Exceptions.Count + " exceptions");
 	}
 }

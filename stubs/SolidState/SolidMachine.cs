@@ -96,6 +96,7 @@ namespace Solid.State
 			{
 				GoTo(_initialState, default(TTrigger), null, false);
 			}
+			RunPendingTriggers();
 		}
 
 		/// <summary>
@@ -134,6 +135,7 @@ namespace Solid.State
 				return;
 			}
 			GoTo(stateType, default(TTrigger), null, true);
+			RunPendingTriggers();
 		}
 
 		/// <summary>
@@ -144,6 +146,14 @@ namespace Solid.State
 		public void Trigger(TTrigger trigger)
 		{
 			_pendingTriggers.Enqueue(trigger);
+			RunPendingTriggers();
+		}
+
+		/// <summary>
+		/// Runs the triggers fired while a transition was running, in order, unless one still runs.
+		/// </summary>
+		private void RunPendingTriggers()
+		{
 			if (_isTransitioning)
 			{
 				return;

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -7,6 +10,10 @@ using Xunit;
 /// The base of the tests that start the game: each test gets a data folder of its own (a fresh
 /// install unless it writes preferences first) and a reset engine, and StartGame starts the game
 /// the way host/ does (the server stand-in, GameScenes.Start, then the frame loop) up to the play state.
+/// As a new process would, each test starts with no handlers on the game's static events: those the
+/// objects of an earlier test left there (a state of a state machine that was never left) go. The
+/// server stand-in answers on one port for all tests, so the server addresses that the game's
+/// services keep from an earlier start still reach it.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -14,9 +21,21 @@ public abstract class GameTest : IDisposable
 
 	readonly string _dataPath;
 
+	static GameTest()
+	{
+		if (Server.GameServer.Port == 0)
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			Server.GameServer.Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+		}
+	}
+
 	protected GameTest()
 	{
 		EngineLoop.Reset();
+		ClearStaticEvents();
 		_dataPath = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(_dataPath);
 		EngineLoop.DataPath = _dataPath;
@@ -36,9 +55,30 @@ public abstract class GameTest : IDisposable
 		}
 	}
 
+	static void ClearStaticEvents()
+	{
+		const BindingFlags kStatic = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+		foreach (Type type in typeof(SVGameManager).Assembly.GetTypes())
+		{
+			if (type.ContainsGenericParameters || (type.Namespace != null && type.Namespace.StartsWith("UnityEngine", StringComparison.Ordinal)))
+			{
+				continue;
+			}
+			foreach (EventInfo staticEvent in type.GetEvents(kStatic | BindingFlags.DeclaredOnly))
+			{
+				FieldInfo handlers = type.GetField(staticEvent.Name, kStatic | BindingFlags.DeclaredOnly);
+				if (handlers != null && typeof(Delegate).IsAssignableFrom(handlers.FieldType))
+				{
+					handlers.SetValue(null, null);
+				}
+			}
+		}
+	}
+
 	/// <summary>
 	/// Starts the game (intro already seen). Game data added by addData goes in once the game data
-	/// is loaded, before the managers start; then the game runs to the play state.
+	/// is loaded, before the managers start; then the game runs to the play state, with the start-up
+	/// initializers finished.
 	/// </summary>
 	protected static void StartGame(Action addData = null)
 	{
@@ -53,7 +93,7 @@ public abstract class GameTest : IDisposable
 		}
 		bool reached = EngineLoop.RunUntil(() => SVGameStateManager.Instance != null
 			&& SVGameStateManager.Instance.CurrentState() is PlayState
-			&& SVGameManager.Instance.GameDidLoad, kMaxFrames);
+			&& SVGameManager.Instance.GameDidLoad && SVStartupManager.Finished, kMaxFrames);
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(reached, "the start did not reach the play state");
 	}
