@@ -223,6 +223,8 @@ public static class GameScenes
 		new SceneObject("MasteryManager").With("MasteryManager"),
 		new SceneObject("HeroManager").With("HeroManager"),
 		new SceneObject("BackFortyManager").With("BackFortyManager"),
+		// The tween runner the harvested goods (doobers) fly with to the HUD before they count.
+		new SceneObject("ZTween").With("ZTween"),
 		// ---- end of farm production and creatures
 		// ---- Events and leaderboards (P05): the event V2 managers' holder, leaderboards and their
 		// results, co-op challenges, decks of cards, themed content, the event board, art schedules.

@@ -85,11 +85,12 @@ def building(prefab, level_unlock, construction_seconds, open_expression=None):
     """ProtoBuilding (218): 2 prefab, 8 levelUnlock, 3 constructionTimeSeconds, 9 openExpression."""
     return msg((218, msg((2, prefab), (8, level_unlock), (3, construction_seconds), (9, open_expression))))
 
-def market(subtype, market_icon, costs, level_unlock, show_in_market=True, priority=None, sell_price=None):
+def market(subtype, market_icon, costs, level_unlock, show_in_market=True, priority=None, sell_price=None, group=None):
     """ProtoMarketItem (1001): the subtype's message first, then 102 marketIcon, 103 purchaseCosts,
-    104 levelUnlock, 105 showInMarket, 108 marketPriority, 114 sellPrice."""
+    104 levelUnlock, 105 showInMarket, 108 marketPriority, 110 groupName, 114 sellPrice."""
     return msg((1001, subtype + msg((102, market_icon), (103, [pair(k, v) for k, v in costs]),
-                                    (104, level_unlock), (105, show_in_market), (108, priority), (114, sell_price))))
+                                    (104, level_unlock), (105, show_in_market), (108, priority), (110, group),
+                                    (114, sell_price))))
 
 def decoration(icon, prefab):
     """ProtoDecoration (202 under ProtoMarketItem): 2 icon, 3 prefab."""
@@ -177,6 +178,10 @@ def event_v2(start, end, level_unlock):
     """ProtoEventV2 (237): 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock."""
     return msg((237, msg((2, 0), (3, start), (4, end), (6, level_unlock))))
 
+def workshop_level(limit, costs):
+    """ProtoWorkshopLevel (226): 2 limit, 3 upgradeCosts."""
+    return msg((226, msg((2, limit), (3, [pair(k, v) for k, v in costs]))))
+
 # --- the entries -------------------------------------------------------------------------------
 
 ENTRIES = [
@@ -234,7 +239,7 @@ ENTRIES = [
     ('flour', item('icon_flour', sell_price=12, show_in_barn=True, level_unlock=2)),
     ('mill_flour_output', loot_table([fixed_drop('flour', 1)], [])),
     ('workshop_kitchen', market(workshop('Workshops/workshop_kitchen', 'kitchen', 'icon_kitchen', 1, 2),
-                                'icon_kitchen', [('coins', 200)], 4)),
+                                'icon_kitchen', [('coins', 200)], 4, group='kitchen')),
     ('storage_barn_1', storage_level(1, 50, [], BARN)),
     ('storage_barn_2', storage_level(2, 75, [('coins', 100)], BARN)),
     ('storage_silo_1', storage_level(1, 50, [], SILO)),
@@ -248,6 +253,24 @@ ENTRIES = [
     ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)])),
     ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'))),
     ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
+
+    # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade
+    # takes, the kitchen's levels (ids "<group>,<level>").
+    ('nails', item('icon_nails', sell_price=10, show_in_barn=True)),
+    ('siloLevel01', storage_level(1, 50, [('nails', 2)], SILO)),
+    ('vaultLevel01', storage_level(1, 50, [('nails', 2)], BARN)),
+    ('SiloStorageIncrementLow', setting('25')),
+    ('SiloStorageIncrementHigh', setting('50')),
+    ('SiloStorageThreshold', setting('200')),
+    ('SiloStorageCostMultiplier', setting('100')),
+    ('SiloStorageIncrementMultiplier', setting('100')),
+    ('VaultStorageIncrementLow', setting('25')),
+    ('VaultStorageIncrementHigh', setting('50')),
+    ('VaultStorageThreshold', setting('200')),
+    ('VaultStorageCostMultiplier', setting('100')),
+    ('VaultStorageIncrementMultiplier', setting('100')),
+    ('kitchen,1', workshop_level(2, [])),
+    ('kitchen,2', workshop_level(3, [('nails', 1)])),
 ]
 
 def database(entries):

@@ -1,0 +1,183 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Farm production and creatures (jobs 1-11) from the start, as host/ starts the game: planting
+/// and harvesting crops, milling, crafting at a workshop, fast finishes, storage upgrades, the
+/// back forty, critter habitats, foragers, hero adventures and prized animals.
+/// </summary>
+public class P08JobTests : GameTest
+{
+	static SVInventory Currency
+	{
+		get { return SVPlayer.Instance.GetInventory("currency"); }
+	}
+
+	/// <summary>
+	/// Starts the game. The Globals scene gives the interface manager no doober panel yet (the
+	/// panel every harvested good flies on), so one is given here as the scene would.
+	/// </summary>
+	static void StartFarm(System.Action addData = null)
+	{
+		StartGame(addData);
+		if (SVUIManager.Instance.DooberPanel == null)
+		{
+			GameObject panel = new GameObject("DooberPanel");
+			panel.transform.parent = SVUIManager.Instance.transform;
+			typeof(SVUIManager).GetField("_dooberPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.SetValue(SVUIManager.Instance, panel.AddComponent<UIPanel>());
+		}
+	}
+
+	/// <summary>
+	/// An entity of the farm, as the entities manager holds it: under it, with its game data id.
+	/// </summary>
+	static GameObject AddEntity(string protoId, Vector3 position)
+	{
+		GameObject go = new GameObject(protoId);
+		go.transform.parent = SVEntitiesManager.Instance.transform;
+		go.transform.position = position;
+		go.AddComponent<SVDataScript>().ProtoInstanceName = protoId;
+		go.AddComponent<BoxCollider>();
+		return go;
+	}
+
+	/// <summary>
+	/// A crop plot of the farm, with its stage and its tap handler.
+	/// </summary>
+	static GenericCropStage AddPlot()
+	{
+		GameObject plot = AddEntity((string)PelneVexDatabase.GetSetting("FarmPlot"), new Vector3(40f, 0f, 40f));
+		GenericCropStage stage = plot.AddComponent<GenericCropStage>();
+		plot.AddComponent<GenericCrop>();
+		EngineLoop.Run(2);
+		return stage;
+	}
+
+	/// <summary>
+	/// Job 1: the seed tool dropped on an empty plot pays the crop's cost and starts it growing.
+	/// </summary>
+	[Fact]
+	public void PlantingACropPaysItsCostAndStartsItGrowing()
+	{
+		StartFarm();
+		GenericCropStage plot = AddPlot();
+		ProtoCrop wheat = PelneVexDatabase.GetDataByTypeAndId<ProtoCrop>("crop_wheat");
+		Currency.Add(wheat.costType, wheat.costAmount, "test");
+		int coins = Currency.GetCount(wheat.costType);
+
+		Assert.True(plot.OnInteract(wheat.id));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(coins - wheat.costAmount, Currency.GetCount(wheat.costType));
+		Assert.Equal(GenericCropState.Seeded, plot.CurrentState);
+		Assert.Equal(wheat.id, plot.GetCropId());
+		Assert.True(plot.GetWaitTime() > 0);
+	}
+
+	/// <summary>
+	/// Job 2: a grown crop harvested pays out its loot table and leaves the plot empty.
+	/// </summary>
+	[Fact]
+	public void HarvestingAGrownCropPaysItsLootAndEmptiesThePlot()
+	{
+		StartFarm();
+		GenericCropStage plot = AddPlot();
+		plot.SetProtoCrop(PelneVexDatabase.GetDataByTypeAndId<ProtoCrop>("crop_wheat"), true);
+		plot.CompleteMill();
+		Assert.Equal(GenericCropState.Grown, plot.CurrentState);
+		int wheat = Currency.GetCount("wheat");
+
+		Assert.True(plot.OnInteract(MillStage.HARVEST_TOOL));
+		EngineLoop.Run(30 * 3);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(wheat + 2, Currency.GetCount("wheat"));
+		Assert.Equal(GenericCropState.Idle, plot.CurrentState);
+		Assert.Null(plot.GetCropId());
+	}
+
+	/// <summary>
+	/// Job 3: a recipe fed to an idle mill takes its ingredients and starts the work; once done,
+	/// a tap on the mill harvests the recipe's goods.
+	/// </summary>
+	[Fact]
+	public void AMillFedARecipeWorksAndATapHarvestsItsGoods()
+	{
+		StartFarm();
+		GameObject go = AddEntity("mill_flour", new Vector3(120f, 0f, 40f));
+		MillStage mill = go.AddComponent<MillStage>();
+		MillStageTouchController touch = go.AddComponent<MillStageTouchController>();
+		EngineLoop.Run(2);
+		Currency.Add("wheat", 3, "test");
+		int wheat = Currency.GetCount("wheat");
+		int flour = Currency.GetCount("flour");
+
+		Assert.True(mill.OnInteract("wheat"));
+		Assert.Equal(wheat - 3, Currency.GetCount("wheat"));
+		Assert.True(mill.GetWaitTime() > 0);
+		mill.CompleteMill();
+		touch.OnTouch(new SVTapEvent(new TapGesture()));
+		EngineLoop.Run(30 * 3);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(flour + 1, Currency.GetCount("flour"));
+		Assert.True(mill.Interact, "the harvested mill is not idle again");
+	}
+
+	/// <summary>
+	/// Job 4: a job queued at a workshop takes its ingredients, works, is finished at once for
+	/// premium currency, and a tap on the workshop collects the goods.
+	/// </summary>
+	[Fact]
+	public void ACraftingJobQueuedFinishedAndCollectedGivesItsGoods()
+	{
+		StartFarm();
+		GameObject go = AddEntity("workshop_kitchen", new Vector3(200f, 0f, 40f));
+		WorkshopCollect workshop = go.AddComponent<WorkshopCollect>();
+		EngineLoop.Run(2);
+		Currency.Add("wheat", 2, "test");
+		int wheat = Currency.GetCount("wheat");
+		int flour = Currency.GetCount("flour");
+
+		CraftingManager.Instance.StartWork(workshop.GetId(), new[] { new KeyValuePair<string, int>("wheat", 2) }, 600, "flour", 1, 0);
+		EngineLoop.Run(2);
+		Assert.Equal(wheat - 2, Currency.GetCount("wheat"));
+		Assert.NotNull(CraftingManager.Instance.GetWorkingJobByName(workshop.GetId()));
+		Assert.True(CraftingManager.Instance.PerformFastFinish(workshop.GetId(), Vector3.zero, 1, "cash"));
+		EngineLoop.Run(2);
+		workshop.OnTap();
+		EngineLoop.Run(30 * 3);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(flour + 1, Currency.GetCount("flour"));
+		List<CraftingJob> jobs = CraftingManager.Instance.GetJobsByName(workshop.GetId());
+		Assert.True(jobs == null || jobs.Count == 0, "the collected job is still queued");
+	}
+
+	/// <summary>
+	/// Job 6: with what the upgrade takes, the silo can be upgraded: a level up and more room.
+	/// </summary>
+	[Fact]
+	public void UpgradingTheSiloRaisesItsLevelAndCapacity()
+	{
+		StartFarm();
+		FarmStorageManager storage = FarmStorageManager.Instance;
+		Assert.False(storage.CanPurchaseUpgrade(FarmStorageType.Silo));
+		foreach (KeyValuePair<string, int> cost in storage.LevelUpRequirements(FarmStorageType.Silo))
+		{
+			Currency.Add(cost.Key, cost.Value, "test");
+		}
+		int level = storage.CurrentLevel(FarmStorageType.Silo);
+		int next = storage.GetNextStorageCapacity(FarmStorageType.Silo);
+		Assert.True(storage.CanPurchaseUpgrade(FarmStorageType.Silo));
+
+		storage.Upgrade(FarmStorageType.Silo);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(level + 1, storage.CurrentLevel(FarmStorageType.Silo));
+		Assert.Equal(next, storage.CurrentItemLimit(FarmStorageType.Silo));
+		Assert.True(next > 0);
+	}
+}
