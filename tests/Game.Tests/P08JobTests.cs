@@ -157,6 +157,40 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 5: a tap on a working mill opens its fast-finish prompt; its button costs premium
+	/// currency by the time left and finishes the work at once.
+	/// </summary>
+	[Fact]
+	public void AFastFinishPaysPremiumCurrencyAndFinishesTheWork()
+	{
+		StartFarm();
+		GameObject go = AddEntity("mill_flour", new Vector3(120f, 0f, 40f));
+		FastFinish fastFinish = go.AddComponent<FastFinish>();
+		// The guitar pick manager of the Globals scene has no pick prefab yet: no floating pick.
+		fastFinish.HideGuitarPick = true;
+		MillStage mill = go.AddComponent<MillStage>();
+		MillStageTouchController touch = go.AddComponent<MillStageTouchController>();
+		EngineLoop.Run(2);
+		Currency.Add("wheat", 3, "test");
+		Assert.True(mill.OnInteract("wheat"));
+		string premium = GameProtoDatabase.GetHardCostCurrencyName();
+
+		touch.OnTouch(new SVTapEvent(new TapGesture()));
+		GameObject finishButton = GameObject.Find("btn-action");
+		Assert.True(finishButton != null, "the tap opened no fast-finish prompt");
+		int cost = fastFinish.GetFastFinishCost();
+		Currency.Add(premium, cost, "test");
+		int cash = Currency.GetCount(premium);
+		finishButton.SendMessage("OnClick");
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(cost > 0);
+		Assert.Equal(cash - cost, Currency.GetCount(premium));
+		Assert.Equal(0, mill.GetWaitTime());
+		Assert.True(mill.canCollect(), "the fast-finished mill is not done");
+	}
+
+	/// <summary>
 	/// Job 6: with what the upgrade takes, the silo can be upgraded: a level up and more room.
 	/// </summary>
 	[Fact]
