@@ -182,6 +182,19 @@ def workshop_level(limit, costs):
     """ProtoWorkshopLevel (226): 2 limit, 3 upgradeCosts."""
     return msg((226, msg((2, limit), (3, [pair(k, v) for k, v in costs]))))
 
+def forageable(icon, sell_price, seafaring_price):
+    """ProtoInventoryItem (110) kept in the barn that a forager can search for: 15 icon,
+    16 showInBarn, 24 sellPrice, 57 maxSeafaringPrice."""
+    return msg((110, msg((15, icon), (16, True), (24, sell_price), (57, seafaring_price))))
+
+def hirable_forager(hire_key, trial_key, rehire_key, cooldown, discount_pct, level_lock, notif_key, loot_options):
+    """ProtoHirableForager (255): 2 hireOptionsGameSettingsKey, 3 trialDurationsGameSettingsKey,
+    4 rehireDiscountGameSettingsKey, 5 cooldownDuration, 6 lootPriceDiscountPct, 9 levelLock,
+    21 cooldownDoneLocalNotifKey, 22 lootOptions (Range: 1 min, 2 max)."""
+    return msg((255, msg((2, hire_key), (3, trial_key), (4, rehire_key), (5, cooldown), (6, discount_pct),
+                         (9, level_lock), (21, notif_key),
+                         (22, [msg((1, lo), (2, hi)) for lo, hi in loot_options]))))
+
 # --- the entries -------------------------------------------------------------------------------
 
 ENTRIES = [
@@ -271,6 +284,13 @@ ENTRIES = [
     ('VaultStorageIncrementMultiplier', setting('100')),
     ('kitchen,1', workshop_level(2, [])),
     ('kitchen,2', workshop_level(3, [('nails', 1)])),
+    # The forager: a trial hire of an hour, searches for goods worth their seafaring price.
+    ('berries', forageable('icon_berries', 4, 5)),
+    ('forager_shelly', hirable_forager('ForagerHireOptions', 'ForagerTrialDuration', 'ForagerRehireDiscounts',
+                                       7200, 0, 0, 'forager_cooldown_done', [(2, 2), (5, 5)])),
+    ('ForagerHireOptions', setting('')),
+    ('ForagerTrialDuration', setting('3600')),
+    ('ForagerRehireDiscounts', setting('10,20')),
 ]
 
 def database(entries):

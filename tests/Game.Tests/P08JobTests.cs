@@ -214,4 +214,47 @@ public class P08JobTests : GameTest
 		Assert.Equal(next, storage.CurrentItemLimit(FarmStorageType.Silo));
 		Assert.True(next > 0);
 	}
+
+	/// <summary>
+	/// Job 9: a forager hired on trial searches for an item, gathers the quantity bought for its
+	/// coins, and a tap collects the goods and starts its cooldown.
+	/// </summary>
+	[Fact]
+	public void AHiredForagerSearchesGathersAndATapCollectsTheGoods()
+	{
+		StartFarm();
+		GameObject go = AddEntity("forager_shelly", new Vector3(40f, 0f, 200f));
+		HirableForagerViewModel viewModel = go.AddComponent<HirableForagerViewModel>();
+		HirableForager forager = go.AddComponent<HirableForager>();
+		GameObject pick = Resources.Load<GameObject>("Prefabs/Foragers/ForagerPick");
+		forager.HeadPickPrefab = pick;
+		forager.ShellPickPrefab = pick;
+		forager.HeadPickTarget = go.transform;
+		forager.ShellPickTarget = go.transform;
+		EngineLoop.Run(2);
+		string coinsId = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
+		Currency.Add(coinsId, 100, "test");
+		int berries = Currency.GetCount("berries");
+
+		forager.HireTrial();
+		Assert.Equal(HirableForagerState.ReadyToSearch, viewModel.State);
+		forager.SearchFor("berries");
+		Assert.Equal(HirableForagerState.Searching, viewModel.State);
+		// The search's time is up.
+		forager.SetStateEndTimestamp(SVTime.CurrentUnix());
+		Assert.True(EngineLoop.RunUntil(() => viewModel.State == HirableForagerState.SearchComplete, 30 * 3), "the search did not complete");
+		HirableForagerGatherOption option = forager.GetGatherOptions()[0];
+		int coins = Currency.GetCount(coinsId);
+		forager.Gather(0);
+		Assert.Equal(HirableForagerState.Gathering, viewModel.State);
+		Assert.Equal(coins - option.Cost, Currency.GetCount(coinsId));
+		forager.SetStateEndTimestamp(SVTime.CurrentUnix());
+		Assert.True(EngineLoop.RunUntil(() => viewModel.State == HirableForagerState.GatherComplete, 30 * 3), "the gathering did not complete");
+		viewModel.HandleTap();
+		EngineLoop.Run(30 * 3);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(berries + option.Quantity, Currency.GetCount("berries"));
+		Assert.Equal(HirableForagerState.Cooldown, viewModel.State);
+	}
 }
