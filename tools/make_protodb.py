@@ -291,6 +291,10 @@ ENTRIES = [
     ('ForagerHireOptions', setting('')),
     ('ForagerTrialDuration', setting('3600')),
     ('ForagerRehireDiscounts', setting('10,20')),
+    # The back forty truck: unlocked at level 5, three packages unloaded at a time.
+    ('BackFortyLevelLock', setting('5')),
+    ('BackFortyWebLevelLock', setting('5')),
+    ('BackFortyOfferSlots', setting('3')),
 ]
 
 def database(entries):

@@ -257,4 +257,30 @@ public class P08JobTests : GameTest
 		Assert.Equal(berries + option.Quantity, Currency.GetCount("berries"));
 		Assert.Equal(HirableForagerState.Cooldown, viewModel.State);
 	}
+
+	/// <summary>
+	/// Job 7, receiving: a package the web farm sent waits on the truck; unloading it flies its
+	/// goods into the inventory and leaves the truck empty. (Sending needs a Facebook session,
+	/// which the sign-in stand-in never gives: goods to send stay with the player.)
+	/// </summary>
+	[Fact]
+	public void AGoodsPackageFromTheBackFortyIsUnloadedIntoTheInventory()
+	{
+		StartFarm();
+		BackFortyManager backForty = BackFortyManager.Instance;
+		int wheat = Currency.GetCount("wheat");
+		Currency.Add("wheat", 2, "test");
+		backForty.CreateOutgoingPackage("wheat", 2);
+		backForty.SendOutgoingPackages();
+		Assert.Equal(wheat + 2, Currency.GetCount("wheat"));
+		BackFortyPackage package = backForty.CreateIncomingPackage("corn", 4);
+		int corn = Currency.GetCount("corn");
+
+		backForty.UnloadPackage(package, backForty.gameObject);
+		EngineLoop.Run(30 * 3);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(corn + 4, Currency.GetCount("corn"));
+		Assert.Empty(backForty.GetIncomingPackages());
+	}
 }
