@@ -195,6 +195,18 @@ def hirable_forager(hire_key, trial_key, rehire_key, cooldown, discount_pct, lev
                          (9, level_lock), (21, notif_key),
                          (22, [msg((1, lo), (2, hi)) for lo, hi in loot_options]))))
 
+def critter(loot_table, habitat_level_required):
+    """ProtoCritter (269): 7 lootTableId, 9 habitatLevelRequired."""
+    return msg((269, msg((7, loot_table), (9, habitat_level_required))))
+
+def critter_habitat(icon, xp_item, level_xps, feeds):
+    """ProtoCritterHabitat (268): 2 feeds (map of feed item id to ProtoCritterHabitatFeed: 1 waitTime,
+    2 critterWeightExpressions, a map of critter id to expression), 3 icon, 4 xpItem, 5 levels
+    (ProtoCritterHabitatLevel: 1 xp)."""
+    return msg((268, msg((2, [msg((1, feed_id), (2, msg((1, wait), (2, [msg((1, c), (2, w)) for c, w in weights]))))
+                              for feed_id, wait, weights in feeds]),
+                         (3, icon), (4, xp_item), (5, [msg((1, xp)) for xp in level_xps]))))
+
 # --- the entries -------------------------------------------------------------------------------
 
 ENTRIES = [
@@ -295,6 +307,13 @@ ENTRIES = [
     ('BackFortyLevelLock', setting('5')),
     ('BackFortyWebLevelLock', setting('5')),
     ('BackFortyOfferSlots', setting('3')),
+    # A critter habitat: a treat of seeds brings a bunny in ten minutes, which leaves coins.
+    ('treat_seeds', item('icon_treat_seeds', sell_price=1)),
+    ('meadow_xp', item('icon_meadow_xp')),
+    ('critter_bunny', critter('critter_bunny_loot', 0)),
+    ('critter_bunny_loot', loot_table([fixed_drop('coins', 5)], [])),
+    ('habitat_meadow', critter_habitat('icon_habitat_meadow', 'meadow_xp', [0, 10],
+                                       [('treat_seeds', 600, [('critter_bunny', expr('1'))])])),
 ]
 
 def database(entries):

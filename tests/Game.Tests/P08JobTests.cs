@@ -283,4 +283,33 @@ public class P08JobTests : GameTest
 		Assert.Equal(corn + 4, Currency.GetCount("corn"));
 		Assert.Empty(backForty.GetIncomingPackages());
 	}
+
+	/// <summary>
+	/// Job 8: a treat fed to an idle habitat brings a critter; once it has come, a tap on the
+	/// habitat collects its rewards and counts it rescued, and the habitat is idle again.
+	/// </summary>
+	[Fact]
+	public void AFedCritterHabitatBringsACritterWhoseRewardsATapCollects()
+	{
+		StartFarm();
+		GameObject go = AddEntity("habitat_meadow", new Vector3(200f, 0f, 200f));
+		CritterHabitat habitat = go.AddComponent<CritterHabitat>();
+		CritterHabitatTouchController touch = go.AddComponent<CritterHabitatTouchController>();
+		EngineLoop.Run(2);
+		Currency.Add("treat_seeds", 1, "test");
+		int coins = Currency.GetCount("coins");
+
+		Assert.True(habitat.OnInteract("treat_seeds"));
+		Assert.Equal(0, Currency.GetCount("treat_seeds"));
+		Assert.Equal(CritterHabitatState.Active, habitat.CurrentState);
+		Assert.Equal("critter_bunny", habitat.CurrentCritter.id);
+		habitat.CompleteHabitat();
+		touch.OnTouch(new SVTapEvent(new TapGesture()));
+		EngineLoop.Run(30);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(coins + 5, Currency.GetCount("coins"));
+		Assert.Equal(1, habitat.crittersRescued["critter_bunny"]);
+		Assert.Equal(CritterHabitatState.Idle, habitat.CurrentState);
+	}
 }
