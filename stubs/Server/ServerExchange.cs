@@ -13,12 +13,14 @@ namespace Server
 	public class ServerExchange
 	{
 		readonly HttpListenerContext m_context;
+		readonly string m_queryText;
 		bool m_answered;
 
 		public ServerExchange(HttpListenerContext context)
 		{
 			m_context = context;
-			Method = context.Request.HttpMethod.ToUpperInvariant();
+			// A client that can only POST names the method it means in X-HTTP-Method-Override.
+			Method = (context.Request.Headers["X-HTTP-Method-Override"] ?? context.Request.HttpMethod).ToUpperInvariant();
 			string path = context.Request.Url.AbsolutePath.Trim('/');
 			List<string> parts = new List<string>();
 			foreach (string part in path.Split('/'))
@@ -28,8 +30,16 @@ namespace Server
 					parts.Add(Uri.UnescapeDataString(part));
 				}
 			}
+			// A client that puts a full address after its base address ("/pbr/" +
+			// "http://host/guilds/...") means the inner address: its path is what is asked for.
+			int scheme = parts.FindLastIndex(part => part == "http:" || part == "https:");
+			if (scheme > 0 && scheme + 1 < parts.Count)
+			{
+				parts.RemoveRange(0, scheme + 2);
+			}
 			Path = parts;
-			Query = ParseForm(context.Request.Url.Query.TrimStart('?'));
+			m_queryText = context.Request.Url.Query.TrimStart('?');
+			Query = ParseForm(m_queryText);
 			using (MemoryStream body = new MemoryStream())
 			{
 				context.Request.InputStream.CopyTo(body);
@@ -40,7 +50,8 @@ namespace Server
 		public string Method { get; private set; }
 
 		/// <summary>
-		/// The path's parts, unescaped ("/dapi/blob/7/farm" is dapi, blob, 7, farm).
+		/// The path's parts, unescaped ("/dapi/blob/7/farm" is dapi, blob, 7, farm; a full address
+		/// after the base, "/pbr/http://host/guilds/app/1", is guilds, app, 1).
 		/// </summary>
 		public List<string> Path { get; private set; }
 
@@ -59,6 +70,23 @@ namespace Server
 		public string Part(int index)
 		{
 			return index < Path.Count ? Path[index] : null;
+		}
+
+		/// <summary>
+		/// Every value the query gives a name, in order ("to=a&amp;to=b" gives a, b).
+		/// </summary>
+		public List<string> QueryValues(string name)
+		{
+			List<string> values = new List<string>();
+			foreach (string pair in m_queryText.Split('&'))
+			{
+				int eq = pair.IndexOf('=');
+				if (eq > 0 && WebUtility.UrlDecode(pair.Substring(0, eq)) == name)
+				{
+					values.Add(WebUtility.UrlDecode(pair.Substring(eq + 1)));
+				}
+			}
+			return values;
 		}
 
 		public string Header(string name)
