@@ -99,6 +99,30 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 2, a full silo: the harvest is refused (a toast offers the upgrade), and the crop
+	/// stays grown on its plot with nothing paid out.
+	/// </summary>
+	[Fact]
+	public void AGrownCropIsNotHarvestedIntoAFullSilo()
+	{
+		StartFarm();
+		GenericCropStage plot = AddPlot();
+		plot.SetProtoCrop(PelneVexDatabase.GetDataByTypeAndId<ProtoCrop>("crop_wheat"), true);
+		plot.CompleteMill();
+		FarmStorageManager storage = FarmStorageManager.Instance;
+		Currency.Add("wheat", storage.CurrentItemLimit(FarmStorageType.Silo) - storage.GetTotalItemsCount(FarmStorageType.Silo), "test");
+		int wheat = Currency.GetCount("wheat");
+
+		Assert.False(plot.OnInteract(MillStage.HARVEST_TOOL));
+		EngineLoop.Run(30);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(wheat, Currency.GetCount("wheat"));
+		Assert.Equal(GenericCropState.Grown, plot.CurrentState);
+		Assert.Equal("crop_wheat", plot.GetCropId());
+	}
+
+	/// <summary>
 	/// Job 3: a recipe fed to an idle mill takes its ingredients and starts the work; once done,
 	/// a tap on the mill harvests the recipe's goods.
 	/// </summary>
@@ -124,6 +148,56 @@ public class P08JobTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(flour + 1, Currency.GetCount("flour"));
 		Assert.True(mill.Interact, "the harvested mill is not idle again");
+	}
+
+	/// <summary>
+	/// Job 3, too few ingredients: the mill stays idle and takes nothing.
+	/// </summary>
+	[Fact]
+	public void AMillWithoutTheRecipesIngredientsStaysIdle()
+	{
+		StartFarm();
+		GameObject go = AddEntity("mill_flour", new Vector3(120f, 0f, 40f));
+		MillStage mill = go.AddComponent<MillStage>();
+		EngineLoop.Run(2);
+		int wheat = Currency.GetCount("wheat");
+		Currency.Add("wheat", 2 - wheat, "test");
+
+		Assert.False(mill.OnInteract("wheat"));
+
+		Assert.Equal(2, Currency.GetCount("wheat"));
+		Assert.Equal(0, mill.GetWaitTime());
+		Assert.True(mill.Interact, "the mill is not idle");
+	}
+
+	/// <summary>
+	/// Job 4, a full queue: a workshop takes as many jobs as its level and free slots; the next
+	/// one is refused and costs nothing.
+	/// </summary>
+	[Fact]
+	public void AWorkshopWithAFullQueueRefusesTheNextJob()
+	{
+		StartFarm();
+		GameObject go = AddEntity("workshop_kitchen", new Vector3(200f, 0f, 40f));
+		WorkshopCollect workshop = go.AddComponent<WorkshopCollect>();
+		EngineLoop.Run(2);
+		KeyValuePair<string, int>[] recipe = { new KeyValuePair<string, int>("wheat", 1) };
+		Currency.Add("wheat", 10, "test");
+		int queued = 0;
+		while (workshop.GetHasAvailableQueueSlot())
+		{
+			CraftingManager.Instance.StartWork(workshop.GetId(), recipe, 600, "flour", 1, 0);
+			queued++;
+			Assert.True(queued <= 10, "the queue never fills");
+		}
+		int wheat = Currency.GetCount("wheat");
+
+		CraftingManager.Instance.StartWork(workshop.GetId(), recipe, 600, "flour", 1, 0);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(workshop.GetLevel() + workshop.ProtoData.freeSlots, queued);
+		Assert.Equal(wheat, Currency.GetCount("wheat"));
+		Assert.Equal(queued, workshop.GetCurrentJobs().Count);
 	}
 
 	/// <summary>
