@@ -314,6 +314,14 @@ ENTRIES = [
     ('critter_bunny_loot', loot_table([fixed_drop('coins', 5)], [])),
     ('habitat_meadow', critter_habitat('icon_habitat_meadow', 'meadow_xp', [0, 10],
                                        [('treat_seeds', 600, [('critter_bunny', expr('1'))])])),
+    # P07: settings the start reads. The level cap (PlayerManager, SVLevelManager): the highest of
+    # the levels above. The local notifications' tier limits and floors and their batch time
+    # buckets (every tier takes the default buckets), as LocalNotificationManager's own starting values.
+    ('MaxLevel', setting('5')),
+    ('LocalNotifTierLimits', setting('-1,-1,-1,1,3,3,3,3,1,-1')),
+    ('LocalNotifTierFloors', setting('180,300,300,300,300,300,300,300,300,64800')),
+    ('DefaultBatchTimeBuckets', setting('1800,5400,10800')),
+    ('LocalNotifBatchTimeBuckets', setting('-;-;-;-;-;-;-;-;-;-')),
 ]
 
 def database(entries):
