@@ -85,11 +85,12 @@ def building(prefab, level_unlock, construction_seconds, open_expression=None):
     """ProtoBuilding (218): 2 prefab, 8 levelUnlock, 3 constructionTimeSeconds, 9 openExpression."""
     return msg((218, msg((2, prefab), (8, level_unlock), (3, construction_seconds), (9, open_expression))))
 
-def market(subtype, market_icon, costs, level_unlock, show_in_market=True, priority=None, sell_price=None):
+def market(subtype, market_icon, costs, level_unlock, show_in_market=True, priority=None, sell_price=None, group=None):
     """ProtoMarketItem (1001): the subtype's message first, then 102 marketIcon, 103 purchaseCosts,
-    104 levelUnlock, 105 showInMarket, 108 marketPriority, 114 sellPrice."""
+    104 levelUnlock, 105 showInMarket, 108 marketPriority, 110 groupName, 114 sellPrice."""
     return msg((1001, subtype + msg((102, market_icon), (103, [pair(k, v) for k, v in costs]),
-                                    (104, level_unlock), (105, show_in_market), (108, priority), (114, sell_price))))
+                                    (104, level_unlock), (105, show_in_market), (108, priority), (110, group),
+                                    (114, sell_price))))
 
 def decoration(icon, prefab):
     """ProtoDecoration (202 under ProtoMarketItem): 2 icon, 3 prefab."""
@@ -176,6 +177,35 @@ def orderboard(item_sources, reward_multiplier, slots_expression):
 def event_v2(start, end, level_unlock):
     """ProtoEventV2 (237): 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock."""
     return msg((237, msg((2, 0), (3, start), (4, end), (6, level_unlock))))
+
+def workshop_level(limit, costs):
+    """ProtoWorkshopLevel (226): 2 limit, 3 upgradeCosts."""
+    return msg((226, msg((2, limit), (3, [pair(k, v) for k, v in costs]))))
+
+def forageable(icon, sell_price, seafaring_price):
+    """ProtoInventoryItem (110) kept in the barn that a forager can search for: 15 icon,
+    16 showInBarn, 24 sellPrice, 57 maxSeafaringPrice."""
+    return msg((110, msg((15, icon), (16, True), (24, sell_price), (57, seafaring_price))))
+
+def hirable_forager(hire_key, trial_key, rehire_key, cooldown, discount_pct, level_lock, notif_key, loot_options):
+    """ProtoHirableForager (255): 2 hireOptionsGameSettingsKey, 3 trialDurationsGameSettingsKey,
+    4 rehireDiscountGameSettingsKey, 5 cooldownDuration, 6 lootPriceDiscountPct, 9 levelLock,
+    21 cooldownDoneLocalNotifKey, 22 lootOptions (Range: 1 min, 2 max)."""
+    return msg((255, msg((2, hire_key), (3, trial_key), (4, rehire_key), (5, cooldown), (6, discount_pct),
+                         (9, level_lock), (21, notif_key),
+                         (22, [msg((1, lo), (2, hi)) for lo, hi in loot_options]))))
+
+def critter(loot_table, habitat_level_required):
+    """ProtoCritter (269): 7 lootTableId, 9 habitatLevelRequired."""
+    return msg((269, msg((7, loot_table), (9, habitat_level_required))))
+
+def critter_habitat(icon, xp_item, level_xps, feeds):
+    """ProtoCritterHabitat (268): 2 feeds (map of feed item id to ProtoCritterHabitatFeed: 1 waitTime,
+    2 critterWeightExpressions, a map of critter id to expression), 3 icon, 4 xpItem, 5 levels
+    (ProtoCritterHabitatLevel: 1 xp)."""
+    return msg((268, msg((2, [msg((1, feed_id), (2, msg((1, wait), (2, [msg((1, c), (2, w)) for c, w in weights]))))
+                              for feed_id, wait, weights in feeds]),
+                         (3, icon), (4, xp_item), (5, [msg((1, xp)) for xp in level_xps]))))
 
 # --- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of chance,
 # prize boxes ------------------------------------------------------------------------------------
@@ -373,7 +403,7 @@ ENTRIES = [
     ('flour', item('icon_flour', sell_price=12, show_in_barn=True, level_unlock=2)),
     ('mill_flour_output', loot_table([fixed_drop('flour', 1)], [])),
     ('workshop_kitchen', market(workshop('Workshops/workshop_kitchen', 'kitchen', 'icon_kitchen', 1, 2),
-                                'icon_kitchen', [('coins', 200)], 4)),
+                                'icon_kitchen', [('coins', 200)], 4, group='kitchen')),
     ('storage_barn_1', storage_level(1, 50, [], BARN)),
     ('storage_barn_2', storage_level(2, 75, [('coins', 100)], BARN)),
     ('storage_silo_1', storage_level(1, 50, [], SILO)),
@@ -477,6 +507,41 @@ ENTRIES = [
     ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
     # ---- end of P11
 
+    # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade
+    # takes, the kitchen's levels (ids "<group>,<level>").
+    ('nails', item('icon_nails', sell_price=10, show_in_barn=True)),
+    ('siloLevel01', storage_level(1, 50, [('nails', 2)], SILO)),
+    ('vaultLevel01', storage_level(1, 50, [('nails', 2)], BARN)),
+    ('SiloStorageIncrementLow', setting('25')),
+    ('SiloStorageIncrementHigh', setting('50')),
+    ('SiloStorageThreshold', setting('200')),
+    ('SiloStorageCostMultiplier', setting('100')),
+    ('SiloStorageIncrementMultiplier', setting('100')),
+    ('VaultStorageIncrementLow', setting('25')),
+    ('VaultStorageIncrementHigh', setting('50')),
+    ('VaultStorageThreshold', setting('200')),
+    ('VaultStorageCostMultiplier', setting('100')),
+    ('VaultStorageIncrementMultiplier', setting('100')),
+    ('kitchen,1', workshop_level(2, [])),
+    ('kitchen,2', workshop_level(3, [('nails', 1)])),
+    # The forager: a trial hire of an hour, searches for goods worth their seafaring price.
+    ('berries', forageable('icon_berries', 4, 5)),
+    ('forager_shelly', hirable_forager('ForagerHireOptions', 'ForagerTrialDuration', 'ForagerRehireDiscounts',
+                                       7200, 0, 0, 'forager_cooldown_done', [(2, 2), (5, 5)])),
+    ('ForagerHireOptions', setting('')),
+    ('ForagerTrialDuration', setting('3600')),
+    ('ForagerRehireDiscounts', setting('10,20')),
+    # The back forty truck: unlocked at level 5, three packages unloaded at a time.
+    ('BackFortyLevelLock', setting('5')),
+    ('BackFortyWebLevelLock', setting('5')),
+    ('BackFortyOfferSlots', setting('3')),
+    # A critter habitat: a treat of seeds brings a bunny in ten minutes, which leaves coins.
+    ('treat_seeds', item('icon_treat_seeds', sell_price=1)),
+    ('meadow_xp', item('icon_meadow_xp')),
+    ('critter_bunny', critter('critter_bunny_loot', 0)),
+    ('critter_bunny_loot', loot_table([fixed_drop('coins', 5)], [])),
+    ('habitat_meadow', critter_habitat('icon_habitat_meadow', 'meadow_xp', [0, 10],
+                                       [('treat_seeds', 600, [('critter_bunny', expr('1'))])])),
     # P07: settings the start reads. The level cap (PlayerManager, SVLevelManager): the highest of
     # the levels above. The local notifications' tier limits and floors and their batch time
     # buckets (every tier takes the default buckets), as LocalNotificationManager's own starting values.
