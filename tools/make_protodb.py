@@ -177,6 +177,18 @@ def event_v2(start, end, level_unlock):
     """ProtoEventV2 (237): 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock."""
     return msg((237, msg((2, 0), (3, start), (4, end), (6, level_unlock))))
 
+def achievement(group, sequence, progress, loot, level_unlock=1):
+    """ProtoAchievement (125): 2 progress, 6 loot, 11 levelUnlock, 12 group, 13 sequence."""
+    return msg((125, msg((2, progress), (6, loot), (11, level_unlock), (12, group), (13, sequence))))
+
+def quest_with_rewards(quest_line, tasks, rewards):
+    """ProtoQuest (115) that starts and completes by itself: 2 visible, 5 questLine, 12 tasks,
+    26 autoStart, 30 autoComplete, 35 rewards (ProtoQuestReward: 1 item, 2 amount)."""
+    return msg((115, msg((2, True), (5, quest_line),
+                         (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a)) for t, q, kind, p, a in tasks]),
+                         (26, True), (30, True),
+                         (35, [msg((1, i), (2, a)) for i, a in rewards]))))
+
 # --- the entries -------------------------------------------------------------------------------
 
 ENTRIES = [
@@ -248,6 +260,25 @@ ENTRIES = [
     ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)])),
     ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'))),
     ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
+
+    # P12: quests and progression. A quest that completes itself once 5 corn come in; an
+    # achievement reached from the start; the returning-user daily drip (its settings and the
+    # loot of the first band's days); the cross-promo reward's loot table.
+    ('quest_corn_delivery', quest_with_rewards('farming', [('quest_corn_delivery_task', 'quest_corn_delivery', RESOURCE_CHANGED, 'corn', 5)],
+                                               [('coins', 25)])),
+    ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot')),
+    ('ach_first_farm_loot', loot_table([fixed_drop('coins', 10)], [])),
+    ('RUXDailyDripTotalDays', setting('5')),
+    ('RUXDailyDripComponentEnabled', setting('1')),
+    ('RUXNumMaxCanStartDailyDripExperience', setting('1')),
+    ('RUXQuestComponentEnabled', setting('0')),
+    ('RUXNumMaxCanStartQuestExperience', setting('0')),
+    ('RUXNumQuestUntilReactivate', setting('3')),
+    ('RUXOrderboardReplacementRatio', setting('0.5')),
+    ('RUX_level_1_to_9_day1', loot_table([fixed_drop('coins', 30)], [])),
+    ('RUX_level_1_to_9_day2', loot_table([fixed_drop('cash', 2)], [])),
+    ('fvce_xpromo_reward', setting('xpromo_reward')),
+    ('xpromo_reward', loot_table([fixed_drop('cash', 3)], [])),
 ]
 
 def database(entries):
