@@ -261,13 +261,14 @@ ENTRIES = [
     ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'))),
     ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
 
-    # P12: quests and progression. A quest that completes itself once 5 corn come in; an
+    # P12: quests and progression. The highest level; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the
     # loot of the first band's days); the cross-promo reward's loot table.
     ('quest_corn_delivery', quest_with_rewards('farming', [('quest_corn_delivery_task', 'quest_corn_delivery', RESOURCE_CHANGED, 'corn', 5)],
                                                [('coins', 25)])),
     ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot')),
     ('ach_first_farm_loot', loot_table([fixed_drop('coins', 10)], [])),
+    ('MaxLevel', setting('5')),
     ('RUXDailyDripTotalDays', setting('5')),
     ('RUXDailyDripComponentEnabled', setting('1')),
     ('RUXNumMaxCanStartDailyDripExperience', setting('1')),
