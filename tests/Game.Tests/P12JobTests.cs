@@ -1,0 +1,338 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Legacy.Wellezo.Dravalin.ZMiniJSON;
+using Xunit;
+
+/// <summary>
+/// Quests and progression (jobs 31-40) from the start, as host/ starts the game: the orderboard,
+/// quests, the scripted flows, achievements, levels, the daily drip, guitar picks and the
+/// cross-promo reward.
+/// </summary>
+public class P12JobTests : IDisposable
+{
+	const int kMaxFrames = 30 * 120;
+
+	const string kBoardId = "p12_board";
+
+	const string kQuestId = "quest_corn_delivery";
+
+	const string kAchievementId = "ach_first_farm";
+
+	readonly string _dataPath;
+
+	public P12JobTests()
+	{
+		EngineLoop.Reset();
+		_dataPath = Path.Combine(Path.GetTempPath(), "p12job-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(_dataPath);
+		EngineLoop.DataPath = _dataPath;
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		EngineLoop.DataPath = null;
+		try
+		{
+			Directory.Delete(_dataPath, true);
+		}
+		catch (IOException)
+		{
+		}
+	}
+
+	/// <summary>
+	/// Starts the game (intro already seen). Game data added by addData goes in once the game data
+	/// is loaded, before the managers start; then the game runs to the play state.
+	/// </summary>
+	static void StartGame(Action addData = null)
+	{
+		PlayerPrefs.SetInt(SVBootstrap.kFirstTimeFlag, 1);
+		PlayerPrefs.Save();
+		GameScenes.Start();
+		Assert.True(EngineLoop.RunUntil(() => PelneVexDatabase.instance != null, kMaxFrames), "the game data did not load");
+		if (addData != null)
+		{
+			addData();
+		}
+		bool reached = EngineLoop.RunUntil(() => SVGameStateManager.Instance != null
+			&& SVGameStateManager.Instance.CurrentState() is PlayState
+			&& SVGameManager.Instance.GameDidLoad, kMaxFrames);
+		Assert.True(reached, "the start did not reach the play state");
+		EngineLoop.Exceptions.Clear();
+	}
+
+	static ProtoExpression Constant(string value)
+	{
+		return new ProtoExpression { rpnStream = new[] { value } };
+	}
+
+	/// <summary>
+	/// A board of two slots whose first orders are scripted: 2 wheat for 10 coins and 3 xp, then 1
+	/// corn for 5 coins. Skipped slots wait a minute.
+	/// </summary>
+	static void AddBoardData()
+	{
+		ProtoOrderboard board = new ProtoOrderboard();
+		board.id = kBoardId;
+		board.numOrderSlotsExpression = Constant("2");
+		board.skipRefreshSecondsExpression = Constant("60");
+		board.scriptedOrderSequences = new[]
+		{
+			new ProtoScriptedOrder { tasks = "wheat:2", rewards = "coins:10,xp:3" },
+			new ProtoScriptedOrder { tasks = "corn:1", rewards = "coins:5" },
+			new ProtoScriptedOrder { tasks = "wheat:1", rewards = "coins:4" },
+		};
+		PelneVexDatabase.instance.datas[kBoardId] = board;
+	}
+
+	static List<Order> BoardOrders()
+	{
+		Assert.True(EngineLoop.RunUntil(() =>
+		{
+			List<Order> current = OrderboardManager.Instance.GetOrders(kBoardId);
+			return current != null && current.Count == 2;
+		}, kMaxFrames), "the board did not get its orders");
+		return OrderboardManager.Instance.GetOrders(kBoardId);
+	}
+
+	/// <summary>
+	/// Job 31: filling an order takes its items, its rewards wait to be collected, the slot gets
+	/// the next order and the sale is in the board's log.
+	/// </summary>
+	[Fact]
+	public void FillingAnOrderTakesItsItemsAndQueuesItsRewards()
+	{
+		StartGame(AddBoardData);
+		List<Order> orders = BoardOrders();
+		Assert.Equal("wheat:2", orders[0].GetTaskItemString());
+		InventoryHelper.Currency.Add("wheat", 5, "test");
+
+		Assert.True(OrderboardManager.Instance.FillOrder(kBoardId, 0));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(3, InventoryHelper.Currency.GetCount("wheat"));
+		List<ItemReward> pending = OrderboardManager.Instance.GetPendingRewards(kBoardId);
+		Assert.Equal(2, pending.Count);
+		Assert.Equal("wheat:1", OrderboardManager.Instance.GetSpecificOrder(kBoardId, 0).GetTaskItemString());
+		Assert.Equal(2, OrderboardManager.Instance.GetNumItemsSoldRecently(kBoardId, 60, "wheat"));
+		Assert.Equal(1, OrderboardManager.Instance.GetNumOrdersCompletedRecently(kBoardId, 60, "ANY"));
+	}
+
+	/// <summary>
+	/// Job 31, skipping: the order leaves play until the skip wait ends, and can't be filled.
+	/// </summary>
+	[Fact]
+	public void SkippingAnOrderEmptiesItsSlotForTheSkipWait()
+	{
+		StartGame(AddBoardData);
+		BoardOrders();
+
+		OrderboardManager.Instance.SkipOrder(kBoardId, 1);
+
+		Order skipped = OrderboardManager.Instance.GetSpecificOrder(kBoardId, 1);
+		Assert.True(skipped.IsInSkipCooldown);
+		Assert.False(skipped.IsActive);
+		Assert.False(OrderboardManager.Instance.FillOrder(kBoardId, 1));
+		Assert.Empty(OrderboardManager.Instance.GetPendingRewards(kBoardId));
+	}
+
+	/// <summary>
+	/// The orders are saved with the board and come back with their tasks, rewards and skip wait.
+	/// </summary>
+	[Fact]
+	public void TheBoardsOrdersComeBackFromTheSave()
+	{
+		StartGame(AddBoardData);
+		BoardOrders();
+		OrderboardManager.Instance.SkipOrder(kBoardId, 1);
+		AbstractOrderboard board = OrderboardManager.Instance.GetOrderboard(kBoardId);
+		Dictionary<string, object> saved = Json.Deserialize(Json.Serialize(board.GetBlobDataToSave())) as Dictionary<string, object>;
+
+		AbstractOrderboard restored = AbstractOrderboard.CreateOrderboardFromData(board.Data);
+		restored.RestoreFromBlobData(saved);
+
+		List<Order> orders = restored.GetCurrentOrders();
+		Assert.Equal(2, orders.Count);
+		Assert.Equal("wheat:2", orders[0].GetTaskItemString());
+		Assert.Equal(10, orders[0].UnboostedCoinAmt);
+		Assert.Equal(3, orders[0].UnboostedXpAmt);
+		Assert.True(orders[1].IsInSkipCooldown);
+	}
+
+	/// <summary>
+	/// Job 34: a scripted flow runs its actions in turn: the arrow points at an interface element,
+	/// then the HUD hides.
+	/// </summary>
+	[Fact]
+	public void AScriptedFlowPointsTheArrowAndHidesTheHud()
+	{
+		StartGame();
+		SVActionSequence sequence = SVActionManager.Instance.StartSequence(new[]
+		{
+			new PelneVexAction { actionType = "ShowUIArrowAction", param1 = "UI Root", param2 = "Down" },
+			new PelneVexAction { actionType = "HideHUD" },
+		});
+
+		bool done = EngineLoop.RunUntil(() => !SVActionManager.Instance.HasActiveSequence(sequence), 300);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(done, "the flow did not finish");
+		Assert.True(BouncyArrow.IsAttachedTo(GameObject.Find("UI Root")));
+		Assert.False(SVUIManager.Instance.CurrentHud.gameObject.activeSelf);
+	}
+
+	/// <summary>
+	/// Job 32: a quest that starts by itself advances as its items come in, completes at its
+	/// amount and grants its reward once.
+	/// </summary>
+	[Fact]
+	public void AQuestCompletesAsItsItemsComeInAndGrantsItsRewardOnce()
+	{
+		StartGame();
+		Assert.True(SVQuestManager.isQuestActive(kQuestId));
+		int coins = InventoryHelper.Currency.GetCount("coins");
+
+		InventoryHelper.Currency.Add("corn", 3, "test");
+		Assert.True(SVQuestManager.isQuestActive(kQuestId));
+		Assert.Equal(3, SVQuestManager.Instance.GetTotalTaskProgress(kQuestId));
+		InventoryHelper.Currency.Add("corn", 2, "test");
+		EngineLoop.Run(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(SVQuestManager.isQuestCompleted(kQuestId));
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coins"));
+	}
+
+	/// <summary>
+	/// Job 36: an achievement reached at the start is told to the player; a tap on its cell
+	/// collects it once and drops its loot.
+	/// </summary>
+	[Fact]
+	public void TappingAReachedAchievementCollectsItOnce()
+	{
+		StartGame();
+		Assert.True(EngineLoop.RunUntil(() => SVAchievementManager.FirstCollectable() == kAchievementId, 600), "the achievement was not reached");
+		GameObject cell = new GameObject("AchievementCell");
+		GameObject icon = new GameObject("RewardIcon");
+		icon.transform.parent = cell.transform;
+		AchievementCell achievementCell = cell.AddComponent<AchievementCell>();
+		achievementCell.RewardIcon = new[] { icon.AddComponent<UISprite>() };
+		cell.AddComponent<BoxCollider>();
+		achievementCell.Setup(cell, PelneVexDatabase.GetDataByTypeAndId<ProtoAchievement>(kAchievementId));
+		int coins = InventoryHelper.Currency.GetCount("coins");
+
+		UICamera.Tap(cell);
+		EngineLoop.Run(300);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(SVAchievementManager.Instance.IsCollected(kAchievementId));
+		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coins"));
+		Assert.False(SVAchievementManager.Instance.Collect(kAchievementId, true));
+	}
+
+	/// <summary>
+	/// Job 37: enough xp raises the player's level.
+	/// </summary>
+	[Fact]
+	public void EnoughXpRaisesTheLevel()
+	{
+		StartGame();
+		int level = SVLevelManager.Instance.Level;
+		ProtoLevel next = PelneVexDatabase.GetProtoLevelForLevel(level + 1);
+
+		InventoryHelper.Currency.Add("xp", next.xpRequirement, "test");
+		EngineLoop.Run(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(level + 1, SVLevelManager.Instance.Level);
+	}
+
+	/// <summary>
+	/// Job 38: a returning player's daily drip grants the day's loot once a day.
+	/// </summary>
+	[Fact]
+	public void TheDailyDripGrantsTheDaysLootOnceADay()
+	{
+		StartGame();
+		int coins = InventoryHelper.Currency.GetCount("coins");
+
+		Dictionary<string, int> loot = RUXManager.Instance.ConfirmDailyDripRewardCollect();
+
+		Assert.Equal(30, loot["coins"]);
+		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(1, RUXManager.Instance.NumRewardsCollected);
+		Assert.Empty(RUXManager.Instance.ConfirmDailyDripRewardCollect());
+		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coins"));
+	}
+
+	/// <summary>
+	/// Job 40: the cross-promo reward is paid out once, when the flag says it is due.
+	/// </summary>
+	[Fact]
+	public void TheCrossPromoRewardIsPaidOnce()
+	{
+		StartGame();
+		GameObject dialog = new GameObject("XPromoRewardDialog");
+		XPromoRewardDialogViewModel viewModel = dialog.AddComponent<XPromoRewardDialogViewModel>();
+		viewModel.Initialize(null);
+		InventoryHelper.SetFlag("fvce_xpromo_reward", 1);
+
+		viewModel.CollectReward();
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(2, InventoryHelper.GetFlag("fvce_xpromo_reward"));
+	}
+
+	/// <summary>
+	/// Job 39: a spawned guitar pick counts down to ready, passes a tap to its handler and leaves
+	/// the manager when removed.
+	/// </summary>
+	[Fact]
+	public void AGuitarPickTakesATapOnceSpawned()
+	{
+		StartGame();
+		GameObject prefab = new GameObject("GuitarPick");
+		prefab.AddComponent<SVGuitarPick>();
+		prefab.AddComponent<BoxCollider>();
+		GameObject target = new GameObject("Crop");
+		long endTime = SVTime.CurrentUnix() + 60;
+
+		SVGuitarPick pick = SVGuitarPickManager.Instance.SpawnPick(60, endTime, target.transform, 0f, null, prefab);
+		int taps = 0;
+		pick.ClickHandler += () => taps++;
+		EngineLoop.Run(2);
+		UICamera.Tap(pick.gameObject);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(1, taps);
+		Assert.False(pick.IsReady());
+		Assert.Empty(SVGuitarPickManager.Instance.GetReadyPicks());
+		pick.Remove();
+		EngineLoop.Run(1);
+		Assert.True(pick == null, "the removed pick is still there");
+	}
+	/// <summary>
+	/// Job 34, a scripted order: its tasks, rewards and recipient come from the action's strings;
+	/// a string without a valid entry gives no order.
+	/// </summary>
+	[Fact]
+	public void AScriptedOrderIsReadFromTheActionsStrings()
+	{
+		StartGame();
+		ForceOrderboardOrderAction action = new ForceOrderboardOrderAction(new PelneVexAction
+		{
+			param1 = kBoardId, param2 = "0", param3 = "wheat:2,corn:1", param4 = "coins:10,xp:3", param5 = "granny",
+		});
+		Assert.Equal("wheat:2,corn:1", action.order.GetTaskItemString());
+		Assert.Equal(10, action.order.UnboostedCoinAmt);
+		Assert.Equal(3, action.order.UnboostedXpAmt);
+		Assert.Equal("granny", action.order.OrderRecipientId);
+		Assert.Equal(new Dictionary<string, int> { { "wheat", 2 }, { "corn", 1 } }, action.order.GetTaskCostDictionary());
+
+		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat", param4 = "coins:10" }).order);
+		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat:2", param4 = "coins:0" }).order);
+	}
+}
