@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using Xunit;
@@ -10,59 +9,13 @@ using Xunit;
 /// quests, the scripted flows, achievements, levels, the daily drip, guitar picks and the
 /// cross-promo reward.
 /// </summary>
-public class P12JobTests : IDisposable
+public class P12JobTests : GameTest
 {
-	const int kMaxFrames = 30 * 120;
-
 	const string kBoardId = "p12_board";
 
 	const string kQuestId = "quest_corn_delivery";
 
 	const string kAchievementId = "ach_first_farm";
-
-	readonly string _dataPath;
-
-	public P12JobTests()
-	{
-		EngineLoop.Reset();
-		_dataPath = Path.Combine(Path.GetTempPath(), "p12job-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(_dataPath);
-		EngineLoop.DataPath = _dataPath;
-	}
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		EngineLoop.DataPath = null;
-		try
-		{
-			Directory.Delete(_dataPath, true);
-		}
-		catch (IOException)
-		{
-		}
-	}
-
-	/// <summary>
-	/// Starts the game (intro already seen). Game data added by addData goes in once the game data
-	/// is loaded, before the managers start; then the game runs to the play state.
-	/// </summary>
-	static void StartGame(Action addData = null)
-	{
-		PlayerPrefs.SetInt(SVBootstrap.kFirstTimeFlag, 1);
-		PlayerPrefs.Save();
-		GameScenes.Start();
-		Assert.True(EngineLoop.RunUntil(() => PelneVexDatabase.instance != null, kMaxFrames), "the game data did not load");
-		if (addData != null)
-		{
-			addData();
-		}
-		bool reached = EngineLoop.RunUntil(() => SVGameStateManager.Instance != null
-			&& SVGameStateManager.Instance.CurrentState() is PlayState
-			&& SVGameManager.Instance.GameDidLoad, kMaxFrames);
-		Assert.True(reached, "the start did not reach the play state");
-		EngineLoop.Exceptions.Clear();
-	}
 
 	static ProtoExpression Constant(string value)
 	{
