@@ -181,6 +181,13 @@ def achievement(group, sequence, progress, loot, level_unlock=1):
     """ProtoAchievement (125): 2 progress, 6 loot, 11 levelUnlock, 12 group, 13 sequence."""
     return msg((125, msg((2, progress), (6, loot), (11, level_unlock), (12, group), (13, sequence))))
 
+def scripted_orderboard(slots_expression, skip_expression, orders):
+    """ProtoOrderboard (253) whose first orders are scripted: 13 scriptedOrderSequences
+    (ProtoScriptedOrder: 1 sequenceId, 2 tasks, 3 rewards), 24 numOrderSlotsExpression,
+    26 skipRefreshSecondsExpression."""
+    return msg((253, msg((13, [msg((1, i), (2, t), (3, r)) for i, t, r in orders]),
+                         (24, slots_expression), (26, skip_expression))))
+
 def quest_with_rewards(quest_line, tasks, rewards):
     """ProtoQuest (115) that starts and completes by itself: 2 visible, 5 questLine, 12 tasks,
     26 autoStart, 30 autoComplete, 35 rewards (ProtoQuestReward: 1 item, 2 amount)."""
@@ -261,9 +268,14 @@ ENTRIES = [
     ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'))),
     ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
 
-    # P12: quests and progression. The highest level; a quest that completes itself once 5 corn come in; an
+    # P12: quests and progression. The highest level; a board of two slots whose first orders
+    # are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
+    # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the
     # loot of the first band's days); the cross-promo reward's loot table.
+    ('p12_board', scripted_orderboard(expr('2'), expr('60'), [('p12_board_1', 'wheat:2', 'coins:10,xp:3'),
+                                                               ('p12_board_2', 'corn:1', 'coins:5'),
+                                                               ('p12_board_3', 'wheat:1', 'coins:4')])),
     ('quest_corn_delivery', quest_with_rewards('farming', [('quest_corn_delivery_task', 'quest_corn_delivery', RESOURCE_CHANGED, 'corn', 5)],
                                                [('coins', 25)])),
     ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot')),
