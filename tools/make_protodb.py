@@ -268,8 +268,7 @@ ENTRIES = [
     ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'))),
     ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
 
-    # P12: quests and progression. The highest level; a board of two slots whose first orders
-    # are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
+    # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the
     # loot of the first band's days); the cross-promo reward's loot table.
@@ -280,7 +279,6 @@ ENTRIES = [
                                                [('coins', 25)])),
     ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot')),
     ('ach_first_farm_loot', loot_table([fixed_drop('coins', 10)], [])),
-    ('MaxLevel', setting('5')),
     ('RUXDailyDripTotalDays', setting('5')),
     ('RUXDailyDripComponentEnabled', setting('1')),
     ('RUXNumMaxCanStartDailyDripExperience', setting('1')),
@@ -292,6 +290,14 @@ ENTRIES = [
     ('RUX_level_1_to_9_day2', loot_table([fixed_drop('cash', 2)], [])),
     ('fvce_xpromo_reward', setting('xpromo_reward')),
     ('xpromo_reward', loot_table([fixed_drop('cash', 3)], [])),
+    # P07: settings the start reads. The level cap (PlayerManager, SVLevelManager): the highest of
+    # the levels above. The local notifications' tier limits and floors and their batch time
+    # buckets (every tier takes the default buckets), as LocalNotificationManager's own starting values.
+    ('MaxLevel', setting('5')),
+    ('LocalNotifTierLimits', setting('-1,-1,-1,1,3,3,3,3,1,-1')),
+    ('LocalNotifTierFloors', setting('180,300,300,300,300,300,300,300,300,64800')),
+    ('DefaultBatchTimeBuckets', setting('1800,5400,10800')),
+    ('LocalNotifBatchTimeBuckets', setting('-;-;-;-;-;-;-;-;-;-')),
 ]
 
 def database(entries):
