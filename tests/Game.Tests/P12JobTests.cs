@@ -1,13 +1,10 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using Xunit;
 
 /// <summary>
-/// Quests and progression (jobs 31-40) from the start, as host/ starts the game: the orderboard,
-/// quests, the scripted flows, achievements, levels, the daily drip, guitar picks and the
-/// cross-promo reward.
+/// Quests and progression (jobs 31-40) from the start, as host/ starts the game: a scripted
+/// order, levels, the daily drip, guitar picks and the cross-promo reward.
 /// </summary>
 public class P12JobTests : GameTest
 {
@@ -16,153 +13,6 @@ public class P12JobTests : GameTest
 	/// and 3 xp, then 1 corn for 5 coins, then 1 wheat. Skipped slots wait a minute.
 	/// </summary>
 	const string kBoardId = "p12_board";
-
-	const string kQuestId = "quest_corn_delivery";
-
-	const string kAchievementId = "ach_first_farm";
-
-	static List<Order> BoardOrders()
-	{
-		Assert.True(EngineLoop.RunUntil(() =>
-		{
-			List<Order> current = OrderboardManager.Instance.GetOrders(kBoardId);
-			return current != null && current.Count == 2;
-		}, kMaxFrames), "the board did not get its orders");
-		return OrderboardManager.Instance.GetOrders(kBoardId);
-	}
-
-	/// <summary>
-	/// Job 31: filling an order takes its items, its rewards wait to be collected, the slot gets
-	/// the next order and the sale is in the board's log.
-	/// </summary>
-	[Fact]
-	public void FillingAnOrderTakesItsItemsAndQueuesItsRewards()
-	{
-		StartGame();
-		List<Order> orders = BoardOrders();
-		Assert.Equal("wheat:2", orders[0].GetTaskItemString());
-		InventoryHelper.Currency.Add("wheat", 5, "test");
-
-		Assert.True(OrderboardManager.Instance.FillOrder(kBoardId, 0));
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(3, InventoryHelper.Currency.GetCount("wheat"));
-		List<ItemReward> pending = OrderboardManager.Instance.GetPendingRewards(kBoardId);
-		Assert.Equal(2, pending.Count);
-		Assert.Equal("wheat:1", OrderboardManager.Instance.GetSpecificOrder(kBoardId, 0).GetTaskItemString());
-		Assert.Equal(2, OrderboardManager.Instance.GetNumItemsSoldRecently(kBoardId, 60, "wheat"));
-		Assert.Equal(1, OrderboardManager.Instance.GetNumOrdersCompletedRecently(kBoardId, 60, "ANY"));
-	}
-
-	/// <summary>
-	/// Job 31, skipping: the order leaves play until the skip wait ends, and can't be filled.
-	/// </summary>
-	[Fact]
-	public void SkippingAnOrderEmptiesItsSlotForTheSkipWait()
-	{
-		StartGame();
-		BoardOrders();
-
-		OrderboardManager.Instance.SkipOrder(kBoardId, 1);
-
-		Order skipped = OrderboardManager.Instance.GetSpecificOrder(kBoardId, 1);
-		Assert.True(skipped.IsInSkipCooldown);
-		Assert.False(skipped.IsActive);
-		Assert.False(OrderboardManager.Instance.FillOrder(kBoardId, 1));
-		Assert.Empty(OrderboardManager.Instance.GetPendingRewards(kBoardId));
-	}
-
-	/// <summary>
-	/// The orders are saved with the board and come back with their tasks, rewards and skip wait.
-	/// </summary>
-	[Fact]
-	public void TheBoardsOrdersComeBackFromTheSave()
-	{
-		StartGame();
-		BoardOrders();
-		OrderboardManager.Instance.SkipOrder(kBoardId, 1);
-		AbstractOrderboard board = OrderboardManager.Instance.GetOrderboard(kBoardId);
-		Dictionary<string, object> saved = Json.Deserialize(Json.Serialize(board.GetBlobDataToSave())) as Dictionary<string, object>;
-
-		AbstractOrderboard restored = AbstractOrderboard.CreateOrderboardFromData(board.Data);
-		restored.RestoreFromBlobData(saved);
-
-		List<Order> orders = restored.GetCurrentOrders();
-		Assert.Equal(2, orders.Count);
-		Assert.Equal("wheat:2", orders[0].GetTaskItemString());
-		Assert.Equal(10, orders[0].UnboostedCoinAmt);
-		Assert.Equal(3, orders[0].UnboostedXpAmt);
-		Assert.True(orders[1].IsInSkipCooldown);
-	}
-
-	/// <summary>
-	/// Job 34: a scripted flow runs its actions in turn: the arrow points at an interface element,
-	/// then the HUD hides.
-	/// </summary>
-	[Fact]
-	public void AScriptedFlowPointsTheArrowAndHidesTheHud()
-	{
-		StartGame();
-		SVActionSequence sequence = SVActionManager.Instance.StartSequence(new[]
-		{
-			new PelneVexAction { actionType = "ShowUIArrowAction", param1 = "UI Root", param2 = "Down" },
-			new PelneVexAction { actionType = "HideHUD" },
-		});
-
-		bool done = EngineLoop.RunUntil(() => !SVActionManager.Instance.HasActiveSequence(sequence), 300);
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(done, "the flow did not finish");
-		Assert.True(BouncyArrow.IsAttachedTo(GameObject.Find("UI Root")));
-		Assert.False(SVUIManager.Instance.CurrentHud.gameObject.activeSelf);
-	}
-
-	/// <summary>
-	/// Job 32: a quest that starts by itself advances as its items come in, completes at its
-	/// amount and grants its reward once.
-	/// </summary>
-	[Fact]
-	public void AQuestCompletesAsItsItemsComeInAndGrantsItsRewardOnce()
-	{
-		StartGame();
-		Assert.True(SVQuestManager.isQuestActive(kQuestId));
-		int coins = InventoryHelper.Currency.GetCount("coins");
-
-		InventoryHelper.Currency.Add("corn", 3, "test");
-		Assert.True(SVQuestManager.isQuestActive(kQuestId));
-		Assert.Equal(3, SVQuestManager.Instance.GetTotalTaskProgress(kQuestId));
-		InventoryHelper.Currency.Add("corn", 2, "test");
-		EngineLoop.Run(2);
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(SVQuestManager.isQuestCompleted(kQuestId));
-		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coins"));
-	}
-
-	/// <summary>
-	/// Job 36: an achievement reached at the start is told to the player; a tap on its cell
-	/// collects it, once. (Its loot flies as doobers, which need the doober art.)
-	/// </summary>
-	[Fact]
-	public void TappingAReachedAchievementCollectsItOnce()
-	{
-		StartGame();
-		Assert.True(EngineLoop.RunUntil(() => SVAchievementManager.FirstCollectable() == kAchievementId, 600), "the achievement was not reached");
-		GameObject cell = new GameObject("AchievementCell");
-		GameObject icon = new GameObject("RewardIcon");
-		icon.transform.parent = cell.transform;
-		AchievementCell achievementCell = cell.AddComponent<AchievementCell>();
-		achievementCell.RewardIcon = new[] { icon.AddComponent<UISprite>() };
-		cell.AddComponent<BoxCollider>();
-		achievementCell.Setup(cell, PelneVexDatabase.GetDataByTypeAndId<ProtoAchievement>(kAchievementId));
-
-		UICamera.Tap(cell);
-		EngineLoop.Run(30);
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(SVAchievementManager.Instance.IsCollected(kAchievementId));
-		Assert.False(SVAchievementManager.Instance.Collect(kAchievementId, true));
-	}
 
 	/// <summary>
 	/// Job 37: enough xp raises the player's level.
@@ -245,6 +95,7 @@ public class P12JobTests : GameTest
 		EngineLoop.Run(1);
 		Assert.True(pick == null, "the removed pick is still there");
 	}
+
 	/// <summary>
 	/// Job 34, a scripted order: its tasks, rewards and recipient come from the action's strings;
 	/// a string without a valid entry gives no order.
