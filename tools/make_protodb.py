@@ -207,6 +207,24 @@ def critter_habitat(icon, xp_item, level_xps, feeds):
                               for feed_id, wait, weights in feeds]),
                          (3, icon), (4, xp_item), (5, [msg((1, xp)) for xp in level_xps]))))
 
+def achievement(group, sequence, progress, loot, level_unlock=1):
+    """ProtoAchievement (125): 2 progress, 6 loot, 11 levelUnlock, 12 group, 13 sequence."""
+    return msg((125, msg((2, progress), (6, loot), (11, level_unlock), (12, group), (13, sequence))))
+
+def scripted_orderboard(slots_expression, skip_expression, orders):
+    """ProtoOrderboard (253) whose first orders are scripted: 13 scriptedOrderSequences
+    (ProtoScriptedOrder: 1 sequenceId, 2 tasks, 3 rewards), 24 numOrderSlotsExpression,
+    26 skipRefreshSecondsExpression."""
+    return msg((253, msg((13, [msg((1, i), (2, t), (3, r)) for i, t, r in orders]),
+                         (24, slots_expression), (26, skip_expression))))
+
+def quest_with_rewards(quest_line, tasks, rewards):
+    """ProtoQuest (115) that starts and completes by itself: 2 visible, 5 questLine, 12 tasks,
+    26 autoStart, 30 autoComplete, 35 rewards (ProtoQuestReward: 1 item, 2 amount)."""
+    return msg((115, msg((2, True), (5, quest_line),
+                         (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a)) for t, q, kind, p, a in tasks]),
+                         (26, True), (30, True),
+                         (35, [msg((1, i), (2, a)) for i, a in rewards]))))
 # --- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of chance,
 # prize boxes ------------------------------------------------------------------------------------
 
@@ -542,6 +560,28 @@ ENTRIES = [
     ('critter_bunny_loot', loot_table([fixed_drop('coins', 5)], [])),
     ('habitat_meadow', critter_habitat('icon_habitat_meadow', 'meadow_xp', [0, 10],
                                        [('treat_seeds', 600, [('critter_bunny', expr('1'))])])),
+    # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
+    # minute; a quest that completes itself once 5 corn come in; an
+    # achievement reached from the start; the returning-user daily drip (its settings and the
+    # loot of the first band's days); the cross-promo reward's loot table.
+    ('p12_board', scripted_orderboard(expr('2'), expr('60'), [('p12_board_1', 'wheat:2', 'coins:10,xp:3'),
+                                                               ('p12_board_2', 'corn:1', 'coins:5'),
+                                                               ('p12_board_3', 'wheat:1', 'coins:4')])),
+    ('quest_corn_delivery', quest_with_rewards('farming', [('quest_corn_delivery_task', 'quest_corn_delivery', RESOURCE_CHANGED, 'corn', 5)],
+                                               [('coins', 25)])),
+    ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot')),
+    ('ach_first_farm_loot', loot_table([fixed_drop('coins', 10)], [])),
+    ('RUXDailyDripTotalDays', setting('5')),
+    ('RUXDailyDripComponentEnabled', setting('1')),
+    ('RUXNumMaxCanStartDailyDripExperience', setting('1')),
+    ('RUXQuestComponentEnabled', setting('0')),
+    ('RUXNumMaxCanStartQuestExperience', setting('0')),
+    ('RUXNumQuestUntilReactivate', setting('3')),
+    ('RUXOrderboardReplacementRatio', setting('0.5')),
+    ('RUX_level_1_to_9_day1', loot_table([fixed_drop('coins', 30)], [])),
+    ('RUX_level_1_to_9_day2', loot_table([fixed_drop('cash', 2)], [])),
+    ('fvce_xpromo_reward', setting('xpromo_reward')),
+    ('xpromo_reward', loot_table([fixed_drop('cash', 3)], [])),
     # P07: settings the start reads. The level cap (PlayerManager, SVLevelManager): the highest of
     # the levels above. The local notifications' tier limits and floors and their batch time
     # buckets (every tier takes the default buckets), as LocalNotificationManager's own starting values.

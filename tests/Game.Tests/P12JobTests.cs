@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Quests and progression (jobs 31-40) from the start, as host/ starts the game: a scripted
+/// order, levels, the daily drip, guitar picks and the cross-promo reward.
+/// </summary>
+public class P12JobTests : GameTest
+{
+	/// <summary>
+	/// The game data's board of two slots whose first orders are scripted: 2 wheat for 10 coins
+	/// and 3 xp, then 1 corn for 5 coins, then 1 wheat. Skipped slots wait a minute.
+	/// </summary>
+	const string kBoardId = "p12_board";
+
+	/// <summary>
+	/// Job 37: enough xp raises the player's level.
+	/// </summary>
+	[Fact]
+	public void EnoughXpRaisesTheLevel()
+	{
+		StartGame();
+		int level = SVLevelManager.Instance.Level;
+		ProtoLevel next = PelneVexDatabase.GetProtoLevelForLevel(level + 1);
+
+		InventoryHelper.Currency.Add("xp", next.xpRequirement, "test");
+		EngineLoop.Run(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(level + 1, SVLevelManager.Instance.Level);
+	}
+
+	/// <summary>
+	/// Job 38: a returning player's daily drip grants the day's loot once a day.
+	/// </summary>
+	[Fact]
+	public void TheDailyDripGrantsTheDaysLootOnceADay()
+	{
+		StartGame();
+		int coins = InventoryHelper.Currency.GetCount("coins");
+
+		Dictionary<string, int> loot = RUXManager.Instance.ConfirmDailyDripRewardCollect();
+
+		Assert.Equal(30, loot["coins"]);
+		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(1, RUXManager.Instance.NumRewardsCollected);
+		Assert.Empty(RUXManager.Instance.ConfirmDailyDripRewardCollect());
+		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coins"));
+	}
+
+	/// <summary>
+	/// Job 40: the cross-promo reward is paid out once, when the flag says it is due.
+	/// </summary>
+	[Fact]
+	public void TheCrossPromoRewardIsPaidOnce()
+	{
+		StartGame();
+		GameObject dialog = new GameObject("XPromoRewardDialog");
+		XPromoRewardDialogViewModel viewModel = dialog.AddComponent<XPromoRewardDialogViewModel>();
+		viewModel.Initialize(null);
+		InventoryHelper.SetFlag("fvce_xpromo_reward", 1);
+
+		viewModel.CollectReward();
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(2, InventoryHelper.GetFlag("fvce_xpromo_reward"));
+	}
+
+	/// <summary>
+	/// Job 39: a spawned guitar pick counts down to ready, passes a tap to its handler and leaves
+	/// the manager when removed.
+	/// </summary>
+	[Fact]
+	public void AGuitarPickTakesATapOnceSpawned()
+	{
+		StartGame();
+		GameObject prefab = new GameObject("GuitarPick");
+		prefab.AddComponent<SVGuitarPick>();
+		prefab.AddComponent<BoxCollider>();
+		GameObject target = new GameObject("Crop");
+		long endTime = SVTime.CurrentUnix() + 60;
+
+		SVGuitarPick pick = SVGuitarPickManager.Instance.SpawnPick(60, endTime, target.transform, 0f, null, prefab);
+		int taps = 0;
+		pick.ClickHandler += () => taps++;
+		EngineLoop.Run(2);
+		UICamera.Tap(pick.gameObject);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(1, taps);
+		Assert.False(pick.IsReady());
+		Assert.Empty(SVGuitarPickManager.Instance.GetReadyPicks());
+		pick.Remove();
+		EngineLoop.Run(1);
+		Assert.True(pick == null, "the removed pick is still there");
+	}
+
+	/// <summary>
+	/// Job 34, a scripted order: its tasks, rewards and recipient come from the action's strings;
+	/// a string without a valid entry gives no order.
+	/// </summary>
+	[Fact]
+	public void AScriptedOrderIsReadFromTheActionsStrings()
+	{
+		StartGame();
+		ForceOrderboardOrderAction action = new ForceOrderboardOrderAction(new PelneVexAction
+		{
+			param1 = kBoardId, param2 = "0", param3 = "wheat:2,corn:1", param4 = "coins:10,xp:3", param5 = "granny",
+		});
+		Assert.Equal("wheat:2,corn:1", action.order.GetTaskItemString());
+		Assert.Equal(10, action.order.UnboostedCoinAmt);
+		Assert.Equal(3, action.order.UnboostedXpAmt);
+		Assert.Equal("granny", action.order.OrderRecipientId);
+		Assert.Equal(new Dictionary<string, int> { { "wheat", 2 }, { "corn", 1 } }, action.order.GetTaskCostDictionary());
+
+		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat", param4 = "coins:10" }).order);
+		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat:2", param4 = "coins:0" }).order);
+	}
+}
