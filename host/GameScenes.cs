@@ -184,6 +184,8 @@ public static class GameScenes
 		new SceneObject("AdsPlatformManager").With("AdsPlatformManager"),
 		new SceneObject("RewardWheelManager").With("RewardWheelManager"),
 		new SceneObject("MarketController").With("MarketController"),
+		new SceneObject("MarketPlacementState").With("MarketPlacementState",
+			"HudPrefab", new SceneAsset("Prefabs/UI/MarketPlacementHUD"), "isPersistent", true),
 		new SceneObject("MarketV2Manager").With("MarketV2Manager"),
 		new SceneObject("IAPManager").With("IAPManager"),
 		new SceneObject("InAppPurchaseInitializer").With("InAppPurchaseInitializer"),
