@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -9,51 +8,11 @@ using Xunit;
 /// market, real-money purchases on the store stand-in, boosts, trading and watch-to-earn ads on the
 /// ad stand-in.
 /// </summary>
-public class P10MarketTests : IDisposable
+public class P10MarketTests : GameTest
 {
-	const int kMaxFrames = 30 * 120;
-
 	const string kFence = "deco_fence";
 	const string kMill = "mill_flour";
 	const string kWheatBoost = "boost_fast_wheat";
-
-	readonly string _dataPath;
-
-	public P10MarketTests()
-	{
-		EngineLoop.Reset();
-		_dataPath = Path.Combine(Path.GetTempPath(), "p10-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(_dataPath);
-		EngineLoop.DataPath = _dataPath;
-	}
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		EngineLoop.DataPath = null;
-		try
-		{
-			Directory.Delete(_dataPath, true);
-		}
-		catch (IOException)
-		{
-		}
-	}
-
-	/// <summary>
-	/// Starts the game (intro already seen) and runs it to the play state.
-	/// </summary>
-	static void StartGame()
-	{
-		PlayerPrefs.SetInt(SVBootstrap.kFirstTimeFlag, 1);
-		PlayerPrefs.Save();
-		GameScenes.Start();
-		bool reached = EngineLoop.RunUntil(() => SVGameStateManager.Instance != null
-			&& SVGameStateManager.Instance.CurrentState() is PlayState
-			&& SVGameManager.Instance.GameDidLoad, kMaxFrames);
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(reached, "the start did not reach the play state");
-	}
 
 	/// <summary>
 	/// The grow-time boost of the game data (wheat grows 20 percent faster for an hour). The data
@@ -78,30 +37,40 @@ public class P10MarketTests : IDisposable
 	}
 
 	/// <summary>
-	/// Job 17: dragging an unlocked card out of the market buys its item: the market buy reaches
-	/// the market controller, which puts the item in the player's items to place.
+	/// Job 17: dragging an unlocked card out of the market starts placing its item; confirming the
+	/// placement charges its price and completes the buy, and the item stands in the world.
 	/// </summary>
 	[Fact]
-	public void DraggingAnUnlockedMarketCardBuysItsItem()
+	public void BuyingAndPlacingAMarketItemChargesItsPrice()
 	{
 		StartGame();
 		Assert.NotNull(MarketController.Instance);
-		string bought = null;
-		SVGameNotifications.MarketBuyHandler onBuy = (itemId, item, category) => bought = itemId;
-		SVGameNotifications.MarketBuy += onBuy;
+		InventoryHelper.Currency.Add("coins", 25, "test");
+		int coins = InventoryHelper.Currency.GetCount("coins");
+		string completed = null;
+		SVGameNotifications.MarketBuyCompleteHandler onComplete = (itemId, item, category, fromInventory, fromStorage) => completed = itemId;
+		SVGameNotifications.MarketBuyComplete += onComplete;
 		try
 		{
 			MarketCard card = Card(kFence);
 			Assert.False(card.IsLocked);
 
 			UICamera.Drag(card.gameObject, new Vector2(0f, 40f));
+			Assert.Empty(EngineLoop.Exceptions);
+			Assert.True(SVGameStateManager.Instance.CurrentState() is MarketPlacementState);
+			Assert.Same(card.Item, MarketController.Instance.GetPendingItem());
 
-			Assert.Equal(kFence, bought);
-			Assert.Equal(1, SVPlayer.Instance.GetInventory("items").GetCount(kFence));
+			GameObject.Find("EntityPlacement").GetComponent<EntityPlacementController>().PlacementDone(true);
+
+			Assert.Empty(EngineLoop.Exceptions);
+			Assert.Equal(kFence, completed);
+			Assert.Equal(coins - 10, InventoryHelper.Currency.GetCount("coins"));
+			Assert.Null(MarketController.Instance.GetPendingItem());
+			Assert.False(SVGameStateManager.Instance.CurrentState() is MarketPlacementState);
 		}
 		finally
 		{
-			SVGameNotifications.MarketBuy -= onBuy;
+			SVGameNotifications.MarketBuyComplete -= onComplete;
 		}
 	}
 
