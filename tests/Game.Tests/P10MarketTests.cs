@@ -125,6 +125,31 @@ public class P10MarketTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 19: buying a card of a purchase MOTD pack with coins charges its price and grants the
+	/// item to place for free; the card then counts as bought, and buying it again charges nothing.
+	/// </summary>
+	[Fact]
+	public void BuyingAPackCardGrantsItsItemOnce()
+	{
+		StartGame();
+		InventoryHelper.Currency.Add("coins", 25, "test");
+		int coins = InventoryHelper.Currency.GetCount("coins");
+		PurchaseMOTD pack = new GameObject("pack").AddComponent<PurchaseMOTD>();
+		pack.rewardCards = new PurchaseMOTDSlot[0];
+
+		pack.Purchase(kFence, null);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(coins - 10, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(1, InventoryHelper.GrantedMarketItems.GetCount(kFence));
+		Assert.True(pack.IsPurchased(kFence, null));
+
+		pack.Purchase(kFence, null);
+
+		Assert.Equal(coins - 10, InventoryHelper.Currency.GetCount("coins"));
+	}
+
+	/// <summary>
 	/// Job 20: activating a boost from the game data runs it: the grow time of its own item (wheat)
 	/// is shortened, other items' are not, the activation is counted, and deactivating it ends it.
 	/// </summary>
