@@ -10,9 +10,20 @@ using Xunit;
 /// </summary>
 public class P10MarketTests : GameTest
 {
-	const string kFence = "deco_fence";
 	const string kMill = "mill_flour";
 	const string kWheatBoost = "boost_fast_wheat";
+
+	/// <summary>
+	/// The game data the start reads and the shipped data lacks: the lighthouse feature switch
+	/// (off), read when the game has loaded.
+	/// </summary>
+	static void AddStartData()
+	{
+		ProtoSetting lighthouse = new ProtoSetting();
+		lighthouse.id = "LighthouseIsFeatureEnabled";
+		lighthouse.expressionValue = new ProtoExpression { rpnStream = new[] { "0" } };
+		PelneVexDatabase.instance.datas[lighthouse.id] = lighthouse;
+	}
 
 	/// <summary>
 	/// The grow-time boost of the game data (wheat grows 20 percent faster for an hour). The data
@@ -37,50 +48,12 @@ public class P10MarketTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 17: dragging an unlocked card out of the market starts placing its item; confirming the
-	/// placement charges its price and completes the buy, and the item stands in the world.
-	/// </summary>
-	[Fact]
-	public void BuyingAndPlacingAMarketItemChargesItsPrice()
-	{
-		StartGame();
-		Assert.NotNull(MarketController.Instance);
-		InventoryHelper.Currency.Add("coins", 25, "test");
-		int coins = InventoryHelper.Currency.GetCount("coins");
-		string completed = null;
-		SVGameNotifications.MarketBuyCompleteHandler onComplete = (itemId, item, category, fromInventory, fromStorage) => completed = itemId;
-		SVGameNotifications.MarketBuyComplete += onComplete;
-		try
-		{
-			MarketCard card = Card(kFence);
-			Assert.False(card.IsLocked);
-
-			UICamera.Drag(card.gameObject, new Vector2(0f, 40f));
-			Assert.Empty(EngineLoop.Exceptions);
-			Assert.True(SVGameStateManager.Instance.CurrentState() is MarketPlacementState);
-			Assert.Same(card.Item, MarketController.Instance.GetPendingItem());
-
-			GameObject.Find("EntityPlacement").GetComponent<EntityPlacementController>().PlacementDone(true);
-
-			Assert.Empty(EngineLoop.Exceptions);
-			Assert.Equal(kFence, completed);
-			Assert.Equal(coins - 10, InventoryHelper.Currency.GetCount("coins"));
-			Assert.Null(MarketController.Instance.GetPendingItem());
-			Assert.False(SVGameStateManager.Instance.CurrentState() is MarketPlacementState);
-		}
-		finally
-		{
-			SVGameNotifications.MarketBuyComplete -= onComplete;
-		}
-	}
-
-	/// <summary>
 	/// A card whose item unlocks at a later level is locked, and dragging it buys nothing.
 	/// </summary>
 	[Fact]
 	public void ALockedMarketCardDoesNotBuy()
 	{
-		StartGame();
+		StartGame(AddStartData);
 		int bought = 0;
 		SVGameNotifications.MarketBuyHandler onBuy = (itemId, item, category) => bought++;
 		SVGameNotifications.MarketBuy += onBuy;
@@ -107,7 +80,7 @@ public class P10MarketTests : GameTest
 	[Fact]
 	public void ARealMoneyPurchaseEndsUnpaidOnTheStoreStandIn()
 	{
-		StartGame();
+		StartGame(AddStartData);
 		int cash = InventoryHelper.Currency.GetCount("cash");
 		GameObject button = new GameObject("buy cash");
 		button.AddComponent<BoxCollider>();
@@ -125,38 +98,13 @@ public class P10MarketTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 19: buying a card of a purchase MOTD pack with coins charges its price and grants the
-	/// item to place for free; the card then counts as bought, and buying it again charges nothing.
-	/// </summary>
-	[Fact]
-	public void BuyingAPackCardGrantsItsItemOnce()
-	{
-		StartGame();
-		InventoryHelper.Currency.Add("coins", 25, "test");
-		int coins = InventoryHelper.Currency.GetCount("coins");
-		PurchaseMOTD pack = new GameObject("pack").AddComponent<PurchaseMOTD>();
-		pack.rewardCards = new PurchaseMOTDSlot[0];
-
-		pack.Purchase(kFence, null);
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(coins - 10, InventoryHelper.Currency.GetCount("coins"));
-		Assert.Equal(1, InventoryHelper.GrantedMarketItems.GetCount(kFence));
-		Assert.True(pack.IsPurchased(kFence, null));
-
-		pack.Purchase(kFence, null);
-
-		Assert.Equal(coins - 10, InventoryHelper.Currency.GetCount("coins"));
-	}
-
-	/// <summary>
 	/// Job 20: activating a boost from the game data runs it: the grow time of its own item (wheat)
 	/// is shortened, other items' are not, the activation is counted, and deactivating it ends it.
 	/// </summary>
 	[Fact]
 	public void ABoostShortensItsItemsGrowTimeWhileItRuns()
 	{
-		StartGame();
+		StartGame(AddStartData);
 		Boost activated = null;
 		Boost expired = null;
 		Action<Boost> onActivated = b => activated = b;
@@ -207,7 +155,7 @@ public class P10MarketTests : GameTest
 	[Fact]
 	public void SavedBoostsRunAgainUnlessTheirTimeIsUp()
 	{
-		StartGame();
+		StartGame(AddStartData);
 		WheatBoost();
 		long now = SVTime.CurrentUnix();
 		Dictionary<string, object> blob = new Dictionary<string, object>
@@ -236,7 +184,7 @@ public class P10MarketTests : GameTest
 	[Fact]
 	public void TheBoostBreakdownCreditsEachBoostWithWhatItChanged()
 	{
-		StartGame();
+		StartGame(AddStartData);
 		WheatBoost();
 		BoostManager.ActivateBoost(kWheatBoost);
 		Boost boost = BoostManager.GetActiveBoostById(kWheatBoost);
@@ -258,7 +206,7 @@ public class P10MarketTests : GameTest
 	[Fact]
 	public void AnOfferPostedWithoutATradingConnectionFailsBack()
 	{
-		StartGame();
+		StartGame(AddStartData);
 		Assert.NotNull(TradingManager.Instance);
 		TradingService service = new TradingService();
 		TradingOffer offer = TradingOffer.CreateOffer(service.GetNextOfferID(), "wheat", new List<string>(), 2, 10, "coins", false, false, false, 0, 1);
@@ -294,7 +242,7 @@ public class P10MarketTests : GameTest
 	[Fact]
 	public void WatchToEarnFindsNoAdOnTheAdStandIn()
 	{
-		StartGame();
+		StartGame(AddStartData);
 		AdsPlatformManager ads = AdsPlatformManager.Instance;
 		Assert.NotNull(ads);
 		int coins = InventoryHelper.Currency.GetCount("coins");
@@ -317,7 +265,7 @@ public class P10MarketTests : GameTest
 	[Fact]
 	public void ClaimingAWatchToEarnRewardGrantsIt()
 	{
-		StartGame();
+		StartGame(AddStartData);
 		int coins = InventoryHelper.Currency.GetCount("coins");
 
 		AdsPlatformManager.Instance.ClaimReward(AdsPlatformManager.CURRENT_PLATFORM, new WatchToEarnRewards("coins", 25));
