@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -200,16 +201,15 @@ public class P10MarketTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 21: posting an offer while the trading service has no connection fails back to the
-	/// caller, tells the game the offer could not be made, and leaves no offer pending.
+	/// Job 21: posting an offer from the start. The start signs in nowhere, so the game has no
+	/// session with the game's server, which refuses the post: the failure comes back to the
+	/// caller, the game is told the offer could not be made, and no offer is left pending.
 	/// </summary>
 	[Fact]
-	public void AnOfferPostedWithoutATradingConnectionFailsBack()
+	public void AnOfferPostedWithoutASessionFailsBack()
 	{
 		StartGame(AddStartData);
 		Assert.NotNull(TradingManager.Instance);
-		TradingService service = new TradingService();
-		TradingOffer offer = TradingOffer.CreateOffer(service.GetNextOfferID(), "wheat", new List<string>(), 2, 10, "coins", false, false, false, 0, 1);
 		TradingOffer failed = null;
 		TradingService.AuctionError error = null;
 		TradingOffer notified = null;
@@ -217,22 +217,28 @@ public class P10MarketTests : GameTest
 		TradingNotifications.CreateFailureNotification += onFailure;
 		try
 		{
-			service.PostOffer(offer, null, (o, e) =>
+			TradingOffer offer = TradingManager.Instance.CreateOffer("wheat", 2, 10, "coins", false, false, false, 0, (o, e) =>
 			{
 				failed = o;
 				error = e;
-				return true;
-			}, "simple");
+			});
+			Assert.Single(TradingManager.Instance.GetPendingCreateOffers());
+
+			Assert.True(EngineLoop.RunUntil(() =>
+			{
+				Thread.Sleep(10);
+				return failed != null;
+			}, 1000), "the post got no answer");
+
+			Assert.Same(offer, failed);
+			Assert.Same(offer, notified);
+			Assert.Equal("server", error.Category);
+			Assert.Empty(TradingManager.Instance.GetPendingCreateOffers());
 		}
 		finally
 		{
 			TradingNotifications.CreateFailureNotification -= onFailure;
 		}
-
-		Assert.Same(offer, failed);
-		Assert.Same(offer, notified);
-		Assert.Equal("offline", error.Category);
-		Assert.Empty(service.GetPendingCreateOffers());
 	}
 
 	/// <summary>
