@@ -423,8 +423,6 @@ ENTRIES = [
     # the levels above. The local notifications' tier limits and floors and their batch time
     # buckets (every tier takes the default buckets), as LocalNotificationManager's own starting values.
     ('MaxLevel', setting('5')),
-    # Whether the lighthouse (treasure hunting) is open, read when the game has loaded: closed.
-    ('LighthouseIsFeatureEnabled', setting(expression=expr('0'))),
     ('LocalNotifTierLimits', setting('-1,-1,-1,1,3,3,3,3,1,-1')),
     ('LocalNotifTierFloors', setting('180,300,300,300,300,300,300,300,300,64800')),
     ('DefaultBatchTimeBuckets', setting('1800,5400,10800')),
