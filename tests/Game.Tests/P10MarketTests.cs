@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
+using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
 using Xunit;
 
@@ -13,18 +13,6 @@ public class P10MarketTests : GameTest
 {
 	const string kMill = "mill_flour";
 	const string kWheatBoost = "boost_fast_wheat";
-
-	/// <summary>
-	/// The game data the start reads and the shipped data lacks: the lighthouse feature switch
-	/// (off), read when the game has loaded.
-	/// </summary>
-	static void AddStartData()
-	{
-		ProtoSetting lighthouse = new ProtoSetting();
-		lighthouse.id = "LighthouseIsFeatureEnabled";
-		lighthouse.expressionValue = new ProtoExpression { rpnStream = new[] { "0" } };
-		PelneVexDatabase.instance.datas[lighthouse.id] = lighthouse;
-	}
 
 	/// <summary>
 	/// The grow-time boost of the game data (wheat grows 20 percent faster for an hour). The data
@@ -54,7 +42,7 @@ public class P10MarketTests : GameTest
 	[Fact]
 	public void ALockedMarketCardDoesNotBuy()
 	{
-		StartGame(AddStartData);
+		StartGame();
 		int bought = 0;
 		SVGameNotifications.MarketBuyHandler onBuy = (itemId, item, category) => bought++;
 		SVGameNotifications.MarketBuy += onBuy;
@@ -75,13 +63,14 @@ public class P10MarketTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 18: the buy button of the purchase dialog, on the stand-ins (no sign-in, so no store
-	/// connection): the player is told the store can't be reached and nothing is paid or granted.
+	/// Job 18: the buy button of the purchase dialog, on the store stand-in: the game is online but
+	/// the store sells nothing (billing answers unpaid, with no products), so the player is told
+	/// there is nothing to buy, no purchase dialog opens and nothing is paid or granted.
 	/// </summary>
 	[Fact]
-	public void ARealMoneyPurchaseEndsUnpaidOnTheStoreStandIn()
+	public void ARealMoneyPurchaseFindsNothingToBuyOnTheStoreStandIn()
 	{
-		StartGame(AddStartData);
+		StartGame();
 		int cash = InventoryHelper.Currency.GetCount("cash");
 		GameObject button = new GameObject("buy cash");
 		button.AddComponent<BoxCollider>();
@@ -93,7 +82,9 @@ public class P10MarketTests : GameTest
 		EngineLoop.Run(10);
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(SVUIManager.Instance.AnyOpenDialogs(), "the player was not told the store can't be reached");
+		InfoToaster toaster = UnityEngine.Object.FindObjectOfType<InfoToaster>();
+		Assert.NotNull(toaster);
+		Assert.Equal(ZLoc.T2("Dialogs", "MECO_None_Item"), toaster.Description);
 		Assert.False(IAPv2Dialog.IsDialogUp);
 		Assert.Equal(cash, InventoryHelper.Currency.GetCount("cash"));
 	}
@@ -105,7 +96,7 @@ public class P10MarketTests : GameTest
 	[Fact]
 	public void ABoostShortensItsItemsGrowTimeWhileItRuns()
 	{
-		StartGame(AddStartData);
+		StartGame();
 		Boost activated = null;
 		Boost expired = null;
 		Action<Boost> onActivated = b => activated = b;
@@ -156,7 +147,7 @@ public class P10MarketTests : GameTest
 	[Fact]
 	public void SavedBoostsRunAgainUnlessTheirTimeIsUp()
 	{
-		StartGame(AddStartData);
+		StartGame();
 		WheatBoost();
 		long now = SVTime.CurrentUnix();
 		Dictionary<string, object> blob = new Dictionary<string, object>
@@ -185,7 +176,7 @@ public class P10MarketTests : GameTest
 	[Fact]
 	public void TheBoostBreakdownCreditsEachBoostWithWhatItChanged()
 	{
-		StartGame(AddStartData);
+		StartGame();
 		WheatBoost();
 		BoostManager.ActivateBoost(kWheatBoost);
 		Boost boost = BoostManager.GetActiveBoostById(kWheatBoost);
@@ -201,54 +192,13 @@ public class P10MarketTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 21: posting an offer from the start. The start signs in nowhere, so the game has no
-	/// session with the game's server, which refuses the post: the failure comes back to the
-	/// caller, the game is told the offer could not be made, and no offer is left pending.
-	/// </summary>
-	[Fact]
-	public void AnOfferPostedWithoutASessionFailsBack()
-	{
-		StartGame(AddStartData);
-		Assert.NotNull(TradingManager.Instance);
-		TradingOffer failed = null;
-		TradingService.AuctionError error = null;
-		TradingOffer notified = null;
-		TradingNotifications.OnTradingOfferCreateFailure onFailure = o => notified = o;
-		TradingNotifications.CreateFailureNotification += onFailure;
-		try
-		{
-			TradingOffer offer = TradingManager.Instance.CreateOffer("wheat", 2, 10, "coins", false, false, false, 0, (o, e) =>
-			{
-				failed = o;
-				error = e;
-			});
-			Assert.Single(TradingManager.Instance.GetPendingCreateOffers());
-
-			Assert.True(EngineLoop.RunUntil(() =>
-			{
-				Thread.Sleep(10);
-				return failed != null;
-			}, 1000), "the post got no answer");
-
-			Assert.Same(offer, failed);
-			Assert.Same(offer, notified);
-			Assert.Equal("server", error.Category);
-			Assert.Empty(TradingManager.Instance.GetPendingCreateOffers());
-		}
-		finally
-		{
-			TradingNotifications.CreateFailureNotification -= onFailure;
-		}
-	}
-
-	/// <summary>
 	/// Job 22: watch-to-earn on the ad stand-in: no ad is ready in any slot, so asking for one
 	/// shows nothing and grants nothing.
 	/// </summary>
 	[Fact]
 	public void WatchToEarnFindsNoAdOnTheAdStandIn()
 	{
-		StartGame(AddStartData);
+		StartGame();
 		AdsPlatformManager ads = AdsPlatformManager.Instance;
 		Assert.NotNull(ads);
 		int coins = InventoryHelper.Currency.GetCount("coins");
@@ -271,7 +221,7 @@ public class P10MarketTests : GameTest
 	[Fact]
 	public void ClaimingAWatchToEarnRewardGrantsIt()
 	{
-		StartGame(AddStartData);
+		StartGame();
 		int coins = InventoryHelper.Currency.GetCount("coins");
 
 		AdsPlatformManager.Instance.ClaimReward(AdsPlatformManager.CURRENT_PLATFORM, new WatchToEarnRewards("coins", 25));

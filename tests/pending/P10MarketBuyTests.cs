@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -8,22 +9,13 @@ using Xunit;
 /// "grantedItem" inventory to GrantedMarketItemInventory; the start's scene makes that inventory a
 /// plain SVInventory, so these wait in tests/pending/ until the scene's Player object holds a
 /// GrantedMarketItemInventory named "grantedItem". With it, both pass.
+/// Trading (job 21) passes when it is the first test of the run to start the game; after another
+/// test has started it, the services client kept from that start never answers (its requests wait
+/// on the earlier start's thread dispatcher), so it waits here too.
 /// </summary>
 public class P10MarketBuyTests : GameTest
 {
 	const string kFence = "deco_fence";
-
-	/// <summary>
-	/// The game data the start reads and the shipped data lacks: the lighthouse feature switch
-	/// (off), read when the game has loaded.
-	/// </summary>
-	static void AddStartData()
-	{
-		ProtoSetting lighthouse = new ProtoSetting();
-		lighthouse.id = "LighthouseIsFeatureEnabled";
-		lighthouse.expressionValue = new ProtoExpression { rpnStream = new[] { "0" } };
-		PelneVexDatabase.instance.datas[lighthouse.id] = lighthouse;
-	}
 
 	static MarketCard Card(string itemId)
 	{
@@ -39,7 +31,7 @@ public class P10MarketBuyTests : GameTest
 	[Fact]
 	public void BuyingAndPlacingAMarketItemChargesItsPrice()
 	{
-		StartGame(AddStartData);
+		StartGame();
 		Assert.NotNull(MarketController.Instance);
 		InventoryHelper.Currency.Add("coins", 25, "test");
 		int coins = InventoryHelper.Currency.GetCount("coins");
@@ -77,7 +69,7 @@ public class P10MarketBuyTests : GameTest
 	[Fact]
 	public void BuyingAPackCardGrantsItsItemOnce()
 	{
-		StartGame(AddStartData);
+		StartGame();
 		InventoryHelper.Currency.Add("coins", 25, "test");
 		int coins = InventoryHelper.Currency.GetCount("coins");
 		PurchaseMOTD pack = new GameObject("pack").AddComponent<PurchaseMOTD>();
@@ -93,5 +85,30 @@ public class P10MarketBuyTests : GameTest
 		pack.Purchase(kFence, null);
 
 		Assert.Equal(coins - 10, InventoryHelper.Currency.GetCount("coins"));
+	}
+
+	/// <summary>
+	/// Job 21: posting an offer from the start: the trading manager sends it to the game's server,
+	/// which opens it with the signed-in player as its seller; nothing is left pending.
+	/// </summary>
+	[Fact]
+	public void AnOfferPostedFromTheStartOpensOnTheServer()
+	{
+		StartGame();
+		Assert.NotNull(TradingManager.Instance);
+		TradingService.AuctionError error = null;
+
+		TradingOffer offer = TradingManager.Instance.CreateOffer("wheat", 2, 10, "coins", false, false, false, 0, (o, e) => error = e);
+		Assert.Single(TradingManager.Instance.GetPendingCreateOffers());
+		Assert.True(EngineLoop.RunUntil(() =>
+		{
+			Thread.Sleep(10);
+			return error != null || TradingManager.Instance.GetPendingCreateOffers().Count == 0;
+		}, 1000), "the post got no answer");
+
+		Assert.Null(error);
+		Assert.Equal(TradingOffer.State.ACTIVE, offer.state);
+		Assert.Equal(TradingService.PlayerId, offer.sellerZid);
+		Assert.Equal(2, offer.amount);
 	}
 }
