@@ -67,7 +67,9 @@ public static class GameScenes
 		new SceneObject("UI Root", UILayer)
 			.With("UIRoot")
 			.With("UIPanel")
-			.With("SVUIManager", "FirstTimeIntroPrefabPaths", FirstTimeIntroSlides)
+			.With("SVUIManager", "FirstTimeIntroPrefabPaths", FirstTimeIntroSlides, "_dooberPanel", new SceneRef("Doobers", "UIPanel"))
+			// The panel the flying rewards (doobers) are drawn on.
+			.Child(new SceneObject("Doobers", UILayer).With("UIPanel"))
 			.Child(new SceneObject("UI Camera", UILayer)
 				.With("Camera", "orthographic", true)
 				.With("UICamera")),
@@ -90,7 +92,7 @@ public static class GameScenes
 			.With("SVInventory", "_name", "flags")
 			.With("SVInventory", "_name", "items")
 			.With("SVInventory", "_name", "doobers")
-			.With("SVInventory", "_name", "grantedItem"),
+			.With("GrantedMarketItemInventory", "_name", "grantedItem"),
 		new SceneObject("ZLocManager").With("ZLocManager"),
 		new SceneObject("SVLevelManager").With("SVLevelManager"),
 		new SceneObject("PlayerManager").With("PlayerManager"),

@@ -503,24 +503,10 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 
 	void GrantRewards(ProtoQuest quest)
 	{
-		List<KeyValuePair<string, int>> granted = new List<KeyValuePair<string, int>>();
-		if (quest.rewards != null)
-		{
-			foreach (ProtoQuestReward reward in quest.rewards)
-			{
-				if (string.IsNullOrEmpty(reward.item) || reward.amount <= 0)
-				{
-					continue;
-				}
-				InventoryHelper.Currency.Add(reward.item, reward.amount, "quest_" + quest.id, reward.ignoreStorageLimit);
-				granted.Add(new KeyValuePair<string, int>(reward.item, reward.amount));
-			}
-		}
-		quest.lastGrantedRewards = granted;
 		RewardGrantHandler handler = RewardGrant;
 		if (handler != null)
 		{
-			handler(quest, quest.rewards);
+			handler(quest, quest.rewards ?? new ProtoQuestReward[0]);
 		}
 	}
 

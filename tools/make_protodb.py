@@ -379,6 +379,12 @@ ENTRIES = [
     ('testFloat', setting('0.56')),
     ('testString', setting('Once upon a time')),
     ('ShowAltPlayerCard', setting(expression=expr('1', '2', '>'))),
+    # The leaderboards' leagues (LeaderboardManager): off.
+    ('Leaderboard_LeaguesOnOff', setting(expression=expr('0'))),
+    # The buy page (IAPManager): the plain layout, no theme packs, no consumables.
+    ('BuyPage_NewLayout', setting(expression=expr('0'))),
+    ('BuyPage_ShowThemePack', setting(expression=expr('0'))),
+    ('ConsumablesAvailable', setting(expression=expr('0'))),
     # The entity chunks (SVLoadingCoords): bins of 8 tiles, walked in rings from the bin at 0,0.
     ('tilesPerExpansion', setting('8')),
     ('mapChunkCenterX', setting('0')),
