@@ -11,7 +11,8 @@ using Xunit;
 /// install unless it writes preferences first) and a reset engine, and StartGame starts the game
 /// the way host/ does (the server stand-in, GameScenes.Start, then the frame loop) up to the play state.
 /// As a new process would, each test starts with no handlers on the game's static events: those the
-/// objects of an earlier test left there (a state of a state machine that was never left) go. The
+/// objects of an earlier test left there (a state of a state machine that was never left) go, and
+/// the SDK's packages are made anew. The
 /// server stand-in answers on one port for all tests, so the server addresses that the game's
 /// services keep from an earlier start still reach it.
 /// </summary>
@@ -36,6 +37,7 @@ public abstract class GameTest : IDisposable
 	{
 		EngineLoop.Reset();
 		ClearStaticEvents();
+		ForgetPackages();
 		_dataPath = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(_dataPath);
 		EngineLoop.DataPath = _dataPath;
@@ -71,6 +73,21 @@ public abstract class GameTest : IDisposable
 				{
 					handlers.SetValue(null, null);
 				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// As a new process would, the SDK's packages (the net package with its thread dispatcher, the
+	/// services clients) are made anew at the next start, not kept from an earlier test's engine.
+	/// </summary>
+	internal static void ForgetPackages()
+	{
+		foreach (FieldInfo field in typeof(DRAVALINPackageManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+		{
+			if (field.Name.StartsWith("_", StringComparison.Ordinal) && !field.IsInitOnly && !field.FieldType.IsValueType)
+			{
+				field.SetValue(null, null);
 			}
 		}
 	}

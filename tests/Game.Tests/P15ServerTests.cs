@@ -25,6 +25,7 @@ public class P15ServerTests : IDisposable
 	public P15ServerTests()
 	{
 		EngineLoop.Reset();
+		GameTest.ForgetPackages();
 		GameServer.Port = 0;
 		GameServer.Start();
 	}
