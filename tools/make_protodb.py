@@ -248,6 +248,9 @@ ENTRIES = [
     ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)])),
     ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'))),
     ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
+
+    # P02: the local notifications' default batch times (seconds), as LocalNotificationManager starts with.
+    ('DefaultBatchTimeBuckets', setting('1800,5400,10800')),
 ]
 
 def database(entries):
