@@ -158,7 +158,7 @@ public static class GameScenes
 		new SceneObject("VertexAnimatorManager").With("VertexAnimatorManager"),
 		new SceneObject("PeepManager").With("PeepManager"),
 		new SceneObject("GameHardwareManager").With("GameHardwareManager"),
-		new SceneObject("EditState").With("EditState", "isPersistent", true),
+		new SceneObject("EditState").With("EditState", "HudPrefab", new SceneAsset("Prefabs/UI/EditHUD"), "isPersistent", true),
 		// ---- end of world and effects
 		// Quests and progression (P12): scripted actions, orderboards, quest hooks and rewards,
 		// dynamic quests, achievements, mid-level rewards, returning users, welcome wagon, the

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -10,48 +9,8 @@ using Xunit;
 /// entity, expanding land, clearing an obstacle, building in stages, and the gloom on land not
 /// yet bought.
 /// </summary>
-public class P09WorldTests : IDisposable
+public class P09WorldTests : GameTest
 {
-	const int kMaxFrames = 30 * 120;
-
-	readonly string _dataPath;
-
-	public P09WorldTests()
-	{
-		EngineLoop.Reset();
-		_dataPath = Path.Combine(Path.GetTempPath(), "p09-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(_dataPath);
-		EngineLoop.DataPath = _dataPath;
-	}
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		EngineLoop.DataPath = null;
-		try
-		{
-			Directory.Delete(_dataPath, true);
-		}
-		catch (IOException)
-		{
-		}
-	}
-
-	/// <summary>
-	/// Starts the game (intro already seen) and runs it to the play state.
-	/// </summary>
-	static void StartGame()
-	{
-		PlayerPrefs.SetInt(SVBootstrap.kFirstTimeFlag, 1);
-		PlayerPrefs.Save();
-		GameScenes.Start();
-		bool reached = EngineLoop.RunUntil(() => SVGameStateManager.Instance != null
-			&& SVGameStateManager.Instance.CurrentState() is PlayState
-			&& SVGameManager.Instance.GameDidLoad, kMaxFrames);
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(reached, "the start did not reach the play state");
-	}
-
 	/// <summary>
 	/// An entity of the farm, as the entities manager holds it: under it, with its game data id.
 	/// </summary>
