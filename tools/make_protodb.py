@@ -177,6 +177,23 @@ def event_v2(start, end, level_unlock):
     """ProtoEventV2 (237): 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock."""
     return msg((237, msg((2, 0), (3, start), (4, end), (6, level_unlock))))
 
+def land_expansion(loot_table, unlock_level=0, unlock_coins=0, hero=None, plot_contains='',
+                   parts=(0, 0, 0), enforce_adjacency=False):
+    """ProtoLandExpansion (207): 3 hero, 8 unlockLevel, 10 unlockCoins, 12 lootTableId,
+    16 dc_plotContains, 23/24/25 the rare, uncommon and common part amounts, 26 enforceAdjacency.
+    The entry's id is its plot "x,y"."""
+    rare, uncommon, common = parts
+    return msg((207, msg((3, hero), (8, unlock_level or None), (10, unlock_coins or None), (12, loot_table),
+                         (16, plot_contains), (23, rare or None), (24, uncommon or None), (25, common or None),
+                         (26, enforce_adjacency or None))))
+
+def obstacle(prefab, cost_item, cost_amount, loot_table, max_use, generate_on_expansion=False):
+    """ProtoObstacles (208 under ProtoMarketItem): 7 prefab, 9 clearingParts
+    (ProtoObstacleClearingPart: 1 costItem, 2 costAmount, 3 multiRollLoottables), 10 maxUse,
+    14 generateOnExpansion."""
+    return msg((208, msg((7, prefab), (9, msg((1, cost_item), (2, cost_amount), (3, pair(loot_table, 1)))),
+                         (10, max_use), (14, generate_on_expansion or None))))
+
 # --- the entries -------------------------------------------------------------------------------
 
 ENTRIES = [
@@ -251,6 +268,29 @@ ENTRIES = [
 
     # P02: the local notifications' default batch times (seconds), as LocalNotificationManager starts with.
     ('DefaultBatchTimeBuckets', setting('1800,5400,10800')),
+
+    # P09: the world grid (cells of one world unit, eight to a plot), land expansion and its parts.
+    ('tileSize', setting('1')),
+    ('tilesPerExpansion', setting('8')),
+    ('FirstExpansionUnlockLevel', setting('1')),
+    ('AsymPartRare_exp_setting', setting('deed')),
+    ('AsymPartUncommon_exp_setting', setting('mallet')),
+    ('AsymPartCommon_exp_setting', setting('stake')),
+    ('deed', item('icon_deed', show_in_barn=True)),
+    ('mallet', item('icon_mallet', show_in_barn=True)),
+    ('stake', item('icon_stake', show_in_barn=True)),
+    ('expansion_loot', loot_table([fixed_drop('xp', 5)], [])),
+    # The home plot (owned from the start) and the plots around it, bought with coins and parts.
+    ('0,0', land_expansion('expansion_loot', hero='purchased')),
+    ('1,0', land_expansion('expansion_loot', 1, 10, parts=(1, 1, 2), enforce_adjacency=True)),
+    ('0,1', land_expansion('expansion_loot', 3, 50, parts=(1, 2, 3), enforce_adjacency=True)),
+    # The rocks a new plot comes with (one each), cleared with an axe.
+    ('LandExpansionObstaclesCount', setting('1')),
+    ('LandExpansionObstaclesCostVarianceRange', setting('2')),
+    ('axe', item('icon_axe', show_in_barn=True)),
+    ('obstacle_loot', loot_table([fixed_drop('xp', 2)], [random_drop('coins', 5, 0.5)])),
+    ('obstacle_rock', market(obstacle('Obstacles/obstacle_rock', 'axe', 1, 'obstacle_loot', 1, True),
+                             'icon_rock', [], 1, show_in_market=False)),
 ]
 
 def database(entries):

@@ -206,14 +206,14 @@ public class P09WorldTests : GameTest
 	public void ClearingAnObstacleSpendsItsToolAndRemovesIt()
 	{
 		StartGame();
-		AddObstacleData("obstacle_rock", "wheat", "crop_wheat_harvest", 1);
+		AddObstacleData("obstacle_rock", "axe", "obstacle_loot", 1);
 		RemovableObstacle obstacle = AddObstacle("obstacle_rock");
 		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
-		currency.Add("wheat", 1, "test");
-		int wheat = currency.GetCount("wheat");
+		currency.Add("axe", 1, "test");
+		int axes = currency.GetCount("axe");
 
-		Assert.True(obstacle.OnInteract("wheat"));
-		Assert.Equal(wheat - 1, currency.GetCount("wheat"));
+		Assert.True(obstacle.OnInteract("axe"));
+		Assert.Equal(axes - 1, currency.GetCount("axe"));
 		Assert.True(EngineLoop.RunUntil(() => obstacle == null, 30 * 5), "the cleared obstacle is still on the farm");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
@@ -225,18 +225,18 @@ public class P09WorldTests : GameTest
 	public void ClearingAnObstacleWithAnotherToolChangesNothing()
 	{
 		StartGame();
-		AddObstacleData("obstacle_rock", "wheat", "crop_wheat_harvest", 1);
+		AddObstacleData("obstacle_rock", "axe", "obstacle_loot", 1);
 		RemovableObstacle obstacle = AddObstacle("obstacle_rock");
 		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
-		currency.Add("corn", 1, "test");
-		int corn = currency.GetCount("corn");
+		currency.Add("wheat", 1, "test");
+		int wheat = currency.GetCount("wheat");
 
-		obstacle.OnInteract("corn");
+		obstacle.OnInteract("wheat");
 		EngineLoop.Run(30 * 2);
 
 		Assert.True(obstacle != null);
 		Assert.False(obstacle.Completed);
-		Assert.Equal(corn, currency.GetCount("corn"));
+		Assert.Equal(wheat, currency.GetCount("wheat"));
 	}
 
 	/// <summary>
@@ -247,12 +247,12 @@ public class P09WorldTests : GameTest
 	public void AnObstacleWithUsesLeftStaysAfterAClear()
 	{
 		StartGame();
-		AddObstacleData("obstacle_tree", "wheat", "crop_wheat_harvest", 2);
+		AddObstacleData("obstacle_tree", "axe", "obstacle_loot", 2);
 		RemovableObstacle obstacle = AddObstacle("obstacle_tree");
 		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
-		currency.Add("wheat", 1, "test");
+		currency.Add("axe", 1, "test");
 
-		obstacle.OnInteract("wheat");
+		obstacle.OnInteract("axe");
 		EngineLoop.Run(30 * 2);
 
 		Assert.True(obstacle != null, "an obstacle with a use left was removed");
