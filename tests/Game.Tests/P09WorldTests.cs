@@ -270,6 +270,7 @@ public class P09WorldTests : GameTest
 		StartGame();
 		GameObject barnObject = AddEntity("building_barn", new Vector3(-90f, 0f, -90f));
 		MultiStageBuilding barn = barnObject.AddComponent<MultiStageBuilding>();
+		barn.ConstructionSitePrefab = Resources.Load<GameObject>("Prefabs/Buildings/ConstructionSite");
 		string finished = null;
 		SVGameNotifications.BuildingConstructionCompleteHandler handler = id => finished = id;
 		SVGameNotifications.BuildingConstructionComplete += handler;
