@@ -1,0 +1,36 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The platform jobs from the start, as host/ starts the game: notification settings.
+/// </summary>
+public class P02JobTests : GameTest
+{
+	/// <summary>
+	/// Job 57: a row of the notification settings dialog switched off disables each of its tiers
+	/// for the local notifications; switched again, it enables them.
+	/// </summary>
+	[Fact]
+	public void NotificationSettingsSwitchARowsTiersOffAndOn()
+	{
+		StartGame();
+		GameObject go = new GameObject("NotificationSettingsDialog");
+		NotificationSettingsDialog dialog = go.AddComponent<NotificationSettingsDialog>();
+		dialog.SettingsGrid = new GameObject("Grid").AddComponent<UIGrid>();
+		dialog.NotifNames = new[] { "Crops", "Friends" };
+		dialog.NotifEnableTiers = new[] { "3,4", "5" };
+		EngineLoop.Run(1);
+
+		Assert.False(dialog.ToggleTier(0));
+
+		Assert.False(LocalNotificationManager.IsTierEnabled(3));
+		Assert.False(LocalNotificationManager.IsTierEnabled(4));
+		Assert.True(LocalNotificationManager.IsTierEnabled(5));
+
+		Assert.True(dialog.ToggleTier(0));
+
+		Assert.True(LocalNotificationManager.IsTierEnabled(3));
+		Assert.True(LocalNotificationManager.IsTierEnabled(4));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+}
