@@ -261,6 +261,24 @@ public class P09WorldTests : GameTest
 	}
 
 	/// <summary>
+	/// A plot bought comes with the obstacles the game data sets (one rock), placed inside it.
+	/// </summary>
+	[Fact]
+	public void ABoughtPlotComesWithItsRockInsideIt()
+	{
+		StartGame();
+		ProtoLandExpansion expansion = BuyableExpansion();
+		int rocks = SVEntitiesManager.GetWorldEntitiesByProtoId("obstacle_rock").Count;
+
+		LandExpansionManager.Instance.PerformExpansion(expansion);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		List<GameObject> placed = SVEntitiesManager.GetWorldEntitiesByProtoId("obstacle_rock").ToList();
+		Assert.Equal(rocks + 1, placed.Count);
+		Assert.Equal(expansion.id, LandExpansionManager.Instance.GetId(placed.Last().transform.position));
+	}
+
+	/// <summary>
 	/// Job 15: a building started goes through its construction site and finishes: complete,
 	/// and reported.
 	/// </summary>
