@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -10,48 +9,8 @@ using Xunit;
 /// entity, expanding land, clearing an obstacle, building in stages, and the gloom on land not
 /// yet bought.
 /// </summary>
-public class P09WorldTests : IDisposable
+public class P09WorldTests : GameTest
 {
-	const int kMaxFrames = 30 * 120;
-
-	readonly string _dataPath;
-
-	public P09WorldTests()
-	{
-		EngineLoop.Reset();
-		_dataPath = Path.Combine(Path.GetTempPath(), "p09-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(_dataPath);
-		EngineLoop.DataPath = _dataPath;
-	}
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		EngineLoop.DataPath = null;
-		try
-		{
-			Directory.Delete(_dataPath, true);
-		}
-		catch (IOException)
-		{
-		}
-	}
-
-	/// <summary>
-	/// Starts the game (intro already seen) and runs it to the play state.
-	/// </summary>
-	static void StartGame()
-	{
-		PlayerPrefs.SetInt(SVBootstrap.kFirstTimeFlag, 1);
-		PlayerPrefs.Save();
-		GameScenes.Start();
-		bool reached = EngineLoop.RunUntil(() => SVGameStateManager.Instance != null
-			&& SVGameStateManager.Instance.CurrentState() is PlayState
-			&& SVGameManager.Instance.GameDidLoad, kMaxFrames);
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(reached, "the start did not reach the play state");
-	}
-
 	/// <summary>
 	/// An entity of the farm, as the entities manager holds it: under it, with its game data id.
 	/// </summary>
@@ -247,14 +206,14 @@ public class P09WorldTests : IDisposable
 	public void ClearingAnObstacleSpendsItsToolAndRemovesIt()
 	{
 		StartGame();
-		AddObstacleData("obstacle_rock", "wheat", "crop_wheat_harvest", 1);
+		AddObstacleData("obstacle_rock", "axe", "obstacle_loot", 1);
 		RemovableObstacle obstacle = AddObstacle("obstacle_rock");
 		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
-		currency.Add("wheat", 1, "test");
-		int wheat = currency.GetCount("wheat");
+		currency.Add("axe", 1, "test");
+		int axes = currency.GetCount("axe");
 
-		Assert.True(obstacle.OnInteract("wheat"));
-		Assert.Equal(wheat - 1, currency.GetCount("wheat"));
+		Assert.True(obstacle.OnInteract("axe"));
+		Assert.Equal(axes - 1, currency.GetCount("axe"));
 		Assert.True(EngineLoop.RunUntil(() => obstacle == null, 30 * 5), "the cleared obstacle is still on the farm");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
@@ -266,18 +225,18 @@ public class P09WorldTests : IDisposable
 	public void ClearingAnObstacleWithAnotherToolChangesNothing()
 	{
 		StartGame();
-		AddObstacleData("obstacle_rock", "wheat", "crop_wheat_harvest", 1);
+		AddObstacleData("obstacle_rock", "axe", "obstacle_loot", 1);
 		RemovableObstacle obstacle = AddObstacle("obstacle_rock");
 		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
-		currency.Add("corn", 1, "test");
-		int corn = currency.GetCount("corn");
+		currency.Add("wheat", 1, "test");
+		int wheat = currency.GetCount("wheat");
 
-		obstacle.OnInteract("corn");
+		obstacle.OnInteract("wheat");
 		EngineLoop.Run(30 * 2);
 
 		Assert.True(obstacle != null);
 		Assert.False(obstacle.Completed);
-		Assert.Equal(corn, currency.GetCount("corn"));
+		Assert.Equal(wheat, currency.GetCount("wheat"));
 	}
 
 	/// <summary>
@@ -288,17 +247,35 @@ public class P09WorldTests : IDisposable
 	public void AnObstacleWithUsesLeftStaysAfterAClear()
 	{
 		StartGame();
-		AddObstacleData("obstacle_tree", "wheat", "crop_wheat_harvest", 2);
+		AddObstacleData("obstacle_tree", "axe", "obstacle_loot", 2);
 		RemovableObstacle obstacle = AddObstacle("obstacle_tree");
 		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
-		currency.Add("wheat", 1, "test");
+		currency.Add("axe", 1, "test");
 
-		obstacle.OnInteract("wheat");
+		obstacle.OnInteract("axe");
 		EngineLoop.Run(30 * 2);
 
 		Assert.True(obstacle != null, "an obstacle with a use left was removed");
 		Assert.False(obstacle.Completed);
 		Assert.Equal(1, obstacle.getNumUsesRemaining);
+	}
+
+	/// <summary>
+	/// A plot bought comes with the obstacles the game data sets (one rock), placed inside it.
+	/// </summary>
+	[Fact]
+	public void ABoughtPlotComesWithItsRockInsideIt()
+	{
+		StartGame();
+		ProtoLandExpansion expansion = BuyableExpansion();
+		int rocks = SVEntitiesManager.GetWorldEntitiesByProtoId("obstacle_rock").Count;
+
+		LandExpansionManager.Instance.PerformExpansion(expansion);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		List<GameObject> placed = SVEntitiesManager.GetWorldEntitiesByProtoId("obstacle_rock").ToList();
+		Assert.Equal(rocks + 1, placed.Count);
+		Assert.Equal(expansion.id, LandExpansionManager.Instance.GetId(placed.Last().transform.position));
 	}
 
 	/// <summary>
@@ -311,6 +288,7 @@ public class P09WorldTests : IDisposable
 		StartGame();
 		GameObject barnObject = AddEntity("building_barn", new Vector3(-90f, 0f, -90f));
 		MultiStageBuilding barn = barnObject.AddComponent<MultiStageBuilding>();
+		barn.ConstructionSitePrefab = Resources.Load<GameObject>("Prefabs/Buildings/ConstructionSite");
 		string finished = null;
 		SVGameNotifications.BuildingConstructionCompleteHandler handler = id => finished = id;
 		SVGameNotifications.BuildingConstructionComplete += handler;
