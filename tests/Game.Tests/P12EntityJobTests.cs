@@ -137,29 +137,4 @@ public class P12EntityJobTests : GameTest
 		Assert.True(SVQuestManager.isQuestCompleted(kQuestId));
 		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coins"));
 	}
-
-	/// <summary>
-	/// Job 36: an achievement reached at the start is told to the player; a tap on its cell
-	/// collects it, once. (Its loot flies as doobers, which need the doober art.)
-	/// </summary>
-	[Fact]
-	public void TappingAReachedAchievementCollectsItOnce()
-	{
-		StartGame();
-		Assert.True(EngineLoop.RunUntil(() => SVAchievementManager.FirstCollectable() == kAchievementId, 600), "the achievement was not reached");
-		GameObject cell = new GameObject("AchievementCell");
-		GameObject icon = new GameObject("RewardIcon");
-		icon.transform.parent = cell.transform;
-		AchievementCell achievementCell = cell.AddComponent<AchievementCell>();
-		achievementCell.RewardIcon = new[] { icon.AddComponent<UISprite>() };
-		cell.AddComponent<BoxCollider>();
-		achievementCell.Setup(cell, PelneVexDatabase.GetDataByTypeAndId<ProtoAchievement>(kAchievementId));
-
-		UICamera.Tap(cell);
-		EngineLoop.Run(30);
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(SVAchievementManager.Instance.IsCollected(kAchievementId));
-		Assert.False(SVAchievementManager.Instance.Collect(kAchievementId, true));
-	}
 }

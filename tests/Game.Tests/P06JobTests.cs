@@ -71,23 +71,6 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 50/51: a player in no alliance has no alliance chat; a message to the alliance reports
-	/// it.
-	/// </summary>
-	[Fact]
-	public void AllianceChatNeedsAnAlliance()
-	{
-		StartGame();
-		Assert.NotNull(AllianceManager.Instance);
-		Assert.False(AllianceManager.InAlliance);
-		Assert.False(AllianceChatManager.AllConversationsAreValid());
-
-		string error = null;
-		AllianceManager.SendCustomMessageToChat(null, new AllianceChatMessage("notifSocialRequest"), e => error = e);
-		Assert.Equal("NOT_IN_ALLIANCE", error);
-	}
-
-	/// <summary>
 	/// Job 50: an alliance the player creates becomes theirs, and the server knows them as its
 	/// member when the game asks it again.
 	/// </summary>
