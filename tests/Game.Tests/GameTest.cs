@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -11,26 +9,13 @@ using Xunit;
 /// install unless it writes preferences first) and a reset engine, and StartGame starts the game
 /// the way host/ does (the server stand-in, GameScenes.Start, then the frame loop) up to the play state.
 /// As a new process would, each test starts with no handlers on the game's static events: those the
-/// objects of an earlier test left there (a state of a state machine that was never left) go. The
-/// server stand-in answers on one port for all tests, so the server addresses that the game's
-/// services keep from an earlier start still reach it.
+/// objects of an earlier test left there (a state of a state machine that was never left) go.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
 	protected const int kMaxFrames = 30 * 120;
 
 	readonly string _dataPath;
-
-	static GameTest()
-	{
-		if (Server.GameServer.Port == 0)
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Server.GameServer.Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-		}
-	}
 
 	protected GameTest()
 	{
