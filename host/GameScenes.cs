@@ -67,7 +67,9 @@ public static class GameScenes
 		new SceneObject("UI Root", UILayer)
 			.With("UIRoot")
 			.With("UIPanel")
-			.With("SVUIManager", "FirstTimeIntroPrefabPaths", FirstTimeIntroSlides)
+			.With("SVUIManager", "FirstTimeIntroPrefabPaths", FirstTimeIntroSlides, "_dooberPanel", new SceneRef("Doobers", "UIPanel"))
+			// The panel the flying rewards (doobers) are drawn on.
+			.Child(new SceneObject("Doobers", UILayer).With("UIPanel"))
 			.Child(new SceneObject("UI Camera", UILayer)
 				.With("Camera", "orthographic", true)
 				.With("UICamera")),
@@ -90,7 +92,7 @@ public static class GameScenes
 			.With("SVInventory", "_name", "flags")
 			.With("SVInventory", "_name", "items")
 			.With("SVInventory", "_name", "doobers")
-			.With("SVInventory", "_name", "grantedItem"),
+			.With("GrantedMarketItemInventory", "_name", "grantedItem"),
 		new SceneObject("ZLocManager").With("ZLocManager"),
 		new SceneObject("SVLevelManager").With("SVLevelManager"),
 		new SceneObject("PlayerManager").With("PlayerManager"),
@@ -160,7 +162,7 @@ public static class GameScenes
 		new SceneObject("VertexAnimatorManager").With("VertexAnimatorManager"),
 		new SceneObject("PeepManager").With("PeepManager"),
 		new SceneObject("GameHardwareManager").With("GameHardwareManager"),
-		new SceneObject("EditState").With("EditState", "isPersistent", true),
+		new SceneObject("EditState").With("EditState", "HudPrefab", new SceneAsset("Prefabs/UI/EditHUD"), "isPersistent", true),
 		// ---- end of world and effects
 		// Quests and progression (P12): scripted actions, orderboards, quest hooks and rewards,
 		// dynamic quests, achievements, mid-level rewards, returning users, welcome wagon, the
@@ -186,6 +188,8 @@ public static class GameScenes
 		new SceneObject("AdsPlatformManager").With("AdsPlatformManager"),
 		new SceneObject("RewardWheelManager").With("RewardWheelManager"),
 		new SceneObject("MarketController").With("MarketController"),
+		new SceneObject("MarketPlacementState").With("MarketPlacementState",
+			"HudPrefab", new SceneAsset("Prefabs/UI/MarketPlacementHUD"), "isPersistent", true),
 		new SceneObject("MarketV2Manager").With("MarketV2Manager"),
 		new SceneObject("IAPManager").With("IAPManager"),
 		new SceneObject("InAppPurchaseInitializer").With("InAppPurchaseInitializer"),
@@ -216,6 +220,10 @@ public static class GameScenes
 		new SceneObject("VilleRewardManager").With("VilleRewardManager"),
 		new SceneObject("TwitterManager").With("TwitterManager"),
 		new SceneObject("FacebookStoryManager").With("FacebookStoryManager"),
+		// A visit loads the neighbour's farm through the blob loader; visits open once the
+		// friends' append log (likes, speed seeds) was first read.
+		new SceneObject("SVBlobLoadingManager").With("SVBlobLoadingManager"),
+		new SceneObject("FriendAppendBlobManager").With("FriendAppendBlobManager"),
 		// End of social (part P06).
 		// ---- Farm production and creatures (P08): storage, crafting and workshops, item mastery,
 		// heroes and their adventures, the back forty truck.

@@ -85,11 +85,12 @@ def building(prefab, level_unlock, construction_seconds, open_expression=None):
     """ProtoBuilding (218): 2 prefab, 8 levelUnlock, 3 constructionTimeSeconds, 9 openExpression."""
     return msg((218, msg((2, prefab), (8, level_unlock), (3, construction_seconds), (9, open_expression))))
 
-def market(subtype, market_icon, costs, level_unlock, show_in_market=True, priority=None, sell_price=None):
+def market(subtype, market_icon, costs, level_unlock, show_in_market=True, priority=None, sell_price=None, group=None):
     """ProtoMarketItem (1001): the subtype's message first, then 102 marketIcon, 103 purchaseCosts,
-    104 levelUnlock, 105 showInMarket, 108 marketPriority, 114 sellPrice."""
+    104 levelUnlock, 105 showInMarket, 108 marketPriority, 110 groupName, 114 sellPrice."""
     return msg((1001, subtype + msg((102, market_icon), (103, [pair(k, v) for k, v in costs]),
-                                    (104, level_unlock), (105, show_in_market), (108, priority), (114, sell_price))))
+                                    (104, level_unlock), (105, show_in_market), (108, priority), (110, group),
+                                    (114, sell_price))))
 
 def decoration(icon, prefab):
     """ProtoDecoration (202 under ProtoMarketItem): 2 icon, 3 prefab."""
@@ -177,6 +178,70 @@ def event_v2(start, end, level_unlock):
     """ProtoEventV2 (237): 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock."""
     return msg((237, msg((2, 0), (3, start), (4, end), (6, level_unlock))))
 
+def workshop_level(limit, costs):
+    """ProtoWorkshopLevel (226): 2 limit, 3 upgradeCosts."""
+    return msg((226, msg((2, limit), (3, [pair(k, v) for k, v in costs]))))
+
+def forageable(icon, sell_price, seafaring_price):
+    """ProtoInventoryItem (110) kept in the barn that a forager can search for: 15 icon,
+    16 showInBarn, 24 sellPrice, 57 maxSeafaringPrice."""
+    return msg((110, msg((15, icon), (16, True), (24, sell_price), (57, seafaring_price))))
+
+def hirable_forager(hire_key, trial_key, rehire_key, cooldown, discount_pct, level_lock, notif_key, loot_options):
+    """ProtoHirableForager (255): 2 hireOptionsGameSettingsKey, 3 trialDurationsGameSettingsKey,
+    4 rehireDiscountGameSettingsKey, 5 cooldownDuration, 6 lootPriceDiscountPct, 9 levelLock,
+    21 cooldownDoneLocalNotifKey, 22 lootOptions (Range: 1 min, 2 max)."""
+    return msg((255, msg((2, hire_key), (3, trial_key), (4, rehire_key), (5, cooldown), (6, discount_pct),
+                         (9, level_lock), (21, notif_key),
+                         (22, [msg((1, lo), (2, hi)) for lo, hi in loot_options]))))
+
+def critter(loot_table, habitat_level_required):
+    """ProtoCritter (269): 7 lootTableId, 9 habitatLevelRequired."""
+    return msg((269, msg((7, loot_table), (9, habitat_level_required))))
+
+def critter_habitat(icon, xp_item, level_xps, feeds):
+    """ProtoCritterHabitat (268): 2 feeds (map of feed item id to ProtoCritterHabitatFeed: 1 waitTime,
+    2 critterWeightExpressions, a map of critter id to expression), 3 icon, 4 xpItem, 5 levels
+    (ProtoCritterHabitatLevel: 1 xp)."""
+    return msg((268, msg((2, [msg((1, feed_id), (2, msg((1, wait), (2, [msg((1, c), (2, w)) for c, w in weights]))))
+                              for feed_id, wait, weights in feeds]),
+                         (3, icon), (4, xp_item), (5, [msg((1, xp)) for xp in level_xps]))))
+
+def achievement(group, sequence, progress, loot, level_unlock=1):
+    """ProtoAchievement (125): 2 progress, 6 loot, 11 levelUnlock, 12 group, 13 sequence."""
+    return msg((125, msg((2, progress), (6, loot), (11, level_unlock), (12, group), (13, sequence))))
+
+def scripted_orderboard(slots_expression, skip_expression, orders):
+    """ProtoOrderboard (253) whose first orders are scripted: 13 scriptedOrderSequences
+    (ProtoScriptedOrder: 1 sequenceId, 2 tasks, 3 rewards), 24 numOrderSlotsExpression,
+    26 skipRefreshSecondsExpression."""
+    return msg((253, msg((13, [msg((1, i), (2, t), (3, r)) for i, t, r in orders]),
+                         (24, slots_expression), (26, skip_expression))))
+
+def quest_with_rewards(quest_line, tasks, rewards):
+    """ProtoQuest (115) that starts and completes by itself: 2 visible, 5 questLine, 12 tasks,
+    26 autoStart, 30 autoComplete, 35 rewards (ProtoQuestReward: 1 item, 2 amount)."""
+    return msg((115, msg((2, True), (5, quest_line),
+                         (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a)) for t, q, kind, p, a in tasks]),
+                         (26, True), (30, True),
+                         (35, [msg((1, i), (2, a)) for i, a in rewards]))))
+def land_expansion(loot_table, unlock_level=0, unlock_coins=0, hero=None, plot_contains='',
+                   parts=(0, 0, 0), enforce_adjacency=False):
+    """ProtoLandExpansion (207): 3 hero, 8 unlockLevel, 10 unlockCoins, 12 lootTableId,
+    16 dc_plotContains, 23/24/25 the rare, uncommon and common part amounts, 26 enforceAdjacency.
+    The entry's id is its plot "x,y"."""
+    rare, uncommon, common = parts
+    return msg((207, msg((3, hero), (8, unlock_level or None), (10, unlock_coins or None), (12, loot_table),
+                         (16, plot_contains), (23, rare or None), (24, uncommon or None), (25, common or None),
+                         (26, enforce_adjacency or None))))
+
+def obstacle(prefab, cost_item, cost_amount, loot_table, max_use, generate_on_expansion=False):
+    """ProtoObstacles (208 under ProtoMarketItem): 7 prefab, 9 clearingParts
+    (ProtoObstacleClearingPart: 1 costItem, 2 costAmount, 3 multiRollLoottables), 10 maxUse,
+    14 generateOnExpansion."""
+    return msg((208, msg((7, prefab), (9, msg((1, cost_item), (2, cost_amount), (3, pair(loot_table, 1)))),
+                         (10, max_use), (14, generate_on_expansion or None))))
+
 # --- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of chance,
 # prize boxes ------------------------------------------------------------------------------------
 
@@ -258,6 +323,60 @@ def game_of_chance(weighted_list_id, free_picks, rewards, purchase_costs, pick_c
     return msg((249, msg((2, weighted_list_id), (4, free_picks), (10, [msg((1, k), (2, v)) for k, v in pick_costs]),
                          (11, [msg((1, k), (2, v)) for k, v in purchase_costs]), (13, rewards))))
 
+# --- events and leaderboards (P05) -------------------------------------------------------------
+
+def event_v2_of(kind, fields, start, end, level_unlock=None, intro_quest=None, bonus_quests=None):
+    """A subtype of ProtoEventV2 (237): the subtype's message under its tag first, then the base
+    fields 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock, 8 introFTUEQuestId,
+    10 bonusQuests (ProtoEventV2BonusQuest: 1 questId, 2 lootTableId, 3 autoGrantReward)."""
+    return msg((237, msg((kind, fields)) + msg((2, 0), (3, start), (4, end), (6, level_unlock), (8, intro_quest),
+                                               (10, [msg((1, q), (2, t), (3, g)) for q, t, g in (bonus_quests or [])]))))
+
+def weekly_challenge(start, end, challenge_seconds, points_item, thresholds):
+    """ProtoWeeklyChallengeEventV2 (258 under ProtoEventV2): 1000 challengeTimeSeconds,
+    1002 eventPointsItemId, 1004 thresholds (ProtoWeeklyChallengeEventV2Threshold: 3 tierBaseValue,
+    4 tierMultipliers)."""
+    return event_v2_of(258, msg((1000, challenge_seconds), (1002, points_item),
+                                (1004, [msg((3, base), (4, [float(m) for m in mults])) for base, mults in thresholds])),
+                       start, end)
+
+def leaderboard_event(start, end, points_item):
+    """ProtoLeaderboardEventV2 (240 under ProtoEventV2): 1002 eventPointsItemId; no stages."""
+    return event_v2_of(240, msg((1002, points_item)), start, end)
+
+def connect4_event(start, end, phases, offer_sets, points_item, sub_rewards):
+    """ProtoConnect4EventV2 (246 under ProtoEventV2): 1000 phases (ProtoConnect4EventV2Phase:
+    2 phaseId, 4 phaseQuestId), 1001 offerSets, 1002 eventPointsItem, 1010 subRewards
+    (ProtoConnect4SubReward: 2 pointsId, 3 pointsAmount, 4 prizeBoxId)."""
+    return event_v2_of(246, msg((1000, [msg((2, p), (4, q)) for p, q in phases]), (1001, offer_sets),
+                                (1002, points_item),
+                                (1010, [msg((2, i), (3, a), (4, b)) for i, a, b in sub_rewards])),
+                       start, end)
+
+def connect4_offer_set(buy_through_price, fast_finish_seconds, fast_finish_bonus, offers):
+    """ProtoConnect4OfferSet (247): 5 fastFinishTimeSeconds, 6 fastFinishBonus, 7 buyThroughPrice,
+    10 offers (ProtoConnect4Offer: 1 id, 2 item, 3 amount, 4 points, 5 coins, 6 xp), row by row."""
+    return msg((247, msg((5, fast_finish_seconds), (6, fast_finish_bonus), (7, buy_through_price),
+                         (10, [msg((1, o), (2, i), (3, a), (4, p), (5, c), (6, x)) for o, i, a, p, c, x in offers]))))
+
+def crafting_event(start, end, phases, intro_quest=None, bonus_quests=None):
+    """ProtoCraftingEventV2 (239 under ProtoEventV2): 1000 phases (ProtoCraftingEventV2Phase:
+    2 phaseId, 3 rewardsLootTableId, 4 phaseQuestId)."""
+    return event_v2_of(239, msg((1000, [msg((2, p), (3, t), (4, q)) for p, t, q in phases])),
+                       start, end, intro_quest=intro_quest, bonus_quests=bonus_quests)
+
+def paid_quest(quest_line, tasks, auto_start, completes_unseen=False):
+    """ProtoQuest (115) whose tasks can be bought through: 2 visible, 5 questLine, 12 tasks
+    (ProtoQuestTask: 1 id, 2 quest, 3 type, 5 param, 6 amount, 13 hardCash), 26 autoStart,
+    48 invisibleAutoComplete (completes by itself, without its dialog, once its tasks are done)."""
+    return msg((115, msg((2, True), (5, quest_line),
+                         (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a), (13, cash)) for t, q, kind, p, a, cash in tasks]),
+                         (26, auto_start), (48, completes_unseen or None))))
+
+def event_board_event(event_id, start, stop, quest_id):
+    """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId."""
+    return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id))))
+
 # --- the entries -------------------------------------------------------------------------------
 
 ENTRIES = [
@@ -277,6 +396,16 @@ ENTRIES = [
     ('testFloat', setting('0.56')),
     ('testString', setting('Once upon a time')),
     ('ShowAltPlayerCard', setting(expression=expr('1', '2', '>'))),
+    # The leaderboards' leagues (LeaderboardManager): off.
+    ('Leaderboard_LeaguesOnOff', setting(expression=expr('0'))),
+    # The buy page (IAPManager): the plain layout, no theme packs, no consumables.
+    ('BuyPage_NewLayout', setting(expression=expr('0'))),
+    ('BuyPage_ShowThemePack', setting(expression=expr('0'))),
+    ('ConsumablesAvailable', setting(expression=expr('0'))),
+    # The entity chunks (SVLoadingCoords): bins of tilesPerExpansion tiles (P09), walked in rings
+    # from the bin at 0,0.
+    ('mapChunkCenterX', setting('0')),
+    ('mapChunkCenterZ', setting('0')),
 
     # Items: the currencies, xp and farm goods.
     ('coins', item('icon_coins')),
@@ -315,7 +444,7 @@ ENTRIES = [
     ('flour', item('icon_flour', sell_price=12, show_in_barn=True, level_unlock=2)),
     ('mill_flour_output', loot_table([fixed_drop('flour', 1)], [])),
     ('workshop_kitchen', market(workshop('Workshops/workshop_kitchen', 'kitchen', 'icon_kitchen', 1, 2),
-                                'icon_kitchen', [('coins', 200)], 4)),
+                                'icon_kitchen', [('coins', 200)], 4, group='kitchen')),
     ('storage_barn_1', storage_level(1, 50, [], BARN)),
     ('storage_barn_2', storage_level(2, 75, [('coins', 100)], BARN)),
     ('storage_silo_1', storage_level(1, 50, [], SILO)),
@@ -419,6 +548,63 @@ ENTRIES = [
     ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
     # ---- end of P11
 
+    # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade
+    # takes, the kitchen's levels (ids "<group>,<level>").
+    ('nails', item('icon_nails', sell_price=10, show_in_barn=True)),
+    ('siloLevel01', storage_level(1, 50, [('nails', 2)], SILO)),
+    ('vaultLevel01', storage_level(1, 50, [('nails', 2)], BARN)),
+    ('SiloStorageIncrementLow', setting('25')),
+    ('SiloStorageIncrementHigh', setting('50')),
+    ('SiloStorageThreshold', setting('200')),
+    ('SiloStorageCostMultiplier', setting('100')),
+    ('SiloStorageIncrementMultiplier', setting('100')),
+    ('VaultStorageIncrementLow', setting('25')),
+    ('VaultStorageIncrementHigh', setting('50')),
+    ('VaultStorageThreshold', setting('200')),
+    ('VaultStorageCostMultiplier', setting('100')),
+    ('VaultStorageIncrementMultiplier', setting('100')),
+    ('kitchen,1', workshop_level(2, [])),
+    ('kitchen,2', workshop_level(3, [('nails', 1)])),
+    # The forager: a trial hire of an hour, searches for goods worth their seafaring price.
+    ('berries', forageable('icon_berries', 4, 5)),
+    ('forager_shelly', hirable_forager('ForagerHireOptions', 'ForagerTrialDuration', 'ForagerRehireDiscounts',
+                                       7200, 0, 0, 'forager_cooldown_done', [(2, 2), (5, 5)])),
+    ('ForagerHireOptions', setting('')),
+    ('ForagerTrialDuration', setting('3600')),
+    ('ForagerRehireDiscounts', setting('10,20')),
+    # The back forty truck: unlocked at level 5, three packages unloaded at a time.
+    ('BackFortyLevelLock', setting('5')),
+    ('BackFortyWebLevelLock', setting('5')),
+    ('BackFortyOfferSlots', setting('3')),
+    # A critter habitat: a treat of seeds brings a bunny in ten minutes, which leaves coins.
+    ('treat_seeds', item('icon_treat_seeds', sell_price=1)),
+    ('meadow_xp', item('icon_meadow_xp')),
+    ('critter_bunny', critter('critter_bunny_loot', 0)),
+    ('critter_bunny_loot', loot_table([fixed_drop('coins', 5)], [])),
+    ('habitat_meadow', critter_habitat('icon_habitat_meadow', 'meadow_xp', [0, 10],
+                                       [('treat_seeds', 600, [('critter_bunny', expr('1'))])])),
+    # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
+    # minute; a quest that completes itself once 5 corn come in; an
+    # achievement reached from the start; the returning-user daily drip (its settings and the
+    # loot of the first band's days); the cross-promo reward's loot table.
+    ('p12_board', scripted_orderboard(expr('2'), expr('60'), [('p12_board_1', 'wheat:2', 'coins:10,xp:3'),
+                                                               ('p12_board_2', 'corn:1', 'coins:5'),
+                                                               ('p12_board_3', 'wheat:1', 'coins:4')])),
+    ('quest_corn_delivery', quest_with_rewards('farming', [('quest_corn_delivery_task', 'quest_corn_delivery', RESOURCE_CHANGED, 'corn', 5)],
+                                               [('coins', 25)])),
+    ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot')),
+    ('ach_first_farm_loot', loot_table([fixed_drop('coins', 10)], [])),
+    ('RUXDailyDripTotalDays', setting('5')),
+    ('RUXDailyDripComponentEnabled', setting('1')),
+    ('RUXNumMaxCanStartDailyDripExperience', setting('1')),
+    ('RUXQuestComponentEnabled', setting('0')),
+    ('RUXNumMaxCanStartQuestExperience', setting('0')),
+    ('RUXNumQuestUntilReactivate', setting('3')),
+    ('RUXOrderboardReplacementRatio', setting('0.5')),
+    ('RUX_level_1_to_9_day1', loot_table([fixed_drop('coins', 30)], [])),
+    ('RUX_level_1_to_9_day2', loot_table([fixed_drop('cash', 2)], [])),
+    ('fvce_xpromo_reward', setting('xpromo_reward')),
+    ('xpromo_reward', loot_table([fixed_drop('cash', 3)], [])),
     # P07: settings the start reads. The level cap (PlayerManager, SVLevelManager): the highest of
     # the levels above. The local notifications' tier limits and floors and their batch time
     # buckets (every tier takes the default buckets), as LocalNotificationManager's own starting values.
@@ -427,6 +613,60 @@ ENTRIES = [
     ('LocalNotifTierFloors', setting('180,300,300,300,300,300,300,300,300,64800')),
     ('DefaultBatchTimeBuckets', setting('1800,5400,10800')),
     ('LocalNotifBatchTimeBuckets', setting('-;-;-;-;-;-;-;-;-;-')),
+
+    # ---- Events and leaderboards (P05): a weekly challenge (tiers 100/200/300 points a week), a
+    # leaderboard event, and a Connect-4 event with one phase and one 4x4 offer set of wheat and corn.
+    ('p05_wc_points', item('icon_wc_points')),
+    ('p05_event_points', item('icon_event_points')),
+    ('p05_prize_box', item('icon_prize_box')),
+    ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'p05_wc_points',
+                                           [(expr('100'), [1, 2, 3])])),
+    ('p05_leaderboard_event', leaderboard_event(expr('0'), expr('2000000000'), 'p05_event_points')),
+    ('p05_connect4', connect4_event(expr('0'), expr('2000000000'), [('p05_c4_phase1', 'p05_c4_phase1_quest')],
+                                    ['p05_c4_set1'], 'p05_event_points',
+                                    [('p05_event_points', 50, 'p05_prize_box'), ('p05_event_points', 120, 'p05_prize_box'),
+                                     ('p05_event_points', 200, 'p05_prize_box')])),
+    ('p05_c4_phase1_quest', quest('p05_connect4', [('p05_c4_phase1_task', 'p05_c4_phase1_quest', RESOURCE_CHANGED, 'p05_event_points', 500)],
+                                  auto_start=False)),
+    ('p05_c4_set1', connect4_offer_set(20, 600, 10,
+                                       [('p05_c4_o%d' % n, 'wheat' if n % 2 == 0 else 'corn', 2, 5, 10, 2) for n in range(16)])),
+    # A crafting event of two phases (wheat, then corn), its intro quest (gain a wheat) and a
+    # bonus quest; an event board event counting corn.
+    ('p05_crafting', crafting_event(expr('0'), expr('2000000000'),
+                                    [('p05_cr_phase1', 'p05_cr_reward', 'p05_cr_phase1_quest'),
+                                     ('p05_cr_phase2', 'p05_cr_reward', 'p05_cr_phase2_quest')],
+                                    intro_quest='p05_cr_intro', bonus_quests=[('p05_cr_bonus', 'p05_cr_reward', False)])),
+    ('p05_cr_intro', paid_quest('p05_crafting', [('p05_cr_intro_task', 'p05_cr_intro', RESOURCE_CHANGED, 'wheat', 1, 0)], False, True)),
+    ('p05_cr_phase1_quest', paid_quest('p05_crafting', [('p05_cr_phase1_task', 'p05_cr_phase1_quest', RESOURCE_CHANGED, 'wheat', 20, 10)], False)),
+    ('p05_cr_phase2_quest', paid_quest('p05_crafting', [('p05_cr_phase2_task', 'p05_cr_phase2_quest', RESOURCE_CHANGED, 'corn', 20, 10)], False)),
+    ('p05_cr_bonus', paid_quest('p05_crafting_bonus', [('p05_cr_bonus_task', 'p05_cr_bonus', RESOURCE_CHANGED, 'flour', 5, 0)], True)),
+    ('p05_cr_reward', loot_table([fixed_drop('coins', 25)], [])),
+    ('p05_board_event', event_board_event(1, expr('0'), expr('2000000000'), 'p05_board_quest')),
+    ('p05_board_quest', paid_quest('p05_board', [('p05_board_task', 'p05_board_quest', RESOURCE_CHANGED, 'corn', 100, 0)], True)),
+    # ---- end of events and leaderboards
+    # P09: the world grid (eight cells of tileSize (P11, above) to a plot), land expansion and its
+    # parts.
+    ('tilesPerExpansion', setting('8')),
+    ('FirstExpansionUnlockLevel', setting('1')),
+    ('AsymPartRare_exp_setting', setting('deed')),
+    ('AsymPartUncommon_exp_setting', setting('mallet')),
+    ('AsymPartCommon_exp_setting', setting('stake')),
+    ('deed', item('icon_deed', show_in_barn=True)),
+    ('mallet', item('icon_mallet', show_in_barn=True)),
+    ('stake', item('icon_stake', show_in_barn=True)),
+    ('expansion_loot', loot_table([fixed_drop('xp', 5)], [])),
+    # The home plot (owned from the start) and the plots beside it, bought with coins and parts
+    # (ids "x,y" south of the sea sectors' "0,0" and "1,0").
+    ('0,-1', land_expansion('expansion_loot', hero='purchased')),
+    ('1,-1', land_expansion('expansion_loot', 1, 10, parts=(1, 1, 2), enforce_adjacency=True)),
+    ('0,-2', land_expansion('expansion_loot', 3, 50, parts=(1, 2, 3), enforce_adjacency=True)),
+    # The rocks a new plot comes with (one each), cleared with an axe.
+    ('LandExpansionObstaclesCount', setting('1')),
+    ('LandExpansionObstaclesCostVarianceRange', setting('2')),
+    ('axe', item('icon_axe', show_in_barn=True)),
+    ('obstacle_loot', loot_table([fixed_drop('xp', 2)], [random_drop('coins', 5, 0.5)])),
+    ('obstacle_rock', market(obstacle('Obstacles/obstacle_rock', 'axe', 1, 'obstacle_loot', 1, True),
+                             'icon_rock', [], 1, show_in_market=False)),
 ]
 
 def database(entries):

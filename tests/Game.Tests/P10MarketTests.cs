@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
+using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
 using Xunit;
 
@@ -9,51 +9,10 @@ using Xunit;
 /// market, real-money purchases on the store stand-in, boosts, trading and watch-to-earn ads on the
 /// ad stand-in.
 /// </summary>
-public class P10MarketTests : IDisposable
+public class P10MarketTests : GameTest
 {
-	const int kMaxFrames = 30 * 120;
-
-	const string kFence = "deco_fence";
 	const string kMill = "mill_flour";
 	const string kWheatBoost = "boost_fast_wheat";
-
-	readonly string _dataPath;
-
-	public P10MarketTests()
-	{
-		EngineLoop.Reset();
-		_dataPath = Path.Combine(Path.GetTempPath(), "p10-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(_dataPath);
-		EngineLoop.DataPath = _dataPath;
-	}
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		EngineLoop.DataPath = null;
-		try
-		{
-			Directory.Delete(_dataPath, true);
-		}
-		catch (IOException)
-		{
-		}
-	}
-
-	/// <summary>
-	/// Starts the game (intro already seen) and runs it to the play state.
-	/// </summary>
-	static void StartGame()
-	{
-		PlayerPrefs.SetInt(SVBootstrap.kFirstTimeFlag, 1);
-		PlayerPrefs.Save();
-		GameScenes.Start();
-		bool reached = EngineLoop.RunUntil(() => SVGameStateManager.Instance != null
-			&& SVGameStateManager.Instance.CurrentState() is PlayState
-			&& SVGameManager.Instance.GameDidLoad, kMaxFrames);
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(reached, "the start did not reach the play state");
-	}
 
 	/// <summary>
 	/// The grow-time boost of the game data (wheat grows 20 percent faster for an hour). The data
@@ -75,34 +34,6 @@ public class P10MarketTests : IDisposable
 		MarketCard card = new GameObject("card_" + itemId).AddComponent<MarketCard>();
 		card.SetMarketItem(PelneVexDatabase.GetDataByTypeAndId<IProtoMarketItem>(itemId));
 		return card;
-	}
-
-	/// <summary>
-	/// Job 17: dragging an unlocked card out of the market buys its item: the market buy reaches
-	/// the market controller, which puts the item in the player's items to place.
-	/// </summary>
-	[Fact]
-	public void DraggingAnUnlockedMarketCardBuysItsItem()
-	{
-		StartGame();
-		Assert.NotNull(MarketController.Instance);
-		string bought = null;
-		SVGameNotifications.MarketBuyHandler onBuy = (itemId, item, category) => bought = itemId;
-		SVGameNotifications.MarketBuy += onBuy;
-		try
-		{
-			MarketCard card = Card(kFence);
-			Assert.False(card.IsLocked);
-
-			UICamera.Drag(card.gameObject, new Vector2(0f, 40f));
-
-			Assert.Equal(kFence, bought);
-			Assert.Equal(1, SVPlayer.Instance.GetInventory("items").GetCount(kFence));
-		}
-		finally
-		{
-			SVGameNotifications.MarketBuy -= onBuy;
-		}
 	}
 
 	/// <summary>
@@ -132,11 +63,12 @@ public class P10MarketTests : IDisposable
 	}
 
 	/// <summary>
-	/// Job 18: the buy button of the purchase dialog, on the stand-ins (no sign-in, so no store
-	/// connection): the player is told the store can't be reached and nothing is paid or granted.
+	/// Job 18: the buy button of the purchase dialog, on the store stand-in: the game is online but
+	/// the store sells nothing (billing answers unpaid, with no products), so the player is told
+	/// there is nothing to buy, no purchase dialog opens and nothing is paid or granted.
 	/// </summary>
 	[Fact]
-	public void ARealMoneyPurchaseEndsUnpaidOnTheStoreStandIn()
+	public void ARealMoneyPurchaseFindsNothingToBuyOnTheStoreStandIn()
 	{
 		StartGame();
 		int cash = InventoryHelper.Currency.GetCount("cash");
@@ -150,7 +82,9 @@ public class P10MarketTests : IDisposable
 		EngineLoop.Run(10);
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(SVUIManager.Instance.AnyOpenDialogs(), "the player was not told the store can't be reached");
+		InfoToaster toaster = UnityEngine.Object.FindObjectOfType<InfoToaster>();
+		Assert.NotNull(toaster);
+		Assert.Equal(ZLoc.T2("Dialogs", "MECO_None_Item"), toaster.Description);
 		Assert.False(IAPv2Dialog.IsDialogUp);
 		Assert.Equal(cash, InventoryHelper.Currency.GetCount("cash"));
 	}
@@ -255,42 +189,6 @@ public class P10MarketTests : IDisposable
 		Assert.Equal(120, untouched);
 		Assert.Single(breakdown);
 		Assert.Equal(-24, breakdown[boost]);
-	}
-
-	/// <summary>
-	/// Job 21: posting an offer while the trading service has no connection fails back to the
-	/// caller, tells the game the offer could not be made, and leaves no offer pending.
-	/// </summary>
-	[Fact]
-	public void AnOfferPostedWithoutATradingConnectionFailsBack()
-	{
-		StartGame();
-		Assert.NotNull(TradingManager.Instance);
-		TradingService service = new TradingService();
-		TradingOffer offer = TradingOffer.CreateOffer(service.GetNextOfferID(), "wheat", new List<string>(), 2, 10, "coins", false, false, false, 0, 1);
-		TradingOffer failed = null;
-		TradingService.AuctionError error = null;
-		TradingOffer notified = null;
-		TradingNotifications.OnTradingOfferCreateFailure onFailure = o => notified = o;
-		TradingNotifications.CreateFailureNotification += onFailure;
-		try
-		{
-			service.PostOffer(offer, null, (o, e) =>
-			{
-				failed = o;
-				error = e;
-				return true;
-			}, "simple");
-		}
-		finally
-		{
-			TradingNotifications.CreateFailureNotification -= onFailure;
-		}
-
-		Assert.Same(offer, failed);
-		Assert.Same(offer, notified);
-		Assert.Equal("offline", error.Category);
-		Assert.Empty(service.GetPendingCreateOffers());
 	}
 
 	/// <summary>

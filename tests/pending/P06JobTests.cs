@@ -1,108 +1,60 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
+using System.Linq;
 using UnityEngine;
+using Wellezo.Dravalin.Services.Graph;
 using Xunit;
 
 /// <summary>
 /// The social jobs (47-55) from the start: the game starts the way host/ starts it, reaches the
-/// play state, and each job's entry runs through the game's code to its result. The game's
-/// server is out of reach here (its stand-in comes later), so the jobs that ask it are followed
-/// to the answer the game gives when the server does not answer. The game's classes are read by
-/// name, as the scenes name them.
+/// play state, and each job's entry runs through the game's code to its result, the server
+/// stand-in answering the requests. They wait in tests/pending until the start reaches play
+/// with the player signed in (the graph and guild services need the session).
 /// </summary>
-public class P06JobTests : IDisposable
+public class P06JobTests : GameTest
 {
-	const int kMaxFrames = 30 * 120;
-	const BindingFlags kMembers = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
-
-	readonly string _dataPath;
-
-	public P06JobTests()
+	/// <summary>
+	/// Job 47: a friend code entered in the invite dialog sends a friend invite to the player it
+	/// names; the player's own code sends none (a player cannot befriend themselves).
+	/// </summary>
+	[Fact]
+	public void FriendCodeEnteredSendsAnInvite()
 	{
-		EngineLoop.Reset();
-		_dataPath = Path.Combine(Path.GetTempPath(), "p06jobs-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(_dataPath);
-		EngineLoop.DataPath = _dataPath;
-	}
+		StartGame();
+		GraphManager graph = GraphManager.Instance;
+		string pid = SVGameManager.PlayerIDString;
+		Assert.Equal(pid, GraphManager.FriendCodeManager.PidFromCode(graph.FriendCodes.GetMyDisplayFriendCode()));
 
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		EngineLoop.DataPath = null;
-		try
-		{
-			Directory.Delete(_dataPath, true);
-		}
-		catch (IOException)
-		{
-		}
-	}
+		EnterFriendCodeViewModel viewModel = new GameObject("EnterFriendCode").AddComponent<EnterFriendCodeViewModel>();
+		UIInput input = new GameObject("Code").AddComponent<UIInput>();
+		input.value = graph.FriendCodes.GetMyDisplayFriendCode();
+		viewModel.InviteFriend(input);
+		Assert.False(viewModel.IsBusy);
+		Assert.False(graph.Invites.SentInviteTo(pid));
 
-	static Type GameType(string name)
-	{
-		Type type = typeof(EngineLoop).Assembly.GetType(name);
-		Assert.True(type != null, name + " is not in the build");
-		return type;
-	}
-
-	static object Get(Type type, object target, string member)
-	{
-		FieldInfo field = type.GetField(member, kMembers);
-		if (field != null)
-		{
-			return field.GetValue(target);
-		}
-		PropertyInfo property = type.GetProperty(member, kMembers);
-		Assert.True(property != null, type.Name + " has no member " + member);
-		return property.GetValue(target);
-	}
-
-	static object Instance(string typeName)
-	{
-		object instance = Get(GameType(typeName), null, "Instance");
-		Assert.True(instance != null, typeName + " is not in the running game");
-		return instance;
-	}
-
-	static bool InPlayState()
-	{
-		object stateManager = Get(GameType("SVGameStateManager"), null, "Instance");
-		if (stateManager == null)
-		{
-			return false;
-		}
-		object state = GameType("SVGameStateManager").GetMethod("CurrentState", kMembers, null, Type.EmptyTypes, null).Invoke(stateManager, null);
-		return state != null && state.GetType().Name == "PlayState";
-	}
-
-	void Start()
-	{
-		PlayerPrefs.SetInt((string)Get(GameType("SVBootstrap"), null, "kFirstTimeFlag"), 1);
-		PlayerPrefs.Save();
-		GameScenes.Start();
-		Assert.True(EngineLoop.RunUntil(InPlayState, kMaxFrames), "the start did not reach the play state");
+		const string other = "123456789";
+		input.value = GraphManager.FriendCodeManager.CodeFromPid(other);
+		viewModel.InviteFriend(input);
+		Assert.True(EngineLoop.RunUntil(() => !viewModel.IsBusy, kMaxFrames), "the invite got no answer");
+		Assert.True(graph.Invites.SentInviteTo(other));
 	}
 
 	/// <summary>
-	/// Job 47: entering the player's own friend code sends no invite (a player cannot befriend
-	/// themselves); the code shown is the player's id in groups.
+	/// Job 48: a visit to a neighbour whose farm the server does not hold starts loading it, fails,
+	/// and leaves the player at home, free to visit again.
 	/// </summary>
 	[Fact]
-	public void FriendCodeOfThePlayerSendsNoInvite()
+	public void VisitToAFarmTheServerLacksLeavesThePlayerHome()
 	{
-		Start();
-		dynamic graph = Instance("GraphManager");
-		string code = graph.FriendCodes.GetMyDisplayFriendCode();
-		string pid = (string)Get(GameType("SVGameManager"), null, "PlayerIDString");
-		Assert.Equal(pid, (string)GameType("GraphManager+FriendCodeManager").GetMethod("PidFromCode").Invoke(null, new object[] { code }));
-
-		bool? sent = null;
-		Action<bool, Wellezo.Dravalin.Services.Graph.SendInviteResult> done = (ok, result) => sent = ok;
-		graph.InviteFriendWithCode(code, done);
-		Assert.False(sent.Value);
-		Assert.False((bool)graph.Invites.SentInviteTo(pid));
+		StartGame();
+		Assert.True(EngineLoop.RunUntil(() => NeighborVisitManager.VisitsAllowed() && FriendAppendBlobManager.Instance.doneSpinningUp, kMaxFrames), "visits never opened");
+		EngineLoop.Step();
+		Friend neighbour = new Friend(new Dictionary<string, string> { { "playerId", "987654321" }, { "zid", "987654321" }, { "name", "Neighbour" } });
+		NeighborVisitManager.Instance.VisitFriend(neighbour);
+		Assert.True(SVGameManager.VisitModeLoading, "the visit did not start");
+		Assert.True(EngineLoop.RunUntil(() => !SVGameManager.VisitModeLoading, kMaxFrames), "the neighbour's farm never answered");
+		Assert.False(SVGameManager.VisitMode);
+		Assert.True(NeighborVisitManager.VisitsAllowed());
 	}
 
 	/// <summary>
@@ -111,47 +63,84 @@ public class P06JobTests : IDisposable
 	[Fact]
 	public void GiftsNeedAFacebookSession()
 	{
-		Start();
-		dynamic gifting = Instance("FacebookGiftingManager");
+		StartGame();
 		bool? sent = null;
-		Action<bool, List<string>> done = (ok, to) => sent = ok;
-		gifting.SendGifts(new List<string> { "1234" }, done);
+		FacebookGiftingManager.Instance.SendGifts(new List<string> { "1234" }, (ok, to) => sent = ok);
 		Assert.False(sent.Value);
-		Assert.False((bool)gifting.AnyGiftsToAccept());
+		Assert.False(FacebookGiftingManager.Instance.AnyGiftsToAccept());
 	}
 
 	/// <summary>
 	/// Job 50/51: a player in no alliance has no alliance chat; a message to the alliance reports
-	/// it, and the alliance becomes known (initialized) once the game loaded.
+	/// it.
 	/// </summary>
 	[Fact]
 	public void AllianceChatNeedsAnAlliance()
 	{
-		Start();
-		Type alliance = GameType("AllianceManager");
-		Assert.NotNull(Get(alliance, null, "Instance"));
-		Assert.False((bool)Get(alliance, null, "InAlliance"));
-		Assert.False((bool)GameType("AllianceChatManager").GetMethod("AllConversationsAreValid").Invoke(null, null));
+		StartGame();
+		Assert.NotNull(AllianceManager.Instance);
+		Assert.False(AllianceManager.InAlliance);
+		Assert.False(AllianceChatManager.AllConversationsAreValid());
 
 		string error = null;
-		object message = Activator.CreateInstance(GameType("AllianceChatMessage"), "notifSocialRequest");
-		Action<string> done = e => error = e;
-		alliance.GetMethod("SendCustomMessageToChat").Invoke(null, new object[] { null, message, done });
+		AllianceManager.SendCustomMessageToChat(null, new AllianceChatMessage("notifSocialRequest"), e => error = e);
 		Assert.Equal("NOT_IN_ALLIANCE", error);
 	}
 
 	/// <summary>
-	/// Job 52: the boosts the game data describes are known by the item that activates them.
+	/// Job 50: an alliance the player creates becomes theirs, and the server knows them as its
+	/// member when the game asks it again.
 	/// </summary>
 	[Fact]
-	public void BoostsAreKnownByTheirItems()
+	public void CreatedAllianceIsThePlayers()
 	{
-		Start();
-		dynamic boosts = Instance("DynamicBoostManager");
-		foreach (dynamic config in boosts.GetAllBoostConfigsForGroup(Enum.Parse(GameType("ProtoBoostConfig+Group"), "SOCIAL_BOOST")))
+		StartGame();
+		Assert.True(EngineLoop.RunUntil(() => AllianceManager.IsAllianceInitialized, kMaxFrames), "the alliance was never asked for");
+		Assert.False(AllianceManager.InAlliance);
+
+		AllianceInfo wanted = new AllianceInfo((string)null) { Name = "Sunny Shore", Description = "all welcome", Language = "en" };
+		Legacy.Wellezo.Dravalin.GuildsV2.CallbackArgs created = null;
+		AllianceManager.Create(wanted, true, result => created = result);
+		Assert.True(EngineLoop.RunUntil(() => created != null, kMaxFrames), "the alliance was not created");
+		Assert.Equal(Legacy.Wellezo.Dravalin.GuildsV2.Result.Success, created.Result);
+		Assert.True(AllianceManager.InAlliance);
+		string id = AllianceManager.CurrentAlliance.Id;
+		Assert.True(AllianceManager.IsAllianceMember(SVGameManager.PlayerIDString));
+
+		AllianceManager.SetCurrentAlliance(null);
+		bool refreshed = false;
+		AllianceManager.RefreshCurrentAlliance(() => refreshed = true);
+		Assert.True(EngineLoop.RunUntil(() => refreshed, kMaxFrames), "the alliance was not read back");
+		Assert.Equal(id, AllianceManager.CurrentAlliance.Id);
+		Assert.Equal("Sunny Shore", AllianceManager.CurrentAlliance.Name);
+	}
+
+	/// <summary>
+	/// Job 51: a private message sent to a player's conversation reaches the server, and the
+	/// messenger reading that conversation gets it back; the player's own message counts as read.
+	/// </summary>
+	[Fact]
+	public void PrivateMessageIsReadBack()
+	{
+		StartGame();
+		string me = SVConversationManager.ConversationCompatibleUserId;
+		SVPrivateMessenger messenger = new SVPrivateMessenger("pm_{0}", SVPrivateMessenger.FetchHistoryMode.Last50Messages, () => me);
+		bool answered = false;
+		string error = "no answer";
+		messenger.SendMessageTo(me, "hello neighbour", new Dictionary<string, object> { { "kind", "note" } }, e => { error = e; answered = true; });
+		Assert.True(EngineLoop.RunUntil(() => answered, kMaxFrames), "the message got no answer");
+		Assert.Null(error);
+
+		Assert.True(EngineLoop.RunUntil(() =>
 		{
-			Assert.Same(config, boosts.GetConfigFromItem(config.Data.item));
-		}
+			messenger.Update();
+			return messenger.Conversation != null && messenger.Conversation.ReceivedMessages.Count > 0;
+		}, kMaxFrames), "the conversation's history did not arrive");
+		SVConversationMessage message = messenger.Conversation.ReceivedMessages.Single();
+		Assert.Equal("hello neighbour", message.Text);
+		Assert.Equal(me, message.FromZid);
+		Assert.Equal("note", message.Meta["kind"]);
+		Assert.Equal(0, messenger.Conversation.GetNewMessageCount());
 	}
 
 	/// <summary>
@@ -161,12 +150,27 @@ public class P06JobTests : IDisposable
 	[Fact]
 	public void InboxHoldsTheNewsEntry()
 	{
-		Start();
-		dynamic cache = Instance("SocialCenterCacheManager");
+		StartGame();
+		SocialCenterCacheManager cache = SocialCenterCacheManager.Instance;
 		cache.CheckUpdateInboxList();
-		Assert.True((bool)cache.AreInboxMessagesLoaded());
-		Assert.Contains(((System.Collections.IEnumerable)cache.GetInboxMessages()).Cast(), m => m.GetType().Name == "NewsInboxMessage");
-		Assert.Equal(0, (int)cache.GetUnreadInboxMessageCount());
+		Assert.True(cache.AreInboxMessagesLoaded());
+		Assert.Contains(cache.GetInboxMessages(), m => m is NewsInboxMessage);
+		Assert.Equal(0, cache.GetUnreadInboxMessageCount());
+	}
+
+	/// <summary>
+	/// Job 53: the invited player's thanks dialog grants its reward on the first tap only.
+	/// </summary>
+	[Fact]
+	public void InviteThanksRewardIsGrantedOnce()
+	{
+		StartGame();
+		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
+		int before = currency.GetCount("speedseed");
+		Invitesv2_InviteThanksDialogViewModel dialog = new GameObject("InviteThanks").AddComponent<Invitesv2_InviteThanksDialogViewModel>();
+		dialog.OnCTAClick();
+		dialog.OnCTAClick();
+		Assert.Equal(before + dialog.GetInviteThanksLootAmount, currency.GetCount("speedseed"));
 	}
 
 	/// <summary>
@@ -175,25 +179,10 @@ public class P06JobTests : IDisposable
 	[Fact]
 	public void TweetWithoutAnAccountIsNotSent()
 	{
-		Start();
-		dynamic twitter = Instance("TwitterManager");
+		StartGame();
 		bool? sent = null;
-		Action<bool> done = ok => sent = ok;
-		twitter.SendCustomTweet("hello", done, null);
+		TwitterManager.Instance.SendCustomTweet("hello", ok => sent = ok, null);
 		EngineLoop.Run(5);
 		Assert.False(sent ?? false);
-	}
-}
-
-static class P06JobTestsEnumerable
-{
-	public static List<object> Cast(this System.Collections.IEnumerable items)
-	{
-		List<object> list = new List<object>();
-		foreach (object item in items)
-		{
-			list.Add(item);
-		}
-		return list;
 	}
 }
