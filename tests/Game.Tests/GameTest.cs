@@ -79,6 +79,19 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
+	/// An entity of the farm, as the entities manager holds it: under it, with its game data id.
+	/// </summary>
+	protected static GameObject AddEntity(string protoId, Vector3 position)
+	{
+		GameObject go = new GameObject(protoId);
+		go.transform.parent = SVEntitiesManager.Instance.transform;
+		go.transform.position = position;
+		go.AddComponent<SVDataScript>().ProtoInstanceName = protoId;
+		go.AddComponent<BoxCollider>();
+		return go;
+	}
+
+	/// <summary>
 	/// Starts the game (intro already seen). Game data added by addData goes in once the game data
 	/// is loaded, before the managers start; then the game runs to the play state, with the start-up
 	/// initializers finished.

@@ -31,19 +31,6 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
-	/// An entity of the farm, as the entities manager holds it: under it, with its game data id.
-	/// </summary>
-	static GameObject AddEntity(string protoId, Vector3 position)
-	{
-		GameObject go = new GameObject(protoId);
-		go.transform.parent = SVEntitiesManager.Instance.transform;
-		go.transform.position = position;
-		go.AddComponent<SVDataScript>().ProtoInstanceName = protoId;
-		go.AddComponent<BoxCollider>();
-		return go;
-	}
-
-	/// <summary>
 	/// A crop plot of the farm, with its stage and its tap handler.
 	/// </summary>
 	static GenericCropStage AddPlot()

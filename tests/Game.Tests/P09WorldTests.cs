@@ -12,19 +12,6 @@ using Xunit;
 public class P09WorldTests : GameTest
 {
 	/// <summary>
-	/// An entity of the farm, as the entities manager holds it: under it, with its game data id.
-	/// </summary>
-	static GameObject AddEntity(string protoId, Vector3 position)
-	{
-		GameObject go = new GameObject(protoId);
-		go.transform.parent = SVEntitiesManager.Instance.transform;
-		go.transform.position = position;
-		go.AddComponent<SVDataScript>().ProtoInstanceName = protoId;
-		go.AddComponent<BoxCollider>();
-		return go;
-	}
-
-	/// <summary>
 	/// A plot of land the game data holds that the player can buy now.
 	/// </summary>
 	static ProtoLandExpansion BuyableExpansion()
