@@ -17,7 +17,7 @@ public abstract class SVExperimentManagerBase : MonoBehaviour, IUserBlobCallback
 	protected Dictionary<string, object> _experimentOverrides = new Dictionary<string, object>();
 
 	protected static string kExperimentsPulled = "ExperimentsPulled";
-	protected static HashSet<string> _experimentsPulled; 
+	protected static HashSet<string> _experimentsPulled = new HashSet<string>();
 	
 	protected float pollTimer;
 	protected string kPullRateKey = "ExperimentsPullRateMinutes";

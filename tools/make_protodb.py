@@ -174,6 +174,10 @@ def orderboard(item_sources, reward_multiplier, slots_expression):
     return msg((253, msg((2, [msg((1, i), (2, t)) for i, t in item_sources]), (4, reward_multiplier),
                          (24, slots_expression))))
 
+def experiment(default_value):
+    """ProtoExperiment (132) asked of the server: 2 defaultValue, 3 fetchFromServer."""
+    return msg((132, msg((2, default_value), (3, True))))
+
 def event_v2(start, end, level_unlock):
     """ProtoEventV2 (237): 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock."""
     return msg((237, msg((2, 0), (3, start), (4, end), (6, level_unlock))))
@@ -399,6 +403,8 @@ ENTRIES = [
     # The leaderboards' leagues (LeaderboardManager): off.
     ('Leaderboard_LeaguesOnOff', setting(expression=expr('0'))),
     # The buy page (IAPManager): the plain layout, no theme packs, no consumables.
+    # An experiment the game asks the server for (ExperimentManager), variant 0 unless set up there.
+    ('exp_p02_test', experiment(0)),
     ('BuyPage_NewLayout', setting(expression=expr('0'))),
     ('BuyPage_ShowThemePack', setting(expression=expr('0'))),
     ('ConsumablesAvailable', setting(expression=expr('0'))),

@@ -36,6 +36,20 @@ namespace Server
 		readonly ConversationService m_conversations = new ConversationService();
 		long m_lastZid = 1000;
 
+		/// <summary>
+		/// The experiments set up on the server come from the GAME_SERVER_EXPERIMENTS setting
+		/// ("name=variant;..."); every other experiment has every player in variant 0.
+		/// </summary>
+		public DapiService()
+		{
+			string experiments = Environment.GetEnvironmentVariable("GAME_SERVER_EXPERIMENTS") ?? string.Empty;
+			foreach (string experiment in experiments.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				string[] nameAndVariant = experiment.Split('=');
+				m_variants[nameAndVariant[0].Trim()] = long.Parse(nameAndVariant[1], CultureInfo.InvariantCulture);
+			}
+		}
+
 		public void Answer(ServerExchange exchange)
 		{
 			Dictionary<string, string> form = exchange.Form();
@@ -179,10 +193,22 @@ namespace Server
 				case "experiment.get":
 				case "experiment.logAndGet":
 				{
-					// An experiment nobody set up has every player in its control group (variant 0).
 					long variant;
 					m_variants.TryGetValue(ServerJson.Text(args, "experimentName") ?? ServerJson.Text(args, "name") ?? string.Empty, out variant);
 					return Ok(variant);
+				}
+				case "experiment.logAndGetMultiWithVariantName":
+				{
+					// Each asked experiment with the player's variant: {name: {"variant": n}}.
+					Dictionary<string, object> variants = new Dictionary<string, object>();
+					object names;
+					foreach (object name in args.TryGetValue("experiments", out names) && names is List<object> ? (List<object>)names : new List<object>())
+					{
+						long variant;
+						m_variants.TryGetValue(name.ToString(), out variant);
+						variants[name.ToString()] = new Dictionary<string, object> { { "variant", variant } };
+					}
+					return Ok(variants);
 				}
 				case "experiment.exists":
 					return Ok(m_variants.ContainsKey(ServerJson.Text(args, "experimentName") ?? ServerJson.Text(args, "name") ?? string.Empty));

@@ -1,8 +1,9 @@
+using System;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The platform jobs from the start, as host/ starts the game: notification settings.
+/// The platform jobs from the start, as host/ starts the game: notification settings, experiments.
 /// </summary>
 public class P02JobTests : GameTest
 {
@@ -32,5 +33,25 @@ public class P02JobTests : GameTest
 		Assert.True(LocalNotificationManager.IsTierEnabled(3));
 		Assert.True(LocalNotificationManager.IsTierEnabled(4));
 		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 61: at the start the game asks the server for the experiments its data names, and the
+	/// variant the server set up is the one the game reads.
+	/// </summary>
+	[Fact]
+	public void TheStartReadsTheExperimentsVariantFromTheServer()
+	{
+		Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", "exp_p02_test=2");
+		try
+		{
+			StartGame();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", null);
+		}
+		Assert.True(ExperimentManager.Instance.ExperimentsLoaded);
+		Assert.Equal(2, ExperimentManager.Instance.GetExperimentVariant("exp_p02_test"));
 	}
 }
