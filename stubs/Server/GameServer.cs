@@ -127,6 +127,17 @@ namespace Server
 			WellezoConstants.FinderUrl = url + "/finder";
 			WellezoConstants.LocalizationUrl = url + "/localization";
 			WellezoConstants.PbrHostURI = url + "/pbr/";
+			// The game data names two addresses in full (settings): they point here too.
+			Dictionary<string, string> fullUrls = new Dictionary<string, string>
+			{
+				{ "TradingCreateUrl", WellezoConstants.AuctionUrl + "/app/{0}/player/{1}/market/{2}" },
+				{ "GuildsRemovePlayerUrl", WellezoConstants.GuildsUrlV2 + "/app/{0}/guild/{1}/members/player/{2}" },
+			};
+			PelneVexDatabase.GetSettingRedirect = key =>
+			{
+				string fullUrl;
+				return key != null && fullUrls.TryGetValue(key, out fullUrl) ? new ProtoSetting { id = key, stringValue = fullUrl } : null;
+			};
 		}
 
 		static void Listen(HttpListener listener)
