@@ -4,22 +4,25 @@ using Xunit;
 
 /// <summary>
 /// Job 28, the wholesaler's timed set of orders (game data p11_wholesaler: 2 wheat for 10 coins and
-/// 3 xp, 1 corn for 5 coins, a bulk reward of 50 coins). Pending: the orderboards initialize once
-/// the entities are loaded (SVEntityChunkManager.AllEntitiesLoaded), and nothing in the Globals
-/// scene loads them yet.
+/// 3 xp, 1 corn for 5 coins, a bulk reward of 50 coins). The board's active time and rest are
+/// its tunings; a board that opens with none spends its scripted set at once, so they are set
+/// before the boards initialize (once SVEntityChunkManager.AllEntitiesLoaded).
 /// </summary>
 public class P11WholesalerTests : GameTest
 {
 	const string kWholesalerId = "p11_wholesaler";
 
 	/// <summary>
-	/// The board's active time and rest are its tunings; with them set the board opens a set that
-	/// lasts the hour.
+	/// Starts the game with the board's active time and rest (its tunings) known before the boards
+	/// initialize: the board then opens a set that lasts the hour.
 	/// </summary>
 	static WholesaleOrderboard ActiveWholesaler()
 	{
-		TuningManager.Instance.SetTuningValue("p11_wh_" + TimedOrderboard.ACTIVE_DURATION_TUNING, 3600f);
-		TuningManager.Instance.SetTuningValue("p11_wh_" + TimedOrderboard.COOLDOWN_DURATION_TUNING, 600f);
+		StartGame(() =>
+		{
+			TuningManager.Instance.SetTuningValue("p11_wh_" + TimedOrderboard.ACTIVE_DURATION_TUNING, 3600f);
+			TuningManager.Instance.SetTuningValue("p11_wh_" + TimedOrderboard.COOLDOWN_DURATION_TUNING, 600f);
+		});
 		WholesaleOrderboard board = null;
 		Assert.True(EngineLoop.RunUntil(() =>
 		{
@@ -37,7 +40,6 @@ public class P11WholesalerTests : GameTest
 	[Fact]
 	public void FillingTheWholesalersSetPaysTheBulkRewardAndStartsItsRest()
 	{
-		StartGame();
 		WholesaleOrderboard board = ActiveWholesaler();
 		List<string> completed = new List<string>();
 		OrderboardEvent onComplete = id => completed.Add(id);
@@ -79,7 +81,6 @@ public class P11WholesalerTests : GameTest
 	[Fact]
 	public void AFilledWholesaleOrderKeepsItsSlot()
 	{
-		StartGame();
 		WholesaleOrderboard board = ActiveWholesaler();
 		InventoryHelper.Currency.Add("wheat", 2, "test");
 
