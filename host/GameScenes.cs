@@ -98,7 +98,12 @@ public static class GameScenes
 		new SceneObject("PlayerManager").With("PlayerManager"),
 		new SceneObject("DialogManager").With("DialogManager"),
 		new SceneObject("LootTableManager").With("LootTableManager"),
-		new SceneObject("TuningManager").With("TuningManager"),
+		// The player values the scene sets: the wholesaler's active and rest seconds (P11 data).
+		new SceneObject("TuningManager").With("TuningManager", "initialTuning", new List<TuningKeyValues>
+		{
+			new TuningKeyValues { key = "p11_wh_D", value = 3600f },
+			new TuningKeyValues { key = "p11_wh_C", value = 600f },
+		}),
 		new SceneObject("ItemManager").With("ItemManager"),
 		new SceneObject("SVQuestManager").With("SVQuestManager"),
 		// The interface's helpers: view-model method cache, HUD tweens, alerts, fly-off texts,
