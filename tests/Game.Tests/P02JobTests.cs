@@ -36,6 +36,32 @@ public class P02JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 57: a local notification set on the manager is scheduled with the device at the
+	/// manager's next update (every ten seconds of play); one set again unchanged stays once.
+	/// </summary>
+	[Fact]
+	public void ALocalNotificationSetIsScheduledAtTheNextUpdate()
+	{
+		StartGame();
+		LocalNotificationManager manager = LocalNotificationManager.Instance;
+		long trigger = SVTime.CurrentUnix() + 3600;
+		manager.SetLocalNotification(new LocalNotif("crops_ready", 4, "Your crops are ready", trigger));
+		manager.SetLocalNotification(new LocalNotif("crops_ready", 4, "Your crops are ready", trigger));
+
+		DateTime deadline = DateTime.UtcNow.AddSeconds(15);
+		Predicate<LocalNotif> isCrops = notif => notif.UniqueId == "crops_ready";
+		while (!LocalNotificationManager.CurrentlyScheduledNotifs.Exists(isCrops) && DateTime.UtcNow < deadline)
+		{
+			EngineLoop.Step();
+			System.Threading.Thread.Sleep(20);
+		}
+
+		LocalNotif scheduled = Assert.Single(LocalNotificationManager.CurrentlyScheduledNotifs.FindAll(isCrops));
+		Assert.Equal(trigger, scheduled.TriggerTimeSeconds);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// Job 61: at the start the game asks the server for the experiments its data names, and the
 	/// variant the server set up is the one the game reads.
 	/// </summary>
