@@ -211,6 +211,14 @@ def critter_habitat(icon, xp_item, level_xps, feeds):
                               for feed_id, wait, weights in feeds]),
                          (3, icon), (4, xp_item), (5, [msg((1, xp)) for xp in level_xps]))))
 
+def ruin(loot_table, seconds, ruin_type, level_unlock):
+    """ProtoRuin (209 under ProtoMarketItem): 2 lootTableId, 11 timeRequiredForCompletionSeconds,
+    13 numHeroSlots, 51 ruinType (0 farm scene, 1 prized animal), 104 levelUnlock; no entry costs
+    (5, 7, 9 entryCostItem1-3 empty)."""
+    return market(msg((209, msg((2, loot_table), (5, ''), (7, ''), (9, ''), (11, seconds), (13, 2),
+                                (51, ruin_type or None)))),
+                  None, [], level_unlock, show_in_market=False)
+
 def achievement(group, sequence, progress, loot, level_unlock=1):
     """ProtoAchievement (125): 2 progress, 6 loot, 11 levelUnlock, 12 group, 13 sequence."""
     return msg((125, msg((2, progress), (6, loot), (11, level_unlock), (12, group), (13, sequence))))
@@ -589,6 +597,11 @@ ENTRIES = [
     ('critter_bunny_loot', loot_table([fixed_drop('coins', 5)], [])),
     ('habitat_meadow', critter_habitat('icon_habitat_meadow', 'meadow_xp', [0, 10],
                                        [('treat_seeds', 600, [('critter_bunny', expr('1'))])])),
+    # An adventure site (heroes explore it an hour for coins) and a prized animal's pen.
+    ('ruin_old_mill', ruin('ruin_old_mill_loot', 3600, 0, 1)),
+    ('ruin_old_mill_loot', loot_table([fixed_drop('coins', 20)], [])),
+    ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1)),
+    ('ruin_prized_cow_loot', loot_table([fixed_drop('coins', 30)], [])),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the

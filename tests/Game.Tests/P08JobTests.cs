@@ -373,4 +373,37 @@ public class P08JobTests : GameTest
 		Assert.Equal(1, habitat.crittersRescued["critter_bunny"]);
 		Assert.Equal(CritterHabitatState.Idle, habitat.CurrentState);
 	}
+
+	/// <summary>
+	/// An adventure site of the farm, with its timer (a site without places for unique heroes).
+	/// </summary>
+	static RuinBehavior AddRuin(string protoId)
+	{
+		GameObject go = AddEntity(protoId, new Vector3(240f, 0f, 240f));
+		go.AddComponent<RuinViewModel>();
+		RuinBehavior ruin = go.AddComponent<RuinBehavior>();
+		ruin.Unique_FarmHand_Positions = new GameObject[0];
+		EngineLoop.Run(2);
+		return ruin;
+	}
+
+	/// <summary>
+	/// Job 10: heroes sent from the explore button set the site exploring for its time, counted
+	/// as an adventure.
+	/// </summary>
+	[Fact]
+	public void HeroesSentOnAnAdventureSetTheSiteExploring()
+	{
+		StartFarm();
+		RuinBehavior ruin = AddRuin("ruin_old_mill");
+		List<string> heroes = HeroManager.Instance.AvailableHeroes.ConvertAll(h => h.UniqueId);
+
+		ruin.StartExploration(heroes);
+		EngineLoop.Run(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(ruin.IsExploring);
+		Assert.InRange(ruin.SecondsRemainingForExploration, 3590, 3600);
+		Assert.Equal(1, InventoryHelper.Flags.GetCount("totalAdventures"));
+	}
 }
