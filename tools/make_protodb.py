@@ -211,12 +211,18 @@ def critter_habitat(icon, xp_item, level_xps, feeds):
                               for feed_id, wait, weights in feeds]),
                          (3, icon), (4, xp_item), (5, [msg((1, xp)) for xp in level_xps]))))
 
-def ruin(loot_table, seconds, ruin_type, level_unlock):
+def ui_manager_data(prefab_from_component):
+    """ProtoUIManagerData (120): 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
+    return msg((120, msg((5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
+
+def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=()):
     """ProtoRuin (209 under ProtoMarketItem): 2 lootTableId, 11 timeRequiredForCompletionSeconds,
-    13 numHeroSlots, 51 ruinType (0 farm scene, 1 prized animal), 104 levelUnlock; no entry costs
+    13 numHeroSlots, 51 ruinType (0 farm scene, 1 prized animal), 52 masteryLevels
+    (ProtoMasteryLevel: 1 masteryLevel, 2 masteryPointsRequirement), 104 levelUnlock; no entry costs
     (5, 7, 9 entryCostItem1-3 empty)."""
     return market(msg((209, msg((2, loot_table), (5, ''), (7, ''), (9, ''), (11, seconds), (13, 2),
-                                (51, ruin_type or None)))),
+                                (51, ruin_type or None),
+                                (52, [msg((1, lvl), (2, points)) for lvl, points in mastery_levels])))),
                   None, [], level_unlock, show_in_market=False)
 
 def achievement(group, sequence, progress, loot, level_unlock=1):
@@ -600,7 +606,9 @@ ENTRIES = [
     # An adventure site (heroes explore it an hour for coins) and a prized animal's pen.
     ('ruin_old_mill', ruin('ruin_old_mill_loot', 3600, 0, 1)),
     ('ruin_old_mill_loot', loot_table([fixed_drop('coins', 20)], [])),
-    ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1)),
+    ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100)])),
+    # The dialog a prized animal's rewards are collected in.
+    ('SVUIManagerListInfo', ui_manager_data([('PrizedAnimalCollect', 'Prefabs/UI/PrizedAnimalCollect')])),
     ('ruin_prized_cow_loot', loot_table([fixed_drop('coins', 30)], [])),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an

@@ -406,4 +406,30 @@ public class P08JobTests : GameTest
 		Assert.InRange(ruin.SecondsRemainingForExploration, 3590, 3600);
 		Assert.Equal(1, InventoryHelper.Flags.GetCount("totalAdventures"));
 	}
+
+	/// <summary>
+	/// Job 11: a prized animal's time up, a tap on its pen opens the collect dialog with its
+	/// rewards; the dialog closed, the rewards are paid and the pen is idle again.
+	/// </summary>
+	[Fact]
+	public void APrizedAnimalsRewardsAreCollectedFromItsDialog()
+	{
+		StartFarm();
+		RuinBehavior pen = AddRuin("ruin_prized_cow");
+		pen.StartExploration(new List<string>());
+		pen.PerformFastFinish();
+		EngineLoop.Run(30 * 3);
+		int coins = Currency.GetCount("coins");
+
+		Assert.True(pen.OnTouch(new SVTapEvent(new TapGesture())));
+		EngineLoop.Run(30 * 3);
+		PrizedAnimalCollect dialog = (PrizedAnimalCollect)Object.FindObjectOfType(typeof(PrizedAnimalCollect));
+		Assert.NotNull(dialog);
+		dialog.GetComponent<SVDialog>().CloseDialog(false, true);
+		EngineLoop.Run(30);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(coins + 30, Currency.GetCount("coins"));
+		Assert.False(pen.IsExploring);
+	}
 }
