@@ -215,6 +215,10 @@ def ui_manager_data(prefab_from_component):
     """ProtoUIManagerData (120): 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
     return msg((120, msg((5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
 
+def hero(icon, prefab, visual):
+    """ProtoHero (205 under ProtoMarketItem): 2 icon, 3 prefab, 37 visual (the figure's prefab)."""
+    return market(msg((205, msg((2, icon), (3, prefab), (37, visual)))), None, [], 1, show_in_market=False)
+
 def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=()):
     """ProtoRuin (209 under ProtoMarketItem): 2 lootTableId, 11 timeRequiredForCompletionSeconds,
     13 numHeroSlots, 51 ruinType (0 farm scene, 1 prized animal), 52 masteryLevels
@@ -607,6 +611,8 @@ ENTRIES = [
     ('ruin_old_mill', ruin('ruin_old_mill_loot', 3600, 0, 1)),
     ('ruin_old_mill_loot', loot_table([fixed_drop('coins', 20)], [])),
     ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100)])),
+    # A farmhand to send out.
+    ('hero_rosie', hero('icon_hero_rosie', 'Prefabs/Heroes/Hero', 'Prefabs/Heroes/HeroCharacter')),
     # The dialog a prized animal's rewards are collected in.
     ('SVUIManagerListInfo', ui_manager_data([('PrizedAnimalCollect', 'Prefabs/UI/PrizedAnimalCollect')])),
     ('ruin_prized_cow_loot', loot_table([fixed_drop('coins', 30)], [])),

@@ -388,21 +388,23 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 10: heroes sent from the explore button set the site exploring for its time, counted
-	/// as an adventure.
+	/// Job 10: a farmhand sent from the explore button goes to the site, which explores for its
+	/// time, counted as an adventure.
 	/// </summary>
 	[Fact]
 	public void HeroesSentOnAnAdventureSetTheSiteExploring()
 	{
 		StartFarm();
 		RuinBehavior ruin = AddRuin("ruin_old_mill");
-		List<string> heroes = HeroManager.Instance.AvailableHeroes.ConvertAll(h => h.UniqueId);
+		HeroManager.Instance.SpawnAndIntroduceLocalHero("hero_rosie");
+		EngineLoop.Run(2);
 
-		ruin.StartExploration(heroes);
+		ruin.StartExploration(new List<string> { "hero_rosie" });
 		EngineLoop.Run(2);
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(ruin.IsExploring);
+		Assert.Equal(new List<string> { "hero_rosie" }, HeroManager.Instance.GetHeroesAtLocation("ruin_old_mill"));
 		Assert.InRange(ruin.SecondsRemainingForExploration, 3590, 3600);
 		Assert.Equal(1, InventoryHelper.Flags.GetCount("totalAdventures"));
 	}
