@@ -373,4 +373,65 @@ public class P08JobTests : GameTest
 		Assert.Equal(1, habitat.crittersRescued["critter_bunny"]);
 		Assert.Equal(CritterHabitatState.Idle, habitat.CurrentState);
 	}
+
+	/// <summary>
+	/// An adventure site of the farm, with its timer (a site without places for unique heroes).
+	/// </summary>
+	static RuinBehavior AddRuin(string protoId)
+	{
+		GameObject go = AddEntity(protoId, new Vector3(240f, 0f, 240f));
+		go.AddComponent<RuinViewModel>();
+		RuinBehavior ruin = go.AddComponent<RuinBehavior>();
+		ruin.Unique_FarmHand_Positions = new GameObject[0];
+		EngineLoop.Run(2);
+		return ruin;
+	}
+
+	/// <summary>
+	/// Job 10: a farmhand sent from the explore button goes to the site, which explores for its
+	/// time, counted as an adventure.
+	/// </summary>
+	[Fact]
+	public void HeroesSentOnAnAdventureSetTheSiteExploring()
+	{
+		StartFarm();
+		RuinBehavior ruin = AddRuin("ruin_old_mill");
+		HeroManager.Instance.SpawnAndIntroduceLocalHero("hero_rosie");
+		EngineLoop.Run(2);
+
+		ruin.StartExploration(new List<string> { "hero_rosie" });
+		EngineLoop.Run(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(ruin.IsExploring);
+		Assert.Equal(new List<string> { "hero_rosie" }, HeroManager.Instance.GetHeroesAtLocation("ruin_old_mill"));
+		Assert.InRange(ruin.SecondsRemainingForExploration, 3590, 3600);
+		Assert.Equal(1, InventoryHelper.Flags.GetCount("totalAdventures"));
+	}
+
+	/// <summary>
+	/// Job 11: a prized animal's time up, a tap on its pen opens the collect dialog with its
+	/// rewards; the dialog closed, the rewards are paid and the pen is idle again.
+	/// </summary>
+	[Fact]
+	public void APrizedAnimalsRewardsAreCollectedFromItsDialog()
+	{
+		StartFarm();
+		RuinBehavior pen = AddRuin("ruin_prized_cow");
+		pen.StartExploration(new List<string>());
+		pen.PerformFastFinish();
+		EngineLoop.Run(30 * 3);
+		int coins = Currency.GetCount("coins");
+
+		Assert.True(pen.OnTouch(new SVTapEvent(new TapGesture())));
+		EngineLoop.Run(30 * 3);
+		PrizedAnimalCollect dialog = (PrizedAnimalCollect)Object.FindObjectOfType(typeof(PrizedAnimalCollect));
+		Assert.NotNull(dialog);
+		dialog.GetComponent<SVDialog>().CloseDialog(false, true);
+		EngineLoop.Run(30);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(coins + 30, Currency.GetCount("coins"));
+		Assert.False(pen.IsExploring);
+	}
 }
