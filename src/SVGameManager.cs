@@ -253,7 +253,7 @@ public sealed class SVGameManager : MonoBehaviour
 	/// Registers a script for the blob: its part is restored when the game loads and saved with the
 	/// blob. A script registered after the load gets its part at once.
 	/// </summary>
-	public void RegisterComponentForUserBlob(IUserBlobCallbacksSimple component, object priority = null, bool optional = false)
+	public void RegisterComponentForUserBlob(IUserBlobCallbacksSimple component, object priority = null, bool optional = true)
 	{
 		if (component == null)
 		{
@@ -269,7 +269,7 @@ public sealed class SVGameManager : MonoBehaviour
 		_registrations.Add(new Registration { component = component, priority = priority, optional = optional });
 		if (GameDidLoad && _loadedBlob != null && !IsEntity(component))
 		{
-			Restore(component, _loadedBlob);
+			Restore(component, _loadedBlob, optional);
 		}
 	}
 
@@ -302,7 +302,11 @@ public sealed class SVGameManager : MonoBehaviour
 			&& behaviour.transform.IsChildOf(SVEntitiesManager.Instance.transform);
 	}
 
-	static void Restore(IUserBlobCallbacksSimple component, Dictionary<string, object> blob)
+	/// <summary>
+	/// Gives a script its part of the blob. A script registered as not optional is restored with an
+	/// empty part when the blob has none (a new game); an optional one is left alone.
+	/// </summary>
+	static void Restore(IUserBlobCallbacksSimple component, Dictionary<string, object> blob, bool optional = true)
 	{
 		object part;
 		string key = KeyOf(component);
@@ -311,6 +315,10 @@ public sealed class SVGameManager : MonoBehaviour
 			IUserBlobCallbackWithLegacyData legacy = component as IUserBlobCallbackWithLegacyData;
 			if (legacy == null || !blob.TryGetValue(legacy.GetLegacyKey(), out part))
 			{
+				if (!optional)
+				{
+					component.RestoreFromBlobData(new Dictionary<string, object>());
+				}
 				return;
 			}
 		}
@@ -388,7 +396,7 @@ public sealed class SVGameManager : MonoBehaviour
 		{
 			if (!IsEntity(registration.component))
 			{
-				Restore(registration.component, blob);
+				Restore(registration.component, blob, registration.optional);
 			}
 		}
 		yield return null;
@@ -789,7 +797,7 @@ public sealed class SVGameManager : MonoBehaviour
 				{
 					if (!IsEntity(registration.component))
 					{
-						Restore(registration.component, blob);
+						Restore(registration.component, blob, registration.optional);
 					}
 				}
 			}

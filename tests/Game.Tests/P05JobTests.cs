@@ -279,4 +279,18 @@ public class P05JobTests : GameTest
 		Assert.True(SVQuestManager.Instance.GetQuest("p05_cr_phase1_quest").AreTasksComplete());
 		Assert.Equal(typeof(CraftingEventV2RewardState).Name, EventV2Manager.GetEventStateNameStatic(kCraftingId));
 	}
+
+	/// <summary>
+	/// Job 46: on a new game (no saved part) a theme whose window holds now starts once the
+	/// themed content has had its (empty) restore, and it is what the blob saves.
+	/// </summary>
+	[Fact]
+	public void ARunningThemeStartsOnANewGame()
+	{
+		StartGame(() => PelneVexDatabase.instance.datas["p05_theme"] = new ProtoThemedContent { id = "p05_theme", nameLocKey = "p05_theme_name" });
+		Assert.True(EngineLoop.RunUntil(() => SVEntityChunkManager.AllEntitiesLoaded, kMaxFrames), "the entities did not load");
+		bool started = EngineLoop.RunUntil(() => (string)ThemedContentManager.Instance.GetBlobDataToSave()["THEME_ID"] == "p05_theme", kMaxFrames);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(started, "the theme did not start");
+	}
 }
