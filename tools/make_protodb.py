@@ -649,6 +649,9 @@ ENTRIES = [
     ('p05_cr_reward', loot_table([fixed_drop('coins', 25)], [])),
     ('p05_board_event', event_board_event(1, expr('0'), expr('2000000000'), 'p05_board_quest')),
     ('p05_board_quest', paid_quest('p05_board', [('p05_board_task', 'p05_board_quest', RESOURCE_CHANGED, 'corn', 100, 0)], True)),
+    # The co-op challenge's first goal: days times points a day times members.
+    ('NumDays', setting('3')),
+    ('PointsPerDay', setting('10')),
     # ---- end of events and leaderboards
     # P09: the world grid (eight cells of tileSize (P11, above) to a plot), land expansion and its
     # parts.

@@ -293,4 +293,42 @@ public class P05JobTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(started, "the theme did not start");
 	}
+
+	/// <summary>
+	/// Job 42: in an alliance, a new co-op challenge of the co-op event sets its first goal from the
+	/// alliance's members, the player's points count for player and team, and the team's score
+	/// syncs with the guild's currency.
+	/// </summary>
+	[Fact]
+	public void CoopChallengePointsCountForThePlayerAndTheTeam()
+	{
+		ProtoCoopChallenge challengeData = new ProtoCoopChallenge
+		{
+			challengeId = "p05_coop_c1", guildCurrencyName = "P05Coop", maxNumOfOrders = 3,
+			startTime = OrderboardHelpers.ConvertToProtoExpression(new[] { "0" }),
+			duration = OrderboardHelpers.ConvertToProtoExpression(new[] { "2000000000" }),
+		};
+		StartGame(() => PelneVexDatabase.instance.datas["p05_coop"] = new ProtoCoopEventV2 { id = "p05_coop", challenges = new[] { challengeData }, themes = new ProtoCoopChallengeTheme[0] });
+		Assert.True(EngineLoop.RunUntil(() => AllianceManager.IsAllianceInitialized, kMaxFrames), "the alliance was never asked for");
+		Legacy.Wellezo.Dravalin.GuildsV2.CallbackArgs created = null;
+		AllianceManager.Create(new AllianceInfo((string)null) { Name = "Coop Farmers", Description = "", Language = "en" }, true, result => created = result);
+		Assert.True(EngineLoop.RunUntil(() => created != null, kMaxFrames), "the alliance was not created");
+
+		CoopChallenge challenge = CoopChallengeManager.Instance.CreateNewChallenge("p05_coop", "p05_coop_c1");
+		Assert.Equal(3 * 10 * AllianceManager.CurrentAlliance.MemberCount, challenge.goalScore);
+		Assert.Equal(CoopChallenge.State.InProgress, challenge.challengeState);
+		CoopChallengeManager.Instance.AddScore(challenge.id, 7);
+		Assert.Equal(7, challenge.CurrentPlayerScore);
+		Assert.Equal(7, challenge.CurrentCoopScore);
+
+		// The next poll sends the points to the guild's currencies; the team's score read back
+		// from there is the one synced.
+		EngineLoop.RunUntil(() => false, 300);
+		challenge.CurrentCoopScore = 0;
+		challenge.SyncCoopScore();
+		bool synced = EngineLoop.RunUntil(() => challenge.CurrentCoopScore == 7, kMaxFrames);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(synced, "the team's score was not synced: " + challenge.CurrentCoopScore);
+		Assert.Equal(0, challenge.lastFailedDelta);
+	}
 }
