@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Events and leaderboards (jobs 41, 43, 44, 45 and 46) from the start, as host/ starts the game: the event
+/// Events and leaderboards (jobs 41 to 46) from the start, as host/ starts the game: the event
 /// managers EventV2Manager creates from the game data (tools/make_protodb.py, P05 block) and the
 /// states they run, reached through the view models the player's taps reach.
 /// </summary>
