@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Events and leaderboards (jobs 41, 43, 44, 45 and 46) from the start, as host/ starts the game: the event
+/// Events and leaderboards (jobs 41 to 46) from the start, as host/ starts the game: the event
 /// managers EventV2Manager creates from the game data (tools/make_protodb.py, P05 block) and the
 /// states they run, reached through the view models the player's taps reach.
 /// </summary>
@@ -278,5 +278,57 @@ public class P05JobTests : GameTest
 		Assert.Equal(40, InventoryHelper.Currency.GetCount(cash));
 		Assert.True(SVQuestManager.Instance.GetQuest("p05_cr_phase1_quest").AreTasksComplete());
 		Assert.Equal(typeof(CraftingEventV2RewardState).Name, EventV2Manager.GetEventStateNameStatic(kCraftingId));
+	}
+
+	/// <summary>
+	/// Job 46: on a new game (no saved part) a theme whose window holds now starts once the
+	/// themed content has had its (empty) restore, and it is what the blob saves.
+	/// </summary>
+	[Fact]
+	public void ARunningThemeStartsOnANewGame()
+	{
+		StartGame(() => PelneVexDatabase.instance.datas["p05_theme"] = new ProtoThemedContent { id = "p05_theme", nameLocKey = "p05_theme_name" });
+		Assert.True(EngineLoop.RunUntil(() => SVEntityChunkManager.AllEntitiesLoaded, kMaxFrames), "the entities did not load");
+		bool started = EngineLoop.RunUntil(() => (string)ThemedContentManager.Instance.GetBlobDataToSave()["THEME_ID"] == "p05_theme", kMaxFrames);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(started, "the theme did not start");
+	}
+
+	/// <summary>
+	/// Job 42: in an alliance, a new co-op challenge of the co-op event sets its first goal from the
+	/// alliance's members, the player's points count for player and team, and the team's score
+	/// syncs with the guild's currency.
+	/// </summary>
+	[Fact]
+	public void CoopChallengePointsCountForThePlayerAndTheTeam()
+	{
+		ProtoCoopChallenge challengeData = new ProtoCoopChallenge
+		{
+			challengeId = "p05_coop_c1", guildCurrencyName = "P05Coop", maxNumOfOrders = 3,
+			startTime = OrderboardHelpers.ConvertToProtoExpression(new[] { "0" }),
+			duration = OrderboardHelpers.ConvertToProtoExpression(new[] { "2000000000" }),
+		};
+		StartGame(() => PelneVexDatabase.instance.datas["p05_coop"] = new ProtoCoopEventV2 { id = "p05_coop", challenges = new[] { challengeData }, themes = new ProtoCoopChallengeTheme[0] });
+		Assert.True(EngineLoop.RunUntil(() => AllianceManager.IsAllianceInitialized, kMaxFrames), "the alliance was never asked for");
+		Legacy.Wellezo.Dravalin.GuildsV2.CallbackArgs created = null;
+		AllianceManager.Create(new AllianceInfo((string)null) { Name = "Coop Farmers", Description = "", Language = "en" }, true, result => created = result);
+		Assert.True(EngineLoop.RunUntil(() => created != null, kMaxFrames), "the alliance was not created");
+
+		CoopChallenge challenge = CoopChallengeManager.Instance.CreateNewChallenge("p05_coop", "p05_coop_c1");
+		Assert.Equal(3 * 10 * AllianceManager.CurrentAlliance.MemberCount, challenge.goalScore);
+		Assert.Equal(CoopChallenge.State.InProgress, challenge.challengeState);
+		CoopChallengeManager.Instance.AddScore(challenge.id, 7);
+		Assert.Equal(7, challenge.CurrentPlayerScore);
+		Assert.Equal(7, challenge.CurrentCoopScore);
+
+		// The next poll sends the points to the guild's currencies; the team's score read back
+		// from there is the one synced.
+		EngineLoop.RunUntil(() => false, 300);
+		challenge.CurrentCoopScore = 0;
+		challenge.SyncCoopScore();
+		bool synced = EngineLoop.RunUntil(() => challenge.CurrentCoopScore == 7, kMaxFrames);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(synced, "the team's score was not synced: " + challenge.CurrentCoopScore);
+		Assert.Equal(0, challenge.lastFailedDelta);
 	}
 }
