@@ -168,4 +168,31 @@ public class P06JobTests : GameTest
 		EngineLoop.Run(5);
 		Assert.False(sent ?? false);
 	}
+
+	/// <summary>
+	/// Job 55: a league's reward follows the player's placement (ranks counted from 0 against the
+	/// rewards' ranks from 1); a placement the league names no reward for gets the last place's.
+	/// </summary>
+	[Fact]
+	public void LeagueRewardFollowsThePlacement()
+	{
+		StartGame();
+		ProtoRealLeaderboard data = new ProtoRealLeaderboard { id = "weekly", leaderboardServerKey = "weekly", periodSeconds = 7 * 24 * 3600, durationSeconds = 7 * 24 * 3600 };
+		PeriodicLeaderboard leaderboard = (PeriodicLeaderboard)LeaderboardManager.ConstructLeaderboardWithData(data);
+		ProtoRealLeague league = new ProtoRealLeague
+		{
+			id = "bronze",
+			numParticipants = 30,
+			rewards = new[]
+			{
+				new ProtoRealLeagueReward { id = "first", rank = 1, lootTableId = "bronze_first" },
+				new ProtoRealLeagueReward { id = "second", rank = 2, lootTableId = "bronze_second" },
+				new ProtoRealLeagueReward { id = "rest", rank = 30, lootTableId = "bronze_rest" },
+			},
+		};
+		Assert.Equal("bronze_first", leaderboard.GetRewardsForLeagueAndPlacement(league, 0));
+		Assert.Equal("bronze_second", leaderboard.GetRewardsForLeagueAndPlacement(league, 1));
+		Assert.Equal("bronze_rest", leaderboard.GetRewardsForLeagueAndPlacement(league, 5));
+		Assert.Null(leaderboard.GetRewardsForLeagueAndPlacement(league, -1));
+	}
 }
