@@ -381,6 +381,17 @@ def event_board_event(event_id, start, stop, quest_id):
     """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId."""
     return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id))))
 
+def real_league(tier_prefix, participants):
+    """ProtoRealLeague (271 under ProtoLeague 265): 100 tierPrefix; the base 2 numParticipants."""
+    return msg((265, msg((271, msg((100, tier_prefix))), (2, participants))))
+
+def real_leaderboard(server_key, no_leagues_id, start, period_seconds, duration_seconds, update_seconds):
+    """ProtoRealLeaderboard (270 under ProtoPeriodicLeaderboard 263 under ProtoAbstractLeaderboard 262):
+    200 leaderboardServerKey, 203 noLeaguesId; 100 periodSeconds; the base 2 durationSeconds,
+    3 startDateTimestamp, 4 updateFrequencySeconds."""
+    return msg((262, msg((263, msg((270, msg((200, server_key), (203, no_leagues_id))), (100, period_seconds))),
+                         (2, duration_seconds), (3, start), (4, update_seconds))))
+
 # --- the entries -------------------------------------------------------------------------------
 
 ENTRIES = [
@@ -673,6 +684,13 @@ ENTRIES = [
     ('obstacle_loot', loot_table([fixed_drop('xp', 2)], [random_drop('coins', 5, 0.5)])),
     ('obstacle_rock', market(obstacle('Obstacles/obstacle_rock', 'axe', 1, 'obstacle_loot', 1, True),
                              'icon_rock', [], 1, show_in_market=False)),
+    # ---- Social (P06): the leaderboards are on from the start, with one weekly board of players
+    # (leagues stay off: every player is in the open league).
+    ('Leaderboard_OnOff', setting('1', expr('1'))),
+    ('Leaderboard_UnlockLevel', setting('0')),
+    ('p06_open_league', real_league('open', 30)),
+    ('p06_weekly', real_leaderboard('weekly', 'p06_open_league', 1, 7 * 86400, 7 * 86400, 60)),
+    # ---- end of social
 ]
 
 def database(entries):

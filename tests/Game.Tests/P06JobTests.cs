@@ -195,4 +195,30 @@ public class P06JobTests : GameTest
 		Assert.Equal("bronze_rest", leaderboard.GetRewardsForLeagueAndPlacement(league, 5));
 		Assert.Null(leaderboard.GetRewardsForLeagueAndPlacement(league, -1));
 	}
+
+	/// <summary>
+	/// Job 55: the weekly board opens once the game has loaded, and refreshing it brings in the
+	/// score another player keeps on the server for the player's tier.
+	/// </summary>
+	[Fact]
+	public void LeaderboardRefreshBringsInTheServersScores()
+	{
+		StartGame();
+		LeaderboardManager manager = LeaderboardManager.Instance;
+		RealLeaderboard leaderboard = null;
+		Assert.True(EngineLoop.RunUntil(() => (leaderboard = manager.GetLeaderboardById("p06_weekly") as RealLeaderboard) != null && leaderboard.IsInitialized, kMaxFrames), "the board did not open");
+
+		using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient())
+		{
+			var body = new System.Net.Http.StringContent("{\"score\": \"40\", \"tier\": \"" + leaderboard.GetCurrentTier() + "\"}");
+			Assert.True(client.PutAsync(Legacy.Wellezo.Dravalin.WellezoConstants.DapiUrl + "/leaderboards/weekly/scores/555", body).Result.IsSuccessStatusCode);
+		}
+		bool? refreshed = null;
+		leaderboard.RefreshScores(ok => refreshed = ok);
+		Assert.True(EngineLoop.RunUntil(() => refreshed != null, kMaxFrames), "the refresh got no answer");
+		Assert.True(refreshed.Value);
+		BaseLeaderboardMember other = leaderboard.GetMembers().First();
+		Assert.Equal("555", other.PlayerId);
+		Assert.Equal(40, other.Score);
+	}
 }
