@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Legacy.Wellezo.Dravalin;
 using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using Xunit;
 
@@ -136,5 +137,35 @@ public class P12EntityJobTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(SVQuestManager.isQuestCompleted(kQuestId));
 		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coins"));
+	}
+
+	/// <summary>
+	/// Job 36: an achievement reached at the start is told to the player once an achievement check
+	/// runs (closing the achievements screen asks for one: the first pass at the entities' load may
+	/// come before the player's level is loaded); a tap on its cell collects it, once. (Its loot
+	/// flies as doobers, which need the doober art.) The achievement progress the social layer keeps
+	/// in static state is cleared first, as in a new process.
+	/// </summary>
+	[Fact]
+	public void TappingAReachedAchievementCollectsItOnce()
+	{
+		WellezoMiSocial.Reset();
+		StartGame();
+		SVAchievementManager.RequestAchievementCheck();
+		Assert.True(EngineLoop.RunUntil(() => SVAchievementManager.FirstCollectable() == kAchievementId, 600), "the achievement was not reached");
+		GameObject cell = new GameObject("AchievementCell");
+		GameObject icon = new GameObject("RewardIcon");
+		icon.transform.parent = cell.transform;
+		AchievementCell achievementCell = cell.AddComponent<AchievementCell>();
+		achievementCell.RewardIcon = new[] { icon.AddComponent<UISprite>() };
+		cell.AddComponent<BoxCollider>();
+		achievementCell.Setup(cell, PelneVexDatabase.GetDataByTypeAndId<ProtoAchievement>(kAchievementId));
+
+		UICamera.Tap(cell);
+		EngineLoop.Run(30);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(SVAchievementManager.Instance.IsCollected(kAchievementId));
+		Assert.False(SVAchievementManager.Instance.Collect(kAchievementId, true));
 	}
 }
