@@ -71,34 +71,6 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 50: an alliance the player creates becomes theirs, and the server knows them as its
-	/// member when the game asks it again.
-	/// </summary>
-	[Fact]
-	public void CreatedAllianceIsThePlayers()
-	{
-		StartGame();
-		Assert.True(EngineLoop.RunUntil(() => AllianceManager.IsAllianceInitialized, kMaxFrames), "the alliance was never asked for");
-		Assert.False(AllianceManager.InAlliance);
-
-		AllianceInfo wanted = new AllianceInfo((string)null) { Name = "Sunny Shore", Description = "all welcome", Language = "en" };
-		Legacy.Wellezo.Dravalin.GuildsV2.CallbackArgs created = null;
-		AllianceManager.Create(wanted, true, result => created = result);
-		Assert.True(EngineLoop.RunUntil(() => created != null, kMaxFrames), "the alliance was not created");
-		Assert.Equal(Legacy.Wellezo.Dravalin.GuildsV2.Result.Success, created.Result);
-		Assert.True(AllianceManager.InAlliance);
-		string id = AllianceManager.CurrentAlliance.Id;
-		Assert.True(AllianceManager.IsAllianceMember(SVGameManager.PlayerIDString));
-
-		AllianceManager.SetCurrentAlliance(null);
-		bool refreshed = false;
-		AllianceManager.RefreshCurrentAlliance(() => refreshed = true);
-		Assert.True(EngineLoop.RunUntil(() => refreshed, kMaxFrames), "the alliance was not read back");
-		Assert.Equal(id, AllianceManager.CurrentAlliance.Id);
-		Assert.Equal("Sunny Shore", AllianceManager.CurrentAlliance.Name);
-	}
-
-	/// <summary>
 	/// Job 51: a private message sent to a player's conversation reaches the server, and the
 	/// messenger reading that conversation gets it back; the player's own message counts as read.
 	/// </summary>

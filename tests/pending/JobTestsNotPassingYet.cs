@@ -4,7 +4,8 @@ using Xunit;
 
 /// <summary>
 /// Job tests that do not pass yet (not compiled): the alliance chat test passes alone but not
-/// after a test that made an alliance (the alliance is kept in static state across starts).
+/// after a test that made an alliance (the alliance is kept in static state across starts); the
+/// created-alliance test fails in about half of the full runs and passes alone.
 /// </summary>
 public class JobTestsNotPassingYet : GameTest
 {
@@ -23,5 +24,33 @@ public class JobTestsNotPassingYet : GameTest
 		string error = null;
 		AllianceManager.SendCustomMessageToChat(null, new AllianceChatMessage("notifSocialRequest"), e => error = e);
 		Assert.Equal("NOT_IN_ALLIANCE", error);
+	}
+
+	/// <summary>
+	/// Job 50: an alliance the player creates becomes theirs, and the server knows them as its
+	/// member when the game asks it again.
+	/// </summary>
+	[Fact]
+	public void CreatedAllianceIsThePlayers()
+	{
+		StartGame();
+		Assert.True(EngineLoop.RunUntil(() => AllianceManager.IsAllianceInitialized, kMaxFrames), "the alliance was never asked for");
+		Assert.False(AllianceManager.InAlliance);
+
+		AllianceInfo wanted = new AllianceInfo((string)null) { Name = "Sunny Shore", Description = "all welcome", Language = "en" };
+		Legacy.Wellezo.Dravalin.GuildsV2.CallbackArgs created = null;
+		AllianceManager.Create(wanted, true, result => created = result);
+		Assert.True(EngineLoop.RunUntil(() => created != null, kMaxFrames), "the alliance was not created");
+		Assert.Equal(Legacy.Wellezo.Dravalin.GuildsV2.Result.Success, created.Result);
+		Assert.True(AllianceManager.InAlliance);
+		string id = AllianceManager.CurrentAlliance.Id;
+		Assert.True(AllianceManager.IsAllianceMember(SVGameManager.PlayerIDString));
+
+		AllianceManager.SetCurrentAlliance(null);
+		bool refreshed = false;
+		AllianceManager.RefreshCurrentAlliance(() => refreshed = true);
+		Assert.True(EngineLoop.RunUntil(() => refreshed, kMaxFrames), "the alliance was not read back");
+		Assert.Equal(id, AllianceManager.CurrentAlliance.Id);
+		Assert.Equal("Sunny Shore", AllianceManager.CurrentAlliance.Name);
 	}
 }
