@@ -233,6 +233,10 @@ def achievement(group, sequence, progress, loot, level_unlock=1):
     """ProtoAchievement (125): 2 progress, 6 loot, 11 levelUnlock, 12 group, 13 sequence."""
     return msg((125, msg((2, progress), (6, loot), (11, level_unlock), (12, group), (13, sequence))))
 
+def dynamic_quest_task(categories, kind, param, amount_base):
+    """ProtoDynamicQuestTask (257): 2 categories, 3 type, 8 param, 14 amountBaseExpression."""
+    return msg((257, msg((2, categories), (3, kind), (8, param), (14, amount_base))))
+
 def scripted_orderboard(slots_expression, skip_expression, orders):
     """ProtoOrderboard (253) whose first orders are scripted: 13 scriptedOrderSequences
     (ProtoScriptedOrder: 1 sequenceId, 2 tasks, 3 rewards), 24 numOrderSlotsExpression,
@@ -638,6 +642,18 @@ ENTRIES = [
                                                [('coins', 25)])),
     ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot')),
     ('ach_first_farm_loot', loot_table([fixed_drop('coins', 10)], [])),
+    # What a dynamic quest series of farm quests reads (the series itself is the job's test's: a
+    # series read at every start builds a quest in each): the difficulty tuning under its prefix,
+    # the lengths of its quest and task histories, its recent content's level range, its one task
+    # (3 wheat) and its quest's reward.
+    ('dq_farm_DifficultyMultiplier', tuning(expression=expr('1'))),
+    # The game's default board (the dynamic quests read its orders): one order, 1 corn for 5 coins.
+    ('Default_Orderboard_01', scripted_orderboard(expr('1'), expr('60'), [('default_board_1', 'corn:1', 'coins:5')])),
+    ('dq_farm_quest_history', setting('1')),
+    ('dq_farm_task_history', setting('1')),
+    ('dq_farm_level_range', setting('5')),
+    ('dq_task_wheat', dynamic_quest_task(['farming'], RESOURCE_CHANGED, 'wheat', expr('3'))),
+    ('dq_farm_loot', loot_table([fixed_drop('coins', 10)], [])),
     ('RUXDailyDripTotalDays', setting('5')),
     ('RUXDailyDripComponentEnabled', setting('1')),
     ('RUXNumMaxCanStartDailyDripExperience', setting('1')),

@@ -168,4 +168,42 @@ public class P12EntityJobTests : GameTest
 		Assert.True(SVAchievementManager.Instance.IsCollected(kAchievementId));
 		Assert.False(SVAchievementManager.Instance.Collect(kAchievementId, true));
 	}
+
+	/// <summary>
+	/// Job 33: a dynamic quest series of farm quests (one fiction template, its reward a loot table,
+	/// over one task: wheat) builds its quest once the entities are loaded; the quest manager holds
+	/// it, and the action that opens the series' active quest shows it. The series is this test's
+	/// data: the entities-loaded flag is static and stays set after a start, so the test clears it
+	/// first, as a new run of the game starts with it clear (the series manager reads its series once
+	/// at start-up and again on its first update once the entities are loaded, if start-up has not).
+	/// </summary>
+	[Fact]
+	public void ADynamicQuestSeriesBuildsItsQuestAndTheActionShowsIt()
+	{
+		UnityEngine.Object.DestroyImmediate(new GameObject("SVEntityChunkManager").AddComponent<SVEntityChunkManager>().gameObject);
+		StartGame(() => PelneVexDatabase.instance.datas["dq_farm_series"] = new ProtoDynamicQuestSeries
+		{
+			id = "dq_farm_series",
+			questDefinitions = new[] { new ProtoDynamicQuest { questId = "dq_farm_quest", rewardLootTableId = "dq_farm_loot", rewardIsLootTable = true } },
+			activeSeconds = 3600,
+			questHistoryFilterSettingId = "dq_farm_quest_history",
+			questTaskHistoryFilterSettingId = "dq_farm_task_history",
+			recentContentLevelRangeSettingId = "dq_farm_level_range",
+			specificTaskSources = new[] { new ProtoDynamicQuestTaskSource { taskId = "dq_task_wheat", weight = 1 } },
+			dynamicTuningPrefix = "dq_farm_",
+		});
+		Assert.True(EngineLoop.RunUntil(() => SVQuestManager.Instance.GetQuest("dq_farm_quest") != null, kMaxFrames), "the series built no quest");
+		ProtoQuest quest = SVQuestManager.Instance.GetQuest("dq_farm_quest");
+		Assert.Equal("dq_farm_series", quest.questLine);
+		Assert.True(quest.isDynamic);
+		Assert.Equal("wheat", Assert.Single(quest.tasks).param);
+		Assert.True(quest.tasks[0].amount >= 1);
+		Assert.False(quest.logOpenedSinceActivation);
+
+		OpenDynamicQuestSeriesActiveQuest open = new OpenDynamicQuestSeriesActiveQuest(new PelneVexAction { param1 = "dq_farm_series" });
+		open.Start();
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(open.IsComplete());
+		Assert.True(quest.logOpenedSinceActivation, "the action did not show the series' quest");
+	}
 }
