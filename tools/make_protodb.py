@@ -233,9 +233,11 @@ def achievement(group, sequence, progress, loot, level_unlock=1):
     """ProtoAchievement (125): 2 progress, 6 loot, 11 levelUnlock, 12 group, 13 sequence."""
     return msg((125, msg((2, progress), (6, loot), (11, level_unlock), (12, group), (13, sequence))))
 
-def dynamic_quest_task(categories, kind, param, amount_base):
-    """ProtoDynamicQuestTask (257): 2 categories, 3 type, 8 param, 14 amountBaseExpression."""
-    return msg((257, msg((2, categories), (3, kind), (8, param), (14, amount_base))))
+def dynamic_quest_task(categories, kind, param, amount_base, amount_multiplier=None, amount_cap=None):
+    """ProtoDynamicQuestTask (257): 2 categories, 3 type, 8 param, 14 amountBaseExpression,
+    19 amountMultiplierExpression, 20 amountCapExpression."""
+    return msg((257, msg((2, categories), (3, kind), (8, param), (14, amount_base),
+                         (19, amount_multiplier), (20, amount_cap))))
 
 def scripted_orderboard(slots_expression, skip_expression, orders):
     """ProtoOrderboard (253) whose first orders are scripted: 13 scriptedOrderSequences
@@ -654,6 +656,15 @@ ENTRIES = [
     ('dq_farm_level_range', setting('5')),
     ('dq_task_wheat', dynamic_quest_task(['farming'], RESOURCE_CHANGED, 'wheat', expr('3'))),
     ('dq_farm_loot', loot_table([fixed_drop('coins', 10)], [])),
+    # More farm tasks (two more crops; eggs, milk and wool from the animals), and a task whose amount
+    # is its base 5 times 1.5, under a cap of 12, in a series twice as hard.
+    ('dq_task_corn', dynamic_quest_task(['farming'], RESOURCE_CHANGED, 'corn', expr('2'))),
+    ('dq_task_carrot', dynamic_quest_task(['farming'], RESOURCE_CHANGED, 'carrot', expr('2'))),
+    ('dq_task_eggs', dynamic_quest_task(['animals'], RESOURCE_CHANGED, 'egg', expr('2'))),
+    ('dq_task_milk', dynamic_quest_task(['animals'], RESOURCE_CHANGED, 'milk', expr('2'))),
+    ('dq_task_wool', dynamic_quest_task(['animals'], RESOURCE_CHANGED, 'wool', expr('2'))),
+    ('dq_task_hay', dynamic_quest_task(['farming'], RESOURCE_CHANGED, 'hay', expr('5'), expr('1.5'), expr('12'))),
+    ('dq_hard_DifficultyMultiplier', tuning(expression=expr('2'))),
     ('RUXDailyDripTotalDays', setting('5')),
     ('RUXDailyDripComponentEnabled', setting('1')),
     ('RUXNumMaxCanStartDailyDripExperience', setting('1')),
