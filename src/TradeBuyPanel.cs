@@ -59,7 +59,8 @@ public class TradeBuyPanel : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Buys the offer of the cell; the callback hears whether the purchase went through.
+	/// Buys the offer of the cell; once the server has sold it to the player its goods go into the
+	/// player's inventory, and the callback hears whether the purchase went through.
 	/// </summary>
 	public void SetSold(TradeBuyOfferCell cell, SeafarerOffer offer, Action<bool> callback)
 	{
@@ -72,6 +73,7 @@ public class TradeBuyPanel : MonoBehaviour
 		TradingManager.Instance.BuyOffer(tradingOffer, (failedOffer, error) => callback(false), (userZid, offers) =>
 		{
 			offer.LoadTradingOffer(tradingOffer);
+			InventoryHelper.Currency.Add(tradingOffer.itemId, tradingOffer.amount, "TradePurchase");
 			callback(true);
 		});
 	}

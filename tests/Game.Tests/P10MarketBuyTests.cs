@@ -1,17 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Buying from the market and from a purchase MOTD pack (jobs 17 and 19) from the start. Both
-/// reach the player's granted market items (InventoryHelper.GrantedMarketItems), which casts the
-/// "grantedItem" inventory to GrantedMarketItemInventory; the start's scene makes that inventory a
-/// plain SVInventory, so these wait in tests/pending/ until the scene's Player object holds a
-/// GrantedMarketItemInventory named "grantedItem". With it, both pass.
-/// Trading (job 21) passes when it is the first test of the run to start the game; after another
-/// test has started it, the services client kept from that start never answers (its requests wait
-/// on the earlier start's thread dispatcher), so it waits here too.
+/// Buying from the market and from a purchase MOTD pack (jobs 17 and 19) from the start, and
+/// trading with other players (job 21): posting an offer, buying another player's offer from its
+/// cell, collecting the coins of a sold offer.
 /// </summary>
 public class P10MarketBuyTests : GameTest
 {
@@ -110,5 +107,75 @@ public class P10MarketBuyTests : GameTest
 		Assert.Equal(TradingOffer.State.ACTIVE, offer.state);
 		Assert.Equal(TradingService.PlayerId, offer.sellerZid);
 		Assert.Equal(2, offer.amount);
+	}
+
+	static bool RunUntilAnswered(Func<bool> answered)
+	{
+		return EngineLoop.RunUntil(() =>
+		{
+			Thread.Sleep(10);
+			return answered();
+		}, 1000);
+	}
+
+	/// <summary>
+	/// A cell of the buy panel with a child for each of its parts.
+	/// </summary>
+	static TradeBuyOfferCell CellPrefab()
+	{
+		TradeBuyOfferCell cell = new GameObject("cell").AddComponent<TradeBuyOfferCell>();
+		foreach (FieldInfo field in typeof(TradeBuyOfferCell).GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			GameObject part = new GameObject(field.Name);
+			part.transform.parent = cell.transform;
+			field.SetValue(cell, field.FieldType == typeof(GameObject) ? (object)part : part.AddComponent(field.FieldType));
+		}
+		return cell;
+	}
+
+	/// <summary>
+	/// Job 21: another player's offer, posted to the game's server, is found among the advertised
+	/// offers when the buy panel opens; tapping its cell buys it: the goods arrive, the coins go, and
+	/// the server has it sold to the player.
+	/// </summary>
+	[Fact]
+	public void AnotherPlayersOfferIsBoughtFromItsCell()
+	{
+		StartGame();
+		// The search starts at a random segment; the other player's offer lies in that one.
+		UnityEngine.Random.seed = 21;
+		int segment = UnityEngine.Random.Range(0, TradingManager.NUM_SEARCH_SEGMENTS);
+		TradingService seller = new TradingService();
+		seller.Initialize(P15ServerTests.SignedInClient("3201"));
+		TradingOffer posted = TradingOffer.CreateOffer("3201_wheat", "wheat", null, 2, 10, "coins", false, true, false, 0, segment);
+		List<TradingOffer> sellersOffers = null;
+		seller.PostOffer(posted, (zid, offers) => sellersOffers = offers, null, "simple");
+		Assert.True(RunUntilAnswered(() => sellersOffers != null), "the other player's post got no answer");
+		InventoryHelper.Currency.Add("coins", 25, "test");
+		int coins = InventoryHelper.Currency.GetCount("coins");
+		int wheat = InventoryHelper.Currency.GetCount("wheat");
+
+		GameObject panelObject = new GameObject("TradeBuyPanel");
+		panelObject.SetActive(false);
+		TradeBuyPanel panel = panelObject.AddComponent<TradeBuyPanel>();
+		panel.Grid = new GameObject("Grid").AddComponent<UIGrid>();
+		panel.Grid.transform.parent = panelObject.transform;
+		panel.DragPanel = panelObject;
+		panel.CellPrefab = CellPrefab();
+		UnityEngine.Random.seed = 21;
+		panelObject.SetActive(true);
+		Assert.True(RunUntilAnswered(() => panel.Grid.transform.childCount > 0), "the offer was not found");
+		TradeBuyOfferCell cell = panel.Grid.transform.GetChild(0).GetComponent<TradeBuyOfferCell>();
+
+		cell.SendMessage("OnClick");
+		Assert.True(RunUntilAnswered(() => InventoryHelper.Currency.GetCount("coins") != coins), "the buy got no answer");
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(coins - 20, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(wheat + 2, InventoryHelper.Currency.GetCount("wheat"));
+		TradingOffer bought = TradingManager.Instance.service.CacheData.advertisedOffers[0];
+		Assert.Equal(TradingOffer.State.CLOSED, bought.state);
+		Assert.Equal("3201", bought.sellerZid);
+		Assert.Equal(TradingService.PlayerId, bought.buyerZid);
 	}
 }

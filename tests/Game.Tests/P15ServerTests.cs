@@ -136,7 +136,7 @@ public class P15ServerTests : IDisposable
 	/// A services client signed in as the player: a device registered and a token issued at the
 	/// sign-in batch, the player id assigned to its zid.
 	/// </summary>
-	static ServiceClientBase SignedInClient(string playerId)
+	internal static ServiceClientBase SignedInClient(string playerId)
 	{
 		string batch = "{\"c\":[{\"m\":\"auth.registerDevice\",\"al\":{\"password\":\"device-" + playerId + "\"}},{\"m\":\"auth.issueToken\",\"al\":{\"password\":\"device-" + playerId + "\"}}]}";
 		Dictionary<string, object> issued = (Dictionary<string, object>)((Dictionary<string, object>)((List<object>)Dapi(batch)["calls"])[1])["data"];
