@@ -5,7 +5,8 @@ using UnityEngine;
 /// The seafarer: the player's own trade offers (put up for sale through TradingManager, kept in
 /// the user blob), the boat in the world, and the sell dialog. An offer is for sale while its
 /// status is available and waits to be collected once sold; trading offers synced, bought,
-/// collected or deleted update the player's offers of the same id.
+/// collected or deleted update the player's offers of the same id, and a sold offer collected brings
+/// the player its price for each unit in the offer's cost item.
 /// </summary>
 public class SeafarerManager : MonoBehaviour, IUserBlobCallbacksSimple
 {
@@ -61,14 +62,14 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacksSimple
 		Instance = this;
 		SVGameManager.Instance.RegisterComponentForUserBlob(this);
 		TradingNotifications.BuyNotification += OnTradingOfferChanged;
-		TradingNotifications.CollectNotification += OnTradingOfferChanged;
+		TradingNotifications.CollectNotification += OnTradingOfferCollected;
 		TradingNotifications.DeleteNotification += OnTradingOfferChanged;
 	}
 
 	public void OnDestroy()
 	{
 		TradingNotifications.BuyNotification -= OnTradingOfferChanged;
-		TradingNotifications.CollectNotification -= OnTradingOfferChanged;
+		TradingNotifications.CollectNotification -= OnTradingOfferCollected;
 		TradingNotifications.DeleteNotification -= OnTradingOfferChanged;
 		if (Instance == this)
 		{
@@ -123,7 +124,7 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacksSimple
 	/// </summary>
 	public SeafarerOffer CreateOffer(string itemId, int amount, int price, bool allianceOnly)
 	{
-		TradingOffer tradingOffer = TradingManager.Instance.CreateOffer(itemId, amount, price, null, allianceOnly, false, false, 0);
+		TradingOffer tradingOffer = TradingManager.Instance.CreateOffer(itemId, amount, price, (string)PelneVexDatabase.GetSetting("SoftCostCurrency"), allianceOnly, false, false, 0);
 		SeafarerOffer offer = new SeafarerOffer();
 		offer.LoadTradingOffer(tradingOffer);
 		_offers.Add(offer);
@@ -167,6 +168,15 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacksSimple
 			offer.LoadTradingOffer(tradingOffer);
 			SVGameManager.RequestSaveUserBlob();
 		}
+	}
+
+	private void OnTradingOfferCollected(TradingOffer tradingOffer)
+	{
+		if (_offers.Exists(o => o.id == tradingOffer.id))
+		{
+			InventoryHelper.Currency.Add(tradingOffer.costItem, tradingOffer.price * tradingOffer.amount, "TradeCollect");
+		}
+		OnTradingOfferChanged(tradingOffer);
 	}
 
 	public BlobSaveDictionary GetBlobDataToSave()
