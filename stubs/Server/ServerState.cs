@@ -19,6 +19,7 @@ namespace Server
 		public readonly GuildService Guilds = new GuildService();
 		public readonly TradeService Trades;
 		public readonly MarketService Market = new MarketService();
+		public readonly ClientLogService Logs = new ClientLogService();
 		public readonly FunctionService Functions;
 
 		/// <summary>
@@ -76,6 +77,10 @@ namespace Server
 			else if (root == "pbr" && service == "auction")
 			{
 				Trades.Answer(exchange);
+			}
+			else if (root == "pbr" && service == "log")
+			{
+				Logs.Answer(exchange);
 			}
 			else if (root == "auction")
 			{
