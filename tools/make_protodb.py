@@ -410,6 +410,33 @@ def real_leaderboard(server_key, no_leagues_id, start, period_seconds, duration_
     return msg((262, msg((263, msg((270, msg((200, server_key), (203, no_leagues_id))), (100, period_seconds))),
                          (2, duration_seconds), (3, start), (4, update_seconds))))
 
+# --- social boosts (P06) -----------------------------------------------------------------------
+
+# ProtoBoostConfig.Group.SOCIAL_BOOST; BoostModifierType.BonusSellCoins (src/BoostModifierType.cs)
+SOCIAL_BOOST, SELL_COINS = 1, 4
+
+def boost_template(modifier_type, template):
+    """ProtoBoostTemplate (274): 2 type (BoostModifierType), 3 template (map entries: 1 key,
+    2 value)."""
+    return msg((274, msg((2, modifier_type), (3, [msg((1, k), (2, v)) for k, v in template]))))
+
+def boost_config(item_id, target, template, params, duration, rarity, icon):
+    """ProtoBoostConfig (275): 2 item, 3 target, 4 template, 5 templateParams (map entries),
+    6 groupType, 7 duration, 8 rarity (COMMON 0), 9 icon."""
+    return msg((275, msg((2, item_id), (3, target), (4, template), (5, [msg((1, k), (2, v)) for k, v in params]),
+                         (6, SOCIAL_BOOST), (7, duration), (8, rarity or None), (9, icon))))
+
+def social_boost_manager(offers, level_lock):
+    """ProtoSocialBoostManager (277): 2 buyOffers (SocialBoostBuyOffer: 2 item, 3 costCurrency,
+    4 costCountExpression, 5 cooldown, 6 scrollCount, 7 guaranteedType, 8 guaranteedCount),
+    3 levelLock."""
+    return msg((277, msg((2, [msg((2, i), (3, c), (4, e), (5, cd), (6, n), (8, g)) for i, c, e, cd, n, g in offers]),
+                         (3, level_lock))))
+
+def prize_box_item(icon, prize_box_id):
+    """ProtoInventoryItem (110) that opens as a prize box: 15 icon, 83 prizeBoxId."""
+    return msg((110, msg((15, icon), (83, prize_box_id))))
+
 # --- the entries -------------------------------------------------------------------------------
 
 ENTRIES = [
@@ -720,6 +747,20 @@ ENTRIES = [
     ('Leaderboard_UnlockLevel', setting('0')),
     ('p06_open_league', real_league('open', 30)),
     ('p06_weekly', real_leaderboard('weekly', 'p06_open_league', 1, 7 * 86400, 7 * 86400, 60)),
+    # ---- Social boosts (P06): one scroll that raises wheat's sell price for the alliance, the
+    # bottle of scrolls the boosts panel sells (a prize box that opens into the scroll) and the
+    # manager's data; the feature switch tt_socialboosts_onoff reads as on (the control variant).
+    ('SocialBoostsBottleCostMultiplier', setting('1')),
+    ('SocialBoosts_TargetDuration', setting('3600')),
+    ('BoostConfigExpiringThreshholdMultiplier', setting('0.1')),
+    ('p06_sell_wheat_template', boost_template(SELL_COINS, [('amount', '20')])),
+    ('BoostScroll_SellWheat', item('icon_boost_scroll')),
+    ('p06_boost_sell_wheat', boost_config('BoostScroll_SellWheat', 'wheat', 'p06_sell_wheat_template',
+                                          [('itemId', 'wheat')], 3600, 0, 'icon_boost_sell')),
+    ('BoostBottle_Common', prize_box_item('icon_boost_bottle', 'p06_boost_bottle_box')),
+    ('p06_boost_bottle_box', prize_box(['p06_boost_bottle_loot'], [1])),
+    ('p06_boost_bottle_loot', loot_table([fixed_drop('BoostScroll_SellWheat', 1)], [])),
+    ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coins', expr('10'), 3600, 1, 1)], 1)),
     # ---- end of social
 ]
 
