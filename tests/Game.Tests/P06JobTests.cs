@@ -99,6 +99,47 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 52: a bottle bought in the boosts panel opens into a scroll; the scroll sent to the
+	/// player's alliance becomes a boost for the whole alliance (it fills a slot of the panel and
+	/// wheat sells for more) once the alliance's market is read, until it is cancelled.
+	/// </summary>
+	[Fact]
+	public void BoostSentToTheAllianceAppliesUntilCancelled()
+	{
+		StartGame();
+		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
+		currency.Add("coins", 10, "earned");
+		SocialBoostBuyConfirmViewModel buy = new GameObject("BoostBuyConfirm").AddComponent<SocialBoostBuyConfirmViewModel>();
+		buy.Initialize(null, SocialBoostManager.Instance.Data.buyOffers[0]);
+		buy.OnClickBuy();
+		SocialBoostsViewModel panel = new GameObject("SocialBoosts").AddComponent<SocialBoostsViewModel>();
+		EngineLoop.Step();
+		BoostConfig scroll = Assert.Single(panel.AllBoosts);
+		Assert.Equal(1, currency.GetCount(scroll.Data.item));
+
+		bool refreshed = false;
+		AllianceManager.RefreshCurrentAlliance(() => refreshed = true);
+		Assert.True(EngineLoop.RunUntil(() => refreshed, kMaxFrames), "the player's alliance was not asked for");
+		Legacy.Wellezo.Dravalin.GuildsV2.CallbackArgs created = null;
+		AllianceManager.Create(new AllianceInfo((string)null) { Name = "Boosters", Language = "en" }, true, result => created = result);
+		Assert.True(EngineLoop.RunUntil(() => created != null, kMaxFrames), "the alliance was not created");
+
+		SocialBoostActivationViewModel send = new GameObject("BoostActivation").AddComponent<SocialBoostActivationViewModel>();
+		send.Initialize(null, scroll);
+		send.ActivateBoost();
+		Assert.True(EngineLoop.RunUntil(() => !send.IsActivating, kMaxFrames), "the boost got no answer");
+		Assert.Equal(0, currency.GetCount(scroll.Data.item));
+		AllianceMarketV2Manager.Instance.Refresh();
+		Assert.True(EngineLoop.RunUntil(() => scroll.IsBoostActive(), kMaxFrames), "the alliance's boost did not apply");
+		Assert.True(panel.ActiveBoosts[0].HasBoost);
+		Assert.Equal(12, BoostManager.ApplyBoost(10, BoostModifierType.BonusSellCoins, "wheat"));
+
+		SocialBoostManager.Instance.CancelBoost(((SocialBoostConfig)scroll).MarketItem);
+		Assert.False(scroll.IsBoostActive());
+		Assert.Equal(10, BoostManager.ApplyBoost(10, BoostModifierType.BonusSellCoins, "wheat"));
+	}
+
+	/// <summary>
 	/// Job 53: the social center's inbox, once asked for, holds the news entry and counts no
 	/// unread messages when nothing arrived.
 	/// </summary>
