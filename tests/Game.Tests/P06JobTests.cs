@@ -117,13 +117,7 @@ public class P06JobTests : GameTest
 		BoostConfig scroll = Assert.Single(panel.AllBoosts);
 		Assert.Equal(1, currency.GetCount(scroll.Data.item));
 
-		bool refreshed = false;
-		AllianceManager.RefreshCurrentAlliance(() => refreshed = true);
-		Assert.True(EngineLoop.RunUntil(() => refreshed, kMaxFrames), "the player's alliance was not asked for");
-		Legacy.Wellezo.Dravalin.GuildsV2.CallbackArgs created = null;
-		AllianceManager.Create(new AllianceInfo((string)null) { Name = "Boosters", Language = "en" }, true, result => created = result);
-		Assert.True(EngineLoop.RunUntil(() => created != null, kMaxFrames), "the alliance was not created");
-
+		P06SocialBoostTests.JoinNewAlliance();
 		SocialBoostActivationViewModel send = new GameObject("BoostActivation").AddComponent<SocialBoostActivationViewModel>();
 		send.Initialize(null, scroll);
 		send.ActivateBoost();

@@ -1,0 +1,100 @@
+using System.Linq;
+using UnityEngine;
+using Legacy.Wellezo.Dravalin.MarketV2Entity;
+using Xunit;
+
+/// <summary>
+/// The rules the alliance-wide boosts rest on, from the start, the server stand-in answering:
+/// an alliance holds at most five boosts (the server refuses one more and the scroll comes back;
+/// once the player's market shows five, the game refuses itself without spending), and a boost
+/// cancelled while another of its kind runs in the alliance stays on through the other.
+/// </summary>
+public class P06SocialBoostTests : GameTest
+{
+	const string kScroll = "BoostScroll_SellWheat";
+
+	/// <summary>
+	/// Makes the player the leader of a new alliance, once the game's own question for the
+	/// player's alliance is answered, and waits for the first read of the alliance's market.
+	/// </summary>
+	internal static void JoinNewAlliance()
+	{
+		bool refreshed = false;
+		AllianceManager.RefreshCurrentAlliance(() => refreshed = true);
+		Assert.True(EngineLoop.RunUntil(() => refreshed, kMaxFrames), "the player's alliance was not asked for");
+		Legacy.Wellezo.Dravalin.GuildsV2.CallbackArgs created = null;
+		int marketReads = 0;
+		AllianceMarketV2Manager.Refreshed += () => marketReads++;
+		AllianceManager.Create(new AllianceInfo((string)null) { Name = "Boosters", Language = "en" }, true, result => created = result);
+		Assert.True(EngineLoop.RunUntil(() => created != null && marketReads > 0, kMaxFrames), "the new alliance's market was not read");
+	}
+
+	static SocialBoostManager.ActivationResult Send()
+	{
+		SocialBoostManager.ActivationResult? result = null;
+		SocialBoostManager.Instance.SendBoostToAlliance(kScroll, r => result = r);
+		Assert.True(EngineLoop.RunUntil(() => result != null, kMaxFrames), "the boost got no answer");
+		return result.Value;
+	}
+
+	static void ReadMarket()
+	{
+		int reads = 0;
+		AllianceMarketV2Manager.Refreshed += () => reads++;
+		AllianceMarketV2Manager.Instance.Refresh();
+		Assert.True(EngineLoop.RunUntil(() => reads > 0, kMaxFrames), "the alliance's market was not read");
+	}
+
+	/// <summary>
+	/// Five boosts fill the alliance's slots: a sixth sent before the player's market shows them
+	/// is refused by the server and its scroll given back; once the market shows five, the game
+	/// refuses it without asking and the scroll stays.
+	/// </summary>
+	[Fact]
+	public void SixthBoostIsRefusedAndItsScrollKept()
+	{
+		StartGame();
+		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
+		currency.Add(kScroll, 6, "earned");
+		JoinNewAlliance();
+		for (int i = 0; i < 5; i++)
+		{
+			Assert.Equal(SocialBoostManager.ActivationResult.Success, Send());
+		}
+		Assert.Equal(1, currency.GetCount(kScroll));
+
+		Assert.Equal(SocialBoostManager.ActivationResult.TooManyActive, Send());
+		Assert.Equal(1, currency.GetCount(kScroll));
+
+		ReadMarket();
+		Assert.Equal(5, SocialBoostManager.Instance.GetActiveMarketBoosts().Count());
+		Assert.False(SocialBoostManager.Instance.CanActivateBoost());
+		Assert.Equal(SocialBoostManager.ActivationResult.TooManyActive, Send());
+		Assert.Equal(1, currency.GetCount(kScroll));
+	}
+
+	/// <summary>
+	/// Two boosts of one kind run in the alliance: cancelling the one applied hands the boost on
+	/// to the other, so wheat still sells for more.
+	/// </summary>
+	[Fact]
+	public void CancelledBoostStaysOnThroughAnotherOfItsKind()
+	{
+		StartGame();
+		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
+		currency.Add(kScroll, 2, "earned");
+		JoinNewAlliance();
+		Assert.Equal(SocialBoostManager.ActivationResult.Success, Send());
+		Assert.Equal(SocialBoostManager.ActivationResult.Success, Send());
+		ReadMarket();
+		SocialBoostConfig config = (SocialBoostConfig)DynamicBoostManager.Instance.GetConfigFromItem(kScroll);
+		Assert.True(config.IsBoostActive());
+		MarketV2EntityBoost first = config.MarketItem;
+
+		SocialBoostManager.Instance.CancelBoost(first);
+		Assert.True(config.IsBoostActive());
+		Assert.NotNull(config.MarketItem);
+		Assert.NotEqual(first.ParentItem.MarketId, config.MarketItem.ParentItem.MarketId);
+		Assert.Equal(12, BoostManager.ApplyBoost(10, BoostModifierType.BonusSellCoins, "wheat"));
+	}
+}
