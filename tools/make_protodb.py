@@ -761,6 +761,7 @@ ENTRIES = [
     ('p06_boost_bottle_box', prize_box(['p06_boost_bottle_loot'], [1])),
     ('p06_boost_bottle_loot', loot_table([fixed_drop('BoostScroll_SellWheat', 1)], [])),
     ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coins', expr('10'), 3600, 1, 1)], 1)),
+    ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm')])),
     # ---- end of social
 ]
 

@@ -99,9 +99,10 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 52: a bottle bought in the boosts panel opens into a scroll; the scroll sent to the
-	/// player's alliance becomes a boost for the whole alliance (it fills a slot of the panel and
-	/// wheat sells for more) once the alliance's market is read, until it is cancelled.
+	/// Job 52: a bottle bought in the boosts shop (an offer's card, then its confirmation) opens
+	/// into a scroll; the scroll sent to the player's alliance becomes a boost for the whole
+	/// alliance (it fills a slot of the boosts panel and wheat sells for more) once the alliance's
+	/// market is read, until it is cancelled.
 	/// </summary>
 	[Fact]
 	public void BoostSentToTheAllianceAppliesUntilCancelled()
@@ -109,9 +110,12 @@ public class P06JobTests : GameTest
 		StartGame();
 		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
 		currency.Add("coins", 10, "earned");
-		SocialBoostBuyConfirmViewModel buy = new GameObject("BoostBuyConfirm").AddComponent<SocialBoostBuyConfirmViewModel>();
-		buy.Initialize(null, SocialBoostManager.Instance.Data.buyOffers[0]);
-		buy.OnClickBuy();
+		SocialBoostBuyViewModel shop = new GameObject("SocialBoostBuy").AddComponent<SocialBoostBuyViewModel>();
+		shop.Initialize(null);
+		SocialBoostBuyCardViewModel card = new GameObject("BuyCard").AddComponent<SocialBoostBuyCardViewModel>();
+		card.Initialize(shop, shop.BuyCards[0]);
+		card.OnClickBuy();
+		UnityEngine.Object.FindObjectOfType<SocialBoostBuyConfirmViewModel>().OnClickBuy();
 		SocialBoostsViewModel panel = new GameObject("SocialBoosts").AddComponent<SocialBoostsViewModel>();
 		EngineLoop.Step();
 		BoostConfig scroll = Assert.Single(panel.AllBoosts);
