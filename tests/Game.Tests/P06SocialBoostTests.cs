@@ -6,8 +6,9 @@ using Xunit;
 /// <summary>
 /// The rules the alliance-wide boosts rest on, from the start, the server stand-in answering:
 /// an alliance holds at most five boosts (the server refuses one more and the scroll comes back;
-/// once the player's market shows five, the game refuses itself without spending), and a boost
-/// cancelled while another of its kind runs in the alliance stays on through the other.
+/// once the player's market shows five, the game refuses itself without spending), a boost
+/// cancelled while another of its kind runs in the alliance stays on through the other, and the
+/// boosts end for a player who leaves the alliance.
 /// </summary>
 public class P06SocialBoostTests : GameTest
 {
@@ -96,5 +97,26 @@ public class P06SocialBoostTests : GameTest
 		Assert.NotNull(config.MarketItem);
 		Assert.NotEqual(first.ParentItem.MarketId, config.MarketItem.ParentItem.MarketId);
 		Assert.Equal(12, BoostManager.ApplyBoost(10, BoostModifierType.BonusSellCoins, "wheat"));
+	}
+
+	/// <summary>
+	/// The alliance's boosts end for a player who leaves it.
+	/// </summary>
+	[Fact]
+	public void LeavingTheAllianceEndsItsBoosts()
+	{
+		StartGame();
+		SVPlayer.Instance.GetInventory("currency").Add(kScroll, 1, "earned");
+		JoinNewAlliance();
+		Assert.Equal(SocialBoostManager.ActivationResult.Success, Send());
+		ReadMarket();
+		BoostConfig config = DynamicBoostManager.Instance.GetConfigFromItem(kScroll);
+		Assert.True(config.IsBoostActive());
+
+		bool left = false;
+		AllianceManager.CurrentAlliance.Leave(result => left = result.Result == Legacy.Wellezo.Dravalin.GuildsV2.Result.Success);
+		Assert.True(EngineLoop.RunUntil(() => left, kMaxFrames), "the player did not leave the alliance");
+		Assert.False(config.IsBoostActive());
+		Assert.Equal(10, BoostManager.ApplyBoost(10, BoostModifierType.BonusSellCoins, "wheat"));
 	}
 }
