@@ -99,6 +99,45 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 52: a bottle bought in the boosts shop (an offer's card, then its confirmation) opens
+	/// into a scroll; the scroll sent to the player's alliance becomes a boost for the whole
+	/// alliance (it fills a slot of the boosts panel and wheat sells for more) once the alliance's
+	/// market is read, until it is cancelled.
+	/// </summary>
+	[Fact]
+	public void BoostSentToTheAllianceAppliesUntilCancelled()
+	{
+		StartGame();
+		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
+		currency.Add("coins", 10, "earned");
+		SocialBoostBuyViewModel shop = new GameObject("SocialBoostBuy").AddComponent<SocialBoostBuyViewModel>();
+		shop.Initialize(null);
+		SocialBoostBuyCardViewModel card = new GameObject("BuyCard").AddComponent<SocialBoostBuyCardViewModel>();
+		card.Initialize(shop, shop.BuyCards[0]);
+		card.OnClickBuy();
+		UnityEngine.Object.FindObjectOfType<SocialBoostBuyConfirmViewModel>().OnClickBuy();
+		SocialBoostsViewModel panel = new GameObject("SocialBoosts").AddComponent<SocialBoostsViewModel>();
+		EngineLoop.Step();
+		BoostConfig scroll = Assert.Single(panel.AllBoosts);
+		Assert.Equal(1, currency.GetCount(scroll.Data.item));
+
+		P06SocialBoostTests.JoinNewAlliance();
+		SocialBoostActivationViewModel send = new GameObject("BoostActivation").AddComponent<SocialBoostActivationViewModel>();
+		send.Initialize(null, scroll);
+		send.ActivateBoost();
+		Assert.True(EngineLoop.RunUntil(() => !send.IsActivating, kMaxFrames), "the boost got no answer");
+		Assert.Equal(0, currency.GetCount(scroll.Data.item));
+		AllianceMarketV2Manager.Instance.Refresh();
+		Assert.True(EngineLoop.RunUntil(() => scroll.IsBoostActive(), kMaxFrames), "the alliance's boost did not apply");
+		Assert.True(panel.ActiveBoosts[0].HasBoost);
+		Assert.Equal(12, BoostManager.ApplyBoost(10, BoostModifierType.BonusSellCoins, "wheat"));
+
+		SocialBoostManager.Instance.CancelBoost(((SocialBoostConfig)scroll).MarketItem);
+		Assert.False(scroll.IsBoostActive());
+		Assert.Equal(10, BoostManager.ApplyBoost(10, BoostModifierType.BonusSellCoins, "wheat"));
+	}
+
+	/// <summary>
 	/// Job 53: the social center's inbox, once asked for, holds the news entry and counts no
 	/// unread messages when nothing arrived.
 	/// </summary>
