@@ -171,11 +171,12 @@ public class P12EntityJobTests : GameTest
 
 	/// <summary>
 	/// Job 33: a dynamic quest series of farm quests (one fiction template, its reward a loot table,
-	/// over one task: wheat) builds its quest once the entities are loaded; the quest manager holds
-	/// it, and the action that opens the series' active quest shows it. The series is this test's
-	/// data: the entities-loaded flag is static and stays set after a start, so the test clears it
-	/// first, as a new run of the game starts with it clear (the series manager reads its series once
-	/// at start-up and again on its first update once the entities are loaded, if start-up has not).
+	/// over one task: 3 wheat) builds its quest once the entities are loaded; the quest manager
+	/// holds it, and the scripted action that opens the series' active quest shows it. The series
+	/// is this test's data: the entities-loaded flag is static and stays set after a start, so the
+	/// test clears it first, as a new run of the game starts with it clear (the series manager reads
+	/// its series at start-up, and on its first update once the entities are loaded if start-up
+	/// has not yet).
 	/// </summary>
 	[Fact]
 	public void ADynamicQuestSeriesBuildsItsQuestAndTheActionShowsIt()
@@ -187,13 +188,16 @@ public class P12EntityJobTests : GameTest
 		Assert.Equal("dq_farm_series", quest.questLine);
 		Assert.True(quest.isDynamic);
 		Assert.Equal("wheat", Assert.Single(quest.tasks).param);
-		Assert.True(quest.tasks[0].amount >= 1);
+		Assert.Equal(3, quest.tasks[0].amount);
 		Assert.False(quest.logOpenedSinceActivation);
 
-		OpenDynamicQuestSeriesActiveQuest open = new OpenDynamicQuestSeriesActiveQuest(new PelneVexAction { param1 = "dq_farm_series" });
-		open.Start();
+		SVActionSequence sequence = SVActionManager.Instance.StartSequence(new[]
+		{
+			new PelneVexAction { actionType = "OpenDynamicQuestSeriesActiveQuest", param1 = "dq_farm_series" },
+		});
+		bool done = EngineLoop.RunUntil(() => !SVActionManager.Instance.HasActiveSequence(sequence), 300);
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(open.IsComplete());
+		Assert.True(done, "the action did not finish");
 		Assert.True(quest.logOpenedSinceActivation, "the action did not show the series' quest");
 	}
 
