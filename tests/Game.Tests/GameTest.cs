@@ -10,7 +10,7 @@ using Xunit;
 /// the way host/ does (the server stand-in, GameScenes.Start, then the frame loop) up to the play state.
 /// As a new process would, each test starts with no handlers on the game's static events: those the
 /// objects of an earlier test left there (a state of a state machine that was never left) go, and
-/// the SDK's packages are made anew. The server stand-in keeps the port it picked first, so the
+/// the SDK's packages are made anew, and the player is in no alliance the game knows of yet. The server stand-in keeps the port it picked first, so the
 /// server addresses that the game's services keep from an earlier start still reach it.
 /// </summary>
 public abstract class GameTest : IDisposable
@@ -24,6 +24,7 @@ public abstract class GameTest : IDisposable
 		EngineLoop.Reset();
 		ClearStaticEvents();
 		ForgetPackages();
+		ForgetAlliances();
 		_dataPath = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(_dataPath);
 		EngineLoop.DataPath = _dataPath;
@@ -76,6 +77,24 @@ public abstract class GameTest : IDisposable
 				field.SetValue(null, null);
 			}
 		}
+	}
+
+	/// <summary>
+	/// As a new process would, the game starts knowing no alliance: the player's alliance, whether
+	/// it was asked for, the helping hands donated and the alliance introduction step (the alliance
+	/// manager's statics), the alliances kept by id and the conversations kept by id (a fresh server
+	/// gives its first guild the same id again), and no help request waiting to be fulfilled.
+	/// </summary>
+	internal static void ForgetAlliances()
+	{
+		const BindingFlags kStatic = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		typeof(AllianceManager).GetProperty("CurrentAlliance", kStatic).SetValue(null, null);
+		typeof(AllianceManager).GetProperty("IsAllianceInitialized", kStatic).SetValue(null, false);
+		typeof(AllianceManager).GetField("_currentAllianceZaldeLin", kStatic).SetValue(null, AllianceZaldeLin.NotStarted);
+		AllianceManager.KnightsDonated = 0;
+		((System.Collections.IDictionary)typeof(AllianceInfo).GetField("_cache", kStatic).GetValue(null)).Clear();
+		((System.Collections.IDictionary)typeof(SVConversationInfo).GetField("conversations", kStatic).GetValue(null)).Clear();
+		typeof(SocialHelpRequest).GetField("_waitingForFulfillRequest", kStatic).SetValue(null, false);
 	}
 
 	/// <summary>

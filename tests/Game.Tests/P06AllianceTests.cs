@@ -3,11 +3,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job tests that do not pass yet (not compiled): the alliance chat test passes alone but not
-/// after a test that made an alliance (the alliance is kept in static state across starts); the
-/// created-alliance test fails in about half of the full runs and passes alone.
+/// Alliances (jobs 50 and 51) from the start: creating one, its chat, and the alliance rules they
+/// rest on, through the alliance manager and the guild service of the server stand-in.
 /// </summary>
-public class JobTestsNotPassingYet : GameTest
+public class P06AllianceTests : GameTest
 {
 	/// <summary>
 	/// Job 50/51: a player in no alliance has no alliance chat; a message to the alliance reports
