@@ -1,4 +1,5 @@
 using System;
+using Legacy.Wellezo.Dravalin;
 using UnityEngine;
 using Xunit;
 
@@ -51,5 +52,90 @@ public class P06AllianceTests : GameTest
 		Assert.True(EngineLoop.RunUntil(() => refreshed, kMaxFrames), "the alliance was not read back");
 		Assert.Equal(id, AllianceManager.CurrentAlliance.Id);
 		Assert.Equal("Sunny Shore", AllianceManager.CurrentAlliance.Name);
+	}
+
+	/// <summary>
+	/// Job 50 (manage): leaving the alliance (what the leave button's yes does) takes the player
+	/// out of it on the server too, so the game asking again finds the player in none.
+	/// </summary>
+	[Fact]
+	public void LeavingTheAllianceLeavesThePlayerInNone()
+	{
+		AllianceInfo alliance = CreateAlliance("Quiet Cove");
+		string quit = null;
+		AllianceManager.AllianceQuit += id => quit = id;
+
+		GuildsV2.CallbackArgs left = null;
+		alliance.Leave(result => left = result);
+		Assert.True(EngineLoop.RunUntil(() => left != null, kMaxFrames), "the leave was not answered");
+		Assert.Equal(GuildsV2.Result.Success, left.Result);
+		Assert.False(AllianceManager.InAlliance);
+		Assert.Equal(alliance.Id, quit);
+
+		bool refreshed = false;
+		AllianceManager.RefreshCurrentAlliance(() => refreshed = true);
+		Assert.True(EngineLoop.RunUntil(() => refreshed, kMaxFrames), "the alliance was not asked for again");
+		Assert.False(AllianceManager.InAlliance);
+	}
+
+	/// <summary>
+	/// Job 50 (manage): the leader ejects a member from the member's options (eject, then yes);
+	/// the member list fetched afterwards no longer holds them.
+	/// </summary>
+	[Fact]
+	public void TheLeaderEjectsAMember()
+	{
+		AllianceInfo alliance = CreateAlliance("Busy Bees");
+		const string other = "900002";
+		GuildsV2.CallbackArgs joined = null;
+		GuildsV2.Members.AddPlayerToGuild(alliance.Id, other, result => joined = result);
+		Assert.True(EngineLoop.RunUntil(() => joined != null, kMaxFrames), "the other player did not join");
+		Assert.Equal(GuildsV2.Result.Success, joined.Result);
+		Assert.True(RefreshMembers(alliance).IsMember(other));
+		Assert.Equal(2, alliance.MemberCount);
+
+		GameObject panel = new GameObject("MemberAdmin");
+		panel.SetActive(false);
+		AllianceV2MemberCardAdmin admin = panel.AddComponent<AllianceV2MemberCardAdmin>();
+		admin.PromoteButton = new GameObject("Promote").AddComponent<SVButtonCallDelegate>();
+		admin.EjectButton = new GameObject("Eject").AddComponent<SVButtonCallDelegate>();
+		panel.SetActive(true);
+		bool done = false;
+		admin.Setup(alliance, "Other", other, false, null, () => done = true);
+		Assert.True(admin.EjectButton.gameObject.activeSelf);
+
+		admin.EjectButton.SendMessage("OnClick");
+		SVGenericMultifunctionDialog confirm = UnityEngine.Object.FindObjectOfType<SVGenericMultifunctionDialog>();
+		Assert.NotNull(confirm);
+		confirm.Buttons[0].SendMessage("OnClick");
+		Assert.True(EngineLoop.RunUntil(() => done, kMaxFrames), "the member was not ejected");
+
+		Assert.False(RefreshMembers(alliance).IsMember(other));
+		Assert.True(alliance.IsMember(SVGameManager.PlayerIDString));
+		Assert.Equal(1, alliance.MemberCount);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Starts the game and creates an alliance led by the player; it is the player's alliance.
+	/// </summary>
+	static AllianceInfo CreateAlliance(string name)
+	{
+		StartGame();
+		Assert.True(EngineLoop.RunUntil(() => AllianceManager.IsAllianceInitialized, kMaxFrames), "the alliance was never asked for");
+		GuildsV2.CallbackArgs created = null;
+		AllianceManager.Create(new AllianceInfo((string)null) { Name = name, Description = "", Language = "en" }, true, result => created = result);
+		Assert.True(EngineLoop.RunUntil(() => created != null, kMaxFrames), "the alliance was not created");
+		Assert.Equal(GuildsV2.Result.Success, created.Result);
+		return AllianceManager.CurrentAlliance;
+	}
+
+	static AllianceInfo RefreshMembers(AllianceInfo alliance)
+	{
+		GuildsV2.CallbackArgs fetched = null;
+		alliance.RefreshMembers(result => fetched = result);
+		Assert.True(EngineLoop.RunUntil(() => fetched != null, kMaxFrames), "the members were not fetched");
+		Assert.Equal(GuildsV2.Result.Success, fetched.Result);
+		return alliance;
 	}
 }
