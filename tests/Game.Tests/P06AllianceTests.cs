@@ -117,6 +117,41 @@ public class P06AllianceTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 50 (donate) over job 51's conversation: a farmhand lent to the member who asked is
+	/// posted to the alliance's notification conversation (joined as the chat panel joins it), is
+	/// counted as donated and announced for that member; the conversation fetched again holds it.
+	/// </summary>
+	[Fact]
+	public void ALentFarmhandIsPostedToTheAllianceAndCounted()
+	{
+		CreateAlliance("Helping Hands");
+		AllianceChatController notifications = new AllianceChatController(AllianceChatConversationType.Notif);
+		Join(notifications, false);
+		string helped = null;
+		AllianceManager.AllianceLendHero += id => helped = id;
+
+		HelpingHandDialog dialog = new GameObject("HelpingHandDialog").AddComponent<HelpingHandDialog>();
+		dialog.RequesterId = "900002";
+		dialog.SendFarmHand("hero_rosie");
+		Assert.True(EngineLoop.RunUntil(() => helped != null, kMaxFrames), "the farmhand was not lent");
+		Assert.Equal("900002", helped);
+		Assert.Equal(1, AllianceManager.KnightsDonated);
+
+		Join(notifications, true);
+		AllianceChatMessage lent = AllianceChatMessage.FromConversationMessage(Assert.Single(notifications.Conversation.ReceivedMessages));
+		Assert.Equal(HelpingHandDialog.LendHeroAction, lent.Action);
+		Assert.Equal("hero_rosie,900002", lent.Payload);
+		Assert.Equal(SVGameManager.PlayerIDString, lent.FromZid);
+	}
+
+	static void Join(AllianceChatController controller, bool again)
+	{
+		controller.Refresh(again);
+		Assert.True(EngineLoop.RunUntil(() => !controller.Busy, kMaxFrames), "the conversation was not joined");
+		Assert.True(controller.Success);
+	}
+
+	/// <summary>
 	/// Starts the game and creates an alliance led by the player; it is the player's alliance.
 	/// </summary>
 	static AllianceInfo CreateAlliance(string name)
