@@ -10,8 +10,9 @@ using Xunit;
 /// the way host/ does (the server stand-in, GameScenes.Start, then the frame loop) up to the play state.
 /// As a new process would, each test starts with no handlers on the game's static events: those the
 /// objects of an earlier test left there (a state of a state machine that was never left) go, and
-/// the SDK's packages are made anew, and the player is in no alliance the game knows of yet. The server stand-in keeps the port it picked first, so the
-/// server addresses that the game's services keep from an earlier start still reach it.
+/// the SDK's packages are made anew, and the game knows no alliance yet. The server stand-in keeps
+/// the port it picked first, so the server addresses that the game's services keep from an earlier
+/// start still reach it.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
