@@ -529,7 +529,8 @@ ENTRIES = [
     # ---- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of
     # chance, prize boxes.
     # Goods the merchants ask for: made at two workshops, quick (jam), middling (pie), slow (cake);
-    # a pearl is the lighthouse's rare treasure.
+    # a pearl, a shell and a coral are the lighthouse's rare treasures (the next order takes one the
+    # last did not).
     ('p11_bakery', p11_workshop(1)),
     ('p11_dairy', p11_workshop(1)),
     ('p11_jam', p11_item('icon_jam', 'p11_bakery', offer_price=20, offer_xp=2, make_seconds=60, level_unlock=1)),
@@ -537,19 +538,23 @@ ENTRIES = [
     ('p11_cheese', p11_item('icon_cheese', 'p11_dairy', offer_price=30, offer_xp=3, make_seconds=120, level_unlock=1)),
     ('p11_cake', p11_item('icon_cake', 'p11_dairy', offer_price=90, offer_xp=9, make_seconds=7200, level_unlock=1)),
     ('p11_pearl', p11_item('icon_pearl', offer_price=150, offer_xp=15, level_unlock=1, show_in_barn=False)),
+    ('p11_shell', p11_item('icon_shell', offer_price=150, offer_xp=15, level_unlock=1, show_in_barn=False)),
+    ('p11_coral', p11_item('icon_coral', offer_price=150, offer_xp=15, level_unlock=1, show_in_barn=False)),
     ('normal_stack_0', stack_size_table(0, 2, 4, 'normal')),
     # The visiting merchant: two offers, one from each workshop.
     ('p11_merchant', p11_merchant(2, 3, 600, 0, 0, [('p11_merchant', 'p11_bakery', 50, 1, 0),
                                                     ('p11_merchant', 'p11_dairy', 50, 1, 0)])),
     ('deck_eee_stamps_1', deck([('p11_stamp_gold', 1.0, 1)], 4)),
     ('p11_stamp_gold', item('icon_stamp_gold')),
-    # The lighthouse merchant: farmland (1) and keepsake (2) goods, the pearl as rare treasure (3);
+    # The lighthouse merchant: farmland (1) and keepsake (2) goods, the treasures (3);
     # its order is six goods picked by the tunings' cards.
     ('p11_lighthouse', p11_merchant(6, 6, 0, 86400, 3600, [('p11_lighthouse', 'p11_jam', 0, 0, 1),
                                                            ('p11_lighthouse', 'p11_cheese', 0, 0, 2),
                                                            ('p11_lighthouse', 'p11_pie', 0, 0, 1),
                                                            ('p11_lighthouse', 'p11_cake', 0, 0, 2),
-                                                           ('p11_lighthouse', 'p11_pearl', 0, 0, 3)])),
+                                                           ('p11_lighthouse', 'p11_pearl', 0, 0, 3),
+                                                           ('p11_lighthouse', 'p11_shell', 0, 0, 3),
+                                                           ('p11_lighthouse', 'p11_coral', 0, 0, 3)])),
     ('LighthouseIsFeatureEnabled', setting(expression=expr('2', '1', '>'))),
     ('Map_Piece_01', item('icon_map_piece')),
     ('LHExtensionDuration', setting('3600')),

@@ -99,8 +99,9 @@ public class P11JobTests : GameTest
 		Assert.True(lighthouse.IsLighthouseMerchantOpen());
 		List<MerchantOffer> order = MerchantManager.Instance.GetLighthouseOffers("p11_lighthouse");
 		Assert.Equal(6, order.Count);
-		Assert.Single(order, o => o.itemId == "p11_pearl");
-		Assert.All(order, o => Assert.Contains(o.itemId, new[] { "p11_jam", "p11_pie", "p11_cheese", "p11_cake", "p11_pearl" }));
+		string[] treasures = { "p11_pearl", "p11_shell", "p11_coral" };
+		Assert.Single(order, o => treasures.Contains(o.itemId));
+		Assert.All(order, o => Assert.Contains(o.itemId, new[] { "p11_jam", "p11_pie", "p11_cheese", "p11_cake" }.Concat(treasures)));
 		Assert.All(order, o => Assert.True(o.amount >= 1));
 		Assert.Equal(Enumerable.Range(0, 6), order.Select(o => o.index));
 		Assert.Empty(EngineLoop.Exceptions);
