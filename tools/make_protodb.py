@@ -350,9 +350,11 @@ def game_of_chance(weighted_list_id, free_picks, rewards, purchase_costs, pick_c
 def event_v2_of(kind, fields, start, end, level_unlock=None, intro_quest=None, bonus_quests=None):
     """A subtype of ProtoEventV2 (237): the subtype's message under its tag first, then the base
     fields 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock, 8 introFTUEQuestId,
-    10 bonusQuests (ProtoEventV2BonusQuest: 1 questId, 2 lootTableId, 3 autoGrantReward)."""
+    10 bonusQuests (ProtoEventV2BonusQuest: 1 questId, 2 lootTableId, 3 autoGrantReward, 4 questType,
+    ManualActivate = 1 when given)."""
     return msg((237, msg((kind, fields)) + msg((2, 0), (3, start), (4, end), (6, level_unlock), (8, intro_quest),
-                                               (10, [msg((1, q), (2, t), (3, g)) for q, t, g in (bonus_quests or [])]))))
+                                               (10, [msg((1, b[0]), (2, b[1]), (3, b[2]), (4, b[3] if len(b) > 3 else None))
+                                                     for b in (bonus_quests or [])]))))
 
 def weekly_challenge(start, end, challenge_seconds, points_item, thresholds):
     """ProtoWeeklyChallengeEventV2 (258 under ProtoEventV2): 1000 challengeTimeSeconds,
@@ -362,9 +364,9 @@ def weekly_challenge(start, end, challenge_seconds, points_item, thresholds):
                                 (1004, [msg((3, base), (4, [float(m) for m in mults])) for base, mults in thresholds])),
                        start, end)
 
-def leaderboard_event(start, end, points_item):
+def leaderboard_event(start, end, points_item, bonus_quests=None):
     """ProtoLeaderboardEventV2 (240 under ProtoEventV2): 1002 eventPointsItemId; no stages."""
-    return event_v2_of(240, msg((1002, points_item)), start, end)
+    return event_v2_of(240, msg((1002, points_item)), start, end, bonus_quests=bonus_quests)
 
 def connect4_event(start, end, phases, offer_sets, points_item, sub_rewards):
     """ProtoConnect4EventV2 (246 under ProtoEventV2): 1000 phases (ProtoConnect4EventV2Phase:
@@ -665,7 +667,11 @@ ENTRIES = [
     ('p05_prize_box', item('icon_prize_box')),
     ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'p05_wc_points',
                                            [(expr('100'), [1, 2, 3])])),
-    ('p05_leaderboard_event', leaderboard_event(expr('0'), expr('2000000000'), 'p05_event_points')),
+    # The leaderboard event's bonus chest: a quest (gain 5 corn) whose reward the player collects.
+    ('p05_leaderboard_event', leaderboard_event(expr('0'), expr('2000000000'), 'p05_event_points',
+                                                bonus_quests=[('p05_lb_bonus', 'p05_lb_bonus_reward', False, 1)])),
+    ('p05_lb_bonus', paid_quest('p05_leaderboard_bonus', [('p05_lb_bonus_task', 'p05_lb_bonus', RESOURCE_CHANGED, 'corn', 5, 0)], True)),
+    ('p05_lb_bonus_reward', loot_table([fixed_drop('coins', 30)], [])),
     ('p05_connect4', connect4_event(expr('0'), expr('2000000000'), [('p05_c4_phase1', 'p05_c4_phase1_quest')],
                                     ['p05_c4_set1'], 'p05_event_points',
                                     [('p05_event_points', 50, 'p05_prize_box'), ('p05_event_points', 120, 'p05_prize_box'),

@@ -107,6 +107,39 @@ public class P05JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 46: the bonus chest of a running event (the leaderboard event's, collected by the
+	/// player) fills as its quest counts the corn gained; a tap on the full chest completes the
+	/// quest and its reward (30 coins) flies in. The Globals scene gives the interface manager no
+	/// doober panel yet (the panel rewards fly on), so one is given here as the scene would.
+	/// </summary>
+	[Fact]
+	public void CollectingAFullBonusChestCompletesItsQuestAndPaysItsReward()
+	{
+		StartWithEvents();
+		GameObject panel = new GameObject("DooberPanel");
+		panel.transform.parent = SVUIManager.Instance.transform;
+		typeof(SVUIManager).GetField("_dooberPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.SetValue(SVUIManager.Instance, panel.AddComponent<UIPanel>());
+		Assert.True(EngineLoop.RunUntil(() => EventV2Manager.IsEventActiveForMeStatic(kLeaderboardEventId), kMaxFrames));
+		GameObject bar = new GameObject("BonusQuestBar");
+		EventV2_BonusQuestViewModel viewModel = bar.AddComponent<EventV2_BonusQuestViewModel>();
+		viewModel.Initialize(null, EventV2Manager.GetEventContextStatic(kLeaderboardEventId));
+		Assert.False(viewModel.hasCollectableBonusRewards);
+
+		InventoryHelper.Currency.Add("corn", 5, "test");
+		Assert.True(viewModel.hasCollectableBonusRewards);
+		Assert.Equal(1f, viewModel.getBonusQuestProgress);
+		int coins = InventoryHelper.Currency.GetCount("coins");
+		viewModel.CollectBonusRewards();
+
+		Assert.Equal(ProtoQuestState.Complete, SVQuestManager.Instance.GetQuest("p05_lb_bonus").runtimeState);
+		Assert.False(viewModel.hasCollectableBonusRewards);
+		bool paid = EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coins") == coins + 30, kMaxFrames);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(paid, "the chest's reward did not come in: " + (InventoryHelper.Currency.GetCount("coins") - coins));
+	}
+
+	/// <summary>
 	/// The weekly tiers: each tier takes an equal part of the progress bar, and points between
 	/// two thresholds fill their part in proportion.
 	/// </summary>
