@@ -389,6 +389,19 @@ def crafting_event(start, end, phases, intro_quest=None, bonus_quests=None):
     return event_v2_of(239, msg((1000, [msg((2, p), (3, t), (4, q)) for p, t, q in phases])),
                        start, end, intro_quest=intro_quest, bonus_quests=bonus_quests)
 
+# QuestTaskType.JoinAlliance (src/QuestTypes.cs, counted from 0)
+JOIN_ALLIANCE = 34
+
+def coop_event(start, end, challenges, themes, points_item, challenge_key, intro_quest=None):
+    """ProtoCoopEventV2 (238 under ProtoEventV2): 1000 challenges (ProtoCoopChallenge: 2 challengeId,
+    3 duration, 4 rewardsLootTableId, 7 maxNumOfOrders, 8 startTime, 9 guildCurrencyName), 1001 themes
+    (ProtoCoopChallengeTheme: 2 themeId, 3 merchantName), 1004 eventPointItemId,
+    1005 currentChallengeZRuntime (the runtime setting naming the challenge the co-op is on)."""
+    return event_v2_of(238, msg((1000, [msg((2, c), (3, d), (4, r), (7, n), (8, t), (9, g)) for c, t, d, r, n, g in challenges]),
+                                (1001, [msg((2, i), (3, m)) for i, m in themes]),
+                                (1004, points_item), (1005, challenge_key)),
+                       start, end, intro_quest=intro_quest)
+
 def paid_quest(quest_line, tasks, auto_start, completes_unseen=False):
     """ProtoQuest (115) whose tasks can be bought through: 2 visible, 5 questLine, 12 tasks
     (ProtoQuestTask: 1 id, 2 quest, 3 type, 5 param, 6 amount, 13 hardCash), 26 autoStart,
@@ -696,6 +709,16 @@ ENTRIES = [
     # The co-op challenge's first goal: days times points a day times members.
     ('NumDays', setting('3')),
     ('PointsPerDay', setting('10')),
+    # A co-op event of two challenges (40 coins for each won); its intro quest asks the player to
+    # join a co-op, and the runtime setting p05_coop_challenge names the challenge the co-op is on.
+    ('p05_coop', coop_event(expr('0'), expr('2000000000'),
+                            [('p05_coop_c1', expr('0'), expr('2000000000'), 'p05_coop_reward', 3, 'P05Coop'),
+                             ('p05_coop_c2', expr('0'), expr('2000000000'), 'p05_coop_reward', 3, 'P05Coop2')],
+                            [('p05_coop_theme', 'p05_coop_merchant')], 'p05_coop_points', 'p05_coop_challenge',
+                            intro_quest='p05_coop_intro')),
+    ('p05_coop_points', item('icon_coop_points')),
+    ('p05_coop_reward', loot_table([fixed_drop('coins', 40)], [])),
+    ('p05_coop_intro', paid_quest('p05_coop', [('p05_coop_intro_task', 'p05_coop_intro', JOIN_ALLIANCE, None, 1, 0)], False, True)),
     # ---- end of events and leaderboards
     # P09: the world grid (eight cells of tileSize (P11, above) to a plot), land expansion and its
     # parts.

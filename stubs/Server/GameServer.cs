@@ -127,6 +127,7 @@ namespace Server
 			WellezoConstants.FinderUrl = url + "/finder";
 			WellezoConstants.LocalizationUrl = url + "/localization";
 			WellezoConstants.PbrHostURI = url + "/pbr/";
+			SVZRuntime.ZRuntimeUrl = url + "/zruntime";
 			// The game data names two addresses in full (settings): they point here too.
 			Dictionary<string, string> fullUrls = new Dictionary<string, string>
 			{

@@ -455,6 +455,16 @@ namespace Server
 			return guildId != null && m_guilds.TryGetValue(guildId, out guild) ? new List<string>(guild.MemberOrder) : new List<string>();
 		}
 
+		/// <summary>
+		/// The meta the guild's members keep on it (a copy of its top level), or null when there is
+		/// no such guild.
+		/// </summary>
+		public Dictionary<string, object> MetaOf(string guildId)
+		{
+			Guild guild;
+			return guildId != null && m_guilds.TryGetValue(guildId, out guild) ? new Dictionary<string, object>(guild.Meta) : null;
+		}
+
 		static Dictionary<string, object> GuildData(Guild guild)
 		{
 			return new Dictionary<string, object> { { "guildId", guild.Id }, { "attributes", guild.Attributes } };

@@ -91,12 +91,61 @@ namespace Server
 			}
 			else if (root == "zruntime")
 			{
-				exchange.ReplyJson(200, RuntimeSettings);
+				AnswerRuntimeSettings(exchange);
 			}
 			else
 			{
 				exchange.ReplyError(404, "no such service: " + string.Join("/", exchange.Path));
 			}
+		}
+
+		/// <summary>
+		/// The runtime settings for the asking player (?playerId=): those set here, and for each
+		/// co-op event of the game data that names a current-challenge setting, the number of its
+		/// challenges the player's guild has finished (the challenges' data its members keep in the
+		/// guild's "event" meta, finished once a finish time is set), which is the index of the
+		/// challenge the guild is on. A player in no guild gets no such setting.
+		/// </summary>
+		void AnswerRuntimeSettings(ServerExchange exchange)
+		{
+			Dictionary<string, object> settings = new Dictionary<string, object>(RuntimeSettings);
+			string guildId = Guilds.GuildOf(exchange.QueryValue("playerId") ?? string.Empty);
+			Dictionary<string, object> meta = Guilds.MetaOf(guildId);
+			Dictionary<string, ProtoCoopEventV2> events = PelneVexDatabase.instance != null ? PelneVexDatabase.GetDataByType<ProtoCoopEventV2>(false) : null;
+			if (meta != null && events != null)
+			{
+				object eventMeta;
+				meta.TryGetValue("event", out eventMeta);
+				object challenges = null;
+				if (eventMeta is Dictionary<string, object>)
+				{
+					((Dictionary<string, object>)eventMeta).TryGetValue("challenges", out challenges);
+				}
+				foreach (ProtoCoopEventV2 coopEvent in events.Values)
+				{
+					if (string.IsNullOrEmpty(coopEvent.currentChallengeZRuntime) || coopEvent.challenges == null)
+					{
+						continue;
+					}
+					int finished = 0;
+					foreach (ProtoCoopChallenge challenge in coopEvent.challenges)
+					{
+						object kept = null;
+						if (challenges is Dictionary<string, object>)
+						{
+							((Dictionary<string, object>)challenges).TryGetValue(CoopChallenge.GetChallengeId(coopEvent.id, challenge.challengeId), out kept);
+						}
+						object finishTime = null;
+						if (kept is Dictionary<string, object> && ((Dictionary<string, object>)kept).TryGetValue("finishtime", out finishTime)
+							&& Convert.ToInt64(finishTime, System.Globalization.CultureInfo.InvariantCulture) != 0)
+						{
+							finished++;
+						}
+					}
+					settings[coopEvent.currentChallengeZRuntime] = finished;
+				}
+			}
+			exchange.ReplyJson(200, settings);
 		}
 
 		/// <summary>

@@ -327,41 +327,82 @@ public class P05JobTests : GameTest
 		Assert.True(started, "the theme did not start");
 	}
 
+	const string kCoopId = "p05_coop";
+
 	/// <summary>
-	/// Job 42: in an alliance, a new co-op challenge of the co-op event sets its first goal from the
-	/// alliance's members, the player's points count for player and team, and the team's score
-	/// syncs with the guild's currency.
+	/// Creates an alliance led by the player, as the alliance's create panel does.
 	/// </summary>
-	[Fact]
-	public void CoopChallengePointsCountForThePlayerAndTheTeam()
+	static void CreateAlliance()
 	{
-		ProtoCoopChallenge challengeData = new ProtoCoopChallenge
-		{
-			challengeId = "p05_coop_c1", guildCurrencyName = "P05Coop", maxNumOfOrders = 3,
-			startTime = OrderboardHelpers.ConvertToProtoExpression(new[] { "0" }),
-			duration = OrderboardHelpers.ConvertToProtoExpression(new[] { "2000000000" }),
-		};
-		StartGame(() => PelneVexDatabase.instance.datas["p05_coop"] = new ProtoCoopEventV2 { id = "p05_coop", challenges = new[] { challengeData }, themes = new ProtoCoopChallengeTheme[0] });
 		Assert.True(EngineLoop.RunUntil(() => AllianceManager.IsAllianceInitialized, kMaxFrames), "the alliance was never asked for");
 		Legacy.Wellezo.Dravalin.GuildsV2.CallbackArgs created = null;
 		AllianceManager.Create(new AllianceInfo((string)null) { Name = "Coop Farmers", Description = "", Language = "en" }, true, result => created = result);
 		Assert.True(EngineLoop.RunUntil(() => created != null, kMaxFrames), "the alliance was not created");
+	}
 
-		CoopChallenge challenge = CoopChallengeManager.Instance.CreateNewChallenge("p05_coop", "p05_coop_c1");
-		Assert.Equal(3 * 10 * AllianceManager.CurrentAlliance.MemberCount, challenge.goalScore);
+	/// <summary>
+	/// Job 42: the co-op event's intro starts its tutorial, whose quest asks the player to join a
+	/// co-op; once in one, the event waits for the server to name the challenge the co-op is on
+	/// (runtime settings, asked again when the connection comes back): none finished, so the first
+	/// starts, with its goal from the co-op's members, and the player's points count for player
+	/// and team on the order tab.
+	/// </summary>
+	[Fact]
+	public void InACoopTheChallengeTheServerNamesStartsAndPointsCountForPlayerAndTeam()
+	{
+		StartWithEvents();
+		RunToState(kCoopId, typeof(CoopEventV2ActiveForAllState));
+		CoopEventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(kCoopId) as CoopEventV2Manager.EventContext;
+		GameObject motd = new GameObject("CoopIntro");
+		CoopEventV2_IntroMOTDViewModel intro = motd.AddComponent<CoopEventV2_IntroMOTDViewModel>();
+		intro.Initialize(null, context);
+		intro.OnTutorialStartClick();
+		Assert.Equal(typeof(CoopEventV2TutorialState).Name, EventV2Manager.GetEventStateNameStatic(kCoopId));
+
+		CreateAlliance();
+		RunToState(kCoopId, typeof(CoopEventV2CoolDownState));
+		GameObject challengeTab = new GameObject("ChallengeTab");
+		CoopEventV2_ChallengeTabViewModel challenges = challengeTab.AddComponent<CoopEventV2_ChallengeTabViewModel>();
+		challenges.Initialize(null, context);
+		Assert.True(challenges.isCooldownState);
+		Assert.Null(context.CurrentChallenge);
+
+		SVZRuntime.Instance.CheckNow();
+		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
+		Assert.False(challenges.isCooldownState);
+		Assert.Equal(0, context.ChallengeIndex);
+		Assert.Same(context.CurrentChallenge, challenges.getCoopChallenges[0]);
+		GameObject orderTab = new GameObject("OrderTab");
+		CoopEventV2_OrderTabViewModel orders = orderTab.AddComponent<CoopEventV2_OrderTabViewModel>();
+		orders.Initialize(null, context);
+		Assert.Equal(3 * 10 * 1, orders.getCoopEventPointsGoal);
+		CoopChallengeManager.Instance.AddScore(context.CurrentChallenge.id, 7);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(7, orders.getEventPoints);
+		Assert.Equal(7, orders.getCoopEventPointsCurrent);
+	}
+
+	/// <summary>
+	/// A co-op challenge's points go to the guild's currencies at the next poll, and the team's
+	/// score read back from there is the one synced.
+	/// </summary>
+	[Fact]
+	public void TheTeamsScoreSyncsWithTheGuildsCurrency()
+	{
+		StartWithEvents();
+		CreateAlliance();
+		CoopChallenge challenge = CoopChallengeManager.Instance.CreateNewChallenge(kCoopId, "p05_coop_c1");
 		Assert.Equal(CoopChallenge.State.InProgress, challenge.challengeState);
 		CoopChallengeManager.Instance.AddScore(challenge.id, 7);
-		Assert.Equal(7, challenge.CurrentPlayerScore);
-		Assert.Equal(7, challenge.CurrentCoopScore);
 
-		// The next poll sends the points to the guild's currencies; the team's score read back
-		// from there is the one synced.
 		EngineLoop.RunUntil(() => false, 300);
 		challenge.CurrentCoopScore = 0;
 		challenge.SyncCoopScore();
 		bool synced = EngineLoop.RunUntil(() => challenge.CurrentCoopScore == 7, kMaxFrames);
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(synced, "the team's score was not synced: " + challenge.CurrentCoopScore);
+		Assert.Equal(7, challenge.CurrentPlayerScore);
 		Assert.Equal(0, challenge.lastFailedDelta);
 	}
 }
