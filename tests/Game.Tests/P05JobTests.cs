@@ -107,19 +107,27 @@ public class P05JobTests : GameTest
 	}
 
 	/// <summary>
+	/// The Globals scene gives the interface manager no doober panel yet (the panel rewards fly
+	/// on), so one is given here as the scene would.
+	/// </summary>
+	static void GiveDooberPanel()
+	{
+		GameObject panel = new GameObject("DooberPanel");
+		panel.transform.parent = SVUIManager.Instance.transform;
+		typeof(SVUIManager).GetField("_dooberPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.SetValue(SVUIManager.Instance, panel.AddComponent<UIPanel>());
+	}
+
+	/// <summary>
 	/// Job 46: the bonus chest of a running event (the leaderboard event's, collected by the
 	/// player) fills as its quest counts the corn gained; a tap on the full chest completes the
-	/// quest and its reward (30 coins) flies in. The Globals scene gives the interface manager no
-	/// doober panel yet (the panel rewards fly on), so one is given here as the scene would.
+	/// quest and its reward (30 coins) flies in.
 	/// </summary>
 	[Fact]
 	public void CollectingAFullBonusChestCompletesItsQuestAndPaysItsReward()
 	{
 		StartWithEvents();
-		GameObject panel = new GameObject("DooberPanel");
-		panel.transform.parent = SVUIManager.Instance.transform;
-		typeof(SVUIManager).GetField("_dooberPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-			.SetValue(SVUIManager.Instance, panel.AddComponent<UIPanel>());
+		GiveDooberPanel();
 		Assert.True(EngineLoop.RunUntil(() => EventV2Manager.IsEventActiveForMeStatic(kLeaderboardEventId), kMaxFrames));
 		GameObject bar = new GameObject("BonusQuestBar");
 		EventV2_BonusQuestViewModel viewModel = bar.AddComponent<EventV2_BonusQuestViewModel>();
@@ -137,6 +145,27 @@ public class P05JobTests : GameTest
 		bool paid = EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coins") == coins + 30, kMaxFrames);
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(paid, "the chest's reward did not come in: " + (InventoryHelper.Currency.GetCount("coins") - coins));
+	}
+
+	/// <summary>
+	/// A bonus quest that starts on its own (the crafting event's) needs no tap: once its task is
+	/// done (five flour) it completes, and its reward (25 coins) flies in.
+	/// </summary>
+	[Fact]
+	public void AnAutomaticBonusQuestCompletesAndPaysOnItsOwn()
+	{
+		StartWithEvents();
+		GiveDooberPanel();
+		RunToState(kCraftingId, typeof(CraftingEventV2ActiveForAllState));
+		Assert.True(SVQuestManager.isQuestActive("p05_cr_bonus"));
+		int coins = InventoryHelper.Currency.GetCount("coins");
+
+		InventoryHelper.Currency.Add("flour", 5, "test");
+
+		Assert.Equal(ProtoQuestState.Complete, SVQuestManager.Instance.GetQuest("p05_cr_bonus").runtimeState);
+		bool paid = EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coins") == coins + 25, kMaxFrames);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(paid, "the bonus quest's reward did not come in: " + (InventoryHelper.Currency.GetCount("coins") - coins));
 	}
 
 	/// <summary>
