@@ -115,7 +115,7 @@ namespace Server
 			if (meta != null && events != null)
 			{
 				object eventMeta;
-				meta.TryGetValue("event", out eventMeta);
+				meta.TryGetValue(AllianceManager.EventMetaKey, out eventMeta);
 				object challenges = null;
 				if (eventMeta is Dictionary<string, object>)
 				{
