@@ -370,14 +370,12 @@ public class P05JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 42: the co-op event's intro starts its tutorial, whose quest asks the player to join a
-	/// co-op; once in one, the event waits for the server to name the challenge the co-op is on
-	/// (runtime settings, asked again when the connection comes back): none finished, so the first
-	/// starts, with its goal from the co-op's members, and the player's points count for player
-	/// and team on the order tab.
+	/// The co-op event's intro starts its tutorial, whose quest asks the player to join a co-op;
+	/// once in one, the event waits for the server to name the challenge the co-op is on (runtime
+	/// settings, asked again when the connection comes back). Returns the event's context, and its
+	/// challenge tab as it was while the event waited.
 	/// </summary>
-	[Fact]
-	public void InACoopTheChallengeTheServerNamesStartsAndPointsCountForPlayerAndTeam()
+	static CoopEventV2Manager.EventContext StartCoopChallenge(out CoopEventV2_ChallengeTabViewModel challenges)
 	{
 		StartWithEvents();
 		RunToState(kCoopId, typeof(CoopEventV2ActiveForAllState));
@@ -391,13 +389,26 @@ public class P05JobTests : GameTest
 		CreateAlliance();
 		RunToState(kCoopId, typeof(CoopEventV2CoolDownState));
 		GameObject challengeTab = new GameObject("ChallengeTab");
-		CoopEventV2_ChallengeTabViewModel challenges = challengeTab.AddComponent<CoopEventV2_ChallengeTabViewModel>();
+		challenges = challengeTab.AddComponent<CoopEventV2_ChallengeTabViewModel>();
 		challenges.Initialize(null, context);
 		Assert.True(challenges.isCooldownState);
 		Assert.Null(context.CurrentChallenge);
 
 		SVZRuntime.Instance.CheckNow();
 		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
+		return context;
+	}
+
+	/// <summary>
+	/// Job 42: in a co-op, the challenge the server names (none finished: the first) starts, with
+	/// its goal from the co-op's members, and the player's points count for player and team on
+	/// the order tab.
+	/// </summary>
+	[Fact]
+	public void InACoopTheChallengeTheServerNamesStartsAndPointsCountForPlayerAndTeam()
+	{
+		CoopEventV2_ChallengeTabViewModel challenges;
+		CoopEventV2Manager.EventContext context = StartCoopChallenge(out challenges);
 		Assert.False(challenges.isCooldownState);
 		Assert.Equal(0, context.ChallengeIndex);
 		Assert.Same(context.CurrentChallenge, challenges.getCoopChallenges[0]);
@@ -410,6 +421,32 @@ public class P05JobTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(7, orders.getEventPoints);
 		Assert.Equal(7, orders.getCoopEventPointsCurrent);
+	}
+
+	/// <summary>
+	/// A challenge whose team score passes its goal is won: it ends at the next check, its reward
+	/// (40 coins) flies in, the challenge tab counts it, and the event waits for the server to name
+	/// the next challenge.
+	/// </summary>
+	[Fact]
+	public void AChallengePastItsGoalIsWonAndPaysItsReward()
+	{
+		CoopEventV2_ChallengeTabViewModel challenges;
+		CoopEventV2Manager.EventContext context = StartCoopChallenge(out challenges);
+		GiveDooberPanel();
+		CoopChallenge challenge = context.CurrentChallenge;
+		int coins = InventoryHelper.Currency.GetCount("coins");
+
+		CoopChallengeManager.Instance.AddScore(challenge.id, (int)challenge.goalScore + 1);
+		RunToState(kCoopId, typeof(CoopEventV2CoolDownState));
+
+		Assert.Equal(CoopChallenge.State.Ended, challenge.challengeState);
+		Assert.Equal(1, challenges.getChallengesCompleted);
+		Assert.Equal(0.5f, challenges.getMegaPrizeProgress);
+		Assert.Equal(0, context.ChallengeIndex);
+		bool paid = EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coins") == coins + 40, kMaxFrames);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(paid, "the challenge's reward did not come in: " + (InventoryHelper.Currency.GetCount("coins") - coins));
 	}
 
 	/// <summary>
