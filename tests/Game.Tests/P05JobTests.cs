@@ -7,7 +7,7 @@ using Xunit;
 /// managers EventV2Manager creates from the game data (tools/make_protodb.py, P05 block) and the
 /// states they run, reached through the view models the player's taps reach.
 /// </summary>
-public class P05JobTests : GameTest
+public partial class P05JobTests : GameTest
 {
 	const string kWeeklyId = "WeeklyChallenge_1";
 

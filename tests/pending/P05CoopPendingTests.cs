@@ -1,0 +1,38 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Not compiled yet: the co-op's next challenge needs the alliance's members (AllianceInfo.Members,
+/// which nothing fills yet: the co-op's challenge data then never reaches the guild, as the sync
+/// looks the player up among the members). Moved into tests/Game.Tests once the members are kept.
+/// </summary>
+public partial class P05JobTests
+{
+	/// <summary>
+	/// A won challenge's finish time goes to the guild with the co-op's challenge data; the server,
+	/// asked again, names the next challenge (one finished), which starts with its goal set from the
+	/// won one's.
+	/// </summary>
+	[Fact]
+	public void AfterAWonChallengeTheServerNamesTheNextOne()
+	{
+		CoopEventV2_ChallengeTabViewModel challenges;
+		CoopEventV2Manager.EventContext context = StartCoopChallenge(out challenges);
+		CoopChallenge won = context.CurrentChallenge;
+		int updates = 0;
+		CoopChallengeManager.OnCoopMetaUpdated += () => updates++;
+		CoopChallengeManager.Instance.AddScore(won.id, (int)won.goalScore + 1);
+		RunToState(kCoopId, typeof(CoopEventV2CoolDownState));
+		Assert.True(EngineLoop.RunUntil(() => updates > 0, kMaxFrames), "the co-op's challenge data did not reach the guild");
+
+		SVZRuntime.Instance.CheckNow();
+		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
+
+		Assert.Equal(1, context.ChallengeIndex);
+		CoopChallenge next = context.CurrentChallenge;
+		Assert.Equal("p05_coop_c2", next.protoData.challengeId);
+		Assert.Equal(CoopChallenge.State.InProgress, next.challengeState);
+		Assert.True(next.goalScore > won.goalScore);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+}
