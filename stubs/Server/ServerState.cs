@@ -111,8 +111,10 @@ namespace Server
 			Dictionary<string, object> settings = new Dictionary<string, object>(RuntimeSettings);
 			string guildId = Guilds.GuildOf(exchange.QueryValue("playerId") ?? string.Empty);
 			Dictionary<string, object> meta = Guilds.MetaOf(guildId);
-			Dictionary<string, ProtoCoopEventV2> events = PelneVexDatabase.instance != null ? PelneVexDatabase.GetDataByType<ProtoCoopEventV2>(false) : null;
-			if (meta != null && events != null)
+			// The game data's entries are read as loaded (not through the database's searches, whose
+			// cache the game fills as it plays).
+			PelneVexDatabase data = PelneVexDatabase.instance;
+			if (meta != null && data != null && data.datas != null)
 			{
 				object eventMeta;
 				meta.TryGetValue(AllianceManager.EventMetaKey, out eventMeta);
@@ -121,9 +123,10 @@ namespace Server
 				{
 					((Dictionary<string, object>)eventMeta).TryGetValue("challenges", out challenges);
 				}
-				foreach (ProtoCoopEventV2 coopEvent in events.Values)
+				foreach (ProtoData entry in data.datas.Values)
 				{
-					if (string.IsNullOrEmpty(coopEvent.currentChallengeZRuntime) || coopEvent.challenges == null)
+					ProtoCoopEventV2 coopEvent = entry as ProtoCoopEventV2;
+					if (coopEvent == null || string.IsNullOrEmpty(coopEvent.currentChallengeZRuntime) || coopEvent.challenges == null)
 					{
 						continue;
 					}
