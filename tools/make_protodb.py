@@ -356,9 +356,11 @@ def game_of_chance(weighted_list_id, free_picks, rewards, purchase_costs, pick_c
 def event_v2_of(kind, fields, start, end, level_unlock=None, intro_quest=None, bonus_quests=None):
     """A subtype of ProtoEventV2 (237): the subtype's message under its tag first, then the base
     fields 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock, 8 introFTUEQuestId,
-    10 bonusQuests (ProtoEventV2BonusQuest: 1 questId, 2 lootTableId, 3 autoGrantReward)."""
+    10 bonusQuests (ProtoEventV2BonusQuest: 1 questId, 2 lootTableId, 3 autoGrantReward, 4 questType,
+    ManualActivate = 1 when given)."""
     return msg((237, msg((kind, fields)) + msg((2, 0), (3, start), (4, end), (6, level_unlock), (8, intro_quest),
-                                               (10, [msg((1, q), (2, t), (3, g)) for q, t, g in (bonus_quests or [])]))))
+                                               (10, [msg((1, b[0]), (2, b[1]), (3, b[2]), (4, b[3] if len(b) > 3 else None))
+                                                     for b in (bonus_quests or [])]))))
 
 def weekly_challenge(start, end, challenge_seconds, points_item, thresholds):
     """ProtoWeeklyChallengeEventV2 (258 under ProtoEventV2): 1000 challengeTimeSeconds,
@@ -368,9 +370,9 @@ def weekly_challenge(start, end, challenge_seconds, points_item, thresholds):
                                 (1004, [msg((3, base), (4, [float(m) for m in mults])) for base, mults in thresholds])),
                        start, end)
 
-def leaderboard_event(start, end, points_item):
+def leaderboard_event(start, end, points_item, bonus_quests=None):
     """ProtoLeaderboardEventV2 (240 under ProtoEventV2): 1002 eventPointsItemId; no stages."""
-    return event_v2_of(240, msg((1002, points_item)), start, end)
+    return event_v2_of(240, msg((1002, points_item)), start, end, bonus_quests=bonus_quests)
 
 def connect4_event(start, end, phases, offer_sets, points_item, sub_rewards):
     """ProtoConnect4EventV2 (246 under ProtoEventV2): 1000 phases (ProtoConnect4EventV2Phase:
@@ -392,6 +394,19 @@ def crafting_event(start, end, phases, intro_quest=None, bonus_quests=None):
     2 phaseId, 3 rewardsLootTableId, 4 phaseQuestId)."""
     return event_v2_of(239, msg((1000, [msg((2, p), (3, t), (4, q)) for p, t, q in phases])),
                        start, end, intro_quest=intro_quest, bonus_quests=bonus_quests)
+
+# QuestTaskType.JoinAlliance (src/QuestTypes.cs, counted from 0)
+JOIN_ALLIANCE = 34
+
+def coop_event(start, end, challenges, themes, points_item, challenge_key, intro_quest=None):
+    """ProtoCoopEventV2 (238 under ProtoEventV2): 1000 challenges (ProtoCoopChallenge: 2 challengeId,
+    3 duration, 4 rewardsLootTableId, 7 maxNumOfOrders, 8 startTime, 9 guildCurrencyName), 1001 themes
+    (ProtoCoopChallengeTheme: 2 themeId, 3 merchantName), 1004 eventPointItemId,
+    1005 currentChallengeZRuntime (the runtime setting naming the challenge the co-op is on)."""
+    return event_v2_of(238, msg((1000, [msg((2, c), (3, d), (4, r), (7, n), (8, t), (9, g)) for c, t, d, r, n, g in challenges]),
+                                (1001, [msg((2, i), (3, m)) for i, m in themes]),
+                                (1004, points_item), (1005, challenge_key)),
+                       start, end, intro_quest=intro_quest)
 
 def paid_quest(quest_line, tasks, auto_start, completes_unseen=False):
     """ProtoQuest (115) whose tasks can be bought through: 2 visible, 5 questLine, 12 tasks
@@ -724,7 +739,11 @@ ENTRIES = [
     ('p05_prize_box', item('icon_prize_box')),
     ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'p05_wc_points',
                                            [(expr('100'), [1, 2, 3])])),
-    ('p05_leaderboard_event', leaderboard_event(expr('0'), expr('2000000000'), 'p05_event_points')),
+    # The leaderboard event's bonus chest: a quest (gain 5 corn) whose reward the player collects.
+    ('p05_leaderboard_event', leaderboard_event(expr('0'), expr('2000000000'), 'p05_event_points',
+                                                bonus_quests=[('p05_lb_bonus', 'p05_lb_bonus_reward', False, 1)])),
+    ('p05_lb_bonus', paid_quest('p05_leaderboard_bonus', [('p05_lb_bonus_task', 'p05_lb_bonus', RESOURCE_CHANGED, 'corn', 5, 0)], True)),
+    ('p05_lb_bonus_reward', loot_table([fixed_drop('coins', 30)], [])),
     ('p05_connect4', connect4_event(expr('0'), expr('2000000000'), [('p05_c4_phase1', 'p05_c4_phase1_quest')],
                                     ['p05_c4_set1'], 'p05_event_points',
                                     [('p05_event_points', 50, 'p05_prize_box'), ('p05_event_points', 120, 'p05_prize_box'),
@@ -749,6 +768,16 @@ ENTRIES = [
     # The co-op challenge's first goal: days times points a day times members.
     ('NumDays', setting('3')),
     ('PointsPerDay', setting('10')),
+    # A co-op event of two challenges (40 coins for each won); its intro quest asks the player to
+    # join a co-op, and the runtime setting p05_coop_challenge names the challenge the co-op is on.
+    ('p05_coop', coop_event(expr('0'), expr('2000000000'),
+                            [('p05_coop_c1', expr('0'), expr('2000000000'), 'p05_coop_reward', 3, 'P05Coop'),
+                             ('p05_coop_c2', expr('0'), expr('2000000000'), 'p05_coop_reward', 3, 'P05Coop2')],
+                            [('p05_coop_theme', 'p05_coop_merchant')], 'p05_coop_points', 'p05_coop_challenge',
+                            intro_quest='p05_coop_intro')),
+    ('p05_coop_points', item('icon_coop_points')),
+    ('p05_coop_reward', loot_table([fixed_drop('coins', 40)], [])),
+    ('p05_coop_intro', paid_quest('p05_coop', [('p05_coop_intro_task', 'p05_coop_intro', JOIN_ALLIANCE, None, 1, 0)], False, True)),
     # ---- end of events and leaderboards
     # P09: the world grid (eight cells of tileSize (P11, above) to a plot), land expansion and its
     # parts.

@@ -7,7 +7,7 @@ using Xunit;
 /// managers EventV2Manager creates from the game data (tools/make_protodb.py, P05 block) and the
 /// states they run, reached through the view models the player's taps reach.
 /// </summary>
-public class P05JobTests : GameTest
+public partial class P05JobTests : GameTest
 {
 	const string kWeeklyId = "WeeklyChallenge_1";
 
@@ -104,6 +104,68 @@ public class P05JobTests : GameTest
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(viewModel.HasWouldBeActiveEvent);
+	}
+
+	/// <summary>
+	/// The Globals scene gives the interface manager no doober panel yet (the panel rewards fly
+	/// on), so one is given here as the scene would.
+	/// </summary>
+	static void GiveDooberPanel()
+	{
+		GameObject panel = new GameObject("DooberPanel");
+		panel.transform.parent = SVUIManager.Instance.transform;
+		typeof(SVUIManager).GetField("_dooberPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.SetValue(SVUIManager.Instance, panel.AddComponent<UIPanel>());
+	}
+
+	/// <summary>
+	/// Job 46: the bonus chest of a running event (the leaderboard event's, collected by the
+	/// player) fills as its quest counts the corn gained; a tap on the full chest completes the
+	/// quest and its reward (30 coins) flies in.
+	/// </summary>
+	[Fact]
+	public void CollectingAFullBonusChestCompletesItsQuestAndPaysItsReward()
+	{
+		StartWithEvents();
+		GiveDooberPanel();
+		Assert.True(EngineLoop.RunUntil(() => EventV2Manager.IsEventActiveForMeStatic(kLeaderboardEventId), kMaxFrames));
+		GameObject bar = new GameObject("BonusQuestBar");
+		EventV2_BonusQuestViewModel viewModel = bar.AddComponent<EventV2_BonusQuestViewModel>();
+		viewModel.Initialize(null, EventV2Manager.GetEventContextStatic(kLeaderboardEventId));
+		Assert.False(viewModel.hasCollectableBonusRewards);
+
+		InventoryHelper.Currency.Add("corn", 5, "test");
+		Assert.True(viewModel.hasCollectableBonusRewards);
+		Assert.Equal(1f, viewModel.getBonusQuestProgress);
+		int coins = InventoryHelper.Currency.GetCount("coins");
+		viewModel.CollectBonusRewards();
+
+		Assert.Equal(ProtoQuestState.Complete, SVQuestManager.Instance.GetQuest("p05_lb_bonus").runtimeState);
+		Assert.False(viewModel.hasCollectableBonusRewards);
+		bool paid = EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coins") == coins + 30, kMaxFrames);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(paid, "the chest's reward did not come in: " + (InventoryHelper.Currency.GetCount("coins") - coins));
+	}
+
+	/// <summary>
+	/// A bonus quest that starts on its own (the crafting event's) needs no tap: once its task is
+	/// done (five flour) it completes, and its reward (25 coins) flies in.
+	/// </summary>
+	[Fact]
+	public void AnAutomaticBonusQuestCompletesAndPaysOnItsOwn()
+	{
+		StartWithEvents();
+		GiveDooberPanel();
+		RunToState(kCraftingId, typeof(CraftingEventV2ActiveForAllState));
+		Assert.True(SVQuestManager.isQuestActive("p05_cr_bonus"));
+		int coins = InventoryHelper.Currency.GetCount("coins");
+
+		InventoryHelper.Currency.Add("flour", 5, "test");
+
+		Assert.Equal(ProtoQuestState.Complete, SVQuestManager.Instance.GetQuest("p05_cr_bonus").runtimeState);
+		bool paid = EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coins") == coins + 25, kMaxFrames);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(paid, "the bonus quest's reward did not come in: " + (InventoryHelper.Currency.GetCount("coins") - coins));
 	}
 
 	/// <summary>
@@ -294,41 +356,119 @@ public class P05JobTests : GameTest
 		Assert.True(started, "the theme did not start");
 	}
 
+	const string kCoopId = "p05_coop";
+
 	/// <summary>
-	/// Job 42: in an alliance, a new co-op challenge of the co-op event sets its first goal from the
-	/// alliance's members, the player's points count for player and team, and the team's score
-	/// syncs with the guild's currency.
+	/// Creates an alliance led by the player, as the alliance's create panel does.
 	/// </summary>
-	[Fact]
-	public void CoopChallengePointsCountForThePlayerAndTheTeam()
+	static void CreateAlliance()
 	{
-		ProtoCoopChallenge challengeData = new ProtoCoopChallenge
-		{
-			challengeId = "p05_coop_c1", guildCurrencyName = "P05Coop", maxNumOfOrders = 3,
-			startTime = OrderboardHelpers.ConvertToProtoExpression(new[] { "0" }),
-			duration = OrderboardHelpers.ConvertToProtoExpression(new[] { "2000000000" }),
-		};
-		StartGame(() => PelneVexDatabase.instance.datas["p05_coop"] = new ProtoCoopEventV2 { id = "p05_coop", challenges = new[] { challengeData }, themes = new ProtoCoopChallengeTheme[0] });
 		Assert.True(EngineLoop.RunUntil(() => AllianceManager.IsAllianceInitialized, kMaxFrames), "the alliance was never asked for");
 		Legacy.Wellezo.Dravalin.GuildsV2.CallbackArgs created = null;
 		AllianceManager.Create(new AllianceInfo((string)null) { Name = "Coop Farmers", Description = "", Language = "en" }, true, result => created = result);
 		Assert.True(EngineLoop.RunUntil(() => created != null, kMaxFrames), "the alliance was not created");
+	}
 
-		CoopChallenge challenge = CoopChallengeManager.Instance.CreateNewChallenge("p05_coop", "p05_coop_c1");
-		Assert.Equal(3 * 10 * AllianceManager.CurrentAlliance.MemberCount, challenge.goalScore);
+	/// <summary>
+	/// The co-op event's intro starts its tutorial, whose quest asks the player to join a co-op;
+	/// once in one, the event waits for the server to name the challenge the co-op is on (runtime
+	/// settings, asked again when the connection comes back). Returns the event's context, and its
+	/// challenge tab as it was while the event waited.
+	/// </summary>
+	static CoopEventV2Manager.EventContext StartCoopChallenge(out CoopEventV2_ChallengeTabViewModel challenges)
+	{
+		StartWithEvents();
+		RunToState(kCoopId, typeof(CoopEventV2ActiveForAllState));
+		CoopEventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(kCoopId) as CoopEventV2Manager.EventContext;
+		GameObject motd = new GameObject("CoopIntro");
+		CoopEventV2_IntroMOTDViewModel intro = motd.AddComponent<CoopEventV2_IntroMOTDViewModel>();
+		intro.Initialize(null, context);
+		intro.OnTutorialStartClick();
+		Assert.Equal(typeof(CoopEventV2TutorialState).Name, EventV2Manager.GetEventStateNameStatic(kCoopId));
+
+		CreateAlliance();
+		RunToState(kCoopId, typeof(CoopEventV2CoolDownState));
+		GameObject challengeTab = new GameObject("ChallengeTab");
+		challenges = challengeTab.AddComponent<CoopEventV2_ChallengeTabViewModel>();
+		challenges.Initialize(null, context);
+		Assert.True(challenges.isCooldownState);
+		Assert.Null(context.CurrentChallenge);
+
+		SVZRuntime.Instance.CheckNow();
+		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
+		return context;
+	}
+
+	/// <summary>
+	/// Job 42: in a co-op, the challenge the server names (none finished: the first) starts, with
+	/// its goal from the co-op's members, and the player's points count for player and team on
+	/// the order tab.
+	/// </summary>
+	[Fact]
+	public void InACoopTheChallengeTheServerNamesStartsAndPointsCountForPlayerAndTeam()
+	{
+		CoopEventV2_ChallengeTabViewModel challenges;
+		CoopEventV2Manager.EventContext context = StartCoopChallenge(out challenges);
+		Assert.False(challenges.isCooldownState);
+		Assert.Equal(0, context.ChallengeIndex);
+		Assert.Same(context.CurrentChallenge, challenges.getCoopChallenges[0]);
+		GameObject orderTab = new GameObject("OrderTab");
+		CoopEventV2_OrderTabViewModel orders = orderTab.AddComponent<CoopEventV2_OrderTabViewModel>();
+		orders.Initialize(null, context);
+		Assert.Equal(3 * 10 * 1, orders.getCoopEventPointsGoal);
+		CoopChallengeManager.Instance.AddScore(context.CurrentChallenge.id, 7);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(7, orders.getEventPoints);
+		Assert.Equal(7, orders.getCoopEventPointsCurrent);
+	}
+
+	/// <summary>
+	/// A challenge whose team score passes its goal is won: it ends at the next check, its reward
+	/// (40 coins) flies in, the challenge tab counts it, and the event waits for the server to name
+	/// the next challenge.
+	/// </summary>
+	[Fact]
+	public void AChallengePastItsGoalIsWonAndPaysItsReward()
+	{
+		CoopEventV2_ChallengeTabViewModel challenges;
+		CoopEventV2Manager.EventContext context = StartCoopChallenge(out challenges);
+		GiveDooberPanel();
+		CoopChallenge challenge = context.CurrentChallenge;
+		int coins = InventoryHelper.Currency.GetCount("coins");
+
+		CoopChallengeManager.Instance.AddScore(challenge.id, (int)challenge.goalScore + 1);
+		RunToState(kCoopId, typeof(CoopEventV2CoolDownState));
+
+		Assert.Equal(CoopChallenge.State.Ended, challenge.challengeState);
+		Assert.Equal(1, challenges.getChallengesCompleted);
+		Assert.Equal(0.5f, challenges.getMegaPrizeProgress);
+		Assert.Equal(0, context.ChallengeIndex);
+		bool paid = EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coins") == coins + 40, kMaxFrames);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(paid, "the challenge's reward did not come in: " + (InventoryHelper.Currency.GetCount("coins") - coins));
+	}
+
+	/// <summary>
+	/// A co-op challenge's points go to the guild's currencies at the next poll, and the team's
+	/// score read back from there is the one synced.
+	/// </summary>
+	[Fact]
+	public void TheTeamsScoreSyncsWithTheGuildsCurrency()
+	{
+		StartWithEvents();
+		CreateAlliance();
+		CoopChallenge challenge = CoopChallengeManager.Instance.CreateNewChallenge(kCoopId, "p05_coop_c1");
 		Assert.Equal(CoopChallenge.State.InProgress, challenge.challengeState);
 		CoopChallengeManager.Instance.AddScore(challenge.id, 7);
-		Assert.Equal(7, challenge.CurrentPlayerScore);
-		Assert.Equal(7, challenge.CurrentCoopScore);
 
-		// The next poll sends the points to the guild's currencies; the team's score read back
-		// from there is the one synced.
 		EngineLoop.RunUntil(() => false, 300);
 		challenge.CurrentCoopScore = 0;
 		challenge.SyncCoopScore();
 		bool synced = EngineLoop.RunUntil(() => challenge.CurrentCoopScore == 7, kMaxFrames);
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(synced, "the team's score was not synced: " + challenge.CurrentCoopScore);
+		Assert.Equal(7, challenge.CurrentPlayerScore);
 		Assert.Equal(0, challenge.lastFailedDelta);
 	}
 }
