@@ -131,23 +131,51 @@ public class AllianceInfo
 	}
 
 	/// <summary>
-	/// Keeps the member ids and roles of the guild's member list.
+	/// Keeps the members, their ids and roles, of the guild's member list; a member already kept
+	/// stays the same entry (with its challenge scores).
 	/// </summary>
 	public void SetMemberRoles(GuildMembersDataModel members)
 	{
+		List<AllianceMemberInfo> previous = Members;
 		MemberRoles.Clear();
+		Members = null;
 		if (members == null)
 		{
 			return;
 		}
+		Members = new List<AllianceMemberInfo>();
 		if (members.Members != null)
 		{
 			foreach (GuildMemberDataModel member in members.Members)
 			{
-				MemberRoles[member.PlayerId] = member.Roles ?? new List<string>();
+				AllianceMemberInfo info = previous != null ? previous.Find(m => m.Id == member.PlayerId) : null;
+				info = info ?? new AllianceMemberInfo(member.PlayerId);
+				info.Roles = member.Roles ?? new List<string>();
+				MemberRoles[info.Id] = info.Roles;
+				Members.Add(info);
 			}
 		}
 		MemberCount = members.MemberCount ?? MemberRoles.Count;
+	}
+
+	/// <summary>
+	/// Adds the player as a member with the given roles (the player who created or joined it).
+	/// </summary>
+	public void AddMember(string playerId, List<string> roles)
+	{
+		if (Members == null)
+		{
+			Members = new List<AllianceMemberInfo>();
+		}
+		AllianceMemberInfo member = Members.Find(m => m.Id == playerId);
+		if (member == null)
+		{
+			member = new AllianceMemberInfo(playerId);
+			Members.Add(member);
+			MemberCount++;
+		}
+		member.Roles = roles ?? new List<string>();
+		MemberRoles[playerId] = member.Roles;
 	}
 
 	/// <summary>

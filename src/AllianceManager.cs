@@ -230,6 +230,8 @@ public class AllianceManager : MonoBehaviour
 		{
 			if (args.Result == GuildsV2.Result.Success)
 			{
+				GuildMembershipDataModel membership = args.ResponseContainer != null ? args.ResponseContainer.SingleItem : null;
+				alliance.AddMember(SVGameManager.PlayerIDString, membership != null ? membership.Roles : null);
 				AllianceInfo.AddToCache(alliance);
 				SetCurrentAlliance(alliance);
 				if (AllianceJoin != null)
@@ -260,8 +262,7 @@ public class AllianceManager : MonoBehaviour
 			{
 				AllianceInfo created = new AllianceInfo(data.GuildId);
 				created.SetAttributes(alliance.GetAttributes());
-				created.MemberRoles[SVGameManager.PlayerIDString] = new List<string> { AllianceInfo.LeaderRole };
-				created.MemberCount = 1;
+				created.AddMember(SVGameManager.PlayerIDString, new List<string> { AllianceInfo.LeaderRole });
 				AllianceInfo.AddToCache(created);
 				SetCurrentAlliance(created);
 				if (AllianceCreate != null)

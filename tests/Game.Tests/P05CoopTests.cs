@@ -2,9 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Not compiled yet: the co-op's next challenge needs the alliance's members (AllianceInfo.Members,
-/// which nothing fills yet: the co-op's challenge data then never reaches the guild, as the sync
-/// looks the player up among the members). Moved into tests/Game.Tests once the members are kept.
+/// The co-op event's next challenge, once the alliance's members (the player among them) are kept.
 /// </summary>
 public partial class P05JobTests
 {
