@@ -61,6 +61,7 @@ public static class GameScenes
 		new SceneObject("GameProtoDatabase").With("GameProtoDatabase"),
 		// Loads and saves the player's game; managers register for it when they wake.
 		new SceneObject("SVGameManager").With("SVGameManager"),
+		new SceneObject("SVEntityChunkManager").With("SVEntityChunkManager"),
 		new SceneObject("SchedulerManager").With("SchedulerManager"),
 		new SceneObject("StatManager").With("StatManager"),
 		// The interface: an NGUI root with its panel and the interface manager, and its camera.

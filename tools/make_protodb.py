@@ -239,6 +239,15 @@ def dynamic_quest_task(categories, kind, param, amount_base, amount_multiplier=N
     return msg((257, msg((2, categories), (3, kind), (8, param), (14, amount_base),
                          (19, amount_multiplier), (20, amount_cap))))
 
+def dynamic_quest_series(quests, active_seconds, history_settings, task_sources, tuning_prefix):
+    """ProtoDynamicQuestSeries (256): 2 questDefinitions (ProtoDynamicQuest: 1 questId,
+    4 rewardLootTableId, 16 rewardIsLootTable), 3 activeSeconds, the settings of 5 its quest and
+    6 task history lengths and 7 its recent content's level range, 11 specificTaskSources
+    (ProtoDynamicQuestTaskSource: 1 taskId, 2 weight), 16 dynamicTuningPrefix."""
+    return msg((256, msg((2, [msg((1, q), (4, l), (16, True)) for q, l in quests]), (3, active_seconds),
+                         (5, history_settings[0]), (6, history_settings[1]), (7, history_settings[2]),
+                         (11, [msg((1, t), (2, w)) for t, w in task_sources]), (16, tuning_prefix))))
+
 def scripted_orderboard(slots_expression, skip_expression, orders):
     """ProtoOrderboard (253) whose first orders are scripted: 13 scriptedOrderSequences
     (ProtoScriptedOrder: 1 sequenceId, 2 tasks, 3 rewards), 24 numOrderSlotsExpression,
@@ -691,10 +700,12 @@ ENTRIES = [
                                                [('coins', 25)])),
     ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot')),
     ('ach_first_farm_loot', loot_table([fixed_drop('coins', 10)], [])),
-    # What a dynamic quest series of farm quests reads (the series itself is the job's test's: a
-    # series read at every start builds a quest in each): the difficulty tuning under its prefix,
-    # the lengths of its quest and task histories, its recent content's level range, its one task
-    # (3 wheat) and its quest's reward.
+    # A dynamic quest series of farm quests: one story (its reward a loot table) over one task (3
+    # wheat); the difficulty tuning under its prefix, the lengths of its quest and task histories
+    # and its recent content's level range.
+    ('dq_farm_series', dynamic_quest_series([('dq_farm_quest', 'dq_farm_loot')], 3600,
+                                            ['dq_farm_quest_history', 'dq_farm_task_history', 'dq_farm_level_range'],
+                                            [('dq_task_wheat', 1)], 'dq_farm_')),
     ('dq_farm_DifficultyMultiplier', tuning(expression=expr('1'))),
     # The game's default board (the dynamic quests read its orders): one order, 1 corn for 5 coins.
     ('Default_Orderboard_01', scripted_orderboard(expr('1'), expr('60'), [('default_board_1', 'corn:1', 'coins:5')])),

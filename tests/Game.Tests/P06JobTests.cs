@@ -48,10 +48,9 @@ public class P06JobTests : GameTest
 	{
 		StartGame();
 		Assert.True(EngineLoop.RunUntil(() => NeighborVisitManager.VisitsAllowed() && FriendAppendBlobManager.Instance.doneSpinningUp, kMaxFrames), "visits never opened");
-		EngineLoop.Step();
 		Friend neighbour = new Friend(new Dictionary<string, string> { { "playerId", "987654321" }, { "zid", "987654321" }, { "name", "Neighbour" } });
-		NeighborVisitManager.Instance.VisitFriend(neighbour);
-		Assert.True(SVGameManager.VisitModeLoading, "the visit did not start");
+		// The first pass of the seeds' payout opens visits a little after the farm is up.
+		Assert.True(EngineLoop.RunUntil(() => { NeighborVisitManager.Instance.VisitFriend(neighbour); return SVGameManager.VisitModeLoading; }, kMaxFrames), "the visit did not start");
 		Assert.True(EngineLoop.RunUntil(() => !SVGameManager.VisitModeLoading, kMaxFrames), "the neighbour's farm never answered");
 		Assert.False(SVGameManager.VisitMode);
 		Assert.True(NeighborVisitManager.VisitsAllowed());

@@ -172,17 +172,12 @@ public class P12EntityJobTests : GameTest
 	/// <summary>
 	/// Job 33: a dynamic quest series of farm quests (one fiction template, its reward a loot table,
 	/// over one task: 3 wheat) builds its quest once the entities are loaded; the quest manager
-	/// holds it, and the scripted action that opens the series' active quest shows it. The series
-	/// is this test's data: the entities-loaded flag is static and stays set after a start, so the
-	/// test clears it first, as a new run of the game starts with it clear (the series manager reads
-	/// its series at start-up, and on its first update once the entities are loaded if start-up
-	/// has not yet).
+	/// holds it, and the scripted action that opens the series' active quest shows it.
 	/// </summary>
 	[Fact]
 	public void ADynamicQuestSeriesBuildsItsQuestAndTheActionShowsIt()
 	{
-		UnityEngine.Object.DestroyImmediate(new GameObject("SVEntityChunkManager").AddComponent<SVEntityChunkManager>().gameObject);
-		StartGame(() => PelneVexDatabase.instance.datas["dq_farm_series"] = FarmSeries("dq_farm_series", "dq_farm_", new[] { "dq_farm_quest" }, "dq_task_wheat"));
+		StartGame();
 		Assert.True(EngineLoop.RunUntil(() => SVQuestManager.Instance.GetQuest("dq_farm_quest") != null, kMaxFrames), "the series built no quest");
 		ProtoQuest quest = SVQuestManager.Instance.GetQuest("dq_farm_quest");
 		Assert.Equal("dq_farm_series", quest.questLine);
