@@ -402,6 +402,24 @@ public sealed class SVGameManager : MonoBehaviour
 		yield return null;
 
 		UnloadedEntities.Clear();
+		Dictionary<string, object> unloaded = blob.GetOrDefault(kUnloadedEntitiesKey, null as Dictionary<string, object>);
+		if (unloaded != null)
+		{
+			foreach (KeyValuePair<string, object> pair in unloaded)
+			{
+				UnloadedEntities[pair.Key] = pair.Value;
+			}
+		}
+		// The chunk manager adds the static entities now and the others once the game did load,
+		// then tells the listeners that all entities are loaded.
+		StartCoroutine(SVEntityChunkManager.Initialize(null, EntitiesByChunk(blob)));
+	}
+
+	/// <summary>
+	/// The blob's saved entity lists, by chunk.
+	/// </summary>
+	static Dictionary<string, List<object>> EntitiesByChunk(Dictionary<string, object> blob)
+	{
 		Dictionary<string, List<object>> entitiesByChunk = new Dictionary<string, List<object>>();
 		Dictionary<string, object> entities = blob.GetOrDefault(kEntitiesKey, null as Dictionary<string, object>);
 		if (entities != null)
@@ -415,17 +433,26 @@ public sealed class SVGameManager : MonoBehaviour
 				}
 			}
 		}
-		Dictionary<string, object> unloaded = blob.GetOrDefault(kUnloadedEntitiesKey, null as Dictionary<string, object>);
-		if (unloaded != null)
+		return entitiesByChunk;
+	}
+
+	/// <summary>
+	/// Shows the farm of the blob instead of the one shown: the world entities go at once (so no
+	/// save sees them), and the chunk manager adds the blob's, then tells its listeners again.
+	/// </summary>
+	void ReplaceEntities(Dictionary<string, object> blob)
+	{
+		if (SVEntitiesManager.Instance != null)
 		{
-			foreach (KeyValuePair<string, object> pair in unloaded)
+			foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>())
 			{
-				UnloadedEntities[pair.Key] = pair.Value;
+				if (dataScript != null && IsWorldEntity(dataScript))
+				{
+					DestroyImmediate(dataScript.gameObject);
+				}
 			}
 		}
-		// The chunk manager adds the static entities now and the others once the game did load,
-		// then tells the listeners that all entities are loaded.
-		StartCoroutine(SVEntityChunkManager.Initialize(null, entitiesByChunk));
+		StartCoroutine(SVEntityChunkManager.Initialize(null, EntitiesByChunk(blob)));
 	}
 
 	/// <summary>
@@ -559,10 +586,12 @@ public sealed class SVGameManager : MonoBehaviour
 			return;
 		}
 		Dictionary<string, object> blob = BuildBlob();
-		_loadedBlob = blob;
 		_blobIO.CompressedContents = null;
 		_blobIO.Contents = Json.Serialize(blob);
 		_blobIO.WriteContentsToLocalStorageImmediate();
+		// Kept as it is stored, so a script restored from it later (registered late, or back home
+		// from a visit) reads plain values as from a load.
+		_loadedBlob = Json.Deserialize(_blobIO.Contents) as Dictionary<string, object>;
 	}
 
 	Dictionary<string, object> BuildBlob()
@@ -632,8 +661,7 @@ public sealed class SVGameManager : MonoBehaviour
 		foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>())
 		{
 			GameObject entity = dataScript.gameObject;
-			if (string.IsNullOrEmpty(dataScript.ProtoInstanceName) || entity.transform.parent == null
-				|| entity.transform.parent.GetComponentInParent<SVDataScript>() != null)
+			if (!IsWorldEntity(dataScript))
 			{
 				continue;
 			}
@@ -664,6 +692,15 @@ public sealed class SVGameManager : MonoBehaviour
 			((List<object>)list).Add(saved);
 		}
 		return chunks;
+	}
+
+	/// <summary>
+	/// An entity of the world saved on its own: it has a game data id and is not part of another.
+	/// </summary>
+	static bool IsWorldEntity(SVDataScript dataScript)
+	{
+		Transform parent = dataScript.transform.parent;
+		return !string.IsNullOrEmpty(dataScript.ProtoInstanceName) && parent != null && parent.GetComponentInParent<SVDataScript>() == null;
 	}
 
 	/// <summary>
@@ -786,25 +823,24 @@ public sealed class SVGameManager : MonoBehaviour
 		Dictionary<string, object> blob = visit ? ReadFriendBlob(playerId) : Instance._loadedBlob;
 		if (blob != null)
 		{
+			// The registered scripts keep the player's own state through a visit (those that show
+			// the neighbour's keep it apart, and swap back as visit mode changes); only the
+			// entities are the visited farm's.
 			if (visit)
 			{
 				RaiseVisitRestore(MiscVisitDataBlobRestore, blob, kMiscVisitDataKey);
 				RaiseVisitRestore(LandExpansionVisitBlobRestore, blob, kLandExpansionKey);
 			}
-			else
-			{
-				foreach (Registration registration in Instance._registrations)
-				{
-					if (!IsEntity(registration.component))
-					{
-						Restore(registration.component, blob, registration.optional);
-					}
-				}
-			}
+			Instance.ReplaceEntities(blob);
 		}
 		if (VisitModeChanged != null)
 		{
 			VisitModeChanged(visit);
+		}
+		// The visit is played in the visit state; leaving that state brings the player home.
+		if (visit)
+		{
+			NeighborVisitManager.GotoVisitState();
 		}
 	}
 
