@@ -83,7 +83,7 @@ public static class GameScenes
 			.With("PlayState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
 			.With("MiniHudState", "isPersistent", true)
 			.With("MarketState", "isPersistent", true)
-			.With("VisitState", "isPersistent", true)
+			.With("VisitState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
 			.With("TreasureHuntingMode", "isPersistent", true)
 			.With("ForcedQuestZaldeLin", "isPersistent", true),
 		// The player and the inventories.
