@@ -835,6 +835,14 @@ ENTRIES = [
     ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coins', expr('10'), 3600, 1, 1)], 1)),
     ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm')])),
     # ---- end of social
+    # ---- Visits (P06): the speed seeds a player uses on neighbours' farms (up to three, refilled
+    # after the cooldown) and what each used seed pays out back home, more for the last one.
+    ('speedseedvisit', msg((110, msg((15, 'icon_speedseed'), (49, 3))))),
+    ('SpeedSeedVisitAward1', setting('p06_speedseed_award')),
+    ('SpeedSeedVisitAwardAllSpent', setting('p06_speedseed_award_last')),
+    ('p06_speedseed_award', loot_table([fixed_drop('coins', 5)], [])),
+    ('p06_speedseed_award_last', loot_table([fixed_drop('coins', 20)], [])),
+    # ---- end of visits
 ]
 
 def database(entries):
