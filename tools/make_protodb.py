@@ -842,6 +842,11 @@ ENTRIES = [
     ('SpeedSeedVisitAwardAllSpent', setting('p06_speedseed_award_last')),
     ('p06_speedseed_award', loot_table([fixed_drop('coins', 5)], [])),
     ('p06_speedseed_award_last', loot_table([fixed_drop('coins', 20)], [])),
+    # The friends kept (SocialManager's cache: friends and anonymous players, its own starting
+    # limits) and how often their summaries are fetched again.
+    ('FriendDataLimit', setting('300')),
+    ('AnonFriendDataLimit', setting('100')),
+    ('RefreshFriendBlobsPeriodSeconds', setting('300')),
     # ---- end of visits
 ]
 

@@ -6,8 +6,8 @@ using Xunit;
 /// <summary>
 /// Job 48, a visit that succeeds: a neighbour whose farm the server holds (saved there through
 /// the game's cloud sync as that player) is visited from their profile; the game shows their farm
-/// in the visit state, a speed seed used there is paid out back home, and going home brings the
-/// player's own farm back.
+/// in the visit state, where the player likes them and uses a speed seed that is paid out back
+/// home, and going home brings the player's own farm back.
 /// </summary>
 public class P06VisitTests : GameTest
 {
@@ -36,8 +36,9 @@ public class P06VisitTests : GameTest
 
 	/// <summary>
 	/// Job 48: the profile's visit button takes the player to the neighbour's farm (visit mode, the
-	/// visit state, their entities); a speed seed used on it counts down there and is taken from
-	/// the stock back home; the player's own profile button takes them home to their own farm.
+	/// visit state, their entities); the profile's like is kept as the player's; a speed seed used
+	/// on the farm counts down there and is taken from the stock back home; the player's own
+	/// profile button takes them home to their own farm.
 	/// </summary>
 	[Fact]
 	public void VisitShowsTheNeighboursFarmAndTheSeedIsPaidOutAtHome()
@@ -61,6 +62,8 @@ public class P06VisitTests : GameTest
 		Assert.Equal(long.Parse(kNeighbour), NeighborVisitManager.NeighborPlayerID);
 		Assert.Equal(new Vector3(7, 0, 3), Assert.Single(Fences()));
 
+		profile.AddLike();
+		Assert.True(EngineLoop.RunUntil(() => SocialManager.Instance.IsLiked(long.Parse(kNeighbour)), kMaxFrames), "the like was not kept");
 		Assert.True(NeighborVisitManager.Instance.UseSpeedSeed("crop_1", "crop_wheat", Vector3.zero));
 		Assert.Equal(seeds - 1, NeighborVisitManager.MySpeedSeed);
 
