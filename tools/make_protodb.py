@@ -834,6 +834,17 @@ ENTRIES = [
     ('p06_boost_bottle_loot', loot_table([fixed_drop('BoostScroll_SellWheat', 1)], [])),
     ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coins', expr('10'), 3600, 1, 1)], 1)),
     ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm')])),
+    # ---- Social gifts (P06): a gift waits a week unseen and three days once seen; a
+    # player sends the same player one gift a day; the game asks for its gifts every five minutes.
+    ('SocialGift_UnseenExpirySeconds', setting('604800')),
+    ('GiftingExpirySeconds', setting('259200')),
+    ('SocialGift_Cooldown', setting('86400')),
+    ('FetchSocialGiftsInterval', setting('300')),
+    # The players the game keeps data of (friends, and other players met: a gift's sender), and how
+    # often the friends' data is read again.
+    ('FriendDataLimit', setting('300')),
+    ('AnonFriendDataLimit', setting('100')),
+    ('RefreshFriendBlobsPeriodSeconds', setting('600')),
     # ---- end of social
 ]
 
