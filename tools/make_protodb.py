@@ -834,6 +834,17 @@ ENTRIES = [
     ('p06_boost_bottle_loot', loot_table([fixed_drop('BoostScroll_SellWheat', 1)], [])),
     ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coins', expr('10'), 3600, 1, 1)], 1)),
     ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm')])),
+    # ---- Social gifts (P06): a gift waits a week unseen and three days once seen; a
+    # player sends the same player one gift a day; the game asks for its gifts every five minutes.
+    ('SocialGift_UnseenExpirySeconds', setting('604800')),
+    ('GiftingExpirySeconds', setting('259200')),
+    ('SocialGift_Cooldown', setting('86400')),
+    ('FetchSocialGiftsInterval', setting('300')),
+    # The players the game keeps data of (friends, and other players met: a gift's sender), and how
+    # often the friends' data is read again.
+    ('FriendDataLimit', setting('300')),
+    ('AnonFriendDataLimit', setting('100')),
+    ('RefreshFriendBlobsPeriodSeconds', setting('600')),
     # ---- end of social
     # ---- Visits (P06): the speed seeds a player uses on neighbours' farms (up to three, refilled
     # after the cooldown) and what each used seed pays out back home, more for the last one.
@@ -842,11 +853,6 @@ ENTRIES = [
     ('SpeedSeedVisitAwardAllSpent', setting('p06_speedseed_award_last')),
     ('p06_speedseed_award', loot_table([fixed_drop('coins', 5)], [])),
     ('p06_speedseed_award_last', loot_table([fixed_drop('coins', 20)], [])),
-    # The friends kept (SocialManager's cache: friends and anonymous players, its own starting
-    # limits) and how often their summaries are fetched again.
-    ('FriendDataLimit', setting('300')),
-    ('AnonFriendDataLimit', setting('100')),
-    ('RefreshFriendBlobsPeriodSeconds', setting('300')),
     # ---- end of visits
 ]
 
