@@ -85,9 +85,14 @@ public abstract class AbstractLeaderboard : IUserBlobCallbacksSimple
 		get { return LeaderboardManager.areLeaderboardsUnlocked; }
 	}
 
+	/// <summary>
+	/// Runs once the game has loaded (or the board unlocks), before its first Update: the
+	/// subclasses turn over a window that ended while the player was away. It leaves the board
+	/// uninitialized; SetupLeaderboard initializes it when its window starts, so Update sets up a
+	/// new board once.
+	/// </summary>
 	public virtual void Initialize(long lastSeenTimestamp = 0)
 	{
-		_initialized = true;
 	}
 
 	/// <summary>

@@ -429,9 +429,12 @@ def event_board_event(event_id, start, stop, quest_id):
     """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId."""
     return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id))))
 
-def real_league(tier_prefix, participants):
-    """ProtoRealLeague (271 under ProtoLeague 265): 100 tierPrefix; the base 2 numParticipants."""
-    return msg((265, msg((271, msg((100, tier_prefix))), (2, participants))))
+def real_league(tier_prefix, participants, rewards=None):
+    """ProtoRealLeague (271 under ProtoLeague 265): 100 tierPrefix, 102 rewards (ProtoRealLeagueReward:
+    2 id, 3 rank counted from 1, 5 lootTableId); the base 2 numParticipants."""
+    return msg((265, msg((271, msg((100, tier_prefix),
+                                   (102, [msg((2, i), (3, r), (5, t)) for i, r, t in (rewards or [])]))),
+                         (2, participants))))
 
 def real_leaderboard(server_key, no_leagues_id, start, period_seconds, duration_seconds, update_seconds):
     """ProtoRealLeaderboard (270 under ProtoPeriodicLeaderboard 263 under ProtoAbstractLeaderboard 262):
@@ -817,7 +820,12 @@ ENTRIES = [
     # (leagues stay off: every player is in the open league).
     ('Leaderboard_OnOff', setting('1', expr('1'))),
     ('Leaderboard_UnlockLevel', setting('0')),
-    ('p06_open_league', real_league('open', 30)),
+    # The league's rewards by placement (P05, job 45: the week's reward; the save of the week's
+    # period reads them): the first place's, and the last place's for every other placement.
+    ('p05_weekly_first_loot', loot_table([fixed_drop('coins', 100)], [])),
+    ('p05_weekly_rest_loot', loot_table([fixed_drop('coins', 10)], [])),
+    ('p06_open_league', real_league('open', 30, [('p05_weekly_first', 1, 'p05_weekly_first_loot'),
+                                                 ('p05_weekly_rest', 30, 'p05_weekly_rest_loot')])),
     ('p06_weekly', real_leaderboard('weekly', 'p06_open_league', 1, 7 * 86400, 7 * 86400, 60)),
     # ---- Social boosts (P06): one scroll that raises wheat's sell price for the alliance, the
     # bottle of scrolls the boosts panel sells (a prize box that opens into the scroll) and the
