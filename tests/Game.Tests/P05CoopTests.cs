@@ -23,8 +23,13 @@ public partial class P05JobTests
 		RunToState(kCoopId, typeof(CoopEventV2CoolDownState));
 		Assert.True(EngineLoop.RunUntil(() => updates > 0, kMaxFrames), "the co-op's challenge data did not reach the guild");
 
-		SVZRuntime.Instance.CheckNow();
-		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
+		// The guild may first hear the score and only on a later sync the finish time: the
+		// runtime settings are asked again until the server counts the won challenge.
+		Assert.True(EngineLoop.RunUntil(() =>
+		{
+			SVZRuntime.Instance.CheckNow();
+			return EventV2Manager.GetEventStateNameStatic(kCoopId) == typeof(CoopEventV2ChallengeActiveState).Name;
+		}, kMaxFrames), "the next challenge did not start: " + EventV2Manager.GetEventStateNameStatic(kCoopId));
 
 		Assert.Equal(1, context.ChallengeIndex);
 		CoopChallenge next = context.CurrentChallenge;
