@@ -107,18 +107,6 @@ public partial class P05JobTests : GameTest
 	}
 
 	/// <summary>
-	/// The Globals scene gives the interface manager no doober panel yet (the panel rewards fly
-	/// on), so one is given here as the scene would.
-	/// </summary>
-	static void GiveDooberPanel()
-	{
-		GameObject panel = new GameObject("DooberPanel");
-		panel.transform.parent = SVUIManager.Instance.transform;
-		typeof(SVUIManager).GetField("_dooberPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-			.SetValue(SVUIManager.Instance, panel.AddComponent<UIPanel>());
-	}
-
-	/// <summary>
 	/// Job 46: the bonus chest of a running event (the leaderboard event's, collected by the
 	/// player) fills as its quest counts the corn gained; a tap on the full chest completes the
 	/// quest and its reward (30 coins) flies in.
@@ -127,7 +115,6 @@ public partial class P05JobTests : GameTest
 	public void CollectingAFullBonusChestCompletesItsQuestAndPaysItsReward()
 	{
 		StartWithEvents();
-		GiveDooberPanel();
 		Assert.True(EngineLoop.RunUntil(() => EventV2Manager.IsEventActiveForMeStatic(kLeaderboardEventId), kMaxFrames));
 		GameObject bar = new GameObject("BonusQuestBar");
 		EventV2_BonusQuestViewModel viewModel = bar.AddComponent<EventV2_BonusQuestViewModel>();
@@ -155,7 +142,6 @@ public partial class P05JobTests : GameTest
 	public void AnAutomaticBonusQuestCompletesAndPaysOnItsOwn()
 	{
 		StartWithEvents();
-		GiveDooberPanel();
 		RunToState(kCraftingId, typeof(CraftingEventV2ActiveForAllState));
 		Assert.True(SVQuestManager.isQuestActive("p05_cr_bonus"));
 		int coins = InventoryHelper.Currency.GetCount("coins");
@@ -433,7 +419,6 @@ public partial class P05JobTests : GameTest
 	{
 		CoopEventV2_ChallengeTabViewModel challenges;
 		CoopEventV2Manager.EventContext context = StartCoopChallenge(out challenges);
-		GiveDooberPanel();
 		CoopChallenge challenge = context.CurrentChallenge;
 		int coins = InventoryHelper.Currency.GetCount("coins");
 

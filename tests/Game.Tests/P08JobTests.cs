@@ -15,22 +15,6 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Starts the game. The Globals scene gives the interface manager no doober panel yet (the
-	/// panel every harvested good flies on), so one is given here as the scene would.
-	/// </summary>
-	static void StartFarm(System.Action addData = null)
-	{
-		StartGame(addData);
-		if (SVUIManager.Instance.DooberPanel == null)
-		{
-			GameObject panel = new GameObject("DooberPanel");
-			panel.transform.parent = SVUIManager.Instance.transform;
-			typeof(SVUIManager).GetField("_dooberPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-				.SetValue(SVUIManager.Instance, panel.AddComponent<UIPanel>());
-		}
-	}
-
-	/// <summary>
 	/// A crop plot of the farm, with its stage and its tap handler.
 	/// </summary>
 	static GenericCropStage AddPlot()
@@ -48,7 +32,7 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void PlantingACropPaysItsCostAndStartsItGrowing()
 	{
-		StartFarm();
+		StartGame();
 		GenericCropStage plot = AddPlot();
 		ProtoCrop wheat = PelneVexDatabase.GetDataByTypeAndId<ProtoCrop>("crop_wheat");
 		Currency.Add(wheat.costType, wheat.costAmount, "test");
@@ -69,7 +53,7 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void HarvestingAGrownCropPaysItsLootAndEmptiesThePlot()
 	{
-		StartFarm();
+		StartGame();
 		GenericCropStage plot = AddPlot();
 		plot.SetProtoCrop(PelneVexDatabase.GetDataByTypeAndId<ProtoCrop>("crop_wheat"), true);
 		plot.CompleteMill();
@@ -92,7 +76,7 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void AGrownCropIsNotHarvestedIntoAFullSilo()
 	{
-		StartFarm();
+		StartGame();
 		GenericCropStage plot = AddPlot();
 		plot.SetProtoCrop(PelneVexDatabase.GetDataByTypeAndId<ProtoCrop>("crop_wheat"), true);
 		plot.CompleteMill();
@@ -116,7 +100,7 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void AMillFedARecipeWorksAndATapHarvestsItsGoods()
 	{
-		StartFarm();
+		StartGame();
 		GameObject go = AddEntity("mill_flour", new Vector3(120f, 0f, 40f));
 		MillStage mill = go.AddComponent<MillStage>();
 		MillStageTouchController touch = go.AddComponent<MillStageTouchController>();
@@ -143,7 +127,7 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void AMillWithoutTheRecipesIngredientsStaysIdle()
 	{
-		StartFarm();
+		StartGame();
 		GameObject go = AddEntity("mill_flour", new Vector3(120f, 0f, 40f));
 		MillStage mill = go.AddComponent<MillStage>();
 		EngineLoop.Run(2);
@@ -164,7 +148,7 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void AWorkshopWithAFullQueueRefusesTheNextJob()
 	{
-		StartFarm();
+		StartGame();
 		GameObject go = AddEntity("workshop_kitchen", new Vector3(200f, 0f, 40f));
 		WorkshopCollect workshop = go.AddComponent<WorkshopCollect>();
 		EngineLoop.Run(2);
@@ -194,7 +178,7 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void ACraftingJobQueuedFinishedAndCollectedGivesItsGoods()
 	{
-		StartFarm();
+		StartGame();
 		GameObject go = AddEntity("workshop_kitchen", new Vector3(200f, 0f, 40f));
 		WorkshopCollect workshop = go.AddComponent<WorkshopCollect>();
 		EngineLoop.Run(2);
@@ -224,7 +208,7 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void AFastFinishPaysPremiumCurrencyAndFinishesTheWork()
 	{
-		StartFarm();
+		StartGame();
 		GameObject go = AddEntity("mill_flour", new Vector3(120f, 0f, 40f));
 		FastFinish fastFinish = go.AddComponent<FastFinish>();
 		// The guitar pick manager of the Globals scene has no pick prefab yet: no floating pick.
@@ -257,7 +241,7 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void UpgradingTheSiloRaisesItsLevelAndCapacity()
 	{
-		StartFarm();
+		StartGame();
 		FarmStorageManager storage = FarmStorageManager.Instance;
 		Assert.False(storage.CanPurchaseUpgrade(FarmStorageType.Silo));
 		foreach (KeyValuePair<string, int> cost in storage.LevelUpRequirements(FarmStorageType.Silo))
@@ -283,7 +267,7 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void AHiredForagerSearchesGathersAndATapCollectsTheGoods()
 	{
-		StartFarm();
+		StartGame();
 		GameObject go = AddEntity("forager_shelly", new Vector3(40f, 0f, 200f));
 		HirableForagerViewModel viewModel = go.AddComponent<HirableForagerViewModel>();
 		HirableForager forager = go.AddComponent<HirableForager>();
@@ -327,7 +311,7 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void AGoodsPackageFromTheBackFortyIsUnloadedIntoTheInventory()
 	{
-		StartFarm();
+		StartGame();
 		BackFortyManager backForty = BackFortyManager.Instance;
 		int wheat = Currency.GetCount("wheat");
 		Currency.Add("wheat", 2, "test");
@@ -352,7 +336,7 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void AFedCritterHabitatBringsACritterWhoseRewardsATapCollects()
 	{
-		StartFarm();
+		StartGame();
 		GameObject go = AddEntity("habitat_meadow", new Vector3(200f, 0f, 200f));
 		CritterHabitat habitat = go.AddComponent<CritterHabitat>();
 		CritterHabitatTouchController touch = go.AddComponent<CritterHabitatTouchController>();
@@ -394,7 +378,7 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void HeroesSentOnAnAdventureSetTheSiteExploring()
 	{
-		StartFarm();
+		StartGame();
 		RuinBehavior ruin = AddRuin("ruin_old_mill");
 		HeroManager.Instance.SpawnAndIntroduceLocalHero("hero_rosie");
 		EngineLoop.Run(2);
@@ -416,7 +400,7 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void APrizedAnimalsRewardsAreCollectedFromItsDialog()
 	{
-		StartFarm();
+		StartGame();
 		RuinBehavior pen = AddRuin("ruin_prized_cow");
 		pen.StartExploration(new List<string>());
 		pen.PerformFastFinish();

@@ -6,11 +6,9 @@ using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using Xunit;
 
 /// <summary>
-/// Quests and progression jobs that don't run from the start yet: the orderboard (31), the
-/// scripted flows (34) and achievements (36) begin once the entities are loaded
-/// (SVEntityChunkManager.LoadAddedEntitiesComplete), which nothing raises yet; a quest's reward
-/// (32) goes to the granted-items inventory, which the scene holds as a plain SVInventory, and
-/// is granted both by SVQuestManager and by its listener QuestRewardManager.
+/// Quests and progression jobs that begin once the entities are loaded
+/// (SVEntityChunkManager.LoadAddedEntitiesComplete): the orderboard (31), a quest's reward (32),
+/// dynamic quests (33), the scripted flows (34) and achievements (36).
 /// </summary>
 public class P12EntityJobTests : GameTest
 {
