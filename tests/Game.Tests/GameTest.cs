@@ -99,6 +99,33 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
+	/// Runs frames until the condition holds, giving the server stand-in's thread time to answer
+	/// between them; false if it never does.
+	/// </summary>
+	protected static bool RunUntilAnswered(Func<bool> answered)
+	{
+		return EngineLoop.RunUntil(() =>
+		{
+			System.Threading.Thread.Sleep(10);
+			return answered();
+		}, 1000);
+	}
+
+	/// <summary>
+	/// Creates an alliance led by the player, as the alliance's create panel does, once the game's
+	/// own question for the player's alliance is answered; it is the player's alliance.
+	/// </summary>
+	protected static AllianceInfo CreateAlliance(string name)
+	{
+		Assert.True(EngineLoop.RunUntil(() => AllianceManager.IsAllianceInitialized, kMaxFrames), "the alliance was never asked for");
+		Legacy.Wellezo.Dravalin.GuildsV2.CallbackArgs created = null;
+		AllianceManager.Create(new AllianceInfo((string)null) { Name = name, Description = "", Language = "en" }, true, result => created = result);
+		Assert.True(EngineLoop.RunUntil(() => created != null, kMaxFrames), "the alliance was not created");
+		Assert.Equal(Legacy.Wellezo.Dravalin.GuildsV2.Result.Success, created.Result);
+		return AllianceManager.CurrentAlliance;
+	}
+
+	/// <summary>
 	/// An entity of the farm, as the entities manager holds it: under it, with its game data id.
 	/// </summary>
 	protected static GameObject AddEntity(string protoId, Vector3 position)

@@ -345,17 +345,6 @@ public partial class P05JobTests : GameTest
 	const string kCoopId = "p05_coop";
 
 	/// <summary>
-	/// Creates an alliance led by the player, as the alliance's create panel does.
-	/// </summary>
-	static void CreateAlliance()
-	{
-		Assert.True(EngineLoop.RunUntil(() => AllianceManager.IsAllianceInitialized, kMaxFrames), "the alliance was never asked for");
-		Legacy.Wellezo.Dravalin.GuildsV2.CallbackArgs created = null;
-		AllianceManager.Create(new AllianceInfo((string)null) { Name = "Coop Farmers", Description = "", Language = "en" }, true, result => created = result);
-		Assert.True(EngineLoop.RunUntil(() => created != null, kMaxFrames), "the alliance was not created");
-	}
-
-	/// <summary>
 	/// The co-op event's intro starts its tutorial, whose quest asks the player to join a co-op;
 	/// once in one, the event waits for the server to name the challenge the co-op is on (runtime
 	/// settings, asked again when the connection comes back). Returns the event's context, and its
@@ -372,7 +361,7 @@ public partial class P05JobTests : GameTest
 		intro.OnTutorialStartClick();
 		Assert.Equal(typeof(CoopEventV2TutorialState).Name, EventV2Manager.GetEventStateNameStatic(kCoopId));
 
-		CreateAlliance();
+		CreateAlliance("Coop Farmers");
 		RunToState(kCoopId, typeof(CoopEventV2CoolDownState));
 		GameObject challengeTab = new GameObject("ChallengeTab");
 		challenges = challengeTab.AddComponent<CoopEventV2_ChallengeTabViewModel>();
@@ -442,7 +431,7 @@ public partial class P05JobTests : GameTest
 	public void TheTeamsScoreSyncsWithTheGuildsCurrency()
 	{
 		StartWithEvents();
-		CreateAlliance();
+		CreateAlliance("Coop Farmers");
 		CoopChallenge challenge = CoopChallengeManager.Instance.CreateNewChallenge(kCoopId, "p05_coop_c1");
 		Assert.Equal(CoopChallenge.State.InProgress, challenge.challengeState);
 		CoopChallengeManager.Instance.AddScore(challenge.id, 7);

@@ -61,6 +61,7 @@ public class P06AllianceTests : GameTest
 	[Fact]
 	public void LeavingTheAllianceLeavesThePlayerInNone()
 	{
+		StartGame();
 		AllianceInfo alliance = CreateAlliance("Quiet Cove");
 		string quit = null;
 		AllianceManager.AllianceQuit += id => quit = id;
@@ -85,6 +86,7 @@ public class P06AllianceTests : GameTest
 	[Fact]
 	public void TheLeaderEjectsAMember()
 	{
+		StartGame();
 		AllianceInfo alliance = CreateAlliance("Busy Bees");
 		const string other = "900002";
 		GuildsV2.CallbackArgs joined = null;
@@ -124,6 +126,7 @@ public class P06AllianceTests : GameTest
 	[Fact]
 	public void ALentFarmhandIsPostedToTheAllianceAndCounted()
 	{
+		StartGame();
 		CreateAlliance("Helping Hands");
 		AllianceChatController notifications = new AllianceChatController(AllianceChatConversationType.Notif);
 		Join(notifications, false);
@@ -149,20 +152,6 @@ public class P06AllianceTests : GameTest
 		controller.Refresh(again);
 		Assert.True(EngineLoop.RunUntil(() => !controller.Busy, kMaxFrames), "the conversation was not joined");
 		Assert.True(controller.Success);
-	}
-
-	/// <summary>
-	/// Starts the game and creates an alliance led by the player; it is the player's alliance.
-	/// </summary>
-	static AllianceInfo CreateAlliance(string name)
-	{
-		StartGame();
-		Assert.True(EngineLoop.RunUntil(() => AllianceManager.IsAllianceInitialized, kMaxFrames), "the alliance was never asked for");
-		GuildsV2.CallbackArgs created = null;
-		AllianceManager.Create(new AllianceInfo((string)null) { Name = name, Description = "", Language = "en" }, true, result => created = result);
-		Assert.True(EngineLoop.RunUntil(() => created != null, kMaxFrames), "the alliance was not created");
-		Assert.Equal(GuildsV2.Result.Success, created.Result);
-		return AllianceManager.CurrentAlliance;
 	}
 
 	static AllianceInfo RefreshMembers(AllianceInfo alliance)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using WellezoConstants = Legacy.Wellezo.Dravalin.WellezoConstants;
 using Legacy.Wellezo.Dravalin.MarketV2Entity;
 using UnityEngine;
@@ -18,15 +17,6 @@ using Xunit;
 /// </summary>
 public class P06GiftTests : GameTest
 {
-	static bool RunUntilAnswered(Func<bool> answered)
-	{
-		return EngineLoop.RunUntil(() =>
-		{
-			Thread.Sleep(10);
-			return answered();
-		}, 1000);
-	}
-
 	/// <summary>
 	/// A request of the client, once answered.
 	/// </summary>

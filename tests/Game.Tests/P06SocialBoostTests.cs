@@ -23,11 +23,10 @@ public class P06SocialBoostTests : GameTest
 		bool refreshed = false;
 		AllianceManager.RefreshCurrentAlliance(() => refreshed = true);
 		Assert.True(EngineLoop.RunUntil(() => refreshed, kMaxFrames), "the player's alliance was not asked for");
-		Legacy.Wellezo.Dravalin.GuildsV2.CallbackArgs created = null;
 		int marketReads = 0;
 		AllianceMarketV2Manager.Refreshed += () => marketReads++;
-		AllianceManager.Create(new AllianceInfo((string)null) { Name = "Boosters", Language = "en" }, true, result => created = result);
-		Assert.True(EngineLoop.RunUntil(() => created != null && marketReads > 0, kMaxFrames), "the new alliance's market was not read");
+		CreateAlliance("Boosters");
+		Assert.True(EngineLoop.RunUntil(() => marketReads > 0, kMaxFrames), "the new alliance's market was not read");
 	}
 
 	static SocialBoostManager.ActivationResult Send()

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -97,25 +96,12 @@ public class P10MarketBuyTests : GameTest
 
 		TradingOffer offer = TradingManager.Instance.CreateOffer("wheat", 2, 10, "coins", false, false, false, 0, (o, e) => error = e);
 		Assert.Single(TradingManager.Instance.GetPendingCreateOffers());
-		Assert.True(EngineLoop.RunUntil(() =>
-		{
-			Thread.Sleep(10);
-			return error != null || TradingManager.Instance.GetPendingCreateOffers().Count == 0;
-		}, 1000), "the post got no answer");
+		Assert.True(RunUntilAnswered(() => error != null || TradingManager.Instance.GetPendingCreateOffers().Count == 0), "the post got no answer");
 
 		Assert.Null(error);
 		Assert.Equal(TradingOffer.State.ACTIVE, offer.state);
 		Assert.Equal(TradingService.PlayerId, offer.sellerZid);
 		Assert.Equal(2, offer.amount);
-	}
-
-	static bool RunUntilAnswered(Func<bool> answered)
-	{
-		return EngineLoop.RunUntil(() =>
-		{
-			Thread.Sleep(10);
-			return answered();
-		}, 1000);
 	}
 
 	/// <summary>
