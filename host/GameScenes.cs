@@ -76,7 +76,18 @@ public static class GameScenes
 				.With("UICamera")),
 		// The tween engine the interface's transitions run on.
 		new SceneObject("ZTween").With("ZTween"),
-		new SceneObject("SVTouchManager").With("SVTouchManager"),
+		// The touch manager with the gesture recognizers and finger detectors it listens to.
+		new SceneObject("SVTouchManager")
+			.With("TapRecognizer").With("DragRecognizer").With("LongPressRecognizer").With("PinchRecognizer")
+			.With("FingerDownDetector").With("FingerUpDetector").With("FingerHoverDetector")
+			.With("SVTouchManager",
+				"tapRecognizer", new SceneRef("SVTouchManager", "TapRecognizer"),
+				"dragRecognizer", new SceneRef("SVTouchManager", "DragRecognizer"),
+				"longPressRecognizer", new SceneRef("SVTouchManager", "LongPressRecognizer"),
+				"pinchRecognizer", new SceneRef("SVTouchManager", "PinchRecognizer"),
+				"fingerDownDetector", new SceneRef("SVTouchManager", "FingerDownDetector"),
+				"fingerUpDetector", new SceneRef("SVTouchManager", "FingerUpDetector"),
+				"fingerHoverDetector", new SceneRef("SVTouchManager", "FingerHoverDetector")),
 		// The game states; play is the default state, with the play HUD.
 		new SceneObject("GameStateManager")
 			.With("SVGameStateManager", "defaultGameState", new SceneRef("GameStateManager", "PlayState"))
@@ -121,8 +132,15 @@ public static class GameScenes
 			"genericActionToasterPrefab", new SceneAsset("Prefabs/UI/GenericActionToaster"),
 			"buyoutToasterPrefab", new SceneAsset("Prefabs/UI/BuyoutToaster"),
 			"buyoutToasterTopPrefab", new SceneAsset("Prefabs/UI/BuyoutToasterTop")),
-		// The world the entities live in.
-		new SceneObject("Entities").With("SVEntitiesManager").Child(EntityPlacement()),
+		// The doobers' prefabs and the tap feedback's holder.
+		new SceneObject("DooberHelper").With("DooberHelper"),
+		// The world the entities live in, with the controller that hands taps to them (reached on it).
+		new SceneObject("Entities").With("SVEntitiesManager")
+			.With("EntityTouchController",
+				"touchFeedback", new SceneRef("TouchFeedback", "TouchInteractionFeedback"),
+				"hoverFeedback", new SceneRef("TouchFeedback", "HighlightOnHoverFeedback"))
+			.Child(new SceneObject("TouchFeedback").With("Animation").With("TouchInteractionFeedback").With("HighlightOnHoverFeedback"))
+			.Child(EntityPlacement()),
 		// The gesture listeners of the play state, in its order; the farm camera is the main camera.
 		new SceneObject("SVSpecialEventManager").With("SVSpecialEventManager"),
 		new SceneObject("PickWindowManager").With("PickWindowManager"),
@@ -133,7 +151,6 @@ public static class GameScenes
 		new SceneObject("CritterHabitatDragController").With("CritterHabitatDragController"),
 		new SceneObject("ObstacleDragController").With("ObstacleDragController"),
 		new SceneObject("GloomVacuumController").With("GloomVacuumController"),
-		new SceneObject("EntityTouchController").With("EntityTouchController"),
 		new SceneObject("LandExpansionManager").With("LandExpansionManager"),
 		new SceneObject("TreasureHuntingManager").With("TreasureHuntingManager"),
 		new SceneObject("GroundInteractionController").With("GroundInteractionController"),

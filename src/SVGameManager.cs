@@ -23,6 +23,7 @@ public sealed class SVGameManager : MonoBehaviour
 	const string kDetailsKey = "Details";
 	const string kCloudSyncInfoKey = "CloudSyncInfo";
 	const string kEntitiesKey = "Entities";
+	const string kNewGameBlobPath = "NewGame/NewFarm";
 	const string kUnloadedEntitiesKey = "UnloadedEntities";
 	const string kSummaryKey = "Summary";
 	const string kMiscVisitDataKey = "MiscVisitDataManager";
@@ -338,6 +339,10 @@ public sealed class SVGameManager : MonoBehaviour
 		SVTimers.SetMilestone("LoadUser", "Startup", string.Empty);
 		Dictionary<string, object> blob = ReadLocalBlob();
 		Debug.Log(kLogGroup + ": loading " + (blob.Count == 0 ? "a new game" : "the saved game") + " of player " + PlayerIDString);
+		if (blob.Count == 0 && !CorruptBlobDetected)
+		{
+			blob = NewGameBlob();
+		}
 		yield return null;
 
 		TormeVexNotifications.RaiseGameWillLoad();
@@ -354,6 +359,16 @@ public sealed class SVGameManager : MonoBehaviour
 			SVGameStateManager.Instance.PushDefaultGameState();
 		}
 		RequestSaveUserBlob();
+	}
+
+	/// <summary>
+	/// The blob a new game starts from: the farm's fixed buildings (Resources/NewGame/NewFarm).
+	/// </summary>
+	static Dictionary<string, object> NewGameBlob()
+	{
+		TextAsset newFarm = Resources.Load<TextAsset>(kNewGameBlobPath);
+		Dictionary<string, object> blob = newFarm != null ? Json.Deserialize(newFarm.text) as Dictionary<string, object> : null;
+		return blob ?? new Dictionary<string, object>();
 	}
 
 	Dictionary<string, object> ReadLocalBlob()

@@ -139,6 +139,59 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
+	/// A player's tap on what the interface shows: NGUI's press, select, release and click.
+	/// </summary>
+	protected static void Tap(GameObject shown)
+	{
+		Assert.True(shown != null && shown.activeInHierarchy, "nothing shown to tap");
+		UICamera.Tap(shown);
+		EngineLoop.Run(2);
+	}
+
+	/// <summary>
+	/// A player's tap on the farm where the entity is seen: a finger put down at its point on the
+	/// screen and lifted, which the touch manager hands to the state's gesture listeners.
+	/// </summary>
+	protected static void TapEntity(GameObject entity)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(entity.transform.position);
+		FingerGestures.FeedFinger(0, new Vector2(screen.x, screen.y));
+		EngineLoop.Run(2);
+		FingerGestures.LiftFinger(0);
+		EngineLoop.Run(2);
+	}
+
+	/// <summary>
+	/// The shown object of that name (the first found, active), or null.
+	/// </summary>
+	protected static GameObject Shown(string name)
+	{
+		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+		{
+			if (t.name == name && t.gameObject.activeInHierarchy)
+			{
+				return t.gameObject;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// The farm's entity of that game data id on the new farm (or placed since), or null.
+	/// </summary>
+	protected static GameObject Entity(string protoId)
+	{
+		foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>())
+		{
+			if (dataScript.ProtoInstanceName == protoId)
+			{
+				return dataScript.gameObject;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
 	/// Starts the game (intro already seen). Game data added by addData goes in once the game data
 	/// is loaded, before the managers start; then the game runs to the play state, with the start-up
 	/// initializers finished.
