@@ -39,6 +39,10 @@ public static class FingerGestures
 	{
 		fedDown[index] = true;
 		fedPositions[index] = position;
+		if (index == 0)
+		{
+			Input.s_pointer = position;
+		}
 	}
 
 	/// <summary>

@@ -162,6 +162,7 @@ namespace UnityEngine
 		/// and cached resource, and sets the clock back to zero. Scene registrations stay.</summary>
 		public static void Reset()
 		{
+			Input.s_pointer = null;
 			foreach (GameObject go in s_objects.ToArray())
 			{
 				if (!go.m_destroyed && go.m_transform.m_parent == null)

@@ -1,5 +1,5 @@
-// Stands in for the Unity engine's Input. Nothing touches this screen: no touches, and the mouse
-// rests at the bottom left corner.
+// Stands in for the Unity engine's Input. Nothing touches this screen: no touches (fingers are fed to
+// FingerGestures instead); the pointer is where the last fed finger was.
 using System;
 
 namespace UnityEngine
@@ -11,10 +11,16 @@ namespace UnityEngine
 			get { return 0; }
 		}
 
+		/// <summary>
+		/// Where the pointer last was, as a device reports the last touch: the point a finger was fed
+		/// at last (FingerGestures.FeedFinger), the screen's centre before any.
+		/// </summary>
 		public static Vector3 mousePosition
 		{
-			get { return Vector3.zero; }
+			get { return s_pointer ?? new Vector3(Screen.width / 2f, Screen.height / 2f, 0f); }
 		}
+
+		internal static Vector3? s_pointer;
 
 		public static Touch GetTouch(int index)
 		{
