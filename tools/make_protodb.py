@@ -85,12 +85,17 @@ def building(prefab, level_unlock, construction_seconds, open_expression=None):
     """ProtoBuilding (218): 2 prefab, 8 levelUnlock, 3 constructionTimeSeconds, 9 openExpression."""
     return msg((218, msg((2, prefab), (8, level_unlock), (3, construction_seconds), (9, open_expression))))
 
-def market(subtype, market_icon, costs, level_unlock, show_in_market=True, priority=None, sell_price=None, group=None):
+def market(subtype, market_icon, costs, level_unlock, show_in_market=True, priority=None, sell_price=None, group=None,
+           category=None):
     """ProtoMarketItem (1001): the subtype's message first, then 102 marketIcon, 103 purchaseCosts,
-    104 levelUnlock, 105 showInMarket, 108 marketPriority, 110 groupName, 114 sellPrice."""
+    104 levelUnlock, 105 showInMarket, 108 marketPriority, 110 groupName, 114 sellPrice,
+    116 marketCategory (the market tab it shows on)."""
     return msg((1001, subtype + msg((102, market_icon), (103, [pair(k, v) for k, v in costs]),
                                     (104, level_unlock), (105, show_in_market), (108, priority), (110, group),
-                                    (114, sell_price))))
+                                    (114, sell_price), (116, category))))
+
+# MarketCategory (src/MarketCategory.cs): the market's tabs
+MARKET_BUILDINGS, MARKET_DECORATION, MARKET_SPECIAL = 3, 4, 8
 
 def decoration(icon, prefab):
     """ProtoDecoration (202 under ProtoMarketItem): 2 icon, 3 prefab."""
@@ -528,14 +533,15 @@ ENTRIES = [
     # Buildings and market items.
     ('building_barn', building('Buildings/building_barn', 1, 0)),
     ('building_silo', building('Buildings/building_silo', 1, 0)),
-    ('deco_fence', market(decoration('icon_fence', 'Decorations/deco_fence'), 'icon_fence', [('coins', 10)], 1, priority=1, sell_price=2)),
+    ('deco_fence', market(decoration('icon_fence', 'Decorations/deco_fence'), 'icon_fence', [('coins', 10)], 1, priority=1, sell_price=2,
+                           category=MARKET_DECORATION)),
     ('merchant_pike', market(merchant('Merchants/merchant_pike', 'icon_pike', 1, 3, 600, 3600, 7200,
                                       [('merchant_pike', 'wheat', 60, 1), ('merchant_pike', 'corn', 40, 1)]),
                              'icon_pike', [('coins', 100)], 3)),
 
     ('mill_flour', market(mill('Mills/mill_flour', 'icon_mill_flour',
                                [([('wheat', 3)], 300, 'mill_flour_output', 'flour', 2)]),
-                          'icon_mill_flour', [('coins', 50)], 2)),
+                          'icon_mill_flour', [('coins', 50)], 2, category=MARKET_BUILDINGS)),
     ('flour', item('icon_flour', sell_price=12, show_in_barn=True, level_unlock=2)),
     ('mill_flour_output', loot_table([fixed_drop('flour', 1)], [])),
     ('workshop_kitchen', market(workshop('Workshops/workshop_kitchen', 'kitchen', 'icon_kitchen', 1, 2),
@@ -548,6 +554,11 @@ ENTRIES = [
                                       [('boost_fast_wheat_mod', 'boost_fast_wheat', 'wheat', 20)]),
                                 'icon_boost_grow', [('cash', 5)], 3)),
     ('motd_rate_game', motd('Dialogs/RateThisGame', RATE_THIS_GAME, 5, 86400)),
+    # ---- Market, purchases, boosts (P10): the market's dialog (by its component, for the
+    # market's openers) and how many decorations may stand on the farm.
+    ('SVUIManagerListInfo@p10_market', ui_manager_data([('Market', 'Prefabs/UI/Market/Market')])),
+    ('MarketDecoPlacedLimit', setting('20')),
+    # ---- end of market, purchases, boosts
 
     # A quest, the orderboard and an event.
     ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)])),

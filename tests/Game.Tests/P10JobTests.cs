@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Market, purchases, boosts, trading and ads (jobs 17-22), each from the player's tap on the HUD.
+/// </summary>
+public class P10JobTests : GameTest
+{
+	const string kFence = "deco_fence";
+
+	/// <summary>
+	/// The market, opened from its HUD button, on the tab of that name.
+	/// </summary>
+	static Market OpenMarket(string tab)
+	{
+		Tap(Shown("ButtonOpenMarketDialog"));
+		Market market = UnityEngine.Object.FindObjectOfType<Market>();
+		Assert.NotNull(market);
+		Tap(market.transform.Find("Tabs/" + tab).gameObject);
+		return market;
+	}
+
+	/// <summary>
+	/// The card of the item shown in the open market.
+	/// </summary>
+	static MarketCard Card(Market market, string itemId)
+	{
+		foreach (MarketCard card in market.GetComponentsInChildren<MarketCard>())
+		{
+			if (card.ItemId == itemId)
+			{
+				return card;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Job 17: the market button opens the market; the fence's card dragged out of the decorations
+	/// places a fence on the farm; the placement's confirm button takes its price, and the fence
+	/// stands on the farm.
+	/// </summary>
+	[Fact]
+	public void AFenceIsBoughtFromTheMarketAndPlaced()
+	{
+		StartGame();
+		Market market = OpenMarket("Decorations");
+		MarketCard card = Card(market, kFence);
+		Assert.NotNull(card);
+		Assert.False(card.IsLocked);
+		// The player has earned the fence's price.
+		KeyValuePair<string, int> price = Assert.Single(ItemManager.Instance.GetDiscountPurchaseCosts(card.Item));
+		InventoryHelper.Currency.Add(price.Key, price.Value + 5, "test");
+
+		UICamera.Drag(card.gameObject, new Vector2(0f, 40f));
+		EngineLoop.Run(2);
+		Assert.True(SVGameStateManager.Instance.CurrentState() is MarketPlacementState);
+		Tap(Shown("Confirm"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(5, InventoryHelper.Currency.GetCount(price.Key));
+		Assert.NotNull(Entity(kFence));
+		Assert.False(SVGameStateManager.Instance.CurrentState() is MarketPlacementState);
+	}
+}
