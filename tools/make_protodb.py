@@ -131,11 +131,12 @@ def storage_level(number, total_items, costs, storage_type):
 # BoostModifierType.GrowTime (src/BoostModifierType.cs: Invalid is -1, EventPoints 0, ...)
 GROW_TIME = 5
 
-def boost(type_id, icon, currency, price, duration, mods):
-    """ProtoBoost (242 under ProtoMarketItem): 2 typeID, 3 icon, 5 currency, 6 price, 7 duration,
+def boost(type_id, icon, currency, price, duration, mods, prefabs=None):
+    """ProtoBoost (242 under ProtoMarketItem): 2 typeID, 3 icon, 4 prefabs (what it shows on the
+    farm while it runs), 5 currency, 6 price, 7 duration,
     10 mods (ProtoBoostModifier: the modifier kind's message first, BoostModGrowTime 784 with
     8 itemId; then 1 id, 2 boostId, 3 type, 4 amount)."""
-    return msg((242, msg((2, type_id), (3, icon), (5, currency), (6, price), (7, duration),
+    return msg((242, msg((2, type_id), (3, icon), (4, prefabs), (5, currency), (6, price), (7, duration),
                          (10, [msg((784, msg((8, item_id))), (1, mod_id), (2, boost_id), (3, GROW_TIME), (4, amount))
                                for mod_id, boost_id, item_id, amount in mods]))))
 
@@ -551,12 +552,14 @@ ENTRIES = [
     ('storage_silo_1', storage_level(1, 50, [], SILO)),
 
     ('boost_fast_wheat', market(boost('grow', 'icon_boost_grow', 'cash', 5, 3600,
-                                      [('boost_fast_wheat_mod', 'boost_fast_wheat', 'wheat', 20)]),
-                                'icon_boost_grow', [('cash', 5)], 3)),
+                                      [('boost_fast_wheat_mod', 'boost_fast_wheat', 'wheat', 20)],
+                                      prefabs='Boosts/boost_fast_wheat'),
+                                'icon_boost_grow', [('cash', 5)], 1, category=MARKET_SPECIAL)),
     ('motd_rate_game', motd('Dialogs/RateThisGame', RATE_THIS_GAME, 5, 86400)),
     # ---- Market, purchases, boosts (P10): the market's dialog (by its component, for the
     # market's openers) and how many decorations may stand on the farm.
-    ('SVUIManagerListInfo@p10_market', ui_manager_data([('Market', 'Prefabs/UI/Market/Market')])),
+    ('SVUIManagerListInfo@p10_market', ui_manager_data([('Market', 'Prefabs/UI/Market/Market'),
+                                                        ('MarketBoostPurchaseConfirm', 'Prefabs/UI/Market/MarketBoostPurchaseConfirm')])),
     ('MarketDecoPlacedLimit', setting('20')),
     # ---- end of market, purchases, boosts
 

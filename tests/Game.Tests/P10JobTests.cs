@@ -9,6 +9,7 @@ using Xunit;
 public class P10JobTests : GameTest
 {
 	const string kFence = "deco_fence";
+	const string kWheatBoost = "boost_fast_wheat";
 
 	/// <summary>
 	/// The market, opened from its HUD button, on the tab of that name.
@@ -63,5 +64,30 @@ public class P10JobTests : GameTest
 		Assert.Equal(5, InventoryHelper.Currency.GetCount(price.Key));
 		Assert.NotNull(Entity(kFence));
 		Assert.False(SVGameStateManager.Instance.CurrentState() is MarketPlacementState);
+	}
+
+	/// <summary>
+	/// Job 20: the wheat boost's card on the market's boosts tab: its buy button asks to confirm,
+	/// the confirmation's buy button takes its premium price and starts it: wheat grows faster.
+	/// </summary>
+	[Fact]
+	public void AWheatBoostIsBoughtFromTheMarketAndRuns()
+	{
+		StartGame();
+		Market market = OpenMarket("Boosts");
+		MarketCard card = Card(market, kWheatBoost);
+		Assert.IsType<MarketCardBoost>(card);
+		KeyValuePair<string, int> price = Assert.Single(ItemManager.Instance.GetDiscountPurchaseCosts(card.Item));
+		InventoryHelper.Currency.Add(price.Key, price.Value, "test");
+
+		Tap(card.buyButton.gameObject);
+		Tap(Shown("ButtonBuy"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(0, InventoryHelper.Currency.GetCount(price.Key));
+		Assert.NotNull(BoostManager.GetActiveBoostById(kWheatBoost));
+		Assert.Equal(96, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "wheat"));
+		EngineLoop.RunSeconds(1f);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<Market>());
 	}
 }
