@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
 using Xunit;
 
@@ -89,5 +90,23 @@ public class P10JobTests : GameTest
 		Assert.Equal(96, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "wheat"));
 		EngineLoop.RunSeconds(1f);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<Market>());
+	}
+
+	/// <summary>
+	/// Job 22: the watch-to-earn button on the HUD, on the ad stand-in: no video is ready, so the
+	/// game says there are no videos to watch, and nothing is granted.
+	/// </summary>
+	[Fact]
+	public void WatchToEarnSaysThereAreNoVideos()
+	{
+		StartGame();
+
+		Tap(Shown("WatchToEarn"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		SVGenericMultifunctionDialog dialog = UnityEngine.Object.FindObjectOfType<SVGenericMultifunctionDialog>();
+		Assert.NotNull(dialog);
+		Assert.Equal(ZLoc.T2("Dialogs", "WatchToEarn_NoVideos_Title"), dialog.TitleLabel.text);
+		Assert.Equal(0, InventoryHelper.Currency.GetCount((string)PelneVexDatabase.GetSetting("HardCostCurrency")));
 	}
 }
