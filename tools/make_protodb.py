@@ -561,6 +561,8 @@ ENTRIES = [
     ('SVUIManagerListInfo@p10_market', ui_manager_data([('Market', 'Prefabs/UI/Market/Market'),
                                                         ('MarketBoostPurchaseConfirm', 'Prefabs/UI/Market/MarketBoostPurchaseConfirm')])),
     ('MarketDecoPlacedLimit', setting('20')),
+    # The buy page (IAPManager, ButtonOpenInAppPurchaseDialog): the plain purchase dialog.
+    ('BuyPage_NewDialog', setting(expression=expr('0'))),
     # ---- end of market, purchases, boosts
 
     # A quest, the orderboard and an event.

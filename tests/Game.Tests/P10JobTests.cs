@@ -109,4 +109,25 @@ public class P10JobTests : GameTest
 		Assert.Equal(ZLoc.T2("Dialogs", "WatchToEarn_NoVideos_Title"), dialog.TitleLabel.text);
 		Assert.Equal(0, InventoryHelper.Currency.GetCount((string)PelneVexDatabase.GetSetting("HardCostCurrency")));
 	}
+
+	/// <summary>
+	/// Job 18: the buy button beside the premium currency, on the store stand-in: the game is
+	/// online but the store sells nothing (billing answers unpaid, with no products), so the player
+	/// is told there is nothing to buy; no purchase dialog opens and nothing is paid or granted.
+	/// </summary>
+	[Fact]
+	public void ThePurchaseButtonFindsNothingToBuyOnTheStoreStandIn()
+	{
+		StartGame();
+		Assert.True(RunUntilAnswered(SocialManager.FastConnectivityCheck), "the game never went online");
+
+		Tap(Shown("ButtonOpenInAppPurchaseDialog"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		InfoToaster toaster = UnityEngine.Object.FindObjectOfType<InfoToaster>();
+		Assert.NotNull(toaster);
+		Assert.Equal(ZLoc.T2("Dialogs", "MECO_None_Item"), toaster.Description);
+		Assert.False(IAPv2Dialog.IsDialogUp);
+		Assert.Equal(0, InventoryHelper.Currency.GetCount((string)PelneVexDatabase.GetSetting("HardCostCurrency")));
+	}
 }
