@@ -140,8 +140,9 @@ def boost(type_id, icon, currency, price, duration, mods, prefabs=None):
                          (10, [msg((784, msg((8, item_id))), (1, mod_id), (2, boost_id), (3, GROW_TIME), (4, amount))
                                for mod_id, boost_id, item_id, amount in mods]))))
 
-# MotdCardType.RateThisGame (src/MotdCardType.cs, counted from 0)
+# MotdCardType.RateThisGame, BonoCollection (src/MotdCardType.cs, counted from 0)
 RATE_THIS_GAME = 3
+BONO_COLLECTION = 30
 
 def motd(prefab, card_type, level_requirement, cooldown_seconds, requirements=None):
     """ProtoMotd (216): 4 levelRequirement, 5 customRequirements, 6 prefab, 7 cooldownSeconds,
@@ -559,10 +560,23 @@ ENTRIES = [
     # ---- Market, purchases, boosts (P10): the market's dialog (by its component, for the
     # market's openers) and how many decorations may stand on the farm.
     ('SVUIManagerListInfo@p10_market', ui_manager_data([('Market', 'Prefabs/UI/Market/Market'),
-                                                        ('MarketBoostPurchaseConfirm', 'Prefabs/UI/Market/MarketBoostPurchaseConfirm')])),
+                                                        ('MarketBoostPurchaseConfirm', 'Prefabs/UI/Market/MarketBoostPurchaseConfirm'),
+                                                        ('MotdMainDialog', 'Prefabs/UI/Motd/MotdMainDialog')])),
     ('MarketDecoPlacedLimit', setting('20')),
     # The buy page (IAPManager, ButtonOpenInAppPurchaseDialog): the plain purchase dialog.
     ('BuyPage_NewDialog', setting(expression=expr('0'))),
+    # The purchase collection (a pack MOTD, job 19): a scarecrow and a bench bought with coins from its
+    # cards, opened by its HUD button until the end time; then placed from the market for free.
+    ('p10_deco_scarecrow', market(decoration('icon_scarecrow', 'Decorations/p10_deco_scarecrow'), 'icon_scarecrow',
+                                  [('coin', 15)], 1, priority=2, sell_price=3, category=MARKET_DECORATION)),
+    ('p10_deco_bench', market(decoration('icon_bench', 'Decorations/p10_deco_bench'), 'icon_bench',
+                              [('coin', 20)], 1, priority=3, sell_price=4, category=MARKET_DECORATION)),
+    ('p10_motd_collection', motd('Prefabs/UI/Motd/PurchaseMOTD', BONO_COLLECTION, 1, 0)),
+    ('PurchaseCollection_Active', setting(expression=expr('1'))),
+    ('PurchaseCollection_IAP_IDs', setting('p10_deco_scarecrow,p10_deco_bench')),
+    ('PurchaseCollectionKey', setting('p10_collection')),
+    ('PurchaseCollectionEndTimestamp', setting(expression=expr('2000000000'))),
+    ('PurchaseCollectionBuyAllDiscount', setting('0')),
     # ---- end of market, purchases, boosts
 
     # A quest, the orderboard and an event.

@@ -11,6 +11,7 @@ public class P10JobTests : GameTest
 {
 	const string kFence = "deco_fence";
 	const string kWheatBoost = "boost_fast_wheat";
+	const string kScarecrow = "p10_deco_scarecrow";
 
 	/// <summary>
 	/// The market, opened from its HUD button, on the tab of that name.
@@ -129,5 +130,48 @@ public class P10JobTests : GameTest
 		Assert.Equal(ZLoc.T2("Dialogs", "MECO_None_Item"), toaster.Description);
 		Assert.False(IAPv2Dialog.IsDialogUp);
 		Assert.Equal(0, InventoryHelper.Currency.GetCount((string)PelneVexDatabase.GetSetting("HardCostCurrency")));
+	}
+
+	/// <summary>
+	/// Job 19: the purchase collection's HUD button opens its pack; a card's buy button takes the
+	/// scarecrow's price and grants it (the card shows it bought); the scarecrow is then placed from
+	/// the market for free.
+	/// </summary>
+	[Fact]
+	public void AScarecrowIsBoughtFromThePackAndPlacedForFree()
+	{
+		StartGame();
+		Tap(Shown("OpenPurchaseCollectionButton"));
+		PurchaseMOTDSlot slot = null;
+		foreach (PurchaseMOTDSlot shown in UnityEngine.Object.FindObjectsOfType<PurchaseMOTDSlot>())
+		{
+			if (shown.ItemID == kScarecrow)
+			{
+				slot = shown;
+			}
+		}
+		Assert.NotNull(slot);
+		KeyValuePair<string, int> price = Assert.Single(ItemManager.Instance.GetDiscountPurchaseCosts(PelneVexDatabase.GetDataByTypeAndId<IProtoMarketItem>(kScarecrow)));
+		InventoryHelper.Currency.Add(price.Key, price.Value, "test");
+
+		Tap(slot.BuyButton);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(0, InventoryHelper.Currency.GetCount(price.Key));
+		Assert.Equal(1, InventoryHelper.GrantedMarketItems.GetCount(kScarecrow));
+		Assert.True(slot.CheckMark.activeSelf);
+
+		Tap(slot.GetComponentInParent<PurchaseMOTD>().transform.Find("Close").gameObject);
+		EngineLoop.RunSeconds(1f);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<MotdMainDialog>());
+		Market market = OpenMarket("Decorations");
+		UICamera.Drag(Card(market, kScarecrow).gameObject, new Vector2(0f, 40f));
+		EngineLoop.Run(2);
+		Tap(Shown("Confirm"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.NotNull(Entity(kScarecrow));
+		Assert.Equal(0, InventoryHelper.GrantedMarketItems.GetCount(kScarecrow));
+		Assert.Equal(0, InventoryHelper.Currency.GetCount(price.Key));
 	}
 }
