@@ -577,6 +577,8 @@ ENTRIES = [
     ('PurchaseCollectionKey', setting('p10_collection')),
     ('PurchaseCollectionEndTimestamp', setting(expression=expr('2000000000'))),
     ('PurchaseCollectionBuyAllDiscount', setting('0')),
+    # Twice-is-nice offers (after a real-money purchase, which the store stand-in never completes): off.
+    ('TwiceIsNiceActive', setting(expression=expr('0'))),
     # ---- end of market, purchases, boosts
 
     # A quest, the orderboard and an event.

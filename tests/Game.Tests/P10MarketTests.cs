@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The rules the market, boost and trading jobs (17, 20, 21) rest on: a locked card, a placement
+/// the player can't pay for, saved boosts, the boost breakdown, and trading offers on the game's
+/// server (posted, sold to another player, collected).
+/// </summary>
+public class P10MarketTests : GameTest
+{
+	const string kMill = "mill_flour";
+	const string kFence = "deco_fence";
+	const string kWheatBoost = "boost_fast_wheat";
+
+	static MarketCard ShownCard(string tab, string itemId)
+	{
+		Tap(Shown("ButtonOpenMarketDialog"));
+		Market market = UnityEngine.Object.FindObjectOfType<Market>();
+		Tap(market.transform.Find("Tabs/" + tab).gameObject);
+		foreach (MarketCard card in market.GetComponentsInChildren<MarketCard>())
+		{
+			if (card.ItemId == itemId)
+			{
+				return card;
+			}
+		}
+		return null;
+	}
+
+	static string SoftCurrency
+	{
+		get { return (string)PelneVexDatabase.GetSetting("SoftCostCurrency"); }
+	}
+
+	/// <summary>
+	/// The mill unlocks at a later level: its card is locked, and dragging it buys nothing.
+	/// </summary>
+	[Fact]
+	public void ALockedMarketCardDoesNotBuy()
+	{
+		StartGame();
+		MarketCard card = ShownCard("Buildings", kMill);
+		Assert.True(card.IsLocked);
+
+		UICamera.Drag(card.gameObject, new Vector2(0f, 40f));
+		EngineLoop.Run(2);
+
+		Assert.False(SVGameStateManager.Instance.CurrentState() is MarketPlacementState);
+		Assert.Equal(0, InventoryHelper.Items.GetCount(kMill));
+	}
+
+	/// <summary>
+	/// A fence placed without the coins for it: the confirm takes nothing and the fence stays a
+	/// pending preview in placement (the out-of-coins dialog offers the rest).
+	/// </summary>
+	[Fact]
+	public void APlacementThePlayerCannotPayForChargesNothing()
+	{
+		StartGame();
+		MarketCard card = ShownCard("Decorations", kFence);
+		KeyValuePair<string, int> price = Assert.Single(ItemManager.Instance.GetDiscountPurchaseCosts(card.Item));
+		InventoryHelper.Currency.Add(price.Key, price.Value - 1, "test");
+		UICamera.Drag(card.gameObject, new Vector2(0f, 40f));
+		EngineLoop.Run(2);
+
+		Tap(Shown("Confirm"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(price.Value - 1, InventoryHelper.Currency.GetCount(price.Key));
+		Assert.Same(card.Item, MarketController.Instance.GetPendingItem());
+		Assert.True(SVGameStateManager.Instance.CurrentState() is MarketPlacementState);
+	}
+
+	static Dictionary<string, object> SavedBoost(long startTime, long endTime)
+	{
+		return new Dictionary<string, object>
+		{
+			{ "startTime", startTime },
+			{ "duration", endTime - startTime },
+			{ "isScheduled", false },
+			{ "endTime", endTime }
+		};
+	}
+
+	/// <summary>
+	/// A saved boost runs again after a load while its time is left; one whose time is up is
+	/// dropped; the activation counts come back.
+	/// </summary>
+	[Fact]
+	public void SavedBoostsRunAgainUnlessTheirTimeIsUp()
+	{
+		StartGame();
+		long now = SVTime.CurrentUnix();
+		Dictionary<string, object> blob = new Dictionary<string, object>
+		{
+			{ "activeBoosts", new Dictionary<string, object> { { kWheatBoost, SavedBoost(now - 100, now + 3500) } } },
+			{ "usedBoostCounts", new Dictionary<string, object> { { "grow", 2 } } }
+		};
+
+		BoostManager.Instance.RestoreFromBlobData(blob);
+
+		Assert.NotNull(BoostManager.GetActiveBoostById(kWheatBoost));
+		Assert.Equal(96, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "wheat"));
+		Assert.Equal(120, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "corn"));
+		Assert.Equal(2, BoostManager.GetUsedBoostCount("grow"));
+
+		blob["activeBoosts"] = new Dictionary<string, object> { { kWheatBoost, SavedBoost(now - 3700, now - 100) } };
+		BoostManager.Instance.RestoreFromBlobData(blob);
+
+		Assert.Null(BoostManager.GetActiveBoostById(kWheatBoost));
+		Assert.Equal(120, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "wheat"));
+	}
+
+	/// <summary>
+	/// The breakdown credits each boost with what it changed: the wheat boost takes 24 seconds off
+	/// a 120 second grow time, and is credited nothing for corn, which it does not boost.
+	/// </summary>
+	[Fact]
+	public void TheBoostBreakdownCreditsEachBoostWithWhatItChanged()
+	{
+		StartGame();
+		BoostManager.ActivateBoost(kWheatBoost);
+		Boost boost = BoostManager.GetActiveBoostById(kWheatBoost);
+		Dictionary<Boost, int> breakdown = new Dictionary<Boost, int>();
+
+		int value = BoostManager.ApplyBoostOverrideBreakdown(null, 120, BoostModifierType.GrowTime, breakdown, "wheat");
+		int untouched = BoostManager.ApplyBoostOverrideBreakdown(null, 120, BoostModifierType.GrowTime, breakdown, "corn");
+
+		Assert.Equal(96, value);
+		Assert.Equal(120, untouched);
+		Assert.Single(breakdown);
+		Assert.Equal(-24, breakdown[boost]);
+	}
+
+	/// <summary>
+	/// Posting an offer: the trading manager sends it to the game's server, which opens it with the
+	/// signed-in player as its seller; nothing is left pending.
+	/// </summary>
+	[Fact]
+	public void AnOfferPostedOpensOnTheServer()
+	{
+		StartGame();
+		TradingService.AuctionError error = null;
+
+		TradingOffer offer = TradingManager.Instance.CreateOffer("wheat", 2, 10, SoftCurrency, false, false, false, 0, (o, e) => error = e);
+		Assert.Single(TradingManager.Instance.GetPendingCreateOffers());
+		Assert.True(RunUntilAnswered(() => error != null || TradingManager.Instance.GetPendingCreateOffers().Count == 0), "the post got no answer");
+
+		Assert.Null(error);
+		Assert.Equal(TradingOffer.State.ACTIVE, offer.state);
+		Assert.Equal(TradingService.PlayerId, offer.sellerZid);
+		Assert.Equal(2, offer.amount);
+	}
+
+	/// <summary>
+	/// An offer the seafarer put up for sale and another player bought is collected through the
+	/// trading manager: the server has it rewarded and the coins it was sold for reach the seller.
+	/// </summary>
+	[Fact]
+	public void TheSellerCollectsTheCoinsOfASoldOffer()
+	{
+		StartGame();
+		SeafarerManager.Instance.CreateOffer("wheat", 2, 10, false);
+		Assert.True(RunUntilAnswered(() => TradingManager.Instance.GetPendingCreateOffers().Count == 0), "the post got no answer");
+		TradingOffer sold = Assert.Single(TradingManager.Instance.service.CacheData.zidToOfferList[TradingService.PlayerId]);
+		TradingService buyer = new TradingService();
+		buyer.Initialize(P15ServerTests.SignedInClient("3301"));
+		List<TradingOffer> bought = null;
+		// The other player's client sends its own player id as the buyer's.
+		string me = TradingService.PlayerId;
+		SVGameManager.SetPlayerId("3301");
+		buyer.BuyOffer(TradingOffer.CreateOffer(sold.id, new Dictionary<string, object>()), null, (zid, offers) => bought = offers);
+		SVGameManager.SetPlayerId(me);
+		Assert.True(RunUntilAnswered(() => bought != null), "the other player's buy got no answer");
+		int coins = InventoryHelper.Currency.GetCount(SoftCurrency);
+
+		List<TradingOffer> left = null;
+		TradingManager.Instance.CollectOffer(sold, (zid, offers) => left = offers);
+		Assert.True(RunUntilAnswered(() => left != null), "the collect got no answer");
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(TradingOffer.State.REWARDED, sold.state);
+		Assert.Equal("3301", sold.buyerZid);
+		Assert.Equal(coins + 20, InventoryHelper.Currency.GetCount(SoftCurrency));
+		Assert.Empty(left);
+	}
+}
