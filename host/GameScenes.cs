@@ -93,7 +93,7 @@ public static class GameScenes
 			.With("SVGameStateManager", "defaultGameState", new SceneRef("GameStateManager", "PlayState"))
 			.With("PlayState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
 			.With("MiniHudState", "isPersistent", true)
-			.With("MarketState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
+			.With("MarketState", "HudPrefab", new SceneAsset("Prefabs/UI/MarketHUD"), "isPersistent", true)
 			.With("VisitState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
 			.With("TreasureHuntingMode", "isPersistent", true)
 			.With("ForcedQuestZaldeLin", "isPersistent", true),
