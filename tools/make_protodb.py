@@ -474,13 +474,13 @@ def prize_box_item(icon, prize_box_id):
 
 ENTRIES = [
     # Settings the start reads (GameProtoDatabase, SVPlayer, HeroManager, the currency checks).
-    ('SoftCostCurrency', setting('coins')),
+    ('SoftCostCurrency', setting('coin')),
     ('HardCostCurrency', setting('cash')),
     ('ConsumablesCurrency', setting('consumables')),
-    ('SpecialCostCurrency', setting('keys')),
-    ('SpecialCostCurrencyNames', setting('keys;tickets')),
-    ('SpecialCurrencyDeckOfCardsKey', setting('keys')),
-    ('LoggedCurrencies', setting('coins;cash')),
+    ('SpecialCostCurrency', setting('key')),
+    ('SpecialCostCurrencyNames', setting('key;tickets')),
+    ('SpecialCurrencyDeckOfCardsKey', setting('key')),
+    ('LoggedCurrencies', setting('coin;cash')),
     ('FarmPlot', setting('plot')),
     ('MaxLevelLootTable', setting('maxlevel_loot')),
     ('MaxHeroesToRender', setting('4')),
@@ -503,9 +503,9 @@ ENTRIES = [
     ('mapChunkCenterZ', setting('0')),
 
     # Items: the currencies, xp and farm goods.
-    ('coins', item('icon_coins')),
+    ('coin', item('icon_coins')),
     ('cash', item('icon_cash')),
-    ('keys', item('icon_keys')),
+    ('key', item('icon_keys')),
     ('xp', item('icon_xp')),
     ('wheat', item('icon_wheat', sell_price=3, show_in_silo=True)),
     ('corn', item('icon_corn', sell_price=5, show_in_silo=True, level_unlock=2)),
@@ -519,8 +519,8 @@ ENTRIES = [
     ('level_5', level(5, 1000, 4)),
 
     # Crops and what harvesting them drops.
-    ('crop_wheat', crop(1, 'Crops/crop_wheat', 'icon_wheat', 'crop_wheat_harvest', 'wheat', 120, 'coins', 5)),
-    ('crop_corn', crop(2, 'Crops/crop_corn', 'icon_corn', 'crop_corn_harvest', 'corn', 300, 'coins', 10)),
+    ('crop_wheat', crop(1, 'Crops/crop_wheat', 'icon_wheat', 'crop_wheat_harvest', 'wheat', 120, 'coin', 5)),
+    ('crop_corn', crop(2, 'Crops/crop_corn', 'icon_corn', 'crop_corn_harvest', 'corn', 300, 'coin', 10)),
     ('crop_wheat_harvest', loot_table([fixed_drop('wheat', 2)], [random_drop('xp', 1, 0.5)])),
     ('crop_corn_harvest', loot_table([fixed_drop('corn', 2)], [random_drop('xp', 2, 0.5)])),
     ('maxlevel_loot', loot_table([fixed_drop('cash', 1)], [])),
@@ -528,20 +528,20 @@ ENTRIES = [
     # Buildings and market items.
     ('building_barn', building('Buildings/building_barn', 1, 0)),
     ('building_silo', building('Buildings/building_silo', 1, 0)),
-    ('deco_fence', market(decoration('icon_fence', 'Decorations/deco_fence'), 'icon_fence', [('coins', 10)], 1, priority=1, sell_price=2)),
+    ('deco_fence', market(decoration('icon_fence', 'Decorations/deco_fence'), 'icon_fence', [('coin', 10)], 1, priority=1, sell_price=2)),
     ('merchant_pike', market(merchant('Merchants/merchant_pike', 'icon_pike', 1, 3, 600, 3600, 7200,
                                       [('merchant_pike', 'wheat', 60, 1), ('merchant_pike', 'corn', 40, 1)]),
-                             'icon_pike', [('coins', 100)], 3)),
+                             'icon_pike', [('coin', 100)], 3)),
 
     ('mill_flour', market(mill('Mills/mill_flour', 'icon_mill_flour',
                                [([('wheat', 3)], 300, 'mill_flour_output', 'flour', 2)]),
-                          'icon_mill_flour', [('coins', 50)], 2)),
+                          'icon_mill_flour', [('coin', 50)], 2)),
     ('flour', item('icon_flour', sell_price=12, show_in_barn=True, level_unlock=2)),
     ('mill_flour_output', loot_table([fixed_drop('flour', 1)], [])),
     ('workshop_kitchen', market(workshop('Workshops/workshop_kitchen', 'kitchen', 'icon_kitchen', 1, 2),
-                                'icon_kitchen', [('coins', 200)], 4, group='kitchen')),
+                                'icon_kitchen', [('coin', 200)], 4, group='kitchen')),
     ('storage_barn_1', storage_level(1, 50, [], BARN)),
-    ('storage_barn_2', storage_level(2, 75, [('coins', 100)], BARN)),
+    ('storage_barn_2', storage_level(2, 75, [('coin', 100)], BARN)),
     ('storage_silo_1', storage_level(1, 50, [], SILO)),
 
     ('boost_fast_wheat', market(boost('grow', 'icon_boost_grow', 'cash', 5, 3600,
@@ -622,15 +622,15 @@ ENTRIES = [
     ('1,0', sea_sector()),
     ('p11_sea', treasure_hunt([('Net_01', 60, 'p11_net_loot')])),
     ('Net_01', item('icon_net')),
-    ('p11_net_loot', loot_table([fixed_drop('Map_Piece_01', 1), fixed_drop('coins', 25)], [])),
+    ('p11_net_loot', loot_table([fixed_drop('Map_Piece_01', 1), fixed_drop('coin', 25)], [])),
     # The wholesaler: a timed set of two orders and a bulk reward for filling both.
-    ('p11_wholesaler', timed_orderboard('p11_wh_', expr('2'), [('wheat:2', 'coins:10,xp:3'), ('corn:1', 'coins:5')],
+    ('p11_wholesaler', timed_orderboard('p11_wh_', expr('2'), [('wheat:2', 'coin:10,xp:3'), ('corn:1', 'coin:5')],
                                         'p11_bulk_loot')),
-    ('p11_bulk_loot', loot_table([fixed_drop('coins', 50)], [])),
+    ('p11_bulk_loot', loot_table([fixed_drop('coin', 50)], [])),
     # The game of chance: three cards from two loot tables, one free pick, 10 coins a game.
     ('GameOfChanceUnlockLevel', setting('1')),
     ('GOC_RevealAllMultiplier', setting('1')),
-    ('p11_goc', game_of_chance('p11_goc_tables', 1, 3, [('coins', 10)], [('cash', 1)])),
+    ('p11_goc', game_of_chance('p11_goc_tables', 1, 3, [('coin', 10)], [('cash', 1)])),
     ('p11_goc_tables', weighted_list([('p11_goc_wheat', 1.0), ('p11_goc_corn', 1.0)])),
     ('p11_goc_wheat', loot_table([fixed_drop('wheat', 4)], [])),
     ('p11_goc_corn', loot_table([fixed_drop('corn', 2)], [])),
@@ -638,13 +638,13 @@ ENTRIES = [
     ('p11_prizebox', p11_item('icon_prizebox', prize_box='p11_prizebox_def', show_in_barn=False,
                               hide_in_merchant=None, hide_in_dragon=None)),
     ('p11_prizebox_def', prize_box(['p11_chest_loot'], [1])),
-    ('p11_chest_loot', loot_table([fixed_drop('coins', 20), fixed_drop('eggs', 1)], [])),
+    ('p11_chest_loot', loot_table([fixed_drop('coin', 20), fixed_drop('eggs', 1)], [])),
     # Loot tables of the reward rules: a peek shows the next roll, an xor group gives one of its
     # drops, a capped drop stops at its cap, an order's loot bonus.
-    ('p11_peek_loot', loot_table([fixed_drop('coins', 20)], [random_drop('wheat', 3, 0.5), random_drop('corn', 2, 0.5),
+    ('p11_peek_loot', loot_table([fixed_drop('coin', 20)], [random_drop('wheat', 3, 0.5), random_drop('corn', 2, 0.5),
                                                             random_drop('eggs', 1, 0.5)])),
     ('p11_xor_loot', loot_table([], [xor_drop('wheat', 1, 1.0, 'g'), xor_drop('corn', 1, 1.0, 'g'), random_drop('eggs', 1, 1.0)])),
-    ('p11_capped_loot', loot_table([capped_drop('wheat', 1, 2), fixed_drop('coins', 1)], [])),
+    ('p11_capped_loot', loot_table([capped_drop('wheat', 1, 2), fixed_drop('coin', 1)], [])),
     ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
     # ---- end of P11
 
@@ -680,29 +680,29 @@ ENTRIES = [
     ('treat_seeds', item('icon_treat_seeds', sell_price=1)),
     ('meadow_xp', item('icon_meadow_xp')),
     ('critter_bunny', critter('critter_bunny_loot', 0)),
-    ('critter_bunny_loot', loot_table([fixed_drop('coins', 5)], [])),
+    ('critter_bunny_loot', loot_table([fixed_drop('coin', 5)], [])),
     ('habitat_meadow', critter_habitat('icon_habitat_meadow', 'meadow_xp', [0, 10],
                                        [('treat_seeds', 600, [('critter_bunny', expr('1'))])])),
     # An adventure site (heroes explore it an hour for coins) and a prized animal's pen.
     ('ruin_old_mill', ruin('ruin_old_mill_loot', 3600, 0, 1)),
-    ('ruin_old_mill_loot', loot_table([fixed_drop('coins', 20)], [])),
+    ('ruin_old_mill_loot', loot_table([fixed_drop('coin', 20)], [])),
     ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100)])),
     # A farmhand to send out.
     ('hero_rosie', hero('icon_hero_rosie', 'Prefabs/Heroes/Hero', 'Prefabs/Heroes/HeroCharacter')),
     # The dialog a prized animal's rewards are collected in.
     ('SVUIManagerListInfo', ui_manager_data([('PrizedAnimalCollect', 'Prefabs/UI/PrizedAnimalCollect')])),
-    ('ruin_prized_cow_loot', loot_table([fixed_drop('coins', 30)], [])),
+    ('ruin_prized_cow_loot', loot_table([fixed_drop('coin', 30)], [])),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the
     # loot of the first band's days); the cross-promo reward's loot table.
-    ('p12_board', scripted_orderboard(expr('2'), expr('60'), [('p12_board_1', 'wheat:2', 'coins:10,xp:3'),
-                                                               ('p12_board_2', 'corn:1', 'coins:5'),
-                                                               ('p12_board_3', 'wheat:1', 'coins:4')])),
+    ('p12_board', scripted_orderboard(expr('2'), expr('60'), [('p12_board_1', 'wheat:2', 'coin:10,xp:3'),
+                                                               ('p12_board_2', 'corn:1', 'coin:5'),
+                                                               ('p12_board_3', 'wheat:1', 'coin:4')])),
     ('quest_corn_delivery', quest_with_rewards('farming', [('quest_corn_delivery_task', 'quest_corn_delivery', RESOURCE_CHANGED, 'corn', 5)],
-                                               [('coins', 25)])),
+                                               [('coin', 25)])),
     ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot')),
-    ('ach_first_farm_loot', loot_table([fixed_drop('coins', 10)], [])),
+    ('ach_first_farm_loot', loot_table([fixed_drop('coin', 10)], [])),
     # A dynamic quest series of farm quests: one story (its reward a loot table) over one task (3
     # wheat); the difficulty tuning under its prefix, the lengths of its quest and task histories
     # and its recent content's level range.
@@ -711,12 +711,12 @@ ENTRIES = [
                                             [('dq_task_wheat', 1)], 'dq_farm_')),
     ('dq_farm_DifficultyMultiplier', tuning(expression=expr('1'))),
     # The game's default board (the dynamic quests read its orders): one order, 1 corn for 5 coins.
-    ('Default_Orderboard_01', scripted_orderboard(expr('1'), expr('60'), [('default_board_1', 'corn:1', 'coins:5')])),
+    ('Default_Orderboard_01', scripted_orderboard(expr('1'), expr('60'), [('default_board_1', 'corn:1', 'coin:5')])),
     ('dq_farm_quest_history', setting('1')),
     ('dq_farm_task_history', setting('1')),
     ('dq_farm_level_range', setting('5')),
     ('dq_task_wheat', dynamic_quest_task(['farming'], RESOURCE_CHANGED, 'wheat', expr('3'))),
-    ('dq_farm_loot', loot_table([fixed_drop('coins', 10)], [])),
+    ('dq_farm_loot', loot_table([fixed_drop('coin', 10)], [])),
     # More farm tasks (two more crops; eggs, milk and wool from the animals), and a task whose amount
     # is its base 5 times 1.5, under a cap of 12, in a series twice as hard.
     ('dq_task_corn', dynamic_quest_task(['farming'], RESOURCE_CHANGED, 'corn', expr('2'))),
@@ -733,7 +733,7 @@ ENTRIES = [
     ('RUXNumMaxCanStartQuestExperience', setting('0')),
     ('RUXNumQuestUntilReactivate', setting('3')),
     ('RUXOrderboardReplacementRatio', setting('0.5')),
-    ('RUX_level_1_to_9_day1', loot_table([fixed_drop('coins', 30)], [])),
+    ('RUX_level_1_to_9_day1', loot_table([fixed_drop('coin', 30)], [])),
     ('RUX_level_1_to_9_day2', loot_table([fixed_drop('cash', 2)], [])),
     ('fvce_xpromo_reward', setting('xpromo_reward')),
     ('xpromo_reward', loot_table([fixed_drop('cash', 3)], [])),
@@ -757,7 +757,7 @@ ENTRIES = [
     ('p05_leaderboard_event', leaderboard_event(expr('0'), expr('2000000000'), 'p05_event_points',
                                                 bonus_quests=[('p05_lb_bonus', 'p05_lb_bonus_reward', False, 1)])),
     ('p05_lb_bonus', paid_quest('p05_leaderboard_bonus', [('p05_lb_bonus_task', 'p05_lb_bonus', RESOURCE_CHANGED, 'corn', 5, 0)], True)),
-    ('p05_lb_bonus_reward', loot_table([fixed_drop('coins', 30)], [])),
+    ('p05_lb_bonus_reward', loot_table([fixed_drop('coin', 30)], [])),
     ('p05_connect4', connect4_event(expr('0'), expr('2000000000'), [('p05_c4_phase1', 'p05_c4_phase1_quest')],
                                     ['p05_c4_set1'], 'p05_event_points',
                                     [('p05_event_points', 50, 'p05_prize_box'), ('p05_event_points', 120, 'p05_prize_box'),
@@ -776,7 +776,7 @@ ENTRIES = [
     ('p05_cr_phase1_quest', paid_quest('p05_crafting', [('p05_cr_phase1_task', 'p05_cr_phase1_quest', RESOURCE_CHANGED, 'wheat', 20, 10)], False)),
     ('p05_cr_phase2_quest', paid_quest('p05_crafting', [('p05_cr_phase2_task', 'p05_cr_phase2_quest', RESOURCE_CHANGED, 'corn', 20, 10)], False)),
     ('p05_cr_bonus', paid_quest('p05_crafting_bonus', [('p05_cr_bonus_task', 'p05_cr_bonus', RESOURCE_CHANGED, 'flour', 5, 0)], True)),
-    ('p05_cr_reward', loot_table([fixed_drop('coins', 25)], [])),
+    ('p05_cr_reward', loot_table([fixed_drop('coin', 25)], [])),
     ('p05_board_event', event_board_event(1, expr('0'), expr('2000000000'), 'p05_board_quest')),
     ('p05_board_quest', paid_quest('p05_board', [('p05_board_task', 'p05_board_quest', RESOURCE_CHANGED, 'corn', 100, 0)], True)),
     # The co-op challenge's first goal: days times points a day times members.
@@ -790,7 +790,7 @@ ENTRIES = [
                             [('p05_coop_theme', 'p05_coop_merchant')], 'p05_coop_points', 'p05_coop_challenge',
                             intro_quest='p05_coop_intro')),
     ('p05_coop_points', item('icon_coop_points')),
-    ('p05_coop_reward', loot_table([fixed_drop('coins', 40)], [])),
+    ('p05_coop_reward', loot_table([fixed_drop('coin', 40)], [])),
     ('p05_coop_intro', paid_quest('p05_coop', [('p05_coop_intro_task', 'p05_coop_intro', JOIN_ALLIANCE, None, 1, 0)], False, True)),
     # ---- end of events and leaderboards
     # P09: the world grid (eight cells of tileSize (P11, above) to a plot), land expansion and its
@@ -813,7 +813,7 @@ ENTRIES = [
     ('LandExpansionObstaclesCount', setting('1')),
     ('LandExpansionObstaclesCostVarianceRange', setting('2')),
     ('axe', item('icon_axe', show_in_barn=True)),
-    ('obstacle_loot', loot_table([fixed_drop('xp', 2)], [random_drop('coins', 5, 0.5)])),
+    ('obstacle_loot', loot_table([fixed_drop('xp', 2)], [random_drop('coin', 5, 0.5)])),
     ('obstacle_rock', market(obstacle('Obstacles/obstacle_rock', 'axe', 1, 'obstacle_loot', 1, True),
                              'icon_rock', [], 1, show_in_market=False)),
     # ---- Social (P06): the leaderboards are on from the start, with one weekly board of players
@@ -822,8 +822,8 @@ ENTRIES = [
     ('Leaderboard_UnlockLevel', setting('0')),
     # The league's rewards by placement (P05, job 45: the week's reward; the save of the week's
     # period reads them): the first place's, and the last place's for every other placement.
-    ('p05_weekly_first_loot', loot_table([fixed_drop('coins', 100)], [])),
-    ('p05_weekly_rest_loot', loot_table([fixed_drop('coins', 10)], [])),
+    ('p05_weekly_first_loot', loot_table([fixed_drop('coin', 100)], [])),
+    ('p05_weekly_rest_loot', loot_table([fixed_drop('coin', 10)], [])),
     ('p06_open_league', real_league('open', 30, [('p05_weekly_first', 1, 'p05_weekly_first_loot'),
                                                  ('p05_weekly_rest', 30, 'p05_weekly_rest_loot')])),
     ('p06_weekly', real_leaderboard('weekly', 'p06_open_league', 1, 7 * 86400, 7 * 86400, 60)),
@@ -840,7 +840,7 @@ ENTRIES = [
     ('BoostBottle_Common', prize_box_item('icon_boost_bottle', 'p06_boost_bottle_box')),
     ('p06_boost_bottle_box', prize_box(['p06_boost_bottle_loot'], [1])),
     ('p06_boost_bottle_loot', loot_table([fixed_drop('BoostScroll_SellWheat', 1)], [])),
-    ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coins', expr('10'), 3600, 1, 1)], 1)),
+    ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coin', expr('10'), 3600, 1, 1)], 1)),
     ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm')])),
     # ---- Social gifts (P06): a gift waits a week unseen and three days once seen; a
     # player sends the same player one gift a day; the game asks for its gifts every five minutes.
@@ -859,9 +859,14 @@ ENTRIES = [
     ('speedseedvisit', msg((110, msg((15, 'icon_speedseed'), (49, 3))))),
     ('SpeedSeedVisitAward1', setting('p06_speedseed_award')),
     ('SpeedSeedVisitAwardAllSpent', setting('p06_speedseed_award_last')),
-    ('p06_speedseed_award', loot_table([fixed_drop('coins', 5)], [])),
-    ('p06_speedseed_award_last', loot_table([fixed_drop('coins', 20)], [])),
+    ('p06_speedseed_award', loot_table([fixed_drop('coin', 5)], [])),
+    ('p06_speedseed_award_last', loot_table([fixed_drop('coin', 20)], [])),
     # ---- end of visits
+    # ---- The shell (P23): the shared dialogs the jobs open (the out-of-resource buy-through, the
+    # social network connect wait).
+    ('SVUIManagerListInfo@p23_shell', ui_manager_data([('OutOfResourceDialog', 'Prefabs/UI/OutOfResourceDialog'),
+                                                       ('NetworkConnectingDialog', 'Prefabs/UI/NetworkConnectingDialog')])),
+    # ---- end of the shell
 ]
 
 def database(entries):

@@ -2,7 +2,9 @@
 // device. There is no Java side here, so every call does nothing and answers the default value;
 // the one exception is java.util.Locale.getDefault(), which answers this machine's locale (en_US when
 // it has none), as a device always has one, and android.os.Build.SERIAL, which answers this
-// machine's id (SystemInfo.deviceUniqueIdentifier), as a device has a serial number. A call or field whose answer is a Java object answers
+// machine's id (SystemInfo.deviceUniqueIdentifier), as a device has a serial number, and the device
+// info plugin's manufacturer, model and system strings, which answer what a device's Build names
+// (SystemInfo's fixed device and this machine's system). A call or field whose answer is a Java object answers
 // such an object (the current activity, its context, ...), whose own calls answer defaults in turn,
 // as on a device those objects are there.
 using System;
@@ -14,6 +16,7 @@ namespace UnityEngine
 	{
 		const string kLocaleClass = "java/util/Locale";
 		const string kBuildClass = "android.os.Build";
+		const string kDeviceInfoClass = "com.wellezo.core.platform.DeviceInfo";
 
 		string className;
 		object[] args;
@@ -48,6 +51,10 @@ namespace UnityEngine
 				string name = CultureInfo.CurrentCulture.Name;
 				return (T)(object)new AndroidJavaObject(kLocaleClass, string.IsNullOrEmpty(name) ? "en_US" : name.Replace('-', '_'));
 			}
+			if (className == kDeviceInfoClass && typeof(T) == typeof(string))
+			{
+				return (T)(object)DeviceString(methodName);
+			}
 			return Default<T>();
 		}
 
@@ -63,6 +70,24 @@ namespace UnityEngine
 				return (T)(object)SystemInfo.deviceUniqueIdentifier;
 			}
 			return Default<T>();
+		}
+
+		/// <summary>
+		/// The device info plugin's strings, as a device's Build gives them; null for any other.
+		/// </summary>
+		static string DeviceString(string methodName)
+		{
+			switch (methodName)
+			{
+			case "Wellezo_Core_Platform_Manufacturer":
+				return "Stand-in";
+			case "Wellezo_Core_Platform_DeviceModel":
+				return SystemInfo.deviceModel;
+			case "Wellezo_Core_Platform_OperatingSystem":
+				return SystemInfo.operatingSystem;
+			default:
+				return null;
+			}
 		}
 
 		/// <summary>
