@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Legacy.Wellezo.Dravalin.ZMiniJSON;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The shell (issue 23): what every job stands on. A new game's farm holds the fixed buildings of
+/// Resources/NewGame/NewFarm.json; the saved game keeps the player's coins and farm across a
+/// restart, and does not get the new farm's buildings again.
+/// </summary>
+public class P23ShellTests : GameTest
+{
+	/// <summary>
+	/// The application ends and starts again in the same data folder, as a new process: the
+	/// engine, the static events and the SDK's packages go; the server stand-in keeps running.
+	/// </summary>
+	internal static void Restart()
+	{
+		EngineLoop.Reset();
+		typeof(GameTest).GetMethod("ClearStaticEvents", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+		ForgetPackages();
+		ForgetAlliances();
+		StartGame();
+	}
+
+	/// <summary>
+	/// The game data ids of the new farm's fixed buildings, one a building.
+	/// </summary>
+	static List<string> NewFarmIds()
+	{
+		Dictionary<string, object> blob = (Dictionary<string, object>)Json.Deserialize(Resources.Load<TextAsset>("NewGame/NewFarm").text);
+		List<string> ids = new List<string>();
+		foreach (object entity in (List<object>)((Dictionary<string, object>)blob["Entities"])["static"])
+		{
+			ids.Add((string)((Dictionary<string, object>)entity)["id"]);
+		}
+		return ids;
+	}
+
+	static int CountOnFarm(string protoId)
+	{
+		int count = 0;
+		foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>())
+		{
+			if (dataScript.ProtoInstanceName == protoId)
+			{
+				count++;
+			}
+		}
+		return count;
+	}
+
+	static void AssertFarmHoldsTheNewFarmOnce(List<string> ids)
+	{
+		foreach (string id in ids)
+		{
+			Assert.True(Entity(id) != null, "the new farm has no " + id);
+			Assert.Equal(ids.FindAll(other => other == id).Count, CountOnFarm(id));
+		}
+	}
+
+	/// <summary>
+	/// A new game's farm holds each building NewFarm.json lists; coins earned are saved when the
+	/// game goes to the background, and after a restart the HUD shows them and the farm holds the
+	/// same buildings, not a second set.
+	/// </summary>
+	[Fact]
+	public void ARestartKeepsTheCoinsAndTheNewFarmComesOnce()
+	{
+		StartGame();
+		List<string> ids = NewFarmIds();
+		EngineLoop.Run(30);
+		AssertFarmHoldsTheNewFarmOnce(ids);
+		int coins = InventoryHelper.Currency.GetCount(SVInventory.SoftCurrency) + 1234;
+		InventoryHelper.Currency.Add(SVInventory.SoftCurrency, 1234, "test");
+		EngineLoop.Pause(true);
+
+		Restart();
+		EngineLoop.Run(30);
+
+		Assert.Equal(coins, InventoryHelper.Currency.GetCount(SVInventory.SoftCurrency));
+		Assert.Equal(coins.ToString("N0", System.Globalization.CultureInfo.InvariantCulture), Shown("Coins").transform.Find("Amount").GetComponent<UILabel>().text);
+		AssertFarmHoldsTheNewFarmOnce(ids);
+	}
+}
