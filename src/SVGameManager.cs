@@ -19,6 +19,7 @@ public sealed class SVGameManager : MonoBehaviour
 	const string kBlobFileName = "UserBlob";
 	const string kBlobType = "v2";
 	const string kPlayerIdPref = "SVGameManager.PlayerID";
+	const string kCloudSyncCASPref = "SVGameManager.CloudSyncCAS";
 	const string kMetaDataKey = "MetaData";
 	const string kDetailsKey = "Details";
 	const string kCloudSyncInfoKey = "CloudSyncInfo";
@@ -169,6 +170,7 @@ public sealed class SVGameManager : MonoBehaviour
 	readonly List<Registration> _registrations = new List<Registration>();
 	IUserBlobSummaryCallbacks _summaryObject;
 	SVBlobIO _blobIO;
+	SVCloudSyncV2.UniqueIDTracker _cloudSyncIds;
 	Dictionary<string, object> _loadedBlob;
 	float _nextPeriodic3;
 	float _nextPeriodic9;
@@ -187,7 +189,10 @@ public sealed class SVGameManager : MonoBehaviour
 		Instance = this;
 		_playerId = long.Parse(PlayerPrefs.GetString(kPlayerIdPref, "0"), System.Globalization.CultureInfo.InvariantCulture);
 		_blobIO = new SVBlobIO(kBlobFileName, true);
-		CloudSyncInstance = new Farm2CloudSync(() => PlayerIDString, kBlobType, _blobIO, new SVCloudSyncV2.UniqueIDTracker());
+		// The version of the server's copy last seen is kept across runs, so a later run's sync goes on
+		// from it rather than meeting its own earlier upload as a conflict.
+		_cloudSyncIds = new SVCloudSyncV2.UniqueIDTracker { LastCAS = PlayerPrefs.GetString(kCloudSyncCASPref, null) };
+		CloudSyncInstance = new Farm2CloudSync(() => PlayerIDString, kBlobType, _blobIO, _cloudSyncIds);
 		// The player's game loads once the session (player id) and the runtime settings are there.
 		SVStartupManager.AddInitializer(LoadUserInitializer, typeof(SVWellezoAuthInitializer), typeof(SVZRuntime));
 	}
@@ -229,6 +234,7 @@ public sealed class SVGameManager : MonoBehaviour
 		if (_saveRequested && _blobSavePauseCount <= 0 && GameDidLoad && !VisitMode)
 		{
 			SaveUserBlob();
+			SyncSavedBlob(CloudSyncInstance);
 		}
 	}
 
@@ -237,6 +243,7 @@ public sealed class SVGameManager : MonoBehaviour
 		if (paused && GameDidLoad && !VisitMode)
 		{
 			SaveUserBlob(true);
+			SyncSavedBlob(CloudSyncInstance);
 		}
 	}
 
@@ -457,6 +464,15 @@ public sealed class SVGameManager : MonoBehaviour
 	/// </summary>
 	void ReplaceEntities(Dictionary<string, object> blob)
 	{
+		RemoveWorldEntities();
+		StartCoroutine(SVEntityChunkManager.Initialize(null, EntitiesByChunk(blob)));
+	}
+
+	/// <summary>
+	/// Removes the world entities shown, at once, so no save sees them.
+	/// </summary>
+	static void RemoveWorldEntities()
+	{
 		if (SVEntitiesManager.Instance != null)
 		{
 			foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>())
@@ -467,7 +483,6 @@ public sealed class SVGameManager : MonoBehaviour
 				}
 			}
 		}
-		StartCoroutine(SVEntityChunkManager.Initialize(null, EntitiesByChunk(blob)));
 	}
 
 	/// <summary>
@@ -784,13 +799,53 @@ public sealed class SVGameManager : MonoBehaviour
 		{
 			Instance.SaveUserBlob(true);
 		}
+		SyncSavedBlob(sync);
+	}
+
+	/// <summary>
+	/// Syncs the saved blob: an upload is told; when the player's own sync keeps the server's copy,
+	/// the running game plays that copy, and the server's version is kept for the next run.
+	/// </summary>
+	static void SyncSavedBlob(SVCloudSyncV2 sync)
+	{
+		if (CorruptBlobDetected)
+		{
+			return;
+		}
 		sync.NormalSync((result, extraData) =>
 		{
 			if (result == SVCloudSyncV2.SyncResult.Uploaded && Instance != null && Instance.CloudSyncUploadedSuccessfully != null)
 			{
 				Instance.CloudSyncUploadedSuccessfully();
 			}
+			if (Instance == null || sync != Instance.CloudSyncInstance)
+			{
+				return;
+			}
+			PlayerPrefs.SetString(kCloudSyncCASPref, Instance._cloudSyncIds.LastCAS ?? string.Empty);
+			if (result == SVCloudSyncV2.SyncResult.Downloaded)
+			{
+				Instance.LoadKeptBlob();
+			}
 		});
+	}
+
+	/// <summary>
+	/// Plays the copy a sync kept from the server in place of the one played: the registered
+	/// scripts get its parts and the farm its entities, as at the load.
+	/// </summary>
+	void LoadKeptBlob()
+	{
+		Dictionary<string, object> blob = ReadLocalBlob();
+		if (blob.Count == 0 || !GameDidLoad || VisitMode)
+		{
+			return;
+		}
+		Debug.Log(kLogGroup + ": loading the copy the cloud sync kept");
+		RemoveWorldEntities();
+		foreach (IEnumerator step in LoadBlob(blob))
+		{
+		}
 	}
 
 	/// <summary>

@@ -211,9 +211,10 @@ def critter_habitat(icon, xp_item, level_xps, feeds):
                               for feed_id, wait, weights in feeds]),
                          (3, icon), (4, xp_item), (5, [msg((1, xp)) for xp in level_xps]))))
 
-def ui_manager_data(prefab_from_component):
-    """ProtoUIManagerData (120): 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
-    return msg((120, msg((5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
+def ui_manager_data(prefab_from_component, dialog_prefabs=None):
+    """ProtoUIManagerData (120): 3 dialogPrefabs (the dialogs opened by name: the prefab path ends
+    with the name), 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
+    return msg((120, msg((3, dialog_prefabs or []), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
 
 def hero(icon, prefab, visual):
     """ProtoHero (205 under ProtoMarketItem): 2 icon, 3 prefab, 37 visual (the figure's prefab)."""
@@ -867,6 +868,8 @@ ENTRIES = [
     ('SVUIManagerListInfo@p23_shell', ui_manager_data([('OutOfResourceDialog', 'Prefabs/UI/OutOfResourceDialog'),
                                                        ('NetworkConnectingDialog', 'Prefabs/UI/NetworkConnectingDialog')])),
     # ---- end of the shell
+    # ---- Save and cloud sync (P03): the dialog a sync's conflict opens by name.
+    ('SVUIManagerListInfo@p03_cloudsync', ui_manager_data([], ['Prefabs/UI/Farm2CloudSyncResolveDialog'])),
 ]
 
 def database(entries):

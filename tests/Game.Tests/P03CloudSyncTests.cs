@@ -1,94 +1,115 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 56, the cloud side: the started game syncs the player's blob to the server, and another
-/// install of the same player (the game's sync with a store of its own) gets it back, or moves it on
-/// so that the next sync meets a conflict and resolves it.
+/// Job 56, the cloud side: the started game syncs the player's save to the server when it saves
+/// and when it goes to the background; another install of the same player (the game's sync with a
+/// store of its own) gets it back, or moves it on so that the game's next sync meets a conflict,
+/// which the player settles in the resolve dialog.
 /// </summary>
 public class P03CloudSyncTests : GameTest
 {
 	/// <summary>
-	/// Syncs the way the game does (SVGameManager.CloudSyncNow); true once the upload is told.
+	/// The player's other device: the game's sync with a store of its own and no interface of the
+	/// running game (a conflict there keeps the copy with more XP).
 	/// </summary>
-	static bool SyncNow()
+	sealed class OtherDevice : SVCloudSyncV2
 	{
-		bool uploaded = false;
-		SVGameManager.Instance.CloudSyncUploadedSuccessfully += () => uploaded = true;
-		SVGameManager.CloudSyncNow(null);
-		return EngineLoop.RunUntil(() => uploaded, kMaxFrames);
+		public OtherDevice(Func<string> playerIdPredicate, string blobType, ISVLocalBlobStorageImmediate localBlobStore, UniqueIDTracker idTracker) : base(playerIdPredicate, blobType, localBlobStore, idTracker)
+		{
+		}
+
+		public override SVCloudSyncV2 New(Func<string> playerIdPredicate, string blobType, ISVLocalBlobStorageImmediate localBlobStore, UniqueIDTracker idTracker)
+		{
+			return new OtherDevice(playerIdPredicate, blobType, localBlobStore, idTracker);
+		}
 	}
 
 	static SVCloudSyncV2 SecondInstall(SVBlobIO store)
 	{
 		SVCloudSyncV2 game = SVGameManager.Instance.CloudSyncInstance;
 		string playerId = game.PlayerId;
-		return game.New(() => playerId, game.BlobType, store, new SVCloudSyncV2.UniqueIDTracker());
+		return new OtherDevice(() => playerId, game.BlobType, store, new SVCloudSyncV2.UniqueIDTracker());
 	}
 
 	static SVCloudSyncV2.SyncResult Run(Action<SVCloudSyncV2.SyncResultHandler> operation)
 	{
 		SVCloudSyncV2.SyncResult? result = null;
 		operation((r, extraData) => result = r);
-		Assert.True(EngineLoop.RunUntil(() => result.HasValue, kMaxFrames), "the sync did not end");
+		Assert.True(RunUntilAnswered(() => result.HasValue), "the sync did not end");
 		return result.Value;
 	}
 
-	static Dictionary<string, object> MetaData(string contents)
+	/// <summary>
+	/// The second install downloads the player's save once the game has synced it.
+	/// </summary>
+	static SVCloudSyncV2 DownloadOnSecondInstall(SVBlobIO store)
 	{
-		return (Dictionary<string, object>)((Dictionary<string, object>)Json.Deserialize(contents))["MetaData"];
+		SVCloudSyncV2 other = SecondInstall(store);
+		Assert.True(RunUntilAnswered(() => Run(done => other.DownloadOnly(true, done)) == SVCloudSyncV2.SyncResult.Downloaded), "the game's save never reached the server");
+		return other;
+	}
+
+	static Dictionary<string, object> Part(Dictionary<string, object> blob, string key)
+	{
+		return (Dictionary<string, object>)blob[key];
 	}
 
 	/// <summary>
-	/// Job 56: the game's sync uploads the saved blob; a second install of the player downloads it.
+	/// Job 56: the game's save reaches the server as it goes to the background; a second install of
+	/// the player downloads it, with the coins the player had.
 	/// </summary>
 	[Fact]
-	public void TheSyncedSaveComesBackOnASecondInstall()
+	public void TheSavedGameComesBackOnASecondInstall()
 	{
 		StartGame();
-		Assert.True(SyncNow(), "the sync did not upload");
-
-		SVBlobIO store = new SVBlobIO("SecondInstall", false);
-		Assert.Equal(SVCloudSyncV2.SyncResult.Downloaded, Run(done => SecondInstall(store).DownloadOnly(true, done)));
-
-		Assert.Equal(SVGameManager.PlayerIDString, MetaData(store.Contents)["PlayerID"]);
-		Assert.True(File.Exists(Path.Combine(EngineLoop.DataPath, "SecondInstall")));
-	}
-
-	/// <summary>
-	/// Job 56, a conflict: the other install moved the server's copy on with more progress; the
-	/// game's next sync meets the moved version and keeps the copy with more XP in the device's save.
-	/// </summary>
-	[Fact]
-	public void AConflictKeepsTheCopyWithMoreProgress()
-	{
-		StartGame();
-		Assert.True(SyncNow(), "the sync did not upload");
+		InventoryHelper.Currency.Add(SVInventory.SoftCurrency, 77, "test");
+		int coins = InventoryHelper.Currency.GetCount(SVInventory.SoftCurrency);
+		EngineLoop.Run(2);
+		EngineLoop.Pause(true);
 
 		SVBlobIO store = new SVBlobIO("SecondInstall", false);
 		SVCloudSyncV2 other = SecondInstall(store);
-		Assert.Equal(SVCloudSyncV2.SyncResult.Downloaded, Run(done => other.DownloadOnly(true, done)));
+		Func<Dictionary<string, object>> metaData = () => Part((Dictionary<string, object>)Json.Deserialize(store.Contents), "MetaData");
+		Assert.True(RunUntilAnswered(() => Run(done => other.DownloadOnly(true, done)) == SVCloudSyncV2.SyncResult.Downloaded
+			&& (long)coins == (long)Part(metaData(), "Details")["coins"]), "the second install never got the coins");
+		Assert.Equal(SVGameManager.PlayerIDString, metaData()["PlayerID"]);
+	}
+
+	/// <summary>
+	/// Job 56, a conflict: the other install moved the server's copy on with more XP; the game's next
+	/// sync (as it goes to the background) meets it and asks; the player keeps the online farm, and
+	/// the running game plays it and saves it from then on.
+	/// </summary>
+	[Fact]
+	public void KeepingTheOnlineFarmLoadsItIntoTheRunningGame()
+	{
+		StartGame();
+		SVBlobIO store = new SVBlobIO("SecondInstall", false);
+		SVCloudSyncV2 other = DownloadOnSecondInstall(store);
 		Dictionary<string, object> blob = (Dictionary<string, object>)Json.Deserialize(store.Contents);
-		((Dictionary<string, object>)((Dictionary<string, object>)blob["MetaData"])["Details"])["xp"] = 999999L;
+		Part(blob, "SVInventory.currency")["xp"] = 700L;
+		Part(Part(blob, "MetaData"), "Details")["xp"] = 700L;
+		Part(Part(blob, "MetaData"), "Details")["level"] = 4L;
 		store.Contents = Json.Serialize(blob);
 		store.CompressedContents = null;
 		store.WriteContentsToLocalStorageImmediate();
 		Assert.Equal(SVCloudSyncV2.SyncResult.Uploaded, Run(done => other.NormalSync(done)));
+		Assert.True(SVLevelManager.Instance.XP < 700);
 
-		SVCloudSyncV2 game = SVGameManager.Instance.CloudSyncInstance;
-		SVGameManager.Instance.SaveUserBlob(true);
-		object keptXp = null;
-		Assert.Equal(SVCloudSyncV2.SyncResult.Downloaded, Run(done => game.NormalSync((result, extraData) =>
-		{
-			SVBlobIO local = new SVBlobIO();
-			local.ReadContentsFromLocalStorageImmediate(true);
-			keptXp = ((Dictionary<string, object>)MetaData(local.Contents)["Details"])["xp"];
-			done(result, extraData);
-		})));
-		Assert.Equal(999999L, keptXp);
+		EngineLoop.Pause(true);
+		Assert.True(RunUntilAnswered(() => Shown("Farm2CloudSyncResolveDialog(Clone)") != null), "the conflict was not shown");
+		Assert.Equal("4", Shown("Remote").transform.Find("Level").GetComponent<UILabel>().text);
+		Tap(Shown("Remote").transform.Find("ChooseButton").gameObject);
+
+		Assert.True(EngineLoop.RunUntil(() => Shown("Farm2CloudSyncResolveDialog(Clone)") == null, kMaxFrames), "the dialog stayed");
+		Assert.Equal(700, SVLevelManager.Instance.XP);
+		EngineLoop.Pause(true);
+		SVBlobIO saved = new SVBlobIO();
+		saved.ReadContentsFromLocalStorageImmediate(true);
+		Assert.Equal(700L, Part(Part((Dictionary<string, object>)Json.Deserialize(saved.Contents), "MetaData"), "Details")["xp"]);
 	}
 }
