@@ -149,7 +149,7 @@ public static class GameScenes
 		new SceneObject("SeedDragController").With("SeedDragController"),
 		new SceneObject("MillRecipeDragController").With("MillRecipeDragController"),
 		new SceneObject("CritterHabitatDragController").With("CritterHabitatDragController"),
-		new SceneObject("ObstacleDragController").With("ObstacleDragController"),
+		new SceneObject("ObstacleDragController").With("ObstacleDragController", "UIPrefab", new SceneAsset("Prefabs/UI/ObstacleClearWindow")),
 		new SceneObject("GloomVacuumController").With("GloomVacuumController"),
 		new SceneObject("LandExpansionManager").With("LandExpansionManager"),
 		new SceneObject("TreasureHuntingManager").With("TreasureHuntingManager"),

@@ -272,12 +272,21 @@ def land_expansion(loot_table, unlock_level=0, unlock_coins=0, hero=None, plot_c
                          (16, plot_contains), (23, rare or None), (24, uncommon or None), (25, common or None),
                          (26, enforce_adjacency or None))))
 
-def obstacle(prefab, cost_item, cost_amount, loot_table, max_use, generate_on_expansion=False):
+def obstacle(prefab, cost_item, cost_amount, loot_table, max_use, generate_on_expansion=False, use_clearing_part=False):
     """ProtoObstacles (208 under ProtoMarketItem): 7 prefab, 9 clearingParts
     (ProtoObstacleClearingPart: 1 costItem, 2 costAmount, 3 multiRollLoottables), 10 maxUse,
-    14 generateOnExpansion."""
+    14 generateOnExpansion, 17 useClearingPart (a tap opens the clear window)."""
     return msg((208, msg((7, prefab), (9, msg((1, cost_item), (2, cost_amount), (3, pair(loot_table, 1)))),
-                         (10, max_use), (14, generate_on_expansion or None))))
+                         (10, max_use), (14, generate_on_expansion or None), (17, use_clearing_part or None))))
+
+# SVMarketCategories.Category.Backporch: the market items edit mode may store on the back porch
+BACKPORCH = 9
+
+def backporch_decoration(icon, prefab, costs, level_unlock, sell_price):
+    """ProtoDecoration (202) of a market item (1001: 102 marketIcon, 103 purchaseCosts, 104 levelUnlock,
+    114 sellPrice, 116 marketCategory) in the back porch's category."""
+    return msg((1001, decoration(icon, prefab) + msg((102, icon), (103, [pair(k, v) for k, v in costs]),
+                                                     (104, level_unlock), (114, sell_price), (116, BACKPORCH))))
 
 # --- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of chance,
 # prize boxes ------------------------------------------------------------------------------------
@@ -814,8 +823,10 @@ ENTRIES = [
     ('LandExpansionObstaclesCostVarianceRange', setting('2')),
     ('axe', item('icon_axe', show_in_barn=True)),
     ('obstacle_loot', loot_table([fixed_drop('xp', 2)], [random_drop('coins', 5, 0.5)])),
-    ('obstacle_rock', market(obstacle('Obstacles/obstacle_rock', 'axe', 1, 'obstacle_loot', 1, True),
+    ('obstacle_rock', market(obstacle('Obstacles/obstacle_rock', 'axe', 1, 'obstacle_loot', 1, True, True),
                              'icon_rock', [], 1, show_in_market=False)),
+    # A hay bale on the new farm, a decoration edit mode stores on the back porch.
+    ('p09_deco_haybale', backporch_decoration('icon_haybale', 'Decorations/deco_haybale', [('coin', 20)], 1, 4)),
     # ---- Social (P06): the leaderboards are on from the start, with one weekly board of players
     # (leagues stay off: every player is in the open league).
     ('Leaderboard_OnOff', setting('1', expr('1'))),
