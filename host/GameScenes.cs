@@ -92,7 +92,7 @@ public static class GameScenes
 		new SceneObject("GameStateManager")
 			.With("SVGameStateManager", "defaultGameState", new SceneRef("GameStateManager", "PlayState"))
 			.With("PlayState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
-			.With("MiniHudState", "isPersistent", true)
+			.With("MiniHudState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
 			.With("MarketState", "isPersistent", true)
 			.With("VisitState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
 			.With("TreasureHuntingMode", "isPersistent", true)
@@ -186,6 +186,11 @@ public static class GameScenes
 		new SceneObject("PeepManager").With("PeepManager"),
 		new SceneObject("GameHardwareManager").With("GameHardwareManager"),
 		new SceneObject("EditState").With("EditState", "HudPrefab", new SceneAsset("Prefabs/UI/EditHUD"), "isPersistent", true),
+		// The pulsing overlay on the plot a tap points at; while it runs, land expansion takes taps.
+		new SceneObject("LandExpansionHighlight")
+			.With("MeshFilter")
+			.With("MeshRenderer", "sharedMaterials", new[] { new Material(Shader.Find("Unlit/Transparent")) })
+			.With("HighlightMeshController", "_meshRenderer", new SceneRef("LandExpansionHighlight", "MeshRenderer")),
 		// ---- end of world and effects
 		// Quests and progression (P12): scripted actions, orderboards, quest hooks and rewards,
 		// dynamic quests, achievements, mid-level rewards, returning users, welcome wagon, the

@@ -825,6 +825,8 @@ ENTRIES = [
     ('obstacle_loot', loot_table([fixed_drop('xp', 2)], [random_drop('coins', 5, 0.5)])),
     ('obstacle_rock', market(obstacle('Obstacles/obstacle_rock', 'axe', 1, 'obstacle_loot', 1, True, True),
                              'icon_rock', [], 1, show_in_market=False)),
+    # The dialog a tap on a plot not yet bought opens (the land expansion dialog inside the locked panel).
+    ('SVUIManagerListInfo@p09_world', ui_manager_data([('GenericLockedPanel', 'Prefabs/UI/GenericLockedPanel')])),
     # A hay bale on the new farm, a decoration edit mode stores on the back porch.
     ('p09_deco_haybale', backporch_decoration('icon_haybale', 'Decorations/deco_haybale', [('coin', 20)], 1, 4)),
     # ---- Social (P06): the leaderboards are on from the start, with one weekly board of players

@@ -38,6 +38,35 @@ public class P09WorldTests : GameTest
 		EngineLoop.Run(2);
 	}
 
+	/// <summary>
+	/// A player's tap on the farm's ground at the world point, where it shows on the screen.
+	/// </summary>
+	static void TapGround(Vector3 worldPoint)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(worldPoint);
+		Assert.True(screen.x >= 0f && screen.x <= Screen.width && screen.y >= 0f && screen.y <= Screen.height, "the point is off the screen: " + screen);
+		FingerGestures.FeedFinger(0, new Vector2(screen.x, screen.y));
+		EngineLoop.Run(2);
+		FingerGestures.LiftFinger(0);
+		EngineLoop.Run(2);
+	}
+
+	/// <summary>
+	/// A player's finger dragged across the farm, which pans the camera: put down at one screen
+	/// point, moved to the other in steps, lifted.
+	/// </summary>
+	static void DragFarm(Vector2 from, Vector2 to)
+	{
+		const int kSteps = 10;
+		for (int i = 0; i <= kSteps; i++)
+		{
+			FingerGestures.FeedFinger(0, from + (to - from) * (i / (float)kSteps));
+			EngineLoop.Run(1);
+		}
+		FingerGestures.LiftFinger(0);
+		EngineLoop.Run(2);
+	}
+
 	static GameObject[] Entities(string protoId)
 	{
 		return SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>()
@@ -131,5 +160,38 @@ public class P09WorldTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(rock != null, "a rock was cleared without an axe");
 		Assert.False(rock.GetComponent<RemovableObstacle>().Completed);
+	}
+
+	/// <summary>
+	/// Job 13: at level 2, with the parts the plot beside the home plot asks for, a tap on that plot
+	/// (with the coins it asks to hold) opens the expansion dialog; its expand button buys the plot
+	/// with the parts, and the plot's loot (5 XP) arrives.
+	/// </summary>
+	[Fact]
+	public void TappingAPlotOpensItsDialogAndExpandBuysIt()
+	{
+		StartGame();
+		string coin = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
+		SVInventory currency = InventoryHelper.Currency;
+		currency.Add("xp", 100, "test");
+		currency.Add(coin, 10, "test");
+		currency.Add("deed", 1, "test");
+		currency.Add("mallet", 1, "test");
+		currency.Add("stake", 2, "test");
+		EngineLoop.Run(2);
+		Assert.Equal(2, SVLevelManager.Instance.Level);
+		int xp = currency.GetCount("xp");
+		ProtoLandExpansion plot = LandExpansionManager.Instance.GetLandExpansion("1,-1");
+
+		DragFarm(new Vector2(1000f, 320f), new Vector2(300f, 320f));
+		TapGround(plot.position + new Vector3(-30f, 0f, 20f));
+		Tap(Shown("ExpandButton"));
+		EngineLoop.RunSeconds(5f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(LandExpansionManager.Instance.IsPurchased("1,-1"), "the plot was not bought");
+		Assert.Equal(0, currency.GetCount("deed") + currency.GetCount("mallet") + currency.GetCount("stake"));
+		Assert.Equal(xp + 5, currency.GetCount("xp"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("ExpandButton") == null, 30 * 3), "the expansion dialog stayed open");
 	}
 }
