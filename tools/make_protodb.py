@@ -827,6 +827,10 @@ ENTRIES = [
                              'icon_rock', [], 1, show_in_market=False)),
     # The dialog a tap on a plot not yet bought opens (the land expansion dialog inside the locked panel).
     ('SVUIManagerListInfo@p09_world', ui_manager_data([('GenericLockedPanel', 'Prefabs/UI/GenericLockedPanel')])),
+    # A shed in ruins on the new farm: a tap on its construction site rebuilds it and pays its
+    # construction loot.
+    ('p09_building_shed', msg((218, msg((2, 'Buildings/building_shed'), (8, 1), (6, 'p09_shed_loot'))))),
+    ('p09_shed_loot', loot_table([fixed_drop('xp', 3)], [])),
     # A hay bale on the new farm, a decoration edit mode stores on the back porch.
     ('p09_deco_haybale', backporch_decoration('icon_haybale', 'Decorations/deco_haybale', [('coin', 20)], 1, 4)),
     # ---- Social (P06): the leaderboards are on from the start, with one weekly board of players

@@ -194,4 +194,33 @@ public class P09WorldTests : GameTest
 		Assert.Equal(xp + 5, currency.GetCount("xp"));
 		Assert.True(EngineLoop.RunUntil(() => Shown("ExpandButton") == null, 30 * 3), "the expansion dialog stayed open");
 	}
+
+	/// <summary>
+	/// Job 15: the new farm's shed in ruins stands as its construction site; a tap on the site
+	/// rebuilds it: the shed stands complete, is reported built, and its construction loot (3 XP)
+	/// arrives.
+	/// </summary>
+	[Fact]
+	public void TheShedInRuinsIsRebuiltByATapOnItsSite()
+	{
+		StartGame();
+		string built = null;
+		SVGameNotifications.BuildingConstructionComplete += id => built = id;
+		GameObject site = null;
+		Assert.True(EngineLoop.RunUntil(() => (site = Shown("Construction_p09_building_shed")) != null, 30 * 5), "the shed's construction site is not shown");
+		MultiStageBuilding shed = site.GetComponent<MultiStageConstructionSite>().Building.GetComponent<MultiStageBuilding>();
+		Assert.False(shed.Complete);
+		int xp = InventoryHelper.Currency.GetCount("xp");
+		EngineLoop.RunSeconds(2f);
+
+		TapEntity(site);
+		EngineLoop.RunSeconds(5f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(shed.Complete);
+		Assert.True(shed.gameObject.activeInHierarchy);
+		Assert.True(site == null, "the construction site is still on the farm");
+		Assert.Equal("p09_building_shed", built);
+		Assert.Equal(xp + 3, InventoryHelper.Currency.GetCount("xp"));
+	}
 }
