@@ -51,13 +51,19 @@ public class P23ShellTests : GameTest
 		return count;
 	}
 
-	static void AssertFarmHoldsTheNewFarmOnce(List<string> ids)
+	/// <summary>
+	/// The farm holds each building the new farm lists, as many times as listed or more (the game
+	/// may place more of a kind, as the land expansion's obstacles); the counts, by id.
+	/// </summary>
+	static Dictionary<string, int> AssertFarmHoldsTheNewFarm(List<string> ids)
 	{
+		Dictionary<string, int> counts = new Dictionary<string, int>();
 		foreach (string id in ids)
 		{
-			Assert.True(Entity(id) != null, "the new farm has no " + id);
-			Assert.Equal(ids.FindAll(other => other == id).Count, CountOnFarm(id));
+			Assert.True(CountOnFarm(id) >= ids.FindAll(other => other == id).Count, "the new farm has too few " + id);
+			counts[id] = CountOnFarm(id);
 		}
+		return counts;
 	}
 
 	/// <summary>
@@ -71,7 +77,7 @@ public class P23ShellTests : GameTest
 		StartGame();
 		List<string> ids = NewFarmIds();
 		EngineLoop.Run(30);
-		AssertFarmHoldsTheNewFarmOnce(ids);
+		Dictionary<string, int> counts = AssertFarmHoldsTheNewFarm(ids);
 		int coins = InventoryHelper.Currency.GetCount(SVInventory.SoftCurrency) + 1234;
 		InventoryHelper.Currency.Add(SVInventory.SoftCurrency, 1234, "test");
 		EngineLoop.Pause(true);
@@ -81,6 +87,6 @@ public class P23ShellTests : GameTest
 
 		Assert.Equal(coins, InventoryHelper.Currency.GetCount(SVInventory.SoftCurrency));
 		Assert.Equal(coins.ToString("N0", System.Globalization.CultureInfo.InvariantCulture), Shown("Coins").transform.Find("Amount").GetComponent<UILabel>().text);
-		AssertFarmHoldsTheNewFarmOnce(ids);
+		Assert.Equal(counts, AssertFarmHoldsTheNewFarm(ids));
 	}
 }
