@@ -692,6 +692,15 @@ ENTRIES = [
     # The dialog a prized animal's rewards are collected in.
     ('SVUIManagerListInfo', ui_manager_data([('PrizedAnimalCollect', 'Prefabs/UI/PrizedAnimalCollect')])),
     ('ruin_prized_cow_loot', loot_table([fixed_drop('coins', 30)], [])),
+    # P08: the crop plot (the FarmPlot setting's 'plot'): a mill of the crops' group, on the new
+    # farm; the fast finish's cost curve over the minutes left (a * minutes^m + b, 1 up to the cap).
+    ('plot', market(mill('Plots/plot', 'icon_plot', []), 'icon_plot', [('coin', 10)], 1, show_in_market=False,
+                    group='Crop_Group')),
+    ('SpeedupCurveCoefficientA', setting('1.0')),
+    ('SpeedupCurveCoefficientB', setting('0.0')),
+    ('SpeedupCurveCoefficientC', setting('0.0')),
+    ('SpeedupCurveCoefficientM', setting('0.6')),
+    ('SpeedupCurveMaxCost', setting('500')),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the
