@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
 using Xunit;
 
@@ -26,6 +27,18 @@ public class P08JobTests : GameTest
 		UICamera.lastTouchPosition = new Vector2(screen.x, screen.y);
 		UICamera.Notify(tool, "OnDrag", new Vector2(1f, 1f));
 		UICamera.Notify(tool, "OnPress", false);
+		EngineLoop.Run(2);
+	}
+
+	/// <summary>
+	/// A player's tap on the bare ground of the farm (the screen's lower left), away from every
+	/// entity: it closes a tool window.
+	/// </summary>
+	static void TapGround()
+	{
+		FingerGestures.FeedFinger(0, new Vector2(60f, 60f));
+		EngineLoop.Run(2);
+		FingerGestures.LiftFinger(0);
 		EngineLoop.Run(2);
 	}
 
@@ -62,5 +75,80 @@ public class P08JobTests : GameTest
 		Assert.Equal("crop_wheat", stage.GetCropId());
 		Assert.Equal(GenericCropState.Seeded, stage.CurrentState);
 		Assert.Equal(coins - wheat.costAmount, Currency.GetCount(wheat.costType));
+	}
+
+	/// <summary>
+	/// A saved game whose farm holds the entity with its scripts' saved parts, as the game saves
+	/// them; the start loads it instead of the new farm.
+	/// </summary>
+	static void SaveGameWith(string protoId, Vector3 position, string script, Dictionary<string, object> part)
+	{
+		Dictionary<string, object> entity = new Dictionary<string, object>
+		{
+			{ "id", protoId }, { "x", position.x }, { "y", position.y }, { "z", position.z },
+			{ "data", new Dictionary<string, object> { { script, part } } },
+		};
+		Dictionary<string, object> blob = new Dictionary<string, object>
+		{
+			{ "Entities", new Dictionary<string, object> { { "static", new List<object> { entity } } } },
+		};
+		SVBlobIO store = new SVBlobIO();
+		store.Contents = Json.Serialize(blob);
+		store.WriteContentsToLocalStorageImmediate();
+	}
+
+	/// <summary>
+	/// Job 2: a tap on a plot whose wheat has grown (a saved game) opens the harvest picker; the
+	/// sickle dragged over the plot pays the crop's loot into the inventory and empties the plot.
+	/// </summary>
+	[Fact]
+	public void AGrownPlotTappedAndHarvestedPaysItsWheat()
+	{
+		SaveGameWith("plot", new Vector3(-30f, 0f, 0f), "GenericCropStage", new Dictionary<string, object>
+		{
+			{ "state", (long)MillStageState.Done }, { "recipe", 0L }, { "startTime", SVTime.CurrentUnix() - 600 }, { "crop", "crop_wheat" },
+		});
+		StartGame();
+		GameObject plot = Entity("plot");
+		GenericCropStage stage = plot.GetComponent<GenericCropStage>();
+		Assert.Equal(GenericCropState.Grown, stage.CurrentState);
+		int wheat = Currency.GetCount("wheat");
+
+		TapEntity(plot);
+		DragOnto(ToolAt("SoloAnchor"), plot);
+		EngineLoop.RunSeconds(3f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(wheat + 2, Currency.GetCount("wheat"));
+		Assert.Equal(GenericCropState.Idle, stage.CurrentState);
+		Assert.Null(stage.GetCropId());
+	}
+
+	/// <summary>
+	/// Job 5: wheat planted, a tap on its plot opens the fast-finish prompt; its button pays the
+	/// premium currency the time left costs (the speed-up curve) and the crop is grown at once.
+	/// </summary>
+	[Fact]
+	public void AGrowingCropIsFinishedFromItsPromptForPremiumCurrency()
+	{
+		StartGame();
+		GameObject plot = Entity("plot");
+		ProtoCrop wheat = PelneVexDatabase.GetDataByTypeAndId<ProtoCrop>("crop_wheat");
+		Currency.Add(wheat.costType, 20, "test");
+		string premium = GameProtoDatabase.GetHardCostCurrencyName();
+		Currency.Add(premium, 10, "test");
+		TapEntity(plot);
+		DragOnto(ToolAt("Anchor0"), plot);
+		int cash = Currency.GetCount(premium);
+
+		TapGround();
+
+		TapEntity(plot);
+		Tap(Shown("btn-action"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		// Two minutes left: 2^0.6 rounds to 2.
+		Assert.Equal(cash - 2, Currency.GetCount(premium));
+		Assert.Equal(GenericCropState.Grown, plot.GetComponent<GenericCropStage>().CurrentState);
 	}
 }
