@@ -147,7 +147,7 @@ public static class GameScenes
 		new SceneObject("ToolInteractController").With("ToolInteractController"),
 		new SceneObject("HarvestDragController").With("HarvestDragController"),
 		new SceneObject("SeedDragController").With("SeedDragController", "UIPrefab", new SceneAsset("Prefabs/UI/CropSeedWindow")),
-		new SceneObject("MillRecipeDragController").With("MillRecipeDragController"),
+		new SceneObject("MillRecipeDragController").With("MillRecipeDragController", "UIPrefab", new SceneAsset("Prefabs/UI/MillRecipeWindow")),
 		new SceneObject("CritterHabitatDragController").With("CritterHabitatDragController"),
 		new SceneObject("ObstacleDragController").With("ObstacleDragController"),
 		new SceneObject("GloomVacuumController").With("GloomVacuumController"),

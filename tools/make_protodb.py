@@ -534,7 +534,7 @@ ENTRIES = [
                              'icon_pike', [('coins', 100)], 3)),
 
     ('mill_flour', market(mill('Mills/mill_flour', 'icon_mill_flour',
-                               [([('wheat', 3)], 300, 'mill_flour_output', 'flour', 2)]),
+                               [([('wheat', 3)], 300, 'mill_flour_output', 'flour', 1)]),
                           'icon_mill_flour', [('coins', 50)], 2)),
     ('flour', item('icon_flour', sell_price=12, show_in_barn=True, level_unlock=2)),
     ('mill_flour_output', loot_table([fixed_drop('flour', 1)], [])),

@@ -151,4 +151,34 @@ public class P08JobTests : GameTest
 		Assert.Equal(cash - 2, Currency.GetCount(premium));
 		Assert.Equal(GenericCropState.Grown, plot.GetComponent<GenericCropStage>().CurrentState);
 	}
+
+	/// <summary>
+	/// Job 3: a tap on the new farm's idle mill opens its recipe picker; the wheat recipe dragged
+	/// onto the mill takes the wheat and starts the work; a tap on the working mill and its prompt's
+	/// button finish it, and a tap on the done mill harvests the flour.
+	/// </summary>
+	[Fact]
+	public void AMillFedWheatFromItsPickerMakesFlour()
+	{
+		StartGame();
+		GameObject mill = Entity("mill_flour");
+		// The wheat the player harvested, and premium currency to hurry.
+		Currency.Add("wheat", 3, "test");
+		Currency.Add(GameProtoDatabase.GetHardCostCurrencyName(), 20, "test");
+		int flour = Currency.GetCount("flour");
+
+		TapEntity(mill);
+		DragOnto(ToolAt("Anchor0"), mill);
+		Assert.Equal(0, Currency.GetCount("wheat"));
+		Assert.True(mill.GetComponent<MillStage>().GetWaitTime() > 0, "the mill is not working");
+		TapGround();
+		TapEntity(mill);
+		Tap(Shown("btn-action"));
+		TapEntity(mill);
+		EngineLoop.RunSeconds(3f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(flour + 1, Currency.GetCount("flour"));
+		Assert.True(mill.GetComponent<MillStage>().Interact, "the harvested mill is not idle again");
+	}
 }
