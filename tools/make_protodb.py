@@ -85,12 +85,17 @@ def building(prefab, level_unlock, construction_seconds, open_expression=None):
     """ProtoBuilding (218): 2 prefab, 8 levelUnlock, 3 constructionTimeSeconds, 9 openExpression."""
     return msg((218, msg((2, prefab), (8, level_unlock), (3, construction_seconds), (9, open_expression))))
 
-def market(subtype, market_icon, costs, level_unlock, show_in_market=True, priority=None, sell_price=None, group=None):
+def market(subtype, market_icon, costs, level_unlock, show_in_market=True, priority=None, sell_price=None, group=None,
+           category=None):
     """ProtoMarketItem (1001): the subtype's message first, then 102 marketIcon, 103 purchaseCosts,
-    104 levelUnlock, 105 showInMarket, 108 marketPriority, 110 groupName, 114 sellPrice."""
+    104 levelUnlock, 105 showInMarket, 108 marketPriority, 110 groupName, 114 sellPrice,
+    116 marketCategory (the market tab it shows on)."""
     return msg((1001, subtype + msg((102, market_icon), (103, [pair(k, v) for k, v in costs]),
                                     (104, level_unlock), (105, show_in_market), (108, priority), (110, group),
-                                    (114, sell_price))))
+                                    (114, sell_price), (116, category))))
+
+# MarketCategory (src/MarketCategory.cs): the market's tabs
+MARKET_BUILDINGS, MARKET_DECORATION, MARKET_SPECIAL = 3, 4, 8
 
 def decoration(icon, prefab):
     """ProtoDecoration (202 under ProtoMarketItem): 2 icon, 3 prefab."""
@@ -126,16 +131,18 @@ def storage_level(number, total_items, costs, storage_type):
 # BoostModifierType.GrowTime (src/BoostModifierType.cs: Invalid is -1, EventPoints 0, ...)
 GROW_TIME = 5
 
-def boost(type_id, icon, currency, price, duration, mods):
-    """ProtoBoost (242 under ProtoMarketItem): 2 typeID, 3 icon, 5 currency, 6 price, 7 duration,
+def boost(type_id, icon, currency, price, duration, mods, prefabs=None):
+    """ProtoBoost (242 under ProtoMarketItem): 2 typeID, 3 icon, 4 prefabs (what it shows on the
+    farm while it runs), 5 currency, 6 price, 7 duration,
     10 mods (ProtoBoostModifier: the modifier kind's message first, BoostModGrowTime 784 with
     8 itemId; then 1 id, 2 boostId, 3 type, 4 amount)."""
-    return msg((242, msg((2, type_id), (3, icon), (5, currency), (6, price), (7, duration),
+    return msg((242, msg((2, type_id), (3, icon), (4, prefabs), (5, currency), (6, price), (7, duration),
                          (10, [msg((784, msg((8, item_id))), (1, mod_id), (2, boost_id), (3, GROW_TIME), (4, amount))
                                for mod_id, boost_id, item_id, amount in mods]))))
 
-# MotdCardType.RateThisGame (src/MotdCardType.cs, counted from 0)
+# MotdCardType.RateThisGame, BonoCollection (src/MotdCardType.cs, counted from 0)
 RATE_THIS_GAME = 3
+BONO_COLLECTION = 30
 
 def motd(prefab, card_type, level_requirement, cooldown_seconds, requirements=None):
     """ProtoMotd (216): 4 levelRequirement, 5 customRequirements, 6 prefab, 7 cooldownSeconds,
@@ -538,14 +545,15 @@ ENTRIES = [
     # Buildings and market items.
     ('building_barn', building('Buildings/building_barn', 1, 0)),
     ('building_silo', building('Buildings/building_silo', 1, 0)),
-    ('deco_fence', market(decoration('icon_fence', 'Decorations/deco_fence'), 'icon_fence', [('coin', 10)], 1, priority=1, sell_price=2)),
+    ('deco_fence', market(decoration('icon_fence', 'Decorations/deco_fence'), 'icon_fence', [('coin', 10)], 1, priority=1, sell_price=2,
+                           category=MARKET_DECORATION)),
     ('merchant_pike', market(merchant('Merchants/merchant_pike', 'icon_pike', 1, 3, 600, 3600, 7200,
                                       [('merchant_pike', 'wheat', 60, 1), ('merchant_pike', 'corn', 40, 1)]),
                              'icon_pike', [('coin', 100)], 3)),
 
     ('mill_flour', market(mill('Mills/mill_flour', 'icon_mill_flour',
                                [([('wheat', 3)], 300, 'mill_flour_output', 'flour', 1)]),
-                          'icon_mill_flour', [('coin', 50)], 2)),
+                          'icon_mill_flour', [('coin', 50)], 2, category=MARKET_BUILDINGS)),
     ('flour', item('icon_flour', sell_price=12, show_in_barn=True, level_unlock=2)),
     ('mill_flour_output', loot_table([fixed_drop('flour', 1)], [])),
     ('workshop_kitchen', market(workshop('Workshops/workshop_kitchen', 'kitchen', 'icon_kitchen', 1, 2),
@@ -555,9 +563,33 @@ ENTRIES = [
     ('storage_silo_1', storage_level(1, 50, [], SILO)),
 
     ('boost_fast_wheat', market(boost('grow', 'icon_boost_grow', 'cash', 5, 3600,
-                                      [('boost_fast_wheat_mod', 'boost_fast_wheat', 'wheat', 20)]),
-                                'icon_boost_grow', [('cash', 5)], 3)),
+                                      [('boost_fast_wheat_mod', 'boost_fast_wheat', 'wheat', 20)],
+                                      prefabs='Boosts/boost_fast_wheat'),
+                                'icon_boost_grow', [('cash', 5)], 1, category=MARKET_SPECIAL)),
     ('motd_rate_game', motd('Dialogs/RateThisGame', RATE_THIS_GAME, 5, 86400)),
+    # ---- Market, purchases, boosts (P10): the market's dialog (by its component, for the
+    # market's openers) and how many decorations may stand on the farm.
+    ('SVUIManagerListInfo@p10_market', ui_manager_data([('Market', 'Prefabs/UI/Market/Market'),
+                                                        ('MarketBoostPurchaseConfirm', 'Prefabs/UI/Market/MarketBoostPurchaseConfirm'),
+                                                        ('MotdMainDialog', 'Prefabs/UI/Motd/MotdMainDialog')])),
+    ('MarketDecoPlacedLimit', setting('20')),
+    # The buy page (IAPManager, ButtonOpenInAppPurchaseDialog): the plain purchase dialog.
+    ('BuyPage_NewDialog', setting(expression=expr('0'))),
+    # The purchase collection (a pack MOTD, job 19): a scarecrow and a bench bought with coins from its
+    # cards, opened by its HUD button until the end time; then placed from the market for free.
+    ('p10_deco_scarecrow', market(decoration('icon_scarecrow', 'Decorations/p10_deco_scarecrow'), 'icon_scarecrow',
+                                  [('coin', 15)], 1, priority=2, sell_price=3, category=MARKET_DECORATION)),
+    ('p10_deco_bench', market(decoration('icon_bench', 'Decorations/p10_deco_bench'), 'icon_bench',
+                              [('coin', 20)], 1, priority=3, sell_price=4, category=MARKET_DECORATION)),
+    ('p10_motd_collection', motd('Prefabs/UI/Motd/PurchaseMOTD', BONO_COLLECTION, 1, 0)),
+    ('PurchaseCollection_Active', setting(expression=expr('1'))),
+    ('PurchaseCollection_IAP_IDs', setting('p10_deco_scarecrow,p10_deco_bench')),
+    ('PurchaseCollectionKey', setting('p10_collection')),
+    ('PurchaseCollectionEndTimestamp', setting(expression=expr('2000000000'))),
+    ('PurchaseCollectionBuyAllDiscount', setting('0')),
+    # Twice-is-nice offers (after a real-money purchase, which the store stand-in never completes): off.
+    ('TwiceIsNiceActive', setting(expression=expr('0'))),
+    # ---- end of market, purchases, boosts
 
     # A quest, the orderboard and an event.
     ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)])),
