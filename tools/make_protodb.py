@@ -292,12 +292,12 @@ def p11_item(icon, source=None, offer_price=0, offer_xp=0, make_seconds=0, level
                          (46, offer_xp or None), (47, hide_in_dragon or None), (83, prize_box))))
 
 def p11_merchant(min_offers, max_offers, offer_wait, active_seconds, wait_seconds, sources, level_unlock=1,
-                 check_crafting=False):
+                 check_crafting=False, prefab=None):
     """ProtoMerchant (206 under ProtoMarketItem 1001, 104 levelUnlock): 34 maxOffers, 35 minOffers,
     36 offerWaitSeconds, 38 activeSeconds, 39 waitSeconds, 46 sources (ProtoMerchantSource:
     1 merchantId, 2 itemId, 3 chance, 4 maxSlots, 5 pikeSpecialChance), 49 goldBonusMultiplier,
-    50 xpBonusMultiplier, 51 checkCraftingAbility."""
-    return msg((1001, msg((206, msg((34, max_offers), (35, min_offers), (36, offer_wait), (38, active_seconds),
+    50 xpBonusMultiplier, 51 checkCraftingAbility, 17 prefab."""
+    return msg((1001, msg((206, msg((17, prefab), (34, max_offers), (35, min_offers), (36, offer_wait), (38, active_seconds),
                                     (39, wait_seconds),
                                     (46, [msg((1, m), (2, i), (3, c), (4, s), (5, k)) for m, i, c, s, k in sources]),
                                     (49, 1.0), (50, 1.0), (51, check_crafting or None))),
@@ -570,7 +570,8 @@ ENTRIES = [
     ('normal_stack_0', stack_size_table(0, 2, 4, 'normal')),
     # The visiting merchant: two offers, one from each workshop.
     ('p11_merchant', p11_merchant(2, 3, 600, 0, 0, [('p11_merchant', 'p11_bakery', 50, 1, 0),
-                                                    ('p11_merchant', 'p11_dairy', 50, 1, 0)])),
+                                                    ('p11_merchant', 'p11_dairy', 50, 1, 0)],
+                                  prefab='Merchants/p11_merchant')),
     ('deck_eee_stamps_1', deck([('p11_stamp_gold', 1.0, 1)], 4)),
     ('p11_stamp_gold', item('icon_stamp_gold')),
     # The lighthouse merchant: farmland (1) and keepsake (2) goods, the treasures (3);

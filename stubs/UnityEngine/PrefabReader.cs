@@ -25,6 +25,7 @@
 //   { "ref": "Child", "component": "UIButton" }   root); the field's type picks the game object, its
 //                                            transform or the component of that type, or "component" names it
 //   { "asset": "Textures/Icon" }             an asset loaded with Resources.Load as the field's type
+//   { "name": "Open", "length": 0.5 }        an animation clip (a field of type AnimationClip)
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -330,6 +331,10 @@ namespace UnityEngine
 			if (e.ValueKind == JsonValueKind.Object && e.TryGetProperty("asset", out JsonElement asset))
 			{
 				return Resources.Load(asset.GetString(), type);
+			}
+			if (e.ValueKind == JsonValueKind.Object && type == typeof(AnimationClip) && !e.TryGetProperty("ref", out _))
+			{
+				return SetMembers(new AnimationClip(), e, build);
 			}
 			if (e.ValueKind != JsonValueKind.Object || !e.TryGetProperty("ref", out JsonElement r))
 			{

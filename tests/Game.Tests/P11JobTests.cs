@@ -40,42 +40,53 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 23: a visiting merchant shows the minimum number of offers, each of a good its sources
-	/// make, priced at the good's offer price; a dismissed offer gives way to another good that
-	/// waits, a filled one to a fresh offer.
+	/// The soft currency the game pays in (its id in the game data).
+	/// </summary>
+	static string Coins
+	{
+		get { return (string)PelneVexDatabase.GetSetting("SoftCostCurrency"); }
+	}
+
+	/// <summary>
+	/// The shown dialog's component of the type, found by the dialog's object name.
+	/// </summary>
+	static T Dialog<T>(string name) where T : Component
+	{
+		GameObject shown = null;
+		EngineLoop.RunUntil(() => (shown = Shown(name + "(Clone)")) != null, 60);
+		Assert.True(shown != null, name + " was not shown");
+		return shown.GetComponent<T>();
+	}
+
+	/// <summary>
+	/// Job 23: a tap on the visiting merchant on the farm opens its offers; with the goods of an
+	/// offer in the barn its sell button shows, and a tap on it takes the goods, pays the offer's
+	/// coins and puts a fresh offer in its place.
 	/// </summary>
 	[Fact]
-	public void AVisitingMerchantsOffersAreDismissedAndRenewed()
+	public void TheVisitingMerchantBuysAnOffersGoods()
 	{
 		StartGame();
-		AtLevel(1);
-		GameObject go = new GameObject("p11_merchant");
-		MerchantManagerComponent merchant = go.AddComponent<MerchantManagerComponent>();
-		merchant.merchantId = "p11_merchant";
+		GameObject merchant = Entity("p11_merchant");
+		Assert.NotNull(merchant);
 
-		List<MerchantOffer> offers = merchant.GetRefreshedOffers();
+		TapEntity(merchant);
+		MerchantDialog dialog = Dialog<MerchantDialog>("MerchantDialog");
+		Assert.Equal(2, dialog.OfferCells.Count);
+		MerchantOfferCell cell = dialog.OfferCells[0];
+		MerchantOffer offer = cell.data;
+		Assert.Contains(offer.itemId, new[] { "p11_jam", "p11_pie", "p11_cheese", "p11_cake" });
+		Assert.False(cell.SellButton.gameObject.activeInHierarchy);
+		InventoryHelper.Currency.Add(offer.itemId, offer.amount, "test");
+		EngineLoop.Step();
+		int coins = Count(Coins);
 
-		string[] goods = { "p11_jam", "p11_pie", "p11_cheese", "p11_cake" };
-		Assert.Equal(2, offers.Count);
-		Assert.Same(offers, MerchantManager.Instance.GetOffers("p11_merchant"));
-		foreach (MerchantOffer offer in offers)
-		{
-			Assert.Contains(offer.itemId, goods);
-			Assert.Equal(2, offer.amount);
-			Assert.Equal(PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(offer.itemId).offerPrice * 2, offer.coinPrice);
-		}
-		string first = offers[0].itemId;
+		Tap(cell.SellButton.gameObject);
+		EngineLoop.RunSeconds(3);
 
-		MerchantOffer waiting = merchant.DismissOffer(0);
-		Assert.Equal(MerchantOffer.STATE_WAIT, waiting.state);
-		Assert.NotEqual(first, waiting.itemId);
-		Assert.Same(waiting, merchant.GetOffers()[0]);
-		Assert.NotEqual(merchant.GetOffers()[1].itemId, waiting.itemId);
-
-		MerchantOffer renewed = merchant.NewOffer(1);
-		Assert.Equal(1, renewed.index);
-		Assert.Same(renewed, merchant.GetOffers()[1]);
-		Assert.Equal("p11_stamp_gold", MerchantManager.Instance.GetStampReward());
+		Assert.Equal(0, Count(offer.itemId));
+		Assert.Equal(coins + offer.coinPrice, Count(Coins));
+		Assert.NotSame(offer, MerchantManager.Instance.GetOffers("p11_merchant")[0]);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
