@@ -582,7 +582,8 @@ ENTRIES = [
                                                            ('p11_lighthouse', 'p11_cake', 0, 0, 2),
                                                            ('p11_lighthouse', 'p11_pearl', 0, 0, 3),
                                                            ('p11_lighthouse', 'p11_shell', 0, 0, 3),
-                                                           ('p11_lighthouse', 'p11_coral', 0, 0, 3)])),
+                                                           ('p11_lighthouse', 'p11_coral', 0, 0, 3)],
+                                    prefab='Lighthouse/Lighthouse_01')),
     ('LighthouseIsFeatureEnabled', setting(expression=expr('2', '1', '>'))),
     ('Map_Piece_01', item('icon_map_piece')),
     ('LHExtensionDuration', setting('3600')),
@@ -647,6 +648,8 @@ ENTRIES = [
     ('p11_xor_loot', loot_table([], [xor_drop('wheat', 1, 1.0, 'g'), xor_drop('corn', 1, 1.0, 'g'), random_drop('eggs', 1, 1.0)])),
     ('p11_capped_loot', loot_table([capped_drop('wheat', 1, 2), fixed_drop('coins', 1)], [])),
     ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
+    # The views P11's code opens by their component type.
+    ('SVUIManagerListInfo@p11', ui_manager_data([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog')])),
     # ---- end of P11
 
     # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade

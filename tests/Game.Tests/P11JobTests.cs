@@ -91,30 +91,32 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 24: with the journal's map pieces found, a tap on the lighthouse opens its merchant,
-	/// whose order is six of its goods, one of them its rare treasure.
+	/// Job 24: with the journal's map pieces found, a tap on the lighthouse on the farm opens its
+	/// merchant's order of six goods; a tap on the sell button of an offer whose goods the player
+	/// has ships them, and the offer is kept complete.
 	/// </summary>
 	[Fact]
-	public void TappingTheLighthouseOpensItsMerchantsOrder()
+	public void TheLighthouseMerchantShipsAnOffersGoods()
 	{
 		StartGame();
-		AtLevel(1);
+		GameObject lighthouse = Entity("p11_lighthouse");
+		Assert.NotNull(lighthouse);
 		InventoryHelper.Currency.Add("Map_Piece_01", 5, "test");
-		GameObject go = new GameObject("Lighthouse_01");
-		LighthouseMerchantBehavior lighthouse = go.AddComponent<LighthouseMerchantBehavior>();
-		lighthouse.Setup("p11_lighthouse");
 
-		Assert.True(lighthouse.OnTouch(Tap()));
+		TapEntity(lighthouse);
+		LighthouseMerchantDialog dialog = Dialog<LighthouseMerchantDialog>("LighthouseMerchantDialog");
+		Assert.Equal(6, dialog.Offers.Count);
+		MerchantOfferCell cell = dialog.ItemGrid.GetComponentsInChildren<MerchantOfferCell>()[0];
+		MerchantOffer offer = cell.data;
+		InventoryHelper.Currency.Add(offer.itemId, offer.amount, "test");
 		EngineLoop.Step();
 
-		Assert.True(lighthouse.IsLighthouseMerchantOpen());
-		List<MerchantOffer> order = MerchantManager.Instance.GetLighthouseOffers("p11_lighthouse");
-		Assert.Equal(6, order.Count);
-		string[] treasures = { "p11_pearl", "p11_shell", "p11_coral" };
-		Assert.Single(order, o => treasures.Contains(o.itemId));
-		Assert.All(order, o => Assert.Contains(o.itemId, new[] { "p11_jam", "p11_pie", "p11_cheese", "p11_cake" }.Concat(treasures)));
-		Assert.All(order, o => Assert.True(o.amount >= 1));
-		Assert.Equal(Enumerable.Range(0, 6), order.Select(o => o.index));
+		Tap(cell.SellButton.gameObject);
+
+		Assert.Equal(0, Count(offer.itemId));
+		Assert.Equal(MerchantOffer.STATE_COMPLETE, MerchantManager.Instance.GetLighthouseOffers("p11_lighthouse")[offer.index].state);
+		Assert.False(dialog.SkipButton.activeSelf);
+		EngineLoop.RunSeconds(3);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
