@@ -337,9 +337,14 @@ def timed_orderboard(prefix, slots_expression, scripted, bulk_loot, wholesale=Tr
     return msg((253, msg((4, 1.0), (11, prefix), (13, [msg((2, t), (3, r)) for t, r in scripted]),
                          (24, slots_expression), (31, wholesale), (51, True), (52, bulk_loot))))
 
-def prize_box(loot_ids, amounts):
-    """ProtoPrizeBox (248): 3 lootOrDeckIds, 6 lootOrDeckAmounts."""
-    return msg((248, msg((3, list(loot_ids)), (6, list(amounts)))))
+def prize_box(loot_ids, amounts, dialog=None, prefab=None):
+    """ProtoPrizeBox (248): 2 prizeBoxDialogPrefab (a registered dialog's name), 3 lootOrDeckIds,
+    4 prizeBoxPrefab (the box shown), 6 lootOrDeckAmounts."""
+    return msg((248, msg((2, dialog), (3, list(loot_ids)), (4, prefab), (6, list(amounts)))))
+
+def p11_ui_dialogs(prefab_from_component, dialog_prefabs):
+    """ProtoUIManagerData (120): 3 dialogPrefabs (opened by name), 5 prefabNameFromComponentType."""
+    return msg((120, msg((3, list(dialog_prefabs)), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
 
 def sea_sector():
     """ProtoSeaSector (244): no fields needed; its id is its "x,y" key."""
@@ -639,7 +644,16 @@ ENTRIES = [
     # A prize box: an item whose box rolls the chest's loot table once.
     ('p11_prizebox', p11_item('icon_prizebox', prize_box='p11_prizebox_def', show_in_barn=False,
                               hide_in_merchant=None, hide_in_dragon=None)),
-    ('p11_prizebox_def', prize_box(['p11_chest_loot'], [1])),
+    ('p11_prizebox_def', prize_box(['p11_chest_loot'], [1], dialog='PrizeBoxDialog', prefab='Prefabs/UI/PrizeBox_p11')),
+    # The daily treasure chest's spot on the farm and the chest's goods (its fixed drops).
+    ('p11_daily_chest', market(decoration('icon_chest', 'Props/DailyTreasureChest'), 'icon_chest', [], 1,
+                               show_in_market=False)),
+    ('DailyTreasureChest_loot', loot_table([fixed_drop('wheat', 5), fixed_drop('p11_prizebox', 1)], [])),
+    # The special events' queue (a prize box's dialog waits in it, EVENT_MANAGER): it pumps a
+    # second after the start and each second after; prize boxes have no limit.
+    ('SpecialEventInitialWaitSeconds', setting('1')),
+    ('SpecialEventBetweenWaitSeconds', setting('1')),
+    ('SpecialEvent_EVENT_MANAGER_Limit', setting('-1')),
     ('p11_chest_loot', loot_table([fixed_drop('coins', 20), fixed_drop('eggs', 1)], [])),
     # Loot tables of the reward rules: a peek shows the next roll, an xor group gives one of its
     # drops, a capped drop stops at its cap, an order's loot bonus.
@@ -649,7 +663,8 @@ ENTRIES = [
     ('p11_capped_loot', loot_table([capped_drop('wheat', 1, 2), fixed_drop('coins', 1)], [])),
     ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
     # The views P11's code opens by their component type.
-    ('SVUIManagerListInfo@p11', ui_manager_data([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog')])),
+    ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog')],
+                                               ['Prefabs/UI/PrizeBoxDialog'])),
     # ---- end of P11
 
     # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade

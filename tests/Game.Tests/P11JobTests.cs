@@ -53,7 +53,7 @@ public class P11JobTests : GameTest
 	static T Dialog<T>(string name) where T : Component
 	{
 		GameObject shown = null;
-		EngineLoop.RunUntil(() => (shown = Shown(name + "(Clone)")) != null, 60);
+		EngineLoop.RunUntil(() => (shown = Shown(name + "(Clone)")) != null, kMaxFrames);
 		Assert.True(shown != null, name + " was not shown");
 		return shown.GetComponent<T>();
 	}
@@ -252,22 +252,36 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 30: a prize box gained opens at once: its loot table is rolled and its contents are
-	/// granted.
+	/// Job 30: a day after the last daily chest the chest stands on the farm; a tap opens it and
+	/// its goods come to the player, among them a prize box, whose dialog opens: a tap on the box
+	/// reveals its rewards (granted with the box), and a tap on each collects it.
 	/// </summary>
 	[Fact]
-	public void AGainedPrizeBoxGrantsItsContents()
+	public void TheDailyChestGivesAPrizeBoxThatIsOpenedWithTaps()
 	{
 		StartGame();
-		int coins = Count("coins");
+		GameObject chest = null;
+		Assert.True(EngineLoop.RunUntil(() => (chest = Shown("Hope_Chest_01(Clone)")) != null, 120), "no daily chest");
+		int wheat = Count("wheat");
 		int eggs = Count("eggs");
 
-		InventoryHelper.Currency.Add("p11_prizebox", 1, "test");
-		EngineLoop.Step();
-
-		Assert.Equal(coins + 20, Count("coins"));
+		// The chest drops in.
+		EngineLoop.RunSeconds(1);
+		TapEntity(chest);
+		Assert.True(RunUntilAnswered(() => chest == null), "the chest did not open");
+		PrizeBoxDialog dialog = Dialog<PrizeBoxDialog>("PrizeBoxDialog");
+		EngineLoop.RunSeconds(2);
+		Assert.Equal(wheat + 5, Count("wheat"));
 		Assert.Equal(eggs + 1, Count("eggs"));
-		Assert.False(PrizeBoxManager.IsGranting);
+
+		Tap(dialog.PrizeBoxAnchor.GetComponentInChildren<PrizeBoxClick>().gameObject);
+		Assert.True(dialog.isRevealing);
+		Assert.True(EngineLoop.RunUntil(() => dialog.LabelCollectRewards.activeSelf, kMaxFrames), "the rewards were not revealed");
+		foreach (FarmSceneCollectReward reward in dialog.RewardContainer.GetComponentsInChildren<FarmSceneCollectReward>())
+		{
+			Tap(reward.Button.gameObject);
+		}
+		Assert.True(EngineLoop.RunUntil(() => dialog == null, kMaxFrames), "the prize box dialog did not close");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
