@@ -11,6 +11,19 @@ using Xunit;
 public class P11JobTests : GameTest
 {
 	/// <summary>
+	/// As a new process would, the game starts with no daily chest dropped (the chest's statics an
+	/// earlier start left).
+	/// </summary>
+	public P11JobTests()
+	{
+		foreach (string name in new[] { "_spawned", "_isFTUE", "_timestamp" })
+		{
+			FieldInfo field = typeof(DailyTreasureChest).GetField(name, BindingFlags.Static | BindingFlags.NonPublic);
+			field.SetValue(null, field.FieldType == typeof(bool) ? (object)false : (object)0L);
+		}
+	}
+
+	/// <summary>
 	/// A tap at a point of the screen, as the touch manager hands it to a touch behaviour.
 	/// </summary>
 	static SVTapEvent Tap(Vector2 position = default(Vector2))
