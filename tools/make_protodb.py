@@ -309,12 +309,12 @@ def p11_item(icon, source=None, offer_price=0, offer_xp=0, make_seconds=0, level
                          (46, offer_xp or None), (47, hide_in_dragon or None), (83, prize_box))))
 
 def p11_merchant(min_offers, max_offers, offer_wait, active_seconds, wait_seconds, sources, level_unlock=1,
-                 check_crafting=False):
+                 check_crafting=False, prefab=None):
     """ProtoMerchant (206 under ProtoMarketItem 1001, 104 levelUnlock): 34 maxOffers, 35 minOffers,
     36 offerWaitSeconds, 38 activeSeconds, 39 waitSeconds, 46 sources (ProtoMerchantSource:
     1 merchantId, 2 itemId, 3 chance, 4 maxSlots, 5 pikeSpecialChance), 49 goldBonusMultiplier,
-    50 xpBonusMultiplier, 51 checkCraftingAbility."""
-    return msg((1001, msg((206, msg((34, max_offers), (35, min_offers), (36, offer_wait), (38, active_seconds),
+    50 xpBonusMultiplier, 51 checkCraftingAbility, 17 prefab."""
+    return msg((1001, msg((206, msg((17, prefab), (34, max_offers), (35, min_offers), (36, offer_wait), (38, active_seconds),
                                     (39, wait_seconds),
                                     (46, [msg((1, m), (2, i), (3, c), (4, s), (5, k)) for m, i, c, s, k in sources]),
                                     (49, 1.0), (50, 1.0), (51, check_crafting or None))),
@@ -354,9 +354,14 @@ def timed_orderboard(prefix, slots_expression, scripted, bulk_loot, wholesale=Tr
     return msg((253, msg((4, 1.0), (11, prefix), (13, [msg((2, t), (3, r)) for t, r in scripted]),
                          (24, slots_expression), (31, wholesale), (51, True), (52, bulk_loot))))
 
-def prize_box(loot_ids, amounts):
-    """ProtoPrizeBox (248): 3 lootOrDeckIds, 6 lootOrDeckAmounts."""
-    return msg((248, msg((3, list(loot_ids)), (6, list(amounts)))))
+def prize_box(loot_ids, amounts, dialog=None, prefab=None):
+    """ProtoPrizeBox (248): 2 prizeBoxDialogPrefab (a registered dialog's name), 3 lootOrDeckIds,
+    4 prizeBoxPrefab (the box shown), 6 lootOrDeckAmounts."""
+    return msg((248, msg((2, dialog), (3, list(loot_ids)), (4, prefab), (6, list(amounts)))))
+
+def p11_ui_dialogs(prefab_from_component, dialog_prefabs):
+    """ProtoUIManagerData (120): 3 dialogPrefabs (opened by name), 5 prefabNameFromComponentType."""
+    return msg((120, msg((3, list(dialog_prefabs)), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
 
 def sea_sector():
     """ProtoSeaSector (244): no fields needed; its id is its "x,y" key."""
@@ -612,7 +617,8 @@ ENTRIES = [
     ('normal_stack_0', stack_size_table(0, 2, 4, 'normal')),
     # The visiting merchant: two offers, one from each workshop.
     ('p11_merchant', p11_merchant(2, 3, 600, 0, 0, [('p11_merchant', 'p11_bakery', 50, 1, 0),
-                                                    ('p11_merchant', 'p11_dairy', 50, 1, 0)])),
+                                                    ('p11_merchant', 'p11_dairy', 50, 1, 0)],
+                                  prefab='Merchants/p11_merchant')),
     ('deck_eee_stamps_1', deck([('p11_stamp_gold', 1.0, 1)], 4)),
     ('p11_stamp_gold', item('icon_stamp_gold')),
     # The lighthouse merchant: farmland (1) and keepsake (2) goods, the treasures (3);
@@ -623,7 +629,8 @@ ENTRIES = [
                                                            ('p11_lighthouse', 'p11_cake', 0, 0, 2),
                                                            ('p11_lighthouse', 'p11_pearl', 0, 0, 3),
                                                            ('p11_lighthouse', 'p11_shell', 0, 0, 3),
-                                                           ('p11_lighthouse', 'p11_coral', 0, 0, 3)])),
+                                                           ('p11_lighthouse', 'p11_coral', 0, 0, 3)],
+                                    prefab='Lighthouse/Lighthouse_01')),
     ('LighthouseIsFeatureEnabled', setting(expression=expr('2', '1', '>'))),
     ('Map_Piece_01', item('icon_map_piece')),
     ('LHExtensionDuration', setting('3600')),
@@ -679,7 +686,16 @@ ENTRIES = [
     # A prize box: an item whose box rolls the chest's loot table once.
     ('p11_prizebox', p11_item('icon_prizebox', prize_box='p11_prizebox_def', show_in_barn=False,
                               hide_in_merchant=None, hide_in_dragon=None)),
-    ('p11_prizebox_def', prize_box(['p11_chest_loot'], [1])),
+    ('p11_prizebox_def', prize_box(['p11_chest_loot'], [1], dialog='PrizeBoxDialog', prefab='Prefabs/UI/PrizeBox_p11')),
+    # The daily treasure chest's spot on the farm and the chest's goods (its fixed drops).
+    ('p11_daily_chest', market(decoration('icon_chest', 'Props/DailyTreasureChest'), 'icon_chest', [], 1,
+                               show_in_market=False)),
+    ('DailyTreasureChest_loot', loot_table([fixed_drop('wheat', 5), fixed_drop('p11_prizebox', 1)], [])),
+    # The special events' queue (a prize box's dialog waits in it, EVENT_MANAGER): it pumps a
+    # second after the start and each second after; prize boxes have no limit.
+    ('SpecialEventInitialWaitSeconds', setting('1')),
+    ('SpecialEventBetweenWaitSeconds', setting('1')),
+    ('SpecialEvent_EVENT_MANAGER_Limit', setting('-1')),
     ('p11_chest_loot', loot_table([fixed_drop('coin', 20), fixed_drop('eggs', 1)], [])),
     # Loot tables of the reward rules: a peek shows the next roll, an xor group gives one of its
     # drops, a capped drop stops at its cap, an order's loot bonus.
@@ -688,6 +704,9 @@ ENTRIES = [
     ('p11_xor_loot', loot_table([], [xor_drop('wheat', 1, 1.0, 'g'), xor_drop('corn', 1, 1.0, 'g'), random_drop('eggs', 1, 1.0)])),
     ('p11_capped_loot', loot_table([capped_drop('wheat', 1, 2), fixed_drop('coin', 1)], [])),
     ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
+    # The views P11's code opens by their component type.
+    ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog')],
+                                               ['Prefabs/UI/PrizeBoxDialog'])),
     # ---- end of P11
 
     # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade
