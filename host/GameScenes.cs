@@ -92,7 +92,7 @@ public static class GameScenes
 		new SceneObject("GameStateManager")
 			.With("SVGameStateManager", "defaultGameState", new SceneRef("GameStateManager", "PlayState"))
 			.With("PlayState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
-			.With("MiniHudState", "isPersistent", true)
+			.With("MiniHudState", "HudPrefab", new SceneAsset("Prefabs/UI/MiniHUD"), "isPersistent", true)
 			.With("MarketState", "isPersistent", true)
 			.With("VisitState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
 			.With("TreasureHuntingMode", "isPersistent", true)
@@ -201,7 +201,7 @@ public static class GameScenes
 		new SceneObject("WelcomeWagonManager").With("WelcomeWagonManager"),
 		new SceneObject("FTUEManager").With("FTUEManager"),
 		new SceneObject("MotdManager").With("MotdManager"),
-		new SceneObject("SVGuitarPickManager").With("SVGuitarPickManager"),
+		new SceneObject("SVGuitarPickManager").With("SVGuitarPickManager", "GuitarPickPrefab", new SceneAsset("Prefabs/UI/GuitarPick")),
 		new SceneObject("XPromoHooks").With("XPromoHooks"),
 		new SceneObject("GameNewsManager").With("GameNewsManager"),
 		new SceneObject("TwiceIsNiceManager").With("TwiceIsNiceManager"),

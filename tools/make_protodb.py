@@ -229,9 +229,11 @@ def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=()):
                                 (52, [msg((1, lvl), (2, points)) for lvl, points in mastery_levels])))),
                   None, [], level_unlock, show_in_market=False)
 
-def achievement(group, sequence, progress, loot, level_unlock=1):
-    """ProtoAchievement (125): 2 progress, 6 loot, 11 levelUnlock, 12 group, 13 sequence."""
-    return msg((125, msg((2, progress), (6, loot), (11, level_unlock), (12, group), (13, sequence))))
+def achievement(group, sequence, progress, loot, level_unlock=1, icon=None, reward_item=None, steps=None):
+    """ProtoAchievement (125): 2 progress, 6 loot, 8 icon, 9 rewardItem, 10 steps, 11 levelUnlock,
+    12 group, 13 sequence."""
+    return msg((125, msg((2, progress), (6, loot), (8, icon), (9, reward_item), (10, steps), (11, level_unlock),
+                         (12, group), (13, sequence))))
 
 def dynamic_quest_task(categories, kind, param, amount_base, amount_multiplier=None, amount_cap=None):
     """ProtoDynamicQuestTask (257): 2 categories, 3 type, 8 param, 14 amountBaseExpression,
@@ -701,7 +703,12 @@ ENTRIES = [
                                                                ('p12_board_3', 'wheat:1', 'coins:4')])),
     ('quest_corn_delivery', quest_with_rewards('farming', [('quest_corn_delivery_task', 'quest_corn_delivery', RESOURCE_CHANGED, 'corn', 5)],
                                                [('coins', 25)])),
-    ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot')),
+    ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot', icon='icn-achvmnt-001', reward_item='coin', steps=1)),
+    # The next achievement of the farm group, from level 3: 10 corn sold (none yet), and the
+    # castle keep dialog (its achievements tab) that the HUD button and the castle keep open.
+    ('p12_ach_corn_seller', achievement('farm', 1, expr('0'), 'ach_first_farm_loot', level_unlock=3, icon='icn-achvmnt-002',
+                                        reward_item='coin', steps=10)),
+    ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog')])),
     ('ach_first_farm_loot', loot_table([fixed_drop('coins', 10)], [])),
     # A dynamic quest series of farm quests: one story (its reward a loot table) over one task (3
     # wheat); the difficulty tuning under its prefix, the lengths of its quest and task histories

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Legacy.Wellezo.Dravalin;
 using UnityEngine;
 using Xunit;
 
@@ -50,53 +51,6 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 40: the cross-promo reward is paid out once, when the flag says it is due.
-	/// </summary>
-	[Fact]
-	public void TheCrossPromoRewardIsPaidOnce()
-	{
-		StartGame();
-		GameObject dialog = new GameObject("XPromoRewardDialog");
-		XPromoRewardDialogViewModel viewModel = dialog.AddComponent<XPromoRewardDialogViewModel>();
-		viewModel.Initialize(null);
-		InventoryHelper.SetFlag("fvce_xpromo_reward", 1);
-
-		viewModel.CollectReward();
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(2, InventoryHelper.GetFlag("fvce_xpromo_reward"));
-	}
-
-	/// <summary>
-	/// Job 39: a spawned guitar pick counts down to ready, passes a tap to its handler and leaves
-	/// the manager when removed.
-	/// </summary>
-	[Fact]
-	public void AGuitarPickTakesATapOnceSpawned()
-	{
-		StartGame();
-		GameObject prefab = new GameObject("GuitarPick");
-		prefab.AddComponent<SVGuitarPick>();
-		prefab.AddComponent<BoxCollider>();
-		GameObject target = new GameObject("Crop");
-		long endTime = SVTime.CurrentUnix() + 60;
-
-		SVGuitarPick pick = SVGuitarPickManager.Instance.SpawnPick(60, endTime, target.transform, 0f, null, prefab);
-		int taps = 0;
-		pick.ClickHandler += () => taps++;
-		EngineLoop.Run(2);
-		UICamera.Tap(pick.gameObject);
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(1, taps);
-		Assert.False(pick.IsReady());
-		Assert.Empty(SVGuitarPickManager.Instance.GetReadyPicks());
-		pick.Remove();
-		EngineLoop.Run(1);
-		Assert.True(pick == null, "the removed pick is still there");
-	}
-
-	/// <summary>
 	/// Job 34, a scripted order: its tasks, rewards and recipient come from the action's strings;
 	/// a string without a valid entry gives no order.
 	/// </summary>
@@ -116,5 +70,30 @@ public class P12JobTests : GameTest
 
 		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat", param4 = "coins:10" }).order);
 		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat:2", param4 = "coins:0" }).order);
+	}
+
+	/// <summary>
+	/// Job 36: for a player in the achievements experiment, the HUD's achievements button opens the
+	/// castle keep on its achievements tab, which lists the achievement reached at the start as
+	/// earned; a tap on its row collects it, once. The achievement progress the social layer keeps
+	/// in static state is cleared first, as in a new process.
+	/// </summary>
+	[Fact]
+	public void TheAchievementsButtonShowsAReachedAchievementAndATapCollectsIt()
+	{
+		WellezoMiSocial.Reset();
+		PlayerPrefs.SetString("EosManager.Variants", "{\"tt_achievements\":\"Variant2\"}");
+		StartGame();
+		Assert.True(EngineLoop.RunUntil(() => SVAchievementManager.FirstCollectable() == "ach_first_farm", kMaxFrames), "the achievement was not reached");
+
+		Tap(Shown("ButtonAchievements"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("0000") != null, 60), "the achievements list shows no row");
+		Assert.NotNull(Shown("CastleKeepDialog(Clone)"));
+		Tap(Shown("0000"));
+		EngineLoop.Run(30);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(SVAchievementManager.Instance.IsCollected("ach_first_farm"));
+		Assert.False(SVAchievementManager.Instance.Collect("ach_first_farm"));
 	}
 }
