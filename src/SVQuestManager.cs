@@ -52,11 +52,13 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 		Instance = this;
 		SVGameManager.Instance.RegisterComponentForUserBlob(this);
 		TormeVexNotifications.GameDidLoad += OnGameDidLoad;
+		TormeVexNotifications.QuestEvent += OnQuestEvent;
 	}
 
 	void OnDestroy()
 	{
 		TormeVexNotifications.GameDidLoad -= OnGameDidLoad;
+		TormeVexNotifications.QuestEvent -= OnQuestEvent;
 		if (Instance == this)
 		{
 			Instance = null;
@@ -67,6 +69,19 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 	{
 		TormeVexNotifications.RaiseQuestHooks();
 		ProcessAllQuests();
+	}
+
+	/// <summary>
+	/// The completion dialog of a quest whose tasks are done but that does not complete by itself
+	/// raises COMPLETE once the player collects: the quest completes then and grants its rewards.
+	/// </summary>
+	void OnQuestEvent(string questId, SVQuestEventType eventType)
+	{
+		ProtoQuest quest = eventType == SVQuestEventType.COMPLETE ? GetQuest(questId) : null;
+		if (quest != null && quest.runtimeState == ProtoQuestState.Active && quest.AreTasksComplete())
+		{
+			CompleteQuest(quest, false);
+		}
 	}
 
 	void LoadQuests()
@@ -589,8 +604,8 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 	}
 
 	/// <summary>
-	/// Opens the dialog that fits the quest's state (intro, progress, complete or expired), now or
-	/// queued behind the open dialogs.
+	/// Opens the dialog that fits the quest's state (intro, progress, complete or expired; a quest
+	/// whose tasks are done gets its completion dialog), now or queued behind the open dialogs.
 	/// </summary>
 	public void ShowDialog(ProtoQuest quest, Action onClose = null, bool isQueued = true)
 	{
@@ -600,7 +615,7 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 		}
 		SVQuestDialogType type;
 		string path;
-		if (quest.runtimeState == ProtoQuestState.Complete)
+		if (quest.runtimeState == ProtoQuestState.Complete || (quest.runtimeState == ProtoQuestState.Active && quest.AreTasksComplete()))
 		{
 			type = quest.expired() ? SVQuestDialogType.EXPIRED : SVQuestDialogType.COMPLETE;
 			path = type == SVQuestDialogType.EXPIRED ? quest.expiredDialog : quest.completeDialog;

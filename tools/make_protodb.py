@@ -211,9 +211,10 @@ def critter_habitat(icon, xp_item, level_xps, feeds):
                               for feed_id, wait, weights in feeds]),
                          (3, icon), (4, xp_item), (5, [msg((1, xp)) for xp in level_xps]))))
 
-def ui_manager_data(prefab_from_component):
-    """ProtoUIManagerData (120): 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
-    return msg((120, msg((5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
+def ui_manager_data(prefab_from_component, dialog_prefabs=()):
+    """ProtoUIManagerData (120): 3 dialogPrefabs (paths, found by the end of their name),
+    5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
+    return msg((120, msg((3, list(dialog_prefabs)), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
 
 def hero(icon, prefab, visual):
     """ProtoHero (205 under ProtoMarketItem): 2 icon, 3 prefab, 37 visual (the figure's prefab)."""
@@ -249,6 +250,11 @@ def dynamic_quest_series(quests, active_seconds, history_settings, task_sources,
     return msg((256, msg((2, [msg((1, q), (4, l), (16, True)) for q, l in quests]), (3, active_seconds),
                          (5, history_settings[0]), (6, history_settings[1]), (7, history_settings[2]),
                          (11, [msg((1, t), (2, w)) for t, w in task_sources]), (16, tuning_prefix))))
+
+def custom_level_up_dialog(level, award_loot_table):
+    """ProtoCustomLevelUpDialog (228): 2 level, 3 type (0 unlocked items), 4 cameraTarget and
+    5 buttonLocText (empty: no pan, the default button text), 12 awardItemsLootTable."""
+    return msg((228, msg((2, level), (4, ''), (5, ''), (12, award_loot_table))))
 
 def scripted_orderboard(slots_expression, skip_expression, orders):
     """ProtoOrderboard (253) whose first orders are scripted: 13 scriptedOrderSequences
@@ -708,7 +714,11 @@ ENTRIES = [
     # castle keep dialog (its achievements tab) that the HUD button and the castle keep open.
     ('p12_ach_corn_seller', achievement('farm', 1, expr('0'), 'ach_first_farm_loot', level_unlock=3, icon='icn-achvmnt-002',
                                         reward_item='coin', steps=10)),
-    ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog')])),
+    ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog')],
+                                                ['Prefabs/UI/LevelUpPopup', 'Prefabs/UI/TOSLevelUpPopup'])),
+    # The level-up dialog of level 2 (job 37): what the level unlocks, and 5 wheat awarded.
+    ('p12_levelup_2', custom_level_up_dialog(2, 'p12_levelup_2_loot')),
+    ('p12_levelup_2_loot', loot_table([fixed_drop('wheat', 5)], [])),
     ('ach_first_farm_loot', loot_table([fixed_drop('coins', 10)], [])),
     # A dynamic quest series of farm quests: one story (its reward a loot table) over one task (3
     # wheat); the difficulty tuning under its prefix, the lengths of its quest and task histories

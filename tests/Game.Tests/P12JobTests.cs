@@ -16,20 +16,32 @@ public class P12JobTests : GameTest
 	const string kBoardId = "p12_board";
 
 	/// <summary>
-	/// Job 37: enough xp raises the player's level.
+	/// Job 37: xp enough for level 2 raises the level, and the level-up dialog of level 2 comes up
+	/// by itself (its data; a new player sees the one with the terms of service's notice),
+	/// announces the level to the game's level-up listeners and awards its loot; its button closes
+	/// it.
 	/// </summary>
+	const string kLevelUpDialog = "TOSLevelUpPopup(Clone)";
+
 	[Fact]
-	public void EnoughXpRaisesTheLevel()
+	public void ReachingLevelTwoShowsTheLevelUpDialogWhichAwardsItsLoot()
 	{
 		StartGame();
-		int level = SVLevelManager.Instance.Level;
-		ProtoLevel next = PelneVexDatabase.GetProtoLevelForLevel(level + 1);
+		int announced = 0;
+		SVLevelManager.LevelUp += (manager, level) => announced = level.level;
+		int wheat = InventoryHelper.Currency.GetCount("wheat");
 
-		InventoryHelper.Currency.Add("xp", next.xpRequirement, "test");
-		EngineLoop.Run(2);
+		InventoryHelper.Currency.Add("xp", PelneVexDatabase.GetProtoLevelForLevel(2).xpRequirement, "test");
+		Assert.True(EngineLoop.RunUntil(() => Shown(kLevelUpDialog) != null, 60), "no level-up dialog");
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(level + 1, SVLevelManager.Instance.Level);
+		Assert.Equal(2, SVLevelManager.Instance.Level);
+		Assert.Equal(2, announced);
+		Assert.Equal("2", Shown(kLevelUpDialog).transform.Find("Level").GetComponent<UILabel>().text);
+		Assert.Equal(wheat + 5, InventoryHelper.Currency.GetCount("wheat"));
+		Tap(Shown(kLevelUpDialog).transform.Find("Button").gameObject);
+		EngineLoop.Run(30);
+		Assert.Null(Shown(kLevelUpDialog));
 	}
 
 	/// <summary>
