@@ -459,8 +459,9 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 	}
 
 	/// <summary>
-	/// Completes a quest: grants its rewards, runs its completion actions and starts the quests it
-	/// spawns. The completion dialog opens when asked for.
+	/// Completes a quest: grants its rewards, runs its completion actions, tells the quest is
+	/// complete (the dynamic quest series log it) and starts the quests it spawns. The completion
+	/// dialog opens when asked for.
 	/// </summary>
 	public void CompleteQuest(ProtoQuest quest, bool showDialog)
 	{
@@ -476,6 +477,7 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 			quest.onCompleteActionSequence.Start();
 		}
 		RaiseQuestEvent(quest, SVQuestEventType.COMPLETE);
+		TormeVexNotifications.RaiseQuestCompleteEventHandler(quest.id);
 		if (showDialog)
 		{
 			ShowDialog(quest, null, true);

@@ -158,12 +158,14 @@ def loot_table(fixed, random):
 # QuestTaskType.ResourceChanged (src/QuestTypes.cs, counted from 0)
 RESOURCE_CHANGED = 10
 
-def quest(quest_line, tasks, auto_start=True, requirements=None):
+def quest(quest_line, tasks, auto_start=True, requirements=None, giver=None, on_complete_actions=()):
     """ProtoQuest (115): 2 visible, 3 requirements, 5 questLine, 12 tasks (ProtoQuestTask: 1 id,
-    2 quest, 3 type, 5 param, 6 amount), 26 autoStart."""
+    2 quest, 3 type, 5 param, 6 amount), 25 giverName, 26 autoStart, 29 onCompleteActions
+    (PelneVexAction: 1 actionType, 4 param1, 5 param2)."""
     return msg((115, msg((2, True), (3, requirements), (5, quest_line),
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a)) for t, q, kind, p, a in tasks]),
-                         (26, auto_start))))
+                         (25, giver), (26, auto_start),
+                         (29, [msg((1, kind), (4, p1), (5, p2)) for kind, p1, p2 in on_complete_actions]))))
 
 # OrderItemSourceType.crop (src/Orderboard.cs, counted from 0)
 SOURCE_CROP = 4
@@ -242,12 +244,12 @@ def dynamic_quest_task(categories, kind, param, amount_base, amount_multiplier=N
     return msg((257, msg((2, categories), (3, kind), (8, param), (14, amount_base),
                          (19, amount_multiplier), (20, amount_cap))))
 
-def dynamic_quest_series(quests, active_seconds, history_settings, task_sources, tuning_prefix):
+def dynamic_quest_series(quests, active_seconds, history_settings, task_sources, tuning_prefix, giver=None):
     """ProtoDynamicQuestSeries (256): 2 questDefinitions (ProtoDynamicQuest: 1 questId,
-    4 rewardLootTableId, 16 rewardIsLootTable), 3 activeSeconds, the settings of 5 its quest and
-    6 task history lengths and 7 its recent content's level range, 11 specificTaskSources
+    2 giverName, 4 rewardLootTableId, 16 rewardIsLootTable), 3 activeSeconds, the settings of 5 its
+    quest and 6 task history lengths and 7 its recent content's level range, 11 specificTaskSources
     (ProtoDynamicQuestTaskSource: 1 taskId, 2 weight), 16 dynamicTuningPrefix."""
-    return msg((256, msg((2, [msg((1, q), (4, l), (16, True)) for q, l in quests]), (3, active_seconds),
+    return msg((256, msg((2, [msg((1, q), (2, giver), (4, l), (16, True)) for q, l in quests]), (3, active_seconds),
                          (5, history_settings[0]), (6, history_settings[1]), (7, history_settings[2]),
                          (11, [msg((1, t), (2, w)) for t, w in task_sources]), (16, tuning_prefix))))
 
@@ -263,12 +265,12 @@ def scripted_orderboard(slots_expression, skip_expression, orders):
     return msg((253, msg((13, [msg((1, i), (2, t), (3, r)) for i, t, r in orders]),
                          (24, slots_expression), (26, skip_expression))))
 
-def quest_with_rewards(quest_line, tasks, rewards):
+def quest_with_rewards(quest_line, tasks, rewards, giver=None):
     """ProtoQuest (115) that starts and completes by itself: 2 visible, 5 questLine, 12 tasks,
-    26 autoStart, 30 autoComplete, 35 rewards (ProtoQuestReward: 1 item, 2 amount)."""
+    25 giverName, 26 autoStart, 30 autoComplete, 35 rewards (ProtoQuestReward: 1 item, 2 amount)."""
     return msg((115, msg((2, True), (5, quest_line),
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a)) for t, q, kind, p, a in tasks]),
-                         (26, True), (30, True),
+                         (25, giver), (26, True), (30, True),
                          (35, [msg((1, i), (2, a)) for i, a in rewards]))))
 def land_expansion(loot_table, unlock_level=0, unlock_coins=0, hero=None, plot_contains='',
                    parts=(0, 0, 0), enforce_adjacency=False):
@@ -558,7 +560,8 @@ ENTRIES = [
     ('motd_rate_game', motd('Dialogs/RateThisGame', RATE_THIS_GAME, 5, 86400)),
 
     # A quest, the orderboard and an event.
-    ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)])),
+    ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)],
+                                  giver='granny', on_complete_actions=[('OpenDynamicQuestSeriesActiveQuest', 'dq_farm_series', 'true')])),
     ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'))),
     ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
     # ---- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of
@@ -708,7 +711,7 @@ ENTRIES = [
                                                                ('p12_board_2', 'corn:1', 'coins:5'),
                                                                ('p12_board_3', 'wheat:1', 'coins:4')])),
     ('quest_corn_delivery', quest_with_rewards('farming', [('quest_corn_delivery_task', 'quest_corn_delivery', RESOURCE_CHANGED, 'corn', 5)],
-                                               [('coins', 25)])),
+                                               [('coins', 25)], giver='granny')),
     ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot', icon='icn-achvmnt-001', reward_item='coin', steps=1)),
     # The next achievement of the farm group, from level 3: 10 corn sold (none yet), and the
     # castle keep dialog (its achievements tab) that the HUD button and the castle keep open.
@@ -723,14 +726,18 @@ ENTRIES = [
     # A dynamic quest series of farm quests: one story (its reward a loot table) over one task (3
     # wheat); the difficulty tuning under its prefix, the lengths of its quest and task histories
     # and its recent content's level range.
-    ('dq_farm_series', dynamic_quest_series([('dq_farm_quest', 'dq_farm_loot')], 3600,
+    # Two stories, so that the quest after the first takes the other one (a story history of one
+    # quest; no task history: the next quest asks for eggs again); a completed quest stays shown
+    # for its hour. The first harvest's quest opens its quest once collected.
+    ('dq_farm_series', dynamic_quest_series([('dq_farm_quest', 'dq_farm_loot'), ('dq_farm_quest_b', 'dq_farm_loot')], 3600,
                                             ['dq_farm_quest_history', 'dq_farm_task_history', 'dq_farm_level_range'],
-                                            [('dq_task_wheat', 1)], 'dq_farm_')),
+                                            [('p12_dq_task_eggs', 1)], 'dq_farm_', giver='granny')),
+    ('p12_dq_task_eggs', dynamic_quest_task(['animals'], RESOURCE_CHANGED, 'eggs', expr('2'))),
     ('dq_farm_DifficultyMultiplier', tuning(expression=expr('1'))),
     # The game's default board (the dynamic quests read its orders): one order, 1 corn for 5 coins.
     ('Default_Orderboard_01', scripted_orderboard(expr('1'), expr('60'), [('default_board_1', 'corn:1', 'coins:5')])),
     ('dq_farm_quest_history', setting('1')),
-    ('dq_farm_task_history', setting('1')),
+    ('dq_farm_task_history', setting('0')),
     ('dq_farm_level_range', setting('5')),
     ('dq_task_wheat', dynamic_quest_task(['farming'], RESOURCE_CHANGED, 'wheat', expr('3'))),
     ('dq_farm_loot', loot_table([fixed_drop('coins', 10)], [])),

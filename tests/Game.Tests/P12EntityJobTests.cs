@@ -6,9 +6,9 @@ using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using Xunit;
 
 /// <summary>
-/// Quests and progression jobs that begin once the entities are loaded
-/// (SVEntityChunkManager.LoadAddedEntitiesComplete): the orderboard (31), a quest's reward (32),
-/// dynamic quests (33), the scripted flows (34) and achievements (36).
+/// The orderboard's rules (job 31), once the entities are loaded
+/// (SVEntityChunkManager.LoadAddedEntitiesComplete): filling and skipping orders, and the board's
+/// orders in the save.
 /// </summary>
 public class P12EntityJobTests : GameTest
 {
@@ -17,8 +17,6 @@ public class P12EntityJobTests : GameTest
 	/// and 3 xp, then 1 corn for 5 coins, then 1 wheat. Skipped slots wait a minute.
 	/// </summary>
 	const string kBoardId = "p12_board";
-	const string kQuestId = "quest_corn_delivery";
-	const string kAchievementId = "ach_first_farm";
 	static List<Order> BoardOrders()
 	{
 		Assert.True(EngineLoop.RunUntil(() =>
@@ -91,54 +89,5 @@ public class P12EntityJobTests : GameTest
 		Assert.Equal(10, orders[0].UnboostedCoinAmt);
 		Assert.Equal(3, orders[0].UnboostedXpAmt);
 		Assert.True(orders[1].IsInSkipCooldown);
-	}
-
-	/// <summary>
-	/// Job 32: a quest that starts by itself advances as its items come in, completes at its
-	/// amount and grants its reward once.
-	/// </summary>
-	[Fact]
-	public void AQuestCompletesAsItsItemsComeInAndGrantsItsRewardOnce()
-	{
-		StartGame();
-		Assert.True(SVQuestManager.isQuestActive(kQuestId));
-		int coins = InventoryHelper.Currency.GetCount("coins");
-
-		InventoryHelper.Currency.Add("corn", 3, "test");
-		Assert.True(SVQuestManager.isQuestActive(kQuestId));
-		Assert.Equal(3, SVQuestManager.Instance.GetTotalTaskProgress(kQuestId));
-		InventoryHelper.Currency.Add("corn", 2, "test");
-		EngineLoop.Run(2);
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(SVQuestManager.isQuestCompleted(kQuestId));
-		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coins"));
-	}
-
-	/// <summary>
-	/// Job 33: a dynamic quest series of farm quests (one fiction template, its reward a loot table,
-	/// over one task: 3 wheat) builds its quest once the entities are loaded; the quest manager
-	/// holds it, and the scripted action that opens the series' active quest shows it.
-	/// </summary>
-	[Fact]
-	public void ADynamicQuestSeriesBuildsItsQuestAndTheActionShowsIt()
-	{
-		StartGame();
-		Assert.True(EngineLoop.RunUntil(() => SVQuestManager.Instance.GetQuest("dq_farm_quest") != null, kMaxFrames), "the series built no quest");
-		ProtoQuest quest = SVQuestManager.Instance.GetQuest("dq_farm_quest");
-		Assert.Equal("dq_farm_series", quest.questLine);
-		Assert.True(quest.isDynamic);
-		Assert.Equal("wheat", Assert.Single(quest.tasks).param);
-		Assert.Equal(3, quest.tasks[0].amount);
-		Assert.False(quest.logOpenedSinceActivation);
-
-		SVActionSequence sequence = SVActionManager.Instance.StartSequence(new[]
-		{
-			new PelneVexAction { actionType = "OpenDynamicQuestSeriesActiveQuest", param1 = "dq_farm_series" },
-		});
-		bool done = EngineLoop.RunUntil(() => !SVActionManager.Instance.HasActiveSequence(sequence), 300);
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(done, "the action did not finish");
-		Assert.True(quest.logOpenedSinceActivation, "the action did not show the series' quest");
 	}
 }

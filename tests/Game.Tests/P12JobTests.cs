@@ -108,4 +108,84 @@ public class P12JobTests : GameTest
 		Assert.True(SVAchievementManager.Instance.IsCollected("ach_first_farm"));
 		Assert.False(SVAchievementManager.Instance.Collect("ach_first_farm"));
 	}
+
+	/// <summary>
+	/// Job 32: the corn delivery quest completes by itself once 5 corn come in; its completion
+	/// dialog comes up, and collecting there pays its 25 coins, once.
+	/// </summary>
+	[Fact]
+	public void ACompletedQuestsDialogComesUpAndItsRewardIsPaidOnce()
+	{
+		StartGame();
+		Assert.True(SVQuestManager.isQuestActive("quest_corn_delivery"));
+		int coins = InventoryHelper.Currency.GetCount("coins");
+
+		InventoryHelper.Currency.Add("corn", 5, "harvest");
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestComplete(Clone)") != null, 30), "no completion dialog");
+		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
+		EngineLoop.RunSeconds(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(SVQuestManager.isQuestCompleted("quest_corn_delivery"));
+		Assert.Null(Shown("QuestComplete(Clone)"));
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coins"));
+		InventoryHelper.Currency.Add("corn", 5, "harvest");
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coins"));
+	}
+
+	/// <summary>
+	/// Jobs 32 and 33: the farm's dynamic quest series gives its quest (2 eggs) once the farm is
+	/// loaded. The first harvest's quest (3 wheat) does not complete by itself: once the wheat is
+	/// in, the HUD's quests button opens the quest log, whose row shows it done; a tap opens its
+	/// completion dialog, and collecting there completes it, and its action opens the series'
+	/// quest once the log is closed. The eggs complete the series' quest, whose completion dialog
+	/// pays its loot.
+	/// </summary>
+	[Fact]
+	public void TheQuestLogCollectsADoneQuestWhoseActionOpensTheDynamicSeriesQuest()
+	{
+		StartGame();
+		ProtoQuest seriesQuest = null;
+		Assert.True(EngineLoop.RunUntil(() => (seriesQuest = SeriesQuest()) != null, kMaxFrames), "the series built no quest");
+		InventoryHelper.Currency.Add("wheat", 3, "harvest");
+		Assert.True(SVQuestManager.isQuestActive("quest_first_harvest"));
+
+		Tap(Shown("ButtonQuests"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestLogCell_00") != null, 60), "the quest log shows no quest");
+		GameObject row = null;
+		foreach (QuestLogCell cell in Shown("QuestLog(Clone)").GetComponentsInChildren<QuestLogCell>())
+		{
+			if (cell.Quest.id == "quest_first_harvest")
+			{
+				row = cell.gameObject;
+			}
+		}
+		Assert.True(row.transform.Find("Scale/Complete").gameObject.activeSelf, "the row does not show the quest done");
+		Tap(row);
+		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
+		EngineLoop.RunSeconds(2);
+		Assert.True(SVQuestManager.isQuestCompleted("quest_first_harvest"));
+		Tap(Shown("QuestLog(Clone)").transform.Find("Close").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => Shown("Quest(Clone)") != null, 60), "the series' quest was not shown");
+		Assert.Same(seriesQuest, Shown("Quest(Clone)").GetComponent<QuestStatusDialog>().Quest);
+
+		int coins = InventoryHelper.Currency.GetCount("coins");
+		InventoryHelper.Currency.Add("eggs", 2, "collect");
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestComplete(Clone)") != null, 60), "the series' quest did not complete");
+		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
+		EngineLoop.RunSeconds(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(SVQuestManager.isQuestCompleted(seriesQuest.id));
+		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coins"));
+	}
+
+	/// <summary>
+	/// The farm series' quest the player has now (active or waiting), or null.
+	/// </summary>
+	static ProtoQuest SeriesQuest()
+	{
+		DynamicQuestSeries series = DynamicQuestSeriesManager.Instance.GetQuestSeriesWithId("dq_farm_series");
+		return series == null ? null : series.GetActiveOrIdleQuestFromSeries();
+	}
 }
