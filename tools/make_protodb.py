@@ -165,12 +165,14 @@ def loot_table(fixed, random):
 # QuestTaskType.ResourceChanged (src/QuestTypes.cs, counted from 0)
 RESOURCE_CHANGED = 10
 
-def quest(quest_line, tasks, auto_start=True, requirements=None):
+def quest(quest_line, tasks, auto_start=True, requirements=None, giver=None, on_complete_actions=()):
     """ProtoQuest (115): 2 visible, 3 requirements, 5 questLine, 12 tasks (ProtoQuestTask: 1 id,
-    2 quest, 3 type, 5 param, 6 amount), 26 autoStart."""
+    2 quest, 3 type, 5 param, 6 amount), 25 giverName, 26 autoStart, 29 onCompleteActions
+    (PelneVexAction: 1 actionType, 4 param1, 5 param2)."""
     return msg((115, msg((2, True), (3, requirements), (5, quest_line),
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a)) for t, q, kind, p, a in tasks]),
-                         (26, auto_start))))
+                         (25, giver), (26, auto_start),
+                         (29, [msg((1, kind), (4, p1), (5, p2)) for kind, p1, p2 in on_complete_actions]))))
 
 # OrderItemSourceType.crop (src/Orderboard.cs, counted from 0)
 SOURCE_CROP = 4
@@ -237,9 +239,11 @@ def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=()):
                                 (52, [msg((1, lvl), (2, points)) for lvl, points in mastery_levels])))),
                   None, [], level_unlock, show_in_market=False)
 
-def achievement(group, sequence, progress, loot, level_unlock=1):
-    """ProtoAchievement (125): 2 progress, 6 loot, 11 levelUnlock, 12 group, 13 sequence."""
-    return msg((125, msg((2, progress), (6, loot), (11, level_unlock), (12, group), (13, sequence))))
+def achievement(group, sequence, progress, loot, level_unlock=1, icon=None, reward_item=None, steps=None):
+    """ProtoAchievement (125): 2 progress, 6 loot, 8 icon, 9 rewardItem, 10 steps, 11 levelUnlock,
+    12 group, 13 sequence."""
+    return msg((125, msg((2, progress), (6, loot), (8, icon), (9, reward_item), (10, steps), (11, level_unlock),
+                         (12, group), (13, sequence))))
 
 def dynamic_quest_task(categories, kind, param, amount_base, amount_multiplier=None, amount_cap=None):
     """ProtoDynamicQuestTask (257): 2 categories, 3 type, 8 param, 14 amountBaseExpression,
@@ -247,14 +251,19 @@ def dynamic_quest_task(categories, kind, param, amount_base, amount_multiplier=N
     return msg((257, msg((2, categories), (3, kind), (8, param), (14, amount_base),
                          (19, amount_multiplier), (20, amount_cap))))
 
-def dynamic_quest_series(quests, active_seconds, history_settings, task_sources, tuning_prefix):
+def dynamic_quest_series(quests, active_seconds, history_settings, task_sources, tuning_prefix, giver=None):
     """ProtoDynamicQuestSeries (256): 2 questDefinitions (ProtoDynamicQuest: 1 questId,
-    4 rewardLootTableId, 16 rewardIsLootTable), 3 activeSeconds, the settings of 5 its quest and
-    6 task history lengths and 7 its recent content's level range, 11 specificTaskSources
+    2 giverName, 4 rewardLootTableId, 16 rewardIsLootTable), 3 activeSeconds, the settings of 5 its
+    quest and 6 task history lengths and 7 its recent content's level range, 11 specificTaskSources
     (ProtoDynamicQuestTaskSource: 1 taskId, 2 weight), 16 dynamicTuningPrefix."""
-    return msg((256, msg((2, [msg((1, q), (4, l), (16, True)) for q, l in quests]), (3, active_seconds),
+    return msg((256, msg((2, [msg((1, q), (2, giver), (4, l), (16, True)) for q, l in quests]), (3, active_seconds),
                          (5, history_settings[0]), (6, history_settings[1]), (7, history_settings[2]),
                          (11, [msg((1, t), (2, w)) for t, w in task_sources]), (16, tuning_prefix))))
+
+def custom_level_up_dialog(level, award_loot_table):
+    """ProtoCustomLevelUpDialog (228): 2 level, 3 type (0 unlocked items), 4 cameraTarget and
+    5 buttonLocText (empty: no pan, the default button text), 12 awardItemsLootTable."""
+    return msg((228, msg((2, level), (4, ''), (5, ''), (12, award_loot_table))))
 
 def scripted_orderboard(slots_expression, skip_expression, orders):
     """ProtoOrderboard (253) whose first orders are scripted: 13 scriptedOrderSequences
@@ -263,12 +272,12 @@ def scripted_orderboard(slots_expression, skip_expression, orders):
     return msg((253, msg((13, [msg((1, i), (2, t), (3, r)) for i, t, r in orders]),
                          (24, slots_expression), (26, skip_expression))))
 
-def quest_with_rewards(quest_line, tasks, rewards):
+def quest_with_rewards(quest_line, tasks, rewards, giver=None):
     """ProtoQuest (115) that starts and completes by itself: 2 visible, 5 questLine, 12 tasks,
-    26 autoStart, 30 autoComplete, 35 rewards (ProtoQuestReward: 1 item, 2 amount)."""
+    25 giverName, 26 autoStart, 30 autoComplete, 35 rewards (ProtoQuestReward: 1 item, 2 amount)."""
     return msg((115, msg((2, True), (5, quest_line),
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a)) for t, q, kind, p, a in tasks]),
-                         (26, True), (30, True),
+                         (25, giver), (26, True), (30, True),
                          (35, [msg((1, i), (2, a)) for i, a in rewards]))))
 def land_expansion(loot_table, unlock_level=0, unlock_coins=0, hero=None, plot_contains='',
                    parts=(0, 0, 0), enforce_adjacency=False):
@@ -597,7 +606,8 @@ ENTRIES = [
     # ---- end of market, purchases, boosts
 
     # A quest, the orderboard and an event.
-    ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)])),
+    ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)],
+                                  giver='granny', on_complete_actions=[('OpenDynamicQuestSeriesActiveQuest', 'dq_farm_series', 'true')])),
     ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'))),
     ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
     # ---- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of
@@ -770,20 +780,33 @@ ENTRIES = [
                                                                ('p12_board_2', 'corn:1', 'coin:5'),
                                                                ('p12_board_3', 'wheat:1', 'coin:4')])),
     ('quest_corn_delivery', quest_with_rewards('farming', [('quest_corn_delivery_task', 'quest_corn_delivery', RESOURCE_CHANGED, 'corn', 5)],
-                                               [('coin', 25)])),
-    ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot')),
+                                               [('coin', 25)], giver='granny')),
+    ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot', icon='icn-achvmnt-001', reward_item='coin', steps=1)),
+    # The next achievement of the farm group, from level 3: 10 corn sold (none yet), and the
+    # castle keep dialog (its achievements tab) that the HUD button and the castle keep open.
+    ('p12_ach_corn_seller', achievement('farm', 1, expr('0'), 'ach_first_farm_loot', level_unlock=3, icon='icn-achvmnt-002',
+                                        reward_item='coin', steps=10)),
+    ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog')],
+                                                ['Prefabs/UI/LevelUpPopup', 'Prefabs/UI/TOSLevelUpPopup'])),
+    # The level-up dialog of level 2 (job 37): what the level unlocks, and 5 wheat awarded.
+    ('p12_levelup_2', custom_level_up_dialog(2, 'p12_levelup_2_loot')),
+    ('p12_levelup_2_loot', loot_table([fixed_drop('wheat', 5)], [])),
     ('ach_first_farm_loot', loot_table([fixed_drop('coin', 10)], [])),
     # A dynamic quest series of farm quests: one story (its reward a loot table) over one task (3
     # wheat); the difficulty tuning under its prefix, the lengths of its quest and task histories
     # and its recent content's level range.
-    ('dq_farm_series', dynamic_quest_series([('dq_farm_quest', 'dq_farm_loot')], 3600,
+    # Two stories, so that the quest after the first takes the other one (a story history of one
+    # quest; no task history: the next quest asks for eggs again); a completed quest stays shown
+    # for its hour. The first harvest's quest opens its quest once collected.
+    ('dq_farm_series', dynamic_quest_series([('dq_farm_quest', 'dq_farm_loot'), ('dq_farm_quest_b', 'dq_farm_loot')], 3600,
                                             ['dq_farm_quest_history', 'dq_farm_task_history', 'dq_farm_level_range'],
-                                            [('dq_task_wheat', 1)], 'dq_farm_')),
+                                            [('p12_dq_task_eggs', 1)], 'dq_farm_', giver='granny')),
+    ('p12_dq_task_eggs', dynamic_quest_task(['animals'], RESOURCE_CHANGED, 'eggs', expr('2'))),
     ('dq_farm_DifficultyMultiplier', tuning(expression=expr('1'))),
     # The game's default board (the dynamic quests read its orders): one order, 1 corn for 5 coins.
     ('Default_Orderboard_01', scripted_orderboard(expr('1'), expr('60'), [('default_board_1', 'corn:1', 'coin:5')])),
     ('dq_farm_quest_history', setting('1')),
-    ('dq_farm_task_history', setting('1')),
+    ('dq_farm_task_history', setting('0')),
     ('dq_farm_level_range', setting('5')),
     ('dq_task_wheat', dynamic_quest_task(['farming'], RESOURCE_CHANGED, 'wheat', expr('3'))),
     ('dq_farm_loot', loot_table([fixed_drop('coin', 10)], [])),
