@@ -180,6 +180,28 @@ public class EventV2Manager : MonoBehaviour
 		return null;
 	}
 
+	/// <summary>
+	/// The context of the first event whose context is of type T and whose state is active for
+	/// this player (with includeActiveForAll, or started for everybody and open to this player).
+	/// </summary>
+	public T GetFirstActiveForMeContextOfType<T>(bool includeActiveForAll = false) where T : class, IEventTypeV2Context
+	{
+		foreach (EventTypeV2Manager manager in _eventManagers.Values)
+		{
+			T context = manager.Context as T;
+			if (context == null)
+			{
+				continue;
+			}
+			EventV2StateBase state = manager.GetState();
+			if (manager.IsActiveForMe() || (includeActiveForAll && state != null && state.IsActiveForAllState && manager.IsEligibleForMe()))
+			{
+				return context;
+			}
+		}
+		return null;
+	}
+
 	public void RaiseEventTransition(IEventTypeV2Context context, EventV2StateBase newState)
 	{
 		if (OnEventTransition != null)

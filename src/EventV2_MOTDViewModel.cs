@@ -37,8 +37,7 @@ public class EventV2_MOTDViewModel<ContextType> : GenericMOTDViewModel
 		{
 			return null;
 		}
-		EventTypeV2Manager manager = EventV2Manager.Instance.GetFirstActiveForMeEventManager(true);
-		return manager != null ? manager.Context as ContextType : null;
+		return EventV2Manager.Instance.GetFirstActiveForMeContextOfType<ContextType>(true);
 	}
 
 	/// <summary>

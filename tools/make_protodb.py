@@ -136,6 +136,8 @@ def boost(type_id, icon, currency, price, duration, mods):
 
 # MotdCardType.RateThisGame (src/MotdCardType.cs, counted from 0)
 RATE_THIS_GAME = 3
+# MotdCardType.EventIntro (P05)
+EVENT_INTRO = 23
 
 def motd(prefab, card_type, level_requirement, cooldown_seconds, requirements=None):
     """ProtoMotd (216): 4 levelRequirement, 5 customRequirements, 6 prefab, 7 cooldownSeconds,
@@ -362,14 +364,25 @@ def game_of_chance(weighted_list_id, free_picks, rewards, purchase_costs, pick_c
 
 # --- events and leaderboards (P05) -------------------------------------------------------------
 
-def event_v2_of(kind, fields, start, end, level_unlock=None, intro_quest=None, bonus_quests=None):
+def event_v2_of(kind, fields, start, end, level_unlock=None, intro_quest=None, bonus_quests=None,
+                end_quest=None, temp_buildings=None, gem_dialog=None, reward_dialog=None):
     """A subtype of ProtoEventV2 (237): the subtype's message under its tag first, then the base
     fields 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock, 8 introFTUEQuestId,
-    10 bonusQuests (ProtoEventV2BonusQuest: 1 questId, 2 lootTableId, 3 autoGrantReward, 4 questType,
-    ManualActivate = 1 when given)."""
+    9 endFTUEQuestId, 10 bonusQuests (ProtoEventV2BonusQuest: 1 questId, 2 lootTableId,
+    3 autoGrantReward, 4 questType, ManualActivate = 1 when given), 12 tempBuildings
+    (ProtoEventV2TempBuilding: 1 name, the building's object on the farm), 100 GemDialog (the main
+    dialog), 101 RewardDialog."""
     return msg((237, msg((kind, fields)) + msg((2, 0), (3, start), (4, end), (6, level_unlock), (8, intro_quest),
+                                               (9, end_quest),
                                                (10, [msg((1, b[0]), (2, b[1]), (3, b[2]), (4, b[3] if len(b) > 3 else None))
-                                                     for b in (bonus_quests or [])]))))
+                                                     for b in (bonus_quests or [])]),
+                                               (12, [msg((1, n)) for n in (temp_buildings or [])]),
+                                               (100, gem_dialog), (101, reward_dialog))))
+
+def event_ui(prefab_from_component, dialogs):
+    """ProtoUIManagerData (120) of the events' views: 3 dialogPrefabs (opened by name, the event
+    data's dialog names end their paths), 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
+    return msg((120, msg((3, dialogs), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
 
 def weekly_challenge(start, end, challenge_seconds, points_item, thresholds):
     """ProtoWeeklyChallengeEventV2 (258 under ProtoEventV2): 1000 challengeTimeSeconds,
@@ -383,14 +396,14 @@ def leaderboard_event(start, end, points_item, bonus_quests=None):
     """ProtoLeaderboardEventV2 (240 under ProtoEventV2): 1002 eventPointsItemId; no stages."""
     return event_v2_of(240, msg((1002, points_item)), start, end, bonus_quests=bonus_quests)
 
-def connect4_event(start, end, phases, offer_sets, points_item, sub_rewards):
+def connect4_event(start, end, phases, offer_sets, points_item, sub_rewards, order_board_dialog=None, **base):
     """ProtoConnect4EventV2 (246 under ProtoEventV2): 1000 phases (ProtoConnect4EventV2Phase:
-    2 phaseId, 4 phaseQuestId), 1001 offerSets, 1002 eventPointsItem, 1010 subRewards
-    (ProtoConnect4SubReward: 2 pointsId, 3 pointsAmount, 4 prizeBoxId)."""
+    2 phaseId, 4 phaseQuestId), 1001 offerSets, 1002 eventPointsItem, 1003 OrderBoardDialog,
+    1010 subRewards (ProtoConnect4SubReward: 2 pointsId, 3 pointsAmount, 4 prizeBoxId)."""
     return event_v2_of(246, msg((1000, [msg((2, p), (4, q)) for p, q in phases]), (1001, offer_sets),
-                                (1002, points_item),
+                                (1002, points_item), (1003, order_board_dialog),
                                 (1010, [msg((2, i), (3, a), (4, b)) for i, a, b in sub_rewards])),
-                       start, end)
+                       start, end, **base)
 
 def connect4_offer_set(buy_through_price, fast_finish_seconds, fast_finish_bonus, offers):
     """ProtoConnect4OfferSet (247): 5 fastFinishTimeSeconds, 6 fastFinishBonus, 7 buyThroughPrice,
@@ -761,7 +774,14 @@ ENTRIES = [
     ('p05_connect4', connect4_event(expr('0'), expr('2000000000'), [('p05_c4_phase1', 'p05_c4_phase1_quest')],
                                     ['p05_c4_set1'], 'p05_event_points',
                                     [('p05_event_points', 50, 'p05_prize_box'), ('p05_event_points', 120, 'p05_prize_box'),
-                                     ('p05_event_points', 200, 'p05_prize_box')])),
+                                     ('p05_event_points', 200, 'p05_prize_box')],
+                                    order_board_dialog='Connect4Main', gem_dialog='Connect4Main', intro_quest='p05_c4_intro')),
+    # The Connect-4 event's tutorial ends with the first points from a sold offer.
+    ('p05_c4_intro', paid_quest('p05_connect4_intro', [('p05_c4_intro_task', 'p05_c4_intro', RESOURCE_CHANGED, 'p05_event_points', 1, 0)], False, True)),
+    # The events' intro cards (MotdCardType.EventIntro), shown from the HUD's event buttons.
+    ('p05_c4_intro_motd', motd('Prefabs/UI/Events/Connect4IntroCard', EVENT_INTRO, 1, 0)),
+    ('SVUIManagerListInfo@p05_events', event_ui([('MotdMainDialog', 'Prefabs/UI/Events/EventMotdDialog')],
+                                                ['Prefabs/UI/Events/Connect4Main'])),
     ('p05_c4_phase1_quest', quest('p05_connect4', [('p05_c4_phase1_task', 'p05_c4_phase1_quest', RESOURCE_CHANGED, 'p05_event_points', 500)],
                                   auto_start=False)),
     ('p05_c4_set1', connect4_offer_set(20, 600, 10,
