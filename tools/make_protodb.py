@@ -411,11 +411,11 @@ def connect4_offer_set(buy_through_price, fast_finish_seconds, fast_finish_bonus
     return msg((247, msg((5, fast_finish_seconds), (6, fast_finish_bonus), (7, buy_through_price),
                          (10, [msg((1, o), (2, i), (3, a), (4, p), (5, c), (6, x)) for o, i, a, p, c, x in offers]))))
 
-def crafting_event(start, end, phases, intro_quest=None, bonus_quests=None):
+def crafting_event(start, end, phases, intro_quest=None, bonus_quests=None, **base):
     """ProtoCraftingEventV2 (239 under ProtoEventV2): 1000 phases (ProtoCraftingEventV2Phase:
     2 phaseId, 3 rewardsLootTableId, 4 phaseQuestId)."""
     return event_v2_of(239, msg((1000, [msg((2, p), (3, t), (4, q)) for p, t, q in phases])),
-                       start, end, intro_quest=intro_quest, bonus_quests=bonus_quests)
+                       start, end, intro_quest=intro_quest, bonus_quests=bonus_quests, **base)
 
 # QuestTaskType.JoinAlliance (src/QuestTypes.cs, counted from 0)
 JOIN_ALLIANCE = 34
@@ -781,7 +781,8 @@ ENTRIES = [
     # The events' intro cards (MotdCardType.EventIntro), shown from the HUD's event buttons.
     ('p05_c4_intro_motd', motd('Prefabs/UI/Events/Connect4IntroCard', EVENT_INTRO, 1, 0)),
     ('SVUIManagerListInfo@p05_events', event_ui([('MotdMainDialog', 'Prefabs/UI/Events/EventMotdDialog')],
-                                                ['Prefabs/UI/Events/Connect4Main'])),
+                                                ['Prefabs/UI/Events/Connect4Main', 'Prefabs/UI/Events/CraftingMain',
+                                                 'Prefabs/UI/Events/CraftingReward'])),
     ('p05_c4_phase1_quest', quest('p05_connect4', [('p05_c4_phase1_task', 'p05_c4_phase1_quest', RESOURCE_CHANGED, 'p05_event_points', 500)],
                                   auto_start=False)),
     ('p05_c4_set1', connect4_offer_set(20, 600, 10,
@@ -791,7 +792,11 @@ ENTRIES = [
     ('p05_crafting', crafting_event(expr('0'), expr('2000000000'),
                                     [('p05_cr_phase1', 'p05_cr_reward', 'p05_cr_phase1_quest'),
                                      ('p05_cr_phase2', 'p05_cr_reward', 'p05_cr_phase2_quest')],
-                                    intro_quest='p05_cr_intro', bonus_quests=[('p05_cr_bonus', 'p05_cr_reward', False)])),
+                                    intro_quest='p05_cr_intro', bonus_quests=[('p05_cr_bonus', 'p05_cr_reward', False)],
+                                    end_quest='p05_cr_end', gem_dialog='CraftingMain', reward_dialog='CraftingReward')),
+    # The crafting event's end sequence: a quest with nothing to do, done once it starts.
+    ('p05_cr_end', paid_quest('p05_crafting_end', [], False, True)),
+    ('p05_cr_intro_motd', motd('Prefabs/UI/Events/CraftingIntroCard', EVENT_INTRO, 1, 0)),
     ('p05_cr_intro', paid_quest('p05_crafting', [('p05_cr_intro_task', 'p05_cr_intro', RESOURCE_CHANGED, 'wheat', 1, 0)], False, True)),
     ('p05_cr_phase1_quest', paid_quest('p05_crafting', [('p05_cr_phase1_task', 'p05_cr_phase1_quest', RESOURCE_CHANGED, 'wheat', 20, 10)], False)),
     ('p05_cr_phase2_quest', paid_quest('p05_crafting', [('p05_cr_phase2_task', 'p05_cr_phase2_quest', RESOURCE_CHANGED, 'corn', 20, 10)], False)),

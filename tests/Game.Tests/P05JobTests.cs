@@ -78,6 +78,46 @@ public class P05JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 43: the HUD's crafting button shows the event's intro card, whose start button starts the
+	/// tutorial and opens the event's main dialog; the wheat the tutorial asks for opens the first
+	/// phase, the progress tab's buy-through pays the phase in cash, and the reward dialog's collect
+	/// pays the phase's reward (25 coins) and opens the second phase.
+	/// </summary>
+	[Fact]
+	public void BuyingThroughACraftingPhaseAndCollectingItsRewardOpensTheNextPhase()
+	{
+		StartWithEvents();
+		RunToState(kCraftingId, typeof(CraftingEventV2ActiveForAllState));
+		string cash = GameProtoDatabase.GetHardCostCurrencyName();
+		InventoryHelper.Currency.Add(cash, 50, "test");
+
+		Tap(Shown("CraftingEventButton"));
+		Tap(Shown("CraftingStartButton"));
+		Assert.Equal(typeof(CraftingEventV2TutorialState).Name, EventV2Manager.GetEventStateNameStatic(kCraftingId));
+		InventoryHelper.Currency.Add("wheat", 1, "test");
+		RunToState(kCraftingId, typeof(CraftingEventV2ActiveState));
+		Assert.True(SVQuestManager.isQuestActive("p05_cr_phase1_quest"));
+
+		Tap(ShownChild("CraftingMain(Clone)", "Progress/PhaseBuyThrough"));
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(40, InventoryHelper.Currency.GetCount(cash));
+		Assert.Equal(typeof(CraftingEventV2RewardState).Name, EventV2Manager.GetEventStateNameStatic(kCraftingId));
+		if (Shown("CraftingCollect") == null)
+		{
+			Tap(ShownChild("CraftingMain(Clone)", "Close"));
+		}
+		Assert.True(EngineLoop.RunUntil(() => Shown("CraftingCollect") != null, kMaxFrames), "the phase's reward dialog did not open");
+		int coins = InventoryHelper.Currency.GetCount("coins");
+
+		Tap(Shown("CraftingCollect"));
+
+		RunToState(kCraftingId, typeof(CraftingEventV2ActiveState));
+		Assert.True(SVQuestManager.isQuestActive("p05_cr_phase2_quest"));
+		Assert.True(EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coins") == coins + 25, kMaxFrames), "the phase's reward did not come in");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// A bonus quest that starts on its own (the crafting event's) needs no tap: once its task is
 	/// done (five flour) it completes, and its reward (25 coins) flies in.
 	/// </summary>
