@@ -438,9 +438,10 @@ def paid_quest(quest_line, tasks, auto_start, completes_unseen=False):
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a), (13, cash)) for t, q, kind, p, a, cash in tasks]),
                          (26, auto_start), (48, completes_unseen or None))))
 
-def event_board_event(event_id, start, stop, quest_id):
-    """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId."""
-    return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id))))
+def event_board_event(event_id, start, stop, quest_id, milestones=None):
+    """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId,
+    8 milestones (the quest's progress each milestone takes)."""
+    return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id), (8, milestones))))
 
 def real_league(tier_prefix, participants, rewards=None):
     """ProtoRealLeague (271 under ProtoLeague 265): 100 tierPrefix, 102 rewards (ProtoRealLeagueReward:
@@ -782,7 +783,7 @@ ENTRIES = [
     ('p05_c4_intro_motd', motd('Prefabs/UI/Events/Connect4IntroCard', EVENT_INTRO, 1, 0)),
     ('SVUIManagerListInfo@p05_events', event_ui([('MotdMainDialog', 'Prefabs/UI/Events/EventMotdDialog')],
                                                 ['Prefabs/UI/Events/Connect4Main', 'Prefabs/UI/Events/CraftingMain',
-                                                 'Prefabs/UI/Events/CraftingReward'])),
+                                                 'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog'])),
     ('p05_c4_phase1_quest', quest('p05_connect4', [('p05_c4_phase1_task', 'p05_c4_phase1_quest', RESOURCE_CHANGED, 'p05_event_points', 500)],
                                   auto_start=False)),
     ('p05_c4_set1', connect4_offer_set(20, 600, 10,
@@ -802,7 +803,12 @@ ENTRIES = [
     ('p05_cr_phase2_quest', paid_quest('p05_crafting', [('p05_cr_phase2_task', 'p05_cr_phase2_quest', RESOURCE_CHANGED, 'corn', 20, 10)], False)),
     ('p05_cr_bonus', paid_quest('p05_crafting_bonus', [('p05_cr_bonus_task', 'p05_cr_bonus', RESOURCE_CHANGED, 'flour', 5, 0)], True)),
     ('p05_cr_reward', loot_table([fixed_drop('coins', 25)], [])),
-    ('p05_board_event', event_board_event(1, expr('0'), expr('2000000000'), 'p05_board_quest')),
+    ('p05_board_event', event_board_event(1, expr('0'), expr('2000000000'), 'p05_board_quest', [10, 40, 50])),
+    # The event board on the farm (Resources/NewGame/NewFarm.json), which the HUD's event board
+    # button pans to; its button shows while the expression holds.
+    ('p05_event_board', market(decoration('icon_event_board', 'Prefabs/Events/EventBoard'), 'icon_event_board', [], 1,
+                               show_in_market=False)),
+    ('EventBoardHUDIconExpression', setting(expression=expr('1'))),
     ('p05_board_quest', paid_quest('p05_board', [('p05_board_task', 'p05_board_quest', RESOURCE_CHANGED, 'corn', 100, 0)], True)),
     # The co-op challenge's first goal: days times points a day times members.
     ('NumDays', setting('3')),

@@ -118,6 +118,33 @@ public class P05JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 46: the event board stands on the new farm; the HUD's event board button pans the camera
+	/// to it and opens its dialog on the running event, which shows the corn gained against the
+	/// milestone being worked on (the first, 10, passed: 12 of 50); its close button closes it. A
+	/// tap on the board itself opens the dialog too.
+	/// </summary>
+	[Fact]
+	public void TheEventBoardShowsTheRunningEventsProgress()
+	{
+		StartWithEvents();
+		GameObject board = Entity("p05_event_board");
+		Assert.NotNull(board);
+		Assert.True(EngineLoop.RunUntil(() => EventBoardManager.Instance.CurrentEvent != null, kMaxFrames), "no running board event");
+		InventoryHelper.Currency.Add("corn", 12, "test");
+
+		Tap(Shown("EventBoardButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("EventBoardDialog(Clone)") != null, kMaxFrames), "the event board dialog did not open");
+		EngineLoop.Run(2);
+		Assert.Equal("12/50", ShownChild("EventBoardDialog(Clone)", "Progress").GetComponent<UILabel>().text);
+		Tap(Shown("EventBoardClose"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("EventBoardDialog(Clone)") == null, kMaxFrames), "the event board dialog did not close");
+
+		TapEntity(board);
+		Assert.True(EngineLoop.RunUntil(() => Shown("EventBoardDialog(Clone)") != null, kMaxFrames), "a tap on the board did not open its dialog");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// A bonus quest that starts on its own (the crafting event's) needs no tap: once its task is
 	/// done (five flour) it completes, and its reward (25 coins) flies in.
 	/// </summary>
