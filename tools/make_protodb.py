@@ -384,13 +384,15 @@ def event_ui(prefab_from_component, dialogs):
     data's dialog names end their paths), 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
     return msg((120, msg((3, dialogs), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
 
-def weekly_challenge(start, end, challenge_seconds, points_item, thresholds):
+def weekly_challenge(start, end, challenge_seconds, points_item, thresholds, tournaments=None, **base):
     """ProtoWeeklyChallengeEventV2 (258 under ProtoEventV2): 1000 challengeTimeSeconds,
     1002 eventPointsItemId, 1004 thresholds (ProtoWeeklyChallengeEventV2Threshold: 3 tierBaseValue,
-    4 tierMultipliers)."""
+    4 tierMultipliers), 1007 tournamentConfigs (ProtoWeeklyChallengeTournament: 1 id, 3
+    fauxLeaderboardId, 4 realLeaderboardId; no buff reels)."""
     return event_v2_of(258, msg((1000, challenge_seconds), (1002, points_item),
-                                (1004, [msg((3, base), (4, [float(m) for m in mults])) for base, mults in thresholds])),
-                       start, end)
+                                (1004, [msg((3, base), (4, [float(m) for m in mults])) for base, mults in thresholds]),
+                                (1007, [msg((1, i), (3, f), (4, r)) for i, f, r in (tournaments or [])])),
+                       start, end, **base)
 
 def leaderboard_event(start, end, points_item, bonus_quests=None):
     """ProtoLeaderboardEventV2 (240 under ProtoEventV2): 1002 eventPointsItemId; no stages."""
@@ -766,7 +768,11 @@ ENTRIES = [
     ('p05_event_points', item('icon_event_points')),
     ('p05_prize_box', item('icon_prize_box')),
     ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'p05_wc_points',
-                                           [(expr('100'), [1, 2, 3])])),
+                                           [(expr('100'), [1, 2, 3])],
+                                           tournaments=[('p05_wc_tournament', '', 'p06_weekly')], intro_quest='p05_wc_intro')),
+    # The weekly challenge's tutorial ends with the week's first points; its intro card.
+    ('p05_wc_intro', paid_quest('p05_weekly_intro', [('p05_wc_intro_task', 'p05_wc_intro', RESOURCE_CHANGED, 'p05_wc_points', 1, 0)], False, True)),
+    ('p05_wc_intro_motd', motd('Prefabs/UI/Events/WeeklyIntroCard', EVENT_INTRO, 1, 0)),
     # The leaderboard event's bonus chest: a quest (gain 5 corn) whose reward the player collects.
     ('p05_leaderboard_event', leaderboard_event(expr('0'), expr('2000000000'), 'p05_event_points',
                                                 bonus_quests=[('p05_lb_bonus', 'p05_lb_bonus_reward', False, 1)])),
@@ -795,8 +801,8 @@ ENTRIES = [
                                      ('p05_cr_phase2', 'p05_cr_reward', 'p05_cr_phase2_quest')],
                                     intro_quest='p05_cr_intro', bonus_quests=[('p05_cr_bonus', 'p05_cr_reward', False)],
                                     end_quest='p05_cr_end', gem_dialog='CraftingMain', reward_dialog='CraftingReward')),
-    # The crafting event's end sequence: a quest with nothing to do, done once it starts.
-    ('p05_cr_end', paid_quest('p05_crafting_end', [], False, True)),
+    # The crafting event's end sequence ends with the next wheat gained.
+    ('p05_cr_end', paid_quest('p05_crafting_end', [('p05_cr_end_task', 'p05_cr_end', RESOURCE_CHANGED, 'wheat', 1, 0)], False, True)),
     ('p05_cr_intro_motd', motd('Prefabs/UI/Events/CraftingIntroCard', EVENT_INTRO, 1, 0)),
     ('p05_cr_intro', paid_quest('p05_crafting', [('p05_cr_intro_task', 'p05_cr_intro', RESOURCE_CHANGED, 'wheat', 1, 0)], False, True)),
     ('p05_cr_phase1_quest', paid_quest('p05_crafting', [('p05_cr_phase1_task', 'p05_cr_phase1_quest', RESOURCE_CHANGED, 'wheat', 20, 10)], False)),

@@ -15,6 +15,8 @@ public class P05JobTests : GameTest
 
 	const string kCoopId = "p05_coop";
 
+	const string kWeeklyId = "WeeklyChallenge_1";
+
 	/// <summary>
 	/// Starts the game; the event machines start once the world's entities are loaded.
 	/// </summary>
@@ -141,6 +143,35 @@ public class P05JobTests : GameTest
 
 		TapEntity(board);
 		Assert.True(EngineLoop.RunUntil(() => Shown("EventBoardDialog(Clone)") != null, kMaxFrames), "a tap on the board did not open its dialog");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 45: the HUD's weekly challenge button shows the week's intro card; its start button starts
+	/// the player's week (its tutorial ends with the first points), whose tiers the week's points
+	/// reach, and the points are the player's score on the week's tournament board (the weekly
+	/// leaderboard).
+	/// </summary>
+	[Fact]
+	public void StartingTheWeekFromItsCardPutsItsPointsOnTheTournamentBoard()
+	{
+		StartWithEvents();
+		RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2ActiveForMeState));
+
+		Tap(Shown("WeeklyEventButton"));
+		Tap(Shown("WeeklyStartButton"));
+		Assert.Equal(typeof(WeeklyChallengeEventV2TutorialState).Name, EventV2Manager.GetEventStateNameStatic(kWeeklyId));
+		InventoryHelper.Currency.Add("p05_wc_points", 50, "test");
+		RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2ActiveState));
+		Assert.True(EngineLoop.RunUntil(() => Shown("WeeklyIntroCard(Clone)") == null, kMaxFrames), "the intro card did not close");
+		WeeklyChallengeEventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(kWeeklyId) as WeeklyChallengeEventV2Manager.EventContext;
+		Assert.Equal(new[] { 100, 200, 300 }, context.GetRewardThresholdFromSaveData);
+		Assert.True(EngineLoop.RunUntil(() => context.Tournament.IsActive, kMaxFrames), "the week's tournament board did not open");
+
+		InventoryHelper.Currency.Add("p05_wc_points", 200, "test");
+
+		Assert.Equal(1, context.getTierAttained());
+		Assert.Equal(250, LeaderboardManager.Instance.GetLeaderboardById("p06_weekly").GetPlayerScore());
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
