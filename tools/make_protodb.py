@@ -143,6 +143,8 @@ def boost(type_id, icon, currency, price, duration, mods, prefabs=None):
 # MotdCardType.RateThisGame, BonoCollection (src/MotdCardType.cs, counted from 0)
 RATE_THIS_GAME = 3
 BONO_COLLECTION = 30
+# MotdCardType.EventIntro (P05)
+EVENT_INTRO = 23
 
 def motd(prefab, card_type, level_requirement, cooldown_seconds, requirements=None):
     """ProtoMotd (216): 4 levelRequirement, 5 customRequirements, 6 prefab, 7 cooldownSeconds,
@@ -393,35 +395,48 @@ def game_of_chance(weighted_list_id, free_picks, rewards, purchase_costs, pick_c
 
 # --- events and leaderboards (P05) -------------------------------------------------------------
 
-def event_v2_of(kind, fields, start, end, level_unlock=None, intro_quest=None, bonus_quests=None):
+def event_v2_of(kind, fields, start, end, level_unlock=None, intro_quest=None, bonus_quests=None,
+                end_quest=None, temp_buildings=None, gem_dialog=None, reward_dialog=None):
     """A subtype of ProtoEventV2 (237): the subtype's message under its tag first, then the base
     fields 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock, 8 introFTUEQuestId,
-    10 bonusQuests (ProtoEventV2BonusQuest: 1 questId, 2 lootTableId, 3 autoGrantReward, 4 questType,
-    ManualActivate = 1 when given)."""
+    9 endFTUEQuestId, 10 bonusQuests (ProtoEventV2BonusQuest: 1 questId, 2 lootTableId,
+    3 autoGrantReward, 4 questType, ManualActivate = 1 when given), 12 tempBuildings
+    (ProtoEventV2TempBuilding: 1 name, the building's object on the farm), 100 GemDialog (the main
+    dialog), 101 RewardDialog."""
     return msg((237, msg((kind, fields)) + msg((2, 0), (3, start), (4, end), (6, level_unlock), (8, intro_quest),
+                                               (9, end_quest),
                                                (10, [msg((1, b[0]), (2, b[1]), (3, b[2]), (4, b[3] if len(b) > 3 else None))
-                                                     for b in (bonus_quests or [])]))))
+                                                     for b in (bonus_quests or [])]),
+                                               (12, [msg((1, n)) for n in (temp_buildings or [])]),
+                                               (100, gem_dialog), (101, reward_dialog))))
 
-def weekly_challenge(start, end, challenge_seconds, points_item, thresholds):
+def event_ui(prefab_from_component, dialogs):
+    """ProtoUIManagerData (120) of the events' views: 3 dialogPrefabs (opened by name, the event
+    data's dialog names end their paths), 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
+    return msg((120, msg((3, dialogs), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
+
+def weekly_challenge(start, end, challenge_seconds, points_item, thresholds, tournaments=None, **base):
     """ProtoWeeklyChallengeEventV2 (258 under ProtoEventV2): 1000 challengeTimeSeconds,
     1002 eventPointsItemId, 1004 thresholds (ProtoWeeklyChallengeEventV2Threshold: 3 tierBaseValue,
-    4 tierMultipliers)."""
+    4 tierMultipliers), 1007 tournamentConfigs (ProtoWeeklyChallengeTournament: 1 id, 3
+    fauxLeaderboardId, 4 realLeaderboardId; no buff reels)."""
     return event_v2_of(258, msg((1000, challenge_seconds), (1002, points_item),
-                                (1004, [msg((3, base), (4, [float(m) for m in mults])) for base, mults in thresholds])),
-                       start, end)
+                                (1004, [msg((3, base), (4, [float(m) for m in mults])) for base, mults in thresholds]),
+                                (1007, [msg((1, i), (3, f), (4, r)) for i, f, r in (tournaments or [])])),
+                       start, end, **base)
 
 def leaderboard_event(start, end, points_item, bonus_quests=None):
     """ProtoLeaderboardEventV2 (240 under ProtoEventV2): 1002 eventPointsItemId; no stages."""
     return event_v2_of(240, msg((1002, points_item)), start, end, bonus_quests=bonus_quests)
 
-def connect4_event(start, end, phases, offer_sets, points_item, sub_rewards):
+def connect4_event(start, end, phases, offer_sets, points_item, sub_rewards, order_board_dialog=None, **base):
     """ProtoConnect4EventV2 (246 under ProtoEventV2): 1000 phases (ProtoConnect4EventV2Phase:
-    2 phaseId, 4 phaseQuestId), 1001 offerSets, 1002 eventPointsItem, 1010 subRewards
-    (ProtoConnect4SubReward: 2 pointsId, 3 pointsAmount, 4 prizeBoxId)."""
+    2 phaseId, 4 phaseQuestId), 1001 offerSets, 1002 eventPointsItem, 1003 OrderBoardDialog,
+    1010 subRewards (ProtoConnect4SubReward: 2 pointsId, 3 pointsAmount, 4 prizeBoxId)."""
     return event_v2_of(246, msg((1000, [msg((2, p), (4, q)) for p, q in phases]), (1001, offer_sets),
-                                (1002, points_item),
+                                (1002, points_item), (1003, order_board_dialog),
                                 (1010, [msg((2, i), (3, a), (4, b)) for i, a, b in sub_rewards])),
-                       start, end)
+                       start, end, **base)
 
 def connect4_offer_set(buy_through_price, fast_finish_seconds, fast_finish_bonus, offers):
     """ProtoConnect4OfferSet (247): 5 fastFinishTimeSeconds, 6 fastFinishBonus, 7 buyThroughPrice,
@@ -429,11 +444,11 @@ def connect4_offer_set(buy_through_price, fast_finish_seconds, fast_finish_bonus
     return msg((247, msg((5, fast_finish_seconds), (6, fast_finish_bonus), (7, buy_through_price),
                          (10, [msg((1, o), (2, i), (3, a), (4, p), (5, c), (6, x)) for o, i, a, p, c, x in offers]))))
 
-def crafting_event(start, end, phases, intro_quest=None, bonus_quests=None):
+def crafting_event(start, end, phases, intro_quest=None, bonus_quests=None, **base):
     """ProtoCraftingEventV2 (239 under ProtoEventV2): 1000 phases (ProtoCraftingEventV2Phase:
     2 phaseId, 3 rewardsLootTableId, 4 phaseQuestId)."""
     return event_v2_of(239, msg((1000, [msg((2, p), (3, t), (4, q)) for p, t, q in phases])),
-                       start, end, intro_quest=intro_quest, bonus_quests=bonus_quests)
+                       start, end, intro_quest=intro_quest, bonus_quests=bonus_quests, **base)
 
 # QuestTaskType.JoinAlliance (src/QuestTypes.cs, counted from 0)
 JOIN_ALLIANCE = 34
@@ -456,9 +471,10 @@ def paid_quest(quest_line, tasks, auto_start, completes_unseen=False):
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a), (13, cash)) for t, q, kind, p, a, cash in tasks]),
                          (26, auto_start), (48, completes_unseen or None))))
 
-def event_board_event(event_id, start, stop, quest_id):
-    """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId."""
-    return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id))))
+def event_board_event(event_id, start, stop, quest_id, milestones=None):
+    """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId,
+    8 milestones (the quest's progress each milestone takes)."""
+    return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id), (8, milestones))))
 
 def real_league(tier_prefix, participants, rewards=None):
     """ProtoRealLeague (271 under ProtoLeague 265): 100 tierPrefix, 102 rewards (ProtoRealLeagueReward:
@@ -845,7 +861,11 @@ ENTRIES = [
     ('p05_event_points', item('icon_event_points')),
     ('p05_prize_box', item('icon_prize_box')),
     ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'p05_wc_points',
-                                           [(expr('100'), [1, 2, 3])])),
+                                           [(expr('100'), [1, 2, 3])],
+                                           tournaments=[('p05_wc_tournament', '', 'p06_weekly')], intro_quest='p05_wc_intro')),
+    # The weekly challenge's tutorial ends with the week's first points; its intro card.
+    ('p05_wc_intro', paid_quest('p05_weekly_intro', [('p05_wc_intro_task', 'p05_wc_intro', RESOURCE_CHANGED, 'p05_wc_points', 1, 0)], False, True)),
+    ('p05_wc_intro_motd', motd('Prefabs/UI/Events/WeeklyIntroCard', EVENT_INTRO, 1, 0)),
     # The leaderboard event's bonus chest: a quest (gain 5 corn) whose reward the player collects.
     ('p05_leaderboard_event', leaderboard_event(expr('0'), expr('2000000000'), 'p05_event_points',
                                                 bonus_quests=[('p05_lb_bonus', 'p05_lb_bonus_reward', False, 1)])),
@@ -854,7 +874,15 @@ ENTRIES = [
     ('p05_connect4', connect4_event(expr('0'), expr('2000000000'), [('p05_c4_phase1', 'p05_c4_phase1_quest')],
                                     ['p05_c4_set1'], 'p05_event_points',
                                     [('p05_event_points', 50, 'p05_prize_box'), ('p05_event_points', 120, 'p05_prize_box'),
-                                     ('p05_event_points', 200, 'p05_prize_box')])),
+                                     ('p05_event_points', 200, 'p05_prize_box')],
+                                    order_board_dialog='Connect4Main', gem_dialog='Connect4Main', intro_quest='p05_c4_intro')),
+    # The Connect-4 event's tutorial ends with the first points from a sold offer.
+    ('p05_c4_intro', paid_quest('p05_connect4_intro', [('p05_c4_intro_task', 'p05_c4_intro', RESOURCE_CHANGED, 'p05_event_points', 1, 0)], False, True)),
+    # The events' intro cards (MotdCardType.EventIntro), shown from the HUD's event buttons.
+    ('p05_c4_intro_motd', motd('Prefabs/UI/Events/Connect4IntroCard', EVENT_INTRO, 1, 0)),
+    ('SVUIManagerListInfo@p05_events', event_ui([('MotdMainDialog', 'Prefabs/UI/Events/EventMotdDialog')],
+                                                ['Prefabs/UI/Events/Connect4Main', 'Prefabs/UI/Events/CraftingMain',
+                                                 'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog'])),
     ('p05_c4_phase1_quest', quest('p05_connect4', [('p05_c4_phase1_task', 'p05_c4_phase1_quest', RESOURCE_CHANGED, 'p05_event_points', 500)],
                                   auto_start=False)),
     ('p05_c4_set1', connect4_offer_set(20, 600, 10,
@@ -864,13 +892,22 @@ ENTRIES = [
     ('p05_crafting', crafting_event(expr('0'), expr('2000000000'),
                                     [('p05_cr_phase1', 'p05_cr_reward', 'p05_cr_phase1_quest'),
                                      ('p05_cr_phase2', 'p05_cr_reward', 'p05_cr_phase2_quest')],
-                                    intro_quest='p05_cr_intro', bonus_quests=[('p05_cr_bonus', 'p05_cr_reward', False)])),
+                                    intro_quest='p05_cr_intro', bonus_quests=[('p05_cr_bonus', 'p05_cr_reward', False)],
+                                    end_quest='p05_cr_end', gem_dialog='CraftingMain', reward_dialog='CraftingReward')),
+    # The crafting event's end sequence ends with the next wheat gained.
+    ('p05_cr_end', paid_quest('p05_crafting_end', [('p05_cr_end_task', 'p05_cr_end', RESOURCE_CHANGED, 'wheat', 1, 0)], False, True)),
+    ('p05_cr_intro_motd', motd('Prefabs/UI/Events/CraftingIntroCard', EVENT_INTRO, 1, 0)),
     ('p05_cr_intro', paid_quest('p05_crafting', [('p05_cr_intro_task', 'p05_cr_intro', RESOURCE_CHANGED, 'wheat', 1, 0)], False, True)),
     ('p05_cr_phase1_quest', paid_quest('p05_crafting', [('p05_cr_phase1_task', 'p05_cr_phase1_quest', RESOURCE_CHANGED, 'wheat', 20, 10)], False)),
     ('p05_cr_phase2_quest', paid_quest('p05_crafting', [('p05_cr_phase2_task', 'p05_cr_phase2_quest', RESOURCE_CHANGED, 'corn', 20, 10)], False)),
     ('p05_cr_bonus', paid_quest('p05_crafting_bonus', [('p05_cr_bonus_task', 'p05_cr_bonus', RESOURCE_CHANGED, 'flour', 5, 0)], True)),
     ('p05_cr_reward', loot_table([fixed_drop('coin', 25)], [])),
-    ('p05_board_event', event_board_event(1, expr('0'), expr('2000000000'), 'p05_board_quest')),
+    ('p05_board_event', event_board_event(1, expr('0'), expr('2000000000'), 'p05_board_quest', [10, 40, 50])),
+    # The event board on the farm (Resources/NewGame/NewFarm.json), which the HUD's event board
+    # button pans to; its button shows while the expression holds.
+    ('p05_event_board', market(decoration('icon_event_board', 'Prefabs/Events/EventBoard'), 'icon_event_board', [], 1,
+                               show_in_market=False)),
+    ('EventBoardHUDIconExpression', setting(expression=expr('1'))),
     ('p05_board_quest', paid_quest('p05_board', [('p05_board_task', 'p05_board_quest', RESOURCE_CHANGED, 'corn', 100, 0)], True)),
     # The co-op challenge's first goal: days times points a day times members.
     ('NumDays', setting('3')),
