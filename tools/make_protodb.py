@@ -860,6 +860,8 @@ ENTRIES = [
     ('FriendDataLimit', setting('300')),
     ('AnonFriendDataLimit', setting('100')),
     ('RefreshFriendBlobsPeriodSeconds', setting('600')),
+    # Other players' summaries (name, level, picture) are read fifty a request.
+    ('GetGameDataBatchSize', setting('50')),
     # ---- end of social
     # ---- Visits (P06): the speed seeds a player uses on neighbours' farms (up to three, refilled
     # after the cooldown) and what each used seed pays out back home, more for the last one.

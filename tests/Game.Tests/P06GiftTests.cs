@@ -20,7 +20,7 @@ public class P06GiftTests : GameTest
 	/// <summary>
 	/// A request of the client, once answered.
 	/// </summary>
-	static IWebResponse Request(ServiceClientBase client, string url, WebMethod method, Dictionary<string, object> payload)
+	internal static IWebResponse Request(ServiceClientBase client, string url, WebMethod method, Dictionary<string, object> payload)
 	{
 		IWebResponse response = null;
 		client.SimpleRequestString(url, method, payload, new Dictionary<string, string>()).Callback(task => response = task.Result.Response);
@@ -31,7 +31,7 @@ public class P06GiftTests : GameTest
 	/// <summary>
 	/// The gifts for the player that the server holds, as the player's client asks for them.
 	/// </summary>
-	static List<object> GiftsOnTheServerFor(ServiceClientBase client, string playerId)
+	internal static List<object> GiftsOnTheServerFor(ServiceClientBase client, string playerId)
 	{
 		Dictionary<string, object> query = new Dictionary<string, object>
 		{
