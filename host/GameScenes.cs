@@ -247,8 +247,8 @@ public static class GameScenes
 		// friends' append log (likes, speed seeds) was first read.
 		new SceneObject("SVBlobLoadingManager").With("SVBlobLoadingManager"),
 		new SceneObject("FriendAppendBlobManager").With("FriendAppendBlobManager"),
-		// The screenshot dialog's state: only the camera moves while the farm is framed.
-		new SceneObject("ScreenshotState").With("ScreenshotState", "isPersistent", true),
+		// The screenshot dialog's state: only the camera moves while the farm is framed, under an empty HUD.
+		new SceneObject("ScreenshotState").With("ScreenshotState", "HudPrefab", new SceneAsset("Prefabs/UI/ScreenshotHUD"), "isPersistent", true),
 		// End of social (part P06).
 		// ---- Farm production and creatures (P08): storage, crafting and workshops, item mastery,
 		// heroes and their adventures, the back forty truck.

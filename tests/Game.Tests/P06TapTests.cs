@@ -102,4 +102,28 @@ public class P06TapTests : GameTest
 		foreach (var e in EngineLoop.Exceptions) System.Console.WriteLine("EXC " + e);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
+
+	[Fact]
+	public void Screenshot()
+	{
+		StartGame();
+		System.Console.WriteLine("S0 " + SVGameStateManager.Instance.CurrentState() + " " + SVUIManager.Instance.CurrentHud);
+		Tap(Shown("HudScreenshotButton"));
+		System.Console.WriteLine("S1 " + SVGameStateManager.Instance.CurrentState() + " " + SVUIManager.Instance.CurrentHud);
+		EngineLoop.Run(5);
+		System.Console.WriteLine("S2 " + SVGameStateManager.Instance.CurrentState() + " " + SVUIManager.Instance.CurrentHud);
+		Assert.NotNull(Shown("TakeScreenshotDialog(Clone)"));
+		Assert.Same(ScreenshotState.Instance, SVGameStateManager.Instance.CurrentState());
+		Assert.Null(Shown("HudScreenshotButton"));
+		Tap(Shown("ShutterButton"));
+		Tap(Shown("TakeScreenshotDialog(Clone)").transform.Find("CloseButton").gameObject);
+		EngineLoop.RunSeconds(2);
+		Assert.Null(Shown("TakeScreenshotDialog(Clone)"));
+		foreach (var e in EngineLoop.Exceptions) System.Console.WriteLine("EXC " + e);
+		System.Console.WriteLine("KEYS " + string.Join(",", SVUIManager.Instance.HudList.Keys) + " STATE " + SVGameStateManager.Instance.CurrentState() + " " + SVUIManager.Instance.CurrentHud + " " + SVUIManager.Instance.CurrentHud.gameObject.activeInHierarchy+ " " + SVUIManager.Instance.CurrentHud.gameObject.activeSelf);
+		Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
+		Assert.NotNull(Shown("HudScreenshotButton"));
+		foreach (var e in EngineLoop.Exceptions) System.Console.WriteLine("EXC " + e);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
 }
