@@ -93,6 +93,11 @@ public class SocialBoostManager : MonoBehaviour, IUserBlobCallbacks2
     }
 
     public Dictionary<string, int> ParticipationCounts { get; private set; }
+
+    /// <summary>
+    /// The market ids of the boosts cancelled here; a cancelled boost is not handed the boost again.
+    /// </summary>
+    private HashSet<string> _cancelledMarketIds = new HashSet<string>();
     public long LimitResetTimestamp { get; private set; }
     public static SocialBoostManager Instance { get; private set; }
 
@@ -467,10 +472,11 @@ public class SocialBoostManager : MonoBehaviour, IUserBlobCallbacks2
         }
 
         // See if we can find another boost of this type.
+        _cancelledMarketIds.Add(boostEntity.ParentItem.MarketId);
         MarketV2EntityBoost nextOldestBoost = null;
         foreach (MarketV2EntityBoost boost in GetActiveMarketBoosts())
         {
-            if (boost.BoostId == boostEntity.BoostId && boost.ParentItem.MarketId != boostEntity.ParentItem.MarketId)
+            if (boost.BoostId == boostEntity.BoostId && !_cancelledMarketIds.Contains(boost.ParentItem.MarketId))
             {
                 // Picks the candidate with the most seconds left, so the replacement lasts as long
                 // as possible.

@@ -75,10 +75,11 @@ public class P06SocialBoostTests : GameTest
 
 	/// <summary>
 	/// Two boosts of one kind run in the alliance: cancelling the one applied hands the boost on
-	/// to the other, so wheat still sells for more.
+	/// to the other, so wheat still sells for more; once the other is cancelled too, none of its
+	/// kind is left and the boost ends.
 	/// </summary>
 	[Fact]
-	public void CancelledBoostStaysOnThroughAnotherOfItsKind()
+	public void CancelledBoostStaysOnThroughAnotherOfItsKindUntilNoneIsLeft()
 	{
 		StartGame();
 		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
@@ -96,6 +97,10 @@ public class P06SocialBoostTests : GameTest
 		Assert.NotNull(config.MarketItem);
 		Assert.NotEqual(first.ParentItem.MarketId, config.MarketItem.ParentItem.MarketId);
 		Assert.Equal(12, BoostManager.ApplyBoost(10, BoostModifierType.BonusSellCoins, "wheat"));
+
+		SocialBoostManager.Instance.CancelBoost(config.MarketItem);
+		Assert.False(config.IsBoostActive());
+		Assert.Equal(10, BoostManager.ApplyBoost(10, BoostModifierType.BonusSellCoins, "wheat"));
 	}
 
 	/// <summary>

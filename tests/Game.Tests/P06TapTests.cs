@@ -126,4 +126,26 @@ public class P06TapTests : GameTest
 		foreach (var e in EngineLoop.Exceptions) System.Console.WriteLine("EXC " + e);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
+
+	[Fact]
+	public void Requery()
+	{
+		StartGame();
+		SendGift("3401", "wheat", 2);
+		Assert.NotNull(OpenSocialCenter());
+		Tap(Shown("InboxTab"));
+		Assert.True(RunUntilAnswered(() => Shown("SocialCenterGiftCard(Clone)") != null), "no gift card");
+		SendGift("3402", "corn", 5);
+		Tap(Shown("SocialCenterGiftCard(Clone)").transform.Find("AcceptButton").gameObject);
+		int builds = 0;
+		System.Action onBuilt = () => builds++;
+		SocialCenterCacheManager.OnInboxMessagesUpdated += onBuilt;
+		SocialCenterCacheManager.Instance.CheckUpdateInboxList();
+		Assert.True(RunUntilAnswered(() => builds >= 3), "the gift query got no answer");
+		foreach (var m in SocialCenterCacheManager.Instance.GetInboxMessages())
+		{
+			var mm = m as MarketItemInboxMessage;
+			System.Console.WriteLine("MSG " + m.GetType().Name + " " + m.IsActive + " " + (mm != null ? mm.MarketItem.ItemId + " " + mm.MarketItem.Amount: ""));
+		}
+	}
 }
