@@ -24,7 +24,7 @@ public class P04GameDataTests
 	{
 		StartGameData();
 
-		Assert.Equal("coins", GameProtoDatabase.GetSoftCostCurrencyName());
+		Assert.Equal("coin", GameProtoDatabase.GetSoftCostCurrencyName());
 		Assert.True(GameProtoDatabase.IsCurrency("CASH"));
 
 		ProtoCrop wheat = PelneVexDatabase.GetDataByTypeAndId<ProtoCrop>("crop_wheat");
@@ -38,7 +38,7 @@ public class P04GameDataTests
 
 		ProtoMerchant pike = PelneVexDatabase.GetDataByTypeAndId<ProtoMerchant>("merchant_pike");
 		Assert.Equal(2, pike.sources.Length);
-		Assert.Equal("coins", pike.purchaseCosts[0].Key);
+		Assert.Equal("coin", pike.purchaseCosts[0].Key);
 
 		ProtoMill mill = PelneVexDatabase.GetDataByTypeAndId<ProtoMill>("mill_flour");
 		Assert.Equal("wheat", mill.recipeList[0].costs[0].Key);

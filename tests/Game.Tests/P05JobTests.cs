@@ -109,13 +109,13 @@ public class P05JobTests : GameTest
 			Tap(ShownChild("CraftingMain(Clone)", "Close"));
 		}
 		Assert.True(EngineLoop.RunUntil(() => Shown("CraftingCollect") != null, kMaxFrames), "the phase's reward dialog did not open");
-		int coins = InventoryHelper.Currency.GetCount("coins");
+		int coins = InventoryHelper.Currency.GetCount("coin");
 
 		Tap(Shown("CraftingCollect"));
 
 		RunToState(kCraftingId, typeof(CraftingEventV2ActiveState));
 		Assert.True(SVQuestManager.isQuestActive("p05_cr_phase2_quest"));
-		Assert.True(EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coins") == coins + 25, kMaxFrames), "the phase's reward did not come in");
+		Assert.True(EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coin") == coins + 25, kMaxFrames), "the phase's reward did not come in");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -185,14 +185,14 @@ public class P05JobTests : GameTest
 		StartWithEvents();
 		RunToState(kCraftingId, typeof(CraftingEventV2ActiveForAllState));
 		Assert.True(SVQuestManager.isQuestActive("p05_cr_bonus"));
-		int coins = InventoryHelper.Currency.GetCount("coins");
+		int coins = InventoryHelper.Currency.GetCount("coin");
 
 		InventoryHelper.Currency.Add("flour", 5, "test");
 
 		Assert.Equal(ProtoQuestState.Complete, SVQuestManager.Instance.GetQuest("p05_cr_bonus").runtimeState);
-		bool paid = EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coins") == coins + 25, kMaxFrames);
+		bool paid = EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coin") == coins + 25, kMaxFrames);
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(paid, "the bonus quest's reward did not come in: " + (InventoryHelper.Currency.GetCount("coins") - coins));
+		Assert.True(paid, "the bonus quest's reward did not come in: " + (InventoryHelper.Currency.GetCount("coin") - coins));
 	}
 
 	/// <summary>

@@ -108,7 +108,7 @@ public class P06JobTests : GameTest
 	{
 		StartGame();
 		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
-		currency.Add("coins", 10, "earned");
+		currency.Add("coin", 10, "earned");
 		SocialBoostBuyViewModel shop = new GameObject("SocialBoostBuy").AddComponent<SocialBoostBuyViewModel>();
 		shop.Initialize(null);
 		SocialBoostBuyCardViewModel card = new GameObject("BuyCard").AddComponent<SocialBoostBuyCardViewModel>();

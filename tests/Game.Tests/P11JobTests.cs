@@ -219,13 +219,13 @@ public class P11JobTests : GameTest
 		// The search's minute goes by.
 		sector.searchTime -= sector.searchDuration;
 		int pieces = Count("Map_Piece_01");
-		int coins = Count("coins");
+		int coins = Count("coin");
 		Vector3 screen = Camera.main.WorldToScreenPoint(sector.position);
 		Assert.True(manager.HandleGesture(Tap(new Vector2(screen.x, screen.y))));
 
 		Assert.Equal(TreasureHuntingManager.SearchState.SEARCHED, sector.searchState);
 		Assert.Equal(pieces + 1, Count("Map_Piece_01"));
-		Assert.Equal(coins + 25, Count("coins"));
+		Assert.Equal(coins + 25, Count("coin"));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

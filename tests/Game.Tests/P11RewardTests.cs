@@ -25,7 +25,7 @@ public class P11RewardTests : GameTest
 			Dictionary<string, int> peeked = manager.PeekDoobers("p11_peek_loot");
 			Dictionary<string, int> rolled = manager.RollDoobers("p11_peek_loot");
 			Assert.Equal(peeked, rolled);
-			Assert.Equal(20, rolled["coins"]);
+			Assert.Equal(20, rolled["coin"]);
 		}
 		Assert.Equal(8, (int)((BlobSaveDictionary)manager.GetBlobDataToSave()["p11_peek_loot"])["uc"]);
 	}
@@ -59,7 +59,7 @@ public class P11RewardTests : GameTest
 		{
 			Dictionary<string, int> rolled = LootTableManager.Instance.RollDoobers("p11_capped_loot");
 			wheat += rolled.TryGetValue("wheat", out int amount) ? amount : 0;
-			Assert.Equal(1, rolled["coins"]);
+			Assert.Equal(1, rolled["coin"]);
 		}
 		Assert.Equal(2, wheat);
 	}

@@ -59,7 +59,7 @@ public class P11WholesalerTests : GameTest
 			Assert.False(board.IsActive);
 			Assert.Equal(2, board.NumCompletedOrders);
 			List<ItemReward> pending = board.GetPendingRewards();
-			Assert.Contains(pending, r => r.ItemId == "coins" && r.Quantity == 50);
+			Assert.Contains(pending, r => r.ItemId == "coin" && r.Quantity == 50);
 			Assert.Contains(pending, r => r.IsXp && r.Quantity == 3);
 
 			OrderboardManager.Instance.GrantPendingRewardsSilently(kWholesalerId);

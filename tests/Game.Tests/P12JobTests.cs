@@ -51,15 +51,15 @@ public class P12JobTests : GameTest
 	public void TheDailyDripGrantsTheDaysLootOnceADay()
 	{
 		StartGame();
-		int coins = InventoryHelper.Currency.GetCount("coins");
+		int coins = InventoryHelper.Currency.GetCount("coin");
 
 		Dictionary<string, int> loot = RUXManager.Instance.ConfirmDailyDripRewardCollect();
 
-		Assert.Equal(30, loot["coins"]);
-		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(30, loot["coin"]);
+		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coin"));
 		Assert.Equal(1, RUXManager.Instance.NumRewardsCollected);
 		Assert.Empty(RUXManager.Instance.ConfirmDailyDripRewardCollect());
-		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coin"));
 	}
 
 	/// <summary>
@@ -118,7 +118,7 @@ public class P12JobTests : GameTest
 	{
 		StartGame();
 		Assert.True(SVQuestManager.isQuestActive("quest_corn_delivery"));
-		int coins = InventoryHelper.Currency.GetCount("coins");
+		int coins = InventoryHelper.Currency.GetCount("coin");
 
 		InventoryHelper.Currency.Add("corn", 5, "harvest");
 		Assert.True(EngineLoop.RunUntil(() => Shown("QuestComplete(Clone)") != null, 30), "no completion dialog");
@@ -128,9 +128,9 @@ public class P12JobTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(SVQuestManager.isQuestCompleted("quest_corn_delivery"));
 		Assert.Null(Shown("QuestComplete(Clone)"));
-		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
 		InventoryHelper.Currency.Add("corn", 5, "harvest");
-		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
 	}
 
 	/// <summary>
@@ -169,7 +169,7 @@ public class P12JobTests : GameTest
 		Assert.True(EngineLoop.RunUntil(() => Shown("Quest(Clone)") != null, 60), "the series' quest was not shown");
 		Assert.Same(seriesQuest, Shown("Quest(Clone)").GetComponent<QuestStatusDialog>().Quest);
 
-		int coins = InventoryHelper.Currency.GetCount("coins");
+		int coins = InventoryHelper.Currency.GetCount("coin");
 		InventoryHelper.Currency.Add("eggs", 2, "collect");
 		Assert.True(EngineLoop.RunUntil(() => Shown("QuestComplete(Clone)") != null, 60), "the series' quest did not complete");
 		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
@@ -177,7 +177,7 @@ public class P12JobTests : GameTest
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(SVQuestManager.isQuestCompleted(seriesQuest.id));
-		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coin"));
 	}
 
 	/// <summary>
