@@ -41,7 +41,7 @@ public class P23ShellTests : GameTest
 	static int CountOnFarm(string protoId)
 	{
 		int count = 0;
-		foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>())
+		foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>(true))
 		{
 			if (dataScript.ProtoInstanceName == protoId)
 			{
