@@ -862,6 +862,10 @@ ENTRIES = [
     ('RefreshFriendBlobsPeriodSeconds', setting('600')),
     # Other players' summaries (name, level, picture) are read fifty a request.
     ('GetGameDataBatchSize', setting('50')),
+    # The social buildings on the new farm (P06): the mailbox, the castle keep, the birdhouse.
+    ('p06_mailbox', market(decoration('icon_mailbox', 'Social/p06_mailbox'), 'icon_mailbox', [], 1, show_in_market=False)),
+    ('p06_castle_keep', market(decoration('icon_castle_keep', 'Social/p06_castle_keep'), 'icon_castle_keep', [], 1, show_in_market=False)),
+    ('p06_twitter_birdhouse', market(decoration('icon_birdhouse', 'Social/p06_twitter_birdhouse'), 'icon_birdhouse', [], 1, show_in_market=False)),
     # ---- end of social
     # ---- Visits (P06): the speed seeds a player uses on neighbours' farms (up to three, refilled
     # after the cooldown) and what each used seed pays out back home, more for the last one.

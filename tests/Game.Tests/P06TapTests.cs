@@ -148,4 +148,25 @@ public class P06TapTests : GameTest
 			System.Console.WriteLine("MSG " + m.GetType().Name + " " + m.IsActive + " " + (mm != null ? mm.MarketItem.ItemId + " " + mm.MarketItem.Amount: ""));
 		}
 	}
+
+	[Fact]
+	public void Entities()
+	{
+		StartGame();
+		GameObject mailbox = Entity("p06_mailbox");
+		Assert.NotNull(mailbox);
+		System.Console.WriteLine("SCREEN " + Camera.main.WorldToScreenPoint(mailbox.transform.position) + " " + Camera.main.WorldToScreenPoint(Entity("p06_castle_keep").transform.position));
+		EngineLoop.RunSeconds(4);
+		TapEntity(mailbox);
+		EngineLoop.Run(5);
+		System.Console.WriteLine("after mailbox: " + string.Join(",", System.Linq.Enumerable.Select(SVUIManager.Instance.GetOpenDialogs(), d => d.name)));
+		SVUIManager.Instance.CloseAllDialogs();
+		EngineLoop.RunSeconds(2);
+		TapEntity(Entity("p06_castle_keep"));
+		EngineLoop.Run(5);
+		System.Console.WriteLine("after keep: " + string.Join(",", System.Linq.Enumerable.Select(SVUIManager.Instance.GetOpenDialogs(), d => d.name)));
+		System.Console.WriteLine("birdhouse: " + Entity("p06_twitter_birdhouse").activeSelf);
+		foreach (var e in EngineLoop.Exceptions) System.Console.WriteLine("EXC " + e);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
 }
