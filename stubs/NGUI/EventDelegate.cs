@@ -6,7 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// A callback held either as a delegate or as a target component and the name of one of its
-/// methods without parameters, found by reflection when it first runs.
+/// methods, found by reflection when it runs: without parameters, or with the delegate's parameters
+/// as its arguments.
 /// </summary>
 [System.Serializable]
 public class EventDelegate
@@ -18,14 +19,29 @@ public class EventDelegate
 	/// </summary>
 	public bool oneShot;
 
+	/// <summary>
+	/// An argument of the method: the object, or the value of its field or property of that name.
+	/// </summary>
+	[System.Serializable]
+	public class Parameter
+	{
+		public Object obj;
+		public string field;
+	}
+
 	[SerializeField] private MonoBehaviour mTarget;
 	[SerializeField] private string mMethodName;
+	[SerializeField] private Parameter[] mParameters;
 	private Callback mCallback;
 
 	/// <summary>
 	/// A delegate for the callback; a method of a script also keeps its target and name, so that
 	/// copies of the script's object call the copy.
 	/// </summary>
+	public EventDelegate()
+	{
+	}
+
 	public EventDelegate(Callback call)
 	{
 		mCallback = call;
@@ -86,6 +102,10 @@ public class EventDelegate
 			// the target was destroyed
 			return false;
 		}
+		if (mCallback == null && mParameters != null && mParameters.Length > 0)
+		{
+			return ExecuteWithParameters();
+		}
 		Callback call = Resolve();
 		if (call == null)
 		{
@@ -93,6 +113,42 @@ public class EventDelegate
 		}
 		call();
 		return true;
+	}
+
+	/// <summary>
+	/// Calls the target's method that takes as many arguments as the delegate has parameters; an
+	/// object given where a component is wanted stands for that component of its game object.
+	/// </summary>
+	private bool ExecuteWithParameters()
+	{
+		foreach (MethodInfo method in mTarget.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+		{
+			ParameterInfo[] wanted = method.GetParameters();
+			if (method.Name != mMethodName || wanted.Length != mParameters.Length)
+			{
+				continue;
+			}
+			object[] args = new object[wanted.Length];
+			for (int i = 0; i < wanted.Length; i++)
+			{
+				Parameter parameter = mParameters[i];
+				object value = parameter.obj;
+				if (parameter.obj != null && !string.IsNullOrEmpty(parameter.field))
+				{
+					FieldInfo f = parameter.obj.GetType().GetField(parameter.field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+					value = f != null ? f.GetValue(parameter.obj) : parameter.obj.GetType().GetProperty(parameter.field).GetValue(parameter.obj);
+				}
+				GameObject go = value is Component ? ((Component)value).gameObject : value as GameObject;
+				if (go != null && typeof(Component).IsAssignableFrom(wanted[i].ParameterType) && !wanted[i].ParameterType.IsInstanceOfType(value))
+				{
+					value = go.GetComponent(wanted[i].ParameterType);
+				}
+				args[i] = value;
+			}
+			method.Invoke(mTarget, args);
+			return true;
+		}
+		return false;
 	}
 
 	private bool Holds(Callback call)

@@ -169,4 +169,21 @@ public class P06TapTests : GameTest
 		foreach (var e in EngineLoop.Exceptions) System.Console.WriteLine("EXC " + e);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
+
+	[Fact]
+	public void FriendCode()
+	{
+		StartGame();
+		Assert.NotNull(OpenSocialCenter());
+		Tap(Shown("BuddiesTab"));
+		Tap(Shown("InviteFriendsButton"));
+		System.Console.WriteLine("DLG " + string.Join(",", System.Linq.Enumerable.Select(SVUIManager.Instance.GetOpenDialogs(), d => d.name)));
+		GameObject dialog = Shown("SocialCenterInviteFriendsDialog(Clone)");
+		const string other = "123456789";
+		dialog.transform.Find("EnterFriendCode/CodeInput").GetComponent<UIInput>().value = GraphManager.FriendCodeManager.CodeFromPid(other);
+		Tap(dialog.transform.Find("EnterFriendCode/SendButton").gameObject);
+		Assert.True(RunUntilAnswered(() => GraphManager.Instance.Invites.SentInviteTo(other)), "no invite");
+		foreach (var e in EngineLoop.Exceptions) System.Console.WriteLine("EXC " + e);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
 }
