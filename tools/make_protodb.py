@@ -843,12 +843,14 @@ ENTRIES = [
     ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coins', expr('10'), 3600, 1, 1)], 1)),
     ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm')])),
     # The social dialogs (P06): the social center (the HUD's social button, the mailbox), a player's
-    # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button).
+    # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button), the
+    # community dialog (the castle keep's chat, the boosts' and co-op's openers).
     ('SVUIManagerListInfo@p06_social', ui_manager_data([('SocialCenterDialog', 'Prefabs/UI/SocialCenterDialog'),
                                                        ('RichProfileDialog', 'Prefabs/UI/RichProfileDialog'),
                                                        ('Invitesv2_InviteFriendsDialogViewModel', 'Prefabs/UI/Invitesv2_InviteFriendsDialog'),
                                                        ('SocialCenterInviteFriendsViewModel', 'Prefabs/UI/SocialCenterInviteFriendsDialog'),
-                                                       ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog')])),
+                                                       ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog'),
+                                                       ('CommunityDialog', 'Prefabs/UI/CommunityDialog')])),
     # ---- Social gifts (P06): a gift waits a week unseen and three days once seen; a
     # player sends the same player one gift a day; the game asks for its gifts every five minutes.
     ('SocialGift_UnseenExpirySeconds', setting('604800')),

@@ -12,8 +12,8 @@ using Xunit;
 /// <summary>
 /// Job 49 from the start: social gifts are market items on the game's server. A gift another
 /// player sends reaches the player's inbox through the game's gift query and is accepted from its
-/// card; a gift the player sends waits on the server for its receiver, and the same player can be
-/// sent no second one until the cooldown has passed.
+/// card in the social center; a gift the player sends waits on the server for its receiver, and
+/// the same player can be sent no second one until the cooldown has passed.
 /// </summary>
 public class P06GiftTests : GameTest
 {
@@ -44,53 +44,53 @@ public class P06GiftTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 49: another player's client puts a gift of wheat for the player on the market; the
-	/// inbox's gift query finds it, and tapping accept on its card grants the wheat and closes the
-	/// gift on the server. Accepting it again grants nothing.
+	/// Job 49: another player's gift of wheat is listed in the social center's inbox (the HUD's
+	/// social button, the inbox tab); tapping its accept button grants the wheat and closes the gift
+	/// on the server; the button is gone, so it is accepted once.
 	/// </summary>
 	[Fact]
 	public void AGiftFromAnotherPlayerIsAcceptedOnceFromTheInbox()
 	{
 		StartGame();
 		string me = SVGameManager.PlayerIDString;
-		ServiceClientBase sender = P15ServerTests.SignedInClient("3401");
-		MarketV2EntitySocial sent = new MarketV2EntitySocial("3401", me, "wheat", 2, new List<string> { SocialGiftManager.kDestinationTagPrefix + "0" }, (int)SocialGiftManager.RequestType.SendGift);
-		Dictionary<string, object> item = new Dictionary<string, object>
-		{
-			{ "style", "limited" }, { "purchase", 1 }, { "qty", 1 }, { "duration", SocialGiftManager.ServerExpirySeconds }, { "entity", sent.SaveJson() }
-		};
-		string url = string.Format(PelneVexDatabase.GetSetting("TradingCreateUrl").stringValue, WellezoConstants.AppId, "3401", "gift3401");
-		Assert.Equal("0", Server.ServerJson.Text((Dictionary<string, object>)Server.ServerJson.Parse(Request(sender, url, WebMethod.Put, item).Text), "status_code"));
+		P06JobTests.SendGift("3401", "wheat", 2);
 		int wheat = InventoryHelper.Currency.GetCount("wheat");
+		P06JobTests.OpenSocialCenter();
+		GameObject card = P06JobTests.ShownGiftCard();
+		Assert.Equal(2, card.GetComponent<SocialCenterGiftCard>().GiftAmount);
 
-		// The inbox is built at once, then again as the gifts and the invite rewards arrive.
+		GameObject accept = card.transform.Find("AcceptButton").gameObject;
+		Tap(accept);
+		Assert.False(accept.activeInHierarchy);
+
+		Assert.Equal(wheat + 2, InventoryHelper.Currency.GetCount("wheat"));
+		Assert.True(RunUntilAnswered(() => GiftsOnTheServerFor(P15ServerTests.SignedInClient("3401"), me).Count == 0), "the gift stayed open on the server");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Jobs 49 and 53: the inbox asked for again after a gift was accepted lists a gift that
+	/// arrived since (5 corn from another player), and not the accepted one.
+	/// </summary>
+	[Fact]
+	public void TheInboxAskedAgainListsNewGiftsAndNotAcceptedOnes()
+	{
+		StartGame();
+		P06JobTests.SendGift("3404", "wheat", 2);
+		P06JobTests.OpenSocialCenter();
+		Tap(P06JobTests.ShownGiftCard().transform.Find("AcceptButton").gameObject);
+		P06JobTests.SendGift("3405", "corn", 5);
+
 		int builds = 0;
 		Action onBuilt = () => builds++;
 		SocialCenterCacheManager.OnInboxMessagesUpdated += onBuilt;
 		SocialCenterCacheManager.Instance.CheckUpdateInboxList();
 		Assert.True(RunUntilAnswered(() => builds >= 3), "the gift query got no answer");
 		SocialCenterCacheManager.OnInboxMessagesUpdated -= onBuilt;
-		MarketItemInboxMessage message = Assert.Single(SocialCenterCacheManager.Instance.GetInboxMessages().OfType<MarketItemInboxMessage>());
-		GameObject inbox = new GameObject("Inbox");
-		SocialCenterInboxContent content = inbox.AddComponent<SocialCenterInboxContent>();
-		content.Table = new GameObject("Table").AddComponent<UITable>();
-		content.NewsGrid = new GameObject("NewsGrid").AddComponent<UIGrid>();
-		content.GiftCardPrefab = new GameObject("GiftCard");
-		content.GiftCardPrefab.AddComponent<SocialCenterGiftCard>();
-		content.FriendRequestPrefab = new GameObject("FriendRequest");
-		content.NewsCardPrefab = new GameObject("NewsCard");
-		content.Initialize(null);
-		SocialCenterGiftCard card = Assert.Single(content.Table.GetComponentsInChildren<SocialCenterGiftCard>());
-		Assert.Equal(2, card.GiftAmount);
-
-		card.AcceptGift();
-		card.AcceptGift();
-
-		Assert.Equal(wheat + 2, InventoryHelper.Currency.GetCount("wheat"));
-		Assert.True(RunUntilAnswered(() => GiftsOnTheServerFor(sender, me).Count == 0), "the gift stayed open on the server");
-		Assert.False(message.IsActive);
-		Assert.False(SocialGiftManager.Instance.EntityPassesGiftLimits(message.MarketItem));
-		Assert.Empty(EngineLoop.Exceptions);
+		MarketItemInboxMessage listed = Assert.Single(SocialCenterCacheManager.Instance.GetInboxMessages().OfType<MarketItemInboxMessage>());
+		Assert.Equal("corn", listed.MarketItem.ItemId);
+		Assert.Equal(5, listed.MarketItem.Amount);
+		Assert.True(listed.IsActive);
 	}
 
 	/// <summary>

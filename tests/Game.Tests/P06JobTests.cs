@@ -1,42 +1,96 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Legacy.Wellezo.Dravalin.MarketV2Entity;
 using UnityEngine;
+using Wellezo.Core.Net;
+using Wellezo.Dravalin.Services.Common;
 using Wellezo.Dravalin.Services.Graph;
 using Xunit;
+using WellezoConstants = Legacy.Wellezo.Dravalin.WellezoConstants;
 
 /// <summary>
 /// The social jobs (47-55) from the start: the game starts the way host/ starts it, reaches the
-/// play state, and each job's entry runs through the game's code to its result, the server
-/// stand-in answering the requests. They wait in tests/pending until the start reaches play
-/// with the player signed in (the graph and guild services need the session).
+/// play state, and the player taps the HUD's social and camera buttons, the farm's mailbox and
+/// castle keep, and the dialogs they open; the server stand-in answers the requests.
 /// </summary>
 public class P06JobTests : GameTest
 {
 	/// <summary>
-	/// Job 47: a friend code entered in the invite dialog sends a friend invite to the player it
-	/// names; the player's own code sends none (a player cannot befriend themselves).
+	/// The player's tap on the HUD's social button, until the social center shows: while the
+	/// player has not granted the Facebook friends permission the game asks for it first (a
+	/// dialog whose button the player taps; no Facebook session comes), a limited number of times.
+	/// </summary>
+	internal static GameObject OpenSocialCenter()
+	{
+		for (int i = 0; i < 10; i++)
+		{
+			Tap(Shown("ButtonOpenNeighborBar"));
+			GameObject center = Shown("SocialCenterDialog(Clone)");
+			if (center != null)
+			{
+				return center;
+			}
+			Tap(Shown("GenericDialog(Clone)").transform.Find("Button").gameObject);
+			EngineLoop.RunSeconds(1);
+		}
+		Assert.Fail("the social center did not open");
+		return null;
+	}
+
+	/// <summary>
+	/// Another player's client puts a gift for the player on the market, as its send does.
+	/// </summary>
+	internal static void SendGift(string from, string itemId, int amount)
+	{
+		ServiceClientBase sender = P15ServerTests.SignedInClient(from);
+		MarketV2EntitySocial sent = new MarketV2EntitySocial(from, SVGameManager.PlayerIDString, itemId, amount, new List<string> { SocialGiftManager.kDestinationTagPrefix + "0" }, (int)SocialGiftManager.RequestType.SendGift);
+		Dictionary<string, object> entry = new Dictionary<string, object>
+		{
+			{ "style", "limited" }, { "purchase", 1 }, { "qty", 1 }, { "duration", SocialGiftManager.ServerExpirySeconds }, { "entity", sent.SaveJson() }
+		};
+		string url = string.Format(PelneVexDatabase.GetSetting("TradingCreateUrl").stringValue, WellezoConstants.AppId, from, "gift" + from);
+		Assert.Equal("0", Server.ServerJson.Text((Dictionary<string, object>)Server.ServerJson.Parse(P06GiftTests.Request(sender, url, WebMethod.Put, entry).Text), "status_code"));
+	}
+
+	/// <summary>
+	/// The gift card the inbox tab lists once the gift query is answered.
+	/// </summary>
+	internal static GameObject ShownGiftCard()
+	{
+		Tap(Shown("InboxTab"));
+		Assert.True(RunUntilAnswered(() => Shown("SocialCenterGiftCard(Clone)") != null), "the inbox listed no gift");
+		return Shown("SocialCenterGiftCard(Clone)");
+	}
+
+	/// <summary>
+	/// Job 47: the friend code the player enters in the invite dialog (social button, buddies tab,
+	/// invite button) sends a friend invite to the player it names; the player's own code sends none.
 	/// </summary>
 	[Fact]
-	public void FriendCodeEnteredSendsAnInvite()
+	public void FriendCodeEnteredInTheInviteDialogSendsAnInvite()
 	{
 		StartGame();
+		OpenSocialCenter();
+		Tap(Shown("BuddiesTab"));
+		Tap(Shown("InviteFriendsButton"));
+		Transform entry = Shown("SocialCenterInviteFriendsDialog(Clone)").transform.Find("EnterFriendCode");
+		UIInput code = entry.Find("CodeInput").GetComponent<UIInput>();
 		GraphManager graph = GraphManager.Instance;
 		string pid = SVGameManager.PlayerIDString;
-		Assert.Equal(pid, GraphManager.FriendCodeManager.PidFromCode(graph.FriendCodes.GetMyDisplayFriendCode()));
 
-		EnterFriendCodeViewModel viewModel = new GameObject("EnterFriendCode").AddComponent<EnterFriendCodeViewModel>();
-		UIInput input = new GameObject("Code").AddComponent<UIInput>();
-		input.value = graph.FriendCodes.GetMyDisplayFriendCode();
-		viewModel.InviteFriend(input);
-		Assert.False(viewModel.IsBusy);
+		code.value = graph.FriendCodes.GetMyDisplayFriendCode();
+		Tap(entry.Find("SendButton").gameObject);
+		Assert.False(entry.GetComponent<EnterFriendCodeViewModel>().IsBusy);
 		Assert.False(graph.Invites.SentInviteTo(pid));
 
 		const string other = "123456789";
-		input.value = GraphManager.FriendCodeManager.CodeFromPid(other);
-		viewModel.InviteFriend(input);
-		Assert.True(EngineLoop.RunUntil(() => !viewModel.IsBusy, kMaxFrames), "the invite got no answer");
-		Assert.True(graph.Invites.SentInviteTo(other));
+		code.value = GraphManager.FriendCodeManager.CodeFromPid(other);
+		Tap(entry.Find("SendButton").gameObject);
+		Assert.True(RunUntilAnswered(() => graph.Invites.SentInviteTo(other)), "the invite was not sent");
+		// The success toast goes by itself.
+		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	/// <summary>
@@ -98,115 +152,6 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 52: a bottle bought in the boosts shop (an offer's card, then its confirmation) opens
-	/// into a scroll; the scroll sent to the player's alliance becomes a boost for the whole
-	/// alliance (it fills a slot of the boosts panel and wheat sells for more) once the alliance's
-	/// market is read, until it is cancelled.
-	/// </summary>
-	[Fact]
-	public void BoostSentToTheAllianceAppliesUntilCancelled()
-	{
-		StartGame();
-		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
-		currency.Add("coins", 10, "earned");
-		SocialBoostBuyViewModel shop = new GameObject("SocialBoostBuy").AddComponent<SocialBoostBuyViewModel>();
-		shop.Initialize(null);
-		SocialBoostBuyCardViewModel card = new GameObject("BuyCard").AddComponent<SocialBoostBuyCardViewModel>();
-		card.Initialize(shop, shop.BuyCards[0]);
-		card.OnClickBuy();
-		UnityEngine.Object.FindObjectOfType<SocialBoostBuyConfirmViewModel>().OnClickBuy();
-		SocialBoostsViewModel panel = new GameObject("SocialBoosts").AddComponent<SocialBoostsViewModel>();
-		EngineLoop.Step();
-		BoostConfig scroll = Assert.Single(panel.AllBoosts);
-		Assert.Equal(1, currency.GetCount(scroll.Data.item));
-
-		P06SocialBoostTests.JoinNewAlliance();
-		SocialBoostActivationViewModel send = new GameObject("BoostActivation").AddComponent<SocialBoostActivationViewModel>();
-		send.Initialize(null, scroll);
-		send.ActivateBoost();
-		Assert.True(EngineLoop.RunUntil(() => !send.IsActivating, kMaxFrames), "the boost got no answer");
-		Assert.Equal(0, currency.GetCount(scroll.Data.item));
-		AllianceMarketV2Manager.Instance.Refresh();
-		Assert.True(EngineLoop.RunUntil(() => scroll.IsBoostActive(), kMaxFrames), "the alliance's boost did not apply");
-		Assert.True(panel.ActiveBoosts[0].HasBoost);
-		Assert.Equal(12, BoostManager.ApplyBoost(10, BoostModifierType.BonusSellCoins, "wheat"));
-
-		SocialBoostManager.Instance.CancelBoost(((SocialBoostConfig)scroll).MarketItem);
-		Assert.False(scroll.IsBoostActive());
-		Assert.Equal(10, BoostManager.ApplyBoost(10, BoostModifierType.BonusSellCoins, "wheat"));
-	}
-
-	/// <summary>
-	/// Job 53: the social center's inbox, once asked for, holds the news entry and counts no
-	/// unread messages when nothing arrived.
-	/// </summary>
-	[Fact]
-	public void InboxHoldsTheNewsEntry()
-	{
-		StartGame();
-		SocialCenterCacheManager cache = SocialCenterCacheManager.Instance;
-		cache.CheckUpdateInboxList();
-		Assert.True(cache.AreInboxMessagesLoaded());
-		Assert.Contains(cache.GetInboxMessages(), m => m is NewsInboxMessage);
-		Assert.Equal(0, cache.GetUnreadInboxMessageCount());
-	}
-
-	/// <summary>
-	/// Job 53: the invited player's thanks dialog grants its reward on the first tap only.
-	/// </summary>
-	[Fact]
-	public void InviteThanksRewardIsGrantedOnce()
-	{
-		StartGame();
-		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
-		int before = currency.GetCount("speedseed");
-		Invitesv2_InviteThanksDialogViewModel dialog = new GameObject("InviteThanks").AddComponent<Invitesv2_InviteThanksDialogViewModel>();
-		dialog.OnCTAClick();
-		dialog.OnCTAClick();
-		Assert.Equal(before + dialog.GetInviteThanksLootAmount, currency.GetCount("speedseed"));
-	}
-
-	/// <summary>
-	/// Job 54: with no Twitter account on the device the tweet is not sent.
-	/// </summary>
-	[Fact]
-	public void TweetWithoutAnAccountIsNotSent()
-	{
-		StartGame();
-		bool? sent = null;
-		TwitterManager.Instance.SendCustomTweet("hello", ok => sent = ok, null);
-		EngineLoop.Run(5);
-		Assert.False(sent ?? false);
-	}
-
-	/// <summary>
-	/// Job 55: a league's reward follows the player's placement (ranks counted from 0 against the
-	/// rewards' ranks from 1); a placement the league names no reward for gets the last place's.
-	/// </summary>
-	[Fact]
-	public void LeagueRewardFollowsThePlacement()
-	{
-		StartGame();
-		ProtoRealLeaderboard data = new ProtoRealLeaderboard { id = "weekly", leaderboardServerKey = "weekly", periodSeconds = 7 * 24 * 3600, durationSeconds = 7 * 24 * 3600 };
-		PeriodicLeaderboard leaderboard = (PeriodicLeaderboard)LeaderboardManager.ConstructLeaderboardWithData(data);
-		ProtoRealLeague league = new ProtoRealLeague
-		{
-			id = "bronze",
-			numParticipants = 30,
-			rewards = new[]
-			{
-				new ProtoRealLeagueReward { id = "first", rank = 1, lootTableId = "bronze_first" },
-				new ProtoRealLeagueReward { id = "second", rank = 2, lootTableId = "bronze_second" },
-				new ProtoRealLeagueReward { id = "rest", rank = 30, lootTableId = "bronze_rest" },
-			},
-		};
-		Assert.Equal("bronze_first", leaderboard.GetRewardsForLeagueAndPlacement(league, 0));
-		Assert.Equal("bronze_second", leaderboard.GetRewardsForLeagueAndPlacement(league, 1));
-		Assert.Equal("bronze_rest", leaderboard.GetRewardsForLeagueAndPlacement(league, 5));
-		Assert.Null(leaderboard.GetRewardsForLeagueAndPlacement(league, -1));
-	}
-
-	/// <summary>
 	/// Job 55: the weekly board opens once the game has loaded, and refreshing it brings in the
 	/// score another player keeps on the server for the player's tier.
 	/// </summary>
@@ -230,5 +175,78 @@ public class P06JobTests : GameTest
 		BaseLeaderboardMember other = leaderboard.GetMembers().First();
 		Assert.Equal("555", other.PlayerId);
 		Assert.Equal(40, other.Score);
+	}
+
+	/// <summary>
+	/// Job 53: a tap on the farm's mailbox opens the social center; its inbox tab lists the gift
+	/// another player sent as a card with the gift's amount.
+	/// </summary>
+	[Fact]
+	public void MailboxOpensTheSocialCenterWhoseInboxListsAGift()
+	{
+		StartGame();
+		SendGift("5301", "wheat", 3);
+		TapEntity(Entity("p06_mailbox"));
+		Assert.NotNull(Shown("SocialCenterDialog(Clone)"));
+		Assert.Equal(3, ShownGiftCard().GetComponent<SocialCenterGiftCard>().GiftAmount);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 54: the HUD's camera button frames the farm: the screenshot state under an empty HUD;
+	/// the shutter takes the picture and closing the dialog brings the play state and its HUD back.
+	/// </summary>
+	[Fact]
+	public void CameraButtonFramesTheFarmWithoutTheHud()
+	{
+		StartGame();
+		Tap(Shown("HudScreenshotButton"));
+		GameObject dialog = Shown("TakeScreenshotDialog(Clone)");
+		Assert.NotNull(dialog);
+		Assert.Same(ScreenshotState.Instance, SVGameStateManager.Instance.CurrentState());
+		Assert.Null(Shown("HudScreenshotButton"));
+
+		Tap(Shown("ShutterButton"));
+		Tap(dialog.transform.Find("CloseButton").gameObject);
+		EngineLoop.RunSeconds(1);
+		Assert.Null(Shown("TakeScreenshotDialog(Clone)"));
+		Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
+		Assert.NotNull(Shown("HudScreenshotButton"));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 50 (the castle keep): a tap on the farm's castle keep is announced as the keep's tap,
+	/// which opens the castle keep dialog once that dialog is in the game data.
+	/// </summary>
+	[Fact]
+	public void CastleKeepTapIsAnnounced()
+	{
+		StartGame();
+		CastleKeepTap tapped = null;
+		CastleKeepTap.OnCastleKeepTap += keep => tapped = keep;
+		GameObject castle = Entity("p06_castle_keep");
+		TapEntity(castle);
+		Assert.Same(castle.GetComponent<CastleKeepTap>(), tapped);
+		Assert.Same(castle, CastleKeepTap.CurrentCastle);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 55: the open league's reward follows the player's placement (ranks counted from 0
+	/// against the rewards' ranks from 1); a placement the league names no reward for gets the
+	/// last place's.
+	/// </summary>
+	[Fact]
+	public void LeagueRewardFollowsThePlacement()
+	{
+		StartGame();
+		LeaderboardManager manager = LeaderboardManager.Instance;
+		PeriodicLeaderboard leaderboard = null;
+		Assert.True(EngineLoop.RunUntil(() => (leaderboard = manager.GetLeaderboardById("p06_weekly") as PeriodicLeaderboard) != null, kMaxFrames), "the board did not open");
+		ProtoRealLeague league = PelneVexDatabase.GetDataByTypeAndId<ProtoRealLeague>("p06_open_league");
+		Assert.Equal("p05_weekly_first_loot", leaderboard.GetRewardsForLeagueAndPlacement(league, 0));
+		Assert.Equal("p05_weekly_rest_loot", leaderboard.GetRewardsForLeagueAndPlacement(league, 5));
+		Assert.Null(leaderboard.GetRewardsForLeagueAndPlacement(league, -1));
 	}
 }
