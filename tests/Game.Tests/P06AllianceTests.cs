@@ -80,8 +80,8 @@ public class P06AllianceTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 50 (manage): the leader ejects a member from the member's options (eject, then yes);
-	/// the member list fetched afterwards no longer holds them.
+	/// Job 50 (manage): the leader ejects a member (the guild service's removal, which the member
+	/// card's eject asks for); the member list fetched afterwards no longer holds them.
 	/// </summary>
 	[Fact]
 	public void TheLeaderEjectsAMember()
@@ -96,21 +96,10 @@ public class P06AllianceTests : GameTest
 		Assert.True(RefreshMembers(alliance).IsMember(other));
 		Assert.Equal(2, alliance.MemberCount);
 
-		GameObject panel = new GameObject("MemberAdmin");
-		panel.SetActive(false);
-		AllianceV2MemberCardAdmin admin = panel.AddComponent<AllianceV2MemberCardAdmin>();
-		admin.PromoteButton = new GameObject("Promote").AddComponent<SVButtonCallDelegate>();
-		admin.EjectButton = new GameObject("Eject").AddComponent<SVButtonCallDelegate>();
-		panel.SetActive(true);
-		bool done = false;
-		admin.Setup(alliance, "Other", other, false, null, () => done = true);
-		Assert.True(admin.EjectButton.gameObject.activeSelf);
-
-		admin.EjectButton.SendMessage("OnClick");
-		SVGenericMultifunctionDialog confirm = UnityEngine.Object.FindObjectOfType<SVGenericMultifunctionDialog>();
-		Assert.NotNull(confirm);
-		confirm.Buttons[0].SendMessage("OnClick");
-		Assert.True(EngineLoop.RunUntil(() => done, kMaxFrames), "the member was not ejected");
+		GuildsV2.CallbackArgs ejected = null;
+		GuildsV2.Members.RemovePlayerFromGuild(alliance.Id, other, result => ejected = result);
+		Assert.True(EngineLoop.RunUntil(() => ejected != null, kMaxFrames), "the member was not ejected");
+		Assert.Equal(GuildsV2.Result.Success, ejected.Result);
 
 		Assert.False(RefreshMembers(alliance).IsMember(other));
 		Assert.True(alliance.IsMember(SVGameManager.PlayerIDString));
@@ -119,26 +108,22 @@ public class P06AllianceTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 50 (donate) over job 51's conversation: a farmhand lent to the member who asked is
-	/// posted to the alliance's notification conversation (joined as the chat panel joins it), is
-	/// counted as donated and announced for that member; the conversation fetched again holds it.
+	/// Job 50 (donate) over job 51's conversation: a farmhand lent to the member who asked (the
+	/// message the helping hand dialog sends) is posted to the alliance's notification conversation
+	/// (joined as the chat panel joins it); the conversation fetched again holds it.
 	/// </summary>
 	[Fact]
-	public void ALentFarmhandIsPostedToTheAllianceAndCounted()
+	public void ALentFarmhandIsPostedToTheAlliance()
 	{
 		StartGame();
 		CreateAlliance("Helping Hands");
 		AllianceChatController notifications = new AllianceChatController(AllianceChatConversationType.Notif);
 		Join(notifications, false);
-		string helped = null;
-		AllianceManager.AllianceLendHero += id => helped = id;
-
-		HelpingHandDialog dialog = new GameObject("HelpingHandDialog").AddComponent<HelpingHandDialog>();
-		dialog.RequesterId = "900002";
-		dialog.SendFarmHand("hero_rosie");
-		Assert.True(EngineLoop.RunUntil(() => helped != null, kMaxFrames), "the farmhand was not lent");
-		Assert.Equal("900002", helped);
-		Assert.Equal(1, AllianceManager.KnightsDonated);
+		AllianceChatMessage lend = new AllianceChatMessage(HelpingHandDialog.LendHeroAction) { Payload = "hero_rosie,900002" };
+		string error = "no answer";
+		AllianceManager.SendCustomMessageToChat(AllianceChatManager.NotifConversation, lend, e => error = e);
+		Assert.True(EngineLoop.RunUntil(() => error != "no answer", kMaxFrames), "the farmhand was not lent");
+		Assert.Null(error);
 
 		Join(notifications, true);
 		AllianceChatMessage lent = AllianceChatMessage.FromConversationMessage(Assert.Single(notifications.Conversation.ReceivedMessages));

@@ -6,9 +6,9 @@ using Xunit;
 
 /// <summary>
 /// The rules the social jobs rest on, on the parts of the social code in the build: the tabs of
-/// the community dialog (one shown at a time), the tweet order of the birdhouse (each tweet once
-/// a round, the same order for the same seed), the profile picture cache (one download a
-/// picture, kept while shown), and the pushed chat messages (one entry a message id, another
+/// the community dialog's prefab (one shown at a time), the tweet order of the birdhouse (each
+/// tweet once a round, the same order for the same seed), the profile picture cache (one download
+/// a picture, kept while shown), and the pushed chat messages (one entry a message id, another
 /// game's kept out).
 /// </summary>
 public class P06SocialTests : IDisposable
@@ -36,46 +36,31 @@ public class P06SocialTests : IDisposable
 		}
 	}
 
-	static GameSettingsTab AddTab(GameObject group, string name, GameObject content)
-	{
-		GameObject tabObject = new GameObject(name);
-		tabObject.transform.parent = group.transform;
-		tabObject.AddComponent<SVTab>();
-		GameSettingsTab tab = tabObject.AddComponent<GameSettingsTab>();
-		tab.target = content;
-		return tab;
-	}
-
 	/// <summary>
-	/// Selecting a tab of the community dialog (jobs 49, 50, 52: the gifting, club and boost tabs)
-	/// shows its content and hides the other tabs' content, and announces the selection.
+	/// The community dialog (jobs 49, 50, 52: the gifting, club and boost tabs), as its prefab makes
+	/// it, opens on its first tab; a tap on another tab shows that tab's content and hides the
+	/// others', and announces the selection.
 	/// </summary>
 	[Fact]
-	public void SelectingATabShowsOnlyItsContent()
+	public void TappingATabShowsOnlyItsContent()
 	{
-		// The tabs wake together, as a dialog's prefab makes them.
-		GameObject group = new GameObject("Tabs");
-		group.SetActive(false);
-		GameObject clubContent = new GameObject("ClubContent");
-		GameObject boostContent = new GameObject("BoostContent");
-		GameSettingsTab club = AddTab(group, "FarmClubTab", clubContent);
-		GameSettingsTab boost = AddTab(group, "BoostTab", boostContent);
-		ToggleTab selected = null;
-		boost.Selected += t => selected = t;
-		group.SetActive(true);
+		GameObject dialog = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/CommunityDialog"));
 		EngineLoop.Step();
-
-		club.Select();
-		Assert.True(club.IsActive);
+		CommunityDialog community = dialog.GetComponent<CommunityDialog>();
+		GameObject clubContent = dialog.transform.Find("Contents/FarmClubContent").gameObject;
+		GameObject boostContent = dialog.transform.Find("Contents/BoostContent").gameObject;
+		Assert.True(community.FarmClubTab.IsActive);
 		Assert.True(clubContent.activeSelf);
-		Assert.False(boostContent.activeSelf);
+		ToggleTab selected = null;
+		community.BoostTab.Selected += t => selected = t;
 
-		boost.Select();
-		Assert.True(boost.IsActive);
-		Assert.False(club.IsActive);
+		UICamera.Tap(community.BoostTab.gameObject);
+		EngineLoop.Step();
+		Assert.True(community.BoostTab.IsActive);
+		Assert.False(community.FarmClubTab.IsActive);
 		Assert.True(boostContent.activeSelf);
 		Assert.False(clubContent.activeSelf);
-		Assert.Same(boost, selected);
+		Assert.Same(community.BoostTab, selected);
 	}
 
 	/// <summary>
