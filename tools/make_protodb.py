@@ -850,6 +850,7 @@ ENTRIES = [
                                                        ('Invitesv2_InviteFriendsDialogViewModel', 'Prefabs/UI/Invitesv2_InviteFriendsDialog'),
                                                        ('SocialCenterInviteFriendsViewModel', 'Prefabs/UI/SocialCenterInviteFriendsDialog'),
                                                        ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog'),
+                                                       ('PostTweetDialog', 'Prefabs/UI/PostTweetDialog'),
                                                        ('CommunityDialog', 'Prefabs/UI/CommunityDialog')])),
     # ---- Social gifts (P06): a gift waits a week unseen and three days once seen; a
     # player sends the same player one gift a day; the game asks for its gifts every five minutes.

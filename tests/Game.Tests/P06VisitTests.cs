@@ -8,7 +8,8 @@ using WellezoConstants = Legacy.Wellezo.Dravalin.WellezoConstants;
 /// Job 48, a visit that succeeds: a neighbour whose farm and summary the server holds (saved
 /// there as that player's game would) sends the player a gift; from the gift card in the social
 /// center's inbox the player opens the neighbour's profile and taps visit: the game shows their
-/// farm in the visit state, and the profile's like is kept as the player's.
+/// farm in the visit state; the profile's like is kept as the player's and its friend request
+/// sent (job 47).
 /// </summary>
 public class P06VisitTests : GameTest
 {
@@ -39,7 +40,8 @@ public class P06VisitTests : GameTest
 	/// <summary>
 	/// Job 48: the gift sender's profile (the gift card's picture) has a visit button that takes the
 	/// player to the neighbour's farm (visit mode, the visit state, their fence in place of the
-	/// player's farm); its like button keeps the like as the player's.
+	/// player's farm); its like button keeps the like as the player's, its add-friend button sends
+	/// the neighbour a friend request.
 	/// </summary>
 	[Fact]
 	public void VisitFromAGiftSendersProfileShowsTheirFarm()
@@ -58,6 +60,8 @@ public class P06VisitTests : GameTest
 
 		Tap(profile.transform.Find("LikeButton").gameObject);
 		Assert.True(RunUntilAnswered(() => SocialManager.Instance.IsLiked(long.Parse(kNeighbour))), "the like was not kept");
+		Tap(profile.transform.Find("AddFriendButton").gameObject);
+		Assert.True(RunUntilAnswered(() => GraphManager.Instance.Invites.SentInviteTo(kNeighbour)), "no friend request was sent");
 		Tap(profile.transform.Find("VisitButton").gameObject);
 		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() == VisitState.Instance && SVEntityChunkManager.AllEntitiesLoaded, kMaxFrames), "the visit did not begin");
 		Assert.True(SVGameManager.VisitMode);
@@ -65,6 +69,8 @@ public class P06VisitTests : GameTest
 		Vector3 fence = Assert.Single(SVEntitiesManager.GetWorldEntitiesByProtoId("deco_fence")).transform.position;
 		Assert.Equal(new Vector3(7, 0, 3), fence);
 		Assert.Null(Entity("p06_mailbox"));
+		// The friend request's toast goes by itself.
+		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
