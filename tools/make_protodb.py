@@ -981,12 +981,15 @@ ENTRIES = [
     ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coin', expr('10'), 3600, 1, 1)], 1)),
     ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm')])),
     # The social dialogs (P06): the social center (the HUD's social button, the mailbox), a player's
-    # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button).
+    # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button), the
+    # community dialog (the castle keep's chat, the boosts' and co-op's openers).
     ('SVUIManagerListInfo@p06_social', ui_manager_data([('SocialCenterDialog', 'Prefabs/UI/SocialCenterDialog'),
                                                        ('RichProfileDialog', 'Prefabs/UI/RichProfileDialog'),
                                                        ('Invitesv2_InviteFriendsDialogViewModel', 'Prefabs/UI/Invitesv2_InviteFriendsDialog'),
                                                        ('SocialCenterInviteFriendsViewModel', 'Prefabs/UI/SocialCenterInviteFriendsDialog'),
-                                                       ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog')])),
+                                                       ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog'),
+                                                       ('PostTweetDialog', 'Prefabs/UI/PostTweetDialog'),
+                                                       ('CommunityDialog', 'Prefabs/UI/CommunityDialog')])),
     # ---- Social gifts (P06): a gift waits a week unseen and three days once seen; a
     # player sends the same player one gift a day; the game asks for its gifts every five minutes.
     ('SocialGift_UnseenExpirySeconds', setting('604800')),
@@ -1000,6 +1003,10 @@ ENTRIES = [
     ('RefreshFriendBlobsPeriodSeconds', setting('600')),
     # Other players' summaries (name, level, picture) are read fifty a request.
     ('GetGameDataBatchSize', setting('50')),
+    # The social buildings on the new farm (P06): the mailbox, the castle keep, the birdhouse.
+    ('p06_mailbox', market(decoration('icon_mailbox', 'Social/p06_mailbox'), 'icon_mailbox', [], 1, show_in_market=False)),
+    ('p06_castle_keep', market(decoration('icon_castle_keep', 'Social/p06_castle_keep'), 'icon_castle_keep', [], 1, show_in_market=False)),
+    ('p06_twitter_birdhouse', market(decoration('icon_birdhouse', 'Social/p06_twitter_birdhouse'), 'icon_birdhouse', [], 1, show_in_market=False)),
     # ---- end of social
     # ---- Visits (P06): the speed seeds a player uses on neighbours' farms (up to three, refilled
     # after the cooldown) and what each used seed pays out back home, more for the last one.
