@@ -5,8 +5,10 @@ using Legacy.Wellezo.Dravalin;
 using UnityEngine;
 
 /// <summary>
-/// The game settings dialog's links out of the game: the player support page, the +1 page and any
-/// page given, with the device data that support needs appended to the address.
+/// The game settings dialog: the sound effects and music switches, the language (its picker), the
+/// account page with the social network connect buttons, the notification settings and the player
+/// support page; and the links out of the game: the player support page, the +1 page and any page
+/// given, with the device data that support needs appended to the address.
 /// </summary>
 public class GameSettingsDialog : MonoBehaviour
 {
@@ -15,6 +17,143 @@ public class GameSettingsDialog : MonoBehaviour
 	const string kPlusOneUrlKey = "PlusOneURL";
 
 	static readonly List<KeyValuePair<string, string>> _deviceData = new List<KeyValuePair<string, string>>();
+
+	/// <summary>
+	/// On while the sound effects (and the doobers' sounds with them) play.
+	/// </summary>
+	public UIToggle SoundToggle;
+
+	/// <summary>
+	/// On while the music plays.
+	/// </summary>
+	public UIToggle MusicToggle;
+
+	/// <summary>
+	/// The language the game is in (its name in that language); the button opens the picker.
+	/// </summary>
+	public UILabel LanguageLabel;
+	public SVButtonCallDelegate LanguageButton;
+	public LanguagePicker LanguagePickerPrefab;
+
+	/// <summary>
+	/// Shows the account page, where the player connects a social network.
+	/// </summary>
+	public SVButtonCallDelegate AccountButton;
+	public GameSettingsAccountPage AccountPage;
+
+	/// <summary>
+	/// Opens the notification settings; shown only where they are on (NotificationSettingsDialog.IsEnabled).
+	/// </summary>
+	public SVButtonCallDelegate NotificationSettingsButton;
+
+	public SVButtonCallDelegate SupportButton;
+
+	void Start()
+	{
+		SVSoundManager sound = SVSoundManager.Instance;
+		if (SoundToggle != null)
+		{
+			SoundToggle.value = sound == null || !sound.GetGroupMute(ProtoSoundGroup.fx);
+			EventDelegate.Add(SoundToggle.onChange, OnSoundToggleChanged);
+		}
+		if (MusicToggle != null)
+		{
+			MusicToggle.value = sound == null || !sound.GetGroupMute(ProtoSoundGroup.music);
+			EventDelegate.Add(MusicToggle.onChange, OnMusicToggleChanged);
+		}
+		if (LanguageButton != null)
+		{
+			LanguageButton.Clicked += OnLanguageClick;
+		}
+		ShowLanguage();
+		if (AccountButton != null)
+		{
+			AccountButton.Clicked += OnAccountClick;
+		}
+		if (NotificationSettingsButton != null)
+		{
+			NotificationSettingsButton.gameObject.SetActive(NotificationSettingsDialog.IsEnabled);
+			NotificationSettingsButton.Clicked += OnNotificationSettingsClick;
+		}
+		if (SupportButton != null)
+		{
+			SupportButton.Clicked += OnSupportClick;
+		}
+	}
+
+	void OnSoundToggleChanged()
+	{
+		SVSoundManager sound = SVSoundManager.Instance;
+		if (sound != null)
+		{
+			// The doober group has no switch of its own and follows the sound effects, as
+			// SettingsManager restores it.
+			sound.SetGroupMute(ProtoSoundGroup.fx, !SoundToggle.value);
+			sound.SetGroupMute(ProtoSoundGroup.doober, !SoundToggle.value);
+		}
+		SVGameManager.RequestSaveUserBlob();
+	}
+
+	void OnMusicToggleChanged()
+	{
+		SVSoundManager sound = SVSoundManager.Instance;
+		if (sound != null)
+		{
+			sound.SetGroupMute(ProtoSoundGroup.music, !MusicToggle.value);
+		}
+		SVGameManager.RequestSaveUserBlob();
+	}
+
+	void ShowLanguage()
+	{
+		string name;
+		if (LanguageLabel != null && ZLocManager.Instance != null && ZLocManager._languageLocaleTranslation.TryGetValue(ZLocManager.Instance.Locale, out name))
+		{
+			LanguageLabel.text = name;
+		}
+	}
+
+	void OnLanguageClick(SVButtonCallDelegate dispatchingComponent)
+	{
+		if (LanguagePickerPrefab == null)
+		{
+			return;
+		}
+		LanguagePicker picker = NGUITools.AddChild(gameObject, LanguagePickerPrefab.gameObject).GetComponent<LanguagePicker>();
+		picker.onPick = OnLanguagePicked;
+	}
+
+	/// <summary>
+	/// The picked language becomes the game's: its text is loaded, and the labels shown redo
+	/// themselves.
+	/// </summary>
+	void OnLanguagePicked(string languageName, string languageCode)
+	{
+		if (ZLocManager.Instance != null && ZLocManager.Instance.SwitchLocale(languageCode))
+		{
+			ShowLanguage();
+			SVGameManager.RequestSaveUserBlob();
+		}
+	}
+
+	void OnAccountClick(SVButtonCallDelegate dispatchingComponent)
+	{
+		if (AccountPage != null)
+		{
+			AccountPage.gameObject.SetActive(true);
+			AccountPage.Network = GameSettingsAccountPage.NetworkType.WithFriendsNetwork;
+		}
+	}
+
+	void OnNotificationSettingsClick(SVButtonCallDelegate dispatchingComponent)
+	{
+		SVUIManager.Instance.OpenCustomDialog<NotificationSettingsDialog>();
+	}
+
+	void OnSupportClick(SVButtonCallDelegate dispatchingComponent)
+	{
+		ShowPlayerSupportPage(false);
+	}
 
 	/// <summary>
 	/// Reads the device data sent along to support: the player, the device, its system and the

@@ -381,7 +381,8 @@ public sealed class SVGameManager : MonoBehaviour
 	Dictionary<string, object> ReadLocalBlob()
 	{
 		CorruptBlobDetected = false;
-		if (!_blobIO.IsValid())
+		// A lost or empty main file comes back from its backups (the one with more progress).
+		if (!_blobIO.IsValid() && (_blobIO.IsNew() || !_blobIO.Restore()))
 		{
 			return new Dictionary<string, object>();
 		}

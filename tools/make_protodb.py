@@ -870,6 +870,13 @@ ENTRIES = [
     # ---- end of the shell
     # ---- Save and cloud sync (P03): the dialog a sync's conflict opens by name.
     ('SVUIManagerListInfo@p03_cloudsync', ui_manager_data([], ['Prefabs/UI/Farm2CloudSyncResolveDialog'])),
+    # ---- Settings and notifications (P02, P03): the settings dialog (the HUD's settings button) and the
+    # notification settings it opens. The local notifications' caps: a day's notifications and those
+    # scheduled at once (without them nothing past the first, lowest tier, is scheduled).
+    ('SVUIManagerListInfo@p03_settings', ui_manager_data([('GameSettingsDialog', 'Prefabs/UI/GameSettingsDialog'),
+                                                          ('NotificationSettingsDialog', 'Prefabs/UI/NotificationSettingsDialog')])),
+    ('MaxLocalNotifsPerDay', setting('6')),
+    ('MaxScheduledLocalNotifs', setting('24')),
 ]
 
 def database(entries):

@@ -1,143 +1,111 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using Legacy.Wellezo.Dravalin.ZLocalization;
-using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 56 (save the game and load it back), 58 (switch the language) and 59 (localize text),
-/// driven the way the Globals scene drives ZLocManager and the game manager drives SVBlobIO, in a
-/// data folder of their own.
+/// Jobs 56 (the save on the device), 58 (settings, language, account) and 59 (localize text), in
+/// the started game: the HUD's settings button opens the settings dialog, and the player's taps
+/// there switch the sound, the language and start a social network's sign-in.
 /// </summary>
-public class P03JobTests : IDisposable
+public class P03JobTests : GameTest
 {
-	readonly string _dataPath;
-
-	public P03JobTests()
+	static GameObject OpenSettings()
 	{
-		EngineLoop.Reset();
-		_dataPath = Path.Combine(Path.GetTempPath(), "p03-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(_dataPath);
-		EngineLoop.DataPath = _dataPath;
-	}
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		EngineLoop.DataPath = null;
-		try
-		{
-			Directory.Delete(_dataPath, true);
-		}
-		catch (IOException)
-		{
-		}
-	}
-
-	static ZLocManager CreateZLocManager()
-	{
-		return new GameObject("ZLocManager").AddComponent<ZLocManager>();
-	}
-
-	static string SaveBlob(long xp, string farmName)
-	{
-		BlobSaveList visits = new BlobSaveList();
-		visits.Add("friend1");
-		visits.Add(3);
-		return Json.Serialize(new BlobSaveDictionary
-		{
-			{ "MetaData", new BlobSaveDictionary { { "Details", new BlobSaveDictionary { { "xp", xp } } } } },
-			{ "SocialManager", new BlobSaveDictionary { { "farmName", farmName }, { "visits", visits } } },
-		});
+		Tap(Shown("SettingsButton"));
+		GameObject dialog = Shown("GameSettingsDialog(Clone)");
+		Assert.True(dialog != null, "the settings dialog did not open");
+		return dialog;
 	}
 
 	/// <summary>
-	/// Job 59: ZLocManager loads the locale's package from Resources, and ZLoc translates through
-	/// the localizer it configured, counted nouns included.
+	/// Job 59: the started game's text comes from the locale's package, counted nouns included.
 	/// </summary>
 	[Fact]
-	public void TextIsLocalizedFromThePackageZLocManagerLoads()
+	public void TextIsLocalizedFromThePackageTheGameLoads()
 	{
-		ZLocManager manager = CreateZLocManager();
-		EngineLoop.Run(1);
+		StartGame();
 
-		Assert.Equal("en_US", manager.Locale);
+		Assert.Equal("en_US", ZLocManager.Instance.Locale);
 		Assert.Equal("Choose Your Farm", ZLoc.T("Dialogs", "CloudSyncResolve_Title"));
 		Assert.Equal("+3 coins", ZLoc.T2("App", "doober_positive", "count", 3, "thing", ZLoc.TK("Item", "coin_name", string.Empty, 3)));
 		Assert.False(ZLoc.Exists("Dialogs", "NoSuchKey"));
 	}
 
 	/// <summary>
-	/// Job 58: switching to a listed language reloads the text in it and tells the listeners;
-	/// the same or an unlisted locale changes nothing.
+	/// Job 58: in the settings dialog the player switches the sound effects off, then picks French
+	/// in the language picker: the game's text is French from then on, the dialog's own labels too.
 	/// </summary>
 	[Fact]
-	public void SwitchingTheLanguageReloadsTheText()
+	public void TheSettingsDialogSwitchesTheSoundAndTheLanguage()
 	{
-		ZLocManager manager = CreateZLocManager();
-		EngineLoop.Run(1);
-		int changes = 0;
-		ZLocManager.LocaleChangedHandler handler = manager.AddLocalizeHandler(() => changes++, false);
-		try
+		StartGame();
+		GameObject dialog = OpenSettings();
+		Assert.Equal("Settings", dialog.transform.Find("Title").GetComponent<UILabel>().text);
+
+		Tap(Shown("SoundToggle"));
+		Assert.True(SVSoundManager.Instance.GetGroupMute(ProtoSoundGroup.fx));
+		Assert.False(SVSoundManager.Instance.GetGroupMute(ProtoSoundGroup.music));
+
+		Tap(Shown("LanguageButton"));
+		Assert.True(Shown("LanguagePicker(Clone)") != null, "the language picker did not open");
+		LanguagePickerCell french = null;
+		foreach (LanguagePickerCell cell in Object.FindObjectsOfType<LanguagePickerCell>())
 		{
-			Assert.True(manager.SwitchLocale("fr_FR"));
-			Assert.Equal("Erreur", ZLoc.T("Dialogs", "Error"));
-			Assert.Equal(1, changes);
-			Assert.False(manager.SwitchLocale("fr_FR"));
-			Assert.False(manager.SwitchLocale("xx_XX"));
-			Assert.Equal("fr_FR", manager.Locale);
+			if (cell.languageCode == "fr_FR")
+			{
+				french = cell;
+			}
 		}
-		finally
-		{
-			ZLocManager.LocaleChanged -= handler;
-		}
+		Assert.True(french != null, "the picker lists no French");
+		Tap(french.gameObject);
+
+		Assert.Equal("fr_FR", ZLocManager.Instance.Locale);
+		Assert.Equal("Erreur", ZLoc.T("Dialogs", "Error"));
+		Assert.Equal("Paramètres", dialog.transform.Find("Title").GetComponent<UILabel>().text);
+		Assert.Null(Shown("LanguagePicker(Clone)"));
 	}
 
 	/// <summary>
-	/// Job 56: the save goes to the main file and a backup; a new store reads the same blob back.
+	/// Job 58, the account: the settings dialog's account page offers the social networks; the
+	/// Facebook button starts the sign-in, which waits in the connecting dialog until the sign-in
+	/// stand-in refuses, and the game goes on unconnected.
 	/// </summary>
 	[Fact]
-	public void TheSavedGameLoadsBack()
+	public void TheAccountPageStartsASocialSignInThatTheStandInRefuses()
 	{
-		string blob = SaveBlob(120, "Sunny Acres");
-		SVBlobIO store = new SVBlobIO();
-		store.Contents = blob;
-		store.WriteContentsToLocalStorageImmediate();
+		StartGame();
+		OpenSettings();
+		Tap(Shown("AccountButton"));
+		Assert.True(Shown("AccountPage") != null, "the account page did not show");
 
-		Assert.True(File.Exists(Path.Combine(_dataPath, "UserBlob")));
-		Assert.True(File.Exists(Path.Combine(_dataPath, "UserBlob_A")));
+		Tap(Shown("FacebookButton"));
+		Assert.True(Shown("NetworkConnectingDialog(Clone)") != null, "the connect did not wait in its dialog");
 
-		SVBlobIO loaded = new SVBlobIO();
-		loaded.ReadContentsFromLocalStorageImmediate(true);
-		Dictionary<string, object> back = (Dictionary<string, object>)Json.Deserialize(loaded.Contents);
-		Dictionary<string, object> social = (Dictionary<string, object>)back["SocialManager"];
-		Assert.Equal("Sunny Acres", social["farmName"]);
-		Assert.Equal(new List<object> { "friend1", 3L }, social["visits"]);
+		Assert.True(RunUntilAnswered(() => Shown("NetworkConnectingDialog(Clone)") == null), "the connect never ended");
+		Assert.False(SocialManager.IsFacebookAuthenticated);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	/// <summary>
-	/// The backups take turns (A, then B), and a lost main file comes back from the backup with
-	/// more progress.
+	/// Job 56, the device's save: each save also goes to a backup (A and B in turn); when the main
+	/// file is lost, the next start loads the backup with the most progress.
 	/// </summary>
 	[Fact]
-	public void ALostSaveComesBackFromTheBackupWithMoreProgress()
+	public void ALostSaveComesBackFromTheBackup()
 	{
-		SVBlobIO store = new SVBlobIO();
-		store.Contents = SaveBlob(10, "First");
-		store.WriteContentsToLocalStorageImmediate();
-		File.SetLastWriteTime(Path.Combine(_dataPath, "UserBlob_A"), DateTime.Now.AddMinutes(-5));
-		store.CompressedContents = null;
-		store.Contents = SaveBlob(20, "Second");
-		store.WriteContentsToLocalStorageImmediate();
-		Assert.True(File.Exists(Path.Combine(_dataPath, "UserBlob_B")));
+		StartGame();
+		InventoryHelper.Currency.Add(SVInventory.SoftCurrency, 40, "test");
+		EngineLoop.Pause(true);
+		File.SetLastWriteTime(Path.Combine(EngineLoop.DataPath, "UserBlob_A"), System.DateTime.Now.AddMinutes(-5));
+		InventoryHelper.Currency.Add(SVInventory.SoftCurrency, 2, "test");
+		int coins = InventoryHelper.Currency.GetCount(SVInventory.SoftCurrency);
+		EngineLoop.Pause(true);
+		Assert.True(File.Exists(Path.Combine(EngineLoop.DataPath, "UserBlob_B")));
 
-		File.Delete(Path.Combine(_dataPath, "UserBlob"));
-		SVBlobIO loaded = new SVBlobIO();
-		loaded.ReadContentsFromLocalStorageImmediate(true);
+		File.Delete(Path.Combine(EngineLoop.DataPath, "UserBlob"));
+		P23ShellTests.Restart();
 
-		Dictionary<string, object> back = (Dictionary<string, object>)Json.Deserialize(loaded.Contents);
-		Assert.Equal("Second", ((Dictionary<string, object>)back["SocialManager"])["farmName"]);
+		Assert.Equal(coins, InventoryHelper.Currency.GetCount(SVInventory.SoftCurrency));
 	}
 }
