@@ -388,14 +388,53 @@ public sealed class PushNotificationManager : MonoBehaviour, IUserBlobCallbacks2
 
 	#region SOFT PROMPT
 	
+	/// <summary>
+	/// Asks the player (the soft prompt, before the device's own question) to take push
+	/// notifications, for a reason: each reason asks once; the re-prompt asks again only a player
+	/// who declined before; never twice within the cooldown, nor once registration was attempted.
+	/// Without the prompt's prefab the game registers at once.
+	/// </summary>
 	public void ShowPushNotifSoftPrompt(PushNotifSoftPromptReason reason, params string[] replacements)
 	{
-		// The soft-prompt reason and replacements are not used. Any trigger simply registers once,
-		// if no registration has been attempted or finished yet.
-		if (!_registerPNAttempted && !IsPNInitialized)
+		if (_registerPNAttempted || IsPNInitialized || SoftPromptIsOpen)
+		{
+			return;
+		}
+		if (reason == PushNotifSoftPromptReason.Reprompt ? _softPromptDeclineCount == 0 : (_softPromptLocationFlag & (int)reason) != 0)
+		{
+			return;
+		}
+		long now = SVTime.CurrentUnix();
+		if (now - _lastSoftPromptTime < SOFT_PROMPT_COOLDOWN)
+		{
+			return;
+		}
+		PushNotifSoftPrompt prompt = SVUIManager.Instance != null ? SVUIManager.Instance.OpenCustomDialog<PushNotifSoftPrompt>() : null;
+		if (prompt == null)
 		{
 			RegisterForPushNotifications();
+			return;
 		}
+		SoftPromptIsOpen = true;
+		_lastSoftPromptTime = now;
+		_softPromptLocationFlag |= (int)reason;
+		prompt.Setup(OnSoftPromptAccepted, OnSoftPromptDeclined, reason.ToString().ToLowerInvariant(), "PushNotifSoftPrompt_" + reason, replacements, InventoryHelper.GetFlag(PN_INCENTIVE_ON_INSTALL_AMOUNT_FLAG));
+		SVGameManager.RequestSaveUserBlob();
+	}
+
+	void OnSoftPromptAccepted(string phylum, int incentiveAmount)
+	{
+		SoftPromptIsOpen = false;
+		StatManager.Instance.TrackCount("push_notif", "soft_prompt", "accept", phylum, 1);
+		RegisterForPushNotifications();
+	}
+
+	void OnSoftPromptDeclined(string phylum, int incentiveAmount)
+	{
+		SoftPromptIsOpen = false;
+		_softPromptDeclineCount++;
+		StatManager.Instance.TrackCount("push_notif", "soft_prompt", "decline", phylum, 1);
+		SVGameManager.RequestSaveUserBlob();
 	}
 	
 	void OnDestroy()

@@ -874,7 +874,8 @@ ENTRIES = [
     # notification settings it opens. The local notifications' caps: a day's notifications and those
     # scheduled at once (without them nothing past the first, lowest tier, is scheduled).
     ('SVUIManagerListInfo@p03_settings', ui_manager_data([('GameSettingsDialog', 'Prefabs/UI/GameSettingsDialog'),
-                                                          ('NotificationSettingsDialog', 'Prefabs/UI/NotificationSettingsDialog')])),
+                                                          ('NotificationSettingsDialog', 'Prefabs/UI/NotificationSettingsDialog'),
+                                                          ('PushNotifSoftPrompt', 'Prefabs/UI/PushNotifSoftPrompt')])),
     ('MaxLocalNotifsPerDay', setting('6')),
     ('MaxScheduledLocalNotifs', setting('24')),
 ]

@@ -3,62 +3,92 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The platform jobs from the start, as host/ starts the game: notification settings, experiments.
+/// The platform jobs from the start, as host/ starts the game: notifications and their settings
+/// (job 57), experiments and runtime settings (job 61).
 /// </summary>
 public class P02JobTests : GameTest
 {
-	/// <summary>
-	/// Job 57: a row of the notification settings dialog switched off disables each of its tiers
-	/// for the local notifications; switched again, it enables them.
-	/// </summary>
-	[Fact]
-	public void NotificationSettingsSwitchARowsTiersOffAndOn()
+	static bool IsScheduled(string uniqueId, long trigger)
 	{
-		StartGame();
-		GameObject go = new GameObject("NotificationSettingsDialog");
-		NotificationSettingsDialog dialog = go.AddComponent<NotificationSettingsDialog>();
-		dialog.SettingsGrid = new GameObject("Grid").AddComponent<UIGrid>();
-		dialog.NotifNames = new[] { "Crops", "Friends" };
-		dialog.NotifEnableTiers = new[] { "3,4", "5" };
-		EngineLoop.Run(1);
-
-		Assert.False(dialog.ToggleTier(0));
-
-		Assert.False(LocalNotificationManager.IsTierEnabled(3));
-		Assert.False(LocalNotificationManager.IsTierEnabled(4));
-		Assert.True(LocalNotificationManager.IsTierEnabled(5));
-
-		Assert.True(dialog.ToggleTier(0));
-
-		Assert.True(LocalNotificationManager.IsTierEnabled(3));
-		Assert.True(LocalNotificationManager.IsTierEnabled(4));
-		Assert.Empty(EngineLoop.Exceptions);
+		return LocalNotificationManager.CurrentlyScheduledNotifs.FindAll(notif => notif.UniqueId == uniqueId).Count == 1
+			&& LocalNotificationManager.CurrentlyScheduledNotifs.Exists(notif => notif.UniqueId == uniqueId && notif.TriggerTimeSeconds == trigger);
 	}
 
 	/// <summary>
-	/// Job 57: a local notification set on the manager is scheduled with the device at the
-	/// manager's next update (every ten seconds of play); one set again unchanged stays once.
+	/// Job 57: the settings dialog opens the notification settings; the player switches the
+	/// "ready to collect" card off, which disables its tiers, so the game's tier-4 notification is
+	/// not scheduled when the game goes to the background; switched on again, it is.
 	/// </summary>
 	[Fact]
-	public void ALocalNotificationSetIsScheduledAtTheNextUpdate()
+	public void TheNotificationSettingsSwitchATiersNotificationsOffAndOn()
+	{
+		StartGame();
+		Tap(Shown("SettingsButton"));
+		Tap(Shown("NotificationSettingsButton"));
+		Assert.True(Shown("NotificationSettingsDialog(Clone)") != null, "the notification settings did not open");
+		NotificationSettingsDialogCard timers = null;
+		foreach (NotificationSettingsDialogCard card in UnityEngine.Object.FindObjectsOfType<NotificationSettingsDialogCard>())
+		{
+			if (card.label.text == "Ready to Collect")
+			{
+				timers = card;
+			}
+		}
+		Assert.True(timers != null, "no card for the timers");
+		long trigger = SVTime.CurrentUnix() + 3600;
+		LocalNotificationManager.Instance.SetLocalNotification(new LocalNotif("crops_ready", 4, "Your crops are ready", trigger));
+
+		Tap(timers.transform.Find("Toggle").gameObject);
+		EngineLoop.Pause(true);
+		Assert.False(LocalNotificationManager.IsTierEnabled(4));
+		Assert.False(LocalNotificationManager.IsTierEnabled(5));
+		Assert.False(IsScheduled("crops_ready", trigger));
+
+		Tap(timers.transform.Find("Toggle").gameObject);
+		EngineLoop.Pause(true);
+		Assert.True(LocalNotificationManager.IsTierEnabled(4));
+		Assert.True(IsScheduled("crops_ready", trigger));
+	}
+
+	/// <summary>
+	/// The scheduling rules: notifications of several tiers are scheduled together (tier 4 and tier
+	/// 5), and a notification set again with another time replaces the one set before.
+	/// </summary>
+	[Fact]
+	public void NotificationsOfSeveralTiersAreScheduledAndAChangedOneReplacesItsOldTime()
 	{
 		StartGame();
 		LocalNotificationManager manager = LocalNotificationManager.Instance;
-		long trigger = SVTime.CurrentUnix() + 3600;
-		manager.SetLocalNotification(new LocalNotif("crops_ready", 4, "Your crops are ready", trigger));
-		manager.SetLocalNotification(new LocalNotif("crops_ready", 4, "Your crops are ready", trigger));
+		long now = SVTime.CurrentUnix();
+		manager.SetLocalNotification(new LocalNotif("crops_ready", 4, "Your crops are ready", now + 3600));
+		manager.SetLocalNotification(new LocalNotif("boat_back", 5, "Your boat is back", now + 5400));
+		manager.SetLocalNotification(new LocalNotif("crops_ready", 4, "Your crops are ready", now + 4000));
+		EngineLoop.Pause(true);
 
-		DateTime deadline = DateTime.UtcNow.AddSeconds(15);
-		Predicate<LocalNotif> isCrops = notif => notif.UniqueId == "crops_ready";
-		while (!LocalNotificationManager.CurrentlyScheduledNotifs.Exists(isCrops) && DateTime.UtcNow < deadline)
-		{
-			EngineLoop.Step();
-			System.Threading.Thread.Sleep(20);
-		}
+		Assert.True(IsScheduled("crops_ready", now + 4000));
+		Assert.True(IsScheduled("boat_back", now + 5400));
+	}
 
-		LocalNotif scheduled = Assert.Single(LocalNotificationManager.CurrentlyScheduledNotifs.FindAll(isCrops));
-		Assert.Equal(trigger, scheduled.TriggerTimeSeconds);
-		Assert.Empty(EngineLoop.Exceptions);
+	/// <summary>
+	/// Job 57, push: joining an alliance asks the player (the soft prompt) to take push
+	/// notifications; declined, it closes and is not asked again for the same reason.
+	/// </summary>
+	[Fact]
+	public void JoiningAnAllianceAsksForPushNotificationsOnce()
+	{
+		StartGame();
+		CreateAlliance("Sunny Acres");
+		EngineLoop.Run(2);
+		GameObject prompt = Shown("PushNotifSoftPrompt(Clone)");
+		Assert.True(prompt != null, "the soft prompt was not shown");
+		Assert.Equal("Want to know when your alliance needs you?", prompt.transform.Find("Message").GetComponent<UILabel>().text);
+
+		Tap(prompt.transform.Find("DeclineButton").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => Shown("PushNotifSoftPrompt(Clone)") == null, kMaxFrames), "the prompt stayed");
+		Assert.False(PushNotificationManager.Instance.SoftPromptIsOpen);
+		PushNotificationManager.Instance.ShowPushNotifSoftPrompt(PushNotificationManager.PushNotifSoftPromptReason.BeachClub);
+		EngineLoop.Run(2);
+		Assert.Null(Shown("PushNotifSoftPrompt(Clone)"));
 	}
 
 	/// <summary>
