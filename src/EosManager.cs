@@ -2,19 +2,23 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using Legacy.Wellezo.Dravalin;
 using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
 
 /// <summary>
 /// The experiments (EOS) the player takes part in: each experiment's variant by name ("Variant2"),
 /// kept between launches in the preferences, and the experiment events (views, results) waiting to
-/// be sent. Variants are read once the player is signed in; an experiment the player is not in
-/// reads as the control variant, "Variant1".
+/// be sent. Once the player is signed in the server is asked for the player's variants of the game
+/// data's experiments (as ExperimentManager asks for its own); an experiment the player is not in
+/// reads as its default in the data, else as the control variant, "Variant1".
 /// </summary>
 public sealed class EosManager : MonoBehaviour
 {
 	const string kPrefsKey = "EosManager.Variants";
 	const string kControlVariant = "Variant1";
+	const string kVariantPrefix = "Variant";
+	const float kPullWaitSeconds = 3f;
 
 	public static EosManager Instance { get; private set; }
 
@@ -29,6 +33,7 @@ public sealed class EosManager : MonoBehaviour
 	public bool ExperimentsLoaded { get; private set; }
 
 	Dictionary<string, object> _variants = new Dictionary<string, object>();
+	bool _pullAnswered;
 	readonly List<KeyValuePair<string, EosEventType>> _queuedEvents = new List<KeyValuePair<string, EosEventType>>();
 
 	void Awake()
@@ -48,12 +53,65 @@ public sealed class EosManager : MonoBehaviour
 	IEnumerator StartupInitializer()
 	{
 		_variants = Json.Deserialize(PlayerPrefs.GetString(kPrefsKey, "{}")) as Dictionary<string, object> ?? new Dictionary<string, object>();
+		// The kept variants stand in when the server does not answer within the wait.
+		if (PullVariants())
+		{
+			float waited = 0f;
+			while (!_pullAnswered && waited < kPullWaitSeconds)
+			{
+				waited += Time.deltaTime;
+				yield return null;
+			}
+		}
 		ExperimentsLoaded = true;
 		if (ExperimentsInitialized != null)
 		{
 			ExperimentsInitialized();
 		}
 		yield break;
+	}
+
+	/// <summary>
+	/// Asks the server for the player's variants of the game data's experiments; false when there is
+	/// no session or no experiment to ask for. The server numbers the variants (2 is "Variant2"); 0
+	/// puts the player in none, so the data's default stands. The answer is kept in the preferences.
+	/// </summary>
+	bool PullVariants()
+	{
+		DapiClientV2 dapi = DapiClientV2.Singleton;
+		Dictionary<string, ProtoEosExperiment> experiments = PelneVexDatabase.GetDataByType<ProtoEosExperiment>(true);
+		if (dapi.CurrentSessionObject == null || string.IsNullOrEmpty(dapi.CurrentSessionObject.PlayerId) || experiments == null || experiments.Count == 0)
+		{
+			return false;
+		}
+		string[] names = new List<string>(experiments.Keys).ToArray();
+		WellezoExperimentManager.Singleton.LogAndGetMultiWithVariantName(names, (int)WellezoConstants.ClientId, dapi.CurrentSessionObject.PlayerId, string.Empty, string.Empty, string.Empty, 0, true,
+			(data, errorMessage) =>
+			{
+				if (data != null)
+				{
+					foreach (KeyValuePair<string, object> pair in data)
+					{
+						Dictionary<string, object> answer = pair.Value as Dictionary<string, object>;
+						object variant;
+						if (answer != null && answer.TryGetValue("variant", out variant))
+						{
+							int number = Convert.ToInt32(variant, CultureInfo.InvariantCulture);
+							if (number > 0)
+							{
+								_variants[pair.Key] = kVariantPrefix + number.ToString(CultureInfo.InvariantCulture);
+							}
+							else
+							{
+								_variants.Remove(pair.Key);
+							}
+						}
+					}
+					PlayerPrefs.SetString(kPrefsKey, Json.Serialize(_variants));
+				}
+				_pullAnswered = true;
+			});
+		return true;
 	}
 
 	/// <summary>
@@ -66,7 +124,8 @@ public sealed class EosManager : MonoBehaviour
 		{
 			return variant.ToString();
 		}
-		return kControlVariant;
+		ProtoEosExperiment experiment = experimentName != null ? PelneVexDatabase.GetDataByTypeAndId<ProtoEosExperiment>(experimentName) : null;
+		return experiment != null && !string.IsNullOrEmpty(experiment.defaultValue) ? experiment.defaultValue : kControlVariant;
 	}
 
 	/// <summary>

@@ -5,8 +5,9 @@ using UnityEngine;
 
 /// <summary>
 /// Game analytics: counts, economy flows, milestones, social and message events, and timings.
-/// The analytics service is out of reach, so each event is kept, newest last, in Events (at most
-/// kMaxEvents of them) as its fields in order.
+/// Each event is handed to the track service the SDK's track package gives
+/// (DRAVALINPackageManager.TrackService), which sends it in batches, and is kept, newest last, in
+/// Events (at most kMaxEvents of them) as its fields in order.
 /// </summary>
 public class StatManager : MonoBehaviour
 {
@@ -82,6 +83,58 @@ public class StatManager : MonoBehaviour
 		{
 			_events.Dequeue();
 		}
+		Send(kind, fields);
+	}
+
+	/// <summary>
+	/// Hands the event to the track service as the call of its kind: a count (its counter, the
+	/// taxonomy, the value last when it is a number), an economy flow, a milestone, a social event, a
+	/// visit; any other kind goes as a count named after it, with its fields as the taxonomy.
+	/// </summary>
+	static void Send(string kind, object[] fields)
+	{
+		Wellezo.Dravalin.Services.Track.ITrackService track = DRAVALINPackageManager.TrackService;
+		if (track == null)
+		{
+			return;
+		}
+		switch (kind)
+		{
+		case "count":
+			bool valued = fields.Length > 1 && (fields[fields.Length - 1] is int || fields[fields.Length - 1] is long);
+			int? value = valued ? (int?)Convert.ToInt32(fields[fields.Length - 1]) : null;
+			track.LogCount(Text(fields, 0), value, TaxonomyOf(fields, 1, valued ? fields.Length - 1 : fields.Length));
+			break;
+		case "economy":
+			track.LogEconomy(Convert.ToInt32(fields[0]), Text(fields, 1), TaxonomyOf(fields, 3, fields.Length), currencyFlow: Text(fields, 2));
+			break;
+		case "milestone":
+			track.LogMilestone(Text(fields, 0), Text(fields, 1));
+			break;
+		case "social":
+			track.LogSocial(Text(fields, 0), null, TaxonomyOf(fields, 1, fields.Length));
+			break;
+		case "visit":
+			track.LogVisit(true, TaxonomyOf(fields, 0, fields.Length));
+			break;
+		default:
+			track.LogCount(kind, null, TaxonomyOf(fields, 0, fields.Length));
+			break;
+		}
+	}
+
+	static string Text(object[] fields, int index)
+	{
+		return index < fields.Length && fields[index] != null ? fields[index].ToStringInvariant() : null;
+	}
+
+	/// <summary>
+	/// The fields from start to end (at most five) as a taxonomy: kingdom, phylum, class, family, genus.
+	/// </summary>
+	static Wellezo.Dravalin.Services.Track.Taxonomy TaxonomyOf(object[] fields, int start, int end)
+	{
+		return new Wellezo.Dravalin.Services.Track.Taxonomy(start < end ? Text(fields, start) : null, start + 1 < end ? Text(fields, start + 1) : null,
+			start + 2 < end ? Text(fields, start + 2) : null, start + 3 < end ? Text(fields, start + 3) : null, start + 4 < end ? Text(fields, start + 4) : null);
 	}
 
 	/// <summary>

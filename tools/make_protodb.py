@@ -178,6 +178,11 @@ def experiment(default_value):
     """ProtoExperiment (132) asked of the server: 2 defaultValue, 3 fetchFromServer."""
     return msg((132, msg((2, default_value), (3, True))))
 
+def eos_experiment(default_value, variants=None):
+    """ProtoEosExperiment (131), its variants asked of the server by EosManager: 2 defaultValue (a
+    variant's name, "Variant1"), 3 variants (their names, comma-separated)."""
+    return msg((131, msg((2, default_value), (3, variants))))
+
 def event_v2(start, end, level_unlock):
     """ProtoEventV2 (237): 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock."""
     return msg((237, msg((2, 0), (3, start), (4, end), (6, level_unlock))))
@@ -878,6 +883,9 @@ ENTRIES = [
                                                           ('PushNotifSoftPrompt', 'Prefabs/UI/PushNotifSoftPrompt')])),
     ('MaxLocalNotifsPerDay', setting('6')),
     ('MaxScheduledLocalNotifs', setting('24')),
+    # ---- Experiments and analytics (P02): the EOS experiment that shows the notification settings
+    # (variant 1, the control, shows them).
+    ('tt_ln_customization', eos_experiment('Variant1', 'Variant1,Variant2')),
 ]
 
 def database(entries):

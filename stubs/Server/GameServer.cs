@@ -158,6 +158,22 @@ namespace Server
 			}
 		}
 
+		/// <summary>
+		/// The track calls the server was sent so far (a copy, each call's fields), none while stopped.
+		/// </summary>
+		public static List<Dictionary<string, object>> TrackCalls()
+		{
+			ServerState state = s_state;
+			if (state == null)
+			{
+				return new List<Dictionary<string, object>>();
+			}
+			lock (state)
+			{
+				return new List<Dictionary<string, object>>(state.Track.Calls);
+			}
+		}
+
 		static void Answer(HttpListenerContext context)
 		{
 			ServerExchange exchange = new ServerExchange(context);

@@ -20,10 +20,12 @@ namespace Server
 		public readonly TradeService Trades;
 		public readonly MarketService Market = new MarketService();
 		public readonly ClientLogService Logs = new ClientLogService();
+		public readonly TrackService Track = new TrackService();
 		public readonly FunctionService Functions;
 
 		/// <summary>
-		/// Runtime settings by name, as the service would send them; none are set here.
+		/// Runtime settings by name, as the service would send them: those set up in the
+		/// GAME_SERVER_RUNTIME setting ("name=value;..."), none otherwise.
 		/// </summary>
 		public readonly Dictionary<string, object> RuntimeSettings = new Dictionary<string, object>();
 
@@ -36,6 +38,15 @@ namespace Server
 		{
 			Trades = new TradeService(Dapi, Guilds);
 			Functions = new FunctionService(Dapi, Guilds, Market);
+			string runtime = Environment.GetEnvironmentVariable("GAME_SERVER_RUNTIME") ?? string.Empty;
+			foreach (string setting in runtime.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				int equals = setting.IndexOf('=');
+				if (equals > 0)
+				{
+					RuntimeSettings[setting.Substring(0, equals).Trim()] = setting.Substring(equals + 1);
+				}
+			}
 		}
 
 		public void Route(ServerExchange exchange)
@@ -81,6 +92,10 @@ namespace Server
 			else if (root == "pbr" && service == "log")
 			{
 				Logs.Answer(exchange);
+			}
+			else if (root == "pbr" && service == "track")
+			{
+				Track.Answer(exchange);
 			}
 			else if (root == "auction")
 			{

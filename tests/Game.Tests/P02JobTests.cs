@@ -92,13 +92,16 @@ public class P02JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 61: at the start the game asks the server for the experiments its data names, and the
-	/// variant the server set up is the one the game reads.
+	/// Job 61: at the start the game asks the server for the experiments its data names (both
+	/// kinds) and for its runtime settings; the variants and settings set up on the server are
+	/// those the game reads, and the notification settings the EOS experiment's variant 2 turns off
+	/// are not offered in the settings dialog.
 	/// </summary>
 	[Fact]
-	public void TheStartReadsTheExperimentsVariantFromTheServer()
+	public void TheStartReadsTheExperimentsAndRuntimeSettingsFromTheServer()
 	{
-		Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", "exp_p02_test=2");
+		Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", "exp_p02_test=2;tt_ln_customization=2");
+		Environment.SetEnvironmentVariable("GAME_SERVER_RUNTIME", "PlayerSupportURL=http://support.test/?id=");
 		try
 		{
 			StartGame();
@@ -106,8 +109,15 @@ public class P02JobTests : GameTest
 		finally
 		{
 			Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", null);
+			Environment.SetEnvironmentVariable("GAME_SERVER_RUNTIME", null);
 		}
 		Assert.True(ExperimentManager.Instance.ExperimentsLoaded);
 		Assert.Equal(2, ExperimentManager.Instance.GetExperimentVariant("exp_p02_test"));
+		Assert.Equal("Variant2", EosManager.Instance.GetExperimentVariant("tt_ln_customization"));
+		Assert.Equal("http://support.test/?id=", SVZRuntime.GetOrDefault("PlayerSupportURL", string.Empty));
+
+		Tap(Shown("SettingsButton"));
+		Assert.True(Shown("SupportButton") != null, "the settings dialog did not open");
+		Assert.Null(Shown("NotificationSettingsButton"));
 	}
 }
