@@ -61,6 +61,28 @@ public class P23ShellTests : GameTest
 	}
 
 	/// <summary>
+	/// The shared out-of-resource dialog opens from its caller's call with the missing item, its
+	/// premium cost and the buy button wired: a tap on buy closes it and runs the buy.
+	/// </summary>
+	[Fact]
+	public void TheOutOfResourceDialogOffersToBuyWhatIsMissing()
+	{
+		StartGame();
+		bool bought = false;
+		OutOfResourceDialog.Open(new Dictionary<string, int> { { "wheat", 2 } }, () => bought = true, null);
+		EngineLoop.Run(2);
+		GameObject dialog = Shown("OutOfResourceDialog(Clone)");
+		Assert.True(dialog != null, "the dialog did not open");
+		Assert.Equal("2", dialog.transform.Find("Item/Amount").GetComponent<UILabel>().text);
+		Assert.Equal("icon_wheat", dialog.transform.Find("Item/Icon").GetComponent<UISprite>().spriteName);
+
+		Tap(dialog.transform.Find("BuyButton").gameObject);
+
+		Assert.True(bought);
+		Assert.True(EngineLoop.RunUntil(() => Shown("OutOfResourceDialog(Clone)") == null, kMaxFrames), "the dialog stayed");
+	}
+
+	/// <summary>
 	/// A new game's farm holds each building NewFarm.json lists; coins earned are saved when the
 	/// game goes to the background, and after a restart the HUD shows them and the farm holds the
 	/// same buildings, not a second set.
