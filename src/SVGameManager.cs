@@ -670,6 +670,7 @@ public sealed class SVGameManager : MonoBehaviour
 		if (currency != null)
 		{
 			details["coins"] = (long)currency.GetCount(SVInventory.SoftCurrency);
+			details["keys"] = (long)currency.GetCount(GameProtoDatabase.GetSpecialCostCurrencyName());
 		}
 		details["lastPlayed"] = now;
 		LocalCloudSyncInfo.LastPlayed = now;
