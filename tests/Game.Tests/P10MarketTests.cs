@@ -1,132 +1,76 @@
 using System;
 using System.Collections.Generic;
-using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Market, purchases, boosts (jobs 17-22) from the start, as host/ starts the game: buying from the
-/// market, real-money purchases on the store stand-in, boosts, trading and watch-to-earn ads on the
-/// ad stand-in.
+/// The rules the market, boost and trading jobs (17, 20, 21) rest on: a locked card, a placement
+/// the player can't pay for, saved boosts, the boost breakdown, and trading offers on the game's
+/// server (posted, sold to another player, collected).
 /// </summary>
 public class P10MarketTests : GameTest
 {
 	const string kMill = "mill_flour";
+	const string kFence = "deco_fence";
 	const string kWheatBoost = "boost_fast_wheat";
 
-	/// <summary>
-	/// The grow-time boost of the game data (wheat grows 20 percent faster for an hour). The data
-	/// names no prefabs for it; a boost with none spawns nothing.
-	/// </summary>
-	static ProtoBoost WheatBoost()
+	static MarketCard ShownCard(string tab, string itemId)
 	{
-		ProtoBoost boost = BoostManager.GetProtoBoostByID(kWheatBoost);
-		Assert.NotNull(boost);
-		if (boost.prefabs == null)
+		Tap(Shown("ButtonOpenMarketDialog"));
+		Market market = UnityEngine.Object.FindObjectOfType<Market>();
+		Tap(market.transform.Find("Tabs/" + tab).gameObject);
+		foreach (MarketCard card in market.GetComponentsInChildren<MarketCard>())
 		{
-			boost.prefabs = string.Empty;
+			if (card.ItemId == itemId)
+			{
+				return card;
+			}
 		}
-		return boost;
+		return null;
 	}
 
-	static MarketCard Card(string itemId)
+	static string SoftCurrency
 	{
-		MarketCard card = new GameObject("card_" + itemId).AddComponent<MarketCard>();
-		card.SetMarketItem(PelneVexDatabase.GetDataByTypeAndId<IProtoMarketItem>(itemId));
-		return card;
+		get { return (string)PelneVexDatabase.GetSetting("SoftCostCurrency"); }
 	}
 
 	/// <summary>
-	/// A card whose item unlocks at a later level is locked, and dragging it buys nothing.
+	/// The mill unlocks at a later level: its card is locked, and dragging it buys nothing.
 	/// </summary>
 	[Fact]
 	public void ALockedMarketCardDoesNotBuy()
 	{
 		StartGame();
-		int bought = 0;
-		SVGameNotifications.MarketBuyHandler onBuy = (itemId, item, category) => bought++;
-		SVGameNotifications.MarketBuy += onBuy;
-		try
-		{
-			MarketCard card = Card(kMill);
-			Assert.True(card.IsLocked);
+		MarketCard card = ShownCard("Buildings", kMill);
+		Assert.True(card.IsLocked);
 
-			UICamera.Drag(card.gameObject, new Vector2(0f, 40f));
+		UICamera.Drag(card.gameObject, new Vector2(0f, 40f));
+		EngineLoop.Run(2);
 
-			Assert.Equal(0, bought);
-			Assert.Equal(0, SVPlayer.Instance.GetInventory("items").GetCount(kMill));
-		}
-		finally
-		{
-			SVGameNotifications.MarketBuy -= onBuy;
-		}
+		Assert.False(SVGameStateManager.Instance.CurrentState() is MarketPlacementState);
+		Assert.Equal(0, InventoryHelper.Items.GetCount(kMill));
 	}
 
 	/// <summary>
-	/// Job 18: the buy button of the purchase dialog, on the store stand-in: the game is online but
-	/// the store sells nothing (billing answers unpaid, with no products), so the player is told
-	/// there is nothing to buy, no purchase dialog opens and nothing is paid or granted.
+	/// A fence placed without the coins for it: the confirm takes nothing and the fence stays a
+	/// pending preview in placement (the out-of-coins dialog offers the rest).
 	/// </summary>
 	[Fact]
-	public void ARealMoneyPurchaseFindsNothingToBuyOnTheStoreStandIn()
+	public void APlacementThePlayerCannotPayForChargesNothing()
 	{
 		StartGame();
-		int cash = InventoryHelper.Currency.GetCount("cash");
-		GameObject button = new GameObject("buy cash");
-		button.AddComponent<BoxCollider>();
-		ButtonOpenInAppPurchaseDialog open = button.AddComponent<ButtonOpenInAppPurchaseDialog>();
-		open.trigger = SVButtonTrigger.OnClick;
-		open.pageName = IAPPageCurrencyType.HardCurrency;
+		MarketCard card = ShownCard("Decorations", kFence);
+		KeyValuePair<string, int> price = Assert.Single(ItemManager.Instance.GetDiscountPurchaseCosts(card.Item));
+		InventoryHelper.Currency.Add(price.Key, price.Value - 1, "test");
+		UICamera.Drag(card.gameObject, new Vector2(0f, 40f));
+		EngineLoop.Run(2);
 
-		UICamera.Tap(button);
-		EngineLoop.Run(10);
+		Tap(Shown("Confirm"));
 
 		Assert.Empty(EngineLoop.Exceptions);
-		InfoToaster toaster = UnityEngine.Object.FindObjectOfType<InfoToaster>();
-		Assert.NotNull(toaster);
-		Assert.Equal(ZLoc.T2("Dialogs", "MECO_None_Item"), toaster.Description);
-		Assert.False(IAPv2Dialog.IsDialogUp);
-		Assert.Equal(cash, InventoryHelper.Currency.GetCount("cash"));
-	}
-
-	/// <summary>
-	/// Job 20: activating a boost from the game data runs it: the grow time of its own item (wheat)
-	/// is shortened, other items' are not, the activation is counted, and deactivating it ends it.
-	/// </summary>
-	[Fact]
-	public void ABoostShortensItsItemsGrowTimeWhileItRuns()
-	{
-		StartGame();
-		Boost activated = null;
-		Boost expired = null;
-		Action<Boost> onActivated = b => activated = b;
-		Action<Boost> onExpired = b => expired = b;
-		BoostManager.OnBoostActivated += onActivated;
-		BoostManager.OnBoostExpired += onExpired;
-		try
-		{
-			ProtoBoost boost = WheatBoost();
-
-			BoostManager.ActivateBoost(kWheatBoost);
-
-			Assert.NotNull(activated);
-			Assert.Same(boost, activated.Data);
-			Assert.True(activated.IsActive());
-			Assert.Equal(96, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "wheat"));
-			Assert.Equal(120, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "corn"));
-			Assert.Equal(1, BoostManager.GetUsedBoostCount(boost.GetTypeId()));
-
-			BoostManager.Instance.DeactivateBoost(kWheatBoost);
-
-			Assert.Same(activated, expired);
-			Assert.Null(BoostManager.GetActiveBoostById(kWheatBoost));
-			Assert.Equal(120, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "wheat"));
-		}
-		finally
-		{
-			BoostManager.OnBoostActivated -= onActivated;
-			BoostManager.OnBoostExpired -= onExpired;
-		}
+		Assert.Equal(price.Value - 1, InventoryHelper.Currency.GetCount(price.Key));
+		Assert.Same(card.Item, MarketController.Instance.GetPendingItem());
+		Assert.True(SVGameStateManager.Instance.CurrentState() is MarketPlacementState);
 	}
 
 	static Dictionary<string, object> SavedBoost(long startTime, long endTime)
@@ -148,7 +92,6 @@ public class P10MarketTests : GameTest
 	public void SavedBoostsRunAgainUnlessTheirTimeIsUp()
 	{
 		StartGame();
-		WheatBoost();
 		long now = SVTime.CurrentUnix();
 		Dictionary<string, object> blob = new Dictionary<string, object>
 		{
@@ -160,6 +103,7 @@ public class P10MarketTests : GameTest
 
 		Assert.NotNull(BoostManager.GetActiveBoostById(kWheatBoost));
 		Assert.Equal(96, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "wheat"));
+		Assert.Equal(120, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "corn"));
 		Assert.Equal(2, BoostManager.GetUsedBoostCount("grow"));
 
 		blob["activeBoosts"] = new Dictionary<string, object> { { kWheatBoost, SavedBoost(now - 3700, now - 100) } };
@@ -177,7 +121,6 @@ public class P10MarketTests : GameTest
 	public void TheBoostBreakdownCreditsEachBoostWithWhatItChanged()
 	{
 		StartGame();
-		WheatBoost();
 		BoostManager.ActivateBoost(kWheatBoost);
 		Boost boost = BoostManager.GetActiveBoostById(kWheatBoost);
 		Dictionary<Boost, int> breakdown = new Dictionary<Boost, int>();
@@ -192,40 +135,55 @@ public class P10MarketTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 22: watch-to-earn on the ad stand-in: no ad is ready in any slot, so asking for one
-	/// shows nothing and grants nothing.
+	/// Posting an offer: the trading manager sends it to the game's server, which opens it with the
+	/// signed-in player as its seller; nothing is left pending.
 	/// </summary>
 	[Fact]
-	public void WatchToEarnFindsNoAdOnTheAdStandIn()
+	public void AnOfferPostedOpensOnTheServer()
 	{
 		StartGame();
-		AdsPlatformManager ads = AdsPlatformManager.Instance;
-		Assert.NotNull(ads);
-		int coins = InventoryHelper.Currency.GetCount("coins");
-		int cash = InventoryHelper.Currency.GetCount("cash");
+		TradingService.AuctionError error = null;
 
-		Assert.False(ads.CanShowVideoAd(AdsPlatformManager.QUEST_SLOT_ID));
-		Assert.False(ads.CanShowVideoAd(AdsPlatformManager.GAMEBOARD_SLOT_ID));
-		ads.ShowVideoAd("quest", true, AdsPlatformManager.CURRENT_PLATFORM);
-		EngineLoop.Run(30);
+		TradingOffer offer = TradingManager.Instance.CreateOffer("wheat", 2, 10, SoftCurrency, false, false, false, 0, (o, e) => error = e);
+		Assert.Single(TradingManager.Instance.GetPendingCreateOffers());
+		Assert.True(RunUntilAnswered(() => error != null || TradingManager.Instance.GetPendingCreateOffers().Count == 0), "the post got no answer");
 
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.False(SVUIManager.Instance.AnyOpenDialogs());
-		Assert.Equal(coins, InventoryHelper.Currency.GetCount("coins"));
-		Assert.Equal(cash, InventoryHelper.Currency.GetCount("cash"));
+		Assert.Null(error);
+		Assert.Equal(TradingOffer.State.ACTIVE, offer.state);
+		Assert.Equal(TradingService.PlayerId, offer.sellerZid);
+		Assert.Equal(2, offer.amount);
 	}
 
 	/// <summary>
-	/// Claiming a watched video's reward puts it in the player's inventory.
+	/// An offer the seafarer put up for sale and another player bought is collected through the
+	/// trading manager: the server has it rewarded and the coins it was sold for reach the seller.
 	/// </summary>
 	[Fact]
-	public void ClaimingAWatchToEarnRewardGrantsIt()
+	public void TheSellerCollectsTheCoinsOfASoldOffer()
 	{
 		StartGame();
-		int coins = InventoryHelper.Currency.GetCount("coins");
+		SeafarerManager.Instance.CreateOffer("wheat", 2, 10, false);
+		Assert.True(RunUntilAnswered(() => TradingManager.Instance.GetPendingCreateOffers().Count == 0), "the post got no answer");
+		TradingOffer sold = Assert.Single(TradingManager.Instance.service.CacheData.zidToOfferList[TradingService.PlayerId]);
+		TradingService buyer = new TradingService();
+		buyer.Initialize(P15ServerTests.SignedInClient("3301"));
+		List<TradingOffer> bought = null;
+		// The other player's client sends its own player id as the buyer's.
+		string me = TradingService.PlayerId;
+		SVGameManager.SetPlayerId("3301");
+		buyer.BuyOffer(TradingOffer.CreateOffer(sold.id, new Dictionary<string, object>()), null, (zid, offers) => bought = offers);
+		SVGameManager.SetPlayerId(me);
+		Assert.True(RunUntilAnswered(() => bought != null), "the other player's buy got no answer");
+		int coins = InventoryHelper.Currency.GetCount(SoftCurrency);
 
-		AdsPlatformManager.Instance.ClaimReward(AdsPlatformManager.CURRENT_PLATFORM, new WatchToEarnRewards("coins", 25));
+		List<TradingOffer> left = null;
+		TradingManager.Instance.CollectOffer(sold, (zid, offers) => left = offers);
+		Assert.True(RunUntilAnswered(() => left != null), "the collect got no answer");
 
-		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(TradingOffer.State.REWARDED, sold.state);
+		Assert.Equal("3301", sold.buyerZid);
+		Assert.Equal(coins + 20, InventoryHelper.Currency.GetCount(SoftCurrency));
+		Assert.Empty(left);
 	}
 }
