@@ -92,7 +92,7 @@ public static class GameScenes
 		new SceneObject("GameStateManager")
 			.With("SVGameStateManager", "defaultGameState", new SceneRef("GameStateManager", "PlayState"))
 			.With("PlayState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
-			.With("MiniHudState", "isPersistent", true)
+			.With("MiniHudState", "HudPrefab", new SceneAsset("Prefabs/UI/MiniHUD"), "rightHudPrefab", new SceneAsset("Prefabs/UI/MiniHUD"), "isPersistent", true)
 			.With("MarketState", "isPersistent", true)
 			.With("VisitState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
 			.With("TreasureHuntingMode", "isPersistent", true)

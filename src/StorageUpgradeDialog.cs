@@ -48,7 +48,7 @@ public class StorageUpgradeDialog : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The upgrade button: upgrades the storage and shows the next upgrade.
+	/// The upgrade button: pays what the upgrade takes, upgrades the storage and shows the next upgrade.
 	/// </summary>
 	void OnUpgradeClick()
 	{
@@ -56,6 +56,7 @@ public class StorageUpgradeDialog : MonoBehaviour
 		{
 			return;
 		}
+		InventoryHelper.DeductRequirements(FarmStorageManager.Instance.LevelUpRequirements(Type), InventoryHelper.Currency, "StorageUpgrade");
 		FarmStorageManager.Instance.Upgrade(Type);
 		Setup();
 	}

@@ -215,6 +215,10 @@ def ui_manager_data(prefab_from_component):
     """ProtoUIManagerData (120): 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
     return msg((120, msg((5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
 
+def ui_dialog_list(dialog_prefabs):
+    """ProtoUIManagerData (120): 3 dialogPrefabs (opened by name: the path's end)."""
+    return msg((120, msg((3, list(dialog_prefabs)))))
+
 def hero(icon, prefab, visual):
     """ProtoHero (205 under ProtoMarketItem): 2 icon, 3 prefab, 37 visual (the figure's prefab)."""
     return market(msg((205, msg((2, icon), (3, prefab), (37, visual)))), None, [], 1, show_in_market=False)
@@ -701,6 +705,8 @@ ENTRIES = [
     ('SpeedupCurveCoefficientC', setting('0.0')),
     ('SpeedupCurveCoefficientM', setting('0.6')),
     ('SpeedupCurveMaxCost', setting('500')),
+    # The storage dialogs the silo and the barn open by name.
+    ('SVUIManagerListInfo@p08_storage', ui_dialog_list(['Prefabs/Storage/Silo-New', 'Prefabs/Storage/Barn-New'])),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the

@@ -181,4 +181,34 @@ public class P08JobTests : GameTest
 		Assert.Equal(flour + 1, Currency.GetCount("flour"));
 		Assert.True(mill.GetComponent<MillStage>().Interact, "the harvested mill is not idle again");
 	}
+
+	/// <summary>
+	/// Job 6: a tap on the new farm's silo opens its storage dialog; with what the upgrade takes
+	/// in hand, its upgrade button pays it and raises the silo's level and room.
+	/// </summary>
+	[Fact]
+	public void TheSiloUpgradedFromItsDialogPaysTheCostAndGrows()
+	{
+		StartGame();
+		FarmStorageManager storage = FarmStorageManager.Instance;
+		int level = storage.CurrentLevel(FarmStorageType.Silo);
+		int room = storage.CurrentItemLimit(FarmStorageType.Silo);
+		KeyValuePair<string, int>[] costs = storage.LevelUpRequirements(FarmStorageType.Silo);
+		Assert.NotEmpty(costs);
+		foreach (KeyValuePair<string, int> cost in costs)
+		{
+			Currency.Add(cost.Key, cost.Value, "test");
+		}
+
+		TapEntity(Entity("building_silo"));
+		Tap(Shown("btn-upgrade"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(level + 1, storage.CurrentLevel(FarmStorageType.Silo));
+		Assert.True(storage.CurrentItemLimit(FarmStorageType.Silo) > room, "the silo has no more room");
+		foreach (KeyValuePair<string, int> cost in costs)
+		{
+			Assert.Equal(0, Currency.GetCount(cost.Key));
+		}
+	}
 }
