@@ -148,7 +148,7 @@ public static class GameScenes
 		new SceneObject("HarvestDragController").With("HarvestDragController"),
 		new SceneObject("SeedDragController").With("SeedDragController", "UIPrefab", new SceneAsset("Prefabs/UI/CropSeedWindow")),
 		new SceneObject("MillRecipeDragController").With("MillRecipeDragController", "UIPrefab", new SceneAsset("Prefabs/UI/MillRecipeWindow")),
-		new SceneObject("CritterHabitatDragController").With("CritterHabitatDragController"),
+		new SceneObject("CritterHabitatDragController").With("CritterHabitatDragController", "UIPrefab", new SceneAsset("Prefabs/UI/CritterHabitatFeedWindow")),
 		new SceneObject("ObstacleDragController").With("ObstacleDragController"),
 		new SceneObject("GloomVacuumController").With("GloomVacuumController"),
 		new SceneObject("LandExpansionManager").With("LandExpansionManager"),

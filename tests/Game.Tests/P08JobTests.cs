@@ -211,4 +211,25 @@ public class P08JobTests : GameTest
 			Assert.Equal(0, Currency.GetCount(cost.Key));
 		}
 	}
+
+	/// <summary>
+	/// Job 8: a tap on the new farm's idle habitat opens its treat window; the treat dragged onto
+	/// the habitat is used and brings its critter.
+	/// </summary>
+	[Fact]
+	public void AHabitatFedATreatFromItsWindowBringsACritter()
+	{
+		StartGame();
+		GameObject habitatObject = Entity("habitat_meadow");
+		Currency.Add("treat_seeds", 1, "test");
+
+		TapEntity(habitatObject);
+		DragOnto(ToolAt("Anchor0"), habitatObject);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		CritterHabitat habitat = habitatObject.GetComponent<CritterHabitat>();
+		Assert.Equal(0, Currency.GetCount("treat_seeds"));
+		Assert.Equal(CritterHabitatState.Active, habitat.CurrentState);
+		Assert.Equal("critter_bunny", habitat.CurrentCritter.id);
+	}
 }
