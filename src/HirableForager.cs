@@ -38,15 +38,6 @@ public class HirableForager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallb
 			viewModel.Initialize(null, this);
 			viewModel.NotifyAllPropertiesChanged();
 		}
-
-		_hireEndTimestampTimer = new TimestampTimer();
-		_hireEndTimestampTimer.SetCallback(OnHireEnd);
-		_stateEndTimestampTimer = new TimestampTimer();
-		_stateEndTimestampTimer.SetCallback(OnStateEnd);
-		_rehireDiscountEndTimestampTimer = new TimestampTimer();
-		_rehireDiscountEndTimestampTimer.SetCallback(OnRehireDiscountEnd);
-		_cooldownEndTimestampTimer = new TimestampTimer();
-		_cooldownEndTimestampTimer.SetCallback(OnCooldownEnd);
 	}
 	
 	public const long SEARCH_DURATION_SECONDS = 10;
@@ -817,8 +808,20 @@ public class HirableForager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallb
 		}
 	}
 
+	/// <summary>
+	/// The timers exist before the entity's saved part is restored or the game saved (both can
+	/// come before Start).
+	/// </summary>
 	public void Awake()
 	{
+		_hireEndTimestampTimer = new TimestampTimer();
+		_hireEndTimestampTimer.SetCallback(OnHireEnd);
+		_stateEndTimestampTimer = new TimestampTimer();
+		_stateEndTimestampTimer.SetCallback(OnStateEnd);
+		_rehireDiscountEndTimestampTimer = new TimestampTimer();
+		_rehireDiscountEndTimestampTimer.SetCallback(OnRehireDiscountEnd);
+		_cooldownEndTimestampTimer = new TimestampTimer();
+		_cooldownEndTimestampTimer.SetCallback(OnCooldownEnd);
 		SVGameManager.Instance.RegisterComponentForUserBlob(this);
 	}
 

@@ -191,12 +191,14 @@ def forageable(icon, sell_price, seafaring_price):
     16 showInBarn, 24 sellPrice, 57 maxSeafaringPrice."""
     return msg((110, msg((15, icon), (16, True), (24, sell_price), (57, seafaring_price))))
 
-def hirable_forager(hire_key, trial_key, rehire_key, cooldown, discount_pct, level_lock, notif_key, loot_options):
+def hirable_forager(hire_key, trial_key, rehire_key, cooldown, discount_pct, level_lock, notif_key, loot_options,
+                    blacklisted=()):
     """ProtoHirableForager (255): 2 hireOptionsGameSettingsKey, 3 trialDurationsGameSettingsKey,
     4 rehireDiscountGameSettingsKey, 5 cooldownDuration, 6 lootPriceDiscountPct, 9 levelLock,
-    21 cooldownDoneLocalNotifKey, 22 lootOptions (Range: 1 min, 2 max)."""
+    10 blacklistedParts (items never searched for), 21 cooldownDoneLocalNotifKey, 22 lootOptions
+    (Range: 1 min, 2 max)."""
     return msg((255, msg((2, hire_key), (3, trial_key), (4, rehire_key), (5, cooldown), (6, discount_pct),
-                         (9, level_lock), (21, notif_key),
+                         (9, level_lock), (10, list(blacklisted)), (21, notif_key),
                          (22, [msg((1, lo), (2, hi)) for lo, hi in loot_options]))))
 
 def critter(loot_table, habitat_level_required):
@@ -672,7 +674,7 @@ ENTRIES = [
     # The forager: a trial hire of an hour, searches for goods worth their seafaring price.
     ('berries', forageable('icon_berries', 4, 5)),
     ('forager_shelly', hirable_forager('ForagerHireOptions', 'ForagerTrialDuration', 'ForagerRehireDiscounts',
-                                       7200, 0, 0, 'forager_cooldown_done', [(2, 2), (5, 5)])),
+                                       7200, 0, 0, 'forager_cooldown_done', [(2, 2), (5, 5)], ['nails'])),
     ('ForagerHireOptions', setting('')),
     ('ForagerTrialDuration', setting('3600')),
     ('ForagerRehireDiscounts', setting('10,20')),
@@ -707,6 +709,8 @@ ENTRIES = [
     ('SpeedupCurveMaxCost', setting('500')),
     # The storage dialogs the silo and the barn open by name.
     ('SVUIManagerListInfo@p08_storage', ui_dialog_list(['Prefabs/Storage/Silo-New', 'Prefabs/Storage/Barn-New'])),
+    # The forager's dialog.
+    ('SVUIManagerListInfo@p08_dialogs', ui_manager_data([('HirableForagerDialog', 'Prefabs/UI/HirableForagerDialog')])),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the

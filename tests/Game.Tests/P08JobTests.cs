@@ -232,4 +232,28 @@ public class P08JobTests : GameTest
 		Assert.Equal(CritterHabitatState.Active, habitat.CurrentState);
 		Assert.Equal("critter_bunny", habitat.CurrentCritter.id);
 	}
+
+	/// <summary>
+	/// Job 9: a tap on the new farm's forager opens its dialog, whose free trial hires it; tapped
+	/// again, the dialog offers the goods to search for, and the search button sends it searching.
+	/// </summary>
+	[Fact]
+	public void AForagerHiredOnTrialFromItsDialogIsSentSearching()
+	{
+		StartGame();
+		GameObject forager = Entity("forager_shelly");
+		HirableForagerViewModel viewModel = forager.GetComponent<HirableForagerViewModel>();
+
+		TapEntity(forager);
+		Tap(Shown("HirableForagerHireSlot(Clone)"));
+		Assert.Equal(HirableForagerState.ReadyToSearch, viewModel.State);
+		Tap(Shown("btn-close"));
+		EngineLoop.RunSeconds(1f);
+		TapEntity(forager);
+		Tap(Shown("HirableForagerSearchSlot(Clone)"));
+		Tap(Shown("btn-search"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(HirableForagerState.Searching, viewModel.State);
+	}
 }
