@@ -471,8 +471,13 @@ public class PrizedAnimalCollect : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Every reward is collected: the dialog closes, and its close finishes the animal's run.
+	/// </summary>
 	void ShowMasteryLevelUp()
 	{
+		_currentState = State.CLOSING;
+		SVUIManager.Instance.CloseDialog(gameObject);
 	}
 
     private void PanCamera(bool into)

@@ -225,12 +225,12 @@ def hero(icon, prefab, visual):
     """ProtoHero (205 under ProtoMarketItem): 2 icon, 3 prefab, 37 visual (the figure's prefab)."""
     return market(msg((205, msg((2, icon), (3, prefab), (37, visual)))), None, [], 1, show_in_market=False)
 
-def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=()):
-    """ProtoRuin (209 under ProtoMarketItem): 2 lootTableId, 11 timeRequiredForCompletionSeconds,
+def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=(), prefab=None):
+    """ProtoRuin (209 under ProtoMarketItem): 2 lootTableId, 3 prefab, 11 timeRequiredForCompletionSeconds,
     13 numHeroSlots, 51 ruinType (0 farm scene, 1 prized animal), 52 masteryLevels
     (ProtoMasteryLevel: 1 masteryLevel, 2 masteryPointsRequirement), 104 levelUnlock; no entry costs
     (5, 7, 9 entryCostItem1-3 empty)."""
-    return market(msg((209, msg((2, loot_table), (5, ''), (7, ''), (9, ''), (11, seconds), (13, 2),
+    return market(msg((209, msg((2, loot_table), (3, prefab), (5, ''), (7, ''), (9, ''), (11, seconds), (13, 2),
                                 (51, ruin_type or None),
                                 (52, [msg((1, lvl), (2, points)) for lvl, points in mastery_levels])))),
                   None, [], level_unlock, show_in_market=False)
@@ -692,7 +692,7 @@ ENTRIES = [
     # An adventure site (heroes explore it an hour for coins) and a prized animal's pen.
     ('ruin_old_mill', ruin('ruin_old_mill_loot', 3600, 0, 1)),
     ('ruin_old_mill_loot', loot_table([fixed_drop('coins', 20)], [])),
-    ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100)])),
+    ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100)], 'Ruins/ruin_prized_cow')),
     # A farmhand to send out.
     ('hero_rosie', hero('icon_hero_rosie', 'Prefabs/Heroes/Hero', 'Prefabs/Heroes/HeroCharacter')),
     # The dialog a prized animal's rewards are collected in.

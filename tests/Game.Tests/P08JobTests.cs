@@ -256,4 +256,39 @@ public class P08JobTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(HirableForagerState.Searching, viewModel.State);
 	}
+
+	/// <summary>
+	/// Job 11: the prized cow's time is up (a saved game); a tap on its pen opens the collect dialog,
+	/// whose rewards a tap each collects into the inventory.
+	/// </summary>
+	[Fact]
+	public void APrizedAnimalsRewardsAreCollectedFromItsPen()
+	{
+		SaveGameWith("ruin_prized_cow", new Vector3(-40f, 0f, 10f), "RuinBehavior", new Dictionary<string, object>
+		{
+			{ "state", 1L }, { "endTime", SVTime.CurrentUnix() - 10 },
+		});
+		StartGame();
+		string coinsId = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
+		int coins = Currency.GetCount(coinsId);
+
+		// The pen's bar fills up.
+		EngineLoop.RunSeconds(2f);
+
+		TapEntity(Entity("ruin_prized_cow"));
+		Assert.True(Shown("PrizedAnimalCollect(Clone)") != null, "the tap opened no collect dialog");
+		EngineLoop.RunSeconds(3f);
+		foreach (FarmSceneCollectReward reward in Object.FindObjectsOfType<FarmSceneCollectReward>())
+		{
+			if (reward.gameObject.activeInHierarchy)
+			{
+				Tap(reward.Button.gameObject);
+			}
+		}
+		EngineLoop.RunSeconds(3f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(coins + 30, Currency.GetCount(coinsId));
+		Assert.False(Entity("ruin_prized_cow").GetComponent<RuinBehavior>().IsExploring, "the pen is not idle again");
+	}
 }
