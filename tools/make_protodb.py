@@ -682,8 +682,9 @@ ENTRIES = [
     ('BackFortyLevelLock', setting('5')),
     ('BackFortyWebLevelLock', setting('5')),
     ('BackFortyOfferSlots', setting('3')),
-    # A critter habitat: a treat of seeds brings a bunny in ten minutes, which leaves coins.
-    ('treat_seeds', item('icon_treat_seeds', sell_price=1)),
+    # A critter habitat: a treat of seeds (3 coins in the treat shop: 3 purchaseCosts, 15 icon,
+    # 24 sellPrice) brings a bunny in ten minutes, which leaves coins.
+    ('treat_seeds', msg((110, msg((3, pair('coins', 3)), (15, 'icon_treat_seeds'), (24, 1))))),
     ('meadow_xp', item('icon_meadow_xp')),
     ('critter_bunny', critter('critter_bunny_loot', 0)),
     ('critter_bunny_loot', loot_table([fixed_drop('coins', 5)], [])),
@@ -710,7 +711,8 @@ ENTRIES = [
     # The storage dialogs the silo and the barn open by name.
     ('SVUIManagerListInfo@p08_storage', ui_dialog_list(['Prefabs/Storage/Silo-New', 'Prefabs/Storage/Barn-New'])),
     # The forager's dialog.
-    ('SVUIManagerListInfo@p08_dialogs', ui_manager_data([('HirableForagerDialog', 'Prefabs/UI/HirableForagerDialog')])),
+    ('SVUIManagerListInfo@p08_dialogs', ui_manager_data([('HirableForagerDialog', 'Prefabs/UI/HirableForagerDialog'),
+                                                         ('CritterBuyTreatsDialog', 'Prefabs/UI/CritterBuyTreatsDialog')])),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the

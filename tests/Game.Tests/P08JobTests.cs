@@ -291,4 +291,25 @@ public class P08JobTests : GameTest
 		Assert.Equal(coins + 30, Currency.GetCount(coinsId));
 		Assert.False(Entity("ruin_prized_cow").GetComponent<RuinBehavior>().IsExploring, "the pen is not idle again");
 	}
+
+	/// <summary>
+	/// Job 8, the treat shop: from a habitat's treat window the buy button opens the shop, whose
+	/// treat is bought for its coins and lands in the inventory.
+	/// </summary>
+	[Fact]
+	public void ATreatBoughtInTheShopLandsInTheInventory()
+	{
+		StartGame();
+		string coinsId = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
+		Currency.Add(coinsId, 10, "test");
+
+		TapEntity(Entity("habitat_meadow"));
+		Tap(Shown("btn-buy"));
+		Tap(Shown("btn-buy-treat"));
+		EngineLoop.RunSeconds(3f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(7, Currency.GetCount(coinsId));
+		Assert.Equal(1, Currency.GetCount("treat_seeds"));
+	}
 }
