@@ -312,4 +312,47 @@ public class P08JobTests : GameTest
 		Assert.Equal(7, Currency.GetCount(coinsId));
 		Assert.Equal(1, Currency.GetCount("treat_seeds"));
 	}
+
+	/// <summary>
+	/// The silo's room: with the silo full, the sickle dragged over a grown plot harvests nothing
+	/// and the crop stays grown.
+	/// </summary>
+	[Fact]
+	public void AGrownCropIsNotHarvestedIntoAFullSilo()
+	{
+		SaveGameWith("plot", new Vector3(-30f, 0f, 0f), "GenericCropStage", new Dictionary<string, object>
+		{
+			{ "state", (long)MillStageState.Done }, { "recipe", 0L }, { "startTime", SVTime.CurrentUnix() - 600 }, { "crop", "crop_wheat" },
+		});
+		StartGame();
+		FarmStorageManager storage = FarmStorageManager.Instance;
+		Currency.Add("wheat", storage.CurrentItemLimit(FarmStorageType.Silo) - storage.GetTotalItemsCount(FarmStorageType.Silo), "test");
+		int wheat = Currency.GetCount("wheat");
+		GameObject plot = Entity("plot");
+
+		TapEntity(plot);
+		DragOnto(ToolAt("SoloAnchor"), plot);
+		EngineLoop.RunSeconds(1f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(wheat, Currency.GetCount("wheat"));
+		Assert.Equal(GenericCropState.Grown, plot.GetComponent<GenericCropStage>().CurrentState);
+	}
+
+	/// <summary>
+	/// The storage upgrade's cost: without what it takes, the silo's upgrade button changes nothing.
+	/// </summary>
+	[Fact]
+	public void TheSiloIsNotUpgradedWithoutWhatItTakes()
+	{
+		StartGame();
+		FarmStorageManager storage = FarmStorageManager.Instance;
+		int level = storage.CurrentLevel(FarmStorageType.Silo);
+
+		TapEntity(Entity("building_silo"));
+		Tap(Shown("btn-upgrade"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(level, storage.CurrentLevel(FarmStorageType.Silo));
+	}
 }
