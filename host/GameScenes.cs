@@ -92,7 +92,7 @@ public static class GameScenes
 		new SceneObject("GameStateManager")
 			.With("SVGameStateManager", "defaultGameState", new SceneRef("GameStateManager", "PlayState"))
 			.With("PlayState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
-			.With("MiniHudState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
+			.With("MiniHudState", "HudPrefab", new SceneAsset("Prefabs/UI/MiniHUD"), "rightHudPrefab", new SceneAsset("Prefabs/UI/MiniHUD"), "isPersistent", true)
 			.With("MarketState", "HudPrefab", new SceneAsset("Prefabs/UI/MarketHUD"), "isPersistent", true)
 			.With("VisitState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
 			.With("TreasureHuntingMode", "isPersistent", true)
@@ -148,7 +148,7 @@ public static class GameScenes
 		new SceneObject("HarvestDragController").With("HarvestDragController"),
 		new SceneObject("SeedDragController").With("SeedDragController", "UIPrefab", new SceneAsset("Prefabs/UI/CropSeedWindow")),
 		new SceneObject("MillRecipeDragController").With("MillRecipeDragController", "UIPrefab", new SceneAsset("Prefabs/UI/MillRecipeWindow")),
-		new SceneObject("CritterHabitatDragController").With("CritterHabitatDragController"),
+		new SceneObject("CritterHabitatDragController").With("CritterHabitatDragController", "UIPrefab", new SceneAsset("Prefabs/UI/CritterHabitatFeedWindow")),
 		new SceneObject("ObstacleDragController").With("ObstacleDragController", "UIPrefab", new SceneAsset("Prefabs/UI/ObstacleClearWindow")),
 		new SceneObject("GloomVacuumController").With("GloomVacuumController"),
 		new SceneObject("LandExpansionManager").With("LandExpansionManager"),

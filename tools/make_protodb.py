@@ -207,12 +207,14 @@ def forageable(icon, sell_price, seafaring_price):
     16 showInBarn, 24 sellPrice, 57 maxSeafaringPrice."""
     return msg((110, msg((15, icon), (16, True), (24, sell_price), (57, seafaring_price))))
 
-def hirable_forager(hire_key, trial_key, rehire_key, cooldown, discount_pct, level_lock, notif_key, loot_options):
+def hirable_forager(hire_key, trial_key, rehire_key, cooldown, discount_pct, level_lock, notif_key, loot_options,
+                    blacklisted=()):
     """ProtoHirableForager (255): 2 hireOptionsGameSettingsKey, 3 trialDurationsGameSettingsKey,
     4 rehireDiscountGameSettingsKey, 5 cooldownDuration, 6 lootPriceDiscountPct, 9 levelLock,
-    21 cooldownDoneLocalNotifKey, 22 lootOptions (Range: 1 min, 2 max)."""
+    10 blacklistedParts (items never searched for), 21 cooldownDoneLocalNotifKey, 22 lootOptions
+    (Range: 1 min, 2 max)."""
     return msg((255, msg((2, hire_key), (3, trial_key), (4, rehire_key), (5, cooldown), (6, discount_pct),
-                         (9, level_lock), (21, notif_key),
+                         (9, level_lock), (10, list(blacklisted)), (21, notif_key),
                          (22, [msg((1, lo), (2, hi)) for lo, hi in loot_options]))))
 
 def critter(loot_table, habitat_level_required):
@@ -232,16 +234,20 @@ def ui_manager_data(prefab_from_component, dialog_prefabs=None):
     with the name), 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
     return msg((120, msg((3, dialog_prefabs or []), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
 
+def ui_dialog_list(dialog_prefabs):
+    """ProtoUIManagerData (120): 3 dialogPrefabs (opened by name: the path's end)."""
+    return msg((120, msg((3, list(dialog_prefabs)))))
+
 def hero(icon, prefab, visual):
     """ProtoHero (205 under ProtoMarketItem): 2 icon, 3 prefab, 37 visual (the figure's prefab)."""
     return market(msg((205, msg((2, icon), (3, prefab), (37, visual)))), None, [], 1, show_in_market=False)
 
-def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=()):
-    """ProtoRuin (209 under ProtoMarketItem): 2 lootTableId, 11 timeRequiredForCompletionSeconds,
+def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=(), prefab=None):
+    """ProtoRuin (209 under ProtoMarketItem): 2 lootTableId, 3 prefab, 11 timeRequiredForCompletionSeconds,
     13 numHeroSlots, 51 ruinType (0 farm scene, 1 prized animal), 52 masteryLevels
     (ProtoMasteryLevel: 1 masteryLevel, 2 masteryPointsRequirement), 104 levelUnlock; no entry costs
     (5, 7, 9 entryCostItem1-3 empty)."""
-    return market(msg((209, msg((2, loot_table), (5, ''), (7, ''), (9, ''), (11, seconds), (13, 2),
+    return market(msg((209, msg((2, loot_table), (3, prefab), (5, ''), (7, ''), (9, ''), (11, seconds), (13, 2),
                                 (51, ruin_type or None),
                                 (52, [msg((1, lvl), (2, points)) for lvl, points in mastery_levels])))),
                   None, [], level_unlock, show_in_market=False)
@@ -760,7 +766,7 @@ ENTRIES = [
     # The forager: a trial hire of an hour, searches for goods worth their seafaring price.
     ('berries', forageable('icon_berries', 4, 5)),
     ('forager_shelly', hirable_forager('ForagerHireOptions', 'ForagerTrialDuration', 'ForagerRehireDiscounts',
-                                       7200, 0, 0, 'forager_cooldown_done', [(2, 2), (5, 5)])),
+                                       7200, 0, 0, 'forager_cooldown_done', [(2, 2), (5, 5)], ['nails'])),
     ('ForagerHireOptions', setting('')),
     ('ForagerTrialDuration', setting('3600')),
     ('ForagerRehireDiscounts', setting('10,20')),
@@ -768,8 +774,9 @@ ENTRIES = [
     ('BackFortyLevelLock', setting('5')),
     ('BackFortyWebLevelLock', setting('5')),
     ('BackFortyOfferSlots', setting('3')),
-    # A critter habitat: a treat of seeds brings a bunny in ten minutes, which leaves coins.
-    ('treat_seeds', item('icon_treat_seeds', sell_price=1)),
+    # A critter habitat: a treat of seeds (3 coins in the treat shop: 3 purchaseCosts, 15 icon,
+    # 24 sellPrice) brings a bunny in ten minutes, which leaves coins.
+    ('treat_seeds', msg((110, msg((3, pair('coin', 3)), (15, 'icon_treat_seeds'), (24, 1))))),
     ('meadow_xp', item('icon_meadow_xp')),
     ('critter_bunny', critter('critter_bunny_loot', 0)),
     ('critter_bunny_loot', loot_table([fixed_drop('coin', 5)], [])),
@@ -778,7 +785,7 @@ ENTRIES = [
     # An adventure site (heroes explore it an hour for coins) and a prized animal's pen.
     ('ruin_old_mill', ruin('ruin_old_mill_loot', 3600, 0, 1)),
     ('ruin_old_mill_loot', loot_table([fixed_drop('coin', 20)], [])),
-    ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100)])),
+    ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100)], 'Ruins/ruin_prized_cow')),
     # A farmhand to send out.
     ('hero_rosie', hero('icon_hero_rosie', 'Prefabs/Heroes/Hero', 'Prefabs/Heroes/HeroCharacter')),
     # The dialog a prized animal's rewards are collected in.
@@ -793,6 +800,11 @@ ENTRIES = [
     ('SpeedupCurveCoefficientC', setting('0.0')),
     ('SpeedupCurveCoefficientM', setting('0.6')),
     ('SpeedupCurveMaxCost', setting('500')),
+    # The storage dialogs the silo and the barn open by name.
+    ('SVUIManagerListInfo@p08_storage', ui_dialog_list(['Prefabs/Storage/Silo-New', 'Prefabs/Storage/Barn-New'])),
+    # The forager's dialog.
+    ('SVUIManagerListInfo@p08_dialogs', ui_manager_data([('HirableForagerDialog', 'Prefabs/UI/HirableForagerDialog'),
+                                                         ('CritterBuyTreatsDialog', 'Prefabs/UI/CritterBuyTreatsDialog')])),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the

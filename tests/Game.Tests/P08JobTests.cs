@@ -181,4 +181,178 @@ public class P08JobTests : GameTest
 		Assert.Equal(flour + 1, Currency.GetCount("flour"));
 		Assert.True(mill.GetComponent<MillStage>().Interact, "the harvested mill is not idle again");
 	}
+
+	/// <summary>
+	/// Job 6: a tap on the new farm's silo opens its storage dialog; with what the upgrade takes
+	/// in hand, its upgrade button pays it and raises the silo's level and room.
+	/// </summary>
+	[Fact]
+	public void TheSiloUpgradedFromItsDialogPaysTheCostAndGrows()
+	{
+		StartGame();
+		FarmStorageManager storage = FarmStorageManager.Instance;
+		int level = storage.CurrentLevel(FarmStorageType.Silo);
+		int room = storage.CurrentItemLimit(FarmStorageType.Silo);
+		KeyValuePair<string, int>[] costs = storage.LevelUpRequirements(FarmStorageType.Silo);
+		Assert.NotEmpty(costs);
+		foreach (KeyValuePair<string, int> cost in costs)
+		{
+			Currency.Add(cost.Key, cost.Value, "test");
+		}
+
+		TapEntity(Entity("building_silo"));
+		Tap(Shown("btn-upgrade"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(level + 1, storage.CurrentLevel(FarmStorageType.Silo));
+		Assert.True(storage.CurrentItemLimit(FarmStorageType.Silo) > room, "the silo has no more room");
+		foreach (KeyValuePair<string, int> cost in costs)
+		{
+			Assert.Equal(0, Currency.GetCount(cost.Key));
+		}
+	}
+
+	/// <summary>
+	/// Job 8: a tap on the new farm's idle habitat opens its treat window; the treat dragged onto
+	/// the habitat is used and brings its critter.
+	/// </summary>
+	[Fact]
+	public void AHabitatFedATreatFromItsWindowBringsACritter()
+	{
+		StartGame();
+		GameObject habitatObject = Entity("habitat_meadow");
+		Currency.Add("treat_seeds", 1, "test");
+
+		TapEntity(habitatObject);
+		DragOnto(ToolAt("Anchor0"), habitatObject);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		CritterHabitat habitat = habitatObject.GetComponent<CritterHabitat>();
+		Assert.Equal(0, Currency.GetCount("treat_seeds"));
+		Assert.Equal(CritterHabitatState.Active, habitat.CurrentState);
+		Assert.Equal("critter_bunny", habitat.CurrentCritter.id);
+	}
+
+	/// <summary>
+	/// Job 9: a tap on the new farm's forager opens its dialog, whose free trial hires it; tapped
+	/// again, the dialog offers the goods to search for, and the search button sends it searching.
+	/// </summary>
+	[Fact]
+	public void AForagerHiredOnTrialFromItsDialogIsSentSearching()
+	{
+		StartGame();
+		GameObject forager = Entity("forager_shelly");
+		HirableForagerViewModel viewModel = forager.GetComponent<HirableForagerViewModel>();
+
+		TapEntity(forager);
+		Tap(Shown("HirableForagerHireSlot(Clone)"));
+		Assert.Equal(HirableForagerState.ReadyToSearch, viewModel.State);
+		Tap(Shown("btn-close"));
+		EngineLoop.RunSeconds(1f);
+		TapEntity(forager);
+		Tap(Shown("HirableForagerSearchSlot(Clone)"));
+		Tap(Shown("btn-search"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(HirableForagerState.Searching, viewModel.State);
+	}
+
+	/// <summary>
+	/// Job 11: the prized cow's time is up (a saved game); a tap on its pen opens the collect dialog,
+	/// whose rewards a tap each collects into the inventory.
+	/// </summary>
+	[Fact]
+	public void APrizedAnimalsRewardsAreCollectedFromItsPen()
+	{
+		SaveGameWith("ruin_prized_cow", new Vector3(-40f, 0f, 10f), "RuinBehavior", new Dictionary<string, object>
+		{
+			{ "state", 1L }, { "endTime", SVTime.CurrentUnix() - 10 },
+		});
+		StartGame();
+		string coinsId = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
+		int coins = Currency.GetCount(coinsId);
+
+		// The pen's bar fills up.
+		EngineLoop.RunSeconds(2f);
+
+		TapEntity(Entity("ruin_prized_cow"));
+		Assert.True(Shown("PrizedAnimalCollect(Clone)") != null, "the tap opened no collect dialog");
+		EngineLoop.RunSeconds(3f);
+		foreach (FarmSceneCollectReward reward in Object.FindObjectsOfType<FarmSceneCollectReward>())
+		{
+			if (reward.gameObject.activeInHierarchy)
+			{
+				Tap(reward.Button.gameObject);
+			}
+		}
+		EngineLoop.RunSeconds(3f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(coins + 30, Currency.GetCount(coinsId));
+		Assert.False(Entity("ruin_prized_cow").GetComponent<RuinBehavior>().IsExploring, "the pen is not idle again");
+	}
+
+	/// <summary>
+	/// Job 8, the treat shop: from a habitat's treat window the buy button opens the shop, whose
+	/// treat is bought for its coins and lands in the inventory.
+	/// </summary>
+	[Fact]
+	public void ATreatBoughtInTheShopLandsInTheInventory()
+	{
+		StartGame();
+		string coinsId = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
+		Currency.Add(coinsId, 10, "test");
+
+		TapEntity(Entity("habitat_meadow"));
+		Tap(Shown("btn-buy"));
+		Tap(Shown("btn-buy-treat"));
+		EngineLoop.RunSeconds(3f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(7, Currency.GetCount(coinsId));
+		Assert.Equal(1, Currency.GetCount("treat_seeds"));
+	}
+
+	/// <summary>
+	/// The silo's room: with the silo full, the sickle dragged over a grown plot harvests nothing
+	/// and the crop stays grown.
+	/// </summary>
+	[Fact]
+	public void AGrownCropIsNotHarvestedIntoAFullSilo()
+	{
+		SaveGameWith("plot", new Vector3(-30f, 0f, 0f), "GenericCropStage", new Dictionary<string, object>
+		{
+			{ "state", (long)MillStageState.Done }, { "recipe", 0L }, { "startTime", SVTime.CurrentUnix() - 600 }, { "crop", "crop_wheat" },
+		});
+		StartGame();
+		FarmStorageManager storage = FarmStorageManager.Instance;
+		Currency.Add("wheat", storage.CurrentItemLimit(FarmStorageType.Silo) - storage.GetTotalItemsCount(FarmStorageType.Silo), "test");
+		int wheat = Currency.GetCount("wheat");
+		GameObject plot = Entity("plot");
+
+		TapEntity(plot);
+		DragOnto(ToolAt("SoloAnchor"), plot);
+		EngineLoop.RunSeconds(1f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(wheat, Currency.GetCount("wheat"));
+		Assert.Equal(GenericCropState.Grown, plot.GetComponent<GenericCropStage>().CurrentState);
+	}
+
+	/// <summary>
+	/// The storage upgrade's cost: without what it takes, the silo's upgrade button changes nothing.
+	/// </summary>
+	[Fact]
+	public void TheSiloIsNotUpgradedWithoutWhatItTakes()
+	{
+		StartGame();
+		FarmStorageManager storage = FarmStorageManager.Instance;
+		int level = storage.CurrentLevel(FarmStorageType.Silo);
+
+		TapEntity(Entity("building_silo"));
+		Tap(Shown("btn-upgrade"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(level, storage.CurrentLevel(FarmStorageType.Silo));
+	}
 }
