@@ -1,9 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// The gloom vacuum: the tool interaction that clears the gloom off a land expansion. While it is
-/// on, its tool window shows over the expansion; clearing the gloom completes the expansion, and
-/// a tap or the end of a gesture elsewhere ends the interaction.
+/// The gloom vacuum: the tool interaction that clears the gloom off a land expansion the player
+/// chose to expand. While it is on, its tool window shows over the expansion; a drag over the
+/// expansion clears the gloom, which completes the expansion, and a tap or the end of a gesture
+/// elsewhere ends the interaction.
 /// </summary>
 public class GloomVacuumController : MonoBehaviour, IGestureListener, GloomVacuumDelegate
 {
@@ -61,6 +62,16 @@ public class GloomVacuumController : MonoBehaviour, IGestureListener, GloomVacuu
 		{
 			_toolUI.Setup(tool, requiredAmount, null);
 		}
+		if (_toolUI != null && expansion != null)
+		{
+			// The window shows over the expansion: this object stands at its centre.
+			transform.position = expansion.position;
+			SVUIFollowTarget followTarget = _toolUI.GetComponent<SVUIFollowTarget>();
+			if (followTarget != null)
+			{
+				followTarget.Target = transform;
+			}
+		}
 		if (expansion != null && LandExpansionManager.Instance != null)
 		{
 			LandExpansionManager.Instance.HighlightPollution(expansion.id);
@@ -107,14 +118,29 @@ public class GloomVacuumController : MonoBehaviour, IGestureListener, GloomVacuu
 	}
 
 	/// <summary>
-	/// Never consumes the gesture, so it still reaches the objects.
+	/// A drag over the expansion's gloom vacuums it (and is consumed); a tap or the end of a gesture
+	/// elsewhere ends the interaction and is not consumed, so it still reaches the objects.
 	/// </summary>
 	public bool HandleGesture(SVGestureEvent gesture)
 	{
+		if (_expansion != null && gesture is SVDragEvent && IsOverGloom(gesture.Position))
+		{
+			ClearObstacle();
+			return true;
+		}
 		if (_toolUI != null && (gesture.Phase == GesturePhase.End || gesture is SVTapEvent))
 		{
 			EndInteractionMode();
 		}
 		return false;
+	}
+
+	/// <summary>
+	/// True when the screen point shows the ground of the expansion being vacuumed.
+	/// </summary>
+	private bool IsOverGloom(Vector2 screenPosition)
+	{
+		Vector3 worldPoint = LandExpansionManager.MapToWorldSpace(screenPosition);
+		return LandExpansionManager.Instance != null && LandExpansionManager.Instance.GetId(worldPoint) == _expansion.id;
 	}
 }

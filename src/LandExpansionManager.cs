@@ -1387,7 +1387,7 @@ public sealed class LandExpansionManager : MonoBehaviour, IGestureListener, IUse
 
             if (genericLockedPanel != null)
             {
-                genericLockedPanel.LandExpansionScript.SetLandExpansion(expansion, OnPurchaseExpansion);
+                genericLockedPanel.LandExpansionScript.SetLandExpansion(expansion, StartGloomVacuum);
             }
         }
         return dialog;

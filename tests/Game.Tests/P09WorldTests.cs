@@ -163,14 +163,12 @@ public class P09WorldTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 13: at level 2, with the parts the plot beside the home plot asks for, a tap on that plot
-	/// (with the coins it asks to hold) opens the expansion dialog; its expand button buys the plot
-	/// with the parts, and the plot's loot (5 XP) arrives.
+	/// A player at level 2 with the parts the plot beside the home plot asks for (and the coins it
+	/// asks to hold) pans the farm to the plot, taps it and taps the expansion dialog's expand
+	/// button; the plot is given back.
 	/// </summary>
-	[Fact]
-	public void TappingAPlotOpensItsDialogAndExpandBuysIt()
+	ProtoLandExpansion ExpandThePlotBeside()
 	{
-		StartGame();
 		string coin = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
 		SVInventory currency = InventoryHelper.Currency;
 		currency.Add("xp", 100, "test");
@@ -180,19 +178,59 @@ public class P09WorldTests : GameTest
 		currency.Add("stake", 2, "test");
 		EngineLoop.Run(2);
 		Assert.Equal(2, SVLevelManager.Instance.Level);
-		int xp = currency.GetCount("xp");
 		ProtoLandExpansion plot = LandExpansionManager.Instance.GetLandExpansion("1,-1");
 
 		DragFarm(new Vector2(1000f, 320f), new Vector2(300f, 320f));
 		TapGround(plot.position + new Vector3(-30f, 0f, 20f));
 		Tap(Shown("ExpandButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("ExpandButton") == null, 30 * 3), "the expansion dialog stayed open");
+		return plot;
+	}
+
+	/// <summary>
+	/// Jobs 13 and 16: a tap on the plot beside the home plot opens its expansion dialog; its expand
+	/// button brings the gloom vacuum over the plot, and a drag over the plot's gloom buys it with
+	/// its parts; the plot's loot (5 XP) arrives.
+	/// </summary>
+	[Fact]
+	public void ExpandingAPlotAndVacuumingItsGloomBuysIt()
+	{
+		StartGame();
+		int xp = InventoryHelper.Currency.GetCount("xp") + 100;
+
+		ProtoLandExpansion plot = ExpandThePlotBeside();
+		Assert.NotNull(GloomVacuumController.Instance.toolUIElement);
+		Assert.False(LandExpansionManager.Instance.IsPurchased(plot.id));
+		Vector3 a = Camera.main.WorldToScreenPoint(plot.position + new Vector3(-30f, 0f, 20f));
+		Vector3 b = Camera.main.WorldToScreenPoint(plot.position + new Vector3(-20f, 0f, 25f));
+		DragFarm(new Vector2(a.x, a.y), new Vector2(b.x, b.y));
 		EngineLoop.RunSeconds(5f);
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(LandExpansionManager.Instance.IsPurchased("1,-1"), "the plot was not bought");
+		Assert.True(LandExpansionManager.Instance.IsPurchased(plot.id), "the plot was not bought");
+		SVInventory currency = InventoryHelper.Currency;
 		Assert.Equal(0, currency.GetCount("deed") + currency.GetCount("mallet") + currency.GetCount("stake"));
 		Assert.Equal(xp + 5, currency.GetCount("xp"));
-		Assert.True(EngineLoop.RunUntil(() => Shown("ExpandButton") == null, 30 * 3), "the expansion dialog stayed open");
+		Assert.Null(GloomVacuumController.Instance.toolUIElement);
+	}
+
+	/// <summary>
+	/// Job 16: a tap elsewhere than the plot's gloom ends the vacuum; the plot stays as it was and
+	/// the parts stay with the player.
+	/// </summary>
+	[Fact]
+	public void ATapElsewhereEndsTheVacuumAndBuysNothing()
+	{
+		StartGame();
+
+		ProtoLandExpansion plot = ExpandThePlotBeside();
+		TapGround(Camera.main.ScreenToWorldPoint(new Vector3(100f, 600f, 10f)));
+		EngineLoop.RunSeconds(1f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Null(GloomVacuumController.Instance.toolUIElement);
+		Assert.False(LandExpansionManager.Instance.IsPurchased(plot.id));
+		Assert.Equal(2, InventoryHelper.Currency.GetCount("stake"));
 	}
 
 	/// <summary>
