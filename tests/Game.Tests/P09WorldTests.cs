@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// The world's jobs (12-16) from the start, as host/ starts the game and a player plays it: the
-/// new farm's fence held into edit mode, its rocks cleared with the tool their window offers, land
+/// new farm's hay bale held into edit mode, its rocks cleared with the tool their window offers, land
 /// expanded from a tap on the plot, a building built in stages, the gloom vacuumed off a plot.
 /// </summary>
 public class P09WorldTests : GameTest
@@ -99,25 +99,25 @@ public class P09WorldTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 12, selling: the placement HUD's sell button asks first; yes removes the fence and pays
+	/// Job 12, selling: the placement HUD's sell button asks first; yes removes the hay bale and pays
 	/// its sell price.
 	/// </summary>
 	[Fact]
-	public void SellingTheFencePaysItsPrice()
+	public void SellingTheHayBalePaysItsPrice()
 	{
 		StartGame();
-		GameObject fence = Entity("deco_fence");
+		GameObject bale = Entity("p09_deco_haybale");
 		string coin = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
 		int coins = InventoryHelper.Currency.GetCount(coin);
 
-		HoldEntity(fence, 1.5f);
+		HoldEntity(bale, 1.5f);
 		Tap(Shown("Sell"));
 		Tap(Shown("Button0"));
 		EngineLoop.RunSeconds(5f);
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(fence == null, "the sold fence is still on the farm");
-		Assert.Equal(coins + 2, InventoryHelper.Currency.GetCount(coin));
+		Assert.True(bale == null, "the sold hay bale is still on the farm");
+		Assert.Equal(coins + 4, InventoryHelper.Currency.GetCount(coin));
 		Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
 	}
 
