@@ -805,6 +805,9 @@ ENTRIES = [
     # P09: the world grid (eight cells of tileSize (P11, above) to a plot), land expansion and its
     # parts.
     ('tilesPerExpansion', setting('8')),
+    # The world's one map zone (ProtoMapZone 119: 4 isActive, 5/6 the first cell's x and y, 7/8 its
+    # cells across): four plots each way around the origin, the world edges placement keeps to.
+    ('p09_world_zone', msg((119, msg((4, True), (5, -32), (6, -32), (7, 64), (8, 64))))),
     ('FirstExpansionUnlockLevel', setting('1')),
     ('AsymPartRare_exp_setting', setting('deed')),
     ('AsymPartUncommon_exp_setting', setting('mallet')),

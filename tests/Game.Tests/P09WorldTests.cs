@@ -99,6 +99,30 @@ public class P09WorldTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 12, moving: in edit mode the held hay bale follows a drag to a free spot, and the
+	/// placement HUD's confirm button leaves it there.
+	/// </summary>
+	[Fact]
+	public void MovingTheHayBaleLeavesItWhereItIsPut()
+	{
+		StartGame();
+		GameObject bale = Entity("p09_deco_haybale");
+		Vector3 from = bale.transform.position;
+		Vector3 to = from + new Vector3(0f, 0f, 10f);
+
+		HoldEntity(bale, 1.5f);
+		Vector3 a = Camera.main.WorldToScreenPoint(from);
+		Vector3 b = Camera.main.WorldToScreenPoint(to);
+		DragFarm(new Vector2(a.x, a.y), new Vector2(b.x, b.y));
+		Tap(Shown("Confirm"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
+		Assert.True((bale.transform.position - to).magnitude < 5f, "the hay bale stands at " + bale.transform.position + ", not where it was put");
+		Assert.Same(bale.transform.parent, SVEntitiesManager.Instance.transform);
+	}
+
+	/// <summary>
 	/// Job 12, selling: the placement HUD's sell button asks first; yes removes the hay bale and pays
 	/// its sell price.
 	/// </summary>
