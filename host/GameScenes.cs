@@ -151,7 +151,7 @@ public static class GameScenes
 		new SceneObject("CritterHabitatDragController").With("CritterHabitatDragController"),
 		new SceneObject("ObstacleDragController").With("ObstacleDragController", "UIPrefab", new SceneAsset("Prefabs/UI/ObstacleClearWindow")),
 		new SceneObject("GloomVacuumController").With("GloomVacuumController", "ToolUIPrefab", new SceneAsset("Prefabs/UI/ToolInteractionWindow")),
-		new SceneObject("LandExpansionManager").With("LandExpansionManager"),
+		new SceneObject("LandExpansionManager").With("LandExpansionManager", "ToasterPrefab", new SceneAsset("Prefabs/UI/LandExpansionToaster")),
 		new SceneObject("TreasureHuntingManager").With("TreasureHuntingManager"),
 		new SceneObject("GroundInteractionController").With("GroundInteractionController"),
 		new SceneObject("Main Camera") { Tag = "MainCamera" }

@@ -265,12 +265,13 @@ def quest_with_rewards(quest_line, tasks, rewards):
 def land_expansion(loot_table, unlock_level=0, unlock_coins=0, hero=None, plot_contains='',
                    parts=(0, 0, 0), enforce_adjacency=False):
     """ProtoLandExpansion (207): 3 hero, 8 unlockLevel, 10 unlockCoins, 12 lootTableId,
-    16 dc_plotContains, 23/24/25 the rare, uncommon and common part amounts, 26 enforceAdjacency.
+    16 dc_plotContains, 18/19 customPurchaseText and customErrorText (none: empty, as the toaster
+    translates them), 23/24/25 the rare, uncommon and common part amounts, 26 enforceAdjacency.
     The entry's id is its plot "x,y"."""
     rare, uncommon, common = parts
     return msg((207, msg((3, hero), (8, unlock_level or None), (10, unlock_coins or None), (12, loot_table),
-                         (16, plot_contains), (23, rare or None), (24, uncommon or None), (25, common or None),
-                         (26, enforce_adjacency or None))))
+                         (16, plot_contains), (18, ''), (19, ''), (23, rare or None), (24, uncommon or None),
+                         (25, common or None), (26, enforce_adjacency or None))))
 
 def obstacle(prefab, cost_item, cost_amount, loot_table, max_use, generate_on_expansion=False, use_clearing_part=False):
     """ProtoObstacles (208 under ProtoMarketItem): 7 prefab, 9 clearingParts
@@ -821,6 +822,8 @@ ENTRIES = [
     ('0,-1', land_expansion('expansion_loot', hero='purchased')),
     ('1,-1', land_expansion('expansion_loot', 1, 10, parts=(1, 1, 2), enforce_adjacency=True)),
     ('0,-2', land_expansion('expansion_loot', 3, 50, parts=(1, 2, 3), enforce_adjacency=True)),
+    # A plot beside neither: a tap on it tells the player it must border their land.
+    ('1,-2', land_expansion('expansion_loot', 3, 50, parts=(1, 2, 3), enforce_adjacency=True)),
     # The rocks a new plot comes with (one each), cleared with an axe.
     ('LandExpansionObstaclesCount', setting('1')),
     ('LandExpansionObstaclesCostVarianceRange', setting('2')),

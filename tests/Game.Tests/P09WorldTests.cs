@@ -258,6 +258,29 @@ public class P09WorldTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 13: a tap on a plot that borders none of the player's land shows the land expansion
+	/// toaster's adjacency error, and no dialog.
+	/// </summary>
+	[Fact]
+	public void APlotAwayFromThePlayersLandShowsTheAdjacencyToaster()
+	{
+		StartGame();
+		ProtoLandExpansion plot = LandExpansionManager.Instance.GetLandExpansion("1,-2");
+		ProtoLandExpansion warned = null;
+		LandExpansionManager.OnViewAdjacentWarn += e => warned = e;
+
+		DragFarm(new Vector2(1000f, 50f), new Vector2(100f, 600f));
+		DragFarm(new Vector2(568f, 100f), new Vector2(568f, 400f));
+		TapGround(plot.position + new Vector3(-25f, 0f, 30f));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Same(plot, warned);
+		Assert.True(EngineLoop.RunUntil(() => Shown("AdjacencyError") != null, 30 * 2), "the adjacency toaster is not shown");
+		Assert.Null(Shown("ExpandButton"));
+		Assert.False(LandExpansionManager.Instance.IsPurchased(plot.id));
+	}
+
+	/// <summary>
 	/// Job 15: the new farm's shed in ruins stands as its construction site; a tap on the site
 	/// rebuilds it: the shed stands complete, is reported built, and its construction loot (3 XP)
 	/// arrives.
