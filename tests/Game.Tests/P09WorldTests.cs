@@ -214,7 +214,7 @@ public class P09WorldTests : GameTest
 	/// <summary>
 	/// Jobs 13 and 16: a tap on the plot beside the home plot opens its expansion dialog; its expand
 	/// button brings the gloom vacuum over the plot, and a drag over the plot's gloom buys it with
-	/// its parts; the plot's loot (5 XP) arrives.
+	/// its parts; the plot's loot (5 XP) arrives and the rock its data sets stands on it.
 	/// </summary>
 	[Fact]
 	public void ExpandingAPlotAndVacuumingItsGloomBuysIt()
@@ -236,6 +236,7 @@ public class P09WorldTests : GameTest
 		Assert.Equal(0, currency.GetCount("deed") + currency.GetCount("mallet") + currency.GetCount("stake"));
 		Assert.Equal(xp + 5, currency.GetCount("xp"));
 		Assert.Null(GloomVacuumController.Instance.toolUIElement);
+		Assert.Contains(Entities("obstacle_rock"), rock => LandExpansionManager.Instance.GetId(rock.transform.position) == plot.id);
 	}
 
 	/// <summary>
