@@ -93,7 +93,7 @@ public static class GameScenes
 			.With("SVGameStateManager", "defaultGameState", new SceneRef("GameStateManager", "PlayState"))
 			.With("PlayState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
 			.With("MiniHudState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
-			.With("MarketState", "isPersistent", true)
+			.With("MarketState", "HudPrefab", new SceneAsset("Prefabs/UI/MarketHUD"), "isPersistent", true)
 			.With("VisitState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
 			.With("TreasureHuntingMode", "isPersistent", true)
 			.With("ForcedQuestZaldeLin", "isPersistent", true),
@@ -146,8 +146,8 @@ public static class GameScenes
 		new SceneObject("PickWindowManager").With("PickWindowManager"),
 		new SceneObject("ToolInteractController").With("ToolInteractController", "ToolUIPrefab", new SceneAsset("Prefabs/UI/ToolInteractionWindow")),
 		new SceneObject("HarvestDragController").With("HarvestDragController"),
-		new SceneObject("SeedDragController").With("SeedDragController"),
-		new SceneObject("MillRecipeDragController").With("MillRecipeDragController"),
+		new SceneObject("SeedDragController").With("SeedDragController", "UIPrefab", new SceneAsset("Prefabs/UI/CropSeedWindow")),
+		new SceneObject("MillRecipeDragController").With("MillRecipeDragController", "UIPrefab", new SceneAsset("Prefabs/UI/MillRecipeWindow")),
 		new SceneObject("CritterHabitatDragController").With("CritterHabitatDragController"),
 		new SceneObject("ObstacleDragController").With("ObstacleDragController", "UIPrefab", new SceneAsset("Prefabs/UI/ObstacleClearWindow")),
 		new SceneObject("GloomVacuumController").With("GloomVacuumController", "ToolUIPrefab", new SceneAsset("Prefabs/UI/ToolInteractionWindow")),
@@ -206,7 +206,7 @@ public static class GameScenes
 		new SceneObject("WelcomeWagonManager").With("WelcomeWagonManager"),
 		new SceneObject("FTUEManager").With("FTUEManager"),
 		new SceneObject("MotdManager").With("MotdManager"),
-		new SceneObject("SVGuitarPickManager").With("SVGuitarPickManager"),
+		new SceneObject("SVGuitarPickManager").With("SVGuitarPickManager", "GuitarPickPrefab", new SceneAsset("Prefabs/UI/GuitarPick")),
 		new SceneObject("XPromoHooks").With("XPromoHooks"),
 		new SceneObject("GameNewsManager").With("GameNewsManager"),
 		new SceneObject("TwiceIsNiceManager").With("TwiceIsNiceManager"),
@@ -252,6 +252,8 @@ public static class GameScenes
 		// friends' append log (likes, speed seeds) was first read.
 		new SceneObject("SVBlobLoadingManager").With("SVBlobLoadingManager"),
 		new SceneObject("FriendAppendBlobManager").With("FriendAppendBlobManager"),
+		// The screenshot dialog's state: only the camera moves while the farm is framed, under an empty HUD.
+		new SceneObject("ScreenshotState").With("ScreenshotState", "HudPrefab", new SceneAsset("Prefabs/UI/ScreenshotHUD"), "isPersistent", true),
 		// End of social (part P06).
 		// ---- Farm production and creatures (P08): storage, crafting and workshops, item mastery,
 		// heroes and their adventures, the back forty truck.

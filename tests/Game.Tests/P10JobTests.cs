@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using Legacy.Wellezo.Dravalin.ZLocalization;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Market, purchases, boosts, trading and ads (jobs 17-22), each from the player's tap on the HUD.
+/// </summary>
+public class P10JobTests : GameTest
+{
+	const string kFence = "deco_fence";
+	const string kWheatBoost = "boost_fast_wheat";
+	const string kScarecrow = "p10_deco_scarecrow";
+
+	/// <summary>
+	/// The market, opened from its HUD button, on the tab of that name.
+	/// </summary>
+	static Market OpenMarket(string tab)
+	{
+		Tap(Shown("ButtonOpenMarketDialog"));
+		Market market = UnityEngine.Object.FindObjectOfType<Market>();
+		Assert.NotNull(market);
+		Tap(market.transform.Find("Tabs/" + tab).gameObject);
+		return market;
+	}
+
+	/// <summary>
+	/// The card of the item shown in the open market.
+	/// </summary>
+	static MarketCard Card(Market market, string itemId)
+	{
+		foreach (MarketCard card in market.GetComponentsInChildren<MarketCard>())
+		{
+			if (card.ItemId == itemId)
+			{
+				return card;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Job 17: the market button opens the market; the fence's card dragged out of the decorations
+	/// places a fence on the farm; the placement's confirm button takes its price, and the fence
+	/// stands on the farm.
+	/// </summary>
+	[Fact]
+	public void AFenceIsBoughtFromTheMarketAndPlaced()
+	{
+		StartGame();
+		Market market = OpenMarket("Decorations");
+		MarketCard card = Card(market, kFence);
+		Assert.NotNull(card);
+		Assert.False(card.IsLocked);
+		// The player has earned the fence's price.
+		KeyValuePair<string, int> price = Assert.Single(ItemManager.Instance.GetDiscountPurchaseCosts(card.Item));
+		InventoryHelper.Currency.Add(price.Key, price.Value + 5, "test");
+
+		UICamera.Drag(card.gameObject, new Vector2(0f, 40f));
+		EngineLoop.Run(2);
+		Assert.True(SVGameStateManager.Instance.CurrentState() is MarketPlacementState);
+		Tap(Shown("Confirm"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(5, InventoryHelper.Currency.GetCount(price.Key));
+		Assert.NotNull(Entity(kFence));
+		Assert.False(SVGameStateManager.Instance.CurrentState() is MarketPlacementState);
+	}
+
+	/// <summary>
+	/// Job 20: the wheat boost's card on the market's boosts tab: its buy button asks to confirm,
+	/// the confirmation's buy button takes its premium price and starts it: wheat grows faster.
+	/// </summary>
+	[Fact]
+	public void AWheatBoostIsBoughtFromTheMarketAndRuns()
+	{
+		StartGame();
+		Market market = OpenMarket("Boosts");
+		MarketCard card = Card(market, kWheatBoost);
+		Assert.IsType<MarketCardBoost>(card);
+		KeyValuePair<string, int> price = Assert.Single(ItemManager.Instance.GetDiscountPurchaseCosts(card.Item));
+		InventoryHelper.Currency.Add(price.Key, price.Value, "test");
+
+		Tap(card.buyButton.gameObject);
+		Tap(Shown("ButtonBuy"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(0, InventoryHelper.Currency.GetCount(price.Key));
+		Assert.NotNull(BoostManager.GetActiveBoostById(kWheatBoost));
+		Assert.Equal(96, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "wheat"));
+		EngineLoop.RunSeconds(1f);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<Market>());
+	}
+
+	/// <summary>
+	/// Job 22: the watch-to-earn button on the HUD, on the ad stand-in: no video is ready, so the
+	/// game says there are no videos to watch, and nothing is granted.
+	/// </summary>
+	[Fact]
+	public void WatchToEarnSaysThereAreNoVideos()
+	{
+		StartGame();
+
+		Tap(Shown("WatchToEarn"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		SVGenericMultifunctionDialog dialog = UnityEngine.Object.FindObjectOfType<SVGenericMultifunctionDialog>();
+		Assert.NotNull(dialog);
+		Assert.Equal(ZLoc.T2("Dialogs", "WatchToEarn_NoVideos_Title"), dialog.TitleLabel.text);
+		Assert.Equal(0, InventoryHelper.Currency.GetCount((string)PelneVexDatabase.GetSetting("HardCostCurrency")));
+	}
+
+	/// <summary>
+	/// Job 18: the buy button beside the premium currency, on the store stand-in: the game is
+	/// online but the store sells nothing (billing answers unpaid, with no products), so the player
+	/// is told there is nothing to buy; no purchase dialog opens and nothing is paid or granted.
+	/// </summary>
+	[Fact]
+	public void ThePurchaseButtonFindsNothingToBuyOnTheStoreStandIn()
+	{
+		StartGame();
+		Assert.True(RunUntilAnswered(SocialManager.FastConnectivityCheck), "the game never went online");
+
+		Tap(Shown("ButtonOpenInAppPurchaseDialog"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		InfoToaster toaster = UnityEngine.Object.FindObjectOfType<InfoToaster>();
+		Assert.NotNull(toaster);
+		Assert.Equal(ZLoc.T2("Dialogs", "MECO_None_Item"), toaster.Description);
+		Assert.False(IAPv2Dialog.IsDialogUp);
+		Assert.Equal(0, InventoryHelper.Currency.GetCount((string)PelneVexDatabase.GetSetting("HardCostCurrency")));
+	}
+
+	/// <summary>
+	/// Job 19: the purchase collection's HUD button opens its pack; a card's buy button takes the
+	/// scarecrow's price and grants it (the card shows it bought); the scarecrow is then placed from
+	/// the market for free.
+	/// </summary>
+	[Fact]
+	public void AScarecrowIsBoughtFromThePackAndPlacedForFree()
+	{
+		StartGame();
+		Tap(Shown("OpenPurchaseCollectionButton"));
+		PurchaseMOTDSlot slot = null;
+		foreach (PurchaseMOTDSlot shown in UnityEngine.Object.FindObjectsOfType<PurchaseMOTDSlot>())
+		{
+			if (shown.ItemID == kScarecrow)
+			{
+				slot = shown;
+			}
+		}
+		Assert.NotNull(slot);
+		KeyValuePair<string, int> price = Assert.Single(ItemManager.Instance.GetDiscountPurchaseCosts(PelneVexDatabase.GetDataByTypeAndId<IProtoMarketItem>(kScarecrow)));
+		InventoryHelper.Currency.Add(price.Key, price.Value, "test");
+
+		Tap(slot.BuyButton);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(0, InventoryHelper.Currency.GetCount(price.Key));
+		Assert.Equal(1, InventoryHelper.GrantedMarketItems.GetCount(kScarecrow));
+		Assert.True(slot.CheckMark.activeSelf);
+
+		Tap(slot.GetComponentInParent<PurchaseMOTD>().transform.Find("Close").gameObject);
+		EngineLoop.RunSeconds(1f);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<MotdMainDialog>());
+		Market market = OpenMarket("Decorations");
+		UICamera.Drag(Card(market, kScarecrow).gameObject, new Vector2(0f, 40f));
+		EngineLoop.Run(2);
+		Tap(Shown("Confirm"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.NotNull(Entity(kScarecrow));
+		Assert.Equal(0, InventoryHelper.GrantedMarketItems.GetCount(kScarecrow));
+		Assert.Equal(0, InventoryHelper.Currency.GetCount(price.Key));
+	}
+}
