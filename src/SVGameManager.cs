@@ -688,7 +688,8 @@ public sealed class SVGameManager : MonoBehaviour
 		{
 			return chunks;
 		}
-		foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>())
+		// Hidden entities are saved too: a building under construction is hidden behind its site.
+		foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>(true))
 		{
 			GameObject entity = dataScript.gameObject;
 			if (!IsWorldEntity(dataScript))
@@ -703,7 +704,7 @@ public sealed class SVGameManager : MonoBehaviour
 			saved["y"] = position.y;
 			saved["z"] = position.z;
 			Dictionary<string, object> parts = new Dictionary<string, object>();
-			foreach (IUserBlobCallbacksSimple component in entity.GetComponentsInChildren<IUserBlobCallbacksSimple>())
+			foreach (IUserBlobCallbacksSimple component in entity.GetComponentsInChildren<IUserBlobCallbacksSimple>(true))
 			{
 				BlobSaveDictionary part = component.GetBlobDataToSave();
 				if (part != null)

@@ -282,6 +282,24 @@ public class P09WorldTests : GameTest
 	}
 
 	/// <summary>
+	/// The new farm's shed in ruins, as its construction site shows it (after the site's start),
+	/// rebuilt by the player's tap on the site; the shed is given back.
+	/// </summary>
+	static MultiStageBuilding RebuildTheShed()
+	{
+		GameObject site = null;
+		Assert.True(EngineLoop.RunUntil(() => (site = Shown("Construction_p09_building_shed")) != null, 30 * 5), "the shed's construction site is not shown");
+		MultiStageBuilding shed = site.GetComponent<MultiStageConstructionSite>().Building.GetComponent<MultiStageBuilding>();
+		Assert.False(shed.Complete);
+		EngineLoop.RunSeconds(2f);
+
+		TapEntity(site);
+		EngineLoop.RunSeconds(5f);
+		Assert.True(site == null, "the construction site is still on the farm");
+		return shed;
+	}
+
+	/// <summary>
 	/// Job 15: the new farm's shed in ruins stands as its construction site; a tap on the site
 	/// rebuilds it: the shed stands complete, is reported built, and its construction loot (3 XP)
 	/// arrives.
@@ -292,21 +310,38 @@ public class P09WorldTests : GameTest
 		StartGame();
 		string built = null;
 		SVGameNotifications.BuildingConstructionComplete += id => built = id;
-		GameObject site = null;
-		Assert.True(EngineLoop.RunUntil(() => (site = Shown("Construction_p09_building_shed")) != null, 30 * 5), "the shed's construction site is not shown");
-		MultiStageBuilding shed = site.GetComponent<MultiStageConstructionSite>().Building.GetComponent<MultiStageBuilding>();
-		Assert.False(shed.Complete);
 		int xp = InventoryHelper.Currency.GetCount("xp");
-		EngineLoop.RunSeconds(2f);
 
-		TapEntity(site);
-		EngineLoop.RunSeconds(5f);
+		MultiStageBuilding shed = RebuildTheShed();
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(shed.Complete);
 		Assert.True(shed.gameObject.activeInHierarchy);
-		Assert.True(site == null, "the construction site is still on the farm");
 		Assert.Equal("p09_building_shed", built);
 		Assert.Equal(xp + 3, InventoryHelper.Currency.GetCount("xp"));
+	}
+
+	/// <summary>
+	/// A shed in ruins is kept through a restart while it waits (its site comes back), and a
+	/// rebuilt one stays built.
+	/// </summary>
+	[Fact]
+	public void TheShedKeepsItsConstructionThroughARestart()
+	{
+		StartGame();
+		Assert.True(EngineLoop.RunUntil(() => Shown("Construction_p09_building_shed") != null, 30 * 5), "the shed's construction site is not shown");
+		EngineLoop.Pause(true);
+		P23ShellTests.Restart();
+
+		MultiStageBuilding shed = RebuildTheShed();
+		EngineLoop.Pause(true);
+		P23ShellTests.Restart();
+		EngineLoop.Run(30 * 3);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Null(Shown("Construction_p09_building_shed"));
+		GameObject again = Entity("p09_building_shed");
+		Assert.True(again != null && again.activeInHierarchy, "the rebuilt shed is not on the farm after the restart");
+		Assert.True(again.GetComponent<MultiStageBuilding>().Complete);
 	}
 }
