@@ -144,14 +144,14 @@ public static class GameScenes
 		// The gesture listeners of the play state, in its order; the farm camera is the main camera.
 		new SceneObject("SVSpecialEventManager").With("SVSpecialEventManager"),
 		new SceneObject("PickWindowManager").With("PickWindowManager"),
-		new SceneObject("ToolInteractController").With("ToolInteractController"),
+		new SceneObject("ToolInteractController").With("ToolInteractController", "ToolUIPrefab", new SceneAsset("Prefabs/UI/ToolInteractionWindow")),
 		new SceneObject("HarvestDragController").With("HarvestDragController"),
 		new SceneObject("SeedDragController").With("SeedDragController", "UIPrefab", new SceneAsset("Prefabs/UI/CropSeedWindow")),
 		new SceneObject("MillRecipeDragController").With("MillRecipeDragController", "UIPrefab", new SceneAsset("Prefabs/UI/MillRecipeWindow")),
 		new SceneObject("CritterHabitatDragController").With("CritterHabitatDragController", "UIPrefab", new SceneAsset("Prefabs/UI/CritterHabitatFeedWindow")),
 		new SceneObject("ObstacleDragController").With("ObstacleDragController", "UIPrefab", new SceneAsset("Prefabs/UI/ObstacleClearWindow")),
-		new SceneObject("GloomVacuumController").With("GloomVacuumController"),
-		new SceneObject("LandExpansionManager").With("LandExpansionManager"),
+		new SceneObject("GloomVacuumController").With("GloomVacuumController", "ToolUIPrefab", new SceneAsset("Prefabs/UI/ToolInteractionWindow")),
+		new SceneObject("LandExpansionManager").With("LandExpansionManager", "ToasterPrefab", new SceneAsset("Prefabs/UI/LandExpansionToaster")),
 		new SceneObject("TreasureHuntingManager").With("TreasureHuntingManager"),
 		new SceneObject("GroundInteractionController").With("GroundInteractionController"),
 		new SceneObject("Main Camera") { Tag = "MainCamera" }
