@@ -95,7 +95,7 @@ public static class GameScenes
 			.With("MiniHudState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
 			.With("MarketState", "isPersistent", true)
 			.With("VisitState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
-			.With("TreasureHuntingMode", "isPersistent", true)
+			.With("TreasureHuntingMode", "HudPrefab", new SceneAsset("Prefabs/UI/TreasureHuntingHUD"), "isPersistent", true)
 			.With("ForcedQuestZaldeLin", "isPersistent", true),
 		// The player and the inventories.
 		new SceneObject("Player")
@@ -152,7 +152,9 @@ public static class GameScenes
 		new SceneObject("ObstacleDragController").With("ObstacleDragController"),
 		new SceneObject("GloomVacuumController").With("GloomVacuumController"),
 		new SceneObject("LandExpansionManager").With("LandExpansionManager"),
-		new SceneObject("TreasureHuntingManager").With("TreasureHuntingManager"),
+		new SceneObject("TreasureHuntingManager").With("TreasureHuntingManager",
+			"HighlighterPrefab", new SceneAsset("TreasureHunting/SeaSectorHighlighter"),
+			"SearchPrefab", new SceneAsset("UI-Prefabs-F2M/TreasureHunting/TreasureHuntingSearch")),
 		new SceneObject("GroundInteractionController").With("GroundInteractionController"),
 		new SceneObject("Main Camera") { Tag = "MainCamera" }
 			.With("Camera")

@@ -26,6 +26,11 @@ public class TreasureHuntingBoat : SVTouchBehavior
 		SVGameNotifications.TreasureHuntingSearch += SearchCallback;
 		SVGameNotifications.TreasureHuntingChestReady += ChestReadyCallback;
 		TormeVexNotifications.GameDidLoad += OnGameDidLoad;
+		// A boat loaded with the farm starts after the game told it loaded.
+		if (SVGameManager.Instance != null && SVGameManager.Instance.GameDidLoad)
+		{
+			OnGameDidLoad();
+		}
 	}
 
 	void OnDestroy()

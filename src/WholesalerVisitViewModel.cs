@@ -88,7 +88,15 @@ public class WholesalerVisitViewModel : ViewModelBase
         get { return (requests.Count > 0) ? SVTime.SecondsUntil(requests[0]._expires) : 0f; }
     }
 
+	/// <summary>
+	/// Fills the neighbour's requests shown in the dialog's cells, each as its cell fills it (only
+	/// an open request the player has the goods for).
+	/// </summary>
 	public void FulfillOrder()
 	{
+		foreach (WholesalerVisitCellViewModel cell in GetComponentsInChildren<WholesalerVisitCellViewModel>())
+		{
+			cell.FulfillOrder();
+		}
 	}
 }

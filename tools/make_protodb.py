@@ -622,12 +622,15 @@ ENTRIES = [
     # The seafarer opens at level 1, with its free extra slot.
     ('SeafarerUnlockLevel', setting('1')),
     ('SeafarerExtraSlotUnlockLevel', setting('1')),
-    # The sea: two sectors of 4 tiles of 10 units, searched with a net that takes a minute.
+    # The sea: two sectors of 4 tiles of 10 units, searched with a net that takes two seconds; the
+    # boat that sails out to them.
     ('tilesPerSeaSector', setting('4')),
     ('tileSize', setting('10')),
     ('0,0', sea_sector()),
     ('1,0', sea_sector()),
-    ('p11_sea', treasure_hunt([('Net_01', 60, 'p11_net_loot')])),
+    ('p11_sea', treasure_hunt([('Net_01', 2, 'p11_net_loot')])),
+    ('p11_boat', market(decoration('icon_boat', 'TreasureHunting/TreasureHuntingBoat'), 'icon_boat', [], 1,
+                        show_in_market=False)),
     ('Net_01', item('icon_net')),
     ('p11_net_loot', loot_table([fixed_drop('Map_Piece_01', 1), fixed_drop('coins', 25)], [])),
     # The wholesaler: a timed set of two orders and a bulk reward for filling both.

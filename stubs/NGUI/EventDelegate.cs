@@ -6,7 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// A callback held either as a delegate or as a target component and the name of one of its
-/// methods without parameters, found by reflection when it first runs.
+/// methods without parameters, found by reflection when it first runs (or with the parameters'
+/// values set with it, one a parameter).
 /// </summary>
 [System.Serializable]
 public class EventDelegate
@@ -18,9 +19,24 @@ public class EventDelegate
 	/// </summary>
 	public bool oneShot;
 
+	/// <summary>
+	/// A value set with the delegate that its method is called with, as NGUI's inspector sets
+	/// a method's arguments.
+	/// </summary>
+	[System.Serializable]
+	public class Parameter
+	{
+		public object value;
+	}
+
 	[SerializeField] private MonoBehaviour mTarget;
 	[SerializeField] private string mMethodName;
+	[SerializeField] private Parameter[] mParameters;
 	private Callback mCallback;
+
+	public EventDelegate()
+	{
+	}
 
 	/// <summary>
 	/// A delegate for the callback; a method of a script also keeps its target and name, so that
@@ -84,6 +100,18 @@ public class EventDelegate
 		if (mMethodName != null && mTarget == null)
 		{
 			// the target was destroyed
+			return false;
+		}
+		if (mParameters != null && mParameters.Length > 0 && mTarget != null)
+		{
+			foreach (MethodInfo method in mTarget.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				if (method.Name == mMethodName && method.GetParameters().Length == mParameters.Length)
+				{
+					method.Invoke(mTarget, System.Array.ConvertAll(mParameters, p => p != null ? p.value : null));
+					return true;
+				}
+			}
 			return false;
 		}
 		Callback call = Resolve();

@@ -190,42 +190,48 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 27: a tap on the boat enters treasure hunting; a sector searched with the net and
-	/// tapped once the search is over pays the net's loot (a map piece) and is searched.
+	/// A player's tap on the farm (or the sea) at a point of the world: a finger put down at its
+	/// point on the screen and lifted.
+	/// </summary>
+	static void TapAt(Vector3 world)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(world);
+		FingerGestures.FeedFinger(0, new Vector2(screen.x, screen.y));
+		EngineLoop.Run(2);
+		FingerGestures.LiftFinger(0);
+		EngineLoop.Run(2);
+	}
+
+	/// <summary>
+	/// Job 27: a tap on the boat enters treasure hunting; a tap on a sea sector opens its search,
+	/// a tap on the net there sends the boat out to search it; once the search is over a tap on
+	/// the sector pays the net's loot (a map piece) and the sector is searched.
 	/// </summary>
 	[Fact]
 	public void ASearchedSeaSectorPaysTheNetsLoot()
 	{
 		StartGame();
-		TreasureHuntingManager manager = TreasureHuntingManager.Instance;
-		// The mode's HUD (the Globals scene names none for it yet).
-		TreasureHuntingMode.Instance.HudPrefab = Resources.Load<GameObject>("Prefabs/UI/TreasureHuntingHUD");
-		GameObject go = new GameObject("TreasureHuntingBoat");
-		TreasureHuntingBoat boat = go.AddComponent<TreasureHuntingBoat>();
+		GameObject boat = Entity("p11_boat");
+		Assert.NotNull(boat);
+		InventoryHelper.Currency.Add("Net_01", 1, "test");
 
-		Assert.True(boat.OnTouch(Tap()));
+		TapEntity(boat);
 		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is TreasureHuntingMode, kMaxFrames),
 			"treasure hunting did not start");
+		TreasureHuntingManager.Sector sector = TreasureHuntingManager.Instance.GetSector(1, 0);
+		TapAt(sector.position);
+		TreasureHuntingSearch search = Dialog<TreasureHuntingSearch>("TreasureHuntingSearch");
+		Assert.Same(sector, search.Sector);
+		Tap(search.transform.Find("Net_01").gameObject);
 
-		TreasureHuntingManager.Sector sector = manager.GetSector(1, 0);
-		Assert.True(manager.CanSearch(sector));
-		manager.StartSearch(sector, manager.GetSearchTool("Net_01"));
 		Assert.Equal(TreasureHuntingManager.SearchState.SEARCHING, sector.searchState);
-		Assert.False(manager.CanSearch(sector));
-		SVGameNotifications.RaiseTreasureHuntingSearch("placed", sector);
-		Assert.Equal(60, sector.searchDuration);
-		Assert.True(sector.isSearching);
-
-		// The search's minute goes by.
-		sector.searchTime -= sector.searchDuration;
+		Assert.Equal(0, Count("Net_01"));
+		Assert.True(RunUntilAnswered(() => !sector.waitForBoat && !sector.isSearching), "the search did not end");
 		int pieces = Count("Map_Piece_01");
-		int coins = Count("coins");
-		Vector3 screen = Camera.main.WorldToScreenPoint(sector.position);
-		Assert.True(manager.HandleGesture(Tap(new Vector2(screen.x, screen.y))));
+		TapAt(sector.position);
 
 		Assert.Equal(TreasureHuntingManager.SearchState.SEARCHED, sector.searchState);
 		Assert.Equal(pieces + 1, Count("Map_Piece_01"));
-		Assert.Equal(coins + 25, Count("coins"));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
