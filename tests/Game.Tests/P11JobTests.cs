@@ -228,10 +228,12 @@ public class P11JobTests : GameTest
 		Assert.Equal(0, Count("Net_01"));
 		Assert.True(RunUntilAnswered(() => !sector.waitForBoat && !sector.isSearching), "the search did not end");
 		int pieces = Count("Map_Piece_01");
+		int coins = Count(Coins);
 		TapAt(sector.position);
 
 		Assert.Equal(TreasureHuntingManager.SearchState.SEARCHED, sector.searchState);
 		Assert.Equal(pieces + 1, Count("Map_Piece_01"));
+		Assert.Equal(coins + 25, Count(Coins));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

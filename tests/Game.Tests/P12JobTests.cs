@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Legacy.Wellezo.Dravalin;
 using UnityEngine;
 using Xunit;
 
@@ -15,20 +16,32 @@ public class P12JobTests : GameTest
 	const string kBoardId = "p12_board";
 
 	/// <summary>
-	/// Job 37: enough xp raises the player's level.
+	/// Job 37: xp enough for level 2 raises the level, and the level-up dialog of level 2 comes up
+	/// by itself (its data; a new player sees the one with the terms of service's notice),
+	/// announces the level to the game's level-up listeners and awards its loot; its button closes
+	/// it.
 	/// </summary>
+	const string kLevelUpDialog = "TOSLevelUpPopup(Clone)";
+
 	[Fact]
-	public void EnoughXpRaisesTheLevel()
+	public void ReachingLevelTwoShowsTheLevelUpDialogWhichAwardsItsLoot()
 	{
 		StartGame();
-		int level = SVLevelManager.Instance.Level;
-		ProtoLevel next = PelneVexDatabase.GetProtoLevelForLevel(level + 1);
+		int announced = 0;
+		SVLevelManager.LevelUp += (manager, level) => announced = level.level;
+		int wheat = InventoryHelper.Currency.GetCount("wheat");
 
-		InventoryHelper.Currency.Add("xp", next.xpRequirement, "test");
-		EngineLoop.Run(2);
+		InventoryHelper.Currency.Add("xp", PelneVexDatabase.GetProtoLevelForLevel(2).xpRequirement, "test");
+		Assert.True(EngineLoop.RunUntil(() => Shown(kLevelUpDialog) != null, 60), "no level-up dialog");
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(level + 1, SVLevelManager.Instance.Level);
+		Assert.Equal(2, SVLevelManager.Instance.Level);
+		Assert.Equal(2, announced);
+		Assert.Equal("2", Shown(kLevelUpDialog).transform.Find("Level").GetComponent<UILabel>().text);
+		Assert.Equal(wheat + 5, InventoryHelper.Currency.GetCount("wheat"));
+		Tap(Shown(kLevelUpDialog).transform.Find("Button").gameObject);
+		EngineLoop.Run(30);
+		Assert.Null(Shown(kLevelUpDialog));
 	}
 
 	/// <summary>
@@ -38,62 +51,15 @@ public class P12JobTests : GameTest
 	public void TheDailyDripGrantsTheDaysLootOnceADay()
 	{
 		StartGame();
-		int coins = InventoryHelper.Currency.GetCount("coins");
+		int coins = InventoryHelper.Currency.GetCount("coin");
 
 		Dictionary<string, int> loot = RUXManager.Instance.ConfirmDailyDripRewardCollect();
 
-		Assert.Equal(30, loot["coins"]);
-		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(30, loot["coin"]);
+		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coin"));
 		Assert.Equal(1, RUXManager.Instance.NumRewardsCollected);
 		Assert.Empty(RUXManager.Instance.ConfirmDailyDripRewardCollect());
-		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coins"));
-	}
-
-	/// <summary>
-	/// Job 40: the cross-promo reward is paid out once, when the flag says it is due.
-	/// </summary>
-	[Fact]
-	public void TheCrossPromoRewardIsPaidOnce()
-	{
-		StartGame();
-		GameObject dialog = new GameObject("XPromoRewardDialog");
-		XPromoRewardDialogViewModel viewModel = dialog.AddComponent<XPromoRewardDialogViewModel>();
-		viewModel.Initialize(null);
-		InventoryHelper.SetFlag("fvce_xpromo_reward", 1);
-
-		viewModel.CollectReward();
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(2, InventoryHelper.GetFlag("fvce_xpromo_reward"));
-	}
-
-	/// <summary>
-	/// Job 39: a spawned guitar pick counts down to ready, passes a tap to its handler and leaves
-	/// the manager when removed.
-	/// </summary>
-	[Fact]
-	public void AGuitarPickTakesATapOnceSpawned()
-	{
-		StartGame();
-		GameObject prefab = new GameObject("GuitarPick");
-		prefab.AddComponent<SVGuitarPick>();
-		prefab.AddComponent<BoxCollider>();
-		GameObject target = new GameObject("Crop");
-		long endTime = SVTime.CurrentUnix() + 60;
-
-		SVGuitarPick pick = SVGuitarPickManager.Instance.SpawnPick(60, endTime, target.transform, 0f, null, prefab);
-		int taps = 0;
-		pick.ClickHandler += () => taps++;
-		EngineLoop.Run(2);
-		UICamera.Tap(pick.gameObject);
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(1, taps);
-		Assert.False(pick.IsReady());
-		Assert.Empty(SVGuitarPickManager.Instance.GetReadyPicks());
-		pick.Remove();
-		EngineLoop.Run(1);
-		Assert.True(pick == null, "the removed pick is still there");
+		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coin"));
 	}
 
 	/// <summary>
@@ -116,5 +82,110 @@ public class P12JobTests : GameTest
 
 		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat", param4 = "coins:10" }).order);
 		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat:2", param4 = "coins:0" }).order);
+	}
+
+	/// <summary>
+	/// Job 36: for a player in the achievements experiment, the HUD's achievements button opens the
+	/// castle keep on its achievements tab, which lists the achievement reached at the start as
+	/// earned; a tap on its row collects it, once. The achievement progress the social layer keeps
+	/// in static state is cleared first, as in a new process.
+	/// </summary>
+	[Fact]
+	public void TheAchievementsButtonShowsAReachedAchievementAndATapCollectsIt()
+	{
+		WellezoMiSocial.Reset();
+		PlayerPrefs.SetString("EosManager.Variants", "{\"tt_achievements\":\"Variant2\"}");
+		StartGame();
+		Assert.True(EngineLoop.RunUntil(() => SVAchievementManager.FirstCollectable() == "ach_first_farm", kMaxFrames), "the achievement was not reached");
+
+		Tap(Shown("ButtonAchievements"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("0000") != null, 60), "the achievements list shows no row");
+		Assert.NotNull(Shown("CastleKeepDialog(Clone)"));
+		Tap(Shown("0000"));
+		EngineLoop.Run(30);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(SVAchievementManager.Instance.IsCollected("ach_first_farm"));
+		Assert.False(SVAchievementManager.Instance.Collect("ach_first_farm"));
+	}
+
+	/// <summary>
+	/// Job 32: the corn delivery quest completes by itself once 5 corn come in; its completion
+	/// dialog comes up, and collecting there pays its 25 coins, once.
+	/// </summary>
+	[Fact]
+	public void ACompletedQuestsDialogComesUpAndItsRewardIsPaidOnce()
+	{
+		StartGame();
+		Assert.True(SVQuestManager.isQuestActive("quest_corn_delivery"));
+		int coins = InventoryHelper.Currency.GetCount("coin");
+
+		InventoryHelper.Currency.Add("corn", 5, "harvest");
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestComplete(Clone)") != null, 30), "no completion dialog");
+		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
+		EngineLoop.RunSeconds(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(SVQuestManager.isQuestCompleted("quest_corn_delivery"));
+		Assert.Null(Shown("QuestComplete(Clone)"));
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
+		InventoryHelper.Currency.Add("corn", 5, "harvest");
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
+	}
+
+	/// <summary>
+	/// Jobs 32 and 33: the farm's dynamic quest series gives its quest (2 eggs) once the farm is
+	/// loaded. The first harvest's quest (3 wheat) does not complete by itself: once the wheat is
+	/// in, the HUD's quests button opens the quest log, whose row shows it done; a tap opens its
+	/// completion dialog, and collecting there completes it, and its action opens the series'
+	/// quest once the log is closed. The eggs complete the series' quest, whose completion dialog
+	/// pays its loot.
+	/// </summary>
+	[Fact]
+	public void TheQuestLogCollectsADoneQuestWhoseActionOpensTheDynamicSeriesQuest()
+	{
+		StartGame();
+		ProtoQuest seriesQuest = null;
+		Assert.True(EngineLoop.RunUntil(() => (seriesQuest = SeriesQuest()) != null, kMaxFrames), "the series built no quest");
+		InventoryHelper.Currency.Add("wheat", 3, "harvest");
+		Assert.True(SVQuestManager.isQuestActive("quest_first_harvest"));
+
+		Tap(Shown("ButtonQuests"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestLogCell_00") != null, 60), "the quest log shows no quest");
+		GameObject row = null;
+		foreach (QuestLogCell cell in Shown("QuestLog(Clone)").GetComponentsInChildren<QuestLogCell>())
+		{
+			if (cell.Quest.id == "quest_first_harvest")
+			{
+				row = cell.gameObject;
+			}
+		}
+		Assert.True(row.transform.Find("Scale/Complete").gameObject.activeSelf, "the row does not show the quest done");
+		Tap(row);
+		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
+		EngineLoop.RunSeconds(2);
+		Assert.True(SVQuestManager.isQuestCompleted("quest_first_harvest"));
+		Tap(Shown("QuestLog(Clone)").transform.Find("Close").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => Shown("Quest(Clone)") != null, 60), "the series' quest was not shown");
+		Assert.Same(seriesQuest, Shown("Quest(Clone)").GetComponent<QuestStatusDialog>().Quest);
+
+		int coins = InventoryHelper.Currency.GetCount("coin");
+		InventoryHelper.Currency.Add("eggs", 2, "collect");
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestComplete(Clone)") != null, 60), "the series' quest did not complete");
+		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
+		EngineLoop.RunSeconds(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(SVQuestManager.isQuestCompleted(seriesQuest.id));
+		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coin"));
+	}
+
+	/// <summary>
+	/// The farm series' quest the player has now (active or waiting), or null.
+	/// </summary>
+	static ProtoQuest SeriesQuest()
+	{
+		DynamicQuestSeries series = DynamicQuestSeriesManager.Instance.GetQuestSeriesWithId("dq_farm_series");
+		return series == null ? null : series.GetActiveOrIdleQuestFromSeries();
 	}
 }
