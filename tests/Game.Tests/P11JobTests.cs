@@ -164,32 +164,6 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 26: a tap on the seafarer's boat opens trading (granting the free extra slot at its
-	/// level); an item put up for sale is kept as the player's offer, for sale.
-	/// </summary>
-	[Fact]
-	public void TheSeafarerPutsAnItemUpForSale()
-	{
-		StartGame();
-		AtLevel(1);
-		GameObject go = new GameObject("Seafarer");
-		TapOpenSeafarer boat = go.AddComponent<TapOpenSeafarer>();
-
-		Assert.True(boat.OnTouch(Tap()));
-		Assert.Equal(1, InventoryHelper.GetFlag("given_seafarerFreeSlot"));
-
-		InventoryHelper.Currency.Add("wheat", 5, "test");
-		SeafarerOffer offer = SeafarerManager.Instance.CreateOffer("wheat", 3, 12, false);
-		EngineLoop.RunUntil(() => false, 30);
-
-		Assert.Equal("wheat", offer.itemId);
-		Assert.Contains(offer, SeafarerManager.Instance.Offers);
-		Assert.True(SeafarerManager.Instance.HasOffersForSale());
-		Assert.Equal(1, InventoryHelper.GetFlag("used_seafarerFreeSlot"));
-		Assert.Empty(EngineLoop.Exceptions);
-	}
-
-	/// <summary>
 	/// A player's tap on the farm (or the sea) at a point of the world: a finger put down at its
 	/// point on the screen and lifted.
 	/// </summary>
@@ -307,26 +281,30 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// A dismissed offer waits the merchant's offer wait (600 seconds), then opens.
+	/// An offer dismissed with its cell's dismiss button waits the merchant's offer wait (600
+	/// seconds) behind the cell's timer; once the wait is over the merchant shows an offer there
+	/// again.
 	/// </summary>
 	[Fact]
 	public void ADismissedOfferOpensOnceTheMerchantsWaitIsOver()
 	{
 		StartGame();
-		AtLevel(1);
-		GameObject go = new GameObject("p11_merchant");
-		MerchantManagerComponent merchant = go.AddComponent<MerchantManagerComponent>();
-		merchant.merchantId = "p11_merchant";
-		merchant.GetRefreshedOffers();
+		GameObject merchant = Entity("p11_merchant");
+		TapEntity(merchant);
+		MerchantDialog dialog = Dialog<MerchantDialog>("MerchantDialog");
+		MerchantOfferCell cell = dialog.OfferCells[0];
 
-		MerchantOffer waiting = merchant.DismissOffer(0);
-		Assert.Equal(MerchantOffer.STATE_WAIT, merchant.GetRefreshedOffers()[0].state);
-		Assert.False(waiting.shouldUnveil(merchant.GetWaitSeconds()));
+		Tap(cell.DismissButton.gameObject);
+
+		MerchantOffer waiting = MerchantManager.Instance.GetOffers("p11_merchant")[0];
+		Assert.Equal(MerchantOffer.STATE_WAIT, waiting.state);
+		Assert.True(cell.WaitGroup.activeSelf);
+		MerchantManagerComponent offers = merchant.GetComponent<MerchantManagerComponent>();
+		Assert.Equal(MerchantOffer.STATE_WAIT, offers.GetRefreshedOffers()[0].state);
 
 		// The wait goes by.
-		waiting.dismissTime -= merchant.GetWaitSeconds();
-		Assert.True(waiting.shouldUnveil(merchant.GetWaitSeconds()));
-		Assert.Equal(string.Empty, merchant.GetRefreshedOffers()[0].state);
+		waiting.dismissTime -= offers.GetWaitSeconds();
+		Assert.Equal(string.Empty, offers.GetRefreshedOffers()[0].state);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

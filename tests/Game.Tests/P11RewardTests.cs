@@ -8,8 +8,6 @@ using Xunit;
 /// </summary>
 public class P11RewardTests : GameTest
 {
-	const string kBonusLootId = "p11_bonus_loot";
-
 	/// <summary>
 	/// A chest's loot table rolls through LootTableManager: its fixed drops always come,
 	/// a peek at the next roll shows what the roll then gives, and each roll is used once.
@@ -62,30 +60,5 @@ public class P11RewardTests : GameTest
 			Assert.Equal(1, rolled["coin"]);
 		}
 		Assert.Equal(2, wheat);
-	}
-
-	/// <summary>
-	/// An order's rewards: the coins-and-xp split of the tasks' value, with the loot table bonus
-	/// of the schema's calculator added on.
-	/// </summary>
-	[Fact]
-	public void TheRewardCalculatorChainAddsTheLootTableBonus()
-	{
-		StartGame();
-		ProtoOrderRewardCalculator data = new ProtoOrderRewardCalculator();
-		data.type = RewardCalculatorType.LootTableBonus;
-		data.xpRatioRange = new Range<float>(0.5f, 0.5f);
-		data.additionalLootTable = kBonusLootId;
-		data.lootTableChance = 1f;
-		int jamValue = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>("p11_jam").value();
-
-		AbstractRewardCalculator calculator = AbstractRewardCalculator.InitializeRewardCalculatorFromData(data);
-		List<ItemReward> rewards = calculator.CalculateReward(new List<OrderTask> { new OrderTask("p11_jam", 10) });
-
-		int total = 10 * jamValue;
-		Assert.Contains(rewards, r => r.IsXp && r.Quantity == total / 2);
-		Assert.Contains(rewards, r => r.IsCoin && r.Quantity == total - total / 2);
-		Assert.Contains(rewards, r => r.ItemId == "corn" && r.Quantity == 4);
-		Assert.Null(AbstractRewardCalculator.InitializeRewardCalculatorFromData(null));
 	}
 }

@@ -13,16 +13,13 @@ public class P11WholesalerTests : GameTest
 	const string kWholesalerId = "p11_wholesaler";
 
 	/// <summary>
-	/// Starts the game with the board's active time and rest (its tunings) known before the boards
-	/// initialize: the board then opens a set that lasts the hour.
+	/// Starts the game; the board's active time and rest (its tunings, which the Globals scene's
+	/// tuning manager holds) are known before the boards initialize: the board opens a set that
+	/// lasts the hour.
 	/// </summary>
 	static WholesaleOrderboard ActiveWholesaler()
 	{
-		StartGame(() =>
-		{
-			TuningManager.Instance.SetTuningValue("p11_wh_" + TimedOrderboard.ACTIVE_DURATION_TUNING, 3600f);
-			TuningManager.Instance.SetTuningValue("p11_wh_" + TimedOrderboard.COOLDOWN_DURATION_TUNING, 600f);
-		});
+		StartGame();
 		WholesaleOrderboard board = null;
 		Assert.True(EngineLoop.RunUntil(() =>
 		{
