@@ -212,6 +212,22 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
+	/// The HUD's lighthouse button takes the camera to the lighthouse, where treasure hunting
+	/// starts.
+	/// </summary>
+	[Fact]
+	public void TheLighthouseButtonStartsTreasureHunting()
+	{
+		StartGame();
+
+		Tap(Shown("ButtonOpenLighthouse"));
+
+		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is TreasureHuntingMode, kMaxFrames),
+			"treasure hunting did not start");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// Job 29: a game of chance deals its cards from its loot tables; the free pick reveals a card
 	/// and grants it; a further pick needs paying for.
 	/// </summary>
