@@ -179,7 +179,8 @@ public class P11JobTests : GameTest
 	/// <summary>
 	/// Job 27: a tap on the boat enters treasure hunting; a tap on a sea sector opens its search,
 	/// a tap on the net there sends the boat out to search it; once the search is over a tap on
-	/// the sector pays the net's loot (a map piece) and the sector is searched.
+	/// the sector pays the net's loot (a map piece and coins), the sector is searched, and the
+	/// loot's chest opens with a tap.
 	/// </summary>
 	[Fact]
 	public void ASearchedSeaSectorPaysTheNetsLoot()
@@ -208,6 +209,10 @@ public class P11JobTests : GameTest
 		Assert.Equal(TreasureHuntingManager.SearchState.SEARCHED, sector.searchState);
 		Assert.Equal(pieces + 1, Count("Map_Piece_01"));
 		Assert.Equal(coins + 25, Count(Coins));
+		TreasureHuntingPrizeBoxDialog chest = Dialog<TreasureHuntingPrizeBoxDialog>("TreasureHunting_PrizeBoxDialog");
+		Tap(chest.PrizeBoxAnchor.GetComponentInChildren<PrizeBoxClick>().gameObject);
+		Assert.True(EngineLoop.RunUntil(() => chest.LabelCollectRewards.activeSelf, kMaxFrames), "the loot was not shown");
+		Assert.Equal(2, chest.RewardContainer.GetComponentsInChildren<FarmSceneCollectReward>().Length);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
