@@ -705,6 +705,8 @@ ENTRIES = [
     ('p11_wholesaler', timed_orderboard('p11_wh_', expr('2'), [('wheat:2', 'coin:10,xp:3'), ('corn:1', 'coin:5')],
                                         'p11_bulk_loot')),
     ('p11_bulk_loot', loot_table([fixed_drop('coin', 50)], [])),
+    ('p11_wholesaler_dock', market(decoration('icon_wholesaler', 'Wholesaler/p11_wholesaler'), 'icon_wholesaler', [], 1,
+                                   show_in_market=False)),
     # The game of chance: three cards from two loot tables, one free pick, 10 coins a game.
     ('GameOfChanceUnlockLevel', setting('1')),
     ('GOC_RevealAllMultiplier', setting('1')),
@@ -734,8 +736,9 @@ ENTRIES = [
     ('p11_capped_loot', loot_table([capped_drop('wheat', 1, 2), fixed_drop('coin', 1)], [])),
     ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
     # The views P11's code opens by their component type.
-    ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog')],
-                                               ['Prefabs/UI/PrizeBoxDialog'])),
+    ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog'),
+                                                ('WholesalerInfoDialog', 'Prefabs/UI/WholesalerInfoDialog')],
+                                               ['Prefabs/UI/PrizeBoxDialog', 'Prefabs/UI/WholesalerDialog'])),
     # ---- end of P11
 
     # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade

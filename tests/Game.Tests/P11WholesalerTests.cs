@@ -31,7 +31,45 @@ public class P11WholesalerTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 28: filling every order of the wholesaler's set completes it: the orders' rewards and
+	/// Job 28: a tap on the wholesaler's dock on the farm shows its introduction; once it is
+	/// closed the wholesaler's orders show, and a tap on an order's sell button with its goods in
+	/// the barn fills it: the goods go and the order is done.
+	/// </summary>
+	[Fact]
+	public void TheWholesalersOrderIsFilledFromItsDialog()
+	{
+		WholesaleOrderboard board = ActiveWholesaler();
+		GameObject dock = Entity("p11_wholesaler_dock");
+		Assert.NotNull(dock);
+		InventoryHelper.Currency.Add("wheat", 2, "test");
+
+		TapEntity(dock);
+		GameObject info = null;
+		Assert.True(EngineLoop.RunUntil(() => (info = Shown("WholesalerInfoDialog(Clone)")) != null, kMaxFrames), "no introduction");
+		Tap(info.transform.Find("Close").gameObject);
+		GameObject dialog = null;
+		Assert.True(EngineLoop.RunUntil(() => (dialog = Shown("WholesalerDialog(Clone)")) != null, kMaxFrames), "no orders");
+		EngineLoop.Run(2);
+		SingleTaskCellViewModel cell = null;
+		foreach (SingleTaskCellViewModel shown in dialog.GetComponentsInChildren<SingleTaskCellViewModel>())
+		{
+			if (shown.HasEnoughItems)
+			{
+				cell = shown;
+			}
+		}
+		Assert.NotNull(cell);
+
+		Tap(cell.transform.Find("Sell").gameObject);
+
+		Assert.Equal(0, InventoryHelper.Currency.GetCount("wheat"));
+		Assert.False(board.GetCurrentOrders()[0].IsActive);
+		Assert.True(board.IsActive);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Filling every order of the wholesaler's set completes it: the orders' rewards and
 	/// the bulk reward wait to be collected, and collecting them starts the rest.
 	/// </summary>
 	[Fact]
