@@ -187,7 +187,10 @@ public class WholesalerPhysicalViewModel : WholesalerBaseViewModel
 
 		// The special entry and the XP entry are always added, even when special is null or amt is
 		// 0.
-		kvpRewards.Add(new KeyValuePair<string, int>(special, 1));
+		if (special != null)
+		{
+			kvpRewards.Add(new KeyValuePair<string, int>(special, 1));
+		}
 		kvpRewards.Add(new KeyValuePair<string, int>("xp", amt));
 
 		var dialogCall = SVUIManager.Instance.GetCustomDialogPrefab<DragonMerchantCompleteDialog>();

@@ -737,7 +737,8 @@ ENTRIES = [
     ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
     # The views P11's code opens by their component type.
     ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog'),
-                                                ('WholesalerInfoDialog', 'Prefabs/UI/WholesalerInfoDialog')],
+                                                ('WholesalerInfoDialog', 'Prefabs/UI/WholesalerInfoDialog'),
+                                                ('DragonMerchantCompleteDialog', 'Prefabs/UI/DragonMerchantCompleteDialog')],
                                                ['Prefabs/UI/PrizeBoxDialog', 'Prefabs/UI/WholesalerDialog'])),
     # ---- end of P11
 

@@ -97,8 +97,14 @@ public class P11WholesalerTests : GameTest
 			Assert.Contains(pending, r => r.ItemId == "coin" && r.Quantity == 50);
 			Assert.Contains(pending, r => r.IsXp && r.Quantity == 3);
 
-			OrderboardManager.Instance.GrantPendingRewardsSilently(kWholesalerId);
-			board.RaiseOrderDismissedOrCollected();
+			int coins = InventoryHelper.Currency.GetCount("coin");
+			GameObject complete = null;
+			Assert.True(EngineLoop.RunUntil(() => (complete = Shown("DragonMerchantCompleteDialog(Clone)")) != null, kMaxFrames), "no rewards shown");
+			Tap(complete.transform.Find("Collect").gameObject);
+			EngineLoop.RunSeconds(3);
+			Assert.True(InventoryHelper.Currency.GetCount("coin") >= coins + 50);
+			Assert.Empty(EngineLoop.Exceptions);
+			Assert.Empty(board.GetPendingRewards());
 			Assert.True(board.AvailableTimestamp >= SVTime.CurrentUnix() + 590);
 			EngineLoop.Step();
 			Assert.False(board.IsActive);
