@@ -95,7 +95,7 @@ public static class GameScenes
 			.With("MiniHudState", "HudPrefab", new SceneAsset("Prefabs/UI/MiniHUD"), "rightHudPrefab", new SceneAsset("Prefabs/UI/MiniHUD"), "isPersistent", true)
 			.With("MarketState", "HudPrefab", new SceneAsset("Prefabs/UI/MarketHUD"), "isPersistent", true)
 			.With("VisitState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
-			.With("TreasureHuntingMode", "isPersistent", true)
+			.With("TreasureHuntingMode", "HudPrefab", new SceneAsset("Prefabs/UI/TreasureHuntingHUD"), "isPersistent", true)
 			.With("ForcedQuestZaldeLin", "isPersistent", true),
 		// The player and the inventories.
 		new SceneObject("Player")
@@ -152,7 +152,9 @@ public static class GameScenes
 		new SceneObject("ObstacleDragController").With("ObstacleDragController", "UIPrefab", new SceneAsset("Prefabs/UI/ObstacleClearWindow")),
 		new SceneObject("GloomVacuumController").With("GloomVacuumController", "ToolUIPrefab", new SceneAsset("Prefabs/UI/ToolInteractionWindow")),
 		new SceneObject("LandExpansionManager").With("LandExpansionManager", "ToasterPrefab", new SceneAsset("Prefabs/UI/LandExpansionToaster")),
-		new SceneObject("TreasureHuntingManager").With("TreasureHuntingManager"),
+		new SceneObject("TreasureHuntingManager").With("TreasureHuntingManager",
+			"HighlighterPrefab", new SceneAsset("TreasureHunting/SeaSectorHighlighter"),
+			"SearchPrefab", new SceneAsset("UI-Prefabs-F2M/TreasureHunting/TreasureHuntingSearch")),
 		new SceneObject("GroundInteractionController").With("GroundInteractionController"),
 		new SceneObject("Main Camera") { Tag = "MainCamera" }
 			.With("Camera")

@@ -702,18 +702,23 @@ ENTRIES = [
     # The seafarer opens at level 1, with its free extra slot.
     ('SeafarerUnlockLevel', setting('1')),
     ('SeafarerExtraSlotUnlockLevel', setting('1')),
-    # The sea: two sectors of 4 tiles of 10 units, searched with a net that takes a minute.
+    # The sea: two sectors of 4 tiles of 10 units, searched with a net that takes two seconds; the
+    # boat that sails out to them.
     ('tilesPerSeaSector', setting('4')),
     ('tileSize', setting('10')),
     ('0,0', sea_sector()),
     ('1,0', sea_sector()),
-    ('p11_sea', treasure_hunt([('Net_01', 60, 'p11_net_loot')])),
+    ('p11_sea', treasure_hunt([('Net_01', 2, 'p11_net_loot')])),
+    ('p11_boat', market(decoration('icon_boat', 'TreasureHunting/TreasureHuntingBoat'), 'icon_boat', [], 1,
+                        show_in_market=False)),
     ('Net_01', item('icon_net')),
     ('p11_net_loot', loot_table([fixed_drop('Map_Piece_01', 1), fixed_drop('coin', 25)], [])),
     # The wholesaler: a timed set of two orders and a bulk reward for filling both.
     ('p11_wholesaler', timed_orderboard('p11_wh_', expr('2'), [('wheat:2', 'coin:10,xp:3'), ('corn:1', 'coin:5')],
                                         'p11_bulk_loot')),
     ('p11_bulk_loot', loot_table([fixed_drop('coin', 50)], [])),
+    ('p11_wholesaler_dock', market(decoration('icon_wholesaler', 'Wholesaler/p11_wholesaler'), 'icon_wholesaler', [], 1,
+                                   show_in_market=False)),
     # The game of chance: three cards from two loot tables, one free pick, 10 coins a game.
     ('GameOfChanceUnlockLevel', setting('1')),
     ('GOC_RevealAllMultiplier', setting('1')),
@@ -743,8 +748,10 @@ ENTRIES = [
     ('p11_capped_loot', loot_table([capped_drop('wheat', 1, 2), fixed_drop('coin', 1)], [])),
     ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
     # The views P11's code opens by their component type.
-    ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog')],
-                                               ['Prefabs/UI/PrizeBoxDialog'])),
+    ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog'),
+                                                ('WholesalerInfoDialog', 'Prefabs/UI/WholesalerInfoDialog'),
+                                                ('DragonMerchantCompleteDialog', 'Prefabs/UI/DragonMerchantCompleteDialog')],
+                                               ['Prefabs/UI/PrizeBoxDialog', 'Prefabs/UI/WholesalerDialog'])),
     # ---- end of P11
 
     # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade

@@ -20,13 +20,15 @@ public class EventDelegate
 	public bool oneShot;
 
 	/// <summary>
-	/// An argument of the method: the object, or the value of its field or property of that name.
+	/// An argument of the method: a value set with the delegate (as NGUI's inspector sets a method's
+	/// arguments), else the object, or the value of its field or property of that name.
 	/// </summary>
 	[System.Serializable]
 	public class Parameter
 	{
 		public Object obj;
 		public string field;
+		public object value;
 	}
 
 	[SerializeField] private MonoBehaviour mTarget;
@@ -132,8 +134,8 @@ public class EventDelegate
 			for (int i = 0; i < wanted.Length; i++)
 			{
 				Parameter parameter = mParameters[i];
-				object value = parameter.obj;
-				if (parameter.obj != null && !string.IsNullOrEmpty(parameter.field))
+				object value = parameter.value ?? parameter.obj;
+				if (parameter.value == null && parameter.obj != null && !string.IsNullOrEmpty(parameter.field))
 				{
 					FieldInfo f = parameter.obj.GetType().GetField(parameter.field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 					value = f != null ? f.GetValue(parameter.obj) : parameter.obj.GetType().GetProperty(parameter.field).GetValue(parameter.obj);
