@@ -726,6 +726,8 @@ ENTRIES = [
     # castle keep dialog (its achievements tab) that the HUD button and the castle keep open.
     ('p12_ach_corn_seller', achievement('farm', 1, expr('0'), 'ach_first_farm_loot', level_unlock=3, icon='icn-achvmnt-002',
                                         reward_item='coin', steps=10)),
+    # The order board that stands on the new farm (job 31): a building showing p12_board's orders.
+    ('p12_orderboard', msg((218, msg((2, 'Buildings/p12_orderboard'), (8, 1))))),
     ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog')],
                                                 ['Prefabs/UI/LevelUpPopup', 'Prefabs/UI/TOSLevelUpPopup'])),
     # The level-up dialog of level 2 (job 37): what the level unlocks, and 5 wheat awarded.

@@ -28,29 +28,6 @@ public class P12EntityJobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 31: filling an order takes its items, its rewards wait to be collected, the slot gets
-	/// the next order and the sale is in the board's log.
-	/// </summary>
-	[Fact]
-	public void FillingAnOrderTakesItsItemsAndQueuesItsRewards()
-	{
-		StartGame();
-		List<Order> orders = BoardOrders();
-		Assert.Equal("wheat:2", orders[0].GetTaskItemString());
-		InventoryHelper.Currency.Add("wheat", 5, "test");
-
-		Assert.True(OrderboardManager.Instance.FillOrder(kBoardId, 0));
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(3, InventoryHelper.Currency.GetCount("wheat"));
-		List<ItemReward> pending = OrderboardManager.Instance.GetPendingRewards(kBoardId);
-		Assert.Equal(2, pending.Count);
-		Assert.Equal("wheat:1", OrderboardManager.Instance.GetSpecificOrder(kBoardId, 0).GetTaskItemString());
-		Assert.Equal(2, OrderboardManager.Instance.GetNumItemsSoldRecently(kBoardId, 60, "wheat"));
-		Assert.Equal(1, OrderboardManager.Instance.GetNumOrdersCompletedRecently(kBoardId, 60, "ANY"));
-	}
-
-	/// <summary>
 	/// Job 31, skipping: the order leaves play until the skip wait ends, and can't be filled.
 	/// </summary>
 	[Fact]

@@ -51,15 +51,15 @@ public class P12JobTests : GameTest
 	public void TheDailyDripGrantsTheDaysLootOnceADay()
 	{
 		StartGame();
-		int coins = InventoryHelper.Currency.GetCount("coins");
+		int coins = InventoryHelper.Currency.GetCount("coin");
 
 		Dictionary<string, int> loot = RUXManager.Instance.ConfirmDailyDripRewardCollect();
 
-		Assert.Equal(30, loot["coins"]);
-		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(30, loot["coin"]);
+		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coin"));
 		Assert.Equal(1, RUXManager.Instance.NumRewardsCollected);
 		Assert.Empty(RUXManager.Instance.ConfirmDailyDripRewardCollect());
-		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coin"));
 	}
 
 	/// <summary>
@@ -72,7 +72,7 @@ public class P12JobTests : GameTest
 		StartGame();
 		ForceOrderboardOrderAction action = new ForceOrderboardOrderAction(new PelneVexAction
 		{
-			param1 = kBoardId, param2 = "0", param3 = "wheat:2,corn:1", param4 = "coins:10,xp:3", param5 = "granny",
+			param1 = kBoardId, param2 = "0", param3 = "wheat:2,corn:1", param4 = "coin:10,xp:3", param5 = "granny",
 		});
 		Assert.Equal("wheat:2,corn:1", action.order.GetTaskItemString());
 		Assert.Equal(10, action.order.UnboostedCoinAmt);
@@ -80,8 +80,8 @@ public class P12JobTests : GameTest
 		Assert.Equal("granny", action.order.OrderRecipientId);
 		Assert.Equal(new Dictionary<string, int> { { "wheat", 2 }, { "corn", 1 } }, action.order.GetTaskCostDictionary());
 
-		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat", param4 = "coins:10" }).order);
-		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat:2", param4 = "coins:0" }).order);
+		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat", param4 = "coin:10" }).order);
+		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat:2", param4 = "coin:0" }).order);
 	}
 
 	/// <summary>
@@ -118,7 +118,7 @@ public class P12JobTests : GameTest
 	{
 		StartGame();
 		Assert.True(SVQuestManager.isQuestActive("quest_corn_delivery"));
-		int coins = InventoryHelper.Currency.GetCount("coins");
+		int coins = InventoryHelper.Currency.GetCount("coin");
 
 		InventoryHelper.Currency.Add("corn", 5, "harvest");
 		Assert.True(EngineLoop.RunUntil(() => Shown("QuestComplete(Clone)") != null, 30), "no completion dialog");
@@ -128,9 +128,9 @@ public class P12JobTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(SVQuestManager.isQuestCompleted("quest_corn_delivery"));
 		Assert.Null(Shown("QuestComplete(Clone)"));
-		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
 		InventoryHelper.Currency.Add("corn", 5, "harvest");
-		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
 	}
 
 	/// <summary>
@@ -164,12 +164,13 @@ public class P12JobTests : GameTest
 		Tap(row);
 		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
 		EngineLoop.RunSeconds(2);
+		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(SVQuestManager.isQuestCompleted("quest_first_harvest"));
 		Tap(Shown("QuestLog(Clone)").transform.Find("Close").gameObject);
 		Assert.True(EngineLoop.RunUntil(() => Shown("Quest(Clone)") != null, 60), "the series' quest was not shown");
 		Assert.Same(seriesQuest, Shown("Quest(Clone)").GetComponent<QuestStatusDialog>().Quest);
 
-		int coins = InventoryHelper.Currency.GetCount("coins");
+		int coins = InventoryHelper.Currency.GetCount("coin");
 		InventoryHelper.Currency.Add("eggs", 2, "collect");
 		Assert.True(EngineLoop.RunUntil(() => Shown("QuestComplete(Clone)") != null, 60), "the series' quest did not complete");
 		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
@@ -177,7 +178,7 @@ public class P12JobTests : GameTest
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(SVQuestManager.isQuestCompleted(seriesQuest.id));
-		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coin"));
 	}
 
 	/// <summary>
@@ -187,5 +188,30 @@ public class P12JobTests : GameTest
 	{
 		DynamicQuestSeries series = DynamicQuestSeriesManager.Instance.GetQuestSeriesWithId("dq_farm_series");
 		return series == null ? null : series.GetActiveOrIdleQuestFromSeries();
+	}
+
+	/// <summary>
+	/// Job 31: the order board stands on the new farm with the board's orders in its slots; with
+	/// the 2 wheat of the first order harvested, a tap on the slot's crate delivers it: the wheat
+	/// goes, its 10 coins come. The slot's next order asks for wheat the player lacks: a tap then
+	/// opens the out-of-resource dialog.
+	/// </summary>
+	[Fact]
+	public void TappingAnOrdersCrateOnTheBoardDeliversIt()
+	{
+		StartGame();
+		GameObject crate = Entity("p12_orderboard").transform.Find("Slot0/Crate").gameObject;
+		Assert.True(EngineLoop.RunUntil(() => Entity("p12_orderboard").GetComponent<OrderboardPhysicalViewModel>().CurrentOrderModels.Length == 2, kMaxFrames), "the board shows no orders");
+		InventoryHelper.Currency.Add("wheat", 2, "harvest");
+		int coins = InventoryHelper.Currency.GetCount("coin");
+
+		TapEntity(crate);
+		EngineLoop.Run(60);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(0, InventoryHelper.Currency.GetCount("wheat"));
+		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coin"));
+		TapEntity(crate);
+		Assert.NotNull(Shown("OutOfResourceDialog(Clone)"));
 	}
 }
