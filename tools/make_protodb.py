@@ -158,9 +158,10 @@ def loot_table(fixed, random):
 # QuestTaskType.ResourceChanged (src/QuestTypes.cs, counted from 0)
 RESOURCE_CHANGED = 10
 
-def quest(quest_line, tasks, auto_start=True, requirements=None, giver=None, on_complete_actions=()):
+def quest(quest_line, tasks, auto_start=True, requirements=None, giver='granny', on_complete_actions=()):
     """ProtoQuest (115): 2 visible, 3 requirements, 5 questLine, 12 tasks (ProtoQuestTask: 1 id,
-    2 quest, 3 type, 5 param, 6 amount), 25 giverName, 26 autoStart, 29 onCompleteActions
+    2 quest, 3 type, 5 param, 6 amount), 25 giverName (the quest log and the quest dialogs look the
+    giver up), 26 autoStart, 29 onCompleteActions
     (PelneVexAction: 1 actionType, 4 param1, 5 param2)."""
     return msg((115, msg((2, True), (3, requirements), (5, quest_line),
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a)) for t, q, kind, p, a in tasks]),
@@ -265,7 +266,7 @@ def scripted_orderboard(slots_expression, skip_expression, orders):
     return msg((253, msg((13, [msg((1, i), (2, t), (3, r)) for i, t, r in orders]),
                          (24, slots_expression), (26, skip_expression))))
 
-def quest_with_rewards(quest_line, tasks, rewards, giver=None):
+def quest_with_rewards(quest_line, tasks, rewards, giver='granny'):
     """ProtoQuest (115) that starts and completes by itself: 2 visible, 5 questLine, 12 tasks,
     25 giverName, 26 autoStart, 30 autoComplete, 35 rewards (ProtoQuestReward: 1 item, 2 amount)."""
     return msg((115, msg((2, True), (5, quest_line),
@@ -436,13 +437,14 @@ def coop_event(start, end, challenges, themes, points_item, challenge_key, intro
                                 (1004, points_item), (1005, challenge_key)),
                        start, end, intro_quest=intro_quest)
 
-def paid_quest(quest_line, tasks, auto_start, completes_unseen=False):
+def paid_quest(quest_line, tasks, auto_start, completes_unseen=False, giver='granny'):
     """ProtoQuest (115) whose tasks can be bought through: 2 visible, 5 questLine, 12 tasks
-    (ProtoQuestTask: 1 id, 2 quest, 3 type, 5 param, 6 amount, 13 hardCash), 26 autoStart,
-    48 invisibleAutoComplete (completes by itself, without its dialog, once its tasks are done)."""
+    (ProtoQuestTask: 1 id, 2 quest, 3 type, 5 param, 6 amount, 13 hardCash), 25 giverName (the quest
+    log and the quest dialogs look the giver up), 26 autoStart, 48 invisibleAutoComplete (completes
+    by itself, without its dialog, once its tasks are done)."""
     return msg((115, msg((2, True), (5, quest_line),
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a), (13, cash)) for t, q, kind, p, a, cash in tasks]),
-                         (26, auto_start), (48, completes_unseen or None))))
+                         (25, giver), (26, auto_start), (48, completes_unseen or None))))
 
 def event_board_event(event_id, start, stop, quest_id):
     """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId."""
