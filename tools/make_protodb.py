@@ -85,12 +85,17 @@ def building(prefab, level_unlock, construction_seconds, open_expression=None):
     """ProtoBuilding (218): 2 prefab, 8 levelUnlock, 3 constructionTimeSeconds, 9 openExpression."""
     return msg((218, msg((2, prefab), (8, level_unlock), (3, construction_seconds), (9, open_expression))))
 
-def market(subtype, market_icon, costs, level_unlock, show_in_market=True, priority=None, sell_price=None, group=None):
+def market(subtype, market_icon, costs, level_unlock, show_in_market=True, priority=None, sell_price=None, group=None,
+           category=None):
     """ProtoMarketItem (1001): the subtype's message first, then 102 marketIcon, 103 purchaseCosts,
-    104 levelUnlock, 105 showInMarket, 108 marketPriority, 110 groupName, 114 sellPrice."""
+    104 levelUnlock, 105 showInMarket, 108 marketPriority, 110 groupName, 114 sellPrice,
+    116 marketCategory (the market tab it shows on)."""
     return msg((1001, subtype + msg((102, market_icon), (103, [pair(k, v) for k, v in costs]),
                                     (104, level_unlock), (105, show_in_market), (108, priority), (110, group),
-                                    (114, sell_price))))
+                                    (114, sell_price), (116, category))))
+
+# MarketCategory (src/MarketCategory.cs): the market's tabs
+MARKET_BUILDINGS, MARKET_DECORATION, MARKET_SPECIAL = 3, 4, 8
 
 def decoration(icon, prefab):
     """ProtoDecoration (202 under ProtoMarketItem): 2 icon, 3 prefab."""
@@ -126,16 +131,20 @@ def storage_level(number, total_items, costs, storage_type):
 # BoostModifierType.GrowTime (src/BoostModifierType.cs: Invalid is -1, EventPoints 0, ...)
 GROW_TIME = 5
 
-def boost(type_id, icon, currency, price, duration, mods):
-    """ProtoBoost (242 under ProtoMarketItem): 2 typeID, 3 icon, 5 currency, 6 price, 7 duration,
+def boost(type_id, icon, currency, price, duration, mods, prefabs=None):
+    """ProtoBoost (242 under ProtoMarketItem): 2 typeID, 3 icon, 4 prefabs (what it shows on the
+    farm while it runs), 5 currency, 6 price, 7 duration,
     10 mods (ProtoBoostModifier: the modifier kind's message first, BoostModGrowTime 784 with
     8 itemId; then 1 id, 2 boostId, 3 type, 4 amount)."""
-    return msg((242, msg((2, type_id), (3, icon), (5, currency), (6, price), (7, duration),
+    return msg((242, msg((2, type_id), (3, icon), (4, prefabs), (5, currency), (6, price), (7, duration),
                          (10, [msg((784, msg((8, item_id))), (1, mod_id), (2, boost_id), (3, GROW_TIME), (4, amount))
                                for mod_id, boost_id, item_id, amount in mods]))))
 
-# MotdCardType.RateThisGame (src/MotdCardType.cs, counted from 0)
+# MotdCardType.RateThisGame, BonoCollection (src/MotdCardType.cs, counted from 0)
 RATE_THIS_GAME = 3
+BONO_COLLECTION = 30
+# MotdCardType.EventIntro (P05)
+EVENT_INTRO = 23
 
 def motd(prefab, card_type, level_requirement, cooldown_seconds, requirements=None):
     """ProtoMotd (216): 4 levelRequirement, 5 customRequirements, 6 prefab, 7 cooldownSeconds,
@@ -312,12 +321,12 @@ def p11_item(icon, source=None, offer_price=0, offer_xp=0, make_seconds=0, level
                          (46, offer_xp or None), (47, hide_in_dragon or None), (83, prize_box))))
 
 def p11_merchant(min_offers, max_offers, offer_wait, active_seconds, wait_seconds, sources, level_unlock=1,
-                 check_crafting=False):
+                 check_crafting=False, prefab=None):
     """ProtoMerchant (206 under ProtoMarketItem 1001, 104 levelUnlock): 34 maxOffers, 35 minOffers,
     36 offerWaitSeconds, 38 activeSeconds, 39 waitSeconds, 46 sources (ProtoMerchantSource:
     1 merchantId, 2 itemId, 3 chance, 4 maxSlots, 5 pikeSpecialChance), 49 goldBonusMultiplier,
-    50 xpBonusMultiplier, 51 checkCraftingAbility."""
-    return msg((1001, msg((206, msg((34, max_offers), (35, min_offers), (36, offer_wait), (38, active_seconds),
+    50 xpBonusMultiplier, 51 checkCraftingAbility, 17 prefab."""
+    return msg((1001, msg((206, msg((17, prefab), (34, max_offers), (35, min_offers), (36, offer_wait), (38, active_seconds),
                                     (39, wait_seconds),
                                     (46, [msg((1, m), (2, i), (3, c), (4, s), (5, k)) for m, i, c, s, k in sources]),
                                     (49, 1.0), (50, 1.0), (51, check_crafting or None))),
@@ -357,9 +366,14 @@ def timed_orderboard(prefix, slots_expression, scripted, bulk_loot, wholesale=Tr
     return msg((253, msg((4, 1.0), (11, prefix), (13, [msg((2, t), (3, r)) for t, r in scripted]),
                          (24, slots_expression), (31, wholesale), (51, True), (52, bulk_loot))))
 
-def prize_box(loot_ids, amounts):
-    """ProtoPrizeBox (248): 3 lootOrDeckIds, 6 lootOrDeckAmounts."""
-    return msg((248, msg((3, list(loot_ids)), (6, list(amounts)))))
+def prize_box(loot_ids, amounts, dialog=None, prefab=None):
+    """ProtoPrizeBox (248): 2 prizeBoxDialogPrefab (a registered dialog's name), 3 lootOrDeckIds,
+    4 prizeBoxPrefab (the box shown), 6 lootOrDeckAmounts."""
+    return msg((248, msg((2, dialog), (3, list(loot_ids)), (4, prefab), (6, list(amounts)))))
+
+def p11_ui_dialogs(prefab_from_component, dialog_prefabs):
+    """ProtoUIManagerData (120): 3 dialogPrefabs (opened by name), 5 prefabNameFromComponentType."""
+    return msg((120, msg((3, list(dialog_prefabs)), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
 
 def sea_sector():
     """ProtoSeaSector (244): no fields needed; its id is its "x,y" key."""
@@ -382,35 +396,48 @@ def game_of_chance(weighted_list_id, free_picks, rewards, purchase_costs, pick_c
 
 # --- events and leaderboards (P05) -------------------------------------------------------------
 
-def event_v2_of(kind, fields, start, end, level_unlock=None, intro_quest=None, bonus_quests=None):
+def event_v2_of(kind, fields, start, end, level_unlock=None, intro_quest=None, bonus_quests=None,
+                end_quest=None, temp_buildings=None, gem_dialog=None, reward_dialog=None):
     """A subtype of ProtoEventV2 (237): the subtype's message under its tag first, then the base
     fields 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock, 8 introFTUEQuestId,
-    10 bonusQuests (ProtoEventV2BonusQuest: 1 questId, 2 lootTableId, 3 autoGrantReward, 4 questType,
-    ManualActivate = 1 when given)."""
+    9 endFTUEQuestId, 10 bonusQuests (ProtoEventV2BonusQuest: 1 questId, 2 lootTableId,
+    3 autoGrantReward, 4 questType, ManualActivate = 1 when given), 12 tempBuildings
+    (ProtoEventV2TempBuilding: 1 name, the building's object on the farm), 100 GemDialog (the main
+    dialog), 101 RewardDialog."""
     return msg((237, msg((kind, fields)) + msg((2, 0), (3, start), (4, end), (6, level_unlock), (8, intro_quest),
+                                               (9, end_quest),
                                                (10, [msg((1, b[0]), (2, b[1]), (3, b[2]), (4, b[3] if len(b) > 3 else None))
-                                                     for b in (bonus_quests or [])]))))
+                                                     for b in (bonus_quests or [])]),
+                                               (12, [msg((1, n)) for n in (temp_buildings or [])]),
+                                               (100, gem_dialog), (101, reward_dialog))))
 
-def weekly_challenge(start, end, challenge_seconds, points_item, thresholds):
+def event_ui(prefab_from_component, dialogs):
+    """ProtoUIManagerData (120) of the events' views: 3 dialogPrefabs (opened by name, the event
+    data's dialog names end their paths), 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
+    return msg((120, msg((3, dialogs), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
+
+def weekly_challenge(start, end, challenge_seconds, points_item, thresholds, tournaments=None, **base):
     """ProtoWeeklyChallengeEventV2 (258 under ProtoEventV2): 1000 challengeTimeSeconds,
     1002 eventPointsItemId, 1004 thresholds (ProtoWeeklyChallengeEventV2Threshold: 3 tierBaseValue,
-    4 tierMultipliers)."""
+    4 tierMultipliers), 1007 tournamentConfigs (ProtoWeeklyChallengeTournament: 1 id, 3
+    fauxLeaderboardId, 4 realLeaderboardId; no buff reels)."""
     return event_v2_of(258, msg((1000, challenge_seconds), (1002, points_item),
-                                (1004, [msg((3, base), (4, [float(m) for m in mults])) for base, mults in thresholds])),
-                       start, end)
+                                (1004, [msg((3, base), (4, [float(m) for m in mults])) for base, mults in thresholds]),
+                                (1007, [msg((1, i), (3, f), (4, r)) for i, f, r in (tournaments or [])])),
+                       start, end, **base)
 
 def leaderboard_event(start, end, points_item, bonus_quests=None):
     """ProtoLeaderboardEventV2 (240 under ProtoEventV2): 1002 eventPointsItemId; no stages."""
     return event_v2_of(240, msg((1002, points_item)), start, end, bonus_quests=bonus_quests)
 
-def connect4_event(start, end, phases, offer_sets, points_item, sub_rewards):
+def connect4_event(start, end, phases, offer_sets, points_item, sub_rewards, order_board_dialog=None, **base):
     """ProtoConnect4EventV2 (246 under ProtoEventV2): 1000 phases (ProtoConnect4EventV2Phase:
-    2 phaseId, 4 phaseQuestId), 1001 offerSets, 1002 eventPointsItem, 1010 subRewards
-    (ProtoConnect4SubReward: 2 pointsId, 3 pointsAmount, 4 prizeBoxId)."""
+    2 phaseId, 4 phaseQuestId), 1001 offerSets, 1002 eventPointsItem, 1003 OrderBoardDialog,
+    1010 subRewards (ProtoConnect4SubReward: 2 pointsId, 3 pointsAmount, 4 prizeBoxId)."""
     return event_v2_of(246, msg((1000, [msg((2, p), (4, q)) for p, q in phases]), (1001, offer_sets),
-                                (1002, points_item),
+                                (1002, points_item), (1003, order_board_dialog),
                                 (1010, [msg((2, i), (3, a), (4, b)) for i, a, b in sub_rewards])),
-                       start, end)
+                       start, end, **base)
 
 def connect4_offer_set(buy_through_price, fast_finish_seconds, fast_finish_bonus, offers):
     """ProtoConnect4OfferSet (247): 5 fastFinishTimeSeconds, 6 fastFinishBonus, 7 buyThroughPrice,
@@ -418,11 +445,11 @@ def connect4_offer_set(buy_through_price, fast_finish_seconds, fast_finish_bonus
     return msg((247, msg((5, fast_finish_seconds), (6, fast_finish_bonus), (7, buy_through_price),
                          (10, [msg((1, o), (2, i), (3, a), (4, p), (5, c), (6, x)) for o, i, a, p, c, x in offers]))))
 
-def crafting_event(start, end, phases, intro_quest=None, bonus_quests=None):
+def crafting_event(start, end, phases, intro_quest=None, bonus_quests=None, **base):
     """ProtoCraftingEventV2 (239 under ProtoEventV2): 1000 phases (ProtoCraftingEventV2Phase:
     2 phaseId, 3 rewardsLootTableId, 4 phaseQuestId)."""
     return event_v2_of(239, msg((1000, [msg((2, p), (3, t), (4, q)) for p, t, q in phases])),
-                       start, end, intro_quest=intro_quest, bonus_quests=bonus_quests)
+                       start, end, intro_quest=intro_quest, bonus_quests=bonus_quests, **base)
 
 # QuestTaskType.JoinAlliance (src/QuestTypes.cs, counted from 0)
 JOIN_ALLIANCE = 34
@@ -446,9 +473,10 @@ def paid_quest(quest_line, tasks, auto_start, completes_unseen=False, giver='gra
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a), (13, cash)) for t, q, kind, p, a, cash in tasks]),
                          (25, giver), (26, auto_start), (48, completes_unseen or None))))
 
-def event_board_event(event_id, start, stop, quest_id):
-    """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId."""
-    return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id))))
+def event_board_event(event_id, start, stop, quest_id, milestones=None):
+    """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId,
+    8 milestones (the quest's progress each milestone takes)."""
+    return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id), (8, milestones))))
 
 def real_league(tier_prefix, participants, rewards=None):
     """ProtoRealLeague (271 under ProtoLeague 265): 100 tierPrefix, 102 rewards (ProtoRealLeagueReward:
@@ -549,14 +577,15 @@ ENTRIES = [
     # Buildings and market items.
     ('building_barn', building('Buildings/building_barn', 1, 0)),
     ('building_silo', building('Buildings/building_silo', 1, 0)),
-    ('deco_fence', market(decoration('icon_fence', 'Decorations/deco_fence'), 'icon_fence', [('coin', 10)], 1, priority=1, sell_price=2)),
+    ('deco_fence', market(decoration('icon_fence', 'Decorations/deco_fence'), 'icon_fence', [('coin', 10)], 1, priority=1, sell_price=2,
+                           category=MARKET_DECORATION)),
     ('merchant_pike', market(merchant('Merchants/merchant_pike', 'icon_pike', 1, 3, 600, 3600, 7200,
                                       [('merchant_pike', 'wheat', 60, 1), ('merchant_pike', 'corn', 40, 1)]),
                              'icon_pike', [('coin', 100)], 3)),
 
     ('mill_flour', market(mill('Mills/mill_flour', 'icon_mill_flour',
-                               [([('wheat', 3)], 300, 'mill_flour_output', 'flour', 2)]),
-                          'icon_mill_flour', [('coin', 50)], 2)),
+                               [([('wheat', 3)], 300, 'mill_flour_output', 'flour', 1)]),
+                          'icon_mill_flour', [('coin', 50)], 2, category=MARKET_BUILDINGS)),
     ('flour', item('icon_flour', sell_price=12, show_in_barn=True, level_unlock=2)),
     ('mill_flour_output', loot_table([fixed_drop('flour', 1)], [])),
     ('workshop_kitchen', market(workshop('Workshops/workshop_kitchen', 'kitchen', 'icon_kitchen', 1, 2),
@@ -566,9 +595,33 @@ ENTRIES = [
     ('storage_silo_1', storage_level(1, 50, [], SILO)),
 
     ('boost_fast_wheat', market(boost('grow', 'icon_boost_grow', 'cash', 5, 3600,
-                                      [('boost_fast_wheat_mod', 'boost_fast_wheat', 'wheat', 20)]),
-                                'icon_boost_grow', [('cash', 5)], 3)),
+                                      [('boost_fast_wheat_mod', 'boost_fast_wheat', 'wheat', 20)],
+                                      prefabs='Boosts/boost_fast_wheat'),
+                                'icon_boost_grow', [('cash', 5)], 1, category=MARKET_SPECIAL)),
     ('motd_rate_game', motd('Dialogs/RateThisGame', RATE_THIS_GAME, 5, 86400)),
+    # ---- Market, purchases, boosts (P10): the market's dialog (by its component, for the
+    # market's openers) and how many decorations may stand on the farm.
+    ('SVUIManagerListInfo@p10_market', ui_manager_data([('Market', 'Prefabs/UI/Market/Market'),
+                                                        ('MarketBoostPurchaseConfirm', 'Prefabs/UI/Market/MarketBoostPurchaseConfirm'),
+                                                        ('MotdMainDialog', 'Prefabs/UI/Motd/MotdMainDialog')])),
+    ('MarketDecoPlacedLimit', setting('20')),
+    # The buy page (IAPManager, ButtonOpenInAppPurchaseDialog): the plain purchase dialog.
+    ('BuyPage_NewDialog', setting(expression=expr('0'))),
+    # The purchase collection (a pack MOTD, job 19): a scarecrow and a bench bought with coins from its
+    # cards, opened by its HUD button until the end time; then placed from the market for free.
+    ('p10_deco_scarecrow', market(decoration('icon_scarecrow', 'Decorations/p10_deco_scarecrow'), 'icon_scarecrow',
+                                  [('coin', 15)], 1, priority=2, sell_price=3, category=MARKET_DECORATION)),
+    ('p10_deco_bench', market(decoration('icon_bench', 'Decorations/p10_deco_bench'), 'icon_bench',
+                              [('coin', 20)], 1, priority=3, sell_price=4, category=MARKET_DECORATION)),
+    ('p10_motd_collection', motd('Prefabs/UI/Motd/PurchaseMOTD', BONO_COLLECTION, 1, 0)),
+    ('PurchaseCollection_Active', setting(expression=expr('1'))),
+    ('PurchaseCollection_IAP_IDs', setting('p10_deco_scarecrow,p10_deco_bench')),
+    ('PurchaseCollectionKey', setting('p10_collection')),
+    ('PurchaseCollectionEndTimestamp', setting(expression=expr('2000000000'))),
+    ('PurchaseCollectionBuyAllDiscount', setting('0')),
+    # Twice-is-nice offers (after a real-money purchase, which the store stand-in never completes): off.
+    ('TwiceIsNiceActive', setting(expression=expr('0'))),
+    # ---- end of market, purchases, boosts
 
     # A quest, the orderboard and an event.
     ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)],
@@ -592,7 +645,8 @@ ENTRIES = [
     ('normal_stack_0', stack_size_table(0, 2, 4, 'normal')),
     # The visiting merchant: two offers, one from each workshop.
     ('p11_merchant', p11_merchant(2, 3, 600, 0, 0, [('p11_merchant', 'p11_bakery', 50, 1, 0),
-                                                    ('p11_merchant', 'p11_dairy', 50, 1, 0)])),
+                                                    ('p11_merchant', 'p11_dairy', 50, 1, 0)],
+                                  prefab='Merchants/p11_merchant')),
     ('deck_eee_stamps_1', deck([('p11_stamp_gold', 1.0, 1)], 4)),
     ('p11_stamp_gold', item('icon_stamp_gold')),
     # The lighthouse merchant: farmland (1) and keepsake (2) goods, the treasures (3);
@@ -603,7 +657,8 @@ ENTRIES = [
                                                            ('p11_lighthouse', 'p11_cake', 0, 0, 2),
                                                            ('p11_lighthouse', 'p11_pearl', 0, 0, 3),
                                                            ('p11_lighthouse', 'p11_shell', 0, 0, 3),
-                                                           ('p11_lighthouse', 'p11_coral', 0, 0, 3)])),
+                                                           ('p11_lighthouse', 'p11_coral', 0, 0, 3)],
+                                    prefab='Lighthouse/Lighthouse_01')),
     ('LighthouseIsFeatureEnabled', setting(expression=expr('2', '1', '>'))),
     ('Map_Piece_01', item('icon_map_piece')),
     ('LHExtensionDuration', setting('3600')),
@@ -659,7 +714,16 @@ ENTRIES = [
     # A prize box: an item whose box rolls the chest's loot table once.
     ('p11_prizebox', p11_item('icon_prizebox', prize_box='p11_prizebox_def', show_in_barn=False,
                               hide_in_merchant=None, hide_in_dragon=None)),
-    ('p11_prizebox_def', prize_box(['p11_chest_loot'], [1])),
+    ('p11_prizebox_def', prize_box(['p11_chest_loot'], [1], dialog='PrizeBoxDialog', prefab='Prefabs/UI/PrizeBox_p11')),
+    # The daily treasure chest's spot on the farm and the chest's goods (its fixed drops).
+    ('p11_daily_chest', market(decoration('icon_chest', 'Props/DailyTreasureChest'), 'icon_chest', [], 1,
+                               show_in_market=False)),
+    ('DailyTreasureChest_loot', loot_table([fixed_drop('wheat', 5), fixed_drop('p11_prizebox', 1)], [])),
+    # The special events' queue (a prize box's dialog waits in it, EVENT_MANAGER): it pumps a
+    # second after the start and each second after; prize boxes have no limit.
+    ('SpecialEventInitialWaitSeconds', setting('1')),
+    ('SpecialEventBetweenWaitSeconds', setting('1')),
+    ('SpecialEvent_EVENT_MANAGER_Limit', setting('-1')),
     ('p11_chest_loot', loot_table([fixed_drop('coin', 20), fixed_drop('eggs', 1)], [])),
     # Loot tables of the reward rules: a peek shows the next roll, an xor group gives one of its
     # drops, a capped drop stops at its cap, an order's loot bonus.
@@ -668,6 +732,9 @@ ENTRIES = [
     ('p11_xor_loot', loot_table([], [xor_drop('wheat', 1, 1.0, 'g'), xor_drop('corn', 1, 1.0, 'g'), random_drop('eggs', 1, 1.0)])),
     ('p11_capped_loot', loot_table([capped_drop('wheat', 1, 2), fixed_drop('coin', 1)], [])),
     ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
+    # The views P11's code opens by their component type.
+    ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog')],
+                                               ['Prefabs/UI/PrizeBoxDialog'])),
     # ---- end of P11
 
     # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade
@@ -714,6 +781,15 @@ ENTRIES = [
     # The dialog a prized animal's rewards are collected in.
     ('SVUIManagerListInfo', ui_manager_data([('PrizedAnimalCollect', 'Prefabs/UI/PrizedAnimalCollect')])),
     ('ruin_prized_cow_loot', loot_table([fixed_drop('coin', 30)], [])),
+    # P08: the crop plot (the FarmPlot setting's 'plot'): a mill of the crops' group, on the new
+    # farm; the fast finish's cost curve over the minutes left (a * minutes^m + b, 1 up to the cap).
+    ('plot', market(mill('Plots/plot', 'icon_plot', []), 'icon_plot', [('coin', 10)], 1, show_in_market=False,
+                    group='Crop_Group')),
+    ('SpeedupCurveCoefficientA', setting('1.0')),
+    ('SpeedupCurveCoefficientB', setting('0.0')),
+    ('SpeedupCurveCoefficientC', setting('0.0')),
+    ('SpeedupCurveCoefficientM', setting('0.6')),
+    ('SpeedupCurveMaxCost', setting('500')),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the
@@ -789,7 +865,11 @@ ENTRIES = [
     ('p05_event_points', item('icon_event_points')),
     ('p05_prize_box', item('icon_prize_box')),
     ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'p05_wc_points',
-                                           [(expr('100'), [1, 2, 3])])),
+                                           [(expr('100'), [1, 2, 3])],
+                                           tournaments=[('p05_wc_tournament', '', 'p06_weekly')], intro_quest='p05_wc_intro')),
+    # The weekly challenge's tutorial ends with the week's first points; its intro card.
+    ('p05_wc_intro', paid_quest('p05_weekly_intro', [('p05_wc_intro_task', 'p05_wc_intro', RESOURCE_CHANGED, 'p05_wc_points', 1, 0)], False, True)),
+    ('p05_wc_intro_motd', motd('Prefabs/UI/Events/WeeklyIntroCard', EVENT_INTRO, 1, 0)),
     # The leaderboard event's bonus chest: a quest (gain 5 corn) whose reward the player collects.
     ('p05_leaderboard_event', leaderboard_event(expr('0'), expr('2000000000'), 'p05_event_points',
                                                 bonus_quests=[('p05_lb_bonus', 'p05_lb_bonus_reward', False, 1)])),
@@ -798,7 +878,15 @@ ENTRIES = [
     ('p05_connect4', connect4_event(expr('0'), expr('2000000000'), [('p05_c4_phase1', 'p05_c4_phase1_quest')],
                                     ['p05_c4_set1'], 'p05_event_points',
                                     [('p05_event_points', 50, 'p05_prize_box'), ('p05_event_points', 120, 'p05_prize_box'),
-                                     ('p05_event_points', 200, 'p05_prize_box')])),
+                                     ('p05_event_points', 200, 'p05_prize_box')],
+                                    order_board_dialog='Connect4Main', gem_dialog='Connect4Main', intro_quest='p05_c4_intro')),
+    # The Connect-4 event's tutorial ends with the first points from a sold offer.
+    ('p05_c4_intro', paid_quest('p05_connect4_intro', [('p05_c4_intro_task', 'p05_c4_intro', RESOURCE_CHANGED, 'p05_event_points', 1, 0)], False, True)),
+    # The events' intro cards (MotdCardType.EventIntro), shown from the HUD's event buttons.
+    ('p05_c4_intro_motd', motd('Prefabs/UI/Events/Connect4IntroCard', EVENT_INTRO, 1, 0)),
+    ('SVUIManagerListInfo@p05_events', event_ui([('MotdMainDialog', 'Prefabs/UI/Events/EventMotdDialog')],
+                                                ['Prefabs/UI/Events/Connect4Main', 'Prefabs/UI/Events/CraftingMain',
+                                                 'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog'])),
     ('p05_c4_phase1_quest', quest('p05_connect4', [('p05_c4_phase1_task', 'p05_c4_phase1_quest', RESOURCE_CHANGED, 'p05_event_points', 500)],
                                   auto_start=False)),
     ('p05_c4_set1', connect4_offer_set(20, 600, 10,
@@ -808,13 +896,22 @@ ENTRIES = [
     ('p05_crafting', crafting_event(expr('0'), expr('2000000000'),
                                     [('p05_cr_phase1', 'p05_cr_reward', 'p05_cr_phase1_quest'),
                                      ('p05_cr_phase2', 'p05_cr_reward', 'p05_cr_phase2_quest')],
-                                    intro_quest='p05_cr_intro', bonus_quests=[('p05_cr_bonus', 'p05_cr_reward', False)])),
+                                    intro_quest='p05_cr_intro', bonus_quests=[('p05_cr_bonus', 'p05_cr_reward', False)],
+                                    end_quest='p05_cr_end', gem_dialog='CraftingMain', reward_dialog='CraftingReward')),
+    # The crafting event's end sequence ends with the next wheat gained.
+    ('p05_cr_end', paid_quest('p05_crafting_end', [('p05_cr_end_task', 'p05_cr_end', RESOURCE_CHANGED, 'wheat', 1, 0)], False, True)),
+    ('p05_cr_intro_motd', motd('Prefabs/UI/Events/CraftingIntroCard', EVENT_INTRO, 1, 0)),
     ('p05_cr_intro', paid_quest('p05_crafting', [('p05_cr_intro_task', 'p05_cr_intro', RESOURCE_CHANGED, 'wheat', 1, 0)], False, True)),
     ('p05_cr_phase1_quest', paid_quest('p05_crafting', [('p05_cr_phase1_task', 'p05_cr_phase1_quest', RESOURCE_CHANGED, 'wheat', 20, 10)], False)),
     ('p05_cr_phase2_quest', paid_quest('p05_crafting', [('p05_cr_phase2_task', 'p05_cr_phase2_quest', RESOURCE_CHANGED, 'corn', 20, 10)], False)),
     ('p05_cr_bonus', paid_quest('p05_crafting_bonus', [('p05_cr_bonus_task', 'p05_cr_bonus', RESOURCE_CHANGED, 'flour', 5, 0)], True)),
     ('p05_cr_reward', loot_table([fixed_drop('coin', 25)], [])),
-    ('p05_board_event', event_board_event(1, expr('0'), expr('2000000000'), 'p05_board_quest')),
+    ('p05_board_event', event_board_event(1, expr('0'), expr('2000000000'), 'p05_board_quest', [10, 40, 50])),
+    # The event board on the farm (Resources/NewGame/NewFarm.json), which the HUD's event board
+    # button pans to; its button shows while the expression holds.
+    ('p05_event_board', market(decoration('icon_event_board', 'Prefabs/Events/EventBoard'), 'icon_event_board', [], 1,
+                               show_in_market=False)),
+    ('EventBoardHUDIconExpression', setting(expression=expr('1'))),
     ('p05_board_quest', paid_quest('p05_board', [('p05_board_task', 'p05_board_quest', RESOURCE_CHANGED, 'corn', 100, 0)], True)),
     # The co-op challenge's first goal: days times points a day times members.
     ('NumDays', setting('3')),
@@ -887,6 +984,13 @@ ENTRIES = [
     ('p06_boost_bottle_loot', loot_table([fixed_drop('BoostScroll_SellWheat', 1)], [])),
     ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coin', expr('10'), 3600, 1, 1)], 1)),
     ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm')])),
+    # The social dialogs (P06): the social center (the HUD's social button, the mailbox), a player's
+    # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button).
+    ('SVUIManagerListInfo@p06_social', ui_manager_data([('SocialCenterDialog', 'Prefabs/UI/SocialCenterDialog'),
+                                                       ('RichProfileDialog', 'Prefabs/UI/RichProfileDialog'),
+                                                       ('Invitesv2_InviteFriendsDialogViewModel', 'Prefabs/UI/Invitesv2_InviteFriendsDialog'),
+                                                       ('SocialCenterInviteFriendsViewModel', 'Prefabs/UI/SocialCenterInviteFriendsDialog'),
+                                                       ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog')])),
     # ---- Social gifts (P06): a gift waits a week unseen and three days once seen; a
     # player sends the same player one gift a day; the game asks for its gifts every five minutes.
     ('SocialGift_UnseenExpirySeconds', setting('604800')),
@@ -898,6 +1002,8 @@ ENTRIES = [
     ('FriendDataLimit', setting('300')),
     ('AnonFriendDataLimit', setting('100')),
     ('RefreshFriendBlobsPeriodSeconds', setting('600')),
+    # Other players' summaries (name, level, picture) are read fifty a request.
+    ('GetGameDataBatchSize', setting('50')),
     # ---- end of social
     # ---- Visits (P06): the speed seeds a player uses on neighbours' farms (up to three, refilled
     # after the cooldown) and what each used seed pays out back home, more for the last one.
