@@ -180,11 +180,12 @@ def quest(quest_line, tasks, auto_start=True, requirements=None, giver='granny',
 # OrderItemSourceType.crop (src/Orderboard.cs, counted from 0)
 SOURCE_CROP = 4
 
-def orderboard(item_sources, reward_multiplier, slots_expression):
-    """ProtoOrderboard (253): 2 defaultItemSources (ProtoOrderItemSource: 1 itemId, 2 type),
-    4 rewardMultiplier, 24 numOrderSlotsExpression."""
-    return msg((253, msg((2, [msg((1, i), (2, t)) for i, t in item_sources]), (4, reward_multiplier),
-                         (24, slots_expression))))
+def orderboard(item_sources, reward_multiplier, slots_expression, schema_ids=()):
+    """ProtoOrderboard (253): 2 defaultItemSources (ProtoOrderItemSource: 1 itemId, 2 type,
+    4 chooseWeight: 1 each, an order builder picks none of weight 0), 3 orderSchemaSources
+    (ProtoOrderSchemaSource: 1 schemaId), 4 rewardMultiplier, 24 numOrderSlotsExpression."""
+    return msg((253, msg((2, [msg((1, i), (2, t), (4, expr('1'))) for i, t in item_sources]), (3, [msg((1, i)) for i in schema_ids]),
+                         (4, reward_multiplier), (24, slots_expression))))
 
 def experiment(default_value):
     """ProtoExperiment (132) asked of the server: 2 defaultValue, 3 fetchFromServer."""
@@ -268,12 +269,26 @@ def custom_level_up_dialog(level, award_loot_table):
     5 buttonLocText (empty: no pan, the default button text), 12 awardItemsLootTable."""
     return msg((228, msg((2, level), (4, ''), (5, ''), (12, award_loot_table))))
 
-def scripted_orderboard(slots_expression, skip_expression, orders):
-    """ProtoOrderboard (253) whose first orders are scripted: 13 scriptedOrderSequences
-    (ProtoScriptedOrder: 1 sequenceId, 2 tasks, 3 rewards), 24 numOrderSlotsExpression,
-    26 skipRefreshSecondsExpression."""
-    return msg((253, msg((13, [msg((1, i), (2, t), (3, r)) for i, t, r in orders]),
+def scripted_orderboard(slots_expression, skip_expression, orders, item_sources=(), schema_ids=()):
+    """ProtoOrderboard (253) whose first orders are scripted: 2 defaultItemSources (each of
+    chooseWeight 1) and 3 orderSchemaSources (the orders generated once the scripted ones are used up),
+    13 scriptedOrderSequences (ProtoScriptedOrder: 1 sequenceId, 2 tasks, 3 rewards),
+    24 numOrderSlotsExpression, 26 skipRefreshSecondsExpression."""
+    return msg((253, msg((2, [msg((1, i), (2, t), (4, expr('1'))) for i, t in item_sources]), (3, [msg((1, i)) for i in schema_ids]),
+                         (13, [msg((1, i), (2, t), (3, r)) for i, t, r in orders]),
                          (24, slots_expression), (26, skip_expression))))
+
+# RewardCalculatorType.LootTableBonus (ProtoOrderSchema.cs, counted from 0)
+LOOT_TABLE_BONUS = 4
+
+def order_schema(quantity_weights, num_tasks_weights, max_crop_tasks, xp_ratio, loot_table):
+    """ProtoOrderSchema (254) built by the default order builder: 2 taskBuilders
+    (ProtoOrderTaskBuilder: 11 quantityWeights), 9 rewardCalculator (ProtoOrderRewardCalculator:
+    1 type, 11 xpRatioRange (Range: 1 min, 2 max), 31 additionalLootTable), 112 numTasksWeights,
+    113 maxNumMillTasks and 116 maxNumCropTasks (0 would allow no crop)."""
+    return msg((254, msg((2, msg((11, list(quantity_weights)))),
+                         (9, msg((1, LOOT_TABLE_BONUS), (11, msg((1, xp_ratio), (2, xp_ratio))), (31, loot_table))),
+                         (112, list(num_tasks_weights)), (113, max_crop_tasks), (116, max_crop_tasks))))
 
 def quest_with_rewards(quest_line, tasks, rewards, giver='granny'):
     """ProtoQuest (115) that starts and completes by itself: 2 visible, 5 questLine, 12 tasks,
@@ -626,7 +641,7 @@ ENTRIES = [
     # A quest, the orderboard and an event.
     ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)],
                                   giver='granny', on_complete_actions=[('OpenDynamicQuestSeriesActiveQuest', 'dq_farm_series', 'true')])),
-    ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'))),
+    ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'), ['p12_order_schema'])),
     ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
     # ---- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of
     # chance, prize boxes.
@@ -796,7 +811,14 @@ ENTRIES = [
     # loot of the first band's days); the cross-promo reward's loot table.
     ('p12_board', scripted_orderboard(expr('2'), expr('60'), [('p12_board_1', 'wheat:2', 'coin:10,xp:3'),
                                                                ('p12_board_2', 'corn:1', 'coin:5'),
-                                                               ('p12_board_3', 'wheat:1', 'coin:4')])),
+                                                               ('p12_board_3', 'wheat:1', 'coin:4')],
+                                      [('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], ['p12_order_schema'])),
+    # The orders the boards generate: one crop task of 1 to 3 (of the crops the player's level
+    # has), for a coin and the order loot (an item's value is its offer price times the global
+    # multiplier; the crops have none).
+    ('p12_order_schema', order_schema([1, 1, 1], [1], 3, 0.25, 'p12_order_loot')),
+    ('p12_order_loot', loot_table([fixed_drop('coin', 8), fixed_drop('xp', 2)], [])),
+    ('GlobalItemValueMultiplier', setting('1')),
     ('quest_corn_delivery', quest_with_rewards('farming', [('quest_corn_delivery_task', 'quest_corn_delivery', RESOURCE_CHANGED, 'corn', 5)],
                                                [('coin', 25)], giver='granny')),
     ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot', icon='icn-achvmnt-001', reward_item='coin', steps=1)),

@@ -67,4 +67,30 @@ public class P12EntityJobTests : GameTest
 		Assert.Equal(3, orders[0].UnboostedXpAmt);
 		Assert.True(orders[1].IsInSkipCooldown);
 	}
+
+	/// <summary>
+	/// Job 31, generated orders: once the board's scripted orders are used up (the first slot gets
+	/// the third), the slot filled gets an order of the board's schema: one wheat task (corn is
+	/// locked at level 1) of 1 to 3, for the order loot's 2 xp besides its coins.
+	/// </summary>
+	[Fact]
+	public void WhenTheScriptedOrdersAreUsedUpTheBoardGeneratesOrdersOfItsSchema()
+	{
+		StartGame();
+		BoardOrders();
+		InventoryHelper.Currency.Add("wheat", 10, "test");
+		InventoryHelper.Currency.Add("corn", 1, "test");
+
+		Assert.True(OrderboardManager.Instance.FillOrder(kBoardId, 0));
+		Assert.True(OrderboardManager.Instance.FillOrder(kBoardId, 1));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal("wheat:1", OrderboardManager.Instance.GetSpecificOrder(kBoardId, 0).GetTaskItemString());
+		Order generated = OrderboardManager.Instance.GetSpecificOrder(kBoardId, 1);
+		Assert.Equal("p12_order_schema", generated.SchemaId);
+		OrderTask task = Assert.Single(generated.Tasks);
+		Assert.Equal("wheat", task.ItemId);
+		Assert.InRange(task.Quantity, 1, 3);
+		Assert.Contains(generated.Rewards, reward => reward.ItemId == "xp" && reward.Quantity == 2);
+	}
 }

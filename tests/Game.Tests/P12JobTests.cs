@@ -4,17 +4,12 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Quests and progression (jobs 31-40) from the start, as host/ starts the game: a scripted
-/// order, levels, the daily drip, guitar picks and the cross-promo reward.
+/// Quests and progression (jobs 31-40) from the start, as host/ starts the game: the player taps
+/// the order board on the farm or a HUD button, or the game's own flow opens a dialog, and the
+/// result lands in the game's state; and the daily drip's rule.
 /// </summary>
 public class P12JobTests : GameTest
 {
-	/// <summary>
-	/// The game data's board of two slots whose first orders are scripted: 2 wheat for 10 coins
-	/// and 3 xp, then 1 corn for 5 coins, then 1 wheat. Skipped slots wait a minute.
-	/// </summary>
-	const string kBoardId = "p12_board";
-
 	/// <summary>
 	/// Job 37: xp enough for level 2 raises the level, and the level-up dialog of level 2 comes up
 	/// by itself (its data; a new player sees the one with the terms of service's notice),
@@ -45,7 +40,8 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 38: a returning player's daily drip grants the day's loot once a day.
+	/// The daily drip (job 38, whose MOTD a new game does not show): its collect grants the day's
+	/// loot once a day.
 	/// </summary>
 	[Fact]
 	public void TheDailyDripGrantsTheDaysLootOnceADay()
@@ -60,28 +56,6 @@ public class P12JobTests : GameTest
 		Assert.Equal(1, RUXManager.Instance.NumRewardsCollected);
 		Assert.Empty(RUXManager.Instance.ConfirmDailyDripRewardCollect());
 		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coin"));
-	}
-
-	/// <summary>
-	/// Job 34, a scripted order: its tasks, rewards and recipient come from the action's strings;
-	/// a string without a valid entry gives no order.
-	/// </summary>
-	[Fact]
-	public void AScriptedOrderIsReadFromTheActionsStrings()
-	{
-		StartGame();
-		ForceOrderboardOrderAction action = new ForceOrderboardOrderAction(new PelneVexAction
-		{
-			param1 = kBoardId, param2 = "0", param3 = "wheat:2,corn:1", param4 = "coin:10,xp:3", param5 = "granny",
-		});
-		Assert.Equal("wheat:2,corn:1", action.order.GetTaskItemString());
-		Assert.Equal(10, action.order.UnboostedCoinAmt);
-		Assert.Equal(3, action.order.UnboostedXpAmt);
-		Assert.Equal("granny", action.order.OrderRecipientId);
-		Assert.Equal(new Dictionary<string, int> { { "wheat", 2 }, { "corn", 1 } }, action.order.GetTaskCostDictionary());
-
-		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat", param4 = "coin:10" }).order);
-		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat:2", param4 = "coin:0" }).order);
 	}
 
 	/// <summary>
