@@ -188,4 +188,33 @@ public class P12JobTests : GameTest
 		TapEntity(crate);
 		Assert.NotNull(Shown("OutOfResourceDialog(Clone)"));
 	}
+
+	/// <summary>
+	/// Job 39: the farmhouse in ruins on the new farm is being rebuilt (an hour): a guitar pick
+	/// counting down floats over its construction site; a tap on the pick offers the fast finish,
+	/// whose button pays the premium currency and finishes the farmhouse.
+	/// </summary>
+	[Fact]
+	public void TheGuitarPickOverAConstructionOffersItsFastFinish()
+	{
+		StartGame();
+		GameObject site = null;
+		Assert.True(EngineLoop.RunUntil(() => (site = Shown("Construction_Farmhouse_01")) != null, 30 * 5), "the farmhouse's construction site is not shown");
+		List<SVGuitarPick> picks = null;
+		Assert.True(EngineLoop.RunUntil(() => (picks = SVGuitarPickManager.Instance.GetPicksAttachedToObject(site)).Count > 0, 60), "no pick over the site");
+		SVGuitarPick pick = picks[0];
+		Assert.False(pick.IsReady());
+		string premium = GameProtoDatabase.GetHardCostCurrencyName();
+		InventoryHelper.Currency.Add(premium, 50, "test");
+		int cash = InventoryHelper.Currency.GetCount(premium);
+
+		Tap(pick.gameObject);
+		Tap(Shown("btn-action"));
+		EngineLoop.RunSeconds(5f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(InventoryHelper.Currency.GetCount(premium) < cash, "the fast finish cost nothing");
+		Assert.True(Entity("Farmhouse_01").GetComponent<MultiStageBuilding>().Complete);
+		Assert.True(site == null, "the construction site is still on the farm");
+	}
 }
