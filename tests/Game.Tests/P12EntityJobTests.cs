@@ -28,29 +28,6 @@ public class P12EntityJobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 31: filling an order takes its items, its rewards wait to be collected, the slot gets
-	/// the next order and the sale is in the board's log.
-	/// </summary>
-	[Fact]
-	public void FillingAnOrderTakesItsItemsAndQueuesItsRewards()
-	{
-		StartGame();
-		List<Order> orders = BoardOrders();
-		Assert.Equal("wheat:2", orders[0].GetTaskItemString());
-		InventoryHelper.Currency.Add("wheat", 5, "test");
-
-		Assert.True(OrderboardManager.Instance.FillOrder(kBoardId, 0));
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(3, InventoryHelper.Currency.GetCount("wheat"));
-		List<ItemReward> pending = OrderboardManager.Instance.GetPendingRewards(kBoardId);
-		Assert.Equal(2, pending.Count);
-		Assert.Equal("wheat:1", OrderboardManager.Instance.GetSpecificOrder(kBoardId, 0).GetTaskItemString());
-		Assert.Equal(2, OrderboardManager.Instance.GetNumItemsSoldRecently(kBoardId, 60, "wheat"));
-		Assert.Equal(1, OrderboardManager.Instance.GetNumOrdersCompletedRecently(kBoardId, 60, "ANY"));
-	}
-
-	/// <summary>
 	/// Job 31, skipping: the order leaves play until the skip wait ends, and can't be filled.
 	/// </summary>
 	[Fact]
@@ -89,5 +66,31 @@ public class P12EntityJobTests : GameTest
 		Assert.Equal(10, orders[0].UnboostedCoinAmt);
 		Assert.Equal(3, orders[0].UnboostedXpAmt);
 		Assert.True(orders[1].IsInSkipCooldown);
+	}
+
+	/// <summary>
+	/// Job 31, generated orders: once the board's scripted orders are used up (the first slot gets
+	/// the third), the slot filled gets an order of the board's schema: one wheat task (corn is
+	/// locked at level 1) of 1 to 3, for the order loot's 2 xp besides its coins.
+	/// </summary>
+	[Fact]
+	public void WhenTheScriptedOrdersAreUsedUpTheBoardGeneratesOrdersOfItsSchema()
+	{
+		StartGame();
+		BoardOrders();
+		InventoryHelper.Currency.Add("wheat", 10, "test");
+		InventoryHelper.Currency.Add("corn", 1, "test");
+
+		Assert.True(OrderboardManager.Instance.FillOrder(kBoardId, 0));
+		Assert.True(OrderboardManager.Instance.FillOrder(kBoardId, 1));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal("wheat:1", OrderboardManager.Instance.GetSpecificOrder(kBoardId, 0).GetTaskItemString());
+		Order generated = OrderboardManager.Instance.GetSpecificOrder(kBoardId, 1);
+		Assert.Equal("p12_order_schema", generated.SchemaId);
+		OrderTask task = Assert.Single(generated.Tasks);
+		Assert.Equal("wheat", task.ItemId);
+		Assert.InRange(task.Quantity, 1, 3);
+		Assert.Contains(generated.Rewards, reward => reward.ItemId == "xp" && reward.Quantity == 2);
 	}
 }

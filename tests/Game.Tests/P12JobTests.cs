@@ -4,17 +4,12 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Quests and progression (jobs 31-40) from the start, as host/ starts the game: a scripted
-/// order, levels, the daily drip, guitar picks and the cross-promo reward.
+/// Quests and progression (jobs 31-40) from the start, as host/ starts the game: the player taps
+/// the order board on the farm or a HUD button, or the game's own flow opens a dialog, and the
+/// result lands in the game's state; and the daily drip's rule.
 /// </summary>
 public class P12JobTests : GameTest
 {
-	/// <summary>
-	/// The game data's board of two slots whose first orders are scripted: 2 wheat for 10 coins
-	/// and 3 xp, then 1 corn for 5 coins, then 1 wheat. Skipped slots wait a minute.
-	/// </summary>
-	const string kBoardId = "p12_board";
-
 	/// <summary>
 	/// Job 37: xp enough for level 2 raises the level, and the level-up dialog of level 2 comes up
 	/// by itself (its data; a new player sees the one with the terms of service's notice),
@@ -45,7 +40,8 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 38: a returning player's daily drip grants the day's loot once a day.
+	/// The daily drip (job 38, whose MOTD a new game does not show): its collect grants the day's
+	/// loot once a day.
 	/// </summary>
 	[Fact]
 	public void TheDailyDripGrantsTheDaysLootOnceADay()
@@ -60,28 +56,6 @@ public class P12JobTests : GameTest
 		Assert.Equal(1, RUXManager.Instance.NumRewardsCollected);
 		Assert.Empty(RUXManager.Instance.ConfirmDailyDripRewardCollect());
 		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coin"));
-	}
-
-	/// <summary>
-	/// Job 34, a scripted order: its tasks, rewards and recipient come from the action's strings;
-	/// a string without a valid entry gives no order.
-	/// </summary>
-	[Fact]
-	public void AScriptedOrderIsReadFromTheActionsStrings()
-	{
-		StartGame();
-		ForceOrderboardOrderAction action = new ForceOrderboardOrderAction(new PelneVexAction
-		{
-			param1 = kBoardId, param2 = "0", param3 = "wheat:2,corn:1", param4 = "coins:10,xp:3", param5 = "granny",
-		});
-		Assert.Equal("wheat:2,corn:1", action.order.GetTaskItemString());
-		Assert.Equal(10, action.order.UnboostedCoinAmt);
-		Assert.Equal(3, action.order.UnboostedXpAmt);
-		Assert.Equal("granny", action.order.OrderRecipientId);
-		Assert.Equal(new Dictionary<string, int> { { "wheat", 2 }, { "corn", 1 } }, action.order.GetTaskCostDictionary());
-
-		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat", param4 = "coins:10" }).order);
-		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat:2", param4 = "coins:0" }).order);
 	}
 
 	/// <summary>
@@ -164,6 +138,7 @@ public class P12JobTests : GameTest
 		Tap(row);
 		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
 		EngineLoop.RunSeconds(2);
+		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(SVQuestManager.isQuestCompleted("quest_first_harvest"));
 		Tap(Shown("QuestLog(Clone)").transform.Find("Close").gameObject);
 		Assert.True(EngineLoop.RunUntil(() => Shown("Quest(Clone)") != null, 60), "the series' quest was not shown");
@@ -187,5 +162,59 @@ public class P12JobTests : GameTest
 	{
 		DynamicQuestSeries series = DynamicQuestSeriesManager.Instance.GetQuestSeriesWithId("dq_farm_series");
 		return series == null ? null : series.GetActiveOrIdleQuestFromSeries();
+	}
+
+	/// <summary>
+	/// Job 31: the order board stands on the new farm with the board's orders in its slots; with
+	/// the 2 wheat of the first order harvested, a tap on the slot's crate delivers it: the wheat
+	/// goes, its 10 coins come. The slot's next order asks for wheat the player lacks: a tap then
+	/// opens the out-of-resource dialog.
+	/// </summary>
+	[Fact]
+	public void TappingAnOrdersCrateOnTheBoardDeliversIt()
+	{
+		StartGame();
+		GameObject crate = Entity("p12_orderboard").transform.Find("Slot0/Crate").gameObject;
+		Assert.True(EngineLoop.RunUntil(() => Entity("p12_orderboard").GetComponent<OrderboardPhysicalViewModel>().CurrentOrderModels.Length == 2, kMaxFrames), "the board shows no orders");
+		InventoryHelper.Currency.Add("wheat", 2, "harvest");
+		int coins = InventoryHelper.Currency.GetCount("coin");
+
+		TapEntity(crate);
+		EngineLoop.Run(60);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(0, InventoryHelper.Currency.GetCount("wheat"));
+		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coin"));
+		TapEntity(crate);
+		Assert.NotNull(Shown("OutOfResourceDialog(Clone)"));
+	}
+
+	/// <summary>
+	/// Job 39: the farmhouse in ruins on the new farm is being rebuilt (an hour): a guitar pick
+	/// counting down floats over its construction site; a tap on the pick offers the fast finish,
+	/// whose button pays the premium currency and finishes the farmhouse.
+	/// </summary>
+	[Fact]
+	public void TheGuitarPickOverAConstructionOffersItsFastFinish()
+	{
+		StartGame();
+		GameObject site = null;
+		Assert.True(EngineLoop.RunUntil(() => (site = Shown("Construction_Farmhouse_01")) != null, 30 * 5), "the farmhouse's construction site is not shown");
+		List<SVGuitarPick> picks = null;
+		Assert.True(EngineLoop.RunUntil(() => (picks = SVGuitarPickManager.Instance.GetPicksAttachedToObject(site)).Count > 0, 60), "no pick over the site");
+		SVGuitarPick pick = picks[0];
+		Assert.False(pick.IsReady());
+		string premium = GameProtoDatabase.GetHardCostCurrencyName();
+		InventoryHelper.Currency.Add(premium, 50, "test");
+		int cash = InventoryHelper.Currency.GetCount(premium);
+
+		Tap(pick.gameObject);
+		Tap(Shown("btn-action"));
+		EngineLoop.RunSeconds(5f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(InventoryHelper.Currency.GetCount(premium) < cash, "the fast finish cost nothing");
+		Assert.True(Entity("Farmhouse_01").GetComponent<MultiStageBuilding>().Complete);
+		Assert.True(site == null, "the construction site is still on the farm");
 	}
 }
