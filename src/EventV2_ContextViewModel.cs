@@ -1,6 +1,7 @@
 public class EventV2_ContextViewModel : ViewModelBase
 {
 	protected IEventTypeV2Context _eventContext;
+	[UnityEngine.SerializeField]
 	protected string _eventID = string.Empty;
 	
 	public EventV2_ContextViewModel() {}

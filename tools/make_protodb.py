@@ -394,9 +394,11 @@ def weekly_challenge(start, end, challenge_seconds, points_item, thresholds, tou
                                 (1007, [msg((1, i), (3, f), (4, r)) for i, f, r in (tournaments or [])])),
                        start, end, **base)
 
-def leaderboard_event(start, end, points_item, bonus_quests=None):
-    """ProtoLeaderboardEventV2 (240 under ProtoEventV2): 1002 eventPointsItemId; no stages."""
-    return event_v2_of(240, msg((1002, points_item)), start, end, bonus_quests=bonus_quests)
+def leaderboard_event(start, end, points_item, bonus_quests=None, stages=None, **base):
+    """ProtoLeaderboardEventV2 (240 under ProtoEventV2): 1000 leaderboardStages (ProtoLeaderboardStage:
+    2 leaderboardId), 1002 eventPointsItemId."""
+    return event_v2_of(240, msg((1000, [msg((2, b)) for b in (stages or [])]), (1002, points_item)), start, end,
+                       bonus_quests=bonus_quests, **base)
 
 def connect4_event(start, end, phases, offer_sets, points_item, sub_rewards, order_board_dialog=None, **base):
     """ProtoConnect4EventV2 (246 under ProtoEventV2): 1000 phases (ProtoConnect4EventV2Phase:
@@ -775,7 +777,12 @@ ENTRIES = [
     ('p05_wc_intro_motd', motd('Prefabs/UI/Events/WeeklyIntroCard', EVENT_INTRO, 1, 0)),
     # The leaderboard event's bonus chest: a quest (gain 5 corn) whose reward the player collects.
     ('p05_leaderboard_event', leaderboard_event(expr('0'), expr('2000000000'), 'p05_event_points',
-                                                bonus_quests=[('p05_lb_bonus', 'p05_lb_bonus_reward', False, 1)])),
+                                                bonus_quests=[('p05_lb_bonus', 'p05_lb_bonus_reward', False, 1)],
+                                                stages=['p06_weekly'], gem_dialog='LeaderboardMain',
+                                                temp_buildings=['p05_lb_building'])),
+    # The leaderboard event's building on the farm (Resources/NewGame/NewFarm.json).
+    ('p05_lb_building', market(decoration('icon_lb_building', 'Prefabs/Events/LeaderboardBuilding'), 'icon_lb_building', [], 1,
+                               show_in_market=False)),
     ('p05_lb_bonus', paid_quest('p05_leaderboard_bonus', [('p05_lb_bonus_task', 'p05_lb_bonus', RESOURCE_CHANGED, 'corn', 5, 0)], True)),
     ('p05_lb_bonus_reward', loot_table([fixed_drop('coins', 30)], [])),
     ('p05_connect4', connect4_event(expr('0'), expr('2000000000'), [('p05_c4_phase1', 'p05_c4_phase1_quest')],
@@ -789,7 +796,8 @@ ENTRIES = [
     ('p05_c4_intro_motd', motd('Prefabs/UI/Events/Connect4IntroCard', EVENT_INTRO, 1, 0)),
     ('SVUIManagerListInfo@p05_events', event_ui([('MotdMainDialog', 'Prefabs/UI/Events/EventMotdDialog')],
                                                 ['Prefabs/UI/Events/Connect4Main', 'Prefabs/UI/Events/CraftingMain',
-                                                 'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog'])),
+                                                 'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog',
+                                                 'Prefabs/UI/Events/LeaderboardMain'])),
     ('p05_c4_phase1_quest', quest('p05_connect4', [('p05_c4_phase1_task', 'p05_c4_phase1_quest', RESOURCE_CHANGED, 'p05_event_points', 500)],
                                   auto_start=False)),
     ('p05_c4_set1', connect4_offer_set(20, 600, 10,

@@ -176,6 +176,26 @@ public class P05JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 44: the leaderboard event's building stands on the new farm and shows the stage the
+	/// player takes part in (its stage's leaderboard, the weekly board, once that board runs); a tap
+	/// on it opens the event's main dialog.
+	/// </summary>
+	[Fact]
+	public void TheLeaderboardEventsBuildingShowsItsStageAndOpensTheEvent()
+	{
+		StartWithEvents();
+		GameObject building = Entity("p05_lb_building");
+		Assert.NotNull(building);
+		UILabel stage = building.transform.Find("StageName").GetComponent<UILabel>();
+		Assert.True(EngineLoop.RunUntil(() => string.Equals(stage.text, "p06_weekly", StringComparison.OrdinalIgnoreCase), kMaxFrames), "the building shows no stage: " + stage.text);
+
+		TapEntity(building);
+
+		Assert.True(EngineLoop.RunUntil(() => Shown("LeaderboardMain(Clone)") != null, kMaxFrames), "the event's main dialog did not open");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// A bonus quest that starts on its own (the crafting event's) needs no tap: once its task is
 	/// done (five flour) it completes, and its reward (25 coins) flies in.
 	/// </summary>
