@@ -447,6 +447,11 @@ def event_board_event(event_id, start, stop, quest_id, milestones=None):
     8 milestones (the quest's progress each milestone takes)."""
     return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id), (8, milestones))))
 
+def themed_content(name_key, start, end, phases):
+    """ProtoThemedContent (272): 2 nameLocKey, 3 startTimeExpression, 4 endTimeExpression, 11 phases
+    (ProtoThemedContentPhase: 1 questId, 2 iconName)."""
+    return msg((272, msg((2, name_key), (3, start), (4, end), (11, [msg((1, q), (2, i)) for q, i in phases]))))
+
 def real_league(tier_prefix, participants, rewards=None):
     """ProtoRealLeague (271 under ProtoLeague 265): 100 tierPrefix, 102 rewards (ProtoRealLeagueReward:
     2 id, 3 rank counted from 1, 5 lootTableId); the base 2 numParticipants."""
@@ -797,7 +802,10 @@ ENTRIES = [
     ('SVUIManagerListInfo@p05_events', event_ui([('MotdMainDialog', 'Prefabs/UI/Events/EventMotdDialog')],
                                                 ['Prefabs/UI/Events/Connect4Main', 'Prefabs/UI/Events/CraftingMain',
                                                  'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog',
-                                                 'Prefabs/UI/Events/LeaderboardMain'])),
+                                                 'Prefabs/UI/Events/LeaderboardMain', 'Prefabs/UI/Events/ThemedContentMain'])),
+    # A running theme of one phase (gain 30 corn, or complete it now for 6 cash), shown from the HUD.
+    ('p05_theme', themed_content('p05_theme_name', expr('0'), expr('2000000000'), [('p05_theme_phase1', 'icon_theme_phase1')])),
+    ('p05_theme_phase1', paid_quest('p05_theme', [('p05_theme_task1', 'p05_theme_phase1', RESOURCE_CHANGED, 'corn', 30, 6)], True)),
     ('p05_c4_phase1_quest', quest('p05_connect4', [('p05_c4_phase1_task', 'p05_c4_phase1_quest', RESOURCE_CHANGED, 'p05_event_points', 500)],
                                   auto_start=False)),
     ('p05_c4_set1', connect4_offer_set(20, 600, 10,

@@ -196,6 +196,29 @@ public class P05JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 46: the HUD's theme button opens the running theme's phases on its active phase; the
+	/// phase's buy button pays its price in cash (6) and finishes the phase's tasks.
+	/// </summary>
+	[Fact]
+	public void CompletingTheThemesPhaseFromItsDialogPaysCashAndFinishesItsTasks()
+	{
+		StartWithEvents();
+		Assert.Equal("p05_theme", ThemedContentManager.GetActiveThemeId());
+		Assert.True(SVQuestManager.isQuestActive("p05_theme_phase1"));
+		string cash = GameProtoDatabase.GetHardCostCurrencyName();
+		InventoryHelper.Currency.Add(cash, 50, "test");
+
+		Tap(Shown("ThemeButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("ThemePhaseBuy") != null, kMaxFrames), "the theme's dialog did not open");
+		EngineLoop.Run(2);
+		Tap(Shown("ThemePhaseBuy"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(44, InventoryHelper.Currency.GetCount(cash));
+		Assert.True(SVQuestManager.Instance.GetQuest("p05_theme_phase1").AreTasksComplete());
+	}
+
+	/// <summary>
 	/// A bonus quest that starts on its own (the crafting event's) needs no tap: once its task is
 	/// done (five flour) it completes, and its reward (25 coins) flies in.
 	/// </summary>
