@@ -219,6 +219,30 @@ public class P05JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 46: the leaderboard event's main dialog (a tap on its building) holds the event's bonus
+	/// chest; once its quest has counted the corn gained, a tap on the chest completes the quest and
+	/// its reward (30 coins) flies in.
+	/// </summary>
+	[Fact]
+	public void CollectingTheFullBonusChestPaysItsReward()
+	{
+		StartWithEvents();
+		Assert.True(EngineLoop.RunUntil(() => EventV2Manager.IsEventActiveForMeStatic("p05_leaderboard_event"), kMaxFrames), "the leaderboard event did not start");
+		InventoryHelper.Currency.Add("corn", 5, "test");
+		int coins = InventoryHelper.Currency.GetCount("coins");
+		TapEntity(Entity("p05_lb_building"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("BonusCollect") != null, kMaxFrames), "the event's main dialog did not open");
+		EngineLoop.Run(2);
+
+		Tap(Shown("BonusCollect"));
+
+		Assert.Equal(ProtoQuestState.Complete, SVQuestManager.Instance.GetQuest("p05_lb_bonus").runtimeState);
+		bool paid = EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coins") == coins + 30, kMaxFrames);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(paid, "the chest's reward did not come in: " + (InventoryHelper.Currency.GetCount("coins") - coins));
+	}
+
+	/// <summary>
 	/// A bonus quest that starts on its own (the crafting event's) needs no tap: once its task is
 	/// done (five flour) it completes, and its reward (25 coins) flies in.
 	/// </summary>
