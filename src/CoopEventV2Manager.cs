@@ -44,7 +44,7 @@ public class CoopEventV2Manager : EventTypeV2Manager
 		/// <summary>
 		/// The Player collects event points though this inventoryID. Used to calculate bonus chance for lucky offers based on current event points
 		/// </summary>
-		public string EventPointsItemId { get; private set; }
+		public string EventPointsItemId { get; set; }
 
 		/// <summary>
 		/// Data from the current coop challenge
@@ -308,6 +308,7 @@ public class CoopEventV2Manager : EventTypeV2Manager
 		context.EndTimestamp = protoData.endTimestamp.EvaluateOrDefault(0);
 		context.Requirements = protoData.requirements;
 		context.GemTabs = protoData.gemTabs;
+		context.EventPointsItemId = ((ProtoCoopEventV2)protoData).eventPointItemId;
 		context.EventV2MerchantComponent = gameObject.AddComponent<CoopEventV2MerchantComponent>();
 		context.EventV2MerchantComponent.Initialize(context);
 		// -1 means no challenge has started yet. CoolDown lifts this to the server's completed

@@ -25,6 +25,7 @@ public class CoopEventV2MerchantComponent : EventV2MerchantComponent
 
 		TrackTokenBase = TRACK_TOKEN_BASE;
 		ContextId = _context.ID;
+		EventPointsKey = _context.EventPointsItemId;
 	}
 	
 	public override string GetMerchantId()

@@ -424,7 +424,7 @@ def crafting_event(start, end, phases, intro_quest=None, bonus_quests=None, **ba
 # QuestTaskType.JoinAlliance (src/QuestTypes.cs, counted from 0)
 JOIN_ALLIANCE = 34
 
-def coop_event(start, end, challenges, themes, points_item, challenge_key, intro_quest=None):
+def coop_event(start, end, challenges, themes, points_item, challenge_key, intro_quest=None, **base):
     """ProtoCoopEventV2 (238 under ProtoEventV2): 1000 challenges (ProtoCoopChallenge: 2 challengeId,
     3 duration, 4 rewardsLootTableId, 7 maxNumOfOrders, 8 startTime, 9 guildCurrencyName), 1001 themes
     (ProtoCoopChallengeTheme: 2 themeId, 3 merchantName), 1004 eventPointItemId,
@@ -432,7 +432,7 @@ def coop_event(start, end, challenges, themes, points_item, challenge_key, intro
     return event_v2_of(238, msg((1000, [msg((2, c), (3, d), (4, r), (7, n), (8, t), (9, g)) for c, t, d, r, n, g in challenges]),
                                 (1001, [msg((2, i), (3, m)) for i, m in themes]),
                                 (1004, points_item), (1005, challenge_key)),
-                       start, end, intro_quest=intro_quest)
+                       start, end, intro_quest=intro_quest, **base)
 
 def paid_quest(quest_line, tasks, auto_start, completes_unseen=False):
     """ProtoQuest (115) whose tasks can be bought through: 2 visible, 5 questLine, 12 tasks
@@ -802,7 +802,8 @@ ENTRIES = [
     ('SVUIManagerListInfo@p05_events', event_ui([('MotdMainDialog', 'Prefabs/UI/Events/EventMotdDialog')],
                                                 ['Prefabs/UI/Events/Connect4Main', 'Prefabs/UI/Events/CraftingMain',
                                                  'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog',
-                                                 'Prefabs/UI/Events/LeaderboardMain', 'Prefabs/UI/Events/ThemedContentMain'])),
+                                                 'Prefabs/UI/Events/LeaderboardMain', 'Prefabs/UI/Events/ThemedContentMain',
+                                                 'Prefabs/UI/Events/CoopMain'])),
     # A running theme of one phase (gain 30 corn, or complete it now for 6 cash), shown from the HUD.
     ('p05_theme', themed_content('p05_theme_name', expr('0'), expr('2000000000'), [('p05_theme_phase1', 'icon_theme_phase1')])),
     ('p05_theme_phase1', paid_quest('p05_theme', [('p05_theme_task1', 'p05_theme_phase1', RESOURCE_CHANGED, 'corn', 30, 6)], True)),
@@ -841,7 +842,8 @@ ENTRIES = [
                             [('p05_coop_c1', expr('0'), expr('2000000000'), 'p05_coop_reward', 3, 'P05Coop'),
                              ('p05_coop_c2', expr('0'), expr('2000000000'), 'p05_coop_reward', 3, 'P05Coop2')],
                             [('p05_coop_theme', 'p05_coop_merchant')], 'p05_coop_points', 'p05_coop_challenge',
-                            intro_quest='p05_coop_intro')),
+                            intro_quest='p05_coop_intro', gem_dialog='CoopMain')),
+    ('p05_coop_intro_motd', motd('Prefabs/UI/Events/CoopIntroCard', EVENT_INTRO, 1, 0)),
     ('p05_coop_points', item('icon_coop_points')),
     ('p05_coop_reward', loot_table([fixed_drop('coins', 40)], [])),
     ('p05_coop_intro', paid_quest('p05_coop', [('p05_coop_intro_task', 'p05_coop_intro', JOIN_ALLIANCE, None, 1, 0)], False, True)),

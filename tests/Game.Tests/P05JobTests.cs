@@ -243,6 +243,36 @@ public class P05JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 42: the HUD's co-op button shows the event's intro card, whose start button starts its
+	/// tutorial (join a co-op); once the player is in a co-op, the event waits for the server to name
+	/// the challenge the co-op is on (the runtime settings, asked again), and the first starts. The
+	/// card's open button shows the event's main dialog with the co-op's points toward the
+	/// challenge's goal (days times points a day times members).
+	/// </summary>
+	[Fact]
+	public void JoiningACoopFromTheEventsCardStartsTheChallengeTheServerNames()
+	{
+		StartWithEvents();
+		RunToState(kCoopId, typeof(CoopEventV2ActiveForAllState));
+
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopStartButton"));
+		Assert.Equal(typeof(CoopEventV2TutorialState).Name, EventV2Manager.GetEventStateNameStatic(kCoopId));
+		Assert.True(EngineLoop.RunUntil(() => Shown("CoopIntroCard(Clone)") == null, kMaxFrames), "the intro card did not close");
+		CreateAlliance("Coop Farmers");
+		RunToState(kCoopId, typeof(CoopEventV2CoolDownState));
+		SVZRuntime.Instance.CheckNow();
+		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
+
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopOpenButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open");
+		EngineLoop.Run(2);
+		Assert.Equal("0/30", ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// A bonus quest that starts on its own (the crafting event's) needs no tap: once its task is
 	/// done (five flour) it completes, and its reward (25 coins) flies in.
 	/// </summary>
