@@ -45,13 +45,24 @@ public static class SVTime
 		return (long)(DateTime.UtcNow - Epoch).TotalMilliseconds;
 	}
 
+	private static readonly System.Collections.Generic.Dictionary<string, long> _featureOffsets = new System.Collections.Generic.Dictionary<string, long>();
+
 	/// <summary>
-	/// The time a feature runs on. No feature has its own clock offset in this build, so it is the
-	/// current Unix time.
+	/// The time a feature runs on: the current Unix time moved by the feature's clock offset (none
+	/// unless one was set).
 	/// </summary>
 	public static long CurrentUnixWithFeatureOffset(string feature)
 	{
-		return CurrentUnix();
+		long offset;
+		return CurrentUnix() + (feature != null && _featureOffsets.TryGetValue(feature, out offset) ? offset : 0L);
+	}
+
+	/// <summary>
+	/// Moves a feature's clock by the given seconds from the current time (0 puts it back).
+	/// </summary>
+	public static void SetFeatureOffset(string feature, long seconds)
+	{
+		_featureOffsets[feature] = seconds;
 	}
 
 	/// <summary>

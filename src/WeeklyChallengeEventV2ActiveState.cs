@@ -93,7 +93,7 @@ public class WeeklyChallengeEventV2ActiveState : EventV2State<WeeklyChallengeEve
     {
         // The latest time seen is stored and reused, so setting the device clock back cannot
         // reopen an ended week.
-        long currUnix = SVTime.CurrentUnix();
+        long currUnix = SVTime.CurrentUnixWithFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME);
         if (_context.ChallengeLastTimestamp < currUnix)
             _context.ChallengeLastTimestamp = currUnix;
         else
@@ -145,7 +145,7 @@ public class WeeklyChallengeEventV2ActiveState : EventV2State<WeeklyChallengeEve
     /// </summary>
     public bool IsTimeForRewarding()
     {
-        long currUnix = SVTime.CurrentUnix();
+        long currUnix = SVTime.CurrentUnixWithFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME);
         if (_context.ChallengeLastTimestamp < currUnix)
             _context.ChallengeLastTimestamp = currUnix;
         else

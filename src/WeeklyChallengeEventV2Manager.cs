@@ -12,6 +12,11 @@ using UnityEngine;
 /// </summary>
 public class WeeklyChallengeEventV2Manager : EventTypeV2Manager
 {
+	/// <summary>
+	/// The feature whose clock the week runs on (SVTime.CurrentUnixWithFeatureOffset).
+	/// </summary>
+	public const string FEATURE_TIME = "WeeklyChallenge";
+
 	public enum Trigger
 	{
 		ActivateForAll,

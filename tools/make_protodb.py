@@ -776,7 +776,10 @@ ENTRIES = [
     ('p05_prize_box', item('icon_prize_box')),
     ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'p05_wc_points',
                                            [(expr('100'), [1, 2, 3])],
-                                           tournaments=[('p05_wc_tournament', '', 'p06_weekly')], intro_quest='p05_wc_intro')),
+                                           tournaments=[('p05_wc_tournament', '', 'p06_weekly')], intro_quest='p05_wc_intro',
+                                           temp_buildings=['Weekly_Challenge_Cart_01'])),
+    # The weekly challenge's cart on the farm (Resources/NewGame/NewFarm.json).
+    ('p05_wc_cart', market(decoration('icon_wc_cart', 'Prefabs/Events/WeeklyCart'), 'icon_wc_cart', [], 1, show_in_market=False)),
     # The weekly challenge's tutorial ends with the week's first points; its intro card.
     ('p05_wc_intro', paid_quest('p05_weekly_intro', [('p05_wc_intro_task', 'p05_wc_intro', RESOURCE_CHANGED, 'p05_wc_points', 1, 0)], False, True)),
     ('p05_wc_intro_motd', motd('Prefabs/UI/Events/WeeklyIntroCard', EVENT_INTRO, 1, 0)),

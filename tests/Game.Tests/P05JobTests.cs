@@ -150,7 +150,7 @@ public class P05JobTests : GameTest
 	/// Job 45: the HUD's weekly challenge button shows the week's intro card; its start button starts
 	/// the player's week (its tutorial ends with the first points), whose tiers the week's points
 	/// reach, and the points are the player's score on the week's tournament board (the weekly
-	/// leaderboard).
+	/// leaderboard); the week ends on its own clock.
 	/// </summary>
 	[Fact]
 	public void StartingTheWeekFromItsCardPutsItsPointsOnTheTournamentBoard()
@@ -173,6 +173,25 @@ public class P05JobTests : GameTest
 		Assert.Equal(1, context.getTierAttained());
 		Assert.Equal(250, LeaderboardManager.Instance.GetLeaderboardById("p06_weekly").GetPlayerScore());
 		Assert.Empty(EngineLoop.Exceptions);
+
+		// A week later on the week's clock, the week ends (once the board's final scores are in);
+		// a tap on the week's cart collects its rewards, and the tournament's first place pays.
+		try
+		{
+			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 8 * SVTime.SECONDS_PER_DAY);
+			RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2RewardState));
+			int coins = InventoryHelper.Currency.GetCount("coins");
+
+			TapEntity(Entity("p05_wc_cart"));
+
+			Assert.True(EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coins") == coins + 100, kMaxFrames),
+				"the tournament's first place paid no 100 coins: " + (InventoryHelper.Currency.GetCount("coins") - coins) + ", " + EventV2Manager.GetEventStateNameStatic(kWeeklyId));
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+		finally
+		{
+			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 0);
+		}
 	}
 
 	/// <summary>
