@@ -136,8 +136,6 @@ def boost(type_id, icon, currency, price, duration, mods):
 
 # MotdCardType.RateThisGame (src/MotdCardType.cs, counted from 0)
 RATE_THIS_GAME = 3
-# MotdCardType.EventIntro (P05)
-EVENT_INTRO = 23
 
 def motd(prefab, card_type, level_requirement, cooldown_seconds, requirements=None):
     """ProtoMotd (216): 4 levelRequirement, 5 customRequirements, 6 prefab, 7 cooldownSeconds,
@@ -378,6 +376,9 @@ def event_v2_of(kind, fields, start, end, level_unlock=None, intro_quest=None, b
                                                      for b in (bonus_quests or [])]),
                                                (12, [msg((1, n)) for n in (temp_buildings or [])]),
                                                (100, gem_dialog), (101, reward_dialog))))
+
+# MotdCardType.EventIntro (src/MotdCardType.cs, counted from 0): the events' intro cards
+EVENT_INTRO = 23
 
 def event_ui(prefab_from_component, dialogs):
     """ProtoUIManagerData (120) of the events' views: 3 dialogPrefabs (opened by name, the event
