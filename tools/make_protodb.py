@@ -85,12 +85,17 @@ def building(prefab, level_unlock, construction_seconds, open_expression=None):
     """ProtoBuilding (218): 2 prefab, 8 levelUnlock, 3 constructionTimeSeconds, 9 openExpression."""
     return msg((218, msg((2, prefab), (8, level_unlock), (3, construction_seconds), (9, open_expression))))
 
-def market(subtype, market_icon, costs, level_unlock, show_in_market=True, priority=None, sell_price=None, group=None):
+def market(subtype, market_icon, costs, level_unlock, show_in_market=True, priority=None, sell_price=None, group=None,
+           category=None):
     """ProtoMarketItem (1001): the subtype's message first, then 102 marketIcon, 103 purchaseCosts,
-    104 levelUnlock, 105 showInMarket, 108 marketPriority, 110 groupName, 114 sellPrice."""
+    104 levelUnlock, 105 showInMarket, 108 marketPriority, 110 groupName, 114 sellPrice,
+    116 marketCategory (the market tab it shows on)."""
     return msg((1001, subtype + msg((102, market_icon), (103, [pair(k, v) for k, v in costs]),
                                     (104, level_unlock), (105, show_in_market), (108, priority), (110, group),
-                                    (114, sell_price))))
+                                    (114, sell_price), (116, category))))
+
+# MarketCategory (src/MarketCategory.cs): the market's tabs
+MARKET_BUILDINGS, MARKET_DECORATION, MARKET_SPECIAL = 3, 4, 8
 
 def decoration(icon, prefab):
     """ProtoDecoration (202 under ProtoMarketItem): 2 icon, 3 prefab."""
@@ -126,16 +131,18 @@ def storage_level(number, total_items, costs, storage_type):
 # BoostModifierType.GrowTime (src/BoostModifierType.cs: Invalid is -1, EventPoints 0, ...)
 GROW_TIME = 5
 
-def boost(type_id, icon, currency, price, duration, mods):
-    """ProtoBoost (242 under ProtoMarketItem): 2 typeID, 3 icon, 5 currency, 6 price, 7 duration,
+def boost(type_id, icon, currency, price, duration, mods, prefabs=None):
+    """ProtoBoost (242 under ProtoMarketItem): 2 typeID, 3 icon, 4 prefabs (what it shows on the
+    farm while it runs), 5 currency, 6 price, 7 duration,
     10 mods (ProtoBoostModifier: the modifier kind's message first, BoostModGrowTime 784 with
     8 itemId; then 1 id, 2 boostId, 3 type, 4 amount)."""
-    return msg((242, msg((2, type_id), (3, icon), (5, currency), (6, price), (7, duration),
+    return msg((242, msg((2, type_id), (3, icon), (4, prefabs), (5, currency), (6, price), (7, duration),
                          (10, [msg((784, msg((8, item_id))), (1, mod_id), (2, boost_id), (3, GROW_TIME), (4, amount))
                                for mod_id, boost_id, item_id, amount in mods]))))
 
-# MotdCardType.RateThisGame (src/MotdCardType.cs, counted from 0)
+# MotdCardType.RateThisGame, BonoCollection (src/MotdCardType.cs, counted from 0)
 RATE_THIS_GAME = 3
+BONO_COLLECTION = 30
 
 def motd(prefab, card_type, level_requirement, cooldown_seconds, requirements=None):
     """ProtoMotd (216): 4 levelRequirement, 5 customRequirements, 6 prefab, 7 cooldownSeconds,
@@ -158,12 +165,14 @@ def loot_table(fixed, random):
 # QuestTaskType.ResourceChanged (src/QuestTypes.cs, counted from 0)
 RESOURCE_CHANGED = 10
 
-def quest(quest_line, tasks, auto_start=True, requirements=None):
+def quest(quest_line, tasks, auto_start=True, requirements=None, giver=None, on_complete_actions=()):
     """ProtoQuest (115): 2 visible, 3 requirements, 5 questLine, 12 tasks (ProtoQuestTask: 1 id,
-    2 quest, 3 type, 5 param, 6 amount), 26 autoStart."""
+    2 quest, 3 type, 5 param, 6 amount), 25 giverName, 26 autoStart, 29 onCompleteActions
+    (PelneVexAction: 1 actionType, 4 param1, 5 param2)."""
     return msg((115, msg((2, True), (3, requirements), (5, quest_line),
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a)) for t, q, kind, p, a in tasks]),
-                         (26, auto_start))))
+                         (25, giver), (26, auto_start),
+                         (29, [msg((1, kind), (4, p1), (5, p2)) for kind, p1, p2 in on_complete_actions]))))
 
 # OrderItemSourceType.crop (src/Orderboard.cs, counted from 0)
 SOURCE_CROP = 4
@@ -211,9 +220,10 @@ def critter_habitat(icon, xp_item, level_xps, feeds):
                               for feed_id, wait, weights in feeds]),
                          (3, icon), (4, xp_item), (5, [msg((1, xp)) for xp in level_xps]))))
 
-def ui_manager_data(prefab_from_component):
-    """ProtoUIManagerData (120): 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
-    return msg((120, msg((5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
+def ui_manager_data(prefab_from_component, dialog_prefabs=None):
+    """ProtoUIManagerData (120): 3 dialogPrefabs (the dialogs opened by name: the prefab path ends
+    with the name), 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
+    return msg((120, msg((3, dialog_prefabs or []), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
 
 def hero(icon, prefab, visual):
     """ProtoHero (205 under ProtoMarketItem): 2 icon, 3 prefab, 37 visual (the figure's prefab)."""
@@ -229,9 +239,11 @@ def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=()):
                                 (52, [msg((1, lvl), (2, points)) for lvl, points in mastery_levels])))),
                   None, [], level_unlock, show_in_market=False)
 
-def achievement(group, sequence, progress, loot, level_unlock=1):
-    """ProtoAchievement (125): 2 progress, 6 loot, 11 levelUnlock, 12 group, 13 sequence."""
-    return msg((125, msg((2, progress), (6, loot), (11, level_unlock), (12, group), (13, sequence))))
+def achievement(group, sequence, progress, loot, level_unlock=1, icon=None, reward_item=None, steps=None):
+    """ProtoAchievement (125): 2 progress, 6 loot, 8 icon, 9 rewardItem, 10 steps, 11 levelUnlock,
+    12 group, 13 sequence."""
+    return msg((125, msg((2, progress), (6, loot), (8, icon), (9, reward_item), (10, steps), (11, level_unlock),
+                         (12, group), (13, sequence))))
 
 def dynamic_quest_task(categories, kind, param, amount_base, amount_multiplier=None, amount_cap=None):
     """ProtoDynamicQuestTask (257): 2 categories, 3 type, 8 param, 14 amountBaseExpression,
@@ -239,14 +251,19 @@ def dynamic_quest_task(categories, kind, param, amount_base, amount_multiplier=N
     return msg((257, msg((2, categories), (3, kind), (8, param), (14, amount_base),
                          (19, amount_multiplier), (20, amount_cap))))
 
-def dynamic_quest_series(quests, active_seconds, history_settings, task_sources, tuning_prefix):
+def dynamic_quest_series(quests, active_seconds, history_settings, task_sources, tuning_prefix, giver=None):
     """ProtoDynamicQuestSeries (256): 2 questDefinitions (ProtoDynamicQuest: 1 questId,
-    4 rewardLootTableId, 16 rewardIsLootTable), 3 activeSeconds, the settings of 5 its quest and
-    6 task history lengths and 7 its recent content's level range, 11 specificTaskSources
+    2 giverName, 4 rewardLootTableId, 16 rewardIsLootTable), 3 activeSeconds, the settings of 5 its
+    quest and 6 task history lengths and 7 its recent content's level range, 11 specificTaskSources
     (ProtoDynamicQuestTaskSource: 1 taskId, 2 weight), 16 dynamicTuningPrefix."""
-    return msg((256, msg((2, [msg((1, q), (4, l), (16, True)) for q, l in quests]), (3, active_seconds),
+    return msg((256, msg((2, [msg((1, q), (2, giver), (4, l), (16, True)) for q, l in quests]), (3, active_seconds),
                          (5, history_settings[0]), (6, history_settings[1]), (7, history_settings[2]),
                          (11, [msg((1, t), (2, w)) for t, w in task_sources]), (16, tuning_prefix))))
+
+def custom_level_up_dialog(level, award_loot_table):
+    """ProtoCustomLevelUpDialog (228): 2 level, 3 type (0 unlocked items), 4 cameraTarget and
+    5 buttonLocText (empty: no pan, the default button text), 12 awardItemsLootTable."""
+    return msg((228, msg((2, level), (4, ''), (5, ''), (12, award_loot_table))))
 
 def scripted_orderboard(slots_expression, skip_expression, orders):
     """ProtoOrderboard (253) whose first orders are scripted: 13 scriptedOrderSequences
@@ -255,12 +272,12 @@ def scripted_orderboard(slots_expression, skip_expression, orders):
     return msg((253, msg((13, [msg((1, i), (2, t), (3, r)) for i, t, r in orders]),
                          (24, slots_expression), (26, skip_expression))))
 
-def quest_with_rewards(quest_line, tasks, rewards):
+def quest_with_rewards(quest_line, tasks, rewards, giver=None):
     """ProtoQuest (115) that starts and completes by itself: 2 visible, 5 questLine, 12 tasks,
-    26 autoStart, 30 autoComplete, 35 rewards (ProtoQuestReward: 1 item, 2 amount)."""
+    25 giverName, 26 autoStart, 30 autoComplete, 35 rewards (ProtoQuestReward: 1 item, 2 amount)."""
     return msg((115, msg((2, True), (5, quest_line),
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a)) for t, q, kind, p, a in tasks]),
-                         (26, True), (30, True),
+                         (25, giver), (26, True), (30, True),
                          (35, [msg((1, i), (2, a)) for i, a in rewards]))))
 def land_expansion(loot_table, unlock_level=0, unlock_coins=0, hero=None, plot_contains='',
                    parts=(0, 0, 0), enforce_adjacency=False):
@@ -272,12 +289,21 @@ def land_expansion(loot_table, unlock_level=0, unlock_coins=0, hero=None, plot_c
                          (16, plot_contains), (23, rare or None), (24, uncommon or None), (25, common or None),
                          (26, enforce_adjacency or None))))
 
-def obstacle(prefab, cost_item, cost_amount, loot_table, max_use, generate_on_expansion=False):
+def obstacle(prefab, cost_item, cost_amount, loot_table, max_use, generate_on_expansion=False, use_clearing_part=False):
     """ProtoObstacles (208 under ProtoMarketItem): 7 prefab, 9 clearingParts
     (ProtoObstacleClearingPart: 1 costItem, 2 costAmount, 3 multiRollLoottables), 10 maxUse,
-    14 generateOnExpansion."""
+    14 generateOnExpansion, 17 useClearingPart (a tap opens the clear window)."""
     return msg((208, msg((7, prefab), (9, msg((1, cost_item), (2, cost_amount), (3, pair(loot_table, 1)))),
-                         (10, max_use), (14, generate_on_expansion or None))))
+                         (10, max_use), (14, generate_on_expansion or None), (17, use_clearing_part or None))))
+
+# SVMarketCategories.Category.Backporch: the market items edit mode may store on the back porch
+BACKPORCH = 9
+
+def backporch_decoration(icon, prefab, costs, level_unlock, sell_price):
+    """ProtoDecoration (202) of a market item (1001: 102 marketIcon, 103 purchaseCosts, 104 levelUnlock,
+    114 sellPrice, 116 marketCategory) in the back porch's category."""
+    return msg((1001, decoration(icon, prefab) + msg((102, icon), (103, [pair(k, v) for k, v in costs]),
+                                                     (104, level_unlock), (114, sell_price), (116, BACKPORCH))))
 
 # --- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of chance,
 # prize boxes ------------------------------------------------------------------------------------
@@ -292,12 +318,12 @@ def p11_item(icon, source=None, offer_price=0, offer_xp=0, make_seconds=0, level
                          (46, offer_xp or None), (47, hide_in_dragon or None), (83, prize_box))))
 
 def p11_merchant(min_offers, max_offers, offer_wait, active_seconds, wait_seconds, sources, level_unlock=1,
-                 check_crafting=False):
+                 check_crafting=False, prefab=None):
     """ProtoMerchant (206 under ProtoMarketItem 1001, 104 levelUnlock): 34 maxOffers, 35 minOffers,
     36 offerWaitSeconds, 38 activeSeconds, 39 waitSeconds, 46 sources (ProtoMerchantSource:
     1 merchantId, 2 itemId, 3 chance, 4 maxSlots, 5 pikeSpecialChance), 49 goldBonusMultiplier,
-    50 xpBonusMultiplier, 51 checkCraftingAbility."""
-    return msg((1001, msg((206, msg((34, max_offers), (35, min_offers), (36, offer_wait), (38, active_seconds),
+    50 xpBonusMultiplier, 51 checkCraftingAbility, 17 prefab."""
+    return msg((1001, msg((206, msg((17, prefab), (34, max_offers), (35, min_offers), (36, offer_wait), (38, active_seconds),
                                     (39, wait_seconds),
                                     (46, [msg((1, m), (2, i), (3, c), (4, s), (5, k)) for m, i, c, s, k in sources]),
                                     (49, 1.0), (50, 1.0), (51, check_crafting or None))),
@@ -337,9 +363,14 @@ def timed_orderboard(prefix, slots_expression, scripted, bulk_loot, wholesale=Tr
     return msg((253, msg((4, 1.0), (11, prefix), (13, [msg((2, t), (3, r)) for t, r in scripted]),
                          (24, slots_expression), (31, wholesale), (51, True), (52, bulk_loot))))
 
-def prize_box(loot_ids, amounts):
-    """ProtoPrizeBox (248): 3 lootOrDeckIds, 6 lootOrDeckAmounts."""
-    return msg((248, msg((3, list(loot_ids)), (6, list(amounts)))))
+def prize_box(loot_ids, amounts, dialog=None, prefab=None):
+    """ProtoPrizeBox (248): 2 prizeBoxDialogPrefab (a registered dialog's name), 3 lootOrDeckIds,
+    4 prizeBoxPrefab (the box shown), 6 lootOrDeckAmounts."""
+    return msg((248, msg((2, dialog), (3, list(loot_ids)), (4, prefab), (6, list(amounts)))))
+
+def p11_ui_dialogs(prefab_from_component, dialog_prefabs):
+    """ProtoUIManagerData (120): 3 dialogPrefabs (opened by name), 5 prefabNameFromComponentType."""
+    return msg((120, msg((3, list(dialog_prefabs)), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
 
 def sea_sector():
     """ProtoSeaSector (244): no fields needed; its id is its "x,y" key."""
@@ -498,13 +529,13 @@ def prize_box_item(icon, prize_box_id):
 
 ENTRIES = [
     # Settings the start reads (GameProtoDatabase, SVPlayer, HeroManager, the currency checks).
-    ('SoftCostCurrency', setting('coins')),
+    ('SoftCostCurrency', setting('coin')),
     ('HardCostCurrency', setting('cash')),
     ('ConsumablesCurrency', setting('consumables')),
-    ('SpecialCostCurrency', setting('keys')),
-    ('SpecialCostCurrencyNames', setting('keys;tickets')),
-    ('SpecialCurrencyDeckOfCardsKey', setting('keys')),
-    ('LoggedCurrencies', setting('coins;cash')),
+    ('SpecialCostCurrency', setting('key')),
+    ('SpecialCostCurrencyNames', setting('key;tickets')),
+    ('SpecialCurrencyDeckOfCardsKey', setting('key')),
+    ('LoggedCurrencies', setting('coin;cash')),
     ('FarmPlot', setting('plot')),
     ('MaxLevelLootTable', setting('maxlevel_loot')),
     ('MaxHeroesToRender', setting('4')),
@@ -527,9 +558,9 @@ ENTRIES = [
     ('mapChunkCenterZ', setting('0')),
 
     # Items: the currencies, xp and farm goods.
-    ('coins', item('icon_coins')),
+    ('coin', item('icon_coins')),
     ('cash', item('icon_cash')),
-    ('keys', item('icon_keys')),
+    ('key', item('icon_keys')),
     ('xp', item('icon_xp')),
     ('wheat', item('icon_wheat', sell_price=3, show_in_silo=True)),
     ('corn', item('icon_corn', sell_price=5, show_in_silo=True, level_unlock=2)),
@@ -543,8 +574,8 @@ ENTRIES = [
     ('level_5', level(5, 1000, 4)),
 
     # Crops and what harvesting them drops.
-    ('crop_wheat', crop(1, 'Crops/crop_wheat', 'icon_wheat', 'crop_wheat_harvest', 'wheat', 120, 'coins', 5)),
-    ('crop_corn', crop(2, 'Crops/crop_corn', 'icon_corn', 'crop_corn_harvest', 'corn', 300, 'coins', 10)),
+    ('crop_wheat', crop(1, 'Crops/crop_wheat', 'icon_wheat', 'crop_wheat_harvest', 'wheat', 120, 'coin', 5)),
+    ('crop_corn', crop(2, 'Crops/crop_corn', 'icon_corn', 'crop_corn_harvest', 'corn', 300, 'coin', 10)),
     ('crop_wheat_harvest', loot_table([fixed_drop('wheat', 2)], [random_drop('xp', 1, 0.5)])),
     ('crop_corn_harvest', loot_table([fixed_drop('corn', 2)], [random_drop('xp', 2, 0.5)])),
     ('maxlevel_loot', loot_table([fixed_drop('cash', 1)], [])),
@@ -552,29 +583,55 @@ ENTRIES = [
     # Buildings and market items.
     ('building_barn', building('Buildings/building_barn', 1, 0)),
     ('building_silo', building('Buildings/building_silo', 1, 0)),
-    ('deco_fence', market(decoration('icon_fence', 'Decorations/deco_fence'), 'icon_fence', [('coins', 10)], 1, priority=1, sell_price=2)),
+    ('deco_fence', market(decoration('icon_fence', 'Decorations/deco_fence'), 'icon_fence', [('coin', 10)], 1, priority=1, sell_price=2,
+                           category=MARKET_DECORATION)),
     ('merchant_pike', market(merchant('Merchants/merchant_pike', 'icon_pike', 1, 3, 600, 3600, 7200,
                                       [('merchant_pike', 'wheat', 60, 1), ('merchant_pike', 'corn', 40, 1)]),
-                             'icon_pike', [('coins', 100)], 3)),
+                             'icon_pike', [('coin', 100)], 3)),
 
     ('mill_flour', market(mill('Mills/mill_flour', 'icon_mill_flour',
-                               [([('wheat', 3)], 300, 'mill_flour_output', 'flour', 2)]),
-                          'icon_mill_flour', [('coins', 50)], 2)),
+                               [([('wheat', 3)], 300, 'mill_flour_output', 'flour', 1)]),
+                          'icon_mill_flour', [('coin', 50)], 2, category=MARKET_BUILDINGS)),
     ('flour', item('icon_flour', sell_price=12, show_in_barn=True, level_unlock=2)),
     ('mill_flour_output', loot_table([fixed_drop('flour', 1)], [])),
     ('workshop_kitchen', market(workshop('Workshops/workshop_kitchen', 'kitchen', 'icon_kitchen', 1, 2),
-                                'icon_kitchen', [('coins', 200)], 4, group='kitchen')),
+                                'icon_kitchen', [('coin', 200)], 4, group='kitchen')),
     ('storage_barn_1', storage_level(1, 50, [], BARN)),
-    ('storage_barn_2', storage_level(2, 75, [('coins', 100)], BARN)),
+    ('storage_barn_2', storage_level(2, 75, [('coin', 100)], BARN)),
     ('storage_silo_1', storage_level(1, 50, [], SILO)),
 
     ('boost_fast_wheat', market(boost('grow', 'icon_boost_grow', 'cash', 5, 3600,
-                                      [('boost_fast_wheat_mod', 'boost_fast_wheat', 'wheat', 20)]),
-                                'icon_boost_grow', [('cash', 5)], 3)),
+                                      [('boost_fast_wheat_mod', 'boost_fast_wheat', 'wheat', 20)],
+                                      prefabs='Boosts/boost_fast_wheat'),
+                                'icon_boost_grow', [('cash', 5)], 1, category=MARKET_SPECIAL)),
     ('motd_rate_game', motd('Dialogs/RateThisGame', RATE_THIS_GAME, 5, 86400)),
+    # ---- Market, purchases, boosts (P10): the market's dialog (by its component, for the
+    # market's openers) and how many decorations may stand on the farm.
+    ('SVUIManagerListInfo@p10_market', ui_manager_data([('Market', 'Prefabs/UI/Market/Market'),
+                                                        ('MarketBoostPurchaseConfirm', 'Prefabs/UI/Market/MarketBoostPurchaseConfirm'),
+                                                        ('MotdMainDialog', 'Prefabs/UI/Motd/MotdMainDialog')])),
+    ('MarketDecoPlacedLimit', setting('20')),
+    # The buy page (IAPManager, ButtonOpenInAppPurchaseDialog): the plain purchase dialog.
+    ('BuyPage_NewDialog', setting(expression=expr('0'))),
+    # The purchase collection (a pack MOTD, job 19): a scarecrow and a bench bought with coins from its
+    # cards, opened by its HUD button until the end time; then placed from the market for free.
+    ('p10_deco_scarecrow', market(decoration('icon_scarecrow', 'Decorations/p10_deco_scarecrow'), 'icon_scarecrow',
+                                  [('coin', 15)], 1, priority=2, sell_price=3, category=MARKET_DECORATION)),
+    ('p10_deco_bench', market(decoration('icon_bench', 'Decorations/p10_deco_bench'), 'icon_bench',
+                              [('coin', 20)], 1, priority=3, sell_price=4, category=MARKET_DECORATION)),
+    ('p10_motd_collection', motd('Prefabs/UI/Motd/PurchaseMOTD', BONO_COLLECTION, 1, 0)),
+    ('PurchaseCollection_Active', setting(expression=expr('1'))),
+    ('PurchaseCollection_IAP_IDs', setting('p10_deco_scarecrow,p10_deco_bench')),
+    ('PurchaseCollectionKey', setting('p10_collection')),
+    ('PurchaseCollectionEndTimestamp', setting(expression=expr('2000000000'))),
+    ('PurchaseCollectionBuyAllDiscount', setting('0')),
+    # Twice-is-nice offers (after a real-money purchase, which the store stand-in never completes): off.
+    ('TwiceIsNiceActive', setting(expression=expr('0'))),
+    # ---- end of market, purchases, boosts
 
     # A quest, the orderboard and an event.
-    ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)])),
+    ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)],
+                                  giver='granny', on_complete_actions=[('OpenDynamicQuestSeriesActiveQuest', 'dq_farm_series', 'true')])),
     ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'))),
     ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
     # ---- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of
@@ -594,7 +651,8 @@ ENTRIES = [
     ('normal_stack_0', stack_size_table(0, 2, 4, 'normal')),
     # The visiting merchant: two offers, one from each workshop.
     ('p11_merchant', p11_merchant(2, 3, 600, 0, 0, [('p11_merchant', 'p11_bakery', 50, 1, 0),
-                                                    ('p11_merchant', 'p11_dairy', 50, 1, 0)])),
+                                                    ('p11_merchant', 'p11_dairy', 50, 1, 0)],
+                                  prefab='Merchants/p11_merchant')),
     ('deck_eee_stamps_1', deck([('p11_stamp_gold', 1.0, 1)], 4)),
     ('p11_stamp_gold', item('icon_stamp_gold')),
     # The lighthouse merchant: farmland (1) and keepsake (2) goods, the treasures (3);
@@ -605,7 +663,8 @@ ENTRIES = [
                                                            ('p11_lighthouse', 'p11_cake', 0, 0, 2),
                                                            ('p11_lighthouse', 'p11_pearl', 0, 0, 3),
                                                            ('p11_lighthouse', 'p11_shell', 0, 0, 3),
-                                                           ('p11_lighthouse', 'p11_coral', 0, 0, 3)])),
+                                                           ('p11_lighthouse', 'p11_coral', 0, 0, 3)],
+                                    prefab='Lighthouse/Lighthouse_01')),
     ('LighthouseIsFeatureEnabled', setting(expression=expr('2', '1', '>'))),
     ('Map_Piece_01', item('icon_map_piece')),
     ('LHExtensionDuration', setting('3600')),
@@ -646,30 +705,42 @@ ENTRIES = [
     ('1,0', sea_sector()),
     ('p11_sea', treasure_hunt([('Net_01', 60, 'p11_net_loot')])),
     ('Net_01', item('icon_net')),
-    ('p11_net_loot', loot_table([fixed_drop('Map_Piece_01', 1), fixed_drop('coins', 25)], [])),
+    ('p11_net_loot', loot_table([fixed_drop('Map_Piece_01', 1), fixed_drop('coin', 25)], [])),
     # The wholesaler: a timed set of two orders and a bulk reward for filling both.
-    ('p11_wholesaler', timed_orderboard('p11_wh_', expr('2'), [('wheat:2', 'coins:10,xp:3'), ('corn:1', 'coins:5')],
+    ('p11_wholesaler', timed_orderboard('p11_wh_', expr('2'), [('wheat:2', 'coin:10,xp:3'), ('corn:1', 'coin:5')],
                                         'p11_bulk_loot')),
-    ('p11_bulk_loot', loot_table([fixed_drop('coins', 50)], [])),
+    ('p11_bulk_loot', loot_table([fixed_drop('coin', 50)], [])),
     # The game of chance: three cards from two loot tables, one free pick, 10 coins a game.
     ('GameOfChanceUnlockLevel', setting('1')),
     ('GOC_RevealAllMultiplier', setting('1')),
-    ('p11_goc', game_of_chance('p11_goc_tables', 1, 3, [('coins', 10)], [('cash', 1)])),
+    ('p11_goc', game_of_chance('p11_goc_tables', 1, 3, [('coin', 10)], [('cash', 1)])),
     ('p11_goc_tables', weighted_list([('p11_goc_wheat', 1.0), ('p11_goc_corn', 1.0)])),
     ('p11_goc_wheat', loot_table([fixed_drop('wheat', 4)], [])),
     ('p11_goc_corn', loot_table([fixed_drop('corn', 2)], [])),
     # A prize box: an item whose box rolls the chest's loot table once.
     ('p11_prizebox', p11_item('icon_prizebox', prize_box='p11_prizebox_def', show_in_barn=False,
                               hide_in_merchant=None, hide_in_dragon=None)),
-    ('p11_prizebox_def', prize_box(['p11_chest_loot'], [1])),
-    ('p11_chest_loot', loot_table([fixed_drop('coins', 20), fixed_drop('eggs', 1)], [])),
+    ('p11_prizebox_def', prize_box(['p11_chest_loot'], [1], dialog='PrizeBoxDialog', prefab='Prefabs/UI/PrizeBox_p11')),
+    # The daily treasure chest's spot on the farm and the chest's goods (its fixed drops).
+    ('p11_daily_chest', market(decoration('icon_chest', 'Props/DailyTreasureChest'), 'icon_chest', [], 1,
+                               show_in_market=False)),
+    ('DailyTreasureChest_loot', loot_table([fixed_drop('wheat', 5), fixed_drop('p11_prizebox', 1)], [])),
+    # The special events' queue (a prize box's dialog waits in it, EVENT_MANAGER): it pumps a
+    # second after the start and each second after; prize boxes have no limit.
+    ('SpecialEventInitialWaitSeconds', setting('1')),
+    ('SpecialEventBetweenWaitSeconds', setting('1')),
+    ('SpecialEvent_EVENT_MANAGER_Limit', setting('-1')),
+    ('p11_chest_loot', loot_table([fixed_drop('coin', 20), fixed_drop('eggs', 1)], [])),
     # Loot tables of the reward rules: a peek shows the next roll, an xor group gives one of its
     # drops, a capped drop stops at its cap, an order's loot bonus.
-    ('p11_peek_loot', loot_table([fixed_drop('coins', 20)], [random_drop('wheat', 3, 0.5), random_drop('corn', 2, 0.5),
+    ('p11_peek_loot', loot_table([fixed_drop('coin', 20)], [random_drop('wheat', 3, 0.5), random_drop('corn', 2, 0.5),
                                                             random_drop('eggs', 1, 0.5)])),
     ('p11_xor_loot', loot_table([], [xor_drop('wheat', 1, 1.0, 'g'), xor_drop('corn', 1, 1.0, 'g'), random_drop('eggs', 1, 1.0)])),
-    ('p11_capped_loot', loot_table([capped_drop('wheat', 1, 2), fixed_drop('coins', 1)], [])),
+    ('p11_capped_loot', loot_table([capped_drop('wheat', 1, 2), fixed_drop('coin', 1)], [])),
     ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
+    # The views P11's code opens by their component type.
+    ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog')],
+                                               ['Prefabs/UI/PrizeBoxDialog'])),
     # ---- end of P11
 
     # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade
@@ -704,43 +775,65 @@ ENTRIES = [
     ('treat_seeds', item('icon_treat_seeds', sell_price=1)),
     ('meadow_xp', item('icon_meadow_xp')),
     ('critter_bunny', critter('critter_bunny_loot', 0)),
-    ('critter_bunny_loot', loot_table([fixed_drop('coins', 5)], [])),
+    ('critter_bunny_loot', loot_table([fixed_drop('coin', 5)], [])),
     ('habitat_meadow', critter_habitat('icon_habitat_meadow', 'meadow_xp', [0, 10],
                                        [('treat_seeds', 600, [('critter_bunny', expr('1'))])])),
     # An adventure site (heroes explore it an hour for coins) and a prized animal's pen.
     ('ruin_old_mill', ruin('ruin_old_mill_loot', 3600, 0, 1)),
-    ('ruin_old_mill_loot', loot_table([fixed_drop('coins', 20)], [])),
+    ('ruin_old_mill_loot', loot_table([fixed_drop('coin', 20)], [])),
     ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100)])),
     # A farmhand to send out.
     ('hero_rosie', hero('icon_hero_rosie', 'Prefabs/Heroes/Hero', 'Prefabs/Heroes/HeroCharacter')),
     # The dialog a prized animal's rewards are collected in.
     ('SVUIManagerListInfo', ui_manager_data([('PrizedAnimalCollect', 'Prefabs/UI/PrizedAnimalCollect')])),
-    ('ruin_prized_cow_loot', loot_table([fixed_drop('coins', 30)], [])),
+    ('ruin_prized_cow_loot', loot_table([fixed_drop('coin', 30)], [])),
+    # P08: the crop plot (the FarmPlot setting's 'plot'): a mill of the crops' group, on the new
+    # farm; the fast finish's cost curve over the minutes left (a * minutes^m + b, 1 up to the cap).
+    ('plot', market(mill('Plots/plot', 'icon_plot', []), 'icon_plot', [('coin', 10)], 1, show_in_market=False,
+                    group='Crop_Group')),
+    ('SpeedupCurveCoefficientA', setting('1.0')),
+    ('SpeedupCurveCoefficientB', setting('0.0')),
+    ('SpeedupCurveCoefficientC', setting('0.0')),
+    ('SpeedupCurveCoefficientM', setting('0.6')),
+    ('SpeedupCurveMaxCost', setting('500')),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the
     # loot of the first band's days); the cross-promo reward's loot table.
-    ('p12_board', scripted_orderboard(expr('2'), expr('60'), [('p12_board_1', 'wheat:2', 'coins:10,xp:3'),
-                                                               ('p12_board_2', 'corn:1', 'coins:5'),
-                                                               ('p12_board_3', 'wheat:1', 'coins:4')])),
+    ('p12_board', scripted_orderboard(expr('2'), expr('60'), [('p12_board_1', 'wheat:2', 'coin:10,xp:3'),
+                                                               ('p12_board_2', 'corn:1', 'coin:5'),
+                                                               ('p12_board_3', 'wheat:1', 'coin:4')])),
     ('quest_corn_delivery', quest_with_rewards('farming', [('quest_corn_delivery_task', 'quest_corn_delivery', RESOURCE_CHANGED, 'corn', 5)],
-                                               [('coins', 25)])),
-    ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot')),
-    ('ach_first_farm_loot', loot_table([fixed_drop('coins', 10)], [])),
+                                               [('coin', 25)], giver='granny')),
+    ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot', icon='icn-achvmnt-001', reward_item='coin', steps=1)),
+    # The next achievement of the farm group, from level 3: 10 corn sold (none yet), and the
+    # castle keep dialog (its achievements tab) that the HUD button and the castle keep open.
+    ('p12_ach_corn_seller', achievement('farm', 1, expr('0'), 'ach_first_farm_loot', level_unlock=3, icon='icn-achvmnt-002',
+                                        reward_item='coin', steps=10)),
+    ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog')],
+                                                ['Prefabs/UI/LevelUpPopup', 'Prefabs/UI/TOSLevelUpPopup'])),
+    # The level-up dialog of level 2 (job 37): what the level unlocks, and 5 wheat awarded.
+    ('p12_levelup_2', custom_level_up_dialog(2, 'p12_levelup_2_loot')),
+    ('p12_levelup_2_loot', loot_table([fixed_drop('wheat', 5)], [])),
+    ('ach_first_farm_loot', loot_table([fixed_drop('coin', 10)], [])),
     # A dynamic quest series of farm quests: one story (its reward a loot table) over one task (3
     # wheat); the difficulty tuning under its prefix, the lengths of its quest and task histories
     # and its recent content's level range.
-    ('dq_farm_series', dynamic_quest_series([('dq_farm_quest', 'dq_farm_loot')], 3600,
+    # Two stories, so that the quest after the first takes the other one (a story history of one
+    # quest; no task history: the next quest asks for eggs again); a completed quest stays shown
+    # for its hour. The first harvest's quest opens its quest once collected.
+    ('dq_farm_series', dynamic_quest_series([('dq_farm_quest', 'dq_farm_loot'), ('dq_farm_quest_b', 'dq_farm_loot')], 3600,
                                             ['dq_farm_quest_history', 'dq_farm_task_history', 'dq_farm_level_range'],
-                                            [('dq_task_wheat', 1)], 'dq_farm_')),
+                                            [('p12_dq_task_eggs', 1)], 'dq_farm_', giver='granny')),
+    ('p12_dq_task_eggs', dynamic_quest_task(['animals'], RESOURCE_CHANGED, 'eggs', expr('2'))),
     ('dq_farm_DifficultyMultiplier', tuning(expression=expr('1'))),
     # The game's default board (the dynamic quests read its orders): one order, 1 corn for 5 coins.
-    ('Default_Orderboard_01', scripted_orderboard(expr('1'), expr('60'), [('default_board_1', 'corn:1', 'coins:5')])),
+    ('Default_Orderboard_01', scripted_orderboard(expr('1'), expr('60'), [('default_board_1', 'corn:1', 'coin:5')])),
     ('dq_farm_quest_history', setting('1')),
-    ('dq_farm_task_history', setting('1')),
+    ('dq_farm_task_history', setting('0')),
     ('dq_farm_level_range', setting('5')),
     ('dq_task_wheat', dynamic_quest_task(['farming'], RESOURCE_CHANGED, 'wheat', expr('3'))),
-    ('dq_farm_loot', loot_table([fixed_drop('coins', 10)], [])),
+    ('dq_farm_loot', loot_table([fixed_drop('coin', 10)], [])),
     # More farm tasks (two more crops; eggs, milk and wool from the animals), and a task whose amount
     # is its base 5 times 1.5, under a cap of 12, in a series twice as hard.
     ('dq_task_corn', dynamic_quest_task(['farming'], RESOURCE_CHANGED, 'corn', expr('2'))),
@@ -757,7 +850,7 @@ ENTRIES = [
     ('RUXNumMaxCanStartQuestExperience', setting('0')),
     ('RUXNumQuestUntilReactivate', setting('3')),
     ('RUXOrderboardReplacementRatio', setting('0.5')),
-    ('RUX_level_1_to_9_day1', loot_table([fixed_drop('coins', 30)], [])),
+    ('RUX_level_1_to_9_day1', loot_table([fixed_drop('coin', 30)], [])),
     ('RUX_level_1_to_9_day2', loot_table([fixed_drop('cash', 2)], [])),
     ('fvce_xpromo_reward', setting('xpromo_reward')),
     ('xpromo_reward', loot_table([fixed_drop('cash', 3)], [])),
@@ -793,7 +886,7 @@ ENTRIES = [
     ('p05_lb_building', market(decoration('icon_lb_building', 'Prefabs/Events/LeaderboardBuilding'), 'icon_lb_building', [], 1,
                                show_in_market=False)),
     ('p05_lb_bonus', paid_quest('p05_leaderboard_bonus', [('p05_lb_bonus_task', 'p05_lb_bonus', RESOURCE_CHANGED, 'corn', 5, 0)], True)),
-    ('p05_lb_bonus_reward', loot_table([fixed_drop('coins', 30)], [])),
+    ('p05_lb_bonus_reward', loot_table([fixed_drop('coin', 30)], [])),
     ('p05_connect4', connect4_event(expr('0'), expr('2000000000'), [('p05_c4_phase1', 'p05_c4_phase1_quest')],
                                     ['p05_c4_set1'], 'p05_event_points',
                                     [('p05_event_points', 50, 'p05_prize_box'), ('p05_event_points', 120, 'p05_prize_box'),
@@ -803,7 +896,7 @@ ENTRIES = [
     ('p05_c4_intro', paid_quest('p05_connect4_intro', [('p05_c4_intro_task', 'p05_c4_intro', RESOURCE_CHANGED, 'p05_event_points', 1, 0)], False, True)),
     # The events' intro cards (MotdCardType.EventIntro), shown from the HUD's event buttons.
     ('p05_c4_intro_motd', motd('Prefabs/UI/Events/Connect4IntroCard', EVENT_INTRO, 1, 0)),
-    ('SVUIManagerListInfo@p05_events', event_ui([('MotdMainDialog', 'Prefabs/UI/Events/EventMotdDialog')],
+    ('SVUIManagerListInfo@p05_events', event_ui([],
                                                 ['Prefabs/UI/Events/Connect4Main', 'Prefabs/UI/Events/CraftingMain',
                                                  'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog',
                                                  'Prefabs/UI/Events/LeaderboardMain', 'Prefabs/UI/Events/ThemedContentMain',
@@ -829,7 +922,7 @@ ENTRIES = [
     ('p05_cr_phase1_quest', paid_quest('p05_crafting', [('p05_cr_phase1_task', 'p05_cr_phase1_quest', RESOURCE_CHANGED, 'wheat', 20, 10)], False)),
     ('p05_cr_phase2_quest', paid_quest('p05_crafting', [('p05_cr_phase2_task', 'p05_cr_phase2_quest', RESOURCE_CHANGED, 'corn', 20, 10)], False)),
     ('p05_cr_bonus', paid_quest('p05_crafting_bonus', [('p05_cr_bonus_task', 'p05_cr_bonus', RESOURCE_CHANGED, 'flour', 5, 0)], True)),
-    ('p05_cr_reward', loot_table([fixed_drop('coins', 25)], [])),
+    ('p05_cr_reward', loot_table([fixed_drop('coin', 25)], [])),
     ('p05_board_event', event_board_event(1, expr('0'), expr('2000000000'), 'p05_board_quest', [10, 40, 50])),
     # The event board on the farm (Resources/NewGame/NewFarm.json), which the HUD's event board
     # button pans to; its button shows while the expression holds.
@@ -849,7 +942,7 @@ ENTRIES = [
                             intro_quest='p05_coop_intro', gem_dialog='CoopMain')),
     ('p05_coop_intro_motd', motd('Prefabs/UI/Events/CoopIntroCard', EVENT_INTRO, 1, 0)),
     ('p05_coop_points', item('icon_coop_points')),
-    ('p05_coop_reward', loot_table([fixed_drop('coins', 40)], [])),
+    ('p05_coop_reward', loot_table([fixed_drop('coin', 40)], [])),
     ('p05_coop_intro', paid_quest('p05_coop', [('p05_coop_intro_task', 'p05_coop_intro', JOIN_ALLIANCE, None, 1, 0)], False, True)),
     # ---- end of events and leaderboards
     # P09: the world grid (eight cells of tileSize (P11, above) to a plot), land expansion and its
@@ -872,17 +965,25 @@ ENTRIES = [
     ('LandExpansionObstaclesCount', setting('1')),
     ('LandExpansionObstaclesCostVarianceRange', setting('2')),
     ('axe', item('icon_axe', show_in_barn=True)),
-    ('obstacle_loot', loot_table([fixed_drop('xp', 2)], [random_drop('coins', 5, 0.5)])),
-    ('obstacle_rock', market(obstacle('Obstacles/obstacle_rock', 'axe', 1, 'obstacle_loot', 1, True),
+    ('obstacle_loot', loot_table([fixed_drop('xp', 2)], [random_drop('coin', 5, 0.5)])),
+    ('obstacle_rock', market(obstacle('Obstacles/obstacle_rock', 'axe', 1, 'obstacle_loot', 1, True, True),
                              'icon_rock', [], 1, show_in_market=False)),
+    # The dialog a tap on a plot not yet bought opens (the land expansion dialog inside the locked panel).
+    ('SVUIManagerListInfo@p09_world', ui_manager_data([('GenericLockedPanel', 'Prefabs/UI/GenericLockedPanel')])),
+    # A shed in ruins on the new farm: a tap on its construction site rebuilds it and pays its
+    # construction loot.
+    ('p09_building_shed', msg((218, msg((2, 'Buildings/building_shed'), (8, 1), (6, 'p09_shed_loot'))))),
+    ('p09_shed_loot', loot_table([fixed_drop('xp', 3)], [])),
+    # A hay bale on the new farm, a decoration edit mode stores on the back porch.
+    ('p09_deco_haybale', backporch_decoration('icon_haybale', 'Decorations/deco_haybale', [('coin', 20)], 1, 4)),
     # ---- Social (P06): the leaderboards are on from the start, with one weekly board of players
     # (leagues stay off: every player is in the open league).
     ('Leaderboard_OnOff', setting('1', expr('1'))),
     ('Leaderboard_UnlockLevel', setting('0')),
     # The league's rewards by placement (P05, job 45: the week's reward; the save of the week's
     # period reads them): the first place's, and the last place's for every other placement.
-    ('p05_weekly_first_loot', loot_table([fixed_drop('coins', 100)], [])),
-    ('p05_weekly_rest_loot', loot_table([fixed_drop('coins', 10)], [])),
+    ('p05_weekly_first_loot', loot_table([fixed_drop('coin', 100)], [])),
+    ('p05_weekly_rest_loot', loot_table([fixed_drop('coin', 10)], [])),
     ('p06_open_league', real_league('open', 30, [('p05_weekly_first', 1, 'p05_weekly_first_loot'),
                                                  ('p05_weekly_rest', 30, 'p05_weekly_rest_loot')])),
     ('p06_weekly', real_leaderboard('weekly', 'p06_open_league', 1, 7 * 86400, 7 * 86400, 60)),
@@ -899,8 +1000,15 @@ ENTRIES = [
     ('BoostBottle_Common', prize_box_item('icon_boost_bottle', 'p06_boost_bottle_box')),
     ('p06_boost_bottle_box', prize_box(['p06_boost_bottle_loot'], [1])),
     ('p06_boost_bottle_loot', loot_table([fixed_drop('BoostScroll_SellWheat', 1)], [])),
-    ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coins', expr('10'), 3600, 1, 1)], 1)),
+    ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coin', expr('10'), 3600, 1, 1)], 1)),
     ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm')])),
+    # The social dialogs (P06): the social center (the HUD's social button, the mailbox), a player's
+    # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button).
+    ('SVUIManagerListInfo@p06_social', ui_manager_data([('SocialCenterDialog', 'Prefabs/UI/SocialCenterDialog'),
+                                                       ('RichProfileDialog', 'Prefabs/UI/RichProfileDialog'),
+                                                       ('Invitesv2_InviteFriendsDialogViewModel', 'Prefabs/UI/Invitesv2_InviteFriendsDialog'),
+                                                       ('SocialCenterInviteFriendsViewModel', 'Prefabs/UI/SocialCenterInviteFriendsDialog'),
+                                                       ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog')])),
     # ---- Social gifts (P06): a gift waits a week unseen and three days once seen; a
     # player sends the same player one gift a day; the game asks for its gifts every five minutes.
     ('SocialGift_UnseenExpirySeconds', setting('604800')),
@@ -912,15 +1020,24 @@ ENTRIES = [
     ('FriendDataLimit', setting('300')),
     ('AnonFriendDataLimit', setting('100')),
     ('RefreshFriendBlobsPeriodSeconds', setting('600')),
+    # Other players' summaries (name, level, picture) are read fifty a request.
+    ('GetGameDataBatchSize', setting('50')),
     # ---- end of social
     # ---- Visits (P06): the speed seeds a player uses on neighbours' farms (up to three, refilled
     # after the cooldown) and what each used seed pays out back home, more for the last one.
     ('speedseedvisit', msg((110, msg((15, 'icon_speedseed'), (49, 3))))),
     ('SpeedSeedVisitAward1', setting('p06_speedseed_award')),
     ('SpeedSeedVisitAwardAllSpent', setting('p06_speedseed_award_last')),
-    ('p06_speedseed_award', loot_table([fixed_drop('coins', 5)], [])),
-    ('p06_speedseed_award_last', loot_table([fixed_drop('coins', 20)], [])),
+    ('p06_speedseed_award', loot_table([fixed_drop('coin', 5)], [])),
+    ('p06_speedseed_award_last', loot_table([fixed_drop('coin', 20)], [])),
     # ---- end of visits
+    # ---- The shell (P23): the shared dialogs the jobs open (the out-of-resource buy-through, the
+    # social network connect wait).
+    ('SVUIManagerListInfo@p23_shell', ui_manager_data([('OutOfResourceDialog', 'Prefabs/UI/OutOfResourceDialog'),
+                                                       ('NetworkConnectingDialog', 'Prefabs/UI/NetworkConnectingDialog')])),
+    # ---- end of the shell
+    # ---- Save and cloud sync (P03): the dialog a sync's conflict opens by name.
+    ('SVUIManagerListInfo@p03_cloudsync', ui_manager_data([], ['Prefabs/UI/Farm2CloudSyncResolveDialog'])),
 ]
 
 def database(entries):

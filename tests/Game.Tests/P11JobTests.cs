@@ -11,6 +11,19 @@ using Xunit;
 public class P11JobTests : GameTest
 {
 	/// <summary>
+	/// As a new process would, the game starts with no daily chest dropped (the chest's statics an
+	/// earlier start left).
+	/// </summary>
+	public P11JobTests()
+	{
+		foreach (string name in new[] { "_spawned", "_isFTUE", "_timestamp" })
+		{
+			FieldInfo field = typeof(DailyTreasureChest).GetField(name, BindingFlags.Static | BindingFlags.NonPublic);
+			field.SetValue(null, field.FieldType == typeof(bool) ? (object)false : (object)0L);
+		}
+	}
+
+	/// <summary>
 	/// A tap at a point of the screen, as the touch manager hands it to a touch behaviour.
 	/// </summary>
 	static SVTapEvent Tap(Vector2 position = default(Vector2))
@@ -40,70 +53,83 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 23: a visiting merchant shows the minimum number of offers, each of a good its sources
-	/// make, priced at the good's offer price; a dismissed offer gives way to another good that
-	/// waits, a filled one to a fresh offer.
+	/// The soft currency the game pays in (its id in the game data).
+	/// </summary>
+	static string Coins
+	{
+		get { return (string)PelneVexDatabase.GetSetting("SoftCostCurrency"); }
+	}
+
+	/// <summary>
+	/// The shown dialog's component of the type, found by the dialog's object name.
+	/// </summary>
+	static T Dialog<T>(string name) where T : Component
+	{
+		GameObject shown = null;
+		EngineLoop.RunUntil(() => (shown = Shown(name + "(Clone)")) != null, kMaxFrames);
+		Assert.True(shown != null, name + " was not shown");
+		return shown.GetComponent<T>();
+	}
+
+	/// <summary>
+	/// Job 23: a tap on the visiting merchant on the farm opens its offers; with the goods of an
+	/// offer in the barn its sell button shows, and a tap on it takes the goods, pays the offer's
+	/// coins and puts a fresh offer in its place.
 	/// </summary>
 	[Fact]
-	public void AVisitingMerchantsOffersAreDismissedAndRenewed()
+	public void TheVisitingMerchantBuysAnOffersGoods()
 	{
 		StartGame();
-		AtLevel(1);
-		GameObject go = new GameObject("p11_merchant");
-		MerchantManagerComponent merchant = go.AddComponent<MerchantManagerComponent>();
-		merchant.merchantId = "p11_merchant";
+		GameObject merchant = Entity("p11_merchant");
+		Assert.NotNull(merchant);
 
-		List<MerchantOffer> offers = merchant.GetRefreshedOffers();
+		TapEntity(merchant);
+		MerchantDialog dialog = Dialog<MerchantDialog>("MerchantDialog");
+		Assert.Equal(2, dialog.OfferCells.Count);
+		MerchantOfferCell cell = dialog.OfferCells[0];
+		MerchantOffer offer = cell.data;
+		Assert.Contains(offer.itemId, new[] { "p11_jam", "p11_pie", "p11_cheese", "p11_cake" });
+		Assert.False(cell.SellButton.gameObject.activeInHierarchy);
+		InventoryHelper.Currency.Add(offer.itemId, offer.amount, "test");
+		EngineLoop.Step();
+		int coins = Count(Coins);
 
-		string[] goods = { "p11_jam", "p11_pie", "p11_cheese", "p11_cake" };
-		Assert.Equal(2, offers.Count);
-		Assert.Same(offers, MerchantManager.Instance.GetOffers("p11_merchant"));
-		foreach (MerchantOffer offer in offers)
-		{
-			Assert.Contains(offer.itemId, goods);
-			Assert.Equal(2, offer.amount);
-			Assert.Equal(PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(offer.itemId).offerPrice * 2, offer.coinPrice);
-		}
-		string first = offers[0].itemId;
+		Tap(cell.SellButton.gameObject);
+		EngineLoop.RunSeconds(3);
 
-		MerchantOffer waiting = merchant.DismissOffer(0);
-		Assert.Equal(MerchantOffer.STATE_WAIT, waiting.state);
-		Assert.NotEqual(first, waiting.itemId);
-		Assert.Same(waiting, merchant.GetOffers()[0]);
-		Assert.NotEqual(merchant.GetOffers()[1].itemId, waiting.itemId);
-
-		MerchantOffer renewed = merchant.NewOffer(1);
-		Assert.Equal(1, renewed.index);
-		Assert.Same(renewed, merchant.GetOffers()[1]);
-		Assert.Equal("p11_stamp_gold", MerchantManager.Instance.GetStampReward());
+		Assert.Equal(0, Count(offer.itemId));
+		Assert.Equal(coins + offer.coinPrice, Count(Coins));
+		Assert.NotSame(offer, MerchantManager.Instance.GetOffers("p11_merchant")[0]);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	/// <summary>
-	/// Job 24: with the journal's map pieces found, a tap on the lighthouse opens its merchant,
-	/// whose order is six of its goods, one of them its rare treasure.
+	/// Job 24: with the journal's map pieces found, a tap on the lighthouse on the farm opens its
+	/// merchant's order of six goods; a tap on the sell button of an offer whose goods the player
+	/// has ships them, and the offer is kept complete.
 	/// </summary>
 	[Fact]
-	public void TappingTheLighthouseOpensItsMerchantsOrder()
+	public void TheLighthouseMerchantShipsAnOffersGoods()
 	{
 		StartGame();
-		AtLevel(1);
+		GameObject lighthouse = Entity("p11_lighthouse");
+		Assert.NotNull(lighthouse);
 		InventoryHelper.Currency.Add("Map_Piece_01", 5, "test");
-		GameObject go = new GameObject("Lighthouse_01");
-		LighthouseMerchantBehavior lighthouse = go.AddComponent<LighthouseMerchantBehavior>();
-		lighthouse.Setup("p11_lighthouse");
 
-		Assert.True(lighthouse.OnTouch(Tap()));
+		TapEntity(lighthouse);
+		LighthouseMerchantDialog dialog = Dialog<LighthouseMerchantDialog>("LighthouseMerchantDialog");
+		Assert.Equal(6, dialog.Offers.Count);
+		MerchantOfferCell cell = dialog.ItemGrid.GetComponentsInChildren<MerchantOfferCell>()[0];
+		MerchantOffer offer = cell.data;
+		InventoryHelper.Currency.Add(offer.itemId, offer.amount, "test");
 		EngineLoop.Step();
 
-		Assert.True(lighthouse.IsLighthouseMerchantOpen());
-		List<MerchantOffer> order = MerchantManager.Instance.GetLighthouseOffers("p11_lighthouse");
-		Assert.Equal(6, order.Count);
-		string[] treasures = { "p11_pearl", "p11_shell", "p11_coral" };
-		Assert.Single(order, o => treasures.Contains(o.itemId));
-		Assert.All(order, o => Assert.Contains(o.itemId, new[] { "p11_jam", "p11_pie", "p11_cheese", "p11_cake" }.Concat(treasures)));
-		Assert.All(order, o => Assert.True(o.amount >= 1));
-		Assert.Equal(Enumerable.Range(0, 6), order.Select(o => o.index));
+		Tap(cell.SellButton.gameObject);
+
+		Assert.Equal(0, Count(offer.itemId));
+		Assert.Equal(MerchantOffer.STATE_COMPLETE, MerchantManager.Instance.GetLighthouseOffers("p11_lighthouse")[offer.index].state);
+		Assert.False(dialog.SkipButton.activeSelf);
+		EngineLoop.RunSeconds(3);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -193,13 +219,13 @@ public class P11JobTests : GameTest
 		// The search's minute goes by.
 		sector.searchTime -= sector.searchDuration;
 		int pieces = Count("Map_Piece_01");
-		int coins = Count("coins");
+		int coins = Count("coin");
 		Vector3 screen = Camera.main.WorldToScreenPoint(sector.position);
 		Assert.True(manager.HandleGesture(Tap(new Vector2(screen.x, screen.y))));
 
 		Assert.Equal(TreasureHuntingManager.SearchState.SEARCHED, sector.searchState);
 		Assert.Equal(pieces + 1, Count("Map_Piece_01"));
-		Assert.Equal(coins + 25, Count("coins"));
+		Assert.Equal(coins + 25, Count("coin"));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -239,22 +265,36 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 30: a prize box gained opens at once: its loot table is rolled and its contents are
-	/// granted.
+	/// Job 30: a day after the last daily chest the chest stands on the farm; a tap opens it and
+	/// its goods come to the player, among them a prize box, whose dialog opens: a tap on the box
+	/// reveals its rewards (granted with the box), and a tap on each collects it.
 	/// </summary>
 	[Fact]
-	public void AGainedPrizeBoxGrantsItsContents()
+	public void TheDailyChestGivesAPrizeBoxThatIsOpenedWithTaps()
 	{
 		StartGame();
-		int coins = Count("coins");
+		GameObject chest = null;
+		Assert.True(EngineLoop.RunUntil(() => (chest = Shown("Hope_Chest_01(Clone)")) != null, 120), "no daily chest");
+		int wheat = Count("wheat");
 		int eggs = Count("eggs");
 
-		InventoryHelper.Currency.Add("p11_prizebox", 1, "test");
-		EngineLoop.Step();
-
-		Assert.Equal(coins + 20, Count("coins"));
+		// The chest drops in.
+		EngineLoop.RunSeconds(1);
+		TapEntity(chest);
+		Assert.True(RunUntilAnswered(() => chest == null), "the chest did not open");
+		PrizeBoxDialog dialog = Dialog<PrizeBoxDialog>("PrizeBoxDialog");
+		EngineLoop.RunSeconds(2);
+		Assert.Equal(wheat + 5, Count("wheat"));
 		Assert.Equal(eggs + 1, Count("eggs"));
-		Assert.False(PrizeBoxManager.IsGranting);
+
+		Tap(dialog.PrizeBoxAnchor.GetComponentInChildren<PrizeBoxClick>().gameObject);
+		Assert.True(dialog.isRevealing);
+		Assert.True(EngineLoop.RunUntil(() => dialog.LabelCollectRewards.activeSelf, kMaxFrames), "the rewards were not revealed");
+		foreach (FarmSceneCollectReward reward in dialog.RewardContainer.GetComponentsInChildren<FarmSceneCollectReward>())
+		{
+			Tap(reward.Button.gameObject);
+		}
+		Assert.True(EngineLoop.RunUntil(() => dialog == null, kMaxFrames), "the prize box dialog did not close");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
