@@ -180,12 +180,12 @@ public class P05JobTests : GameTest
 		{
 			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 8 * SVTime.SECONDS_PER_DAY);
 			RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2RewardState));
-			int coins = InventoryHelper.Currency.GetCount("coins");
+			int coins = InventoryHelper.Currency.GetCount("coin");
 
 			TapEntity(Entity("p05_wc_cart"));
 
-			Assert.True(EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coins") == coins + 100, kMaxFrames),
-				"the tournament's first place paid no 100 coins: " + (InventoryHelper.Currency.GetCount("coins") - coins) + ", " + EventV2Manager.GetEventStateNameStatic(kWeeklyId));
+			Assert.True(EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coin") == coins + 100, kMaxFrames),
+				"the tournament's first place paid no 100 coins: " + (InventoryHelper.Currency.GetCount("coin") - coins) + ", " + EventV2Manager.GetEventStateNameStatic(kWeeklyId));
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 		finally
@@ -248,7 +248,7 @@ public class P05JobTests : GameTest
 		StartWithEvents();
 		Assert.True(EngineLoop.RunUntil(() => EventV2Manager.IsEventActiveForMeStatic("p05_leaderboard_event"), kMaxFrames), "the leaderboard event did not start");
 		InventoryHelper.Currency.Add("corn", 5, "test");
-		int coins = InventoryHelper.Currency.GetCount("coins");
+		int coins = InventoryHelper.Currency.GetCount("coin");
 		TapEntity(Entity("p05_lb_building"));
 		Assert.True(EngineLoop.RunUntil(() => Shown("BonusCollect") != null, kMaxFrames), "the event's main dialog did not open");
 		EngineLoop.Run(2);
@@ -256,9 +256,9 @@ public class P05JobTests : GameTest
 		Tap(Shown("BonusCollect"));
 
 		Assert.Equal(ProtoQuestState.Complete, SVQuestManager.Instance.GetQuest("p05_lb_bonus").runtimeState);
-		bool paid = EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coins") == coins + 30, kMaxFrames);
+		bool paid = EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coin") == coins + 30, kMaxFrames);
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(paid, "the chest's reward did not come in: " + (InventoryHelper.Currency.GetCount("coins") - coins));
+		Assert.True(paid, "the chest's reward did not come in: " + (InventoryHelper.Currency.GetCount("coin") - coins));
 	}
 
 	/// <summary>
