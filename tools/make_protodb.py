@@ -143,8 +143,6 @@ def boost(type_id, icon, currency, price, duration, mods, prefabs=None):
 # MotdCardType.RateThisGame, BonoCollection (src/MotdCardType.cs, counted from 0)
 RATE_THIS_GAME = 3
 BONO_COLLECTION = 30
-# MotdCardType.EventIntro (P05)
-EVENT_INTRO = 23
 
 def motd(prefab, card_type, level_requirement, cooldown_seconds, requirements=None):
     """ProtoMotd (216): 4 levelRequirement, 5 customRequirements, 6 prefab, 7 cooldownSeconds,
@@ -438,6 +436,9 @@ def event_v2_of(kind, fields, start, end, level_unlock=None, intro_quest=None, b
                                                (12, [msg((1, n)) for n in (temp_buildings or [])]),
                                                (100, gem_dialog), (101, reward_dialog))))
 
+# MotdCardType.EventIntro (src/MotdCardType.cs, counted from 0): the events' intro cards
+EVENT_INTRO = 23
+
 def event_ui(prefab_from_component, dialogs):
     """ProtoUIManagerData (120) of the events' views: 3 dialogPrefabs (opened by name, the event
     data's dialog names end their paths), 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
@@ -453,9 +454,11 @@ def weekly_challenge(start, end, challenge_seconds, points_item, thresholds, tou
                                 (1007, [msg((1, i), (3, f), (4, r)) for i, f, r in (tournaments or [])])),
                        start, end, **base)
 
-def leaderboard_event(start, end, points_item, bonus_quests=None):
-    """ProtoLeaderboardEventV2 (240 under ProtoEventV2): 1002 eventPointsItemId; no stages."""
-    return event_v2_of(240, msg((1002, points_item)), start, end, bonus_quests=bonus_quests)
+def leaderboard_event(start, end, points_item, bonus_quests=None, stages=None, **base):
+    """ProtoLeaderboardEventV2 (240 under ProtoEventV2): 1000 leaderboardStages (ProtoLeaderboardStage:
+    2 leaderboardId), 1002 eventPointsItemId."""
+    return event_v2_of(240, msg((1000, [msg((2, b)) for b in (stages or [])]), (1002, points_item)), start, end,
+                       bonus_quests=bonus_quests, **base)
 
 def connect4_event(start, end, phases, offer_sets, points_item, sub_rewards, order_board_dialog=None, **base):
     """ProtoConnect4EventV2 (246 under ProtoEventV2): 1000 phases (ProtoConnect4EventV2Phase:
@@ -481,7 +484,7 @@ def crafting_event(start, end, phases, intro_quest=None, bonus_quests=None, **ba
 # QuestTaskType.JoinAlliance (src/QuestTypes.cs, counted from 0)
 JOIN_ALLIANCE = 34
 
-def coop_event(start, end, challenges, themes, points_item, challenge_key, intro_quest=None):
+def coop_event(start, end, challenges, themes, points_item, challenge_key, intro_quest=None, **base):
     """ProtoCoopEventV2 (238 under ProtoEventV2): 1000 challenges (ProtoCoopChallenge: 2 challengeId,
     3 duration, 4 rewardsLootTableId, 7 maxNumOfOrders, 8 startTime, 9 guildCurrencyName), 1001 themes
     (ProtoCoopChallengeTheme: 2 themeId, 3 merchantName), 1004 eventPointItemId,
@@ -489,7 +492,7 @@ def coop_event(start, end, challenges, themes, points_item, challenge_key, intro
     return event_v2_of(238, msg((1000, [msg((2, c), (3, d), (4, r), (7, n), (8, t), (9, g)) for c, t, d, r, n, g in challenges]),
                                 (1001, [msg((2, i), (3, m)) for i, m in themes]),
                                 (1004, points_item), (1005, challenge_key)),
-                       start, end, intro_quest=intro_quest)
+                       start, end, intro_quest=intro_quest, **base)
 
 def paid_quest(quest_line, tasks, auto_start, completes_unseen=False, giver='granny'):
     """ProtoQuest (115) whose tasks can be bought through: 2 visible, 5 questLine, 12 tasks
@@ -504,6 +507,11 @@ def event_board_event(event_id, start, stop, quest_id, milestones=None):
     """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId,
     8 milestones (the quest's progress each milestone takes)."""
     return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id), (8, milestones))))
+
+def themed_content(name_key, start, end, phases):
+    """ProtoThemedContent (272): 2 nameLocKey, 3 startTimeExpression, 4 endTimeExpression, 11 phases
+    (ProtoThemedContentPhase: 1 questId, 2 iconName)."""
+    return msg((272, msg((2, name_key), (3, start), (4, end), (11, [msg((1, q), (2, i)) for q, i in phases]))))
 
 def real_league(tier_prefix, participants, rewards=None):
     """ProtoRealLeague (271 under ProtoLeague 265): 100 tierPrefix, 102 rewards (ProtoRealLeagueReward:
@@ -919,13 +927,21 @@ ENTRIES = [
     ('p05_prize_box', item('icon_prize_box')),
     ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'p05_wc_points',
                                            [(expr('100'), [1, 2, 3])],
-                                           tournaments=[('p05_wc_tournament', '', 'p06_weekly')], intro_quest='p05_wc_intro')),
+                                           tournaments=[('p05_wc_tournament', '', 'p06_weekly')], intro_quest='p05_wc_intro',
+                                           temp_buildings=['Weekly_Challenge_Cart_01'])),
+    # The weekly challenge's cart on the farm (Resources/NewGame/NewFarm.json).
+    ('p05_wc_cart', market(decoration('icon_wc_cart', 'Prefabs/Events/WeeklyCart'), 'icon_wc_cart', [], 1, show_in_market=False)),
     # The weekly challenge's tutorial ends with the week's first points; its intro card.
     ('p05_wc_intro', paid_quest('p05_weekly_intro', [('p05_wc_intro_task', 'p05_wc_intro', RESOURCE_CHANGED, 'p05_wc_points', 1, 0)], False, True)),
     ('p05_wc_intro_motd', motd('Prefabs/UI/Events/WeeklyIntroCard', EVENT_INTRO, 1, 0)),
     # The leaderboard event's bonus chest: a quest (gain 5 corn) whose reward the player collects.
     ('p05_leaderboard_event', leaderboard_event(expr('0'), expr('2000000000'), 'p05_event_points',
-                                                bonus_quests=[('p05_lb_bonus', 'p05_lb_bonus_reward', False, 1)])),
+                                                bonus_quests=[('p05_lb_bonus', 'p05_lb_bonus_reward', False, 1)],
+                                                stages=['p06_weekly'], gem_dialog='LeaderboardMain',
+                                                temp_buildings=['p05_lb_building'])),
+    # The leaderboard event's building on the farm (Resources/NewGame/NewFarm.json).
+    ('p05_lb_building', market(decoration('icon_lb_building', 'Prefabs/Events/LeaderboardBuilding'), 'icon_lb_building', [], 1,
+                               show_in_market=False)),
     ('p05_lb_bonus', paid_quest('p05_leaderboard_bonus', [('p05_lb_bonus_task', 'p05_lb_bonus', RESOURCE_CHANGED, 'corn', 5, 0)], True)),
     ('p05_lb_bonus_reward', loot_table([fixed_drop('coin', 30)], [])),
     ('p05_connect4', connect4_event(expr('0'), expr('2000000000'), [('p05_c4_phase1', 'p05_c4_phase1_quest')],
@@ -937,9 +953,14 @@ ENTRIES = [
     ('p05_c4_intro', paid_quest('p05_connect4_intro', [('p05_c4_intro_task', 'p05_c4_intro', RESOURCE_CHANGED, 'p05_event_points', 1, 0)], False, True)),
     # The events' intro cards (MotdCardType.EventIntro), shown from the HUD's event buttons.
     ('p05_c4_intro_motd', motd('Prefabs/UI/Events/Connect4IntroCard', EVENT_INTRO, 1, 0)),
-    ('SVUIManagerListInfo@p05_events', event_ui([('MotdMainDialog', 'Prefabs/UI/Events/EventMotdDialog')],
+    ('SVUIManagerListInfo@p05_events', event_ui([],
                                                 ['Prefabs/UI/Events/Connect4Main', 'Prefabs/UI/Events/CraftingMain',
-                                                 'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog'])),
+                                                 'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog',
+                                                 'Prefabs/UI/Events/LeaderboardMain', 'Prefabs/UI/Events/ThemedContentMain',
+                                                 'Prefabs/UI/Events/CoopMain'])),
+    # A running theme of one phase (gain 30 corn, or complete it now for 6 cash), shown from the HUD.
+    ('p05_theme', themed_content('p05_theme_name', expr('0'), expr('2000000000'), [('p05_theme_phase1', 'icon_theme_phase1')])),
+    ('p05_theme_phase1', paid_quest('p05_theme', [('p05_theme_task1', 'p05_theme_phase1', RESOURCE_CHANGED, 'corn', 30, 6)], True)),
     ('p05_c4_phase1_quest', quest('p05_connect4', [('p05_c4_phase1_task', 'p05_c4_phase1_quest', RESOURCE_CHANGED, 'p05_event_points', 500)],
                                   auto_start=False)),
     ('p05_c4_set1', connect4_offer_set(20, 600, 10,
@@ -975,7 +996,8 @@ ENTRIES = [
                             [('p05_coop_c1', expr('0'), expr('2000000000'), 'p05_coop_reward', 3, 'P05Coop'),
                              ('p05_coop_c2', expr('0'), expr('2000000000'), 'p05_coop_reward', 3, 'P05Coop2')],
                             [('p05_coop_theme', 'p05_coop_merchant')], 'p05_coop_points', 'p05_coop_challenge',
-                            intro_quest='p05_coop_intro')),
+                            intro_quest='p05_coop_intro', gem_dialog='CoopMain')),
+    ('p05_coop_intro_motd', motd('Prefabs/UI/Events/CoopIntroCard', EVENT_INTRO, 1, 0)),
     ('p05_coop_points', item('icon_coop_points')),
     ('p05_coop_reward', loot_table([fixed_drop('coin', 40)], [])),
     ('p05_coop_intro', paid_quest('p05_coop', [('p05_coop_intro_task', 'p05_coop_intro', JOIN_ALLIANCE, None, 1, 0)], False, True)),

@@ -150,7 +150,7 @@ public class P05JobTests : GameTest
 	/// Job 45: the HUD's weekly challenge button shows the week's intro card; its start button starts
 	/// the player's week (its tutorial ends with the first points), whose tiers the week's points
 	/// reach, and the points are the player's score on the week's tournament board (the weekly
-	/// leaderboard).
+	/// leaderboard); the week ends on its own clock.
 	/// </summary>
 	[Fact]
 	public void StartingTheWeekFromItsCardPutsItsPointsOnTheTournamentBoard()
@@ -172,6 +172,122 @@ public class P05JobTests : GameTest
 
 		Assert.Equal(1, context.getTierAttained());
 		Assert.Equal(250, LeaderboardManager.Instance.GetLeaderboardById("p06_weekly").GetPlayerScore());
+		Assert.Empty(EngineLoop.Exceptions);
+
+		// A week later on the week's clock, the week ends (once the board's final scores are in);
+		// a tap on the week's cart collects its rewards, and the tournament's first place pays.
+		try
+		{
+			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 8 * SVTime.SECONDS_PER_DAY);
+			RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2RewardState));
+			int coins = InventoryHelper.Currency.GetCount("coin");
+
+			TapEntity(Entity("p05_wc_cart"));
+
+			Assert.True(EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coin") == coins + 100, kMaxFrames),
+				"the tournament's first place paid no 100 coins: " + (InventoryHelper.Currency.GetCount("coin") - coins) + ", " + EventV2Manager.GetEventStateNameStatic(kWeeklyId));
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+		finally
+		{
+			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 0);
+		}
+	}
+
+	/// <summary>
+	/// Job 44: the leaderboard event's building stands on the new farm and shows the stage the
+	/// player takes part in (its stage's leaderboard, the weekly board, once that board runs); a tap
+	/// on it opens the event's main dialog.
+	/// </summary>
+	[Fact]
+	public void TheLeaderboardEventsBuildingShowsItsStageAndOpensTheEvent()
+	{
+		StartWithEvents();
+		GameObject building = Entity("p05_lb_building");
+		Assert.NotNull(building);
+		UILabel stage = building.transform.Find("StageName").GetComponent<UILabel>();
+		Assert.True(EngineLoop.RunUntil(() => string.Equals(stage.text, "p06_weekly", StringComparison.OrdinalIgnoreCase), kMaxFrames), "the building shows no stage: " + stage.text);
+
+		TapEntity(building);
+
+		Assert.True(EngineLoop.RunUntil(() => Shown("LeaderboardMain(Clone)") != null, kMaxFrames), "the event's main dialog did not open");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 46: the HUD's theme button opens the running theme's phases on its active phase; the
+	/// phase's buy button pays its price in cash (6) and finishes the phase's tasks.
+	/// </summary>
+	[Fact]
+	public void CompletingTheThemesPhaseFromItsDialogPaysCashAndFinishesItsTasks()
+	{
+		StartWithEvents();
+		Assert.Equal("p05_theme", ThemedContentManager.GetActiveThemeId());
+		Assert.True(SVQuestManager.isQuestActive("p05_theme_phase1"));
+		string cash = GameProtoDatabase.GetHardCostCurrencyName();
+		InventoryHelper.Currency.Add(cash, 50, "test");
+
+		Tap(Shown("ThemeButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("ThemePhaseBuy") != null, kMaxFrames), "the theme's dialog did not open");
+		EngineLoop.Run(2);
+		Tap(Shown("ThemePhaseBuy"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(44, InventoryHelper.Currency.GetCount(cash));
+		Assert.True(SVQuestManager.Instance.GetQuest("p05_theme_phase1").AreTasksComplete());
+	}
+
+	/// <summary>
+	/// Job 46: the leaderboard event's main dialog (a tap on its building) holds the event's bonus
+	/// chest; once its quest has counted the corn gained, a tap on the chest completes the quest and
+	/// its reward (30 coins) flies in.
+	/// </summary>
+	[Fact]
+	public void CollectingTheFullBonusChestPaysItsReward()
+	{
+		StartWithEvents();
+		Assert.True(EngineLoop.RunUntil(() => EventV2Manager.IsEventActiveForMeStatic("p05_leaderboard_event"), kMaxFrames), "the leaderboard event did not start");
+		InventoryHelper.Currency.Add("corn", 5, "test");
+		int coins = InventoryHelper.Currency.GetCount("coin");
+		TapEntity(Entity("p05_lb_building"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("BonusCollect") != null, kMaxFrames), "the event's main dialog did not open");
+		EngineLoop.Run(2);
+
+		Tap(Shown("BonusCollect"));
+
+		Assert.Equal(ProtoQuestState.Complete, SVQuestManager.Instance.GetQuest("p05_lb_bonus").runtimeState);
+		bool paid = EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coin") == coins + 30, kMaxFrames);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(paid, "the chest's reward did not come in: " + (InventoryHelper.Currency.GetCount("coin") - coins));
+	}
+
+	/// <summary>
+	/// Job 42: the HUD's co-op button shows the event's intro card, whose start button starts its
+	/// tutorial (join a co-op); once the player is in a co-op, the event waits for the server to name
+	/// the challenge the co-op is on (the runtime settings, asked again), and the first starts. The
+	/// card's open button shows the event's main dialog with the co-op's points toward the
+	/// challenge's goal (days times points a day times members).
+	/// </summary>
+	[Fact]
+	public void JoiningACoopFromTheEventsCardStartsTheChallengeTheServerNames()
+	{
+		StartWithEvents();
+		RunToState(kCoopId, typeof(CoopEventV2ActiveForAllState));
+
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopStartButton"));
+		Assert.Equal(typeof(CoopEventV2TutorialState).Name, EventV2Manager.GetEventStateNameStatic(kCoopId));
+		Assert.True(EngineLoop.RunUntil(() => Shown("CoopIntroCard(Clone)") == null, kMaxFrames), "the intro card did not close");
+		CreateAlliance("Coop Farmers");
+		RunToState(kCoopId, typeof(CoopEventV2CoolDownState));
+		SVZRuntime.Instance.CheckNow();
+		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
+
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopOpenButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open");
+		EngineLoop.Run(2);
+		Assert.Equal("0/30", ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
