@@ -163,6 +163,11 @@ public sealed class SVGameManager : MonoBehaviour
 	public Dictionary<int, List<KeyValuePair<string, Vector3>>> BlobUpgradeEntities { get; private set; }
 
 	/// <summary>
+	/// The prefab paths that entities were loaded with in place of their data's (saved with them).
+	/// </summary>
+	static readonly System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, string> s_savedPrefabs = new System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, string>();
+
+	/// <summary>
 	/// Entity lists of the blob whose chunk has not been loaded yet, by chunk.
 	/// </summary>
 	public Dictionary<string, object> UnloadedEntities { get; private set; }
@@ -512,6 +517,10 @@ public sealed class SVGameManager : MonoBehaviour
 			}
 			Vector3 position = new Vector3(saved.GetOrDefault("x", 0f), saved.GetOrDefault("y", 0f), saved.GetOrDefault("z", 0f));
 			GameObject entity = SVEntitiesManager.CreateEntity(prefab, position, 1);
+			if (saved.ContainsKey("prefab"))
+			{
+				s_savedPrefabs.AddOrUpdate(entity, prefabPath);
+			}
 			SVDataScript dataScript = entity.GetComponent<SVDataScript>();
 			if (dataScript != null && !string.IsNullOrEmpty(protoId))
 			{
@@ -705,6 +714,11 @@ public sealed class SVGameManager : MonoBehaviour
 			saved["x"] = position.x;
 			saved["y"] = position.y;
 			saved["z"] = position.z;
+			string prefabPath;
+			if (s_savedPrefabs.TryGetValue(entity, out prefabPath))
+			{
+				saved["prefab"] = prefabPath;
+			}
 			Dictionary<string, object> parts = new Dictionary<string, object>();
 			foreach (IUserBlobCallbacksSimple component in entity.GetComponentsInChildren<IUserBlobCallbacksSimple>(true))
 			{
