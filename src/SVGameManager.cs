@@ -381,7 +381,8 @@ public sealed class SVGameManager : MonoBehaviour
 	Dictionary<string, object> ReadLocalBlob()
 	{
 		CorruptBlobDetected = false;
-		if (!_blobIO.IsValid())
+		// A lost or empty main file comes back from its backups (the one with more progress).
+		if (!_blobIO.IsValid() && (_blobIO.IsNew() || !_blobIO.Restore()))
 		{
 			return new Dictionary<string, object>();
 		}
@@ -669,6 +670,7 @@ public sealed class SVGameManager : MonoBehaviour
 		if (currency != null)
 		{
 			details["coins"] = (long)currency.GetCount(SVInventory.SoftCurrency);
+			details["keys"] = (long)currency.GetCount(GameProtoDatabase.GetSpecialCostCurrencyName());
 		}
 		details["lastPlayed"] = now;
 		LocalCloudSyncInfo.LastPlayed = now;

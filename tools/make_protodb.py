@@ -189,6 +189,11 @@ def experiment(default_value):
     """ProtoExperiment (132) asked of the server: 2 defaultValue, 3 fetchFromServer."""
     return msg((132, msg((2, default_value), (3, True))))
 
+def eos_experiment(default_value, variants=None):
+    """ProtoEosExperiment (131), its variants asked of the server by EosManager: 2 defaultValue (a
+    variant's name, "Variant1"), 3 variants (their names, comma-separated)."""
+    return msg((131, msg((2, default_value), (3, variants))))
+
 def event_v2(start, end, level_unlock):
     """ProtoEventV2 (237): 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock."""
     return msg((237, msg((2, 0), (3, start), (4, end), (6, level_unlock))))
@@ -987,12 +992,15 @@ ENTRIES = [
     ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coin', expr('10'), 3600, 1, 1)], 1)),
     ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm')])),
     # The social dialogs (P06): the social center (the HUD's social button, the mailbox), a player's
-    # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button).
+    # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button), the
+    # community dialog (the castle keep's chat, the boosts' and co-op's openers).
     ('SVUIManagerListInfo@p06_social', ui_manager_data([('SocialCenterDialog', 'Prefabs/UI/SocialCenterDialog'),
                                                        ('RichProfileDialog', 'Prefabs/UI/RichProfileDialog'),
                                                        ('Invitesv2_InviteFriendsDialogViewModel', 'Prefabs/UI/Invitesv2_InviteFriendsDialog'),
                                                        ('SocialCenterInviteFriendsViewModel', 'Prefabs/UI/SocialCenterInviteFriendsDialog'),
-                                                       ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog')])),
+                                                       ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog'),
+                                                       ('PostTweetDialog', 'Prefabs/UI/PostTweetDialog'),
+                                                       ('CommunityDialog', 'Prefabs/UI/CommunityDialog')])),
     # ---- Social gifts (P06): a gift waits a week unseen and three days once seen; a
     # player sends the same player one gift a day; the game asks for its gifts every five minutes.
     ('SocialGift_UnseenExpirySeconds', setting('604800')),
@@ -1006,6 +1014,10 @@ ENTRIES = [
     ('RefreshFriendBlobsPeriodSeconds', setting('600')),
     # Other players' summaries (name, level, picture) are read fifty a request.
     ('GetGameDataBatchSize', setting('50')),
+    # The social buildings on the new farm (P06): the mailbox, the castle keep, the birdhouse.
+    ('p06_mailbox', market(decoration('icon_mailbox', 'Social/p06_mailbox'), 'icon_mailbox', [], 1, show_in_market=False)),
+    ('p06_castle_keep', market(decoration('icon_castle_keep', 'Social/p06_castle_keep'), 'icon_castle_keep', [], 1, show_in_market=False)),
+    ('p06_twitter_birdhouse', market(decoration('icon_birdhouse', 'Social/p06_twitter_birdhouse'), 'icon_birdhouse', [], 1, show_in_market=False)),
     # ---- end of social
     # ---- Visits (P06): the speed seeds a player uses on neighbours' farms (up to three, refilled
     # after the cooldown) and what each used seed pays out back home, more for the last one.
@@ -1022,6 +1034,17 @@ ENTRIES = [
     # ---- end of the shell
     # ---- Save and cloud sync (P03): the dialog a sync's conflict opens by name.
     ('SVUIManagerListInfo@p03_cloudsync', ui_manager_data([], ['Prefabs/UI/Farm2CloudSyncResolveDialog'])),
+    # ---- Settings and notifications (P02, P03): the settings dialog (the HUD's settings button) and the
+    # notification settings it opens. The local notifications' caps: a day's notifications and those
+    # scheduled at once (without them nothing past the first, lowest tier, is scheduled).
+    ('SVUIManagerListInfo@p03_settings', ui_manager_data([('GameSettingsDialog', 'Prefabs/UI/GameSettingsDialog'),
+                                                          ('NotificationSettingsDialog', 'Prefabs/UI/NotificationSettingsDialog'),
+                                                          ('PushNotifSoftPrompt', 'Prefabs/UI/PushNotifSoftPrompt')])),
+    ('MaxLocalNotifsPerDay', setting('6')),
+    ('MaxScheduledLocalNotifs', setting('24')),
+    # ---- Experiments and analytics (P02): the EOS experiment that shows the notification settings
+    # (variant 1, the control, shows them).
+    ('tt_ln_customization', eos_experiment('Variant1', 'Variant1,Variant2')),
 ]
 
 def database(entries):
