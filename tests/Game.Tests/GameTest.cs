@@ -126,19 +126,6 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
-	/// An entity of the farm, as the entities manager holds it: under it, with its game data id.
-	/// </summary>
-	protected static GameObject AddEntity(string protoId, Vector3 position)
-	{
-		GameObject go = new GameObject(protoId);
-		go.transform.parent = SVEntitiesManager.Instance.transform;
-		go.transform.position = position;
-		go.AddComponent<SVDataScript>().ProtoInstanceName = protoId;
-		go.AddComponent<BoxCollider>();
-		return go;
-	}
-
-	/// <summary>
 	/// A player's tap on what the interface shows: NGUI's press, select, release and click.
 	/// </summary>
 	protected static void Tap(GameObject shown)
