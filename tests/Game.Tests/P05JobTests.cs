@@ -83,10 +83,11 @@ public class P05JobTests : GameTest
 	/// Job 43: the HUD's crafting button shows the event's intro card, whose start button starts the
 	/// tutorial and opens the event's main dialog; the wheat the tutorial asks for opens the first
 	/// phase, the progress tab's buy-through pays the phase in cash, and the reward dialog's collect
-	/// pays the phase's reward (25 coins) and opens the second phase.
+	/// pays the phase's reward (25 coins) and opens the second phase; the second, the last, goes
+	/// through the event's end sequence to its reward, whose collect completes the event.
 	/// </summary>
 	[Fact]
-	public void BuyingThroughACraftingPhaseAndCollectingItsRewardOpensTheNextPhase()
+	public void BuyingThroughTheCraftingPhasesAndCollectingTheirRewardsCompletesTheEvent()
 	{
 		StartWithEvents();
 		RunToState(kCraftingId, typeof(CraftingEventV2ActiveForAllState));
@@ -117,6 +118,25 @@ public class P05JobTests : GameTest
 		Assert.True(SVQuestManager.isQuestActive("p05_cr_phase2_quest"));
 		Assert.True(EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coin") == coins + 25, kMaxFrames), "the phase's reward did not come in");
 		Assert.Empty(EngineLoop.Exceptions);
+
+		// The last phase bought through, the event's end sequence waits for the next wheat; then
+		// the last reward's collect completes the event.
+		if (Shown("CraftingMain(Clone)") == null)
+		{
+			Tap(Shown("CraftingEventButton"));
+			Tap(Shown("CraftingStartButton"));
+		}
+		Tap(ShownChild("CraftingMain(Clone)", "Progress/PhaseBuyThrough"));
+		RunToState(kCraftingId, typeof(CraftingEventV2EndSequenceState));
+		InventoryHelper.Currency.Add("wheat", 1, "test");
+		RunToState(kCraftingId, typeof(CraftingEventV2RewardState));
+		if (Shown("CraftingCollect") == null)
+		{
+			Tap(ShownChild("CraftingMain(Clone)", "Close"));
+		}
+		Assert.True(EngineLoop.RunUntil(() => Shown("CraftingCollect") != null, kMaxFrames), "the last phase's reward dialog did not open");
+		Tap(Shown("CraftingCollect"));
+		RunToState(kCraftingId, typeof(CraftingEventV2CompleteState));
 	}
 
 	/// <summary>
