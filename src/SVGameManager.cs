@@ -381,7 +381,8 @@ public sealed class SVGameManager : MonoBehaviour
 	Dictionary<string, object> ReadLocalBlob()
 	{
 		CorruptBlobDetected = false;
-		if (!_blobIO.IsValid())
+		// A lost or empty main file comes back from its backups (the one with more progress).
+		if (!_blobIO.IsValid() && (_blobIO.IsNew() || !_blobIO.Restore()))
 		{
 			return new Dictionary<string, object>();
 		}
@@ -669,6 +670,7 @@ public sealed class SVGameManager : MonoBehaviour
 		if (currency != null)
 		{
 			details["coins"] = (long)currency.GetCount(SVInventory.SoftCurrency);
+			details["keys"] = (long)currency.GetCount(GameProtoDatabase.GetSpecialCostCurrencyName());
 		}
 		details["lastPlayed"] = now;
 		LocalCloudSyncInfo.LastPlayed = now;
@@ -688,7 +690,8 @@ public sealed class SVGameManager : MonoBehaviour
 		{
 			return chunks;
 		}
-		foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>())
+		// Hidden entities are saved too: a building under construction is hidden behind its site.
+		foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>(true))
 		{
 			GameObject entity = dataScript.gameObject;
 			if (!IsWorldEntity(dataScript))
@@ -703,7 +706,7 @@ public sealed class SVGameManager : MonoBehaviour
 			saved["y"] = position.y;
 			saved["z"] = position.z;
 			Dictionary<string, object> parts = new Dictionary<string, object>();
-			foreach (IUserBlobCallbacksSimple component in entity.GetComponentsInChildren<IUserBlobCallbacksSimple>())
+			foreach (IUserBlobCallbacksSimple component in entity.GetComponentsInChildren<IUserBlobCallbacksSimple>(true))
 			{
 				BlobSaveDictionary part = component.GetBlobDataToSave();
 				if (part != null)

@@ -165,9 +165,10 @@ def loot_table(fixed, random):
 # QuestTaskType.ResourceChanged (src/QuestTypes.cs, counted from 0)
 RESOURCE_CHANGED = 10
 
-def quest(quest_line, tasks, auto_start=True, requirements=None, giver=None, on_complete_actions=()):
+def quest(quest_line, tasks, auto_start=True, requirements=None, giver='granny', on_complete_actions=()):
     """ProtoQuest (115): 2 visible, 3 requirements, 5 questLine, 12 tasks (ProtoQuestTask: 1 id,
-    2 quest, 3 type, 5 param, 6 amount), 25 giverName, 26 autoStart, 29 onCompleteActions
+    2 quest, 3 type, 5 param, 6 amount), 25 giverName (the quest log and the quest dialogs look the
+    giver up), 26 autoStart, 29 onCompleteActions
     (PelneVexAction: 1 actionType, 4 param1, 5 param2)."""
     return msg((115, msg((2, True), (3, requirements), (5, quest_line),
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a)) for t, q, kind, p, a in tasks]),
@@ -177,15 +178,21 @@ def quest(quest_line, tasks, auto_start=True, requirements=None, giver=None, on_
 # OrderItemSourceType.crop (src/Orderboard.cs, counted from 0)
 SOURCE_CROP = 4
 
-def orderboard(item_sources, reward_multiplier, slots_expression):
-    """ProtoOrderboard (253): 2 defaultItemSources (ProtoOrderItemSource: 1 itemId, 2 type),
-    4 rewardMultiplier, 24 numOrderSlotsExpression."""
-    return msg((253, msg((2, [msg((1, i), (2, t)) for i, t in item_sources]), (4, reward_multiplier),
-                         (24, slots_expression))))
+def orderboard(item_sources, reward_multiplier, slots_expression, schema_ids=()):
+    """ProtoOrderboard (253): 2 defaultItemSources (ProtoOrderItemSource: 1 itemId, 2 type,
+    4 chooseWeight: 1 each, an order builder picks none of weight 0), 3 orderSchemaSources
+    (ProtoOrderSchemaSource: 1 schemaId), 4 rewardMultiplier, 24 numOrderSlotsExpression."""
+    return msg((253, msg((2, [msg((1, i), (2, t), (4, expr('1'))) for i, t in item_sources]), (3, [msg((1, i)) for i in schema_ids]),
+                         (4, reward_multiplier), (24, slots_expression))))
 
 def experiment(default_value):
     """ProtoExperiment (132) asked of the server: 2 defaultValue, 3 fetchFromServer."""
     return msg((132, msg((2, default_value), (3, True))))
+
+def eos_experiment(default_value, variants=None):
+    """ProtoEosExperiment (131), its variants asked of the server by EosManager: 2 defaultValue (a
+    variant's name, "Variant1"), 3 variants (their names, comma-separated)."""
+    return msg((131, msg((2, default_value), (3, variants))))
 
 def event_v2(start, end, level_unlock):
     """ProtoEventV2 (237): 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock."""
@@ -200,12 +207,14 @@ def forageable(icon, sell_price, seafaring_price):
     16 showInBarn, 24 sellPrice, 57 maxSeafaringPrice."""
     return msg((110, msg((15, icon), (16, True), (24, sell_price), (57, seafaring_price))))
 
-def hirable_forager(hire_key, trial_key, rehire_key, cooldown, discount_pct, level_lock, notif_key, loot_options):
+def hirable_forager(hire_key, trial_key, rehire_key, cooldown, discount_pct, level_lock, notif_key, loot_options,
+                    blacklisted=()):
     """ProtoHirableForager (255): 2 hireOptionsGameSettingsKey, 3 trialDurationsGameSettingsKey,
     4 rehireDiscountGameSettingsKey, 5 cooldownDuration, 6 lootPriceDiscountPct, 9 levelLock,
-    21 cooldownDoneLocalNotifKey, 22 lootOptions (Range: 1 min, 2 max)."""
+    10 blacklistedParts (items never searched for), 21 cooldownDoneLocalNotifKey, 22 lootOptions
+    (Range: 1 min, 2 max)."""
     return msg((255, msg((2, hire_key), (3, trial_key), (4, rehire_key), (5, cooldown), (6, discount_pct),
-                         (9, level_lock), (21, notif_key),
+                         (9, level_lock), (10, list(blacklisted)), (21, notif_key),
                          (22, [msg((1, lo), (2, hi)) for lo, hi in loot_options]))))
 
 def critter(loot_table, habitat_level_required):
@@ -225,16 +234,20 @@ def ui_manager_data(prefab_from_component, dialog_prefabs=None):
     with the name), 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
     return msg((120, msg((3, dialog_prefabs or []), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
 
+def ui_dialog_list(dialog_prefabs):
+    """ProtoUIManagerData (120): 3 dialogPrefabs (opened by name: the path's end)."""
+    return msg((120, msg((3, list(dialog_prefabs)))))
+
 def hero(icon, prefab, visual):
     """ProtoHero (205 under ProtoMarketItem): 2 icon, 3 prefab, 37 visual (the figure's prefab)."""
     return market(msg((205, msg((2, icon), (3, prefab), (37, visual)))), None, [], 1, show_in_market=False)
 
-def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=()):
-    """ProtoRuin (209 under ProtoMarketItem): 2 lootTableId, 11 timeRequiredForCompletionSeconds,
+def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=(), prefab=None):
+    """ProtoRuin (209 under ProtoMarketItem): 2 lootTableId, 3 prefab, 11 timeRequiredForCompletionSeconds,
     13 numHeroSlots, 51 ruinType (0 farm scene, 1 prized animal), 52 masteryLevels
     (ProtoMasteryLevel: 1 masteryLevel, 2 masteryPointsRequirement), 104 levelUnlock; no entry costs
     (5, 7, 9 entryCostItem1-3 empty)."""
-    return market(msg((209, msg((2, loot_table), (5, ''), (7, ''), (9, ''), (11, seconds), (13, 2),
+    return market(msg((209, msg((2, loot_table), (3, prefab), (5, ''), (7, ''), (9, ''), (11, seconds), (13, 2),
                                 (51, ruin_type or None),
                                 (52, [msg((1, lvl), (2, points)) for lvl, points in mastery_levels])))),
                   None, [], level_unlock, show_in_market=False)
@@ -265,14 +278,28 @@ def custom_level_up_dialog(level, award_loot_table):
     5 buttonLocText (empty: no pan, the default button text), 12 awardItemsLootTable."""
     return msg((228, msg((2, level), (4, ''), (5, ''), (12, award_loot_table))))
 
-def scripted_orderboard(slots_expression, skip_expression, orders):
-    """ProtoOrderboard (253) whose first orders are scripted: 13 scriptedOrderSequences
-    (ProtoScriptedOrder: 1 sequenceId, 2 tasks, 3 rewards), 24 numOrderSlotsExpression,
-    26 skipRefreshSecondsExpression."""
-    return msg((253, msg((13, [msg((1, i), (2, t), (3, r)) for i, t, r in orders]),
+def scripted_orderboard(slots_expression, skip_expression, orders, item_sources=(), schema_ids=()):
+    """ProtoOrderboard (253) whose first orders are scripted: 2 defaultItemSources (each of
+    chooseWeight 1) and 3 orderSchemaSources (the orders generated once the scripted ones are used up),
+    13 scriptedOrderSequences (ProtoScriptedOrder: 1 sequenceId, 2 tasks, 3 rewards),
+    24 numOrderSlotsExpression, 26 skipRefreshSecondsExpression."""
+    return msg((253, msg((2, [msg((1, i), (2, t), (4, expr('1'))) for i, t in item_sources]), (3, [msg((1, i)) for i in schema_ids]),
+                         (13, [msg((1, i), (2, t), (3, r)) for i, t, r in orders]),
                          (24, slots_expression), (26, skip_expression))))
 
-def quest_with_rewards(quest_line, tasks, rewards, giver=None):
+# RewardCalculatorType.LootTableBonus (ProtoOrderSchema.cs, counted from 0)
+LOOT_TABLE_BONUS = 4
+
+def order_schema(quantity_weights, num_tasks_weights, max_crop_tasks, xp_ratio, loot_table):
+    """ProtoOrderSchema (254) built by the default order builder: 2 taskBuilders
+    (ProtoOrderTaskBuilder: 11 quantityWeights), 9 rewardCalculator (ProtoOrderRewardCalculator:
+    1 type, 11 xpRatioRange (Range: 1 min, 2 max), 31 additionalLootTable), 112 numTasksWeights,
+    113 maxNumMillTasks and 116 maxNumCropTasks (0 would allow no crop)."""
+    return msg((254, msg((2, msg((11, list(quantity_weights)))),
+                         (9, msg((1, LOOT_TABLE_BONUS), (11, msg((1, xp_ratio), (2, xp_ratio))), (31, loot_table))),
+                         (112, list(num_tasks_weights)), (113, max_crop_tasks), (116, max_crop_tasks))))
+
+def quest_with_rewards(quest_line, tasks, rewards, giver='granny'):
     """ProtoQuest (115) that starts and completes by itself: 2 visible, 5 questLine, 12 tasks,
     25 giverName, 26 autoStart, 30 autoComplete, 35 rewards (ProtoQuestReward: 1 item, 2 amount)."""
     return msg((115, msg((2, True), (5, quest_line),
@@ -282,12 +309,13 @@ def quest_with_rewards(quest_line, tasks, rewards, giver=None):
 def land_expansion(loot_table, unlock_level=0, unlock_coins=0, hero=None, plot_contains='',
                    parts=(0, 0, 0), enforce_adjacency=False):
     """ProtoLandExpansion (207): 3 hero, 8 unlockLevel, 10 unlockCoins, 12 lootTableId,
-    16 dc_plotContains, 23/24/25 the rare, uncommon and common part amounts, 26 enforceAdjacency.
+    16 dc_plotContains, 18/19 customPurchaseText and customErrorText (none: empty, as the toaster
+    translates them), 23/24/25 the rare, uncommon and common part amounts, 26 enforceAdjacency.
     The entry's id is its plot "x,y"."""
     rare, uncommon, common = parts
     return msg((207, msg((3, hero), (8, unlock_level or None), (10, unlock_coins or None), (12, loot_table),
-                         (16, plot_contains), (23, rare or None), (24, uncommon or None), (25, common or None),
-                         (26, enforce_adjacency or None))))
+                         (16, plot_contains), (18, ''), (19, ''), (23, rare or None), (24, uncommon or None),
+                         (25, common or None), (26, enforce_adjacency or None))))
 
 def obstacle(prefab, cost_item, cost_amount, loot_table, max_use, generate_on_expansion=False, use_clearing_part=False):
     """ProtoObstacles (208 under ProtoMarketItem): 7 prefab, 9 clearingParts
@@ -466,13 +494,14 @@ def coop_event(start, end, challenges, themes, points_item, challenge_key, intro
                                 (1004, points_item), (1005, challenge_key)),
                        start, end, intro_quest=intro_quest, **base)
 
-def paid_quest(quest_line, tasks, auto_start, completes_unseen=False):
+def paid_quest(quest_line, tasks, auto_start, completes_unseen=False, giver='granny'):
     """ProtoQuest (115) whose tasks can be bought through: 2 visible, 5 questLine, 12 tasks
-    (ProtoQuestTask: 1 id, 2 quest, 3 type, 5 param, 6 amount, 13 hardCash), 26 autoStart,
-    48 invisibleAutoComplete (completes by itself, without its dialog, once its tasks are done)."""
+    (ProtoQuestTask: 1 id, 2 quest, 3 type, 5 param, 6 amount, 13 hardCash), 25 giverName (the quest
+    log and the quest dialogs look the giver up), 26 autoStart, 48 invisibleAutoComplete (completes
+    by itself, without its dialog, once its tasks are done)."""
     return msg((115, msg((2, True), (5, quest_line),
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a), (13, cash)) for t, q, kind, p, a, cash in tasks]),
-                         (26, auto_start), (48, completes_unseen or None))))
+                         (25, giver), (26, auto_start), (48, completes_unseen or None))))
 
 def event_board_event(event_id, start, stop, quest_id, milestones=None):
     """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId,
@@ -632,7 +661,7 @@ ENTRIES = [
     # A quest, the orderboard and an event.
     ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)],
                                   giver='granny', on_complete_actions=[('OpenDynamicQuestSeriesActiveQuest', 'dq_farm_series', 'true')])),
-    ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'))),
+    ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'), ['p12_order_schema'])),
     ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
     # ---- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of
     # chance, prize boxes.
@@ -698,18 +727,23 @@ ENTRIES = [
     # The seafarer opens at level 1, with its free extra slot.
     ('SeafarerUnlockLevel', setting('1')),
     ('SeafarerExtraSlotUnlockLevel', setting('1')),
-    # The sea: two sectors of 4 tiles of 10 units, searched with a net that takes a minute.
+    # The sea: two sectors of 4 tiles of 10 units, searched with a net that takes two seconds; the
+    # boat that sails out to them.
     ('tilesPerSeaSector', setting('4')),
     ('tileSize', setting('10')),
     ('0,0', sea_sector()),
     ('1,0', sea_sector()),
-    ('p11_sea', treasure_hunt([('Net_01', 60, 'p11_net_loot')])),
+    ('p11_sea', treasure_hunt([('Net_01', 2, 'p11_net_loot')])),
+    ('p11_boat', market(decoration('icon_boat', 'TreasureHunting/TreasureHuntingBoat'), 'icon_boat', [], 1,
+                        show_in_market=False)),
     ('Net_01', item('icon_net')),
     ('p11_net_loot', loot_table([fixed_drop('Map_Piece_01', 1), fixed_drop('coin', 25)], [])),
     # The wholesaler: a timed set of two orders and a bulk reward for filling both.
     ('p11_wholesaler', timed_orderboard('p11_wh_', expr('2'), [('wheat:2', 'coin:10,xp:3'), ('corn:1', 'coin:5')],
                                         'p11_bulk_loot')),
     ('p11_bulk_loot', loot_table([fixed_drop('coin', 50)], [])),
+    ('p11_wholesaler_dock', market(decoration('icon_wholesaler', 'Wholesaler/p11_wholesaler'), 'icon_wholesaler', [], 1,
+                                   show_in_market=False)),
     # The game of chance: three cards from two loot tables, one free pick, 10 coins a game.
     ('GameOfChanceUnlockLevel', setting('1')),
     ('GOC_RevealAllMultiplier', setting('1')),
@@ -739,8 +773,10 @@ ENTRIES = [
     ('p11_capped_loot', loot_table([capped_drop('wheat', 1, 2), fixed_drop('coin', 1)], [])),
     ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
     # The views P11's code opens by their component type.
-    ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog')],
-                                               ['Prefabs/UI/PrizeBoxDialog'])),
+    ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog'),
+                                                ('WholesalerInfoDialog', 'Prefabs/UI/WholesalerInfoDialog'),
+                                                ('DragonMerchantCompleteDialog', 'Prefabs/UI/DragonMerchantCompleteDialog')],
+                                               ['Prefabs/UI/PrizeBoxDialog', 'Prefabs/UI/WholesalerDialog'])),
     # ---- end of P11
 
     # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade
@@ -763,7 +799,7 @@ ENTRIES = [
     # The forager: a trial hire of an hour, searches for goods worth their seafaring price.
     ('berries', forageable('icon_berries', 4, 5)),
     ('forager_shelly', hirable_forager('ForagerHireOptions', 'ForagerTrialDuration', 'ForagerRehireDiscounts',
-                                       7200, 0, 0, 'forager_cooldown_done', [(2, 2), (5, 5)])),
+                                       7200, 0, 0, 'forager_cooldown_done', [(2, 2), (5, 5)], ['nails'])),
     ('ForagerHireOptions', setting('')),
     ('ForagerTrialDuration', setting('3600')),
     ('ForagerRehireDiscounts', setting('10,20')),
@@ -771,8 +807,9 @@ ENTRIES = [
     ('BackFortyLevelLock', setting('5')),
     ('BackFortyWebLevelLock', setting('5')),
     ('BackFortyOfferSlots', setting('3')),
-    # A critter habitat: a treat of seeds brings a bunny in ten minutes, which leaves coins.
-    ('treat_seeds', item('icon_treat_seeds', sell_price=1)),
+    # A critter habitat: a treat of seeds (3 coins in the treat shop: 3 purchaseCosts, 15 icon,
+    # 24 sellPrice) brings a bunny in ten minutes, which leaves coins.
+    ('treat_seeds', msg((110, msg((3, pair('coin', 3)), (15, 'icon_treat_seeds'), (24, 1))))),
     ('meadow_xp', item('icon_meadow_xp')),
     ('critter_bunny', critter('critter_bunny_loot', 0)),
     ('critter_bunny_loot', loot_table([fixed_drop('coin', 5)], [])),
@@ -781,7 +818,7 @@ ENTRIES = [
     # An adventure site (heroes explore it an hour for coins) and a prized animal's pen.
     ('ruin_old_mill', ruin('ruin_old_mill_loot', 3600, 0, 1)),
     ('ruin_old_mill_loot', loot_table([fixed_drop('coin', 20)], [])),
-    ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100)])),
+    ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100)], 'Ruins/ruin_prized_cow')),
     # A farmhand to send out.
     ('hero_rosie', hero('icon_hero_rosie', 'Prefabs/Heroes/Hero', 'Prefabs/Heroes/HeroCharacter')),
     # The dialog a prized animal's rewards are collected in.
@@ -796,13 +833,25 @@ ENTRIES = [
     ('SpeedupCurveCoefficientC', setting('0.0')),
     ('SpeedupCurveCoefficientM', setting('0.6')),
     ('SpeedupCurveMaxCost', setting('500')),
+    # The storage dialogs the silo and the barn open by name.
+    ('SVUIManagerListInfo@p08_storage', ui_dialog_list(['Prefabs/Storage/Silo-New', 'Prefabs/Storage/Barn-New'])),
+    # The forager's dialog.
+    ('SVUIManagerListInfo@p08_dialogs', ui_manager_data([('HirableForagerDialog', 'Prefabs/UI/HirableForagerDialog'),
+                                                         ('CritterBuyTreatsDialog', 'Prefabs/UI/CritterBuyTreatsDialog')])),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the
     # loot of the first band's days); the cross-promo reward's loot table.
     ('p12_board', scripted_orderboard(expr('2'), expr('60'), [('p12_board_1', 'wheat:2', 'coin:10,xp:3'),
                                                                ('p12_board_2', 'corn:1', 'coin:5'),
-                                                               ('p12_board_3', 'wheat:1', 'coin:4')])),
+                                                               ('p12_board_3', 'wheat:1', 'coin:4')],
+                                      [('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], ['p12_order_schema'])),
+    # The orders the boards generate: one crop task of 1 to 3 (of the crops the player's level
+    # has), for a coin and the order loot (an item's value is its offer price times the global
+    # multiplier; the crops have none).
+    ('p12_order_schema', order_schema([1, 1, 1], [1], 3, 0.25, 'p12_order_loot')),
+    ('p12_order_loot', loot_table([fixed_drop('coin', 8), fixed_drop('xp', 2)], [])),
+    ('GlobalItemValueMultiplier', setting('1')),
     ('quest_corn_delivery', quest_with_rewards('farming', [('quest_corn_delivery_task', 'quest_corn_delivery', RESOURCE_CHANGED, 'corn', 5)],
                                                [('coin', 25)], giver='granny')),
     ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot', icon='icn-achvmnt-001', reward_item='coin', steps=1)),
@@ -810,6 +859,14 @@ ENTRIES = [
     # castle keep dialog (its achievements tab) that the HUD button and the castle keep open.
     ('p12_ach_corn_seller', achievement('farm', 1, expr('0'), 'ach_first_farm_loot', level_unlock=3, icon='icn-achvmnt-002',
                                         reward_item='coin', steps=10)),
+    # The order board that stands on the new farm (job 31): a building showing p12_board's orders.
+    ('p12_orderboard', msg((218, msg((2, 'Buildings/p12_orderboard'), (8, 1))))),
+    # The farmhouse and the barn the tutorial builds (job 34), in ruins on the new farm: an hour's
+    # construction each, rushed for premium currency on the construction speed-up curve.
+    ('Farmhouse_01', building('Buildings/Farmhouse_01', 1, 3600)),
+    ('Barn_01', building('Buildings/Barn_01', 1, 3600)),
+    ('SpeedupCurveCoefficients_Construction', setting('1.0;0.0;0.0;0.6')),
+    ('SpeedupCurveMultiplier_Construction', setting('1')),
     ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog')],
                                                 ['Prefabs/UI/LevelUpPopup', 'Prefabs/UI/TOSLevelUpPopup'])),
     # The level-up dialog of level 2 (job 37): what the level unlocks, and 5 wheat awarded.
@@ -948,6 +1005,9 @@ ENTRIES = [
     # P09: the world grid (eight cells of tileSize (P11, above) to a plot), land expansion and its
     # parts.
     ('tilesPerExpansion', setting('8')),
+    # The world's one map zone (ProtoMapZone 119: 4 isActive, 5/6 the first cell's x and y, 7/8 its
+    # cells across): four plots each way around the origin, the world edges placement keeps to.
+    ('p09_world_zone', msg((119, msg((4, True), (5, -32), (6, -32), (7, 64), (8, 64))))),
     ('FirstExpansionUnlockLevel', setting('1')),
     ('AsymPartRare_exp_setting', setting('deed')),
     ('AsymPartUncommon_exp_setting', setting('mallet')),
@@ -961,6 +1021,8 @@ ENTRIES = [
     ('0,-1', land_expansion('expansion_loot', hero='purchased')),
     ('1,-1', land_expansion('expansion_loot', 1, 10, parts=(1, 1, 2), enforce_adjacency=True)),
     ('0,-2', land_expansion('expansion_loot', 3, 50, parts=(1, 2, 3), enforce_adjacency=True)),
+    # A plot beside neither: a tap on it tells the player it must border their land.
+    ('1,-2', land_expansion('expansion_loot', 3, 50, parts=(1, 2, 3), enforce_adjacency=True)),
     # The rocks a new plot comes with (one each), cleared with an axe.
     ('LandExpansionObstaclesCount', setting('1')),
     ('LandExpansionObstaclesCostVarianceRange', setting('2')),
@@ -1003,12 +1065,15 @@ ENTRIES = [
     ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coin', expr('10'), 3600, 1, 1)], 1)),
     ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm')])),
     # The social dialogs (P06): the social center (the HUD's social button, the mailbox), a player's
-    # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button).
+    # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button), the
+    # community dialog (the castle keep's chat, the boosts' and co-op's openers).
     ('SVUIManagerListInfo@p06_social', ui_manager_data([('SocialCenterDialog', 'Prefabs/UI/SocialCenterDialog'),
                                                        ('RichProfileDialog', 'Prefabs/UI/RichProfileDialog'),
                                                        ('Invitesv2_InviteFriendsDialogViewModel', 'Prefabs/UI/Invitesv2_InviteFriendsDialog'),
                                                        ('SocialCenterInviteFriendsViewModel', 'Prefabs/UI/SocialCenterInviteFriendsDialog'),
-                                                       ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog')])),
+                                                       ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog'),
+                                                       ('PostTweetDialog', 'Prefabs/UI/PostTweetDialog'),
+                                                       ('CommunityDialog', 'Prefabs/UI/CommunityDialog')])),
     # ---- Social gifts (P06): a gift waits a week unseen and three days once seen; a
     # player sends the same player one gift a day; the game asks for its gifts every five minutes.
     ('SocialGift_UnseenExpirySeconds', setting('604800')),
@@ -1022,6 +1087,10 @@ ENTRIES = [
     ('RefreshFriendBlobsPeriodSeconds', setting('600')),
     # Other players' summaries (name, level, picture) are read fifty a request.
     ('GetGameDataBatchSize', setting('50')),
+    # The social buildings on the new farm (P06): the mailbox, the castle keep, the birdhouse.
+    ('p06_mailbox', market(decoration('icon_mailbox', 'Social/p06_mailbox'), 'icon_mailbox', [], 1, show_in_market=False)),
+    ('p06_castle_keep', market(decoration('icon_castle_keep', 'Social/p06_castle_keep'), 'icon_castle_keep', [], 1, show_in_market=False)),
+    ('p06_twitter_birdhouse', market(decoration('icon_birdhouse', 'Social/p06_twitter_birdhouse'), 'icon_birdhouse', [], 1, show_in_market=False)),
     # ---- end of social
     # ---- Visits (P06): the speed seeds a player uses on neighbours' farms (up to three, refilled
     # after the cooldown) and what each used seed pays out back home, more for the last one.
@@ -1038,6 +1107,17 @@ ENTRIES = [
     # ---- end of the shell
     # ---- Save and cloud sync (P03): the dialog a sync's conflict opens by name.
     ('SVUIManagerListInfo@p03_cloudsync', ui_manager_data([], ['Prefabs/UI/Farm2CloudSyncResolveDialog'])),
+    # ---- Settings and notifications (P02, P03): the settings dialog (the HUD's settings button) and the
+    # notification settings it opens. The local notifications' caps: a day's notifications and those
+    # scheduled at once (without them nothing past the first, lowest tier, is scheduled).
+    ('SVUIManagerListInfo@p03_settings', ui_manager_data([('GameSettingsDialog', 'Prefabs/UI/GameSettingsDialog'),
+                                                          ('NotificationSettingsDialog', 'Prefabs/UI/NotificationSettingsDialog'),
+                                                          ('PushNotifSoftPrompt', 'Prefabs/UI/PushNotifSoftPrompt')])),
+    ('MaxLocalNotifsPerDay', setting('6')),
+    ('MaxScheduledLocalNotifs', setting('24')),
+    # ---- Experiments and analytics (P02): the EOS experiment that shows the notification settings
+    # (variant 1, the control, shows them).
+    ('tt_ln_customization', eos_experiment('Variant1', 'Variant1,Variant2')),
 ]
 
 def database(entries):

@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// The world's jobs (12-16) from the start, as host/ starts the game and a player plays it: the
-/// new farm's fence held into edit mode, its rocks cleared with the tool their window offers, land
+/// new farm's hay bale held into edit mode, its rocks cleared with the tool their window offers, land
 /// expanded from a tap on the plot, a building built in stages, the gloom vacuumed off a plot.
 /// </summary>
 public class P09WorldTests : GameTest
@@ -99,25 +99,49 @@ public class P09WorldTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 12, selling: the placement HUD's sell button asks first; yes removes the fence and pays
+	/// Job 12, moving: in edit mode the held hay bale follows a drag to a free spot, and the
+	/// placement HUD's confirm button leaves it there.
+	/// </summary>
+	[Fact]
+	public void MovingTheHayBaleLeavesItWhereItIsPut()
+	{
+		StartGame();
+		GameObject bale = Entity("p09_deco_haybale");
+		Vector3 from = bale.transform.position;
+		Vector3 to = from + new Vector3(0f, 0f, 10f);
+
+		HoldEntity(bale, 1.5f);
+		Vector3 a = Camera.main.WorldToScreenPoint(from);
+		Vector3 b = Camera.main.WorldToScreenPoint(to);
+		DragFarm(new Vector2(a.x, a.y), new Vector2(b.x, b.y));
+		Tap(Shown("Confirm"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
+		Assert.True((bale.transform.position - to).magnitude < 5f, "the hay bale stands at " + bale.transform.position + ", not where it was put");
+		Assert.Same(bale.transform.parent, SVEntitiesManager.Instance.transform);
+	}
+
+	/// <summary>
+	/// Job 12, selling: the placement HUD's sell button asks first; yes removes the hay bale and pays
 	/// its sell price.
 	/// </summary>
 	[Fact]
-	public void SellingTheFencePaysItsPrice()
+	public void SellingTheHayBalePaysItsPrice()
 	{
 		StartGame();
-		GameObject fence = Entity("deco_fence");
+		GameObject bale = Entity("p09_deco_haybale");
 		string coin = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
 		int coins = InventoryHelper.Currency.GetCount(coin);
 
-		HoldEntity(fence, 1.5f);
+		HoldEntity(bale, 1.5f);
 		Tap(Shown("Sell"));
 		Tap(Shown("Button0"));
 		EngineLoop.RunSeconds(5f);
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(fence == null, "the sold fence is still on the farm");
-		Assert.Equal(coins + 2, InventoryHelper.Currency.GetCount(coin));
+		Assert.True(bale == null, "the sold hay bale is still on the farm");
+		Assert.Equal(coins + 4, InventoryHelper.Currency.GetCount(coin));
 		Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
 	}
 
@@ -163,14 +187,12 @@ public class P09WorldTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 13: at level 2, with the parts the plot beside the home plot asks for, a tap on that plot
-	/// (with the coins it asks to hold) opens the expansion dialog; its expand button buys the plot
-	/// with the parts, and the plot's loot (5 XP) arrives.
+	/// A player at level 2 with the parts the plot beside the home plot asks for (and the coins it
+	/// asks to hold) pans the farm to the plot, taps it and taps the expansion dialog's expand
+	/// button; the plot is given back.
 	/// </summary>
-	[Fact]
-	public void TappingAPlotOpensItsDialogAndExpandBuysIt()
+	ProtoLandExpansion ExpandThePlotBeside()
 	{
-		StartGame();
 		string coin = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
 		SVInventory currency = InventoryHelper.Currency;
 		currency.Add("xp", 100, "test");
@@ -180,19 +202,101 @@ public class P09WorldTests : GameTest
 		currency.Add("stake", 2, "test");
 		EngineLoop.Run(2);
 		Assert.Equal(2, SVLevelManager.Instance.Level);
-		int xp = currency.GetCount("xp");
 		ProtoLandExpansion plot = LandExpansionManager.Instance.GetLandExpansion("1,-1");
 
 		DragFarm(new Vector2(1000f, 320f), new Vector2(300f, 320f));
 		TapGround(plot.position + new Vector3(-30f, 0f, 20f));
 		Tap(Shown("ExpandButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("ExpandButton") == null, 30 * 3), "the expansion dialog stayed open");
+		return plot;
+	}
+
+	/// <summary>
+	/// Jobs 13 and 16: a tap on the plot beside the home plot opens its expansion dialog; its expand
+	/// button brings the gloom vacuum over the plot, and a drag over the plot's gloom buys it with
+	/// its parts; the plot's loot (5 XP) arrives and the rock its data sets stands on it.
+	/// </summary>
+	[Fact]
+	public void ExpandingAPlotAndVacuumingItsGloomBuysIt()
+	{
+		StartGame();
+		int xp = InventoryHelper.Currency.GetCount("xp") + 100;
+
+		ProtoLandExpansion plot = ExpandThePlotBeside();
+		Assert.NotNull(GloomVacuumController.Instance.toolUIElement);
+		Assert.False(LandExpansionManager.Instance.IsPurchased(plot.id));
+		Vector3 a = Camera.main.WorldToScreenPoint(plot.position + new Vector3(-30f, 0f, 20f));
+		Vector3 b = Camera.main.WorldToScreenPoint(plot.position + new Vector3(-20f, 0f, 25f));
+		DragFarm(new Vector2(a.x, a.y), new Vector2(b.x, b.y));
 		EngineLoop.RunSeconds(5f);
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(LandExpansionManager.Instance.IsPurchased("1,-1"), "the plot was not bought");
+		Assert.True(LandExpansionManager.Instance.IsPurchased(plot.id), "the plot was not bought");
+		SVInventory currency = InventoryHelper.Currency;
 		Assert.Equal(0, currency.GetCount("deed") + currency.GetCount("mallet") + currency.GetCount("stake"));
 		Assert.Equal(xp + 5, currency.GetCount("xp"));
-		Assert.True(EngineLoop.RunUntil(() => Shown("ExpandButton") == null, 30 * 3), "the expansion dialog stayed open");
+		Assert.Null(GloomVacuumController.Instance.toolUIElement);
+		Assert.Contains(Entities("obstacle_rock"), rock => LandExpansionManager.Instance.GetId(rock.transform.position) == plot.id);
+	}
+
+	/// <summary>
+	/// Job 16: a tap elsewhere than the plot's gloom ends the vacuum; the plot stays as it was and
+	/// the parts stay with the player.
+	/// </summary>
+	[Fact]
+	public void ATapElsewhereEndsTheVacuumAndBuysNothing()
+	{
+		StartGame();
+
+		ProtoLandExpansion plot = ExpandThePlotBeside();
+		TapGround(Camera.main.ScreenToWorldPoint(new Vector3(100f, 600f, 10f)));
+		EngineLoop.RunSeconds(1f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Null(GloomVacuumController.Instance.toolUIElement);
+		Assert.False(LandExpansionManager.Instance.IsPurchased(plot.id));
+		Assert.Equal(2, InventoryHelper.Currency.GetCount("stake"));
+	}
+
+	/// <summary>
+	/// Job 13: a tap on a plot that borders none of the player's land shows the land expansion
+	/// toaster's adjacency error, and no dialog.
+	/// </summary>
+	[Fact]
+	public void APlotAwayFromThePlayersLandShowsTheAdjacencyToaster()
+	{
+		StartGame();
+		ProtoLandExpansion plot = LandExpansionManager.Instance.GetLandExpansion("1,-2");
+		ProtoLandExpansion warned = null;
+		LandExpansionManager.OnViewAdjacentWarn += e => warned = e;
+
+		DragFarm(new Vector2(1000f, 50f), new Vector2(100f, 600f));
+		DragFarm(new Vector2(568f, 100f), new Vector2(568f, 400f));
+		TapGround(plot.position + new Vector3(-25f, 0f, 30f));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Same(plot, warned);
+		Assert.True(EngineLoop.RunUntil(() => Shown("AdjacencyError") != null, 30 * 2), "the adjacency toaster is not shown");
+		Assert.Null(Shown("ExpandButton"));
+		Assert.False(LandExpansionManager.Instance.IsPurchased(plot.id));
+	}
+
+	/// <summary>
+	/// The new farm's shed in ruins, as its construction site shows it (after the site's start),
+	/// rebuilt by the player's tap on the site; the shed is given back.
+	/// </summary>
+	static MultiStageBuilding RebuildTheShed()
+	{
+		GameObject site = null;
+		Assert.True(EngineLoop.RunUntil(() => (site = Shown("Construction_p09_building_shed")) != null, 30 * 5), "the shed's construction site is not shown");
+		MultiStageBuilding shed = site.GetComponent<MultiStageConstructionSite>().Building.GetComponent<MultiStageBuilding>();
+		Assert.False(shed.Complete);
+		EngineLoop.RunSeconds(2f);
+
+		TapEntity(site);
+		EngineLoop.RunSeconds(5f);
+		Assert.True(site == null, "the construction site is still on the farm");
+		return shed;
 	}
 
 	/// <summary>
@@ -206,21 +310,38 @@ public class P09WorldTests : GameTest
 		StartGame();
 		string built = null;
 		SVGameNotifications.BuildingConstructionComplete += id => built = id;
-		GameObject site = null;
-		Assert.True(EngineLoop.RunUntil(() => (site = Shown("Construction_p09_building_shed")) != null, 30 * 5), "the shed's construction site is not shown");
-		MultiStageBuilding shed = site.GetComponent<MultiStageConstructionSite>().Building.GetComponent<MultiStageBuilding>();
-		Assert.False(shed.Complete);
 		int xp = InventoryHelper.Currency.GetCount("xp");
-		EngineLoop.RunSeconds(2f);
 
-		TapEntity(site);
-		EngineLoop.RunSeconds(5f);
+		MultiStageBuilding shed = RebuildTheShed();
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(shed.Complete);
 		Assert.True(shed.gameObject.activeInHierarchy);
-		Assert.True(site == null, "the construction site is still on the farm");
 		Assert.Equal("p09_building_shed", built);
 		Assert.Equal(xp + 3, InventoryHelper.Currency.GetCount("xp"));
+	}
+
+	/// <summary>
+	/// A shed in ruins is kept through a restart while it waits (its site comes back), and a
+	/// rebuilt one stays built.
+	/// </summary>
+	[Fact]
+	public void TheShedKeepsItsConstructionThroughARestart()
+	{
+		StartGame();
+		Assert.True(EngineLoop.RunUntil(() => Shown("Construction_p09_building_shed") != null, 30 * 5), "the shed's construction site is not shown");
+		EngineLoop.Pause(true);
+		P23ShellTests.Restart();
+
+		MultiStageBuilding shed = RebuildTheShed();
+		EngineLoop.Pause(true);
+		P23ShellTests.Restart();
+		EngineLoop.Run(30 * 3);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Null(Shown("Construction_p09_building_shed"));
+		GameObject again = Entity("p09_building_shed");
+		Assert.True(again != null && again.activeInHierarchy, "the rebuilt shed is not on the farm after the restart");
+		Assert.True(again.GetComponent<MultiStageBuilding>().Complete);
 	}
 }

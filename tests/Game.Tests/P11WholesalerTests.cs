@@ -13,16 +13,13 @@ public class P11WholesalerTests : GameTest
 	const string kWholesalerId = "p11_wholesaler";
 
 	/// <summary>
-	/// Starts the game with the board's active time and rest (its tunings) known before the boards
-	/// initialize: the board then opens a set that lasts the hour.
+	/// Starts the game; the board's active time and rest (its tunings, which the Globals scene's
+	/// tuning manager holds) are known before the boards initialize: the board opens a set that
+	/// lasts the hour.
 	/// </summary>
 	static WholesaleOrderboard ActiveWholesaler()
 	{
-		StartGame(() =>
-		{
-			TuningManager.Instance.SetTuningValue("p11_wh_" + TimedOrderboard.ACTIVE_DURATION_TUNING, 3600f);
-			TuningManager.Instance.SetTuningValue("p11_wh_" + TimedOrderboard.COOLDOWN_DURATION_TUNING, 600f);
-		});
+		StartGame();
 		WholesaleOrderboard board = null;
 		Assert.True(EngineLoop.RunUntil(() =>
 		{
@@ -34,7 +31,45 @@ public class P11WholesalerTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 28: filling every order of the wholesaler's set completes it: the orders' rewards and
+	/// Job 28: a tap on the wholesaler's dock on the farm shows its introduction; once it is
+	/// closed the wholesaler's orders show, and a tap on an order's sell button with its goods in
+	/// the barn fills it: the goods go and the order is done.
+	/// </summary>
+	[Fact]
+	public void TheWholesalersOrderIsFilledFromItsDialog()
+	{
+		WholesaleOrderboard board = ActiveWholesaler();
+		GameObject dock = Entity("p11_wholesaler_dock");
+		Assert.NotNull(dock);
+		InventoryHelper.Currency.Add("wheat", 2, "test");
+
+		TapEntity(dock);
+		GameObject info = null;
+		Assert.True(EngineLoop.RunUntil(() => (info = Shown("WholesalerInfoDialog(Clone)")) != null, kMaxFrames), "no introduction");
+		Tap(info.transform.Find("Close").gameObject);
+		GameObject dialog = null;
+		Assert.True(EngineLoop.RunUntil(() => (dialog = Shown("WholesalerDialog(Clone)")) != null, kMaxFrames), "no orders");
+		EngineLoop.Run(2);
+		SingleTaskCellViewModel cell = null;
+		foreach (SingleTaskCellViewModel shown in dialog.GetComponentsInChildren<SingleTaskCellViewModel>())
+		{
+			if (shown.HasEnoughItems)
+			{
+				cell = shown;
+			}
+		}
+		Assert.NotNull(cell);
+
+		Tap(cell.transform.Find("Sell").gameObject);
+
+		Assert.Equal(0, InventoryHelper.Currency.GetCount("wheat"));
+		Assert.False(board.GetCurrentOrders()[0].IsActive);
+		Assert.True(board.IsActive);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Filling every order of the wholesaler's set completes it: the orders' rewards and
 	/// the bulk reward wait to be collected, and collecting them starts the rest.
 	/// </summary>
 	[Fact]
@@ -62,8 +97,14 @@ public class P11WholesalerTests : GameTest
 			Assert.Contains(pending, r => r.ItemId == "coin" && r.Quantity == 50);
 			Assert.Contains(pending, r => r.IsXp && r.Quantity == 3);
 
-			OrderboardManager.Instance.GrantPendingRewardsSilently(kWholesalerId);
-			board.RaiseOrderDismissedOrCollected();
+			int coins = InventoryHelper.Currency.GetCount("coin");
+			GameObject complete = null;
+			Assert.True(EngineLoop.RunUntil(() => (complete = Shown("DragonMerchantCompleteDialog(Clone)")) != null, kMaxFrames), "no rewards shown");
+			Tap(complete.transform.Find("Collect").gameObject);
+			EngineLoop.RunSeconds(3);
+			Assert.True(InventoryHelper.Currency.GetCount("coin") >= coins + 50);
+			Assert.Empty(EngineLoop.Exceptions);
+			Assert.Empty(board.GetPendingRewards());
 			Assert.True(board.AvailableTimestamp >= SVTime.CurrentUnix() + 590);
 			EngineLoop.Step();
 			Assert.False(board.IsActive);
