@@ -104,6 +104,7 @@ public static class GameScenes
 			.With("SVInventory", "_name", "flags")
 			.With("SVInventory", "_name", "items")
 			.With("SVInventory", "_name", "doobers")
+			.With("SVInventory", "_name", "eventPoints")
 			.With("GrantedMarketItemInventory", "_name", "grantedItem"),
 		new SceneObject("ZLocManager").With("ZLocManager"),
 		new SceneObject("SVLevelManager").With("SVLevelManager"),

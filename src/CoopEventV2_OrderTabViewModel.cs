@@ -103,7 +103,7 @@ public class CoopEventV2_OrderTabViewModel : ViewModelBase
 	// Properties
 	//-------------------------------------------------------------------------
 	
-	public MerchantOffer[] getOffers 
+	public EventV2_OfferSlotViewModel.ContextAndOffer[] getOffers 
 	{ 
 		get { 
 			CoopEventV2MerchantComponent merchantComponent = GetMerchantComponent();
@@ -120,7 +120,7 @@ public class CoopEventV2_OrderTabViewModel : ViewModelBase
 			}
 
 			// The list is copied to an array, so the view gets a snapshot of the offers.
-			return offers.ToArray(); 
+			return offers.ConvertAll(offer => new EventV2_OfferSlotViewModel.ContextAndOffer(_eventContext, offer)).ToArray(); 
 		} 
 	}
 

@@ -47,6 +47,39 @@ public abstract class EventV2_OfferSlotViewModel : ViewModelBase
 	protected abstract void SkipCooldown();
 
 	/// <summary>
+	/// The icon of the offer's item.
+	/// </summary>
+	public string getIcon
+	{
+		get
+		{
+			return _offer != null && _offer.protoItem != null ? _offer.protoItem.icon : string.Empty;
+		}
+	}
+
+	/// <summary>
+	/// How many of the item the offer asks for.
+	/// </summary>
+	public int getOfferAmount
+	{
+		get
+		{
+			return _offer != null ? _offer.amount : 0;
+		}
+	}
+
+	/// <summary>
+	/// The event points the offer pays.
+	/// </summary>
+	public int getOfferPoints
+	{
+		get
+		{
+			return _offer != null ? _offer.points : 0;
+		}
+	}
+
+	/// <summary>
 	/// Seconds until the offer's cooldown ends (its dismiss time), 0 when it is not cooling
 	/// down.
 	/// </summary>

@@ -177,31 +177,13 @@ public class MerchantManagerComponent : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The player fills the offer: its items are taken (already paid for with isPayToComplete),
-	/// its coins and xp fly out as doobers, and its slot gets a new offer, which is returned.
+	/// The player filled the offer: the sale is tracked. Its one caller, the event merchant's Sell
+	/// ("Tracking Analytic"), takes the items, pays the rewards and replaces the offer itself.
 	/// </summary>
 	public virtual MerchantOffer Sell(MerchantOffer offer, Vector3 dooberStartPosition, bool isPayToComplete)
 	{
-		SVInventory inventory = InventoryHelper.Currency;
-		if (!isPayToComplete && inventory != null)
-		{
-			foreach (MerchantOfferItem item in offer.items)
-			{
-				inventory.Remove(item.itemId, item.amount, "Sell", "merchant- " + merchantId);
-			}
-		}
-		int index = 0;
-		int coins = offer.coinPrice + offer.bonus;
-		if (coins > 0)
-		{
-			UIHelper.DooberReward(GameProtoDatabase.GetSoftCostCurrencyName(), coins, dooberStartPosition, index++);
-		}
-		int xp = offer.xp + offer.xpBonus;
-		if (xp > 0)
-		{
-			UIHelper.DooberReward(Order.XP_ITEM_ID, xp, dooberStartPosition, index++);
-		}
-		return NewOffer(offer.index);
+		StatManager.Instance.TrackCount("game_actions", merchantId, isPayToComplete ? "PayToComplete" : "Sell", offer.itemId, WellezoConvert.ToStringInvariant(offer.amount), WellezoConvert.ToStringInvariant(offer.points), 1);
+		return offer;
 	}
 
 	/// <summary>

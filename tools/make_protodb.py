@@ -494,6 +494,14 @@ def coop_event(start, end, challenges, themes, points_item, challenge_key, intro
                                 (1004, points_item), (1005, challenge_key)),
                        start, end, intro_quest=intro_quest, **base)
 
+def coop_merchant(max_offers, sources):
+    """An event's merchant: ProtoMerchant (206 under ProtoMarketItem 1001): 34 maxOffers, 46 sources
+    (ProtoMerchantSource: 1 merchantId, 2 itemId, 3 chance, 6 points (event points an item),
+    8 pointMultiplier (percent)), 49 goldBonusMultiplier."""
+    return msg((1001, msg((206, msg((34, max_offers),
+                                    (46, [msg((1, m), (2, i), (3, c), (6, p), (8, x)) for m, i, c, p, x in sources]),
+                                    (49, 1.0))))))
+
 def paid_quest(quest_line, tasks, auto_start, completes_unseen=False, giver='granny'):
     """ProtoQuest (115) whose tasks can be bought through: 2 visible, 5 questLine, 12 tasks
     (ProtoQuestTask: 1 id, 2 quest, 3 type, 5 param, 6 amount, 13 hardCash), 25 giverName (the quest
@@ -995,10 +1003,34 @@ ENTRIES = [
     ('p05_coop', coop_event(expr('0'), expr('2000000000'),
                             [('p05_coop_c1', expr('0'), expr('2000000000'), 'p05_coop_reward', 3, 'P05Coop'),
                              ('p05_coop_c2', expr('0'), expr('2000000000'), 'p05_coop_reward', 3, 'P05Coop2')],
-                            [('p05_coop_theme', 'p05_coop_merchant')], 'p05_coop_points', 'p05_coop_challenge',
+                            [('p05_coop_theme', 'p05_coop_merchant')], 'eventPoints', 'p05_coop_challenge',
                             intro_quest='p05_coop_intro', gem_dialog='CoopMain')),
     ('p05_coop_intro_motd', motd('Prefabs/UI/Events/CoopIntroCard', EVENT_INTRO, 1, 0)),
-    ('p05_coop_points', item('icon_coop_points')),
+    # The co-op's points: sold offers pay them in the currency, from which the co-op's merchant
+    # moves them to the player's eventPoints inventory (under the event's id).
+    ('eventPoints', item('icon_coop_points')),
+    # The co-op challenge's merchant (its theme's): two offers of 10 points each, from the goods of
+    # the player's level (four at level 1, so a sold offer always has a replacement).
+    ('p05_coop_merchant', coop_merchant(2, [('p05_coop_merchant', 'wheat', 50, 2, 100),
+                                            ('p05_coop_merchant', 'nails', 50, 5, 100),
+                                            ('p05_coop_merchant', 'p11_jam', 50, 5, 100),
+                                            ('p05_coop_merchant', 'p11_cheese', 50, 5, 100),
+                                            ('p05_coop_merchant', 'corn', 50, 5, 100),
+                                            ('p05_coop_merchant', 'flour', 50, 5, 100)])),
+    # The event merchant's offer tuning, per event (<event id>_<name>): offers of 10 points, stacks
+    # of at most 20 and a barn's worth, an hour to four to fill.
+    ('p05_coop_EventOffer_MaxStackTimeToComplete', tuning(expression=expr('600'))),
+    ('p05_coop_EventOffer_MaxStackCap', tuning(expression=expr('20'))),
+    ('p05_coop_EventOffer_MedianLimit', tuning('100')),
+    ('p05_coop_EventOffer_SmallestOrderEPMin', tuning(expression=expr('10'))),
+    ('p05_coop_EventOffer_SmallestOrderEPMax', tuning(expression=expr('10'))),
+    ('p05_coop_EventOffer_EventPointsToVMedianRatio', tuning(expression=expr('10'))),
+    ('p05_coop_EventOffer_VRangeToVMedianRatio', tuning(expression=expr('2'))),
+    ('p05_coop_EventOffer_BarnCapPercent', tuning(expression=expr('100'))),
+    ('p05_coop_EventOffer_TargetRetryPercent', tuning(expression=expr('50'))),
+    ('p05_coop_EventOffer_MinStackTimeToComplete', tuning(expression=expr('60'))),
+    ('p05_coop_EventOffer_FinalTimeCap', tuning(expression=expr('240'))),
+    ('p05_coop_EventOffer_ExtraTimePercentage', tuning(expression=expr('0'))),
     ('p05_coop_reward', loot_table([fixed_drop('coin', 40)], [])),
     ('p05_coop_intro', paid_quest('p05_coop', [('p05_coop_intro_task', 'p05_coop_intro', JOIN_ALLIANCE, None, 1, 0)], False, True)),
     # ---- end of events and leaderboards

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -286,7 +287,8 @@ public class P05JobTests : GameTest
 	/// tutorial (join a co-op); once the player is in a co-op, the event waits for the server to name
 	/// the challenge the co-op is on (the runtime settings, asked again), and the first starts. The
 	/// card's open button shows the event's main dialog with the co-op's points toward the
-	/// challenge's goal (days times points a day times members).
+	/// challenge's goal (days times points a day times members) and the challenge merchant's
+	/// offers: selling one takes its goods, and its points raise the player's and the co-op's.
 	/// </summary>
 	[Fact]
 	public void JoiningACoopFromTheEventsCardStartsTheChallengeTheServerNames()
@@ -308,7 +310,21 @@ public class P05JobTests : GameTest
 		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open");
 		EngineLoop.Run(2);
 		Assert.Equal("0/30", ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text);
+		string[] goods = { "wheat", "nails", "p11_jam", "p11_cheese" };
+		foreach (string good in goods)
+		{
+			InventoryHelper.Currency.Add(good, 20, "test");
+		}
+		Assert.Equal("+10", ShownChild("CoopMain(Clone)", "Orders/Offer0/Points").GetComponent<UILabel>().text);
+		int amount = int.Parse(ShownChild("CoopMain(Clone)", "Orders/Offer0/Amount").GetComponent<UILabel>().text.Substring(1));
+
+		Tap(ShownChild("CoopMain(Clone)", "Orders/Offer0/Sell"));
+
+		Assert.Equal(4 * 20 - amount, Array.ConvertAll(goods, good => InventoryHelper.Currency.GetCount(good)).Sum());
+		bool scored = EngineLoop.RunUntil(() => ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text == "10/30", kMaxFrames);
 		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(scored, "the co-op's points did not rise: " + ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text);
+		Assert.Equal("10", ShownChild("CoopMain(Clone)", "Orders/MyPoints").GetComponent<UILabel>().text);
 	}
 
 	/// <summary>
