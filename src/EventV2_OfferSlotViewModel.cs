@@ -80,6 +80,19 @@ public abstract class EventV2_OfferSlotViewModel : ViewModelBase
 	}
 
 	/// <summary>
+	/// The offer can be sold: it is not waiting and the player holds its goods.
+	/// </summary>
+	[Observe(ObserveFrequency.Second)]
+	public bool isOfferCompletable
+	{
+		get
+		{
+			return _offer != null && _offer.state != MerchantManagerComponent.WAIT_STATE && InventoryHelper.Currency != null
+				&& InventoryHelper.Currency.GetCount(_offer.itemId) >= _offer.amount;
+		}
+	}
+
+	/// <summary>
 	/// Seconds until the offer's cooldown ends (its dismiss time), 0 when it is not cooling
 	/// down.
 	/// </summary>

@@ -288,7 +288,8 @@ public class P05JobTests : GameTest
 	/// the challenge the co-op is on (the runtime settings, asked again), and the first starts. The
 	/// card's open button shows the event's main dialog with the co-op's points toward the
 	/// challenge's goal (days times points a day times members) and the challenge merchant's
-	/// offers: selling one takes its goods, and its points raise the player's and the co-op's.
+	/// offers: one sells once the player holds its goods, which it takes, and its points raise the
+	/// player's and the co-op's.
 	/// </summary>
 	[Fact]
 	public void JoiningACoopFromTheEventsCardStartsTheChallengeTheServerNames()
@@ -310,12 +311,14 @@ public class P05JobTests : GameTest
 		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open");
 		EngineLoop.Run(2);
 		Assert.Equal("0/30", ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text);
+		Assert.Equal("+10", ShownChild("CoopMain(Clone)", "Orders/Offer0/Points").GetComponent<UILabel>().text);
+		Assert.False(ShownChild("CoopMain(Clone)", "Orders/Offer0/Sell").activeInHierarchy, "an offer sells without its goods");
 		string[] goods = { "wheat", "nails", "p11_jam", "p11_cheese" };
 		foreach (string good in goods)
 		{
 			InventoryHelper.Currency.Add(good, 20, "test");
 		}
-		Assert.Equal("+10", ShownChild("CoopMain(Clone)", "Orders/Offer0/Points").GetComponent<UILabel>().text);
+		Assert.True(EngineLoop.RunUntil(() => ShownChild("CoopMain(Clone)", "Orders/Offer0/Sell").activeInHierarchy, kMaxFrames), "the offer's sell button did not show");
 		int amount = int.Parse(ShownChild("CoopMain(Clone)", "Orders/Offer0/Amount").GetComponent<UILabel>().text.Substring(1));
 
 		Tap(ShownChild("CoopMain(Clone)", "Orders/Offer0/Sell"));
