@@ -712,7 +712,11 @@ ENTRIES = [
     ('SVUIManagerListInfo@p08_storage', ui_dialog_list(['Prefabs/Storage/Silo-New', 'Prefabs/Storage/Barn-New'])),
     # The forager's dialog.
     ('SVUIManagerListInfo@p08_dialogs', ui_manager_data([('HirableForagerDialog', 'Prefabs/UI/HirableForagerDialog'),
-                                                         ('CritterBuyTreatsDialog', 'Prefabs/UI/CritterBuyTreatsDialog')])),
+                                                         ('CritterBuyTreatsDialog', 'Prefabs/UI/CritterBuyTreatsDialog'),
+                                                         ('CraftingDialog', 'Prefabs/Crafting/CraftingDialog')])),
+    # The kitchen's good: bread from 2 wheat in ten minutes (ProtoInventoryItem: 3 purchaseCosts,
+    # the ingredients; 15 icon; 16 showInBarn; 19 source1, the workshop; 22 creationTimeSeconds).
+    ('p08_bread', msg((110, msg((3, pair('wheat', 2)), (15, 'icon_bread'), (16, True), (19, 'workshop_kitchen'), (22, 600))))),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the

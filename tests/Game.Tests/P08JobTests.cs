@@ -355,4 +355,27 @@ public class P08JobTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(level, storage.CurrentLevel(FarmStorageType.Silo));
 	}
+
+	/// <summary>
+	/// Job 4: a tap on the new farm's kitchen opens its crafting dialog with its good selected; its
+	/// ingredient dragged onto the workshop takes the ingredients and queues the good.
+	/// </summary>
+	[Fact]
+	public void AGoodCraftedFromTheKitchensDialogIsQueued()
+	{
+		StartGame();
+		Currency.Add("wheat", 2, "test");
+
+		TapEntity(Entity("workshop_kitchen"));
+		EngineLoop.RunSeconds(2f);
+		GameObject ingredient = Shown("CraftingIngredientCell(Clone)");
+		Assert.True(ingredient != null, "no ingredient shown");
+		UICamera.Drag(ingredient, new Vector2(200f, 0f));
+		EngineLoop.Run(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(0, Currency.GetCount("wheat"));
+		List<CraftingJob> jobs = CraftingManager.Instance.GetJobsByName("workshop_kitchen");
+		Assert.True(jobs != null && jobs.Count == 1 && jobs[0].RewardName == "p08_bread", "no bread queued");
+	}
 }
