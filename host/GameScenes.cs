@@ -93,9 +93,9 @@ public static class GameScenes
 			.With("SVGameStateManager", "defaultGameState", new SceneRef("GameStateManager", "PlayState"))
 			.With("PlayState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
 			.With("MiniHudState", "HudPrefab", new SceneAsset("Prefabs/UI/MiniHUD"), "rightHudPrefab", new SceneAsset("Prefabs/UI/MiniHUD"), "isPersistent", true)
-			.With("MarketState", "isPersistent", true)
+			.With("MarketState", "HudPrefab", new SceneAsset("Prefabs/UI/MarketHUD"), "isPersistent", true)
 			.With("VisitState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
-			.With("TreasureHuntingMode", "isPersistent", true)
+			.With("TreasureHuntingMode", "HudPrefab", new SceneAsset("Prefabs/UI/TreasureHuntingHUD"), "isPersistent", true)
 			.With("ForcedQuestZaldeLin", "isPersistent", true),
 		// The player and the inventories.
 		new SceneObject("Player")
@@ -144,15 +144,17 @@ public static class GameScenes
 		// The gesture listeners of the play state, in its order; the farm camera is the main camera.
 		new SceneObject("SVSpecialEventManager").With("SVSpecialEventManager"),
 		new SceneObject("PickWindowManager").With("PickWindowManager"),
-		new SceneObject("ToolInteractController").With("ToolInteractController"),
+		new SceneObject("ToolInteractController").With("ToolInteractController", "ToolUIPrefab", new SceneAsset("Prefabs/UI/ToolInteractionWindow")),
 		new SceneObject("HarvestDragController").With("HarvestDragController"),
 		new SceneObject("SeedDragController").With("SeedDragController", "UIPrefab", new SceneAsset("Prefabs/UI/CropSeedWindow")),
 		new SceneObject("MillRecipeDragController").With("MillRecipeDragController", "UIPrefab", new SceneAsset("Prefabs/UI/MillRecipeWindow")),
 		new SceneObject("CritterHabitatDragController").With("CritterHabitatDragController", "UIPrefab", new SceneAsset("Prefabs/UI/CritterHabitatFeedWindow")),
-		new SceneObject("ObstacleDragController").With("ObstacleDragController"),
-		new SceneObject("GloomVacuumController").With("GloomVacuumController"),
-		new SceneObject("LandExpansionManager").With("LandExpansionManager"),
-		new SceneObject("TreasureHuntingManager").With("TreasureHuntingManager"),
+		new SceneObject("ObstacleDragController").With("ObstacleDragController", "UIPrefab", new SceneAsset("Prefabs/UI/ObstacleClearWindow")),
+		new SceneObject("GloomVacuumController").With("GloomVacuumController", "ToolUIPrefab", new SceneAsset("Prefabs/UI/ToolInteractionWindow")),
+		new SceneObject("LandExpansionManager").With("LandExpansionManager", "ToasterPrefab", new SceneAsset("Prefabs/UI/LandExpansionToaster")),
+		new SceneObject("TreasureHuntingManager").With("TreasureHuntingManager",
+			"HighlighterPrefab", new SceneAsset("TreasureHunting/SeaSectorHighlighter"),
+			"SearchPrefab", new SceneAsset("UI-Prefabs-F2M/TreasureHunting/TreasureHuntingSearch")),
 		new SceneObject("GroundInteractionController").With("GroundInteractionController"),
 		new SceneObject("Main Camera") { Tag = "MainCamera" }
 			.With("Camera")
@@ -186,6 +188,11 @@ public static class GameScenes
 		new SceneObject("PeepManager").With("PeepManager"),
 		new SceneObject("GameHardwareManager").With("GameHardwareManager"),
 		new SceneObject("EditState").With("EditState", "HudPrefab", new SceneAsset("Prefabs/UI/EditHUD"), "isPersistent", true),
+		// The pulsing overlay on the plot a tap points at; while it runs, land expansion takes taps.
+		new SceneObject("LandExpansionHighlight")
+			.With("MeshFilter")
+			.With("MeshRenderer", "sharedMaterials", new[] { new Material(Shader.Find("Unlit/Transparent")) })
+			.With("HighlightMeshController", "_meshRenderer", new SceneRef("LandExpansionHighlight", "MeshRenderer")),
 		// ---- end of world and effects
 		// Quests and progression (P12): scripted actions, orderboards, quest hooks and rewards,
 		// dynamic quests, achievements, mid-level rewards, returning users, welcome wagon, the
@@ -247,6 +254,8 @@ public static class GameScenes
 		// friends' append log (likes, speed seeds) was first read.
 		new SceneObject("SVBlobLoadingManager").With("SVBlobLoadingManager"),
 		new SceneObject("FriendAppendBlobManager").With("FriendAppendBlobManager"),
+		// The screenshot dialog's state: only the camera moves while the farm is framed, under an empty HUD.
+		new SceneObject("ScreenshotState").With("ScreenshotState", "HudPrefab", new SceneAsset("Prefabs/UI/ScreenshotHUD"), "isPersistent", true),
 		// End of social (part P06).
 		// ---- Farm production and creatures (P08): storage, crafting and workshops, item mastery,
 		// heroes and their adventures, the back forty truck.

@@ -1,120 +1,220 @@
 using System.Collections.Generic;
+using Legacy.Wellezo.Dravalin;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Quests and progression (jobs 31-40) from the start, as host/ starts the game: a scripted
-/// order, levels, the daily drip, guitar picks and the cross-promo reward.
+/// Quests and progression (jobs 31-40) from the start, as host/ starts the game: the player taps
+/// the order board on the farm or a HUD button, or the game's own flow opens a dialog, and the
+/// result lands in the game's state; and the daily drip's rule.
 /// </summary>
 public class P12JobTests : GameTest
 {
 	/// <summary>
-	/// The game data's board of two slots whose first orders are scripted: 2 wheat for 10 coins
-	/// and 3 xp, then 1 corn for 5 coins, then 1 wheat. Skipped slots wait a minute.
+	/// Job 37: xp enough for level 2 raises the level, and the level-up dialog of level 2 comes up
+	/// by itself (its data; a new player sees the one with the terms of service's notice),
+	/// announces the level to the game's level-up listeners and awards its loot; its button closes
+	/// it.
 	/// </summary>
-	const string kBoardId = "p12_board";
+	const string kLevelUpDialog = "TOSLevelUpPopup(Clone)";
 
-	/// <summary>
-	/// Job 37: enough xp raises the player's level.
-	/// </summary>
 	[Fact]
-	public void EnoughXpRaisesTheLevel()
+	public void ReachingLevelTwoShowsTheLevelUpDialogWhichAwardsItsLoot()
 	{
 		StartGame();
-		int level = SVLevelManager.Instance.Level;
-		ProtoLevel next = PelneVexDatabase.GetProtoLevelForLevel(level + 1);
+		int announced = 0;
+		SVLevelManager.LevelUp += (manager, level) => announced = level.level;
+		int wheat = InventoryHelper.Currency.GetCount("wheat");
 
-		InventoryHelper.Currency.Add("xp", next.xpRequirement, "test");
-		EngineLoop.Run(2);
+		InventoryHelper.Currency.Add("xp", PelneVexDatabase.GetProtoLevelForLevel(2).xpRequirement, "test");
+		Assert.True(EngineLoop.RunUntil(() => Shown(kLevelUpDialog) != null, 60), "no level-up dialog");
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(level + 1, SVLevelManager.Instance.Level);
+		Assert.Equal(2, SVLevelManager.Instance.Level);
+		Assert.Equal(2, announced);
+		Assert.Equal("2", Shown(kLevelUpDialog).transform.Find("Level").GetComponent<UILabel>().text);
+		Assert.Equal(wheat + 5, InventoryHelper.Currency.GetCount("wheat"));
+		Tap(Shown(kLevelUpDialog).transform.Find("Button").gameObject);
+		EngineLoop.Run(30);
+		Assert.Null(Shown(kLevelUpDialog));
 	}
 
 	/// <summary>
-	/// Job 38: a returning player's daily drip grants the day's loot once a day.
+	/// The daily drip (job 38, whose MOTD a new game does not show): its collect grants the day's
+	/// loot once a day.
 	/// </summary>
 	[Fact]
 	public void TheDailyDripGrantsTheDaysLootOnceADay()
 	{
 		StartGame();
-		int coins = InventoryHelper.Currency.GetCount("coins");
+		int coins = InventoryHelper.Currency.GetCount("coin");
 
 		Dictionary<string, int> loot = RUXManager.Instance.ConfirmDailyDripRewardCollect();
 
-		Assert.Equal(30, loot["coins"]);
-		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(30, loot["coin"]);
+		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coin"));
 		Assert.Equal(1, RUXManager.Instance.NumRewardsCollected);
 		Assert.Empty(RUXManager.Instance.ConfirmDailyDripRewardCollect());
-		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coins"));
+		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coin"));
 	}
 
 	/// <summary>
-	/// Job 40: the cross-promo reward is paid out once, when the flag says it is due.
+	/// Job 36: for a player in the achievements experiment, the HUD's achievements button opens the
+	/// castle keep on its achievements tab, which lists the achievement reached at the start as
+	/// earned; a tap on its row collects it, once. The achievement progress the social layer keeps
+	/// in static state is cleared first, as in a new process.
 	/// </summary>
 	[Fact]
-	public void TheCrossPromoRewardIsPaidOnce()
+	public void TheAchievementsButtonShowsAReachedAchievementAndATapCollectsIt()
 	{
+		WellezoMiSocial.Reset();
+		PlayerPrefs.SetString("EosManager.Variants", "{\"tt_achievements\":\"Variant2\"}");
 		StartGame();
-		GameObject dialog = new GameObject("XPromoRewardDialog");
-		XPromoRewardDialogViewModel viewModel = dialog.AddComponent<XPromoRewardDialogViewModel>();
-		viewModel.Initialize(null);
-		InventoryHelper.SetFlag("fvce_xpromo_reward", 1);
+		Assert.True(EngineLoop.RunUntil(() => SVAchievementManager.FirstCollectable() == "ach_first_farm", kMaxFrames), "the achievement was not reached");
 
-		viewModel.CollectReward();
+		Tap(Shown("ButtonAchievements"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("0000") != null, 60), "the achievements list shows no row");
+		Assert.NotNull(Shown("CastleKeepDialog(Clone)"));
+		Tap(Shown("0000"));
+		EngineLoop.Run(30);
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(2, InventoryHelper.GetFlag("fvce_xpromo_reward"));
+		Assert.True(SVAchievementManager.Instance.IsCollected("ach_first_farm"));
+		Assert.False(SVAchievementManager.Instance.Collect("ach_first_farm"));
 	}
 
 	/// <summary>
-	/// Job 39: a spawned guitar pick counts down to ready, passes a tap to its handler and leaves
-	/// the manager when removed.
+	/// Job 32: the corn delivery quest completes by itself once 5 corn come in; its completion
+	/// dialog comes up, and collecting there pays its 25 coins, once.
 	/// </summary>
 	[Fact]
-	public void AGuitarPickTakesATapOnceSpawned()
+	public void ACompletedQuestsDialogComesUpAndItsRewardIsPaidOnce()
 	{
 		StartGame();
-		GameObject prefab = new GameObject("GuitarPick");
-		prefab.AddComponent<SVGuitarPick>();
-		prefab.AddComponent<BoxCollider>();
-		GameObject target = new GameObject("Crop");
-		long endTime = SVTime.CurrentUnix() + 60;
+		Assert.True(SVQuestManager.isQuestActive("quest_corn_delivery"));
+		int coins = InventoryHelper.Currency.GetCount("coin");
 
-		SVGuitarPick pick = SVGuitarPickManager.Instance.SpawnPick(60, endTime, target.transform, 0f, null, prefab);
-		int taps = 0;
-		pick.ClickHandler += () => taps++;
-		EngineLoop.Run(2);
-		UICamera.Tap(pick.gameObject);
+		InventoryHelper.Currency.Add("corn", 5, "harvest");
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestComplete(Clone)") != null, 30), "no completion dialog");
+		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
+		EngineLoop.RunSeconds(2);
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(1, taps);
-		Assert.False(pick.IsReady());
-		Assert.Empty(SVGuitarPickManager.Instance.GetReadyPicks());
-		pick.Remove();
-		EngineLoop.Run(1);
-		Assert.True(pick == null, "the removed pick is still there");
+		Assert.True(SVQuestManager.isQuestCompleted("quest_corn_delivery"));
+		Assert.Null(Shown("QuestComplete(Clone)"));
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
+		InventoryHelper.Currency.Add("corn", 5, "harvest");
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
 	}
 
 	/// <summary>
-	/// Job 34, a scripted order: its tasks, rewards and recipient come from the action's strings;
-	/// a string without a valid entry gives no order.
+	/// Jobs 32 and 33: the farm's dynamic quest series gives its quest (2 eggs) once the farm is
+	/// loaded. The first harvest's quest (3 wheat) does not complete by itself: once the wheat is
+	/// in, the HUD's quests button opens the quest log, whose row shows it done; a tap opens its
+	/// completion dialog, and collecting there completes it, and its action opens the series'
+	/// quest once the log is closed. The eggs complete the series' quest, whose completion dialog
+	/// pays its loot.
 	/// </summary>
 	[Fact]
-	public void AScriptedOrderIsReadFromTheActionsStrings()
+	public void TheQuestLogCollectsADoneQuestWhoseActionOpensTheDynamicSeriesQuest()
 	{
 		StartGame();
-		ForceOrderboardOrderAction action = new ForceOrderboardOrderAction(new PelneVexAction
+		ProtoQuest seriesQuest = null;
+		Assert.True(EngineLoop.RunUntil(() => (seriesQuest = SeriesQuest()) != null, kMaxFrames), "the series built no quest");
+		InventoryHelper.Currency.Add("wheat", 3, "harvest");
+		Assert.True(SVQuestManager.isQuestActive("quest_first_harvest"));
+
+		Tap(Shown("ButtonQuests"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestLogCell_00") != null, 60), "the quest log shows no quest");
+		GameObject row = null;
+		foreach (QuestLogCell cell in Shown("QuestLog(Clone)").GetComponentsInChildren<QuestLogCell>())
 		{
-			param1 = kBoardId, param2 = "0", param3 = "wheat:2,corn:1", param4 = "coins:10,xp:3", param5 = "granny",
-		});
-		Assert.Equal("wheat:2,corn:1", action.order.GetTaskItemString());
-		Assert.Equal(10, action.order.UnboostedCoinAmt);
-		Assert.Equal(3, action.order.UnboostedXpAmt);
-		Assert.Equal("granny", action.order.OrderRecipientId);
-		Assert.Equal(new Dictionary<string, int> { { "wheat", 2 }, { "corn", 1 } }, action.order.GetTaskCostDictionary());
+			if (cell.Quest.id == "quest_first_harvest")
+			{
+				row = cell.gameObject;
+			}
+		}
+		Assert.True(row.transform.Find("Scale/Complete").gameObject.activeSelf, "the row does not show the quest done");
+		Tap(row);
+		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
+		EngineLoop.RunSeconds(2);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(SVQuestManager.isQuestCompleted("quest_first_harvest"));
+		Tap(Shown("QuestLog(Clone)").transform.Find("Close").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => Shown("Quest(Clone)") != null, 60), "the series' quest was not shown");
+		Assert.Same(seriesQuest, Shown("Quest(Clone)").GetComponent<QuestStatusDialog>().Quest);
 
-		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat", param4 = "coins:10" }).order);
-		Assert.Null(new ForceOrderboardOrderAction(new PelneVexAction { param3 = "wheat:2", param4 = "coins:0" }).order);
+		int coins = InventoryHelper.Currency.GetCount("coin");
+		InventoryHelper.Currency.Add("eggs", 2, "collect");
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestComplete(Clone)") != null, 60), "the series' quest did not complete");
+		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
+		EngineLoop.RunSeconds(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(SVQuestManager.isQuestCompleted(seriesQuest.id));
+		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coin"));
+	}
+
+	/// <summary>
+	/// The farm series' quest the player has now (active or waiting), or null.
+	/// </summary>
+	static ProtoQuest SeriesQuest()
+	{
+		DynamicQuestSeries series = DynamicQuestSeriesManager.Instance.GetQuestSeriesWithId("dq_farm_series");
+		return series == null ? null : series.GetActiveOrIdleQuestFromSeries();
+	}
+
+	/// <summary>
+	/// Job 31: the order board stands on the new farm with the board's orders in its slots; with
+	/// the 2 wheat of the first order harvested, a tap on the slot's crate delivers it: the wheat
+	/// goes, its 10 coins come. The slot's next order asks for wheat the player lacks: a tap then
+	/// opens the out-of-resource dialog.
+	/// </summary>
+	[Fact]
+	public void TappingAnOrdersCrateOnTheBoardDeliversIt()
+	{
+		StartGame();
+		GameObject crate = Entity("p12_orderboard").transform.Find("Slot0/Crate").gameObject;
+		Assert.True(EngineLoop.RunUntil(() => Entity("p12_orderboard").GetComponent<OrderboardPhysicalViewModel>().CurrentOrderModels.Length == 2, kMaxFrames), "the board shows no orders");
+		InventoryHelper.Currency.Add("wheat", 2, "harvest");
+		int coins = InventoryHelper.Currency.GetCount("coin");
+
+		TapEntity(crate);
+		EngineLoop.Run(60);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(0, InventoryHelper.Currency.GetCount("wheat"));
+		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coin"));
+		TapEntity(crate);
+		Assert.NotNull(Shown("OutOfResourceDialog(Clone)"));
+	}
+
+	/// <summary>
+	/// Job 39: the farmhouse in ruins on the new farm is being rebuilt (an hour): a guitar pick
+	/// counting down floats over its construction site; a tap on the pick offers the fast finish,
+	/// whose button pays the premium currency and finishes the farmhouse.
+	/// </summary>
+	[Fact]
+	public void TheGuitarPickOverAConstructionOffersItsFastFinish()
+	{
+		StartGame();
+		GameObject site = null;
+		Assert.True(EngineLoop.RunUntil(() => (site = Shown("Construction_Farmhouse_01")) != null, 30 * 5), "the farmhouse's construction site is not shown");
+		List<SVGuitarPick> picks = null;
+		Assert.True(EngineLoop.RunUntil(() => (picks = SVGuitarPickManager.Instance.GetPicksAttachedToObject(site)).Count > 0, 60), "no pick over the site");
+		SVGuitarPick pick = picks[0];
+		Assert.False(pick.IsReady());
+		string premium = GameProtoDatabase.GetHardCostCurrencyName();
+		InventoryHelper.Currency.Add(premium, 50, "test");
+		int cash = InventoryHelper.Currency.GetCount(premium);
+
+		Tap(pick.gameObject);
+		Tap(Shown("btn-action"));
+		EngineLoop.RunSeconds(5f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(InventoryHelper.Currency.GetCount(premium) < cash, "the fast finish cost nothing");
+		Assert.True(Entity("Farmhouse_01").GetComponent<MultiStageBuilding>().Complete);
+		Assert.True(site == null, "the construction site is still on the farm");
 	}
 }
