@@ -133,6 +133,12 @@ public sealed class SVGameManager : MonoBehaviour
 	static int _blobSavePauseCount;
 	static bool _saveRequested;
 
+	/// <summary>
+	/// The prefab a saved entity names instead of its data's (as the new farm's entries may), kept
+	/// so the save names it again.
+	/// </summary>
+	static readonly Dictionary<GameObject, string> _prefabOverrides = new Dictionary<GameObject, string>();
+
 	#endregion
 
 	#region Instance state
@@ -512,6 +518,10 @@ public sealed class SVGameManager : MonoBehaviour
 			}
 			Vector3 position = new Vector3(saved.GetOrDefault("x", 0f), saved.GetOrDefault("y", 0f), saved.GetOrDefault("z", 0f));
 			GameObject entity = SVEntitiesManager.CreateEntity(prefab, position, 1);
+			if (saved.ContainsKey("prefab"))
+			{
+				_prefabOverrides[entity] = prefabPath;
+			}
 			SVDataScript dataScript = entity.GetComponent<SVDataScript>();
 			if (dataScript != null && !string.IsNullOrEmpty(protoId))
 			{
@@ -705,6 +715,11 @@ public sealed class SVGameManager : MonoBehaviour
 			saved["x"] = position.x;
 			saved["y"] = position.y;
 			saved["z"] = position.z;
+			string prefabPath;
+			if (_prefabOverrides.TryGetValue(entity, out prefabPath))
+			{
+				saved["prefab"] = prefabPath;
+			}
 			Dictionary<string, object> parts = new Dictionary<string, object>();
 			foreach (IUserBlobCallbacksSimple component in entity.GetComponentsInChildren<IUserBlobCallbacksSimple>(true))
 			{
