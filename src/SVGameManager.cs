@@ -476,7 +476,7 @@ public sealed class SVGameManager : MonoBehaviour
 	{
 		if (SVEntitiesManager.Instance != null)
 		{
-			foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>())
+			foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>(true))
 			{
 				if (dataScript != null && IsWorldEntity(dataScript))
 				{
@@ -690,7 +690,8 @@ public sealed class SVGameManager : MonoBehaviour
 		{
 			return chunks;
 		}
-		foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>())
+		// Hidden entities too (a building its construction site hides).
+		foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>(true))
 		{
 			GameObject entity = dataScript.gameObject;
 			if (!IsWorldEntity(dataScript))
@@ -705,7 +706,7 @@ public sealed class SVGameManager : MonoBehaviour
 			saved["y"] = position.y;
 			saved["z"] = position.z;
 			Dictionary<string, object> parts = new Dictionary<string, object>();
-			foreach (IUserBlobCallbacksSimple component in entity.GetComponentsInChildren<IUserBlobCallbacksSimple>())
+			foreach (IUserBlobCallbacksSimple component in entity.GetComponentsInChildren<IUserBlobCallbacksSimple>(true))
 			{
 				BlobSaveDictionary part = component.GetBlobDataToSave();
 				if (part != null)
