@@ -481,7 +481,7 @@ public sealed class SVGameManager : MonoBehaviour
 	{
 		if (SVEntitiesManager.Instance != null)
 		{
-			foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>())
+			foreach (SVDataScript dataScript in SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>(true))
 			{
 				if (dataScript != null && IsWorldEntity(dataScript))
 				{
