@@ -828,12 +828,15 @@ ENTRIES = [
                                         reward_item='coin', steps=10)),
     # The order board that stands on the new farm (job 31): a building showing p12_board's orders.
     ('p12_orderboard', msg((218, msg((2, 'Buildings/p12_orderboard'), (8, 1))))),
-    # The farmhouse and the barn the tutorial builds (job 34), in ruins on the new farm: an hour's
+    # The farmhouse and the barn the tutorial builds (job 34), in ruins on the new farm: two hours'
     # construction each, rushed for premium currency on the construction speed-up curve.
-    ('Farmhouse_01', building('Buildings/Farmhouse_01', 1, 3600)),
-    ('Barn_01', building('Buildings/Barn_01', 1, 3600)),
+    ('Farmhouse_01', building('Buildings/Farmhouse_01', 1, 7200)),
+    ('Barn_01', building('Buildings/Barn_01', 1, 7200)),
     ('SpeedupCurveCoefficients_Construction', setting('1.0;0.0;0.0;0.6')),
     ('SpeedupCurveMultiplier_Construction', setting('1')),
+    # The local notifications scheduled with the device at most (LocalNotificationManager; unset,
+    # only the first is): the buildings' ready notices come with the other parts' ones.
+    ('MaxScheduledLocalNotifs', setting('16')),
     ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog')],
                                                 ['Prefabs/UI/LevelUpPopup', 'Prefabs/UI/TOSLevelUpPopup'])),
     # The level-up dialog of level 2 (job 37): what the level unlocks, and 5 wheat awarded.

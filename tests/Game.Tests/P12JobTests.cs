@@ -190,7 +190,7 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 39: the farmhouse in ruins on the new farm is being rebuilt (an hour): a guitar pick
+	/// Job 39: the farmhouse in ruins on the new farm is being rebuilt (two hours): a guitar pick
 	/// counting down floats over its construction site; a tap on the pick offers the fast finish,
 	/// whose button pays the premium currency and finishes the farmhouse.
 	/// </summary>
