@@ -92,10 +92,10 @@ public static class GameScenes
 		new SceneObject("GameStateManager")
 			.With("SVGameStateManager", "defaultGameState", new SceneRef("GameStateManager", "PlayState"))
 			.With("PlayState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
-			.With("MiniHudState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
+			.With("MiniHudState", "HudPrefab", new SceneAsset("Prefabs/UI/MiniHUD"), "rightHudPrefab", new SceneAsset("Prefabs/UI/MiniHUD"), "isPersistent", true)
 			.With("MarketState", "HudPrefab", new SceneAsset("Prefabs/UI/MarketHUD"), "isPersistent", true)
 			.With("VisitState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
-			.With("TreasureHuntingMode", "isPersistent", true)
+			.With("TreasureHuntingMode", "HudPrefab", new SceneAsset("Prefabs/UI/TreasureHuntingHUD"), "isPersistent", true)
 			.With("ForcedQuestZaldeLin", "isPersistent", true),
 		// The player and the inventories.
 		new SceneObject("Player")
@@ -144,15 +144,17 @@ public static class GameScenes
 		// The gesture listeners of the play state, in its order; the farm camera is the main camera.
 		new SceneObject("SVSpecialEventManager").With("SVSpecialEventManager"),
 		new SceneObject("PickWindowManager").With("PickWindowManager"),
-		new SceneObject("ToolInteractController").With("ToolInteractController"),
+		new SceneObject("ToolInteractController").With("ToolInteractController", "ToolUIPrefab", new SceneAsset("Prefabs/UI/ToolInteractionWindow")),
 		new SceneObject("HarvestDragController").With("HarvestDragController"),
 		new SceneObject("SeedDragController").With("SeedDragController", "UIPrefab", new SceneAsset("Prefabs/UI/CropSeedWindow")),
 		new SceneObject("MillRecipeDragController").With("MillRecipeDragController", "UIPrefab", new SceneAsset("Prefabs/UI/MillRecipeWindow")),
-		new SceneObject("CritterHabitatDragController").With("CritterHabitatDragController"),
+		new SceneObject("CritterHabitatDragController").With("CritterHabitatDragController", "UIPrefab", new SceneAsset("Prefabs/UI/CritterHabitatFeedWindow")),
 		new SceneObject("ObstacleDragController").With("ObstacleDragController", "UIPrefab", new SceneAsset("Prefabs/UI/ObstacleClearWindow")),
-		new SceneObject("GloomVacuumController").With("GloomVacuumController"),
-		new SceneObject("LandExpansionManager").With("LandExpansionManager"),
-		new SceneObject("TreasureHuntingManager").With("TreasureHuntingManager"),
+		new SceneObject("GloomVacuumController").With("GloomVacuumController", "ToolUIPrefab", new SceneAsset("Prefabs/UI/ToolInteractionWindow")),
+		new SceneObject("LandExpansionManager").With("LandExpansionManager", "ToasterPrefab", new SceneAsset("Prefabs/UI/LandExpansionToaster")),
+		new SceneObject("TreasureHuntingManager").With("TreasureHuntingManager",
+			"HighlighterPrefab", new SceneAsset("TreasureHunting/SeaSectorHighlighter"),
+			"SearchPrefab", new SceneAsset("UI-Prefabs-F2M/TreasureHunting/TreasureHuntingSearch")),
 		new SceneObject("GroundInteractionController").With("GroundInteractionController"),
 		new SceneObject("Main Camera") { Tag = "MainCamera" }
 			.With("Camera")

@@ -143,8 +143,6 @@ def boost(type_id, icon, currency, price, duration, mods, prefabs=None):
 # MotdCardType.RateThisGame, BonoCollection (src/MotdCardType.cs, counted from 0)
 RATE_THIS_GAME = 3
 BONO_COLLECTION = 30
-# MotdCardType.EventIntro (P05)
-EVENT_INTRO = 23
 
 def motd(prefab, card_type, level_requirement, cooldown_seconds, requirements=None):
     """ProtoMotd (216): 4 levelRequirement, 5 customRequirements, 6 prefab, 7 cooldownSeconds,
@@ -191,6 +189,11 @@ def experiment(default_value):
     """ProtoExperiment (132) asked of the server: 2 defaultValue, 3 fetchFromServer."""
     return msg((132, msg((2, default_value), (3, True))))
 
+def eos_experiment(default_value, variants=None):
+    """ProtoEosExperiment (131), its variants asked of the server by EosManager: 2 defaultValue (a
+    variant's name, "Variant1"), 3 variants (their names, comma-separated)."""
+    return msg((131, msg((2, default_value), (3, variants))))
+
 def event_v2(start, end, level_unlock):
     """ProtoEventV2 (237): 2 state (Live = 0), 3 startTimestamp, 4 endTimestamp, 6 levelUnlock."""
     return msg((237, msg((2, 0), (3, start), (4, end), (6, level_unlock))))
@@ -204,12 +207,14 @@ def forageable(icon, sell_price, seafaring_price):
     16 showInBarn, 24 sellPrice, 57 maxSeafaringPrice."""
     return msg((110, msg((15, icon), (16, True), (24, sell_price), (57, seafaring_price))))
 
-def hirable_forager(hire_key, trial_key, rehire_key, cooldown, discount_pct, level_lock, notif_key, loot_options):
+def hirable_forager(hire_key, trial_key, rehire_key, cooldown, discount_pct, level_lock, notif_key, loot_options,
+                    blacklisted=()):
     """ProtoHirableForager (255): 2 hireOptionsGameSettingsKey, 3 trialDurationsGameSettingsKey,
     4 rehireDiscountGameSettingsKey, 5 cooldownDuration, 6 lootPriceDiscountPct, 9 levelLock,
-    21 cooldownDoneLocalNotifKey, 22 lootOptions (Range: 1 min, 2 max)."""
+    10 blacklistedParts (items never searched for), 21 cooldownDoneLocalNotifKey, 22 lootOptions
+    (Range: 1 min, 2 max)."""
     return msg((255, msg((2, hire_key), (3, trial_key), (4, rehire_key), (5, cooldown), (6, discount_pct),
-                         (9, level_lock), (21, notif_key),
+                         (9, level_lock), (10, list(blacklisted)), (21, notif_key),
                          (22, [msg((1, lo), (2, hi)) for lo, hi in loot_options]))))
 
 def critter(loot_table, habitat_level_required):
@@ -229,16 +234,20 @@ def ui_manager_data(prefab_from_component, dialog_prefabs=None):
     with the name), 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
     return msg((120, msg((3, dialog_prefabs or []), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
 
+def ui_dialog_list(dialog_prefabs):
+    """ProtoUIManagerData (120): 3 dialogPrefabs (opened by name: the path's end)."""
+    return msg((120, msg((3, list(dialog_prefabs)))))
+
 def hero(icon, prefab, visual):
     """ProtoHero (205 under ProtoMarketItem): 2 icon, 3 prefab, 37 visual (the figure's prefab)."""
     return market(msg((205, msg((2, icon), (3, prefab), (37, visual)))), None, [], 1, show_in_market=False)
 
-def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=()):
-    """ProtoRuin (209 under ProtoMarketItem): 2 lootTableId, 11 timeRequiredForCompletionSeconds,
+def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=(), prefab=None):
+    """ProtoRuin (209 under ProtoMarketItem): 2 lootTableId, 3 prefab, 11 timeRequiredForCompletionSeconds,
     13 numHeroSlots, 51 ruinType (0 farm scene, 1 prized animal), 52 masteryLevels
     (ProtoMasteryLevel: 1 masteryLevel, 2 masteryPointsRequirement), 104 levelUnlock; no entry costs
     (5, 7, 9 entryCostItem1-3 empty)."""
-    return market(msg((209, msg((2, loot_table), (5, ''), (7, ''), (9, ''), (11, seconds), (13, 2),
+    return market(msg((209, msg((2, loot_table), (3, prefab), (5, ''), (7, ''), (9, ''), (11, seconds), (13, 2),
                                 (51, ruin_type or None),
                                 (52, [msg((1, lvl), (2, points)) for lvl, points in mastery_levels])))),
                   None, [], level_unlock, show_in_market=False)
@@ -300,12 +309,13 @@ def quest_with_rewards(quest_line, tasks, rewards, giver='granny'):
 def land_expansion(loot_table, unlock_level=0, unlock_coins=0, hero=None, plot_contains='',
                    parts=(0, 0, 0), enforce_adjacency=False):
     """ProtoLandExpansion (207): 3 hero, 8 unlockLevel, 10 unlockCoins, 12 lootTableId,
-    16 dc_plotContains, 23/24/25 the rare, uncommon and common part amounts, 26 enforceAdjacency.
+    16 dc_plotContains, 18/19 customPurchaseText and customErrorText (none: empty, as the toaster
+    translates them), 23/24/25 the rare, uncommon and common part amounts, 26 enforceAdjacency.
     The entry's id is its plot "x,y"."""
     rare, uncommon, common = parts
     return msg((207, msg((3, hero), (8, unlock_level or None), (10, unlock_coins or None), (12, loot_table),
-                         (16, plot_contains), (23, rare or None), (24, uncommon or None), (25, common or None),
-                         (26, enforce_adjacency or None))))
+                         (16, plot_contains), (18, ''), (19, ''), (23, rare or None), (24, uncommon or None),
+                         (25, common or None), (26, enforce_adjacency or None))))
 
 def obstacle(prefab, cost_item, cost_amount, loot_table, max_use, generate_on_expansion=False, use_clearing_part=False):
     """ProtoObstacles (208 under ProtoMarketItem): 7 prefab, 9 clearingParts
@@ -426,6 +436,9 @@ def event_v2_of(kind, fields, start, end, level_unlock=None, intro_quest=None, b
                                                (12, [msg((1, n)) for n in (temp_buildings or [])]),
                                                (100, gem_dialog), (101, reward_dialog))))
 
+# MotdCardType.EventIntro (src/MotdCardType.cs, counted from 0): the events' intro cards
+EVENT_INTRO = 23
+
 def event_ui(prefab_from_component, dialogs):
     """ProtoUIManagerData (120) of the events' views: 3 dialogPrefabs (opened by name, the event
     data's dialog names end their paths), 5 prefabNameFromComponentType (map entries: 1 key, 2 value)."""
@@ -441,9 +454,11 @@ def weekly_challenge(start, end, challenge_seconds, points_item, thresholds, tou
                                 (1007, [msg((1, i), (3, f), (4, r)) for i, f, r in (tournaments or [])])),
                        start, end, **base)
 
-def leaderboard_event(start, end, points_item, bonus_quests=None):
-    """ProtoLeaderboardEventV2 (240 under ProtoEventV2): 1002 eventPointsItemId; no stages."""
-    return event_v2_of(240, msg((1002, points_item)), start, end, bonus_quests=bonus_quests)
+def leaderboard_event(start, end, points_item, bonus_quests=None, stages=None, **base):
+    """ProtoLeaderboardEventV2 (240 under ProtoEventV2): 1000 leaderboardStages (ProtoLeaderboardStage:
+    2 leaderboardId), 1002 eventPointsItemId."""
+    return event_v2_of(240, msg((1000, [msg((2, b)) for b in (stages or [])]), (1002, points_item)), start, end,
+                       bonus_quests=bonus_quests, **base)
 
 def connect4_event(start, end, phases, offer_sets, points_item, sub_rewards, order_board_dialog=None, **base):
     """ProtoConnect4EventV2 (246 under ProtoEventV2): 1000 phases (ProtoConnect4EventV2Phase:
@@ -469,7 +484,7 @@ def crafting_event(start, end, phases, intro_quest=None, bonus_quests=None, **ba
 # QuestTaskType.JoinAlliance (src/QuestTypes.cs, counted from 0)
 JOIN_ALLIANCE = 34
 
-def coop_event(start, end, challenges, themes, points_item, challenge_key, intro_quest=None):
+def coop_event(start, end, challenges, themes, points_item, challenge_key, intro_quest=None, **base):
     """ProtoCoopEventV2 (238 under ProtoEventV2): 1000 challenges (ProtoCoopChallenge: 2 challengeId,
     3 duration, 4 rewardsLootTableId, 7 maxNumOfOrders, 8 startTime, 9 guildCurrencyName), 1001 themes
     (ProtoCoopChallengeTheme: 2 themeId, 3 merchantName), 1004 eventPointItemId,
@@ -477,7 +492,7 @@ def coop_event(start, end, challenges, themes, points_item, challenge_key, intro
     return event_v2_of(238, msg((1000, [msg((2, c), (3, d), (4, r), (7, n), (8, t), (9, g)) for c, t, d, r, n, g in challenges]),
                                 (1001, [msg((2, i), (3, m)) for i, m in themes]),
                                 (1004, points_item), (1005, challenge_key)),
-                       start, end, intro_quest=intro_quest)
+                       start, end, intro_quest=intro_quest, **base)
 
 def paid_quest(quest_line, tasks, auto_start, completes_unseen=False, giver='granny'):
     """ProtoQuest (115) whose tasks can be bought through: 2 visible, 5 questLine, 12 tasks
@@ -492,6 +507,11 @@ def event_board_event(event_id, start, stop, quest_id, milestones=None):
     """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId,
     8 milestones (the quest's progress each milestone takes)."""
     return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id), (8, milestones))))
+
+def themed_content(name_key, start, end, phases):
+    """ProtoThemedContent (272): 2 nameLocKey, 3 startTimeExpression, 4 endTimeExpression, 11 phases
+    (ProtoThemedContentPhase: 1 questId, 2 iconName)."""
+    return msg((272, msg((2, name_key), (3, start), (4, end), (11, [msg((1, q), (2, i)) for q, i in phases]))))
 
 def real_league(tier_prefix, participants, rewards=None):
     """ProtoRealLeague (271 under ProtoLeague 265): 100 tierPrefix, 102 rewards (ProtoRealLeagueReward:
@@ -707,18 +727,23 @@ ENTRIES = [
     # The seafarer opens at level 1, with its free extra slot.
     ('SeafarerUnlockLevel', setting('1')),
     ('SeafarerExtraSlotUnlockLevel', setting('1')),
-    # The sea: two sectors of 4 tiles of 10 units, searched with a net that takes a minute.
+    # The sea: two sectors of 4 tiles of 10 units, searched with a net that takes two seconds; the
+    # boat that sails out to them.
     ('tilesPerSeaSector', setting('4')),
     ('tileSize', setting('10')),
     ('0,0', sea_sector()),
     ('1,0', sea_sector()),
-    ('p11_sea', treasure_hunt([('Net_01', 60, 'p11_net_loot')])),
+    ('p11_sea', treasure_hunt([('Net_01', 2, 'p11_net_loot')])),
+    ('p11_boat', market(decoration('icon_boat', 'TreasureHunting/TreasureHuntingBoat'), 'icon_boat', [], 1,
+                        show_in_market=False)),
     ('Net_01', item('icon_net')),
     ('p11_net_loot', loot_table([fixed_drop('Map_Piece_01', 1), fixed_drop('coin', 25)], [])),
     # The wholesaler: a timed set of two orders and a bulk reward for filling both.
     ('p11_wholesaler', timed_orderboard('p11_wh_', expr('2'), [('wheat:2', 'coin:10,xp:3'), ('corn:1', 'coin:5')],
                                         'p11_bulk_loot')),
     ('p11_bulk_loot', loot_table([fixed_drop('coin', 50)], [])),
+    ('p11_wholesaler_dock', market(decoration('icon_wholesaler', 'Wholesaler/p11_wholesaler'), 'icon_wholesaler', [], 1,
+                                   show_in_market=False)),
     # The game of chance: three cards from two loot tables, one free pick, 10 coins a game.
     ('GameOfChanceUnlockLevel', setting('1')),
     ('GOC_RevealAllMultiplier', setting('1')),
@@ -748,8 +773,10 @@ ENTRIES = [
     ('p11_capped_loot', loot_table([capped_drop('wheat', 1, 2), fixed_drop('coin', 1)], [])),
     ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
     # The views P11's code opens by their component type.
-    ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog')],
-                                               ['Prefabs/UI/PrizeBoxDialog'])),
+    ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog'),
+                                                ('WholesalerInfoDialog', 'Prefabs/UI/WholesalerInfoDialog'),
+                                                ('DragonMerchantCompleteDialog', 'Prefabs/UI/DragonMerchantCompleteDialog')],
+                                               ['Prefabs/UI/PrizeBoxDialog', 'Prefabs/UI/WholesalerDialog'])),
     # ---- end of P11
 
     # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade
@@ -772,7 +799,7 @@ ENTRIES = [
     # The forager: a trial hire of an hour, searches for goods worth their seafaring price.
     ('berries', forageable('icon_berries', 4, 5)),
     ('forager_shelly', hirable_forager('ForagerHireOptions', 'ForagerTrialDuration', 'ForagerRehireDiscounts',
-                                       7200, 0, 0, 'forager_cooldown_done', [(2, 2), (5, 5)])),
+                                       7200, 0, 0, 'forager_cooldown_done', [(2, 2), (5, 5)], ['nails'])),
     ('ForagerHireOptions', setting('')),
     ('ForagerTrialDuration', setting('3600')),
     ('ForagerRehireDiscounts', setting('10,20')),
@@ -780,8 +807,9 @@ ENTRIES = [
     ('BackFortyLevelLock', setting('5')),
     ('BackFortyWebLevelLock', setting('5')),
     ('BackFortyOfferSlots', setting('3')),
-    # A critter habitat: a treat of seeds brings a bunny in ten minutes, which leaves coins.
-    ('treat_seeds', item('icon_treat_seeds', sell_price=1)),
+    # A critter habitat: a treat of seeds (3 coins in the treat shop: 3 purchaseCosts, 15 icon,
+    # 24 sellPrice) brings a bunny in ten minutes, which leaves coins.
+    ('treat_seeds', msg((110, msg((3, pair('coin', 3)), (15, 'icon_treat_seeds'), (24, 1))))),
     ('meadow_xp', item('icon_meadow_xp')),
     ('critter_bunny', critter('critter_bunny_loot', 0)),
     ('critter_bunny_loot', loot_table([fixed_drop('coin', 5)], [])),
@@ -790,7 +818,7 @@ ENTRIES = [
     # An adventure site (heroes explore it an hour for coins) and a prized animal's pen.
     ('ruin_old_mill', ruin('ruin_old_mill_loot', 3600, 0, 1)),
     ('ruin_old_mill_loot', loot_table([fixed_drop('coin', 20)], [])),
-    ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100)])),
+    ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100)], 'Ruins/ruin_prized_cow')),
     # A farmhand to send out.
     ('hero_rosie', hero('icon_hero_rosie', 'Prefabs/Heroes/Hero', 'Prefabs/Heroes/HeroCharacter')),
     # The dialog a prized animal's rewards are collected in.
@@ -805,6 +833,11 @@ ENTRIES = [
     ('SpeedupCurveCoefficientC', setting('0.0')),
     ('SpeedupCurveCoefficientM', setting('0.6')),
     ('SpeedupCurveMaxCost', setting('500')),
+    # The storage dialogs the silo and the barn open by name.
+    ('SVUIManagerListInfo@p08_storage', ui_dialog_list(['Prefabs/Storage/Silo-New', 'Prefabs/Storage/Barn-New'])),
+    # The forager's dialog.
+    ('SVUIManagerListInfo@p08_dialogs', ui_manager_data([('HirableForagerDialog', 'Prefabs/UI/HirableForagerDialog'),
+                                                         ('CritterBuyTreatsDialog', 'Prefabs/UI/CritterBuyTreatsDialog')])),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the
@@ -897,13 +930,21 @@ ENTRIES = [
     ('p05_prize_box', item('icon_prize_box')),
     ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'p05_wc_points',
                                            [(expr('100'), [1, 2, 3])],
-                                           tournaments=[('p05_wc_tournament', '', 'p06_weekly')], intro_quest='p05_wc_intro')),
+                                           tournaments=[('p05_wc_tournament', '', 'p06_weekly')], intro_quest='p05_wc_intro',
+                                           temp_buildings=['Weekly_Challenge_Cart_01'])),
+    # The weekly challenge's cart on the farm (Resources/NewGame/NewFarm.json).
+    ('p05_wc_cart', market(decoration('icon_wc_cart', 'Prefabs/Events/WeeklyCart'), 'icon_wc_cart', [], 1, show_in_market=False)),
     # The weekly challenge's tutorial ends with the week's first points; its intro card.
     ('p05_wc_intro', paid_quest('p05_weekly_intro', [('p05_wc_intro_task', 'p05_wc_intro', RESOURCE_CHANGED, 'p05_wc_points', 1, 0)], False, True)),
     ('p05_wc_intro_motd', motd('Prefabs/UI/Events/WeeklyIntroCard', EVENT_INTRO, 1, 0)),
     # The leaderboard event's bonus chest: a quest (gain 5 corn) whose reward the player collects.
     ('p05_leaderboard_event', leaderboard_event(expr('0'), expr('2000000000'), 'p05_event_points',
-                                                bonus_quests=[('p05_lb_bonus', 'p05_lb_bonus_reward', False, 1)])),
+                                                bonus_quests=[('p05_lb_bonus', 'p05_lb_bonus_reward', False, 1)],
+                                                stages=['p06_weekly'], gem_dialog='LeaderboardMain',
+                                                temp_buildings=['p05_lb_building'])),
+    # The leaderboard event's building on the farm (Resources/NewGame/NewFarm.json).
+    ('p05_lb_building', market(decoration('icon_lb_building', 'Prefabs/Events/LeaderboardBuilding'), 'icon_lb_building', [], 1,
+                               show_in_market=False)),
     ('p05_lb_bonus', paid_quest('p05_leaderboard_bonus', [('p05_lb_bonus_task', 'p05_lb_bonus', RESOURCE_CHANGED, 'corn', 5, 0)], True)),
     ('p05_lb_bonus_reward', loot_table([fixed_drop('coin', 30)], [])),
     ('p05_connect4', connect4_event(expr('0'), expr('2000000000'), [('p05_c4_phase1', 'p05_c4_phase1_quest')],
@@ -915,9 +956,14 @@ ENTRIES = [
     ('p05_c4_intro', paid_quest('p05_connect4_intro', [('p05_c4_intro_task', 'p05_c4_intro', RESOURCE_CHANGED, 'p05_event_points', 1, 0)], False, True)),
     # The events' intro cards (MotdCardType.EventIntro), shown from the HUD's event buttons.
     ('p05_c4_intro_motd', motd('Prefabs/UI/Events/Connect4IntroCard', EVENT_INTRO, 1, 0)),
-    ('SVUIManagerListInfo@p05_events', event_ui([('MotdMainDialog', 'Prefabs/UI/Events/EventMotdDialog')],
+    ('SVUIManagerListInfo@p05_events', event_ui([],
                                                 ['Prefabs/UI/Events/Connect4Main', 'Prefabs/UI/Events/CraftingMain',
-                                                 'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog'])),
+                                                 'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog',
+                                                 'Prefabs/UI/Events/LeaderboardMain', 'Prefabs/UI/Events/ThemedContentMain',
+                                                 'Prefabs/UI/Events/CoopMain'])),
+    # A running theme of one phase (gain 30 corn, or complete it now for 6 cash), shown from the HUD.
+    ('p05_theme', themed_content('p05_theme_name', expr('0'), expr('2000000000'), [('p05_theme_phase1', 'icon_theme_phase1')])),
+    ('p05_theme_phase1', paid_quest('p05_theme', [('p05_theme_task1', 'p05_theme_phase1', RESOURCE_CHANGED, 'corn', 30, 6)], True)),
     ('p05_c4_phase1_quest', quest('p05_connect4', [('p05_c4_phase1_task', 'p05_c4_phase1_quest', RESOURCE_CHANGED, 'p05_event_points', 500)],
                                   auto_start=False)),
     ('p05_c4_set1', connect4_offer_set(20, 600, 10,
@@ -953,7 +999,8 @@ ENTRIES = [
                             [('p05_coop_c1', expr('0'), expr('2000000000'), 'p05_coop_reward', 3, 'P05Coop'),
                              ('p05_coop_c2', expr('0'), expr('2000000000'), 'p05_coop_reward', 3, 'P05Coop2')],
                             [('p05_coop_theme', 'p05_coop_merchant')], 'p05_coop_points', 'p05_coop_challenge',
-                            intro_quest='p05_coop_intro')),
+                            intro_quest='p05_coop_intro', gem_dialog='CoopMain')),
+    ('p05_coop_intro_motd', motd('Prefabs/UI/Events/CoopIntroCard', EVENT_INTRO, 1, 0)),
     ('p05_coop_points', item('icon_coop_points')),
     ('p05_coop_reward', loot_table([fixed_drop('coin', 40)], [])),
     ('p05_coop_intro', paid_quest('p05_coop', [('p05_coop_intro_task', 'p05_coop_intro', JOIN_ALLIANCE, None, 1, 0)], False, True)),
@@ -961,6 +1008,9 @@ ENTRIES = [
     # P09: the world grid (eight cells of tileSize (P11, above) to a plot), land expansion and its
     # parts.
     ('tilesPerExpansion', setting('8')),
+    # The world's one map zone (ProtoMapZone 119: 4 isActive, 5/6 the first cell's x and y, 7/8 its
+    # cells across): four plots each way around the origin, the world edges placement keeps to.
+    ('p09_world_zone', msg((119, msg((4, True), (5, -32), (6, -32), (7, 64), (8, 64))))),
     ('FirstExpansionUnlockLevel', setting('1')),
     ('AsymPartRare_exp_setting', setting('deed')),
     ('AsymPartUncommon_exp_setting', setting('mallet')),
@@ -974,6 +1024,8 @@ ENTRIES = [
     ('0,-1', land_expansion('expansion_loot', hero='purchased')),
     ('1,-1', land_expansion('expansion_loot', 1, 10, parts=(1, 1, 2), enforce_adjacency=True)),
     ('0,-2', land_expansion('expansion_loot', 3, 50, parts=(1, 2, 3), enforce_adjacency=True)),
+    # A plot beside neither: a tap on it tells the player it must border their land.
+    ('1,-2', land_expansion('expansion_loot', 3, 50, parts=(1, 2, 3), enforce_adjacency=True)),
     # The rocks a new plot comes with (one each), cleared with an axe.
     ('LandExpansionObstaclesCount', setting('1')),
     ('LandExpansionObstaclesCostVarianceRange', setting('2')),
@@ -1016,12 +1068,15 @@ ENTRIES = [
     ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coin', expr('10'), 3600, 1, 1)], 1)),
     ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm')])),
     # The social dialogs (P06): the social center (the HUD's social button, the mailbox), a player's
-    # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button).
+    # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button), the
+    # community dialog (the castle keep's chat, the boosts' and co-op's openers).
     ('SVUIManagerListInfo@p06_social', ui_manager_data([('SocialCenterDialog', 'Prefabs/UI/SocialCenterDialog'),
                                                        ('RichProfileDialog', 'Prefabs/UI/RichProfileDialog'),
                                                        ('Invitesv2_InviteFriendsDialogViewModel', 'Prefabs/UI/Invitesv2_InviteFriendsDialog'),
                                                        ('SocialCenterInviteFriendsViewModel', 'Prefabs/UI/SocialCenterInviteFriendsDialog'),
-                                                       ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog')])),
+                                                       ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog'),
+                                                       ('PostTweetDialog', 'Prefabs/UI/PostTweetDialog'),
+                                                       ('CommunityDialog', 'Prefabs/UI/CommunityDialog')])),
     # ---- Social gifts (P06): a gift waits a week unseen and three days once seen; a
     # player sends the same player one gift a day; the game asks for its gifts every five minutes.
     ('SocialGift_UnseenExpirySeconds', setting('604800')),
@@ -1035,6 +1090,10 @@ ENTRIES = [
     ('RefreshFriendBlobsPeriodSeconds', setting('600')),
     # Other players' summaries (name, level, picture) are read fifty a request.
     ('GetGameDataBatchSize', setting('50')),
+    # The social buildings on the new farm (P06): the mailbox, the castle keep, the birdhouse.
+    ('p06_mailbox', market(decoration('icon_mailbox', 'Social/p06_mailbox'), 'icon_mailbox', [], 1, show_in_market=False)),
+    ('p06_castle_keep', market(decoration('icon_castle_keep', 'Social/p06_castle_keep'), 'icon_castle_keep', [], 1, show_in_market=False)),
+    ('p06_twitter_birdhouse', market(decoration('icon_birdhouse', 'Social/p06_twitter_birdhouse'), 'icon_birdhouse', [], 1, show_in_market=False)),
     # ---- end of social
     # ---- Visits (P06): the speed seeds a player uses on neighbours' farms (up to three, refilled
     # after the cooldown) and what each used seed pays out back home, more for the last one.
@@ -1051,6 +1110,17 @@ ENTRIES = [
     # ---- end of the shell
     # ---- Save and cloud sync (P03): the dialog a sync's conflict opens by name.
     ('SVUIManagerListInfo@p03_cloudsync', ui_manager_data([], ['Prefabs/UI/Farm2CloudSyncResolveDialog'])),
+    # ---- Settings and notifications (P02, P03): the settings dialog (the HUD's settings button) and the
+    # notification settings it opens. The local notifications' caps: a day's notifications and those
+    # scheduled at once (without them nothing past the first, lowest tier, is scheduled).
+    ('SVUIManagerListInfo@p03_settings', ui_manager_data([('GameSettingsDialog', 'Prefabs/UI/GameSettingsDialog'),
+                                                          ('NotificationSettingsDialog', 'Prefabs/UI/NotificationSettingsDialog'),
+                                                          ('PushNotifSoftPrompt', 'Prefabs/UI/PushNotifSoftPrompt')])),
+    ('MaxLocalNotifsPerDay', setting('6')),
+    ('MaxScheduledLocalNotifs', setting('24')),
+    # ---- Experiments and analytics (P02): the EOS experiment that shows the notification settings
+    # (variant 1, the control, shows them).
+    ('tt_ln_customization', eos_experiment('Variant1', 'Variant1,Variant2')),
 ]
 
 def database(entries):

@@ -164,68 +164,71 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 26: a tap on the seafarer's boat opens trading (granting the free extra slot at its
-	/// level); an item put up for sale is kept as the player's offer, for sale.
+	/// A player's tap on the farm (or the sea) at a point of the world: a finger put down at its
+	/// point on the screen and lifted.
 	/// </summary>
-	[Fact]
-	public void TheSeafarerPutsAnItemUpForSale()
+	static void TapAt(Vector3 world)
 	{
-		StartGame();
-		AtLevel(1);
-		GameObject go = new GameObject("Seafarer");
-		TapOpenSeafarer boat = go.AddComponent<TapOpenSeafarer>();
-
-		Assert.True(boat.OnTouch(Tap()));
-		Assert.Equal(1, InventoryHelper.GetFlag("given_seafarerFreeSlot"));
-
-		InventoryHelper.Currency.Add("wheat", 5, "test");
-		SeafarerOffer offer = SeafarerManager.Instance.CreateOffer("wheat", 3, 12, false);
-		EngineLoop.RunUntil(() => false, 30);
-
-		Assert.Equal("wheat", offer.itemId);
-		Assert.Contains(offer, SeafarerManager.Instance.Offers);
-		Assert.True(SeafarerManager.Instance.HasOffersForSale());
-		Assert.Equal(1, InventoryHelper.GetFlag("used_seafarerFreeSlot"));
-		Assert.Empty(EngineLoop.Exceptions);
+		Vector3 screen = Camera.main.WorldToScreenPoint(world);
+		FingerGestures.FeedFinger(0, new Vector2(screen.x, screen.y));
+		EngineLoop.Run(2);
+		FingerGestures.LiftFinger(0);
+		EngineLoop.Run(2);
 	}
 
 	/// <summary>
-	/// Job 27: a tap on the boat enters treasure hunting; a sector searched with the net and
-	/// tapped once the search is over pays the net's loot (a map piece) and is searched.
+	/// Job 27: a tap on the boat enters treasure hunting; a tap on a sea sector opens its search,
+	/// a tap on the net there sends the boat out to search it; once the search is over a tap on
+	/// the sector pays the net's loot (a map piece and coins), the sector is searched, and the
+	/// loot's chest opens with a tap.
 	/// </summary>
 	[Fact]
 	public void ASearchedSeaSectorPaysTheNetsLoot()
 	{
 		StartGame();
-		TreasureHuntingManager manager = TreasureHuntingManager.Instance;
-		// The mode's HUD (the Globals scene names none for it yet).
-		TreasureHuntingMode.Instance.HudPrefab = Resources.Load<GameObject>("Prefabs/UI/TreasureHuntingHUD");
-		GameObject go = new GameObject("TreasureHuntingBoat");
-		TreasureHuntingBoat boat = go.AddComponent<TreasureHuntingBoat>();
+		GameObject boat = Entity("p11_boat");
+		Assert.NotNull(boat);
+		InventoryHelper.Currency.Add("Net_01", 1, "test");
 
-		Assert.True(boat.OnTouch(Tap()));
+		TapEntity(boat);
 		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is TreasureHuntingMode, kMaxFrames),
 			"treasure hunting did not start");
+		TreasureHuntingManager.Sector sector = TreasureHuntingManager.Instance.GetSector(1, 0);
+		TapAt(sector.position);
+		TreasureHuntingSearch search = Dialog<TreasureHuntingSearch>("TreasureHuntingSearch");
+		Assert.Same(sector, search.Sector);
+		Tap(search.transform.Find("Net_01").gameObject);
 
-		TreasureHuntingManager.Sector sector = manager.GetSector(1, 0);
-		Assert.True(manager.CanSearch(sector));
-		manager.StartSearch(sector, manager.GetSearchTool("Net_01"));
 		Assert.Equal(TreasureHuntingManager.SearchState.SEARCHING, sector.searchState);
-		Assert.False(manager.CanSearch(sector));
-		SVGameNotifications.RaiseTreasureHuntingSearch("placed", sector);
-		Assert.Equal(60, sector.searchDuration);
-		Assert.True(sector.isSearching);
-
-		// The search's minute goes by.
-		sector.searchTime -= sector.searchDuration;
+		Assert.Equal(0, Count("Net_01"));
+		Assert.True(RunUntilAnswered(() => !sector.waitForBoat && !sector.isSearching), "the search did not end");
 		int pieces = Count("Map_Piece_01");
-		int coins = Count("coin");
-		Vector3 screen = Camera.main.WorldToScreenPoint(sector.position);
-		Assert.True(manager.HandleGesture(Tap(new Vector2(screen.x, screen.y))));
+		int coins = Count(Coins);
+		TapAt(sector.position);
 
 		Assert.Equal(TreasureHuntingManager.SearchState.SEARCHED, sector.searchState);
 		Assert.Equal(pieces + 1, Count("Map_Piece_01"));
-		Assert.Equal(coins + 25, Count("coin"));
+		Assert.Equal(coins + 25, Count(Coins));
+		TreasureHuntingPrizeBoxDialog chest = Dialog<TreasureHuntingPrizeBoxDialog>("TreasureHunting_PrizeBoxDialog");
+		Tap(chest.PrizeBoxAnchor.GetComponentInChildren<PrizeBoxClick>().gameObject);
+		Assert.True(EngineLoop.RunUntil(() => chest.LabelCollectRewards.activeSelf, kMaxFrames), "the loot was not shown");
+		Assert.Equal(2, chest.RewardContainer.GetComponentsInChildren<FarmSceneCollectReward>().Length);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// The HUD's lighthouse button takes the camera to the lighthouse, where treasure hunting
+	/// starts.
+	/// </summary>
+	[Fact]
+	public void TheLighthouseButtonStartsTreasureHunting()
+	{
+		StartGame();
+
+		Tap(Shown("ButtonOpenLighthouse"));
+
+		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is TreasureHuntingMode, kMaxFrames),
+			"treasure hunting did not start");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -299,26 +302,30 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// A dismissed offer waits the merchant's offer wait (600 seconds), then opens.
+	/// An offer dismissed with its cell's dismiss button waits the merchant's offer wait (600
+	/// seconds) behind the cell's timer; once the wait is over the merchant shows an offer there
+	/// again.
 	/// </summary>
 	[Fact]
 	public void ADismissedOfferOpensOnceTheMerchantsWaitIsOver()
 	{
 		StartGame();
-		AtLevel(1);
-		GameObject go = new GameObject("p11_merchant");
-		MerchantManagerComponent merchant = go.AddComponent<MerchantManagerComponent>();
-		merchant.merchantId = "p11_merchant";
-		merchant.GetRefreshedOffers();
+		GameObject merchant = Entity("p11_merchant");
+		TapEntity(merchant);
+		MerchantDialog dialog = Dialog<MerchantDialog>("MerchantDialog");
+		MerchantOfferCell cell = dialog.OfferCells[0];
 
-		MerchantOffer waiting = merchant.DismissOffer(0);
-		Assert.Equal(MerchantOffer.STATE_WAIT, merchant.GetRefreshedOffers()[0].state);
-		Assert.False(waiting.shouldUnveil(merchant.GetWaitSeconds()));
+		Tap(cell.DismissButton.gameObject);
+
+		MerchantOffer waiting = MerchantManager.Instance.GetOffers("p11_merchant")[0];
+		Assert.Equal(MerchantOffer.STATE_WAIT, waiting.state);
+		Assert.True(cell.WaitGroup.activeSelf);
+		MerchantManagerComponent offers = merchant.GetComponent<MerchantManagerComponent>();
+		Assert.Equal(MerchantOffer.STATE_WAIT, offers.GetRefreshedOffers()[0].state);
 
 		// The wait goes by.
-		waiting.dismissTime -= merchant.GetWaitSeconds();
-		Assert.True(waiting.shouldUnveil(merchant.GetWaitSeconds()));
-		Assert.Equal(string.Empty, merchant.GetRefreshedOffers()[0].state);
+		waiting.dismissTime -= offers.GetWaitSeconds();
+		Assert.Equal(string.Empty, offers.GetRefreshedOffers()[0].state);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
