@@ -867,9 +867,6 @@ ENTRIES = [
     ('Barn_01', building('Buildings/Barn_01', 1, 7200)),
     ('SpeedupCurveCoefficients_Construction', setting('1.0;0.0;0.0;0.6')),
     ('SpeedupCurveMultiplier_Construction', setting('1')),
-    # The local notifications scheduled with the device at most (LocalNotificationManager; unset,
-    # only the first is): the buildings' ready notices come with the other parts' ones.
-    ('MaxScheduledLocalNotifs', setting('16')),
     ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog')],
                                                 ['Prefabs/UI/LevelUpPopup', 'Prefabs/UI/TOSLevelUpPopup'])),
     # The level-up dialog of level 2 (job 37): what the level unlocks, and 5 wheat awarded.
