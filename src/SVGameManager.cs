@@ -521,6 +521,8 @@ public sealed class SVGameManager : MonoBehaviour
 			{
 				s_savedPrefabs.AddOrUpdate(entity, prefabPath);
 			}
+			// A fixed building keeps the name the farm gives it, by which the code finds it.
+			entity.name = saved.GetOrDefault("name", entity.name);
 			SVDataScript dataScript = entity.GetComponent<SVDataScript>();
 			if (dataScript != null && !string.IsNullOrEmpty(protoId))
 			{
@@ -718,6 +720,10 @@ public sealed class SVGameManager : MonoBehaviour
 			if (s_savedPrefabs.TryGetValue(entity, out prefabPath))
 			{
 				saved["prefab"] = prefabPath;
+			}
+			if (!entity.name.EndsWith("(Clone)", StringComparison.Ordinal))
+			{
+				saved["name"] = entity.name;
 			}
 			Dictionary<string, object> parts = new Dictionary<string, object>();
 			foreach (IUserBlobCallbacksSimple component in entity.GetComponentsInChildren<IUserBlobCallbacksSimple>(true))
