@@ -727,6 +727,9 @@ ENTRIES = [
     # The seafarer opens at level 1, with its free extra slot.
     ('SeafarerUnlockLevel', setting('1')),
     ('SeafarerExtraSlotUnlockLevel', setting('1')),
+    ('SeafaringDefaultTradePct', setting('100')),
+    ('p11_seafarer', market(decoration('icon_seafarer', 'Seafarer/p11_seafarer'), 'icon_seafarer', [], 1,
+                            show_in_market=False)),
     # The sea: two sectors of 4 tiles of 10 units, searched with a net that takes two seconds; the
     # boat that sails out to them.
     ('tilesPerSeaSector', setting('4')),
@@ -775,7 +778,8 @@ ENTRIES = [
     # The views P11's code opens by their component type.
     ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog'),
                                                 ('WholesalerInfoDialog', 'Prefabs/UI/WholesalerInfoDialog'),
-                                                ('DragonMerchantCompleteDialog', 'Prefabs/UI/DragonMerchantCompleteDialog')],
+                                                ('DragonMerchantCompleteDialog', 'Prefabs/UI/DragonMerchantCompleteDialog'),
+                                                ('TradeSellDialog', 'Prefabs/UI/TradeSellDialog')],
                                                ['Prefabs/UI/PrizeBoxDialog', 'Prefabs/UI/WholesalerDialog'])),
     # ---- end of P11
 

@@ -164,6 +164,46 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 26: a tap on the seafarer's boat opens trading (granting the free extra slot at its
+	/// level); a tap on an empty sale slot shows the sale popup, a tap on wheat in the silo's panel
+	/// picks it and a tap on the sell button puts it up for sale: the player's offer, taken from
+	/// the silo.
+	/// </summary>
+	[Fact]
+	public void TheSeafarerPutsAGoodUpForSale()
+	{
+		StartGame();
+		GameObject boat = Entity("p11_seafarer");
+		Assert.NotNull(boat);
+		InventoryHelper.Currency.Add("wheat", 4, "test");
+
+		TapEntity(boat);
+		TradeSellDialog dialog = Dialog<TradeSellDialog>("TradeSellDialog");
+		Assert.Equal(1, InventoryHelper.GetFlag("given_seafarerFreeSlot"));
+		Tap(dialog.transform.Find("Slot0").gameObject);
+		Assert.True(dialog.PreSalePopup.gameObject.activeSelf);
+		EngineLoop.Run(2);
+		string wheatName = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>("wheat").GetItemName();
+		StorageCard wheat = null;
+		foreach (StorageCard card in dialog.PreSalePopup.GetComponentsInChildren<StorageCard>())
+		{
+			if (card.TitleLabel.text == wheatName)
+			{
+				wheat = card;
+			}
+		}
+		Assert.NotNull(wheat);
+		Tap(wheat.gameObject);
+		Tap(dialog.PreSalePopup.PreSaleButton.gameObject);
+
+		SeafarerOffer offer = Assert.Single(SeafarerManager.Instance.Offers);
+		Assert.Equal("wheat", offer.itemId);
+		Assert.Equal(4 - offer.amount, Count("wheat"));
+		Assert.Same(offer, dialog.transform.Find("Slot0").GetComponent<TradeSellOfferCell>().Offer);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// A player's tap on the farm (or the sea) at a point of the world: a finger put down at its
 	/// point on the screen and lifted.
 	/// </summary>
