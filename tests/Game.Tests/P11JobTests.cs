@@ -24,16 +24,6 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// A tap at a point of the screen, as the touch manager hands it to a touch behaviour.
-	/// </summary>
-	static SVTapEvent Tap(Vector2 position = default(Vector2))
-	{
-		TapGesture gesture = new TapGesture();
-		typeof(Gesture).GetProperty("Position").SetValue(gesture, position);
-		return new SVTapEvent(gesture);
-	}
-
-	/// <summary>
 	/// The player is at least at the level (its count in the currency inventory), as a level-up
 	/// leaves it.
 	/// </summary>
@@ -134,7 +124,8 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 25: at a level whose crate holds three, the dragon merchant's order is one quick, one
+	/// The dragon merchant's order (job 25's rule; nothing opens its dialog yet): at a level whose
+	/// crate holds three, the dragon merchant's order is one quick, one
 	/// middling and one slow good, each as many as its work time makes; the order is kept until
 	/// filled, and a filled offer is kept complete.
 	/// </summary>
@@ -273,7 +264,8 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 29: a game of chance deals its cards from its loot tables; the free pick reveals a card
+	/// The game of chance's rules (job 29; its dialogs are not reached yet): a game of chance deals
+	/// its cards from its loot tables; the free pick reveals a card
 	/// and grants it; a further pick needs paying for.
 	/// </summary>
 	[Fact]
