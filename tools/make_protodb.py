@@ -735,6 +735,9 @@ ENTRIES = [
     # The seafarer opens at level 1, with its free extra slot.
     ('SeafarerUnlockLevel', setting('1')),
     ('SeafarerExtraSlotUnlockLevel', setting('1')),
+    ('SeafaringDefaultTradePct', setting('100')),
+    ('p11_seafarer', market(decoration('icon_seafarer', 'Seafarer/p11_seafarer'), 'icon_seafarer', [], 1,
+                            show_in_market=False)),
     # The sea: two sectors of 4 tiles of 10 units, searched with a net that takes two seconds; the
     # boat that sails out to them.
     ('tilesPerSeaSector', setting('4')),
@@ -783,7 +786,8 @@ ENTRIES = [
     # The views P11's code opens by their component type.
     ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog'),
                                                 ('WholesalerInfoDialog', 'Prefabs/UI/WholesalerInfoDialog'),
-                                                ('DragonMerchantCompleteDialog', 'Prefabs/UI/DragonMerchantCompleteDialog')],
+                                                ('DragonMerchantCompleteDialog', 'Prefabs/UI/DragonMerchantCompleteDialog'),
+                                                ('TradeSellDialog', 'Prefabs/UI/TradeSellDialog')],
                                                ['Prefabs/UI/PrizeBoxDialog', 'Prefabs/UI/WholesalerDialog'])),
     # ---- end of P11
 
@@ -845,7 +849,11 @@ ENTRIES = [
     ('SVUIManagerListInfo@p08_storage', ui_dialog_list(['Prefabs/Storage/Silo-New', 'Prefabs/Storage/Barn-New'])),
     # The forager's dialog.
     ('SVUIManagerListInfo@p08_dialogs', ui_manager_data([('HirableForagerDialog', 'Prefabs/UI/HirableForagerDialog'),
-                                                         ('CritterBuyTreatsDialog', 'Prefabs/UI/CritterBuyTreatsDialog')])),
+                                                         ('CritterBuyTreatsDialog', 'Prefabs/UI/CritterBuyTreatsDialog'),
+                                                         ('CraftingDialog', 'Prefabs/Crafting/CraftingDialog')])),
+    # The kitchen's good: bread from 2 wheat in ten minutes (ProtoInventoryItem: 3 purchaseCosts,
+    # the ingredients; 15 icon; 16 showInBarn; 19 source1, the workshop; 22 creationTimeSeconds).
+    ('p08_bread', msg((110, msg((3, pair('wheat', 2)), (15, 'icon_bread'), (16, True), (19, 'workshop_kitchen'), (22, 600))))),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the
@@ -869,10 +877,10 @@ ENTRIES = [
                                         reward_item='coin', steps=10)),
     # The order board that stands on the new farm (job 31): a building showing p12_board's orders.
     ('p12_orderboard', msg((218, msg((2, 'Buildings/p12_orderboard'), (8, 1))))),
-    # The farmhouse and the barn the tutorial builds (job 34), in ruins on the new farm: an hour's
+    # The farmhouse and the barn the tutorial builds (job 34), in ruins on the new farm: two hours'
     # construction each, rushed for premium currency on the construction speed-up curve.
-    ('Farmhouse_01', building('Buildings/Farmhouse_01', 1, 3600)),
-    ('Barn_01', building('Buildings/Barn_01', 1, 3600)),
+    ('Farmhouse_01', building('Buildings/Farmhouse_01', 1, 7200)),
+    ('Barn_01', building('Buildings/Barn_01', 1, 7200)),
     ('SpeedupCurveCoefficients_Construction', setting('1.0;0.0;0.0;0.6')),
     ('SpeedupCurveMultiplier_Construction', setting('1')),
     ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog')],

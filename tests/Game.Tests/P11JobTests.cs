@@ -24,16 +24,6 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// A tap at a point of the screen, as the touch manager hands it to a touch behaviour.
-	/// </summary>
-	static SVTapEvent Tap(Vector2 position = default(Vector2))
-	{
-		TapGesture gesture = new TapGesture();
-		typeof(Gesture).GetProperty("Position").SetValue(gesture, position);
-		return new SVTapEvent(gesture);
-	}
-
-	/// <summary>
 	/// The player is at least at the level (its count in the currency inventory), as a level-up
 	/// leaves it.
 	/// </summary>
@@ -134,7 +124,8 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 25: at a level whose crate holds three, the dragon merchant's order is one quick, one
+	/// The dragon merchant's order (job 25's rule; nothing opens its dialog yet): at a level whose
+	/// crate holds three, the dragon merchant's order is one quick, one
 	/// middling and one slow good, each as many as its work time makes; the order is kept until
 	/// filled, and a filled offer is kept complete.
 	/// </summary>
@@ -160,6 +151,46 @@ public class P11JobTests : GameTest
 		order[1].state = MerchantOffer.STATE_COMPLETE;
 		MerchantManager.Instance.UpdateOfferData("p11_dragon", 1, order[1]);
 		Assert.Equal(MerchantOffer.STATE_COMPLETE, MerchantManager.Instance.GetDragonOffers("p11_dragon")[1].state);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 26: a tap on the seafarer's boat opens trading (granting the free extra slot at its
+	/// level); a tap on an empty sale slot shows the sale popup, a tap on wheat in the silo's panel
+	/// picks it and a tap on the sell button puts it up for sale: the player's offer, taken from
+	/// the silo.
+	/// </summary>
+	[Fact]
+	public void TheSeafarerPutsAGoodUpForSale()
+	{
+		StartGame();
+		GameObject boat = Entity("p11_seafarer");
+		Assert.NotNull(boat);
+		InventoryHelper.Currency.Add("wheat", 4, "test");
+
+		TapEntity(boat);
+		TradeSellDialog dialog = Dialog<TradeSellDialog>("TradeSellDialog");
+		Assert.Equal(1, InventoryHelper.GetFlag("given_seafarerFreeSlot"));
+		Tap(dialog.transform.Find("Slot0").gameObject);
+		Assert.True(dialog.PreSalePopup.gameObject.activeSelf);
+		EngineLoop.Run(2);
+		string wheatName = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>("wheat").GetItemName();
+		StorageCard wheat = null;
+		foreach (StorageCard card in dialog.PreSalePopup.GetComponentsInChildren<StorageCard>())
+		{
+			if (card.TitleLabel.text == wheatName)
+			{
+				wheat = card;
+			}
+		}
+		Assert.NotNull(wheat);
+		Tap(wheat.gameObject);
+		Tap(dialog.PreSalePopup.PreSaleButton.gameObject);
+
+		SeafarerOffer offer = Assert.Single(SeafarerManager.Instance.Offers);
+		Assert.Equal("wheat", offer.itemId);
+		Assert.Equal(4 - offer.amount, Count("wheat"));
+		Assert.Same(offer, dialog.transform.Find("Slot0").GetComponent<TradeSellOfferCell>().Offer);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -233,7 +264,8 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 29: a game of chance deals its cards from its loot tables; the free pick reveals a card
+	/// The game of chance's rules (job 29; its dialogs are not reached yet): a game of chance deals
+	/// its cards from its loot tables; the free pick reveals a card
 	/// and grants it; a further pick needs paying for.
 	/// </summary>
 	[Fact]
