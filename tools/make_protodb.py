@@ -419,6 +419,14 @@ def game_of_chance(weighted_list_id, free_picks, rewards, purchase_costs, pick_c
     return msg((249, msg((2, weighted_list_id), (4, free_picks), (10, [msg((1, k), (2, v)) for k, v in pick_costs]),
                          (11, [msg((1, k), (2, v)) for k, v in purchase_costs]), (13, rewards))))
 
+def game_of_chance_settings(search_range, special_items, credit_packages):
+    """ProtoGameOfChanceGlobalSettings (251): 1 leaderboardSearchRanges (1 min, 2 max), 2 specialItems
+    (map entries: 1 item, 2 SpecialItem: 1 minRequiredAmount, 2 leaderboardItemValue), 3 creditPackages
+    (1 price, map entries: 1 item, 2 amount; 2 creditAmount)."""
+    return msg((251, msg((1, [msg((1, float(search_range[0])), (2, float(search_range[1])))]),
+                         (2, [msg((1, i), (2, msg((1, m), (2, v)))) for i, m, v in special_items]),
+                         (3, [msg((1, [msg((1, k), (2, a)) for k, a in price]), (2, c)) for price, c in credit_packages]))))
+
 # --- events and leaderboards (P05) -------------------------------------------------------------
 
 def event_v2_of(kind, fields, start, end, level_unlock=None, intro_quest=None, bonus_quests=None,
@@ -754,6 +762,13 @@ ENTRIES = [
     ('p11_goc_tables', weighted_list([('p11_goc_wheat', 1.0), ('p11_goc_corn', 1.0)])),
     ('p11_goc_wheat', loot_table([fixed_drop('wheat', 4)], [])),
     ('p11_goc_corn', loot_table([fixed_drop('corn', 2)], [])),
+    # Its spot on the farm (a tap opens the game of chance's dialog, named by the setting).
+    ('GameOfChanceDialog', setting('GameOfChanceDialog')),
+    # Its settings: the winners' feed searches the board's first ten; a won coral is posted to it;
+    # three credits for 5 keys.
+    ('game_of_chance_global_settings', game_of_chance_settings((0, 10), [('p11_coral', 1, 10)], [([('key', 5)], 3)])),
+    ('p11_game_of_chance', market(decoration('icon_game_of_chance', 'GameOfChance/p11_game_of_chance'),
+                                  'icon_game_of_chance', [], 1, show_in_market=False)),
     # A prize box: an item whose box rolls the chest's loot table once.
     ('p11_prizebox', p11_item('icon_prizebox', prize_box='p11_prizebox_def', show_in_barn=False,
                               hide_in_merchant=None, hide_in_dragon=None)),
@@ -780,7 +795,8 @@ ENTRIES = [
                                                 ('WholesalerInfoDialog', 'Prefabs/UI/WholesalerInfoDialog'),
                                                 ('DragonMerchantCompleteDialog', 'Prefabs/UI/DragonMerchantCompleteDialog'),
                                                 ('TradeSellDialog', 'Prefabs/UI/TradeSellDialog')],
-                                               ['Prefabs/UI/PrizeBoxDialog', 'Prefabs/UI/WholesalerDialog'])),
+                                               ['Prefabs/UI/PrizeBoxDialog', 'Prefabs/UI/WholesalerDialog',
+                                                'Prefabs/UI/GameOfChanceDialog'])),
     # ---- end of P11
 
     # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade

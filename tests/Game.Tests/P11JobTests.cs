@@ -264,38 +264,49 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// The game of chance's rules (job 29; its dialogs are not reached yet): a game of chance deals
-	/// its cards from its loot tables; the free pick reveals a card
-	/// and grants it; a further pick needs paying for.
+	/// Job 29: a tap on the game of chance on the farm opens its dialog; the game slot's play
+	/// button starts the slot machine, which deals its cards open in chests; once they have dropped
+	/// the shuffle button shows, a tap shuffles the closed chests; a tap on a chest opens it with
+	/// the free pick and grants its card, and a tap on the card collects it.
 	/// </summary>
 	[Fact]
-	public void AGameOfChancesFreePickGrantsItsCard()
+	public void TheGameOfChancesChestGrantsItsCard()
 	{
 		StartGame();
-		AtLevel(1);
-		ProtoGameOfChance game = GameOfChanceManager.Instance.GetGames().Single(g => g.id == "p11_goc");
-		Assert.True(GameOfChanceManager.Instance.HasFreshGames());
+		GameObject spot = Entity("p11_game_of_chance");
+		Assert.NotNull(spot);
 
-		GameOfChanceModel model = new GameOfChanceModel(game);
-		Assert.Equal(3, model.RewardsList.Count);
-		Assert.True(model.ChangeState());
-		Assert.Equal(GameOfChanceModel.GameState.SHUFFLED_GAME_IN_PROGRESS, model.GetState());
+		TapEntity(spot);
+		GameOfChanceDialogViewModel dialog = Dialog<GameOfChanceDialogViewModel>("GameOfChanceDialog");
+		GameOfChanceGameSlotViewModel slot = null;
+		Assert.True(EngineLoop.RunUntil(() => (slot = dialog.GetComponentInChildren<GameOfChanceGameSlotViewModel>()) != null, kMaxFrames), "no game slot");
+		Assert.Equal("p11_goc", slot.getProtoGame.id);
+		Assert.True(slot.isFree);
+		Tap(slot.transform.Find("Play").gameObject);
 
+		GameOfChanceSlotMachineViewModel machine = Dialog<GameOfChanceSlotMachineViewModel>("GameOfChanceSlotMachine");
+		Assert.Equal(GameOfChanceModel.GameState.INITIAL_SHOW_ALL, machine.getState);
+		GameObject shuffle = null;
+		Assert.True(EngineLoop.RunUntil(() => (shuffle = Shown("ShuffleButton")) != null, kMaxFrames), "no shuffle button");
+		Tap(shuffle);
+
+		GameOfChanceRewardViewModel[] chests = null;
+		Assert.True(EngineLoop.RunUntil(() => (chests = machine.GetComponentsInChildren<GameOfChanceRewardViewModel>()).Length == 3
+			&& chests.All(c => c.canOpenReward), kMaxFrames), "the chests did not close for picking");
+		Assert.Equal(GameOfChanceModel.GameState.SHUFFLED_GAME_IN_PROGRESS, machine.getState);
 		int wheat = Count("wheat");
 		int corn = Count("corn");
-		bool revealAll;
-		Dictionary<string, int> reward = model.PickReward(0, false, out revealAll);
-		Assert.NotNull(reward);
-		model.GrantRewardsToPlayer(0);
+		Tap(chests[1].transform.Find("Chest").gameObject);
 
-		Dictionary<string, int> gained = new Dictionary<string, int> { { "wheat", Count("wheat") - wheat }, { "corn", Count("corn") - corn } };
-		Assert.True(reward.SequenceEqual(new Dictionary<string, int> { { "wheat", 4 } }) || reward.SequenceEqual(new Dictionary<string, int> { { "corn", 2 } }));
-		foreach (KeyValuePair<string, int> pair in reward)
-		{
-			Assert.Equal(pair.Value, gained[pair.Key]);
-		}
-		Assert.Null(model.PickReward(1, false, out revealAll));
-		Assert.Equal(new Dictionary<string, int> { { "cash", 1 } }, model.GetPickCost());
+		Dictionary<string, int> card = machine.getCurrentModel.RewardsList[1].GetReward();
+		Assert.True(card.SequenceEqual(new Dictionary<string, int> { { "wheat", 4 } }) || card.SequenceEqual(new Dictionary<string, int> { { "corn", 2 } }));
+		Assert.Equal(wheat + card.GetValueOrDefault("wheat"), Count("wheat"));
+		Assert.Equal(corn + card.GetValueOrDefault("corn"), Count("corn"));
+		GameObject shownCard = chests[1].transform.Find("Reward").gameObject;
+		Assert.True(EngineLoop.RunUntil(() => shownCard.activeInHierarchy, kMaxFrames), "the card was not shown");
+		Tap(shownCard);
+		Assert.True(chests[1].isRewardGranted);
+		Assert.Equal(1, machine.getCurrentModel.NumberOfRewardsRevealed);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
