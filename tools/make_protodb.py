@@ -143,6 +143,8 @@ def boost(type_id, icon, currency, price, duration, mods, prefabs=None):
 # MotdCardType.RateThisGame, BonoCollection (src/MotdCardType.cs, counted from 0)
 RATE_THIS_GAME = 3
 BONO_COLLECTION = 30
+# MotdCardType.GenericIntro (the daily drip's card, P12)
+GENERIC_INTRO = 42
 
 def motd(prefab, card_type, level_requirement, cooldown_seconds, requirements=None):
     """ProtoMotd (216): 4 levelRequirement, 5 customRequirements, 6 prefab, 7 cooldownSeconds,
@@ -875,7 +877,8 @@ ENTRIES = [
     ('Barn_01', building('Buildings/Barn_01', 1, 7200)),
     ('SpeedupCurveCoefficients_Construction', setting('1.0;0.0;0.0;0.6')),
     ('SpeedupCurveMultiplier_Construction', setting('1')),
-    ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog')],
+    ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog'),
+                                                 ('WelcomeWagonDialog', 'Prefabs/UI/WelcomeWagonDialog')],
                                                 ['Prefabs/UI/LevelUpPopup', 'Prefabs/UI/TOSLevelUpPopup'])),
     # The level-up dialog of level 2 (job 37): what the level unlocks, and 5 wheat awarded.
     ('p12_levelup_2', custom_level_up_dialog(2, 'p12_levelup_2_loot')),
@@ -917,6 +920,9 @@ ENTRIES = [
     ('RUXOrderboardReplacementRatio', setting('0.5')),
     ('RUX_level_1_to_9_day1', loot_table([fixed_drop('coin', 30)], [])),
     ('RUX_level_1_to_9_day2', loot_table([fixed_drop('cash', 2)], [])),
+    # The daily drip's card (job 38): the returning player's message of the day, opened by the
+    # game on the next day's return (RUXManager); shown among the cards only to the RUX experiment.
+    ('MOTD_RUX', msg((216, msg((2, 'tt_rux_onoff'), (3, [1]), (4, 1), (6, 'Prefabs/UI/Motd/RUXMOTD'), (10, GENERIC_INTRO))))),
     ('fvce_xpromo_reward', setting('xpromo_reward')),
     ('xpromo_reward', loot_table([fixed_drop('cash', 3)], [])),
     # P07: settings the start reads. The level cap (PlayerManager, SVLevelManager): the highest of

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Legacy.Wellezo.Dravalin;
+using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
 using Xunit;
 
@@ -56,6 +57,40 @@ public class P12JobTests : GameTest
 		Assert.Equal(1, RUXManager.Instance.NumRewardsCollected);
 		Assert.Empty(RUXManager.Instance.ConfirmDailyDripRewardCollect());
 		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coin"));
+	}
+
+	/// <summary>
+	/// Job 38: a lapsed player who came back yesterday (a saved game: in the returning-user flow
+	/// since a day and a half, the first day's reward collected then) returns: the game opens the
+	/// daily drip's card by itself; a tap on its collect button pays the second day's reward (2 of
+	/// the premium currency), once; the close button closes the card's dialog.
+	/// </summary>
+	[Fact]
+	public void ALapsedPlayersReturnShowsTheDailyDripWhoseCollectPaysTheDay()
+	{
+		long then = SVTime.CurrentUnix() - 36 * 3600;
+		Dictionary<string, object> rux = new Dictionary<string, object>
+		{
+			{ "lap", then }, { "lits", new List<object> { then } }, { "nds", 1L },
+		};
+		SVBlobIO store = new SVBlobIO();
+		store.Contents = Json.Serialize(new Dictionary<string, object> { { "RUXManager", rux } });
+		store.WriteContentsToLocalStorageImmediate();
+		StartGame();
+		GameObject card = null;
+		Assert.True(EngineLoop.RunUntil(() => (card = Shown("RUXMOTD(Clone)")) != null, 60), "no daily drip card");
+		int cash = InventoryHelper.Currency.GetCount("cash");
+		GameObject collect = card.transform.Find("ScalerDummy/Content/CollectButton").gameObject;
+
+		Tap(collect);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(cash + 2, InventoryHelper.Currency.GetCount("cash"));
+		Assert.Equal(2, RUXManager.Instance.NumRewardsCollected);
+		Assert.False(collect.activeSelf);
+		Tap(card.transform.Find("Close").gameObject);
+		EngineLoop.Run(30);
+		Assert.Null(Shown("MotdMainDialog(Clone)"));
 	}
 
 	/// <summary>
