@@ -878,11 +878,18 @@ ENTRIES = [
     ('SpeedupCurveCoefficients_Construction', setting('1.0;0.0;0.0;0.6')),
     ('SpeedupCurveMultiplier_Construction', setting('1')),
     ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog'),
-                                                 ('WelcomeWagonDialog', 'Prefabs/UI/WelcomeWagonDialog')],
+                                                 ('WelcomeWagonDialog', 'Prefabs/UI/WelcomeWagonDialog'),
+                                                 ('MidLevelDialog', 'Prefabs/UI/MidLevelDialog')],
                                                 ['Prefabs/UI/LevelUpPopup', 'Prefabs/UI/TOSLevelUpPopup'])),
     # The level-up dialog of level 2 (job 37): what the level unlocks, and 5 wheat awarded.
     ('p12_levelup_2', custom_level_up_dialog(2, 'p12_levelup_2_loot')),
     ('p12_levelup_2_loot', loot_table([fixed_drop('wheat', 5)], [])),
+    # The mid-level dialog (job 37): 60 xp on the way to level 2 awards 4 corn
+    # (ProtoCustomMidLevelDialog 233: 2 xpRequirement, 3 lootTableId; the encouragement tuning 1
+    # takes the first loot table).
+    ('p12_midlevel_60', msg((233, msg((2, 60), (3, 'p12_midlevel_60_loot'))))),
+    ('p12_midlevel_60_loot', loot_table([fixed_drop('corn', 4)], [])),
+    ('MidLevelEncouragementTuning', setting('1')),
     ('ach_first_farm_loot', loot_table([fixed_drop('coin', 10)], [])),
     # A dynamic quest series of farm quests: one story (its reward a loot table) over one task (3
     # wheat); the difficulty tuning under its prefix, the lengths of its quest and task histories

@@ -41,6 +41,33 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 37: a player with 57 xp delivers the board's first order (3 xp): the 60 xp mark on the
+	/// way to level 2 brings up the mid-level dialog by itself, with its reward (4 corn); its
+	/// button closes it and the reward comes into the barn.
+	/// </summary>
+	[Fact]
+	public void PassingAMidLevelMarkShowsTheMidLevelDialogWhoseButtonHandsOutItsReward()
+	{
+		StartGame();
+		GameObject crate = Entity("p12_orderboard").transform.Find("Slot0/Crate").gameObject;
+		Assert.True(EngineLoop.RunUntil(() => Entity("p12_orderboard").GetComponent<OrderboardPhysicalViewModel>().CurrentOrderModels.Length == 2, kMaxFrames), "the board shows no orders");
+		InventoryHelper.Currency.Add("xp", 57, "test");
+		InventoryHelper.Currency.Add("wheat", 2, "harvest");
+		int corn = InventoryHelper.Currency.GetCount("corn");
+
+		TapEntity(crate);
+		GameObject dialog = null;
+		Assert.True(EngineLoop.RunUntil(() => (dialog = Shown("MidLevelDialog(Clone)")) != null, 60), "no mid-level dialog");
+		Assert.Equal(1, SVLevelManager.Instance.Level);
+		Tap(dialog.transform.Find("Button").gameObject);
+		EngineLoop.RunSeconds(5f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Null(Shown("MidLevelDialog(Clone)"));
+		Assert.Equal(corn + 4, InventoryHelper.Currency.GetCount("corn"));
+	}
+
+	/// <summary>
 	/// The daily drip (job 38, whose MOTD a new game does not show): its collect grants the day's
 	/// loot once a day.
 	/// </summary>
