@@ -89,8 +89,9 @@ public class P12JobTests : GameTest
 	/// <summary>
 	/// Job 38: a lapsed player who came back yesterday (a saved game: in the returning-user flow
 	/// since a day and a half, the first day's reward collected then) returns: the game opens the
-	/// daily drip's card by itself; a tap on its collect button pays the second day's reward (2 of
-	/// the premium currency), once; the close button closes the card's dialog.
+	/// daily drip's card by itself; its close button closes it, and the HUD's daily drip button
+	/// opens it again; a tap on its collect button pays the second day's reward (2 of the premium
+	/// currency), once.
 	/// </summary>
 	[Fact]
 	public void ALapsedPlayersReturnShowsTheDailyDripWhoseCollectPaysTheDay()
@@ -106,6 +107,11 @@ public class P12JobTests : GameTest
 		StartGame();
 		GameObject card = null;
 		Assert.True(EngineLoop.RunUntil(() => (card = Shown("RUXMOTD(Clone)")) != null, 60), "no daily drip card");
+		Tap(card.transform.Find("Close").gameObject);
+		EngineLoop.Run(30);
+		Assert.Null(Shown("MotdMainDialog(Clone)"));
+		Tap(Shown("ButtonDailyDrip"));
+		Assert.True(EngineLoop.RunUntil(() => (card = Shown("RUXMOTD(Clone)")) != null, 60), "the HUD's button did not open the card");
 		int cash = InventoryHelper.Currency.GetCount("cash");
 		GameObject collect = card.transform.Find("ScalerDummy/Content/CollectButton").gameObject;
 
@@ -115,9 +121,6 @@ public class P12JobTests : GameTest
 		Assert.Equal(cash + 2, InventoryHelper.Currency.GetCount("cash"));
 		Assert.Equal(2, RUXManager.Instance.NumRewardsCollected);
 		Assert.False(collect.activeSelf);
-		Tap(card.transform.Find("Close").gameObject);
-		EngineLoop.Run(30);
-		Assert.Null(Shown("MotdMainDialog(Clone)"));
 	}
 
 	/// <summary>
