@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Legacy.Wellezo.Dravalin;
+using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
 using Xunit;
 
@@ -40,6 +41,33 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 37: a player with 57 xp delivers the board's first order (3 xp): the 60 xp mark on the
+	/// way to level 2 brings up the mid-level dialog by itself, with its reward (4 corn); its
+	/// button closes it and the reward comes into the barn.
+	/// </summary>
+	[Fact]
+	public void PassingAMidLevelMarkShowsTheMidLevelDialogWhoseButtonHandsOutItsReward()
+	{
+		StartGame();
+		GameObject crate = Entity("p12_orderboard").transform.Find("Slot0/Crate").gameObject;
+		Assert.True(EngineLoop.RunUntil(() => Entity("p12_orderboard").GetComponent<OrderboardPhysicalViewModel>().CurrentOrderModels.Length == 2, kMaxFrames), "the board shows no orders");
+		InventoryHelper.Currency.Add("xp", 57, "test");
+		InventoryHelper.Currency.Add("wheat", 2, "harvest");
+		int corn = InventoryHelper.Currency.GetCount("corn");
+
+		TapEntity(crate);
+		GameObject dialog = null;
+		Assert.True(EngineLoop.RunUntil(() => (dialog = Shown("MidLevelDialog(Clone)")) != null, 60), "no mid-level dialog");
+		Assert.Equal(1, SVLevelManager.Instance.Level);
+		Tap(dialog.transform.Find("Button").gameObject);
+		EngineLoop.RunSeconds(5f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Null(Shown("MidLevelDialog(Clone)"));
+		Assert.Equal(corn + 4, InventoryHelper.Currency.GetCount("corn"));
+	}
+
+	/// <summary>
 	/// The daily drip (job 38, whose MOTD a new game does not show): its collect grants the day's
 	/// loot once a day.
 	/// </summary>
@@ -56,6 +84,43 @@ public class P12JobTests : GameTest
 		Assert.Equal(1, RUXManager.Instance.NumRewardsCollected);
 		Assert.Empty(RUXManager.Instance.ConfirmDailyDripRewardCollect());
 		Assert.Equal(coins + 30, InventoryHelper.Currency.GetCount("coin"));
+	}
+
+	/// <summary>
+	/// Job 38: a lapsed player who came back yesterday (a saved game: in the returning-user flow
+	/// since a day and a half, the first day's reward collected then) returns: the game opens the
+	/// daily drip's card by itself; its close button closes it, and the HUD's daily drip button
+	/// opens it again; a tap on its collect button pays the second day's reward (2 of the premium
+	/// currency), once.
+	/// </summary>
+	[Fact]
+	public void ALapsedPlayersReturnShowsTheDailyDripWhoseCollectPaysTheDay()
+	{
+		long then = SVTime.CurrentUnix() - 36 * 3600;
+		Dictionary<string, object> rux = new Dictionary<string, object>
+		{
+			{ "lap", then }, { "lits", new List<object> { then } }, { "nds", 1L },
+		};
+		SVBlobIO store = new SVBlobIO();
+		store.Contents = Json.Serialize(new Dictionary<string, object> { { "RUXManager", rux } });
+		store.WriteContentsToLocalStorageImmediate();
+		StartGame();
+		GameObject card = null;
+		Assert.True(EngineLoop.RunUntil(() => (card = Shown("RUXMOTD(Clone)")) != null, 60), "no daily drip card");
+		Tap(card.transform.Find("Close").gameObject);
+		EngineLoop.Run(30);
+		Assert.Null(Shown("MotdMainDialog(Clone)"));
+		Tap(Shown("ButtonDailyDrip"));
+		Assert.True(EngineLoop.RunUntil(() => (card = Shown("RUXMOTD(Clone)")) != null, 60), "the HUD's button did not open the card");
+		int cash = InventoryHelper.Currency.GetCount("cash");
+		GameObject collect = card.transform.Find("ScalerDummy/Content/CollectButton").gameObject;
+
+		Tap(collect);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(cash + 2, InventoryHelper.Currency.GetCount("cash"));
+		Assert.Equal(2, RUXManager.Instance.NumRewardsCollected);
+		Assert.False(collect.activeSelf);
 	}
 
 	/// <summary>
