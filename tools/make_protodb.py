@@ -979,7 +979,9 @@ ENTRIES = [
     ('p06_boost_bottle_box', prize_box(['p06_boost_bottle_loot'], [1])),
     ('p06_boost_bottle_loot', loot_table([fixed_drop('BoostScroll_SellWheat', 1)], [])),
     ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coin', expr('10'), 3600, 1, 1)], 1)),
-    ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm')])),
+    ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm'),
+                                                       ('SocialBoostBuyViewModel', 'Prefabs/UI/SocialBoostBuy')],
+                                                      ['Prefabs/UI/SocialBoostBuy'])),
     # The social dialogs (P06): the social center (the HUD's social button, the mailbox), a player's
     # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button), the
     # community dialog (the castle keep's chat, the boosts' and co-op's openers).

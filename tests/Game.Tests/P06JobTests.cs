@@ -56,6 +56,11 @@ public class P06JobTests : GameTest
 	/// <summary>
 	/// The gift card the inbox tab lists once the gift query is answered.
 	/// </summary>
+	internal static void JoinAllianceFromTheBeachClub()
+	{
+		CreateAlliance("Boosters");
+	}
+
 	internal static GameObject ShownGiftCard()
 	{
 		Tap(Shown("InboxTab"));
@@ -248,5 +253,39 @@ public class P06JobTests : GameTest
 		Assert.Equal("p05_weekly_first_loot", leaderboard.GetRewardsForLeagueAndPlacement(league, 0));
 		Assert.Equal("p05_weekly_rest_loot", leaderboard.GetRewardsForLeagueAndPlacement(league, 5));
 		Assert.Null(leaderboard.GetRewardsForLeagueAndPlacement(league, -1));
+	}
+
+	/// <summary>
+	/// Job 52: from the HUD's boost bar (its add-boost cell) the community dialog opens on its
+	/// boosts panel; its shop sells a bottle of scrolls for coins (card, then confirm), the bottle
+	/// opens into a scroll, and the scroll sent to the alliance raises wheat's sell price.
+	/// </summary>
+	[Fact]
+	public void BottleBoughtInTheBoostsShopGivesAScrollWhoseBoostTheAllianceGets()
+	{
+		StartGame();
+		JoinAllianceFromTheBeachClub();
+		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
+		// The player's savings: the bottle's price.
+		currency.Add("coin", 10, "saved");
+		Tap(Shown("AddBoostButton"));
+		Assert.NotNull(Shown("CommunityDialog(Clone)"));
+		Tap(Shown("GetMoreButton"));
+		Tap(Shown("SocialBoostBuy(Clone)").transform.Find("Card0/BuyButton").gameObject);
+		Tap(Shown("SocialBoostBuyConfirm(Clone)").transform.Find("BuyButton").gameObject);
+		EngineLoop.RunSeconds(1);
+		Assert.Equal(0, currency.GetCount("coin"));
+		Assert.Equal(1, currency.GetCount("BoostScroll_SellWheat"));
+		Assert.Null(Shown("SocialBoostBuy(Clone)"));
+
+		Transform boosts = Shown("BoostContent").transform;
+		Tap(boosts.Find("Scrolls/Scroll0/Icon").gameObject);
+		Tap(boosts.Find("Activation/SendButton").gameObject);
+		Assert.Equal(0, currency.GetCount("BoostScroll_SellWheat"));
+		// The alliance's boosts reach the game with its next read of the alliance's market.
+		EngineLoop.RunSeconds(300);
+		Assert.True(RunUntilAnswered(() => BoostManager.ApplyBoost(10, BoostModifierType.BonusSellCoins, "wheat") == 12), "the boost did not apply");
+		Assert.True(boosts.Find("Slots/Slot0").GetComponent<SocialBoostSlotViewModel>().HasBoost);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
