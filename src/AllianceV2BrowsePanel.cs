@@ -24,6 +24,18 @@ public abstract class AllianceV2BrowsePanel : AllianceV2BasePanel, ISVStreamingS
 	/// </summary>
 	public event System.Action<AllianceInfo> AllianceClicked;
 
+	/// <summary>
+	/// Lists the alliances anew each time the panel shows.
+	/// </summary>
+	protected virtual void OnEnable()
+	{
+		SVStreamingScrollPanelDataManager dataManager = GetComponent<SVStreamingScrollPanelDataManager>();
+		if (dataManager != null)
+		{
+			dataManager.Reset(true);
+		}
+	}
+
 	public abstract void PerformFetch(int fetchOffset, int fetchLimit, SVStreamingScrollPanelDataManager.FetchDataCallback callback);
 
 	public void PopulateCell(GameObject cell, object data)

@@ -991,7 +991,8 @@ ENTRIES = [
                                                        ('SocialCenterInviteFriendsViewModel', 'Prefabs/UI/SocialCenterInviteFriendsDialog'),
                                                        ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog'),
                                                        ('PostTweetDialog', 'Prefabs/UI/PostTweetDialog'),
-                                                       ('CommunityDialog', 'Prefabs/UI/CommunityDialog')])),
+                                                       ('CommunityDialog', 'Prefabs/UI/CommunityDialog'),
+                                                       ('AllianceV2ManagerDialog', 'Prefabs/UI/AllianceV2ManagerDialog')])),
     # ---- Social gifts (P06): a gift waits a week unseen and three days once seen; a
     # player sends the same player one gift a day; the game asks for its gifts every five minutes.
     ('SocialGift_UnseenExpirySeconds', setting('604800')),
@@ -1009,6 +1010,8 @@ ENTRIES = [
     ('p06_mailbox', market(decoration('icon_mailbox', 'Social/p06_mailbox'), 'icon_mailbox', [], 1, show_in_market=False)),
     ('p06_castle_keep', market(decoration('icon_castle_keep', 'Social/p06_castle_keep'), 'icon_castle_keep', [], 1, show_in_market=False)),
     ('p06_twitter_birdhouse', market(decoration('icon_birdhouse', 'Social/p06_twitter_birdhouse'), 'icon_birdhouse', [], 1, show_in_market=False)),
+    # The beach club, the alliance's club house (the boosts panel's way to the club pans to it).
+    ('p06_beach_club', market(decoration('icon_beach_club', 'Social/p06_beach_club'), 'icon_beach_club', [], 1, show_in_market=False)),
     # ---- end of social
     # ---- Visits (P06): the speed seeds a player uses on neighbours' farms (up to three, refilled
     # after the cooldown) and what each used seed pays out back home, more for the last one.

@@ -56,9 +56,41 @@ public class P06JobTests : GameTest
 	/// <summary>
 	/// The gift card the inbox tab lists once the gift query is answered.
 	/// </summary>
-	internal static void JoinAllianceFromTheBeachClub()
+	/// <summary>
+	/// Another player's alliance, which that player's client creates on the server.
+	/// </summary>
+	internal static void AnotherPlayersAlliance(string leader, string name)
 	{
-		CreateAlliance("Boosters");
+		ServiceClientBase client = P15ServerTests.SignedInClient(leader);
+		string url = WellezoConstants.GuildsUrlV2 + "/app/" + WellezoConstants.AppId + "/guild";
+		Dictionary<string, object> guild = new Dictionary<string, object> { { "name", name }, { "description", "all welcome" }, { "creatorPlayerId", leader }, { "meta", new Dictionary<string, object> { { "language", "en" } } } };
+		Assert.Contains("CREATE_SUCCESS", P06GiftTests.Request(client, url, WebMethod.Post, guild).Text);
+	}
+
+	/// <summary>
+	/// The player, at the level alliances open at, goes from the HUD's boost bar to the boosts
+	/// panel's way to the club, which opens the alliance dialog on the alliances to join; the player
+	/// taps the listed alliance, then its join button.
+	/// </summary>
+	internal static GameObject JoinAllianceFromTheBoostsPanel()
+	{
+		// The xp the player earns up to that level, a level at a time.
+		for (int level = 2; level <= AllianceManager.UnlockLevel; level++)
+		{
+			InventoryHelper.Currency.Add("xp", PelneVexDatabase.GetProtoLevelForLevel(level).xpRequirement - InventoryHelper.Currency.GetCount("xp"), "earned");
+			EngineLoop.Run(2);
+		}
+		Assert.Equal(AllianceManager.UnlockLevel, SVLevelManager.Instance.Level);
+		Tap(Shown("AddBoostButton"));
+		Tap(Shown("GoToClubButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("AllianceV2ManagerDialog(Clone)") != null, kMaxFrames), "the alliance dialog did not open");
+		GameObject dialog = Shown("AllianceV2ManagerDialog(Clone)");
+		Transform list = dialog.transform.Find("TopAlliances/ScrollView/Grid");
+		Assert.True(RunUntilAnswered(() => list.GetComponentInChildren<AllianceV2AllianceCard>() != null), "no alliance was listed");
+		Tap(list.GetComponentInChildren<AllianceV2AllianceCard>().gameObject);
+		Tap(dialog.transform.Find("MoreInfo/JoinButton").gameObject);
+		Assert.True(RunUntilAnswered(() => AllianceManager.InAlliance), "the player did not join");
+		return dialog;
 	}
 
 	internal static GameObject ShownGiftCard()
@@ -256,6 +288,23 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 50: at level 5 the boosts panel's way to the club opens the alliance dialog on the
+	/// alliances to join; the player taps another player's alliance and joins it, and the dialog
+	/// shows the player's alliance with both members.
+	/// </summary>
+	[Fact]
+	public void AllianceListedFromTheBoostsPanelIsJoined()
+	{
+		StartGame();
+		AnotherPlayersAlliance("5001", "Sunny Shore");
+		GameObject dialog = JoinAllianceFromTheBoostsPanel();
+		Assert.Equal("Sunny Shore", AllianceManager.CurrentAlliance.Name);
+		Assert.True(EngineLoop.RunUntil(() => dialog.transform.Find("MyAlliance").gameObject.activeInHierarchy, kMaxFrames), "the player's alliance was not shown");
+		Assert.True(RunUntilAnswered(() => dialog.transform.Find("MyAlliance/Members/Grid").childCount == 2), "the members were not listed");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// Job 52: from the HUD's boost bar (its add-boost cell) the community dialog opens on its
 	/// boosts panel; its shop sells a bottle of scrolls for coins (card, then confirm), the bottle
 	/// opens into a scroll, and the scroll sent to the alliance raises wheat's sell price.
@@ -264,7 +313,9 @@ public class P06JobTests : GameTest
 	public void BottleBoughtInTheBoostsShopGivesAScrollWhoseBoostTheAllianceGets()
 	{
 		StartGame();
-		JoinAllianceFromTheBeachClub();
+		AnotherPlayersAlliance("5201", "Boosters");
+		Tap(JoinAllianceFromTheBoostsPanel().transform.Find("CloseButton").gameObject);
+		EngineLoop.RunSeconds(1);
 		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
 		// The player's savings: the bottle's price.
 		currency.Add("coin", 10, "saved");
