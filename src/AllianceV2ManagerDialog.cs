@@ -16,6 +16,8 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 
 	public AllianceV2NetworkInfoPanel NetworkInfoPanel;
 
+	private string _joiningId;
+
 	/// <summary>
 	/// True while the dialog waits for an alliance's page to load before it shows.
 	/// </summary>
@@ -107,10 +109,20 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Joins the alliance; the page asks a second time (with no callback) while its join is on the
+	/// way, which is not sent again.
+	/// </summary>
 	private void OnJoinClicked(AllianceInfo alliance, AllianceResultCallback callback)
 	{
+		if (alliance == null || alliance.Id == _joiningId)
+		{
+			return;
+		}
+		_joiningId = alliance.Id;
 		AllianceManager.Join(alliance, delegate(GuildsV2.CallbackArgs result)
 		{
+			_joiningId = null;
 			if (!HandleFatalError(result) && result.Result != GuildsV2.Result.Success)
 			{
 				AllianceManager.ShowErrorResultDialog(result.ResponseCodeAsEnum);

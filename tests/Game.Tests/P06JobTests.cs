@@ -301,6 +301,7 @@ public class P06JobTests : GameTest
 		Assert.Equal("Sunny Shore", AllianceManager.CurrentAlliance.Name);
 		Assert.True(EngineLoop.RunUntil(() => dialog.transform.Find("MyAlliance").gameObject.activeInHierarchy, kMaxFrames), "the player's alliance was not shown");
 		Assert.True(RunUntilAnswered(() => dialog.transform.Find("MyAlliance/Members/Grid").childCount == 2), "the members were not listed");
+		Assert.Null(Shown("GenericMultifunctionDialog(Clone)"));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
