@@ -18,6 +18,8 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 
 	private string _joiningId;
 
+	private bool _shown;
+
 	/// <summary>
 	/// True while the dialog waits for an alliance's page to load before it shows.
 	/// </summary>
@@ -67,6 +69,7 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 	/// </summary>
 	public void Show(bool showCreate, string allianceId)
 	{
+		_shown = true;
 		if (!string.IsNullOrEmpty(allianceId) && (Alliance == null || Alliance.Id != allianceId))
 		{
 			ShowPanel(MoreInfoPanel);
@@ -76,6 +79,18 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 			return;
 		}
 		ShowHome();
+	}
+
+	/// <summary>
+	/// Opened without Show (the club's tap, the castle keep's join button), the dialog opens on
+	/// its home page.
+	/// </summary>
+	private void Start()
+	{
+		if (!_shown)
+		{
+			ShowHome();
+		}
 	}
 
 	private void ShowHome()

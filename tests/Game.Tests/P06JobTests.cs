@@ -84,7 +84,15 @@ public class P06JobTests : GameTest
 		Tap(Shown("AddBoostButton"));
 		Tap(Shown("GoToClubButton"));
 		Assert.True(EngineLoop.RunUntil(() => Shown("AllianceV2ManagerDialog(Clone)") != null, kMaxFrames), "the alliance dialog did not open");
-		GameObject dialog = Shown("AllianceV2ManagerDialog(Clone)");
+		return JoinListedAlliance(Shown("AllianceV2ManagerDialog(Clone)"));
+	}
+
+	/// <summary>
+	/// In the alliance dialog's list of alliances to join, the player taps the listed alliance,
+	/// then its join button.
+	/// </summary>
+	internal static GameObject JoinListedAlliance(GameObject dialog)
+	{
 		Transform list = dialog.transform.Find("TopAlliances/ScrollView/Grid");
 		Assert.True(RunUntilAnswered(() => list.GetComponentInChildren<AllianceV2AllianceCard>() != null), "no alliance was listed");
 		Tap(list.GetComponentInChildren<AllianceV2AllianceCard>().gameObject);
@@ -288,16 +296,17 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 50: at level 5 the boosts panel's way to the club opens the alliance dialog on the
-	/// alliances to join; the player taps another player's alliance and joins it, and the dialog
-	/// shows the player's alliance with both members.
+	/// Job 50: a tap on the farm's beach club opens the alliance dialog on the alliances to join;
+	/// the player taps another player's alliance and joins it (once: no error follows), and the
+	/// dialog shows the player's alliance with both members.
 	/// </summary>
 	[Fact]
-	public void AllianceListedFromTheBoostsPanelIsJoined()
+	public void AllianceListedFromTheBeachClubIsJoined()
 	{
 		StartGame();
 		AnotherPlayersAlliance("5001", "Sunny Shore");
-		GameObject dialog = JoinAllianceFromTheBoostsPanel();
+		TapEntity(Entity("p06_beach_club"));
+		GameObject dialog = JoinListedAlliance(Shown("AllianceV2ManagerDialog(Clone)"));
 		Assert.Equal("Sunny Shore", AllianceManager.CurrentAlliance.Name);
 		Assert.True(EngineLoop.RunUntil(() => dialog.transform.Find("MyAlliance").gameObject.activeInHierarchy, kMaxFrames), "the player's alliance was not shown");
 		Assert.True(RunUntilAnswered(() => dialog.transform.Find("MyAlliance/Members/Grid").childCount == 2), "the members were not listed");
