@@ -16,6 +16,10 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 
 	public AllianceV2NetworkInfoPanel NetworkInfoPanel;
 
+	private string _joiningId;
+
+	private bool _shown;
+
 	/// <summary>
 	/// True while the dialog waits for an alliance's page to load before it shows.
 	/// </summary>
@@ -65,6 +69,7 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 	/// </summary>
 	public void Show(bool showCreate, string allianceId)
 	{
+		_shown = true;
 		if (!string.IsNullOrEmpty(allianceId) && (Alliance == null || Alliance.Id != allianceId))
 		{
 			ShowPanel(MoreInfoPanel);
@@ -74,6 +79,18 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 			return;
 		}
 		ShowHome();
+	}
+
+	/// <summary>
+	/// Opened without Show (the club's tap, the castle keep's join button), the dialog opens on
+	/// its home page.
+	/// </summary>
+	private void Start()
+	{
+		if (!_shown)
+		{
+			ShowHome();
+		}
 	}
 
 	private void ShowHome()
@@ -107,10 +124,20 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Joins the alliance; the page asks a second time (with no callback) while its join is on the
+	/// way, which is not sent again.
+	/// </summary>
 	private void OnJoinClicked(AllianceInfo alliance, AllianceResultCallback callback)
 	{
+		if (alliance == null || alliance.Id == _joiningId)
+		{
+			return;
+		}
+		_joiningId = alliance.Id;
 		AllianceManager.Join(alliance, delegate(GuildsV2.CallbackArgs result)
 		{
+			_joiningId = null;
 			if (!HandleFatalError(result) && result.Result != GuildsV2.Result.Success)
 			{
 				AllianceManager.ShowErrorResultDialog(result.ResponseCodeAsEnum);

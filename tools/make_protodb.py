@@ -1132,7 +1132,9 @@ ENTRIES = [
     ('p06_boost_bottle_box', prize_box(['p06_boost_bottle_loot'], [1])),
     ('p06_boost_bottle_loot', loot_table([fixed_drop('BoostScroll_SellWheat', 1)], [])),
     ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coin', expr('10'), 3600, 1, 1)], 1)),
-    ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm')])),
+    ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm'),
+                                                       ('SocialBoostBuyViewModel', 'Prefabs/UI/SocialBoostBuy')],
+                                                      ['Prefabs/UI/SocialBoostBuy'])),
     # The social dialogs (P06): the social center (the HUD's social button, the mailbox), a player's
     # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button), the
     # community dialog (the castle keep's chat, the boosts' and co-op's openers).
@@ -1142,7 +1144,8 @@ ENTRIES = [
                                                        ('SocialCenterInviteFriendsViewModel', 'Prefabs/UI/SocialCenterInviteFriendsDialog'),
                                                        ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog'),
                                                        ('PostTweetDialog', 'Prefabs/UI/PostTweetDialog'),
-                                                       ('CommunityDialog', 'Prefabs/UI/CommunityDialog')])),
+                                                       ('CommunityDialog', 'Prefabs/UI/CommunityDialog'),
+                                                       ('AllianceV2ManagerDialog', 'Prefabs/UI/AllianceV2ManagerDialog')])),
     # ---- Social gifts (P06): a gift waits a week unseen and three days once seen; a
     # player sends the same player one gift a day; the game asks for its gifts every five minutes.
     ('SocialGift_UnseenExpirySeconds', setting('604800')),
@@ -1160,6 +1163,8 @@ ENTRIES = [
     ('p06_mailbox', market(decoration('icon_mailbox', 'Social/p06_mailbox'), 'icon_mailbox', [], 1, show_in_market=False)),
     ('p06_castle_keep', market(decoration('icon_castle_keep', 'Social/p06_castle_keep'), 'icon_castle_keep', [], 1, show_in_market=False)),
     ('p06_twitter_birdhouse', market(decoration('icon_birdhouse', 'Social/p06_twitter_birdhouse'), 'icon_birdhouse', [], 1, show_in_market=False)),
+    # The beach club, the alliance's club house (the boosts panel's way to the club pans to it).
+    ('p06_beach_club', market(decoration('icon_beach_club', 'Social/p06_beach_club'), 'icon_beach_club', [], 1, show_in_market=False)),
     # ---- end of social
     # ---- Visits (P06): the speed seeds a player uses on neighbours' farms (up to three, refilled
     # after the cooldown) and what each used seed pays out back home, more for the last one.

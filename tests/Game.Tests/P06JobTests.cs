@@ -56,6 +56,51 @@ public class P06JobTests : GameTest
 	/// <summary>
 	/// The gift card the inbox tab lists once the gift query is answered.
 	/// </summary>
+	/// <summary>
+	/// Another player's alliance, which that player's client creates on the server.
+	/// </summary>
+	internal static void AnotherPlayersAlliance(string leader, string name)
+	{
+		ServiceClientBase client = P15ServerTests.SignedInClient(leader);
+		string url = WellezoConstants.GuildsUrlV2 + "/app/" + WellezoConstants.AppId + "/guild";
+		Dictionary<string, object> guild = new Dictionary<string, object> { { "name", name }, { "description", "all welcome" }, { "creatorPlayerId", leader }, { "meta", new Dictionary<string, object> { { "language", "en" } } } };
+		Assert.Contains("CREATE_SUCCESS", P06GiftTests.Request(client, url, WebMethod.Post, guild).Text);
+	}
+
+	/// <summary>
+	/// The player, at the level alliances open at, goes from the HUD's boost bar to the boosts
+	/// panel's way to the club, which opens the alliance dialog on the alliances to join; the player
+	/// taps the listed alliance, then its join button.
+	/// </summary>
+	internal static GameObject JoinAllianceFromTheBoostsPanel()
+	{
+		// The xp the player earns up to that level, a level at a time.
+		for (int level = 2; level <= AllianceManager.UnlockLevel; level++)
+		{
+			InventoryHelper.Currency.Add("xp", PelneVexDatabase.GetProtoLevelForLevel(level).xpRequirement - InventoryHelper.Currency.GetCount("xp"), "earned");
+			EngineLoop.Run(2);
+		}
+		Assert.Equal(AllianceManager.UnlockLevel, SVLevelManager.Instance.Level);
+		Tap(Shown("AddBoostButton"));
+		Tap(Shown("GoToClubButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("AllianceV2ManagerDialog(Clone)") != null, kMaxFrames), "the alliance dialog did not open");
+		return JoinListedAlliance(Shown("AllianceV2ManagerDialog(Clone)"));
+	}
+
+	/// <summary>
+	/// In the alliance dialog's list of alliances to join, the player taps the listed alliance,
+	/// then its join button.
+	/// </summary>
+	internal static GameObject JoinListedAlliance(GameObject dialog)
+	{
+		Transform list = dialog.transform.Find("TopAlliances/ScrollView/Grid");
+		Assert.True(RunUntilAnswered(() => list.GetComponentInChildren<AllianceV2AllianceCard>() != null), "no alliance was listed");
+		Tap(list.GetComponentInChildren<AllianceV2AllianceCard>().gameObject);
+		Tap(dialog.transform.Find("MoreInfo/JoinButton").gameObject);
+		Assert.True(RunUntilAnswered(() => AllianceManager.InAlliance), "the player did not join");
+		return dialog;
+	}
+
 	internal static GameObject ShownGiftCard()
 	{
 		Tap(Shown("InboxTab"));
@@ -248,5 +293,60 @@ public class P06JobTests : GameTest
 		Assert.Equal("p05_weekly_first_loot", leaderboard.GetRewardsForLeagueAndPlacement(league, 0));
 		Assert.Equal("p05_weekly_rest_loot", leaderboard.GetRewardsForLeagueAndPlacement(league, 5));
 		Assert.Null(leaderboard.GetRewardsForLeagueAndPlacement(league, -1));
+	}
+
+	/// <summary>
+	/// Job 50: a tap on the farm's beach club opens the alliance dialog on the alliances to join;
+	/// the player taps another player's alliance and joins it (once: no error follows), and the
+	/// dialog shows the player's alliance with both members.
+	/// </summary>
+	[Fact]
+	public void AllianceListedFromTheBeachClubIsJoined()
+	{
+		StartGame();
+		AnotherPlayersAlliance("5001", "Sunny Shore");
+		TapEntity(Entity("p06_beach_club"));
+		GameObject dialog = JoinListedAlliance(Shown("AllianceV2ManagerDialog(Clone)"));
+		Assert.Equal("Sunny Shore", AllianceManager.CurrentAlliance.Name);
+		Assert.True(EngineLoop.RunUntil(() => dialog.transform.Find("MyAlliance").gameObject.activeInHierarchy, kMaxFrames), "the player's alliance was not shown");
+		Assert.True(RunUntilAnswered(() => dialog.transform.Find("MyAlliance/Members/Grid").childCount == 2), "the members were not listed");
+		Assert.Null(Shown("GenericMultifunctionDialog(Clone)"));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 52: from the HUD's boost bar (its add-boost cell) the community dialog opens on its
+	/// boosts panel; its shop sells a bottle of scrolls for coins (card, then confirm), the bottle
+	/// opens into a scroll, and the scroll sent to the alliance raises wheat's sell price.
+	/// </summary>
+	[Fact]
+	public void BottleBoughtInTheBoostsShopGivesAScrollWhoseBoostTheAllianceGets()
+	{
+		StartGame();
+		AnotherPlayersAlliance("5201", "Boosters");
+		Tap(JoinAllianceFromTheBoostsPanel().transform.Find("CloseButton").gameObject);
+		EngineLoop.RunSeconds(1);
+		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
+		// The player's savings: the bottle's price.
+		currency.Add("coin", 10, "saved");
+		Tap(Shown("AddBoostButton"));
+		Assert.NotNull(Shown("CommunityDialog(Clone)"));
+		Tap(Shown("GetMoreButton"));
+		Tap(Shown("SocialBoostBuy(Clone)").transform.Find("Card0/BuyButton").gameObject);
+		Tap(Shown("SocialBoostBuyConfirm(Clone)").transform.Find("BuyButton").gameObject);
+		EngineLoop.RunSeconds(1);
+		Assert.Equal(0, currency.GetCount("coin"));
+		Assert.Equal(1, currency.GetCount("BoostScroll_SellWheat"));
+		Assert.Null(Shown("SocialBoostBuy(Clone)"));
+
+		Transform boosts = Shown("BoostContent").transform;
+		Tap(boosts.Find("Scrolls/Scroll0/Icon").gameObject);
+		Tap(boosts.Find("Activation/SendButton").gameObject);
+		Assert.Equal(0, currency.GetCount("BoostScroll_SellWheat"));
+		// The alliance's boosts reach the game with its next read of the alliance's market.
+		EngineLoop.RunSeconds(300);
+		Assert.True(RunUntilAnswered(() => BoostManager.ApplyBoost(10, BoostModifierType.BonusSellCoins, "wheat") == 12), "the boost did not apply");
+		Assert.True(boosts.Find("Slots/Slot0").GetComponent<SocialBoostSlotViewModel>().HasBoost);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
