@@ -811,6 +811,10 @@ ENTRIES = [
     ('BackFortyLevelLock', setting('5')),
     ('BackFortyWebLevelLock', setting('5')),
     ('BackFortyOfferSlots', setting('3')),
+    # The truck itself, fixed on the new farm (its entry there names it as the code finds it), and
+    # the back forty's first-time intro dialog.
+    ('p08_back_forty_truck', msg((218, msg((2, 'Buildings/p08_back_forty_truck'), (8, 1))))),
+    ('SVUIManagerListInfo@p08_back_forty', ui_manager_data([('BackFortyIntroDialog', 'Prefabs/BackForty/BackFortyIntroDialog')])),
     # A critter habitat: a treat of seeds (3 coins in the treat shop: 3 purchaseCosts, 15 icon,
     # 24 sellPrice) brings a bunny in ten minutes, which leaves coins.
     ('treat_seeds', msg((110, msg((3, pair('coin', 3)), (15, 'icon_treat_seeds'), (24, 1))))),

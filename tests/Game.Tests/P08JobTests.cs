@@ -378,4 +378,56 @@ public class P08JobTests : GameTest
 		List<CraftingJob> jobs = CraftingManager.Instance.GetJobsByName("workshop_kitchen");
 		Assert.True(jobs != null && jobs.Count == 1 && jobs[0].RewardName == "p08_bread", "no bread queued");
 	}
+
+	/// <summary>
+	/// A saved game of a player at the level: the new farm as the game gives it, with the level and
+	/// its XP in the player's inventory.
+	/// </summary>
+	static void SaveNewFarmAtLevel(int level)
+	{
+		Dictionary<string, object> blob = (Dictionary<string, object>)Json.Deserialize(Resources.Load<TextAsset>("NewGame/NewFarm").text);
+		blob["SVInventory.currency"] = new Dictionary<string, object>
+		{
+			{ SVLevelManager.LevelCurrencyName, (long)level }, { SVLevelManager.XpCurrencyName, 1000L },
+		};
+		SVBlobIO store = new SVBlobIO();
+		store.Contents = Json.Serialize(blob);
+		store.WriteContentsToLocalStorageImmediate();
+	}
+
+	/// <summary>
+	/// Job 7: at level 5, with the back forty on (its runtime setting), a tap on the new farm's truck
+	/// opens the back forty's first-time intro; its button goes on to the back forty, which needs a
+	/// Facebook session for the web farm (the sign-in stand-in gives none): the locked panel asks
+	/// the player to connect.
+	/// </summary>
+	[Fact]
+	public void TheTruckTappedAtLevelFiveShowsItsIntroThenAsksToConnect()
+	{
+		SaveNewFarmAtLevel(5);
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_RUNTIME", "BackFortyEnabled=true");
+		try
+		{
+			StartGame();
+		}
+		finally
+		{
+			System.Environment.SetEnvironmentVariable("GAME_SERVER_RUNTIME", null);
+		}
+		GameObject truck = Entity("p08_back_forty_truck");
+		Assert.True(truck != null && truck.activeInHierarchy, "no truck on the farm");
+
+		TapEntity(truck);
+		Assert.True(Shown("BackFortyIntroDialog(Clone)") != null, "the tap opened no intro");
+		Tap(Shown("ContinueButton"));
+		EngineLoop.RunSeconds(1f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Null(Shown("BackFortyIntroDialog(Clone)"));
+		GameObject locked = Shown("GenericLockedPanel(Clone)");
+		Assert.True(locked != null, "the back forty showed no locked panel");
+		Assert.True(locked.transform.Find("Social").gameObject.activeSelf, "the panel does not ask to connect");
+		Assert.True(locked.transform.Find("Icons/WebConnect").gameObject.activeSelf, "the panel is not the web farm's");
+		Assert.True(BackFortyManager.Instance.HasSeenFirstTimeIntro(), "the intro was not recorded");
+	}
 }
