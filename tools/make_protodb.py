@@ -815,6 +815,9 @@ ENTRIES = [
     # the back forty's first-time intro dialog.
     ('p08_back_forty_truck', msg((218, msg((2, 'Buildings/p08_back_forty_truck'), (8, 1))))),
     ('SVUIManagerListInfo@p08_back_forty', ui_manager_data([('BackFortyIntroDialog', 'Prefabs/BackForty/BackFortyIntroDialog')])),
+    # The adventure dialog a tap on an idle adventure site opens.
+    ('MinNumHeroesToExplore', setting('1')),
+    ('SVUIManagerListInfo@p08_adventures', ui_manager_data([('FarmSceneDialog', 'Prefabs/Adventures/FarmSceneDialog')])),
     # A critter habitat: a treat of seeds (3 coins in the treat shop: 3 purchaseCosts, 15 icon,
     # 24 sellPrice) brings a bunny in ten minutes, which leaves coins.
     ('treat_seeds', msg((110, msg((3, pair('coin', 3)), (15, 'icon_treat_seeds'), (24, 1))))),
@@ -824,7 +827,7 @@ ENTRIES = [
     ('habitat_meadow', critter_habitat('icon_habitat_meadow', 'meadow_xp', [0, 10],
                                        [('treat_seeds', 600, [('critter_bunny', expr('1'))])])),
     # An adventure site (heroes explore it an hour for coins) and a prized animal's pen.
-    ('ruin_old_mill', ruin('ruin_old_mill_loot', 3600, 0, 1)),
+    ('ruin_old_mill', ruin('ruin_old_mill_loot', 3600, 0, 1, prefab='Ruins/ruin_old_mill')),
     ('ruin_old_mill_loot', loot_table([fixed_drop('coin', 20)], [])),
     ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100)], 'Ruins/ruin_prized_cow')),
     # A farmhand to send out.

@@ -203,9 +203,15 @@ namespace UnityEngine
 			return (T)FindObjectOfType(typeof(T));
 		}
 
+		/// <summary>
+		/// As the engine's, the array is of the type asked for, so callers may cast it to that type's array.
+		/// </summary>
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			return EngineLoop.FindObjects(type, false).ToArray();
+			List<Object> found = EngineLoop.FindObjects(type, false);
+			Object[] result = typeof(Object).IsAssignableFrom(type) ? (Object[])Array.CreateInstance(type, found.Count) : new Object[found.Count];
+			found.CopyTo(result);
+			return result;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object

@@ -430,4 +430,24 @@ public class P08JobTests : GameTest
 		Assert.True(locked.transform.Find("Icons/WebConnect").gameObject.activeSelf, "the panel is not the web farm's");
 		Assert.True(BackFortyManager.Instance.HasSeenFirstTimeIntro(), "the intro was not recorded");
 	}
+
+	/// <summary>
+	/// Job 10: a tap on the new farm's idle adventure site (the old mill) opens its adventure
+	/// dialog: the site's two places for farmhands, and its explore button locked while none is placed.
+	/// </summary>
+	[Fact]
+	public void TheOldMillTappedOpensItsAdventureDialog()
+	{
+		StartGame();
+		GameObject site = Entity("ruin_old_mill");
+
+		TapEntity(site);
+		EngineLoop.RunSeconds(1f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		GameObject dialog = Shown("FarmSceneDialog(Clone)");
+		Assert.True(dialog != null, "the tap opened no adventure dialog");
+		Assert.True(Shown("pedastal1") != null && Shown("pedastal2") != null, "the site's two places are not shown");
+		Assert.True(Shown("ExploreLocked") != null && Shown("Explore") == null, "the explore button is open with no farmhand placed");
+	}
 }
