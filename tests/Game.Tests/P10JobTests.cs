@@ -174,4 +174,48 @@ public class P10JobTests : GameTest
 		Assert.Equal(0, InventoryHelper.GrantedMarketItems.GetCount(kScarecrow));
 		Assert.Equal(0, InventoryHelper.Currency.GetCount(price.Key));
 	}
+
+	/// <summary>
+	/// Job 21, buying: another player's offer is posted on the game's server; the player taps the
+	/// seafarer's boat, the sell dialog's buy tab shows the advertised offers, and a tap on the
+	/// offer's buy button takes its price in coins and brings its goods; the server has it sold to
+	/// the player.
+	/// </summary>
+	[Fact]
+	public void AnotherPlayersOfferIsBoughtFromTheSeafarersBuyTab()
+	{
+		StartGame();
+		// The search starts at a random segment; the other player's offer lies in that one.
+		UnityEngine.Random.seed = 21;
+		int segment = UnityEngine.Random.Range(0, TradingManager.NUM_SEARCH_SEGMENTS);
+		TradingService seller = new TradingService();
+		seller.Initialize(P15ServerTests.SignedInClient("3201"));
+		TradingOffer posted = TradingOffer.CreateOffer("3201_wheat", "wheat", null, 2, 10, "coin", false, true, false, 0, segment);
+		List<TradingOffer> sellersOffers = null;
+		seller.PostOffer(posted, (zid, offers) => sellersOffers = offers, null, "simple");
+		Assert.True(RunUntilAnswered(() => sellersOffers != null), "the other player's post got no answer");
+		InventoryHelper.Currency.Add("coin", 25, "test");
+		int wheat = InventoryHelper.Currency.GetCount("wheat");
+
+		TapEntity(Entity("p11_seafarer"));
+		TradeSellDialog dialog = null;
+		EngineLoop.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<TradeSellDialog>()) != null, 300);
+		Assert.NotNull(dialog);
+		UnityEngine.Random.seed = 21;
+		Tap(dialog.transform.Find("Tabs/BuyTab").gameObject);
+		TradeBuyPanel panel = dialog.GetComponentInChildren<TradeBuyPanel>();
+		Assert.NotNull(panel);
+		Assert.True(RunUntilAnswered(() => panel.Grid.transform.childCount > 0), "the offer was not found");
+		TradeBuyOfferCell cell = panel.Grid.transform.GetChild(0).GetComponent<TradeBuyOfferCell>();
+		Tap(cell.BuyButton.gameObject);
+		Assert.True(RunUntilAnswered(() => InventoryHelper.Currency.GetCount("coin") != 25), "the buy got no answer");
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(5, InventoryHelper.Currency.GetCount("coin"));
+		Assert.Equal(wheat + 2, InventoryHelper.Currency.GetCount("wheat"));
+		Assert.True(cell.RibbonBought.gameObject.activeSelf);
+		TradingOffer bought = Assert.Single(TradingManager.Instance.service.CacheData.advertisedOffers);
+		Assert.Equal(TradingOffer.State.CLOSED, bought.state);
+		Assert.Equal(TradingService.PlayerId, bought.buyerZid);
+	}
 }
