@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 
@@ -19,6 +20,52 @@ public class TradeSellDialog : MonoBehaviour
 	{
 		_seafarer = SeafarerManager.Instance;
 		_ftueActive = SeafarerManager.IsTradingFTUEActive();
+	}
+
+	/// <summary>
+	/// The sale slots show the player's offers (all but the deleted ones), in order.
+	/// </summary>
+	void Start()
+	{
+		TradeSellOfferCell[] slots = GetComponentsInChildren<TradeSellOfferCell>(true);
+		int slot = 0;
+		foreach (SeafarerOffer offer in _seafarer.Offers)
+		{
+			if (offer.status != SeafarerOffer.STATUS_DELETED && slot < slots.Length)
+			{
+				slots[slot++].FinalizeOffer(offer);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Collects the slot's offer through the trading manager: once another player bought it, the
+	/// seafarer brings its price and the slot is empty again; an offer not sold stays.
+	/// </summary>
+	public void CollectOffer(TradeSellOfferCell cell)
+	{
+		if (TradingManager.Instance == null || cell.Offer == null)
+		{
+			return;
+		}
+		string id = cell.Offer.id;
+		List<TradingOffer> mine;
+		TradingOffer tradingOffer = null;
+		if (TradingManager.Instance.service.CacheData.zidToOfferList.TryGetValue(TradingService.PlayerId, out mine))
+		{
+			tradingOffer = mine.Find(o => o.id == id);
+		}
+		if (tradingOffer == null)
+		{
+			tradingOffer = TradingOffer.CreateOffer(id, new Dictionary<string, object>());
+		}
+		TradingManager.Instance.CollectOffer(tradingOffer, (zid, offers) =>
+		{
+			if (cell != null && cell.Offer != null && cell.Offer.id == id)
+			{
+				cell.FinalizeOffer(null);
+			}
+		});
 	}
 
 	/// <summary>

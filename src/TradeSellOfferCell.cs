@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A sell slot of trading: empty, a tap opens the sale popup to fill it; filled, it shows the
-/// offer's item, amount and price.
+/// offer's item, amount and price, and a tap collects it once sold.
 /// </summary>
 public class TradeSellOfferCell : MonoBehaviour
 {
@@ -24,6 +24,10 @@ public class TradeSellOfferCell : MonoBehaviour
 		if (_offer == null && Dialog != null)
 		{
 			Dialog.OpenPreSale(this);
+		}
+		else if (_offer != null && Dialog != null)
+		{
+			Dialog.CollectOffer(this);
 		}
 	}
 

@@ -218,4 +218,42 @@ public class P10JobTests : GameTest
 		Assert.Equal(TradingOffer.State.CLOSED, bought.state);
 		Assert.Equal(TradingService.PlayerId, bought.buyerZid);
 	}
+
+	/// <summary>
+	/// Job 21, collecting: the player's offer put up with the seafarer is bought by another player
+	/// on the game's server; the player taps the seafarer's boat, the sale slot shows the offer, and
+	/// a tap on it collects the coins it was sold for and empties the slot.
+	/// </summary>
+	[Fact]
+	public void TheSellerCollectsASoldOfferFromItsSlot()
+	{
+		StartGame();
+		SeafarerOffer mine = SeafarerManager.Instance.CreateOffer("wheat", 2, 10, false);
+		Assert.True(RunUntilAnswered(() => TradingManager.Instance.GetPendingCreateOffers().Count == 0), "the post got no answer");
+		TradingService buyer = new TradingService();
+		buyer.Initialize(P15ServerTests.SignedInClient("3301"));
+		List<TradingOffer> bought = null;
+		// The other player's client sends its own player id as the buyer's.
+		string me = TradingService.PlayerId;
+		SVGameManager.SetPlayerId("3301");
+		buyer.BuyOffer(TradingOffer.CreateOffer(mine.id, new Dictionary<string, object>()), null, (zid, offers) => bought = offers);
+		SVGameManager.SetPlayerId(me);
+		Assert.True(RunUntilAnswered(() => bought != null), "the other player's buy got no answer");
+		int coins = InventoryHelper.Currency.GetCount("coin");
+
+		TapEntity(Entity("p11_seafarer"));
+		TradeSellDialog dialog = null;
+		EngineLoop.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<TradeSellDialog>()) != null, 300);
+		Assert.NotNull(dialog);
+		EngineLoop.Run(2);
+		TradeSellOfferCell slot = dialog.transform.Find("Slot0").GetComponent<TradeSellOfferCell>();
+		Assert.Same(mine, slot.Offer);
+		Tap(slot.gameObject);
+		Assert.True(RunUntilAnswered(() => slot.Offer == null), "the collect got no answer");
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(coins + 20, InventoryHelper.Currency.GetCount("coin"));
+		Assert.Equal(SeafarerOffer.STATUS_DELETED, mine.status);
+		Assert.True(slot.EmptyState.activeSelf);
+	}
 }

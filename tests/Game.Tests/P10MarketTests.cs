@@ -5,8 +5,8 @@ using Xunit;
 
 /// <summary>
 /// The rules the market, boost and trading jobs (17, 20, 21) rest on: a locked card, a placement
-/// the player can't pay for, saved boosts, the boost breakdown, and trading offers on the game's
-/// server (posted, sold to another player, collected).
+/// the player can't pay for, saved boosts, the boost breakdown, and a trading offer posted on the
+/// game's server.
 /// </summary>
 public class P10MarketTests : GameTest
 {
@@ -152,38 +152,5 @@ public class P10MarketTests : GameTest
 		Assert.Equal(TradingOffer.State.ACTIVE, offer.state);
 		Assert.Equal(TradingService.PlayerId, offer.sellerZid);
 		Assert.Equal(2, offer.amount);
-	}
-
-	/// <summary>
-	/// An offer the seafarer put up for sale and another player bought is collected through the
-	/// trading manager: the server has it rewarded and the coins it was sold for reach the seller.
-	/// </summary>
-	[Fact]
-	public void TheSellerCollectsTheCoinsOfASoldOffer()
-	{
-		StartGame();
-		SeafarerManager.Instance.CreateOffer("wheat", 2, 10, false);
-		Assert.True(RunUntilAnswered(() => TradingManager.Instance.GetPendingCreateOffers().Count == 0), "the post got no answer");
-		TradingOffer sold = Assert.Single(TradingManager.Instance.service.CacheData.zidToOfferList[TradingService.PlayerId]);
-		TradingService buyer = new TradingService();
-		buyer.Initialize(P15ServerTests.SignedInClient("3301"));
-		List<TradingOffer> bought = null;
-		// The other player's client sends its own player id as the buyer's.
-		string me = TradingService.PlayerId;
-		SVGameManager.SetPlayerId("3301");
-		buyer.BuyOffer(TradingOffer.CreateOffer(sold.id, new Dictionary<string, object>()), null, (zid, offers) => bought = offers);
-		SVGameManager.SetPlayerId(me);
-		Assert.True(RunUntilAnswered(() => bought != null), "the other player's buy got no answer");
-		int coins = InventoryHelper.Currency.GetCount(SoftCurrency);
-
-		List<TradingOffer> left = null;
-		TradingManager.Instance.CollectOffer(sold, (zid, offers) => left = offers);
-		Assert.True(RunUntilAnswered(() => left != null), "the collect got no answer");
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(TradingOffer.State.REWARDED, sold.state);
-		Assert.Equal("3301", sold.buyerZid);
-		Assert.Equal(coins + 20, InventoryHelper.Currency.GetCount(SoftCurrency));
-		Assert.Empty(left);
 	}
 }
