@@ -176,15 +176,11 @@ public class P10JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 21, buying: another player's offer is posted on the game's server; the player taps the
-	/// seafarer's boat, the sell dialog's buy tab shows the advertised offers, and a tap on the
-	/// offer's buy button takes its price in coins and brings its goods; the server has it sold to
-	/// the player.
+	/// Another player's offer of two wheat at 10 coins each, posted on the game's server; the player
+	/// taps the seafarer's boat and the sell dialog's buy tab: the buy panel's cell of that offer.
 	/// </summary>
-	[Fact]
-	public void AnotherPlayersOfferIsBoughtFromTheSeafarersBuyTab()
+	internal static TradeBuyOfferCell AnotherPlayersOfferShown()
 	{
-		StartGame();
 		// The search starts at a random segment; the other player's offer lies in that one.
 		UnityEngine.Random.seed = 21;
 		int segment = UnityEngine.Random.Range(0, TradingManager.NUM_SEARCH_SEGMENTS);
@@ -194,8 +190,6 @@ public class P10JobTests : GameTest
 		List<TradingOffer> sellersOffers = null;
 		seller.PostOffer(posted, (zid, offers) => sellersOffers = offers, null, "simple");
 		Assert.True(RunUntilAnswered(() => sellersOffers != null), "the other player's post got no answer");
-		InventoryHelper.Currency.Add("coin", 25, "test");
-		int wheat = InventoryHelper.Currency.GetCount("wheat");
 
 		TapEntity(Entity("p11_seafarer"));
 		TradeSellDialog dialog = null;
@@ -206,7 +200,23 @@ public class P10JobTests : GameTest
 		TradeBuyPanel panel = dialog.GetComponentInChildren<TradeBuyPanel>();
 		Assert.NotNull(panel);
 		Assert.True(RunUntilAnswered(() => panel.Grid.transform.childCount > 0), "the offer was not found");
-		TradeBuyOfferCell cell = panel.Grid.transform.GetChild(0).GetComponent<TradeBuyOfferCell>();
+		return panel.Grid.transform.GetChild(0).GetComponent<TradeBuyOfferCell>();
+	}
+
+	/// <summary>
+	/// Job 21, buying: another player's offer is posted on the game's server; the player taps the
+	/// seafarer's boat, the sell dialog's buy tab shows the advertised offers, and a tap on the
+	/// offer's buy button takes its price in coins and brings its goods; the server has it sold to
+	/// the player.
+	/// </summary>
+	[Fact]
+	public void AnotherPlayersOfferIsBoughtFromTheSeafarersBuyTab()
+	{
+		StartGame();
+		InventoryHelper.Currency.Add("coin", 25, "test");
+		int wheat = InventoryHelper.Currency.GetCount("wheat");
+
+		TradeBuyOfferCell cell = AnotherPlayersOfferShown();
 		Tap(cell.BuyButton.gameObject);
 		Assert.True(RunUntilAnswered(() => InventoryHelper.Currency.GetCount("coin") != 25), "the buy got no answer");
 
@@ -214,6 +224,7 @@ public class P10JobTests : GameTest
 		Assert.Equal(5, InventoryHelper.Currency.GetCount("coin"));
 		Assert.Equal(wheat + 2, InventoryHelper.Currency.GetCount("wheat"));
 		Assert.True(cell.RibbonBought.gameObject.activeSelf);
+		Assert.Equal("Bought!", cell.RibbonText.text);
 		TradingOffer bought = Assert.Single(TradingManager.Instance.service.CacheData.advertisedOffers);
 		Assert.Equal(TradingOffer.State.CLOSED, bought.state);
 		Assert.Equal(TradingService.PlayerId, bought.buyerZid);

@@ -5,8 +5,8 @@ using Xunit;
 
 /// <summary>
 /// The rules the market, boost and trading jobs (17, 20, 21) rest on: a locked card, a placement
-/// the player can't pay for, saved boosts, the boost breakdown, and a trading offer posted on the
-/// game's server.
+/// the player can't pay for, saved boosts, the boost breakdown, a trading offer posted on the
+/// game's server and another player's offer the player can't pay for.
 /// </summary>
 public class P10MarketTests : GameTest
 {
@@ -152,5 +152,26 @@ public class P10MarketTests : GameTest
 		Assert.Equal(TradingOffer.State.ACTIVE, offer.state);
 		Assert.Equal(TradingService.PlayerId, offer.sellerZid);
 		Assert.Equal(2, offer.amount);
+	}
+
+	/// <summary>
+	/// A player without the coins an offer costs taps its buy button: the out-of-resource dialog
+	/// asks for the shortfall, nothing is bought and the offer stays open on the server.
+	/// </summary>
+	[Fact]
+	public void AnOfferThePlayerCannotPayForIsNotBought()
+	{
+		StartGame();
+		int wheat = InventoryHelper.Currency.GetCount("wheat");
+		TradeBuyOfferCell cell = P10JobTests.AnotherPlayersOfferShown();
+
+		Tap(cell.BuyButton.gameObject);
+		EngineLoop.Run(10);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<OutOfResourceDialog>());
+		Assert.Equal(wheat, InventoryHelper.Currency.GetCount("wheat"));
+		Assert.True(cell.BuyButton.gameObject.activeSelf);
+		Assert.Equal(TradingOffer.State.ACTIVE, Assert.Single(TradingManager.Instance.service.CacheData.advertisedOffers).state);
 	}
 }
