@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>
 /// The rules the market, boost and trading jobs (17, 20, 21) rest on: a locked card, a placement
 /// the player can't pay for, saved boosts, the boost breakdown, a trading offer posted on the
-/// game's server and another player's offer the player can't pay for.
+/// game's server, another player's offer the player can't pay for and an unsold offer's slot.
 /// </summary>
 public class P10MarketTests : GameTest
 {
@@ -173,5 +173,35 @@ public class P10MarketTests : GameTest
 		Assert.Equal(wheat, InventoryHelper.Currency.GetCount("wheat"));
 		Assert.True(cell.BuyButton.gameObject.activeSelf);
 		Assert.Equal(TradingOffer.State.ACTIVE, Assert.Single(TradingManager.Instance.service.CacheData.advertisedOffers).state);
+	}
+
+	/// <summary>
+	/// A tap on the sale slot of an offer no one bought collects nothing: the server refuses, the
+	/// slot keeps the offer and no coins come.
+	/// </summary>
+	[Fact]
+	public void AnUnsoldOffersSlotCollectsNothing()
+	{
+		StartGame();
+		SeafarerOffer mine = SeafarerManager.Instance.CreateOffer("wheat", 2, 10, false);
+		Assert.True(RunUntilAnswered(() => TradingManager.Instance.GetPendingCreateOffers().Count == 0), "the post got no answer");
+		int coins = InventoryHelper.Currency.GetCount(SoftCurrency);
+		TapEntity(Entity("p11_seafarer"));
+		TradeSellDialog dialog = null;
+		EngineLoop.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<TradeSellDialog>()) != null, 300);
+		Assert.NotNull(dialog);
+		EngineLoop.Run(2);
+		TradeSellOfferCell slot = dialog.transform.Find("Slot0").GetComponent<TradeSellOfferCell>();
+
+		Tap(slot.gameObject);
+		// The server's refusal comes back within these frames.
+		int frames = 0;
+		RunUntilAnswered(() => ++frames > 30);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Same(mine, slot.Offer);
+		Assert.Equal(SeafarerOffer.STATUS_AVALIABLE, mine.status);
+		Assert.Equal(coins, InventoryHelper.Currency.GetCount(SoftCurrency));
+		Assert.False(dialog.PreSalePopup.gameObject.activeSelf);
 	}
 }
