@@ -143,6 +143,8 @@ def boost(type_id, icon, currency, price, duration, mods, prefabs=None):
 # MotdCardType.RateThisGame, BonoCollection (src/MotdCardType.cs, counted from 0)
 RATE_THIS_GAME = 3
 BONO_COLLECTION = 30
+# MotdCardType.GenericIntro (the daily drip's card, P12)
+GENERIC_INTRO = 42
 
 def motd(prefab, card_type, level_requirement, cooldown_seconds, requirements=None):
     """ProtoMotd (216): 4 levelRequirement, 5 customRequirements, 6 prefab, 7 cooldownSeconds,
@@ -419,6 +421,14 @@ def game_of_chance(weighted_list_id, free_picks, rewards, purchase_costs, pick_c
     return msg((249, msg((2, weighted_list_id), (4, free_picks), (10, [msg((1, k), (2, v)) for k, v in pick_costs]),
                          (11, [msg((1, k), (2, v)) for k, v in purchase_costs]), (13, rewards))))
 
+def game_of_chance_settings(search_range, special_items, credit_packages):
+    """ProtoGameOfChanceGlobalSettings (251): 1 leaderboardSearchRanges (1 min, 2 max), 2 specialItems
+    (map entries: 1 item, 2 SpecialItem: 1 minRequiredAmount, 2 leaderboardItemValue), 3 creditPackages
+    (1 price, map entries: 1 item, 2 amount; 2 creditAmount)."""
+    return msg((251, msg((1, [msg((1, float(search_range[0])), (2, float(search_range[1])))]),
+                         (2, [msg((1, i), (2, msg((1, m), (2, v)))) for i, m, v in special_items]),
+                         (3, [msg((1, [msg((1, k), (2, a)) for k, a in price]), (2, c)) for price, c in credit_packages]))))
+
 # --- events and leaderboards (P05) -------------------------------------------------------------
 
 def event_v2_of(kind, fields, start, end, level_unlock=None, intro_quest=None, bonus_quests=None,
@@ -493,6 +503,14 @@ def coop_event(start, end, challenges, themes, points_item, challenge_key, intro
                                 (1001, [msg((2, i), (3, m)) for i, m in themes]),
                                 (1004, points_item), (1005, challenge_key)),
                        start, end, intro_quest=intro_quest, **base)
+
+def coop_merchant(max_offers, sources):
+    """An event's merchant: ProtoMerchant (206 under ProtoMarketItem 1001): 34 maxOffers, 46 sources
+    (ProtoMerchantSource: 1 merchantId, 2 itemId, 3 chance, 6 points (event points an item),
+    8 pointMultiplier (percent)), 49 goldBonusMultiplier."""
+    return msg((1001, msg((206, msg((34, max_offers),
+                                    (46, [msg((1, m), (2, i), (3, c), (6, p), (8, x)) for m, i, c, p, x in sources]),
+                                    (49, 1.0))))))
 
 def paid_quest(quest_line, tasks, auto_start, completes_unseen=False, giver='granny'):
     """ProtoQuest (115) whose tasks can be bought through: 2 visible, 5 questLine, 12 tasks
@@ -754,6 +772,13 @@ ENTRIES = [
     ('p11_goc_tables', weighted_list([('p11_goc_wheat', 1.0), ('p11_goc_corn', 1.0)])),
     ('p11_goc_wheat', loot_table([fixed_drop('wheat', 4)], [])),
     ('p11_goc_corn', loot_table([fixed_drop('corn', 2)], [])),
+    # Its spot on the farm (a tap opens the game of chance's dialog, named by the setting).
+    ('GameOfChanceDialog', setting('GameOfChanceDialog')),
+    # Its settings: the winners' feed searches the board's first ten; a won coral is posted to it;
+    # three credits for 5 keys.
+    ('game_of_chance_global_settings', game_of_chance_settings((0, 10), [('p11_coral', 1, 10)], [([('key', 5)], 3)])),
+    ('p11_game_of_chance', market(decoration('icon_game_of_chance', 'GameOfChance/p11_game_of_chance'),
+                                  'icon_game_of_chance', [], 1, show_in_market=False)),
     # A prize box: an item whose box rolls the chest's loot table once.
     ('p11_prizebox', p11_item('icon_prizebox', prize_box='p11_prizebox_def', show_in_barn=False,
                               hide_in_merchant=None, hide_in_dragon=None)),
@@ -780,7 +805,8 @@ ENTRIES = [
                                                 ('WholesalerInfoDialog', 'Prefabs/UI/WholesalerInfoDialog'),
                                                 ('DragonMerchantCompleteDialog', 'Prefabs/UI/DragonMerchantCompleteDialog'),
                                                 ('TradeSellDialog', 'Prefabs/UI/TradeSellDialog')],
-                                               ['Prefabs/UI/PrizeBoxDialog', 'Prefabs/UI/WholesalerDialog'])),
+                                               ['Prefabs/UI/PrizeBoxDialog', 'Prefabs/UI/WholesalerDialog',
+                                                'Prefabs/UI/GameOfChanceDialog'])),
     # ---- end of P11
 
     # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade
@@ -875,11 +901,19 @@ ENTRIES = [
     ('Barn_01', building('Buildings/Barn_01', 1, 7200)),
     ('SpeedupCurveCoefficients_Construction', setting('1.0;0.0;0.0;0.6')),
     ('SpeedupCurveMultiplier_Construction', setting('1')),
-    ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog')],
+    ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog'),
+                                                 ('WelcomeWagonDialog', 'Prefabs/UI/WelcomeWagonDialog'),
+                                                 ('MidLevelDialog', 'Prefabs/UI/MidLevelDialog')],
                                                 ['Prefabs/UI/LevelUpPopup', 'Prefabs/UI/TOSLevelUpPopup'])),
     # The level-up dialog of level 2 (job 37): what the level unlocks, and 5 wheat awarded.
     ('p12_levelup_2', custom_level_up_dialog(2, 'p12_levelup_2_loot')),
     ('p12_levelup_2_loot', loot_table([fixed_drop('wheat', 5)], [])),
+    # The mid-level dialog (job 37): 60 xp on the way to level 2 awards 4 corn
+    # (ProtoCustomMidLevelDialog 233: 2 xpRequirement, 3 lootTableId; the encouragement tuning 1
+    # takes the first loot table).
+    ('p12_midlevel_60', msg((233, msg((2, 60), (3, 'p12_midlevel_60_loot'))))),
+    ('p12_midlevel_60_loot', loot_table([fixed_drop('corn', 4)], [])),
+    ('MidLevelEncouragementTuning', setting('1')),
     ('ach_first_farm_loot', loot_table([fixed_drop('coin', 10)], [])),
     # A dynamic quest series of farm quests: one story (its reward a loot table) over one task (3
     # wheat); the difficulty tuning under its prefix, the lengths of its quest and task histories
@@ -917,6 +951,9 @@ ENTRIES = [
     ('RUXOrderboardReplacementRatio', setting('0.5')),
     ('RUX_level_1_to_9_day1', loot_table([fixed_drop('coin', 30)], [])),
     ('RUX_level_1_to_9_day2', loot_table([fixed_drop('cash', 2)], [])),
+    # The daily drip's card (job 38): the returning player's message of the day, opened by the
+    # game on the next day's return (RUXManager); shown among the cards only to the RUX experiment.
+    ('MOTD_RUX', msg((216, msg((2, 'tt_rux_onoff'), (3, [1]), (4, 1), (6, 'Prefabs/UI/Motd/RUXMOTD'), (10, GENERIC_INTRO))))),
     ('fvce_xpromo_reward', setting('xpromo_reward')),
     ('xpromo_reward', loot_table([fixed_drop('cash', 3)], [])),
     # P07: settings the start reads. The level cap (PlayerManager, SVLevelManager): the highest of
@@ -1003,10 +1040,34 @@ ENTRIES = [
     ('p05_coop', coop_event(expr('0'), expr('2000000000'),
                             [('p05_coop_c1', expr('0'), expr('2000000000'), 'p05_coop_reward', 3, 'P05Coop'),
                              ('p05_coop_c2', expr('0'), expr('2000000000'), 'p05_coop_reward', 3, 'P05Coop2')],
-                            [('p05_coop_theme', 'p05_coop_merchant')], 'p05_coop_points', 'p05_coop_challenge',
+                            [('p05_coop_theme', 'p05_coop_merchant')], 'eventPoints', 'p05_coop_challenge',
                             intro_quest='p05_coop_intro', gem_dialog='CoopMain')),
     ('p05_coop_intro_motd', motd('Prefabs/UI/Events/CoopIntroCard', EVENT_INTRO, 1, 0)),
-    ('p05_coop_points', item('icon_coop_points')),
+    # The co-op's points: sold offers pay them in the currency, from which the co-op's merchant
+    # moves them to the player's eventPoints inventory (under the event's id).
+    ('eventPoints', item('icon_coop_points')),
+    # The co-op challenge's merchant (its theme's): two offers of 10 points each, from the goods of
+    # the player's level (four at level 1, so a sold offer always has a replacement).
+    ('p05_coop_merchant', coop_merchant(2, [('p05_coop_merchant', 'wheat', 50, 2, 100),
+                                            ('p05_coop_merchant', 'nails', 50, 5, 100),
+                                            ('p05_coop_merchant', 'p11_jam', 50, 5, 100),
+                                            ('p05_coop_merchant', 'p11_cheese', 50, 5, 100),
+                                            ('p05_coop_merchant', 'corn', 50, 5, 100),
+                                            ('p05_coop_merchant', 'flour', 50, 5, 100)])),
+    # The event merchant's offer tuning, per event (<event id>_<name>): offers of 10 points, stacks
+    # of at most 20 and a barn's worth, an hour to four to fill.
+    ('p05_coop_EventOffer_MaxStackTimeToComplete', tuning(expression=expr('600'))),
+    ('p05_coop_EventOffer_MaxStackCap', tuning(expression=expr('20'))),
+    ('p05_coop_EventOffer_MedianLimit', tuning('100')),
+    ('p05_coop_EventOffer_SmallestOrderEPMin', tuning(expression=expr('10'))),
+    ('p05_coop_EventOffer_SmallestOrderEPMax', tuning(expression=expr('10'))),
+    ('p05_coop_EventOffer_EventPointsToVMedianRatio', tuning(expression=expr('10'))),
+    ('p05_coop_EventOffer_VRangeToVMedianRatio', tuning(expression=expr('2'))),
+    ('p05_coop_EventOffer_BarnCapPercent', tuning(expression=expr('100'))),
+    ('p05_coop_EventOffer_TargetRetryPercent', tuning(expression=expr('50'))),
+    ('p05_coop_EventOffer_MinStackTimeToComplete', tuning(expression=expr('60'))),
+    ('p05_coop_EventOffer_FinalTimeCap', tuning(expression=expr('240'))),
+    ('p05_coop_EventOffer_ExtraTimePercentage', tuning(expression=expr('0'))),
     ('p05_coop_reward', loot_table([fixed_drop('coin', 40)], [])),
     ('p05_coop_intro', paid_quest('p05_coop', [('p05_coop_intro_task', 'p05_coop_intro', JOIN_ALLIANCE, None, 1, 0)], False, True)),
     # ---- end of events and leaderboards
