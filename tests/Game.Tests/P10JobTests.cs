@@ -174,4 +174,97 @@ public class P10JobTests : GameTest
 		Assert.Equal(0, InventoryHelper.GrantedMarketItems.GetCount(kScarecrow));
 		Assert.Equal(0, InventoryHelper.Currency.GetCount(price.Key));
 	}
+
+	/// <summary>
+	/// Another player's offer of two wheat at 10 coins each, posted on the game's server; the player
+	/// taps the seafarer's boat and the sell dialog's buy tab: the buy panel's cell of that offer.
+	/// </summary>
+	internal static TradeBuyOfferCell AnotherPlayersOfferShown()
+	{
+		// The search starts at a random segment; the other player's offer lies in that one.
+		UnityEngine.Random.seed = 21;
+		int segment = UnityEngine.Random.Range(0, TradingManager.NUM_SEARCH_SEGMENTS);
+		TradingService seller = new TradingService();
+		seller.Initialize(P15ServerTests.SignedInClient("3201"));
+		TradingOffer posted = TradingOffer.CreateOffer("3201_wheat", "wheat", null, 2, 10, "coin", false, true, false, 0, segment);
+		List<TradingOffer> sellersOffers = null;
+		seller.PostOffer(posted, (zid, offers) => sellersOffers = offers, null, "simple");
+		Assert.True(RunUntilAnswered(() => sellersOffers != null), "the other player's post got no answer");
+
+		TapEntity(Entity("p11_seafarer"));
+		TradeSellDialog dialog = null;
+		EngineLoop.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<TradeSellDialog>()) != null, 300);
+		Assert.NotNull(dialog);
+		UnityEngine.Random.seed = 21;
+		Tap(dialog.transform.Find("Tabs/BuyTab").gameObject);
+		TradeBuyPanel panel = dialog.GetComponentInChildren<TradeBuyPanel>();
+		Assert.NotNull(panel);
+		Assert.True(RunUntilAnswered(() => panel.Grid.transform.childCount > 0), "the offer was not found");
+		return panel.Grid.transform.GetChild(0).GetComponent<TradeBuyOfferCell>();
+	}
+
+	/// <summary>
+	/// Job 21, buying: another player's offer is posted on the game's server; the player taps the
+	/// seafarer's boat, the sell dialog's buy tab shows the advertised offers, and a tap on the
+	/// offer's buy button takes its price in coins and brings its goods; the server has it sold to
+	/// the player.
+	/// </summary>
+	[Fact]
+	public void AnotherPlayersOfferIsBoughtFromTheSeafarersBuyTab()
+	{
+		StartGame();
+		InventoryHelper.Currency.Add("coin", 25, "test");
+		int wheat = InventoryHelper.Currency.GetCount("wheat");
+
+		TradeBuyOfferCell cell = AnotherPlayersOfferShown();
+		Tap(cell.BuyButton.gameObject);
+		Assert.True(RunUntilAnswered(() => InventoryHelper.Currency.GetCount("coin") != 25), "the buy got no answer");
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(5, InventoryHelper.Currency.GetCount("coin"));
+		Assert.Equal(wheat + 2, InventoryHelper.Currency.GetCount("wheat"));
+		Assert.True(cell.RibbonBought.gameObject.activeSelf);
+		Assert.Equal("Bought!", cell.RibbonText.text);
+		TradingOffer bought = Assert.Single(TradingManager.Instance.service.CacheData.advertisedOffers);
+		Assert.Equal(TradingOffer.State.CLOSED, bought.state);
+		Assert.Equal(TradingService.PlayerId, bought.buyerZid);
+	}
+
+	/// <summary>
+	/// Job 21, collecting: the player's offer put up with the seafarer is bought by another player
+	/// on the game's server; the player taps the seafarer's boat, the sale slot shows the offer, and
+	/// a tap on it collects the coins it was sold for and empties the slot.
+	/// </summary>
+	[Fact]
+	public void TheSellerCollectsASoldOfferFromItsSlot()
+	{
+		StartGame();
+		SeafarerOffer mine = SeafarerManager.Instance.CreateOffer("wheat", 2, 10, false);
+		Assert.True(RunUntilAnswered(() => TradingManager.Instance.GetPendingCreateOffers().Count == 0), "the post got no answer");
+		TradingService buyer = new TradingService();
+		buyer.Initialize(P15ServerTests.SignedInClient("3301"));
+		List<TradingOffer> bought = null;
+		// The other player's client sends its own player id as the buyer's.
+		string me = TradingService.PlayerId;
+		SVGameManager.SetPlayerId("3301");
+		buyer.BuyOffer(TradingOffer.CreateOffer(mine.id, new Dictionary<string, object>()), null, (zid, offers) => bought = offers);
+		SVGameManager.SetPlayerId(me);
+		Assert.True(RunUntilAnswered(() => bought != null), "the other player's buy got no answer");
+		int coins = InventoryHelper.Currency.GetCount("coin");
+
+		TapEntity(Entity("p11_seafarer"));
+		TradeSellDialog dialog = null;
+		EngineLoop.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<TradeSellDialog>()) != null, 300);
+		Assert.NotNull(dialog);
+		EngineLoop.Run(2);
+		TradeSellOfferCell slot = dialog.transform.Find("Slot0").GetComponent<TradeSellOfferCell>();
+		Assert.Same(mine, slot.Offer);
+		Tap(slot.gameObject);
+		Assert.True(RunUntilAnswered(() => slot.Offer == null), "the collect got no answer");
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(coins + 20, InventoryHelper.Currency.GetCount("coin"));
+		Assert.Equal(SeafarerOffer.STATUS_DELETED, mine.status);
+		Assert.True(slot.EmptyState.activeSelf);
+	}
 }

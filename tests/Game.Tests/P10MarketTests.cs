@@ -5,8 +5,8 @@ using Xunit;
 
 /// <summary>
 /// The rules the market, boost and trading jobs (17, 20, 21) rest on: a locked card, a placement
-/// the player can't pay for, saved boosts, the boost breakdown, and trading offers on the game's
-/// server (posted, sold to another player, collected).
+/// the player can't pay for, saved boosts, the boost breakdown, a trading offer posted on the
+/// game's server, another player's offer the player can't pay for and an unsold offer's slot.
 /// </summary>
 public class P10MarketTests : GameTest
 {
@@ -155,35 +155,53 @@ public class P10MarketTests : GameTest
 	}
 
 	/// <summary>
-	/// An offer the seafarer put up for sale and another player bought is collected through the
-	/// trading manager: the server has it rewarded and the coins it was sold for reach the seller.
+	/// A player without the coins an offer costs taps its buy button: the out-of-resource dialog
+	/// asks for the shortfall, nothing is bought and the offer stays open on the server.
 	/// </summary>
 	[Fact]
-	public void TheSellerCollectsTheCoinsOfASoldOffer()
+	public void AnOfferThePlayerCannotPayForIsNotBought()
 	{
 		StartGame();
-		SeafarerManager.Instance.CreateOffer("wheat", 2, 10, false);
-		Assert.True(RunUntilAnswered(() => TradingManager.Instance.GetPendingCreateOffers().Count == 0), "the post got no answer");
-		TradingOffer sold = Assert.Single(TradingManager.Instance.service.CacheData.zidToOfferList[TradingService.PlayerId]);
-		TradingService buyer = new TradingService();
-		buyer.Initialize(P15ServerTests.SignedInClient("3301"));
-		List<TradingOffer> bought = null;
-		// The other player's client sends its own player id as the buyer's.
-		string me = TradingService.PlayerId;
-		SVGameManager.SetPlayerId("3301");
-		buyer.BuyOffer(TradingOffer.CreateOffer(sold.id, new Dictionary<string, object>()), null, (zid, offers) => bought = offers);
-		SVGameManager.SetPlayerId(me);
-		Assert.True(RunUntilAnswered(() => bought != null), "the other player's buy got no answer");
-		int coins = InventoryHelper.Currency.GetCount(SoftCurrency);
+		int wheat = InventoryHelper.Currency.GetCount("wheat");
+		TradeBuyOfferCell cell = P10JobTests.AnotherPlayersOfferShown();
 
-		List<TradingOffer> left = null;
-		TradingManager.Instance.CollectOffer(sold, (zid, offers) => left = offers);
-		Assert.True(RunUntilAnswered(() => left != null), "the collect got no answer");
+		Tap(cell.BuyButton.gameObject);
+		EngineLoop.Run(10);
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(TradingOffer.State.REWARDED, sold.state);
-		Assert.Equal("3301", sold.buyerZid);
-		Assert.Equal(coins + 20, InventoryHelper.Currency.GetCount(SoftCurrency));
-		Assert.Empty(left);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<OutOfResourceDialog>());
+		Assert.Equal(wheat, InventoryHelper.Currency.GetCount("wheat"));
+		Assert.True(cell.BuyButton.gameObject.activeSelf);
+		Assert.Equal(TradingOffer.State.ACTIVE, Assert.Single(TradingManager.Instance.service.CacheData.advertisedOffers).state);
+	}
+
+	/// <summary>
+	/// A tap on the sale slot of an offer no one bought collects nothing: the server refuses, the
+	/// slot keeps the offer and no coins come.
+	/// </summary>
+	[Fact]
+	public void AnUnsoldOffersSlotCollectsNothing()
+	{
+		StartGame();
+		SeafarerOffer mine = SeafarerManager.Instance.CreateOffer("wheat", 2, 10, false);
+		Assert.True(RunUntilAnswered(() => TradingManager.Instance.GetPendingCreateOffers().Count == 0), "the post got no answer");
+		int coins = InventoryHelper.Currency.GetCount(SoftCurrency);
+		TapEntity(Entity("p11_seafarer"));
+		TradeSellDialog dialog = null;
+		EngineLoop.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<TradeSellDialog>()) != null, 300);
+		Assert.NotNull(dialog);
+		EngineLoop.Run(2);
+		TradeSellOfferCell slot = dialog.transform.Find("Slot0").GetComponent<TradeSellOfferCell>();
+
+		Tap(slot.gameObject);
+		// The server's refusal comes back within these frames.
+		int frames = 0;
+		RunUntilAnswered(() => ++frames > 30);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Same(mine, slot.Offer);
+		Assert.Equal(SeafarerOffer.STATUS_AVALIABLE, mine.status);
+		Assert.Equal(coins, InventoryHelper.Currency.GetCount(SoftCurrency));
+		Assert.False(dialog.PreSalePopup.gameObject.activeSelf);
 	}
 }
