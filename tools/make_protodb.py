@@ -240,9 +240,10 @@ def ui_dialog_list(dialog_prefabs):
     """ProtoUIManagerData (120): 3 dialogPrefabs (opened by name: the path's end)."""
     return msg((120, msg((3, list(dialog_prefabs)))))
 
-def hero(icon, prefab, visual):
-    """ProtoHero (205 under ProtoMarketItem): 2 icon, 3 prefab, 37 visual (the figure's prefab)."""
-    return market(msg((205, msg((2, icon), (3, prefab), (37, visual)))), None, [], 1, show_in_market=False)
+def hero(icon, prefab, visual, visual_ui=None):
+    """ProtoHero (205 under ProtoMarketItem): 2 icon, 3 prefab, 37 visual (the figure's prefab),
+    38 visualUI (the figure's prefab in the interface, where a dialog shows it)."""
+    return market(msg((205, msg((2, icon), (3, prefab), (37, visual), (38, visual_ui)))), None, [], 1, show_in_market=False)
 
 def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=(), prefab=None):
     """ProtoRuin (209 under ProtoMarketItem): 2 lootTableId, 3 prefab, 11 timeRequiredForCompletionSeconds,
@@ -857,7 +858,7 @@ ENTRIES = [
     ('ruin_old_mill_loot', loot_table([fixed_drop('coin', 20)], [])),
     ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100)], 'Ruins/ruin_prized_cow')),
     # A farmhand to send out.
-    ('hero_rosie', hero('icon_hero_rosie', 'Prefabs/Heroes/Hero', 'Prefabs/Heroes/HeroCharacter')),
+    ('hero_rosie', hero('icon_hero_rosie', 'Prefabs/Heroes/Hero', 'Prefabs/Heroes/HeroCharacter', 'Prefabs/Heroes/HeroCharacter')),
     # The dialog a prized animal's rewards are collected in.
     ('SVUIManagerListInfo', ui_manager_data([('PrizedAnimalCollect', 'Prefabs/UI/PrizedAnimalCollect')])),
     ('ruin_prized_cow_loot', loot_table([fixed_drop('coin', 30)], [])),

@@ -270,4 +270,32 @@ public class UICamera : MonoBehaviour
 		}
 		Notify(go, "OnPress", false);
 	}
+
+	/// <summary>
+	/// Delivers a drag of the object by delta that ends over the world point where the finger is
+	/// released, as NGUI's lastHit is then: OnPress(true), OnDrag(delta) and onDrag with lastHit at
+	/// that point, OnPress(false).
+	/// </summary>
+	public static void Drag(GameObject go, Vector2 delta, Vector3 releasePoint)
+	{
+		go = Target(go);
+		if (go == null)
+		{
+			return;
+		}
+		Notify(go, "OnPress", true);
+		RaycastHit hit = lastHit;
+		hit.point = releasePoint;
+		lastHit = hit;
+		if (currentCamera != null)
+		{
+			lastTouchPosition = currentCamera.WorldToScreenPoint(releasePoint);
+		}
+		Notify(go, "OnDrag", delta);
+		if (onDrag != null)
+		{
+			onDrag(go, delta);
+		}
+		Notify(go, "OnPress", false);
+	}
 }

@@ -432,12 +432,32 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 10: a tap on the new farm's idle adventure site (the old mill) opens its adventure
-	/// dialog: the site's two places for farmhands, and its explore button locked while none is placed.
+	/// Job 10: a player who owns a farmhand (a saved game: the old mill on the farm, Rosie in the
+	/// hero manager's part) taps the idle old mill; its adventure dialog shows the site's two places
+	/// with the explore button locked. Rosie's card dragged onto the first place opens the explore
+	/// button; its tap sends her away and the site's adventure runs on its timer.
 	/// </summary>
 	[Fact]
-	public void TheOldMillTappedOpensItsAdventureDialog()
+	public void AFarmhandDraggedOntoTheOldMillsPlaceIsSentOnItsAdventure()
 	{
+		Dictionary<string, object> blob = new Dictionary<string, object>
+		{
+			{ "Entities", new Dictionary<string, object> { { "static", new List<object>
+				{
+					new Dictionary<string, object> { { "id", "ruin_old_mill" }, { "x", -30f }, { "y", 0f }, { "z", -46f } },
+				} } } },
+			{ "HeroManager", new Dictionary<string, object>
+				{
+					// Rosie as the game saves its own farmhand (under "st": its id and that it is the player's).
+					{ "heroes", new Dictionary<string, object> { { "hero_rosie", new Dictionary<string, object>
+						{
+							{ "st", new Dictionary<string, object> { { "uid", "hero_rosie" }, { "isp", true }, { "pid", "hero_rosie" } } },
+						} } } },
+				} },
+		};
+		SVBlobIO store = new SVBlobIO();
+		store.Contents = Json.Serialize(blob);
+		store.WriteContentsToLocalStorageImmediate();
 		StartGame();
 		GameObject site = Entity("ruin_old_mill");
 
@@ -445,9 +465,27 @@ public class P08JobTests : GameTest
 		EngineLoop.RunSeconds(1f);
 
 		Assert.Empty(EngineLoop.Exceptions);
-		GameObject dialog = Shown("FarmSceneDialog(Clone)");
-		Assert.True(dialog != null, "the tap opened no adventure dialog");
-		Assert.True(Shown("pedastal1") != null && Shown("pedastal2") != null, "the site's two places are not shown");
+		Assert.True(Shown("FarmSceneDialog(Clone)") != null, "the tap opened no adventure dialog");
+		GameObject place = Shown("pedastal1");
+		Assert.True(place != null && Shown("pedastal2") != null, "the site's two places are not shown");
 		Assert.True(Shown("ExploreLocked") != null && Shown("Explore") == null, "the explore button is open with no farmhand placed");
+		GameObject card = Shown("FarmSceneFarmHandCell(Clone)");
+		Assert.True(card != null, "no farmhand's card is shown");
+
+		// The finger presses Rosie's card, moves right and is lifted over the first place.
+		UICamera.Drag(card.transform.Find("Model").gameObject, new Vector2(40f, 0f), place.transform.position);
+		EngineLoop.RunSeconds(1f);
+		GameObject explore = Shown("Explore");
+		Assert.True(explore != null, "the explore button stayed locked with a farmhand placed");
+		Tap(explore);
+		EngineLoop.RunSeconds(2f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		HeroBehavior rosie = HeroManager.Instance.GetHero("hero_rosie");
+		Assert.True(rosie.IsExploring, "the farmhand was not sent");
+		Assert.Equal("ruin_old_mill", rosie.LocationId);
+		RuinBehavior ruin = site.GetComponent<RuinBehavior>();
+		Assert.True(ruin.IsExploring, "the old mill's adventure does not run");
+		Assert.InRange(ruin.SecondsRemainingForExploration, 3500, 3600);
 	}
 }
