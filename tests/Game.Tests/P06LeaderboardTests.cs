@@ -1,0 +1,62 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Job 55 from the player's taps: the co-op event's main dialog (the HUD's co-op button, its card's
+/// open button) holds the co-op's leaderboard tab, the co-op's members ranked by their points in
+/// the running challenge.
+/// </summary>
+public class P06LeaderboardTests : GameTest
+{
+	const string kCoopId = "p05_coop";
+
+	static void RunToState(string eventId, Type state)
+	{
+		bool reached = EngineLoop.RunUntil(() => EventV2Manager.GetEventStateNameStatic(eventId) == state.Name, kMaxFrames);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(reached, eventId + " did not reach " + state.Name + ": " + EventV2Manager.GetEventStateNameStatic(eventId));
+	}
+
+	static string ShownText(string path)
+	{
+		GameObject shown = Shown("CoopMain(Clone)");
+		Assert.True(shown != null, "the co-op's main dialog is not shown");
+		Transform found = shown.transform.Find(path);
+		Assert.True(found != null && found.gameObject.activeInHierarchy, path + " is not shown");
+		return found.GetComponent<UILabel>().text;
+	}
+
+	/// <summary>
+	/// Job 55: in a running co-op challenge, the main dialog's leaderboard tab lists the co-op's
+	/// members with the player first, and the player's place.
+	/// </summary>
+	[Fact]
+	public void TheCoopsLeaderboardTabRanksItsMembers()
+	{
+		StartGame();
+		Assert.True(EngineLoop.RunUntil(() => SVEntityChunkManager.AllEntitiesLoaded, kMaxFrames), "the entities did not load");
+		RunToState(kCoopId, typeof(CoopEventV2ActiveForAllState));
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopStartButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("CoopIntroCard(Clone)") == null, kMaxFrames), "the intro card did not close");
+		CreateAlliance("Coop Farmers");
+		RunToState(kCoopId, typeof(CoopEventV2CoolDownState));
+		SVZRuntime.Instance.CheckNow();
+		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
+
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopOpenButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open");
+		Transform grid = Shown("CoopMain(Clone)").transform.Find("Leaderboard/Members/ScrollView/Grid");
+		bool listed = RunUntilAnswered(() => grid.childCount > 0);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(listed, "the leaderboard tab lists no member");
+		Assert.Equal("#1", ShownText("Leaderboard/PlayerPosition"));
+		Transform cell = grid.GetChild(0);
+		Assert.True(cell.gameObject.activeInHierarchy, "the member's cell is not shown");
+		Assert.Equal("#1", cell.Find("Rank").GetComponent<UILabel>().text);
+		Assert.Equal("0 pts", cell.Find("Points").GetComponent<UILabel>().text);
+	}
+}
