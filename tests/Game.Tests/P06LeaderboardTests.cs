@@ -28,8 +28,9 @@ public class P06LeaderboardTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 55: in a running co-op challenge, the main dialog's leaderboard tab lists the co-op's
-	/// members with the player first, and the player's place.
+	/// Job 55: in a running co-op challenge, the player sells an offer from the main dialog's order
+	/// tab; opened again, its leaderboard tab lists the co-op's members with the player first and
+	/// the sale's points, and the player's place.
 	/// </summary>
 	[Fact]
 	public void TheCoopsLeaderboardTabRanksItsMembers()
@@ -48,6 +49,20 @@ public class P06LeaderboardTests : GameTest
 		Tap(Shown("CoopEventButton"));
 		Tap(Shown("CoopOpenButton"));
 		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open");
+		foreach (string good in new[] { "wheat", "nails", "p11_jam", "p11_cheese" })
+		{
+			InventoryHelper.Currency.Add(good, 20, "test");
+		}
+		Transform sell = Shown("CoopMain(Clone)").transform.Find("Orders/Offer0/Sell");
+		Assert.True(EngineLoop.RunUntil(() => sell.gameObject.activeInHierarchy, kMaxFrames), "the offer's sell button did not show");
+		Tap(sell.gameObject);
+		Assert.True(EngineLoop.RunUntil(() => ShownText("Orders/MyPoints") == "10", kMaxFrames), "the sale brought no points");
+		Tap(Shown("CoopMain(Clone)").transform.Find("Close").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") == null, kMaxFrames), "the co-op's main dialog did not close");
+
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopOpenButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open again");
 		Transform grid = Shown("CoopMain(Clone)").transform.Find("Leaderboard/Members/ScrollView/Grid");
 		bool listed = RunUntilAnswered(() => grid.childCount > 0);
 
@@ -57,6 +72,6 @@ public class P06LeaderboardTests : GameTest
 		Transform cell = grid.GetChild(0);
 		Assert.True(cell.gameObject.activeInHierarchy, "the member's cell is not shown");
 		Assert.Equal("#1", cell.Find("Rank").GetComponent<UILabel>().text);
-		Assert.Equal("0 pts", cell.Find("Points").GetComponent<UILabel>().text);
+		Assert.Equal("10 pts", cell.Find("Points").GetComponent<UILabel>().text);
 	}
 }
