@@ -26,9 +26,10 @@ public class AllianceManager : MonoBehaviour
 	public const long AllianceTier3Threshold = 0;
 
 	/// <summary>
-	/// The guild meta key holding the co-op event data.
+	/// The guild meta key holding the co-op event data (the challenges, which the co-op's member
+	/// scores are read from).
 	/// </summary>
-	public const string EventMetaKey = "event";
+	public const string EventMetaKey = "challenges";
 
 	/// <summary>
 	/// The player attribute holding the weekly challenge points of the previous week.
@@ -356,7 +357,7 @@ public class AllianceManager : MonoBehaviour
 			GenericDataModel model = args.ResponseContainer != null ? args.ResponseContainer.SingleItem : null;
 			if (args.Result == GuildsV2.Result.Success && model != null && model.Data != null)
 			{
-				data = model.Data.GetDictionary(EventMetaKey) ?? new Dictionary<string, object>();
+				data = model.Data;
 			}
 			callback(data);
 		});
@@ -373,7 +374,7 @@ public class AllianceManager : MonoBehaviour
 		}
 		Dictionary<string, object> meta = new Dictionary<string, object>
 		{
-			{ EventMetaKey, new Dictionary<string, object> { { "challenges", challenges } } }
+			{ EventMetaKey, challenges }
 		};
 		GuildsV2.Guild.Meta.Put(CurrentAlliance.Id, meta, delegate(GuildsV2.CallbackArgs<GuildDataModel> args)
 		{

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -28,9 +29,10 @@ public class P06LeaderboardTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 55: in a running co-op challenge, the player sells an offer from the main dialog's order
-	/// tab; opened again, its leaderboard tab lists the co-op's members with the player first and
-	/// the sale's points, and the player's place.
+	/// Job 55: the player joins another player's co-op from the beach club; in the running co-op
+	/// challenge the player sells an offer from the main dialog's order tab; opened again, its
+	/// leaderboard tab ranks both members by their points (the player first with the sale's points)
+	/// and shows the player's place.
 	/// </summary>
 	[Fact]
 	public void TheCoopsLeaderboardTabRanksItsMembers()
@@ -41,7 +43,11 @@ public class P06LeaderboardTests : GameTest
 		Tap(Shown("CoopEventButton"));
 		Tap(Shown("CoopStartButton"));
 		Assert.True(EngineLoop.RunUntil(() => Shown("CoopIntroCard(Clone)") == null, kMaxFrames), "the intro card did not close");
-		CreateAlliance("Coop Farmers");
+		P06JobTests.AnotherPlayersAlliance("5501", "Coop Neighbours");
+		TapEntity(Entity("p06_beach_club"));
+		GameObject dialog = P06JobTests.JoinListedAlliance(Shown("AllianceV2ManagerDialog(Clone)"));
+		Assert.True(RunUntilAnswered(() => dialog.transform.Find("MyAlliance/Members/Grid").childCount == 2), "the members were not listed");
+		Tap(dialog.transform.Find("CloseButton").gameObject);
 		RunToState(kCoopId, typeof(CoopEventV2CoolDownState));
 		SVZRuntime.Instance.CheckNow();
 		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
@@ -64,14 +70,11 @@ public class P06LeaderboardTests : GameTest
 		Tap(Shown("CoopOpenButton"));
 		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open again");
 		Transform grid = Shown("CoopMain(Clone)").transform.Find("Leaderboard/Members/ScrollView/Grid");
-		bool listed = RunUntilAnswered(() => grid.childCount > 0);
+		bool listed = RunUntilAnswered(() => grid.childCount == 2);
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(listed, "the leaderboard tab lists no member");
+		Assert.True(listed, "the leaderboard tab lists " + grid.childCount + " members");
+		Assert.Equal(new[] { "#1 10 pts", "#2 0 pts" }, new[] { grid.GetChild(0), grid.GetChild(1) }.Select(cell => cell.Find("Rank").GetComponent<UILabel>().text + " " + cell.Find("Points").GetComponent<UILabel>().text));
 		Assert.Equal("#1", ShownText("Leaderboard/PlayerPosition"));
-		Transform cell = grid.GetChild(0);
-		Assert.True(cell.gameObject.activeInHierarchy, "the member's cell is not shown");
-		Assert.Equal("#1", cell.Find("Rank").GetComponent<UILabel>().text);
-		Assert.Equal("10 pts", cell.Find("Points").GetComponent<UILabel>().text);
 	}
 }
