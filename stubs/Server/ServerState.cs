@@ -123,7 +123,7 @@ namespace Server
 		/// The runtime settings for the asking player (?playerId=): those set here, and for each
 		/// co-op event of the game data that names a current-challenge setting, the number of its
 		/// challenges the player's guild has finished (the challenges' data its members keep in the
-		/// guild's "event" meta, finished once a finish time is set), which is the index of the
+		/// guild's "challenges" meta, finished once a finish time is set), which is the index of the
 		/// challenge the guild is on. A player in no guild gets no such setting.
 		/// </summary>
 		void AnswerRuntimeSettings(ServerExchange exchange)
@@ -136,13 +136,8 @@ namespace Server
 			PelneVexDatabase data = PelneVexDatabase.instance;
 			if (meta != null && data != null && data.datas != null)
 			{
-				object eventMeta;
-				meta.TryGetValue(AllianceManager.EventMetaKey, out eventMeta);
-				object challenges = null;
-				if (eventMeta is Dictionary<string, object>)
-				{
-					((Dictionary<string, object>)eventMeta).TryGetValue("challenges", out challenges);
-				}
+				object challenges;
+				meta.TryGetValue(AllianceManager.EventMetaKey, out challenges);
 				foreach (ProtoData entry in data.datas.Values)
 				{
 					ProtoCoopEventV2 coopEvent = entry as ProtoCoopEventV2;
