@@ -164,18 +164,33 @@ public class VilleRewardManager : MonoBehaviour, IUserBlobCallbacks2
 		}
 	}
 
+	/// <summary>
+	/// Redeems the earned rewards at the reward service; those it answers as redeemed are granted
+	/// and leave the list, the others stay for a later redeem.
+	/// </summary>
 	public void RedeemAllSharedRewards(Action<bool> callback)
 	{
-		foreach (VilleReward reward in EarnedSharedRewards)
+		List<VilleReward> rewards = new List<VilleReward>(EarnedSharedRewards);
+		VilleRewardService.Rewards.Redeem(rewards, delegate(VilleRewardService.CallbackArgs<RedeemResultModel> args)
 		{
-			Grant(reward);
-		}
-		EarnedSharedRewards.Clear();
-		SVGameManager.RequestSaveUserBlob();
-		if (callback != null)
-		{
-			callback(true);
-		}
+			bool success = args.Result == VilleRewardService.Result.Success && args.ResponseData != null && args.ResponseData.results != null;
+			if (success)
+			{
+				for (int i = 0; i < rewards.Count && i < args.ResponseData.results.Count; i++)
+				{
+					if (args.ResponseData.results[i])
+					{
+						Grant(rewards[i]);
+						EarnedSharedRewards.Remove(rewards[i]);
+					}
+				}
+				SVGameManager.RequestSaveUserBlob();
+			}
+			if (callback != null)
+			{
+				callback(success);
+			}
+		});
 	}
 
 	public void RedeemInstallReward(VilleReward reward, Action<bool> callback)

@@ -964,6 +964,12 @@ ENTRIES = [
     ('MOTD_RUX', msg((216, msg((2, 'tt_rux_onoff'), (3, [1]), (4, 1), (6, 'Prefabs/UI/Motd/RUXMOTD'), (10, GENERIC_INTRO))))),
     ('fvce_xpromo_reward', setting('xpromo_reward')),
     ('xpromo_reward', loot_table([fixed_drop('cash', 3)], [])),
+    # Cross-promo rewards (job 40): the shared rewards' card (MotdCardType.VilleRewards, 43), opened by
+    # the HUD's shared rewards button; the redeem, grant and cross-promotion reward dialogs.
+    ('p12_motd_ville_rewards', motd('Prefabs/UI/Motd/SharedRewardOnBoard', 43, 1, 0)),
+    ('SVUIManagerListInfo@p12_xpromo', ui_manager_data([('SharedRewardRedeemDialog', 'Prefabs/UI/SharedRewards/SharedRewardRedeemDialog'),
+                                                        ('SharedRewardGrantDialog', 'Prefabs/UI/SharedRewards/SharedRewardGrantDialog'),
+                                                        ('XPromoRewardDialogViewModel', 'Prefabs/UI/SharedRewards/XPromoRewardDialog')])),
     # P07: settings the start reads. The level cap (PlayerManager, SVLevelManager): the highest of
     # the levels above. The local notifications' tier limits and floors and their batch time
     # buckets (every tier takes the default buckets), as LocalNotificationManager's own starting values.

@@ -282,4 +282,39 @@ public class P12JobTests : GameTest
 		Assert.True(Entity("Farmhouse_01").GetComponent<MultiStageBuilding>().Complete);
 		Assert.True(site == null, "the construction site is still on the farm");
 	}
+
+	/// <summary>
+	/// Job 40: a saved game with a shared reward waiting (25 coins from the partner game): the HUD's
+	/// shared rewards button opens their card, which asks for the Facebook sign-in the rewards need
+	/// (SharedRewardOnBoard shows the collect only to a signed-in player; XPromoHooks waits for the
+	/// same session). The stand-in never signs in, so the connect tap leaves the collect hidden and
+	/// the reward waiting, ungranted.
+	/// </summary>
+	[Fact]
+	public void ASavedSharedRewardShowsItsCardWhichWaitsForTheFacebookSignIn()
+	{
+		Dictionary<string, object> reward = new Dictionary<string, object> { { "appKey", "FVCE" }, { "id", "coin" }, { "quantity", 25L } };
+		SVBlobIO store = new SVBlobIO();
+		store.Contents = Json.Serialize(new Dictionary<string, object>
+		{
+			{ "VilleRewardManager", new Dictionary<string, object> { { "earned", new List<object> { reward } } } },
+		});
+		store.WriteContentsToLocalStorageImmediate();
+		StartGame();
+		int coins = InventoryHelper.Currency.GetCount("coin");
+
+		Tap(Shown("ButtonSharedRewards"));
+		GameObject card = null;
+		Assert.True(EngineLoop.RunUntil(() => (card = Shown("SharedRewardOnBoard(Clone)")) != null, 60), "no shared rewards card");
+		Assert.True(card.transform.Find("FBGroup").gameObject.activeSelf);
+		Assert.False(card.transform.Find("ActiveGroup").gameObject.activeSelf);
+		Tap(card.transform.Find("FBGroup/ConnectButton").gameObject);
+		EngineLoop.Run(30);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.False(SocialManager.IsFacebookAuthenticated);
+		Assert.False(card.transform.Find("ActiveGroup").gameObject.activeSelf);
+		Assert.Single(VilleRewardManager.Instance.EarnedSharedRewards);
+		Assert.Equal(coins, InventoryHelper.Currency.GetCount("coin"));
+	}
 }
