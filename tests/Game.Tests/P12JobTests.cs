@@ -293,13 +293,7 @@ public class P12JobTests : GameTest
 	[Fact]
 	public void ASavedSharedRewardShowsItsCardWhichWaitsForTheFacebookSignIn()
 	{
-		Dictionary<string, object> reward = new Dictionary<string, object> { { "appKey", "FVCE" }, { "id", "coin" }, { "quantity", 25L } };
-		SVBlobIO store = new SVBlobIO();
-		store.Contents = Json.Serialize(new Dictionary<string, object>
-		{
-			{ "VilleRewardManager", new Dictionary<string, object> { { "earned", new List<object> { reward } } } },
-		});
-		store.WriteContentsToLocalStorageImmediate();
+		SaveSharedReward();
 		StartGame();
 		int coins = InventoryHelper.Currency.GetCount("coin");
 
@@ -314,6 +308,42 @@ public class P12JobTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.False(SocialManager.IsFacebookAuthenticated);
 		Assert.False(card.transform.Find("ActiveGroup").gameObject.activeSelf);
+		Assert.Single(VilleRewardManager.Instance.EarnedSharedRewards);
+		Assert.Equal(coins, InventoryHelper.Currency.GetCount("coin"));
+	}
+
+	/// <summary>
+	/// Writes a saved game whose shared rewards hold 25 coins from the partner game.
+	/// </summary>
+	static void SaveSharedReward()
+	{
+		Dictionary<string, object> reward = new Dictionary<string, object> { { "appKey", "FVCE" }, { "id", "coin" }, { "quantity", 25L } };
+		SVBlobIO store = new SVBlobIO();
+		store.Contents = Json.Serialize(new Dictionary<string, object>
+		{
+			{ "VilleRewardManager", new Dictionary<string, object> { { "earned", new List<object> { reward } } } },
+		});
+		store.WriteContentsToLocalStorageImmediate();
+	}
+
+	/// <summary>
+	/// Job 40's redeem: the redeem dialog lists the saved reward, and its collect asks the reward
+	/// service to redeem it; a service that does not answer (its host is not the game's server)
+	/// grants nothing and keeps the reward for a later redeem, with the error shown.
+	/// </summary>
+	[Fact]
+	public void TheRedeemDialogsCollectGrantsNothingTheRewardServiceDidNotRedeem()
+	{
+		SaveSharedReward();
+		StartGame();
+		int coins = InventoryHelper.Currency.GetCount("coin");
+		SharedRewardRedeemDialog dialog = SVUIManager.Instance.OpenCustomDialog<SharedRewardRedeemDialog>();
+		EngineLoop.Run(2);
+		Assert.Equal(1, dialog.RewardGrid.transform.childCount);
+
+		Tap(dialog.transform.Find("RewardGroup/CollectButton").gameObject);
+
+		Assert.True(EngineLoop.RunUntil(() => dialog.ErrorGroup.activeSelf, 600), "no error shown");
 		Assert.Single(VilleRewardManager.Instance.EarnedSharedRewards);
 		Assert.Equal(coins, InventoryHelper.Currency.GetCount("coin"));
 	}
