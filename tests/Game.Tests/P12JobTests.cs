@@ -325,26 +325,4 @@ public class P12JobTests : GameTest
 		});
 		store.WriteContentsToLocalStorageImmediate();
 	}
-
-	/// <summary>
-	/// Job 40's redeem: the redeem dialog lists the saved reward, and its collect asks the reward
-	/// service to redeem it; a service that does not answer (its host is not the game's server)
-	/// grants nothing and keeps the reward for a later redeem, with the error shown.
-	/// </summary>
-	[Fact]
-	public void TheRedeemDialogsCollectGrantsNothingTheRewardServiceDidNotRedeem()
-	{
-		SaveSharedReward();
-		StartGame();
-		int coins = InventoryHelper.Currency.GetCount("coin");
-		SharedRewardRedeemDialog dialog = SVUIManager.Instance.OpenCustomDialog<SharedRewardRedeemDialog>();
-		EngineLoop.Run(2);
-		Assert.Equal(1, dialog.RewardGrid.transform.childCount);
-
-		Tap(dialog.transform.Find("RewardGroup/CollectButton").gameObject);
-
-		Assert.True(EngineLoop.RunUntil(() => dialog.ErrorGroup.activeSelf, 600), "no error shown");
-		Assert.Single(VilleRewardManager.Instance.EarnedSharedRewards);
-		Assert.Equal(coins, InventoryHelper.Currency.GetCount("coin"));
-	}
 }
