@@ -34,6 +34,9 @@ public abstract class GameTest : IDisposable
 	public void Dispose()
 	{
 		EngineLoop.Reset();
+		// The test's thread goes back to the pool: it is no longer the engine's thread, so a late
+		// network callback that lands on it is queued (for no one), not run there.
+		Wellezo.Core.UnityUtil.UnityThreadDispatcherScript.IsUnityThread = false;
 		EngineLoop.DataPath = null;
 		Server.GameServer.Stop();
 		try
