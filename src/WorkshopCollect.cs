@@ -107,6 +107,38 @@ public class WorkshopCollect : ViewModelBase
 		}
 	}
 
+	/// <summary>
+	/// The workshop's fast finish hurries its working job: its time is the working job's, and a
+	/// paid finish completes the job.
+	/// </summary>
+	private void Start()
+	{
+		FastFinish fastFinish = GetComponent<FastFinish>();
+		if (fastFinish == null)
+		{
+			return;
+		}
+		fastFinish.GetTime = GetWorkingJobTime;
+		fastFinish.IsIdle = GetIsIdle;
+		fastFinish.OnFastFinish += OnPayToRush;
+	}
+
+	private void GetWorkingJobTime(out int duration, out long endTime)
+	{
+		duration = CraftingManager.Instance.GetWorkingJobDurationSeconds(GetId());
+		endTime = CraftingManager.Instance.GetWorkingJobFinishSeconds(GetId());
+	}
+
+	private void GetIsIdle(out bool isIdle)
+	{
+		isIdle = CraftingManager.Instance.GetWorkingJobByName(GetId()) == null;
+	}
+
+	private void OnPayToRush(int remainingSeconds, int totalSeconds, int finishCost)
+	{
+		CraftingManager.Instance.PerformFastFinish(GetId(), transform.position, finishCost, GameProtoDatabase.GetHardCostCurrencyName());
+	}
+
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();

@@ -380,6 +380,33 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 4, the collect: bread queued from the kitchen's dialog, the working queue slot's rush
+	/// button pays the premium currency and finishes it; the dialog collects the bread into the
+	/// inventory and the kitchen is idle again.
+	/// </summary>
+	[Fact]
+	public void ACraftedGoodRushedFromItsQueueSlotIsCollected()
+	{
+		StartGame();
+		Currency.Add("wheat", 2, "test");
+		string premium = GameProtoDatabase.GetHardCostCurrencyName();
+		Currency.Add(premium, 20, "test");
+		int bread = Currency.GetCount("p08_bread");
+
+		TapEntity(Entity("workshop_kitchen"));
+		EngineLoop.RunSeconds(2f);
+		UICamera.Drag(Shown("CraftingIngredientCell(Clone)"), new Vector2(200f, 0f));
+		EngineLoop.RunSeconds(1f);
+		Tap(Shown("CraftingDialog(Clone)").transform.Find("Slots/Slot0/btn-rush").gameObject);
+		EngineLoop.RunSeconds(3f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(Currency.GetCount(premium) < 20, "the rush cost nothing");
+		Assert.Equal(bread + 1, Currency.GetCount("p08_bread"));
+		Assert.Equal(WorkshopCollectState.Idle, CraftingManager.Instance.GetState("workshop_kitchen"));
+	}
+
+	/// <summary>
 	/// A saved game of a player at the level: the new farm as the game gives it, with the level and
 	/// its XP in the player's inventory.
 	/// </summary>
