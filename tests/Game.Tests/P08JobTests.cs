@@ -407,6 +407,26 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 4, the workshop's upgrade: with the nail the next level takes, a tap on the kitchen's
+	/// last queue slot (the purchase of the next level) pays it and raises the kitchen's level.
+	/// </summary>
+	[Fact]
+	public void TheKitchenUpgradedFromItsPurchaseSlotPaysTheNail()
+	{
+		StartGame();
+		Currency.Add("nails", 1, "test");
+		int level = WorkshopManager.Instance.GetUpgradeLevel("workshop_kitchen");
+
+		TapEntity(Entity("workshop_kitchen"));
+		EngineLoop.RunSeconds(2f);
+		Tap(Shown("CraftingDialog(Clone)").transform.Find("Slots/Slot3/btn-purchase").gameObject);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(level + 1, WorkshopManager.Instance.GetUpgradeLevel("workshop_kitchen"));
+		Assert.Equal(0, Currency.GetCount("nails"));
+	}
+
+	/// <summary>
 	/// A saved game of a player at the level: the new farm as the game gives it, with the level and
 	/// its XP in the player's inventory.
 	/// </summary>
