@@ -844,7 +844,8 @@ ENTRIES = [
     ('SVUIManagerListInfo@p08_back_forty', ui_manager_data([('BackFortyIntroDialog', 'Prefabs/BackForty/BackFortyIntroDialog')])),
     # The adventure dialog a tap on an idle adventure site opens.
     ('MinNumHeroesToExplore', setting('1')),
-    ('SVUIManagerListInfo@p08_adventures', ui_manager_data([('FarmSceneDialog', 'Prefabs/Adventures/FarmSceneDialog')])),
+    ('SVUIManagerListInfo@p08_adventures', ui_manager_data([('FarmSceneDialog', 'Prefabs/Adventures/FarmSceneDialog')],
+                                                           ['Prefabs/Adventures/FarmScene-CollectPrizes'])),
     # A critter habitat: a treat of seeds (3 coins in the treat shop: 3 purchaseCosts, 15 icon,
     # 24 sellPrice) brings a bunny in ten minutes, which leaves coins.
     ('treat_seeds', msg((110, msg((3, pair('coin', 3)), (15, 'icon_treat_seeds'), (24, 1))))),

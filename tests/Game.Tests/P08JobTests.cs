@@ -293,6 +293,42 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 10, the collect: the old mill's adventure is over (a saved game); a tap on the site opens
+	/// the adventure's collect dialog, whose rewards a tap each collects into the inventory.
+	/// </summary>
+	[Fact]
+	public void AnAdventuresRewardsAreCollectedFromTheOldMill()
+	{
+		SaveGameWith("ruin_old_mill", new Vector3(-30f, 0f, -46f), "RuinBehavior", new Dictionary<string, object>
+		{
+			{ "state", 1L }, { "endTime", SVTime.CurrentUnix() - 10 },
+		});
+		StartGame();
+		string coinsId = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
+		int coins = Currency.GetCount(coinsId);
+
+		// The site's bar fills up.
+		EngineLoop.RunSeconds(2f);
+
+		TapEntity(Entity("ruin_old_mill"));
+		Assert.True(Shown("FarmScene-CollectPrizes(Clone)") != null, "the tap opened no collect dialog");
+		EngineLoop.RunSeconds(3f);
+		foreach (FarmSceneCollectReward reward in Object.FindObjectsOfType<FarmSceneCollectReward>())
+		{
+			if (reward.gameObject.activeInHierarchy)
+			{
+				Tap(reward.Button.gameObject);
+			}
+		}
+		EngineLoop.RunSeconds(3f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(coins + 20, Currency.GetCount(coinsId));
+		Assert.Null(Shown("FarmScene-CollectPrizes(Clone)"));
+		Assert.False(Entity("ruin_old_mill").GetComponent<RuinBehavior>().IsExploring, "the old mill is not idle again");
+	}
+
+	/// <summary>
 	/// Job 8, the treat shop: from a habitat's treat window the buy button opens the shop, whose
 	/// treat is bought for its coins and lands in the inventory.
 	/// </summary>
