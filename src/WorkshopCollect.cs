@@ -134,9 +134,14 @@ public class WorkshopCollect : ViewModelBase
 		isIdle = CraftingManager.Instance.GetWorkingJobByName(GetId()) == null;
 	}
 
+	/// <summary>
+	/// A paid finish completes the working job; elbow grease (a finish that cost nothing, as the
+	/// crafting dialog tells them apart) takes its time off the job.
+	/// </summary>
 	private void OnPayToRush(int remainingSeconds, int totalSeconds, int finishCost)
 	{
-		CraftingManager.Instance.PerformFastFinish(GetId(), transform.position, finishCost, GameProtoDatabase.GetHardCostCurrencyName());
+		string currency = finishCost == 0 ? "elbowgrease" : GameProtoDatabase.GetHardCostCurrencyName();
+		CraftingManager.Instance.PerformFastFinish(GetId(), transform.position, finishCost, currency);
 	}
 
 	protected override void OnDestroy()
