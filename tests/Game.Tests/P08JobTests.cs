@@ -293,6 +293,42 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 10, the collect: the old mill's adventure is over (a saved game); a tap on the site opens
+	/// the adventure's collect dialog, whose rewards a tap each collects into the inventory.
+	/// </summary>
+	[Fact]
+	public void AnAdventuresRewardsAreCollectedFromTheOldMill()
+	{
+		SaveGameWith("ruin_old_mill", new Vector3(-30f, 0f, -46f), "RuinBehavior", new Dictionary<string, object>
+		{
+			{ "state", 1L }, { "endTime", SVTime.CurrentUnix() - 10 },
+		});
+		StartGame();
+		string coinsId = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
+		int coins = Currency.GetCount(coinsId);
+
+		// The site's bar fills up.
+		EngineLoop.RunSeconds(2f);
+
+		TapEntity(Entity("ruin_old_mill"));
+		Assert.True(Shown("FarmScene-CollectPrizes(Clone)") != null, "the tap opened no collect dialog");
+		EngineLoop.RunSeconds(3f);
+		foreach (FarmSceneCollectReward reward in Object.FindObjectsOfType<FarmSceneCollectReward>())
+		{
+			if (reward.gameObject.activeInHierarchy)
+			{
+				Tap(reward.Button.gameObject);
+			}
+		}
+		EngineLoop.RunSeconds(3f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(coins + 20, Currency.GetCount(coinsId));
+		Assert.Null(Shown("FarmScene-CollectPrizes(Clone)"));
+		Assert.False(Entity("ruin_old_mill").GetComponent<RuinBehavior>().IsExploring, "the old mill is not idle again");
+	}
+
+	/// <summary>
 	/// Job 8, the treat shop: from a habitat's treat window the buy button opens the shop, whose
 	/// treat is bought for its coins and lands in the inventory.
 	/// </summary>
@@ -377,6 +413,53 @@ public class P08JobTests : GameTest
 		Assert.Equal(0, Currency.GetCount("wheat"));
 		List<CraftingJob> jobs = CraftingManager.Instance.GetJobsByName("workshop_kitchen");
 		Assert.True(jobs != null && jobs.Count == 1 && jobs[0].RewardName == "p08_bread", "no bread queued");
+	}
+
+	/// <summary>
+	/// Job 4, the collect: bread queued from the kitchen's dialog, the working queue slot's rush
+	/// button pays the premium currency and finishes it; the dialog collects the bread into the
+	/// inventory and the kitchen is idle again.
+	/// </summary>
+	[Fact]
+	public void ACraftedGoodRushedFromItsQueueSlotIsCollected()
+	{
+		StartGame();
+		Currency.Add("wheat", 2, "test");
+		string premium = GameProtoDatabase.GetHardCostCurrencyName();
+		Currency.Add(premium, 20, "test");
+		int bread = Currency.GetCount("p08_bread");
+
+		TapEntity(Entity("workshop_kitchen"));
+		EngineLoop.RunSeconds(2f);
+		UICamera.Drag(Shown("CraftingIngredientCell(Clone)"), new Vector2(200f, 0f));
+		EngineLoop.RunSeconds(1f);
+		Tap(Shown("CraftingDialog(Clone)").transform.Find("Slots/Slot0/btn-rush").gameObject);
+		EngineLoop.RunSeconds(3f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(Currency.GetCount(premium) < 20, "the rush cost nothing");
+		Assert.Equal(bread + 1, Currency.GetCount("p08_bread"));
+		Assert.Equal(WorkshopCollectState.Idle, CraftingManager.Instance.GetState("workshop_kitchen"));
+	}
+
+	/// <summary>
+	/// Job 4, the workshop's upgrade: with the nail the next level takes, a tap on the kitchen's
+	/// last queue slot (the purchase of the next level) pays it and raises the kitchen's level.
+	/// </summary>
+	[Fact]
+	public void TheKitchenUpgradedFromItsPurchaseSlotPaysTheNail()
+	{
+		StartGame();
+		Currency.Add("nails", 1, "test");
+		int level = WorkshopManager.Instance.GetUpgradeLevel("workshop_kitchen");
+
+		TapEntity(Entity("workshop_kitchen"));
+		EngineLoop.RunSeconds(2f);
+		Tap(Shown("CraftingDialog(Clone)").transform.Find("Slots/Slot3/btn-purchase").gameObject);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(level + 1, WorkshopManager.Instance.GetUpgradeLevel("workshop_kitchen"));
+		Assert.Equal(0, Currency.GetCount("nails"));
 	}
 
 	/// <summary>
