@@ -234,6 +234,43 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 8, the collect: the bunny brought by a treat has come (a saved game, its ten minutes
+	/// up); a tap on the habitat collects it, its loot lands and the habitat is idle again.
+	/// </summary>
+	[Fact]
+	public void ACritterThatHasComeIsCollectedByATapOnItsHabitat()
+	{
+		Dictionary<string, object> entity = new Dictionary<string, object>
+		{
+			{ "id", "habitat_meadow" }, { "prefab", "Habitats/habitat_meadow" }, { "x", -40f }, { "y", 0f }, { "z", -15f },
+			{ "data", new Dictionary<string, object> { { "CritterHabitat", new Dictionary<string, object>
+				{
+					{ "state", (long)CritterHabitatState.Active }, { "feed", "treat_seeds" }, { "critter", "critter_bunny" },
+					{ "startTime", SVTime.CurrentUnix() - 700 },
+				} } } },
+		};
+		SVBlobIO store = new SVBlobIO();
+		store.Contents = Json.Serialize(new Dictionary<string, object>
+		{
+			{ "Entities", new Dictionary<string, object> { { "static", new List<object> { entity } } } },
+		});
+		store.WriteContentsToLocalStorageImmediate();
+		StartGame();
+		GameObject habitatObject = Entity("habitat_meadow");
+		CritterHabitat habitat = habitatObject.GetComponent<CritterHabitat>();
+		Assert.Equal(CritterHabitatState.Done, habitat.CurrentState);
+		int coins = Currency.GetCount("coin");
+
+		TapEntity(habitatObject);
+		EngineLoop.RunSeconds(1f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(coins + 5, Currency.GetCount("coin"));
+		Assert.Equal(CritterHabitatState.Idle, habitat.CurrentState);
+		Assert.Null(habitat.CurrentCritter);
+	}
+
+	/// <summary>
 	/// Job 9: a tap on the new farm's forager opens its dialog, whose free trial hires it; tapped
 	/// again, the dialog offers the goods to search for, and the search button sends it searching.
 	/// </summary>
@@ -255,6 +292,44 @@ public class P08JobTests : GameTest
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(HirableForagerState.Searching, viewModel.State);
+	}
+
+	/// <summary>
+	/// Job 9, the collect: the hired forager has gathered the berries it found (a saved game, its
+	/// search and gathering done); a tap on the forager collects them into the inventory and it
+	/// rests.
+	/// </summary>
+	[Fact]
+	public void AForagersGatheredGoodsAreCollectedByATap()
+	{
+		Dictionary<string, object> entity = new Dictionary<string, object>
+		{
+			{ "id", "forager_shelly" }, { "prefab", "Foragers/forager_shelly" }, { "x", -12f }, { "y", 0f }, { "z", -15f },
+			{ "data", new Dictionary<string, object> { { "HirableForager", new Dictionary<string, object>
+				{
+					{ "State", (long)HirableForagerState.GatherComplete }, { "SearchItem", "berries" }, { "CollectItemQuantity", 2L },
+					{ "UsedTrial", true }, { "HireEndTimestamp", SVTime.CurrentUnix() + 3000 },
+					{ "CooldownEndTimestamp", SVTime.CurrentUnix() + 3000 },
+				} } } },
+		};
+		SVBlobIO store = new SVBlobIO();
+		store.Contents = Json.Serialize(new Dictionary<string, object>
+		{
+			{ "Entities", new Dictionary<string, object> { { "static", new List<object> { entity } } } },
+		});
+		store.WriteContentsToLocalStorageImmediate();
+		StartGame();
+		GameObject forager = Entity("forager_shelly");
+		HirableForagerViewModel viewModel = forager.GetComponent<HirableForagerViewModel>();
+		Assert.Equal(HirableForagerState.GatherComplete, viewModel.State);
+		int berries = Currency.GetCount("berries");
+
+		TapEntity(forager);
+		EngineLoop.RunSeconds(3f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(berries + 2, Currency.GetCount("berries"));
+		Assert.Equal(HirableForagerState.Cooldown, viewModel.State);
 	}
 
 	/// <summary>
