@@ -295,9 +295,9 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 9, the collect: the hired forager has gathered the berries it found (a saved game, its
-	/// search and gathering done); a tap on the forager collects them into the inventory and it
-	/// rests.
+	/// Job 9, the collect: the hired forager was gathering the berries it found and its time is up
+	/// (a saved game); its gathering ends, a tap on the forager collects them into the inventory
+	/// and it rests.
 	/// </summary>
 	[Fact]
 	public void AForagersGatheredGoodsAreCollectedByATap()
@@ -307,7 +307,7 @@ public class P08JobTests : GameTest
 			{ "id", "forager_shelly" }, { "prefab", "Foragers/forager_shelly" }, { "x", -12f }, { "y", 0f }, { "z", -15f },
 			{ "data", new Dictionary<string, object> { { "HirableForager", new Dictionary<string, object>
 				{
-					{ "State", (long)HirableForagerState.GatherComplete }, { "SearchItem", "berries" }, { "CollectItemQuantity", 2L },
+					{ "State", (long)HirableForagerState.Gathering }, { "StateEndTimestamp", SVTime.CurrentUnix() - 1 }, { "SearchItem", "berries" }, { "CollectItemQuantity", 2L },
 					{ "UsedTrial", true }, { "HireEndTimestamp", SVTime.CurrentUnix() + 3000 },
 					{ "CooldownEndTimestamp", SVTime.CurrentUnix() + 3000 },
 				} } } },
