@@ -235,7 +235,8 @@ public class P08JobTests : GameTest
 
 	/// <summary>
 	/// Job 8, the collect: the bunny brought by a treat has come (a saved game, its ten minutes
-	/// up); a tap on the habitat collects it, its loot lands and the habitat is idle again.
+	/// up); a tap on the habitat collects it and shows its loot in the collect dialog, whose
+	/// rewards a tap each sends home; the loot lands and the habitat is idle again.
 	/// </summary>
 	[Fact]
 	public void ACritterThatHasComeIsCollectedByATapOnItsHabitat()
@@ -262,9 +263,19 @@ public class P08JobTests : GameTest
 		int coins = Currency.GetCount("coin");
 
 		TapEntity(habitatObject);
-		EngineLoop.RunSeconds(1f);
+		Assert.True(Shown("CritterHabitatCollectDialog(Clone)") != null, "the tap opened no collect dialog");
+		EngineLoop.RunSeconds(2f);
+		foreach (CritterHabitatCollectReward reward in Object.FindObjectsOfType<CritterHabitatCollectReward>())
+		{
+			if (reward.gameObject.activeInHierarchy)
+			{
+				Tap(reward.Button.gameObject);
+			}
+		}
+		EngineLoop.RunSeconds(2f);
 
 		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Null(Shown("CritterHabitatCollectDialog(Clone)"));
 		Assert.Equal(coins + 5, Currency.GetCount("coin"));
 		Assert.Equal(CritterHabitatState.Idle, habitat.CurrentState);
 		Assert.Null(habitat.CurrentCritter);
