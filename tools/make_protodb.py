@@ -219,9 +219,10 @@ def hirable_forager(hire_key, trial_key, rehire_key, cooldown, discount_pct, lev
                          (9, level_lock), (10, list(blacklisted)), (21, notif_key),
                          (22, [msg((1, lo), (2, hi)) for lo, hi in loot_options]))))
 
-def critter(loot_table, habitat_level_required):
-    """ProtoCritter (269): 7 lootTableId, 9 habitatLevelRequired."""
-    return msg((269, msg((7, loot_table), (9, habitat_level_required))))
+def critter(loot_table, habitat_level_required, photo_item):
+    """ProtoCritter (269): 7 lootTableId, 9 habitatLevelRequired, 10 photoItem (the critter center
+    maps each photo to its critter)."""
+    return msg((269, msg((7, loot_table), (9, habitat_level_required), (10, photo_item))))
 
 def critter_habitat(icon, xp_item, level_xps, feeds):
     """ProtoCritterHabitat (268): 2 feeds (map of feed item id to ProtoCritterHabitatFeed: 1 waitTime,
@@ -850,7 +851,8 @@ ENTRIES = [
     # 24 sellPrice) brings a bunny in ten minutes, which leaves coins.
     ('treat_seeds', msg((110, msg((3, pair('coin', 3)), (15, 'icon_treat_seeds'), (24, 1))))),
     ('meadow_xp', item('icon_meadow_xp')),
-    ('critter_bunny', critter('critter_bunny_loot', 0)),
+    ('critter_bunny', critter('critter_bunny_loot', 0, 'photo_critter_bunny')),
+    ('photo_critter_bunny', msg((110, msg((15, 'icon_photo_critter_bunny'))))),
     ('critter_bunny_loot', loot_table([fixed_drop('coin', 5)], [])),
     ('habitat_meadow', critter_habitat('icon_habitat_meadow', 'meadow_xp', [0, 10],
                                        [('treat_seeds', 600, [('critter_bunny', expr('1'))])])),
@@ -878,6 +880,10 @@ ENTRIES = [
     ('SVUIManagerListInfo@p08_dialogs', ui_manager_data([('HirableForagerDialog', 'Prefabs/UI/HirableForagerDialog'),
                                                          ('CritterBuyTreatsDialog', 'Prefabs/UI/CritterBuyTreatsDialog'),
                                                          ('CraftingDialog', 'Prefabs/Crafting/CraftingDialog')])),
+    # The critter center, fixed on the new farm (it holds the habitats), its dialog and the photo album.
+    ('p08_critter_center', msg((218, msg((2, 'Buildings/p08_critter_center'), (8, 1))))),
+    ('SVUIManagerListInfo@p08_critters', ui_manager_data([('CritterCenterDialog', 'Prefabs/UI/CritterCenterDialog'),
+                                                          ('CritterCollectionDialog', 'Prefabs/UI/CritterCollectionDialog')])),
     # The kitchen's good: bread from 2 wheat in ten minutes (ProtoInventoryItem: 3 purchaseCosts,
     # the ingredients; 15 icon; 16 showInBarn; 19 source1, the workshop; 22 creationTimeSeconds).
     ('p08_bread', msg((110, msg((3, pair('wheat', 2)), (15, 'icon_bread'), (16, True), (19, 'workshop_kitchen'), (22, 600))))),

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using Legacy.Wellezo.Dravalin.ZMiniJSON;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Job 8, the critter center and its photo album, from the player's taps in the started game.
+/// </summary>
+public class P08CritterCenterTests : GameTest
+{
+	/// <summary>
+	/// A saved farm whose idle meadow habitat has rescued the bunny once, beside the critter center:
+	/// a tap on the habitat opens its treat window, whose missions button opens the critter center;
+	/// its photo album shows the habitat's critters, the bunny found.
+	/// </summary>
+	[Fact]
+	public void TheCritterCentersPhotoAlbumShowsTheHabitatsCritters()
+	{
+		Dictionary<string, object> habitat = new Dictionary<string, object>
+		{
+			{ "id", "habitat_meadow" }, { "prefab", "Habitats/habitat_meadow" }, { "x", -40f }, { "y", 0f }, { "z", -15f },
+			{ "data", new Dictionary<string, object> { { "CritterHabitat", new Dictionary<string, object>
+				{
+					{ "state", (long)CritterHabitatState.Idle }, { "rescued", new Dictionary<string, object> { { "critter_bunny", 1L } } },
+				} } } },
+		};
+		Dictionary<string, object> center = new Dictionary<string, object>
+		{
+			{ "id", "p08_critter_center" }, { "x", -18f }, { "y", 0f }, { "z", -46f },
+		};
+		SVBlobIO store = new SVBlobIO();
+		store.Contents = Json.Serialize(new Dictionary<string, object>
+		{
+			{ "Entities", new Dictionary<string, object> { { "static", new List<object> { habitat, center } } } },
+		});
+		store.WriteContentsToLocalStorageImmediate();
+		StartGame();
+
+		TapEntity(Entity("habitat_meadow"));
+		Tap(Shown("btn-missions"));
+		Assert.True(Shown("CritterCenterDialog(Clone)") != null, "the missions button opened no critter center");
+		Tap(Shown("btn-photo-album"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(Shown("CritterCollectionDialog(Clone)") != null, "the photo album did not open");
+		CritterCollectionCell cell = Shown("Critter0").GetComponent<CritterCollectionCell>();
+		Assert.Equal("critter_bunny", cell.model.critter.id);
+		Assert.False(cell.IsLocked, "the rescued bunny shows locked");
+		Assert.Equal("critter_bunny", Shown("Card").GetComponent<CritterCollectionCard>().critter.id);
+	}
+}
