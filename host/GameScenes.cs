@@ -266,6 +266,8 @@ public static class GameScenes
 		new SceneObject("MasteryManager").With("MasteryManager"),
 		new SceneObject("HeroManager").With("HeroManager"),
 		new SceneObject("BackFortyManager").With("BackFortyManager"),
+		// The visit-shown data of the farm's buildings (the farmhands' house keeps its look there).
+		new SceneObject("MiscVisitDataManager").With("MiscVisitDataManager"),
 		// ---- end of farm production and creatures
 		// ---- Events and leaderboards (P05): the event V2 managers' holder, leaderboards and their
 		// results, co-op challenges, decks of cards, themed content, the event board, art schedules.

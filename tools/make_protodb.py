@@ -241,10 +241,12 @@ def ui_dialog_list(dialog_prefabs):
     """ProtoUIManagerData (120): 3 dialogPrefabs (opened by name: the path's end)."""
     return msg((120, msg((3, list(dialog_prefabs)))))
 
-def hero(icon, prefab, visual, visual_ui=None):
-    """ProtoHero (205 under ProtoMarketItem): 2 icon, 3 prefab, 37 visual (the figure's prefab),
-    38 visualUI (the figure's prefab in the interface, where a dialog shows it)."""
-    return market(msg((205, msg((2, icon), (3, prefab), (37, visual), (38, visual_ui)))), None, [], 1, show_in_market=False)
+def hero(icon, prefab, visual, visual_ui=None, hero_house=None):
+    """ProtoHero (205 under ProtoMarketItem): 2 icon, 3 prefab, 35 heroHouse (the house it lives in),
+    37 visual (the figure's prefab), 38 visualUI (the figure's prefab in the interface, where a
+    dialog shows it)."""
+    return market(msg((205, msg((2, icon), (3, prefab), (35, hero_house), (37, visual), (38, visual_ui)))), None, [], 1,
+                  show_in_market=False)
 
 def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=(), prefab=None):
     """ProtoRuin (209 under ProtoMarketItem): 2 lootTableId, 3 prefab, 11 timeRequiredForCompletionSeconds,
@@ -861,7 +863,13 @@ ENTRIES = [
     ('ruin_old_mill_loot', loot_table([fixed_drop('coin', 20)], [])),
     ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100)], 'Ruins/ruin_prized_cow')),
     # A farmhand to send out.
-    ('hero_rosie', hero('icon_hero_rosie', 'Prefabs/Heroes/Hero', 'Prefabs/Heroes/HeroCharacter', 'Prefabs/Heroes/HeroCharacter')),
+    ('hero_rosie', hero('icon_hero_rosie', 'Prefabs/Heroes/Hero', 'Prefabs/Heroes/HeroCharacter', 'Prefabs/Heroes/HeroCharacter',
+                        'p08_hero_house')),
+    # The farmhands' house, fixed on the new farm (ProtoHeroHouse, 231 under ProtoMarketItem: 2 icon,
+    # 3 prefab, 25 heroTypes, 30 isTempHero: a tap opens its dialog by type), and that dialog.
+    ('p08_hero_house', market(msg((231, msg((2, 'icon_hero_house'), (3, 'Buildings/p08_hero_house'), (25, [msg((1, 0))]),
+                                            (30, True)))), None, [], 1, show_in_market=False)),
+    ('SVUIManagerListInfo@p08_hero_house', ui_manager_data([('HeroHouseDialog', 'Prefabs/UI/HeroHouseDialog')])),
     # The dialog a prized animal's rewards are collected in.
     ('SVUIManagerListInfo', ui_manager_data([('PrizedAnimalCollect', 'Prefabs/UI/PrizedAnimalCollect')])),
     ('ruin_prized_cow_loot', loot_table([fixed_drop('coin', 30)], [])),

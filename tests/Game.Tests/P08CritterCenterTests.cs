@@ -4,7 +4,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 8, the critter center and its photo album, from the player's taps in the started game.
+/// Job 8's critter center and its photo album, and the farmhands' house, from the player's taps in
+/// the started game.
 /// </summary>
 public class P08CritterCenterTests : GameTest
 {
@@ -47,5 +48,39 @@ public class P08CritterCenterTests : GameTest
 		Assert.Equal("critter_bunny", cell.model.critter.id);
 		Assert.False(cell.IsLocked, "the rescued bunny shows locked");
 		Assert.Equal("critter_bunny", Shown("Card").GetComponent<CritterCollectionCard>().critter.id);
+	}
+
+	/// <summary>
+	/// A player who owns a farmhand (a saved game: Rosie in the hero manager's part, her house on the
+	/// farm) taps the house: its dialog shows her card.
+	/// </summary>
+	[Fact]
+	public void TheHeroHouseTappedShowsItsFarmhand()
+	{
+		SVBlobIO store = new SVBlobIO();
+		store.Contents = Json.Serialize(new Dictionary<string, object>
+		{
+			{ "Entities", new Dictionary<string, object> { { "static", new List<object>
+				{
+					new Dictionary<string, object> { { "id", "p08_hero_house" }, { "x", -40f }, { "y", 0f }, { "z", -1f } },
+				} } } },
+			{ "HeroManager", new Dictionary<string, object>
+				{
+					{ "heroes", new Dictionary<string, object> { { "hero_rosie", new Dictionary<string, object>
+						{
+							{ "st", new Dictionary<string, object> { { "uid", "hero_rosie" }, { "isp", true }, { "pid", "hero_rosie" } } },
+						} } } },
+				} },
+		});
+		store.WriteContentsToLocalStorageImmediate();
+		StartGame();
+
+		TapEntity(Entity("p08_hero_house"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(Shown("HeroHouseDialog(Clone)") != null, "the tap opened no house dialog");
+		CastleKeepCard card = Shown("Heroes").GetComponentInChildren<CastleKeepCard>();
+		Assert.True(card != null, "the house shows no farmhand");
+		Assert.Equal("hero_rosie", card.Hero.id);
 	}
 }
