@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
 using Xunit;
 
@@ -22,10 +24,7 @@ public abstract class GameTest : IDisposable
 
 	protected GameTest()
 	{
-		EngineLoop.Reset();
-		ClearStaticEvents();
-		ForgetPackages();
-		ForgetAlliances();
+		AsNewProcess();
 		_dataPath = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(_dataPath);
 		EngineLoop.DataPath = _dataPath;
@@ -46,6 +45,38 @@ public abstract class GameTest : IDisposable
 		catch (IOException)
 		{
 		}
+	}
+
+	/// <summary>
+	/// What a new process starts without: the engine's objects, the handlers on the game's static
+	/// events, the SDK's packages and the alliances known.
+	/// </summary>
+	static void AsNewProcess()
+	{
+		EngineLoop.Reset();
+		ClearStaticEvents();
+		ForgetPackages();
+		ForgetAlliances();
+	}
+
+	/// <summary>
+	/// The application ends and starts again in the same data folder, as a new process; the server
+	/// stand-in keeps running.
+	/// </summary>
+	protected static void Restart()
+	{
+		AsNewProcess();
+		StartGame();
+	}
+
+	/// <summary>
+	/// Writes the saved game the next start loads, in the blob form SVGameManager saves.
+	/// </summary>
+	protected static void WriteSavedGame(Dictionary<string, object> blob)
+	{
+		SVBlobIO store = new SVBlobIO();
+		store.Contents = Json.Serialize(blob);
+		store.WriteContentsToLocalStorageImmediate();
 	}
 
 	static void ClearStaticEvents()

@@ -104,7 +104,7 @@ public class P03JobTests : GameTest
 		Assert.True(File.Exists(Path.Combine(EngineLoop.DataPath, "UserBlob_B")));
 
 		File.Delete(Path.Combine(EngineLoop.DataPath, "UserBlob"));
-		P23ShellTests.Restart();
+		Restart();
 
 		Assert.Equal(coins, InventoryHelper.Currency.GetCount(SVInventory.SoftCurrency));
 	}

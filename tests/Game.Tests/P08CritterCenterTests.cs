@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
 using Xunit;
 
@@ -29,12 +28,10 @@ public class P08CritterCenterTests : GameTest
 		{
 			{ "id", "p08_critter_center" }, { "x", -18f }, { "y", 0f }, { "z", -46f },
 		};
-		SVBlobIO store = new SVBlobIO();
-		store.Contents = Json.Serialize(new Dictionary<string, object>
+		WriteSavedGame(new Dictionary<string, object>
 		{
 			{ "Entities", new Dictionary<string, object> { { "static", new List<object> { habitat, center } } } },
 		});
-		store.WriteContentsToLocalStorageImmediate();
 		StartGame();
 
 		TapEntity(Entity("habitat_meadow"));
@@ -57,8 +54,7 @@ public class P08CritterCenterTests : GameTest
 	[Fact]
 	public void TheHeroHouseTappedShowsItsFarmhand()
 	{
-		SVBlobIO store = new SVBlobIO();
-		store.Contents = Json.Serialize(new Dictionary<string, object>
+		WriteSavedGame(new Dictionary<string, object>
 		{
 			{ "Entities", new Dictionary<string, object> { { "static", new List<object>
 				{
@@ -72,7 +68,6 @@ public class P08CritterCenterTests : GameTest
 						} } } },
 				} },
 		});
-		store.WriteContentsToLocalStorageImmediate();
 		StartGame();
 
 		TapEntity(Entity("p08_hero_house"));

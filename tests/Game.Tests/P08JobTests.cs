@@ -79,22 +79,25 @@ public class P08JobTests : GameTest
 
 	/// <summary>
 	/// A saved game whose farm holds the entity with its scripts' saved parts, as the game saves
-	/// them; the start loads it instead of the new farm.
+	/// them (and the prefab its new-farm entry names, if any); the start loads it instead of the
+	/// new farm.
 	/// </summary>
-	static void SaveGameWith(string protoId, Vector3 position, string script, Dictionary<string, object> part)
+	static void SaveGameWith(string protoId, Vector3 position, string script, Dictionary<string, object> part, string prefab = null)
 	{
 		Dictionary<string, object> entity = new Dictionary<string, object>
 		{
 			{ "id", protoId }, { "x", position.x }, { "y", position.y }, { "z", position.z },
 			{ "data", new Dictionary<string, object> { { script, part } } },
 		};
+		if (prefab != null)
+		{
+			entity["prefab"] = prefab;
+		}
 		Dictionary<string, object> blob = new Dictionary<string, object>
 		{
 			{ "Entities", new Dictionary<string, object> { { "static", new List<object> { entity } } } },
 		};
-		SVBlobIO store = new SVBlobIO();
-		store.Contents = Json.Serialize(blob);
-		store.WriteContentsToLocalStorageImmediate();
+		WriteSavedGame(blob);
 	}
 
 	/// <summary>
@@ -241,21 +244,11 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void ACritterThatHasComeIsCollectedByATapOnItsHabitat()
 	{
-		Dictionary<string, object> entity = new Dictionary<string, object>
+		SaveGameWith("habitat_meadow", new Vector3(-40f, 0f, -15f), "CritterHabitat", new Dictionary<string, object>
 		{
-			{ "id", "habitat_meadow" }, { "prefab", "Habitats/habitat_meadow" }, { "x", -40f }, { "y", 0f }, { "z", -15f },
-			{ "data", new Dictionary<string, object> { { "CritterHabitat", new Dictionary<string, object>
-				{
-					{ "state", (long)CritterHabitatState.Active }, { "feed", "treat_seeds" }, { "critter", "critter_bunny" },
-					{ "startTime", SVTime.CurrentUnix() - 700 },
-				} } } },
-		};
-		SVBlobIO store = new SVBlobIO();
-		store.Contents = Json.Serialize(new Dictionary<string, object>
-		{
-			{ "Entities", new Dictionary<string, object> { { "static", new List<object> { entity } } } },
-		});
-		store.WriteContentsToLocalStorageImmediate();
+			{ "state", (long)CritterHabitatState.Active }, { "feed", "treat_seeds" }, { "critter", "critter_bunny" },
+			{ "startTime", SVTime.CurrentUnix() - 700 },
+		}, "Habitats/habitat_meadow");
 		StartGame();
 		GameObject habitatObject = Entity("habitat_meadow");
 		CritterHabitat habitat = habitatObject.GetComponent<CritterHabitat>();
@@ -313,22 +306,12 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void AForagersGatheredGoodsAreCollectedByATap()
 	{
-		Dictionary<string, object> entity = new Dictionary<string, object>
+		SaveGameWith("forager_shelly", new Vector3(-12f, 0f, -15f), "HirableForager", new Dictionary<string, object>
 		{
-			{ "id", "forager_shelly" }, { "prefab", "Foragers/forager_shelly" }, { "x", -12f }, { "y", 0f }, { "z", -15f },
-			{ "data", new Dictionary<string, object> { { "HirableForager", new Dictionary<string, object>
-				{
-					{ "State", (long)HirableForagerState.Gathering }, { "StateEndTimestamp", SVTime.CurrentUnix() - 1 }, { "SearchItem", "berries" }, { "CollectItemQuantity", 2L },
-					{ "UsedTrial", true }, { "HireEndTimestamp", SVTime.CurrentUnix() + 3000 },
-					{ "CooldownEndTimestamp", SVTime.CurrentUnix() + 3000 },
-				} } } },
-		};
-		SVBlobIO store = new SVBlobIO();
-		store.Contents = Json.Serialize(new Dictionary<string, object>
-		{
-			{ "Entities", new Dictionary<string, object> { { "static", new List<object> { entity } } } },
-		});
-		store.WriteContentsToLocalStorageImmediate();
+			{ "State", (long)HirableForagerState.Gathering }, { "StateEndTimestamp", SVTime.CurrentUnix() - 1 }, { "SearchItem", "berries" }, { "CollectItemQuantity", 2L },
+			{ "UsedTrial", true }, { "HireEndTimestamp", SVTime.CurrentUnix() + 3000 },
+			{ "CooldownEndTimestamp", SVTime.CurrentUnix() + 3000 },
+		}, "Foragers/forager_shelly");
 		StartGame();
 		GameObject forager = Entity("forager_shelly");
 		HirableForagerViewModel viewModel = forager.GetComponent<HirableForagerViewModel>();
@@ -559,9 +542,7 @@ public class P08JobTests : GameTest
 		{
 			{ SVLevelManager.LevelCurrencyName, (long)level }, { SVLevelManager.XpCurrencyName, 1000L },
 		};
-		SVBlobIO store = new SVBlobIO();
-		store.Contents = Json.Serialize(blob);
-		store.WriteContentsToLocalStorageImmediate();
+		WriteSavedGame(blob);
 	}
 
 	/// <summary>
@@ -624,9 +605,7 @@ public class P08JobTests : GameTest
 						} } } },
 				} },
 		};
-		SVBlobIO store = new SVBlobIO();
-		store.Contents = Json.Serialize(blob);
-		store.WriteContentsToLocalStorageImmediate();
+		WriteSavedGame(blob);
 		StartGame();
 		GameObject site = Entity("ruin_old_mill");
 

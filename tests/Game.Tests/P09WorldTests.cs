@@ -331,11 +331,11 @@ public class P09WorldTests : GameTest
 		StartGame();
 		Assert.True(EngineLoop.RunUntil(() => Shown("Construction_p09_building_shed") != null, 30 * 5), "the shed's construction site is not shown");
 		EngineLoop.Pause(true);
-		P23ShellTests.Restart();
+		Restart();
 
 		MultiStageBuilding shed = RebuildTheShed();
 		EngineLoop.Pause(true);
-		P23ShellTests.Restart();
+		Restart();
 		EngineLoop.Run(30 * 3);
 
 		Assert.Empty(EngineLoop.Exceptions);

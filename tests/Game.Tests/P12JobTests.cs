@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Legacy.Wellezo.Dravalin;
-using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
 using Xunit;
 
@@ -101,9 +100,7 @@ public class P12JobTests : GameTest
 		{
 			{ "lap", then }, { "lits", new List<object> { then } }, { "nds", 1L },
 		};
-		SVBlobIO store = new SVBlobIO();
-		store.Contents = Json.Serialize(new Dictionary<string, object> { { "RUXManager", rux } });
-		store.WriteContentsToLocalStorageImmediate();
+		WriteSavedGame(new Dictionary<string, object> { { "RUXManager", rux } });
 		StartGame();
 		GameObject card = null;
 		Assert.True(EngineLoop.RunUntil(() => (card = Shown("RUXMOTD(Clone)")) != null, 60), "no daily drip card");
@@ -318,11 +315,9 @@ public class P12JobTests : GameTest
 	static void SaveSharedReward()
 	{
 		Dictionary<string, object> reward = new Dictionary<string, object> { { "appKey", "FVCE" }, { "id", "coin" }, { "quantity", 25L } };
-		SVBlobIO store = new SVBlobIO();
-		store.Contents = Json.Serialize(new Dictionary<string, object>
+		WriteSavedGame(new Dictionary<string, object>
 		{
 			{ "VilleRewardManager", new Dictionary<string, object> { { "earned", new List<object> { reward } } } },
 		});
-		store.WriteContentsToLocalStorageImmediate();
 	}
 }

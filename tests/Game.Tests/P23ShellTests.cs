@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
 using Xunit;
@@ -11,19 +10,6 @@ using Xunit;
 /// </summary>
 public class P23ShellTests : GameTest
 {
-	/// <summary>
-	/// The application ends and starts again in the same data folder, as a new process: the
-	/// engine, the static events and the SDK's packages go; the server stand-in keeps running.
-	/// </summary>
-	internal static void Restart()
-	{
-		EngineLoop.Reset();
-		typeof(GameTest).GetMethod("ClearStaticEvents", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-		ForgetPackages();
-		ForgetAlliances();
-		StartGame();
-	}
-
 	/// <summary>
 	/// The game data ids of the new farm's fixed buildings, one a building.
 	/// </summary>
