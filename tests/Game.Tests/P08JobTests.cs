@@ -333,32 +333,7 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void APrizedAnimalsRewardsAreCollectedFromItsPen()
 	{
-		SaveGameWith("ruin_prized_cow", new Vector3(-40f, 0f, 10f), "RuinBehavior", new Dictionary<string, object>
-		{
-			{ "state", 1L }, { "endTime", SVTime.CurrentUnix() - 10 },
-		});
-		StartGame();
-		string coinsId = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
-		int coins = Currency.GetCount(coinsId);
-
-		// The pen's bar fills up.
-		EngineLoop.RunSeconds(2f);
-
-		TapEntity(Entity("ruin_prized_cow"));
-		Assert.True(Shown("PrizedAnimalCollect(Clone)") != null, "the tap opened no collect dialog");
-		EngineLoop.RunSeconds(3f);
-		foreach (FarmSceneCollectReward reward in Object.FindObjectsOfType<FarmSceneCollectReward>())
-		{
-			if (reward.gameObject.activeInHierarchy)
-			{
-				Tap(reward.Button.gameObject);
-			}
-		}
-		EngineLoop.RunSeconds(3f);
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(coins + 30, Currency.GetCount(coinsId));
-		Assert.False(Entity("ruin_prized_cow").GetComponent<RuinBehavior>().IsExploring, "the pen is not idle again");
+		Assert.Equal(30, CollectEndedRuin("ruin_prized_cow", new Vector3(-40f, 0f, 10f), "PrizedAnimalCollect(Clone)"));
 	}
 
 	/// <summary>
@@ -368,7 +343,17 @@ public class P08JobTests : GameTest
 	[Fact]
 	public void AnAdventuresRewardsAreCollectedFromTheOldMill()
 	{
-		SaveGameWith("ruin_old_mill", new Vector3(-30f, 0f, -46f), "RuinBehavior", new Dictionary<string, object>
+		Assert.Equal(20, CollectEndedRuin("ruin_old_mill", new Vector3(-30f, 0f, -46f), "FarmScene-CollectPrizes(Clone)"));
+		Assert.Null(Shown("FarmScene-CollectPrizes(Clone)"));
+	}
+
+	/// <summary>
+	/// A saved game where the site's time is up; the player taps the site (once its bar filled up),
+	/// then each reward of the collect dialog it opens. The coins gained; the site is idle again.
+	/// </summary>
+	static int CollectEndedRuin(string ruinId, Vector3 position, string dialogName)
+	{
+		SaveGameWith(ruinId, position, "RuinBehavior", new Dictionary<string, object>
 		{
 			{ "state", 1L }, { "endTime", SVTime.CurrentUnix() - 10 },
 		});
@@ -379,8 +364,8 @@ public class P08JobTests : GameTest
 		// The site's bar fills up.
 		EngineLoop.RunSeconds(2f);
 
-		TapEntity(Entity("ruin_old_mill"));
-		Assert.True(Shown("FarmScene-CollectPrizes(Clone)") != null, "the tap opened no collect dialog");
+		TapEntity(Entity(ruinId));
+		Assert.True(Shown(dialogName) != null, "the tap opened no collect dialog");
 		EngineLoop.RunSeconds(3f);
 		foreach (FarmSceneCollectReward reward in Object.FindObjectsOfType<FarmSceneCollectReward>())
 		{
@@ -392,9 +377,8 @@ public class P08JobTests : GameTest
 		EngineLoop.RunSeconds(3f);
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(coins + 20, Currency.GetCount(coinsId));
-		Assert.Null(Shown("FarmScene-CollectPrizes(Clone)"));
-		Assert.False(Entity("ruin_old_mill").GetComponent<RuinBehavior>().IsExploring, "the old mill is not idle again");
+		Assert.False(Entity(ruinId).GetComponent<RuinBehavior>().IsExploring, "the site is not idle again");
+		return Currency.GetCount(coinsId) - coins;
 	}
 
 	/// <summary>
