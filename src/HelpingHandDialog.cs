@@ -38,7 +38,7 @@ public class HelpingHandDialog : MonoBehaviour
 		}
 		foreach (ProtoHero hero in heroes.Values)
 		{
-			if (hero.heroType != HeroType.Hero)
+			if (hero.heroType == HeroType.Hero)
 			{
 				GameObject cell = NGUITools.AddChild(grid.gameObject, cellPrefab.gameObject);
 				cell.GetComponent<HelpingHandDonateCell>().Setup(this, hero, true);

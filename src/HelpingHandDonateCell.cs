@@ -183,7 +183,7 @@ public class HelpingHandDonateCell : MonoBehaviour
 						lootId = masteryLevel.lootTableId;
 					}
 				}
-				ProtoLootTable table = PelneVexDatabase.GetDataByTypeAndId<ProtoLootTable>(lootId);
+				ProtoLootTable table = string.IsNullOrEmpty(lootId) ? null : PelneVexDatabase.GetDataByTypeAndId<ProtoLootTable>(lootId);
 				if(table != null)
 				{
 					foreach(var drop in table.heroDrops)

@@ -1175,6 +1175,8 @@ ENTRIES = [
                                                        ('PostTweetDialog', 'Prefabs/UI/PostTweetDialog'),
                                                        ('CommunityDialog', 'Prefabs/UI/CommunityDialog'),
                                                        ('AllianceV2ManagerDialog', 'Prefabs/UI/AllianceV2ManagerDialog')])),
+    # The alliance chat's helping-hand dialog (P06): a help request's help button opens it by type.
+    ('SVUIManagerListInfo@p06_chat', ui_manager_data([('HelpingHandDialog', 'Prefabs/UI/HelpingHandDialog')])),
     # ---- Social gifts (P06): a gift waits a week unseen and three days once seen; a
     # player sends the same player one gift a day; the game asks for its gifts every five minutes.
     ('SocialGift_UnseenExpirySeconds', setting('604800')),

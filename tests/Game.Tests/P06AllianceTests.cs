@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
 using Legacy.Wellezo.Dravalin;
+using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
 using Xunit;
 
@@ -108,35 +113,77 @@ public class P06AllianceTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 50 (donate) over job 51's conversation: a farmhand lent to the member who asked (the
-	/// message the helping hand dialog sends) is posted to the alliance's notification conversation
-	/// (joined as the chat panel joins it); the conversation fetched again holds it.
+	/// Jobs 51 and 50 (donate) from the HUD: in another player's alliance, whose leader asked the
+	/// alliance for help, the player opens the community dialog (the boost bar's add cell) and taps
+	/// the club tab: the chat shows the leader's request; the player types and sends a message,
+	/// which the server keeps and the chat shows; the request's help button opens the helping-hand
+	/// dialog, whose farmhand's send button lends the farmhand to the leader (the leader reads it in
+	/// the alliance's notification conversation).
 	/// </summary>
 	[Fact]
-	public void ALentFarmhandIsPostedToTheAlliance()
+	public void AllianceChatSendsAMessageAndLendsAFarmhandToAMemberWhoAskedForHelp()
 	{
 		StartGame();
-		CreateAlliance("Helping Hands");
-		AllianceChatController notifications = new AllianceChatController(AllianceChatConversationType.Notif);
-		Join(notifications, false);
-		AllianceChatMessage lend = new AllianceChatMessage(HelpingHandDialog.LendHeroAction) { Payload = "hero_rosie,900002" };
-		string error = "no answer";
-		AllianceManager.SendCustomMessageToChat(AllianceChatManager.NotifConversation, lend, e => error = e);
-		Assert.True(EngineLoop.RunUntil(() => error != "no answer", kMaxFrames), "the farmhand was not lent");
-		Assert.Null(error);
+		const string leader = "5301";
+		P06JobTests.AnotherPlayersAlliance(leader, "Chatters");
+		Tap(P06JobTests.JoinAllianceFromTheBoostsPanel().transform.Find("CloseButton").gameObject);
+		EngineLoop.RunSeconds(1);
+		string notifs = AllianceManager.CurrentAlliance.Id + AllianceChatManager.NotifSuffix;
+		// The leader's help request for an order, as the leader's game posts it to the alliance.
+		SocialHelpRequest request = new SocialHelpRequest { _orderboardId = "wholesale", _type = SocialHelpRequestType.Club, _itemId = "wheat", _itemQty = 5, _requesterId = leader };
+		AllianceChatMessage asked = new AllianceChatMessage(AllianceChatPanel.HelpRequestAction) { Payload = request.Serialize() };
+		MemberCalls(leader, "join", notifs, null);
+		MemberCalls(leader, "addMessage", notifs, new Dictionary<string, object> { { "message", asked.Action }, { "meta", Json.Serialize(asked.ToExtraData()) } });
 
-		Join(notifications, true);
-		AllianceChatMessage lent = AllianceChatMessage.FromConversationMessage(Assert.Single(notifications.Conversation.ReceivedMessages));
-		Assert.Equal(HelpingHandDialog.LendHeroAction, lent.Action);
-		Assert.Equal("hero_rosie,900002", lent.Payload);
-		Assert.Equal(SVGameManager.PlayerIDString, lent.FromZid);
+		Tap(Shown("AddBoostButton"));
+		Tap(Shown("FarmClubTab"));
+		Assert.True(RunUntilAnswered(() => Shown("AllianceChatHelpRequestCell(Clone)") != null), "the chat did not show the request");
+		Transform chat = Shown("AllianceChatPanel(Clone)").transform;
+		chat.Find("Input").GetComponent<UIInput>().value = "hello club";
+		Tap(chat.Find("SendButton").gameObject);
+		Assert.True(RunUntilAnswered(() => chat.Find("Messages").GetComponentsInChildren<UILabel>().Any(l => l.text == "hello club")), "the sent message was not shown");
+		Assert.Equal("hello club", AllianceChatManager.ChatConversation.ReceivedMessages.Single(m => m.FromZid == SVGameManager.PlayerIDString).Text);
+
+		Tap(Shown("AllianceChatHelpRequestCell(Clone)").transform.Find("HelpButton").gameObject);
+		Tap(Shown("HelpingHandDialog(Clone)").transform.Find("Farmhands/HelpingHandDonateCell(Clone)/SendButtonOn/SendButton").gameObject);
+		Dictionary<string, object> lent = null;
+		Assert.True(RunUntilAnswered(() =>
+		{
+			Dictionary<string, object> read = MemberCalls(leader, "get", null, new Dictionary<string, object> { { "conversationIds", new List<object> { notifs } }, { "infoTypes", new List<object> { "messages" } } });
+			lent = ((Dictionary<string, object>)((Dictionary<string, object>)read[notifs])["messages"]).Values.Cast<Dictionary<string, object>>().FirstOrDefault(m => (string)m["zid"] == SVGameManager.PlayerIDString);
+			return lent != null;
+		}), "the farmhand was not lent");
+		Dictionary<string, object> meta = (Dictionary<string, object>)Json.Deserialize((string)lent["meta"]);
+		Assert.Equal(HelpingHandDialog.LendHeroAction, meta[AllianceChatMessage.ActionKey]);
+		Assert.Equal("hero_rosie," + leader, meta[AllianceChatMessage.PayloadKey]);
+		EngineLoop.RunSeconds(1);
+		Assert.Null(Shown("HelpingHandDialog(Clone)"));
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	static void Join(AllianceChatController controller, bool again)
+	/// <summary>
+	/// Another player's game calls the server's conversations (as that player); the call's answer.
+	/// </summary>
+	static Dictionary<string, object> MemberCalls(string memberId, string method, string conversationId, Dictionary<string, object> arguments)
 	{
-		controller.Refresh(again);
-		Assert.True(EngineLoop.RunUntil(() => !controller.Busy, kMaxFrames), "the conversation was not joined");
-		Assert.True(controller.Success);
+		Dictionary<string, object> args = arguments ?? new Dictionary<string, object>();
+		args["userId"] = memberId;
+		if (conversationId != null)
+		{
+			args["conversationId"] = conversationId;
+		}
+		Dictionary<string, object> payload = new Dictionary<string, object>
+		{
+			{ "t", new Dictionary<string, object> { { "u", memberId } } },
+			{ "c", new List<object> { new Dictionary<string, object> { { "m", "Conversations." + method }, { "al", args } } } }
+		};
+		using (HttpClient http = new HttpClient())
+		{
+			HttpResponseMessage reply = http.PostAsync(Server.GameServer.Url + "/dapi", new StringContent("v=1&p=" + Uri.EscapeDataString(Json.Serialize(payload)), Encoding.UTF8, "application/x-www-form-urlencoded")).Result;
+			Dictionary<string, object> call = (Dictionary<string, object>)((List<object>)((Dictionary<string, object>)Json.Deserialize(reply.Content.ReadAsStringAsync().Result))["calls"])[0];
+			Assert.Equal("ok", call["result"]);
+			return call["data"] as Dictionary<string, object>;
+		}
 	}
 
 	static AllianceInfo RefreshMembers(AllianceInfo alliance)

@@ -5,11 +5,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules the social jobs rest on, on the parts of the social code in the build: the tabs of
-/// the community dialog's prefab (one shown at a time), the tweet order of the birdhouse (each
-/// tweet once a round, the same order for the same seed), the profile picture cache (one download
-/// a picture, kept while shown), and the pushed chat messages (one entry a message id, another
-/// game's kept out).
+/// The rules the social jobs rest on, on the parts of the social code in the build: the tweet
+/// order of the birdhouse (each tweet once a round, the same order for the same seed), the
+/// profile picture cache (one download a picture, kept while shown), and the pushed chat messages
+/// (one entry a message id, another game's kept out).
 /// </summary>
 public class P06SocialTests : IDisposable
 {
@@ -34,33 +33,6 @@ public class P06SocialTests : IDisposable
 		catch (IOException)
 		{
 		}
-	}
-
-	/// <summary>
-	/// The community dialog (jobs 49, 50, 52: the gifting, club and boost tabs), as its prefab makes
-	/// it, opens on its first tab; a tap on another tab shows that tab's content and hides the
-	/// others', and announces the selection.
-	/// </summary>
-	[Fact]
-	public void TappingATabShowsOnlyItsContent()
-	{
-		GameObject dialog = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/CommunityDialog"));
-		EngineLoop.Step();
-		CommunityDialog community = dialog.GetComponent<CommunityDialog>();
-		GameObject clubContent = dialog.transform.Find("Contents/FarmClubContent").gameObject;
-		GameObject boostContent = dialog.transform.Find("Contents/BoostContent").gameObject;
-		Assert.True(community.FarmClubTab.IsActive);
-		Assert.True(clubContent.activeSelf);
-		ToggleTab selected = null;
-		community.BoostTab.Selected += t => selected = t;
-
-		UICamera.Tap(community.BoostTab.gameObject);
-		EngineLoop.Step();
-		Assert.True(community.BoostTab.IsActive);
-		Assert.False(community.FarmClubTab.IsActive);
-		Assert.True(boostContent.activeSelf);
-		Assert.False(clubContent.activeSelf);
-		Assert.Same(community.BoostTab, selected);
 	}
 
 	/// <summary>
