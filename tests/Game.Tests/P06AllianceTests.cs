@@ -15,13 +15,17 @@ using Xunit;
 public class P06AllianceTests : GameTest
 {
 	/// <summary>
-	/// Job 50/51: a player in no alliance has no alliance chat; a message to the alliance reports
-	/// it.
+	/// Job 50/51: a player in no alliance has no alliance chat: below the alliances' level the club
+	/// tab shows them locked; a message to the alliance reports it.
 	/// </summary>
 	[Fact]
 	public void AllianceChatNeedsAnAlliance()
 	{
 		StartGame();
+		Tap(Shown("AddBoostButton"));
+		Tap(Shown("FarmClubTab"));
+		Assert.NotNull(Shown("AllianceChatLocked(Clone)"));
+		Assert.Null(Shown("AllianceChatPanel(Clone)"));
 		Assert.NotNull(AllianceManager.Instance);
 		Assert.False(AllianceManager.InAlliance);
 		Assert.False(AllianceChatManager.AllConversationsAreValid());
