@@ -65,7 +65,7 @@ public static class GameScenes
 		new SceneObject("SchedulerManager").With("SchedulerManager"),
 		new SceneObject("StatManager").With("StatManager"),
 		// The interface: an NGUI root with its panel and the interface manager, and its camera.
-		new SceneObject("UI Root", UILayer)
+		new SceneObject("UI Root (2D)", UILayer)
 			.With("UIRoot")
 			.With("UIPanel")
 			.With("SVUIManager", "FirstTimeIntroPrefabPaths", FirstTimeIntroSlides, "_dooberPanel", new SceneRef("Doobers", "UIPanel"))

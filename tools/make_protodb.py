@@ -936,6 +936,8 @@ ENTRIES = [
     # takes the first loot table).
     ('p12_midlevel_60', msg((233, msg((2, 60), (3, 'p12_midlevel_60_loot'))))),
     ('p12_midlevel_60_loot', loot_table([fixed_drop('corn', 4)], [])),
+    # The next level's preview (job 37), opened by a tap on the HUD's level bar.
+    ('SVUIManagerListInfo@p12_levelup', ui_manager_data([('XPLevelUpInfoDialog', 'Prefabs/UI/XPLevelUpInfoDialog')])),
     ('MidLevelEncouragementTuning', setting('1')),
     ('ach_first_farm_loot', loot_table([fixed_drop('coin', 10)], [])),
     # A dynamic quest series of farm quests: one story (its reward a loot table) over one task (3

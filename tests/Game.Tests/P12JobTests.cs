@@ -67,6 +67,41 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 37: a new player taps the HUD's level bar: the next level's preview opens, over which the
+	/// bar stays shown; it tells of level 2, of the 60 xp to its mid-level mark (which comes first),
+	/// shows what level 2 awards (5 wheat) beside the mark's reward (4 corn); its button closes it
+	/// and the bar goes back to the HUD.
+	/// </summary>
+	[Fact]
+	public void TappingTheLevelBarPreviewsTheNextLevel()
+	{
+		StartGame();
+		GameObject bar = Shown("XpLevelBar");
+		Transform hud = bar.transform.parent;
+
+		Tap(bar);
+		GameObject dialog = Shown("XPLevelUpInfoDialog(Clone)");
+		Assert.True(dialog != null, "no preview of the next level");
+		EngineLoop.Run(5);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(bar.activeInHierarchy);
+		Assert.Equal("UI Root (2D)", bar.transform.parent.name);
+		Assert.Equal("On the way to level 2!", dialog.transform.Find("Title").GetComponent<UILabel>().text);
+		Assert.Equal("60 more XP to the next reward.", Shown("MidLevelBody").GetComponent<UILabel>().text);
+		Assert.Null(Shown("LevelUpBody"));
+		LevelUpItemCell[] cells = dialog.transform.Find("TwoPaneItems").GetComponentsInChildren<LevelUpItemCell>();
+		Assert.Contains(cells, cell => cell.NameLabel.text == "Wheat" && cell.AmountLabel.text == "5" && cell.AmountLabel.gameObject.activeSelf);
+		MidLevelItemCell reward = dialog.transform.Find("TwoPane/Rewards").GetComponentInChildren<MidLevelItemCell>();
+		Assert.Equal("4 corn", reward.Label.text);
+
+		Tap(dialog.transform.Find("Button").gameObject);
+		EngineLoop.Run(30);
+		Assert.Null(Shown("XPLevelUpInfoDialog(Clone)"));
+		Assert.Same(hud, bar.transform.parent);
+	}
+
+	/// <summary>
 	/// The daily drip (job 38, whose MOTD a new game does not show): its collect grants the day's
 	/// loot once a day.
 	/// </summary>
