@@ -472,10 +472,31 @@ public class PrizedAnimalCollect : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Every reward is collected: the dialog closes, and its close finishes the animal's run.
+	/// Every reward is collected: when the tend raises the animal's mastery level, the mastery
+	/// level-up dialog shows it first and closes this one as it goes; otherwise the dialog closes.
+	/// Its close finishes the animal's run.
 	/// </summary>
 	void ShowMasteryLevelUp()
 	{
+		if (_ruin.ShouldLevelUpMasteryAfterTend())
+		{
+			MasteryLevelUp levelUp = SVUIManager.Instance.OpenCustomDialog<MasteryLevelUp>();
+			if (levelUp != null)
+			{
+				_currentState = State.LEVEL_UP_DIALOG;
+				levelUp.Setup(_ruin, () =>
+				{
+					// The level-up dialog may go with the scene, after this one.
+					if (this != null)
+					{
+						_currentState = State.CLOSING;
+						SVUIManager.Instance.CloseDialog(gameObject);
+					}
+				});
+				return;
+			}
+		}
+
 		_currentState = State.CLOSING;
 		SVUIManager.Instance.CloseDialog(gameObject);
 	}

@@ -937,7 +937,14 @@ ENTRIES = [
     ('p12_midlevel_60', msg((233, msg((2, 60), (3, 'p12_midlevel_60_loot'))))),
     ('p12_midlevel_60_loot', loot_table([fixed_drop('corn', 4)], [])),
     # The next level's preview (job 37), opened by a tap on the HUD's level bar.
-    ('SVUIManagerListInfo@p12_levelup', ui_manager_data([('XPLevelUpInfoDialog', 'Prefabs/UI/XPLevelUpInfoDialog')])),
+    ('SVUIManagerListInfo@p12_levelup', ui_manager_data([('XPLevelUpInfoDialog', 'Prefabs/UI/XPLevelUpInfoDialog'),
+                                                        ('MasteryLevelUp', 'Prefabs/UI/MasteryLevelUp')])),
+    # Mastery (job 37): the prized goat's pen on the new farm, a prized animal whose tend gives 100
+    # mastery points (its mastery levels 1 and 2 at 100 and 300 points); the mastery item its
+    # collect dialog shows, and the dialog a mastery level reached shows.
+    ('p12_prized_goat', ruin('p12_prized_goat_loot', 3600, 1, 1, [(0, 0), (1, 100), (2, 300)], 'Ruins/p12_prized_goat')),
+    ('p12_prized_goat_loot', loot_table([fixed_drop('coin', 10), fixed_drop('mastery', 100)], [])),
+    ('mastery', item('icon_mastery')),
     ('MidLevelEncouragementTuning', setting('1')),
     ('ach_first_farm_loot', loot_table([fixed_drop('coin', 10)], [])),
     # A dynamic quest series of farm quests: one story (its reward a loot table) over one task (3

@@ -102,6 +102,49 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 37, mastery: the prized goat's tend is over (a saved game, its pen on the farm); a tap on
+	/// the pen opens the collect dialog, whose rewards a tap each collects (its 100 mastery points
+	/// fly to the stars). The tend raises the goat to mastery level 1 (of 2), so the mastery
+	/// level-up dialog shows it: one star full; its button closes it and the collect dialog, and
+	/// the goat's mastery is level 1.
+	/// </summary>
+	[Fact]
+	public void APrizedAnimalsTendThatRaisesItsMasteryShowsTheMasteryLevelUp()
+	{
+		Dictionary<string, object> goat = new Dictionary<string, object>
+		{
+			{ "id", "p12_prized_goat" }, { "x", -38f }, { "y", 0f }, { "z", 24f },
+			{ "data", new Dictionary<string, object> { { "RuinBehavior", new Dictionary<string, object> { { "state", 1L }, { "endTime", SVTime.CurrentUnix() - 10 } } } } },
+		};
+		WriteSavedGame(new Dictionary<string, object> { { "Entities", new Dictionary<string, object> { { "static", new List<object> { goat } } } } });
+		StartGame();
+		EngineLoop.RunSeconds(2f);
+
+		TapEntity(Entity("p12_prized_goat"));
+		Assert.True(Shown("PrizedAnimalCollect(Clone)") != null, "the tap opened no collect dialog");
+		EngineLoop.RunSeconds(3f);
+		foreach (FarmSceneCollectReward reward in Object.FindObjectsOfType<FarmSceneCollectReward>())
+		{
+			if (reward.gameObject.activeInHierarchy)
+			{
+				Tap(reward.Button.gameObject);
+			}
+		}
+		GameObject dialog = null;
+		Assert.True(EngineLoop.RunUntil(() => (dialog = Shown("MasteryLevelUp(Clone)")) != null, 300), "no mastery level-up dialog");
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal("Your prized goat has 1 mastery star now!", dialog.transform.Find("Partial/Description").GetComponent<UILabel>().text);
+		Assert.Equal(1f, dialog.transform.Find("Stars/Star1").GetComponent<UISlider>().value);
+		Assert.Equal(0f, dialog.transform.Find("Stars/Star2").GetComponent<UISlider>().value);
+		Tap(dialog.transform.Find("Button").gameObject);
+		EngineLoop.RunSeconds(2f);
+		Assert.Null(Shown("MasteryLevelUp(Clone)"));
+		Assert.Null(Shown("PrizedAnimalCollect(Clone)"));
+		Assert.Equal(1, Entity("p12_prized_goat").GetComponent<RuinBehavior>().MasteryLevel);
+	}
+
+	/// <summary>
 	/// The daily drip (job 38, whose MOTD a new game does not show): its collect grants the day's
 	/// loot once a day.
 	/// </summary>
