@@ -67,7 +67,8 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 37: a new player taps the HUD's level bar: the next level's preview opens, over which the
+	/// Job 37: a new player's level bar on the HUD (level 1, 0 of its 100 xp, a notch for the
+	/// mid-level mark); a tap on it opens the next level's preview, over which the
 	/// bar stays shown; it tells of level 2, of the 60 xp to its mid-level mark (which comes first),
 	/// shows what level 2 awards (5 wheat) beside the mark's reward (4 corn); its button closes it
 	/// and the bar goes back to the HUD.
@@ -78,6 +79,9 @@ public class P12JobTests : GameTest
 		StartGame();
 		GameObject bar = Shown("XpLevelBar");
 		Transform hud = bar.transform.parent;
+		Assert.Equal("1", bar.transform.Find("Star/Level").GetComponent<UILabel>().text);
+		Assert.Equal("0/100", bar.transform.Find("Amount").GetComponent<UILabel>().text);
+		Assert.Equal(1, bar.transform.Find("Bar/Notches").childCount);
 
 		Tap(bar);
 		GameObject dialog = Shown("XPLevelUpInfoDialog(Clone)");
