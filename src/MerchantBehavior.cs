@@ -69,7 +69,9 @@ public class MerchantBehavior : SVTouchBehavior, IPollutableCallbacks
 		_merchantId = id;
 		_merchantInstances.Add(this);
 		_merchantManager = GetComponent<MerchantManagerComponent>();
-		_data = _merchantManager.GetMerchant(string.Empty);
+		// Without a merchant component (the dragon merchant, whose order MerchantManager keeps) the
+		// data comes from MerchantManager.
+		_data = _merchantManager != null ? _merchantManager.GetMerchant(string.Empty) : MerchantManager.Instance.GetMerchant(id);
 		_visual = GetComponent<MerchantUpdateVisual>();
 	}
 
@@ -96,6 +98,11 @@ public class MerchantBehavior : SVTouchBehavior, IPollutableCallbacks
 	public void PopMerchantDialog()
 	{
 		SVDialog prefab = merchantDialogPrefab;
+		if (prefab.GetComponent<DragonMerchantDialog>() != null)
+		{
+			PopDragonMerchantDialog();
+			return;
+		}
 		GameObject gameObject = DialogManager.Instance.OpenDialog(prefab);
 		MerchantManagerComponent component = base.gameObject.GetComponent<MerchantManagerComponent>();
 		if ((bool)gameObject && (bool)component)
@@ -108,6 +115,101 @@ public class MerchantBehavior : SVTouchBehavior, IPollutableCallbacks
 				component2.OfferChanged += _visual.CheckAndUpdateVisual;
 			}
 		}
+	}
+
+	/// <summary>
+	/// A merchant whose dialog is the dragon merchant's visits: it arrives with its order
+	/// (MerchantManager's dragon offers) for its data's activeSeconds and departs when the order
+	/// is filled, skipped or out of time, its next order made; it comes back after its
+	/// waitSeconds, or when the player pays to end the wait. MerchantManager keeps its arrival and
+	/// departure.
+	/// </summary>
+	private void PopDragonMerchantDialog()
+	{
+		MerchantManager manager = MerchantManager.Instance;
+		long now = SVTime.CurrentUnix();
+		long arrival = manager.GetMerchantTimestamp(_merchantId, MerchantManager.ARRIVE_TIMESTAMP);
+		long departure = manager.GetMerchantTimestamp(_merchantId, MerchantManager.DEPART_TIMESTAMP);
+		if (departure < arrival && now - arrival > _data.activeSeconds)
+		{
+			// The visit ran out of time: it departed at its end.
+			departure = arrival + _data.activeSeconds;
+			DepartDragonMerchant(departure);
+		}
+		if (departure >= arrival && now - departure >= _data.waitSeconds)
+		{
+			ArriveDragonMerchant();
+			arrival = now;
+			departure = 0;
+		}
+		List<MerchantOffer> offers = manager.GetDragonOffers(_merchantId);
+		if (offers == null || offers.Count == 0)
+		{
+			return;
+		}
+		if (departure < arrival)
+		{
+			GameObject dialogObject = DialogManager.Instance.OpenDialog(merchantDialogPrefab);
+			if (dialogObject != null)
+			{
+				DragonMerchantDialog dialog = dialogObject.GetComponent<DragonMerchantDialog>();
+				dialog.Setup(_merchantId, offers, arrival, _data.activeSeconds);
+				dialog.Complete += DragonMerchantOrderComplete;
+				dialog.Skip += DragonMerchantOrderSkipped;
+			}
+		}
+		else
+		{
+			DragonMerchantWaitDialog waitDialog = SVUIManager.Instance.OpenCustomDialog<DragonMerchantWaitDialog>();
+			if (waitDialog != null)
+			{
+				waitDialog.Setup(_merchantId, offers, departure, _data.waitSeconds);
+				waitDialog.SkipWait += ArriveDragonMerchant;
+			}
+		}
+	}
+
+	private void ArriveDragonMerchant()
+	{
+		MerchantManager.Instance.SetMerchantTimestamp(_merchantId, MerchantManager.ARRIVE_TIMESTAMP, SVTime.CurrentUnix());
+		MerchantManager.Instance.SetMerchantTimestamp(_merchantId, MerchantManager.DEPART_TIMESTAMP, 0L);
+	}
+
+	/// <summary>
+	/// The visit ends; the next order is made while the merchant is away.
+	/// </summary>
+	private void DepartDragonMerchant(long departure)
+	{
+		MerchantManager.Instance.SetMerchantTimestamp(_merchantId, MerchantManager.DEPART_TIMESTAMP, departure);
+		MerchantManager.Instance.GetNewDragonOffers(_merchantId);
+	}
+
+	/// <summary>
+	/// The order filled: the bonus the dialog promised (its xp and a stamp) is shown and collected
+	/// on the complete dialog, and the merchant departs.
+	/// </summary>
+	private void DragonMerchantOrderComplete()
+	{
+		MerchantManager manager = MerchantManager.Instance;
+		int xpAmount = manager.GetBonusXPAmount(_merchantId);
+		string stamp = manager.GetStampReward();
+		List<KeyValuePair<string, int>> rewards = new List<KeyValuePair<string, int>>();
+		if (stamp != null)
+		{
+			rewards.Add(new KeyValuePair<string, int>(stamp, 1));
+		}
+		rewards.Add(new KeyValuePair<string, int>("xp", xpAmount));
+		SVGameNotifications.RaiseDragonMerchantComplete(stamp, xpAmount, _merchantId);
+		DepartDragonMerchant(SVTime.CurrentUnix());
+		SVUIManager.Instance.QueueDialog(SVUIManager.Instance.GetCustomDialogPrefab<DragonMerchantCompleteDialog>(), delegate(GameObject obj, object data)
+		{
+			obj.GetComponent<DragonMerchantCompleteDialog>().Setup(rewards);
+		});
+	}
+
+	private void DragonMerchantOrderSkipped()
+	{
+		DepartDragonMerchant(SVTime.CurrentUnix());
 	}
 
 	public override bool OnTouch(SVGestureEvent gesture)

@@ -15,6 +15,8 @@ public sealed class MerchantManager : MonoBehaviour, IUserBlobCallbacks2
     // static members
     public static MerchantManager Instance;
     public const string EEE_STAMP_REWARD_EXPERIMENT_KEY = "tt_heli_tuning";
+    public const string ARRIVE_TIMESTAMP = "_arriveTimeStamp";
+    public const string DEPART_TIMESTAMP = "_departTimeStamp";
 
     // public members
     public bool OpenTestMerchant;
@@ -23,6 +25,7 @@ public sealed class MerchantManager : MonoBehaviour, IUserBlobCallbacks2
     private Dictionary<string, ProtoMerchant> _merchantData;
     private Dictionary<string, List<MerchantOffer>> _merchantOffers = new Dictionary<string, List<MerchantOffer>>();
     private Dictionary<string, MerchantOrder> _merchantOrders = new Dictionary<string, MerchantOrder>();
+    private Dictionary<string, long> _merchantTimestamps = new Dictionary<string, long>();
 
 	private List<object> _soldItems10m = new List<object>(0);
 	private List<object> _soldItems1h = new List<object>(0);
@@ -139,6 +142,10 @@ public sealed class MerchantManager : MonoBehaviour, IUserBlobCallbacks2
             // offers up by the same suffix.
             dict.Add(kvp.Key + "_currentOffers", new BlobSaveList((from x in kvp.Value select GetSaveDataForProtoOffer(x)).GetEnumerator(), true));
         }
+        foreach (KeyValuePair<string, long> kvp in _merchantTimestamps)
+        {
+            dict.Add(kvp.Key, kvp.Value);
+        }
 
 		BlobSaveList completed10m = new BlobSaveList();
 		foreach(object item in _soldItems10m)
@@ -205,6 +212,13 @@ public sealed class MerchantManager : MonoBehaviour, IUserBlobCallbacks2
                 // merchant throws on the duplicate key.
                 _merchantOffers.Add(kvp.Key, _offers);
             }
+            foreach (string timestamp in new[] { ARRIVE_TIMESTAMP, DEPART_TIMESTAMP })
+            {
+                if (membersAndValues.ContainsKey(kvp.Key + timestamp))
+                {
+                    _merchantTimestamps[kvp.Key + timestamp] = membersAndValues.GetOrDefault(kvp.Key + timestamp, 0L);
+                }
+            }
         }
 		// A missing sale log restores as an empty list, so the sale-count methods never see null.
 		_soldItems10m = membersAndValues.GetList<object>("completed10m") ?? new List<object>(0);
@@ -226,6 +240,21 @@ public sealed class MerchantManager : MonoBehaviour, IUserBlobCallbacks2
             return _merchantData[merchantId];
         }
         return null;
+    }
+
+    /// <summary>
+    /// A visiting merchant's arrival or departure (ARRIVE_TIMESTAMP, DEPART_TIMESTAMP; Unix time),
+    /// saved beside its offers; 0 before the first.
+    /// </summary>
+    public long GetMerchantTimestamp(string merchantId, string timestamp)
+    {
+        return _merchantTimestamps.GetOrDefault(merchantId + timestamp, 0L);
+    }
+
+    public void SetMerchantTimestamp(string merchantId, string timestamp, long value)
+    {
+        _merchantTimestamps[merchantId + timestamp] = value;
+        SVGameManager.RequestSaveUserBlob();
     }
 
     public int GetOfferCount(string merchantId, string id)

@@ -114,6 +114,15 @@ public static class SVGameNotifications
 		}
 	}
 
+	public static void RaiseDragonMerchantComplete(string bonusPearl, int bonusXP, string merchantId)
+	{
+		DragonMerchantCompleteHandler handler = DragonMerchantComplete;
+		if (handler != null)
+		{
+			handler(bonusPearl, bonusXP, merchantId);
+		}
+	}
+
 	public static void RaiseFriendGiftAccepted()
 	{
 		FriendGiftAcceptedHandler handler = FriendGiftAccepted;

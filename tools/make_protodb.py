@@ -734,12 +734,24 @@ ENTRIES = [
     ('LHHardMinimumItemStack', tuning('1')),
     ('LHHardMaximumItemStack', tuning('2')),
     # The dragon merchant (wholesaler's crates): a quick, a middling and a slow good, the order's
-    # difficulty (E3D) from a tuning.
+    # difficulty (E3D) from a tuning; two goods of each kind, as the next order takes none of the
+    # last's. It opens at level 3, whose crates hold three. On the new farm (Merchants/p11_dragon).
     ('p11_dragon', p11_merchant(3, 3, 0, 86400, 3600, [('p11_dragon', 'p11_jam', 0, 0, 0),
                                                        ('p11_dragon', 'p11_pie', 0, 0, 0),
-                                                       ('p11_dragon', 'p11_cake', 0, 0, 0)], check_crafting=True)),
+                                                       ('p11_dragon', 'p11_cake', 0, 0, 0),
+                                                       ('p11_dragon', 'p11_cheese', 0, 0, 0),
+                                                       ('p11_dragon', 'p11_butter', 0, 0, 0),
+                                                       ('p11_dragon', 'p11_honey', 0, 0, 0)],
+                                check_crafting=True, level_unlock=3, prefab='Merchants/p11_dragon')),
+    ('p11_butter', p11_item('icon_butter', offer_price=50, offer_xp=5, make_seconds=1200, level_unlock=1)),
+    ('p11_honey', p11_item('icon_honey', offer_price=80, offer_xp=8, make_seconds=3600, level_unlock=1)),
+    # Its dialog's buy-through: a quarter off the missing goods' price, at most 50 keys.
+    ('WholesalerDiscount', tuning('0.25')),
+    ('WholesalerBuyThroughMaxKeys', tuning(expression=expr('50'))),
     ('E3dTuningId', setting('p11_e3d')),
     ('p11_e3d', tuning(expression=expr('5'))),
+    # A returning player's difficulty: the same, so a later order keeps it.
+    ('WholesalerLapserTuningReset', tuning(expression=expr('5'))),
     ('WholesalerShortTime', tuning('5')),
     ('WholesalerLongTime', tuning('60')),
     ('WholesalerShortWorkTime', tuning('10')),
@@ -808,6 +820,7 @@ ENTRIES = [
     ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog'),
                                                 ('WholesalerInfoDialog', 'Prefabs/UI/WholesalerInfoDialog'),
                                                 ('DragonMerchantCompleteDialog', 'Prefabs/UI/DragonMerchantCompleteDialog'),
+                                                ('DragonMerchantWaitDialog', 'Prefabs/UI/DragonMerchantWaitDialog'),
                                                 ('TradeSellDialog', 'Prefabs/UI/TradeSellDialog')],
                                                ['Prefabs/UI/PrizeBoxDialog', 'Prefabs/UI/WholesalerDialog',
                                                 'Prefabs/UI/GameOfChanceDialog'])),

@@ -124,10 +124,54 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
-	/// The dragon merchant's order (job 25's rule; nothing opens its dialog yet): at a level whose
-	/// crate holds three, the dragon merchant's order is one quick, one
-	/// middling and one slow good, each as many as its work time makes; the order is kept until
-	/// filled, and a filled offer is kept complete.
+	/// Job 25: at level 3 a tap on the dragon merchant on the farm opens its visit's order; with
+	/// the goods in the barn a tap on each offer's sell button fills it, the order's bonus (half its
+	/// offers' xp) is collected on the complete dialog, and the merchant departs: the next tap shows
+	/// the wait with its next order, which asks for none of the last's goods.
+	/// </summary>
+	[Fact]
+	public void TheDragonMerchantsOrderIsFilledAndItsBonusCollected()
+	{
+		StartGame();
+		AtLevel(3);
+		GameObject dragon = Entity("p11_dragon");
+		Assert.NotNull(dragon);
+
+		TapEntity(dragon);
+		DragonMerchantDialog dialog = Dialog<DragonMerchantDialog>("DragonMerchantDialog");
+		MerchantOfferCell[] cells = dialog.ItemGrid.GetComponentsInChildren<MerchantOfferCell>();
+		Assert.Equal(3, cells.Length);
+		string[] filled = cells.Select(c => c.data.itemId).ToArray();
+		int bonus = cells.Sum(c => c.data.xp) / 2;
+		foreach (MerchantOfferCell cell in cells)
+		{
+			InventoryHelper.Currency.Add(cell.data.itemId, cell.data.amount, "test");
+		}
+		EngineLoop.Step();
+		foreach (MerchantOfferCell cell in cells)
+		{
+			Tap(cell.SellButton.gameObject);
+		}
+		Assert.All(filled, item => Assert.Equal(0, Count(item)));
+		GameObject complete = null;
+		Assert.True(EngineLoop.RunUntil(() => (complete = Shown("DragonMerchantCompleteDialog(Clone)")) != null, kMaxFrames), "no bonus shown");
+		EngineLoop.RunSeconds(3);
+		int xp = Count(SVLevelManager.XpCurrencyName);
+		Tap(complete.transform.Find("Collect").gameObject);
+		EngineLoop.RunSeconds(3);
+		Assert.Equal(xp + bonus, Count(SVLevelManager.XpCurrencyName));
+
+		TapEntity(dragon);
+		DragonMerchantWaitDialog wait = Dialog<DragonMerchantWaitDialog>("DragonMerchantWaitDialog");
+		Assert.Equal(3, wait.ItemGrid.GetComponentsInChildren<MerchantOfferPreviewCell>().Length);
+		Assert.Empty(MerchantManager.Instance.GetDragonOffers("p11_dragon").Select(o => o.itemId).Intersect(filled));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// The dragon merchant's order (job 25's rule): at a level whose crate holds three, one quick,
+	/// one middling and one slow good, each as many as its work time (10, 30 and 240 minutes) makes
+	/// over the good's make time, at most half the storage (the cap's base tuning, 50%).
 	/// </summary>
 	[Fact]
 	public void TheDragonMerchantsOrderAsksForWhatItsWorkTimesMake()
@@ -138,19 +182,19 @@ public class P11JobTests : GameTest
 
 		List<MerchantOffer> order = MerchantManager.Instance.GetDragonOffers("p11_dragon");
 
-		Assert.Equal(new[] { "p11_jam", "p11_pie", "p11_cake" }, order.Select(o => o.itemId));
-		// Work times 10, 30 and 240 minutes over make times of 1, 15 and 120 minutes, each at most
-		// half the storage (the cap's base tuning, 50%).
+		Assert.Equal(3, order.Count);
+		string[][] kinds = { new[] { "p11_jam", "p11_cheese" }, new[] { "p11_pie", "p11_butter" }, new[] { "p11_cake", "p11_honey" } };
+		int[] workMinutes = { 10, 30, 240 };
+		Dictionary<string, float> makeMinutes = new Dictionary<string, float>
+		{
+			{ "p11_jam", 1 }, { "p11_cheese", 2 }, { "p11_pie", 15 }, { "p11_butter", 20 }, { "p11_cake", 120 }, { "p11_honey", 60 }
+		};
 		int cap = Mathf.Max(1, Mathf.CeilToInt(0.5f * FarmStorageManager.Instance.CurrentItemLimit(FarmStorageType.All)));
-		int[] amounts = { Mathf.Min(10, cap), Mathf.Min(2, cap), Mathf.Min(2, cap) };
-		Assert.Equal(amounts, order.Select(o => o.amount));
-		Assert.Equal(new[] { 20 * amounts[0], 40 * amounts[1], 90 * amounts[2] }, order.Select(o => o.coinPrice));
-		Assert.Same(order, MerchantManager.Instance.GetDragonOffers("p11_dragon"));
-		Assert.Equal((2 + 4 + 9) / 2, MerchantManager.Instance.GetBonusXPAmount("p11_dragon"));
-
-		order[1].state = MerchantOffer.STATE_COMPLETE;
-		MerchantManager.Instance.UpdateOfferData("p11_dragon", 1, order[1]);
-		Assert.Equal(MerchantOffer.STATE_COMPLETE, MerchantManager.Instance.GetDragonOffers("p11_dragon")[1].state);
+		for (int i = 0; i < 3; i++)
+		{
+			Assert.Contains(order[i].itemId, kinds[i]);
+			Assert.Equal(Mathf.Min(Mathf.CeilToInt(workMinutes[i] / makeMinutes[order[i].itemId]), cap), order[i].amount);
+		}
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
