@@ -169,6 +169,45 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 25's other ways out of a visit: a skipped order is dropped and the merchant departs (the
+	/// tap shows the wait, with the next order, none of the skipped goods); paying on the wait
+	/// brings it back with that order; a restart keeps its departure.
+	/// </summary>
+	[Fact]
+	public void ASkippedDragonOrderIsDroppedAndPayingEndsTheWait()
+	{
+		StartGame();
+		AtLevel(3);
+		TapEntity(Entity("p11_dragon"));
+		DragonMerchantDialog dialog = Dialog<DragonMerchantDialog>("DragonMerchantDialog");
+		string[] skipped = MerchantManager.Instance.GetDragonOffers("p11_dragon").Select(o => o.itemId).ToArray();
+		Tap(dialog.SkipButton);
+		EngineLoop.RunSeconds(1);
+
+		TapEntity(Entity("p11_dragon"));
+		DragonMerchantWaitDialog wait = Dialog<DragonMerchantWaitDialog>("DragonMerchantWaitDialog");
+		string[] next = MerchantManager.Instance.GetDragonOffers("p11_dragon").Select(o => o.itemId).ToArray();
+		Assert.Empty(next.Intersect(skipped));
+		string keys = (string)PelneVexDatabase.GetSetting("HardCostCurrency");
+		InventoryHelper.Currency.Add(keys, 100, "test");
+		EngineLoop.Step();
+		Tap(wait.SkipWaitButton.gameObject);
+		Assert.True(Count(keys) < 100);
+		EngineLoop.RunSeconds(1);
+
+		TapEntity(Entity("p11_dragon"));
+		dialog = Dialog<DragonMerchantDialog>("DragonMerchantDialog");
+		Assert.Equal(next, dialog.ItemGrid.GetComponentsInChildren<MerchantOfferCell>().Select(c => c.data.itemId));
+		Tap(dialog.SkipButton);
+		EngineLoop.Pause(true);
+
+		Restart();
+		TapEntity(Entity("p11_dragon"));
+		Dialog<DragonMerchantWaitDialog>("DragonMerchantWaitDialog");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// The dragon merchant's order (job 25's rule): at a level whose crate holds three, one quick,
 	/// one middling and one slow good, each as many as its work time (10, 30 and 240 minutes) makes
 	/// over the good's make time, at most half the storage (the cap's base tuning, 50%).
