@@ -874,7 +874,7 @@ ENTRIES = [
     # An adventure site (heroes explore it an hour for coins) and a prized animal's pen.
     ('ruin_old_mill', ruin('ruin_old_mill_loot', 3600, 0, 1, prefab='Ruins/ruin_old_mill')),
     ('ruin_old_mill_loot', loot_table([fixed_drop('coin', 20)], [])),
-    ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100)], 'Ruins/ruin_prized_cow')),
+    ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100), (2, 300)], 'Ruins/ruin_prized_cow')),
     # A farmhand to send out.
     ('hero_rosie', hero('icon_hero_rosie', 'Prefabs/Heroes/Hero', 'Prefabs/Heroes/HeroCharacter', 'Prefabs/Heroes/HeroCharacter',
                         'p08_hero_house')),
@@ -885,7 +885,7 @@ ENTRIES = [
     ('SVUIManagerListInfo@p08_hero_house', ui_manager_data([('HeroHouseDialog', 'Prefabs/UI/HeroHouseDialog')])),
     # The dialog a prized animal's rewards are collected in.
     ('SVUIManagerListInfo', ui_manager_data([('PrizedAnimalCollect', 'Prefabs/UI/PrizedAnimalCollect')])),
-    ('ruin_prized_cow_loot', loot_table([fixed_drop('coin', 30)], [])),
+    ('ruin_prized_cow_loot', loot_table([fixed_drop('coin', 30), fixed_drop('mastery', 100)], [])),
     # P08: the crop plot (the FarmPlot setting's 'plot'): a mill of the crops' group, on the new
     # farm; the fast finish's cost curve over the minutes left (a * minutes^m + b, 1 up to the cap).
     ('plot', market(mill('Plots/plot', 'icon_plot', []), 'icon_plot', [('coin', 10)], 1, show_in_market=False,
@@ -952,11 +952,8 @@ ENTRIES = [
     # The next level's preview (job 37), opened by a tap on the HUD's level bar.
     ('SVUIManagerListInfo@p12_levelup', ui_manager_data([('XPLevelUpInfoDialog', 'Prefabs/UI/XPLevelUpInfoDialog'),
                                                         ('MasteryLevelUp', 'Prefabs/UI/MasteryLevelUp')])),
-    # Mastery (job 37): the prized goat's pen on the new farm, a prized animal whose tend gives 100
-    # mastery points (its mastery levels 1 and 2 at 100 and 300 points); the mastery item its
-    # collect dialog shows, and the dialog a mastery level reached shows.
-    ('p12_prized_goat', ruin('p12_prized_goat_loot', 3600, 1, 1, [(0, 0), (1, 100), (2, 300)], 'Ruins/p12_prized_goat')),
-    ('p12_prized_goat_loot', loot_table([fixed_drop('coin', 10), fixed_drop('mastery', 100)], [])),
+    # Mastery (job 37): the item of the mastery points a prized animal's tend gives (the cow's
+    # collect dialog shows it).
     ('mastery', item('icon_mastery')),
     ('MidLevelEncouragementTuning', setting('1')),
     ('ach_first_farm_loot', loot_table([fixed_drop('coin', 10)], [])),

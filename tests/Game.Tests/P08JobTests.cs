@@ -327,13 +327,14 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 11: the prized cow's time is up (a saved game); a tap on its pen opens the collect dialog,
-	/// whose rewards a tap each collects into the inventory.
+	/// Job 11: the prized cow's time is up (a saved game, its mastery at level 1 with 100 points, so
+	/// the tend's 100 points raise no level); a tap on its pen opens the collect dialog, whose rewards
+	/// a tap each collects into the inventory.
 	/// </summary>
 	[Fact]
 	public void APrizedAnimalsRewardsAreCollectedFromItsPen()
 	{
-		Assert.Equal(30, CollectEndedRuin("ruin_prized_cow", new Vector3(-40f, 0f, 10f), "PrizedAnimalCollect(Clone)"));
+		Assert.Equal(30, CollectEndedRuin("ruin_prized_cow", new Vector3(-40f, 0f, 10f), "PrizedAnimalCollect(Clone)", 100));
 	}
 
 	/// <summary>
@@ -351,12 +352,18 @@ public class P08JobTests : GameTest
 	/// A saved game where the site's time is up; the player taps the site (once its bar filled up),
 	/// then each reward of the collect dialog it opens. The coins gained; the site is idle again.
 	/// </summary>
-	static int CollectEndedRuin(string ruinId, Vector3 position, string dialogName)
+	static int CollectEndedRuin(string ruinId, Vector3 position, string dialogName, long masteryPoints = 0)
 	{
-		SaveGameWith(ruinId, position, "RuinBehavior", new Dictionary<string, object>
+		Dictionary<string, object> state = new Dictionary<string, object>
 		{
 			{ "state", 1L }, { "endTime", SVTime.CurrentUnix() - 10 },
-		});
+		};
+		if (masteryPoints > 0)
+		{
+			state["mlevel"] = 1L;
+			state["mpoints"] = masteryPoints;
+		}
+		SaveGameWith(ruinId, position, "RuinBehavior", state);
 		StartGame();
 		string coinsId = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
 		int coins = Currency.GetCount(coinsId);

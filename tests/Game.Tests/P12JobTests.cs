@@ -106,25 +106,25 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 37, mastery: the prized goat's tend is over (a saved game, its pen on the farm); a tap on
+	/// Job 37, mastery: the prized cow's tend is over (a saved game, its pen on the farm); a tap on
 	/// the pen opens the collect dialog, whose rewards a tap each collects (its 100 mastery points
-	/// fly to the stars). The tend raises the goat to mastery level 1 (of 2), so the mastery
+	/// fly to the stars). The tend raises the cow to mastery level 1 (of 2), so the mastery
 	/// level-up dialog shows it: one star full; its button closes it and the collect dialog, and
-	/// the goat's mastery is level 1.
+	/// the cow's mastery is level 1.
 	/// </summary>
 	[Fact]
 	public void APrizedAnimalsTendThatRaisesItsMasteryShowsTheMasteryLevelUp()
 	{
-		Dictionary<string, object> goat = new Dictionary<string, object>
+		Dictionary<string, object> cow = new Dictionary<string, object>
 		{
-			{ "id", "p12_prized_goat" }, { "x", -38f }, { "y", 0f }, { "z", 24f },
+			{ "id", "ruin_prized_cow" }, { "x", -40f }, { "y", 0f }, { "z", 10f },
 			{ "data", new Dictionary<string, object> { { "RuinBehavior", new Dictionary<string, object> { { "state", 1L }, { "endTime", SVTime.CurrentUnix() - 10 } } } } },
 		};
-		WriteSavedGame(new Dictionary<string, object> { { "Entities", new Dictionary<string, object> { { "static", new List<object> { goat } } } } });
+		WriteSavedGame(new Dictionary<string, object> { { "Entities", new Dictionary<string, object> { { "static", new List<object> { cow } } } } });
 		StartGame();
 		EngineLoop.RunSeconds(2f);
 
-		TapEntity(Entity("p12_prized_goat"));
+		TapEntity(Entity("ruin_prized_cow"));
 		Assert.True(Shown("PrizedAnimalCollect(Clone)") != null, "the tap opened no collect dialog");
 		EngineLoop.RunSeconds(3f);
 		foreach (FarmSceneCollectReward reward in Object.FindObjectsOfType<FarmSceneCollectReward>())
@@ -138,14 +138,14 @@ public class P12JobTests : GameTest
 		Assert.True(EngineLoop.RunUntil(() => (dialog = Shown("MasteryLevelUp(Clone)")) != null, 300), "no mastery level-up dialog");
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal("Your prized goat has 1 mastery star now!", dialog.transform.Find("Partial/Description").GetComponent<UILabel>().text);
+		Assert.Equal("Your prized cow has 1 mastery star now!", dialog.transform.Find("Partial/Description").GetComponent<UILabel>().text);
 		Assert.Equal(1f, dialog.transform.Find("Stars/Star1").GetComponent<UISlider>().value);
 		Assert.Equal(0f, dialog.transform.Find("Stars/Star2").GetComponent<UISlider>().value);
 		Tap(dialog.transform.Find("Button").gameObject);
 		EngineLoop.RunSeconds(2f);
 		Assert.Null(Shown("MasteryLevelUp(Clone)"));
 		Assert.Null(Shown("PrizedAnimalCollect(Clone)"));
-		Assert.Equal(1, Entity("p12_prized_goat").GetComponent<RuinBehavior>().MasteryLevel);
+		Assert.Equal(1, Entity("ruin_prized_cow").GetComponent<RuinBehavior>().MasteryLevel);
 	}
 
 	/// <summary>
