@@ -347,6 +347,7 @@ public class GraphManager : MonoBehaviour
 		{
 			_friends.Clear();
 			_friends.AddRange(friends);
+			LoadFriendData(_friends);
 			bool first = !_initialized;
 			_initialized = true;
 			RaiseFriendsListUpdated();
@@ -361,7 +362,23 @@ public class GraphManager : MonoBehaviour
 			if (!IsFriend(friend.PlayerId))
 			{
 				_friends.Add(friend);
+				LoadFriendData(new GraphFriend[] { friend });
 				RaiseFriendsListUpdated();
+			}
+		}
+
+		/// <summary>
+		/// Gives each friend without game data the data the game keeps of that player, or asks for
+		/// it (the player's summary) when it keeps none.
+		/// </summary>
+		private static void LoadFriendData(IEnumerable<GraphFriend> friends)
+		{
+			foreach (GraphFriend friend in friends)
+			{
+				if (friend.FriendData == null && !friend.SetFriendData())
+				{
+					friend.ForceRefreshFriendData();
+				}
 			}
 		}
 

@@ -1181,6 +1181,9 @@ ENTRIES = [
     ('GiftingExpirySeconds', setting('259200')),
     ('SocialGift_Cooldown', setting('86400')),
     ('FetchSocialGiftsInterval', setting('300')),
+    # The gift the social center's sunshine tab sends (the speed seed), to at most fifty friends a send.
+    ('speedseed', item('icon_speedseed')),
+    ('MaxSimultaneousSocialGiftSends', setting('50')),
     # The players the game keeps data of (friends, and other players met: a gift's sender), and how
     # often the friends' data is read again.
     ('FriendDataLimit', setting('300')),

@@ -7,13 +7,15 @@ using UnityEngine;
 using Wellezo.Core.Net;
 using Wellezo.Core.Tasks;
 using Wellezo.Dravalin.Services.Common;
+using Wellezo.Dravalin.Services.Graph;
 using Xunit;
 
 /// <summary>
 /// Job 49 from the start: social gifts are market items on the game's server. A gift another
 /// player sends reaches the player's inbox through the game's gift query and is accepted from its
 /// card in the social center; a gift the player sends waits on the server for its receiver, and
-/// the same player can be sent no second one until the cooldown has passed.
+/// the same player can be sent no second one until the cooldown has passed. The player sends the
+/// speed seed gift from the social center's sunshine tab to the friends picked there.
 /// </summary>
 public class P06GiftTests : GameTest
 {
@@ -121,6 +123,77 @@ public class P06GiftTests : GameTest
 		Assert.False(gifts.CanSendSocialEntityToPlayer(kInbox, kGift, "3402", now));
 		Assert.True(gifts.CanSendSocialEntityToPlayer(kInbox, kGift, "3403", now));
 		Assert.True(gifts.CanSendSocialEntityToPlayer(kInbox, kGift, "3402", now + (int)PelneVexDatabase.GetSetting("SocialGift_Cooldown")));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Another player who plays the game (their summary on the server, as their game saves it) has
+	/// asked the player for friendship; in the social center the player enters their friend code
+	/// (buddies tab, invite button), which makes them friends.
+	/// </summary>
+	static void Befriend(string other, string farmName)
+	{
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		{
+			System.Net.Http.StringContent summary = new System.Net.Http.StringContent("{\"blob\": \"{\\\"SummaryData\\\": {\\\"FarmName\\\": \\\"" + farmName + "\\\"}}\"}");
+			Assert.True(http.PutAsync(WellezoConstants.DapiUrl.TrimEnd('/') + "/storage/summary/" + other, summary).Result.IsSuccessStatusCode);
+		}
+		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = WellezoConstants.AppId, WellezoServiceUrl = Server.GameServer.Url + "/pbr/" }.Build();
+		SendInviteResult invited = null;
+		new GraphService(P15ServerTests.SignedInClient(other), settings).SendInvite(new Pid(SVGameManager.PlayerIDString), BondType.Friend).Callback(task => invited = task.Result);
+		Assert.True(RunUntilAnswered(() => invited != null), "their invite got no answer");
+		Assert.True(invited.IsSuccessful);
+
+		Tap(Shown("BuddiesTab"));
+		Tap(Shown("InviteFriendsButton"));
+		GameObject dialog = Shown("SocialCenterInviteFriendsDialog(Clone)");
+		Transform entry = dialog.transform.Find("EnterFriendCode");
+		entry.Find("CodeInput").GetComponent<UIInput>().value = GraphManager.FriendCodeManager.CodeFromPid(other);
+		Tap(entry.Find("SendButton").gameObject);
+		Assert.True(RunUntilAnswered(() => GraphManager.Instance.IsAlreadyFriend(other)), "they did not become friends");
+		// The invite dialog closes itself once the invite is through.
+		Assert.True(EngineLoop.RunUntil(() => Shown("SocialCenterInviteFriendsDialog(Clone)") == null, kMaxFrames), "the invite dialog stayed");
+	}
+
+	/// <summary>
+	/// The cell of the friend in the sunshine tab's friend list, or null when the list does not
+	/// offer them.
+	/// </summary>
+	static FriendCell OfferedCell(Transform list, string playerId)
+	{
+		return list.GetComponentsInChildren<FriendCell>().FirstOrDefault(c => c.gameObject.activeInHierarchy && c.Friend != null && c.Friend.PlayerID == playerId);
+	}
+
+	/// <summary>
+	/// Job 49, the sending: the social center's sunshine tab lists the player's two friends; the
+	/// player unpicks one and taps send: the speed seed gift waits on the server for the picked
+	/// friend only, and the list, drawn again, no longer offers the friend who is now in the gift's
+	/// cooldown while it still offers the other.
+	/// </summary>
+	[Fact]
+	public void SpeedSeedSentFromTheSunshineTabReachesThePickedFriendOnly()
+	{
+		StartGame();
+		string me = SVGameManager.PlayerIDString;
+		GameObject center = P06JobTests.OpenSocialCenter();
+		Befriend("4911", "Meadow Farm");
+		Befriend("4912", "Brook Farm");
+		Assert.True(RunUntilAnswered(() => GraphManager.Instance.GetFriendsAsFriends().Count == 2), "the friends' summaries did not come");
+
+		Tap(Shown("SunshineTab"));
+		Transform panel = center.transform.Find("Contents/SunshineContent/SendGifts");
+		Transform list = panel.Find("FriendList/ScrollView/Grid");
+		Assert.True(EngineLoop.RunUntil(() => OfferedCell(list, "4911") != null && OfferedCell(list, "4912") != null, kMaxFrames), "the friends were not listed");
+		Assert.Equal("Meadow Farm", OfferedCell(list, "4911").nameLabel.text);
+		Tap(OfferedCell(list, "4912").MFSCheckBox.gameObject);
+		Tap(panel.Find("SendButton").gameObject);
+
+		Assert.True(RunUntilAnswered(() => GiftsOnTheServerFor(P15ServerTests.SignedInClient("4911"), "4911").Count == 1), "the gift did not reach the server");
+		Dictionary<string, object> entity = (Dictionary<string, object>)((Dictionary<string, object>)GiftsOnTheServerFor(P15ServerTests.SignedInClient("4911"), "4911")[0])["entity"];
+		Assert.Equal(me, entity["ownerId"].ToString());
+		Assert.Equal("speedseed", entity["itemId"].ToString());
+		Assert.Empty(GiftsOnTheServerFor(P15ServerTests.SignedInClient("4912"), "4912"));
+		Assert.True(EngineLoop.RunUntil(() => OfferedCell(list, "4912") != null && OfferedCell(list, "4911") == null, kMaxFrames), "the list was not drawn again without the friend sent to");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
