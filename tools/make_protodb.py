@@ -1002,7 +1002,7 @@ ENTRIES = [
     ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'p05_wc_points',
                                            [(expr('100'), [1, 2, 3])],
                                            tournaments=[('p05_wc_tournament', '', 'p06_weekly')], intro_quest='p05_wc_intro',
-                                           temp_buildings=['Weekly_Challenge_Cart_01'])),
+                                           temp_buildings=['Weekly_Challenge_Cart_01'], gem_dialog='WeeklyChallengeMain')),
     # The weekly challenge's cart on the farm (Resources/NewGame/NewFarm.json).
     ('p05_wc_cart', market(decoration('icon_wc_cart', 'Prefabs/Events/WeeklyCart'), 'icon_wc_cart', [], 1, show_in_market=False)),
     # The weekly challenge's tutorial ends with the week's first points; its intro card.
@@ -1147,6 +1147,8 @@ ENTRIES = [
     ('p06_open_league', real_league('open', 30, [('p05_weekly_first', 1, 'p05_weekly_first_loot'),
                                                  ('p05_weekly_rest', 30, 'p05_weekly_rest_loot')])),
     ('p06_weekly', real_leaderboard('weekly', 'p06_open_league', 1, 7 * 86400, 7 * 86400, 60)),
+    # The weekly challenge's main dialog (its GemDialog, opened by name): the week's tournament board.
+    ('SVUIManagerListInfo@p06_tournament', event_ui([], ['Prefabs/UI/Events/WeeklyChallengeMain'])),
     # ---- Social boosts (P06): one scroll that raises wheat's sell price for the alliance, the
     # bottle of scrolls the boosts panel sells (a prize box that opens into the scroll) and the
     # manager's data; the feature switch tt_socialboosts_onoff reads as on (the control variant).

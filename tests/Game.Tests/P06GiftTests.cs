@@ -194,6 +194,8 @@ public class P06GiftTests : GameTest
 		Assert.Equal("speedseed", entity["itemId"].ToString());
 		Assert.Empty(GiftsOnTheServerFor(P15ServerTests.SignedInClient("4912"), "4912"));
 		Assert.True(EngineLoop.RunUntil(() => OfferedCell(list, "4912") != null && OfferedCell(list, "4911") == null, kMaxFrames), "the list was not drawn again without the friend sent to");
+		// The sent gift's toast goes by itself.
+		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 }

@@ -6,11 +6,12 @@ using Xunit;
 /// <summary>
 /// Job 55 from the player's taps: the co-op event's main dialog (the HUD's co-op button, its card's
 /// open button) holds the co-op's leaderboard tab, the co-op's members ranked by their points in
-/// the running challenge.
+/// the running challenge; the weekly challenge's main dialog holds the week's tournament board.
 /// </summary>
 public class P06LeaderboardTests : GameTest
 {
 	const string kCoopId = "p05_coop";
+	const string kWeeklyId = "WeeklyChallenge_1";
 
 	static void RunToState(string eventId, Type state)
 	{
@@ -76,5 +77,53 @@ public class P06LeaderboardTests : GameTest
 		Assert.True(listed, "the leaderboard tab lists " + grid.childCount + " members");
 		Assert.Equal(new[] { "#1 10 pts", "#2 0 pts" }, new[] { grid.GetChild(0), grid.GetChild(1) }.Select(cell => cell.Find("Rank").GetComponent<UILabel>().text + " " + cell.Find("Points").GetComponent<UILabel>().text));
 		Assert.Equal("#1", ShownText("Leaderboard/PlayerPosition"));
+	}
+
+	/// <summary>
+	/// Job 55, the tournament: the player starts the week from the HUD's weekly card and earns
+	/// points on the week's tournament board; at the week's end a tap on the week's cart collects
+	/// its rewards and the next week starts, which opens the weekly challenge's main dialog on the
+	/// tournament's leaderboard: the board's members (the player and another player) by their
+	/// scores.
+	/// </summary>
+	[Fact]
+	public void TheWeeksCartOpensTheTournamentsLeaderboardWhenTheNextWeekStarts()
+	{
+		StartGame();
+		Assert.True(EngineLoop.RunUntil(() => SVEntityChunkManager.AllEntitiesLoaded, kMaxFrames), "the entities did not load");
+		RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2ActiveForMeState));
+		Tap(Shown("WeeklyEventButton"));
+		Tap(Shown("WeeklyStartButton"));
+		InventoryHelper.Currency.Add("p05_wc_points", 50, "test");
+		RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2ActiveState));
+		WeeklyChallengeEventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(kWeeklyId) as WeeklyChallengeEventV2Manager.EventContext;
+		Assert.True(EngineLoop.RunUntil(() => context.Tournament.IsActive, kMaxFrames), "the week's tournament board did not open");
+		InventoryHelper.Currency.Add("p05_wc_points", 200, "test");
+		// Another player's score on the week's board, and their summary, as their game keeps them.
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		{
+			string url = Legacy.Wellezo.Dravalin.WellezoConstants.DapiUrl.TrimEnd('/');
+			string tier = ((RealLeaderboard)context.Tournament.Leaderboard).GetCurrentTier();
+			Assert.True(http.PutAsync(url + "/leaderboards/weekly/scores/5555", new System.Net.Http.StringContent("{\"score\": \"40\", \"tier\": \"" + tier + "\"}")).Result.IsSuccessStatusCode);
+			Assert.True(http.PutAsync(url + "/storage/summary/5555", new System.Net.Http.StringContent("{\"blob\": \"{\\\"SummaryData\\\": {\\\"FarmName\\\": \\\"Rival Farm\\\"}}\"}")).Result.IsSuccessStatusCode);
+		}
+		try
+		{
+			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 8 * SVTime.SECONDS_PER_DAY);
+			RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2RewardState));
+			TapEntity(Entity("p05_wc_cart"));
+			bool opened = EngineLoop.RunUntil(() => Shown("WeeklyChallengeMain(Clone)") != null, kMaxFrames);
+			Assert.Empty(EngineLoop.Exceptions);
+			Assert.True(opened, "the weekly challenge's main dialog did not open: " + EventV2Manager.GetEventStateNameStatic(kWeeklyId));
+			Transform grid = Shown("WeeklyChallengeMain(Clone)").transform.Find("Tournament/Leaderboard/Members/ScrollView/Grid");
+			bool listed = RunUntilAnswered(() => grid.childCount == 2 && grid.GetChild(1).Find("Name").GetComponent<UILabel>().text == "Rival Farm");
+			Assert.True(listed, "the tournament's leaderboard lists " + grid.childCount + " members");
+			Assert.Equal(new[] { "#1 250 pts", "#2 40 pts" }, new[] { grid.GetChild(0), grid.GetChild(1) }.Select(cell => cell.Find("Rank").GetComponent<UILabel>().text + " " + cell.Find("Score").GetComponent<UILabel>().text));
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+		finally
+		{
+			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 0);
+		}
 	}
 }
