@@ -168,7 +168,8 @@ public class P06GiftTests : GameTest
 	/// Job 49, the sending: the social center's sunshine tab lists the player's two friends; the
 	/// player unpicks one and taps send: the speed seed gift waits on the server for the picked
 	/// friend only, and the list, drawn again, no longer offers the friend who is now in the gift's
-	/// cooldown while it still offers the other.
+	/// cooldown while it still offers the other; searched for, that friend shows as sent today,
+	/// with no box to pick.
 	/// </summary>
 	[Fact]
 	public void SpeedSeedSentFromTheSunshineTabReachesThePickedFriendOnly()
@@ -194,6 +195,12 @@ public class P06GiftTests : GameTest
 		Assert.Equal("speedseed", entity["itemId"].ToString());
 		Assert.Empty(GiftsOnTheServerFor(P15ServerTests.SignedInClient("4912"), "4912"));
 		Assert.True(EngineLoop.RunUntil(() => OfferedCell(list, "4912") != null && OfferedCell(list, "4911") == null, kMaxFrames), "the list was not drawn again without the friend sent to");
+		// A search shows the friend sent to, unpickable, as sent today.
+		panel.Find("Search").GetComponent<UIInput>().value = "Meadow";
+		Tap(panel.Find("Search/SearchButton").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => OfferedCell(list, "4911") != null && OfferedCell(list, "4912") == null, kMaxFrames), "the search did not find the friend sent to");
+		Assert.False(OfferedCell(list, "4911").MFSCheckBox.gameObject.activeSelf);
+		Assert.Equal("Sent today", OfferedCell(list, "4911").MFSStatusLabel.text);
 		// The sent gift's toast goes by itself.
 		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
 		Assert.Empty(EngineLoop.Exceptions);
