@@ -96,7 +96,7 @@ public static class GameScenes
 			.With("MarketState", "HudPrefab", new SceneAsset("Prefabs/UI/MarketHUD"), "isPersistent", true)
 			.With("VisitState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
 			.With("TreasureHuntingMode", "HudPrefab", new SceneAsset("Prefabs/UI/TreasureHuntingHUD"), "isPersistent", true)
-			.With("ForcedQuestZaldeLin", "isPersistent", true),
+			.With("ForcedQuestZaldeLin", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true),
 		// The player and the inventories.
 		new SceneObject("Player")
 			.With("SVPlayer")

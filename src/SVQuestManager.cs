@@ -364,7 +364,8 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 
 	/// <summary>
 	/// Starts an idle quest: its tasks start from nothing, or from the history the game keeps for
-	/// them, and its start actions run. The intro dialog opens when asked for.
+	/// them, and its start actions run (the action manager runs them, from the farm's load on). The
+	/// intro dialog opens when asked for.
 	/// </summary>
 	public void StartQuest(ProtoQuest quest, bool showIntro = true)
 	{
@@ -390,8 +391,7 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 		}
 		if (quest.onStartActions != null && quest.onStartActions.Length > 0)
 		{
-			quest.onStartActionSequence = new SVActionSequence(quest.onStartActions);
-			quest.onStartActionSequence.Start();
+			quest.onStartActionSequence = SVActionManager.Instance.StartSequence(quest.onStartActions);
 		}
 		RaiseQuestEvent(quest, SVQuestEventType.ADDED);
 		if (showIntro)
@@ -473,8 +473,7 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 		GrantRewards(quest);
 		if (quest.onCompleteActions != null && quest.onCompleteActions.Length > 0)
 		{
-			quest.onCompleteActionSequence = new SVActionSequence(quest.onCompleteActions);
-			quest.onCompleteActionSequence.Start();
+			quest.onCompleteActionSequence = SVActionManager.Instance.StartSequence(quest.onCompleteActions);
 		}
 		RaiseQuestEvent(quest, SVQuestEventType.COMPLETE);
 		TormeVexNotifications.RaiseQuestCompleteEventHandler(quest.id);

@@ -101,6 +101,9 @@ public class TimeConstructionStage : ConstructionStage
         }
 
         FastFinish fastFinish = _fastFinish;
+        // The rush pays for this stage however its prompt opens (the pick, a tap on the site, a
+        // tutorial's forced fast finish).
+        fastFinish.OnFastFinish = OnPayToRush;
         fastFinish.SetupPick(transform, "currency_quicksand.psd", ShowPayToRushDialog, null, FastFinish.FastFinishType.CONSTRUCTION);
         fastFinish.IsIdle = delegate (out bool isIdle) {
             isIdle = !IsActive;

@@ -312,6 +312,20 @@ def quest_with_rewards(quest_line, tasks, rewards, giver='granny'):
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a)) for t, q, kind, p, a in tasks]),
                          (25, giver), (26, True), (30, True),
                          (35, [msg((1, i), (2, a)) for i, a in rewards]))))
+# QuestTaskType.BuildingConstructionComplete (src/QuestTypes.cs, counted from 0)
+BUILDING_CONSTRUCTION_COMPLETE = 14
+
+def ftue_quest(quest_line, tasks, start_actions, giver='granny'):
+    """ProtoQuest (115) of the tutorial: 2 visible, 5 questLine, 12 tasks, 25 giverName, 26 autoStart,
+    28 onStartActions (PelneVexAction: 1 actionType, 4 param1 ... 10 param7; the action manager
+    runs them in order once the farm is loaded), 47 isFTUE (the forced flow holds the game while it
+    runs), 48 invisibleAutoComplete (completes by itself, without its dialog, once its tasks are done)."""
+    return msg((115, msg((2, True), (5, quest_line),
+                         (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a)) for t, q, kind, p, a in tasks]),
+                         (25, giver), (26, True),
+                         (28, [msg((1, action[0]), *[(4 + i, v) for i, v in enumerate(action[1:])]) for action in start_actions]),
+                         (47, True), (48, True))))
+
 def land_expansion(loot_table, unlock_level=0, unlock_coins=0, hero=None, plot_contains='',
                    parts=(0, 0, 0), enforce_adjacency=False):
     """ProtoLandExpansion (207): 3 hero, 8 unlockLevel, 10 unlockCoins, 12 lootTableId,
@@ -922,6 +936,31 @@ ENTRIES = [
     # construction each, rushed for premium currency on the construction speed-up curve.
     ('Farmhouse_01', building('Buildings/Farmhouse_01', 1, 7200)),
     ('Barn_01', building('Buildings/Barn_01', 1, 7200)),
+    # The tutorial (job 34): a new game starts it (isFTUE, autoStart), and the forced flow
+    # (ForcedQuestZaldeLin) leads the player's taps: once the first-time intro has played and no
+    # dialog waits, a message; wheat planted on the two plots
+    # (Plot_01, Plot_02: a forced tap each, then the seed dragged on; the tutorial gives the seeds
+    # and their coins), grown at once, harvested the same way; then the farmhouse's and the barn's
+    # construction rushed from their sites' prompts (the tutorial gives the premium currency,
+    # 'cash', the rushes cost). The quest completes once both stand; the game goes back to play.
+    ('FTUE_PHASE1_Farm', ftue_quest('ftue_farm', [('FTUE_PHASE1_Farm_farmhouse', 'FTUE_PHASE1_Farm', BUILDING_CONSTRUCTION_COMPLETE, 'Farmhouse_01', 1),
+                                                  ('FTUE_PHASE1_Farm_barn', 'FTUE_PHASE1_Farm', BUILDING_CONSTRUCTION_COMPLETE, 'Barn_01', 1)],
+                                    [('WaitForFirstTimeIntroAction',),
+                                     ('WaitForAllDialogsClosedAction',),
+                                     ('SpeechBubbleExperimentAction', 'FTUE_Welcome', 'hero_rosie', None, 'FTUE_Welcome'),
+                                     ('EnsureMinimumResource', 'currency', 'coin', '10'),
+                                     ('EnsureMinimumResource', 'currency', 'wheat', '2'),
+                                     ('ForcePlantAllPlots', 'crop_wheat', '0,0'),
+                                     ('SetGenericCrop', 'Plot_01', 'crop_wheat'),
+                                     ('SetGenericCrop', 'Plot_02', 'crop_wheat'),
+                                     ('ForceHarvestAllPlots', 'crop_wheat', '0,0'),
+                                     ('SpeechBubbleExperimentAction', 'FTUE_Build', 'hero_rosie', None, 'FTUE_Build'),
+                                     ('EnsureMinimumResource', 'currency', 'cash', '10'),
+                                     ('ForceFastFinishAction', 'Construction_Farmhouse_01'),
+                                     ('ForceFastFinishAction', 'Construction_Barn_01'),
+                                     ('CloseAllDialogsAction',),
+                                     ('ResetGameState',)])),
+    ('SVUIManagerListInfo@p12_ftue', ui_manager_data([], ['Prefabs/UI/FTUE/FTUE-Dialog-a'])),
     ('SpeedupCurveCoefficients_Construction', setting('1.0;0.0;0.0;0.6')),
     ('SpeedupCurveMultiplier_Construction', setting('1')),
     ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog'),

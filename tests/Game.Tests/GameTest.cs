@@ -28,11 +28,15 @@ public abstract class GameTest : IDisposable
 		_dataPath = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(_dataPath);
 		EngineLoop.DataPath = _dataPath;
+		// A test plays as a player past the tutorial (the game's own switch), unless its class
+		// turns the tutorial back on in its constructor.
+		SVQuestManager.IsFTUEDisabled = true;
 	}
 
 	public void Dispose()
 	{
 		EngineLoop.Reset();
+		SVQuestManager.IsFTUEDisabled = false;
 		// The test's thread goes back to the pool: it is no longer the engine's thread, so a late
 		// network callback that lands on it is queued (for no one), not run there.
 		Wellezo.Core.UnityUtil.UnityThreadDispatcherScript.IsUnityThread = false;

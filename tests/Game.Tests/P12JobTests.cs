@@ -252,13 +252,22 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 39: the farmhouse in ruins on the new farm is being rebuilt (two hours): a guitar pick
+	/// Job 39: a player past the tutorial's quest whose farmhouse is still in ruins (a saved game;
+	/// the tutorial on, as for a real player) sees it being rebuilt (two hours): a guitar pick
 	/// counting down floats over its construction site; a tap on the pick offers the fast finish,
 	/// whose button pays the premium currency and finishes the farmhouse.
 	/// </summary>
 	[Fact]
 	public void TheGuitarPickOverAConstructionOffersItsFastFinish()
 	{
+		SVQuestManager.IsFTUEDisabled = false;
+		Dictionary<string, object> questDone = new Dictionary<string, object> { { "state", (long)ProtoQuestState.Complete } };
+		Dictionary<string, object> farmhouse = new Dictionary<string, object> { { "id", "Farmhouse_01" }, { "x", -37L }, { "y", 0L }, { "z", 36L } };
+		WriteSavedGame(new Dictionary<string, object>
+		{
+			{ "SVQuestManager", new Dictionary<string, object> { { "quests", new Dictionary<string, object> { { "FTUE_PHASE1_Farm", questDone } } } } },
+			{ "Entities", new Dictionary<string, object> { { "static", new List<object> { farmhouse } } } },
+		});
 		StartGame();
 		GameObject site = null;
 		Assert.True(EngineLoop.RunUntil(() => (site = Shown("Construction_Farmhouse_01")) != null, 30 * 5), "the farmhouse's construction site is not shown");

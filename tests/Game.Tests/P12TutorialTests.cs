@@ -1,0 +1,120 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The tutorial (job 34) as a new player meets it: the tests of this class start with the tutorial
+/// on (the game's switch SVQuestManager.IsFTUEDisabled off), a new game as host/ starts it.
+/// </summary>
+public class P12TutorialTests : GameTest
+{
+	const string kQuest = "FTUE_PHASE1_Farm";
+
+	public P12TutorialTests()
+	{
+		SVQuestManager.IsFTUEDisabled = false;
+	}
+
+	/// <summary>
+	/// A new game, started as host/ starts it, up to the tutorial's forced flow.
+	/// </summary>
+	static void StartNewGame()
+	{
+		PlayerPrefs.SetInt(SVBootstrap.kFirstTimeFlag, 1);
+		PlayerPrefs.Save();
+		Server.GameServer.Start();
+		GameScenes.Start();
+		bool reached = EngineLoop.RunUntil(() => SVGameStateManager.Instance != null
+			&& SVGameStateManager.Instance.CurrentState() is ForcedQuestZaldeLin
+			&& SVGameManager.Instance.GameDidLoad && SVStartupManager.Finished, kMaxFrames);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(reached, "the new game did not start the tutorial");
+	}
+
+	/// <summary>
+	/// Runs until the tutorial forces a tap on the named object of the farm, and returns it.
+	/// </summary>
+	static GameObject Forced(string name)
+	{
+		bool ok = EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is ForcedQuestZaldeLin
+			&& ForcedQuestZaldeLin.validElement == name && ForcedQuestZaldeLin.elemType != TargetElementType.None, kMaxFrames);
+		Assert.True(ok, "the tutorial does not lead to " + name + " (it leads to " + ForcedQuestZaldeLin.validElement + ")");
+		return GameObject.Find(name);
+	}
+
+	/// <summary>
+	/// A player's drag of the tool of the open tool window onto an entity of the farm: the finger
+	/// pressed on the tool, moved to where the entity shows on the screen, and lifted.
+	/// </summary>
+	static void DragToolOnto(string anchor, GameObject entity)
+	{
+		GameObject shown = Shown(anchor);
+		Assert.True(shown != null, "no " + anchor + " shown");
+		GameObject tool = shown.GetComponentInChildren<CropToolBase>().gameObject;
+		UICamera.Notify(tool, "OnPress", true);
+		Vector3 screen = Camera.main.WorldToScreenPoint(entity.transform.position);
+		UICamera.lastTouchPosition = new Vector2(screen.x, screen.y);
+		UICamera.Notify(tool, "OnDrag", new Vector2(1f, 1f));
+		UICamera.Notify(tool, "OnPress", false);
+		EngineLoop.Run(2);
+	}
+
+	/// <summary>
+	/// A player's tap on the bare ground (the screen's lower left): it closes the tool window.
+	/// </summary>
+	static void TapGround()
+	{
+		FingerGestures.FeedFinger(0, new Vector2(60f, 60f));
+		EngineLoop.Run(2);
+		FingerGestures.LiftFinger(0);
+		EngineLoop.Run(2);
+	}
+
+	/// <summary>
+	/// The forced plot tapped, the tool of its window dragged onto it, the window closed.
+	/// </summary>
+	static void WorkPlot(string plotName, string toolAnchor)
+	{
+		GameObject plot = Forced(plotName);
+		TapEntity(plot);
+		DragToolOnto(toolAnchor, plot);
+		TapGround();
+	}
+
+	/// <summary>
+	/// Job 34: a new game starts the tutorial in the forced flow, with its message. A tap off the
+	/// forced plot does nothing; the player's taps follow the steps: wheat planted on both plots,
+	/// (grown at once) harvested, the farmhouse's and the barn's construction rushed from their
+	/// sites' prompts. The quest completes, the game is back in play with its HUD, and saving
+	/// resumes: the next start loads the built farm, past the tutorial.
+	/// </summary>
+	[Fact]
+	public void ANewGamesTutorialLeadsThePlayersTapsToTheBuiltFarm()
+	{
+		StartNewGame();
+		Assert.True(EngineLoop.RunUntil(() => Shown("FTUE-Dialog-a(Clone)") != null, 60), "no tutorial message");
+		GameObject plot = Forced("Plot_01");
+		TapEntity(GameObject.Find("Plot_02"));
+		Assert.Null(Shown("CropSeedWindow(Clone)"));
+
+		WorkPlot("Plot_01", "Anchor0");
+		WorkPlot("Plot_02", "Anchor0");
+		WorkPlot("Plot_01", "SoloAnchor");
+		WorkPlot("Plot_02", "SoloAnchor");
+		Assert.Equal(GenericCropState.Idle, plot.GetComponent<GenericCropStage>().CurrentState);
+		Forced("PickWindow");
+		Tap(Shown("btn-action"));
+		Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Construction_Farmhouse_01") == null, 60), "the farmhouse is not built");
+		Forced("PickWindow");
+		Tap(Shown("btn-action"));
+		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is PlayState, 60), "the game is not back in play");
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(SVQuestManager.isQuestCompleted(kQuest));
+		Assert.True(Entity("Barn_01").GetComponent<MultiStageBuilding>().Complete);
+		Assert.Null(GameObject.Find("Construction_Barn_01"));
+		Assert.NotNull(Shown("HUD(Clone)"));
+		Restart();
+		Assert.True(SVQuestManager.isQuestCompleted(kQuest));
+		Assert.True(Entity("Farmhouse_01").GetComponent<MultiStageBuilding>().Complete);
+	}
+}
