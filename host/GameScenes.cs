@@ -88,7 +88,7 @@ public static class GameScenes
 				"fingerDownDetector", new SceneRef("SVTouchManager", "FingerDownDetector"),
 				"fingerUpDetector", new SceneRef("SVTouchManager", "FingerUpDetector"),
 				"fingerHoverDetector", new SceneRef("SVTouchManager", "FingerHoverDetector")),
-		// The game states; play is the default state, with the play HUD.
+		// The game states; play is the default state, with the play HUD (kept by the tutorial's forced flow).
 		new SceneObject("GameStateManager")
 			.With("SVGameStateManager", "defaultGameState", new SceneRef("GameStateManager", "PlayState"))
 			.With("PlayState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)

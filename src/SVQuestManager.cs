@@ -68,6 +68,16 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 	void OnGameDidLoad()
 	{
 		TormeVexNotifications.RaiseQuestHooks();
+		// A quest the save restores running runs its start actions again, so its scripted flow (the
+		// tutorial, whose forced flow the load enters) goes on.
+		foreach (ProtoQuest quest in AllQuests())
+		{
+			if (quest.runtimeState == ProtoQuestState.Active && quest.onStartActionSequence == null && (!quest.isFTUE || !IsFTUEDisabled)
+				&& quest.onStartActions != null && quest.onStartActions.Length > 0)
+			{
+				quest.onStartActionSequence = SVActionManager.Instance.StartSequence(quest.onStartActions);
+			}
+		}
 		ProcessAllQuests();
 	}
 
