@@ -18,7 +18,9 @@ public class FTUEManager : MonoBehaviour
     }
     void FTUECompleteCallback(string id)
     {
-
+        // A tutorial quest is done: its dialogs, message and arrow go and the game is back in play
+        // with the whole HUD.
+        ClearFTUEState();
     }
     static List<ProtoQuest> FtueQuests
     {

@@ -470,8 +470,8 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 
 	/// <summary>
 	/// Completes a quest: grants its rewards, runs its completion actions, tells the quest is
-	/// complete (the dynamic quest series log it) and starts the quests it spawns. The completion
-	/// dialog opens when asked for.
+	/// complete (the dynamic quest series log it; a tutorial quest's end is told as well) and starts
+	/// the quests it spawns. The completion dialog opens when asked for.
 	/// </summary>
 	public void CompleteQuest(ProtoQuest quest, bool showDialog)
 	{
@@ -487,6 +487,10 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 		}
 		RaiseQuestEvent(quest, SVQuestEventType.COMPLETE);
 		TormeVexNotifications.RaiseQuestCompleteEventHandler(quest.id);
+		if (quest.isFTUE)
+		{
+			TormeVexNotifications.RaiseFTUEComplete(quest.id);
+		}
 		if (showDialog)
 		{
 			ShowDialog(quest, null, true);

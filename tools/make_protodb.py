@@ -942,7 +942,8 @@ ENTRIES = [
     # (Plot_01, Plot_02: a forced tap each, then the seed dragged on; the tutorial gives the seeds
     # and their coins), grown at once, harvested the same way; then the farmhouse's and the barn's
     # construction rushed from their sites' prompts (the tutorial gives the premium currency,
-    # 'cash', the rushes cost). The quest completes once both stand; the game goes back to play.
+    # 'cash', the rushes cost). The quest completes once both stand; its end clears the tutorial's
+    # state (FTUEManager): the message goes, the game is back in play.
     ('FTUE_PHASE1_Farm', ftue_quest('ftue_farm', [('FTUE_PHASE1_Farm_farmhouse', 'FTUE_PHASE1_Farm', BUILDING_CONSTRUCTION_COMPLETE, 'Farmhouse_01', 1),
                                                   ('FTUE_PHASE1_Farm_barn', 'FTUE_PHASE1_Farm', BUILDING_CONSTRUCTION_COMPLETE, 'Barn_01', 1)],
                                     [('WaitForFirstTimeIntroAction',),
@@ -957,9 +958,7 @@ ENTRIES = [
                                      ('SpeechBubbleExperimentAction', 'FTUE_Build', 'hero_rosie', None, 'FTUE_Build'),
                                      ('EnsureMinimumResource', 'currency', 'cash', '10'),
                                      ('ForceFastFinishAction', 'Construction_Farmhouse_01'),
-                                     ('ForceFastFinishAction', 'Construction_Barn_01'),
-                                     ('CloseAllDialogsAction',),
-                                     ('ResetGameState',)])),
+                                     ('ForceFastFinishAction', 'Construction_Barn_01')])),
     ('SVUIManagerListInfo@p12_ftue', ui_manager_data([], ['Prefabs/UI/FTUE/FTUE-Dialog-a'])),
     ('SpeedupCurveCoefficients_Construction', setting('1.0;0.0;0.0;0.6')),
     ('SpeedupCurveMultiplier_Construction', setting('1')),

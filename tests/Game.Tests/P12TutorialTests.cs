@@ -31,7 +31,8 @@ public class P12TutorialTests : GameTest
 	}
 
 	/// <summary>
-	/// Runs until the tutorial forces a tap on the named object of the farm, and returns it.
+	/// Runs until the tutorial forces a tap on the named object (a plot of the farm, the window of a
+	/// rush's prompt), and returns it.
 	/// </summary>
 	static GameObject Forced(string name)
 	{
@@ -82,10 +83,11 @@ public class P12TutorialTests : GameTest
 
 	/// <summary>
 	/// Job 34: a new game starts the tutorial in the forced flow, with its message. A tap off the
-	/// forced plot does nothing; the player's taps follow the steps: wheat planted on both plots,
-	/// (grown at once) harvested, the farmhouse's and the barn's construction rushed from their
-	/// sites' prompts. The quest completes, the game is back in play with its HUD, and saving
-	/// resumes: the next start loads the built farm, past the tutorial.
+	/// forced plot does nothing, the HUD takes none; the player's taps follow the steps: wheat
+	/// planted on both plots, (grown at once) harvested, the farmhouse's and the barn's construction
+	/// rushed from their sites' prompts. The quest completes, the game is back in play with its HUD
+	/// working and the message gone, and saving resumes (held while the tutorial runs): the next
+	/// start loads the built farm, past the tutorial.
 	/// </summary>
 	[Fact]
 	public void ANewGamesTutorialLeadsThePlayersTapsToTheBuiltFarm()
@@ -95,6 +97,7 @@ public class P12TutorialTests : GameTest
 		GameObject plot = Forced("Plot_01");
 		TapEntity(GameObject.Find("Plot_02"));
 		Assert.Null(Shown("CropSeedWindow(Clone)"));
+		Assert.False(Shown("ButtonOpenMarketDialog").GetComponent<Collider>().enabled, "the HUD takes taps in the tutorial");
 
 		WorkPlot("Plot_01", "Anchor0");
 		WorkPlot("Plot_02", "Anchor0");
@@ -112,7 +115,8 @@ public class P12TutorialTests : GameTest
 		Assert.True(SVQuestManager.isQuestCompleted(kQuest));
 		Assert.True(Entity("Barn_01").GetComponent<MultiStageBuilding>().Complete);
 		Assert.Null(GameObject.Find("Construction_Barn_01"));
-		Assert.NotNull(Shown("HUD(Clone)"));
+		Assert.True(Shown("ButtonOpenMarketDialog").GetComponent<Collider>().enabled, "the HUD takes no taps after the tutorial");
+		Assert.True(EngineLoop.RunUntil(() => Shown("FTUE-Dialog-a(Clone)") == null, 60), "the tutorial's message stays");
 		Restart();
 		Assert.True(SVQuestManager.isQuestCompleted(kQuest));
 		Assert.True(Entity("Farmhouse_01").GetComponent<MultiStageBuilding>().Complete);
