@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +20,9 @@ public class P12TutorialTests : GameTest
 	/// </summary>
 	static void StartNewGame()
 	{
+		// As in a new process, the forced flow's step starts unset (not an earlier test's).
+		ForcedQuestZaldeLin.validElement = null;
+		ForcedQuestZaldeLin.elemType = TargetElementType.None;
 		PlayerPrefs.SetInt(SVBootstrap.kFirstTimeFlag, 1);
 		PlayerPrefs.Save();
 		Server.GameServer.Start();
@@ -120,5 +124,31 @@ public class P12TutorialTests : GameTest
 		Restart();
 		Assert.True(SVQuestManager.isQuestCompleted(kQuest));
 		Assert.True(Entity("Farmhouse_01").GetComponent<MultiStageBuilding>().Complete);
+	}
+
+	/// <summary>
+	/// A player who left the tutorial mid-way (a saved game with its quest running, the farm's
+	/// plots) comes back to it: the load enters the forced flow and the tutorial's steps start again, up to the first
+	/// plot's forced tap.
+	/// </summary>
+	[Fact]
+	public void ATutorialLeftMidWayGoesOnAtTheNextStart()
+	{
+		Dictionary<string, object> running = new Dictionary<string, object> { { "state", (long)ProtoQuestState.Active }, { "start", 1L } };
+		List<object> plots = new List<object>
+		{
+			new Dictionary<string, object> { { "id", "plot" }, { "name", "Plot_01" }, { "x", -30L }, { "y", 0L }, { "z", 0L } },
+			new Dictionary<string, object> { { "id", "plot" }, { "name", "Plot_02" }, { "x", -15L }, { "y", 0L }, { "z", 0L } },
+		};
+		WriteSavedGame(new Dictionary<string, object>
+		{
+			{ "SVQuestManager", new Dictionary<string, object> { { "quests", new Dictionary<string, object> { { kQuest, running } } } } },
+			{ "Entities", new Dictionary<string, object> { { "static", plots } } },
+		});
+		StartNewGame();
+
+		Forced("Plot_01");
+		Assert.True(SVQuestManager.isQuestActive(kQuest));
+		Assert.NotNull(Shown("FTUE-Dialog-a(Clone)"));
 	}
 }
