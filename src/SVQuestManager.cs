@@ -68,6 +68,16 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 	void OnGameDidLoad()
 	{
 		TormeVexNotifications.RaiseQuestHooks();
+		// A quest the save restores running runs its start actions again, so its scripted flow (the
+		// tutorial, whose forced flow the load enters) goes on.
+		foreach (ProtoQuest quest in AllQuests())
+		{
+			if (quest.runtimeState == ProtoQuestState.Active && quest.onStartActionSequence == null && (!quest.isFTUE || !IsFTUEDisabled)
+				&& quest.onStartActions != null && quest.onStartActions.Length > 0)
+			{
+				quest.onStartActionSequence = SVActionManager.Instance.StartSequence(quest.onStartActions);
+			}
+		}
 		ProcessAllQuests();
 	}
 
@@ -364,7 +374,8 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 
 	/// <summary>
 	/// Starts an idle quest: its tasks start from nothing, or from the history the game keeps for
-	/// them, and its start actions run. The intro dialog opens when asked for.
+	/// them, and its start actions run (the action manager runs them, from the farm's load on). The
+	/// intro dialog opens when asked for.
 	/// </summary>
 	public void StartQuest(ProtoQuest quest, bool showIntro = true)
 	{
@@ -390,8 +401,7 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 		}
 		if (quest.onStartActions != null && quest.onStartActions.Length > 0)
 		{
-			quest.onStartActionSequence = new SVActionSequence(quest.onStartActions);
-			quest.onStartActionSequence.Start();
+			quest.onStartActionSequence = SVActionManager.Instance.StartSequence(quest.onStartActions);
 		}
 		RaiseQuestEvent(quest, SVQuestEventType.ADDED);
 		if (showIntro)
@@ -460,8 +470,8 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 
 	/// <summary>
 	/// Completes a quest: grants its rewards, runs its completion actions, tells the quest is
-	/// complete (the dynamic quest series log it) and starts the quests it spawns. The completion
-	/// dialog opens when asked for.
+	/// complete (the dynamic quest series log it; a tutorial quest's end is told as well) and starts
+	/// the quests it spawns. The completion dialog opens when asked for.
 	/// </summary>
 	public void CompleteQuest(ProtoQuest quest, bool showDialog)
 	{
@@ -473,11 +483,14 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 		GrantRewards(quest);
 		if (quest.onCompleteActions != null && quest.onCompleteActions.Length > 0)
 		{
-			quest.onCompleteActionSequence = new SVActionSequence(quest.onCompleteActions);
-			quest.onCompleteActionSequence.Start();
+			quest.onCompleteActionSequence = SVActionManager.Instance.StartSequence(quest.onCompleteActions);
 		}
 		RaiseQuestEvent(quest, SVQuestEventType.COMPLETE);
 		TormeVexNotifications.RaiseQuestCompleteEventHandler(quest.id);
+		if (quest.isFTUE)
+		{
+			TormeVexNotifications.RaiseFTUEComplete(quest.id);
+		}
 		if (showDialog)
 		{
 			ShowDialog(quest, null, true);
