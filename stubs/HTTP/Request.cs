@@ -95,6 +95,11 @@ namespace HTTP
 		}
 
 		/// <summary>
+		/// The response dispatcher's generation when the request was sent.
+		/// </summary>
+		private int dispatcherGeneration;
+
+		/// <summary>
 		/// Starts the request; the callback gets it when it has finished.
 		/// </summary>
 		public void Send(Action<Request> callback)
@@ -103,6 +108,7 @@ namespace HTTP
 			if (callback != null)
 			{
 				ResponseDispatcher.EnsureExists();
+				dispatcherGeneration = ResponseDispatcher.Generation;
 			}
 			lock (QueueLock)
 			{
@@ -255,7 +261,7 @@ namespace HTTP
 			{
 				return;
 			}
-			ResponseDispatcher.Post(() => callback(this));
+			ResponseDispatcher.Post(() => callback(this), dispatcherGeneration);
 		}
 	}
 }

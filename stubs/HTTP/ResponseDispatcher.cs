@@ -14,6 +14,16 @@ namespace HTTP
 		private static readonly object QueueLock = new object();
 		private static readonly Queue<Action> Pending = new Queue<Action>();
 		private static ResponseDispatcher instance;
+		private static int generation;
+
+		/// <summary>
+		/// Raised each time the dispatcher goes (the engine's objects are gone, as at the end of a
+		/// process): callbacks of requests sent before then are not run by a later dispatcher.
+		/// </summary>
+		internal static int Generation
+		{
+			get { lock (QueueLock) { return generation; } }
+		}
 
 		/// <summary>
 		/// Makes the dispatcher if there is none; called from the game's thread.
@@ -31,13 +41,17 @@ namespace HTTP
 		}
 
 		/// <summary>
-		/// Queues a callback for the next frame; safe from any thread.
+		/// Queues a callback for the next frame; safe from any thread. A callback of a request sent
+		/// under an earlier dispatcher is dropped.
 		/// </summary>
-		internal static void Post(Action callback)
+		internal static void Post(Action callback, int sentGeneration)
 		{
 			lock (QueueLock)
 			{
-				Pending.Enqueue(callback);
+				if (sentGeneration == generation)
+				{
+					Pending.Enqueue(callback);
+				}
 			}
 		}
 
@@ -63,6 +77,11 @@ namespace HTTP
 			if (instance == this)
 			{
 				instance = null;
+				lock (QueueLock)
+				{
+					generation++;
+					Pending.Clear();
+				}
 			}
 		}
 	}

@@ -34,7 +34,12 @@ namespace Server
 		readonly Dictionary<string, long> m_variants = new Dictionary<string, long>();
 		readonly List<object> m_goals = new List<object>();
 		readonly ConversationService m_conversations = new ConversationService();
-		long m_lastZid = 1000;
+		/// <summary>
+		/// As a real server's, a player id is never given twice (in this process): a late call of a
+		/// player of an earlier server (its save still on the way when that server stopped) never
+		/// lands on a later player.
+		/// </summary>
+		static long s_lastZid = 1000;
 
 		/// <summary>
 		/// The experiments set up on the server come from the GAME_SERVER_EXPERIMENTS setting
@@ -254,7 +259,7 @@ namespace Server
 
 		User NewUser(string password)
 		{
-			long zid = ++m_lastZid;
+			long zid = System.Threading.Interlocked.Increment(ref s_lastZid);
 			return new User { Zid = zid, UserId = "u" + zid.ToString(CultureInfo.InvariantCulture), Password = password };
 		}
 
