@@ -350,7 +350,9 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 	{
 		if (quest.runtimeState == ProtoQuestState.Idle)
 		{
-			if (quest.autoStart && (!quest.isFTUE || !IsFTUEDisabled) && quest.requirements.EvaluateOrDefault(true) && quest.timeValid())
+			// A quest spawned by another (the tutorial's next phase) starts once that one completes.
+			if (quest.autoStart && (!quest.isFTUE || !IsFTUEDisabled) && quest.requirements.EvaluateOrDefault(true) && quest.timeValid()
+				&& (string.IsNullOrEmpty(quest.spawnsFrom) || GetState(quest.spawnsFrom) == ProtoQuestState.Complete))
 			{
 				StartQuest(quest, quest.showIntroDialog);
 			}

@@ -314,13 +314,16 @@ def quest_with_rewards(quest_line, tasks, rewards, giver='granny'):
                          (35, [msg((1, i), (2, a)) for i, a in rewards]))))
 # QuestTaskType.BuildingConstructionComplete (src/QuestTypes.cs, counted from 0)
 BUILDING_CONSTRUCTION_COMPLETE = 14
+# QuestTaskType.CropCompletedEvent (a crop harvested)
+CROP_COMPLETED_EVENT = 26
 
-def ftue_quest(quest_line, tasks, start_actions, giver='granny'):
-    """ProtoQuest (115) of the tutorial: 2 visible, 5 questLine, 12 tasks, 25 giverName, 26 autoStart,
+def ftue_quest(quest_line, tasks, start_actions, giver='granny', spawns_from=None):
+    """ProtoQuest (115) of the tutorial: 2 visible, 4 spawnsFrom (the phase before it: it starts
+    once that one completes), 5 questLine, 12 tasks, 25 giverName, 26 autoStart,
     28 onStartActions (PelneVexAction: 1 actionType, 4 param1 ... 10 param7; the action manager
     runs them in order once the farm is loaded), 47 isFTUE (the forced flow holds the game while it
     runs), 48 invisibleAutoComplete (completes by itself, without its dialog, once its tasks are done)."""
-    return msg((115, msg((2, True), (5, quest_line),
+    return msg((115, msg((2, True), (4, spawns_from), (5, quest_line),
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a)) for t, q, kind, p, a in tasks]),
                          (25, giver), (26, True),
                          (28, [msg((1, action[0]), *[(4 + i, v) for i, v in enumerate(action[1:])]) for action in start_actions]),
@@ -949,16 +952,20 @@ ENTRIES = [
     # construction each, rushed for premium currency on the construction speed-up curve.
     ('Farmhouse_01', building('Buildings/Farmhouse_01', 1, 7200)),
     ('Barn_01', building('Buildings/Barn_01', 1, 7200)),
-    # The tutorial (job 34): a new game starts it (isFTUE, autoStart), and the forced flow
+    # The tutorial (job 34), in three phases, each an FTUE quest whose start actions are its own
+    # steps and whose task is its result, the next starting once it completes (spawnsFrom): a
+    # tutorial left mid-way (the quit saves) goes on at the next start from its running phase's
+    # first step. A new game starts the first (isFTUE, autoStart), and the forced flow
     # (ForcedQuestZaldeLin) leads the player's taps: once the first-time intro has played and no
     # dialog waits, a message; wheat planted on the two plots
     # (Plot_01, Plot_02: a forced tap each, then the seed dragged on; the tutorial gives the seeds
-    # and their coins), grown at once, harvested the same way; then the farmhouse's and the barn's
-    # construction rushed from their sites' prompts (the tutorial gives the premium currency,
-    # 'cash', the rushes cost). The quest completes once both stand; its end clears the tutorial's
-    # state (FTUEManager): the message goes, the game is back in play.
-    ('FTUE_PHASE1_Farm', ftue_quest('ftue_farm', [('FTUE_PHASE1_Farm_farmhouse', 'FTUE_PHASE1_Farm', BUILDING_CONSTRUCTION_COMPLETE, 'Farmhouse_01', 1),
-                                                  ('FTUE_PHASE1_Farm_barn', 'FTUE_PHASE1_Farm', BUILDING_CONSTRUCTION_COMPLETE, 'Barn_01', 1)],
+    # and their coins), grown at once, harvested the same way (both harvests end the phase); then
+    # the farmhouse's construction rushed from its site's prompt, then the barn's (the tutorial
+    # gives the premium currency, 'cash', the rush costs; each built ends its phase; each of these
+    # phases first waits 2 s, as a site's first stage, the time a rush pays, starts 1.5 s after
+    # its construction: a phase restored at the load waits for it). The last
+    # phase's end clears the tutorial's state (FTUEManager): the message goes, the game is back in play.
+    ('FTUE_PHASE1_Farm', ftue_quest('ftue_farm', [('FTUE_PHASE1_Farm_harvest', 'FTUE_PHASE1_Farm', CROP_COMPLETED_EVENT, 'crop_wheat', 2)],
                                     [('WaitForFirstTimeIntroAction',),
                                      ('WaitForAllDialogsClosedAction',),
                                      ('SpeechBubbleExperimentAction', 'FTUE_Welcome', 'hero_rosie', None, 'FTUE_Welcome'),
@@ -967,11 +974,20 @@ ENTRIES = [
                                      ('ForcePlantAllPlots', 'crop_wheat', '0,0'),
                                      ('SetGenericCrop', 'Plot_01', 'crop_wheat'),
                                      ('SetGenericCrop', 'Plot_02', 'crop_wheat'),
-                                     ('ForceHarvestAllPlots', 'crop_wheat', '0,0'),
-                                     ('SpeechBubbleExperimentAction', 'FTUE_Build', 'hero_rosie', None, 'FTUE_Build'),
+                                     ('ForceHarvestAllPlots', 'crop_wheat', '0,0')])),
+    ('FTUE_PHASE1_Farmhouse', ftue_quest('ftue_farm', [('FTUE_PHASE1_Farmhouse_built', 'FTUE_PHASE1_Farmhouse', BUILDING_CONSTRUCTION_COMPLETE, 'Farmhouse_01', 1)],
+                                         [('WaitForSecondsAction', '2'),
+                                          ('WaitForAllDialogsClosedAction',),
+                                          ('SpeechBubbleExperimentAction', 'FTUE_Build', 'hero_rosie', None, 'FTUE_Build'),
+                                          ('EnsureMinimumResource', 'currency', 'cash', '10'),
+                                          ('ForceFastFinishAction', 'Construction_Farmhouse_01')],
+                                         spawns_from='FTUE_PHASE1_Farm')),
+    ('FTUE_PHASE1_Barn', ftue_quest('ftue_farm', [('FTUE_PHASE1_Barn_built', 'FTUE_PHASE1_Barn', BUILDING_CONSTRUCTION_COMPLETE, 'Barn_01', 1)],
+                                    [('WaitForSecondsAction', '2'),
+                                     ('WaitForAllDialogsClosedAction',),
                                      ('EnsureMinimumResource', 'currency', 'cash', '10'),
-                                     ('ForceFastFinishAction', 'Construction_Farmhouse_01'),
-                                     ('ForceFastFinishAction', 'Construction_Barn_01')])),
+                                     ('ForceFastFinishAction', 'Construction_Barn_01')],
+                                    spawns_from='FTUE_PHASE1_Farmhouse')),
     ('SVUIManagerListInfo@p12_ftue', ui_manager_data([], ['Prefabs/UI/FTUE/FTUE-Dialog-a'])),
     ('SpeedupCurveCoefficients_Construction', setting('1.0;0.0;0.0;0.6')),
     ('SpeedupCurveMultiplier_Construction', setting('1')),

@@ -9,6 +9,7 @@ using Xunit;
 public class P12TutorialTests : GameTest
 {
 	const string kQuest = "FTUE_PHASE1_Farm";
+	const string kLastQuest = "FTUE_PHASE1_Barn";
 
 	public P12TutorialTests()
 	{
@@ -116,39 +117,95 @@ public class P12TutorialTests : GameTest
 		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is PlayState, 60), "the game is not back in play");
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(SVQuestManager.isQuestCompleted(kQuest));
+		Assert.True(SVQuestManager.isQuestCompleted(kLastQuest));
 		Assert.True(Entity("Barn_01").GetComponent<MultiStageBuilding>().Complete);
 		Assert.Null(GameObject.Find("Construction_Barn_01"));
 		Assert.True(Shown("ButtonOpenMarketDialog").GetComponent<Collider>().enabled, "the HUD takes no taps after the tutorial");
 		Assert.True(EngineLoop.RunUntil(() => Shown("FTUE-Dialog-a(Clone)") == null, 60), "the tutorial's message stays");
 		Restart();
-		Assert.True(SVQuestManager.isQuestCompleted(kQuest));
+		Assert.True(SVQuestManager.isQuestCompleted(kLastQuest));
 		Assert.True(Entity("Farmhouse_01").GetComponent<MultiStageBuilding>().Complete);
 	}
 
 	/// <summary>
-	/// A player who left the tutorial mid-way (a saved game with its quest running, the farm's
-	/// plots) comes back to it: the load enters the forced flow and the tutorial's steps start again, up to the first
-	/// plot's forced tap.
+	/// The tutorial's part of the new farm in a saved game: its plots, empty or (planted) with wheat
+	/// growing, and the farmhouse (built, or in ruins) and the barn in ruins.
+	/// </summary>
+	static List<object> SavedFarm(bool planted, bool farmhouseBuilt)
+	{
+		List<object> plots = new List<object>();
+		string[] names = { "Plot_01", "Plot_02" };
+		for (int i = 0; i < names.Length; i++)
+		{
+			Dictionary<string, object> stage = planted
+				? new Dictionary<string, object> { { "state", 1L }, { "recipe", 0L }, { "startTime", SVTime.CurrentUnix() }, { "crop", "crop_wheat" } }
+				: new Dictionary<string, object> { { "state", 0L }, { "recipe", -1L }, { "crop", "" } };
+			plots.Add(new Dictionary<string, object> { { "id", "plot" }, { "name", names[i] }, { "x", -30L + 15L * i }, { "y", 0L }, { "z", 0L },
+				{ "data", new Dictionary<string, object> { { "GenericCropStage", stage } } } });
+		}
+		Dictionary<string, object> farmhouse = new Dictionary<string, object> { { "id", "Farmhouse_01" }, { "x", -37L }, { "y", 0L }, { "z", 36L } };
+		if (farmhouseBuilt)
+		{
+			farmhouse["data"] = new Dictionary<string, object> { { "MultiStageBuilding", new Dictionary<string, object> { { "complete", true } } } };
+		}
+		plots.Add(farmhouse);
+		plots.Add(new Dictionary<string, object> { { "id", "Barn_01" }, { "x", -13L }, { "y", 0L }, { "z", 36L } });
+		return plots;
+	}
+
+	/// <summary>
+	/// A saved game of the tutorial's quests in the given states (1 running, 2 complete) and of the
+	/// given farm entities.
+	/// </summary>
+	static void WriteSavedTutorial(Dictionary<string, long> questStates, List<object> entities)
+	{
+		Dictionary<string, object> quests = new Dictionary<string, object>();
+		foreach (KeyValuePair<string, long> quest in questStates)
+		{
+			quests[quest.Key] = new Dictionary<string, object> { { "state", quest.Value }, { "start", 1L } };
+		}
+		WriteSavedGame(new Dictionary<string, object>
+		{
+			{ "SVInventory.currency", new Dictionary<string, object> { { "level", 1L } } },
+			{ "SVQuestManager", new Dictionary<string, object> { { "quests", quests } } },
+			{ "Entities", new Dictionary<string, object> { { "static", entities } } },
+		});
+	}
+
+	/// <summary>
+	/// A player who left the tutorial mid-way (the quit saves) comes back to it: the load enters the
+	/// forced flow and the running phase's steps start again. Left with the plots planted, the
+	/// planting passes, the harvest is led, then the next phase's farmhouse rush.
 	/// </summary>
 	[Fact]
 	public void ATutorialLeftMidWayGoesOnAtTheNextStart()
 	{
-		Dictionary<string, object> running = new Dictionary<string, object> { { "state", (long)ProtoQuestState.Active }, { "start", 1L } };
-		List<object> plots = new List<object>
-		{
-			new Dictionary<string, object> { { "id", "plot" }, { "name", "Plot_01" }, { "x", -30L }, { "y", 0L }, { "z", 0L } },
-			new Dictionary<string, object> { { "id", "plot" }, { "name", "Plot_02" }, { "x", -15L }, { "y", 0L }, { "z", 0L } },
-		};
-		WriteSavedGame(new Dictionary<string, object>
-		{
-			{ "SVQuestManager", new Dictionary<string, object> { { "quests", new Dictionary<string, object> { { kQuest, running } } } } },
-			{ "Entities", new Dictionary<string, object> { { "static", plots } } },
-		});
+		WriteSavedTutorial(new Dictionary<string, long> { { kQuest, 1L } }, SavedFarm(true, false));
 		StartNewGame();
+		Assert.NotEqual(GenericCropState.Idle, GameObject.Find("Plot_01").GetComponent<GenericCropStage>().CurrentState);
+		WorkPlot("Plot_01", "SoloAnchor");
+		WorkPlot("Plot_02", "SoloAnchor");
+		Forced("PickWindow");
+		Assert.True(SVQuestManager.isQuestActive("FTUE_PHASE1_Farmhouse"));
+		Assert.NotNull(GameObject.Find("Construction_Farmhouse_01"));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
 
-		Forced("Plot_01");
-		Assert.True(SVQuestManager.isQuestActive(kQuest));
-		Assert.NotNull(Shown("FTUE-Dialog-a(Clone)"));
+	/// <summary>
+	/// Left between the rushes (the farmhouse built, its phase complete, the barn in ruins), the
+	/// tutorial goes on at the next start with the barn's rush and ends in play.
+	/// </summary>
+	[Fact]
+	public void ATutorialLeftBetweenTheRushesEndsWithTheBarnsRush()
+	{
+		WriteSavedTutorial(new Dictionary<string, long> { { kQuest, 2L }, { "FTUE_PHASE1_Farmhouse", 2L }, { kLastQuest, 1L } }, SavedFarm(false, true));
+		StartNewGame();
+		Forced("PickWindow");
+		Assert.NotNull(GameObject.Find("Construction_Barn_01"));
+		Tap(Shown("btn-action"));
+		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is PlayState, 60), "the game is not back in play");
+		Assert.True(SVQuestManager.isQuestCompleted(kLastQuest));
+		Assert.True(Entity("Barn_01").GetComponent<MultiStageBuilding>().Complete);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
