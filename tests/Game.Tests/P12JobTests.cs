@@ -334,7 +334,7 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 39: a player past the tutorial's quest whose farmhouse is still in ruins (a saved game;
+	/// Job 39: a player past the tutorial's quests (its phases) whose farmhouse is still in ruins (a saved game;
 	/// the tutorial on, as for a real player) sees it being rebuilt (two hours): a guitar pick
 	/// counting down floats over its construction site; a tap on the pick offers the fast finish,
 	/// whose button pays the premium currency and finishes the farmhouse.
@@ -347,7 +347,8 @@ public class P12JobTests : GameTest
 		Dictionary<string, object> farmhouse = new Dictionary<string, object> { { "id", "Farmhouse_01" }, { "x", -37L }, { "y", 0L }, { "z", 36L } };
 		WriteSavedGame(new Dictionary<string, object>
 		{
-			{ "SVQuestManager", new Dictionary<string, object> { { "quests", new Dictionary<string, object> { { "FTUE_PHASE1_Farm", questDone } } } } },
+			{ "SVQuestManager", new Dictionary<string, object> { { "quests", new Dictionary<string, object> { { "FTUE_PHASE1_Farm", questDone },
+				{ "FTUE_PHASE1_Farmhouse", questDone }, { "FTUE_PHASE1_Barn", questDone } } } } },
 			{ "Entities", new Dictionary<string, object> { { "static", new List<object> { farmhouse } } } },
 		});
 		StartGame();
