@@ -187,6 +187,21 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
+	/// A player's drag of a tool of a tool window onto an entity of the farm: the finger pressed on
+	/// the tool, moved to where the entity shows on the screen, and lifted.
+	/// </summary>
+	protected static void DragOnto(GameObject tool, GameObject entity)
+	{
+		Assert.True(tool != null && tool.activeInHierarchy, "no tool shown to drag");
+		UICamera.Notify(tool, "OnPress", true);
+		Vector3 screen = Camera.main.WorldToScreenPoint(entity.transform.position);
+		UICamera.lastTouchPosition = new Vector2(screen.x, screen.y);
+		UICamera.Notify(tool, "OnDrag", new Vector2(1f, 1f));
+		UICamera.Notify(tool, "OnPress", false);
+		EngineLoop.Run(2);
+	}
+
+	/// <summary>
 	/// The shown object of that name (the first found, active), or null.
 	/// </summary>
 	protected static GameObject Shown(string name)

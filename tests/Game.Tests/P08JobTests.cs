@@ -16,25 +16,10 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
-	/// A player's drag of a tool of a tool window onto an entity of the farm: the finger pressed on
-	/// the tool, moved to where the entity shows on the screen, and lifted.
-	/// </summary>
-	static void DragOnto(GameObject tool, GameObject entity)
-	{
-		Assert.True(tool != null && tool.activeInHierarchy, "no tool shown to drag");
-		UICamera.Notify(tool, "OnPress", true);
-		Vector3 screen = Camera.main.WorldToScreenPoint(entity.transform.position);
-		UICamera.lastTouchPosition = new Vector2(screen.x, screen.y);
-		UICamera.Notify(tool, "OnDrag", new Vector2(1f, 1f));
-		UICamera.Notify(tool, "OnPress", false);
-		EngineLoop.Run(2);
-	}
-
-	/// <summary>
 	/// A player's tap on the bare ground of the farm (the screen's lower left), away from every
 	/// entity: it closes a tool window.
 	/// </summary>
-	static void TapGround()
+	internal static void TapGround()
 	{
 		FingerGestures.FeedFinger(0, new Vector2(60f, 60f));
 		EngineLoop.Run(2);

@@ -24,21 +24,6 @@ public class P09WorldTests : GameTest
 	}
 
 	/// <summary>
-	/// A finger pressed on a shown tool and dragged to where the entity shows on the screen, then
-	/// lifted: NGUI's press, drag (the touch now at the entity) and release.
-	/// </summary>
-	static void DragOnto(GameObject tool, GameObject entity)
-	{
-		Assert.True(tool != null && tool.activeInHierarchy, "no tool shown to drag");
-		Vector3 screen = Camera.main.WorldToScreenPoint(entity.transform.position);
-		UICamera.Notify(tool, "OnPress", true);
-		UICamera.lastTouchPosition = new Vector2(screen.x, screen.y);
-		UICamera.Notify(tool, "OnDrag", new Vector2(10f, 10f));
-		UICamera.Notify(tool, "OnPress", false);
-		EngineLoop.Run(2);
-	}
-
-	/// <summary>
 	/// A player's tap on the farm's ground at the world point, where it shows on the screen.
 	/// </summary>
 	static void TapGround(Vector3 worldPoint)

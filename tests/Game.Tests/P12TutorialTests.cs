@@ -48,42 +48,16 @@ public class P12TutorialTests : GameTest
 	}
 
 	/// <summary>
-	/// A player's drag of the tool of the open tool window onto an entity of the farm: the finger
-	/// pressed on the tool, moved to where the entity shows on the screen, and lifted.
-	/// </summary>
-	static void DragToolOnto(string anchor, GameObject entity)
-	{
-		GameObject shown = Shown(anchor);
-		Assert.True(shown != null, "no " + anchor + " shown");
-		GameObject tool = shown.GetComponentInChildren<CropToolBase>().gameObject;
-		UICamera.Notify(tool, "OnPress", true);
-		Vector3 screen = Camera.main.WorldToScreenPoint(entity.transform.position);
-		UICamera.lastTouchPosition = new Vector2(screen.x, screen.y);
-		UICamera.Notify(tool, "OnDrag", new Vector2(1f, 1f));
-		UICamera.Notify(tool, "OnPress", false);
-		EngineLoop.Run(2);
-	}
-
-	/// <summary>
-	/// A player's tap on the bare ground (the screen's lower left): it closes the tool window.
-	/// </summary>
-	static void TapGround()
-	{
-		FingerGestures.FeedFinger(0, new Vector2(60f, 60f));
-		EngineLoop.Run(2);
-		FingerGestures.LiftFinger(0);
-		EngineLoop.Run(2);
-	}
-
-	/// <summary>
 	/// The forced plot tapped, the tool of its window dragged onto it, the window closed.
 	/// </summary>
 	static void WorkPlot(string plotName, string toolAnchor)
 	{
 		GameObject plot = Forced(plotName);
 		TapEntity(plot);
-		DragToolOnto(toolAnchor, plot);
-		TapGround();
+		GameObject shown = Shown(toolAnchor);
+		Assert.True(shown != null, "no " + toolAnchor + " shown");
+		DragOnto(shown.GetComponentInChildren<CropToolBase>().gameObject, plot);
+		P08JobTests.TapGround();
 	}
 
 	/// <summary>
