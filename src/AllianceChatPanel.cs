@@ -109,9 +109,11 @@ public class AllianceChatPanel : MonoBehaviour
 			{
 				continue;
 			}
-			if (IsHelpRequest(message))
+			// The chat's shown messages are plain text; the notifications' are the help requests.
+			AllianceChatMessage request = AllianceChatMessage.FromConversationMessage(message);
+			if (request != null)
 			{
-				AddHelpRequestCell(AllianceChatMessage.FromConversationMessage(message));
+				AddHelpRequestCell(request);
 			}
 			else
 			{
