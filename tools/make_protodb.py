@@ -187,10 +187,6 @@ def orderboard(item_sources, reward_multiplier, slots_expression, schema_ids=())
     return msg((253, msg((2, [msg((1, i), (2, t), (4, expr('1'))) for i, t in item_sources]), (3, [msg((1, i)) for i in schema_ids]),
                          (4, reward_multiplier), (24, slots_expression))))
 
-def experiment(default_value):
-    """ProtoExperiment (132) asked of the server: 2 defaultValue, 3 fetchFromServer."""
-    return msg((132, msg((2, default_value), (3, True))))
-
 def eos_experiment(default_value, variants=None):
     """ProtoEosExperiment (131), its variants asked of the server by EosManager: 2 defaultValue (a
     variant's name, "Variant1"), 3 variants (their names, comma-separated)."""
@@ -389,15 +385,6 @@ def stack_size_table(difficulty, start_min, start_max, merchant_type):
     5 levelToMinInc, 6 minSizeInc, 7 startMaxSize, 8 maxSizeInc, 9 merchantType."""
     return msg((220, msg((2, difficulty or None), (3, start_min), (4, 1), (5, 1), (6, 0.0), (7, start_max),
                          (8, 0.0), (9, merchant_type))))
-
-def capped_drop(item_id, amount, max_doober):
-    """ProtoFixedLootInfo: 1 item, 2 amount, 5 maxDoober (times it may drop)."""
-    return msg((1, item_id), (2, amount), (5, max_doober))
-
-def xor_drop(item_id, amount, drop_rate, xor_group):
-    """ProtoRandomLootInfo with 15 xorGroup (in its own message, 411): of one group at most one
-    drop comes."""
-    return msg((401, msg((411, msg((15, xor_group))), (11, drop_rate))), (1, item_id), (2, amount))
 
 def deck(cards, size):
     """ProtoDeckOfCards (230): 2 cards (ProtoRandomCard: 1 item, 2 chance, 3 amount), 3 deckSize."""
@@ -615,8 +602,6 @@ ENTRIES = [
     # The leaderboards' leagues (LeaderboardManager): off.
     ('Leaderboard_LeaguesOnOff', setting(expression=expr('0'))),
     # The buy page (IAPManager): the plain layout, no theme packs, no consumables.
-    # An experiment the game asks the server for (ExperimentManager), variant 0 unless set up there.
-    ('exp_p02_test', experiment(0)),
     ('BuyPage_NewLayout', setting(expression=expr('0'))),
     ('BuyPage_ShowThemePack', setting(expression=expr('0'))),
     ('ConsumablesAvailable', setting(expression=expr('0'))),
@@ -826,12 +811,7 @@ ENTRIES = [
     ('SpecialEventBetweenWaitSeconds', setting('1')),
     ('SpecialEvent_EVENT_MANAGER_Limit', setting('-1')),
     ('p11_chest_loot', loot_table([fixed_drop('coin', 20), fixed_drop('eggs', 1)], [])),
-    # Loot tables of the reward rules: a peek shows the next roll, an xor group gives one of its
-    # drops, a capped drop stops at its cap, an order's loot bonus.
-    ('p11_peek_loot', loot_table([fixed_drop('coin', 20)], [random_drop('wheat', 3, 0.5), random_drop('corn', 2, 0.5),
-                                                            random_drop('eggs', 1, 0.5)])),
-    ('p11_xor_loot', loot_table([], [xor_drop('wheat', 1, 1.0, 'g'), xor_drop('corn', 1, 1.0, 'g'), random_drop('eggs', 1, 1.0)])),
-    ('p11_capped_loot', loot_table([capped_drop('wheat', 1, 2), fixed_drop('coin', 1)], [])),
+    # An order's loot bonus.
     ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
     # The views P11's code opens by their component type.
     ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog'),

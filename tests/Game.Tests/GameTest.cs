@@ -232,9 +232,9 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
-	/// Starts the game (intro already seen). Game data added by addData goes in once the game data
-	/// is loaded, before the managers start; then the game runs to the play state, with the start-up
-	/// initializers finished.
+	/// Starts the game (intro already seen). Game data added by addData goes in once the Globals
+	/// scene's objects are made (the game data loaded), before the managers start; then the game runs
+	/// to the play state, with the start-up initializers finished.
 	/// </summary>
 	protected static void StartGame(Action addData = null)
 	{
@@ -242,10 +242,13 @@ public abstract class GameTest : IDisposable
 		PlayerPrefs.Save();
 		Server.GameServer.Start();
 		GameScenes.Start();
-		Assert.True(EngineLoop.RunUntil(() => PelneVexDatabase.instance != null, kMaxFrames), "the game data did not load");
 		if (addData != null)
 		{
-			addData();
+			UnityEngine.SceneManagement.SceneManager.Register(GameScenes.GlobalsScene, () =>
+			{
+				GameScenes.Build(GameScenes.Globals);
+				addData();
+			});
 		}
 		bool reached = EngineLoop.RunUntil(() => SVGameStateManager.Instance != null
 			&& SVGameStateManager.Instance.CurrentState() is PlayState

@@ -100,11 +100,11 @@ public class P02JobTests : GameTest
 	[Fact]
 	public void TheStartReadsTheExperimentsAndRuntimeSettingsFromTheServer()
 	{
-		Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", "exp_p02_test=2;tt_ln_customization=2");
+		Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", "exp_server_test=2;tt_ln_customization=2");
 		Environment.SetEnvironmentVariable("GAME_SERVER_RUNTIME", "PlayerSupportURL=http://support.test/?id=");
 		try
 		{
-			StartGame();
+			StartGame(() => PelneVexDatabase.instance.datas["exp_server_test"] = new ProtoExperiment { id = "exp_server_test", fetchFromServer = true });
 		}
 		finally
 		{
@@ -112,7 +112,7 @@ public class P02JobTests : GameTest
 			Environment.SetEnvironmentVariable("GAME_SERVER_RUNTIME", null);
 		}
 		Assert.True(ExperimentManager.Instance.ExperimentsLoaded);
-		Assert.Equal(2, ExperimentManager.Instance.GetExperimentVariant("exp_p02_test"));
+		Assert.Equal(2, ExperimentManager.Instance.GetExperimentVariant("exp_server_test"));
 		Assert.Equal("Variant2", EosManager.Instance.GetExperimentVariant("tt_ln_customization"));
 		Assert.Equal("http://support.test/?id=", SVZRuntime.GetOrDefault("PlayerSupportURL", string.Empty));
 
