@@ -537,6 +537,12 @@ public sealed class SVGameManager : MonoBehaviour
 					Restore(component, parts);
 				}
 			}
+			// Its cells are taken where it was saved, as for an entity placed in this run.
+			SVObstruction obstruction = entity.GetComponent<SVObstruction>();
+			if (obstruction != null)
+			{
+				obstruction.Add();
+			}
 			TormeVexNotifications.RaiseEntityDidLoad(entity);
 			yield return entity;
 		}

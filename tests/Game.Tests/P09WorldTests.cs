@@ -108,6 +108,31 @@ public class P09WorldTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 12 after a restart: the hay bale dragged onto a rock the saved game loaded is obstructed;
+	/// the confirm button is disabled and the bale goes back where it stood.
+	/// </summary>
+	[Fact]
+	public void TheHayBaleCannotBePutOnALoadedRock()
+	{
+		StartGame();
+		EngineLoop.Pause(true);
+		Restart();
+		GameObject bale = Entity("p09_deco_haybale");
+		GameObject rock = Entities("obstacle_rock").First();
+		Vector3 from = bale.transform.position;
+
+		HoldEntity(bale, 1.5f);
+		Vector3 a = Camera.main.WorldToScreenPoint(from);
+		Vector3 b = Camera.main.WorldToScreenPoint(rock.transform.position);
+		DragFarm(new Vector2(a.x, a.y), new Vector2(b.x, b.y));
+		Assert.False(Shown("Confirm").GetComponent<UIButton>().isEnabled);
+		Tap(Shown("Cancel"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(from, bale.transform.position);
+	}
+
+	/// <summary>
 	/// Job 12, selling: the placement HUD's sell button asks first; yes removes the hay bale and pays
 	/// its sell price.
 	/// </summary>
