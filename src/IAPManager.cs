@@ -1031,6 +1031,8 @@ public class IAPManager : MonoBehaviour, IUserBlobCallbacks2 {
 		TormeVexNotifications.ResourceChanged += HandleResourceChanged;
 		SVLevelManager.LevelUp += OnLevelUp;
 		Legacy.Wellezo.Dravalin.GameMECOManager.PurchaseSuccessful += OnPurchaseSuccessful;
+		TormeVexNotifications.NeedMorePremiumCurrency += OnNeedMorePremiumCurrency;
+		TormeVexNotifications.NeedMoreSoftCurrency += OnNeedMoreSoftCurrency;
 	}
 
 	void OnDestroy()
@@ -1039,7 +1041,22 @@ public class IAPManager : MonoBehaviour, IUserBlobCallbacks2 {
 		TormeVexNotifications.ResourceChanged -= HandleResourceChanged;
 		SVLevelManager.LevelUp -= OnLevelUp;
 		Legacy.Wellezo.Dravalin.GameMECOManager.PurchaseSuccessful -= OnPurchaseSuccessful;
+		TormeVexNotifications.NeedMorePremiumCurrency -= OnNeedMorePremiumCurrency;
+		TormeVexNotifications.NeedMoreSoftCurrency -= OnNeedMoreSoftCurrency;
 		Instance = null;
+	}
+
+	/// <summary>
+	/// A spend that lacks the currency takes the player to its page of the buy page.
+	/// </summary>
+	private void OnNeedMorePremiumCurrency(string statsClass, string statsFamily, int hardCost, System.Action cancelCallback)
+	{
+		OpenBuyPage(IAPPageCurrencyType.HardCurrency);
+	}
+
+	private void OnNeedMoreSoftCurrency(string statsClass, string statsFamily, int hardCost, System.Action cancelCallback)
+	{
+		OpenBuyPage(IAPPageCurrencyType.SoftCurrency);
 	}
 
 	private void OnEntitiesLoaded()

@@ -677,7 +677,8 @@ ENTRIES = [
     # market's openers) and how many decorations may stand on the farm.
     ('SVUIManagerListInfo@p10_market', ui_manager_data([('Market', 'Prefabs/UI/Market/Market'),
                                                         ('MarketBoostPurchaseConfirm', 'Prefabs/UI/Market/MarketBoostPurchaseConfirm'),
-                                                        ('MotdMainDialog', 'Prefabs/UI/Motd/MotdMainDialog')])),
+                                                        ('MotdMainDialog', 'Prefabs/UI/Motd/MotdMainDialog'),
+                                                        ('IAPv2Dialog', 'Prefabs/UI/IAPv2Dialog')])),
     ('MarketDecoPlacedLimit', setting('20')),
     # The buy page (IAPManager, ButtonOpenInAppPurchaseDialog): the plain purchase dialog.
     ('BuyPage_NewDialog', setting(expression=expr('0'))),

@@ -73,6 +73,29 @@ public class P10MarketTests : GameTest
 		Assert.True(SVGameStateManager.Instance.CurrentState() is MarketPlacementState);
 	}
 
+	/// <summary>
+	/// Job 20 with too little cash: the confirmation's buy takes nothing and starts no boost; the
+	/// player is taken to the buy page's cash page (which the store stand-in leaves empty).
+	/// </summary>
+	[Fact]
+	public void ABoostThePlayerCannotPayForOpensTheBuyPage()
+	{
+		StartGame();
+		MarketCard card = ShownCard("Boosts", kWheatBoost);
+		KeyValuePair<string, int> price = Assert.Single(ItemManager.Instance.GetDiscountPurchaseCosts(card.Item));
+		InventoryHelper.Currency.Add(price.Key, price.Value - 2, "test");
+
+		Tap(card.buyButton.gameObject);
+		Tap(Shown("ButtonBuy"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(price.Value - 2, InventoryHelper.Currency.GetCount(price.Key));
+		Assert.Null(BoostManager.GetActiveBoostById(kWheatBoost));
+		IAPv2Dialog buyPage = UnityEngine.Object.FindObjectOfType<IAPv2Dialog>();
+		Assert.NotNull(buyPage);
+		Assert.Equal("Get more cash", buyPage.bannerLabel.text);
+	}
+
 	static Dictionary<string, object> SavedBoost(long startTime, long endTime)
 	{
 		return new Dictionary<string, object>
