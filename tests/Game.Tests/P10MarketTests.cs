@@ -71,6 +71,7 @@ public class P10MarketTests : GameTest
 		Assert.Equal(price.Value - 1, InventoryHelper.Currency.GetCount(price.Key));
 		Assert.Same(card.Item, MarketController.Instance.GetPendingItem());
 		Assert.True(SVGameStateManager.Instance.CurrentState() is MarketPlacementState);
+		Assert.Equal("Not enough coins", UnityEngine.Object.FindObjectOfType<OutOfResourceDialog>().TitleLabel.text);
 	}
 
 	/// <summary>
