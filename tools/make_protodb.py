@@ -67,9 +67,16 @@ def setting(value=None, expression=None):
     """ProtoSetting (113): 2 stringValue, 3 expressionValue."""
     return msg((113, msg((2, value), (3, expression))))
 
-def item(icon, sell_price=0, show_in_barn=False, show_in_silo=False, level_unlock=None):
-    """ProtoInventoryItem (110): 15 icon, 9 levelUnlock, 16 showInBarn, 17 showInSilo, 24 sellPrice."""
-    return msg((110, msg((15, icon), (9, level_unlock), (16, show_in_barn or None), (17, show_in_silo or None), (24, sell_price or None))))
+def item(icon, sell_price=0, show_in_barn=False, show_in_silo=False, level_unlock=None, seafaring=()):
+    """ProtoInventoryItem (110): 15 icon, 9 levelUnlock, 16 showInBarn, 17 showInSilo, 24 sellPrice,
+    and what the seafarer trades it within (see trade)."""
+    return msg((110, msg((15, icon), (9, level_unlock), (16, show_in_barn or None), (17, show_in_silo or None), (24, sell_price or None),
+                         *trade(seafaring))))
+
+def trade(seafaring):
+    """A good's seafaring fields (ProtoInventoryItem): 32 minSeafaringAmount, 33 maxSeafaringAmount,
+    56 minSeafaringPrice, 57 maxSeafaringPrice (a unit's price)."""
+    return list(zip((32, 33, 56, 57), seafaring))
 
 def level(number, xp, crate_size=None):
     """ProtoLevel (111): 2 level, 3 xpRequirement, 7 crateSize."""
@@ -204,10 +211,10 @@ def workshop_level(limit, costs):
     """ProtoWorkshopLevel (226): 2 limit, 3 upgradeCosts."""
     return msg((226, msg((2, limit), (3, [pair(k, v) for k, v in costs]))))
 
-def forageable(icon, sell_price, seafaring_price):
-    """ProtoInventoryItem (110) kept in the barn that a forager can search for: 15 icon,
-    16 showInBarn, 24 sellPrice, 57 maxSeafaringPrice."""
-    return msg((110, msg((15, icon), (16, True), (24, sell_price), (57, seafaring_price))))
+def forageable(icon, sell_price, seafaring):
+    """ProtoInventoryItem (110) kept in the barn that a forager can search for (worth its
+    maxSeafaringPrice): 15 icon, 16 showInBarn, 24 sellPrice, the seafaring fields (see trade)."""
+    return msg((110, msg((15, icon), (16, True), (24, sell_price), *trade(seafaring))))
 
 def hirable_forager(hire_key, trial_key, rehire_key, cooldown, discount_pct, level_lock, notif_key, loot_options,
                     blacklisted=()):
@@ -360,13 +367,13 @@ def backporch_decoration(icon, prefab, costs, level_unlock, sell_price):
 # prize boxes ------------------------------------------------------------------------------------
 
 def p11_item(icon, source=None, offer_price=0, offer_xp=0, make_seconds=0, level_unlock=None,
-             show_in_barn=True, hide_in_merchant=99, hide_in_dragon=99, prize_box=None):
+             show_in_barn=True, hide_in_merchant=99, hide_in_dragon=99, prize_box=None, seafaring=()):
     """ProtoInventoryItem (110): 15 icon, 9 levelUnlock, 16 showInBarn, 19 source1,
     27 creationTimeFromScratchSeconds, 43 hideInMerchantLevel, 45 offerPrice, 46 offerXp,
-    47 hideInDragonMerchantLevel, 83 prizeBoxId."""
+    47 hideInDragonMerchantLevel, 83 prizeBoxId, the seafaring fields (see trade)."""
     return msg((110, msg((15, icon), (9, level_unlock), (16, show_in_barn or None), (19, source),
                          (27, make_seconds or None), (43, hide_in_merchant or None), (45, offer_price or None),
-                         (46, offer_xp or None), (47, hide_in_dragon or None), (83, prize_box))))
+                         (46, offer_xp or None), (47, hide_in_dragon or None), (83, prize_box), *trade(seafaring))))
 
 def p11_merchant(min_offers, max_offers, offer_wait, active_seconds, wait_seconds, sources, level_unlock=1,
                  check_crafting=False, prefab=None):
@@ -630,9 +637,9 @@ ENTRIES = [
     ('cash', item('icon_cash')),
     ('key', item('icon_keys')),
     ('xp', item('icon_xp')),
-    ('wheat', item('icon_wheat', sell_price=3, show_in_silo=True)),
-    ('corn', item('icon_corn', sell_price=5, show_in_silo=True, level_unlock=2)),
-    ('eggs', item('icon_eggs', sell_price=8, show_in_barn=True, level_unlock=3)),
+    ('wheat', item('icon_wheat', sell_price=3, show_in_silo=True, seafaring=(1, 10, 1, 4))),
+    ('corn', item('icon_corn', sell_price=5, show_in_silo=True, level_unlock=2, seafaring=(1, 10, 2, 7))),
+    ('eggs', item('icon_eggs', sell_price=8, show_in_barn=True, level_unlock=3, seafaring=(1, 10, 3, 10))),
 
     # Levels.
     ('level_1', level(1, 0, 2)),
@@ -660,7 +667,7 @@ ENTRIES = [
     ('mill_flour', market(mill('Mills/mill_flour', 'icon_mill_flour',
                                [([('wheat', 3)], 300, 'mill_flour_output', 'flour', 1)]),
                           'icon_mill_flour', [('coin', 50)], 2, category=MARKET_BUILDINGS)),
-    ('flour', item('icon_flour', sell_price=12, show_in_barn=True, level_unlock=2)),
+    ('flour', item('icon_flour', sell_price=12, show_in_barn=True, level_unlock=2, seafaring=(1, 10, 5, 15))),
     ('mill_flour_output', loot_table([fixed_drop('flour', 1)], [])),
     ('workshop_kitchen', market(workshop('Workshops/workshop_kitchen', 'kitchen', 'icon_kitchen', 1, 2),
                                 'icon_kitchen', [('coin', 200)], 4, group='kitchen')),
@@ -709,10 +716,10 @@ ENTRIES = [
     # last did not).
     ('p11_bakery', p11_workshop(1)),
     ('p11_dairy', p11_workshop(1)),
-    ('p11_jam', p11_item('icon_jam', 'p11_bakery', offer_price=20, offer_xp=2, make_seconds=60, level_unlock=1)),
-    ('p11_pie', p11_item('icon_pie', 'p11_bakery', offer_price=40, offer_xp=4, make_seconds=900, level_unlock=1)),
-    ('p11_cheese', p11_item('icon_cheese', 'p11_dairy', offer_price=30, offer_xp=3, make_seconds=120, level_unlock=1)),
-    ('p11_cake', p11_item('icon_cake', 'p11_dairy', offer_price=90, offer_xp=9, make_seconds=7200, level_unlock=1)),
+    ('p11_jam', p11_item('icon_jam', 'p11_bakery', offer_price=20, offer_xp=2, make_seconds=60, level_unlock=1, seafaring=(1, 5, 10, 25))),
+    ('p11_pie', p11_item('icon_pie', 'p11_bakery', offer_price=40, offer_xp=4, make_seconds=900, level_unlock=1, seafaring=(1, 5, 20, 50))),
+    ('p11_cheese', p11_item('icon_cheese', 'p11_dairy', offer_price=30, offer_xp=3, make_seconds=120, level_unlock=1, seafaring=(1, 5, 15, 40))),
+    ('p11_cake', p11_item('icon_cake', 'p11_dairy', offer_price=90, offer_xp=9, make_seconds=7200, level_unlock=1, seafaring=(1, 5, 45, 110))),
     ('p11_pearl', p11_item('icon_pearl', offer_price=150, offer_xp=15, level_unlock=1, show_in_barn=False)),
     ('p11_shell', p11_item('icon_shell', offer_price=150, offer_xp=15, level_unlock=1, show_in_barn=False)),
     ('p11_coral', p11_item('icon_coral', offer_price=150, offer_xp=15, level_unlock=1, show_in_barn=False)),
@@ -760,8 +767,8 @@ ENTRIES = [
                                                        ('p11_dragon', 'p11_butter', 0, 0, 0),
                                                        ('p11_dragon', 'p11_honey', 0, 0, 0)],
                                 check_crafting=True, level_unlock=3, prefab='Merchants/p11_dragon')),
-    ('p11_butter', p11_item('icon_butter', offer_price=50, offer_xp=5, make_seconds=1200, level_unlock=1)),
-    ('p11_honey', p11_item('icon_honey', offer_price=80, offer_xp=8, make_seconds=3600, level_unlock=1)),
+    ('p11_butter', p11_item('icon_butter', offer_price=50, offer_xp=5, make_seconds=1200, level_unlock=1, seafaring=(1, 5, 25, 60))),
+    ('p11_honey', p11_item('icon_honey', offer_price=80, offer_xp=8, make_seconds=3600, level_unlock=1, seafaring=(1, 5, 40, 100))),
     # Its dialog's buy-through: a quarter off the missing goods' price, at most 50 keys.
     ('WholesalerDiscount', tuning('0.25')),
     ('WholesalerBuyThroughMaxKeys', tuning(expression=expr('50'))),
@@ -845,7 +852,7 @@ ENTRIES = [
 
     # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade
     # takes, the kitchen's levels (ids "<group>,<level>").
-    ('nails', item('icon_nails', sell_price=10, show_in_barn=True)),
+    ('nails', item('icon_nails', sell_price=10, show_in_barn=True, seafaring=(1, 5, 5, 15))),
     ('siloLevel01', storage_level(1, 50, [('nails', 2)], SILO)),
     ('vaultLevel01', storage_level(1, 50, [('nails', 2)], BARN)),
     ('SiloStorageIncrementLow', setting('25')),
@@ -861,7 +868,7 @@ ENTRIES = [
     ('kitchen,1', workshop_level(2, [])),
     ('kitchen,2', workshop_level(3, [('nails', 1)])),
     # The forager: a trial hire of an hour, searches for goods worth their seafaring price.
-    ('berries', forageable('icon_berries', 4, 5)),
+    ('berries', forageable('icon_berries', 4, (1, 10, 2, 5))),
     ('forager_shelly', hirable_forager('ForagerHireOptions', 'ForagerTrialDuration', 'ForagerRehireDiscounts',
                                        7200, 0, 0, 'forager_cooldown_done', [(2, 2), (5, 5)], ['nails'])),
     ('ForagerHireOptions', setting('')),
@@ -1183,9 +1190,9 @@ ENTRIES = [
     ('AsymPartRare_exp_setting', setting('deed')),
     ('AsymPartUncommon_exp_setting', setting('mallet')),
     ('AsymPartCommon_exp_setting', setting('stake')),
-    ('deed', item('icon_deed', show_in_barn=True)),
-    ('mallet', item('icon_mallet', show_in_barn=True)),
-    ('stake', item('icon_stake', show_in_barn=True)),
+    ('deed', item('icon_deed', show_in_barn=True, seafaring=(1, 5, 10, 30))),
+    ('mallet', item('icon_mallet', show_in_barn=True, seafaring=(1, 5, 10, 30))),
+    ('stake', item('icon_stake', show_in_barn=True, seafaring=(1, 5, 10, 30))),
     ('expansion_loot', loot_table([fixed_drop('xp', 5)], [])),
     # The home plot (owned from the start) and the plots beside it, bought with coins and parts
     # (ids "x,y" south of the sea sectors' "0,0" and "1,0").
@@ -1197,7 +1204,7 @@ ENTRIES = [
     # The rocks a new plot comes with (one each), cleared with an axe.
     ('LandExpansionObstaclesCount', setting('1')),
     ('LandExpansionObstaclesCostVarianceRange', setting('2')),
-    ('axe', item('icon_axe', show_in_barn=True)),
+    ('axe', item('icon_axe', show_in_barn=True, seafaring=(1, 5, 10, 30))),
     ('obstacle_loot', loot_table([fixed_drop('xp', 2)], [random_drop('coin', 5, 0.5)])),
     ('obstacle_rock', market(obstacle('Obstacles/obstacle_rock', 'axe', 1, 'obstacle_loot', 1, True, True),
                              'icon_rock', [], 1, show_in_market=False)),

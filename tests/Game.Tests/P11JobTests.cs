@@ -240,8 +240,9 @@ public class P11JobTests : GameTest
 	/// <summary>
 	/// Job 26: a tap on the seafarer's boat opens trading (granting the free extra slot at its
 	/// level); a tap on an empty sale slot shows the sale popup, a tap on wheat in the silo's panel
-	/// picks it and a tap on the sell button puts it up for sale: the player's offer, taken from
-	/// the silo.
+	/// picks it, the arrows set its amount (at most what the silo holds) and its unit price (within
+	/// wheat's seafaring prices, 1 to 4 coins; a tap past the top changes nothing), and a tap on the
+	/// sell button puts it up for sale: the player's offer, taken from the silo.
 	/// </summary>
 	[Fact]
 	public void TheSeafarerPutsAGoodUpForSale()
@@ -268,11 +269,21 @@ public class P11JobTests : GameTest
 		}
 		Assert.NotNull(wheat);
 		Tap(wheat.gameObject);
+		Assert.Equal(2, dialog.PreSalePopup.PreSaleAmount.Value);
+		Assert.Equal(1, dialog.PreSalePopup.PreSalePrice.Value);
+		for (int i = 0; i < 4; i++)
+		{
+			Tap(dialog.PreSalePopup.PreSaleAmount.UpArrow.gameObject);
+			Tap(dialog.PreSalePopup.PreSalePrice.UpArrow.gameObject);
+		}
+		Assert.Equal("16", dialog.PreSalePopup.PreSalePrice.ValueLabel.text);
 		Tap(dialog.PreSalePopup.PreSaleButton.gameObject);
 
 		SeafarerOffer offer = Assert.Single(SeafarerManager.Instance.Offers);
 		Assert.Equal("wheat", offer.itemId);
-		Assert.Equal(4 - offer.amount, Count("wheat"));
+		Assert.Equal(4, offer.amount);
+		Assert.Equal(4, offer.price);
+		Assert.Equal(0, Count("wheat"));
 		Assert.Same(offer, dialog.transform.Find("Slot0").GetComponent<TradeSellOfferCell>().Offer);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
