@@ -33,7 +33,8 @@ public class P11WholesalerTests : GameTest
 	/// <summary>
 	/// Job 28: a tap on the wholesaler's dock on the farm shows its introduction; once it is
 	/// closed the wholesaler's orders show, and a tap on an order's sell button with its goods in
-	/// the barn fills it: the goods go and the order is done.
+	/// the barn fills it: the goods go, the order is done and its cell shows it filled, with no
+	/// sell button to take the goods again.
 	/// </summary>
 	[Fact]
 	public void TheWholesalersOrderIsFilledFromItsDialog()
@@ -41,7 +42,7 @@ public class P11WholesalerTests : GameTest
 		WholesaleOrderboard board = ActiveWholesaler();
 		GameObject dock = Entity("p11_wholesaler_dock");
 		Assert.NotNull(dock);
-		InventoryHelper.Currency.Add("wheat", 2, "test");
+		InventoryHelper.Currency.Add("wheat", 4, "test");
 
 		TapEntity(dock);
 		GameObject info = null;
@@ -60,10 +61,14 @@ public class P11WholesalerTests : GameTest
 		}
 		Assert.NotNull(cell);
 
+		Assert.False(cell.transform.Find("Filled").gameObject.activeSelf);
+
 		Tap(cell.transform.Find("Sell").gameObject);
 
-		Assert.Equal(0, InventoryHelper.Currency.GetCount("wheat"));
+		Assert.Equal(2, InventoryHelper.Currency.GetCount("wheat"));
 		Assert.False(board.GetCurrentOrders()[0].IsActive);
+		Assert.False(cell.transform.Find("Sell").gameObject.activeSelf);
+		Assert.True(cell.transform.Find("Filled").gameObject.activeSelf);
 		Assert.True(board.IsActive);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
