@@ -361,7 +361,9 @@ public class P11JobTests : GameTest
 	/// Job 29: a tap on the game of chance on the farm opens its dialog; the game slot's play
 	/// button starts the slot machine, which deals its cards open in chests; once they have dropped
 	/// the shuffle button shows, a tap shuffles the closed chests; a tap on a chest opens it with
-	/// the free pick and grants its card, and a tap on the card collects it.
+	/// the free pick and grants its card, and a tap on the card collects it. The next pick costs a
+	/// cash: with none the pick-more panel answers that more is needed and no pick is made; with
+	/// the cash its buy button takes it and another chest opens.
 	/// </summary>
 	[Fact]
 	public void TheGameOfChancesChestGrantsItsCard()
@@ -401,6 +403,32 @@ public class P11JobTests : GameTest
 		Tap(shownCard);
 		Assert.True(chests[1].isRewardGranted);
 		Assert.Equal(1, machine.getCurrentModel.NumberOfRewardsRevealed);
+
+		GameObject pickMore = machine.transform.Find("PickMore").gameObject;
+		Assert.True(EngineLoop.RunUntil(() => pickMore.activeInHierarchy, kMaxFrames), "no pick-more panel");
+		Assert.Equal(0, Count("cash"));
+		Assert.False(pickMore.transform.Find("Buy").gameObject.activeSelf);
+		List<int> asked = new List<int>();
+		TormeVexNotifications.NeedMorePremiumCurrencyHandler needMore = (statsClass, family, cost, cancel) => asked.Add(cost);
+		TormeVexNotifications.NeedMorePremiumCurrency += needMore;
+		try
+		{
+			Tap(pickMore.transform.Find("NeedMore").gameObject);
+		}
+		finally
+		{
+			TormeVexNotifications.NeedMorePremiumCurrency -= needMore;
+		}
+		Assert.Equal(new[] { 1 }, asked);
+		Assert.True(pickMore.activeSelf);
+
+		InventoryHelper.Currency.Add("cash", 1, "test");
+		EngineLoop.Step();
+		Tap(pickMore.transform.Find("Buy").gameObject);
+		Assert.Equal(0, Count("cash"));
+		Assert.False(pickMore.activeSelf);
+		Tap(chests[0].transform.Find("Chest").gameObject);
+		Assert.Equal(2, machine.getCurrentModel.NumberOfRewardsRevealed);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
