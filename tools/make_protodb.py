@@ -426,6 +426,22 @@ def prize_box(loot_ids, amounts, dialog=None, prefab=None):
     4 prizeBoxPrefab (the box shown), 6 lootOrDeckAmounts."""
     return msg((248, msg((2, dialog), (3, list(loot_ids)), (4, prefab), (6, list(amounts)))))
 
+def reward_reel(loot_table_id, spin_cost, respin_cost, free_spin_item, teaser_table_id, min_teasers, first_teaser):
+    """ProtoRewardReel (a tournament's buff reel): 1 lootTableId, 2 spinCostItem, 3 spinCostAmount,
+    4 respinCostItem, 5 respinCostAmount, 6 freeSpinItem, 7 teaserLootTableId, 8 minTeaserCount,
+    9 firstTeaserItemId (shown before the first spin)."""
+    return msg((1, loot_table_id), (2, spin_cost[0]), (3, spin_cost[1]), (4, respin_cost[0]), (5, respin_cost[1]),
+               (6, free_spin_item), (7, teaser_table_id), (8, min_teasers), (9, first_teaser))
+
+def reel_drop(item_id, amount):
+    """A reel's reward: a random drop of the reel's one xor group (one comes a spin), shown in the UI
+    (3 showInUI), as a reel shows only the rewards its table shows."""
+    return msg((401, msg((411, msg((15, 'reel'))), (11, 1.0))), (1, item_id), (2, amount), (3, True))
+
+# The weekly tournament's reward reel: a spin for 10 coins, a respin for a cash, one of its loot's goods.
+TOURNAMENT_REEL = reward_reel('tournament_reel_loot', ('coin', 10), ('cash', 1), 'tournament_reel_free_spin',
+                              'tournament_reel_loot', 3, 'wheat')
+
 def p11_ui_dialogs(prefab_from_component, dialog_prefabs):
     """ProtoUIManagerData (120): 3 dialogPrefabs (opened by name), 5 prefabNameFromComponentType."""
     return msg((120, msg((3, list(dialog_prefabs)), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
@@ -486,10 +502,10 @@ def weekly_challenge(start, end, challenge_seconds, points_item, thresholds, tou
     """ProtoWeeklyChallengeEventV2 (258 under ProtoEventV2): 1000 challengeTimeSeconds,
     1002 eventPointsItemId, 1004 thresholds (ProtoWeeklyChallengeEventV2Threshold: 3 tierBaseValue,
     4 tierMultipliers), 1007 tournamentConfigs (ProtoWeeklyChallengeTournament: 1 id, 3
-    fauxLeaderboardId, 4 realLeaderboardId; no buff reels)."""
+    fauxLeaderboardId, 4 realLeaderboardId, 2 tournamentBuffReels: the reels after the ids)."""
     return event_v2_of(258, msg((1000, challenge_seconds), (1002, points_item),
                                 (1004, [msg((3, base), (4, [float(m) for m in mults])) for base, mults in thresholds]),
-                                (1007, [msg((1, i), (3, f), (4, r)) for i, f, r in (tournaments or [])])),
+                                (1007, [msg((1, t[0]), (2, list(t[3:])), (3, t[1]), (4, t[2])) for t in (tournaments or [])])),
                        start, end, **base)
 
 def leaderboard_event(start, end, points_item, bonus_quests=None, stages=None, **base):
@@ -848,6 +864,9 @@ ENTRIES = [
                                                 ('TradeSellDialog', 'Prefabs/UI/TradeSellDialog')],
                                                ['Prefabs/UI/PrizeBoxDialog', 'Prefabs/UI/WholesalerDialog',
                                                 'Prefabs/UI/GameOfChanceDialog'])),
+    # The weekly tournament's reward reel (TOURNAMENT_REEL): its goods and its free spin.
+    ('tournament_reel_loot', loot_table([], [reel_drop('wheat', 5), reel_drop('p11_jam', 2), reel_drop('p11_cheese', 2)])),
+    ('tournament_reel_free_spin', item('icon_free_spin')),
     # ---- end of P11
 
     # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade
@@ -1081,7 +1100,7 @@ ENTRIES = [
     ('p05_prize_box', item('icon_prize_box')),
     ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'p05_wc_points',
                                            [(expr('100'), [1, 2, 3])],
-                                           tournaments=[('p05_wc_tournament', '', 'p06_weekly')], intro_quest='p05_wc_intro',
+                                           tournaments=[('p05_wc_tournament', '', 'p06_weekly', TOURNAMENT_REEL)], intro_quest='p05_wc_intro',
                                            temp_buildings=['Weekly_Challenge_Cart_01'], gem_dialog='WeeklyChallengeMain')),
     # The weekly challenge's cart on the farm (Resources/NewGame/NewFarm.json).
     ('p05_wc_cart', market(decoration('icon_wc_cart', 'Prefabs/Events/WeeklyCart'), 'icon_wc_cart', [], 1, show_in_market=False)),

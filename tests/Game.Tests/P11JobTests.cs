@@ -467,6 +467,72 @@ public class P11JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 30, the reward reel: the weekly challenge's main dialog (opened from the week's cart
+	/// when the next week starts) shows the tournament's reel with its spin's cost, 10 coins. A tap
+	/// on spin with too few coins spends nothing and asks for more; with the coins a tap spins it:
+	/// the coins go, the teasers run, and once it stops it shows the reward it granted and offers a
+	/// respin for a cash.
+	/// </summary>
+	[Fact]
+	public void TheTournamentsRewardReelIsSpunWithATap()
+	{
+		StartGame();
+		const string weekly = "WeeklyChallenge_1";
+		System.Func<string, bool> inState = state => EngineLoop.RunUntil(() => EventV2Manager.GetEventStateNameStatic(weekly) == state, kMaxFrames);
+		Assert.True(inState("WeeklyChallengeEventV2ActiveForMeState"), "the week did not open");
+		Tap(Shown("WeeklyEventButton"));
+		Tap(Shown("WeeklyStartButton"));
+		InventoryHelper.Currency.Add("p05_wc_points", 50, "test");
+		Assert.True(inState("WeeklyChallengeEventV2ActiveState"), "the week did not start");
+		WeeklyChallengeEventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(weekly) as WeeklyChallengeEventV2Manager.EventContext;
+		Assert.True(EngineLoop.RunUntil(() => context.Tournament.IsActive, kMaxFrames), "the week's tournament did not open");
+		InventoryHelper.Currency.Add("p05_wc_points", 200, "test");
+		GameObject main = null;
+		try
+		{
+			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 8 * SVTime.SECONDS_PER_DAY);
+			Assert.True(inState("WeeklyChallengeEventV2RewardState"), "the week did not end");
+			TapEntity(Entity("p05_wc_cart"));
+			Assert.True(EngineLoop.RunUntil(() => (main = Shown("WeeklyChallengeMain(Clone)")) != null, kMaxFrames), "no main dialog");
+		}
+		finally
+		{
+			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 0);
+		}
+		Transform reel = main.transform.Find("Tournament/Buffs/Reel");
+		GameObject spin = reel.Find("Spin").gameObject;
+		Assert.True(EngineLoop.RunUntil(() => reel.Find("Spin/Cost").GetComponent<UILabel>().text == "Spin: 10", kMaxFrames), "no spin cost");
+		InventoryHelper.Currency.Remove(Coins, Count(Coins), "test");
+		Dictionary<string, int> goods = new[] { "wheat", "p11_jam", "p11_cheese" }.ToDictionary(good => good, Count);
+		List<int> asked = new List<int>();
+		TormeVexNotifications.NeedMoreSoftCurrencyHandler needMore = (statsClass, family, cost, cancel) => asked.Add(cost);
+		TormeVexNotifications.NeedMoreSoftCurrency += needMore;
+		try
+		{
+			Tap(spin);
+			EngineLoop.Run(3);
+		}
+		finally
+		{
+			TormeVexNotifications.NeedMoreSoftCurrency -= needMore;
+		}
+		Assert.Equal(new[] { 10 }, asked);
+		Assert.True(spin.activeSelf);
+
+		InventoryHelper.Currency.Add(Coins, 10, "test");
+		Tap(spin);
+		Assert.True(EngineLoop.RunUntil(() => reel.Find("Teasers").gameObject.activeSelf && !spin.activeSelf, kMaxFrames), "the reel did not spin");
+		Assert.Equal(0, Count(Coins));
+		Assert.True(EngineLoop.RunUntil(() => spin.activeSelf, kMaxFrames), "the reel did not stop");
+
+		Assert.False(reel.Find("Teasers").gameObject.activeSelf);
+		string won = reel.Find("Reward").GetComponent<WCTournament_ReelSlotViewModel>().GetItemId;
+		Assert.Equal(new[] { won }, goods.Keys.Where(good => Count(good) > goods[good]));
+		Assert.Equal("Spin: 1", reel.Find("Spin/Cost").GetComponent<UILabel>().text);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// An offer dismissed with its cell's dismiss button waits the merchant's offer wait (600
 	/// seconds) behind the cell's timer; once the wait is over the merchant shows an offer there
 	/// again.
