@@ -123,6 +123,8 @@ public class PrizeBoxManager : MonoBehaviour
                 StatManager.Instance.TrackCount("game_actions", string.Empty, "mystery_box", itemAndQuantity.Key, itemAndQuantity.Value);
             }
         }
+        // The boxes are opened into their prizes, so they leave the inventory.
+        InventoryHelper.Currency.Remove(itemName, delta, "Prize Box Opened");
         _isGranting = false;
         
         // Queued even when no dialog opens, so the next dialog shown reveals these items too.

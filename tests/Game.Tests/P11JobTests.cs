@@ -434,8 +434,9 @@ public class P11JobTests : GameTest
 
 	/// <summary>
 	/// Job 30: a day after the last daily chest the chest stands on the farm; a tap opens it and
-	/// its goods come to the player, among them a prize box, whose dialog opens: a tap on the box
-	/// reveals its rewards (granted with the box), and a tap on each collects it.
+	/// its goods come to the player, among them a prize box, whose dialog opens: the box is opened
+	/// into its rewards (granted with it, the box leaves the inventory), a tap on the box reveals
+	/// them, and a tap on each collects it.
 	/// </summary>
 	[Fact]
 	public void TheDailyChestGivesAPrizeBoxThatIsOpenedWithTaps()
@@ -454,6 +455,7 @@ public class P11JobTests : GameTest
 		EngineLoop.RunSeconds(2);
 		Assert.Equal(wheat + 5, Count("wheat"));
 		Assert.Equal(eggs + 1, Count("eggs"));
+		Assert.Equal(0, Count("p11_prizebox"));
 
 		Tap(dialog.PrizeBoxAnchor.GetComponentInChildren<PrizeBoxClick>().gameObject);
 		Assert.True(dialog.isRevealing);
