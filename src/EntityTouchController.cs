@@ -144,9 +144,8 @@ public class EntityTouchController : MonoBehaviour, IGestureListener
 							if (SVRtsCameraController.Instance.GetPerspectiveDistance() >
 								SVRtsCameraController.Instance.maxInteractibleDistancePhone + 2.0f)
 							{
-								// Focuses at a point offset by 150 on x and z from the object
-								// rather than on the object itself.
-								SVRtsCameraController.Instance.FocusAtLocation(subject.transform.position + new Vector3(150f, 0f, 150f),
+								// Focuses on the object itself.
+								SVRtsCameraController.Instance.FocusAtLocation(subject.transform.position,
 									SVRtsCameraController.Instance.maxInteractibleDistancePhone, 2.5f);
 							}
 						}

@@ -343,7 +343,9 @@ public class P11JobTests : GameTest
 
 	/// <summary>
 	/// The HUD's lighthouse button takes the camera to the lighthouse, where treasure hunting
-	/// starts.
+	/// starts; a tap on the farm off the sea leaves it, the camera still zoomed out, and a tap on
+	/// an entity then brings the camera in on it (it opens its dialog and stands at the screen's
+	/// centre).
 	/// </summary>
 	[Fact]
 	public void TheLighthouseButtonStartsTreasureHunting()
@@ -354,6 +356,18 @@ public class P11JobTests : GameTest
 
 		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is TreasureHuntingMode, kMaxFrames),
 			"treasure hunting did not start");
+		GameObject merchant = Entity("p11_merchant");
+		TapAt(merchant.transform.position);
+		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is PlayState, kMaxFrames), "treasure hunting did not end");
+		SVRtsCameraController camera = SVRtsCameraController.Instance;
+		Assert.True(camera.GetPerspectiveDistance() > camera.maxInteractibleDistancePhone + 2f);
+
+		TapEntity(merchant);
+		Dialog<MerchantDialog>("MerchantDialog");
+		EngineLoop.RunSeconds(3);
+		Assert.Equal(camera.maxInteractibleDistancePhone, camera.GetPerspectiveDistance());
+		Vector3 seen = Camera.main.WorldToScreenPoint(merchant.transform.position);
+		Assert.InRange(seen.x, Screen.width / 2f - 2f, Screen.width / 2f + 2f);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
