@@ -5,8 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Start-up initializer that sets up the maker's SDK (DRAVALIN): its constants, web requests,
 /// preferences and the service singletons (API client, key store, session manager, auth, and the
-/// identity and experiment services that the sign-in and the experiments call) that the other
-/// initializers use. It depends on nothing.
+/// identity and experiment services that the sign-in and the experiments call, the social
+/// networks' channels) that the other initializers use. It depends on nothing.
 /// </summary>
 public sealed class SVZDKInitializer : MonoBehaviour
 {
@@ -29,6 +29,7 @@ public sealed class SVZDKInitializer : MonoBehaviour
 		Sdk.SetUp();
 		WellezoIdentityManager.Initialize(Sdk.Dapi);
 		WellezoExperimentManager.Initialize(Sdk.Dapi);
+		WellezoMiSocial.InitializeWithZLiveAppId(WellezoConstants.AppId);
 		SVTimers.SetMilestone("ZDK set up", "Startup", string.Empty);
 		yield break;
 	}

@@ -394,6 +394,8 @@ public sealed class SocialManager : MonoBehaviour, IUserBlobSummaryCallbacks, IU
     {
         TormeVexNotifications.GameDidLoad -= OnGameDidLoad;
         loaded = true;
+        // The networks whose sign-in the device keeps log in again.
+        WellezoMiSocial.Login(() => { });
         CheckForSpecialPurchase();
         if (ShouldGrantRewards)
         {
@@ -1455,10 +1457,6 @@ public sealed class SocialManager : MonoBehaviour, IUserBlobSummaryCallbacks, IU
             OnSocialConnect = null;
         };
 
-        // The game syncs now and waits for normal sync to be disabled before it authenticates, so
-        // the state it uploads is consistent. With no sync instance it continues at once.
-        SVGameManager.CloudSyncNow(null);
-
         Action complete = null;
         // Assigned after being declared null so the lambda can unsubscribe itself from the event.
         complete = () => {
@@ -1576,6 +1574,10 @@ public sealed class SocialManager : MonoBehaviour, IUserBlobSummaryCallbacks, IU
 
         if (cloudSyncInst != null) {
             cloudSyncInst.NormalSyncDisabledEvent += complete;
+            // The game syncs now and waits for normal sync to be disabled before it authenticates,
+            // so the state it uploads is consistent (the wait is hooked first: a sync that is not
+            // running says so at once). With no sync instance it continues at once.
+            SVGameManager.CloudSyncNow(null);
         } else {
             complete();
         }

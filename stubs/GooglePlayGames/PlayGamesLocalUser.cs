@@ -1,27 +1,30 @@
-// Stands in for PlayGamesLocalUser of the Google Play Games plugin for Unity. Sign-in never succeeds here.
+// Stands in for PlayGamesLocalUser of the Google Play Games plugin for Unity. Sign-in signs in this device's player (an id made from the device's id); there is no avatar.
 using System;
+using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
 namespace GooglePlayGames
 {
 	/// <summary>
-	/// The player on Play Games. Never signed in: no id, name or avatar, and Authenticate answers
-	/// false.
+	/// The player on Play Games: signed out until Authenticate, which signs in this device's
+	/// player and answers true.
 	/// </summary>
 	public class PlayGamesLocalUser : ILocalUser
 	{
+		private bool signedIn;
+
 		internal PlayGamesLocalUser()
 		{
 		}
 
 		public bool authenticated
 		{
-			get { return false; }
+			get { return signedIn; }
 		}
 
 		public string id
 		{
-			get { return string.Empty; }
+			get { return signedIn ? "g" + SystemInfo.deviceUniqueIdentifier.Substring(0, 20) : string.Empty; }
 		}
 
 		public string userName
@@ -30,7 +33,7 @@ namespace GooglePlayGames
 		}
 
 		/// <summary>
-		/// The address of the player's avatar; null with no player signed in.
+		/// The address of the player's avatar; none here.
 		/// </summary>
 		public string AvatarURL
 		{
@@ -39,9 +42,10 @@ namespace GooglePlayGames
 
 		public void Authenticate(Action<bool> callback)
 		{
+			signedIn = true;
 			if (callback != null)
 			{
-				callback(false);
+				callback(true);
 			}
 		}
 	}

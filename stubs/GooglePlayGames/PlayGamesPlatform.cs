@@ -1,4 +1,4 @@
-// Stands in for PlayGamesPlatform of the Google Play Games plugin for Unity. There is no Play Games service here: sign-in never succeeds and no server auth code is given.
+// Stands in for PlayGamesPlatform of the Google Play Games plugin for Unity. There is no Play Games service here: the local user signs in as this device's player, who then gets a one-time server auth code (made here) for each asking.
 using System;
 using GooglePlayGames.BasicApi;
 using UnityEngine.SocialPlatforms;
@@ -8,7 +8,7 @@ namespace GooglePlayGames
 	/// <summary>
 	/// The Play Games social platform: its local user and its server auth codes.
 	/// </summary>
-	public class PlayGamesPlatform
+	public class PlayGamesPlatform : ISocialPlatform
 	{
 		private static PlayGamesPlatform instance;
 
@@ -39,10 +39,11 @@ namespace GooglePlayGames
 		}
 
 		/// <summary>
-		/// Makes the platform the one in use and returns it.
+		/// Makes the platform the one in use (Social's) and returns it.
 		/// </summary>
 		public static PlayGamesPlatform Activate()
 		{
+			UnityEngine.Social.Active = Instance;
 			if (DebugLogEnabled)
 			{
 				UnityEngine.Debug.Log("[Play Games] Activated");
@@ -51,7 +52,7 @@ namespace GooglePlayGames
 		}
 
 		/// <summary>
-		/// The player signed in to Play Games (never signed in here).
+		/// The player on Play Games.
 		/// </summary>
 		public ILocalUser localUser
 		{
@@ -60,13 +61,20 @@ namespace GooglePlayGames
 
 		/// <summary>
 		/// Asks for a one-time code the game's server trades for a token. Only a signed-in player
-		/// gets one, so the callback gets NotAuthorized and no code.
+		/// gets one; otherwise the callback gets NotAuthorized and no code.
 		/// </summary>
 		public void GetServerAuthCode(Action<ResponseStatus, string> callback)
 		{
 			if (callback != null)
 			{
-				callback(ResponseStatus.NotAuthorized, null);
+				if (user.authenticated)
+				{
+					callback(ResponseStatus.Success, Guid.NewGuid().ToString("N"));
+				}
+				else
+				{
+					callback(ResponseStatus.NotAuthorized, null);
+				}
 			}
 		}
 	}

@@ -1,5 +1,6 @@
-// Stands in for the game's server: the batched API at {DapiUrl} (sign-in, player ids, tracking,
-// experiments, levels; the conversations, see ConversationService).
+// Stands in for the game's server: the batched API at {DapiUrl} and {ServerUrl}/identity/ (sign-in,
+// network users' zids, identities, player ids, tracking, experiments, levels; the conversations,
+// see ConversationService).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,7 +13,9 @@ namespace Server
 	/// {"result": "error", "error": {"type", "message"}} per call, in the calls' order.
 	/// A device registers with its key and gets a user id and a zid; a token is issued for the
 	/// key; accounts (email, password) get a zid and log in to a token; player ids are assigned to
-	/// zids per app and read back.
+	/// zids per app and read back. A social network's user (by network and user id) gets a zid of its
+	/// own; associating it with the signed-in player gives that zid the player's ids, and a player
+	/// id's network ids are the zids that hold it.
 	/// </summary>
 	public class DapiService
 	{
@@ -27,6 +30,8 @@ namespace Server
 
 		readonly Dictionary<string, User> m_devices = new Dictionary<string, User>();
 		readonly Dictionary<string, User> m_accounts = new Dictionary<string, User>();
+		readonly Dictionary<string, User> m_networkUsers = new Dictionary<string, User>();
+		readonly Dictionary<string, string> m_networkOfZid = new Dictionary<string, string>();
 		readonly Dictionary<string, long> m_tokens = new Dictionary<string, long>();
 		readonly Dictionary<string, Dictionary<string, string>> m_playerIds = new Dictionary<string, Dictionary<string, string>>();
 		readonly Dictionary<string, long> m_counts = new Dictionary<string, long>();
@@ -122,6 +127,7 @@ namespace Server
 					}
 					User user = NewUser(password);
 					m_accounts[email] = user;
+					m_networkOfZid[user.Zid.ToString(CultureInfo.InvariantCulture)] = "104";
 					return Ok(new Dictionary<string, object> { { "zid", user.Zid } });
 				}
 				case "account.getOrMigrateAndLogin":
@@ -132,6 +138,65 @@ namespace Server
 						return Error("authFailed", "wrong email or password");
 					}
 					return Ok(IssueToken(user));
+				}
+				case "zids.map":
+				{
+					// {uid: {"18": zid}}: each user id of the network with its zid, made on first sight.
+					string network = ServerJson.Text(args, "fromNetwork") ?? string.Empty;
+					Dictionary<string, object> zids = new Dictionary<string, object>();
+					object uids;
+					foreach (object uid in args.TryGetValue("uids", out uids) && uids is List<object> ? (List<object>)uids : new List<object>())
+					{
+						string key = network + ":" + uid;
+						User user;
+						if (!m_networkUsers.TryGetValue(key, out user))
+						{
+							user = NewUser(null);
+							m_networkUsers[key] = user;
+							m_networkOfZid[user.Zid.ToString(CultureInfo.InvariantCulture)] = network;
+						}
+						zids[uid.ToString()] = new Dictionary<string, object> { { "18", user.Zid } };
+					}
+					return Ok(zids);
+				}
+				case "Identities.associate":
+				{
+					// The network's zid gets the signed-in player's ids; the mappings name both zids.
+					Dictionary<string, object> identity = args.GetValueOrDefault("token") as Dictionary<string, object>;
+					string zid = ServerJson.Text(identity, "userId");
+					string player = ServerJson.Text(token, "u");
+					if (string.IsNullOrEmpty(zid) || string.IsNullOrEmpty(player) || !m_networkOfZid.ContainsKey(zid))
+					{
+						return Error("badArguments", "no known network zid or no signed-in player");
+					}
+					foreach (KeyValuePair<string, string> assigned in PlayerIdsOf(player))
+					{
+						PlayerIdsOf(zid)[assigned.Key] = assigned.Value;
+					}
+					return Ok(new Dictionary<string, object> { { "mappings", new Dictionary<string, object> { { player, ServerJson.Text(token, "n") }, { zid, m_networkOfZid[zid] } } } });
+				}
+				case "playerId.getNetworkIds":
+				{
+					// For each {appId, playerId}: the zids that hold the player id, with their network.
+					List<object> list = new List<object>();
+					object playerIds;
+					foreach (object asked in args.TryGetValue("playerIds", out playerIds) && playerIds is List<object> ? (List<object>)playerIds : new List<object>())
+					{
+						string appId = ServerJson.Text(asked as Dictionary<string, object>, "appId");
+						string playerId = ServerJson.Text(asked as Dictionary<string, object>, "playerId");
+						List<object> networkIds = new List<object>();
+						foreach (KeyValuePair<string, Dictionary<string, string>> byApp in m_playerIds)
+						{
+							string assigned;
+							string network;
+							if (byApp.Value.TryGetValue(appId ?? string.Empty, out assigned) && assigned == playerId && m_networkOfZid.TryGetValue(byApp.Key, out network))
+							{
+								networkIds.Add(new Dictionary<string, object> { { "zid", long.Parse(byApp.Key, CultureInfo.InvariantCulture) }, { "snId", network } });
+							}
+						}
+						list.Add(new Dictionary<string, object> { { "playerId", playerId }, { "networkIds", networkIds } });
+					}
+					return Ok(new Dictionary<string, object> { { "list", list } });
 				}
 				case "PlayerId.assign":
 				{
@@ -159,6 +224,7 @@ namespace Server
 					return Ok(new Dictionary<string, object>());
 				}
 				case "PlayerId.get":
+				case "playerId.get":
 				{
 					List<object> list = new List<object>();
 					object networkIds;

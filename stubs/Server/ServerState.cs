@@ -53,7 +53,7 @@ namespace Server
 		{
 			string root = exchange.Part(0);
 			string service = exchange.Part(1);
-			if (root == "dapi" && service == null)
+			if ((root == "dapi" || root == "identity") && service == null)
 			{
 				Dapi.Answer(exchange);
 			}
@@ -72,6 +72,11 @@ namespace Server
 			else if (root == "dapi" && service == "leaderboards")
 			{
 				Leaderboards.Answer(exchange);
+			}
+			else if (root == "issueToken")
+			{
+				// A network's one-time auth code (the auth-code header) traded for an access token.
+				exchange.ReplyJson(string.IsNullOrEmpty(exchange.Header("auth-code")) ? 400 : 200, new Dictionary<string, object> { { "accessToken", Guid.NewGuid().ToString("N") } });
 			}
 			else if (root == "dapi" && service == "time")
 			{

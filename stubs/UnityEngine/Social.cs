@@ -1,6 +1,6 @@
 // Stands in for the Unity engine's Social: the platform's social service (sign-in, achievements).
-// This stand-in never signs in: the local user stays signed out, no achievements load and no
-// progress is reported.
+// Its own local user never signs in; once a platform is made the active one (Social.Active), the
+// local user is that platform's. No achievements load and no progress is reported.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -10,9 +10,14 @@ namespace UnityEngine
 	{
 		static readonly ILocalUser user = new LocalUser();
 
+		/// <summary>
+		/// The social platform in use; null for the engine's own.
+		/// </summary>
+		public static ISocialPlatform Active { get; set; }
+
 		public static ILocalUser localUser
 		{
-			get { return user; }
+			get { return Active != null ? Active.localUser : user; }
 		}
 
 		public static void LoadAchievements(Action<IAchievement[]> callback)

@@ -68,11 +68,11 @@ public class P03JobTests : GameTest
 
 	/// <summary>
 	/// Job 58, the account: the settings dialog's account page offers the social networks; the
-	/// Facebook button starts the sign-in, which waits in the connecting dialog until the sign-in
-	/// stand-in refuses, and the game goes on unconnected.
+	/// Facebook button signs the player in (waiting in the connecting dialog), and a restart keeps
+	/// the session; the Google Play button signs in too.
 	/// </summary>
 	[Fact]
-	public void TheAccountPageStartsASocialSignInThatTheStandInRefuses()
+	public void TheAccountPageSignsInToFacebookAndGooglePlay()
 	{
 		StartGame();
 		OpenSettings();
@@ -81,10 +81,35 @@ public class P03JobTests : GameTest
 
 		Tap(Shown("FacebookButton"));
 		Assert.True(Shown("NetworkConnectingDialog(Clone)") != null, "the connect did not wait in its dialog");
+		Assert.True(RunUntilAnswered(() => SocialManager.IsFacebookAuthenticated), "the Facebook connect did not sign in");
+		Assert.True(RunUntilAnswered(() => Shown("NetworkConnectingDialog(Clone)") == null), "the connect never ended");
+
+		Tap(Shown("GooglePlayButton"));
+		Assert.True(RunUntilAnswered(() => SocialManager.IsGoogleGamesAuthenticated), "the Google Play connect did not sign in");
+
+		Restart();
+		Assert.True(RunUntilAnswered(() => SocialManager.IsFacebookAuthenticated), "the restart lost the Facebook session");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 58, a declined sign-in: the player cancels Facebook's login; the connect ends in the
+	/// error dialog, in English, and the game goes on unconnected.
+	/// </summary>
+	[Fact]
+	public void ADeclinedFacebookSignInEndsInTheErrorDialog()
+	{
+		StartGame();
+		OpenSettings();
+		Tap(Shown("AccountButton"));
+		Facebook.Unity.FB.PlayerDeclines = true;
+		Tap(Shown("FacebookButton"));
 
 		Assert.True(RunUntilAnswered(() => Shown("NetworkConnectingDialog(Clone)") == null), "the connect never ended");
+		SVGenericMultifunctionDialog error = null;
+		Assert.True(EngineLoop.RunUntil(() => (error = Object.FindObjectOfType<SVGenericMultifunctionDialog>()) != null, 90), "no error dialog");
+		Assert.DoesNotContain("[", string.Join(" ", System.Array.ConvertAll(error.GetComponentsInChildren<UILabel>(), l => l.text)));
 		Assert.False(SocialManager.IsFacebookAuthenticated);
-		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	/// <summary>

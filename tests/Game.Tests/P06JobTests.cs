@@ -19,7 +19,7 @@ public class P06JobTests : GameTest
 	/// <summary>
 	/// The player's tap on the HUD's social button, until the social center shows: while the
 	/// player has not granted the Facebook friends permission the game asks for it first (a
-	/// dialog whose button the player taps; no Facebook session comes), a limited number of times.
+	/// dialog whose button the player taps, signing in to Facebook again with it).
 	/// </summary>
 	internal static GameObject OpenSocialCenter()
 	{
@@ -31,8 +31,13 @@ public class P06JobTests : GameTest
 			{
 				return center;
 			}
+			// The player grants the friends permission: Facebook's sign-in runs again, and its end
+			// opens the social center.
 			Tap(Shown("GenericDialog(Clone)").transform.Find("Button").gameObject);
-			EngineLoop.RunSeconds(1);
+			if (RunUntilAnswered(() => Shown("SocialCenterDialog(Clone)") != null))
+			{
+				return Shown("SocialCenterDialog(Clone)");
+			}
 		}
 		Assert.Fail("the social center did not open");
 		return null;

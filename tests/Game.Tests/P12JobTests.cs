@@ -376,8 +376,8 @@ public class P12JobTests : GameTest
 	/// Job 40: a saved game with a shared reward waiting (25 coins from the partner game): the HUD's
 	/// shared rewards button opens their card, which asks for the Facebook sign-in the rewards need
 	/// (SharedRewardOnBoard shows the collect only to a signed-in player; XPromoHooks waits for the
-	/// same session). The stand-in never signs in, so the connect tap leaves the collect hidden and
-	/// the reward waiting, ungranted.
+	/// same session). The player declines Facebook's login, so the connect tap leaves the collect
+	/// hidden and the reward waiting, ungranted.
 	/// </summary>
 	[Fact]
 	public void ASavedSharedRewardShowsItsCardWhichWaitsForTheFacebookSignIn()
@@ -391,6 +391,7 @@ public class P12JobTests : GameTest
 		Assert.True(EngineLoop.RunUntil(() => (card = Shown("SharedRewardOnBoard(Clone)")) != null, 60), "no shared rewards card");
 		Assert.True(card.transform.Find("FBGroup").gameObject.activeSelf);
 		Assert.False(card.transform.Find("ActiveGroup").gameObject.activeSelf);
+		Facebook.Unity.FB.PlayerDeclines = true;
 		Tap(card.transform.Find("FBGroup/ConnectButton").gameObject);
 		EngineLoop.Run(30);
 

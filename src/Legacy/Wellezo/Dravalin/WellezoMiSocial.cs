@@ -444,7 +444,18 @@ namespace Legacy.Wellezo.Dravalin
       IConnectChannel proxy = GetInterface<IConnectChannel>(snid, errCb);
       if (proxy != null)
       {
-        proxy.EnsureRead(DRAVALINComponent.RegisterCallback(reqCb, errCb));
+        // Read access given, the login makes the network's session and processes it.
+        proxy.EnsureRead(DRAVALINComponent.RegisterCallback(() => Login(snid, () =>
+        {
+          if (IsConnected(snid))
+          {
+            reqCb();
+          }
+          else
+          {
+            errCb();
+          }
+        }), errCb));
       }
     }
 

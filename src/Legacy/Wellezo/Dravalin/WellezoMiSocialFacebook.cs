@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Facebook.Unity;
 
 namespace Legacy.Wellezo.Dravalin
 {
 	/// <summary>
-	/// The Facebook channel of WellezoMiSocial. There is no Facebook here: it never signs in, so
-	/// login and read access fail and no permission is granted.
+	/// The Facebook channel of WellezoMiSocial, on the Facebook SDK: read access logs the player in
+	/// to Facebook; login makes the Facebook session (the user's zid, id and access token) while the
+	/// SDK is logged in.
 	/// </summary>
 	public class WellezoMiSocialFacebook : WellezoMiSocial.IConnectChannel
 	{
@@ -42,27 +46,75 @@ namespace Legacy.Wellezo.Dravalin
 
 		public void Login(string callbackId)
 		{
-			DRAVALINComponent.Singleton.CallbackError(callbackId);
+			AccessToken token = AccessToken.CurrentAccessToken;
+			if (!FB.IsLoggedIn || token == null)
+			{
+				DRAVALINComponent.Singleton.CallbackError(callbackId);
+				return;
+			}
+			string snuid = token.UserId;
+			Dictionary<string, Dictionary<string, string>> ret = new Dictionary<string, Dictionary<string, string>>();
+			ret[snuid] = new Dictionary<string, string>();
+			ret[snuid]["me"] = "true";
+			WellezoMiSocial.GetZids(ZDKSNID.Facebook, ret, () =>
+			{
+				long zid;
+				string zidString;
+				ret[snuid].TryGetValue("zid", out zidString);
+				if (!long.TryParse(zidString, out zid))
+				{
+					DRAVALINComponent.Singleton.CallbackError(callbackId);
+					return;
+				}
+				WellezoUsersession session = new WellezoUsersession(ZDKSNID.Facebook, WellezoConstants.AppId);
+				session.Zid = zid;
+				session.UserId = snuid;
+				session.SessionToken = token.TokenString;
+				session.Expires = WellezoConvert.ToStringInvariant(new DateTimeOffset(token.ExpirationTime).ToUnixTimeSeconds());
+				WellezoUsersessionManager.Singleton.AddSession(session);
+				FBFriendsPermission = token.Permissions.Contains(FB_FRIENDSLIST_PERMISSION);
+				DRAVALINComponent.Singleton.CallbackComplete(callbackId);
+			},
+			() => DRAVALINComponent.Singleton.CallbackError(callbackId));
 		}
 
+		/// <summary>
+		/// Logs the player in to Facebook, asking for the profile, the friends list and, by the
+		/// experiment's variant, the email; a declined or failed login is an error.
+		/// </summary>
 		public void EnsureRead(string callbackId)
 		{
-			DRAVALINComponent.Singleton.CallbackError(callbackId);
+			List<string> permissions = new List<string> { "public_profile", FB_FRIENDSLIST_PERMISSION };
+			if (FB_Email_Permission_Variant > 1)
+			{
+				permissions.Add("email");
+			}
+			FB.LogInWithReadPermissions(permissions, result =>
+			{
+				if (result == null || result.Cancelled || !string.IsNullOrEmpty(result.Error) || result.AccessToken == null)
+				{
+					DRAVALINComponent.Singleton.CallbackError(callbackId);
+					return;
+				}
+				DRAVALINComponent.Singleton.CallbackComplete(callbackId);
+			});
 		}
 
 		public void Logout(string callbackId)
 		{
+			FB.LogOut();
 			DRAVALINComponent.Singleton.CallbackComplete(callbackId);
 		}
 
 		/// <summary>
-		/// Reports whether the player granted the permission; never, as nobody is signed in.
+		/// Reports whether the player granted the permission to the logged-in token.
 		/// </summary>
 		public void HasPermission(string permission, Action<bool> callback)
 		{
+			AccessToken token = AccessToken.CurrentAccessToken;
 			if (callback != null)
 			{
-				callback(false);
+				callback(FB.IsLoggedIn && token.Permissions.Contains(permission));
 			}
 		}
 	}
