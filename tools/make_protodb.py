@@ -1288,6 +1288,9 @@ ENTRIES = [
     ('SVUIManagerListInfo@p23_shell', ui_manager_data([('OutOfResourceDialog', 'Prefabs/UI/OutOfResourceDialog'),
                                                        ('NetworkConnectingDialog', 'Prefabs/UI/NetworkConnectingDialog')])),
     # ---- end of the shell
+    # ---- Sign-in: the friends picker the Facebook requests open (MFSMainDialog, by type).
+    ('SVUIManagerListInfo@facebook_requests', ui_manager_data([('MFSMainDialog', 'Prefabs/UI/MFSMainDialog')])),
+    # ---- end of sign-in
     # ---- Save and cloud sync (P03): the dialog a sync's conflict opens by name.
     ('SVUIManagerListInfo@p03_cloudsync', ui_manager_data([], ['Prefabs/UI/Farm2CloudSyncResolveDialog'])),
     # ---- Settings and notifications (P02, P03): the settings dialog (the HUD's settings button) and the
