@@ -1071,7 +1071,12 @@ ENTRIES = [
     # leaderboard event, and a Connect-4 event with one phase and one 4x4 offer set of wheat and corn.
     ('p05_wc_points', item('icon_wc_points')),
     ('p05_event_points', item('icon_event_points')),
-    ('p05_prize_box', item('icon_prize_box')),
+    # The Connect-4 set's prize box: opened in its own dialog (version 2 prize boxes), it rolls
+    # its loot table once.
+    ('p05_prize_box', msg((110, msg((15, 'icon_prize_box'), (83, 'connect4_prizebox'), (84, True))))),
+    ('connect4_prizebox', prize_box(['connect4_prizebox_loot'], [1], dialog='PrizeBoxV2Connect4Dialog',
+                                    prefab='Prefabs/UI/Events/Connect4PrizeBox')),
+    ('connect4_prizebox_loot', loot_table([fixed_drop('coin', 15), fixed_drop('wheat', 3)], [])),
     ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'p05_wc_points',
                                            [(expr('100'), [1, 2, 3])],
                                            tournaments=[('p05_wc_tournament', '', 'p06_weekly')], intro_quest='p05_wc_intro',
@@ -1104,7 +1109,7 @@ ENTRIES = [
                                                 ['Prefabs/UI/Events/Connect4Main', 'Prefabs/UI/Events/CraftingMain',
                                                  'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog',
                                                  'Prefabs/UI/Events/LeaderboardMain', 'Prefabs/UI/Events/ThemedContentMain',
-                                                 'Prefabs/UI/Events/CoopMain'])),
+                                                 'Prefabs/UI/Events/CoopMain', 'Prefabs/UI/Events/PrizeBoxV2Connect4Dialog'])),
     # A running theme of one phase (gain 30 corn, or complete it now for 6 cash), shown from the HUD.
     ('p05_theme', themed_content('p05_theme_name', expr('0'), expr('2000000000'), [('p05_theme_phase1', 'icon_theme_phase1')])),
     ('p05_theme_phase1', paid_quest('p05_theme', [('p05_theme_task1', 'p05_theme_phase1', RESOURCE_CHANGED, 'corn', 30, 6)], True)),

@@ -48,16 +48,16 @@ public class P05JobTests : GameTest
 
 	/// <summary>
 	/// Job 41: the HUD's Connect-4 button shows the event's intro card; its start button starts the
-	/// event and opens its board. Selling the four offers of the top row takes the goods and solves
-	/// the set, and the first points end the event's tutorial.
+	/// event and opens its board, whose offers show their item and sell only once the player holds
+	/// their goods. Selling the four offers of the top row takes the goods and solves the set, and
+	/// the first points end the event's tutorial; the set's prize box opens with a tap, and a tap on
+	/// each of its rewards collects it.
 	/// </summary>
 	[Fact]
 	public void SellingARowOfOffersFromTheBoardSolvesTheConnect4Set()
 	{
 		StartWithEvents();
 		RunToState(kConnect4Id, typeof(Connect4EventV2ActiveForAllState));
-		InventoryHelper.Currency.Add("wheat", 10, "test");
-		InventoryHelper.Currency.Add("corn", 10, "test");
 
 		Tap(Shown("Connect4EventButton"));
 		Tap(Shown("Connect4StartButton"));
@@ -67,8 +67,15 @@ public class P05JobTests : GameTest
 		Assert.True(EngineLoop.RunUntil(() => Shown("Connect4IntroCard(Clone)") == null, kMaxFrames), "the intro card did not close");
 		Connect4EventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(kConnect4Id) as Connect4EventV2Manager.EventContext;
 		Connect4OfferSet offerSet = context.OfferSetManager.ActiveOfferSet;
+		Assert.False(ShownChild("Offer0", "Sell").activeSelf, "an offer sells without its goods");
+		InventoryHelper.Currency.Add("wheat", 10, "test");
+		InventoryHelper.Currency.Add("corn", 10, "test");
+		EngineLoop.Run(2);
+		Assert.Equal("2/2", ShownChild("Offer0", "Amount").GetComponent<UILabel>().text);
 
-		for (int x = 0; x < Connect4OfferSet.GRID_SIZE; x++)
+		Tap(ShownChild("Offer0", "Sell"));
+		RunToState(kConnect4Id, typeof(Connect4EventV2ActiveState));
+		for (int x = 1; x < Connect4OfferSet.GRID_SIZE; x++)
 		{
 			Tap(ShownChild("Offer" + x, "Sell"));
 		}
@@ -77,7 +84,30 @@ public class P05JobTests : GameTest
 		Assert.Equal(6, InventoryHelper.Currency.GetCount("wheat"));
 		Assert.Equal(6, InventoryHelper.Currency.GetCount("corn"));
 		Assert.Equal(1, offerSet.NumConnect4s);
-		RunToState(kConnect4Id, typeof(Connect4EventV2ActiveState));
+
+		PrizeBoxV2Connect4Dialog box = null;
+		// The next phase's quest shows its intro, the tutorial's quest its completion; the box opens
+		// once both are closed.
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestIntro(Clone)") != null, kMaxFrames), "the next phase's quest did not show");
+		Tap(ShownChild("QuestIntro(Clone)", "Continue"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestComplete(Clone)") != null, kMaxFrames), "the tutorial's quest did not complete");
+		Tap(ShownChild("QuestComplete(Clone)", "Collect"));
+		Assert.True(EngineLoop.RunUntil(() => (box = UnityEngine.Object.FindObjectOfType<PrizeBoxV2Connect4Dialog>()) != null, kMaxFrames), "the set's prize box did not open");
+		Assert.Equal(6 + 3, InventoryHelper.Currency.GetCount("wheat"));
+		Tap(box.PrizeBoxV2Click.gameObject);
+		Assert.True(EngineLoop.RunUntil(() => box.LabelCollectRewards.activeSelf, kMaxFrames), "the box's rewards were not revealed");
+		foreach (FarmSceneCollectReward reward in box.BronzeRewardGroup.transform.parent.GetComponentsInChildren<FarmSceneCollectReward>())
+		{
+			Tap(reward.Button.gameObject);
+		}
+		Assert.True(EngineLoop.RunUntil(() => box == null, kMaxFrames), "the prize box dialog did not close");
+
+		// The board opens again from the HUD, and its close button closes it.
+		Tap(Shown("Connect4EventButton"));
+		Tap(Shown("Connect4StartButton"));
+		Tap(ShownChild("Connect4Main(Clone)", "Close"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("Connect4Main(Clone)") == null, kMaxFrames), "the board did not close");
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	/// <summary>
