@@ -260,6 +260,7 @@ public class CoopEventV2Manager : EventTypeV2Manager
 		SVQuestManager.RewardGrant-= HandleOnGrantRewards;
 		SVDialog.DialogClosing -= HandleDialogClosing;
 		AllianceManager.AllianceQuit -= HandleAllianceQuit;
+		AllianceManager.AllianceInitialized -= OnEntitiesLoaded;
 		if (_machine != null)
 		{
 			_machine.Stop();
@@ -273,6 +274,15 @@ public class CoopEventV2Manager : EventTypeV2Manager
 	{
 		if (SVGameManager.VisitMode)
 		{
+			return;
+		}
+
+		// A challenge takes its goal and theme from the player's alliance, so the machine starts
+		// once the alliance is known.
+		AllianceManager.AllianceInitialized -= OnEntitiesLoaded;
+		if (!AllianceManager.IsAllianceInitialized)
+		{
+			AllianceManager.AllianceInitialized += OnEntitiesLoaded;
 			return;
 		}
 

@@ -9,7 +9,8 @@ using UnityEngine;
 /// <summary>
 /// The runtime settings the game service sends (values by name that tune the client without a
 /// release). They are kept between launches in the preferences; the service is asked again at
-/// start and on CheckNow, and ZRuntimeChanged is raised when they changed. The service's address is
+/// start, when the player's alliance changes (some are the alliance's) and on CheckNow, and
+/// ZRuntimeChanged is raised when they changed. The service's address is
 /// ZRuntimeUrl (this machine unless set otherwise); when it does not answer the kept values stay.
 /// </summary>
 public sealed class SVZRuntime : MonoBehaviour
@@ -48,10 +49,12 @@ public sealed class SVZRuntime : MonoBehaviour
 	{
 		Instance = this;
 		SVStartupManager.AddInitializer(StartupInitializer, typeof(SVWellezoAuthInitializer));
+		AllianceManager.CurrentAllianceChanged += CheckNow;
 	}
 
 	void OnDestroy()
 	{
+		AllianceManager.CurrentAllianceChanged -= CheckNow;
 		if (Instance == this)
 		{
 			Instance = null;

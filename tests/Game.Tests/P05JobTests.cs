@@ -314,8 +314,9 @@ public class P05JobTests : GameTest
 
 	/// <summary>
 	/// Job 42: the HUD's co-op button shows the event's intro card, whose start button starts its
-	/// tutorial (join a co-op); once the player is in a co-op, the event waits for the server to name
-	/// the challenge the co-op is on (the runtime settings, asked again), and the first starts. The
+	/// tutorial (join a co-op); once the player is in a co-op, the server names the challenge the
+	/// co-op is on (the runtime settings, asked again when the alliance changes), and the first
+	/// starts. The
 	/// card's open button shows the event's main dialog with the co-op's points toward the
 	/// challenge's goal (days times points a day times members) and the challenge merchant's
 	/// offers: one sells once the player holds its goods, which it takes, and its points raise the
@@ -332,8 +333,6 @@ public class P05JobTests : GameTest
 		Assert.Equal(typeof(CoopEventV2TutorialState).Name, EventV2Manager.GetEventStateNameStatic(kCoopId));
 		Assert.True(EngineLoop.RunUntil(() => Shown("CoopIntroCard(Clone)") == null, kMaxFrames), "the intro card did not close");
 		CreateAlliance("Coop Farmers");
-		RunToState(kCoopId, typeof(CoopEventV2CoolDownState));
-		SVZRuntime.Instance.CheckNow();
 		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
 
 		Tap(Shown("CoopEventButton"));
@@ -358,6 +357,33 @@ public class P05JobTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(scored, "the co-op's points did not rise: " + ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text);
 		Assert.Equal("10", ShownChild("CoopMain(Clone)", "Orders/MyPoints").GetComponent<UILabel>().text);
+	}
+
+	/// <summary>
+	/// A co-op challenge the server names at the next start (the player joined a co-op and the
+	/// game went to the background before it answered) starts once the player's alliance is known:
+	/// its goal counts the co-op's member (3 days of 10 points), not 0, and the theme's merchant
+	/// deals its offers.
+	/// </summary>
+	[Fact]
+	public void AChallengeStartedAtTheNextStartTakesItsGoalFromTheCoop()
+	{
+		StartWithEvents();
+		RunToState(kCoopId, typeof(CoopEventV2ActiveForAllState));
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopStartButton"));
+		CreateAlliance("Coop Farmers");
+		EngineLoop.Pause(true);
+
+		Restart();
+
+		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopOpenButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open");
+		EngineLoop.Run(2);
+		Assert.Equal("0/30", ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text);
+		Assert.Equal("+10", ShownChild("CoopMain(Clone)", "Orders/Offer0/Points").GetComponent<UILabel>().text);
 	}
 
 	/// <summary>

@@ -49,8 +49,6 @@ public class P06LeaderboardTests : GameTest
 		GameObject dialog = P06JobTests.JoinListedAlliance(Shown("AllianceV2ManagerDialog(Clone)"));
 		Assert.True(RunUntilAnswered(() => dialog.transform.Find("MyAlliance/Members/Grid").childCount == 2), "the members were not listed");
 		Tap(dialog.transform.Find("CloseButton").gameObject);
-		RunToState(kCoopId, typeof(CoopEventV2CoolDownState));
-		SVZRuntime.Instance.CheckNow();
 		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
 
 		Tap(Shown("CoopEventButton"));
