@@ -128,6 +128,8 @@ public class P05JobTests : GameTest
 		Tap(Shown("CraftingEventButton"));
 		Tap(Shown("CraftingStartButton"));
 		Assert.Equal(typeof(CraftingEventV2TutorialState).Name, EventV2Manager.GetEventStateNameStatic(kCraftingId));
+		Assert.Equal("This phase's reward: 25 coins", ShownChild("CraftingMain(Clone)", "Progress/Phase").GetComponent<UILabel>().text);
+		Assert.False(ShownChild("CraftingMain(Clone)", "Progress/PhaseBuyThrough").activeSelf, "the phase's buy-through shows in the tutorial");
 		InventoryHelper.Currency.Add("wheat", 1, "test");
 		RunToState(kCraftingId, typeof(CraftingEventV2ActiveState));
 		Assert.True(SVQuestManager.isQuestActive("p05_cr_phase1_quest"));
@@ -141,6 +143,7 @@ public class P05JobTests : GameTest
 			Tap(ShownChild("CraftingMain(Clone)", "Close"));
 		}
 		Assert.True(EngineLoop.RunUntil(() => Shown("CraftingCollect") != null, kMaxFrames), "the phase's reward dialog did not open");
+		Assert.Equal("25 coins", Shown("RewardName").GetComponent<UILabel>().text);
 		int coins = InventoryHelper.Currency.GetCount("coin");
 
 		Tap(Shown("CraftingCollect"));
