@@ -924,7 +924,8 @@ ENTRIES = [
                                                           ('CritterCollectionDialog', 'Prefabs/UI/CritterCollectionDialog')])),
     # The kitchen's good: bread from 2 wheat in ten minutes (ProtoInventoryItem: 3 purchaseCosts,
     # the ingredients; 15 icon; 16 showInBarn; 19 source1, the workshop; 22 creationTimeSeconds).
-    ('p08_bread', msg((110, msg((3, pair('wheat', 2)), (15, 'icon_bread'), (16, True), (19, 'workshop_kitchen'), (22, 600))))),
+    ('p08_bread', msg((110, msg((3, pair('wheat', 2)), (15, 'icon_bread'), (16, True), (19, 'workshop_kitchen'), (22, 600),
+                                (26, 'weekly_challenge_crafting_loot'))))),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the
@@ -1081,6 +1082,9 @@ ENTRIES = [
                                            [(expr('100'), [1, 2, 3])],
                                            tournaments=[('p05_wc_tournament', '', 'p06_weekly')], intro_quest='p05_wc_intro',
                                            temp_buildings=['Weekly_Challenge_Cart_01'], gem_dialog='WeeklyChallengeMain')),
+    # The weekly challenge's points come with crafted goods (a good's crafting loot, 26 craftingLoot:
+    # bread's gives 50).
+    ('weekly_challenge_crafting_loot', loot_table([fixed_drop('p05_wc_points', 50)], [])),
     # The weekly challenge's cart on the farm (Resources/NewGame/NewFarm.json).
     ('p05_wc_cart', market(decoration('icon_wc_cart', 'Prefabs/Events/WeeklyCart'), 'icon_wc_cart', [], 1, show_in_market=False)),
     # The weekly challenge's tutorial ends with the week's first points; its intro card.

@@ -202,7 +202,8 @@ public class P05JobTests : GameTest
 
 	/// <summary>
 	/// Job 45: the HUD's weekly challenge button shows the week's intro card; its start button starts
-	/// the player's week (its tutorial ends with the first points), whose tiers the week's points
+	/// the player's week (its tutorial ends with the first points, which come with bread made in the
+	/// kitchen), whose tiers the week's points
 	/// reach, and the points are the player's score on the week's tournament board (the weekly
 	/// leaderboard); the week ends on its own clock.
 	/// </summary>
@@ -215,9 +216,21 @@ public class P05JobTests : GameTest
 		Tap(Shown("WeeklyEventButton"));
 		Tap(Shown("WeeklyStartButton"));
 		Assert.Equal(typeof(WeeklyChallengeEventV2TutorialState).Name, EventV2Manager.GetEventStateNameStatic(kWeeklyId));
-		InventoryHelper.Currency.Add("p05_wc_points", 50, "test");
-		RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2ActiveState));
 		Assert.True(EngineLoop.RunUntil(() => Shown("WeeklyIntroCard(Clone)") == null, kMaxFrames), "the intro card did not close");
+
+		// Bread made in the kitchen (its ingredient dragged onto it, rushed and collected) brings
+		// the week's first points with it.
+		InventoryHelper.Currency.Add("wheat", 2, "test");
+		InventoryHelper.Currency.Add(GameProtoDatabase.GetHardCostCurrencyName(), 20, "test");
+		TapEntity(Entity("workshop_kitchen"));
+		EngineLoop.RunSeconds(2f);
+		UICamera.Drag(Shown("CraftingIngredientCell(Clone)"), new Vector2(200f, 0f));
+		EngineLoop.RunSeconds(1f);
+		Tap(ShownChild("CraftingDialog(Clone)", "Slots/Slot0/btn-rush"));
+		EngineLoop.RunSeconds(3f);
+		Assert.Equal(50, InventoryHelper.Currency.GetCount("p05_wc_points"));
+		Tap(Shown("btn-close"));
+		RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2ActiveState));
 		WeeklyChallengeEventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(kWeeklyId) as WeeklyChallengeEventV2Manager.EventContext;
 		Assert.Equal(new[] { 100, 200, 300 }, context.GetRewardThresholdFromSaveData);
 		Assert.True(EngineLoop.RunUntil(() => context.Tournament.IsActive, kMaxFrames), "the week's tournament board did not open");
