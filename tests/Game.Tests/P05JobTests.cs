@@ -282,8 +282,8 @@ public class P05JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 46: the HUD's theme button opens the running theme's phases on its active phase; the
-	/// phase's buy button pays its price in cash (6) and finishes the phase's tasks.
+	/// Job 46: the HUD's theme button opens the running theme's phases on its active phase, with its
+	/// title; the phase's buy button pays its price in cash (6) and finishes the phase's tasks.
 	/// </summary>
 	[Fact]
 	public void CompletingTheThemesPhaseFromItsDialogPaysCashAndFinishesItsTasks()
@@ -297,6 +297,7 @@ public class P05JobTests : GameTest
 		Tap(Shown("ThemeButton"));
 		Assert.True(EngineLoop.RunUntil(() => Shown("ThemePhaseBuy") != null, kMaxFrames), "the theme's dialog did not open");
 		EngineLoop.Run(2);
+		Assert.Equal("Harvest festival: corn", Shown("PhaseTitle").GetComponent<UILabel>().text);
 		Tap(Shown("ThemePhaseBuy"));
 
 		Assert.Empty(EngineLoop.Exceptions);
