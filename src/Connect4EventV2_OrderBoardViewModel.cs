@@ -66,9 +66,8 @@ public class Connect4EventV2_OrderBoardViewModel : ViewModelBase
 	
 	private void OnResourceChanged(string inventoryName, string itemName, int amount, int delta, bool updateHud = true)
 	{		
-		// Changes to the event points item are skipped here; every other resource change refreshes
-		// the total.
-		if (inventoryName == InventoryHelper.Currency.GetName() && itemName == this.getEventPointsItemId)
+		// Only a change to the event points item changes the total.
+		if (inventoryName != InventoryHelper.Currency.GetName() || itemName != this.getEventPointsItemId)
 		{
 			return;
 		}

@@ -75,6 +75,7 @@ public class P05JobTests : GameTest
 
 		Tap(ShownChild("Offer0", "Sell"));
 		RunToState(kConnect4Id, typeof(Connect4EventV2ActiveState));
+		Assert.Equal("5", ShownChild("Connect4Main(Clone)", "Board/Points").GetComponent<UILabel>().text);
 		for (int x = 1; x < Connect4OfferSet.GRID_SIZE; x++)
 		{
 			Tap(ShownChild("Offer" + x, "Sell"));
