@@ -931,7 +931,8 @@ ENTRIES = [
                                                           ('CritterCollectionDialog', 'Prefabs/UI/CritterCollectionDialog')])),
     # The kitchen's good: bread from 2 wheat in ten minutes (ProtoInventoryItem: 3 purchaseCosts,
     # the ingredients; 15 icon; 16 showInBarn; 19 source1, the workshop; 22 creationTimeSeconds).
-    ('p08_bread', msg((110, msg((3, pair('wheat', 2)), (15, 'icon_bread'), (16, True), (19, 'workshop_kitchen'), (22, 600))))),
+    ('p08_bread', msg((110, msg((3, pair('wheat', 2)), (15, 'icon_bread'), (16, True), (19, 'workshop_kitchen'), (22, 600),
+                                (26, 'weekly_challenge_crafting_loot'))))),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the
@@ -1078,11 +1079,19 @@ ENTRIES = [
     # leaderboard event, and a Connect-4 event with one phase and one 4x4 offer set of wheat and corn.
     ('p05_wc_points', item('icon_wc_points')),
     ('p05_event_points', item('icon_event_points')),
-    ('p05_prize_box', item('icon_prize_box')),
+    # The Connect-4 set's prize box: opened in its own dialog (version 2 prize boxes), it rolls
+    # its loot table once.
+    ('p05_prize_box', msg((110, msg((15, 'icon_prize_box'), (83, 'connect4_prizebox'), (84, True))))),
+    ('connect4_prizebox', prize_box(['connect4_prizebox_loot'], [1], dialog='PrizeBoxV2Connect4Dialog',
+                                    prefab='Prefabs/UI/Events/Connect4PrizeBox')),
+    ('connect4_prizebox_loot', loot_table([fixed_drop('coin', 15), fixed_drop('wheat', 3)], [])),
     ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'p05_wc_points',
                                            [(expr('100'), [1, 2, 3])],
                                            tournaments=[('p05_wc_tournament', '', 'p06_weekly', TOURNAMENT_REEL)], intro_quest='p05_wc_intro',
                                            temp_buildings=['Weekly_Challenge_Cart_01'], gem_dialog='WeeklyChallengeMain')),
+    # The weekly challenge's points come with crafted goods (a good's crafting loot, 26 craftingLoot:
+    # bread's gives 50).
+    ('weekly_challenge_crafting_loot', loot_table([fixed_drop('p05_wc_points', 50)], [])),
     # The weekly challenge's cart on the farm (Resources/NewGame/NewFarm.json).
     ('p05_wc_cart', market(decoration('icon_wc_cart', 'Prefabs/Events/WeeklyCart'), 'icon_wc_cart', [], 1, show_in_market=False)),
     # The weekly challenge's tutorial ends with the week's first points; its intro card.
@@ -1111,7 +1120,7 @@ ENTRIES = [
                                                 ['Prefabs/UI/Events/Connect4Main', 'Prefabs/UI/Events/CraftingMain',
                                                  'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog',
                                                  'Prefabs/UI/Events/LeaderboardMain', 'Prefabs/UI/Events/ThemedContentMain',
-                                                 'Prefabs/UI/Events/CoopMain'])),
+                                                 'Prefabs/UI/Events/CoopMain', 'Prefabs/UI/Events/PrizeBoxV2Connect4Dialog'])),
     # A running theme of one phase (gain 30 corn, or complete it now for 6 cash), shown from the HUD.
     ('p05_theme', themed_content('p05_theme_name', expr('0'), expr('2000000000'), [('p05_theme_phase1', 'icon_theme_phase1')])),
     ('p05_theme_phase1', paid_quest('p05_theme', [('p05_theme_task1', 'p05_theme_phase1', RESOURCE_CHANGED, 'corn', 30, 6)], True)),
