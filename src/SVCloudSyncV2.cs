@@ -164,7 +164,14 @@ public abstract class SVCloudSyncV2
 	/// </summary>
 	public virtual void NormalSync(SyncResultHandler callback)
 	{
-		if (!NormalSyncEnabled || _syncInProgress)
+		if (_syncInProgress)
+		{
+			// The running sync keeps going (and keeps its in-progress flag); this one does nothing.
+			callback?.Invoke(SyncResult.NoActionTaken, null);
+			return;
+		}
+
+		if (!NormalSyncEnabled)
 		{
 			OperationComplete(callback, SyncResult.NoActionTaken);
 			return;

@@ -846,6 +846,7 @@ public sealed class SVGameManager : MonoBehaviour
 				return;
 			}
 			PlayerPrefs.SetString(kCloudSyncCASPref, Instance._cloudSyncIds.LastCAS ?? string.Empty);
+			PlayerPrefs.Save();
 			if (result == SVCloudSyncV2.SyncResult.Downloaded)
 			{
 				Instance.LoadKeptBlob();

@@ -80,6 +80,31 @@ public class P03CloudSyncTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 56, a restart: the game saved and synced, then ended as a backgrounded app ends (no
+	/// quit); the next run's syncs go on from its own upload, with no question to the player.
+	/// </summary>
+	[Fact]
+	public void ARestartSyncsOnFromItsOwnUploadWithoutAsking()
+	{
+		StartGame();
+		bool uploaded = false;
+		SVGameManager.Instance.CloudSyncUploadedSuccessfully += () => uploaded = true;
+		EngineLoop.Pause(true);
+		Assert.True(RunUntilAnswered(() => uploaded), "the save was not uploaded");
+
+		Restart();
+		uploaded = false;
+		SVGameManager.Instance.CloudSyncUploadedSuccessfully += () => uploaded = true;
+		RunUntilAnswered(() =>
+		{
+			EngineLoop.Pause(true);
+			return uploaded || Shown("Farm2CloudSyncResolveDialog(Clone)") != null;
+		});
+		Assert.Null(Shown("Farm2CloudSyncResolveDialog(Clone)"));
+		Assert.True(uploaded, "the next run's save was not uploaded");
+	}
+
+	/// <summary>
 	/// Job 56, a conflict: the other install moved the server's copy on with more XP; the game's next
 	/// sync (as it goes to the background) meets it and asks; the player keeps the online farm, and
 	/// the running game plays it and saves it from then on.
@@ -102,6 +127,14 @@ public class P03CloudSyncTests : GameTest
 
 		EngineLoop.Pause(true);
 		Assert.True(RunUntilAnswered(() => Shown("Farm2CloudSyncResolveDialog(Clone)") != null), "the conflict was not shown");
+		// The saves made while the player chooses sync nothing more: the question is asked once.
+		for (int i = 0; i < 3; i++)
+		{
+			EngineLoop.Pause(true);
+			System.Threading.Thread.Sleep(100);
+			EngineLoop.Run(5);
+		}
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<Farm2CloudSyncResolveDialog>());
 		Assert.Equal("4", Shown("Remote").transform.Find("Level").GetComponent<UILabel>().text);
 		Tap(Shown("Remote").transform.Find("ChooseButton").gameObject);
 
