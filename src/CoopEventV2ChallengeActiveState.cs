@@ -145,7 +145,8 @@ public class CoopEventV2ChallengeActiveState : EventV2State<CoopEventV2Manager.T
 
 	private void TrackExitingStats()
 	{
-		if (_context == null || CoopChallengeManager.Instance == null)
+		// As the game ends the stats' manager may be gone first.
+		if (_context == null || CoopChallengeManager.Instance == null || StatManager.Instance == null)
 		{
 			return;
 		}

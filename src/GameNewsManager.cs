@@ -65,7 +65,8 @@ public class GameNewsManager : MonoBehaviour, IUserBlobCallbacks2
 	public void OnDestroy()
 	{
 		// unsubscribe from the event
-		EosManager.Instance.ExperimentsInitialized -= HandleEosInitialized;
+		if (EosManager.Instance != null)
+			EosManager.Instance.ExperimentsInitialized -= HandleEosInitialized;
 		SVExperimentManagerBase.OnNewExperimentOverrides -= HandleNewExperimentOverrides;
 	}
 

@@ -562,6 +562,11 @@ public class SocialBoostManager : MonoBehaviour, IUserBlobCallbacks2
     /// </summary>
     public void CancelAllBoosts()
     {
+        // As the game ends the boosts' manager may be gone first; it holds no boost then.
+        if (DynamicBoostManager.Instance == null)
+        {
+            return;
+        }
         foreach (BoostConfig boostConfig in DynamicBoostManager.Instance.GetAllActiveBoostConfigsForGroup(
             ProtoBoostConfig.Group.SOCIAL_BOOST))
         {
