@@ -855,8 +855,9 @@ public sealed class SVGameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Plays the copy a sync kept from the server in place of the one played: the registered
-	/// scripts get its parts and the farm its entities, as at the load.
+	/// Plays the copy a sync kept from the server in place of the one played: the game starts again
+	/// from its first scene and loads it whole, as at a start; nothing of the running game is saved
+	/// over it.
 	/// </summary>
 	void LoadKeptBlob()
 	{
@@ -866,10 +867,8 @@ public sealed class SVGameManager : MonoBehaviour
 			return;
 		}
 		Debug.Log(kLogGroup + ": loading the copy the cloud sync kept");
-		RemoveWorldEntities();
-		foreach (IEnumerator step in LoadBlob(blob))
-		{
-		}
+		GameDidLoad = false;
+		Reload("CloudSyncKeptRemote");
 	}
 
 	/// <summary>

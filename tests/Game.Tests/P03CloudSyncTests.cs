@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
 using Xunit;
@@ -87,6 +88,8 @@ public class P03CloudSyncTests : GameTest
 	public void ARestartSyncsOnFromItsOwnUploadWithoutAsking()
 	{
 		StartGame();
+		// The saves the start makes are synced first; then the game goes to the background.
+		EngineLoop.RunUntil(() => { System.Threading.Thread.Sleep(10); return false; }, 50);
 		bool uploaded = false;
 		SVGameManager.Instance.CloudSyncUploadedSuccessfully += () => uploaded = true;
 		EngineLoop.Pause(true);
@@ -106,8 +109,9 @@ public class P03CloudSyncTests : GameTest
 
 	/// <summary>
 	/// Job 56, a conflict: the other install moved the server's copy on with more XP; the game's next
-	/// sync (as it goes to the background) meets it and asks; the player keeps the online farm, and
-	/// the running game plays it and saves it from then on.
+	/// sync (as it goes to the background) meets it and asks, once; the player keeps the online farm,
+	/// and the game plays it whole (its inventories, its farm, the merchants and quests, as loaded at
+	/// a start) and saves it from then on.
 	/// </summary>
 	[Fact]
 	public void KeepingTheOnlineFarmLoadsItIntoTheRunningGame()
@@ -117,6 +121,10 @@ public class P03CloudSyncTests : GameTest
 		SVCloudSyncV2 other = DownloadOnSecondInstall(store);
 		Dictionary<string, object> blob = (Dictionary<string, object>)Json.Deserialize(store.Contents);
 		Part(blob, "SVInventory.currency")["xp"] = 700L;
+		Part(blob, "SVInventory.currency")["level"] = 4L;
+		Part(blob, "SVInventory.currency")[SVInventory.SoftCurrency] = 322L;
+		List<object> farm = (List<object>)Part(blob, "Entities")["static"];
+		farm.RemoveAt(farm.Count - 1);
 		Part(Part(blob, "MetaData"), "Details")["xp"] = 700L;
 		Part(Part(blob, "MetaData"), "Details")["level"] = 4L;
 		store.Contents = Json.Serialize(blob);
@@ -139,7 +147,12 @@ public class P03CloudSyncTests : GameTest
 		Tap(Shown("Remote").transform.Find("ChooseButton").gameObject);
 
 		Assert.True(EngineLoop.RunUntil(() => Shown("Farm2CloudSyncResolveDialog(Clone)") == null, kMaxFrames), "the dialog stayed");
+		Assert.True(EngineLoop.RunUntil(() => SVGameManager.Instance != null && SVGameManager.Instance.GameDidLoad
+			&& SVGameStateManager.Instance.CurrentState() is PlayState, kMaxFrames), "the online farm was not played");
+		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(700, SVLevelManager.Instance.XP);
+		Assert.Equal(322, InventoryHelper.Currency.GetCount(SVInventory.SoftCurrency));
+		Assert.Equal(farm.Count, SVEntitiesManager.Instance.GetComponentsInChildren<SVDataScript>(true).Count(d => d.transform.parent == SVEntitiesManager.Instance.transform));
 		EngineLoop.Pause(true);
 		SVBlobIO saved = new SVBlobIO();
 		saved.ReadContentsFromLocalStorageImmediate(true);
