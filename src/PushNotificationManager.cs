@@ -416,6 +416,8 @@ public sealed class PushNotificationManager : MonoBehaviour, IUserBlobCallbacks2
 			return;
 		}
 		SoftPromptIsOpen = true;
+		// However it closes (its buttons, or another dialog closing all), the prompt is no longer open.
+		prompt.CloseDelegate = () => SoftPromptIsOpen = false;
 		_lastSoftPromptTime = now;
 		_softPromptLocationFlag |= (int)reason;
 		prompt.Setup(OnSoftPromptAccepted, OnSoftPromptDeclined, reason.ToString().ToLowerInvariant(), "PushNotifSoftPrompt_" + reason, replacements, InventoryHelper.GetFlag(PN_INCENTIVE_ON_INSTALL_AMOUNT_FLAG));

@@ -108,4 +108,24 @@ public class P03JobTests : GameTest
 
 		Assert.Equal(coins, InventoryHelper.Currency.GetCount(SVInventory.SoftCurrency));
 	}
+
+	/// <summary>
+	/// The push soft prompt (opened as the player joins an alliance) shows its headline whole, and
+	/// when another dialog's close closes all dialogs (as the wholesaler's completion does) it no
+	/// longer holds back the dialogs that open after it.
+	/// </summary>
+	[Fact]
+	public void ASoftPromptClosedWithAllDialogsHoldsBackNoLaterDialog()
+	{
+		StartGame();
+		CreateAlliance("Sunny Acres");
+		EngineLoop.Run(2);
+		GameObject prompt = Shown("PushNotifSoftPrompt(Clone)");
+		Assert.True(prompt != null, "the soft prompt was not shown");
+		Assert.DoesNotContain("{", prompt.transform.Find("Headline").GetComponent<UILabel>().text);
+
+		SVUIManager.Instance.CloseAllDialogs();
+		Assert.True(EngineLoop.RunUntil(() => Shown("PushNotifSoftPrompt(Clone)") == null, kMaxFrames), "the prompt stayed");
+		Assert.False(DialogManager.Instance.AnyQueuedDialogs());
+	}
 }
