@@ -20,6 +20,13 @@ public class NetStatus : MonoBehaviour
 	public const long ServerTimeThreshold = 60;
 
 	static bool? _online;
+
+	/// <summary>
+	/// How far (seconds) the server's clock is ahead of the device's, once the server's time call
+	/// has answered; it is asked the first time the server's time is wanted.
+	/// </summary>
+	static long _serverClockOffset;
+	static bool _serverClockAsked;
 	static readonly List<Action> _whenOnline = new List<Action>();
 
 	/// <summary>
@@ -93,11 +100,20 @@ public class NetStatus : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The time the server goes by.
+	/// The time the server goes by: the device's clock moved by the server clock's offset (none
+	/// until the server answered).
 	/// </summary>
 	public static long ServerTime
 	{
-		get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+		get
+		{
+			if (!_serverClockAsked)
+			{
+				_serverClockAsked = true;
+				Legacy.Wellezo.Dravalin.ServerTime.GetTimestamp(response => _serverClockOffset = response.timestamp - DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+			}
+			return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + _serverClockOffset;
+		}
 	}
 
 	/// <summary>

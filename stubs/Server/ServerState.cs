@@ -34,10 +34,17 @@ namespace Server
 		/// </summary>
 		public readonly List<string> ProfaneWords = new List<string>();
 
+		/// <summary>
+		/// How many seconds the server's clock runs ahead of this machine's (as a device whose clock is
+		/// set wrong sees it): the GAME_SERVER_CLOCK_OFFSET setting, none when unset.
+		/// </summary>
+		public readonly long ClockOffset;
+
 		public ServerState()
 		{
 			Trades = new TradeService(Dapi, Guilds);
 			Functions = new FunctionService(Dapi, Guilds, Market);
+			long.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_CLOCK_OFFSET"), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out ClockOffset);
 			string runtime = Environment.GetEnvironmentVariable("GAME_SERVER_RUNTIME") ?? string.Empty;
 			foreach (string setting in runtime.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 			{
@@ -75,7 +82,7 @@ namespace Server
 			}
 			else if (root == "dapi" && service == "time")
 			{
-				exchange.ReplyJson(200, new Dictionary<string, object> { { "timestamp", DateTimeOffset.UtcNow.ToUnixTimeSeconds() } });
+				exchange.ReplyJson(200, new Dictionary<string, object> { { "timestamp", DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ClockOffset } });
 			}
 			else if (root == "dapi" && service == "profanity")
 			{

@@ -61,6 +61,17 @@ public abstract class GameTest : IDisposable
 		ClearStaticEvents();
 		ForgetPackages();
 		ForgetAlliances();
+		ForgetServerClock();
+	}
+
+	/// <summary>
+	/// As a new process would, the game has not yet asked the server's clock.
+	/// </summary>
+	static void ForgetServerClock()
+	{
+		const BindingFlags kStatic = BindingFlags.Static | BindingFlags.NonPublic;
+		typeof(NetStatus).GetField("_serverClockAsked", kStatic).SetValue(null, false);
+		typeof(NetStatus).GetField("_serverClockOffset", kStatic).SetValue(null, 0L);
 	}
 
 	/// <summary>

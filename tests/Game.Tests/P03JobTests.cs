@@ -128,4 +128,23 @@ public class P03JobTests : GameTest
 		Assert.True(EngineLoop.RunUntil(() => Shown("PushNotifSoftPrompt(Clone)") == null, kMaxFrames), "the prompt stayed");
 		Assert.False(DialogManager.Instance.AnyQueuedDialogs());
 	}
+
+	/// <summary>
+	/// The server's time (by which the social boosts' and gifts' end times and cooldowns go) is the
+	/// server's clock, not the device's: with the server's clock an hour ahead, it is an hour ahead.
+	/// </summary>
+	[Fact]
+	public void TheServerTimeIsTheServersClock()
+	{
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_CLOCK_OFFSET", "3600");
+		try
+		{
+			StartGame();
+			Assert.True(RunUntilAnswered(() => System.Math.Abs(NetStatus.GetServerAuthoritativeTime("socialBoosts") - SVTime.CurrentUnix() - 3600) <= 2), "the server's clock was not taken");
+		}
+		finally
+		{
+			System.Environment.SetEnvironmentVariable("GAME_SERVER_CLOCK_OFFSET", null);
+		}
+	}
 }
