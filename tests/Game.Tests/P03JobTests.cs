@@ -133,4 +133,43 @@ public class P03JobTests : GameTest
 
 		Assert.Equal(coins, InventoryHelper.Currency.GetCount(SVInventory.SoftCurrency));
 	}
+
+	/// <summary>
+	/// The push soft prompt (opened as the player joins an alliance) shows its headline whole, and
+	/// when another dialog's close closes all dialogs (as the wholesaler's completion does) it no
+	/// longer holds back the dialogs that open after it.
+	/// </summary>
+	[Fact]
+	public void ASoftPromptClosedWithAllDialogsHoldsBackNoLaterDialog()
+	{
+		StartGame();
+		CreateAlliance("Sunny Acres");
+		EngineLoop.Run(2);
+		GameObject prompt = Shown("PushNotifSoftPrompt(Clone)");
+		Assert.True(prompt != null, "the soft prompt was not shown");
+		Assert.DoesNotContain("{", prompt.transform.Find("Headline").GetComponent<UILabel>().text);
+
+		SVUIManager.Instance.CloseAllDialogs();
+		Assert.True(EngineLoop.RunUntil(() => Shown("PushNotifSoftPrompt(Clone)") == null, kMaxFrames), "the prompt stayed");
+		Assert.False(DialogManager.Instance.AnyQueuedDialogs());
+	}
+
+	/// <summary>
+	/// The server's time (by which the social boosts' and gifts' end times and cooldowns go) is the
+	/// server's clock, not the device's: with the server's clock an hour ahead, it is an hour ahead.
+	/// </summary>
+	[Fact]
+	public void TheServerTimeIsTheServersClock()
+	{
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_CLOCK_OFFSET", "3600");
+		try
+		{
+			StartGame();
+			Assert.True(RunUntilAnswered(() => System.Math.Abs(NetStatus.GetServerAuthoritativeTime("socialBoosts") - SVTime.CurrentUnix() - 3600) <= 2), "the server's clock was not taken");
+		}
+		finally
+		{
+			System.Environment.SetEnvironmentVariable("GAME_SERVER_CLOCK_OFFSET", null);
+		}
+	}
 }
