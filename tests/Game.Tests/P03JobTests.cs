@@ -87,6 +87,11 @@ public class P03JobTests : GameTest
 		Tap(Shown("GooglePlayButton"));
 		Assert.True(RunUntilAnswered(() => SocialManager.IsGoogleGamesAuthenticated), "the Google Play connect did not sign in");
 
+		// The game goes to the background (its save synced), then ends.
+		bool uploaded = false;
+		SVGameManager.Instance.CloudSyncUploadedSuccessfully += () => uploaded = true;
+		EngineLoop.Pause(true);
+		Assert.True(RunUntilAnswered(() => uploaded), "the save was not uploaded");
 		Restart();
 		Assert.True(RunUntilAnswered(() => SocialManager.IsFacebookAuthenticated), "the restart lost the Facebook session");
 		Assert.Empty(EngineLoop.Exceptions);
