@@ -369,7 +369,7 @@ public class GraphManager : MonoBehaviour
 
 		/// <summary>
 		/// Gives each friend without game data the data the game keeps of that player, or asks for
-		/// it (the player's summary) when it keeps none.
+		/// it (the player's summary) when it keeps none; the friends list is told of its answer.
 		/// </summary>
 		private static void LoadFriendData(IEnumerable<GraphFriend> friends)
 		{
@@ -377,7 +377,15 @@ public class GraphManager : MonoBehaviour
 			{
 				if (friend.FriendData == null && !friend.SetFriendData())
 				{
-					friend.ForceRefreshFriendData();
+					GraphFriend asked = friend;
+					Action answered = null;
+					answered = delegate
+					{
+						asked.OnFriendDataRefreshed -= answered;
+						RaiseFriendsListUpdated();
+					};
+					asked.OnFriendDataRefreshed += answered;
+					asked.ForceRefreshFriendData();
 				}
 			}
 		}

@@ -131,7 +131,7 @@ public class P06GiftTests : GameTest
 	/// asked the player for friendship; in the social center the player enters their friend code
 	/// (buddies tab, invite button), which makes them friends.
 	/// </summary>
-	static void Befriend(string other, string farmName)
+	internal static void Befriend(string other, string farmName)
 	{
 		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
 		{

@@ -139,6 +139,32 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 47: a friend made by their code shows in the buddies tab (the count, their row with their
+	/// farm's name); the row's picture opens their profile (name, level), whose remove button, once
+	/// confirmed, ends the friendship.
+	/// </summary>
+	[Fact]
+	public void FriendListedInTheBuddiesTabOpensTheirProfile()
+	{
+		StartGame();
+		GameObject center = OpenSocialCenter();
+		P06GiftTests.Befriend("4701", "Hill Farm");
+		Transform buddies = center.transform.Find("Contents/BuddiesContent");
+		SocialCenterBuddyCell row = null;
+		Assert.True(RunUntilAnswered(() => (row = buddies.GetComponentInChildren<SocialCenterBuddyCell>()) != null && row.transform.Find("Name").GetComponent<UILabel>().text == "Hill Farm"), "no buddy row showed");
+		Assert.Equal("Friends: 1/" + GraphManager.MaxNumFriends, buddies.Find("FriendCount").GetComponent<UILabel>().text);
+
+		Tap(row.transform.Find("Picture").gameObject);
+		Transform profile = Shown("RichProfileDialog(Clone)").transform;
+		Assert.Equal("Hill Farm", profile.Find("Name").GetComponent<UILabel>().text);
+		Assert.Equal("Level " + row.Level, profile.Find("Level").GetComponent<UILabel>().text);
+		Tap(profile.Find("RemoveFriendButton").gameObject);
+		Tap(Shown("GenericMultifunctionDialogRedButton(Clone)").transform.Find("Ready/Button0").gameObject);
+		Assert.True(RunUntilAnswered(() => !GraphManager.Instance.IsAlreadyFriend("4701")), "the friend was not removed");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// Job 48: a visit to a neighbour whose farm the server does not hold starts loading it, fails,
 	/// and leaves the player at home, free to visit again.
 	/// </summary>
