@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Legacy.Wellezo.Dravalin.MarketV2Entity;
 using UnityEngine;
 
@@ -78,7 +79,7 @@ public class SocialCenterCacheManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Takes the friends from the friend graph when it has them.
+	/// Takes the friends whose game data is known from the friend graph when it has them.
 	/// </summary>
 	public void CheckUpdateFriendsList()
 	{
@@ -90,7 +91,7 @@ public class SocialCenterCacheManager : MonoBehaviour
 			}
 			return;
 		}
-		FriendsToDisplay = new List<GraphFriend>(GraphManager.Instance.Friends.All);
+		FriendsToDisplay = new List<GraphFriend>(GraphManager.Instance.Friends.All.Where(friend => friend.FriendData != null));
 		SortAppFriends(LastSortType);
 	}
 

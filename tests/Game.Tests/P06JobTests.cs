@@ -161,6 +161,8 @@ public class P06JobTests : GameTest
 		Tap(profile.Find("RemoveFriendButton").gameObject);
 		Tap(Shown("GenericMultifunctionDialogRedButton(Clone)").transform.Find("Ready/Button0").gameObject);
 		Assert.True(RunUntilAnswered(() => !GraphManager.Instance.IsAlreadyFriend("4701")), "the friend was not removed");
+		// The removal's toast goes by itself.
+		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
