@@ -328,7 +328,15 @@ public class SocialGiftMFSDialog : UIBinderBase, ISVStreamingScrollPanel
 
 			_state[uid] = isChecked;
 		}
+		UpdateSelected();
+	}
 
+	/// <summary>
+	/// Whether any and whether all of the rows shown are ticked (each row's own tick, else the
+	/// default), which turns Send on or off.
+	/// </summary>
+	private void UpdateSelected()
+	{
 		bool anySelected = false;
 		bool allSelected = true;
 
@@ -596,7 +604,7 @@ public class SocialGiftMFSDialog : UIBinderBase, ISVStreamingScrollPanel
 		if (_friendsToShow != null && callback != null && !IsBusy())
 		{
 			// The first fetch selects every row by default. Later fetches keep whatever the player
-			// has changed.
+			// has changed; Send goes on with the rows ticked.
 			if (_firstFetch)
 			{
 				SetAllCellsSelected(true);
@@ -605,6 +613,7 @@ public class SocialGiftMFSDialog : UIBinderBase, ISVStreamingScrollPanel
 
 			var fetchFriends = _friendsToShow.GetRangeSafe(fetchOffset, fetchLimit);
 			callback(fetchOffset, fetchLimit, new List<object>(fetchFriends.Cast<object>()));
+			UpdateSelected();
 		}
 	}
 

@@ -165,6 +165,23 @@ public class P06GiftTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 49: the sunshine tab shows the friend ticked, and Send, tapped at once, sends them the gift.
+	/// </summary>
+	[Fact]
+	public void SendTappedAtOnceReachesTheFriendsTickedByDefault()
+	{
+		StartGame();
+		GameObject center = P06JobTests.OpenSocialCenter();
+		Befriend("4913", "Pond Farm");
+		Tap(Shown("SunshineTab"));
+		Transform panel = center.transform.Find("Contents/SunshineContent/SendGifts");
+		Assert.True(EngineLoop.RunUntil(() => OfferedCell(panel.Find("FriendList/ScrollView/Grid"), "4913") != null, kMaxFrames), "the friend was not listed");
+		Tap(panel.Find("SendButton").gameObject);
+		Assert.True(RunUntilAnswered(() => GiftsOnTheServerFor(P15ServerTests.SignedInClient("4913"), "4913").Count == 1), "the gift did not reach the server");
+		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
+	}
+
+	/// <summary>
 	/// Job 49, the sending: the social center's sunshine tab lists the player's two friends; the
 	/// player unpicks one and taps send: the speed seed gift waits on the server for the picked
 	/// friend only, and the list, drawn again, no longer offers the friend who is now in the gift's
