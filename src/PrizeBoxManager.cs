@@ -194,6 +194,18 @@ public class PrizeBoxManager : MonoBehaviour
                 return;
 
             var dialog = obj.GetComponent<PrizeBoxDialog>();
+            // A box whose dialog is a rewards dialog (the social boosts' bottle) hands it the rewards.
+            IRewardsDialog rewardsDialog = obj.GetComponent<IRewardsDialog>();
+            if (dialog == null && rewardsDialog != null)
+            {
+                List<KeyValuePair<string, int>> rewards = new List<KeyValuePair<string, int>>();
+                while (_allPrizes.Count > 0)
+                {
+                    rewards.AddRange(_allPrizes.Dequeue());
+                }
+                PrizeBoxPrize prize = prizeBoxes.Peek();
+                rewardsDialog.SetRewards(prize.icon, prize.prefab, rewards);
+            }
             if (dialog != null)
             {
                 PrizeBoxPrize prize = prizeBoxes.Peek();

@@ -1223,7 +1223,8 @@ ENTRIES = [
     # The weekly challenge's main dialog (its GemDialog, opened by name): the week's tournament board.
     ('SVUIManagerListInfo@p06_tournament', event_ui([], ['Prefabs/UI/Events/WeeklyChallengeMain'])),
     # ---- Social boosts (P06): one scroll that raises wheat's sell price for the alliance, the
-    # bottle of scrolls the boosts panel sells (a prize box that opens into the scroll) and the
+    # bottle of scrolls the boosts panel sells (a prize box that opens into the scroll, shown by the
+    # boosts' collect dialog) and the
     # manager's data; the feature switch tt_socialboosts_onoff reads as on (the control variant).
     ('SocialBoostsBottleCostMultiplier', setting('1')),
     ('SocialBoosts_TargetDuration', setting('3600')),
@@ -1233,12 +1234,13 @@ ENTRIES = [
     ('p06_boost_sell_wheat', boost_config('BoostScroll_SellWheat', 'wheat', 'p06_sell_wheat_template',
                                           [('itemId', 'wheat')], 3600, 0, 'icon_boost_sell')),
     ('BoostBottle_Common', prize_box_item('icon_boost_bottle', 'p06_boost_bottle_box')),
-    ('p06_boost_bottle_box', prize_box(['p06_boost_bottle_loot'], [1])),
+    ('p06_boost_bottle_box', prize_box(['p06_boost_bottle_loot'], [1], 'SocialBoostsCollect', 'Prefabs/Props/BoostBottle')),
     ('p06_boost_bottle_loot', loot_table([fixed_drop('BoostScroll_SellWheat', 1)], [])),
     ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coin', expr('10'), 3600, 1, 1)], 1)),
     ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm'),
-                                                       ('SocialBoostBuyViewModel', 'Prefabs/UI/SocialBoostBuy')],
-                                                      ['Prefabs/UI/SocialBoostBuy'])),
+                                                       ('SocialBoostBuyViewModel', 'Prefabs/UI/SocialBoostBuy'),
+                                                       ('BuyThroughDialog', 'Prefabs/UI/BuyThroughDialog')],
+                                                      ['Prefabs/UI/SocialBoostBuy', 'Prefabs/UI/SocialBoostsCollect'])),
     # The social dialogs (P06): the social center (the HUD's social button, the mailbox), a player's
     # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button), the
     # community dialog (the castle keep's chat, the boosts' and co-op's openers).

@@ -25,8 +25,8 @@
 //   { "ref": "Child", "component": "UIButton" }   root); the field's type picks the game object, its
 //                                            transform or the component of that type, or "component" names it
 //   { "asset": "Textures/Icon" }             an asset loaded with Resources.Load as the field's type
-//   { "name": "Open", "length": 0.5 }        an animation clip or a material (a field of that type), by
-//                                            its members
+//   { "name": "Open", "length": 0.5 }        an animation clip, a material or an animator's controller
+//                                            (a field of that type, "animationClips": [...]), by its members
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -340,6 +340,10 @@ namespace UnityEngine
 			if (e.ValueKind == JsonValueKind.Object && type == typeof(Material) && !e.TryGetProperty("ref", out _))
 			{
 				return SetMembers(new Material((Shader)null), e, build);
+			}
+			if (e.ValueKind == JsonValueKind.Object && type == typeof(RuntimeAnimatorController) && !e.TryGetProperty("ref", out _))
+			{
+				return SetMembers(new RuntimeAnimatorController(), e, build);
 			}
 			if (e.ValueKind != JsonValueKind.Object || !e.TryGetProperty("ref", out JsonElement r))
 			{

@@ -46,6 +46,56 @@ public class P06SocialBoostTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 52: with too few coins the boosts shop's bottle offers the buy-through dialog, whose close
+	/// spends nothing; with the coins it is bought, and once the boosts panel is closed the bottle
+	/// opens in the collect dialog (a tap shows its scroll, the next takes it, done closes it); the
+	/// shop then shows the bottle's buy cooldown in place of its buy button.
+	/// </summary>
+	[Fact]
+	public void BottleBoughtOpensInTheCollectDialogAndCoolsDown()
+	{
+		StartGame();
+		JoinNewAlliance();
+		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
+		currency.Add("coin", 4, "saved");
+		Tap(Shown("AddBoostButton"));
+		Tap(Shown("GetMoreButton"));
+		Tap(Shown("SocialBoostBuy(Clone)").transform.Find("Card0/BuyButton").gameObject);
+		Tap(Shown("SocialBoostBuyConfirm(Clone)").transform.Find("BuyButton").gameObject);
+		Tap(Shown("BuyThroughDialog(Clone)").transform.Find("CloseButton").gameObject);
+		EngineLoop.RunSeconds(1);
+		Assert.Null(Shown("BuyThroughDialog(Clone)"));
+		Assert.Equal(4, currency.GetCount("coin"));
+		Assert.Equal(0, currency.GetCount(kScroll));
+
+		currency.Add("coin", 6, "saved");
+		Tap(Shown("SocialBoostBuyConfirm(Clone)").transform.Find("BuyButton").gameObject);
+		EngineLoop.RunSeconds(1);
+		Assert.Equal(0, currency.GetCount("coin"));
+		Assert.Equal(1, currency.GetCount(kScroll));
+		// The boosts panel closed and the club's notification prompt declined, the bottle opens.
+		Tap(Shown("CommunityDialog(Clone)").transform.Find("CloseButton").gameObject);
+		Tap(Shown("PushNotifSoftPrompt(Clone)").transform.Find("DeclineButton").gameObject);
+		EngineLoop.RunSeconds(1);
+		GameObject collect = Shown("SocialBoostsCollect(Clone)");
+		Tap(collect.transform.Find("Bottle").gameObject);
+		EngineLoop.RunSeconds(1);
+		Assert.Equal("Wheat sale scroll", collect.transform.Find("Card/Name").GetComponent<UILabel>().text);
+		Tap(collect.transform.Find("Bottle").gameObject);
+		EngineLoop.RunSeconds(1);
+		Tap(collect.transform.Find("DoneButton").gameObject);
+		EngineLoop.RunSeconds(1);
+		Assert.Null(Shown("SocialBoostsCollect(Clone)"));
+
+		Tap(Shown("AddBoostButton"));
+		Tap(Shown("GetMoreButton"));
+		Transform card = Shown("SocialBoostBuy(Clone)").transform.Find("Card0");
+		Assert.False(card.Find("BuyButton").gameObject.activeSelf);
+		Assert.StartsWith("Next bottle in ", card.Find("Cooldown").GetComponent<UILabel>().text);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// Five boosts fill the alliance's slots: a sixth sent before the player's market shows them
 	/// is refused by the server and its scroll given back; once the market shows five, the game
 	/// refuses it without asking and the scroll stays.
