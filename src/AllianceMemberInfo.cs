@@ -34,10 +34,18 @@ public class AllianceMemberInfo
 	}
 
 	/// <summary>
-	/// The member as the player's social graph knows them, null when it does not.
+	/// The member as the player's social graph knows them (the player as the player's own friend
+	/// model), null when it does not.
 	/// </summary>
 	public Friend FriendInfo
 	{
-		get { return SocialManager.Instance != null ? SocialManager.Instance.GetFriendByPID(Id, false) : null; }
+		get
+		{
+			if (SocialManager.Instance == null)
+			{
+				return null;
+			}
+			return SocialManager.IsMe(Id) ? SocialManager.Instance.PlayerAsFriend : SocialManager.Instance.GetFriendByPID(Id, false);
+		}
 	}
 }

@@ -77,6 +77,8 @@ public class P06LeaderboardTests : GameTest
 		Assert.True(listed, "the leaderboard tab lists " + grid.childCount + " members");
 		Assert.Equal(new[] { "#1 10 pts", "#2 0 pts" }, new[] { grid.GetChild(0), grid.GetChild(1) }.Select(cell => cell.Find("Rank").GetComponent<UILabel>().text + " " + cell.Find("Points").GetComponent<UILabel>().text));
 		Assert.Equal("#1", ShownText("Leaderboard/PlayerPosition"));
+		// The player's row shows the farm's default name.
+		Assert.Equal("Sunny Acres", grid.GetChild(0).Find("Name").GetComponent<UILabel>().text);
 	}
 
 	/// <summary>
