@@ -94,7 +94,7 @@ public static class GameScenes
 			.With("PlayState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
 			.With("MiniHudState", "HudPrefab", new SceneAsset("Prefabs/UI/MiniHUD"), "rightHudPrefab", new SceneAsset("Prefabs/UI/MiniHUD"), "isPersistent", true)
 			.With("MarketState", "HudPrefab", new SceneAsset("Prefabs/UI/MarketHUD"), "isPersistent", true)
-			.With("VisitState", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true)
+			.With("VisitState", "HudPrefab", new SceneAsset("Prefabs/UI/VisitHUD"), "isPersistent", true)
 			.With("TreasureHuntingMode", "HudPrefab", new SceneAsset("Prefabs/UI/TreasureHuntingHUD"), "isPersistent", true)
 			.With("ForcedQuestZaldeLin", "HudPrefab", new SceneAsset(PlayHudPrefab), "isPersistent", true),
 		// The player and the inventories.

@@ -79,7 +79,8 @@ public class SocialCenterCacheManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Takes the friends whose game data is known from the friend graph when it has them.
+	/// Takes the friends whose game data is known from the friend graph when it has them, and the
+	/// player.
 	/// </summary>
 	public void CheckUpdateFriendsList()
 	{
@@ -92,6 +93,11 @@ public class SocialCenterCacheManager : MonoBehaviour
 			return;
 		}
 		FriendsToDisplay = new List<GraphFriend>(GraphManager.Instance.Friends.All.Where(friend => friend.FriendData != null));
+		// The player's own row: the way home while visiting.
+		if (SocialManager.Instance != null)
+		{
+			FriendsToDisplay.Add(new GraphFriend(SocialManager.Instance.PlayerAsFriend));
+		}
 		SortAppFriends(LastSortType);
 	}
 

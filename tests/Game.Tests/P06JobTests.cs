@@ -151,7 +151,7 @@ public class P06JobTests : GameTest
 		P06GiftTests.Befriend("4701", "Hill Farm");
 		Transform buddies = center.transform.Find("Contents/BuddiesContent");
 		SocialCenterBuddyCell row = null;
-		Assert.True(RunUntilAnswered(() => (row = buddies.GetComponentInChildren<SocialCenterBuddyCell>()) != null && row.transform.Find("Name").GetComponent<UILabel>().text == "Hill Farm"), "no buddy row showed");
+		Assert.True(RunUntilAnswered(() => (row = buddies.GetComponentsInChildren<SocialCenterBuddyCell>().FirstOrDefault(c => c.Friend != null && c.Friend.PlayerID == "4701")) != null && row.transform.Find("Name").GetComponent<UILabel>().text == "Hill Farm"), "no buddy row showed");
 		Assert.Equal("Friends: 1/" + GraphManager.MaxNumFriends, buddies.Find("FriendCount").GetComponent<UILabel>().text);
 
 		Tap(row.transform.Find("Picture").gameObject);

@@ -16,15 +16,16 @@ public class P06VisitTests : GameTest
 	const string kNeighbour = "4801";
 
 	/// <summary>
-	/// The neighbour's game, as their cloud sync uploads it (a fence at 7,0,3 on their farm), and
-	/// their summary (their farm's name), as their game saves it.
+	/// The neighbour's game, as their cloud sync uploads it (a fence at 7,0,3 on their farm, wheat
+	/// growing on a plot at -30,0,0), and their summary (their farm's name), as their game saves it.
 	/// </summary>
 	static void SaveNeighboursGame()
 	{
 		SVCloudSyncV2 game = SVGameManager.Instance.CloudSyncInstance;
 		SVBlobIO store = new SVBlobIO("NeighbourInstall", false);
 		store.Contents = "{\"MetaData\":{\"PlayerID\":\"" + kNeighbour + "\",\"Details\":{\"xp\":40,\"level\":2}},"
-			+ "\"Entities\":{\"static\":[{\"id\":\"deco_fence\",\"x\":7.0,\"y\":0.0,\"z\":3.0,\"data\":{}}]}}";
+			+ "\"Entities\":{\"static\":[{\"id\":\"deco_fence\",\"x\":7.0,\"y\":0.0,\"z\":3.0,\"data\":{}},"
+			+ "{\"id\":\"plot\",\"x\":-30.0,\"y\":0.0,\"z\":0.0,\"data\":{\"GenericCropStage\":{\"state\":1,\"recipe\":0,\"startTime\":" + SVTime.CurrentUnix() + ",\"crop\":\"crop_wheat\"}}}]}}";
 		store.WriteContentsToLocalStorageImmediate();
 		SVCloudSyncV2.SyncResult? result = null;
 		game.New(() => kNeighbour, game.BlobType, store, new SVCloudSyncV2.UniqueIDTracker()).NormalSync((r, extraData) => result = r);
@@ -35,6 +36,54 @@ public class P06VisitTests : GameTest
 			System.Net.Http.StringContent summary = new System.Net.Http.StringContent("{\"blob\": \"{\\\"SummaryData\\\": {\\\"FarmName\\\": \\\"Neighbour Farm\\\"}}\"}");
 			Assert.True(client.PutAsync(WellezoConstants.DapiUrl.TrimEnd('/') + "/storage/summary/" + kNeighbour, summary).Result.IsSuccessStatusCode);
 		}
+	}
+
+	/// <summary>
+	/// Job 48: a friend's row in the social center's buddies tab visits their farm, whose HUD shows
+	/// them; a tap on their card opens their profile, whose like counts on the card; a speed seed
+	/// used from the pick of their growing wheat grows it; the player's own row takes the player home.
+	/// </summary>
+	[Fact]
+	public void FriendVisitedFromTheBuddiesTabGetsALikeAndASpeedSeedThenHome()
+	{
+		StartGame();
+		SaveNeighboursGame();
+		Assert.True(EngineLoop.RunUntil(() => NeighborVisitManager.VisitsAllowed() && FriendAppendBlobManager.Instance.doneSpinningUp, kMaxFrames), "visits never opened");
+		GameObject center = P06JobTests.OpenSocialCenter();
+		P06GiftTests.Befriend(kNeighbour, "Neighbour Farm");
+		Transform buddies = center.transform.Find("Contents/BuddiesContent");
+		SocialCenterBuddyCell row = null;
+		Assert.True(RunUntilAnswered(() => (row = Row(buddies, kNeighbour)) != null), "the friend's row did not show");
+		Tap(row.transform.Find("VisitButton").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() == VisitState.Instance && SVEntityChunkManager.AllEntitiesLoaded, kMaxFrames), "the visit did not begin");
+		GameObject card = Shown("VisitFriendCell");
+		Assert.True(EngineLoop.RunUntil(() => card.transform.Find("Name").GetComponent<UILabel>().text == "Neighbour Farm", kMaxFrames), "the HUD did not show the neighbour");
+
+		Tap(card);
+		Tap(Shown("RichProfileDialog(Clone)").transform.Find("LikeButton").gameObject);
+		Assert.True(RunUntilAnswered(() => SocialManager.Instance.IsLiked(long.Parse(kNeighbour))), "the like was not kept");
+		Tap(Shown("RichProfileDialog(Clone)").transform.Find("CloseButton").gameObject);
+		EngineLoop.RunSeconds(1);
+
+		GameObject plot = Assert.Single(SVEntitiesManager.GetWorldEntitiesByProtoId("plot"));
+		int seeds = NeighborVisitManager.MySpeedSeed;
+		TapEntity(plot);
+		Tap(Shown("btn-seed"));
+		Assert.Equal(seeds - 1, NeighborVisitManager.MySpeedSeed);
+
+		Tap(Shown("ButtonOpenNeighborBar"));
+		Tap(Shown("BuddiesTab"));
+		Assert.True(RunUntilAnswered(() => (row = Row(Shown("SocialCenterDialog(Clone)").transform.Find("Contents/BuddiesContent"), SVGameManager.PlayerIDString)) != null), "the player's own row did not show");
+		Tap(row.transform.Find("VisitButton").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is PlayState && SVEntityChunkManager.AllEntitiesLoaded && Entity("p06_mailbox") != null, kMaxFrames), "the player did not come home");
+		Assert.False(SVGameManager.VisitMode);
+		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	static SocialCenterBuddyCell Row(Transform buddies, string playerId)
+	{
+		return buddies.GetComponentsInChildren<SocialCenterBuddyCell>().FirstOrDefault(c => c.gameObject.activeInHierarchy && c.Friend != null && c.Friend.PlayerID == playerId);
 	}
 
 	/// <summary>
