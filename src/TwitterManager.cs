@@ -107,8 +107,16 @@ public sealed class TwitterManager : MonoBehaviour, IUserBlobCallbacks2, IUserBl
 		}
 	}
 	
+	/// <summary>
+	/// Twitter is active while a package is; the birdhouse shows while it is active and unlocked.
+	/// </summary>
 	private void CheckTwitterActive()
 	{
+		_twitterActive = GetActivePackage() != null;
+		if (BirdhouseObject != null)
+		{
+			BirdhouseObject.SetActive(_twitterActive && IsTwitterUnlocked());
+		}
 	}
 	
 	public bool IsTwitterActive()
@@ -189,9 +197,12 @@ public sealed class TwitterManager : MonoBehaviour, IUserBlobCallbacks2, IUserBl
 		return null;
 	}
 	
+	/// <summary>
+	/// The package of no experiment (variant 0), null when the data holds none.
+	/// </summary>
 	public ProtoTwitterPackage GetActivePackage()
 	{
-		return null;
+		return GetPackage(0);
 	}
 	
 	public string GetIntroFlag()

@@ -419,6 +419,10 @@ def prize_box(loot_ids, amounts, dialog=None, prefab=None):
     4 prizeBoxPrefab (the box shown), 6 lootOrDeckAmounts."""
     return msg((248, msg((2, dialog), (3, list(loot_ids)), (4, prefab), (6, list(amounts)))))
 
+def twitter_package(tweets, variant=0):
+    """ProtoTwitterPackage (235): 2 tweets (ProtoTwitterTweet: 1 message, 2 url, 3 icon), 8 experimentVariant."""
+    return msg((235, msg((2, [msg((1, m), (2, u), (3, i)) for m, u, i in tweets]), (8, variant or None))))
+
 def p11_ui_dialogs(prefab_from_component, dialog_prefabs):
     """ProtoUIManagerData (120): 3 dialogPrefabs (opened by name), 5 prefabNameFromComponentType."""
     return msg((120, msg((3, list(dialog_prefabs)), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
@@ -1061,7 +1065,7 @@ ENTRIES = [
     # P07: settings the start reads. The level cap (PlayerManager, SVLevelManager): the highest of
     # the levels above. The local notifications' tier limits and floors and their batch time
     # buckets (every tier takes the default buckets), as LocalNotificationManager's own starting values.
-    ('MaxLevel', setting('5')),
+    ('MaxLevel', setting('9')),
     ('LocalNotifTierLimits', setting('-1,-1,-1,1,3,3,3,3,1,-1')),
     ('LocalNotifTierFloors', setting('180,300,300,300,300,300,300,300,300,64800')),
     ('DefaultBatchTimeBuckets', setting('1800,5400,10800')),
@@ -1276,6 +1280,12 @@ ENTRIES = [
     ('p06_twitter_birdhouse', market(decoration('icon_birdhouse', 'Social/p06_twitter_birdhouse'), 'icon_birdhouse', [], 1, show_in_market=False)),
     # The beach club, the alliance's club house (the boosts panel's way to the club pans to it).
     ('p06_beach_club', market(decoration('icon_beach_club', 'Social/p06_beach_club'), 'icon_beach_club', [], 1, show_in_market=False)),
+    # The birdhouse's tweets (P06): the package of no experiment, one tweet; Twitter opens at level 9.
+    ('twitter_package', twitter_package([('Tweet_VisitMyFarm', 'https://social.example/farm', 'tweet_farm.png')])),
+    ('level_6', level(6, 1500, 4)),
+    ('level_7', level(7, 2100, 4)),
+    ('level_8', level(8, 2800, 5)),
+    ('level_9', level(9, 3600, 5)),
     # ---- end of social
     # ---- Visits (P06): the speed seeds a player uses on neighbours' farms (up to three, refilled
     # after the cooldown) and what each used seed pays out back home, more for the last one.

@@ -289,6 +289,30 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 54, the tweet: at level 9 the farm's birdhouse shows; the community dialog's birdhouse tab
+	/// (the HUD's boost bar) tweets the package's tweet from the linked Twitter account.
+	/// </summary>
+	[Fact]
+	public void TweetFromTheBirdhouseTabIsPosted()
+	{
+		StartGame();
+		for (int level = 2; level <= 9; level++)
+		{
+			InventoryHelper.Currency.Add("xp", PelneVexDatabase.GetProtoLevelForLevel(level).xpRequirement - InventoryHelper.Currency.GetCount("xp"), "earned");
+			EngineLoop.Run(2);
+		}
+		GameObject birdhouse = TwitterManager.Instance.BirdhouseObject;
+		Assert.True(EngineLoop.RunUntil(() => birdhouse.activeSelf, kMaxFrames), "the birdhouse did not show");
+		Tap(Shown("AddBoostButton"));
+		Tap(Shown("CommunityDialog(Clone)").transform.Find("Tabs/TwitterTab").gameObject);
+		Tap(Shown("TweetButton"));
+		SVTwitter.Tweet tweet = Assert.Single(SVTwitter.Tweets);
+		Assert.Equal("Come and visit my farm!", tweet.Text);
+		Assert.True(SVTwitter.IsLinked);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// Job 50 (the castle keep): a tap on the farm's castle keep is announced as the keep's tap,
 	/// which opens the castle keep dialog once that dialog is in the game data.
 	/// </summary>
