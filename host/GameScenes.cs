@@ -257,6 +257,8 @@ public static class GameScenes
 		new SceneObject("FriendAppendBlobManager").With("FriendAppendBlobManager"),
 		// The screenshot dialog's state: only the camera moves while the farm is framed, under an empty HUD.
 		new SceneObject("ScreenshotState").With("ScreenshotState", "HudPrefab", new SceneAsset("Prefabs/UI/ScreenshotHUD"), "isPersistent", true),
+		// The screenshot's capture for the share panel.
+		new SceneObject("SharePanelScreenCapture").With("SharePanelScreenCapture"),
 		// End of social (part P06).
 		// ---- Farm production and creatures (P08): storage, crafting and workshops, item mastery,
 		// heroes and their adventures, the back forty truck.

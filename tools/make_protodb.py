@@ -1253,6 +1253,7 @@ ENTRIES = [
                                                        ('Invitesv2_InviteFriendsDialogViewModel', 'Prefabs/UI/Invitesv2_InviteFriendsDialog'),
                                                        ('SocialCenterInviteFriendsViewModel', 'Prefabs/UI/SocialCenterInviteFriendsDialog'),
                                                        ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog'),
+                                                       ('ScreenShotShareViewModel', 'Prefabs/UI/ScreenShotShare'),
                                                        ('PostTweetDialog', 'Prefabs/UI/PostTweetDialog'),
                                                        ('CommunityDialog', 'Prefabs/UI/CommunityDialog'),
                                                        ('AllianceV2ManagerDialog', 'Prefabs/UI/AllianceV2ManagerDialog')])),
@@ -1280,6 +1281,9 @@ ENTRIES = [
     ('p06_twitter_birdhouse', market(decoration('icon_birdhouse', 'Social/p06_twitter_birdhouse'), 'icon_birdhouse', [], 1, show_in_market=False)),
     # The beach club, the alliance's club house (the boosts panel's way to the club pans to it).
     ('p06_beach_club', market(decoration('icon_beach_club', 'Social/p06_beach_club'), 'icon_beach_club', [], 1, show_in_market=False)),
+    # The screenshot's share panel (P06): on; the picture is saved as screenshot.png before it is shared.
+    ('sharePanelEnabled', setting(expression=expr('1'))),
+    ('ScreenshotSaveFileName', setting('screenshot')),
     # The birdhouse's tweets (P06): the package of no experiment, one tweet; Twitter opens at level 9.
     ('twitter_package', twitter_package([('Tweet_VisitMyFarm', 'https://social.example/farm', 'tweet_farm.png')])),
     ('level_6', level(6, 1500, 4)),

@@ -266,23 +266,29 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 54: the HUD's camera button frames the farm: the screenshot state under an empty HUD;
-	/// the shutter takes the picture and closing the dialog brings the play state and its HUD back.
+	/// Job 54: the HUD's camera button frames the farm: the screenshot state under an empty HUD; the
+	/// shutter takes the picture, which the share panel shows; its share saves the picture for the
+	/// device's share sheet, and closing it brings the play state and its HUD back.
 	/// </summary>
 	[Fact]
-	public void CameraButtonFramesTheFarmWithoutTheHud()
+	public void ScreenshotTakenFromTheCameraButtonIsShared()
 	{
 		StartGame();
 		Tap(Shown("HudScreenshotButton"));
-		GameObject dialog = Shown("TakeScreenshotDialog(Clone)");
-		Assert.NotNull(dialog);
+		Assert.NotNull(Shown("TakeScreenshotDialog(Clone)"));
 		Assert.Same(ScreenshotState.Instance, SVGameStateManager.Instance.CurrentState());
 		Assert.Null(Shown("HudScreenshotButton"));
 
 		Tap(Shown("ShutterButton"));
-		Tap(dialog.transform.Find("CloseButton").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => Shown("ScreenShotShare(Clone)") != null, kMaxFrames), "the share panel did not open");
+		GameObject share = Shown("ScreenShotShare(Clone)");
+		Assert.NotNull(share.transform.Find("Picture").GetComponent<UITexture>().mainTexture);
+		Tap(share.transform.Find("ShareButton").gameObject);
 		EngineLoop.RunSeconds(1);
-		Assert.Null(Shown("TakeScreenshotDialog(Clone)"));
+		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "screenshot.png")));
+		Tap(share.transform.Find("CloseButton").gameObject);
+		EngineLoop.RunSeconds(1);
+		Assert.Null(Shown("ScreenShotShare(Clone)"));
 		Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
 		Assert.NotNull(Shown("HudScreenshotButton"));
 		Assert.Empty(EngineLoop.Exceptions);
