@@ -105,10 +105,12 @@ public abstract class GameTest : IDisposable
 
 	/// <summary>
 	/// As a new process would, the SDK's packages (the net package with its thread dispatcher, the
-	/// services clients) are made anew at the next start, not kept from an earlier test's engine.
+	/// services clients) and its sessions and network zids in memory are made anew at the next start, not kept from an earlier test's engine.
 	/// </summary>
 	internal static void ForgetPackages()
 	{
+		typeof(Legacy.Wellezo.Dravalin.WellezoUsersessionManager).GetField("singleton", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		((System.Collections.IDictionary)typeof(Legacy.Wellezo.Dravalin.WellezoMiSocial).GetField("sZidMap", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 		foreach (FieldInfo field in typeof(DRAVALINPackageManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 		{
 			if (field.Name.StartsWith("_", StringComparison.Ordinal) && !field.IsInitOnly && !field.FieldType.IsValueType)
@@ -232,9 +234,9 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
-	/// Starts the game (intro already seen). Game data added by addData goes in once the game data
-	/// is loaded, before the managers start; then the game runs to the play state, with the start-up
-	/// initializers finished.
+	/// Starts the game (intro already seen). Game data added by addData goes in once the Globals
+	/// scene's objects are made (the game data loaded), before the managers start; then the game runs
+	/// to the play state, with the start-up initializers finished.
 	/// </summary>
 	protected static void StartGame(Action addData = null)
 	{
@@ -242,10 +244,13 @@ public abstract class GameTest : IDisposable
 		PlayerPrefs.Save();
 		Server.GameServer.Start();
 		GameScenes.Start();
-		Assert.True(EngineLoop.RunUntil(() => PelneVexDatabase.instance != null, kMaxFrames), "the game data did not load");
 		if (addData != null)
 		{
-			addData();
+			UnityEngine.SceneManagement.SceneManager.Register(GameScenes.GlobalsScene, () =>
+			{
+				GameScenes.Build(GameScenes.Globals);
+				addData();
+			});
 		}
 		bool reached = EngineLoop.RunUntil(() => SVGameStateManager.Instance != null
 			&& SVGameStateManager.Instance.CurrentState() is PlayState

@@ -48,16 +48,16 @@ public class P05JobTests : GameTest
 
 	/// <summary>
 	/// Job 41: the HUD's Connect-4 button shows the event's intro card; its start button starts the
-	/// event and opens its board. Selling the four offers of the top row takes the goods and solves
-	/// the set, and the first points end the event's tutorial.
+	/// event and opens its board, whose offers show their item and sell only once the player holds
+	/// their goods. Selling the four offers of the top row takes the goods and solves the set, and
+	/// the first points end the event's tutorial; the set's prize box opens with a tap, and a tap on
+	/// each of its rewards collects it.
 	/// </summary>
 	[Fact]
 	public void SellingARowOfOffersFromTheBoardSolvesTheConnect4Set()
 	{
 		StartWithEvents();
 		RunToState(kConnect4Id, typeof(Connect4EventV2ActiveForAllState));
-		InventoryHelper.Currency.Add("wheat", 10, "test");
-		InventoryHelper.Currency.Add("corn", 10, "test");
 
 		Tap(Shown("Connect4EventButton"));
 		Tap(Shown("Connect4StartButton"));
@@ -67,8 +67,16 @@ public class P05JobTests : GameTest
 		Assert.True(EngineLoop.RunUntil(() => Shown("Connect4IntroCard(Clone)") == null, kMaxFrames), "the intro card did not close");
 		Connect4EventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(kConnect4Id) as Connect4EventV2Manager.EventContext;
 		Connect4OfferSet offerSet = context.OfferSetManager.ActiveOfferSet;
+		Assert.False(ShownChild("Offer0", "Sell").activeSelf, "an offer sells without its goods");
+		InventoryHelper.Currency.Add("wheat", 10, "test");
+		InventoryHelper.Currency.Add("corn", 10, "test");
+		EngineLoop.Run(2);
+		Assert.Equal("2/2", ShownChild("Offer0", "Amount").GetComponent<UILabel>().text);
 
-		for (int x = 0; x < Connect4OfferSet.GRID_SIZE; x++)
+		Tap(ShownChild("Offer0", "Sell"));
+		RunToState(kConnect4Id, typeof(Connect4EventV2ActiveState));
+		Assert.Equal("5", ShownChild("Connect4Main(Clone)", "Board/Points").GetComponent<UILabel>().text);
+		for (int x = 1; x < Connect4OfferSet.GRID_SIZE; x++)
 		{
 			Tap(ShownChild("Offer" + x, "Sell"));
 		}
@@ -77,7 +85,30 @@ public class P05JobTests : GameTest
 		Assert.Equal(6, InventoryHelper.Currency.GetCount("wheat"));
 		Assert.Equal(6, InventoryHelper.Currency.GetCount("corn"));
 		Assert.Equal(1, offerSet.NumConnect4s);
-		RunToState(kConnect4Id, typeof(Connect4EventV2ActiveState));
+
+		PrizeBoxV2Connect4Dialog box = null;
+		// The next phase's quest shows its intro, the tutorial's quest its completion; the box opens
+		// once both are closed.
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestIntro(Clone)") != null, kMaxFrames), "the next phase's quest did not show");
+		Tap(ShownChild("QuestIntro(Clone)", "Continue"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestComplete(Clone)") != null, kMaxFrames), "the tutorial's quest did not complete");
+		Tap(ShownChild("QuestComplete(Clone)", "Collect"));
+		Assert.True(EngineLoop.RunUntil(() => (box = UnityEngine.Object.FindObjectOfType<PrizeBoxV2Connect4Dialog>()) != null, kMaxFrames), "the set's prize box did not open");
+		Assert.Equal(6 + 3, InventoryHelper.Currency.GetCount("wheat"));
+		Tap(box.PrizeBoxV2Click.gameObject);
+		Assert.True(EngineLoop.RunUntil(() => box.LabelCollectRewards.activeSelf, kMaxFrames), "the box's rewards were not revealed");
+		foreach (FarmSceneCollectReward reward in box.BronzeRewardGroup.transform.parent.GetComponentsInChildren<FarmSceneCollectReward>())
+		{
+			Tap(reward.Button.gameObject);
+		}
+		Assert.True(EngineLoop.RunUntil(() => box == null, kMaxFrames), "the prize box dialog did not close");
+
+		// The board opens again from the HUD, and its close button closes it.
+		Tap(Shown("Connect4EventButton"));
+		Tap(Shown("Connect4StartButton"));
+		Tap(ShownChild("Connect4Main(Clone)", "Close"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("Connect4Main(Clone)") == null, kMaxFrames), "the board did not close");
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	/// <summary>
@@ -98,6 +129,8 @@ public class P05JobTests : GameTest
 		Tap(Shown("CraftingEventButton"));
 		Tap(Shown("CraftingStartButton"));
 		Assert.Equal(typeof(CraftingEventV2TutorialState).Name, EventV2Manager.GetEventStateNameStatic(kCraftingId));
+		Assert.Equal("This phase's reward: 25 coins", ShownChild("CraftingMain(Clone)", "Progress/Phase").GetComponent<UILabel>().text);
+		Assert.False(ShownChild("CraftingMain(Clone)", "Progress/PhaseBuyThrough").activeSelf, "the phase's buy-through shows in the tutorial");
 		InventoryHelper.Currency.Add("wheat", 1, "test");
 		RunToState(kCraftingId, typeof(CraftingEventV2ActiveState));
 		Assert.True(SVQuestManager.isQuestActive("p05_cr_phase1_quest"));
@@ -111,6 +144,7 @@ public class P05JobTests : GameTest
 			Tap(ShownChild("CraftingMain(Clone)", "Close"));
 		}
 		Assert.True(EngineLoop.RunUntil(() => Shown("CraftingCollect") != null, kMaxFrames), "the phase's reward dialog did not open");
+		Assert.Equal("25 coins", Shown("RewardName").GetComponent<UILabel>().text);
 		int coins = InventoryHelper.Currency.GetCount("coin");
 
 		Tap(Shown("CraftingCollect"));
@@ -169,7 +203,8 @@ public class P05JobTests : GameTest
 
 	/// <summary>
 	/// Job 45: the HUD's weekly challenge button shows the week's intro card; its start button starts
-	/// the player's week (its tutorial ends with the first points), whose tiers the week's points
+	/// the player's week (its tutorial ends with the first points, which come with bread made in the
+	/// kitchen), whose tiers the week's points
 	/// reach, and the points are the player's score on the week's tournament board (the weekly
 	/// leaderboard); the week ends on its own clock.
 	/// </summary>
@@ -182,9 +217,21 @@ public class P05JobTests : GameTest
 		Tap(Shown("WeeklyEventButton"));
 		Tap(Shown("WeeklyStartButton"));
 		Assert.Equal(typeof(WeeklyChallengeEventV2TutorialState).Name, EventV2Manager.GetEventStateNameStatic(kWeeklyId));
-		InventoryHelper.Currency.Add("p05_wc_points", 50, "test");
-		RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2ActiveState));
 		Assert.True(EngineLoop.RunUntil(() => Shown("WeeklyIntroCard(Clone)") == null, kMaxFrames), "the intro card did not close");
+
+		// Bread made in the kitchen (its ingredient dragged onto it, rushed and collected) brings
+		// the week's first points with it.
+		InventoryHelper.Currency.Add("wheat", 2, "test");
+		InventoryHelper.Currency.Add(GameProtoDatabase.GetHardCostCurrencyName(), 20, "test");
+		TapEntity(Entity("workshop_kitchen"));
+		EngineLoop.RunSeconds(2f);
+		UICamera.Drag(Shown("CraftingIngredientCell(Clone)"), new Vector2(200f, 0f));
+		EngineLoop.RunSeconds(1f);
+		Tap(ShownChild("CraftingDialog(Clone)", "Slots/Slot0/btn-rush"));
+		EngineLoop.RunSeconds(3f);
+		Assert.Equal(50, InventoryHelper.Currency.GetCount("p05_wc_points"));
+		Tap(Shown("btn-close"));
+		RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2ActiveState));
 		WeeklyChallengeEventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(kWeeklyId) as WeeklyChallengeEventV2Manager.EventContext;
 		Assert.Equal(new[] { 100, 200, 300 }, context.GetRewardThresholdFromSaveData);
 		Assert.True(EngineLoop.RunUntil(() => context.Tournament.IsActive, kMaxFrames), "the week's tournament board did not open");
@@ -236,8 +283,8 @@ public class P05JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 46: the HUD's theme button opens the running theme's phases on its active phase; the
-	/// phase's buy button pays its price in cash (6) and finishes the phase's tasks.
+	/// Job 46: the HUD's theme button opens the running theme's phases on its active phase, with its
+	/// title; the phase's buy button pays its price in cash (6) and finishes the phase's tasks.
 	/// </summary>
 	[Fact]
 	public void CompletingTheThemesPhaseFromItsDialogPaysCashAndFinishesItsTasks()
@@ -251,6 +298,7 @@ public class P05JobTests : GameTest
 		Tap(Shown("ThemeButton"));
 		Assert.True(EngineLoop.RunUntil(() => Shown("ThemePhaseBuy") != null, kMaxFrames), "the theme's dialog did not open");
 		EngineLoop.Run(2);
+		Assert.Equal("Harvest festival: corn", Shown("PhaseTitle").GetComponent<UILabel>().text);
 		Tap(Shown("ThemePhaseBuy"));
 
 		Assert.Empty(EngineLoop.Exceptions);
@@ -284,8 +332,9 @@ public class P05JobTests : GameTest
 
 	/// <summary>
 	/// Job 42: the HUD's co-op button shows the event's intro card, whose start button starts its
-	/// tutorial (join a co-op); once the player is in a co-op, the event waits for the server to name
-	/// the challenge the co-op is on (the runtime settings, asked again), and the first starts. The
+	/// tutorial (join a co-op); once the player is in a co-op, the server names the challenge the
+	/// co-op is on (the runtime settings, asked again when the alliance changes), and the first
+	/// starts. The
 	/// card's open button shows the event's main dialog with the co-op's points toward the
 	/// challenge's goal (days times points a day times members) and the challenge merchant's
 	/// offers: one sells once the player holds its goods, which it takes, and its points raise the
@@ -302,8 +351,6 @@ public class P05JobTests : GameTest
 		Assert.Equal(typeof(CoopEventV2TutorialState).Name, EventV2Manager.GetEventStateNameStatic(kCoopId));
 		Assert.True(EngineLoop.RunUntil(() => Shown("CoopIntroCard(Clone)") == null, kMaxFrames), "the intro card did not close");
 		CreateAlliance("Coop Farmers");
-		RunToState(kCoopId, typeof(CoopEventV2CoolDownState));
-		SVZRuntime.Instance.CheckNow();
 		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
 
 		Tap(Shown("CoopEventButton"));
@@ -328,6 +375,33 @@ public class P05JobTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(scored, "the co-op's points did not rise: " + ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text);
 		Assert.Equal("10", ShownChild("CoopMain(Clone)", "Orders/MyPoints").GetComponent<UILabel>().text);
+	}
+
+	/// <summary>
+	/// A co-op challenge the server names at the next start (the player joined a co-op and the
+	/// game went to the background before it answered) starts once the player's alliance is known:
+	/// its goal counts the co-op's member (3 days of 10 points), not 0, and the theme's merchant
+	/// deals its offers.
+	/// </summary>
+	[Fact]
+	public void AChallengeStartedAtTheNextStartTakesItsGoalFromTheCoop()
+	{
+		StartWithEvents();
+		RunToState(kCoopId, typeof(CoopEventV2ActiveForAllState));
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopStartButton"));
+		CreateAlliance("Coop Farmers");
+		EngineLoop.Pause(true);
+
+		Restart();
+
+		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopOpenButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open");
+		EngineLoop.Run(2);
+		Assert.Equal("0/30", ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text);
+		Assert.Equal("+10", ShownChild("CoopMain(Clone)", "Orders/Offer0/Points").GetComponent<UILabel>().text);
 	}
 
 	/// <summary>
