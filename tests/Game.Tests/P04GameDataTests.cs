@@ -43,7 +43,7 @@ public class P04GameDataTests
 		ProtoMill mill = PelneVexDatabase.GetDataByTypeAndId<ProtoMill>("mill_flour");
 		Assert.Equal("wheat", mill.recipeList[0].costs[0].Key);
 
-		Assert.Equal(5, PelneVexDatabase.GetDataByType<ProtoLevel>().Count);
+		Assert.Equal(9, PelneVexDatabase.GetDataByType<ProtoLevel>().Count);
 		Assert.Equal(3, PelneVexDatabase.GetProtoLevelForXp(300).level);
 		Assert.Equal("quest_first_harvest", PelneVexDatabase.GetDataByTypeAndId<ProtoQuest>("quest_first_harvest").tasks[0].quest);
 		Assert.Equal(2000000000, PelneVexDatabase.GetDataByTypeAndId<ProtoEventV2>("event_spring").endTimestamp.EvaluateOrDefault(0));

@@ -129,6 +129,8 @@ public class P06JobTests : GameTest
 		GraphManager graph = GraphManager.Instance;
 		string pid = SVGameManager.PlayerIDString;
 
+		// The dialog shows the player's own code to share (job 53).
+		Assert.Equal("Your friend code: " + graph.FriendCodes.GetMyDisplayFriendCode(), entry.parent.Find("FriendCode").GetComponent<UILabel>().text);
 		code.value = graph.FriendCodes.GetMyDisplayFriendCode();
 		Tap(entry.Find("SendButton").gameObject);
 		Assert.False(entry.GetComponent<EnterFriendCodeViewModel>().IsBusy);
