@@ -413,6 +413,10 @@ def prize_box(loot_ids, amounts, dialog=None, prefab=None):
     4 prizeBoxPrefab (the box shown), 6 lootOrDeckAmounts."""
     return msg((248, msg((2, dialog), (3, list(loot_ids)), (4, prefab), (6, list(amounts)))))
 
+def twitter_package(tweets, variant=0):
+    """ProtoTwitterPackage (235): 2 tweets (ProtoTwitterTweet: 1 message, 2 url, 3 icon), 8 experimentVariant."""
+    return msg((235, msg((2, [msg((1, m), (2, u), (3, i)) for m, u, i in tweets]), (8, variant or None))))
+
 def reward_reel(loot_table_id, spin_cost, respin_cost, free_spin_item, teaser_table_id, min_teasers, first_teaser):
     """ProtoRewardReel (a tournament's buff reel): 1 lootTableId, 2 spinCostItem, 3 spinCostAmount,
     4 respinCostItem, 5 respinCostAmount, 6 freeSpinItem, 7 teaserLootTableId, 8 minTeaserCount,
@@ -1069,7 +1073,7 @@ ENTRIES = [
     # P07: settings the start reads. The level cap (PlayerManager, SVLevelManager): the highest of
     # the levels above. The local notifications' tier limits and floors and their batch time
     # buckets (every tier takes the default buckets), as LocalNotificationManager's own starting values.
-    ('MaxLevel', setting('5')),
+    ('MaxLevel', setting('9')),
     ('LocalNotifTierLimits', setting('-1,-1,-1,1,3,3,3,3,1,-1')),
     ('LocalNotifTierFloors', setting('180,300,300,300,300,300,300,300,300,64800')),
     ('DefaultBatchTimeBuckets', setting('1800,5400,10800')),
@@ -1239,7 +1243,8 @@ ENTRIES = [
     # The weekly challenge's main dialog (its GemDialog, opened by name): the week's tournament board.
     ('SVUIManagerListInfo@p06_tournament', event_ui([], ['Prefabs/UI/Events/WeeklyChallengeMain'])),
     # ---- Social boosts (P06): one scroll that raises wheat's sell price for the alliance, the
-    # bottle of scrolls the boosts panel sells (a prize box that opens into the scroll) and the
+    # bottle of scrolls the boosts panel sells (a prize box that opens into the scroll, shown by the
+    # boosts' collect dialog) and the
     # manager's data; the feature switch tt_socialboosts_onoff reads as on (the control variant).
     ('SocialBoostsBottleCostMultiplier', setting('1')),
     ('SocialBoosts_TargetDuration', setting('3600')),
@@ -1249,12 +1254,13 @@ ENTRIES = [
     ('p06_boost_sell_wheat', boost_config('BoostScroll_SellWheat', 'wheat', 'p06_sell_wheat_template',
                                           [('itemId', 'wheat')], 3600, 0, 'icon_boost_sell')),
     ('BoostBottle_Common', prize_box_item('icon_boost_bottle', 'p06_boost_bottle_box')),
-    ('p06_boost_bottle_box', prize_box(['p06_boost_bottle_loot'], [1])),
+    ('p06_boost_bottle_box', prize_box(['p06_boost_bottle_loot'], [1], 'SocialBoostsCollect', 'Prefabs/Props/BoostBottle')),
     ('p06_boost_bottle_loot', loot_table([fixed_drop('BoostScroll_SellWheat', 1)], [])),
     ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coin', expr('10'), 3600, 1, 1)], 1)),
     ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm'),
-                                                       ('SocialBoostBuyViewModel', 'Prefabs/UI/SocialBoostBuy')],
-                                                      ['Prefabs/UI/SocialBoostBuy'])),
+                                                       ('SocialBoostBuyViewModel', 'Prefabs/UI/SocialBoostBuy'),
+                                                       ('BuyThroughDialog', 'Prefabs/UI/BuyThroughDialog')],
+                                                      ['Prefabs/UI/SocialBoostBuy', 'Prefabs/UI/SocialBoostsCollect'])),
     # The social dialogs (P06): the social center (the HUD's social button, the mailbox), a player's
     # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button), the
     # community dialog (the castle keep's chat, the boosts' and co-op's openers).
@@ -1263,6 +1269,7 @@ ENTRIES = [
                                                        ('Invitesv2_InviteFriendsDialogViewModel', 'Prefabs/UI/Invitesv2_InviteFriendsDialog'),
                                                        ('SocialCenterInviteFriendsViewModel', 'Prefabs/UI/SocialCenterInviteFriendsDialog'),
                                                        ('TakeScreenshotDialog', 'Prefabs/UI/TakeScreenshotDialog'),
+                                                       ('ScreenShotShareViewModel', 'Prefabs/UI/ScreenShotShare'),
                                                        ('PostTweetDialog', 'Prefabs/UI/PostTweetDialog'),
                                                        ('CommunityDialog', 'Prefabs/UI/CommunityDialog'),
                                                        ('AllianceV2ManagerDialog', 'Prefabs/UI/AllianceV2ManagerDialog')])),
@@ -1290,6 +1297,15 @@ ENTRIES = [
     ('p06_twitter_birdhouse', market(decoration('icon_birdhouse', 'Social/p06_twitter_birdhouse'), 'icon_birdhouse', [], 1, show_in_market=False)),
     # The beach club, the alliance's club house (the boosts panel's way to the club pans to it).
     ('p06_beach_club', market(decoration('icon_beach_club', 'Social/p06_beach_club'), 'icon_beach_club', [], 1, show_in_market=False)),
+    # The screenshot's share panel (P06): on; the picture is saved as screenshot.png before it is shared.
+    ('sharePanelEnabled', setting(expression=expr('1'))),
+    ('ScreenshotSaveFileName', setting('screenshot')),
+    # The birdhouse's tweets (P06): the package of no experiment, one tweet; Twitter opens at level 9.
+    ('twitter_package', twitter_package([('Tweet_VisitMyFarm', 'https://social.example/farm', 'tweet_farm.png')])),
+    ('level_6', level(6, 1500, 4)),
+    ('level_7', level(7, 2100, 4)),
+    ('level_8', level(8, 2800, 5)),
+    ('level_9', level(9, 3600, 5)),
     # ---- end of social
     # ---- Visits (P06): the speed seeds a player uses on neighbours' farms (up to three, refilled
     # after the cooldown) and what each used seed pays out back home, more for the last one.

@@ -131,7 +131,7 @@ public class P06GiftTests : GameTest
 	/// asked the player for friendship; in the social center the player enters their friend code
 	/// (buddies tab, invite button), which makes them friends.
 	/// </summary>
-	static void Befriend(string other, string farmName)
+	internal static void Befriend(string other, string farmName)
 	{
 		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
 		{
@@ -162,6 +162,23 @@ public class P06GiftTests : GameTest
 	static FriendCell OfferedCell(Transform list, string playerId)
 	{
 		return list.GetComponentsInChildren<FriendCell>().FirstOrDefault(c => c.gameObject.activeInHierarchy && c.Friend != null && c.Friend.PlayerID == playerId);
+	}
+
+	/// <summary>
+	/// Job 49: the sunshine tab shows the friend ticked, and Send, tapped at once, sends them the gift.
+	/// </summary>
+	[Fact]
+	public void SendTappedAtOnceReachesTheFriendsTickedByDefault()
+	{
+		StartGame();
+		GameObject center = P06JobTests.OpenSocialCenter();
+		Befriend("4913", "Pond Farm");
+		Tap(Shown("SunshineTab"));
+		Transform panel = center.transform.Find("Contents/SunshineContent/SendGifts");
+		Assert.True(EngineLoop.RunUntil(() => OfferedCell(panel.Find("FriendList/ScrollView/Grid"), "4913") != null, kMaxFrames), "the friend was not listed");
+		Tap(panel.Find("SendButton").gameObject);
+		Assert.True(RunUntilAnswered(() => GiftsOnTheServerFor(P15ServerTests.SignedInClient("4913"), "4913").Count == 1), "the gift did not reach the server");
+		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
 	}
 
 	/// <summary>

@@ -129,6 +129,8 @@ public class P06JobTests : GameTest
 		GraphManager graph = GraphManager.Instance;
 		string pid = SVGameManager.PlayerIDString;
 
+		// The dialog shows the player's own code to share (job 53).
+		Assert.Equal("Your friend code: " + graph.FriendCodes.GetMyDisplayFriendCode(), entry.parent.Find("FriendCode").GetComponent<UILabel>().text);
 		code.value = graph.FriendCodes.GetMyDisplayFriendCode();
 		Tap(entry.Find("SendButton").gameObject);
 		Assert.False(entry.GetComponent<EnterFriendCodeViewModel>().IsBusy);
@@ -139,6 +141,34 @@ public class P06JobTests : GameTest
 		Tap(entry.Find("SendButton").gameObject);
 		Assert.True(RunUntilAnswered(() => graph.Invites.SentInviteTo(other)), "the invite was not sent");
 		// The success toast goes by itself.
+		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 47: a friend made by their code shows in the buddies tab (the count, their row with their
+	/// farm's name); the row's picture opens their profile (name, level), whose remove button, once
+	/// confirmed, ends the friendship.
+	/// </summary>
+	[Fact]
+	public void FriendListedInTheBuddiesTabOpensTheirProfile()
+	{
+		StartGame();
+		GameObject center = OpenSocialCenter();
+		P06GiftTests.Befriend("4701", "Hill Farm");
+		Transform buddies = center.transform.Find("Contents/BuddiesContent");
+		SocialCenterBuddyCell row = null;
+		Assert.True(RunUntilAnswered(() => (row = buddies.GetComponentsInChildren<SocialCenterBuddyCell>().FirstOrDefault(c => c.Friend != null && c.Friend.PlayerID == "4701")) != null && row.transform.Find("Name").GetComponent<UILabel>().text == "Hill Farm"), "no buddy row showed");
+		Assert.Equal("Friends: 1/" + GraphManager.MaxNumFriends, buddies.Find("FriendCount").GetComponent<UILabel>().text);
+
+		Tap(row.transform.Find("Picture").gameObject);
+		Transform profile = Shown("RichProfileDialog(Clone)").transform;
+		Assert.Equal("Hill Farm", profile.Find("Name").GetComponent<UILabel>().text);
+		Assert.Equal("Level " + row.Level, profile.Find("Level").GetComponent<UILabel>().text);
+		Tap(profile.Find("RemoveFriendButton").gameObject);
+		Tap(Shown("GenericMultifunctionDialogRedButton(Clone)").transform.Find("Ready/Button0").gameObject);
+		Assert.True(RunUntilAnswered(() => !GraphManager.Instance.IsAlreadyFriend("4701")), "the friend was not removed");
+		// The removal's toast goes by itself.
 		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
@@ -243,25 +273,55 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 54: the HUD's camera button frames the farm: the screenshot state under an empty HUD;
-	/// the shutter takes the picture and closing the dialog brings the play state and its HUD back.
+	/// Job 54: the HUD's camera button frames the farm: the screenshot state under an empty HUD; the
+	/// shutter takes the picture, which the share panel shows; its share saves the picture for the
+	/// device's share sheet, and closing it brings the play state and its HUD back.
 	/// </summary>
 	[Fact]
-	public void CameraButtonFramesTheFarmWithoutTheHud()
+	public void ScreenshotTakenFromTheCameraButtonIsShared()
 	{
 		StartGame();
 		Tap(Shown("HudScreenshotButton"));
-		GameObject dialog = Shown("TakeScreenshotDialog(Clone)");
-		Assert.NotNull(dialog);
+		Assert.NotNull(Shown("TakeScreenshotDialog(Clone)"));
 		Assert.Same(ScreenshotState.Instance, SVGameStateManager.Instance.CurrentState());
 		Assert.Null(Shown("HudScreenshotButton"));
 
 		Tap(Shown("ShutterButton"));
-		Tap(dialog.transform.Find("CloseButton").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => Shown("ScreenShotShare(Clone)") != null, kMaxFrames), "the share panel did not open");
+		GameObject share = Shown("ScreenShotShare(Clone)");
+		Assert.NotNull(share.transform.Find("Picture").GetComponent<UITexture>().mainTexture);
+		Tap(share.transform.Find("ShareButton").gameObject);
 		EngineLoop.RunSeconds(1);
-		Assert.Null(Shown("TakeScreenshotDialog(Clone)"));
+		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "screenshot.png")));
+		Tap(share.transform.Find("CloseButton").gameObject);
+		EngineLoop.RunSeconds(1);
+		Assert.Null(Shown("ScreenShotShare(Clone)"));
 		Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
 		Assert.NotNull(Shown("HudScreenshotButton"));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 54, the tweet: at level 9 the farm's birdhouse shows; the community dialog's birdhouse tab
+	/// (the HUD's boost bar) tweets the package's tweet from the linked Twitter account.
+	/// </summary>
+	[Fact]
+	public void TweetFromTheBirdhouseTabIsPosted()
+	{
+		StartGame();
+		for (int level = 2; level <= 9; level++)
+		{
+			InventoryHelper.Currency.Add("xp", PelneVexDatabase.GetProtoLevelForLevel(level).xpRequirement - InventoryHelper.Currency.GetCount("xp"), "earned");
+			EngineLoop.Run(2);
+		}
+		GameObject birdhouse = TwitterManager.Instance.BirdhouseObject;
+		Assert.True(EngineLoop.RunUntil(() => birdhouse.activeSelf, kMaxFrames), "the birdhouse did not show");
+		Tap(Shown("AddBoostButton"));
+		Tap(Shown("CommunityDialog(Clone)").transform.Find("Tabs/TwitterTab").gameObject);
+		Tap(Shown("TweetButton"));
+		SVTwitter.Tweet tweet = Assert.Single(SVTwitter.Tweets);
+		Assert.Equal("Come and visit my farm!", tweet.Text);
+		Assert.True(SVTwitter.IsLinked);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
