@@ -312,14 +312,19 @@ public class P12JobTests : GameTest
 	/// Job 31: the order board stands on the new farm with the board's orders in its slots; with
 	/// the 2 wheat of the first order harvested, a tap on the slot's crate delivers it: the wheat
 	/// goes, its 10 coins come. The slot's next order asks for wheat the player lacks: a tap then
-	/// opens the out-of-resource dialog.
+	/// opens the out-of-resource dialog. A tap on the other slot's trash skips its order (corn,
+	/// which the player lacks): the slot waits a minute for its next, with nothing paid.
 	/// </summary>
 	[Fact]
-	public void TappingAnOrdersCrateOnTheBoardDeliversIt()
+	public void TappingAnOrdersCrateOnTheBoardDeliversItAndItsTrashSkipsIt()
 	{
 		StartGame();
 		GameObject crate = Entity("p12_orderboard").transform.Find("Slot0/Crate").gameObject;
 		Assert.True(EngineLoop.RunUntil(() => Entity("p12_orderboard").GetComponent<OrderboardPhysicalViewModel>().CurrentOrderModels.Length == 2, kMaxFrames), "the board shows no orders");
+		Order skipped = OrderboardManager.Instance.GetOrders("p12_board")[1];
+		TapEntity(Entity("p12_orderboard").transform.Find("Slot1/Trash").gameObject);
+		Assert.True(skipped.IsInSkipCooldown, "the trash did not skip the order");
+		Assert.Same(skipped, OrderboardManager.Instance.GetOrders("p12_board")[1]);
 		InventoryHelper.Currency.Add("wheat", 2, "harvest");
 		int coins = InventoryHelper.Currency.GetCount("coin");
 
