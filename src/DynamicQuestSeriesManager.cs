@@ -363,6 +363,8 @@ public class DynamicQuestSeriesManager : MonoBehaviour, IUserBlobCallbacks2, IUs
         ProtoQuest quest = new ProtoQuest();
         Dictionary<string, object> blobData = list[index];
         quest.RestoreQuestFromBlob(blobData);
+        // The quest manager restored the quest with its state and progress: the series goes on with that copy.
+        quest = SVQuestManager.Instance.GetQuest(quest.id) ?? quest;
         // Old saves without "a" treat the quest as still active.
         if (blobData.GetOrDefault("a", true))
           this._questsStillActive.Add(quest.id);

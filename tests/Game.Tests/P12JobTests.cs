@@ -300,6 +300,33 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 33: the series' quest asks for 2 eggs, which come one a day: the first egg brings it to
+	/// 1 of 2, which it keeps when the game is left and started again; the next day's egg completes
+	/// it, and it pays its loot.
+	/// </summary>
+	[Fact]
+	public void TheDynamicSeriesQuestKeepsItsProgressOverARestart()
+	{
+		StartGame();
+		ProtoQuest seriesQuest = null;
+		Assert.True(EngineLoop.RunUntil(() => (seriesQuest = SeriesQuest()) != null, kMaxFrames), "the series built no quest");
+		InventoryHelper.Currency.Add("eggs", 1, "collect");
+		Assert.Equal(1, seriesQuest.tasks[0].runtimeProgress);
+		EngineLoop.Pause(true);
+
+		Restart();
+		Assert.Equal(1, SVQuestManager.Instance.GetQuest(seriesQuest.id).tasks[0].runtimeProgress);
+		Assert.Same(SVQuestManager.Instance.GetQuest(seriesQuest.id), SeriesQuest());
+		int coins = InventoryHelper.Currency.GetCount("coin");
+		InventoryHelper.Currency.Add("eggs", 1, "collect");
+		EngineLoop.RunSeconds(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(SVQuestManager.isQuestCompleted(seriesQuest.id));
+		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coin"));
+	}
+
+	/// <summary>
 	/// The farm series' quest the player has now (active or waiting), or null.
 	/// </summary>
 	static ProtoQuest SeriesQuest()
