@@ -941,6 +941,9 @@ ENTRIES = [
     ('GlobalItemValueMultiplier', setting('1')),
     ('quest_corn_delivery', quest_with_rewards('farming', [('quest_corn_delivery_task', 'quest_corn_delivery', RESOURCE_CHANGED, 'corn', 5)],
                                                [('coin', 25)], giver='granny')),
+    # The achievements experiment: its default, variant 2, shows the castle keep's achievements tab
+    # (variant 1, the control, hides it; variant 3 pays the achievements' other loot).
+    ('tt_achievements', eos_experiment('Variant2', 'Variant1,Variant2,Variant3')),
     ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot', icon='icn-achvmnt-001', reward_item='coin', steps=1)),
     # The next achievement of the farm group, from level 3: 10 corn sold (none yet), and the
     # castle keep dialog (its achievements tab) that the HUD button and the castle keep open.

@@ -203,28 +203,34 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 36: for a player in the achievements experiment, the HUD's achievements button opens the
-	/// castle keep on its achievements tab, which lists the achievement reached at the start as
-	/// earned; a tap on its row collects it, once. The achievement progress the social layer keeps
-	/// in static state is cleared first, as in a new process.
+	/// Job 36: the HUD's quests button opens the quest log, whose achievements button closes it and
+	/// opens the castle keep on its achievements tab, which lists the achievement reached at the
+	/// start as earned; a tap on its row collects it (10 coins), a second tap gives nothing. The
+	/// achievement progress the social layer keeps in static state is cleared first, as in a new
+	/// process.
 	/// </summary>
 	[Fact]
-	public void TheAchievementsButtonShowsAReachedAchievementAndATapCollectsIt()
+	public void TheQuestLogsAchievementsButtonShowsAReachedAchievementAndATapCollectsIt()
 	{
 		WellezoMiSocial.Reset();
-		PlayerPrefs.SetString("EosManager.Variants", "{\"tt_achievements\":\"Variant2\"}");
 		StartGame();
 		Assert.True(EngineLoop.RunUntil(() => SVAchievementManager.FirstCollectable() == "ach_first_farm", kMaxFrames), "the achievement was not reached");
+		int coins = InventoryHelper.Currency.GetCount("coin");
 
-		Tap(Shown("ButtonAchievements"));
-		Assert.True(EngineLoop.RunUntil(() => Shown("0000") != null, 60), "the achievements list shows no row");
+		Tap(Shown("ButtonQuests"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestLog(Clone)") != null, 60), "no quest log");
+		Tap(Shown("QuestLog(Clone)").transform.Find("ButtonAchievements").gameObject);
+		EngineLoop.Run(60);
+		Assert.Null(Shown("QuestLog(Clone)"));
 		Assert.NotNull(Shown("CastleKeepDialog(Clone)"));
 		Tap(Shown("0000"));
 		EngineLoop.Run(30);
+		Tap(Shown("0000"));
+		EngineLoop.RunSeconds(5);
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(SVAchievementManager.Instance.IsCollected("ach_first_farm"));
-		Assert.False(SVAchievementManager.Instance.Collect("ach_first_farm"));
+		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coin"));
 	}
 
 	/// <summary>
