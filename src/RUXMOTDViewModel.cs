@@ -276,7 +276,8 @@ public class RUXMOTDViewModel : ViewModelBase, IMotdData
 				{
 					sprayAnchor = iconAnchor.position;
 				}
-				SVUIManager.Instance.SprayUIDoobersForResource (reward.Key, reward.Value, reward.Value, sprayAnchor, 0, false);
+				// The collect above granted the loot: the doobers only show it.
+				SVUIManager.Instance.SprayUIDoobersForResource (reward.Key, reward.Value, reward.Value, sprayAnchor, 0, false, 0, default(Color), false, true);
 
 				StatManager.Instance.TrackCount("oops_dialog", 
 				                                "daily_drip_" + RUXManager.Instance.CurrentDailyDripFlow, 

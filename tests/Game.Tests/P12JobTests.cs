@@ -172,7 +172,7 @@ public class P12JobTests : GameTest
 	/// since a day and a half, the first day's reward collected then) returns: the game opens the
 	/// daily drip's card by itself; its close button closes it, and the HUD's daily drip button
 	/// opens it again; a tap on its collect button pays the second day's reward (2 of the premium
-	/// currency), once.
+	/// currency), once: the doobers that fly show it and pay nothing more.
 	/// </summary>
 	[Fact]
 	public void ALapsedPlayersReturnShowsTheDailyDripWhoseCollectPaysTheDay()
@@ -195,6 +195,7 @@ public class P12JobTests : GameTest
 		GameObject collect = card.transform.Find("ScalerDummy/Content/CollectButton").gameObject;
 
 		Tap(collect);
+		EngineLoop.RunSeconds(5);
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(cash + 2, InventoryHelper.Currency.GetCount("cash"));
