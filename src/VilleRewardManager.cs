@@ -165,8 +165,9 @@ public class VilleRewardManager : MonoBehaviour, IUserBlobCallbacks2
 	}
 
 	/// <summary>
-	/// Redeems the earned rewards at the reward service; those it answers as redeemed are granted
-	/// and leave the list, the others stay for a later redeem.
+	/// Redeems the earned rewards at the reward service; those it answers as redeemed are granted,
+	/// leave the list and are shown, one grant dialog after the other; the others stay for a later
+	/// redeem.
 	/// </summary>
 	public void RedeemAllSharedRewards(Action<bool> callback)
 	{
@@ -176,14 +177,17 @@ public class VilleRewardManager : MonoBehaviour, IUserBlobCallbacks2
 			bool success = args.Result == VilleRewardService.Result.Success && args.ResponseData != null && args.ResponseData.results != null;
 			if (success)
 			{
+				List<VilleReward> granted = new List<VilleReward>();
 				for (int i = 0; i < rewards.Count && i < args.ResponseData.results.Count; i++)
 				{
 					if (args.ResponseData.results[i])
 					{
 						Grant(rewards[i]);
 						EarnedSharedRewards.Remove(rewards[i]);
+						granted.Add(rewards[i]);
 					}
 				}
+				ShowGranted(granted, 0);
 				SVGameManager.RequestSaveUserBlob();
 			}
 			if (callback != null)
@@ -191,6 +195,14 @@ public class VilleRewardManager : MonoBehaviour, IUserBlobCallbacks2
 				callback(success);
 			}
 		});
+	}
+
+	private static void ShowGranted(List<VilleReward> granted, int index)
+	{
+		if (index < granted.Count)
+		{
+			SVUIManager.Instance.OpenCustomDialog<SharedRewardGrantDialog>().Setup(granted[index], () => ShowGranted(granted, index + 1));
+		}
 	}
 
 	public void RedeemInstallReward(VilleReward reward, Action<bool> callback)

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Legacy.Wellezo.Dravalin.ZMiniJSON;
 
 public class VilleRewardService {
-	public const string rewardServiceUrl = "https://api.rewards.example/networkrewards/shared/v1/";
+	public static string rewardServiceUrl = "https://api.rewards.example/networkrewards/shared/v1/";
 	public const string identityServiceUrl = "https://api.rewards.example/networkidentity/v1/";
 	public const string rewardAdminUrl = "http://internal.api.rewards.example/networkrewards/shared/v1/admin/";
 	public const string configUrl = rewardAdminUrl + "rewards/config/";

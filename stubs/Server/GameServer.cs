@@ -128,6 +128,7 @@ namespace Server
 			WellezoConstants.LocalizationUrl = url + "/localization";
 			WellezoConstants.PbrHostURI = url + "/pbr/";
 			SVZRuntime.ZRuntimeUrl = url + "/zruntime";
+			VilleRewardService.rewardServiceUrl = url + "/networkrewards/shared/v1/";
 			// The game data names two addresses in full (settings): they point here too.
 			Dictionary<string, string> fullUrls = new Dictionary<string, string>
 			{
@@ -155,6 +156,22 @@ namespace Server
 					return;
 				}
 				ThreadPool.QueueUserWorkItem(_ => Answer(context));
+			}
+		}
+
+		/// <summary>
+		/// A reward one of the maker's other games shares with the player (appKey, id, quantity), kept
+		/// for the player's redeem; nothing while stopped.
+		/// </summary>
+		public static void ShareReward(string playerId, Dictionary<string, object> reward)
+		{
+			ServerState state = s_state;
+			if (state != null)
+			{
+				lock (state)
+				{
+					state.Rewards.Share(playerId, reward);
+				}
 			}
 		}
 

@@ -22,6 +22,7 @@ namespace Server
 		public readonly ClientLogService Logs = new ClientLogService();
 		public readonly TrackService Track = new TrackService();
 		public readonly FunctionService Functions;
+		public readonly RewardService Rewards;
 
 		/// <summary>
 		/// Runtime settings by name, as the service would send them: those set up in the
@@ -38,6 +39,7 @@ namespace Server
 		{
 			Trades = new TradeService(Dapi, Guilds);
 			Functions = new FunctionService(Dapi, Guilds, Market);
+			Rewards = new RewardService(Dapi);
 			string runtime = Environment.GetEnvironmentVariable("GAME_SERVER_RUNTIME") ?? string.Empty;
 			foreach (string setting in runtime.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 			{
@@ -108,6 +110,10 @@ namespace Server
 			else if (root == "guilds")
 			{
 				Guilds.Answer(exchange);
+			}
+			else if (root == "networkrewards" && service == "shared")
+			{
+				Rewards.Answer(exchange);
 			}
 			else if (root == "zruntime")
 			{

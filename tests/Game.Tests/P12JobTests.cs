@@ -416,7 +416,7 @@ public class P12JobTests : GameTest
 	/// shared rewards button opens their card, which asks for the Facebook sign-in the rewards need
 	/// (SharedRewardOnBoard shows the collect only to a signed-in player; XPromoHooks waits for the
 	/// same session). The stand-in never signs in, so the connect tap leaves the collect hidden and
-	/// the reward waiting, ungranted.
+	/// the reward waiting, ungranted; the card's close button closes it.
 	/// </summary>
 	[Fact]
 	public void ASavedSharedRewardShowsItsCardWhichWaitsForTheFacebookSignIn()
@@ -438,6 +438,53 @@ public class P12JobTests : GameTest
 		Assert.False(card.transform.Find("ActiveGroup").gameObject.activeSelf);
 		Assert.Single(VilleRewardManager.Instance.EarnedSharedRewards);
 		Assert.Equal(coins, InventoryHelper.Currency.GetCount("coin"));
+		Tap(card.transform.Find("Close").gameObject);
+		EngineLoop.Run(30);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Null(Shown("MotdMainDialog(Clone)"));
+	}
+
+	/// <summary>
+	/// Job 40's redeem: the reward service keeps the 25 coins the partner game shared with the
+	/// player; the redeem grants them and shows them in the grant dialog, whose button closes it.
+	/// The same reward redeemed again gives nothing and stays waiting.
+	/// </summary>
+	[Fact]
+	public void ASharedRewardIsRedeemedOnceAtTheRewardService()
+	{
+		SaveSharedReward();
+		StartGame();
+		Server.GameServer.ShareReward(SVGameManager.PlayerIDString, SharedReward());
+		int coins = InventoryHelper.Currency.GetCount("coin");
+
+		Assert.True(Redeem());
+		GameObject dialog = Shown("SharedRewardGrantDialog(Clone)");
+		Assert.True(dialog != null, "no grant dialog");
+		Tap(dialog.transform.Find("SharedRewardGroup/OneButton").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => Shown("SharedRewardGrantDialog(Clone)") == null, 60), "the grant dialog stayed");
+		Assert.Empty(VilleRewardManager.Instance.EarnedSharedRewards);
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
+
+		VilleRewardManager.Instance.EarnedSharedRewards.Add(VilleReward.FromJson(SharedReward()));
+		Assert.True(Redeem());
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Null(Shown("SharedRewardGrantDialog(Clone)"));
+		Assert.Single(VilleRewardManager.Instance.EarnedSharedRewards);
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
+	}
+
+	static bool Redeem()
+	{
+		bool? redeemed = null;
+		VilleRewardManager.Instance.RedeemAllSharedRewards(success => redeemed = success);
+		Assert.True(RunUntilAnswered(() => redeemed != null), "the reward service did not answer");
+		EngineLoop.Run(2);
+		return redeemed.Value;
+	}
+
+	static Dictionary<string, object> SharedReward()
+	{
+		return new Dictionary<string, object> { { "appKey", "FVCE" }, { "id", "coin" }, { "quantity", 25L } };
 	}
 
 	/// <summary>
@@ -445,10 +492,9 @@ public class P12JobTests : GameTest
 	/// </summary>
 	static void SaveSharedReward()
 	{
-		Dictionary<string, object> reward = new Dictionary<string, object> { { "appKey", "FVCE" }, { "id", "coin" }, { "quantity", 25L } };
 		WriteSavedGame(new Dictionary<string, object>
 		{
-			{ "VilleRewardManager", new Dictionary<string, object> { { "earned", new List<object> { reward } } } },
+			{ "VilleRewardManager", new Dictionary<string, object> { { "earned", new List<object> { SharedReward() } } } },
 		});
 	}
 }
