@@ -412,16 +412,16 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 40: a saved game with a shared reward waiting (25 coins from the partner game): the HUD's
+	/// Job 40: a saved game with shared rewards waiting (from the partner game): the HUD's
 	/// shared rewards button opens their card, which asks for the Facebook sign-in the rewards need
 	/// (SharedRewardOnBoard shows the collect only to a signed-in player; XPromoHooks waits for the
 	/// same session). The stand-in never signs in, so the connect tap leaves the collect hidden and
-	/// the reward waiting, ungranted; the card's close button closes it.
+	/// the rewards waiting, ungranted; the card's close button closes it.
 	/// </summary>
 	[Fact]
 	public void ASavedSharedRewardShowsItsCardWhichWaitsForTheFacebookSignIn()
 	{
-		SaveSharedReward();
+		SaveSharedRewards();
 		StartGame();
 		int coins = InventoryHelper.Currency.GetCount("coin");
 
@@ -436,7 +436,7 @@ public class P12JobTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.False(SocialManager.IsFacebookAuthenticated);
 		Assert.False(card.transform.Find("ActiveGroup").gameObject.activeSelf);
-		Assert.Single(VilleRewardManager.Instance.EarnedSharedRewards);
+		Assert.Equal(2, VilleRewardManager.Instance.EarnedSharedRewards.Count);
 		Assert.Equal(coins, InventoryHelper.Currency.GetCount("coin"));
 		Tap(card.transform.Find("Close").gameObject);
 		EngineLoop.Run(30);
@@ -445,31 +445,44 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 40's redeem: the reward service keeps the 25 coins the partner game shared with the
-	/// player; the redeem grants them and shows them in the grant dialog, whose button closes it.
-	/// The same reward redeemed again gives nothing and stays waiting.
+	/// Job 40's redeem: the reward service keeps the two rewards the partner game shared with the
+	/// player (25 coins, 2 cash); the redeem grants them and shows each in a grant dialog, the second
+	/// once the first's button closes it. The same rewards redeemed again give nothing and stay
+	/// waiting.
 	/// </summary>
 	[Fact]
-	public void ASharedRewardIsRedeemedOnceAtTheRewardService()
+	public void SharedRewardsAreRedeemedOnceAtTheRewardService()
 	{
-		SaveSharedReward();
+		SaveSharedRewards();
 		StartGame();
-		Server.GameServer.ShareReward(SVGameManager.PlayerIDString, SharedReward());
+		foreach (Dictionary<string, object> reward in SharedRewards())
+		{
+			Server.GameServer.ShareReward(SVGameManager.PlayerIDString, reward);
+		}
 		int coins = InventoryHelper.Currency.GetCount("coin");
+		int cash = InventoryHelper.Currency.GetCount("cash");
 
 		Assert.True(Redeem());
-		GameObject dialog = Shown("SharedRewardGrantDialog(Clone)");
-		Assert.True(dialog != null, "no grant dialog");
-		Tap(dialog.transform.Find("SharedRewardGroup/OneButton").gameObject);
-		Assert.True(EngineLoop.RunUntil(() => Shown("SharedRewardGrantDialog(Clone)") == null, 60), "the grant dialog stayed");
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject dialog = Shown("SharedRewardGrantDialog(Clone)");
+			Assert.True(dialog != null, "no grant dialog");
+			Tap(dialog.transform.Find("SharedRewardGroup/OneButton").gameObject);
+			Assert.True(EngineLoop.RunUntil(() => dialog == null, 60), "the grant dialog stayed");
+		}
+		Assert.Null(Shown("SharedRewardGrantDialog(Clone)"));
 		Assert.Empty(VilleRewardManager.Instance.EarnedSharedRewards);
 		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
+		Assert.Equal(cash + 2, InventoryHelper.Currency.GetCount("cash"));
 
-		VilleRewardManager.Instance.EarnedSharedRewards.Add(VilleReward.FromJson(SharedReward()));
+		foreach (Dictionary<string, object> reward in SharedRewards())
+		{
+			VilleRewardManager.Instance.EarnedSharedRewards.Add(VilleReward.FromJson(reward));
+		}
 		Assert.True(Redeem());
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Null(Shown("SharedRewardGrantDialog(Clone)"));
-		Assert.Single(VilleRewardManager.Instance.EarnedSharedRewards);
+		Assert.Equal(2, VilleRewardManager.Instance.EarnedSharedRewards.Count);
 		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
 	}
 
@@ -482,19 +495,26 @@ public class P12JobTests : GameTest
 		return redeemed.Value;
 	}
 
-	static Dictionary<string, object> SharedReward()
+	/// <summary>
+	/// The rewards the partner game shared: 25 coins and 2 cash.
+	/// </summary>
+	static List<object> SharedRewards()
 	{
-		return new Dictionary<string, object> { { "appKey", "FVCE" }, { "id", "coin" }, { "quantity", 25L } };
+		return new List<object>
+		{
+			new Dictionary<string, object> { { "appKey", "FVCE" }, { "id", "coin" }, { "quantity", 25L } },
+			new Dictionary<string, object> { { "appKey", "FVCE" }, { "id", "cash" }, { "quantity", 2L } },
+		};
 	}
 
 	/// <summary>
-	/// Writes a saved game whose shared rewards hold 25 coins from the partner game.
+	/// Writes a saved game whose shared rewards hold the partner game's rewards.
 	/// </summary>
-	static void SaveSharedReward()
+	static void SaveSharedRewards()
 	{
 		WriteSavedGame(new Dictionary<string, object>
 		{
-			{ "VilleRewardManager", new Dictionary<string, object> { { "earned", new List<object> { SharedReward() } } } },
+			{ "VilleRewardManager", new Dictionary<string, object> { { "earned", SharedRewards() } } },
 		});
 	}
 }
