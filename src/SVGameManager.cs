@@ -537,6 +537,12 @@ public sealed class SVGameManager : MonoBehaviour
 					Restore(component, parts);
 				}
 			}
+			// Its cells are taken where it was saved, as for an entity placed in this run.
+			SVObstruction obstruction = entity.GetComponent<SVObstruction>();
+			if (obstruction != null)
+			{
+				obstruction.Add();
+			}
 			TormeVexNotifications.RaiseEntityDidLoad(entity);
 			yield return entity;
 		}
@@ -846,6 +852,7 @@ public sealed class SVGameManager : MonoBehaviour
 				return;
 			}
 			PlayerPrefs.SetString(kCloudSyncCASPref, Instance._cloudSyncIds.LastCAS ?? string.Empty);
+			PlayerPrefs.Save();
 			if (result == SVCloudSyncV2.SyncResult.Downloaded)
 			{
 				Instance.LoadKeptBlob();
@@ -854,8 +861,9 @@ public sealed class SVGameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Plays the copy a sync kept from the server in place of the one played: the registered
-	/// scripts get its parts and the farm its entities, as at the load.
+	/// Plays the copy a sync kept from the server in place of the one played: the game starts again
+	/// from its first scene and loads it whole, as at a start; nothing of the running game is saved
+	/// over it.
 	/// </summary>
 	void LoadKeptBlob()
 	{
@@ -865,10 +873,8 @@ public sealed class SVGameManager : MonoBehaviour
 			return;
 		}
 		Debug.Log(kLogGroup + ": loading the copy the cloud sync kept");
-		RemoveWorldEntities();
-		foreach (IEnumerator step in LoadBlob(blob))
-		{
-		}
+		GameDidLoad = false;
+		Reload("CloudSyncKeptRemote");
 	}
 
 	/// <summary>

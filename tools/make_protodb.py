@@ -67,9 +67,16 @@ def setting(value=None, expression=None):
     """ProtoSetting (113): 2 stringValue, 3 expressionValue."""
     return msg((113, msg((2, value), (3, expression))))
 
-def item(icon, sell_price=0, show_in_barn=False, show_in_silo=False, level_unlock=None):
-    """ProtoInventoryItem (110): 15 icon, 9 levelUnlock, 16 showInBarn, 17 showInSilo, 24 sellPrice."""
-    return msg((110, msg((15, icon), (9, level_unlock), (16, show_in_barn or None), (17, show_in_silo or None), (24, sell_price or None))))
+def item(icon, sell_price=0, show_in_barn=False, show_in_silo=False, level_unlock=None, seafaring=()):
+    """ProtoInventoryItem (110): 15 icon, 9 levelUnlock, 16 showInBarn, 17 showInSilo, 24 sellPrice,
+    and what the seafarer trades it within (see trade)."""
+    return msg((110, msg((15, icon), (9, level_unlock), (16, show_in_barn or None), (17, show_in_silo or None), (24, sell_price or None),
+                         *trade(seafaring))))
+
+def trade(seafaring):
+    """A good's seafaring fields (ProtoInventoryItem): 32 minSeafaringAmount, 33 maxSeafaringAmount,
+    56 minSeafaringPrice, 57 maxSeafaringPrice (a unit's price)."""
+    return list(zip((32, 33, 56, 57), seafaring))
 
 def level(number, xp, crate_size=None):
     """ProtoLevel (111): 2 level, 3 xpRequirement, 7 crateSize."""
@@ -187,10 +194,6 @@ def orderboard(item_sources, reward_multiplier, slots_expression, schema_ids=())
     return msg((253, msg((2, [msg((1, i), (2, t), (4, expr('1'))) for i, t in item_sources]), (3, [msg((1, i)) for i in schema_ids]),
                          (4, reward_multiplier), (24, slots_expression))))
 
-def experiment(default_value):
-    """ProtoExperiment (132) asked of the server: 2 defaultValue, 3 fetchFromServer."""
-    return msg((132, msg((2, default_value), (3, True))))
-
 def eos_experiment(default_value, variants=None):
     """ProtoEosExperiment (131), its variants asked of the server by EosManager: 2 defaultValue (a
     variant's name, "Variant1"), 3 variants (their names, comma-separated)."""
@@ -204,10 +207,10 @@ def workshop_level(limit, costs):
     """ProtoWorkshopLevel (226): 2 limit, 3 upgradeCosts."""
     return msg((226, msg((2, limit), (3, [pair(k, v) for k, v in costs]))))
 
-def forageable(icon, sell_price, seafaring_price):
-    """ProtoInventoryItem (110) kept in the barn that a forager can search for: 15 icon,
-    16 showInBarn, 24 sellPrice, 57 maxSeafaringPrice."""
-    return msg((110, msg((15, icon), (16, True), (24, sell_price), (57, seafaring_price))))
+def forageable(icon, sell_price, seafaring):
+    """ProtoInventoryItem (110) kept in the barn that a forager can search for (worth its
+    maxSeafaringPrice): 15 icon, 16 showInBarn, 24 sellPrice, the seafaring fields (see trade)."""
+    return msg((110, msg((15, icon), (16, True), (24, sell_price), *trade(seafaring))))
 
 def hirable_forager(hire_key, trial_key, rehire_key, cooldown, discount_pct, level_lock, notif_key, loot_options,
                     blacklisted=()):
@@ -360,13 +363,13 @@ def backporch_decoration(icon, prefab, costs, level_unlock, sell_price):
 # prize boxes ------------------------------------------------------------------------------------
 
 def p11_item(icon, source=None, offer_price=0, offer_xp=0, make_seconds=0, level_unlock=None,
-             show_in_barn=True, hide_in_merchant=99, hide_in_dragon=99, prize_box=None):
+             show_in_barn=True, hide_in_merchant=99, hide_in_dragon=99, prize_box=None, seafaring=()):
     """ProtoInventoryItem (110): 15 icon, 9 levelUnlock, 16 showInBarn, 19 source1,
     27 creationTimeFromScratchSeconds, 43 hideInMerchantLevel, 45 offerPrice, 46 offerXp,
-    47 hideInDragonMerchantLevel, 83 prizeBoxId."""
+    47 hideInDragonMerchantLevel, 83 prizeBoxId, the seafaring fields (see trade)."""
     return msg((110, msg((15, icon), (9, level_unlock), (16, show_in_barn or None), (19, source),
                          (27, make_seconds or None), (43, hide_in_merchant or None), (45, offer_price or None),
-                         (46, offer_xp or None), (47, hide_in_dragon or None), (83, prize_box))))
+                         (46, offer_xp or None), (47, hide_in_dragon or None), (83, prize_box), *trade(seafaring))))
 
 def p11_merchant(min_offers, max_offers, offer_wait, active_seconds, wait_seconds, sources, level_unlock=1,
                  check_crafting=False, prefab=None):
@@ -390,15 +393,6 @@ def stack_size_table(difficulty, start_min, start_max, merchant_type):
     return msg((220, msg((2, difficulty or None), (3, start_min), (4, 1), (5, 1), (6, 0.0), (7, start_max),
                          (8, 0.0), (9, merchant_type))))
 
-def capped_drop(item_id, amount, max_doober):
-    """ProtoFixedLootInfo: 1 item, 2 amount, 5 maxDoober (times it may drop)."""
-    return msg((1, item_id), (2, amount), (5, max_doober))
-
-def xor_drop(item_id, amount, drop_rate, xor_group):
-    """ProtoRandomLootInfo with 15 xorGroup (in its own message, 411): of one group at most one
-    drop comes."""
-    return msg((401, msg((411, msg((15, xor_group))), (11, drop_rate))), (1, item_id), (2, amount))
-
 def deck(cards, size):
     """ProtoDeckOfCards (230): 2 cards (ProtoRandomCard: 1 item, 2 chance, 3 amount), 3 deckSize."""
     return msg((230, msg((2, [msg((1, i), (2, c), (3, a)) for i, c, a in cards]), (3, size))))
@@ -418,6 +412,22 @@ def prize_box(loot_ids, amounts, dialog=None, prefab=None):
     """ProtoPrizeBox (248): 2 prizeBoxDialogPrefab (a registered dialog's name), 3 lootOrDeckIds,
     4 prizeBoxPrefab (the box shown), 6 lootOrDeckAmounts."""
     return msg((248, msg((2, dialog), (3, list(loot_ids)), (4, prefab), (6, list(amounts)))))
+
+def reward_reel(loot_table_id, spin_cost, respin_cost, free_spin_item, teaser_table_id, min_teasers, first_teaser):
+    """ProtoRewardReel (a tournament's buff reel): 1 lootTableId, 2 spinCostItem, 3 spinCostAmount,
+    4 respinCostItem, 5 respinCostAmount, 6 freeSpinItem, 7 teaserLootTableId, 8 minTeaserCount,
+    9 firstTeaserItemId (shown before the first spin)."""
+    return msg((1, loot_table_id), (2, spin_cost[0]), (3, spin_cost[1]), (4, respin_cost[0]), (5, respin_cost[1]),
+               (6, free_spin_item), (7, teaser_table_id), (8, min_teasers), (9, first_teaser))
+
+def reel_drop(item_id, amount):
+    """A reel's reward: a random drop of the reel's one xor group (one comes a spin), shown in the UI
+    (3 showInUI), as a reel shows only the rewards its table shows."""
+    return msg((401, msg((411, msg((15, 'reel'))), (11, 1.0))), (1, item_id), (2, amount), (3, True))
+
+# The weekly tournament's reward reel: a spin for 10 coins, a respin for a cash, one of its loot's goods.
+TOURNAMENT_REEL = reward_reel('tournament_reel_loot', ('coin', 10), ('cash', 1), 'tournament_reel_free_spin',
+                              'tournament_reel_loot', 3, 'wheat')
 
 def p11_ui_dialogs(prefab_from_component, dialog_prefabs):
     """ProtoUIManagerData (120): 3 dialogPrefabs (opened by name), 5 prefabNameFromComponentType."""
@@ -479,10 +489,10 @@ def weekly_challenge(start, end, challenge_seconds, points_item, thresholds, tou
     """ProtoWeeklyChallengeEventV2 (258 under ProtoEventV2): 1000 challengeTimeSeconds,
     1002 eventPointsItemId, 1004 thresholds (ProtoWeeklyChallengeEventV2Threshold: 3 tierBaseValue,
     4 tierMultipliers), 1007 tournamentConfigs (ProtoWeeklyChallengeTournament: 1 id, 3
-    fauxLeaderboardId, 4 realLeaderboardId; no buff reels)."""
+    fauxLeaderboardId, 4 realLeaderboardId, 2 tournamentBuffReels: the reels after the ids)."""
     return event_v2_of(258, msg((1000, challenge_seconds), (1002, points_item),
                                 (1004, [msg((3, base), (4, [float(m) for m in mults])) for base, mults in thresholds]),
-                                (1007, [msg((1, i), (3, f), (4, r)) for i, f, r in (tournaments or [])])),
+                                (1007, [msg((1, t[0]), (2, list(t[3:])), (3, t[1]), (4, t[2])) for t in (tournaments or [])])),
                        start, end, **base)
 
 def leaderboard_event(start, end, points_item, bonus_quests=None, stages=None, **base):
@@ -615,8 +625,6 @@ ENTRIES = [
     # The leaderboards' leagues (LeaderboardManager): off.
     ('Leaderboard_LeaguesOnOff', setting(expression=expr('0'))),
     # The buy page (IAPManager): the plain layout, no theme packs, no consumables.
-    # An experiment the game asks the server for (ExperimentManager), variant 0 unless set up there.
-    ('exp_p02_test', experiment(0)),
     ('BuyPage_NewLayout', setting(expression=expr('0'))),
     ('BuyPage_ShowThemePack', setting(expression=expr('0'))),
     ('ConsumablesAvailable', setting(expression=expr('0'))),
@@ -630,9 +638,9 @@ ENTRIES = [
     ('cash', item('icon_cash')),
     ('key', item('icon_keys')),
     ('xp', item('icon_xp')),
-    ('wheat', item('icon_wheat', sell_price=3, show_in_silo=True)),
-    ('corn', item('icon_corn', sell_price=5, show_in_silo=True, level_unlock=2)),
-    ('eggs', item('icon_eggs', sell_price=8, show_in_barn=True, level_unlock=3)),
+    ('wheat', item('icon_wheat', sell_price=3, show_in_silo=True, seafaring=(1, 10, 1, 4))),
+    ('corn', item('icon_corn', sell_price=5, show_in_silo=True, level_unlock=2, seafaring=(1, 10, 2, 7))),
+    ('eggs', item('icon_eggs', sell_price=8, show_in_barn=True, level_unlock=3, seafaring=(1, 10, 3, 10))),
 
     # Levels.
     ('level_1', level(1, 0, 2)),
@@ -660,7 +668,7 @@ ENTRIES = [
     ('mill_flour', market(mill('Mills/mill_flour', 'icon_mill_flour',
                                [([('wheat', 3)], 300, 'mill_flour_output', 'flour', 1)]),
                           'icon_mill_flour', [('coin', 50)], 2, category=MARKET_BUILDINGS)),
-    ('flour', item('icon_flour', sell_price=12, show_in_barn=True, level_unlock=2)),
+    ('flour', item('icon_flour', sell_price=12, show_in_barn=True, level_unlock=2, seafaring=(1, 10, 5, 15))),
     ('mill_flour_output', loot_table([fixed_drop('flour', 1)], [])),
     ('workshop_kitchen', market(workshop('Workshops/workshop_kitchen', 'kitchen', 'icon_kitchen', 1, 2),
                                 'icon_kitchen', [('coin', 200)], 4, group='kitchen')),
@@ -677,7 +685,8 @@ ENTRIES = [
     # market's openers) and how many decorations may stand on the farm.
     ('SVUIManagerListInfo@p10_market', ui_manager_data([('Market', 'Prefabs/UI/Market/Market'),
                                                         ('MarketBoostPurchaseConfirm', 'Prefabs/UI/Market/MarketBoostPurchaseConfirm'),
-                                                        ('MotdMainDialog', 'Prefabs/UI/Motd/MotdMainDialog')])),
+                                                        ('MotdMainDialog', 'Prefabs/UI/Motd/MotdMainDialog'),
+                                                        ('IAPv2Dialog', 'Prefabs/UI/IAPv2Dialog')])),
     ('MarketDecoPlacedLimit', setting('20')),
     # The buy page (IAPManager, ButtonOpenInAppPurchaseDialog): the plain purchase dialog.
     ('BuyPage_NewDialog', setting(expression=expr('0'))),
@@ -709,10 +718,10 @@ ENTRIES = [
     # last did not).
     ('p11_bakery', p11_workshop(1)),
     ('p11_dairy', p11_workshop(1)),
-    ('p11_jam', p11_item('icon_jam', 'p11_bakery', offer_price=20, offer_xp=2, make_seconds=60, level_unlock=1)),
-    ('p11_pie', p11_item('icon_pie', 'p11_bakery', offer_price=40, offer_xp=4, make_seconds=900, level_unlock=1)),
-    ('p11_cheese', p11_item('icon_cheese', 'p11_dairy', offer_price=30, offer_xp=3, make_seconds=120, level_unlock=1)),
-    ('p11_cake', p11_item('icon_cake', 'p11_dairy', offer_price=90, offer_xp=9, make_seconds=7200, level_unlock=1)),
+    ('p11_jam', p11_item('icon_jam', 'p11_bakery', offer_price=20, offer_xp=2, make_seconds=60, level_unlock=1, seafaring=(1, 5, 10, 25))),
+    ('p11_pie', p11_item('icon_pie', 'p11_bakery', offer_price=40, offer_xp=4, make_seconds=900, level_unlock=1, seafaring=(1, 5, 20, 50))),
+    ('p11_cheese', p11_item('icon_cheese', 'p11_dairy', offer_price=30, offer_xp=3, make_seconds=120, level_unlock=1, seafaring=(1, 5, 15, 40))),
+    ('p11_cake', p11_item('icon_cake', 'p11_dairy', offer_price=90, offer_xp=9, make_seconds=7200, level_unlock=1, seafaring=(1, 5, 45, 110))),
     ('p11_pearl', p11_item('icon_pearl', offer_price=150, offer_xp=15, level_unlock=1, show_in_barn=False)),
     ('p11_shell', p11_item('icon_shell', offer_price=150, offer_xp=15, level_unlock=1, show_in_barn=False)),
     ('p11_coral', p11_item('icon_coral', offer_price=150, offer_xp=15, level_unlock=1, show_in_barn=False)),
@@ -760,8 +769,8 @@ ENTRIES = [
                                                        ('p11_dragon', 'p11_butter', 0, 0, 0),
                                                        ('p11_dragon', 'p11_honey', 0, 0, 0)],
                                 check_crafting=True, level_unlock=3, prefab='Merchants/p11_dragon')),
-    ('p11_butter', p11_item('icon_butter', offer_price=50, offer_xp=5, make_seconds=1200, level_unlock=1)),
-    ('p11_honey', p11_item('icon_honey', offer_price=80, offer_xp=8, make_seconds=3600, level_unlock=1)),
+    ('p11_butter', p11_item('icon_butter', offer_price=50, offer_xp=5, make_seconds=1200, level_unlock=1, seafaring=(1, 5, 25, 60))),
+    ('p11_honey', p11_item('icon_honey', offer_price=80, offer_xp=8, make_seconds=3600, level_unlock=1, seafaring=(1, 5, 40, 100))),
     # Its dialog's buy-through: a quarter off the missing goods' price, at most 50 keys.
     ('WholesalerDiscount', tuning('0.25')),
     ('WholesalerBuyThroughMaxKeys', tuning(expression=expr('50'))),
@@ -826,12 +835,7 @@ ENTRIES = [
     ('SpecialEventBetweenWaitSeconds', setting('1')),
     ('SpecialEvent_EVENT_MANAGER_Limit', setting('-1')),
     ('p11_chest_loot', loot_table([fixed_drop('coin', 20), fixed_drop('eggs', 1)], [])),
-    # Loot tables of the reward rules: a peek shows the next roll, an xor group gives one of its
-    # drops, a capped drop stops at its cap, an order's loot bonus.
-    ('p11_peek_loot', loot_table([fixed_drop('coin', 20)], [random_drop('wheat', 3, 0.5), random_drop('corn', 2, 0.5),
-                                                            random_drop('eggs', 1, 0.5)])),
-    ('p11_xor_loot', loot_table([], [xor_drop('wheat', 1, 1.0, 'g'), xor_drop('corn', 1, 1.0, 'g'), random_drop('eggs', 1, 1.0)])),
-    ('p11_capped_loot', loot_table([capped_drop('wheat', 1, 2), fixed_drop('coin', 1)], [])),
+    # An order's loot bonus.
     ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
     # The views P11's code opens by their component type.
     ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog'),
@@ -841,11 +845,14 @@ ENTRIES = [
                                                 ('TradeSellDialog', 'Prefabs/UI/TradeSellDialog')],
                                                ['Prefabs/UI/PrizeBoxDialog', 'Prefabs/UI/WholesalerDialog',
                                                 'Prefabs/UI/GameOfChanceDialog'])),
+    # The weekly tournament's reward reel (TOURNAMENT_REEL): its goods and its free spin.
+    ('tournament_reel_loot', loot_table([], [reel_drop('wheat', 5), reel_drop('p11_jam', 2), reel_drop('p11_cheese', 2)])),
+    ('tournament_reel_free_spin', item('icon_free_spin')),
     # ---- end of P11
 
     # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade
     # takes, the kitchen's levels (ids "<group>,<level>").
-    ('nails', item('icon_nails', sell_price=10, show_in_barn=True)),
+    ('nails', item('icon_nails', sell_price=10, show_in_barn=True, seafaring=(1, 5, 5, 15))),
     ('siloLevel01', storage_level(1, 50, [('nails', 2)], SILO)),
     ('vaultLevel01', storage_level(1, 50, [('nails', 2)], BARN)),
     ('SiloStorageIncrementLow', setting('25')),
@@ -861,7 +868,7 @@ ENTRIES = [
     ('kitchen,1', workshop_level(2, [])),
     ('kitchen,2', workshop_level(3, [('nails', 1)])),
     # The forager: a trial hire of an hour, searches for goods worth their seafaring price.
-    ('berries', forageable('icon_berries', 4, 5)),
+    ('berries', forageable('icon_berries', 4, (1, 10, 2, 5))),
     ('forager_shelly', hirable_forager('ForagerHireOptions', 'ForagerTrialDuration', 'ForagerRehireDiscounts',
                                        7200, 0, 0, 'forager_cooldown_done', [(2, 2), (5, 5)], ['nails'])),
     ('ForagerHireOptions', setting('')),
@@ -924,7 +931,8 @@ ENTRIES = [
                                                           ('CritterCollectionDialog', 'Prefabs/UI/CritterCollectionDialog')])),
     # The kitchen's good: bread from 2 wheat in ten minutes (ProtoInventoryItem: 3 purchaseCosts,
     # the ingredients; 15 icon; 16 showInBarn; 19 source1, the workshop; 22 creationTimeSeconds).
-    ('p08_bread', msg((110, msg((3, pair('wheat', 2)), (15, 'icon_bread'), (16, True), (19, 'workshop_kitchen'), (22, 600))))),
+    ('p08_bread', msg((110, msg((3, pair('wheat', 2)), (15, 'icon_bread'), (16, True), (19, 'workshop_kitchen'), (22, 600),
+                                (26, 'weekly_challenge_crafting_loot'))))),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the
@@ -1074,11 +1082,19 @@ ENTRIES = [
     # leaderboard event, and a Connect-4 event with one phase and one 4x4 offer set of wheat and corn.
     ('p05_wc_points', item('icon_wc_points')),
     ('p05_event_points', item('icon_event_points')),
-    ('p05_prize_box', item('icon_prize_box')),
+    # The Connect-4 set's prize box: opened in its own dialog (version 2 prize boxes), it rolls
+    # its loot table once.
+    ('p05_prize_box', msg((110, msg((15, 'icon_prize_box'), (83, 'connect4_prizebox'), (84, True))))),
+    ('connect4_prizebox', prize_box(['connect4_prizebox_loot'], [1], dialog='PrizeBoxV2Connect4Dialog',
+                                    prefab='Prefabs/UI/Events/Connect4PrizeBox')),
+    ('connect4_prizebox_loot', loot_table([fixed_drop('coin', 15), fixed_drop('wheat', 3)], [])),
     ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'p05_wc_points',
                                            [(expr('100'), [1, 2, 3])],
-                                           tournaments=[('p05_wc_tournament', '', 'p06_weekly')], intro_quest='p05_wc_intro',
+                                           tournaments=[('p05_wc_tournament', '', 'p06_weekly', TOURNAMENT_REEL)], intro_quest='p05_wc_intro',
                                            temp_buildings=['Weekly_Challenge_Cart_01'], gem_dialog='WeeklyChallengeMain')),
+    # The weekly challenge's points come with crafted goods (a good's crafting loot, 26 craftingLoot:
+    # bread's gives 50).
+    ('weekly_challenge_crafting_loot', loot_table([fixed_drop('p05_wc_points', 50)], [])),
     # The weekly challenge's cart on the farm (Resources/NewGame/NewFarm.json).
     ('p05_wc_cart', market(decoration('icon_wc_cart', 'Prefabs/Events/WeeklyCart'), 'icon_wc_cart', [], 1, show_in_market=False)),
     # The weekly challenge's tutorial ends with the week's first points; its intro card.
@@ -1107,7 +1123,7 @@ ENTRIES = [
                                                 ['Prefabs/UI/Events/Connect4Main', 'Prefabs/UI/Events/CraftingMain',
                                                  'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog',
                                                  'Prefabs/UI/Events/LeaderboardMain', 'Prefabs/UI/Events/ThemedContentMain',
-                                                 'Prefabs/UI/Events/CoopMain'])),
+                                                 'Prefabs/UI/Events/CoopMain', 'Prefabs/UI/Events/PrizeBoxV2Connect4Dialog'])),
     # A running theme of one phase (gain 30 corn, or complete it now for 6 cash), shown from the HUD.
     ('p05_theme', themed_content('p05_theme_name', expr('0'), expr('2000000000'), [('p05_theme_phase1', 'icon_theme_phase1')])),
     ('p05_theme_phase1', paid_quest('p05_theme', [('p05_theme_task1', 'p05_theme_phase1', RESOURCE_CHANGED, 'corn', 30, 6)], True)),
@@ -1186,9 +1202,9 @@ ENTRIES = [
     ('AsymPartRare_exp_setting', setting('deed')),
     ('AsymPartUncommon_exp_setting', setting('mallet')),
     ('AsymPartCommon_exp_setting', setting('stake')),
-    ('deed', item('icon_deed', show_in_barn=True)),
-    ('mallet', item('icon_mallet', show_in_barn=True)),
-    ('stake', item('icon_stake', show_in_barn=True)),
+    ('deed', item('icon_deed', show_in_barn=True, seafaring=(1, 5, 10, 30))),
+    ('mallet', item('icon_mallet', show_in_barn=True, seafaring=(1, 5, 10, 30))),
+    ('stake', item('icon_stake', show_in_barn=True, seafaring=(1, 5, 10, 30))),
     ('expansion_loot', loot_table([fixed_drop('xp', 5)], [])),
     # The home plot (owned from the start) and the plots beside it, bought with coins and parts
     # (ids "x,y" south of the sea sectors' "0,0" and "1,0").
@@ -1200,7 +1216,7 @@ ENTRIES = [
     # The rocks a new plot comes with (one each), cleared with an axe.
     ('LandExpansionObstaclesCount', setting('1')),
     ('LandExpansionObstaclesCostVarianceRange', setting('2')),
-    ('axe', item('icon_axe', show_in_barn=True)),
+    ('axe', item('icon_axe', show_in_barn=True, seafaring=(1, 5, 10, 30))),
     ('obstacle_loot', loot_table([fixed_drop('xp', 2)], [random_drop('coin', 5, 0.5)])),
     ('obstacle_rock', market(obstacle('Obstacles/obstacle_rock', 'axe', 1, 'obstacle_loot', 1, True, True),
                              'icon_rock', [], 1, show_in_market=False)),
@@ -1291,6 +1307,9 @@ ENTRIES = [
     ('SVUIManagerListInfo@p23_shell', ui_manager_data([('OutOfResourceDialog', 'Prefabs/UI/OutOfResourceDialog'),
                                                        ('NetworkConnectingDialog', 'Prefabs/UI/NetworkConnectingDialog')])),
     # ---- end of the shell
+    # ---- Sign-in: the friends picker the Facebook requests open (MFSMainDialog, by type).
+    ('SVUIManagerListInfo@facebook_requests', ui_manager_data([('MFSMainDialog', 'Prefabs/UI/MFSMainDialog')])),
+    # ---- end of sign-in
     # ---- Save and cloud sync (P03): the dialog a sync's conflict opens by name.
     ('SVUIManagerListInfo@p03_cloudsync', ui_manager_data([], ['Prefabs/UI/Farm2CloudSyncResolveDialog'])),
     # ---- Settings and notifications (P02, P03): the settings dialog (the HUD's settings button) and the

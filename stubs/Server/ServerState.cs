@@ -35,11 +35,18 @@ namespace Server
 		/// </summary>
 		public readonly List<string> ProfaneWords = new List<string>();
 
+		/// <summary>
+		/// How many seconds the server's clock runs ahead of this machine's (as a device whose clock is
+		/// set wrong sees it): the GAME_SERVER_CLOCK_OFFSET setting, none when unset.
+		/// </summary>
+		public readonly long ClockOffset;
+
 		public ServerState()
 		{
 			Trades = new TradeService(Dapi, Guilds);
 			Functions = new FunctionService(Dapi, Guilds, Market);
 			Rewards = new RewardService(Dapi);
+			long.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_CLOCK_OFFSET"), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out ClockOffset);
 			string runtime = Environment.GetEnvironmentVariable("GAME_SERVER_RUNTIME") ?? string.Empty;
 			foreach (string setting in runtime.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 			{
@@ -55,7 +62,7 @@ namespace Server
 		{
 			string root = exchange.Part(0);
 			string service = exchange.Part(1);
-			if (root == "dapi" && service == null)
+			if ((root == "dapi" || root == "identity") && service == null)
 			{
 				Dapi.Answer(exchange);
 			}
@@ -75,9 +82,14 @@ namespace Server
 			{
 				Leaderboards.Answer(exchange);
 			}
+			else if (root == "issueToken")
+			{
+				// A network's one-time auth code (the auth-code header) traded for an access token.
+				exchange.ReplyJson(string.IsNullOrEmpty(exchange.Header("auth-code")) ? 400 : 200, new Dictionary<string, object> { { "accessToken", Guid.NewGuid().ToString("N") } });
+			}
 			else if (root == "dapi" && service == "time")
 			{
-				exchange.ReplyJson(200, new Dictionary<string, object> { { "timestamp", DateTimeOffset.UtcNow.ToUnixTimeSeconds() } });
+				exchange.ReplyJson(200, new Dictionary<string, object> { { "timestamp", DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ClockOffset } });
 			}
 			else if (root == "dapi" && service == "profanity")
 			{

@@ -68,11 +68,11 @@ public class P03JobTests : GameTest
 
 	/// <summary>
 	/// Job 58, the account: the settings dialog's account page offers the social networks; the
-	/// Facebook button starts the sign-in, which waits in the connecting dialog until the sign-in
-	/// stand-in refuses, and the game goes on unconnected.
+	/// Facebook button signs the player in (waiting in the connecting dialog), and a restart keeps
+	/// the session; the Google Play button signs in too.
 	/// </summary>
 	[Fact]
-	public void TheAccountPageStartsASocialSignInThatTheStandInRefuses()
+	public void TheAccountPageSignsInToFacebookAndGooglePlay()
 	{
 		StartGame();
 		OpenSettings();
@@ -81,10 +81,35 @@ public class P03JobTests : GameTest
 
 		Tap(Shown("FacebookButton"));
 		Assert.True(Shown("NetworkConnectingDialog(Clone)") != null, "the connect did not wait in its dialog");
+		Assert.True(RunUntilAnswered(() => SocialManager.IsFacebookAuthenticated), "the Facebook connect did not sign in");
+		Assert.True(RunUntilAnswered(() => Shown("NetworkConnectingDialog(Clone)") == null), "the connect never ended");
+
+		Tap(Shown("GooglePlayButton"));
+		Assert.True(RunUntilAnswered(() => SocialManager.IsGoogleGamesAuthenticated), "the Google Play connect did not sign in");
+
+		Restart();
+		Assert.True(RunUntilAnswered(() => SocialManager.IsFacebookAuthenticated), "the restart lost the Facebook session");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 58, a declined sign-in: the player cancels Facebook's login; the connect ends in the
+	/// error dialog, in English, and the game goes on unconnected.
+	/// </summary>
+	[Fact]
+	public void ADeclinedFacebookSignInEndsInTheErrorDialog()
+	{
+		StartGame();
+		OpenSettings();
+		Tap(Shown("AccountButton"));
+		Facebook.Unity.FB.PlayerDeclines = true;
+		Tap(Shown("FacebookButton"));
 
 		Assert.True(RunUntilAnswered(() => Shown("NetworkConnectingDialog(Clone)") == null), "the connect never ended");
+		SVGenericMultifunctionDialog error = null;
+		Assert.True(EngineLoop.RunUntil(() => (error = Object.FindObjectOfType<SVGenericMultifunctionDialog>()) != null, 90), "no error dialog");
+		Assert.DoesNotContain("[", string.Join(" ", System.Array.ConvertAll(error.GetComponentsInChildren<UILabel>(), l => l.text)));
 		Assert.False(SocialManager.IsFacebookAuthenticated);
-		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	/// <summary>
@@ -107,5 +132,44 @@ public class P03JobTests : GameTest
 		Restart();
 
 		Assert.Equal(coins, InventoryHelper.Currency.GetCount(SVInventory.SoftCurrency));
+	}
+
+	/// <summary>
+	/// The push soft prompt (opened as the player joins an alliance) shows its headline whole, and
+	/// when another dialog's close closes all dialogs (as the wholesaler's completion does) it no
+	/// longer holds back the dialogs that open after it.
+	/// </summary>
+	[Fact]
+	public void ASoftPromptClosedWithAllDialogsHoldsBackNoLaterDialog()
+	{
+		StartGame();
+		CreateAlliance("Sunny Acres");
+		EngineLoop.Run(2);
+		GameObject prompt = Shown("PushNotifSoftPrompt(Clone)");
+		Assert.True(prompt != null, "the soft prompt was not shown");
+		Assert.DoesNotContain("{", prompt.transform.Find("Headline").GetComponent<UILabel>().text);
+
+		SVUIManager.Instance.CloseAllDialogs();
+		Assert.True(EngineLoop.RunUntil(() => Shown("PushNotifSoftPrompt(Clone)") == null, kMaxFrames), "the prompt stayed");
+		Assert.False(DialogManager.Instance.AnyQueuedDialogs());
+	}
+
+	/// <summary>
+	/// The server's time (by which the social boosts' and gifts' end times and cooldowns go) is the
+	/// server's clock, not the device's: with the server's clock an hour ahead, it is an hour ahead.
+	/// </summary>
+	[Fact]
+	public void TheServerTimeIsTheServersClock()
+	{
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_CLOCK_OFFSET", "3600");
+		try
+		{
+			StartGame();
+			Assert.True(RunUntilAnswered(() => System.Math.Abs(NetStatus.GetServerAuthoritativeTime("socialBoosts") - SVTime.CurrentUnix() - 3600) <= 2), "the server's clock was not taken");
+		}
+		finally
+		{
+			System.Environment.SetEnvironmentVariable("GAME_SERVER_CLOCK_OFFSET", null);
+		}
 	}
 }

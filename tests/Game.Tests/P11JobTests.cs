@@ -240,8 +240,9 @@ public class P11JobTests : GameTest
 	/// <summary>
 	/// Job 26: a tap on the seafarer's boat opens trading (granting the free extra slot at its
 	/// level); a tap on an empty sale slot shows the sale popup, a tap on wheat in the silo's panel
-	/// picks it and a tap on the sell button puts it up for sale: the player's offer, taken from
-	/// the silo.
+	/// picks it, the arrows set its amount (at most what the silo holds) and its unit price (within
+	/// wheat's seafaring prices, 1 to 4 coins; a tap past the top changes nothing), and a tap on the
+	/// sell button puts it up for sale: the player's offer, taken from the silo.
 	/// </summary>
 	[Fact]
 	public void TheSeafarerPutsAGoodUpForSale()
@@ -268,11 +269,21 @@ public class P11JobTests : GameTest
 		}
 		Assert.NotNull(wheat);
 		Tap(wheat.gameObject);
+		Assert.Equal(2, dialog.PreSalePopup.PreSaleAmount.Value);
+		Assert.Equal(1, dialog.PreSalePopup.PreSalePrice.Value);
+		for (int i = 0; i < 4; i++)
+		{
+			Tap(dialog.PreSalePopup.PreSaleAmount.UpArrow.gameObject);
+			Tap(dialog.PreSalePopup.PreSalePrice.UpArrow.gameObject);
+		}
+		Assert.Equal("16", dialog.PreSalePopup.PreSalePrice.ValueLabel.text);
 		Tap(dialog.PreSalePopup.PreSaleButton.gameObject);
 
 		SeafarerOffer offer = Assert.Single(SeafarerManager.Instance.Offers);
 		Assert.Equal("wheat", offer.itemId);
-		Assert.Equal(4 - offer.amount, Count("wheat"));
+		Assert.Equal(4, offer.amount);
+		Assert.Equal(4, offer.price);
+		Assert.Equal(0, Count("wheat"));
 		Assert.Same(offer, dialog.transform.Find("Slot0").GetComponent<TradeSellOfferCell>().Offer);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
@@ -332,7 +343,9 @@ public class P11JobTests : GameTest
 
 	/// <summary>
 	/// The HUD's lighthouse button takes the camera to the lighthouse, where treasure hunting
-	/// starts.
+	/// starts; a tap on the farm off the sea leaves it, the camera still zoomed out, and a tap on
+	/// an entity then brings the camera in on it (it opens its dialog and stands at the screen's
+	/// centre).
 	/// </summary>
 	[Fact]
 	public void TheLighthouseButtonStartsTreasureHunting()
@@ -343,6 +356,18 @@ public class P11JobTests : GameTest
 
 		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is TreasureHuntingMode, kMaxFrames),
 			"treasure hunting did not start");
+		GameObject merchant = Entity("p11_merchant");
+		TapAt(merchant.transform.position);
+		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is PlayState, kMaxFrames), "treasure hunting did not end");
+		SVRtsCameraController camera = SVRtsCameraController.Instance;
+		Assert.True(camera.GetPerspectiveDistance() > camera.maxInteractibleDistancePhone + 2f);
+
+		TapEntity(merchant);
+		Dialog<MerchantDialog>("MerchantDialog");
+		EngineLoop.RunSeconds(3);
+		Assert.Equal(camera.maxInteractibleDistancePhone, camera.GetPerspectiveDistance());
+		Vector3 seen = Camera.main.WorldToScreenPoint(merchant.transform.position);
+		Assert.InRange(seen.x, Screen.width / 2f - 2f, Screen.width / 2f + 2f);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -350,7 +375,9 @@ public class P11JobTests : GameTest
 	/// Job 29: a tap on the game of chance on the farm opens its dialog; the game slot's play
 	/// button starts the slot machine, which deals its cards open in chests; once they have dropped
 	/// the shuffle button shows, a tap shuffles the closed chests; a tap on a chest opens it with
-	/// the free pick and grants its card, and a tap on the card collects it.
+	/// the free pick and grants its card, and a tap on the card collects it. The next pick costs a
+	/// cash: with none the pick-more panel answers that more is needed and no pick is made; with
+	/// the cash its buy button takes it and another chest opens.
 	/// </summary>
 	[Fact]
 	public void TheGameOfChancesChestGrantsItsCard()
@@ -390,13 +417,40 @@ public class P11JobTests : GameTest
 		Tap(shownCard);
 		Assert.True(chests[1].isRewardGranted);
 		Assert.Equal(1, machine.getCurrentModel.NumberOfRewardsRevealed);
+
+		GameObject pickMore = machine.transform.Find("PickMore").gameObject;
+		Assert.True(EngineLoop.RunUntil(() => pickMore.activeInHierarchy, kMaxFrames), "no pick-more panel");
+		Assert.Equal(0, Count("cash"));
+		Assert.False(pickMore.transform.Find("Buy").gameObject.activeSelf);
+		List<int> asked = new List<int>();
+		TormeVexNotifications.NeedMorePremiumCurrencyHandler needMore = (statsClass, family, cost, cancel) => asked.Add(cost);
+		TormeVexNotifications.NeedMorePremiumCurrency += needMore;
+		try
+		{
+			Tap(pickMore.transform.Find("NeedMore").gameObject);
+		}
+		finally
+		{
+			TormeVexNotifications.NeedMorePremiumCurrency -= needMore;
+		}
+		Assert.Equal(new[] { 1 }, asked);
+		Assert.True(pickMore.activeSelf);
+
+		InventoryHelper.Currency.Add("cash", 1, "test");
+		EngineLoop.Step();
+		Tap(pickMore.transform.Find("Buy").gameObject);
+		Assert.Equal(0, Count("cash"));
+		Assert.False(pickMore.activeSelf);
+		Tap(chests[0].transform.Find("Chest").gameObject);
+		Assert.Equal(2, machine.getCurrentModel.NumberOfRewardsRevealed);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	/// <summary>
 	/// Job 30: a day after the last daily chest the chest stands on the farm; a tap opens it and
-	/// its goods come to the player, among them a prize box, whose dialog opens: a tap on the box
-	/// reveals its rewards (granted with the box), and a tap on each collects it.
+	/// its goods come to the player, among them a prize box, whose dialog opens: the box is opened
+	/// into its rewards (granted with it, the box leaves the inventory), a tap on the box reveals
+	/// them, and a tap on each collects it.
 	/// </summary>
 	[Fact]
 	public void TheDailyChestGivesAPrizeBoxThatIsOpenedWithTaps()
@@ -415,6 +469,7 @@ public class P11JobTests : GameTest
 		EngineLoop.RunSeconds(2);
 		Assert.Equal(wheat + 5, Count("wheat"));
 		Assert.Equal(eggs + 1, Count("eggs"));
+		Assert.Equal(0, Count("p11_prizebox"));
 
 		Tap(dialog.PrizeBoxAnchor.GetComponentInChildren<PrizeBoxClick>().gameObject);
 		Assert.True(dialog.isRevealing);
@@ -424,6 +479,72 @@ public class P11JobTests : GameTest
 			Tap(reward.Button.gameObject);
 		}
 		Assert.True(EngineLoop.RunUntil(() => dialog == null, kMaxFrames), "the prize box dialog did not close");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 30, the reward reel: the weekly challenge's main dialog (opened from the week's cart
+	/// when the next week starts) shows the tournament's reel with its spin's cost, 10 coins. A tap
+	/// on spin with too few coins spends nothing and asks for more; with the coins a tap spins it:
+	/// the coins go, the teasers run, and once it stops it shows the reward it granted and offers a
+	/// respin for a cash.
+	/// </summary>
+	[Fact]
+	public void TheTournamentsRewardReelIsSpunWithATap()
+	{
+		StartGame();
+		const string weekly = "WeeklyChallenge_1";
+		System.Func<string, bool> inState = state => EngineLoop.RunUntil(() => EventV2Manager.GetEventStateNameStatic(weekly) == state, kMaxFrames);
+		Assert.True(inState("WeeklyChallengeEventV2ActiveForMeState"), "the week did not open");
+		Tap(Shown("WeeklyEventButton"));
+		Tap(Shown("WeeklyStartButton"));
+		InventoryHelper.Currency.Add("p05_wc_points", 50, "test");
+		Assert.True(inState("WeeklyChallengeEventV2ActiveState"), "the week did not start");
+		WeeklyChallengeEventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(weekly) as WeeklyChallengeEventV2Manager.EventContext;
+		Assert.True(EngineLoop.RunUntil(() => context.Tournament.IsActive, kMaxFrames), "the week's tournament did not open");
+		InventoryHelper.Currency.Add("p05_wc_points", 200, "test");
+		GameObject main = null;
+		try
+		{
+			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 8 * SVTime.SECONDS_PER_DAY);
+			Assert.True(inState("WeeklyChallengeEventV2RewardState"), "the week did not end");
+			TapEntity(Entity("p05_wc_cart"));
+			Assert.True(EngineLoop.RunUntil(() => (main = Shown("WeeklyChallengeMain(Clone)")) != null, kMaxFrames), "no main dialog");
+		}
+		finally
+		{
+			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 0);
+		}
+		Transform reel = main.transform.Find("Tournament/Buffs/Reel");
+		GameObject spin = reel.Find("Spin").gameObject;
+		Assert.True(EngineLoop.RunUntil(() => reel.Find("Spin/Cost").GetComponent<UILabel>().text == "Spin: 10", kMaxFrames), "no spin cost");
+		InventoryHelper.Currency.Remove(Coins, Count(Coins), "test");
+		Dictionary<string, int> goods = new[] { "wheat", "p11_jam", "p11_cheese" }.ToDictionary(good => good, Count);
+		List<int> asked = new List<int>();
+		TormeVexNotifications.NeedMoreSoftCurrencyHandler needMore = (statsClass, family, cost, cancel) => asked.Add(cost);
+		TormeVexNotifications.NeedMoreSoftCurrency += needMore;
+		try
+		{
+			Tap(spin);
+			EngineLoop.Run(3);
+		}
+		finally
+		{
+			TormeVexNotifications.NeedMoreSoftCurrency -= needMore;
+		}
+		Assert.Equal(new[] { 10 }, asked);
+		Assert.True(spin.activeSelf);
+
+		InventoryHelper.Currency.Add(Coins, 10, "test");
+		Tap(spin);
+		Assert.True(EngineLoop.RunUntil(() => reel.Find("Teasers").gameObject.activeSelf && !spin.activeSelf, kMaxFrames), "the reel did not spin");
+		Assert.Equal(0, Count(Coins));
+		Assert.True(EngineLoop.RunUntil(() => spin.activeSelf, kMaxFrames), "the reel did not stop");
+
+		Assert.False(reel.Find("Teasers").gameObject.activeSelf);
+		string won = reel.Find("Reward").GetComponent<WCTournament_ReelSlotViewModel>().GetItemId;
+		Assert.Equal(new[] { won }, goods.Keys.Where(good => Count(good) > goods[good]));
+		Assert.Equal("Spin: 1", reel.Find("Spin/Cost").GetComponent<UILabel>().text);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
