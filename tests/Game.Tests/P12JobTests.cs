@@ -412,47 +412,16 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 40: a saved game with shared rewards waiting (from the partner game): the HUD's
-	/// shared rewards button opens their card, which asks for the Facebook sign-in the rewards need
-	/// (SharedRewardOnBoard shows the collect only to a signed-in player; XPromoHooks waits for the
-	/// same session). The player declines Facebook's login, so the connect tap leaves the collect
-	/// hidden and the reward waiting, ungranted.
+	/// Job 40: a saved game with two shared rewards waiting (25 coins and 2 cash from the partner
+	/// game, which the reward service keeps for the player): the HUD's shared rewards button opens
+	/// their card, which asks for the Facebook sign-in the rewards need. The player first declines
+	/// Facebook's login (the collect stays hidden, nothing is granted), then connects; the card opened
+	/// again shows the collect, which opens the redeem dialog; its collect redeems both rewards at the
+	/// reward service, and each shows in a grant dialog in turn. With nothing left, the card shows
+	/// no collect.
 	/// </summary>
 	[Fact]
-	public void ASavedSharedRewardShowsItsCardWhichWaitsForTheFacebookSignIn()
-	{
-		SaveSharedRewards();
-		StartGame();
-		int coins = InventoryHelper.Currency.GetCount("coin");
-
-		Tap(Shown("ButtonSharedRewards"));
-		GameObject card = null;
-		Assert.True(EngineLoop.RunUntil(() => (card = Shown("SharedRewardOnBoard(Clone)")) != null, 60), "no shared rewards card");
-		Assert.True(card.transform.Find("FBGroup").gameObject.activeSelf);
-		Assert.False(card.transform.Find("ActiveGroup").gameObject.activeSelf);
-		Facebook.Unity.FB.PlayerDeclines = true;
-		Tap(card.transform.Find("FBGroup/ConnectButton").gameObject);
-		EngineLoop.Run(30);
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.False(SocialManager.IsFacebookAuthenticated);
-		Assert.False(card.transform.Find("ActiveGroup").gameObject.activeSelf);
-		Assert.Equal(2, VilleRewardManager.Instance.EarnedSharedRewards.Count);
-		Assert.Equal(coins, InventoryHelper.Currency.GetCount("coin"));
-		Tap(card.transform.Find("Close").gameObject);
-		EngineLoop.Run(30);
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Null(Shown("MotdMainDialog(Clone)"));
-	}
-
-	/// <summary>
-	/// Job 40's redeem: the reward service keeps the two rewards the partner game shared with the
-	/// player (25 coins, 2 cash); the redeem grants them and shows each in a grant dialog, the second
-	/// once the first's button closes it. The same rewards redeemed again give nothing and stay
-	/// waiting.
-	/// </summary>
-	[Fact]
-	public void SharedRewardsAreRedeemedOnceAtTheRewardService()
+	public void TheSharedRewardsCardCollectsTheRewardsOnceSignedInToFacebook()
 	{
 		SaveSharedRewards();
 		StartGame();
@@ -462,27 +431,70 @@ public class P12JobTests : GameTest
 		}
 		int coins = InventoryHelper.Currency.GetCount("coin");
 		int cash = InventoryHelper.Currency.GetCount("cash");
+		GameObject card = OpenSharedRewardsCard();
+		Assert.False(card.transform.Find("ActiveGroup").gameObject.activeSelf);
+		Facebook.Unity.FB.PlayerDeclines = true;
+		Tap(card.transform.Find("FBGroup/ConnectButton").gameObject);
+		EngineLoop.Run(30);
+		Assert.False(SocialManager.IsFacebookAuthenticated);
+		Assert.False(card.transform.Find("ActiveGroup").gameObject.activeSelf);
+		Tap(card.transform.Find("FBGroup/ConnectButton").gameObject);
+		Assert.True(RunUntilAnswered(() => SocialManager.IsFacebookAuthenticated), "no Facebook session");
+		Tap(card.transform.Find("Close").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => Shown("MotdMainDialog(Clone)") == null, 60), "the card stayed");
 
-		Assert.True(Redeem());
+		Tap(OpenSharedRewardsCard().transform.Find("ActiveGroup/CollectButton").gameObject);
+		GameObject redeem = Shown("SharedRewardRedeemDialog(Clone)");
+		Assert.True(redeem != null, "no redeem dialog");
+		Assert.Equal(2, redeem.GetComponentsInChildren<SharedRewardSlot>().Length);
+		Tap(redeem.transform.Find("RewardGroup/CollectButton").gameObject);
 		for (int i = 0; i < 2; i++)
 		{
-			GameObject dialog = Shown("SharedRewardGrantDialog(Clone)");
-			Assert.True(dialog != null, "no grant dialog");
+			GameObject dialog = null;
+			Assert.True(RunUntilAnswered(() => (dialog = Shown("SharedRewardGrantDialog(Clone)")) != null), "no grant dialog");
+			EngineLoop.Run(2);
 			Tap(dialog.transform.Find("SharedRewardGroup/OneButton").gameObject);
 			Assert.True(EngineLoop.RunUntil(() => dialog == null, 60), "the grant dialog stayed");
 		}
 		Assert.Null(Shown("SharedRewardGrantDialog(Clone)"));
+		Assert.Null(Shown("SharedRewardRedeemDialog(Clone)"));
+		Tap(Shown("SharedRewardOnBoard(Clone)").transform.Find("Close").gameObject);
+		EngineLoop.Run(30);
+
+		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Empty(VilleRewardManager.Instance.EarnedSharedRewards);
 		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
 		Assert.Equal(cash + 2, InventoryHelper.Currency.GetCount("cash"));
+		Assert.True(OpenSharedRewardsCard().transform.Find("ComingSoonGroup").gameObject.activeSelf);
+	}
 
-		foreach (Dictionary<string, object> reward in SharedRewards())
-		{
-			VilleRewardManager.Instance.EarnedSharedRewards.Add(VilleReward.FromJson(reward));
-		}
+	static GameObject OpenSharedRewardsCard()
+	{
+		Tap(Shown("ButtonSharedRewards"));
+		GameObject card = null;
+		Assert.True(EngineLoop.RunUntil(() => (card = Shown("SharedRewardOnBoard(Clone)")) != null, 60), "no shared rewards card");
+		return card;
+	}
+
+	/// <summary>
+	/// Job 40's rule: the reward service redeems a shared reward once; the same rewards redeemed
+	/// again give nothing and stay waiting.
+	/// </summary>
+	[Fact]
+	public void ASharedRewardIsRedeemedOnceAtTheRewardService()
+	{
+		SaveSharedRewards();
+		StartGame();
+		Server.GameServer.ShareReward(SVGameManager.PlayerIDString, (Dictionary<string, object>)SharedRewards()[0]);
+		int coins = InventoryHelper.Currency.GetCount("coin");
+
 		Assert.True(Redeem());
+		Assert.Single(VilleRewardManager.Instance.EarnedSharedRewards);
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
+		VilleRewardManager.Instance.EarnedSharedRewards.Add(VilleReward.FromJson((Dictionary<string, object>)SharedRewards()[0]));
+		Assert.True(Redeem());
+
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Null(Shown("SharedRewardGrantDialog(Clone)"));
 		Assert.Equal(2, VilleRewardManager.Instance.EarnedSharedRewards.Count);
 		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
 	}
