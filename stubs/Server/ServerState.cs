@@ -22,6 +22,7 @@ namespace Server
 		public readonly ClientLogService Logs = new ClientLogService();
 		public readonly TrackService Track = new TrackService();
 		public readonly FunctionService Functions;
+		public readonly RewardService Rewards;
 
 		/// <summary>
 		/// Runtime settings by name, as the service would send them: those set up in the
@@ -44,6 +45,7 @@ namespace Server
 		{
 			Trades = new TradeService(Dapi, Guilds);
 			Functions = new FunctionService(Dapi, Guilds, Market);
+			Rewards = new RewardService(Dapi);
 			long.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_CLOCK_OFFSET"), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out ClockOffset);
 			string runtime = Environment.GetEnvironmentVariable("GAME_SERVER_RUNTIME") ?? string.Empty;
 			foreach (string setting in runtime.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
@@ -120,6 +122,10 @@ namespace Server
 			else if (root == "guilds")
 			{
 				Guilds.Answer(exchange);
+			}
+			else if (root == "networkrewards" && service == "shared")
+			{
+				Rewards.Answer(exchange);
 			}
 			else if (root == "zruntime")
 			{

@@ -172,7 +172,7 @@ public class P12JobTests : GameTest
 	/// since a day and a half, the first day's reward collected then) returns: the game opens the
 	/// daily drip's card by itself; its close button closes it, and the HUD's daily drip button
 	/// opens it again; a tap on its collect button pays the second day's reward (2 of the premium
-	/// currency), once.
+	/// currency), once: the doobers that fly show it and pay nothing more.
 	/// </summary>
 	[Fact]
 	public void ALapsedPlayersReturnShowsTheDailyDripWhoseCollectPaysTheDay()
@@ -195,6 +195,7 @@ public class P12JobTests : GameTest
 		GameObject collect = card.transform.Find("ScalerDummy/Content/CollectButton").gameObject;
 
 		Tap(collect);
+		EngineLoop.RunSeconds(5);
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(cash + 2, InventoryHelper.Currency.GetCount("cash"));
@@ -203,28 +204,34 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 36: for a player in the achievements experiment, the HUD's achievements button opens the
-	/// castle keep on its achievements tab, which lists the achievement reached at the start as
-	/// earned; a tap on its row collects it, once. The achievement progress the social layer keeps
-	/// in static state is cleared first, as in a new process.
+	/// Job 36: the HUD's quests button opens the quest log, whose achievements button closes it and
+	/// opens the castle keep on its achievements tab, which lists the achievement reached at the
+	/// start as earned; a tap on its row collects it (10 coins), a second tap gives nothing. The
+	/// achievement progress the social layer keeps in static state is cleared first, as in a new
+	/// process.
 	/// </summary>
 	[Fact]
-	public void TheAchievementsButtonShowsAReachedAchievementAndATapCollectsIt()
+	public void TheQuestLogsAchievementsButtonShowsAReachedAchievementAndATapCollectsIt()
 	{
 		WellezoMiSocial.Reset();
-		PlayerPrefs.SetString("EosManager.Variants", "{\"tt_achievements\":\"Variant2\"}");
 		StartGame();
 		Assert.True(EngineLoop.RunUntil(() => SVAchievementManager.FirstCollectable() == "ach_first_farm", kMaxFrames), "the achievement was not reached");
+		int coins = InventoryHelper.Currency.GetCount("coin");
 
-		Tap(Shown("ButtonAchievements"));
-		Assert.True(EngineLoop.RunUntil(() => Shown("0000") != null, 60), "the achievements list shows no row");
+		Tap(Shown("ButtonQuests"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestLog(Clone)") != null, 60), "no quest log");
+		Tap(Shown("QuestLog(Clone)").transform.Find("ButtonAchievements").gameObject);
+		EngineLoop.Run(60);
+		Assert.Null(Shown("QuestLog(Clone)"));
 		Assert.NotNull(Shown("CastleKeepDialog(Clone)"));
 		Tap(Shown("0000"));
 		EngineLoop.Run(30);
+		Tap(Shown("0000"));
+		EngineLoop.RunSeconds(5);
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(SVAchievementManager.Instance.IsCollected("ach_first_farm"));
-		Assert.False(SVAchievementManager.Instance.Collect("ach_first_farm"));
+		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coin"));
 	}
 
 	/// <summary>
@@ -300,6 +307,33 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 33: the series' quest asks for 2 eggs, which come one a day: the first egg brings it to
+	/// 1 of 2, which it keeps when the game is left and started again; the next day's egg completes
+	/// it, and it pays its loot.
+	/// </summary>
+	[Fact]
+	public void TheDynamicSeriesQuestKeepsItsProgressOverARestart()
+	{
+		StartGame();
+		ProtoQuest seriesQuest = null;
+		Assert.True(EngineLoop.RunUntil(() => (seriesQuest = SeriesQuest()) != null, kMaxFrames), "the series built no quest");
+		InventoryHelper.Currency.Add("eggs", 1, "collect");
+		Assert.Equal(1, seriesQuest.tasks[0].runtimeProgress);
+		EngineLoop.Pause(true);
+
+		Restart();
+		Assert.Equal(1, SVQuestManager.Instance.GetQuest(seriesQuest.id).tasks[0].runtimeProgress);
+		Assert.Same(SVQuestManager.Instance.GetQuest(seriesQuest.id), SeriesQuest());
+		int coins = InventoryHelper.Currency.GetCount("coin");
+		InventoryHelper.Currency.Add("eggs", 1, "collect");
+		EngineLoop.RunSeconds(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(SVQuestManager.isQuestCompleted(seriesQuest.id));
+		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coin"));
+	}
+
+	/// <summary>
 	/// The farm series' quest the player has now (active or waiting), or null.
 	/// </summary>
 	static ProtoQuest SeriesQuest()
@@ -312,14 +346,19 @@ public class P12JobTests : GameTest
 	/// Job 31: the order board stands on the new farm with the board's orders in its slots; with
 	/// the 2 wheat of the first order harvested, a tap on the slot's crate delivers it: the wheat
 	/// goes, its 10 coins come. The slot's next order asks for wheat the player lacks: a tap then
-	/// opens the out-of-resource dialog.
+	/// opens the out-of-resource dialog. A tap on the other slot's trash skips its order (corn,
+	/// which the player lacks): the slot waits a minute for its next, with nothing paid.
 	/// </summary>
 	[Fact]
-	public void TappingAnOrdersCrateOnTheBoardDeliversIt()
+	public void TappingAnOrdersCrateOnTheBoardDeliversItAndItsTrashSkipsIt()
 	{
 		StartGame();
 		GameObject crate = Entity("p12_orderboard").transform.Find("Slot0/Crate").gameObject;
 		Assert.True(EngineLoop.RunUntil(() => Entity("p12_orderboard").GetComponent<OrderboardPhysicalViewModel>().CurrentOrderModels.Length == 2, kMaxFrames), "the board shows no orders");
+		Order skipped = OrderboardManager.Instance.GetOrders("p12_board")[1];
+		TapEntity(Entity("p12_orderboard").transform.Find("Slot1/Trash").gameObject);
+		Assert.True(skipped.IsInSkipCooldown, "the trash did not skip the order");
+		Assert.Same(skipped, OrderboardManager.Instance.GetOrders("p12_board")[1]);
 		InventoryHelper.Currency.Add("wheat", 2, "harvest");
 		int coins = InventoryHelper.Currency.GetCount("coin");
 
@@ -373,44 +412,122 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 40: a saved game with a shared reward waiting (25 coins from the partner game): the HUD's
-	/// shared rewards button opens their card, which asks for the Facebook sign-in the rewards need
-	/// (SharedRewardOnBoard shows the collect only to a signed-in player; XPromoHooks waits for the
-	/// same session). The player declines Facebook's login, so the connect tap leaves the collect
-	/// hidden and the reward waiting, ungranted.
+	/// Job 40: a saved game with two shared rewards waiting (25 coins and 2 cash from the partner
+	/// game, which the reward service keeps for the player): the HUD's shared rewards button opens
+	/// their card, which asks for the Facebook sign-in the rewards need. The player first declines
+	/// Facebook's login (the collect stays hidden, nothing is granted), then connects; the card opened
+	/// again shows the collect, which opens the redeem dialog; its collect redeems both rewards at the
+	/// reward service, and each shows in a grant dialog in turn. With nothing left, the card shows
+	/// no collect.
 	/// </summary>
 	[Fact]
-	public void ASavedSharedRewardShowsItsCardWhichWaitsForTheFacebookSignIn()
+	public void TheSharedRewardsCardCollectsTheRewardsOnceSignedInToFacebook()
 	{
-		SaveSharedReward();
+		SaveSharedRewards();
 		StartGame();
+		foreach (Dictionary<string, object> reward in SharedRewards())
+		{
+			Server.GameServer.ShareReward(SVGameManager.PlayerIDString, reward);
+		}
 		int coins = InventoryHelper.Currency.GetCount("coin");
-
-		Tap(Shown("ButtonSharedRewards"));
-		GameObject card = null;
-		Assert.True(EngineLoop.RunUntil(() => (card = Shown("SharedRewardOnBoard(Clone)")) != null, 60), "no shared rewards card");
-		Assert.True(card.transform.Find("FBGroup").gameObject.activeSelf);
+		int cash = InventoryHelper.Currency.GetCount("cash");
+		GameObject card = OpenSharedRewardsCard();
 		Assert.False(card.transform.Find("ActiveGroup").gameObject.activeSelf);
 		Facebook.Unity.FB.PlayerDeclines = true;
 		Tap(card.transform.Find("FBGroup/ConnectButton").gameObject);
 		EngineLoop.Run(30);
-
-		Assert.Empty(EngineLoop.Exceptions);
 		Assert.False(SocialManager.IsFacebookAuthenticated);
 		Assert.False(card.transform.Find("ActiveGroup").gameObject.activeSelf);
-		Assert.Single(VilleRewardManager.Instance.EarnedSharedRewards);
-		Assert.Equal(coins, InventoryHelper.Currency.GetCount("coin"));
+		Tap(card.transform.Find("FBGroup/ConnectButton").gameObject);
+		Assert.True(RunUntilAnswered(() => SocialManager.IsFacebookAuthenticated), "no Facebook session");
+		Tap(card.transform.Find("Close").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => Shown("MotdMainDialog(Clone)") == null, 60), "the card stayed");
+
+		Tap(OpenSharedRewardsCard().transform.Find("ActiveGroup/CollectButton").gameObject);
+		GameObject redeem = Shown("SharedRewardRedeemDialog(Clone)");
+		Assert.True(redeem != null, "no redeem dialog");
+		Assert.Equal(2, redeem.GetComponentsInChildren<SharedRewardSlot>().Length);
+		Tap(redeem.transform.Find("RewardGroup/CollectButton").gameObject);
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject dialog = null;
+			Assert.True(RunUntilAnswered(() => (dialog = Shown("SharedRewardGrantDialog(Clone)")) != null), "no grant dialog");
+			EngineLoop.Run(2);
+			Tap(dialog.transform.Find("SharedRewardGroup/OneButton").gameObject);
+			Assert.True(EngineLoop.RunUntil(() => dialog == null, 60), "the grant dialog stayed");
+		}
+		Assert.Null(Shown("SharedRewardGrantDialog(Clone)"));
+		Assert.Null(Shown("SharedRewardRedeemDialog(Clone)"));
+		Tap(Shown("SharedRewardOnBoard(Clone)").transform.Find("Close").gameObject);
+		EngineLoop.Run(30);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Empty(VilleRewardManager.Instance.EarnedSharedRewards);
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
+		Assert.Equal(cash + 2, InventoryHelper.Currency.GetCount("cash"));
+		Assert.True(OpenSharedRewardsCard().transform.Find("ComingSoonGroup").gameObject.activeSelf);
+	}
+
+	static GameObject OpenSharedRewardsCard()
+	{
+		Tap(Shown("ButtonSharedRewards"));
+		GameObject card = null;
+		Assert.True(EngineLoop.RunUntil(() => (card = Shown("SharedRewardOnBoard(Clone)")) != null, 60), "no shared rewards card");
+		return card;
 	}
 
 	/// <summary>
-	/// Writes a saved game whose shared rewards hold 25 coins from the partner game.
+	/// Job 40's rule: the reward service redeems a shared reward once; the same rewards redeemed
+	/// again give nothing and stay waiting.
 	/// </summary>
-	static void SaveSharedReward()
+	[Fact]
+	public void ASharedRewardIsRedeemedOnceAtTheRewardService()
 	{
-		Dictionary<string, object> reward = new Dictionary<string, object> { { "appKey", "FVCE" }, { "id", "coin" }, { "quantity", 25L } };
+		SaveSharedRewards();
+		StartGame();
+		Server.GameServer.ShareReward(SVGameManager.PlayerIDString, (Dictionary<string, object>)SharedRewards()[0]);
+		int coins = InventoryHelper.Currency.GetCount("coin");
+
+		Assert.True(Redeem());
+		Assert.Single(VilleRewardManager.Instance.EarnedSharedRewards);
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
+		VilleRewardManager.Instance.EarnedSharedRewards.Add(VilleReward.FromJson((Dictionary<string, object>)SharedRewards()[0]));
+		Assert.True(Redeem());
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(2, VilleRewardManager.Instance.EarnedSharedRewards.Count);
+		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
+	}
+
+	static bool Redeem()
+	{
+		bool? redeemed = null;
+		VilleRewardManager.Instance.RedeemAllSharedRewards(success => redeemed = success);
+		Assert.True(RunUntilAnswered(() => redeemed != null), "the reward service did not answer");
+		EngineLoop.Run(2);
+		return redeemed.Value;
+	}
+
+	/// <summary>
+	/// The rewards the partner game shared: 25 coins and 2 cash.
+	/// </summary>
+	static List<object> SharedRewards()
+	{
+		return new List<object>
+		{
+			new Dictionary<string, object> { { "appKey", "FVCE" }, { "id", "coin" }, { "quantity", 25L } },
+			new Dictionary<string, object> { { "appKey", "FVCE" }, { "id", "cash" }, { "quantity", 2L } },
+		};
+	}
+
+	/// <summary>
+	/// Writes a saved game whose shared rewards hold the partner game's rewards.
+	/// </summary>
+	static void SaveSharedRewards()
+	{
 		WriteSavedGame(new Dictionary<string, object>
 		{
-			{ "VilleRewardManager", new Dictionary<string, object> { { "earned", new List<object> { reward } } } },
+			{ "VilleRewardManager", new Dictionary<string, object> { { "earned", SharedRewards() } } },
 		});
 	}
 }
