@@ -439,7 +439,8 @@ public class P08JobTests : GameTest
 
 	/// <summary>
 	/// Job 4: a tap on the new farm's kitchen opens its crafting dialog with its good selected; its
-	/// ingredient dragged onto the workshop takes the ingredients and queues the good.
+	/// ingredient dragged onto the workshop takes the ingredients and queues the good, whose recipe
+	/// flies into the first queue slot, which then shows it working.
 	/// </summary>
 	[Fact]
 	public void AGoodCraftedFromTheKitchensDialogIsQueued()
@@ -452,7 +453,9 @@ public class P08JobTests : GameTest
 		GameObject ingredient = Shown("CraftingIngredientCell(Clone)");
 		Assert.True(ingredient != null, "no ingredient shown");
 		UICamera.Drag(ingredient, new Vector2(200f, 0f));
-		EngineLoop.Run(2);
+		EngineLoop.RunSeconds(2f);
+		CraftingQueueSlotViewModel slot = Shown("CraftingDialog(Clone)").transform.Find("Slots/Slot0").GetComponent<CraftingQueueSlotViewModel>();
+		Assert.Equal(CraftingQueueSlotModel.STATE.WORKING, slot.state);
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(0, Currency.GetCount("wheat"));
