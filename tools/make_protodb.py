@@ -912,6 +912,10 @@ ENTRIES = [
     ('SpeedupCurveCoefficientC', setting('0.0')),
     ('SpeedupCurveCoefficientM', setting('0.6')),
     ('SpeedupCurveMaxCost', setting('500')),
+    # The adventures' fast finish (POI): its cost curve over the hours left (a * hours^m + b, times
+    # the multiplier).
+    ('SpeedupCurveCoefficients_Poi', setting('10.0;0.0;0.0;0.6')),
+    ('SpeedupCurveMultiplier_Poi', setting('1')),
     # The storage dialogs the silo and the barn open by name.
     ('SVUIManagerListInfo@p08_storage', ui_dialog_list(['Prefabs/Storage/Silo-New', 'Prefabs/Storage/Barn-New'])),
     # The forager's dialog.

@@ -141,6 +141,34 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 5 on an adventure: the old mill's adventure has half an hour left (a saved game); a tap on
+	/// the site opens its dialog on the timer, whose button pays the adventures' speed-up curve
+	/// (10 * 0.5^0.6 hours rounds to 7) and ends the adventure.
+	/// </summary>
+	[Fact]
+	public void AnAdventureIsFinishedFromItsDialogForPremiumCurrency()
+	{
+		SaveGameWith("ruin_old_mill", new Vector3(-30f, 0f, -46f), "RuinBehavior", new Dictionary<string, object>
+		{
+			{ "state", 1L }, { "endTime", SVTime.CurrentUnix() + 1800 },
+		});
+		StartGame();
+		string premium = GameProtoDatabase.GetHardCostCurrencyName();
+		Currency.Add(premium, 10, "test");
+		RuinBehavior ruin = Entity("ruin_old_mill").GetComponent<RuinBehavior>();
+
+		TapEntity(ruin.gameObject);
+		EngineLoop.RunSeconds(1f);
+		Assert.StartsWith("Done in 29m", Shown("ModeTimer").transform.Find("Time").GetComponent<UILabel>().text);
+		Tap(Shown("BuyButton"));
+		EngineLoop.RunSeconds(1f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(3, Currency.GetCount(premium));
+		Assert.True(ruin.SecondsRemainingForExploration <= 0, "the adventure still runs");
+	}
+
+	/// <summary>
 	/// Job 3: a tap on the new farm's idle mill opens its recipe picker; the wheat recipe dragged
 	/// onto the mill takes the wheat and starts the work; a tap on the working mill and its prompt's
 	/// button finish it, and a tap on the done mill harvests the flour.
