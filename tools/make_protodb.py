@@ -900,8 +900,11 @@ ENTRIES = [
     ('p08_hero_house', market(msg((231, msg((2, 'icon_hero_house'), (3, 'Buildings/p08_hero_house'), (25, [msg((1, 0))]),
                                             (30, True)))), None, [], 1, show_in_market=False)),
     ('SVUIManagerListInfo@p08_hero_house', ui_manager_data([('HeroHouseDialog', 'Prefabs/UI/HeroHouseDialog')])),
-    # The dialog a prized animal's rewards are collected in.
-    ('SVUIManagerListInfo', ui_manager_data([('PrizedAnimalCollect', 'Prefabs/UI/PrizedAnimalCollect')])),
+    # The dialog a prized animal's rewards are collected in; the dialog its pen's tap opens and the
+    # mastery help that dialog's help button opens.
+    ('SVUIManagerListInfo', ui_manager_data([('PrizedAnimalCollect', 'Prefabs/UI/PrizedAnimalCollect'),
+                                             ('PrizedAnimalDialog', 'Prefabs/UI/PrizedAnimalDialog'),
+                                             ('PrizedAnimalHelp', 'Prefabs/UI/PrizedAnimalHelp')])),
     ('ruin_prized_cow_loot', loot_table([fixed_drop('coin', 30), fixed_drop('mastery', 100)], [])),
     # P08: the crop plot (the FarmPlot setting's 'plot'): a mill of the crops' group, on the new
     # farm; the fast finish's cost curve over the minutes left (a * minutes^m + b, 1 up to the cap).

@@ -340,14 +340,84 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 11: the prized cow's time is up (a saved game, its mastery at level 1 with 100 points, so
-	/// the tend's 100 points raise no level); a tap on its pen opens the collect dialog, whose rewards
-	/// a tap each collects into the inventory.
+	/// Job 11 from the idle pen: a player who owns Rosie (a saved game, the cow's mastery at level 1
+	/// with 100 points) taps the pen; its dialog's help shows the cow's mastery; the locked tend
+	/// button does nothing with no farmhand placed; Rosie's card dragged onto the first place opens
+	/// it and its tap starts the tend (the push prompt that follows declined). A tap on the tending pen
+	/// shows its timer, whose button pays the rest of the hour; a tap on the pen then collects its coins and mastery points.
 	/// </summary>
 	[Fact]
-	public void APrizedAnimalsRewardsAreCollectedFromItsPen()
+	public void APrizedAnimalTendedFromItsDialogGivesItsRewards()
 	{
-		Assert.Equal(30, CollectEndedRuin("ruin_prized_cow", new Vector3(-40f, 0f, 10f), "PrizedAnimalCollect(Clone)", 100));
+		WriteSavedGame(new Dictionary<string, object>
+		{
+			{ "Entities", new Dictionary<string, object> { { "static", new List<object>
+				{
+					new Dictionary<string, object> { { "id", "ruin_prized_cow" }, { "x", -40f }, { "y", 0f }, { "z", 10f },
+						{ "data", new Dictionary<string, object> { { "RuinBehavior", new Dictionary<string, object> { { "mlevel", 1L }, { "mpoints", 100L } } } } } },
+				} } } },
+			{ "HeroManager", RosieOwned() },
+		});
+		StartGame();
+		RuinBehavior pen = Entity("ruin_prized_cow").GetComponent<RuinBehavior>();
+		string premium = GameProtoDatabase.GetHardCostCurrencyName();
+		Currency.Add(premium, 20, "test");
+
+		TapEntity(pen.gameObject);
+		EngineLoop.RunSeconds(1f);
+		Assert.True(Shown("PrizedAnimalDialog(Clone)") != null, "the tap opened no prized animal dialog");
+		Tap(Shown("btn-help"));
+		Assert.Equal("0/200 mastery points", Shown("PrizedAnimalHelp(Clone)").transform.Find("Earned").GetComponent<UILabel>().text);
+		Tap(Shown("PrizedAnimalHelp(Clone)").transform.Find("btn-close").gameObject);
+		EngineLoop.RunSeconds(1f);
+		Tap(Shown("ExploreLocked"));
+		Assert.False(pen.IsExploring, "the tend started with no farmhand placed");
+		UICamera.Drag(Shown("FarmSceneFarmHandCell(Clone)").transform.Find("Model").gameObject, new Vector2(40f, 0f), Shown("pedastal1").transform.position);
+		EngineLoop.RunSeconds(1f);
+		Tap(Shown("Explore"));
+		EngineLoop.RunSeconds(2f);
+		Assert.True(pen.IsExploring, "the tend did not start");
+		Assert.InRange(pen.SecondsRemainingForExploration, 3500, 3600);
+		// The game asks once whether to tell when the farmhands are back: not now.
+		Tap(Shown("DeclineButton"));
+		EngineLoop.RunSeconds(1f);
+
+		TapEntity(pen.gameObject);
+		EngineLoop.RunSeconds(1f);
+		Tap(Shown("BuyButton"));
+		EngineLoop.RunSeconds(2f);
+		int coins = Currency.GetCount("coin");
+		TapEntity(pen.gameObject);
+		EngineLoop.RunSeconds(3f);
+		foreach (FarmSceneCollectReward reward in Object.FindObjectsOfType<FarmSceneCollectReward>())
+		{
+			if (reward.gameObject.activeInHierarchy)
+			{
+				Tap(reward.Button.gameObject);
+			}
+		}
+		EngineLoop.RunSeconds(3f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(10, Currency.GetCount(premium));
+		Assert.Equal(coins + 30, Currency.GetCount("coin"));
+		Assert.Equal(200, pen.MasteryPoints);
+		Assert.False(pen.IsExploring, "the pen is not idle again");
+	}
+
+	/// <summary>
+	/// The hero manager's part of a saved game in which the player owns Rosie, as the game saves its
+	/// own farmhand (under "st": its id and that it is the player's).
+	/// </summary>
+	static Dictionary<string, object> RosieOwned()
+	{
+		return new Dictionary<string, object>
+		{
+			{ "heroes", new Dictionary<string, object> { { "hero_rosie", new Dictionary<string, object>
+				{
+					{ "st", new Dictionary<string, object> { { "uid", "hero_rosie" }, { "isp", true }, { "pid", "hero_rosie" } } },
+				} } } },
+		};
 	}
 
 	/// <summary>
@@ -365,18 +435,12 @@ public class P08JobTests : GameTest
 	/// A saved game where the site's time is up; the player taps the site (once its bar filled up),
 	/// then each reward of the collect dialog it opens. The coins gained; the site is idle again.
 	/// </summary>
-	static int CollectEndedRuin(string ruinId, Vector3 position, string dialogName, long masteryPoints = 0)
+	static int CollectEndedRuin(string ruinId, Vector3 position, string dialogName)
 	{
-		Dictionary<string, object> state = new Dictionary<string, object>
+		SaveGameWith(ruinId, position, "RuinBehavior", new Dictionary<string, object>
 		{
 			{ "state", 1L }, { "endTime", SVTime.CurrentUnix() - 10 },
-		};
-		if (masteryPoints > 0)
-		{
-			state["mlevel"] = 1L;
-			state["mpoints"] = masteryPoints;
-		}
-		SaveGameWith(ruinId, position, "RuinBehavior", state);
+		});
 		StartGame();
 		string coinsId = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
 		int coins = Currency.GetCount(coinsId);
@@ -603,14 +667,7 @@ public class P08JobTests : GameTest
 				{
 					new Dictionary<string, object> { { "id", "ruin_old_mill" }, { "x", -30f }, { "y", 0f }, { "z", -46f } },
 				} } } },
-			{ "HeroManager", new Dictionary<string, object>
-				{
-					// Rosie as the game saves its own farmhand (under "st": its id and that it is the player's).
-					{ "heroes", new Dictionary<string, object> { { "hero_rosie", new Dictionary<string, object>
-						{
-							{ "st", new Dictionary<string, object> { { "uid", "hero_rosie" }, { "isp", true }, { "pid", "hero_rosie" } } },
-						} } } },
-				} },
+			{ "HeroManager", RosieOwned() },
 		};
 		WriteSavedGame(blob);
 		StartGame();
