@@ -241,12 +241,15 @@ def ui_dialog_list(dialog_prefabs):
     """ProtoUIManagerData (120): 3 dialogPrefabs (opened by name: the path's end)."""
     return msg((120, msg((3, list(dialog_prefabs)))))
 
-def hero(icon, prefab, visual, visual_ui=None, hero_house=None):
+def hero(icon, prefab, visual, visual_ui=None, hero_house=None, costs=(), card=None):
     """ProtoHero (205 under ProtoMarketItem): 2 icon, 3 prefab, 35 heroHouse (the house it lives in),
     37 visual (the figure's prefab), 38 visualUI (the figure's prefab in the interface, where a
-    dialog shows it)."""
-    return market(msg((205, msg((2, icon), (3, prefab), (35, hero_house), (37, visual), (38, visual_ui)))), None, [], 1,
-                  show_in_market=False)
+    dialog shows it). With costs it is sold on the market's special items with its own card (the
+    market item's 121 overrideMarketPrefab), one at most (109 maxInstances)."""
+    return market(msg((205, msg((2, icon), (3, prefab), (35, hero_house), (37, visual), (38, visual_ui))))
+                  + msg((121, card), (109, 1 if costs else None)),
+                  icon if costs else None, list(costs), 1, show_in_market=bool(costs),
+                  category=MARKET_SPECIAL if costs else None)
 
 def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=(), prefab=None):
     """ProtoRuin (209 under ProtoMarketItem): 2 lootTableId, 3 prefab, 11 timeRequiredForCompletionSeconds,
@@ -892,14 +895,15 @@ ENTRIES = [
     ('ruin_old_mill', ruin('ruin_old_mill_loot', 3600, 0, 1, prefab='Ruins/ruin_old_mill')),
     ('ruin_old_mill_loot', loot_table([fixed_drop('coin', 20)], [])),
     ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100), (2, 300)], 'Ruins/ruin_prized_cow')),
-    # A farmhand to send out.
+    # A farmhand to send out, sold in the market for 5 cash.
     ('hero_rosie', hero('icon_hero_rosie', 'Prefabs/Heroes/Hero', 'Prefabs/Heroes/HeroCharacter', 'Prefabs/Heroes/HeroCharacter',
-                        'p08_hero_house')),
+                        'p08_hero_house', [('cash', 5)], 'Prefabs/UI/Market/MarketCardHero')),
     # The farmhands' house, fixed on the new farm (ProtoHeroHouse, 231 under ProtoMarketItem: 2 icon,
     # 3 prefab, 25 heroTypes, 30 isTempHero: a tap opens its dialog by type), and that dialog.
     ('p08_hero_house', market(msg((231, msg((2, 'icon_hero_house'), (3, 'Buildings/p08_hero_house'), (25, [msg((1, 0))]),
                                             (30, True)))), None, [], 1, show_in_market=False)),
-    ('SVUIManagerListInfo@p08_hero_house', ui_manager_data([('HeroHouseDialog', 'Prefabs/UI/HeroHouseDialog')])),
+    ('SVUIManagerListInfo@p08_hero_house', ui_manager_data([('HeroHouseDialog', 'Prefabs/UI/HeroHouseDialog'),
+                                                            ('PremiumPurchaseConfirm', 'Prefabs/UI/PremiumPurchaseConfirm')])),
     # The dialog a prized animal's rewards are collected in; the dialog its pen's tap opens and the
     # mastery help that dialog's help button opens.
     ('SVUIManagerListInfo', ui_manager_data([('PrizedAnimalCollect', 'Prefabs/UI/PrizedAnimalCollect'),

@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 8's critter center and its photo album, and the farmhands' house, from the player's taps in
-/// the started game.
+/// Job 8's critter center and its photo album, and the farmhands' house (job 10's farmhand), from
+/// the player's taps in the started game.
 /// </summary>
 public class P08CritterCenterTests : GameTest
 {
@@ -45,6 +45,37 @@ public class P08CritterCenterTests : GameTest
 		Assert.Equal("critter_bunny", cell.model.critter.id);
 		Assert.False(cell.IsLocked, "the rescued bunny shows locked");
 		Assert.Equal("critter_bunny", Shown("Card").GetComponent<CritterCollectionCard>().critter.id);
+	}
+
+	/// <summary>
+	/// Job 10's farmhand got by play: on a new farm a tap on the farmhands' house, which has none,
+	/// opens the market on its special items, where Rosie's card shows her price. Its buy button asks
+	/// to confirm; closed, nothing is bought; confirmed, her price is paid and she is the player's.
+	/// </summary>
+	[Fact]
+	public void AFarmhandIsBoughtFromTheMarketTheHouseOpens()
+	{
+		StartGame();
+		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
+		string premium = GameProtoDatabase.GetHardCostCurrencyName();
+		currency.Add(premium, 8, "test");
+
+		TapEntity(Entity("p08_hero_house"));
+		MarketCardHero[] cards = Object.FindObjectsOfType<MarketCardHero>();
+		Assert.True(cards.Length == 1 && cards[0].ItemId == "hero_rosie", "the market shows no farmhand");
+		GameObject card = cards[0].gameObject;
+		Tap(card.transform.Find("Unlocked/Buy").gameObject);
+		Tap(Shown("PremiumPurchaseConfirm(Clone)").transform.Find("btn-close").gameObject);
+		EngineLoop.RunSeconds(1f);
+		Assert.Null(HeroManager.Instance.GetHero("hero_rosie"));
+		Tap(card.transform.Find("Unlocked/Buy").gameObject);
+		Tap(Shown("PremiumPurchaseConfirm(Clone)").transform.Find("btn-buy").gameObject);
+		EngineLoop.RunSeconds(1f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(3, currency.GetCount(premium));
+		HeroBehavior rosie = HeroManager.Instance.GetHero("hero_rosie");
+		Assert.True(rosie != null && rosie.IsPlayers, "Rosie is not the player's");
 	}
 
 	/// <summary>

@@ -141,7 +141,7 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 5 on an adventure: the old mill's adventure has half an hour left (a saved game); a tap on
+	/// Job 5 on an adventure: the old mill's adventure has some 30 minutes left (a saved game); a tap on
 	/// the site opens its dialog on the timer, whose button pays the adventures' speed-up curve
 	/// (10 * 0.5^0.6 hours rounds to 7) and ends the adventure.
 	/// </summary>
@@ -150,7 +150,7 @@ public class P08JobTests : GameTest
 	{
 		SaveGameWith("ruin_old_mill", new Vector3(-30f, 0f, -46f), "RuinBehavior", new Dictionary<string, object>
 		{
-			{ "state", 1L }, { "endTime", SVTime.CurrentUnix() + 1800 },
+			{ "state", 1L }, { "endTime", SVTime.CurrentUnix() + 1790 },
 		});
 		StartGame();
 		string premium = GameProtoDatabase.GetHardCostCurrencyName();
