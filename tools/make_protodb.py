@@ -932,7 +932,13 @@ ENTRIES = [
     # The critter center, fixed on the new farm (it holds the habitats), its dialog and the photo album.
     ('p08_critter_center', msg((218, msg((2, 'Buildings/p08_critter_center'), (8, 1))))),
     ('SVUIManagerListInfo@p08_critters', ui_manager_data([('CritterCenterDialog', 'Prefabs/UI/CritterCenterDialog'),
-                                                          ('CritterCollectionDialog', 'Prefabs/UI/CritterCollectionDialog')])),
+                                                          ('CritterCollectionDialog', 'Prefabs/UI/CritterCollectionDialog'),
+                                                          ('CrittersEUMOTD', 'Prefabs/UI/CrittersEUMOTD'),
+                                                          ('CritterEURewardDialog', 'Prefabs/UI/CritterEURewardDialog')])),
+    # Before it opens by itself, the center's early unlock: its price, and the feed it brings.
+    ('CrittersEUCost', setting('10')),
+    ('Critter_Habitat_Feed_Silver', item('icon_feed_silver')),
+    ('Critter_Habitat_Feed_Gold', item('icon_feed_gold')),
     # The kitchen's good: bread from 2 wheat in ten minutes (ProtoInventoryItem: 3 purchaseCosts,
     # the ingredients; 15 icon; 16 showInBarn; 19 source1, the workshop; 22 creationTimeSeconds).
     ('p08_bread', msg((110, msg((3, pair('wheat', 2)), (15, 'icon_bread'), (16, True), (19, 'workshop_kitchen'), (22, 600))))),

@@ -48,6 +48,46 @@ public class P08CritterCenterTests : GameTest
 	}
 
 	/// <summary>
+	/// The critter center's tap on a new farm: its doors open by themselves two weeks after its offer
+	/// is first seen, which the tap shows with the time left and the early unlock's price. Closed,
+	/// nothing opens; bought, the price is paid, the unlock's feed comes with its reward dialog, and
+	/// a tap on the center then opens the center's dialog.
+	/// </summary>
+	[Fact]
+	public void TheCritterCenterTappedIsUnlockedEarlyThenOpensItsDialog()
+	{
+		StartGame();
+		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
+		string premium = GameProtoDatabase.GetHardCostCurrencyName();
+		currency.Add(premium, 12, "test");
+		GameObject center = Entity("p08_critter_center");
+
+		TapEntity(center);
+		EngineLoop.RunSeconds(1f);
+		GameObject offer = Shown("CrittersEUMOTD(Clone)");
+		Assert.True(offer != null, "the tap opened no offer");
+		Assert.StartsWith("Opens by itself in 1209", offer.transform.Find("Timer/Label").GetComponent<UILabel>().text);
+		Tap(offer.transform.Find("btn-close").gameObject);
+		EngineLoop.RunSeconds(1f);
+		TapEntity(center);
+		EngineLoop.RunSeconds(1f);
+		Assert.Null(Shown("CritterCenterDialog(Clone)"));
+		Tap(Shown("CrittersEUMOTD(Clone)").transform.Find("btn-buy").gameObject);
+		EngineLoop.RunSeconds(1f);
+		Assert.True(Shown("CritterEURewardDialog(Clone)") != null, "the unlock showed no reward");
+		Tap(Shown("CritterEURewardDialog(Clone)").transform.Find("btn-close").gameObject);
+		EngineLoop.RunSeconds(2f);
+		TapEntity(center);
+		EngineLoop.RunSeconds(1f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(2, currency.GetCount(premium));
+		Assert.Equal(2, currency.GetCount("Critter_Habitat_Feed_Silver"));
+		Assert.Equal(1, currency.GetCount("Critter_Habitat_Feed_Gold"));
+		Assert.True(Shown("CritterCenterDialog(Clone)") != null, "the unlocked center's tap opened no dialog");
+	}
+
+	/// <summary>
 	/// Job 10's farmhand got by play: on a new farm a tap on the farmhands' house, which has none,
 	/// opens the market on its special items, where Rosie's card shows her price. Its buy button asks
 	/// to confirm; closed, nothing is bought; confirmed, her price is paid and she is the player's.
