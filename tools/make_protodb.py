@@ -875,9 +875,12 @@ ENTRIES = [
     ('BackFortyWebLevelLock', setting('5')),
     ('BackFortyOfferSlots', setting('3')),
     # The truck itself, fixed on the new farm (its entry there names it as the code finds it), and
-    # the back forty's first-time intro dialog.
+    # the back forty's dialogs: the first-time intro, the send, the receive and the goods waiting.
     ('p08_back_forty_truck', msg((218, msg((2, 'Buildings/p08_back_forty_truck'), (8, 1))))),
-    ('SVUIManagerListInfo@p08_back_forty', ui_manager_data([('BackFortyIntroDialog', 'Prefabs/BackForty/BackFortyIntroDialog')])),
+    ('SVUIManagerListInfo@p08_back_forty', ui_manager_data([('BackFortyIntroDialog', 'Prefabs/BackForty/BackFortyIntroDialog'),
+                                                            ('BackFortyDialog', 'Prefabs/BackForty/BackFortyDialog'),
+                                                            ('BackFortyCongratsDialog', 'Prefabs/BackForty/BackFortyCongratsDialog'),
+                                                            ('BackFortyGoodsWaitingDialog', 'Prefabs/BackForty/BackFortyGoodsWaitingDialog')])),
     # The adventure dialog a tap on an idle adventure site opens.
     ('MinNumHeroesToExplore', setting('1')),
     ('SVUIManagerListInfo@p08_adventures', ui_manager_data([('FarmSceneDialog', 'Prefabs/Adventures/FarmSceneDialog')],

@@ -78,8 +78,8 @@ namespace Server
 					s_pickedPort = port;
 				}
 				s_listener = listener;
-				s_state = new ServerState();
 				Url = "http://127.0.0.1:" + port;
+				s_state = new ServerState(Url);
 				s_thread = new Thread(() => Listen(listener));
 				s_thread.IsBackground = true;
 				s_thread.Name = "GameServer";
@@ -171,6 +171,30 @@ namespace Server
 			lock (state)
 			{
 				return new List<Dictionary<string, object>>(state.Track.Calls);
+			}
+		}
+
+		/// <summary>
+		/// The back forty's web farm sends the player (zid) a package of goods (amounts by item id).
+		/// </summary>
+		public static void PutBackFortyPackage(string zid, Dictionary<string, int> goods)
+		{
+			ServerState state = s_state;
+			lock (state)
+			{
+				state.BackForty.Put(zid, goods);
+			}
+		}
+
+		/// <summary>
+		/// The back forty's web farm takes the goods the player (zid) sent: their amounts by item id.
+		/// </summary>
+		public static Dictionary<string, int> TakeBackFortyGoods(string zid)
+		{
+			ServerState state = s_state;
+			lock (state)
+			{
+				return state.BackForty.TakeSent(zid);
 			}
 		}
 

@@ -22,10 +22,12 @@ namespace Server
 		public readonly ClientLogService Logs = new ClientLogService();
 		public readonly TrackService Track = new TrackService();
 		public readonly FunctionService Functions;
+		public readonly BackFortyService BackForty = new BackFortyService();
 
 		/// <summary>
-		/// Runtime settings by name, as the service would send them: those set up in the
-		/// GAME_SERVER_RUNTIME setting ("name=value;..."), none otherwise.
+		/// Runtime settings by name, as the service would send them: the back forty on, its service
+		/// here and its web farm's app id, then those set up in the GAME_SERVER_RUNTIME setting
+		/// ("name=value;...").
 		/// </summary>
 		public readonly Dictionary<string, object> RuntimeSettings = new Dictionary<string, object>();
 
@@ -34,10 +36,13 @@ namespace Server
 		/// </summary>
 		public readonly List<string> ProfaneWords = new List<string>();
 
-		public ServerState()
+		public ServerState(string url)
 		{
 			Trades = new TradeService(Dapi, Guilds);
 			Functions = new FunctionService(Dapi, Guilds, Market);
+			RuntimeSettings["BackFortyEnabled"] = true;
+			RuntimeSettings["BackFortyURL"] = url + "/backforty";
+			RuntimeSettings["BackFortyAppId"] = BackFortyService.WebAppId;
 			string runtime = Environment.GetEnvironmentVariable("GAME_SERVER_RUNTIME") ?? string.Empty;
 			foreach (string setting in runtime.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 			{
@@ -108,6 +113,10 @@ namespace Server
 			else if (root == "guilds")
 			{
 				Guilds.Answer(exchange);
+			}
+			else if (root == "backforty")
+			{
+				BackForty.Answer(exchange);
 			}
 			else if (root == "zruntime")
 			{

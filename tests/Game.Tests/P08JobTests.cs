@@ -617,7 +617,7 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 7: at level 5, with the back forty on (its runtime setting), a tap on the new farm's truck
+	/// Job 7: at level 5, with the back forty on (the server's runtime setting), a tap on the new farm's truck
 	/// opens the back forty's first-time intro; its button goes on to the back forty, which needs a
 	/// Facebook session for the web farm (the sign-in stand-in gives none): the locked panel asks
 	/// the player to connect.
@@ -626,15 +626,7 @@ public class P08JobTests : GameTest
 	public void TheTruckTappedAtLevelFiveShowsItsIntroThenAsksToConnect()
 	{
 		SaveNewFarmAtLevel(5);
-		System.Environment.SetEnvironmentVariable("GAME_SERVER_RUNTIME", "BackFortyEnabled=true");
-		try
-		{
-			StartGame();
-		}
-		finally
-		{
-			System.Environment.SetEnvironmentVariable("GAME_SERVER_RUNTIME", null);
-		}
+		StartGame();
 		GameObject truck = Entity("p08_back_forty_truck");
 		Assert.True(truck != null && truck.activeInHierarchy, "no truck on the farm");
 
@@ -647,7 +639,7 @@ public class P08JobTests : GameTest
 		Assert.Null(Shown("BackFortyIntroDialog(Clone)"));
 		GameObject locked = Shown("GenericLockedPanel(Clone)");
 		Assert.True(locked != null, "the back forty showed no locked panel");
-		Assert.True(locked.transform.Find("Social").gameObject.activeSelf, "the panel does not ask to connect");
+		Assert.True(locked.transform.Find("Social/Facebook").gameObject.activeInHierarchy, "the panel does not ask to connect");
 		Assert.True(locked.transform.Find("Icons/WebConnect").gameObject.activeSelf, "the panel is not the web farm's");
 		Assert.True(BackFortyManager.Instance.HasSeenFirstTimeIntro(), "the intro was not recorded");
 	}
