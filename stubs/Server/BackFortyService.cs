@@ -8,8 +8,8 @@ using System.Globalization;
 namespace Server
 {
 	/// <summary>
-	/// Each player (zid) has a web farm of the game (WebAppId) at level 1 that takes every good kept
-	/// in the barn or the silo (web level 1, the client's default limit). Messages are kept by id,
+	/// Each player (zid) has a web farm (WebAppId) at the level the game gives for the player, which
+	/// takes every good kept in the barn or the silo (web level 1, the client's default limit). Messages are kept by id,
 	/// each {"id", "srcGameId", "acknowledged", "body": {"items": [{"name", "quantity"}]}}: those the
 	/// game sends (action=sendMessage, body in the query) wait until the web farm takes them
 	/// (TakeSent); those put for the player (Put) wait until the game acknowledges them
@@ -47,7 +47,7 @@ namespace Server
 				{
 					{ "config", new Dictionary<string, object> { { "active", true }, { "itemLevels", ItemLevels() } } },
 					{ "installedApps", new List<object> { WebAppId } },
-					{ "appLevels", new Dictionary<string, object> { { WebAppId, 1 } } },
+					{ "appLevels", new Dictionary<string, object> { { WebAppId, int.TryParse(exchange.QueryValue("level"), out int level) ? level : 1 } } },
 					{ "pendingOutgoingMessages", pending },
 					{ "messages", Box(m_toPlayer, zid) },
 				};
