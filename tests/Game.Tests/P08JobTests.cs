@@ -617,31 +617,78 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 7: at level 5, with the back forty on (the server's runtime setting), a tap on the new farm's truck
-	/// opens the back forty's first-time intro; its button goes on to the back forty, which needs a
-	/// Facebook session for the web farm (the sign-in stand-in gives none): the locked panel asks
-	/// the player to connect.
+	/// Job 7: at level 5 (the server turns the back forty on), a tap on the new farm's truck shows
+	/// the back forty's intro, then the locked panel, whose button connects the Facebook session the
+	/// web farm needs; the truck comes. Its tap opens the send dialog: with two wheat, three taps on
+	/// the wheat load two (the third is refused), and send: the wheat leaves once the web farm has it
+	/// and the truck drives off. The web farm takes the wheat and sends flour and corn; the truck
+	/// comes back with them, and a tap on each of its packages unloads it into storage.
 	/// </summary>
 	[Fact]
-	public void TheTruckTappedAtLevelFiveShowsItsIntroThenAsksToConnect()
+	public void GoodsAreSentToAndReceivedFromTheBackForty()
 	{
 		SaveNewFarmAtLevel(5);
-		StartGame();
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_RUNTIME", "BackFortyUpdateSeconds=1");
+		try
+		{
+			StartGame();
+		}
+		finally
+		{
+			System.Environment.SetEnvironmentVariable("GAME_SERVER_RUNTIME", null);
+		}
+		Currency.Add("wheat", 2, "test");
+		int flour = Currency.GetCount("flour");
 		GameObject truck = Entity("p08_back_forty_truck");
-		Assert.True(truck != null && truck.activeInHierarchy, "no truck on the farm");
+		TapOpenBackForty drive = truck.GetComponent<TapOpenBackForty>();
 
 		TapEntity(truck);
-		Assert.True(Shown("BackFortyIntroDialog(Clone)") != null, "the tap opened no intro");
 		Tap(Shown("ContinueButton"));
 		EngineLoop.RunSeconds(1f);
+		Tap(Shown("GenericLockedPanel(Clone)").transform.Find("Social/Facebook").gameObject);
+		Assert.True(RunUntilAnswered(() => drive.IsArrived() && Shown("GenericLockedPanel(Clone)") == null), "the truck did not come");
+		// The web farm's first news: its welcome basket.
+		Tap(Shown("WelcomeWagonDialog(Clone)").transform.Find("Button").gameObject);
+		TapEntity(truck);
+		EngineLoop.RunSeconds(3f);
+		GameObject wheatCell = Shown("item_wheat");
+		Assert.True(wheatCell != null, "the send dialog shows no wheat");
+		Tap(wheatCell);
+		Tap(wheatCell);
+		Tap(wheatCell);
+		Assert.Equal("2", wheatCell.transform.Find("Amount").GetComponent<UILabel>().text);
+		Tap(Shown("btn-send"));
+		Assert.True(RunUntilAnswered(() => Currency.GetCount("wheat") == 0), "the wheat did not leave");
+		Assert.True(RunUntilAnswered(() => Shown("BackFortyGoodsWaitingDialog(Clone)") != null), "the truck did not drive off");
+		EngineLoop.RunSeconds(1f);
+		Tap(Shown("BackFortyGoodsWaitingDialog(Clone)").transform.Find("btn-ok").gameObject);
+
+		string zid = Legacy.Wellezo.Dravalin.WellezoUsersessionManager.Singleton.GetSession(Legacy.Wellezo.Dravalin.ZDKSNID.Facebook, false).Zid.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		Assert.Equal(new Dictionary<string, int> { { "wheat", 2 } }, Server.GameServer.TakeBackFortyGoods(zid));
+		Server.GameServer.PutBackFortyPackage(zid, new Dictionary<string, int> { { "flour", 1 }, { "corn", 2 } });
+		Assert.True(RunUntilAnswered(() => BackFortyManager.Instance.GetIncomingPackages().Count == 2 && drive.IsArrived()), "the truck did not bring the package");
+		// The send's camera went far past the truck (the back forty's focus offset): the player drags
+		// the farm back until the truck shows.
+		for (int drag = 0; drag < 40 && Camera.main.WorldToScreenPoint(truck.transform.position).z < 10f; drag++)
+		{
+			for (int step = 0; step <= 10; step++)
+			{
+				FingerGestures.FeedFinger(0, new Vector2(568f, 100f + 50f * step));
+				EngineLoop.Run(1);
+			}
+			FingerGestures.LiftFinger(0);
+			EngineLoop.Run(2);
+		}
+		TapEntity(truck);
+		EngineLoop.RunSeconds(3f);
+		Tap(Shown("package_0"));
+		Tap(Shown("package_0"));
+		EngineLoop.RunSeconds(3f);
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Null(Shown("BackFortyIntroDialog(Clone)"));
-		GameObject locked = Shown("GenericLockedPanel(Clone)");
-		Assert.True(locked != null, "the back forty showed no locked panel");
-		Assert.True(locked.transform.Find("Social/Facebook").gameObject.activeInHierarchy, "the panel does not ask to connect");
-		Assert.True(locked.transform.Find("Icons/WebConnect").gameObject.activeSelf, "the panel is not the web farm's");
-		Assert.True(BackFortyManager.Instance.HasSeenFirstTimeIntro(), "the intro was not recorded");
+		Assert.Null(Shown("BackFortyCongratsDialog(Clone)"));
+		Assert.Equal(flour + 1, Currency.GetCount("flour"));
+		Assert.Equal(2, Currency.GetCount("corn"));
 	}
 
 	/// <summary>
