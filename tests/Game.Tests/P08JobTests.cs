@@ -620,8 +620,9 @@ public class P08JobTests : GameTest
 	/// Job 7: at level 5 (the server turns the back forty on), a tap on the new farm's truck shows
 	/// the back forty's intro, then the locked panel, whose button connects the Facebook session the
 	/// web farm needs; the truck comes. Its tap opens the send dialog: with two wheat, three taps on
-	/// the wheat load two (the third is refused), and send: the wheat leaves once the web farm has it
-	/// and the truck drives off. The web farm takes the wheat and sends flour and corn; the truck
+	/// the wheat load two (the third is refused), one on the corn loads it, and send: the goods leave
+	/// once the web farm has them and the truck drives off. The web farm takes them and sends flour
+	/// and corn; the truck
 	/// comes back with them, and a tap on each of its packages unloads it into storage.
 	/// </summary>
 	[Fact]
@@ -638,6 +639,7 @@ public class P08JobTests : GameTest
 			System.Environment.SetEnvironmentVariable("GAME_SERVER_RUNTIME", null);
 		}
 		Currency.Add("wheat", 2, "test");
+		Currency.Add("corn", 1, "test");
 		int flour = Currency.GetCount("flour");
 		GameObject truck = Entity("p08_back_forty_truck");
 		TapOpenBackForty drive = truck.GetComponent<TapOpenBackForty>();
@@ -657,14 +659,15 @@ public class P08JobTests : GameTest
 		Tap(wheatCell);
 		Tap(wheatCell);
 		Assert.Equal("2", wheatCell.transform.Find("Amount").GetComponent<UILabel>().text);
+		Tap(Shown("item_corn"));
 		Tap(Shown("btn-send"));
-		Assert.True(RunUntilAnswered(() => Currency.GetCount("wheat") == 0), "the wheat did not leave");
+		Assert.True(RunUntilAnswered(() => Currency.GetCount("wheat") == 0 && Currency.GetCount("corn") == 0), "the goods did not leave");
 		Assert.True(RunUntilAnswered(() => Shown("BackFortyGoodsWaitingDialog(Clone)") != null), "the truck did not drive off");
 		EngineLoop.RunSeconds(1f);
 		Tap(Shown("BackFortyGoodsWaitingDialog(Clone)").transform.Find("btn-ok").gameObject);
 
 		string zid = Legacy.Wellezo.Dravalin.WellezoUsersessionManager.Singleton.GetSession(Legacy.Wellezo.Dravalin.ZDKSNID.Facebook, false).Zid.ToString(System.Globalization.CultureInfo.InvariantCulture);
-		Assert.Equal(new Dictionary<string, int> { { "wheat", 2 } }, Server.GameServer.TakeBackFortyGoods(zid));
+		Assert.Equal(new Dictionary<string, int> { { "wheat", 2 }, { "corn", 1 } }, Server.GameServer.TakeBackFortyGoods(zid));
 		Server.GameServer.PutBackFortyPackage(zid, new Dictionary<string, int> { { "flour", 1 }, { "corn", 2 } });
 		Assert.True(RunUntilAnswered(() => BackFortyManager.Instance.GetIncomingPackages().Count == 2 && drive.IsArrived()), "the truck did not bring the package");
 		// The send's camera went far past the truck (the back forty's focus offset): the player drags
