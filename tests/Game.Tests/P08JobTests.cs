@@ -622,8 +622,7 @@ public class P08JobTests : GameTest
 	/// web farm needs; the truck comes. Its tap opens the send dialog: with two wheat, three taps on
 	/// the wheat load two (the third is refused), one on the corn loads it, and send: the goods leave
 	/// once the web farm has them and the truck drives off. The web farm takes them and sends flour
-	/// and corn; the truck
-	/// comes back with them, and a tap on each of its packages unloads it into storage.
+	/// and corn; the truck comes back with them, and a tap on each package unloads it into storage.
 	/// </summary>
 	[Fact]
 	public void GoodsAreSentToAndReceivedFromTheBackForty()
