@@ -244,12 +244,15 @@ def ui_dialog_list(dialog_prefabs):
     """ProtoUIManagerData (120): 3 dialogPrefabs (opened by name: the path's end)."""
     return msg((120, msg((3, list(dialog_prefabs)))))
 
-def hero(icon, prefab, visual, visual_ui=None, hero_house=None):
+def hero(icon, prefab, visual, visual_ui=None, hero_house=None, costs=(), card=None):
     """ProtoHero (205 under ProtoMarketItem): 2 icon, 3 prefab, 35 heroHouse (the house it lives in),
     37 visual (the figure's prefab), 38 visualUI (the figure's prefab in the interface, where a
-    dialog shows it)."""
-    return market(msg((205, msg((2, icon), (3, prefab), (35, hero_house), (37, visual), (38, visual_ui)))), None, [], 1,
-                  show_in_market=False)
+    dialog shows it). With costs it is sold on the market's special items with its own card (the
+    market item's 121 overrideMarketPrefab), one at most (109 maxInstances)."""
+    return market(msg((205, msg((2, icon), (3, prefab), (35, hero_house), (37, visual), (38, visual_ui))))
+                  + msg((121, card), (109, 1 if costs else None)),
+                  icon if costs else None, list(costs), 1, show_in_market=bool(costs),
+                  category=MARKET_SPECIAL if costs else None)
 
 def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=(), prefab=None):
     """ProtoRuin (209 under ProtoMarketItem): 2 lootTableId, 3 prefab, 11 timeRequiredForCompletionSeconds,
@@ -883,9 +886,12 @@ ENTRIES = [
     ('BackFortyWebLevelLock', setting('5')),
     ('BackFortyOfferSlots', setting('3')),
     # The truck itself, fixed on the new farm (its entry there names it as the code finds it), and
-    # the back forty's first-time intro dialog.
+    # the back forty's dialogs: the first-time intro, the send, the receive and the goods waiting.
     ('p08_back_forty_truck', msg((218, msg((2, 'Buildings/p08_back_forty_truck'), (8, 1))))),
-    ('SVUIManagerListInfo@p08_back_forty', ui_manager_data([('BackFortyIntroDialog', 'Prefabs/BackForty/BackFortyIntroDialog')])),
+    ('SVUIManagerListInfo@p08_back_forty', ui_manager_data([('BackFortyIntroDialog', 'Prefabs/BackForty/BackFortyIntroDialog'),
+                                                            ('BackFortyDialog', 'Prefabs/BackForty/BackFortyDialog'),
+                                                            ('BackFortyCongratsDialog', 'Prefabs/BackForty/BackFortyCongratsDialog'),
+                                                            ('BackFortyGoodsWaitingDialog', 'Prefabs/BackForty/BackFortyGoodsWaitingDialog')])),
     # The adventure dialog a tap on an idle adventure site opens.
     ('MinNumHeroesToExplore', setting('1')),
     ('SVUIManagerListInfo@p08_adventures', ui_manager_data([('FarmSceneDialog', 'Prefabs/Adventures/FarmSceneDialog')],
@@ -903,16 +909,20 @@ ENTRIES = [
     ('ruin_old_mill', ruin('ruin_old_mill_loot', 3600, 0, 1, prefab='Ruins/ruin_old_mill')),
     ('ruin_old_mill_loot', loot_table([fixed_drop('coin', 20)], [])),
     ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100), (2, 300)], 'Ruins/ruin_prized_cow')),
-    # A farmhand to send out.
+    # A farmhand to send out, sold in the market for 5 cash.
     ('hero_rosie', hero('icon_hero_rosie', 'Prefabs/Heroes/Hero', 'Prefabs/Heroes/HeroCharacter', 'Prefabs/Heroes/HeroCharacter',
-                        'p08_hero_house')),
+                        'p08_hero_house', [('cash', 5)], 'Prefabs/UI/Market/MarketCardHero')),
     # The farmhands' house, fixed on the new farm (ProtoHeroHouse, 231 under ProtoMarketItem: 2 icon,
     # 3 prefab, 25 heroTypes, 30 isTempHero: a tap opens its dialog by type), and that dialog.
     ('p08_hero_house', market(msg((231, msg((2, 'icon_hero_house'), (3, 'Buildings/p08_hero_house'), (25, [msg((1, 0))]),
                                             (30, True)))), None, [], 1, show_in_market=False)),
-    ('SVUIManagerListInfo@p08_hero_house', ui_manager_data([('HeroHouseDialog', 'Prefabs/UI/HeroHouseDialog')])),
-    # The dialog a prized animal's rewards are collected in.
-    ('SVUIManagerListInfo', ui_manager_data([('PrizedAnimalCollect', 'Prefabs/UI/PrizedAnimalCollect')])),
+    ('SVUIManagerListInfo@p08_hero_house', ui_manager_data([('HeroHouseDialog', 'Prefabs/UI/HeroHouseDialog'),
+                                                            ('PremiumPurchaseConfirm', 'Prefabs/UI/PremiumPurchaseConfirm')])),
+    # The dialog a prized animal's rewards are collected in; the dialog its pen's tap opens and the
+    # mastery help that dialog's help button opens.
+    ('SVUIManagerListInfo', ui_manager_data([('PrizedAnimalCollect', 'Prefabs/UI/PrizedAnimalCollect'),
+                                             ('PrizedAnimalDialog', 'Prefabs/UI/PrizedAnimalDialog'),
+                                             ('PrizedAnimalHelp', 'Prefabs/UI/PrizedAnimalHelp')])),
     ('ruin_prized_cow_loot', loot_table([fixed_drop('coin', 30), fixed_drop('mastery', 100)], [])),
     # P08: the crop plot (the FarmPlot setting's 'plot'): a mill of the crops' group, on the new
     # farm; the fast finish's cost curve over the minutes left (a * minutes^m + b, 1 up to the cap).
@@ -923,6 +933,10 @@ ENTRIES = [
     ('SpeedupCurveCoefficientC', setting('0.0')),
     ('SpeedupCurveCoefficientM', setting('0.6')),
     ('SpeedupCurveMaxCost', setting('500')),
+    # The adventures' fast finish (POI): its cost curve over the hours left (a * hours^m + b, times
+    # the multiplier).
+    ('SpeedupCurveCoefficients_Poi', setting('10.0;0.0;0.0;0.6')),
+    ('SpeedupCurveMultiplier_Poi', setting('1')),
     # The storage dialogs the silo and the barn open by name.
     ('SVUIManagerListInfo@p08_storage', ui_dialog_list(['Prefabs/Storage/Silo-New', 'Prefabs/Storage/Barn-New'])),
     # The forager's dialog.
@@ -932,7 +946,13 @@ ENTRIES = [
     # The critter center, fixed on the new farm (it holds the habitats), its dialog and the photo album.
     ('p08_critter_center', msg((218, msg((2, 'Buildings/p08_critter_center'), (8, 1))))),
     ('SVUIManagerListInfo@p08_critters', ui_manager_data([('CritterCenterDialog', 'Prefabs/UI/CritterCenterDialog'),
-                                                          ('CritterCollectionDialog', 'Prefabs/UI/CritterCollectionDialog')])),
+                                                          ('CritterCollectionDialog', 'Prefabs/UI/CritterCollectionDialog'),
+                                                          ('CrittersEUMOTD', 'Prefabs/UI/CrittersEUMOTD'),
+                                                          ('CritterEURewardDialog', 'Prefabs/UI/CritterEURewardDialog')])),
+    # Before it opens by itself, the center's early unlock: its price, and the feed it brings.
+    ('CrittersEUCost', setting('10')),
+    ('Critter_Habitat_Feed_Silver', item('icon_feed_silver')),
+    ('Critter_Habitat_Feed_Gold', item('icon_feed_gold')),
     # The kitchen's good: bread from 2 wheat in ten minutes (ProtoInventoryItem: 3 purchaseCosts,
     # the ingredients; 15 icon; 16 showInBarn; 19 source1, the workshop; 22 creationTimeSeconds).
     ('p08_bread', msg((110, msg((3, pair('wheat', 2)), (15, 'icon_bread'), (16, True), (19, 'workshop_kitchen'), (22, 600),

@@ -23,10 +23,12 @@ namespace Server
 		public readonly TrackService Track = new TrackService();
 		public readonly FunctionService Functions;
 		public readonly RewardService Rewards;
+		public readonly BackFortyService BackForty = new BackFortyService();
 
 		/// <summary>
-		/// Runtime settings by name, as the service would send them: those set up in the
-		/// GAME_SERVER_RUNTIME setting ("name=value;..."), none otherwise.
+		/// Runtime settings by name, as the service would send them: the back forty on, its service
+		/// here and its web farm's app id, then those set up in the GAME_SERVER_RUNTIME setting
+		/// ("name=value;...").
 		/// </summary>
 		public readonly Dictionary<string, object> RuntimeSettings = new Dictionary<string, object>();
 
@@ -41,12 +43,15 @@ namespace Server
 		/// </summary>
 		public readonly long ClockOffset;
 
-		public ServerState()
+		public ServerState(string url)
 		{
 			Trades = new TradeService(Dapi, Guilds);
 			Functions = new FunctionService(Dapi, Guilds, Market);
 			Rewards = new RewardService(Dapi);
 			long.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_CLOCK_OFFSET"), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out ClockOffset);
+			RuntimeSettings["BackFortyEnabled"] = true;
+			RuntimeSettings["BackFortyURL"] = url + "/backforty";
+			RuntimeSettings["BackFortyAppId"] = BackFortyService.WebAppId;
 			string runtime = Environment.GetEnvironmentVariable("GAME_SERVER_RUNTIME") ?? string.Empty;
 			foreach (string setting in runtime.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 			{
@@ -126,6 +131,10 @@ namespace Server
 			else if (root == "networkrewards" && service == "shared")
 			{
 				Rewards.Answer(exchange);
+			}
+			else if (root == "backforty")
+			{
+				BackForty.Answer(exchange);
 			}
 			else if (root == "zruntime")
 			{

@@ -141,6 +141,34 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 5 on an adventure: the old mill's adventure has some 30 minutes left (a saved game); a tap on
+	/// the site opens its dialog on the timer, whose button pays the adventures' speed-up curve
+	/// (10 * 0.5^0.6 hours rounds to 7) and ends the adventure.
+	/// </summary>
+	[Fact]
+	public void AnAdventureIsFinishedFromItsDialogForPremiumCurrency()
+	{
+		SaveGameWith("ruin_old_mill", new Vector3(-30f, 0f, -46f), "RuinBehavior", new Dictionary<string, object>
+		{
+			{ "state", 1L }, { "endTime", SVTime.CurrentUnix() + 1790 },
+		});
+		StartGame();
+		string premium = GameProtoDatabase.GetHardCostCurrencyName();
+		Currency.Add(premium, 10, "test");
+		RuinBehavior ruin = Entity("ruin_old_mill").GetComponent<RuinBehavior>();
+
+		TapEntity(ruin.gameObject);
+		EngineLoop.RunSeconds(1f);
+		Assert.StartsWith("Done in 29m", Shown("ModeTimer").transform.Find("Time").GetComponent<UILabel>().text);
+		Tap(Shown("BuyButton"));
+		EngineLoop.RunSeconds(1f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(3, Currency.GetCount(premium));
+		Assert.True(ruin.SecondsRemainingForExploration <= 0, "the adventure still runs");
+	}
+
+	/// <summary>
 	/// Job 3: a tap on the new farm's idle mill opens its recipe picker; the wheat recipe dragged
 	/// onto the mill takes the wheat and starts the work; a tap on the working mill and its prompt's
 	/// button finish it, and a tap on the done mill harvests the flour.
@@ -312,14 +340,84 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 11: the prized cow's time is up (a saved game, its mastery at level 1 with 100 points, so
-	/// the tend's 100 points raise no level); a tap on its pen opens the collect dialog, whose rewards
-	/// a tap each collects into the inventory.
+	/// Job 11 from the idle pen: a player who owns Rosie (a saved game, the cow's mastery at level 1
+	/// with 100 points) taps the pen; its dialog's help shows the cow's mastery; the locked tend
+	/// button does nothing with no farmhand placed; Rosie's card dragged onto the first place opens
+	/// it and its tap starts the tend (the push prompt that follows declined). A tap on the tending pen
+	/// shows its timer, whose button pays the rest of the hour; a tap on the pen then collects its coins and mastery points.
 	/// </summary>
 	[Fact]
-	public void APrizedAnimalsRewardsAreCollectedFromItsPen()
+	public void APrizedAnimalTendedFromItsDialogGivesItsRewards()
 	{
-		Assert.Equal(30, CollectEndedRuin("ruin_prized_cow", new Vector3(-40f, 0f, 10f), "PrizedAnimalCollect(Clone)", 100));
+		WriteSavedGame(new Dictionary<string, object>
+		{
+			{ "Entities", new Dictionary<string, object> { { "static", new List<object>
+				{
+					new Dictionary<string, object> { { "id", "ruin_prized_cow" }, { "x", -40f }, { "y", 0f }, { "z", 10f },
+						{ "data", new Dictionary<string, object> { { "RuinBehavior", new Dictionary<string, object> { { "mlevel", 1L }, { "mpoints", 100L } } } } } },
+				} } } },
+			{ "HeroManager", RosieOwned() },
+		});
+		StartGame();
+		RuinBehavior pen = Entity("ruin_prized_cow").GetComponent<RuinBehavior>();
+		string premium = GameProtoDatabase.GetHardCostCurrencyName();
+		Currency.Add(premium, 20, "test");
+
+		TapEntity(pen.gameObject);
+		EngineLoop.RunSeconds(1f);
+		Assert.True(Shown("PrizedAnimalDialog(Clone)") != null, "the tap opened no prized animal dialog");
+		Tap(Shown("btn-help"));
+		Assert.Equal("0/200 mastery points", Shown("PrizedAnimalHelp(Clone)").transform.Find("Earned").GetComponent<UILabel>().text);
+		Tap(Shown("PrizedAnimalHelp(Clone)").transform.Find("btn-close").gameObject);
+		EngineLoop.RunSeconds(1f);
+		Tap(Shown("ExploreLocked"));
+		Assert.False(pen.IsExploring, "the tend started with no farmhand placed");
+		UICamera.Drag(Shown("FarmSceneFarmHandCell(Clone)").transform.Find("Model").gameObject, new Vector2(40f, 0f), Shown("pedastal1").transform.position);
+		EngineLoop.RunSeconds(1f);
+		Tap(Shown("Explore"));
+		EngineLoop.RunSeconds(2f);
+		Assert.True(pen.IsExploring, "the tend did not start");
+		Assert.InRange(pen.SecondsRemainingForExploration, 3500, 3600);
+		// The game asks once whether to tell when the farmhands are back: not now.
+		Tap(Shown("DeclineButton"));
+		EngineLoop.RunSeconds(1f);
+
+		TapEntity(pen.gameObject);
+		EngineLoop.RunSeconds(1f);
+		Tap(Shown("BuyButton"));
+		EngineLoop.RunSeconds(2f);
+		int coins = Currency.GetCount("coin");
+		TapEntity(pen.gameObject);
+		EngineLoop.RunSeconds(3f);
+		foreach (FarmSceneCollectReward reward in Object.FindObjectsOfType<FarmSceneCollectReward>())
+		{
+			if (reward.gameObject.activeInHierarchy)
+			{
+				Tap(reward.Button.gameObject);
+			}
+		}
+		EngineLoop.RunSeconds(3f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(10, Currency.GetCount(premium));
+		Assert.Equal(coins + 30, Currency.GetCount("coin"));
+		Assert.Equal(200, pen.MasteryPoints);
+		Assert.False(pen.IsExploring, "the pen is not idle again");
+	}
+
+	/// <summary>
+	/// The hero manager's part of a saved game in which the player owns Rosie, as the game saves its
+	/// own farmhand (under "st": its id and that it is the player's).
+	/// </summary>
+	static Dictionary<string, object> RosieOwned()
+	{
+		return new Dictionary<string, object>
+		{
+			{ "heroes", new Dictionary<string, object> { { "hero_rosie", new Dictionary<string, object>
+				{
+					{ "st", new Dictionary<string, object> { { "uid", "hero_rosie" }, { "isp", true }, { "pid", "hero_rosie" } } },
+				} } } },
+		};
 	}
 
 	/// <summary>
@@ -337,18 +435,12 @@ public class P08JobTests : GameTest
 	/// A saved game where the site's time is up; the player taps the site (once its bar filled up),
 	/// then each reward of the collect dialog it opens. The coins gained; the site is idle again.
 	/// </summary>
-	static int CollectEndedRuin(string ruinId, Vector3 position, string dialogName, long masteryPoints = 0)
+	static int CollectEndedRuin(string ruinId, Vector3 position, string dialogName)
 	{
-		Dictionary<string, object> state = new Dictionary<string, object>
+		SaveGameWith(ruinId, position, "RuinBehavior", new Dictionary<string, object>
 		{
 			{ "state", 1L }, { "endTime", SVTime.CurrentUnix() - 10 },
-		};
-		if (masteryPoints > 0)
-		{
-			state["mlevel"] = 1L;
-			state["mpoints"] = masteryPoints;
-		}
-		SaveGameWith(ruinId, position, "RuinBehavior", state);
+		});
 		StartGame();
 		string coinsId = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
 		int coins = Currency.GetCount(coinsId);
@@ -439,7 +531,8 @@ public class P08JobTests : GameTest
 
 	/// <summary>
 	/// Job 4: a tap on the new farm's kitchen opens its crafting dialog with its good selected; its
-	/// ingredient dragged onto the workshop takes the ingredients and queues the good.
+	/// ingredient dragged onto the workshop takes the ingredients and queues the good, whose recipe
+	/// flies into the first queue slot, which then shows it working.
 	/// </summary>
 	[Fact]
 	public void AGoodCraftedFromTheKitchensDialogIsQueued()
@@ -452,7 +545,9 @@ public class P08JobTests : GameTest
 		GameObject ingredient = Shown("CraftingIngredientCell(Clone)");
 		Assert.True(ingredient != null, "no ingredient shown");
 		UICamera.Drag(ingredient, new Vector2(200f, 0f));
-		EngineLoop.Run(2);
+		EngineLoop.RunSeconds(2f);
+		CraftingQueueSlotViewModel slot = Shown("CraftingDialog(Clone)").transform.Find("Slots/Slot0").GetComponent<CraftingQueueSlotViewModel>();
+		Assert.Equal(CraftingQueueSlotModel.STATE.WORKING, slot.state);
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(0, Currency.GetCount("wheat"));
@@ -522,16 +617,18 @@ public class P08JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 7: at level 5, with the back forty on (its runtime setting), a tap on the new farm's truck
-	/// opens the back forty's first-time intro; its button goes on to the back forty, which needs a
-	/// Facebook session for the web farm (the sign-in stand-in gives none): the locked panel asks
-	/// the player to connect.
+	/// Job 7: at level 5 (the server turns the back forty on), a tap on the new farm's truck shows
+	/// the back forty's intro, then the locked panel, whose button connects the Facebook session the
+	/// web farm needs; the truck comes. Its tap opens the send dialog: with two wheat, three taps on
+	/// the wheat load two (the third is refused), one on the corn loads it, and send: the goods leave
+	/// once the web farm has them and the truck drives off. The web farm takes them and sends flour
+	/// and corn; the truck comes back with them, and a tap on each package unloads it into storage.
 	/// </summary>
 	[Fact]
-	public void TheTruckTappedAtLevelFiveShowsItsIntroThenAsksToConnect()
+	public void GoodsAreSentToAndReceivedFromTheBackForty()
 	{
 		SaveNewFarmAtLevel(5);
-		System.Environment.SetEnvironmentVariable("GAME_SERVER_RUNTIME", "BackFortyEnabled=true");
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_RUNTIME", "BackFortyUpdateSeconds=1");
 		try
 		{
 			StartGame();
@@ -540,21 +637,60 @@ public class P08JobTests : GameTest
 		{
 			System.Environment.SetEnvironmentVariable("GAME_SERVER_RUNTIME", null);
 		}
+		Currency.Add("wheat", 2, "test");
+		Currency.Add("corn", 1, "test");
+		int flour = Currency.GetCount("flour");
 		GameObject truck = Entity("p08_back_forty_truck");
-		Assert.True(truck != null && truck.activeInHierarchy, "no truck on the farm");
+		TapOpenBackForty drive = truck.GetComponent<TapOpenBackForty>();
 
 		TapEntity(truck);
-		Assert.True(Shown("BackFortyIntroDialog(Clone)") != null, "the tap opened no intro");
 		Tap(Shown("ContinueButton"));
 		EngineLoop.RunSeconds(1f);
+		Tap(Shown("GenericLockedPanel(Clone)").transform.Find("Social/Facebook").gameObject);
+		Assert.True(RunUntilAnswered(() => drive.IsArrived() && Shown("GenericLockedPanel(Clone)") == null), "the truck did not come");
+		// The web farm's first news: its welcome basket.
+		Tap(Shown("WelcomeWagonDialog(Clone)").transform.Find("Button").gameObject);
+		TapEntity(truck);
+		EngineLoop.RunSeconds(3f);
+		GameObject wheatCell = Shown("item_wheat");
+		Assert.True(wheatCell != null, "the send dialog shows no wheat");
+		Tap(wheatCell);
+		Tap(wheatCell);
+		Tap(wheatCell);
+		Assert.Equal("2", wheatCell.transform.Find("Amount").GetComponent<UILabel>().text);
+		Tap(Shown("item_corn"));
+		Tap(Shown("btn-send"));
+		Assert.True(RunUntilAnswered(() => Currency.GetCount("wheat") == 0 && Currency.GetCount("corn") == 0), "the goods did not leave");
+		Assert.True(RunUntilAnswered(() => Shown("BackFortyGoodsWaitingDialog(Clone)") != null), "the truck did not drive off");
+		EngineLoop.RunSeconds(1f);
+		Tap(Shown("BackFortyGoodsWaitingDialog(Clone)").transform.Find("btn-ok").gameObject);
+
+		string zid = Legacy.Wellezo.Dravalin.WellezoUsersessionManager.Singleton.GetSession(Legacy.Wellezo.Dravalin.ZDKSNID.Facebook, false).Zid.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		Assert.Equal(new Dictionary<string, int> { { "wheat", 2 }, { "corn", 1 } }, Server.GameServer.TakeBackFortyGoods(zid));
+		Server.GameServer.PutBackFortyPackage(zid, new Dictionary<string, int> { { "flour", 1 }, { "corn", 2 } });
+		Assert.True(RunUntilAnswered(() => BackFortyManager.Instance.GetIncomingPackages().Count == 2 && drive.IsArrived()), "the truck did not bring the package");
+		// The send's camera went far past the truck (the back forty's focus offset): the player drags
+		// the farm back until the truck shows.
+		for (int drag = 0; drag < 40 && Camera.main.WorldToScreenPoint(truck.transform.position).z < 10f; drag++)
+		{
+			for (int step = 0; step <= 10; step++)
+			{
+				FingerGestures.FeedFinger(0, new Vector2(568f, 100f + 50f * step));
+				EngineLoop.Run(1);
+			}
+			FingerGestures.LiftFinger(0);
+			EngineLoop.Run(2);
+		}
+		TapEntity(truck);
+		EngineLoop.RunSeconds(3f);
+		Tap(Shown("package_0"));
+		Tap(Shown("package_0"));
+		EngineLoop.RunSeconds(3f);
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Null(Shown("BackFortyIntroDialog(Clone)"));
-		GameObject locked = Shown("GenericLockedPanel(Clone)");
-		Assert.True(locked != null, "the back forty showed no locked panel");
-		Assert.True(locked.transform.Find("Social").gameObject.activeSelf, "the panel does not ask to connect");
-		Assert.True(locked.transform.Find("Icons/WebConnect").gameObject.activeSelf, "the panel is not the web farm's");
-		Assert.True(BackFortyManager.Instance.HasSeenFirstTimeIntro(), "the intro was not recorded");
+		Assert.Null(Shown("BackFortyCongratsDialog(Clone)"));
+		Assert.Equal(flour + 1, Currency.GetCount("flour"));
+		Assert.Equal(2, Currency.GetCount("corn"));
 	}
 
 	/// <summary>
@@ -572,14 +708,7 @@ public class P08JobTests : GameTest
 				{
 					new Dictionary<string, object> { { "id", "ruin_old_mill" }, { "x", -30f }, { "y", 0f }, { "z", -46f } },
 				} } } },
-			{ "HeroManager", new Dictionary<string, object>
-				{
-					// Rosie as the game saves its own farmhand (under "st": its id and that it is the player's).
-					{ "heroes", new Dictionary<string, object> { { "hero_rosie", new Dictionary<string, object>
-						{
-							{ "st", new Dictionary<string, object> { { "uid", "hero_rosie" }, { "isp", true }, { "pid", "hero_rosie" } } },
-						} } } },
-				} },
+			{ "HeroManager", RosieOwned() },
 		};
 		WriteSavedGame(blob);
 		StartGame();
