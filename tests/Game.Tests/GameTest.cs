@@ -1,10 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net.Http;
 using System.Reflection;
+using System.Text;
+using Server;
 using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
+using Wellezo.Core.Net;
+using Wellezo.Core.UnityUtil;
+using Wellezo.Core.Util;
+using Wellezo.Dravalin.Services.Common;
 using Xunit;
+using Assert = Xunit.Assert;
 
 /// <summary>
 /// The base of the tests that start the game: each test gets a data folder of its own (a fresh
@@ -242,6 +250,35 @@ public abstract class GameTest : IDisposable
 			}
 		}
 		return null;
+	}
+
+	/// <summary>
+	/// A services client signed in as the player: a device registered and a token issued at the
+	/// sign-in batch, the player id assigned to its zid.
+	/// </summary>
+	protected internal static ServiceClientBase SignedInClient(string playerId)
+	{
+		string batch = "{\"c\":[{\"m\":\"auth.registerDevice\",\"al\":{\"password\":\"device-" + playerId + "\"}},{\"m\":\"auth.issueToken\",\"al\":{\"password\":\"device-" + playerId + "\"}}]}";
+		Dictionary<string, object> issued = (Dictionary<string, object>)((Dictionary<string, object>)((List<object>)Dapi(batch)["calls"])[1])["data"];
+		Dapi("{\"t\":{\"u\":\"" + issued["zid"] + "\"},\"c\":[{\"m\":\"PlayerId.assign\",\"al\":{\"appId\":\"5003\",\"playerId\":\"" + playerId + "\"}}]}");
+		NetSettings netSettings = new NetSettings { ActiveCheckPort = new Uri(GameServer.Url).Port };
+		NetPackage net = new NetPackage(new UnityWebClient(netSettings), new UnityThreadDispatcher(), netSettings);
+		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = "5003", WellezoServiceUrl = GameServer.Url + "/pbr/" }.Build();
+		ServicesCommonPackage common = new ServicesCommonPackage(net, settings);
+		ServiceSession session = new ServiceSession("device-" + playerId, new Zid(issued["zid"].ToString()), Snid.Anonymous, new Snuid(playerId));
+		session.SetToken((string)issued["token"], DateTime.UtcNow.AddHours(1));
+		session.SetPlayerId(new Pid(playerId));
+		common.Client.SetSession(session);
+		return common.Client;
+	}
+
+	static Dictionary<string, object> Dapi(string payload)
+	{
+		using (HttpClient http = new HttpClient())
+		{
+			HttpResponseMessage reply = http.PostAsync(GameServer.Url + "/dapi", new StringContent("v=1&p=" + Uri.EscapeDataString(payload), Encoding.UTF8, "application/x-www-form-urlencoded")).Result;
+			return (Dictionary<string, object>)ServerJson.Parse(reply.Content.ReadAsStringAsync().Result);
+		}
 	}
 
 	/// <summary>

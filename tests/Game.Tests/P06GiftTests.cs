@@ -66,7 +66,7 @@ public class P06GiftTests : GameTest
 		Assert.False(accept.activeInHierarchy);
 
 		Assert.Equal(wheat + 2, InventoryHelper.Currency.GetCount("wheat"));
-		Assert.True(RunUntilAnswered(() => GiftsOnTheServerFor(P15ServerTests.SignedInClient("3401"), me).Count == 0), "the gift stayed open on the server");
+		Assert.True(RunUntilAnswered(() => GiftsOnTheServerFor(GameTest.SignedInClient("3401"), me).Count == 0), "the gift stayed open on the server");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -115,7 +115,7 @@ public class P06GiftTests : GameTest
 		Assert.True(RunUntilAnswered(() => sent != null), "the send got no answer");
 
 		Assert.Equal(1, sent);
-		Dictionary<string, object> held = (Dictionary<string, object>)Assert.Single(GiftsOnTheServerFor(P15ServerTests.SignedInClient("3402"), "3402"));
+		Dictionary<string, object> held = (Dictionary<string, object>)Assert.Single(GiftsOnTheServerFor(GameTest.SignedInClient("3402"), "3402"));
 		Dictionary<string, object> entity = (Dictionary<string, object>)held["entity"];
 		Assert.Equal(me, entity["ownerId"].ToString());
 		Assert.Equal("wheat", entity["itemId"].ToString());
@@ -140,7 +140,7 @@ public class P06GiftTests : GameTest
 		}
 		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = WellezoConstants.AppId, WellezoServiceUrl = Server.GameServer.Url + "/pbr/" }.Build();
 		SendInviteResult invited = null;
-		new GraphService(P15ServerTests.SignedInClient(other), settings).SendInvite(new Pid(SVGameManager.PlayerIDString), BondType.Friend).Callback(task => invited = task.Result);
+		new GraphService(GameTest.SignedInClient(other), settings).SendInvite(new Pid(SVGameManager.PlayerIDString), BondType.Friend).Callback(task => invited = task.Result);
 		Assert.True(RunUntilAnswered(() => invited != null), "their invite got no answer");
 		Assert.True(invited.IsSuccessful);
 
@@ -177,7 +177,7 @@ public class P06GiftTests : GameTest
 		Transform panel = center.transform.Find("Contents/SunshineContent/SendGifts");
 		Assert.True(EngineLoop.RunUntil(() => OfferedCell(panel.Find("FriendList/ScrollView/Grid"), "4913") != null, kMaxFrames), "the friend was not listed");
 		Tap(panel.Find("SendButton").gameObject);
-		Assert.True(RunUntilAnswered(() => GiftsOnTheServerFor(P15ServerTests.SignedInClient("4913"), "4913").Count == 1), "the gift did not reach the server");
+		Assert.True(RunUntilAnswered(() => GiftsOnTheServerFor(GameTest.SignedInClient("4913"), "4913").Count == 1), "the gift did not reach the server");
 		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
 	}
 
@@ -206,11 +206,11 @@ public class P06GiftTests : GameTest
 		Tap(OfferedCell(list, "4912").MFSCheckBox.gameObject);
 		Tap(panel.Find("SendButton").gameObject);
 
-		Assert.True(RunUntilAnswered(() => GiftsOnTheServerFor(P15ServerTests.SignedInClient("4911"), "4911").Count == 1), "the gift did not reach the server");
-		Dictionary<string, object> entity = (Dictionary<string, object>)((Dictionary<string, object>)GiftsOnTheServerFor(P15ServerTests.SignedInClient("4911"), "4911")[0])["entity"];
+		Assert.True(RunUntilAnswered(() => GiftsOnTheServerFor(GameTest.SignedInClient("4911"), "4911").Count == 1), "the gift did not reach the server");
+		Dictionary<string, object> entity = (Dictionary<string, object>)((Dictionary<string, object>)GiftsOnTheServerFor(GameTest.SignedInClient("4911"), "4911")[0])["entity"];
 		Assert.Equal(me, entity["ownerId"].ToString());
 		Assert.Equal("speedseed", entity["itemId"].ToString());
-		Assert.Empty(GiftsOnTheServerFor(P15ServerTests.SignedInClient("4912"), "4912"));
+		Assert.Empty(GiftsOnTheServerFor(GameTest.SignedInClient("4912"), "4912"));
 		Assert.True(EngineLoop.RunUntil(() => OfferedCell(list, "4912") != null && OfferedCell(list, "4911") == null, kMaxFrames), "the list was not drawn again without the friend sent to");
 		// A search shows the friend sent to, unpickable, as sent today.
 		panel.Find("Search").GetComponent<UIInput>().value = "Meadow";

@@ -48,7 +48,7 @@ public class P06JobTests : GameTest
 	/// </summary>
 	internal static void SendGift(string from, string itemId, int amount)
 	{
-		ServiceClientBase sender = P15ServerTests.SignedInClient(from);
+		ServiceClientBase sender = GameTest.SignedInClient(from);
 		MarketV2EntitySocial sent = new MarketV2EntitySocial(from, SVGameManager.PlayerIDString, itemId, amount, new List<string> { SocialGiftManager.kDestinationTagPrefix + "0" }, (int)SocialGiftManager.RequestType.SendGift);
 		Dictionary<string, object> entry = new Dictionary<string, object>
 		{
@@ -66,7 +66,7 @@ public class P06JobTests : GameTest
 	/// </summary>
 	internal static void AnotherPlayersAlliance(string leader, string name)
 	{
-		ServiceClientBase client = P15ServerTests.SignedInClient(leader);
+		ServiceClientBase client = GameTest.SignedInClient(leader);
 		string url = WellezoConstants.GuildsUrlV2 + "/app/" + WellezoConstants.AppId + "/guild";
 		Dictionary<string, object> guild = new Dictionary<string, object> { { "name", name }, { "description", "all welcome" }, { "creatorPlayerId", leader }, { "meta", new Dictionary<string, object> { { "language", "en" } } } };
 		Assert.Contains("CREATE_SUCCESS", P06GiftTests.Request(client, url, WebMethod.Post, guild).Text);

@@ -185,7 +185,7 @@ public class P10JobTests : GameTest
 		UnityEngine.Random.seed = 21;
 		int segment = UnityEngine.Random.Range(0, TradingManager.NUM_SEARCH_SEGMENTS);
 		TradingService seller = new TradingService();
-		seller.Initialize(P15ServerTests.SignedInClient("3201"));
+		seller.Initialize(GameTest.SignedInClient("3201"));
 		TradingOffer posted = TradingOffer.CreateOffer("3201_wheat", "wheat", null, 2, 10, "coin", false, true, false, 0, segment);
 		List<TradingOffer> sellersOffers = null;
 		seller.PostOffer(posted, (zid, offers) => sellersOffers = offers, null, "simple");
@@ -242,7 +242,7 @@ public class P10JobTests : GameTest
 		SeafarerOffer mine = SeafarerManager.Instance.CreateOffer("wheat", 2, 10, false);
 		Assert.True(RunUntilAnswered(() => TradingManager.Instance.GetPendingCreateOffers().Count == 0), "the post got no answer");
 		TradingService buyer = new TradingService();
-		buyer.Initialize(P15ServerTests.SignedInClient("3301"));
+		buyer.Initialize(GameTest.SignedInClient("3301"));
 		List<TradingOffer> bought = null;
 		// The other player's client sends its own player id as the buyer's.
 		string me = TradingService.PlayerId;
