@@ -114,8 +114,8 @@ public static class GameScenes
 		// The player values the scene sets: the wholesaler's active and rest seconds (P11 data).
 		new SceneObject("TuningManager").With("TuningManager", "initialTuning", new List<TuningKeyValues>
 		{
-			new TuningKeyValues { key = "p11_wh_D", value = 3600f },
-			new TuningKeyValues { key = "p11_wh_C", value = 600f },
+			new TuningKeyValues { key = "wholesaler_tuning_D", value = 3600f },
+			new TuningKeyValues { key = "wholesaler_tuning_C", value = 600f },
 		}),
 		new SceneObject("ItemManager").With("ItemManager"),
 		new SceneObject("SVQuestManager").With("SVQuestManager"),

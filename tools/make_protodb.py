@@ -365,7 +365,7 @@ def backporch_decoration(icon, prefab, costs, level_unlock, sell_price):
 # --- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of chance,
 # prize boxes ------------------------------------------------------------------------------------
 
-def p11_item(icon, source=None, offer_price=0, offer_xp=0, make_seconds=0, level_unlock=None,
+def goods_item(icon, source=None, offer_price=0, offer_xp=0, make_seconds=0, level_unlock=None,
              show_in_barn=True, hide_in_merchant=99, hide_in_dragon=99, prize_box=None, seafaring=()):
     """ProtoInventoryItem (110): 15 icon, 9 levelUnlock, 16 showInBarn, 19 source1,
     27 creationTimeFromScratchSeconds, 43 hideInMerchantLevel, 45 offerPrice, 46 offerXp,
@@ -374,7 +374,7 @@ def p11_item(icon, source=None, offer_price=0, offer_xp=0, make_seconds=0, level
                          (27, make_seconds or None), (43, hide_in_merchant or None), (45, offer_price or None),
                          (46, offer_xp or None), (47, hide_in_dragon or None), (83, prize_box), *trade(seafaring))))
 
-def p11_merchant(min_offers, max_offers, offer_wait, active_seconds, wait_seconds, sources, level_unlock=1,
+def merchant_data(min_offers, max_offers, offer_wait, active_seconds, wait_seconds, sources, level_unlock=1,
                  check_crafting=False, prefab=None):
     """ProtoMerchant (206 under ProtoMarketItem 1001, 104 levelUnlock): 34 maxOffers, 35 minOffers,
     36 offerWaitSeconds, 38 activeSeconds, 39 waitSeconds, 46 sources (ProtoMerchantSource:
@@ -386,7 +386,7 @@ def p11_merchant(min_offers, max_offers, offer_wait, active_seconds, wait_second
                                     (49, 1.0), (50, 1.0), (51, check_crafting or None))),
                           (104, level_unlock))))
 
-def p11_workshop(level_unlock):
+def goods_workshop(level_unlock):
     """ProtoWorkshop (210 under ProtoMarketItem 1001, 104 levelUnlock), no fields of its own."""
     return msg((1001, msg((210, b''), (104, level_unlock))))
 
@@ -436,7 +436,7 @@ def reel_drop(item_id, amount):
 TOURNAMENT_REEL = reward_reel('tournament_reel_loot', ('coin', 10), ('cash', 1), 'tournament_reel_free_spin',
                               'tournament_reel_loot', 3, 'wheat')
 
-def p11_ui_dialogs(prefab_from_component, dialog_prefabs):
+def dialogs_by_component(prefab_from_component, dialog_prefabs):
     """ProtoUIManagerData (120): 3 dialogPrefabs (opened by name), 5 prefabNameFromComponentType."""
     return msg((120, msg((3, list(dialog_prefabs)), (5, [msg((1, k), (2, v)) for k, v in prefab_from_component]))))
 
@@ -690,7 +690,7 @@ ENTRIES = [
     ('motd_rate_game', motd('Dialogs/RateThisGame', RATE_THIS_GAME, 5, 86400)),
     # ---- Market, purchases, boosts (P10): the market's dialog (by its component, for the
     # market's openers) and how many decorations may stand on the farm.
-    ('SVUIManagerListInfo@p10_market', ui_manager_data([('Market', 'Prefabs/UI/Market/Market'),
+    ('SVUIManagerListInfo@market', ui_manager_data([('Market', 'Prefabs/UI/Market/Market'),
                                                         ('MarketBoostPurchaseConfirm', 'Prefabs/UI/Market/MarketBoostPurchaseConfirm'),
                                                         ('MotdMainDialog', 'Prefabs/UI/Motd/MotdMainDialog'),
                                                         ('IAPv2Dialog', 'Prefabs/UI/IAPv2Dialog')])),
@@ -699,14 +699,14 @@ ENTRIES = [
     ('BuyPage_NewDialog', setting(expression=expr('0'))),
     # The purchase collection (a pack MOTD, job 19): a scarecrow and a bench bought with coins from its
     # cards, opened by its HUD button until the end time; then placed from the market for free.
-    ('p10_deco_scarecrow', market(decoration('icon_scarecrow', 'Decorations/p10_deco_scarecrow'), 'icon_scarecrow',
+    ('deco_scarecrow', market(decoration('icon_scarecrow', 'Decorations/deco_scarecrow'), 'icon_scarecrow',
                                   [('coin', 15)], 1, priority=2, sell_price=3, category=MARKET_DECORATION)),
-    ('p10_deco_bench', market(decoration('icon_bench', 'Decorations/p10_deco_bench'), 'icon_bench',
+    ('deco_bench', market(decoration('icon_bench', 'Decorations/deco_bench'), 'icon_bench',
                               [('coin', 20)], 1, priority=3, sell_price=4, category=MARKET_DECORATION)),
-    ('p10_motd_collection', motd('Prefabs/UI/Motd/PurchaseMOTD', BONO_COLLECTION, 1, 0)),
+    ('motd_collection', motd('Prefabs/UI/Motd/PurchaseMOTD', BONO_COLLECTION, 1, 0)),
     ('PurchaseCollection_Active', setting(expression=expr('1'))),
-    ('PurchaseCollection_IAP_IDs', setting('p10_deco_scarecrow,p10_deco_bench')),
-    ('PurchaseCollectionKey', setting('p10_collection')),
+    ('PurchaseCollection_IAP_IDs', setting('deco_scarecrow,deco_bench')),
+    ('PurchaseCollectionKey', setting('collection')),
     ('PurchaseCollectionEndTimestamp', setting(expression=expr('2000000000'))),
     ('PurchaseCollectionBuyAllDiscount', setting('0')),
     # Twice-is-nice offers (after a real-money purchase, which the store stand-in never completes): off.
@@ -716,38 +716,38 @@ ENTRIES = [
     # A quest, the orderboard and an event.
     ('quest_first_harvest', quest('ftue', [('quest_first_harvest_task', 'quest_first_harvest', RESOURCE_CHANGED, 'wheat', 3)],
                                   giver='granny', on_complete_actions=[('OpenDynamicQuestSeriesActiveQuest', 'dq_farm_series', 'true')])),
-    ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'), ['p12_order_schema'])),
+    ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'), ['order_schema'])),
     ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
     # ---- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of
     # chance, prize boxes.
     # Goods the merchants ask for: made at two workshops, quick (jam), middling (pie), slow (cake);
     # a pearl, a shell and a coral are the lighthouse's rare treasures (the next order takes one the
     # last did not).
-    ('p11_bakery', p11_workshop(1)),
-    ('p11_dairy', p11_workshop(1)),
-    ('p11_jam', p11_item('icon_jam', 'p11_bakery', offer_price=20, offer_xp=2, make_seconds=60, level_unlock=1, seafaring=(1, 5, 10, 25))),
-    ('p11_pie', p11_item('icon_pie', 'p11_bakery', offer_price=40, offer_xp=4, make_seconds=900, level_unlock=1, seafaring=(1, 5, 20, 50))),
-    ('p11_cheese', p11_item('icon_cheese', 'p11_dairy', offer_price=30, offer_xp=3, make_seconds=120, level_unlock=1, seafaring=(1, 5, 15, 40))),
-    ('p11_cake', p11_item('icon_cake', 'p11_dairy', offer_price=90, offer_xp=9, make_seconds=7200, level_unlock=1, seafaring=(1, 5, 45, 110))),
-    ('p11_pearl', p11_item('icon_pearl', offer_price=150, offer_xp=15, level_unlock=1, show_in_barn=False)),
-    ('p11_shell', p11_item('icon_shell', offer_price=150, offer_xp=15, level_unlock=1, show_in_barn=False)),
-    ('p11_coral', p11_item('icon_coral', offer_price=150, offer_xp=15, level_unlock=1, show_in_barn=False)),
+    ('bakery', goods_workshop(1)),
+    ('dairy', goods_workshop(1)),
+    ('jam', goods_item('icon_jam', 'bakery', offer_price=20, offer_xp=2, make_seconds=60, level_unlock=1, seafaring=(1, 5, 10, 25))),
+    ('pie', goods_item('icon_pie', 'bakery', offer_price=40, offer_xp=4, make_seconds=900, level_unlock=1, seafaring=(1, 5, 20, 50))),
+    ('cheese', goods_item('icon_cheese', 'dairy', offer_price=30, offer_xp=3, make_seconds=120, level_unlock=1, seafaring=(1, 5, 15, 40))),
+    ('cake', goods_item('icon_cake', 'dairy', offer_price=90, offer_xp=9, make_seconds=7200, level_unlock=1, seafaring=(1, 5, 45, 110))),
+    ('pearl', goods_item('icon_pearl', offer_price=150, offer_xp=15, level_unlock=1, show_in_barn=False)),
+    ('shell', goods_item('icon_shell', offer_price=150, offer_xp=15, level_unlock=1, show_in_barn=False)),
+    ('coral', goods_item('icon_coral', offer_price=150, offer_xp=15, level_unlock=1, show_in_barn=False)),
     ('normal_stack_0', stack_size_table(0, 2, 4, 'normal')),
     # The visiting merchant: two offers, one from each workshop.
-    ('p11_merchant', p11_merchant(2, 3, 600, 0, 0, [('p11_merchant', 'p11_bakery', 50, 1, 0),
-                                                    ('p11_merchant', 'p11_dairy', 50, 1, 0)],
-                                  prefab='Merchants/p11_merchant')),
-    ('deck_eee_stamps_1', deck([('p11_stamp_gold', 1.0, 1)], 4)),
-    ('p11_stamp_gold', item('icon_stamp_gold')),
+    ('merchant_visiting', merchant_data(2, 3, 600, 0, 0, [('merchant_visiting', 'bakery', 50, 1, 0),
+                                                    ('merchant_visiting', 'dairy', 50, 1, 0)],
+                                  prefab='Merchants/merchant_visiting')),
+    ('deck_eee_stamps_1', deck([('stamp_gold', 1.0, 1)], 4)),
+    ('stamp_gold', item('icon_stamp_gold')),
     # The lighthouse merchant: farmland (1) and keepsake (2) goods, the treasures (3);
     # its order is six goods picked by the tunings' cards.
-    ('p11_lighthouse', p11_merchant(6, 6, 0, 86400, 3600, [('p11_lighthouse', 'p11_jam', 0, 0, 1),
-                                                           ('p11_lighthouse', 'p11_cheese', 0, 0, 2),
-                                                           ('p11_lighthouse', 'p11_pie', 0, 0, 1),
-                                                           ('p11_lighthouse', 'p11_cake', 0, 0, 2),
-                                                           ('p11_lighthouse', 'p11_pearl', 0, 0, 3),
-                                                           ('p11_lighthouse', 'p11_shell', 0, 0, 3),
-                                                           ('p11_lighthouse', 'p11_coral', 0, 0, 3)],
+    ('lighthouse', merchant_data(6, 6, 0, 86400, 3600, [('lighthouse', 'jam', 0, 0, 1),
+                                                           ('lighthouse', 'cheese', 0, 0, 2),
+                                                           ('lighthouse', 'pie', 0, 0, 1),
+                                                           ('lighthouse', 'cake', 0, 0, 2),
+                                                           ('lighthouse', 'pearl', 0, 0, 3),
+                                                           ('lighthouse', 'shell', 0, 0, 3),
+                                                           ('lighthouse', 'coral', 0, 0, 3)],
                                     prefab='Lighthouse/Lighthouse_01')),
     ('LighthouseIsFeatureEnabled', setting(expression=expr('2', '1', '>'))),
     ('Map_Piece_01', item('icon_map_piece')),
@@ -768,21 +768,21 @@ ENTRIES = [
     ('LHHardMaximumItemStack', tuning('2')),
     # The dragon merchant (wholesaler's crates): a quick, a middling and a slow good, the order's
     # difficulty (E3D) from a tuning; two goods of each kind, as the next order takes none of the
-    # last's. It opens at level 3, whose crates hold three. On the new farm (Merchants/p11_dragon).
-    ('p11_dragon', p11_merchant(3, 3, 0, 86400, 3600, [('p11_dragon', 'p11_jam', 0, 0, 0),
-                                                       ('p11_dragon', 'p11_pie', 0, 0, 0),
-                                                       ('p11_dragon', 'p11_cake', 0, 0, 0),
-                                                       ('p11_dragon', 'p11_cheese', 0, 0, 0),
-                                                       ('p11_dragon', 'p11_butter', 0, 0, 0),
-                                                       ('p11_dragon', 'p11_honey', 0, 0, 0)],
-                                check_crafting=True, level_unlock=3, prefab='Merchants/p11_dragon')),
-    ('p11_butter', p11_item('icon_butter', offer_price=50, offer_xp=5, make_seconds=1200, level_unlock=1, seafaring=(1, 5, 25, 60))),
-    ('p11_honey', p11_item('icon_honey', offer_price=80, offer_xp=8, make_seconds=3600, level_unlock=1, seafaring=(1, 5, 40, 100))),
+    # last's. It opens at level 3, whose crates hold three. On the new farm (Merchants/merchant_dragon).
+    ('merchant_dragon', merchant_data(3, 3, 0, 86400, 3600, [('merchant_dragon', 'jam', 0, 0, 0),
+                                                       ('merchant_dragon', 'pie', 0, 0, 0),
+                                                       ('merchant_dragon', 'cake', 0, 0, 0),
+                                                       ('merchant_dragon', 'cheese', 0, 0, 0),
+                                                       ('merchant_dragon', 'butter', 0, 0, 0),
+                                                       ('merchant_dragon', 'honey', 0, 0, 0)],
+                                check_crafting=True, level_unlock=3, prefab='Merchants/merchant_dragon')),
+    ('butter', goods_item('icon_butter', offer_price=50, offer_xp=5, make_seconds=1200, level_unlock=1, seafaring=(1, 5, 25, 60))),
+    ('honey', goods_item('icon_honey', offer_price=80, offer_xp=8, make_seconds=3600, level_unlock=1, seafaring=(1, 5, 40, 100))),
     # Its dialog's buy-through: a quarter off the missing goods' price, at most 50 keys.
     ('WholesalerDiscount', tuning('0.25')),
     ('WholesalerBuyThroughMaxKeys', tuning(expression=expr('50'))),
-    ('E3dTuningId', setting('p11_e3d')),
-    ('p11_e3d', tuning(expression=expr('5'))),
+    ('E3dTuningId', setting('merchant_e3d')),
+    ('merchant_e3d', tuning(expression=expr('5'))),
     # A returning player's difficulty: the same, so a later order keeps it.
     ('WholesalerLapserTuningReset', tuning(expression=expr('5'))),
     ('WholesalerShortTime', tuning('5')),
@@ -795,7 +795,7 @@ ENTRIES = [
     ('SeafarerUnlockLevel', setting('1')),
     ('SeafarerExtraSlotUnlockLevel', setting('1')),
     ('SeafaringDefaultTradePct', setting('100')),
-    ('p11_seafarer', market(decoration('icon_seafarer', 'Seafarer/p11_seafarer'), 'icon_seafarer', [], 1,
+    ('seafarer', market(decoration('icon_seafarer', 'Seafarer/seafarer'), 'icon_seafarer', [], 1,
                             show_in_market=False)),
     # The sea: two sectors of 4 tiles of 10 units, searched with a net that takes two seconds; the
     # boat that sails out to them.
@@ -803,49 +803,49 @@ ENTRIES = [
     ('tileSize', setting('10')),
     ('0,0', sea_sector()),
     ('1,0', sea_sector()),
-    ('p11_sea', treasure_hunt([('Net_01', 2, 'p11_net_loot')])),
-    ('p11_boat', market(decoration('icon_boat', 'TreasureHunting/TreasureHuntingBoat'), 'icon_boat', [], 1,
+    ('treasure_sea', treasure_hunt([('Net_01', 2, 'net_loot')])),
+    ('treasure_boat', market(decoration('icon_boat', 'TreasureHunting/TreasureHuntingBoat'), 'icon_boat', [], 1,
                         show_in_market=False)),
     ('Net_01', item('icon_net')),
-    ('p11_net_loot', loot_table([fixed_drop('Map_Piece_01', 1), fixed_drop('coin', 25)], [])),
+    ('net_loot', loot_table([fixed_drop('Map_Piece_01', 1), fixed_drop('coin', 25)], [])),
     # The wholesaler: a timed set of two orders and a bulk reward for filling both.
-    ('p11_wholesaler', timed_orderboard('p11_wh_', expr('2'), [('wheat:2', 'coin:10,xp:3'), ('corn:1', 'coin:5')],
-                                        'p11_bulk_loot')),
-    ('p11_bulk_loot', loot_table([fixed_drop('coin', 50)], [])),
-    ('p11_wholesaler_dock', market(decoration('icon_wholesaler', 'Wholesaler/p11_wholesaler'), 'icon_wholesaler', [], 1,
+    ('wholesaler', timed_orderboard('wholesaler_tuning_', expr('2'), [('wheat:2', 'coin:10,xp:3'), ('corn:1', 'coin:5')],
+                                        'bulk_loot')),
+    ('bulk_loot', loot_table([fixed_drop('coin', 50)], [])),
+    ('wholesaler_dock', market(decoration('icon_wholesaler', 'Wholesaler/wholesaler'), 'icon_wholesaler', [], 1,
                                    show_in_market=False)),
     # The game of chance: three cards from two loot tables, one free pick, 10 coins a game.
     ('GameOfChanceUnlockLevel', setting('1')),
     ('GOC_RevealAllMultiplier', setting('1')),
-    ('p11_goc', game_of_chance('p11_goc_tables', 1, 3, [('coin', 10)], [('cash', 1)])),
-    ('p11_goc_tables', weighted_list([('p11_goc_wheat', 1.0), ('p11_goc_corn', 1.0)])),
-    ('p11_goc_wheat', loot_table([fixed_drop('wheat', 4)], [])),
-    ('p11_goc_corn', loot_table([fixed_drop('corn', 2)], [])),
+    ('game_of_chance_games', game_of_chance('game_of_chance_tables', 1, 3, [('coin', 10)], [('cash', 1)])),
+    ('game_of_chance_tables', weighted_list([('game_of_chance_wheat', 1.0), ('game_of_chance_corn', 1.0)])),
+    ('game_of_chance_wheat', loot_table([fixed_drop('wheat', 4)], [])),
+    ('game_of_chance_corn', loot_table([fixed_drop('corn', 2)], [])),
     # Its spot on the farm (a tap opens the game of chance's dialog, named by the setting).
     ('GameOfChanceDialog', setting('GameOfChanceDialog')),
     # Its settings: the winners' feed searches the board's first ten; a won coral is posted to it;
     # three credits for 5 keys.
-    ('game_of_chance_global_settings', game_of_chance_settings((0, 10), [('p11_coral', 1, 10)], [([('key', 5)], 3)])),
-    ('p11_game_of_chance', market(decoration('icon_game_of_chance', 'GameOfChance/p11_game_of_chance'),
+    ('game_of_chance_global_settings', game_of_chance_settings((0, 10), [('coral', 1, 10)], [([('key', 5)], 3)])),
+    ('game_of_chance', market(decoration('icon_game_of_chance', 'GameOfChance/game_of_chance'),
                                   'icon_game_of_chance', [], 1, show_in_market=False)),
     # A prize box: an item whose box rolls the chest's loot table once.
-    ('p11_prizebox', p11_item('icon_prizebox', prize_box='p11_prizebox_def', show_in_barn=False,
+    ('prizebox_daily', goods_item('icon_prizebox', prize_box='prizebox_daily_def', show_in_barn=False,
                               hide_in_merchant=None, hide_in_dragon=None)),
-    ('p11_prizebox_def', prize_box(['p11_chest_loot'], [1], dialog='PrizeBoxDialog', prefab='Prefabs/UI/PrizeBox_p11')),
+    ('prizebox_daily_def', prize_box(['chest_loot'], [1], dialog='PrizeBoxDialog', prefab='Prefabs/UI/PrizeBox_p11')),
     # The daily treasure chest's spot on the farm and the chest's goods (its fixed drops).
-    ('p11_daily_chest', market(decoration('icon_chest', 'Props/DailyTreasureChest'), 'icon_chest', [], 1,
+    ('daily_chest', market(decoration('icon_chest', 'Props/DailyTreasureChest'), 'icon_chest', [], 1,
                                show_in_market=False)),
-    ('DailyTreasureChest_loot', loot_table([fixed_drop('wheat', 5), fixed_drop('p11_prizebox', 1)], [])),
+    ('DailyTreasureChest_loot', loot_table([fixed_drop('wheat', 5), fixed_drop('prizebox_daily', 1)], [])),
     # The special events' queue (a prize box's dialog waits in it, EVENT_MANAGER): it pumps a
     # second after the start and each second after; prize boxes have no limit.
     ('SpecialEventInitialWaitSeconds', setting('1')),
     ('SpecialEventBetweenWaitSeconds', setting('1')),
     ('SpecialEvent_EVENT_MANAGER_Limit', setting('-1')),
-    ('p11_chest_loot', loot_table([fixed_drop('coin', 20), fixed_drop('eggs', 1)], [])),
+    ('chest_loot', loot_table([fixed_drop('coin', 20), fixed_drop('eggs', 1)], [])),
     # An order's loot bonus.
-    ('p11_bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
+    ('bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
     # The views P11's code opens by their component type.
-    ('SVUIManagerListInfo@p11', p11_ui_dialogs([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog'),
+    ('SVUIManagerListInfo@merchants', dialogs_by_component([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog'),
                                                 ('WholesalerInfoDialog', 'Prefabs/UI/WholesalerInfoDialog'),
                                                 ('DragonMerchantCompleteDialog', 'Prefabs/UI/DragonMerchantCompleteDialog'),
                                                 ('DragonMerchantWaitDialog', 'Prefabs/UI/DragonMerchantWaitDialog'),
@@ -853,7 +853,7 @@ ENTRIES = [
                                                ['Prefabs/UI/PrizeBoxDialog', 'Prefabs/UI/WholesalerDialog',
                                                 'Prefabs/UI/GameOfChanceDialog'])),
     # The weekly tournament's reward reel (TOURNAMENT_REEL): its goods and its free spin.
-    ('tournament_reel_loot', loot_table([], [reel_drop('wheat', 5), reel_drop('p11_jam', 2), reel_drop('p11_cheese', 2)])),
+    ('tournament_reel_loot', loot_table([], [reel_drop('wheat', 5), reel_drop('jam', 2), reel_drop('cheese', 2)])),
     ('tournament_reel_free_spin', item('icon_free_spin')),
     # ---- end of P11
 
@@ -887,14 +887,14 @@ ENTRIES = [
     ('BackFortyOfferSlots', setting('3')),
     # The truck itself, fixed on the new farm (its entry there names it as the code finds it), and
     # the back forty's dialogs: the first-time intro, the send, the receive and the goods waiting.
-    ('p08_back_forty_truck', msg((218, msg((2, 'Buildings/p08_back_forty_truck'), (8, 1))))),
-    ('SVUIManagerListInfo@p08_back_forty', ui_manager_data([('BackFortyIntroDialog', 'Prefabs/BackForty/BackFortyIntroDialog'),
+    ('back_forty_truck', msg((218, msg((2, 'Buildings/back_forty_truck'), (8, 1))))),
+    ('SVUIManagerListInfo@back_forty', ui_manager_data([('BackFortyIntroDialog', 'Prefabs/BackForty/BackFortyIntroDialog'),
                                                             ('BackFortyDialog', 'Prefabs/BackForty/BackFortyDialog'),
                                                             ('BackFortyCongratsDialog', 'Prefabs/BackForty/BackFortyCongratsDialog'),
                                                             ('BackFortyGoodsWaitingDialog', 'Prefabs/BackForty/BackFortyGoodsWaitingDialog')])),
     # The adventure dialog a tap on an idle adventure site opens.
     ('MinNumHeroesToExplore', setting('1')),
-    ('SVUIManagerListInfo@p08_adventures', ui_manager_data([('FarmSceneDialog', 'Prefabs/Adventures/FarmSceneDialog')],
+    ('SVUIManagerListInfo@adventures', ui_manager_data([('FarmSceneDialog', 'Prefabs/Adventures/FarmSceneDialog')],
                                                            ['Prefabs/Adventures/FarmScene-CollectPrizes'])),
     # A critter habitat: a treat of seeds (3 coins in the treat shop: 3 purchaseCosts, 15 icon,
     # 24 sellPrice) brings a bunny in ten minutes, which leaves coins.
@@ -911,12 +911,12 @@ ENTRIES = [
     ('ruin_prized_cow', ruin('ruin_prized_cow_loot', 3600, 1, 1, [(0, 0), (1, 100), (2, 300)], 'Ruins/ruin_prized_cow')),
     # A farmhand to send out, sold in the market for 5 cash.
     ('hero_rosie', hero('icon_hero_rosie', 'Prefabs/Heroes/Hero', 'Prefabs/Heroes/HeroCharacter', 'Prefabs/Heroes/HeroCharacter',
-                        'p08_hero_house', [('cash', 5)], 'Prefabs/UI/Market/MarketCardHero')),
+                        'hero_house', [('cash', 5)], 'Prefabs/UI/Market/MarketCardHero')),
     # The farmhands' house, fixed on the new farm (ProtoHeroHouse, 231 under ProtoMarketItem: 2 icon,
     # 3 prefab, 25 heroTypes, 30 isTempHero: a tap opens its dialog by type), and that dialog.
-    ('p08_hero_house', market(msg((231, msg((2, 'icon_hero_house'), (3, 'Buildings/p08_hero_house'), (25, [msg((1, 0))]),
+    ('hero_house', market(msg((231, msg((2, 'icon_hero_house'), (3, 'Buildings/hero_house'), (25, [msg((1, 0))]),
                                             (30, True)))), None, [], 1, show_in_market=False)),
-    ('SVUIManagerListInfo@p08_hero_house', ui_manager_data([('HeroHouseDialog', 'Prefabs/UI/HeroHouseDialog'),
+    ('SVUIManagerListInfo@hero_house', ui_manager_data([('HeroHouseDialog', 'Prefabs/UI/HeroHouseDialog'),
                                                             ('PremiumPurchaseConfirm', 'Prefabs/UI/PremiumPurchaseConfirm')])),
     # The dialog a prized animal's rewards are collected in; the dialog its pen's tap opens and the
     # mastery help that dialog's help button opens.
@@ -938,14 +938,14 @@ ENTRIES = [
     ('SpeedupCurveCoefficients_Poi', setting('10.0;0.0;0.0;0.6')),
     ('SpeedupCurveMultiplier_Poi', setting('1')),
     # The storage dialogs the silo and the barn open by name.
-    ('SVUIManagerListInfo@p08_storage', ui_dialog_list(['Prefabs/Storage/Silo-New', 'Prefabs/Storage/Barn-New'])),
+    ('SVUIManagerListInfo@storage', ui_dialog_list(['Prefabs/Storage/Silo-New', 'Prefabs/Storage/Barn-New'])),
     # The forager's dialog.
-    ('SVUIManagerListInfo@p08_dialogs', ui_manager_data([('HirableForagerDialog', 'Prefabs/UI/HirableForagerDialog'),
+    ('SVUIManagerListInfo@dialogs', ui_manager_data([('HirableForagerDialog', 'Prefabs/UI/HirableForagerDialog'),
                                                          ('CritterBuyTreatsDialog', 'Prefabs/UI/CritterBuyTreatsDialog'),
                                                          ('CraftingDialog', 'Prefabs/Crafting/CraftingDialog')])),
     # The critter center, fixed on the new farm (it holds the habitats), its dialog and the photo album.
-    ('p08_critter_center', msg((218, msg((2, 'Buildings/p08_critter_center'), (8, 1))))),
-    ('SVUIManagerListInfo@p08_critters', ui_manager_data([('CritterCenterDialog', 'Prefabs/UI/CritterCenterDialog'),
+    ('critter_center', msg((218, msg((2, 'Buildings/critter_center'), (8, 1))))),
+    ('SVUIManagerListInfo@critters', ui_manager_data([('CritterCenterDialog', 'Prefabs/UI/CritterCenterDialog'),
                                                           ('CritterCollectionDialog', 'Prefabs/UI/CritterCollectionDialog'),
                                                           ('CrittersEUMOTD', 'Prefabs/UI/CrittersEUMOTD'),
                                                           ('CritterEURewardDialog', 'Prefabs/UI/CritterEURewardDialog')])),
@@ -955,21 +955,21 @@ ENTRIES = [
     ('Critter_Habitat_Feed_Gold', item('icon_feed_gold')),
     # The kitchen's good: bread from 2 wheat in ten minutes (ProtoInventoryItem: 3 purchaseCosts,
     # the ingredients; 15 icon; 16 showInBarn; 19 source1, the workshop; 22 creationTimeSeconds).
-    ('p08_bread', msg((110, msg((3, pair('wheat', 2)), (15, 'icon_bread'), (16, True), (19, 'workshop_kitchen'), (22, 600),
+    ('bread', msg((110, msg((3, pair('wheat', 2)), (15, 'icon_bread'), (16, True), (19, 'workshop_kitchen'), (22, 600),
                                 (26, 'weekly_challenge_crafting_loot'))))),
     # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the
     # loot of the first band's days); the cross-promo reward's loot table.
-    ('p12_board', scripted_orderboard(expr('2'), expr('60'), [('p12_board_1', 'wheat:2', 'coin:10,xp:3'),
-                                                               ('p12_board_2', 'corn:1', 'coin:5'),
-                                                               ('p12_board_3', 'wheat:1', 'coin:4')],
-                                      [('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], ['p12_order_schema'])),
+    ('farm_orders', scripted_orderboard(expr('2'), expr('60'), [('farm_orders_1', 'wheat:2', 'coin:10,xp:3'),
+                                                               ('farm_orders_2', 'corn:1', 'coin:5'),
+                                                               ('farm_orders_3', 'wheat:1', 'coin:4')],
+                                      [('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], ['order_schema'])),
     # The orders the boards generate: one crop task of 1 to 3 (of the crops the player's level
     # has), for a coin and the order loot (an item's value is its offer price times the global
     # multiplier; the crops have none).
-    ('p12_order_schema', order_schema([1, 1, 1], [1], 3, 0.25, 'p12_order_loot')),
-    ('p12_order_loot', loot_table([fixed_drop('coin', 8), fixed_drop('xp', 2)], [])),
+    ('order_schema', order_schema([1, 1, 1], [1], 3, 0.25, 'order_loot')),
+    ('order_loot', loot_table([fixed_drop('coin', 8), fixed_drop('xp', 2)], [])),
     ('GlobalItemValueMultiplier', setting('1')),
     ('quest_corn_delivery', quest_with_rewards('farming', [('quest_corn_delivery_task', 'quest_corn_delivery', RESOURCE_CHANGED, 'corn', 5)],
                                                [('coin', 25)], giver='granny')),
@@ -979,10 +979,10 @@ ENTRIES = [
     ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot', icon='icn-achvmnt-001', reward_item='coin', steps=1)),
     # The next achievement of the farm group, from level 3: 10 corn sold (none yet), and the
     # castle keep dialog (its achievements tab) that the HUD button and the castle keep open.
-    ('p12_ach_corn_seller', achievement('farm', 1, expr('0'), 'ach_first_farm_loot', level_unlock=3, icon='icn-achvmnt-002',
+    ('ach_corn_seller', achievement('farm', 1, expr('0'), 'ach_first_farm_loot', level_unlock=3, icon='icn-achvmnt-002',
                                         reward_item='coin', steps=10)),
-    # The order board that stands on the new farm (job 31): a building showing p12_board's orders.
-    ('p12_orderboard', msg((218, msg((2, 'Buildings/p12_orderboard'), (8, 1))))),
+    # The order board that stands on the new farm (job 31): a building showing farm_orders's orders.
+    ('building_orderboard', msg((218, msg((2, 'Buildings/building_orderboard'), (8, 1))))),
     # The farmhouse and the barn the tutorial builds (job 34), in ruins on the new farm: two hours'
     # construction each, rushed for premium currency on the construction speed-up curve.
     ('Farmhouse_01', building('Buildings/Farmhouse_01', 1, 7200)),
@@ -1023,23 +1023,23 @@ ENTRIES = [
                                      ('EnsureMinimumResource', 'currency', 'cash', '10'),
                                      ('ForceFastFinishAction', 'Construction_Barn_01')],
                                     spawns_from='FTUE_PHASE1_Farmhouse')),
-    ('SVUIManagerListInfo@p12_ftue', ui_manager_data([], ['Prefabs/UI/FTUE/FTUE-Dialog-a'])),
+    ('SVUIManagerListInfo@ftue', ui_manager_data([], ['Prefabs/UI/FTUE/FTUE-Dialog-a'])),
     ('SpeedupCurveCoefficients_Construction', setting('1.0;0.0;0.0;0.6')),
     ('SpeedupCurveMultiplier_Construction', setting('1')),
-    ('SVUIManagerListInfo@p12', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog'),
+    ('SVUIManagerListInfo@progression', ui_manager_data([('CastleKeepDialog', 'Prefabs/UI/CastleKeepDialog'),
                                                  ('WelcomeWagonDialog', 'Prefabs/UI/WelcomeWagonDialog'),
                                                  ('MidLevelDialog', 'Prefabs/UI/MidLevelDialog')],
                                                 ['Prefabs/UI/LevelUpPopup', 'Prefabs/UI/TOSLevelUpPopup'])),
     # The level-up dialog of level 2 (job 37): what the level unlocks, and 5 wheat awarded.
-    ('p12_levelup_2', custom_level_up_dialog(2, 'p12_levelup_2_loot')),
-    ('p12_levelup_2_loot', loot_table([fixed_drop('wheat', 5)], [])),
+    ('levelup_2', custom_level_up_dialog(2, 'levelup_2_loot')),
+    ('levelup_2_loot', loot_table([fixed_drop('wheat', 5)], [])),
     # The mid-level dialog (job 37): 60 xp on the way to level 2 awards 4 corn
     # (ProtoCustomMidLevelDialog 233: 2 xpRequirement, 3 lootTableId; the encouragement tuning 1
     # takes the first loot table).
-    ('p12_midlevel_60', msg((233, msg((2, 60), (3, 'p12_midlevel_60_loot'))))),
-    ('p12_midlevel_60_loot', loot_table([fixed_drop('corn', 4)], [])),
+    ('midlevel_60', msg((233, msg((2, 60), (3, 'midlevel_60_loot'))))),
+    ('midlevel_60_loot', loot_table([fixed_drop('corn', 4)], [])),
     # The next level's preview (job 37), opened by a tap on the HUD's level bar.
-    ('SVUIManagerListInfo@p12_levelup', ui_manager_data([('XPLevelUpInfoDialog', 'Prefabs/UI/XPLevelUpInfoDialog'),
+    ('SVUIManagerListInfo@levelup', ui_manager_data([('XPLevelUpInfoDialog', 'Prefabs/UI/XPLevelUpInfoDialog'),
                                                         ('MasteryLevelUp', 'Prefabs/UI/MasteryLevelUp')])),
     # Mastery (job 37): the item of the mastery points a prized animal's tend gives (the cow's
     # collect dialog shows it).
@@ -1054,8 +1054,8 @@ ENTRIES = [
     # for its hour. The first harvest's quest opens its quest once collected.
     ('dq_farm_series', dynamic_quest_series([('dq_farm_quest', 'dq_farm_loot'), ('dq_farm_quest_b', 'dq_farm_loot')], 3600,
                                             ['dq_farm_quest_history', 'dq_farm_task_history', 'dq_farm_level_range'],
-                                            [('p12_dq_task_eggs', 1)], 'dq_farm_', giver='granny')),
-    ('p12_dq_task_eggs', dynamic_quest_task(['animals'], RESOURCE_CHANGED, 'eggs', expr('2'))),
+                                            [('dq_task_farm_eggs', 1)], 'dq_farm_', giver='granny')),
+    ('dq_task_farm_eggs', dynamic_quest_task(['animals'], RESOURCE_CHANGED, 'eggs', expr('2'))),
     ('dq_farm_DifficultyMultiplier', tuning(expression=expr('1'))),
     # The game's default board (the dynamic quests read its orders): one order, 1 corn for 5 coins.
     ('Default_Orderboard_01', scripted_orderboard(expr('1'), expr('60'), [('default_board_1', 'corn:1', 'coin:5')])),
@@ -1089,8 +1089,8 @@ ENTRIES = [
     ('xpromo_reward', loot_table([fixed_drop('cash', 3)], [])),
     # Cross-promo rewards (job 40): the shared rewards' card (MotdCardType.VilleRewards, 43), opened by
     # the HUD's shared rewards button; the redeem, grant and cross-promotion reward dialogs.
-    ('p12_motd_ville_rewards', motd('Prefabs/UI/Motd/SharedRewardOnBoard', 43, 1, 0)),
-    ('SVUIManagerListInfo@p12_xpromo', ui_manager_data([('SharedRewardRedeemDialog', 'Prefabs/UI/SharedRewards/SharedRewardRedeemDialog'),
+    ('motd_ville_rewards', motd('Prefabs/UI/Motd/SharedRewardOnBoard', 43, 1, 0)),
+    ('SVUIManagerListInfo@xpromo', ui_manager_data([('SharedRewardRedeemDialog', 'Prefabs/UI/SharedRewards/SharedRewardRedeemDialog'),
                                                         ('SharedRewardGrantDialog', 'Prefabs/UI/SharedRewards/SharedRewardGrantDialog'),
                                                         ('XPromoRewardDialogViewModel', 'Prefabs/UI/SharedRewards/XPromoRewardDialog')])),
     # P07: settings the start reads. The level cap (PlayerManager, SVLevelManager): the highest of
@@ -1104,124 +1104,124 @@ ENTRIES = [
 
     # ---- Events and leaderboards (P05): a weekly challenge (tiers 100/200/300 points a week), a
     # leaderboard event, and a Connect-4 event with one phase and one 4x4 offer set of wheat and corn.
-    ('p05_wc_points', item('icon_wc_points')),
-    ('p05_event_points', item('icon_event_points')),
+    ('wc_points', item('icon_wc_points')),
+    ('event_points', item('icon_event_points')),
     # The Connect-4 set's prize box: opened in its own dialog (version 2 prize boxes), it rolls
     # its loot table once.
-    ('p05_prize_box', msg((110, msg((15, 'icon_prize_box'), (83, 'connect4_prizebox'), (84, True))))),
+    ('connect4_prize_box', msg((110, msg((15, 'icon_prize_box'), (83, 'connect4_prizebox'), (84, True))))),
     ('connect4_prizebox', prize_box(['connect4_prizebox_loot'], [1], dialog='PrizeBoxV2Connect4Dialog',
                                     prefab='Prefabs/UI/Events/Connect4PrizeBox')),
     ('connect4_prizebox_loot', loot_table([fixed_drop('coin', 15), fixed_drop('wheat', 3)], [])),
-    ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'p05_wc_points',
+    ('WeeklyChallenge_1', weekly_challenge(expr('0'), expr('2000000000'), 7 * 86400, 'wc_points',
                                            [(expr('100'), [1, 2, 3])],
-                                           tournaments=[('p05_wc_tournament', '', 'p06_weekly', TOURNAMENT_REEL)], intro_quest='p05_wc_intro',
+                                           tournaments=[('wc_tournament', '', 'weekly_tournament', TOURNAMENT_REEL)], intro_quest='wc_intro',
                                            temp_buildings=['Weekly_Challenge_Cart_01'], gem_dialog='WeeklyChallengeMain')),
     # The weekly challenge's points come with crafted goods (a good's crafting loot, 26 craftingLoot:
     # bread's gives 50).
-    ('weekly_challenge_crafting_loot', loot_table([fixed_drop('p05_wc_points', 50)], [])),
+    ('weekly_challenge_crafting_loot', loot_table([fixed_drop('wc_points', 50)], [])),
     # The weekly challenge's cart on the farm (Resources/NewGame/NewFarm.json).
-    ('p05_wc_cart', market(decoration('icon_wc_cart', 'Prefabs/Events/WeeklyCart'), 'icon_wc_cart', [], 1, show_in_market=False)),
+    ('wc_cart', market(decoration('icon_wc_cart', 'Prefabs/Events/WeeklyCart'), 'icon_wc_cart', [], 1, show_in_market=False)),
     # The weekly challenge's tutorial ends with the week's first points; its intro card.
-    ('p05_wc_intro', paid_quest('p05_weekly_intro', [('p05_wc_intro_task', 'p05_wc_intro', RESOURCE_CHANGED, 'p05_wc_points', 1, 0)], False, True)),
-    ('p05_wc_intro_motd', motd('Prefabs/UI/Events/WeeklyIntroCard', EVENT_INTRO, 1, 0)),
+    ('wc_intro', paid_quest('weekly_intro', [('wc_intro_task', 'wc_intro', RESOURCE_CHANGED, 'wc_points', 1, 0)], False, True)),
+    ('wc_intro_motd', motd('Prefabs/UI/Events/WeeklyIntroCard', EVENT_INTRO, 1, 0)),
     # The leaderboard event's bonus chest: a quest (gain 5 corn) whose reward the player collects.
-    ('p05_leaderboard_event', leaderboard_event(expr('0'), expr('2000000000'), 'p05_event_points',
-                                                bonus_quests=[('p05_lb_bonus', 'p05_lb_bonus_reward', False, 1)],
-                                                stages=['p06_weekly'], gem_dialog='LeaderboardMain',
-                                                temp_buildings=['p05_lb_building'])),
+    ('leaderboard_event', leaderboard_event(expr('0'), expr('2000000000'), 'event_points',
+                                                bonus_quests=[('lb_bonus', 'lb_bonus_reward', False, 1)],
+                                                stages=['weekly_tournament'], gem_dialog='LeaderboardMain',
+                                                temp_buildings=['lb_building'])),
     # The leaderboard event's building on the farm (Resources/NewGame/NewFarm.json).
-    ('p05_lb_building', market(decoration('icon_lb_building', 'Prefabs/Events/LeaderboardBuilding'), 'icon_lb_building', [], 1,
+    ('lb_building', market(decoration('icon_lb_building', 'Prefabs/Events/LeaderboardBuilding'), 'icon_lb_building', [], 1,
                                show_in_market=False)),
-    ('p05_lb_bonus', paid_quest('p05_leaderboard_bonus', [('p05_lb_bonus_task', 'p05_lb_bonus', RESOURCE_CHANGED, 'corn', 5, 0)], True)),
-    ('p05_lb_bonus_reward', loot_table([fixed_drop('coin', 30)], [])),
-    ('p05_connect4', connect4_event(expr('0'), expr('2000000000'), [('p05_c4_phase1', 'p05_c4_phase1_quest')],
-                                    ['p05_c4_set1'], 'p05_event_points',
-                                    [('p05_event_points', 50, 'p05_prize_box'), ('p05_event_points', 120, 'p05_prize_box'),
-                                     ('p05_event_points', 200, 'p05_prize_box')],
-                                    order_board_dialog='Connect4Main', gem_dialog='Connect4Main', intro_quest='p05_c4_intro')),
+    ('lb_bonus', paid_quest('leaderboard_bonus', [('lb_bonus_task', 'lb_bonus', RESOURCE_CHANGED, 'corn', 5, 0)], True)),
+    ('lb_bonus_reward', loot_table([fixed_drop('coin', 30)], [])),
+    ('connect4', connect4_event(expr('0'), expr('2000000000'), [('c4_phase1', 'c4_phase1_quest')],
+                                    ['c4_set1'], 'event_points',
+                                    [('event_points', 50, 'connect4_prize_box'), ('event_points', 120, 'connect4_prize_box'),
+                                     ('event_points', 200, 'connect4_prize_box')],
+                                    order_board_dialog='Connect4Main', gem_dialog='Connect4Main', intro_quest='c4_intro')),
     # The Connect-4 event's tutorial ends with the first points from a sold offer.
-    ('p05_c4_intro', paid_quest('p05_connect4_intro', [('p05_c4_intro_task', 'p05_c4_intro', RESOURCE_CHANGED, 'p05_event_points', 1, 0)], False, True)),
+    ('c4_intro', paid_quest('connect4_intro', [('c4_intro_task', 'c4_intro', RESOURCE_CHANGED, 'event_points', 1, 0)], False, True)),
     # The events' intro cards (MotdCardType.EventIntro), shown from the HUD's event buttons.
-    ('p05_c4_intro_motd', motd('Prefabs/UI/Events/Connect4IntroCard', EVENT_INTRO, 1, 0)),
-    ('SVUIManagerListInfo@p05_events', event_ui([],
+    ('c4_intro_motd', motd('Prefabs/UI/Events/Connect4IntroCard', EVENT_INTRO, 1, 0)),
+    ('SVUIManagerListInfo@events', event_ui([],
                                                 ['Prefabs/UI/Events/Connect4Main', 'Prefabs/UI/Events/CraftingMain',
                                                  'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog',
                                                  'Prefabs/UI/Events/LeaderboardMain', 'Prefabs/UI/Events/ThemedContentMain',
                                                  'Prefabs/UI/Events/CoopMain', 'Prefabs/UI/Events/PrizeBoxV2Connect4Dialog'])),
     # A running theme of one phase (gain 30 corn, or complete it now for 6 cash), shown from the HUD.
-    ('p05_theme', themed_content('p05_theme_name', expr('0'), expr('2000000000'), [('p05_theme_phase1', 'icon_theme_phase1')])),
-    ('p05_theme_phase1', paid_quest('p05_theme', [('p05_theme_task1', 'p05_theme_phase1', RESOURCE_CHANGED, 'corn', 30, 6)], True)),
-    ('p05_c4_phase1_quest', quest('p05_connect4', [('p05_c4_phase1_task', 'p05_c4_phase1_quest', RESOURCE_CHANGED, 'p05_event_points', 500)],
+    ('theme', themed_content('theme_name', expr('0'), expr('2000000000'), [('theme_phase1', 'icon_theme_phase1')])),
+    ('theme_phase1', paid_quest('theme', [('theme_task1', 'theme_phase1', RESOURCE_CHANGED, 'corn', 30, 6)], True)),
+    ('c4_phase1_quest', quest('connect4', [('c4_phase1_task', 'c4_phase1_quest', RESOURCE_CHANGED, 'event_points', 500)],
                                   auto_start=False)),
-    ('p05_c4_set1', connect4_offer_set(20, 600, 10,
-                                       [('p05_c4_o%d' % n, 'wheat' if n % 2 == 0 else 'corn', 2, 5, 10, 2) for n in range(16)])),
+    ('c4_set1', connect4_offer_set(20, 600, 10,
+                                       [('c4_o%d' % n, 'wheat' if n % 2 == 0 else 'corn', 2, 5, 10, 2) for n in range(16)])),
     # A crafting event of two phases (wheat, then corn), its intro quest (gain a wheat) and a
     # bonus quest; an event board event counting corn.
-    ('p05_crafting', crafting_event(expr('0'), expr('2000000000'),
-                                    [('p05_cr_phase1', 'p05_cr_reward', 'p05_cr_phase1_quest'),
-                                     ('p05_cr_phase2', 'p05_cr_reward', 'p05_cr_phase2_quest')],
-                                    intro_quest='p05_cr_intro', bonus_quests=[('p05_cr_bonus', 'p05_cr_reward', False)],
-                                    end_quest='p05_cr_end', gem_dialog='CraftingMain', reward_dialog='CraftingReward')),
+    ('crafting', crafting_event(expr('0'), expr('2000000000'),
+                                    [('cr_phase1', 'cr_reward', 'cr_phase1_quest'),
+                                     ('cr_phase2', 'cr_reward', 'cr_phase2_quest')],
+                                    intro_quest='cr_intro', bonus_quests=[('cr_bonus', 'cr_reward', False)],
+                                    end_quest='cr_end', gem_dialog='CraftingMain', reward_dialog='CraftingReward')),
     # The crafting event's end sequence ends with the next wheat gained.
-    ('p05_cr_end', paid_quest('p05_crafting_end', [('p05_cr_end_task', 'p05_cr_end', RESOURCE_CHANGED, 'wheat', 1, 0)], False, True)),
-    ('p05_cr_intro_motd', motd('Prefabs/UI/Events/CraftingIntroCard', EVENT_INTRO, 1, 0)),
-    ('p05_cr_intro', paid_quest('p05_crafting', [('p05_cr_intro_task', 'p05_cr_intro', RESOURCE_CHANGED, 'wheat', 1, 0)], False, True)),
-    ('p05_cr_phase1_quest', paid_quest('p05_crafting', [('p05_cr_phase1_task', 'p05_cr_phase1_quest', RESOURCE_CHANGED, 'wheat', 20, 10)], False)),
-    ('p05_cr_phase2_quest', paid_quest('p05_crafting', [('p05_cr_phase2_task', 'p05_cr_phase2_quest', RESOURCE_CHANGED, 'corn', 20, 10)], False)),
-    ('p05_cr_bonus', paid_quest('p05_crafting_bonus', [('p05_cr_bonus_task', 'p05_cr_bonus', RESOURCE_CHANGED, 'flour', 5, 0)], True)),
-    ('p05_cr_reward', loot_table([fixed_drop('coin', 25)], [])),
-    ('p05_board_event', event_board_event(1, expr('0'), expr('2000000000'), 'p05_board_quest', [10, 40, 50])),
+    ('cr_end', paid_quest('crafting_end', [('cr_end_task', 'cr_end', RESOURCE_CHANGED, 'wheat', 1, 0)], False, True)),
+    ('cr_intro_motd', motd('Prefabs/UI/Events/CraftingIntroCard', EVENT_INTRO, 1, 0)),
+    ('cr_intro', paid_quest('crafting', [('cr_intro_task', 'cr_intro', RESOURCE_CHANGED, 'wheat', 1, 0)], False, True)),
+    ('cr_phase1_quest', paid_quest('crafting', [('cr_phase1_task', 'cr_phase1_quest', RESOURCE_CHANGED, 'wheat', 20, 10)], False)),
+    ('cr_phase2_quest', paid_quest('crafting', [('cr_phase2_task', 'cr_phase2_quest', RESOURCE_CHANGED, 'corn', 20, 10)], False)),
+    ('cr_bonus', paid_quest('crafting_bonus', [('cr_bonus_task', 'cr_bonus', RESOURCE_CHANGED, 'flour', 5, 0)], True)),
+    ('cr_reward', loot_table([fixed_drop('coin', 25)], [])),
+    ('event_board_quests_event', event_board_event(1, expr('0'), expr('2000000000'), 'event_board_quests_quest', [10, 40, 50])),
     # The event board on the farm (Resources/NewGame/NewFarm.json), which the HUD's event board
     # button pans to; its button shows while the expression holds.
-    ('p05_event_board', market(decoration('icon_event_board', 'Prefabs/Events/EventBoard'), 'icon_event_board', [], 1,
+    ('event_board', market(decoration('icon_event_board', 'Prefabs/Events/EventBoard'), 'icon_event_board', [], 1,
                                show_in_market=False)),
     ('EventBoardHUDIconExpression', setting(expression=expr('1'))),
-    ('p05_board_quest', paid_quest('p05_board', [('p05_board_task', 'p05_board_quest', RESOURCE_CHANGED, 'corn', 100, 0)], True)),
+    ('event_board_quests_quest', paid_quest('event_board_quests', [('event_board_quests_task', 'event_board_quests_quest', RESOURCE_CHANGED, 'corn', 100, 0)], True)),
     # The co-op challenge's first goal: days times points a day times members.
     ('NumDays', setting('3')),
     ('PointsPerDay', setting('10')),
     # A co-op event of two challenges (40 coins for each won); its intro quest asks the player to
-    # join a co-op, and the runtime setting p05_coop_challenge names the challenge the co-op is on.
-    ('p05_coop', coop_event(expr('0'), expr('2000000000'),
-                            [('p05_coop_c1', expr('0'), expr('2000000000'), 'p05_coop_reward', 3, 'P05Coop'),
-                             ('p05_coop_c2', expr('0'), expr('2000000000'), 'p05_coop_reward', 3, 'P05Coop2')],
-                            [('p05_coop_theme', 'p05_coop_merchant')], 'eventPoints', 'p05_coop_challenge',
-                            intro_quest='p05_coop_intro', gem_dialog='CoopMain')),
-    ('p05_coop_intro_motd', motd('Prefabs/UI/Events/CoopIntroCard', EVENT_INTRO, 1, 0)),
+    # join a co-op, and the runtime setting coop_challenge names the challenge the co-op is on.
+    ('coop', coop_event(expr('0'), expr('2000000000'),
+                            [('coop_c1', expr('0'), expr('2000000000'), 'coop_reward', 3, 'CoopHarvest'),
+                             ('coop_c2', expr('0'), expr('2000000000'), 'coop_reward', 3, 'CoopHarvest2')],
+                            [('coop_theme', 'coop_merchant')], 'eventPoints', 'coop_challenge',
+                            intro_quest='coop_intro', gem_dialog='CoopMain')),
+    ('coop_intro_motd', motd('Prefabs/UI/Events/CoopIntroCard', EVENT_INTRO, 1, 0)),
     # The co-op's points: sold offers pay them in the currency, from which the co-op's merchant
     # moves them to the player's eventPoints inventory (under the event's id).
     ('eventPoints', item('icon_coop_points')),
     # The co-op challenge's merchant (its theme's): two offers of 10 points each, from the goods of
     # the player's level (four at level 1, so a sold offer always has a replacement).
-    ('p05_coop_merchant', coop_merchant(2, [('p05_coop_merchant', 'wheat', 50, 2, 100),
-                                            ('p05_coop_merchant', 'nails', 50, 5, 100),
-                                            ('p05_coop_merchant', 'p11_jam', 50, 5, 100),
-                                            ('p05_coop_merchant', 'p11_cheese', 50, 5, 100),
-                                            ('p05_coop_merchant', 'corn', 50, 5, 100),
-                                            ('p05_coop_merchant', 'flour', 50, 5, 100)])),
+    ('coop_merchant', coop_merchant(2, [('coop_merchant', 'wheat', 50, 2, 100),
+                                            ('coop_merchant', 'nails', 50, 5, 100),
+                                            ('coop_merchant', 'jam', 50, 5, 100),
+                                            ('coop_merchant', 'cheese', 50, 5, 100),
+                                            ('coop_merchant', 'corn', 50, 5, 100),
+                                            ('coop_merchant', 'flour', 50, 5, 100)])),
     # The event merchant's offer tuning, per event (<event id>_<name>): offers of 10 points, stacks
     # of at most 20 and a barn's worth, an hour to four to fill.
-    ('p05_coop_EventOffer_MaxStackTimeToComplete', tuning(expression=expr('600'))),
-    ('p05_coop_EventOffer_MaxStackCap', tuning(expression=expr('20'))),
-    ('p05_coop_EventOffer_MedianLimit', tuning('100')),
-    ('p05_coop_EventOffer_SmallestOrderEPMin', tuning(expression=expr('10'))),
-    ('p05_coop_EventOffer_SmallestOrderEPMax', tuning(expression=expr('10'))),
-    ('p05_coop_EventOffer_EventPointsToVMedianRatio', tuning(expression=expr('10'))),
-    ('p05_coop_EventOffer_VRangeToVMedianRatio', tuning(expression=expr('2'))),
-    ('p05_coop_EventOffer_BarnCapPercent', tuning(expression=expr('100'))),
-    ('p05_coop_EventOffer_TargetRetryPercent', tuning(expression=expr('50'))),
-    ('p05_coop_EventOffer_MinStackTimeToComplete', tuning(expression=expr('60'))),
-    ('p05_coop_EventOffer_FinalTimeCap', tuning(expression=expr('240'))),
-    ('p05_coop_EventOffer_ExtraTimePercentage', tuning(expression=expr('0'))),
-    ('p05_coop_reward', loot_table([fixed_drop('coin', 40)], [])),
-    ('p05_coop_intro', paid_quest('p05_coop', [('p05_coop_intro_task', 'p05_coop_intro', JOIN_ALLIANCE, None, 1, 0)], False, True)),
+    ('coop_EventOffer_MaxStackTimeToComplete', tuning(expression=expr('600'))),
+    ('coop_EventOffer_MaxStackCap', tuning(expression=expr('20'))),
+    ('coop_EventOffer_MedianLimit', tuning('100')),
+    ('coop_EventOffer_SmallestOrderEPMin', tuning(expression=expr('10'))),
+    ('coop_EventOffer_SmallestOrderEPMax', tuning(expression=expr('10'))),
+    ('coop_EventOffer_EventPointsToVMedianRatio', tuning(expression=expr('10'))),
+    ('coop_EventOffer_VRangeToVMedianRatio', tuning(expression=expr('2'))),
+    ('coop_EventOffer_BarnCapPercent', tuning(expression=expr('100'))),
+    ('coop_EventOffer_TargetRetryPercent', tuning(expression=expr('50'))),
+    ('coop_EventOffer_MinStackTimeToComplete', tuning(expression=expr('60'))),
+    ('coop_EventOffer_FinalTimeCap', tuning(expression=expr('240'))),
+    ('coop_EventOffer_ExtraTimePercentage', tuning(expression=expr('0'))),
+    ('coop_reward', loot_table([fixed_drop('coin', 40)], [])),
+    ('coop_intro', paid_quest('coop', [('coop_intro_task', 'coop_intro', JOIN_ALLIANCE, None, 1, 0)], False, True)),
     # ---- end of events and leaderboards
     # P09: the world grid (eight cells of tileSize (P11, above) to a plot), land expansion and its
     # parts.
     ('tilesPerExpansion', setting('8')),
     # The world's one map zone (ProtoMapZone 119: 4 isActive, 5/6 the first cell's x and y, 7/8 its
     # cells across): four plots each way around the origin, the world edges placement keeps to.
-    ('p09_world_zone', msg((119, msg((4, True), (5, -32), (6, -32), (7, 64), (8, 64))))),
+    ('world_zone', msg((119, msg((4, True), (5, -32), (6, -32), (7, 64), (8, 64))))),
     ('FirstExpansionUnlockLevel', setting('1')),
     ('AsymPartRare_exp_setting', setting('deed')),
     ('AsymPartUncommon_exp_setting', setting('mallet')),
@@ -1245,26 +1245,26 @@ ENTRIES = [
     ('obstacle_rock', market(obstacle('Obstacles/obstacle_rock', 'axe', 1, 'obstacle_loot', 1, True, True),
                              'icon_rock', [], 1, show_in_market=False)),
     # The dialog a tap on a plot not yet bought opens (the land expansion dialog inside the locked panel).
-    ('SVUIManagerListInfo@p09_world', ui_manager_data([('GenericLockedPanel', 'Prefabs/UI/GenericLockedPanel')])),
+    ('SVUIManagerListInfo@world', ui_manager_data([('GenericLockedPanel', 'Prefabs/UI/GenericLockedPanel')])),
     # A shed in ruins on the new farm: a tap on its construction site rebuilds it and pays its
     # construction loot.
-    ('p09_building_shed', msg((218, msg((2, 'Buildings/building_shed'), (8, 1), (6, 'p09_shed_loot'))))),
-    ('p09_shed_loot', loot_table([fixed_drop('xp', 3)], [])),
+    ('building_shed', msg((218, msg((2, 'Buildings/building_shed'), (8, 1), (6, 'shed_loot'))))),
+    ('shed_loot', loot_table([fixed_drop('xp', 3)], [])),
     # A hay bale on the new farm, a decoration edit mode stores on the back porch.
-    ('p09_deco_haybale', backporch_decoration('icon_haybale', 'Decorations/deco_haybale', [('coin', 20)], 1, 4)),
+    ('deco_haybale', backporch_decoration('icon_haybale', 'Decorations/deco_haybale', [('coin', 20)], 1, 4)),
     # ---- Social (P06): the leaderboards are on from the start, with one weekly board of players
     # (leagues stay off: every player is in the open league).
     ('Leaderboard_OnOff', setting('1', expr('1'))),
     ('Leaderboard_UnlockLevel', setting('0')),
     # The league's rewards by placement (P05, job 45: the week's reward; the save of the week's
     # period reads them): the first place's, and the last place's for every other placement.
-    ('p05_weekly_first_loot', loot_table([fixed_drop('coin', 100)], [])),
-    ('p05_weekly_rest_loot', loot_table([fixed_drop('coin', 10)], [])),
-    ('p06_open_league', real_league('open', 30, [('p05_weekly_first', 1, 'p05_weekly_first_loot'),
-                                                 ('p05_weekly_rest', 30, 'p05_weekly_rest_loot')])),
-    ('p06_weekly', real_leaderboard('weekly', 'p06_open_league', 1, 7 * 86400, 7 * 86400, 60)),
+    ('weekly_first_loot', loot_table([fixed_drop('coin', 100)], [])),
+    ('weekly_rest_loot', loot_table([fixed_drop('coin', 10)], [])),
+    ('open_league', real_league('open', 30, [('weekly_first', 1, 'weekly_first_loot'),
+                                                 ('weekly_rest', 30, 'weekly_rest_loot')])),
+    ('weekly_tournament', real_leaderboard('weekly', 'open_league', 1, 7 * 86400, 7 * 86400, 60)),
     # The weekly challenge's main dialog (its GemDialog, opened by name): the week's tournament board.
-    ('SVUIManagerListInfo@p06_tournament', event_ui([], ['Prefabs/UI/Events/WeeklyChallengeMain'])),
+    ('SVUIManagerListInfo@tournament', event_ui([], ['Prefabs/UI/Events/WeeklyChallengeMain'])),
     # ---- Social boosts (P06): one scroll that raises wheat's sell price for the alliance, the
     # bottle of scrolls the boosts panel sells (a prize box that opens into the scroll, shown by the
     # boosts' collect dialog) and the
@@ -1272,22 +1272,22 @@ ENTRIES = [
     ('SocialBoostsBottleCostMultiplier', setting('1')),
     ('SocialBoosts_TargetDuration', setting('3600')),
     ('BoostConfigExpiringThreshholdMultiplier', setting('0.1')),
-    ('p06_sell_wheat_template', boost_template(SELL_COINS, [('amount', '20')])),
+    ('sell_wheat_template', boost_template(SELL_COINS, [('amount', '20')])),
     ('BoostScroll_SellWheat', item('icon_boost_scroll')),
-    ('p06_boost_sell_wheat', boost_config('BoostScroll_SellWheat', 'wheat', 'p06_sell_wheat_template',
+    ('boost_sell_wheat', boost_config('BoostScroll_SellWheat', 'wheat', 'sell_wheat_template',
                                           [('itemId', 'wheat')], 3600, 0, 'icon_boost_sell')),
-    ('BoostBottle_Common', prize_box_item('icon_boost_bottle', 'p06_boost_bottle_box')),
-    ('p06_boost_bottle_box', prize_box(['p06_boost_bottle_loot'], [1], 'SocialBoostsCollect', 'Prefabs/Props/BoostBottle')),
-    ('p06_boost_bottle_loot', loot_table([fixed_drop('BoostScroll_SellWheat', 1)], [])),
+    ('BoostBottle_Common', prize_box_item('icon_boost_bottle', 'boost_bottle_box')),
+    ('boost_bottle_box', prize_box(['boost_bottle_loot'], [1], 'SocialBoostsCollect', 'Prefabs/Props/BoostBottle')),
+    ('boost_bottle_loot', loot_table([fixed_drop('BoostScroll_SellWheat', 1)], [])),
     ('Social_Boost_Manager', social_boost_manager([('BoostBottle_Common', 'coin', expr('10'), 3600, 1, 1)], 1)),
-    ('SVUIManagerListInfo@p06_boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm'),
+    ('SVUIManagerListInfo@boosts', ui_manager_data([('SocialBoostBuyConfirmViewModel', 'Prefabs/UI/SocialBoostBuyConfirm'),
                                                        ('SocialBoostBuyViewModel', 'Prefabs/UI/SocialBoostBuy'),
                                                        ('BuyThroughDialog', 'Prefabs/UI/BuyThroughDialog')],
                                                       ['Prefabs/UI/SocialBoostBuy', 'Prefabs/UI/SocialBoostsCollect'])),
     # The social dialogs (P06): the social center (the HUD's social button, the mailbox), a player's
     # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button), the
     # community dialog (the castle keep's chat, the boosts' and co-op's openers).
-    ('SVUIManagerListInfo@p06_social', ui_manager_data([('SocialCenterDialog', 'Prefabs/UI/SocialCenterDialog'),
+    ('SVUIManagerListInfo@social', ui_manager_data([('SocialCenterDialog', 'Prefabs/UI/SocialCenterDialog'),
                                                        ('RichProfileDialog', 'Prefabs/UI/RichProfileDialog'),
                                                        ('Invitesv2_InviteFriendsDialogViewModel', 'Prefabs/UI/Invitesv2_InviteFriendsDialog'),
                                                        ('SocialCenterInviteFriendsViewModel', 'Prefabs/UI/SocialCenterInviteFriendsDialog'),
@@ -1297,7 +1297,7 @@ ENTRIES = [
                                                        ('CommunityDialog', 'Prefabs/UI/CommunityDialog'),
                                                        ('AllianceV2ManagerDialog', 'Prefabs/UI/AllianceV2ManagerDialog')])),
     # The alliance chat's helping-hand dialog (P06): a help request's help button opens it by type.
-    ('SVUIManagerListInfo@p06_chat', ui_manager_data([('HelpingHandDialog', 'Prefabs/UI/HelpingHandDialog')])),
+    ('SVUIManagerListInfo@chat', ui_manager_data([('HelpingHandDialog', 'Prefabs/UI/HelpingHandDialog')])),
     # ---- Social gifts (P06): a gift waits a week unseen and three days once seen; a
     # player sends the same player one gift a day; the game asks for its gifts every five minutes.
     ('SocialGift_UnseenExpirySeconds', setting('604800')),
@@ -1315,11 +1315,11 @@ ENTRIES = [
     # Other players' summaries (name, level, picture) are read fifty a request.
     ('GetGameDataBatchSize', setting('50')),
     # The social buildings on the new farm (P06): the mailbox, the castle keep, the birdhouse.
-    ('p06_mailbox', market(decoration('icon_mailbox', 'Social/p06_mailbox'), 'icon_mailbox', [], 1, show_in_market=False)),
-    ('p06_castle_keep', market(decoration('icon_castle_keep', 'Social/p06_castle_keep'), 'icon_castle_keep', [], 1, show_in_market=False)),
-    ('p06_twitter_birdhouse', market(decoration('icon_birdhouse', 'Social/p06_twitter_birdhouse'), 'icon_birdhouse', [], 1, show_in_market=False)),
+    ('mailbox', market(decoration('icon_mailbox', 'Social/mailbox'), 'icon_mailbox', [], 1, show_in_market=False)),
+    ('castle_keep', market(decoration('icon_castle_keep', 'Social/castle_keep'), 'icon_castle_keep', [], 1, show_in_market=False)),
+    ('twitter_birdhouse', market(decoration('icon_birdhouse', 'Social/twitter_birdhouse'), 'icon_birdhouse', [], 1, show_in_market=False)),
     # The beach club, the alliance's club house (the boosts panel's way to the club pans to it).
-    ('p06_beach_club', market(decoration('icon_beach_club', 'Social/p06_beach_club'), 'icon_beach_club', [], 1, show_in_market=False)),
+    ('beach_club', market(decoration('icon_beach_club', 'Social/beach_club'), 'icon_beach_club', [], 1, show_in_market=False)),
     # The screenshot's share panel (P06): on; the picture is saved as screenshot.png before it is shared.
     ('sharePanelEnabled', setting(expression=expr('1'))),
     ('ScreenshotSaveFileName', setting('screenshot')),
@@ -1333,25 +1333,25 @@ ENTRIES = [
     # ---- Visits (P06): the speed seeds a player uses on neighbours' farms (up to three, refilled
     # after the cooldown) and what each used seed pays out back home, more for the last one.
     ('speedseedvisit', msg((110, msg((15, 'icon_speedseed'), (49, 3))))),
-    ('SpeedSeedVisitAward1', setting('p06_speedseed_award')),
-    ('SpeedSeedVisitAwardAllSpent', setting('p06_speedseed_award_last')),
-    ('p06_speedseed_award', loot_table([fixed_drop('coin', 5)], [])),
-    ('p06_speedseed_award_last', loot_table([fixed_drop('coin', 20)], [])),
+    ('SpeedSeedVisitAward1', setting('speedseed_award')),
+    ('SpeedSeedVisitAwardAllSpent', setting('speedseed_award_last')),
+    ('speedseed_award', loot_table([fixed_drop('coin', 5)], [])),
+    ('speedseed_award_last', loot_table([fixed_drop('coin', 20)], [])),
     # ---- end of visits
     # ---- The shell (P23): the shared dialogs the jobs open (the out-of-resource buy-through, the
     # social network connect wait).
-    ('SVUIManagerListInfo@p23_shell', ui_manager_data([('OutOfResourceDialog', 'Prefabs/UI/OutOfResourceDialog'),
+    ('SVUIManagerListInfo@shared_dialogs', ui_manager_data([('OutOfResourceDialog', 'Prefabs/UI/OutOfResourceDialog'),
                                                        ('NetworkConnectingDialog', 'Prefabs/UI/NetworkConnectingDialog')])),
     # ---- end of the shell
     # ---- Sign-in: the friends picker the Facebook requests open (MFSMainDialog, by type).
     ('SVUIManagerListInfo@facebook_requests', ui_manager_data([('MFSMainDialog', 'Prefabs/UI/MFSMainDialog')])),
     # ---- end of sign-in
     # ---- Save and cloud sync (P03): the dialog a sync's conflict opens by name.
-    ('SVUIManagerListInfo@p03_cloudsync', ui_manager_data([], ['Prefabs/UI/Farm2CloudSyncResolveDialog'])),
+    ('SVUIManagerListInfo@cloudsync', ui_manager_data([], ['Prefabs/UI/Farm2CloudSyncResolveDialog'])),
     # ---- Settings and notifications (P02, P03): the settings dialog (the HUD's settings button) and the
     # notification settings it opens. The local notifications' caps: a day's notifications and those
     # scheduled at once (without them nothing past the first, lowest tier, is scheduled).
-    ('SVUIManagerListInfo@p03_settings', ui_manager_data([('GameSettingsDialog', 'Prefabs/UI/GameSettingsDialog'),
+    ('SVUIManagerListInfo@settings', ui_manager_data([('GameSettingsDialog', 'Prefabs/UI/GameSettingsDialog'),
                                                           ('NotificationSettingsDialog', 'Prefabs/UI/NotificationSettingsDialog'),
                                                           ('PushNotifSoftPrompt', 'Prefabs/UI/PushNotifSoftPrompt')])),
     ('MaxLocalNotifsPerDay', setting('6')),

@@ -10,11 +10,11 @@ using Xunit;
 /// </summary>
 public class P05JobTests : GameTest
 {
-	const string kConnect4Id = "p05_connect4";
+	const string kConnect4Id = "connect4";
 
-	const string kCraftingId = "p05_crafting";
+	const string kCraftingId = "crafting";
 
-	const string kCoopId = "p05_coop";
+	const string kCoopId = "coop";
 
 	const string kWeeklyId = "WeeklyChallenge_1";
 
@@ -133,7 +133,7 @@ public class P05JobTests : GameTest
 		Assert.False(ShownChild("CraftingMain(Clone)", "Progress/PhaseBuyThrough").activeSelf, "the phase's buy-through shows in the tutorial");
 		InventoryHelper.Currency.Add("wheat", 1, "test");
 		RunToState(kCraftingId, typeof(CraftingEventV2ActiveState));
-		Assert.True(SVQuestManager.isQuestActive("p05_cr_phase1_quest"));
+		Assert.True(SVQuestManager.isQuestActive("cr_phase1_quest"));
 
 		Tap(ShownChild("CraftingMain(Clone)", "Progress/PhaseBuyThrough"));
 		Assert.Empty(EngineLoop.Exceptions);
@@ -150,7 +150,7 @@ public class P05JobTests : GameTest
 		Tap(Shown("CraftingCollect"));
 
 		RunToState(kCraftingId, typeof(CraftingEventV2ActiveState));
-		Assert.True(SVQuestManager.isQuestActive("p05_cr_phase2_quest"));
+		Assert.True(SVQuestManager.isQuestActive("cr_phase2_quest"));
 		Assert.True(EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coin") == coins + 25, kMaxFrames), "the phase's reward did not come in");
 		Assert.Empty(EngineLoop.Exceptions);
 
@@ -184,7 +184,7 @@ public class P05JobTests : GameTest
 	public void TheEventBoardShowsTheRunningEventsProgress()
 	{
 		StartWithEvents();
-		GameObject board = Entity("p05_event_board");
+		GameObject board = Entity("event_board");
 		Assert.NotNull(board);
 		Assert.True(EngineLoop.RunUntil(() => EventBoardManager.Instance.CurrentEvent != null, kMaxFrames), "no running board event");
 		InventoryHelper.Currency.Add("corn", 12, "test");
@@ -229,17 +229,17 @@ public class P05JobTests : GameTest
 		EngineLoop.RunSeconds(1f);
 		Tap(ShownChild("CraftingDialog(Clone)", "Slots/Slot0/btn-rush"));
 		EngineLoop.RunSeconds(3f);
-		Assert.Equal(50, InventoryHelper.Currency.GetCount("p05_wc_points"));
+		Assert.Equal(50, InventoryHelper.Currency.GetCount("wc_points"));
 		Tap(Shown("btn-close"));
 		RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2ActiveState));
 		WeeklyChallengeEventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(kWeeklyId) as WeeklyChallengeEventV2Manager.EventContext;
 		Assert.Equal(new[] { 100, 200, 300 }, context.GetRewardThresholdFromSaveData);
 		Assert.True(EngineLoop.RunUntil(() => context.Tournament.IsActive, kMaxFrames), "the week's tournament board did not open");
 
-		InventoryHelper.Currency.Add("p05_wc_points", 200, "test");
+		InventoryHelper.Currency.Add("wc_points", 200, "test");
 
 		Assert.Equal(1, context.getTierAttained());
-		Assert.Equal(250, LeaderboardManager.Instance.GetLeaderboardById("p06_weekly").GetPlayerScore());
+		Assert.Equal(250, LeaderboardManager.Instance.GetLeaderboardById("weekly_tournament").GetPlayerScore());
 		Assert.Empty(EngineLoop.Exceptions);
 
 		// A week later on the week's clock, the week ends (once the board's final scores are in);
@@ -250,7 +250,7 @@ public class P05JobTests : GameTest
 			RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2RewardState));
 			int coins = InventoryHelper.Currency.GetCount("coin");
 
-			TapEntity(Entity("p05_wc_cart"));
+			TapEntity(Entity("wc_cart"));
 
 			Assert.True(EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coin") == coins + 100, kMaxFrames),
 				"the tournament's first place paid no 100 coins: " + (InventoryHelper.Currency.GetCount("coin") - coins) + ", " + EventV2Manager.GetEventStateNameStatic(kWeeklyId));
@@ -271,10 +271,10 @@ public class P05JobTests : GameTest
 	public void TheLeaderboardEventsBuildingShowsItsStageAndOpensTheEvent()
 	{
 		StartWithEvents();
-		GameObject building = Entity("p05_lb_building");
+		GameObject building = Entity("lb_building");
 		Assert.NotNull(building);
 		UILabel stage = building.transform.Find("StageName").GetComponent<UILabel>();
-		Assert.True(EngineLoop.RunUntil(() => string.Equals(stage.text, "p06_weekly", StringComparison.OrdinalIgnoreCase), kMaxFrames), "the building shows no stage: " + stage.text);
+		Assert.True(EngineLoop.RunUntil(() => string.Equals(stage.text, "weekly_tournament", StringComparison.OrdinalIgnoreCase), kMaxFrames), "the building shows no stage: " + stage.text);
 
 		TapEntity(building);
 
@@ -290,8 +290,8 @@ public class P05JobTests : GameTest
 	public void CompletingTheThemesPhaseFromItsDialogPaysCashAndFinishesItsTasks()
 	{
 		StartWithEvents();
-		Assert.Equal("p05_theme", ThemedContentManager.GetActiveThemeId());
-		Assert.True(SVQuestManager.isQuestActive("p05_theme_phase1"));
+		Assert.Equal("theme", ThemedContentManager.GetActiveThemeId());
+		Assert.True(SVQuestManager.isQuestActive("theme_phase1"));
 		string cash = GameProtoDatabase.GetHardCostCurrencyName();
 		InventoryHelper.Currency.Add(cash, 50, "test");
 
@@ -303,7 +303,7 @@ public class P05JobTests : GameTest
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(44, InventoryHelper.Currency.GetCount(cash));
-		Assert.True(SVQuestManager.Instance.GetQuest("p05_theme_phase1").AreTasksComplete());
+		Assert.True(SVQuestManager.Instance.GetQuest("theme_phase1").AreTasksComplete());
 	}
 
 	/// <summary>
@@ -315,16 +315,16 @@ public class P05JobTests : GameTest
 	public void CollectingTheFullBonusChestPaysItsReward()
 	{
 		StartWithEvents();
-		Assert.True(EngineLoop.RunUntil(() => EventV2Manager.IsEventActiveForMeStatic("p05_leaderboard_event"), kMaxFrames), "the leaderboard event did not start");
+		Assert.True(EngineLoop.RunUntil(() => EventV2Manager.IsEventActiveForMeStatic("leaderboard_event"), kMaxFrames), "the leaderboard event did not start");
 		InventoryHelper.Currency.Add("corn", 5, "test");
 		int coins = InventoryHelper.Currency.GetCount("coin");
-		TapEntity(Entity("p05_lb_building"));
+		TapEntity(Entity("lb_building"));
 		Assert.True(EngineLoop.RunUntil(() => Shown("BonusCollect") != null, kMaxFrames), "the event's main dialog did not open");
 		EngineLoop.Run(2);
 
 		Tap(Shown("BonusCollect"));
 
-		Assert.Equal(ProtoQuestState.Complete, SVQuestManager.Instance.GetQuest("p05_lb_bonus").runtimeState);
+		Assert.Equal(ProtoQuestState.Complete, SVQuestManager.Instance.GetQuest("lb_bonus").runtimeState);
 		bool paid = EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coin") == coins + 30, kMaxFrames);
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(paid, "the chest's reward did not come in: " + (InventoryHelper.Currency.GetCount("coin") - coins));
@@ -360,7 +360,7 @@ public class P05JobTests : GameTest
 		Assert.Equal("0/30", ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text);
 		Assert.Equal("+10", ShownChild("CoopMain(Clone)", "Orders/Offer0/Points").GetComponent<UILabel>().text);
 		Assert.False(ShownChild("CoopMain(Clone)", "Orders/Offer0/Sell").activeInHierarchy, "an offer sells without its goods");
-		string[] goods = { "wheat", "nails", "p11_jam", "p11_cheese" };
+		string[] goods = { "wheat", "nails", "jam", "cheese" };
 		foreach (string good in goods)
 		{
 			InventoryHelper.Currency.Add(good, 20, "test");
@@ -413,12 +413,12 @@ public class P05JobTests : GameTest
 	{
 		StartWithEvents();
 		RunToState(kCraftingId, typeof(CraftingEventV2ActiveForAllState));
-		Assert.True(SVQuestManager.isQuestActive("p05_cr_bonus"));
+		Assert.True(SVQuestManager.isQuestActive("cr_bonus"));
 		int coins = InventoryHelper.Currency.GetCount("coin");
 
 		InventoryHelper.Currency.Add("flour", 5, "test");
 
-		Assert.Equal(ProtoQuestState.Complete, SVQuestManager.Instance.GetQuest("p05_cr_bonus").runtimeState);
+		Assert.Equal(ProtoQuestState.Complete, SVQuestManager.Instance.GetQuest("cr_bonus").runtimeState);
 		bool paid = EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coin") == coins + 25, kMaxFrames);
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(paid, "the bonus quest's reward did not come in: " + (InventoryHelper.Currency.GetCount("coin") - coins));
@@ -452,7 +452,7 @@ public class P05JobTests : GameTest
 		Assert.Equal(1, offerSet.NumConnect4s);
 		Assert.True(offerSet.IsComplete);
 		Assert.Same(last, offerSet.FinalOffer);
-		Assert.Equal(1, InventoryHelper.Flags.GetCount("p05_connect4_connect4_1x"));
+		Assert.Equal(1, InventoryHelper.Flags.GetCount("connect4_connect4_1x"));
 	}
 
 	/// <summary>

@@ -19,13 +19,13 @@ public class P05LeaderboardTests : GameTest
 		LeaderboardManager.OnLeaderboardStarted += (id, board) => started++;
 		StartGame();
 		RealLeaderboard leaderboard = null;
-		Assert.True(EngineLoop.RunUntil(() => (leaderboard = LeaderboardManager.Instance.GetLeaderboardById("p06_weekly") as RealLeaderboard) != null && leaderboard.IsInitialized, kMaxFrames), "the board did not open");
+		Assert.True(EngineLoop.RunUntil(() => (leaderboard = LeaderboardManager.Instance.GetLeaderboardById("weekly_tournament") as RealLeaderboard) != null && leaderboard.IsInitialized, kMaxFrames), "the board did not open");
 		EngineLoop.Run(60);
 
 		Assert.Equal(1, started);
 		Assert.True(leaderboard.NeedFinalScores());
 		Assert.NotNull(leaderboard.GetPlayerMember());
-		Assert.Equal("p06_open_league", leaderboard.CurrentLeague.id);
+		Assert.Equal("open_league", leaderboard.CurrentLeague.id);
 
 		SVGameManager.Instance.SaveUserBlob(true);
 		Assert.Empty(EngineLoop.Exceptions);

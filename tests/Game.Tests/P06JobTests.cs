@@ -241,7 +241,7 @@ public class P06JobTests : GameTest
 		StartGame();
 		LeaderboardManager manager = LeaderboardManager.Instance;
 		RealLeaderboard leaderboard = null;
-		Assert.True(EngineLoop.RunUntil(() => (leaderboard = manager.GetLeaderboardById("p06_weekly") as RealLeaderboard) != null && leaderboard.IsInitialized, kMaxFrames), "the board did not open");
+		Assert.True(EngineLoop.RunUntil(() => (leaderboard = manager.GetLeaderboardById("weekly_tournament") as RealLeaderboard) != null && leaderboard.IsInitialized, kMaxFrames), "the board did not open");
 
 		using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient())
 		{
@@ -266,7 +266,7 @@ public class P06JobTests : GameTest
 	{
 		StartGame();
 		SendGift("5301", "wheat", 3);
-		TapEntity(Entity("p06_mailbox"));
+		TapEntity(Entity("mailbox"));
 		Assert.NotNull(Shown("SocialCenterDialog(Clone)"));
 		Assert.Equal(3, ShownGiftCard().GetComponent<SocialCenterGiftCard>().GiftAmount);
 		Assert.Empty(EngineLoop.Exceptions);
@@ -335,7 +335,7 @@ public class P06JobTests : GameTest
 		StartGame();
 		CastleKeepTap tapped = null;
 		CastleKeepTap.OnCastleKeepTap += keep => tapped = keep;
-		GameObject castle = Entity("p06_castle_keep");
+		GameObject castle = Entity("castle_keep");
 		TapEntity(castle);
 		Assert.Same(castle.GetComponent<CastleKeepTap>(), tapped);
 		Assert.Same(castle, CastleKeepTap.CurrentCastle);
@@ -353,10 +353,10 @@ public class P06JobTests : GameTest
 		StartGame();
 		LeaderboardManager manager = LeaderboardManager.Instance;
 		PeriodicLeaderboard leaderboard = null;
-		Assert.True(EngineLoop.RunUntil(() => (leaderboard = manager.GetLeaderboardById("p06_weekly") as PeriodicLeaderboard) != null, kMaxFrames), "the board did not open");
-		ProtoRealLeague league = PelneVexDatabase.GetDataByTypeAndId<ProtoRealLeague>("p06_open_league");
-		Assert.Equal("p05_weekly_first_loot", leaderboard.GetRewardsForLeagueAndPlacement(league, 0));
-		Assert.Equal("p05_weekly_rest_loot", leaderboard.GetRewardsForLeagueAndPlacement(league, 5));
+		Assert.True(EngineLoop.RunUntil(() => (leaderboard = manager.GetLeaderboardById("weekly_tournament") as PeriodicLeaderboard) != null, kMaxFrames), "the board did not open");
+		ProtoRealLeague league = PelneVexDatabase.GetDataByTypeAndId<ProtoRealLeague>("open_league");
+		Assert.Equal("weekly_first_loot", leaderboard.GetRewardsForLeagueAndPlacement(league, 0));
+		Assert.Equal("weekly_rest_loot", leaderboard.GetRewardsForLeagueAndPlacement(league, 5));
 		Assert.Null(leaderboard.GetRewardsForLeagueAndPlacement(league, -1));
 	}
 
@@ -370,7 +370,7 @@ public class P06JobTests : GameTest
 	{
 		StartGame();
 		AnotherPlayersAlliance("5001", "Sunny Shore");
-		TapEntity(Entity("p06_beach_club"));
+		TapEntity(Entity("beach_club"));
 		GameObject dialog = JoinListedAlliance(Shown("AllianceV2ManagerDialog(Clone)"));
 		Assert.Equal("Sunny Shore", AllianceManager.CurrentAlliance.Name);
 		Assert.True(EngineLoop.RunUntil(() => dialog.transform.Find("MyAlliance").gameObject.activeInHierarchy, kMaxFrames), "the player's alliance was not shown");

@@ -10,7 +10,7 @@ using Xunit;
 /// </summary>
 public class P06LeaderboardTests : GameTest
 {
-	const string kCoopId = "p05_coop";
+	const string kCoopId = "coop";
 	const string kWeeklyId = "WeeklyChallenge_1";
 
 	static void RunToState(string eventId, Type state)
@@ -45,7 +45,7 @@ public class P06LeaderboardTests : GameTest
 		Tap(Shown("CoopStartButton"));
 		Assert.True(EngineLoop.RunUntil(() => Shown("CoopIntroCard(Clone)") == null, kMaxFrames), "the intro card did not close");
 		P06JobTests.AnotherPlayersAlliance("5501", "Coop Neighbours");
-		TapEntity(Entity("p06_beach_club"));
+		TapEntity(Entity("beach_club"));
 		GameObject dialog = P06JobTests.JoinListedAlliance(Shown("AllianceV2ManagerDialog(Clone)"));
 		Assert.True(RunUntilAnswered(() => dialog.transform.Find("MyAlliance/Members/Grid").childCount == 2), "the members were not listed");
 		Tap(dialog.transform.Find("CloseButton").gameObject);
@@ -54,7 +54,7 @@ public class P06LeaderboardTests : GameTest
 		Tap(Shown("CoopEventButton"));
 		Tap(Shown("CoopOpenButton"));
 		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open");
-		foreach (string good in new[] { "wheat", "nails", "p11_jam", "p11_cheese" })
+		foreach (string good in new[] { "wheat", "nails", "jam", "cheese" })
 		{
 			InventoryHelper.Currency.Add(good, 20, "test");
 		}
@@ -94,11 +94,11 @@ public class P06LeaderboardTests : GameTest
 		RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2ActiveForMeState));
 		Tap(Shown("WeeklyEventButton"));
 		Tap(Shown("WeeklyStartButton"));
-		InventoryHelper.Currency.Add("p05_wc_points", 50, "test");
+		InventoryHelper.Currency.Add("wc_points", 50, "test");
 		RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2ActiveState));
 		WeeklyChallengeEventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(kWeeklyId) as WeeklyChallengeEventV2Manager.EventContext;
 		Assert.True(EngineLoop.RunUntil(() => context.Tournament.IsActive, kMaxFrames), "the week's tournament board did not open");
-		InventoryHelper.Currency.Add("p05_wc_points", 200, "test");
+		InventoryHelper.Currency.Add("wc_points", 200, "test");
 		// Another player's score on the week's board, and their summary, as their game keeps them.
 		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
 		{
@@ -111,7 +111,7 @@ public class P06LeaderboardTests : GameTest
 		{
 			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 8 * SVTime.SECONDS_PER_DAY);
 			RunToState(kWeeklyId, typeof(WeeklyChallengeEventV2RewardState));
-			TapEntity(Entity("p05_wc_cart"));
+			TapEntity(Entity("wc_cart"));
 			bool opened = EngineLoop.RunUntil(() => Shown("WeeklyChallengeMain(Clone)") != null, kMaxFrames);
 			Assert.Empty(EngineLoop.Exceptions);
 			Assert.True(opened, "the weekly challenge's main dialog did not open: " + EventV2Manager.GetEventStateNameStatic(kWeeklyId));

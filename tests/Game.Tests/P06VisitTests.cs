@@ -75,7 +75,7 @@ public class P06VisitTests : GameTest
 		Tap(Shown("BuddiesTab"));
 		Assert.True(RunUntilAnswered(() => (row = Row(Shown("SocialCenterDialog(Clone)").transform.Find("Contents/BuddiesContent"), SVGameManager.PlayerIDString)) != null), "the player's own row did not show");
 		Tap(row.transform.Find("VisitButton").gameObject);
-		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is PlayState && SVEntityChunkManager.AllEntitiesLoaded && Entity("p06_mailbox") != null, kMaxFrames), "the player did not come home");
+		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is PlayState && SVEntityChunkManager.AllEntitiesLoaded && Entity("mailbox") != null, kMaxFrames), "the player did not come home");
 		Assert.False(SVGameManager.VisitMode);
 		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
 		Assert.Empty(EngineLoop.Exceptions);
@@ -117,7 +117,7 @@ public class P06VisitTests : GameTest
 		Assert.Equal(long.Parse(kNeighbour), NeighborVisitManager.NeighborPlayerID);
 		Vector3 fence = Assert.Single(SVEntitiesManager.GetWorldEntitiesByProtoId("deco_fence")).transform.position;
 		Assert.Equal(new Vector3(7, 0, 3), fence);
-		Assert.Null(Entity("p06_mailbox"));
+		Assert.Null(Entity("mailbox"));
 		// The friend request's toast goes by itself.
 		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
 		Assert.Empty(EngineLoop.Exceptions);

@@ -26,7 +26,7 @@ public class P08CritterCenterTests : GameTest
 		};
 		Dictionary<string, object> center = new Dictionary<string, object>
 		{
-			{ "id", "p08_critter_center" }, { "x", -18f }, { "y", 0f }, { "z", -46f },
+			{ "id", "critter_center" }, { "x", -18f }, { "y", 0f }, { "z", -46f },
 		};
 		WriteSavedGame(new Dictionary<string, object>
 		{
@@ -60,7 +60,7 @@ public class P08CritterCenterTests : GameTest
 		SVInventory currency = SVPlayer.Instance.GetInventory("currency");
 		string premium = GameProtoDatabase.GetHardCostCurrencyName();
 		currency.Add(premium, 12, "test");
-		GameObject center = Entity("p08_critter_center");
+		GameObject center = Entity("critter_center");
 
 		TapEntity(center);
 		EngineLoop.RunSeconds(1f);
@@ -100,7 +100,7 @@ public class P08CritterCenterTests : GameTest
 		string premium = GameProtoDatabase.GetHardCostCurrencyName();
 		currency.Add(premium, 8, "test");
 
-		TapEntity(Entity("p08_hero_house"));
+		TapEntity(Entity("hero_house"));
 		MarketCardHero[] cards = Object.FindObjectsOfType<MarketCardHero>();
 		Assert.True(cards.Length == 1 && cards[0].ItemId == "hero_rosie", "the market shows no farmhand");
 		GameObject card = cards[0].gameObject;
@@ -129,7 +129,7 @@ public class P08CritterCenterTests : GameTest
 		{
 			{ "Entities", new Dictionary<string, object> { { "static", new List<object>
 				{
-					new Dictionary<string, object> { { "id", "p08_hero_house" }, { "x", -40f }, { "y", 0f }, { "z", -1f } },
+					new Dictionary<string, object> { { "id", "hero_house" }, { "x", -40f }, { "y", 0f }, { "z", -1f } },
 				} } } },
 			{ "HeroManager", new Dictionary<string, object>
 				{
@@ -141,7 +141,7 @@ public class P08CritterCenterTests : GameTest
 		});
 		StartGame();
 
-		TapEntity(Entity("p08_hero_house"));
+		TapEntity(Entity("hero_house"));
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(Shown("HeroHouseDialog(Clone)") != null, "the tap opened no house dialog");

@@ -552,7 +552,7 @@ public class P08JobTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(0, Currency.GetCount("wheat"));
 		List<CraftingJob> jobs = CraftingManager.Instance.GetJobsByName("workshop_kitchen");
-		Assert.True(jobs != null && jobs.Count == 1 && jobs[0].RewardName == "p08_bread", "no bread queued");
+		Assert.True(jobs != null && jobs.Count == 1 && jobs[0].RewardName == "bread", "no bread queued");
 	}
 
 	/// <summary>
@@ -567,7 +567,7 @@ public class P08JobTests : GameTest
 		Currency.Add("wheat", 2, "test");
 		string premium = GameProtoDatabase.GetHardCostCurrencyName();
 		Currency.Add(premium, 20, "test");
-		int bread = Currency.GetCount("p08_bread");
+		int bread = Currency.GetCount("bread");
 
 		TapEntity(Entity("workshop_kitchen"));
 		EngineLoop.RunSeconds(2f);
@@ -578,7 +578,7 @@ public class P08JobTests : GameTest
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(Currency.GetCount(premium) < 20, "the rush cost nothing");
-		Assert.Equal(bread + 1, Currency.GetCount("p08_bread"));
+		Assert.Equal(bread + 1, Currency.GetCount("bread"));
 		Assert.Equal(WorkshopCollectState.Idle, CraftingManager.Instance.GetState("workshop_kitchen"));
 	}
 
@@ -640,7 +640,7 @@ public class P08JobTests : GameTest
 		Currency.Add("wheat", 2, "test");
 		Currency.Add("corn", 1, "test");
 		int flour = Currency.GetCount("flour");
-		GameObject truck = Entity("p08_back_forty_truck");
+		GameObject truck = Entity("back_forty_truck");
 		TapOpenBackForty drive = truck.GetComponent<TapOpenBackForty>();
 
 		TapEntity(truck);

@@ -68,7 +68,7 @@ public class P09WorldTests : GameTest
 	public void HoldingTheHayBaleEditsItAndStoreSendsItToTheBackPorch()
 	{
 		StartGame();
-		GameObject bale = Entity("p09_deco_haybale");
+		GameObject bale = Entity("deco_haybale");
 		Assert.True(bale != null, "the new farm holds no hay bale");
 
 		HoldEntity(bale, 1.5f);
@@ -79,7 +79,7 @@ public class P09WorldTests : GameTest
 		Assert.True(EngineLoop.RunUntil(() => bale == null, 30 * 5), "the stored hay bale is still on the farm");
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Contains("p09_deco_haybale", BackPorchManager.Instance.GetStoredItems().Select(i => i.Key));
+		Assert.Contains("deco_haybale", BackPorchManager.Instance.GetStoredItems().Select(i => i.Key));
 		Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
 	}
 
@@ -91,7 +91,7 @@ public class P09WorldTests : GameTest
 	public void MovingTheHayBaleLeavesItWhereItIsPut()
 	{
 		StartGame();
-		GameObject bale = Entity("p09_deco_haybale");
+		GameObject bale = Entity("deco_haybale");
 		Vector3 from = bale.transform.position;
 		Vector3 to = from + new Vector3(0f, 0f, 10f);
 
@@ -117,7 +117,7 @@ public class P09WorldTests : GameTest
 		StartGame();
 		EngineLoop.Pause(true);
 		Restart();
-		GameObject bale = Entity("p09_deco_haybale");
+		GameObject bale = Entity("deco_haybale");
 		GameObject rock = Entities("obstacle_rock").First();
 		Vector3 from = bale.transform.position;
 
@@ -140,7 +140,7 @@ public class P09WorldTests : GameTest
 	public void SellingTheHayBalePaysItsPrice()
 	{
 		StartGame();
-		GameObject bale = Entity("p09_deco_haybale");
+		GameObject bale = Entity("deco_haybale");
 		string coin = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
 		int coins = InventoryHelper.Currency.GetCount(coin);
 
@@ -298,7 +298,7 @@ public class P09WorldTests : GameTest
 	static MultiStageBuilding RebuildTheShed()
 	{
 		GameObject site = null;
-		Assert.True(EngineLoop.RunUntil(() => (site = Shown("Construction_p09_building_shed")) != null, 30 * 5), "the shed's construction site is not shown");
+		Assert.True(EngineLoop.RunUntil(() => (site = Shown("Construction_building_shed")) != null, 30 * 5), "the shed's construction site is not shown");
 		MultiStageBuilding shed = site.GetComponent<MultiStageConstructionSite>().Building.GetComponent<MultiStageBuilding>();
 		Assert.False(shed.Complete);
 		EngineLoop.RunSeconds(2f);
@@ -327,7 +327,7 @@ public class P09WorldTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(shed.Complete);
 		Assert.True(shed.gameObject.activeInHierarchy);
-		Assert.Equal("p09_building_shed", built);
+		Assert.Equal("building_shed", built);
 		Assert.Equal(xp + 3, InventoryHelper.Currency.GetCount("xp"));
 	}
 
@@ -339,7 +339,7 @@ public class P09WorldTests : GameTest
 	public void TheShedKeepsItsConstructionThroughARestart()
 	{
 		StartGame();
-		Assert.True(EngineLoop.RunUntil(() => Shown("Construction_p09_building_shed") != null, 30 * 5), "the shed's construction site is not shown");
+		Assert.True(EngineLoop.RunUntil(() => Shown("Construction_building_shed") != null, 30 * 5), "the shed's construction site is not shown");
 		EngineLoop.Pause(true);
 		Restart();
 
@@ -349,8 +349,8 @@ public class P09WorldTests : GameTest
 		EngineLoop.Run(30 * 3);
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Null(Shown("Construction_p09_building_shed"));
-		GameObject again = Entity("p09_building_shed");
+		Assert.Null(Shown("Construction_building_shed"));
+		GameObject again = Entity("building_shed");
 		Assert.True(again != null && again.activeInHierarchy, "the rebuilt shed is not on the farm after the restart");
 		Assert.True(again.GetComponent<MultiStageBuilding>().Complete);
 	}

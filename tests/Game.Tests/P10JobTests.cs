@@ -11,7 +11,7 @@ public class P10JobTests : GameTest
 {
 	const string kFence = "deco_fence";
 	const string kWheatBoost = "boost_fast_wheat";
-	const string kScarecrow = "p10_deco_scarecrow";
+	const string kScarecrow = "deco_scarecrow";
 
 	/// <summary>
 	/// The market, opened from its HUD button, on the tab of that name.
@@ -191,7 +191,7 @@ public class P10JobTests : GameTest
 		seller.PostOffer(posted, (zid, offers) => sellersOffers = offers, null, "simple");
 		Assert.True(RunUntilAnswered(() => sellersOffers != null), "the other player's post got no answer");
 
-		TapEntity(Entity("p11_seafarer"));
+		TapEntity(Entity("seafarer"));
 		TradeSellDialog dialog = null;
 		EngineLoop.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<TradeSellDialog>()) != null, 300);
 		Assert.NotNull(dialog);
@@ -252,7 +252,7 @@ public class P10JobTests : GameTest
 		Assert.True(RunUntilAnswered(() => bought != null), "the other player's buy got no answer");
 		int coins = InventoryHelper.Currency.GetCount("coin");
 
-		TapEntity(Entity("p11_seafarer"));
+		TapEntity(Entity("seafarer"));
 		TradeSellDialog dialog = null;
 		EngineLoop.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<TradeSellDialog>()) != null, 300);
 		Assert.NotNull(dialog);

@@ -210,7 +210,7 @@ public class P10MarketTests : GameTest
 		SeafarerOffer mine = SeafarerManager.Instance.CreateOffer("wheat", 2, 10, false);
 		Assert.True(RunUntilAnswered(() => TradingManager.Instance.GetPendingCreateOffers().Count == 0), "the post got no answer");
 		int coins = InventoryHelper.Currency.GetCount(SoftCurrency);
-		TapEntity(Entity("p11_seafarer"));
+		TapEntity(Entity("seafarer"));
 		TradeSellDialog dialog = null;
 		EngineLoop.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<TradeSellDialog>()) != null, 300);
 		Assert.NotNull(dialog);

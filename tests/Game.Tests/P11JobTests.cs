@@ -70,7 +70,7 @@ public class P11JobTests : GameTest
 	public void TheVisitingMerchantBuysAnOffersGoods()
 	{
 		StartGame();
-		GameObject merchant = Entity("p11_merchant");
+		GameObject merchant = Entity("merchant_visiting");
 		Assert.NotNull(merchant);
 
 		TapEntity(merchant);
@@ -78,7 +78,7 @@ public class P11JobTests : GameTest
 		Assert.Equal(2, dialog.OfferCells.Count);
 		MerchantOfferCell cell = dialog.OfferCells[0];
 		MerchantOffer offer = cell.data;
-		Assert.Contains(offer.itemId, new[] { "p11_jam", "p11_pie", "p11_cheese", "p11_cake" });
+		Assert.Contains(offer.itemId, new[] { "jam", "pie", "cheese", "cake" });
 		Assert.False(cell.SellButton.gameObject.activeInHierarchy);
 		InventoryHelper.Currency.Add(offer.itemId, offer.amount, "test");
 		EngineLoop.Step();
@@ -89,7 +89,7 @@ public class P11JobTests : GameTest
 
 		Assert.Equal(0, Count(offer.itemId));
 		Assert.Equal(coins + offer.coinPrice, Count(Coins));
-		Assert.NotSame(offer, MerchantManager.Instance.GetOffers("p11_merchant")[0]);
+		Assert.NotSame(offer, MerchantManager.Instance.GetOffers("merchant_visiting")[0]);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -102,7 +102,7 @@ public class P11JobTests : GameTest
 	public void TheLighthouseMerchantShipsAnOffersGoods()
 	{
 		StartGame();
-		GameObject lighthouse = Entity("p11_lighthouse");
+		GameObject lighthouse = Entity("lighthouse");
 		Assert.NotNull(lighthouse);
 		InventoryHelper.Currency.Add("Map_Piece_01", 5, "test");
 
@@ -117,7 +117,7 @@ public class P11JobTests : GameTest
 		Tap(cell.SellButton.gameObject);
 
 		Assert.Equal(0, Count(offer.itemId));
-		Assert.Equal(MerchantOffer.STATE_COMPLETE, MerchantManager.Instance.GetLighthouseOffers("p11_lighthouse")[offer.index].state);
+		Assert.Equal(MerchantOffer.STATE_COMPLETE, MerchantManager.Instance.GetLighthouseOffers("lighthouse")[offer.index].state);
 		Assert.False(dialog.SkipButton.activeSelf);
 		EngineLoop.RunSeconds(3);
 		Assert.Empty(EngineLoop.Exceptions);
@@ -134,7 +134,7 @@ public class P11JobTests : GameTest
 	{
 		StartGame();
 		AtLevel(3);
-		GameObject dragon = Entity("p11_dragon");
+		GameObject dragon = Entity("merchant_dragon");
 		Assert.NotNull(dragon);
 
 		TapEntity(dragon);
@@ -164,7 +164,7 @@ public class P11JobTests : GameTest
 		TapEntity(dragon);
 		DragonMerchantWaitDialog wait = Dialog<DragonMerchantWaitDialog>("DragonMerchantWaitDialog");
 		Assert.Equal(3, wait.ItemGrid.GetComponentsInChildren<MerchantOfferPreviewCell>().Length);
-		Assert.Empty(MerchantManager.Instance.GetDragonOffers("p11_dragon").Select(o => o.itemId).Intersect(filled));
+		Assert.Empty(MerchantManager.Instance.GetDragonOffers("merchant_dragon").Select(o => o.itemId).Intersect(filled));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -178,15 +178,15 @@ public class P11JobTests : GameTest
 	{
 		StartGame();
 		AtLevel(3);
-		TapEntity(Entity("p11_dragon"));
+		TapEntity(Entity("merchant_dragon"));
 		DragonMerchantDialog dialog = Dialog<DragonMerchantDialog>("DragonMerchantDialog");
-		string[] skipped = MerchantManager.Instance.GetDragonOffers("p11_dragon").Select(o => o.itemId).ToArray();
+		string[] skipped = MerchantManager.Instance.GetDragonOffers("merchant_dragon").Select(o => o.itemId).ToArray();
 		Tap(dialog.SkipButton);
 		EngineLoop.RunSeconds(1);
 
-		TapEntity(Entity("p11_dragon"));
+		TapEntity(Entity("merchant_dragon"));
 		DragonMerchantWaitDialog wait = Dialog<DragonMerchantWaitDialog>("DragonMerchantWaitDialog");
-		string[] next = MerchantManager.Instance.GetDragonOffers("p11_dragon").Select(o => o.itemId).ToArray();
+		string[] next = MerchantManager.Instance.GetDragonOffers("merchant_dragon").Select(o => o.itemId).ToArray();
 		Assert.Empty(next.Intersect(skipped));
 		string keys = (string)PelneVexDatabase.GetSetting("HardCostCurrency");
 		InventoryHelper.Currency.Add(keys, 100, "test");
@@ -195,14 +195,14 @@ public class P11JobTests : GameTest
 		Assert.True(Count(keys) < 100);
 		EngineLoop.RunSeconds(1);
 
-		TapEntity(Entity("p11_dragon"));
+		TapEntity(Entity("merchant_dragon"));
 		dialog = Dialog<DragonMerchantDialog>("DragonMerchantDialog");
 		Assert.Equal(next, dialog.ItemGrid.GetComponentsInChildren<MerchantOfferCell>().Select(c => c.data.itemId));
 		Tap(dialog.SkipButton);
 		EngineLoop.Pause(true);
 
 		Restart();
-		TapEntity(Entity("p11_dragon"));
+		TapEntity(Entity("merchant_dragon"));
 		Dialog<DragonMerchantWaitDialog>("DragonMerchantWaitDialog");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
@@ -219,14 +219,14 @@ public class P11JobTests : GameTest
 		AtLevel(3);
 		Assert.InRange(SVLevelManager.Instance.Level, 3, 5);
 
-		List<MerchantOffer> order = MerchantManager.Instance.GetDragonOffers("p11_dragon");
+		List<MerchantOffer> order = MerchantManager.Instance.GetDragonOffers("merchant_dragon");
 
 		Assert.Equal(3, order.Count);
-		string[][] kinds = { new[] { "p11_jam", "p11_cheese" }, new[] { "p11_pie", "p11_butter" }, new[] { "p11_cake", "p11_honey" } };
+		string[][] kinds = { new[] { "jam", "cheese" }, new[] { "pie", "butter" }, new[] { "cake", "honey" } };
 		int[] workMinutes = { 10, 30, 240 };
 		Dictionary<string, float> makeMinutes = new Dictionary<string, float>
 		{
-			{ "p11_jam", 1 }, { "p11_cheese", 2 }, { "p11_pie", 15 }, { "p11_butter", 20 }, { "p11_cake", 120 }, { "p11_honey", 60 }
+			{ "jam", 1 }, { "cheese", 2 }, { "pie", 15 }, { "butter", 20 }, { "cake", 120 }, { "honey", 60 }
 		};
 		int cap = Mathf.Max(1, Mathf.CeilToInt(0.5f * FarmStorageManager.Instance.CurrentItemLimit(FarmStorageType.All)));
 		for (int i = 0; i < 3; i++)
@@ -248,7 +248,7 @@ public class P11JobTests : GameTest
 	public void TheSeafarerPutsAGoodUpForSale()
 	{
 		StartGame();
-		GameObject boat = Entity("p11_seafarer");
+		GameObject boat = Entity("seafarer");
 		Assert.NotNull(boat);
 		InventoryHelper.Currency.Add("wheat", 4, "test");
 
@@ -311,7 +311,7 @@ public class P11JobTests : GameTest
 	public void ASearchedSeaSectorPaysTheNetsLoot()
 	{
 		StartGame();
-		GameObject boat = Entity("p11_boat");
+		GameObject boat = Entity("treasure_boat");
 		Assert.NotNull(boat);
 		InventoryHelper.Currency.Add("Net_01", 1, "test");
 
@@ -356,7 +356,7 @@ public class P11JobTests : GameTest
 
 		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is TreasureHuntingMode, kMaxFrames),
 			"treasure hunting did not start");
-		GameObject merchant = Entity("p11_merchant");
+		GameObject merchant = Entity("merchant_visiting");
 		TapAt(merchant.transform.position);
 		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is PlayState, kMaxFrames), "treasure hunting did not end");
 		SVRtsCameraController camera = SVRtsCameraController.Instance;
@@ -383,14 +383,14 @@ public class P11JobTests : GameTest
 	public void TheGameOfChancesChestGrantsItsCard()
 	{
 		StartGame();
-		GameObject spot = Entity("p11_game_of_chance");
+		GameObject spot = Entity("game_of_chance");
 		Assert.NotNull(spot);
 
 		TapEntity(spot);
 		GameOfChanceDialogViewModel dialog = Dialog<GameOfChanceDialogViewModel>("GameOfChanceDialog");
 		GameOfChanceGameSlotViewModel slot = null;
 		Assert.True(EngineLoop.RunUntil(() => (slot = dialog.GetComponentInChildren<GameOfChanceGameSlotViewModel>()) != null, kMaxFrames), "no game slot");
-		Assert.Equal("p11_goc", slot.getProtoGame.id);
+		Assert.Equal("game_of_chance_games", slot.getProtoGame.id);
 		Assert.True(slot.isFree);
 		Tap(slot.transform.Find("Play").gameObject);
 
@@ -469,7 +469,7 @@ public class P11JobTests : GameTest
 		EngineLoop.RunSeconds(2);
 		Assert.Equal(wheat + 5, Count("wheat"));
 		Assert.Equal(eggs + 1, Count("eggs"));
-		Assert.Equal(0, Count("p11_prizebox"));
+		Assert.Equal(0, Count("prizebox_daily"));
 
 		Tap(dialog.PrizeBoxAnchor.GetComponentInChildren<PrizeBoxClick>().gameObject);
 		Assert.True(dialog.isRevealing);
@@ -498,17 +498,17 @@ public class P11JobTests : GameTest
 		Assert.True(inState("WeeklyChallengeEventV2ActiveForMeState"), "the week did not open");
 		Tap(Shown("WeeklyEventButton"));
 		Tap(Shown("WeeklyStartButton"));
-		InventoryHelper.Currency.Add("p05_wc_points", 50, "test");
+		InventoryHelper.Currency.Add("wc_points", 50, "test");
 		Assert.True(inState("WeeklyChallengeEventV2ActiveState"), "the week did not start");
 		WeeklyChallengeEventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(weekly) as WeeklyChallengeEventV2Manager.EventContext;
 		Assert.True(EngineLoop.RunUntil(() => context.Tournament.IsActive, kMaxFrames), "the week's tournament did not open");
-		InventoryHelper.Currency.Add("p05_wc_points", 200, "test");
+		InventoryHelper.Currency.Add("wc_points", 200, "test");
 		GameObject main = null;
 		try
 		{
 			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 8 * SVTime.SECONDS_PER_DAY);
 			Assert.True(inState("WeeklyChallengeEventV2RewardState"), "the week did not end");
-			TapEntity(Entity("p05_wc_cart"));
+			TapEntity(Entity("wc_cart"));
 			Assert.True(EngineLoop.RunUntil(() => (main = Shown("WeeklyChallengeMain(Clone)")) != null, kMaxFrames), "no main dialog");
 		}
 		finally
@@ -519,7 +519,7 @@ public class P11JobTests : GameTest
 		GameObject spin = reel.Find("Spin").gameObject;
 		Assert.True(EngineLoop.RunUntil(() => reel.Find("Spin/Cost").GetComponent<UILabel>().text == "Spin: 10", kMaxFrames), "no spin cost");
 		InventoryHelper.Currency.Remove(Coins, Count(Coins), "test");
-		Dictionary<string, int> goods = new[] { "wheat", "p11_jam", "p11_cheese" }.ToDictionary(good => good, Count);
+		Dictionary<string, int> goods = new[] { "wheat", "jam", "cheese" }.ToDictionary(good => good, Count);
 		List<int> asked = new List<int>();
 		TormeVexNotifications.NeedMoreSoftCurrencyHandler needMore = (statsClass, family, cost, cancel) => asked.Add(cost);
 		TormeVexNotifications.NeedMoreSoftCurrency += needMore;
@@ -557,14 +557,14 @@ public class P11JobTests : GameTest
 	public void ADismissedOfferOpensOnceTheMerchantsWaitIsOver()
 	{
 		StartGame();
-		GameObject merchant = Entity("p11_merchant");
+		GameObject merchant = Entity("merchant_visiting");
 		TapEntity(merchant);
 		MerchantDialog dialog = Dialog<MerchantDialog>("MerchantDialog");
 		MerchantOfferCell cell = dialog.OfferCells[0];
 
 		Tap(cell.DismissButton.gameObject);
 
-		MerchantOffer waiting = MerchantManager.Instance.GetOffers("p11_merchant")[0];
+		MerchantOffer waiting = MerchantManager.Instance.GetOffers("merchant_visiting")[0];
 		Assert.Equal(MerchantOffer.STATE_WAIT, waiting.state);
 		Assert.True(cell.WaitGroup.activeSelf);
 		MerchantManagerComponent offers = merchant.GetComponent<MerchantManagerComponent>();
@@ -585,7 +585,7 @@ public class P11JobTests : GameTest
 	{
 		StartGame();
 		AtLevel(1);
-		ProtoGameOfChance game = GameOfChanceManager.Instance.GetGames().Single(g => g.id == "p11_goc");
+		ProtoGameOfChance game = GameOfChanceManager.Instance.GetGames().Single(g => g.id == "game_of_chance_games");
 		GameOfChanceModel model = new GameOfChanceModel(game);
 		model.ChangeState();
 		bool revealAll;

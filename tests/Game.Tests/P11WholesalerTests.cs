@@ -3,14 +3,14 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 28, the wholesaler's timed set of orders (game data p11_wholesaler: 2 wheat for 10 coins and
+/// Job 28, the wholesaler's timed set of orders (game data wholesaler: 2 wheat for 10 coins and
 /// 3 xp, 1 corn for 5 coins, a bulk reward of 50 coins). The board's active time and rest are
 /// its tunings; a board that opens with none spends its scripted set at once, so they are set
 /// before the boards initialize (once SVEntityChunkManager.AllEntitiesLoaded).
 /// </summary>
 public class P11WholesalerTests : GameTest
 {
-	const string kWholesalerId = "p11_wholesaler";
+	const string kWholesalerId = "wholesaler";
 
 	/// <summary>
 	/// Starts the game; the board's active time and rest (its tunings, which the Globals scene's
@@ -40,7 +40,7 @@ public class P11WholesalerTests : GameTest
 	public void TheWholesalersOrderIsFilledFromItsDialog()
 	{
 		WholesaleOrderboard board = ActiveWholesaler();
-		GameObject dock = Entity("p11_wholesaler_dock");
+		GameObject dock = Entity("wholesaler_dock");
 		Assert.NotNull(dock);
 		InventoryHelper.Currency.Add("wheat", 4, "test");
 

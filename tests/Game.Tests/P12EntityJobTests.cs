@@ -16,7 +16,7 @@ public class P12EntityJobTests : GameTest
 	/// The game data's board of two slots whose first orders are scripted: 2 wheat for 10 coins
 	/// and 3 xp, then 1 corn for 5 coins, then 1 wheat. Skipped slots wait a minute.
 	/// </summary>
-	const string kBoardId = "p12_board";
+	const string kBoardId = "farm_orders";
 	static List<Order> BoardOrders()
 	{
 		Assert.True(EngineLoop.RunUntil(() =>
@@ -87,7 +87,7 @@ public class P12EntityJobTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal("wheat:1", OrderboardManager.Instance.GetSpecificOrder(kBoardId, 0).GetTaskItemString());
 		Order generated = OrderboardManager.Instance.GetSpecificOrder(kBoardId, 1);
-		Assert.Equal("p12_order_schema", generated.SchemaId);
+		Assert.Equal("order_schema", generated.SchemaId);
 		OrderTask task = Assert.Single(generated.Tasks);
 		Assert.Equal("wheat", task.ItemId);
 		Assert.InRange(task.Quantity, 1, 3);

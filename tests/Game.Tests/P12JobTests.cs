@@ -48,8 +48,8 @@ public class P12JobTests : GameTest
 	public void PassingAMidLevelMarkShowsTheMidLevelDialogWhoseButtonHandsOutItsReward()
 	{
 		StartGame();
-		GameObject crate = Entity("p12_orderboard").transform.Find("Slot0/Crate").gameObject;
-		Assert.True(EngineLoop.RunUntil(() => Entity("p12_orderboard").GetComponent<OrderboardPhysicalViewModel>().CurrentOrderModels.Length == 2, kMaxFrames), "the board shows no orders");
+		GameObject crate = Entity("building_orderboard").transform.Find("Slot0/Crate").gameObject;
+		Assert.True(EngineLoop.RunUntil(() => Entity("building_orderboard").GetComponent<OrderboardPhysicalViewModel>().CurrentOrderModels.Length == 2, kMaxFrames), "the board shows no orders");
 		InventoryHelper.Currency.Add("xp", 57, "test");
 		InventoryHelper.Currency.Add("wheat", 2, "harvest");
 		int corn = InventoryHelper.Currency.GetCount("corn");
@@ -353,12 +353,12 @@ public class P12JobTests : GameTest
 	public void TappingAnOrdersCrateOnTheBoardDeliversItAndItsTrashSkipsIt()
 	{
 		StartGame();
-		GameObject crate = Entity("p12_orderboard").transform.Find("Slot0/Crate").gameObject;
-		Assert.True(EngineLoop.RunUntil(() => Entity("p12_orderboard").GetComponent<OrderboardPhysicalViewModel>().CurrentOrderModels.Length == 2, kMaxFrames), "the board shows no orders");
-		Order skipped = OrderboardManager.Instance.GetOrders("p12_board")[1];
-		TapEntity(Entity("p12_orderboard").transform.Find("Slot1/Trash").gameObject);
+		GameObject crate = Entity("building_orderboard").transform.Find("Slot0/Crate").gameObject;
+		Assert.True(EngineLoop.RunUntil(() => Entity("building_orderboard").GetComponent<OrderboardPhysicalViewModel>().CurrentOrderModels.Length == 2, kMaxFrames), "the board shows no orders");
+		Order skipped = OrderboardManager.Instance.GetOrders("farm_orders")[1];
+		TapEntity(Entity("building_orderboard").transform.Find("Slot1/Trash").gameObject);
 		Assert.True(skipped.IsInSkipCooldown, "the trash did not skip the order");
-		Assert.Same(skipped, OrderboardManager.Instance.GetOrders("p12_board")[1]);
+		Assert.Same(skipped, OrderboardManager.Instance.GetOrders("farm_orders")[1]);
 		InventoryHelper.Currency.Add("wheat", 2, "harvest");
 		int coins = InventoryHelper.Currency.GetCount("coin");
 
