@@ -913,17 +913,31 @@ public class WeeklyChallengeEventV2Manager : EventTypeV2Manager
 			return boosts != null && boosts.Count > 0 ? boosts[0] : string.Empty;
 		}
 
+		/// <summary>
+		/// The payout still owed and the buff reels (their state and the rewards a spin granted).
+		/// </summary>
 		public BlobSaveDictionary GetBlobDataToSave()
 		{
+			BlobSaveList reels = new BlobSaveList();
+			foreach (RewardReel reel in Reels)
+			{
+				reels.Add(reel.GetBlobDataToSave());
+			}
 			return new BlobSaveDictionary
 			{
-				{ "pay", NeedsPayout }
+				{ "pay", NeedsPayout },
+				{ "reels", reels }
 			};
 		}
 
 		public void RestoreFromBlobData(Dictionary<string, object> savedData)
 		{
 			NeedsPayout = savedData.GetOrDefault("pay", false);
+			List<Dictionary<string, object>> reels = savedData.GetList<Dictionary<string, object>>("reels");
+			for (int i = 0; reels != null && i < reels.Count && i < Reels.Length; i++)
+			{
+				Reels[i].RestoreFromBlobData(reels[i]);
+			}
 		}
 	}
 }

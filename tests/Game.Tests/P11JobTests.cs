@@ -546,6 +546,12 @@ public class P11JobTests : GameTest
 		Assert.Equal(new[] { won }, goods.Keys.Where(good => Count(good) > goods[good]));
 		Assert.Equal("Spin: 1", reel.Find("Spin/Cost").GetComponent<UILabel>().text);
 		Assert.Empty(EngineLoop.Exceptions);
+
+		// The spun reel is kept with the week.
+		SVGameManager.Instance.SaveUserBlob(true);
+		Restart();
+		context = EventV2Manager.GetEventContextStatic(weekly) as WeeklyChallengeEventV2Manager.EventContext;
+		Assert.True(context.Tournament.Reels[0].IsActive, "the restart lost the spun reel");
 	}
 
 	/// <summary>
