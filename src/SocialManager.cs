@@ -186,6 +186,7 @@ public sealed class SocialManager : MonoBehaviour, IUserBlobSummaryCallbacks, IU
         WellezoMiSocialFacebook.FacebookFriendsError += FacebookFriendsError;
         SVWellezoAuthInitializer.AuthAction += AuthAction;
         SVExperimentManagerBase.OnNewExperimentOverrides += ExperimentsInitialized;
+        ProtoExpressionInit();
         // Most request types have an 18-hour cooldown. Speed seeds have 12 hours, which the
         // experiment variants in ExperimentsInitialized can lower to 9, 6 or 3 hours.
         kRequestCooldownSeconds[RequestType.AllianceInvite.ToStringInvariant()] = 64800L;
@@ -1089,6 +1090,14 @@ public sealed class SocialManager : MonoBehaviour, IUserBlobSummaryCallbacks, IU
         } else if (callback != null) {
             callback ();
         }
+    }
+
+    [ProtoExpressionMethodTableSetup]
+    static void ProtoExpressionInit()
+    {
+        ProtoExpression.RegisterFunction("isEligibleForFbIncentive", null, isEligibleForFbIncentive);
+        ProtoExpression.RegisterFunction("isNotFacebookAuthenticated", null, isNotFacebookAuthenticated);
+        ProtoExpression.RegisterFunction("isFacebookAuthenticated", null, isFacebookAuthenticated);
     }
 
     public static object isEligibleForFbIncentive(ProtoExpressionEvalContext evalContext, object[] args)

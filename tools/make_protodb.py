@@ -1345,6 +1345,8 @@ ENTRIES = [
     # ---- end of the shell
     # ---- Sign-in: the friends picker the Facebook requests open (MFSMainDialog, by type).
     ('SVUIManagerListInfo@facebook_requests', ui_manager_data([('MFSMainDialog', 'Prefabs/UI/MFSMainDialog')])),
+    # The account page's Facebook connect (ToggleActiveByExpression, negated) shows while signed out.
+    ('FacebookAuthenticated', setting(expression=expr('0', 'isFacebookAuthenticated', '()'))),
     # ---- end of sign-in
     # ---- Save and cloud sync (P03): the dialog a sync's conflict opens by name.
     ('SVUIManagerListInfo@p03_cloudsync', ui_manager_data([], ['Prefabs/UI/Farm2CloudSyncResolveDialog'])),

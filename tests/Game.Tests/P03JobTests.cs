@@ -68,8 +68,8 @@ public class P03JobTests : GameTest
 
 	/// <summary>
 	/// Job 58, the account: the settings dialog's account page offers the social networks; the
-	/// Facebook button signs the player in (waiting in the connecting dialog), and a restart keeps
-	/// the session; the Google Play button signs in too.
+	/// Facebook button signs the player in (waiting in the connecting dialog) and hides, also after a
+	/// restart, which keeps the session; the Google Play button signs in and then offers to disconnect.
 	/// </summary>
 	[Fact]
 	public void TheAccountPageSignsInToFacebookAndGooglePlay()
@@ -83,9 +83,12 @@ public class P03JobTests : GameTest
 		Assert.True(Shown("NetworkConnectingDialog(Clone)") != null, "the connect did not wait in its dialog");
 		Assert.True(RunUntilAnswered(() => SocialManager.IsFacebookAuthenticated), "the Facebook connect did not sign in");
 		Assert.True(RunUntilAnswered(() => Shown("NetworkConnectingDialog(Clone)") == null), "the connect never ended");
+		Assert.True(RunUntilAnswered(() => Shown("FacebookButton") == null), "the page still offers the Facebook connect");
 
 		Tap(Shown("GooglePlayButton"));
 		Assert.True(RunUntilAnswered(() => SocialManager.IsGoogleGamesAuthenticated), "the Google Play connect did not sign in");
+		EngineLoop.Run(1);
+		Assert.Equal("Disconnect", Shown("GooglePlayButton").transform.Find("State").GetComponent<UILabel>().text);
 
 		// The game goes to the background (its save synced), then ends.
 		bool uploaded = false;
@@ -94,6 +97,11 @@ public class P03JobTests : GameTest
 		Assert.True(RunUntilAnswered(() => uploaded), "the save was not uploaded");
 		Restart();
 		Assert.True(RunUntilAnswered(() => SocialManager.IsFacebookAuthenticated), "the restart lost the Facebook session");
+		OpenSettings();
+		Tap(Shown("AccountButton"));
+		EngineLoop.Run(1);
+		Assert.Null(Shown("FacebookButton"));
+		Assert.Equal("Disconnect", Shown("GooglePlayButton").transform.Find("State").GetComponent<UILabel>().text);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
