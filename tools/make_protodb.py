@@ -416,9 +416,14 @@ def prize_box(loot_ids, amounts, dialog=None, prefab=None):
     4 prizeBoxPrefab (the box shown), 6 lootOrDeckAmounts."""
     return msg((248, msg((2, dialog), (3, list(loot_ids)), (4, prefab), (6, list(amounts)))))
 
-def twitter_package(tweets, variant=0):
-    """ProtoTwitterPackage (235): 2 tweets (ProtoTwitterTweet: 1 message, 2 url, 3 icon), 8 experimentVariant."""
-    return msg((235, msg((2, [msg((1, m), (2, u), (3, i)) for m, u, i in tweets]), (8, variant or None))))
+def twitter_package(tweets, variant=0, cogs=None):
+    """ProtoTwitterPackage (235): 2 tweets (ProtoTwitterTweet: 1 message, 2 url, 3 icon), 7 cogs (the
+    Facebook story's object id), 8 experimentVariant."""
+    return msg((235, msg((2, [msg((1, m), (2, u), (3, i)) for m, u, i in tweets]), (7, cogs), (8, variant or None))))
+
+def facebook_object(action, objtype, image):
+    """ProtoFacebookObject (223): 2 action, 3 objtype, 4 image."""
+    return msg((223, msg((2, action), (3, objtype), (4, image))))
 
 def reward_reel(loot_table_id, spin_cost, respin_cost, free_spin_item, teaser_table_id, min_teasers, first_teaser):
     """ProtoRewardReel (a tournament's buff reel): 1 lootTableId, 2 spinCostItem, 3 spinCostAmount,
@@ -1324,7 +1329,10 @@ ENTRIES = [
     ('sharePanelEnabled', setting(expression=expr('1'))),
     ('ScreenshotSaveFileName', setting('screenshot')),
     # The birdhouse's tweets (P06): the package of no experiment, one tweet; Twitter opens at level 9.
-    ('twitter_package', twitter_package([('Tweet_VisitMyFarm', 'https://social.example/farm', 'tweet_farm.png')])),
+    # Its story button posts the package's Facebook story (FacebookStoryManager), up to five a day.
+    ('twitter_package', twitter_package([('Tweet_VisitMyFarm', 'https://social.example/farm', 'tweet_farm.png')], cogs='Misc_visit_farm')),
+    ('Misc_visit_farm', facebook_object('visit', 'farm', 'story_farm.png')),
+    ('COGSDailyLimit', setting('5')),
     ('level_6', level(6, 1500, 4)),
     ('level_7', level(7, 2100, 4)),
     ('level_8', level(8, 2800, 5)),

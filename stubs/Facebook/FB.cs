@@ -2,7 +2,8 @@
 // signs the player in as this device's Facebook user (a user id and an access token made for this
 // device, with the permissions asked for), and the SDK keeps that access token on the device
 // (PlayerPrefs) until it logs out, so a later start is still logged in. A player who declines the
-// login dialog gets a cancelled result.
+// login dialog gets a cancelled result. The Graph API posts for the logged-in user and keeps each
+// post (FB.Posts); logged out, it answers an error.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -19,6 +20,20 @@ namespace Facebook.Unity
 		bool Cancelled { get; }
 		string Error { get; }
 		AccessToken AccessToken { get; }
+	}
+
+	public enum HttpMethod
+	{
+		POST
+	}
+
+	/// <summary>
+	/// A Graph API call's answer: its error, or the raw answer.
+	/// </summary>
+	public interface IGraphResult
+	{
+		string Error { get; }
+		string RawResult { get; }
 	}
 
 	/// <summary>
@@ -115,6 +130,51 @@ namespace Facebook.Unity
 			{
 				AccessToken.CurrentAccessToken = AccessToken.ForThisDevice(permissions ?? new string[0]);
 				result.AccessToken = AccessToken.CurrentAccessToken;
+			}
+			if (callback != null)
+			{
+				callback(result);
+			}
+		}
+
+		/// <summary>
+		/// Asks the player to grant the publishing permissions too: the token keeps those granted before.
+		/// </summary>
+		public static void LogInWithPublishPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+		{
+			List<string> all = new List<string>(permissions ?? new string[0]);
+			if (IsLoggedIn)
+			{
+				all.AddRange(AccessToken.CurrentAccessToken.Permissions);
+			}
+			LogInWithReadPermissions(all, callback);
+		}
+
+		class GraphResult : IGraphResult
+		{
+			public string Error { get; set; }
+			public string RawResult { get; set; }
+		}
+
+		/// <summary>
+		/// What the player posted through the Graph API: each post's path and its form data.
+		/// </summary>
+		public static readonly List<KeyValuePair<string, Dictionary<string, string>>> Posts = new List<KeyValuePair<string, Dictionary<string, string>>>();
+
+		/// <summary>
+		/// Posts to the Graph API as the logged-in user: the post is kept and answered with its id.
+		/// </summary>
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
+		{
+			GraphResult result = new GraphResult();
+			if (!IsLoggedIn)
+			{
+				result.Error = "An active access token must be used.";
+			}
+			else
+			{
+				Posts.Add(new KeyValuePair<string, Dictionary<string, string>>(query, new Dictionary<string, string>(formData ?? new Dictionary<string, string>())));
+				result.RawResult = "{\"id\":\"" + Posts.Count + "\"}";
 			}
 			if (callback != null)
 			{

@@ -309,6 +309,20 @@ public class P06JobTests : GameTest
 	public void TweetFromTheBirdhouseTabIsPosted()
 	{
 		StartGame();
+		OpenBirdhouseTab();
+		Tap(Shown("TweetButton"));
+		SVTwitter.Tweet tweet = Assert.Single(SVTwitter.Tweets);
+		Assert.Equal("Come and visit my farm!", tweet.Text);
+		Assert.True(SVTwitter.IsLinked);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// The player reaches level 9, where the birdhouse shows, and opens the community dialog's
+	/// birdhouse tab (the HUD's boost bar).
+	/// </summary>
+	static void OpenBirdhouseTab()
+	{
 		for (int level = 2; level <= 9; level++)
 		{
 			InventoryHelper.Currency.Add("xp", PelneVexDatabase.GetProtoLevelForLevel(level).xpRequirement - InventoryHelper.Currency.GetCount("xp"), "earned");
@@ -318,10 +332,29 @@ public class P06JobTests : GameTest
 		Assert.True(EngineLoop.RunUntil(() => birdhouse.activeSelf, kMaxFrames), "the birdhouse did not show");
 		Tap(Shown("AddBoostButton"));
 		Tap(Shown("CommunityDialog(Clone)").transform.Find("Tabs/TwitterTab").gameObject);
-		Tap(Shown("TweetButton"));
-		SVTwitter.Tweet tweet = Assert.Single(SVTwitter.Tweets);
-		Assert.Equal("Come and visit my farm!", tweet.Text);
-		Assert.True(SVTwitter.IsLinked);
+	}
+
+	/// <summary>
+	/// Job 54, the story: signed in to Facebook on the settings' account page, the player taps the
+	/// birdhouse tab's story button, which posts the package's story to the player's feed.
+	/// </summary>
+	[Fact]
+	public void StoryFromTheBirdhouseTabIsPosted()
+	{
+		StartGame();
+		Tap(Shown("SettingsButton"));
+		Tap(Shown("AccountButton"));
+		Tap(Shown("FacebookButton"));
+		Assert.True(RunUntilAnswered(() => SocialManager.IsFacebookAuthenticated), "no Facebook session");
+		Tap(Shown("GameSettingsDialog(Clone)").transform.Find("CloseButton").gameObject);
+		OpenBirdhouseTab();
+		int posted = Facebook.Unity.FB.Posts.Count;
+		Tap(Shown("PostStoryButton"));
+
+		Assert.Equal(posted + 1, Facebook.Unity.FB.Posts.Count);
+		KeyValuePair<string, Dictionary<string, string>> story = Facebook.Unity.FB.Posts[posted];
+		Assert.EndsWith(":visit", story.Key);
+		Assert.Contains("object%3DMisc_visit_farm", story.Value["farm"]);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

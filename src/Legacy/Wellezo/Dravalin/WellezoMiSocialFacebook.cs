@@ -8,14 +8,19 @@ namespace Legacy.Wellezo.Dravalin
 	/// <summary>
 	/// The Facebook channel of WellezoMiSocial, on the Facebook SDK: read access logs the player in
 	/// to Facebook; login makes the Facebook session (the user's zid, id and access token) while the
-	/// SDK is logged in.
+	/// SDK is logged in; a story is posted to the player's feed through the Graph API.
 	/// </summary>
-	public class WellezoMiSocialFacebook : WellezoMiSocial.IConnectChannel
+	public class WellezoMiSocialFacebook : WellezoMiSocial.IConnectChannel, WellezoMiSocial.IStoryChannel
 	{
 		/// <summary>
 		/// The permission to read the player's friends list.
 		/// </summary>
 		public const string FB_FRIENDSLIST_PERMISSION = "user_friends";
+
+		/// <summary>
+		/// The permission to post stories for the player.
+		/// </summary>
+		public const string FB_PUBLISH_PERMISSION = "publish_actions";
 
 		/// <summary>
 		/// The setting that caps how often the player is asked for the friends list permission.
@@ -104,6 +109,45 @@ namespace Legacy.Wellezo.Dravalin
 		{
 			FB.LogOut();
 			DRAVALINComponent.Singleton.CallbackComplete(callbackId);
+		}
+
+		/// <summary>
+		/// Makes sure the player granted the publishing permission, asking for it when not; a
+		/// declined or failed login is an error.
+		/// </summary>
+		public void EnsurePost(string callbackId)
+		{
+			if (FB.IsLoggedIn && AccessToken.CurrentAccessToken.Permissions.Contains(FB_PUBLISH_PERMISSION))
+			{
+				DRAVALINComponent.Singleton.CallbackComplete(callbackId);
+				return;
+			}
+			FB.LogInWithPublishPermissions(new List<string> { FB_PUBLISH_PERMISSION }, result =>
+			{
+				if (result == null || result.Cancelled || !string.IsNullOrEmpty(result.Error) || result.AccessToken == null)
+				{
+					DRAVALINComponent.Singleton.CallbackError(callbackId);
+					return;
+				}
+				DRAVALINComponent.Singleton.CallbackComplete(callbackId);
+			});
+		}
+
+		/// <summary>
+		/// Posts the story, the action (its path) on the object (its type and address), with the
+		/// optional arguments; the callback hears whether it was posted.
+		/// </summary>
+		public void PostStory(string actionPath, string objectType, string objectPath, Action<bool> callback = null, Dictionary<string, string> optionalArgs = null)
+		{
+			Dictionary<string, string> formData = optionalArgs == null ? new Dictionary<string, string>() : new Dictionary<string, string>(optionalArgs);
+			formData[objectType] = objectPath;
+			FB.API(actionPath, HttpMethod.POST, result =>
+			{
+				if (callback != null)
+				{
+					callback(result != null && string.IsNullOrEmpty(result.Error));
+				}
+			}, formData);
 		}
 
 		/// <summary>
