@@ -67,11 +67,12 @@ def setting(value=None, expression=None):
     """ProtoSetting (113): 2 stringValue, 3 expressionValue."""
     return msg((113, msg((2, value), (3, expression))))
 
-def item(icon, sell_price=0, show_in_barn=False, show_in_silo=False, level_unlock=None, seafaring=()):
+def item(icon, sell_price=0, show_in_barn=False, show_in_silo=False, level_unlock=None, seafaring=(), hard_cash_price=0):
     """ProtoInventoryItem (110): 15 icon, 9 levelUnlock, 16 showInBarn, 17 showInSilo, 24 sellPrice,
-    and what the seafarer trades it within (see trade)."""
+    25 hardCashPrice (a unit's price in cash, what a buy-through pays), and what the seafarer trades
+    it within (see trade)."""
     return msg((110, msg((15, icon), (9, level_unlock), (16, show_in_barn or None), (17, show_in_silo or None), (24, sell_price or None),
-                         *trade(seafaring))))
+                         (25, hard_cash_price or None), *trade(seafaring))))
 
 def trade(seafaring):
     """A good's seafaring fields (ProtoInventoryItem): 32 minSeafaringAmount, 33 maxSeafaringAmount,
@@ -646,7 +647,7 @@ ENTRIES = [
     ('mapChunkCenterZ', setting('0')),
 
     # Items: the currencies, xp and farm goods.
-    ('coin', item('icon_coins')),
+    ('coin', item('icon_coins', hard_cash_price=1)),
     ('cash', item('icon_cash')),
     ('key', item('icon_keys')),
     ('xp', item('icon_xp')),

@@ -47,7 +47,7 @@ public class P06SocialBoostTests : GameTest
 
 	/// <summary>
 	/// Job 52: with too few coins the boosts shop's bottle offers the buy-through dialog, whose close
-	/// spends nothing; with the coins it is bought, and once the boosts panel is closed the bottle
+	/// spends nothing; its buy pays the missing coins in cash and the bottle is bought, and once the boosts panel is closed the bottle
 	/// opens in the collect dialog (a tap shows its scroll, the next takes it, done closes it); the
 	/// shop then shows the bottle's buy cooldown in place of its buy button.
 	/// </summary>
@@ -68,9 +68,14 @@ public class P06SocialBoostTests : GameTest
 		Assert.Equal(4, currency.GetCount("coin"));
 		Assert.Equal(0, currency.GetCount(kScroll));
 
-		currency.Add("coin", 6, "saved");
+		currency.Add("cash", 7, "saved");
 		Tap(Shown("SocialBoostBuyConfirm(Clone)").transform.Find("BuyButton").gameObject);
+		GameObject buyThrough = Shown("BuyThroughDialog(Clone)");
+		Assert.Equal("6", buyThrough.transform.Find("BuyButton/Cost").GetComponent<UILabel>().text);
+		Tap(buyThrough.transform.Find("BuyButton").gameObject);
 		EngineLoop.RunSeconds(1);
+		Assert.Null(Shown("BuyThroughDialog(Clone)"));
+		Assert.Equal(1, currency.GetCount("cash"));
 		Assert.Equal(0, currency.GetCount("coin"));
 		Assert.Equal(1, currency.GetCount(kScroll));
 		// The boosts panel closed and the club's notification prompt declined, the bottle opens.
