@@ -67,11 +67,12 @@ def setting(value=None, expression=None):
     """ProtoSetting (113): 2 stringValue, 3 expressionValue."""
     return msg((113, msg((2, value), (3, expression))))
 
-def item(icon, sell_price=0, show_in_barn=False, show_in_silo=False, level_unlock=None, seafaring=()):
+def item(icon, sell_price=0, show_in_barn=False, show_in_silo=False, level_unlock=None, seafaring=(), hard_cash_price=0):
     """ProtoInventoryItem (110): 15 icon, 9 levelUnlock, 16 showInBarn, 17 showInSilo, 24 sellPrice,
-    and what the seafarer trades it within (see trade)."""
+    25 hardCashPrice (a unit's price in cash, what a buy-through pays), and what the seafarer trades
+    it within (see trade)."""
     return msg((110, msg((15, icon), (9, level_unlock), (16, show_in_barn or None), (17, show_in_silo or None), (24, sell_price or None),
-                         *trade(seafaring))))
+                         (25, hard_cash_price or None), *trade(seafaring))))
 
 def trade(seafaring):
     """A good's seafaring fields (ProtoInventoryItem): 32 minSeafaringAmount, 33 maxSeafaringAmount,
@@ -416,9 +417,14 @@ def prize_box(loot_ids, amounts, dialog=None, prefab=None):
     4 prizeBoxPrefab (the box shown), 6 lootOrDeckAmounts."""
     return msg((248, msg((2, dialog), (3, list(loot_ids)), (4, prefab), (6, list(amounts)))))
 
-def twitter_package(tweets, variant=0):
-    """ProtoTwitterPackage (235): 2 tweets (ProtoTwitterTweet: 1 message, 2 url, 3 icon), 8 experimentVariant."""
-    return msg((235, msg((2, [msg((1, m), (2, u), (3, i)) for m, u, i in tweets]), (8, variant or None))))
+def twitter_package(tweets, variant=0, cogs=None):
+    """ProtoTwitterPackage (235): 2 tweets (ProtoTwitterTweet: 1 message, 2 url, 3 icon), 7 cogs (the
+    Facebook story's object id), 8 experimentVariant."""
+    return msg((235, msg((2, [msg((1, m), (2, u), (3, i)) for m, u, i in tweets]), (7, cogs), (8, variant or None))))
+
+def facebook_object(action, objtype, image):
+    """ProtoFacebookObject (223): 2 action, 3 objtype, 4 image."""
+    return msg((223, msg((2, action), (3, objtype), (4, image))))
 
 def reward_reel(loot_table_id, spin_cost, respin_cost, free_spin_item, teaser_table_id, min_teasers, first_teaser):
     """ProtoRewardReel (a tournament's buff reel): 1 lootTableId, 2 spinCostItem, 3 spinCostAmount,
@@ -641,7 +647,7 @@ ENTRIES = [
     ('mapChunkCenterZ', setting('0')),
 
     # Items: the currencies, xp and farm goods.
-    ('coin', item('icon_coins')),
+    ('coin', item('icon_coins', hard_cash_price=1)),
     ('cash', item('icon_cash')),
     ('key', item('icon_keys')),
     ('xp', item('icon_xp')),
@@ -1324,7 +1330,10 @@ ENTRIES = [
     ('sharePanelEnabled', setting(expression=expr('1'))),
     ('ScreenshotSaveFileName', setting('screenshot')),
     # The birdhouse's tweets (P06): the package of no experiment, one tweet; Twitter opens at level 9.
-    ('twitter_package', twitter_package([('Tweet_VisitMyFarm', 'https://social.example/farm', 'tweet_farm.png')])),
+    # Its story button posts the package's Facebook story (FacebookStoryManager), up to five a day.
+    ('twitter_package', twitter_package([('Tweet_VisitMyFarm', 'https://social.example/farm', 'tweet_farm.png')], cogs='Misc_visit_farm')),
+    ('Misc_visit_farm', facebook_object('visit', 'farm', 'story_farm.png')),
+    ('COGSDailyLimit', setting('5')),
     ('level_6', level(6, 1500, 4)),
     ('level_7', level(7, 2100, 4)),
     ('level_8', level(8, 2800, 5)),
@@ -1345,6 +1354,8 @@ ENTRIES = [
     # ---- end of the shell
     # ---- Sign-in: the friends picker the Facebook requests open (MFSMainDialog, by type).
     ('SVUIManagerListInfo@facebook_requests', ui_manager_data([('MFSMainDialog', 'Prefabs/UI/MFSMainDialog')])),
+    # The account page's Facebook connect (ToggleActiveByExpression, negated) shows while signed out.
+    ('FacebookAuthenticated', setting(expression=expr('0', 'isFacebookAuthenticated', '()'))),
     # ---- end of sign-in
     # ---- Save and cloud sync (P03): the dialog a sync's conflict opens by name.
     ('SVUIManagerListInfo@cloudsync', ui_manager_data([], ['Prefabs/UI/Farm2CloudSyncResolveDialog'])),
