@@ -195,11 +195,11 @@ public class FTUENotifDialog : MonoBehaviour, IHardwareBackButtonHandler
 	                      params object[] replacements )
 	{
 		// The caller's pairs come first and farmName is always appended last, so every key gets
-		// the farm name as a replacement.
+		// the farm name as a replacement (a new farm's default name until the player names it).
 		var args = new object[replacements.Length + 2];
 		replacements.CopyTo(args,0);
 		args[args.Length-2] = "farmName";
-		args[args.Length-1] = ZLoc.TN(SocialManager.Instance.FarmName, SocialManager.Instance.Gender);
+		args[args.Length-1] = ZLoc.TN(SocialManager.Instance.PlayerAsFriend.FarmName, SocialManager.Instance.Gender);
 		BodyText.text = ZLoc.T2 ( locPackage, locKey, args );
 	}
 

@@ -61,8 +61,9 @@ public class P12TutorialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 34: a new game starts the tutorial in the forced flow, with its message. A tap off the
-	/// forced plot does nothing, the HUD takes none; the player's taps follow the steps: wheat
+	/// Job 34: a new game starts the tutorial in the forced flow, with its message (welcoming the
+	/// farm by its name). A tap off the forced plot does nothing, the HUD takes none; the player's
+	/// taps follow the steps: wheat
 	/// planted on both plots, (grown at once) harvested, the farmhouse's and the barn's construction
 	/// rushed from their sites' prompts. The quest completes, the game is back in play with its HUD
 	/// working and the message gone, and saving resumes (held while the tutorial runs): the next
@@ -73,6 +74,7 @@ public class P12TutorialTests : GameTest
 	{
 		StartNewGame();
 		Assert.True(EngineLoop.RunUntil(() => Shown("FTUE-Dialog-a(Clone)") != null, 60), "no tutorial message");
+		Assert.StartsWith("Welcome to Sunny Acres!", Shown("FTUE-Dialog-a(Clone)").GetComponent<FTUENotifDialog>().BodyText.text);
 		GameObject plot = Forced("Plot_01");
 		TapEntity(GameObject.Find("Plot_02"));
 		Assert.Null(Shown("CropSeedWindow(Clone)"));
