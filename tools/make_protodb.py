@@ -67,11 +67,12 @@ def setting(value=None, expression=None):
     """ProtoSetting (113): 2 stringValue, 3 expressionValue."""
     return msg((113, msg((2, value), (3, expression))))
 
-def item(icon, sell_price=0, show_in_barn=False, show_in_silo=False, level_unlock=None, seafaring=()):
+def item(icon, sell_price=0, show_in_barn=False, show_in_silo=False, level_unlock=None, seafaring=(), hard_cash=None):
     """ProtoInventoryItem (110): 15 icon, 9 levelUnlock, 16 showInBarn, 17 showInSilo, 24 sellPrice,
-    and what the seafarer trades it within (see trade)."""
+    25 hardCashPrice (what one costs in cash when the player lacks it), and what the seafarer
+    trades it within (see trade)."""
     return msg((110, msg((15, icon), (9, level_unlock), (16, show_in_barn or None), (17, show_in_silo or None), (24, sell_price or None),
-                         *trade(seafaring))))
+                         (25, hard_cash), *trade(seafaring))))
 
 def trade(seafaring):
     """A good's seafaring fields (ProtoInventoryItem): 32 minSeafaringAmount, 33 maxSeafaringAmount,
@@ -645,9 +646,9 @@ ENTRIES = [
     ('cash', item('icon_cash')),
     ('key', item('icon_keys')),
     ('xp', item('icon_xp')),
-    ('wheat', item('icon_wheat', sell_price=3, show_in_silo=True, seafaring=(1, 10, 1, 4))),
-    ('corn', item('icon_corn', sell_price=5, show_in_silo=True, level_unlock=2, seafaring=(1, 10, 2, 7))),
-    ('eggs', item('icon_eggs', sell_price=8, show_in_barn=True, level_unlock=3, seafaring=(1, 10, 3, 10))),
+    ('wheat', item('icon_wheat', sell_price=3, show_in_silo=True, seafaring=(1, 10, 1, 4), hard_cash=1)),
+    ('corn', item('icon_corn', sell_price=5, show_in_silo=True, level_unlock=2, seafaring=(1, 10, 2, 7), hard_cash=1)),
+    ('eggs', item('icon_eggs', sell_price=8, show_in_barn=True, level_unlock=3, seafaring=(1, 10, 3, 10), hard_cash=2)),
 
     # Levels.
     ('level_1', level(1, 0, 2)),

@@ -346,7 +346,7 @@ public class P12JobTests : GameTest
 	/// Job 31: the order board stands on the new farm with the board's orders in its slots; with
 	/// the 2 wheat of the first order harvested, a tap on the slot's crate delivers it: the wheat
 	/// goes, its 10 coins come. The slot's next order asks for wheat the player lacks: a tap then
-	/// opens the out-of-resource dialog. A tap on the other slot's trash skips its order (corn,
+	/// opens the out-of-resource dialog, which prices the wheat in cash. A tap on the other slot's trash skips its order (corn,
 	/// which the player lacks): the slot waits a minute for its next, with nothing paid.
 	/// </summary>
 	[Fact]
@@ -369,7 +369,7 @@ public class P12JobTests : GameTest
 		Assert.Equal(0, InventoryHelper.Currency.GetCount("wheat"));
 		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coin"));
 		TapEntity(crate);
-		Assert.NotNull(Shown("OutOfResourceDialog(Clone)"));
+		Assert.Equal("1", Shown("OutOfResourceDialog(Clone)").GetComponent<OutOfResourceDialog>().CostLabel.text);
 	}
 
 	/// <summary>
