@@ -651,9 +651,9 @@ ENTRIES = [
     ('cash', item('icon_cash')),
     ('key', item('icon_keys')),
     ('xp', item('icon_xp')),
-    ('wheat', item('icon_wheat', sell_price=3, show_in_silo=True, seafaring=(1, 10, 1, 4))),
-    ('corn', item('icon_corn', sell_price=5, show_in_silo=True, level_unlock=2, seafaring=(1, 10, 2, 7))),
-    ('eggs', item('icon_eggs', sell_price=8, show_in_barn=True, level_unlock=3, seafaring=(1, 10, 3, 10))),
+    ('wheat', item('icon_wheat', sell_price=3, show_in_silo=True, seafaring=(1, 10, 1, 4), hard_cash_price=1)),
+    ('corn', item('icon_corn', sell_price=5, show_in_silo=True, level_unlock=2, seafaring=(1, 10, 2, 7), hard_cash_price=1)),
+    ('eggs', item('icon_eggs', sell_price=8, show_in_barn=True, level_unlock=3, seafaring=(1, 10, 3, 10), hard_cash_price=2)),
 
     # Levels.
     ('level_1', level(1, 0, 2)),
