@@ -382,11 +382,13 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
     {
         if (_friendsToShow != null && callback != null)
         {
-            // The first fetch selects everyone by default. Later refreshes keep whatever selection
-            // the player has made.
+            // The first fetch selects everyone by default, which turns Send on. Later refreshes keep
+            // whatever selection the player has made.
             if (_firstFetch)
             {
                 SetAllCellsSelected(true);
+                AllSelected = true;
+                AnySelected = true;
                 _firstFetch = false;
             }
 

@@ -1343,8 +1343,10 @@ ENTRIES = [
     ('SVUIManagerListInfo@p23_shell', ui_manager_data([('OutOfResourceDialog', 'Prefabs/UI/OutOfResourceDialog'),
                                                        ('NetworkConnectingDialog', 'Prefabs/UI/NetworkConnectingDialog')])),
     # ---- end of the shell
-    # ---- Sign-in: the friends picker the Facebook requests open (MFSMainDialog, by type).
-    ('SVUIManagerListInfo@facebook_requests', ui_manager_data([('MFSMainDialog', 'Prefabs/UI/MFSMainDialog')])),
+    # ---- Sign-in: the friends picker the Facebook requests open (MFSMainDialog, by type) and the
+    # connect prompt without a Facebook session (FriendsConnectDialog, by type).
+    ('SVUIManagerListInfo@facebook_requests', ui_manager_data([('MFSMainDialog', 'Prefabs/UI/MFSMainDialog'),
+                                                               ('FriendsConnectDialog', 'Prefabs/UI/FriendsConnectDialog')])),
     # ---- end of sign-in
     # ---- Save and cloud sync (P03): the dialog a sync's conflict opens by name.
     ('SVUIManagerListInfo@p03_cloudsync', ui_manager_data([], ['Prefabs/UI/Farm2CloudSyncResolveDialog'])),

@@ -2,9 +2,13 @@
 // signs the player in as this device's Facebook user (a user id and an access token made for this
 // device, with the permissions asked for), and the SDK keeps that access token on the device
 // (PlayerPrefs) until it logs out, so a later start is still logged in. A player who declines the
-// login dialog gets a cancelled result.
+// login dialog gets a cancelled result. The Graph API (the user's friends, the app requests sent
+// and received) is asked of the Facebook service at FB.GraphUrl, which the server stand-in answers.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -81,8 +85,49 @@ namespace Facebook.Unity
 		}
 	}
 
+	public enum HttpMethod
+	{
+		GET,
+		POST,
+		DELETE
+	}
+
+	/// <summary>
+	/// A Graph API answer: the error, else the answer's JSON as dictionaries and lists.
+	/// </summary>
+	public interface IGraphResult
+	{
+		string Error { get; }
+		IDictionary<string, object> ResultDictionary { get; }
+	}
+
+	/// <summary>
+	/// How the app request dialog ended: the request's id and the users it went to.
+	/// </summary>
+	public interface IAppRequestResult
+	{
+		bool Cancelled { get; }
+		string Error { get; }
+		string RequestID { get; }
+		IEnumerable<string> To { get; }
+	}
+
 	public static class FB
 	{
+		class GraphResult : IGraphResult, IAppRequestResult
+		{
+			public string Error { get; set; }
+			public IDictionary<string, object> ResultDictionary { get; set; }
+			public bool Cancelled { get; set; }
+			public string RequestID { get; set; }
+			public IEnumerable<string> To { get; set; }
+		}
+
+		/// <summary>
+		/// The Facebook service's address; the server stand-in points it at itself.
+		/// </summary>
+		public static string GraphUrl = "https://graph.facebook.com";
+
 		class LoginResult : ILoginResult
 		{
 			public bool Cancelled { get; set; }
@@ -125,6 +170,94 @@ namespace Facebook.Unity
 		public static void LogOut()
 		{
 			AccessToken.CurrentAccessToken = null;
+		}
+
+		/// <summary>
+		/// Asks the Graph API (as the logged-in user: "me" is the user's id); the answer comes back at once.
+		/// </summary>
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
+		{
+			GraphResult result = Ask(query, method, formData);
+			if (callback != null)
+			{
+				callback(result);
+			}
+		}
+
+		/// <summary>
+		/// The app request dialog, which the player sends to the users named: the request goes to
+		/// each, and the answer names it and them.
+		/// </summary>
+		public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
+		{
+			List<string> recipients = to == null ? new List<string>() : to.ToList();
+			GraphResult result = Ask("/me/apprequests", HttpMethod.POST, new Dictionary<string, string> { { "to", string.Join(",", recipients) }, { "message", message }, { "title", title }, { "data", data ?? string.Empty } });
+			if (result.Error == null)
+			{
+				result.RequestID = Convert.ToString(result.ResultDictionary["request"]);
+				result.To = recipients;
+			}
+			if (callback != null)
+			{
+				callback(result);
+			}
+		}
+
+		static GraphResult Ask(string query, HttpMethod method, IDictionary<string, string> formData)
+		{
+			AccessToken token = AccessToken.CurrentAccessToken;
+			if (!IsLoggedIn)
+			{
+				return new GraphResult { Error = "not logged in" };
+			}
+			string path = query.TrimStart('/');
+			if (path == "me" || path.StartsWith("me/", StringComparison.Ordinal) || path.StartsWith("me?", StringComparison.Ordinal))
+			{
+				path = token.UserId + path.Substring(2);
+			}
+			string url = GraphUrl.TrimEnd('/') + "/" + path + (path.Contains("?") ? "&" : "?") + "access_token=" + token.TokenString;
+			try
+			{
+				using (HttpClient http = new HttpClient())
+				using (HttpRequestMessage request = new HttpRequestMessage(new System.Net.Http.HttpMethod(method.ToString()), url))
+				{
+					if (formData != null)
+					{
+						request.Content = new FormUrlEncodedContent(formData);
+					}
+					HttpResponseMessage reply = http.Send(request);
+					string text = reply.Content.ReadAsStringAsync().Result;
+					if (!reply.IsSuccessStatusCode)
+					{
+						return new GraphResult { Error = text };
+					}
+					return new GraphResult { ResultDictionary = (IDictionary<string, object>)Plain(JsonDocument.Parse(text).RootElement) };
+				}
+			}
+			catch (HttpRequestException e)
+			{
+				return new GraphResult { Error = e.Message };
+			}
+		}
+
+		static object Plain(JsonElement element)
+		{
+			switch (element.ValueKind)
+			{
+				case JsonValueKind.Object:
+					return element.EnumerateObject().ToDictionary(p => p.Name, p => Plain(p.Value));
+				case JsonValueKind.Array:
+					return element.EnumerateArray().Select(Plain).ToList();
+				case JsonValueKind.String:
+					return element.GetString();
+				case JsonValueKind.Number:
+					return element.GetInt64();
+				case JsonValueKind.True:
+				case JsonValueKind.False:
+					return element.GetBoolean();
+				default:
+					return null;
+			}
 		}
 	}
 }

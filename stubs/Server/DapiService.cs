@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 
 namespace Server
 {
@@ -261,6 +262,32 @@ namespace Server
 					m_levels[zid] = level;
 					return Ok(new Dictionary<string, object>());
 				}
+				case "UserData.getFriendsByApp":
+				{
+					// {appId: [zid]}: the zids asked that hold a player id of each app asked ("-2": every app).
+					string included = ServerJson.Text(args, "includedApps") ?? string.Empty;
+					Dictionary<string, object> byApp = new Dictionary<string, object>();
+					foreach (string app in included.Split(',').Where(a => a != "-2"))
+					{
+						byApp[app] = new List<object>();
+					}
+					object zids;
+					foreach (object zid in args.TryGetValue("zids", out zids) && zids is List<object> ? (List<object>)zids : new List<object>())
+					{
+						foreach (string app in PlayerIdsOf(zid.ToString()).Keys.Where(a => included == "-2" || byApp.ContainsKey(a)))
+						{
+							if (!byApp.ContainsKey(app))
+							{
+								byApp[app] = new List<object>();
+							}
+							((List<object>)byApp[app]).Add(zid.ToString());
+						}
+					}
+					return Ok(byApp);
+				}
+				case "UserData.getUserAttributes":
+					// {zid: {attribute: value}}: the server keeps none of the users' attributes.
+					return Ok(new Dictionary<string, object>());
 				case "experiment.get":
 				case "experiment.logAndGet":
 				{
@@ -321,6 +348,32 @@ namespace Server
 				return assigned;
 			}
 			return key;
+		}
+
+		/// <summary>
+		/// The player ids (by app) the social network's user holds; none for a user not seen.
+		/// </summary>
+		public Dictionary<string, string> PlayerIdsOfNetworkUser(string network, string userId)
+		{
+			User user;
+			return m_networkUsers.TryGetValue(network + ":" + userId, out user) ? PlayerIdsOf(user.Zid.ToString(CultureInfo.InvariantCulture)) : new Dictionary<string, string>();
+		}
+
+		/// <summary>
+		/// The social network's users whose zids hold the player id in the app.
+		/// </summary>
+		public List<string> NetworkUsersOf(string network, string appId, string playerId)
+		{
+			List<string> users = new List<string>();
+			foreach (KeyValuePair<string, User> networkUser in m_networkUsers)
+			{
+				string assigned;
+				if (networkUser.Key.StartsWith(network + ":", StringComparison.Ordinal) && PlayerIdsOf(networkUser.Value.Zid.ToString(CultureInfo.InvariantCulture)).TryGetValue(appId, out assigned) && assigned == playerId)
+				{
+					users.Add(networkUser.Key.Substring(network.Length + 1));
+				}
+			}
+			return users;
 		}
 
 		User NewUser(string password)

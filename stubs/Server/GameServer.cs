@@ -129,6 +129,7 @@ namespace Server
 			WellezoConstants.PbrHostURI = url + "/pbr/";
 			SVZRuntime.ZRuntimeUrl = url + "/zruntime";
 			VilleRewardService.rewardServiceUrl = url + "/networkrewards/shared/v1/";
+			Facebook.Unity.FB.GraphUrl = url + "/facebook";
 			// The game data names two addresses in full (settings): they point here too.
 			Dictionary<string, string> fullUrls = new Dictionary<string, string>
 			{
@@ -156,6 +157,21 @@ namespace Server
 					return;
 				}
 				ThreadPool.QueueUserWorkItem(_ => Answer(context));
+			}
+		}
+
+		/// <summary>
+		/// Two Facebook users (by user id) are friends on Facebook; nothing while stopped.
+		/// </summary>
+		public static void MakeFacebookFriends(string user, string other)
+		{
+			ServerState state = s_state;
+			if (state != null)
+			{
+				lock (state)
+				{
+					state.Facebook.MakeFriends(user, other);
+				}
 			}
 		}
 

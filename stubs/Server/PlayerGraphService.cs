@@ -283,6 +283,14 @@ namespace Server
 			return matches;
 		}
 
+		/// <summary>
+		/// The players bonded with the player in the app.
+		/// </summary>
+		public List<string> BondedWith(string appId, string me)
+		{
+			return m_bonds.FindAll(e => e.AppId == appId && Involves("bonds", e, me)).ConvertAll(e => Other(e, me));
+		}
+
 		static bool Involves(string resource, Edge edge, string me)
 		{
 			return resource == "blocks" ? edge.From == me : edge.From == me || edge.To == me;

@@ -24,6 +24,7 @@ namespace Server
 		public readonly FunctionService Functions;
 		public readonly RewardService Rewards;
 		public readonly BackFortyService BackForty = new BackFortyService();
+		public readonly FacebookService Facebook;
 
 		/// <summary>
 		/// Runtime settings by name, as the service would send them: the back forty on, its service
@@ -48,6 +49,7 @@ namespace Server
 			Trades = new TradeService(Dapi, Guilds);
 			Functions = new FunctionService(Dapi, Guilds, Market);
 			Rewards = new RewardService(Dapi);
+			Facebook = new FacebookService(Dapi, Graph);
 			long.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_CLOCK_OFFSET"), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out ClockOffset);
 			RuntimeSettings["BackFortyEnabled"] = true;
 			RuntimeSettings["BackFortyURL"] = url + "/backforty";
@@ -135,6 +137,10 @@ namespace Server
 			else if (root == "backforty")
 			{
 				BackForty.Answer(exchange);
+			}
+			else if (root == "facebook")
+			{
+				Facebook.Answer(exchange);
 			}
 			else if (root == "zruntime")
 			{

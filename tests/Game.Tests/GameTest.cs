@@ -116,12 +116,13 @@ public abstract class GameTest : IDisposable
 
 	/// <summary>
 	/// As a new process would, the SDK's packages (the net package with its thread dispatcher, the
-	/// services clients) and its sessions and network zids in memory are made anew at the next start, not kept from an earlier test's engine.
+	/// services clients) and its sessions, network zids and the social manager's friend cache (whose making starts the friends' refresh) in memory are made anew at the next start, not kept from an earlier test's engine.
 	/// </summary>
 	internal static void ForgetPackages()
 	{
 		typeof(Legacy.Wellezo.Dravalin.WellezoUsersessionManager).GetField("singleton", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		((System.Collections.IDictionary)typeof(Legacy.Wellezo.Dravalin.WellezoMiSocial).GetField("sZidMap", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+		typeof(SocialManager).GetField("_friendCache", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		foreach (FieldInfo field in typeof(DRAVALINPackageManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 		{
 			if (field.Name.StartsWith("_", StringComparison.Ordinal) && !field.IsInitOnly && !field.FieldType.IsValueType)

@@ -4,6 +4,7 @@ using System.Linq;
 using Legacy.Wellezo.Dravalin.MarketV2Entity;
 using UnityEngine;
 using Wellezo.Core.Net;
+using Wellezo.Core.Tasks;
 using Wellezo.Dravalin.Services.Common;
 using Wellezo.Dravalin.Services.Graph;
 using Xunit;
@@ -229,6 +230,60 @@ public class P06JobTests : GameTest
 		Assert.Equal(me, message.FromZid);
 		Assert.Equal("note", message.Meta["kind"]);
 		Assert.Equal(0, messenger.Conversation.GetNewMessageCount());
+	}
+
+	/// <summary>
+	/// Job 51: another player, a friend of the player's (each invited the other), signs in with
+	/// Facebook. Without a Facebook session the Invite of the player's alliance (from the beach club)
+	/// offers the Facebook connect; connected, the game loads the player's Facebook friends, and the
+	/// Invite lists the other player in the friends picker, picked; the player sends, and the invite,
+	/// a private message naming the alliance, reaches their conversation.
+	/// </summary>
+	[Fact]
+	public void AllianceInviteReachesAFacebookFriend()
+	{
+		StartGame();
+		const string other = "5101";
+		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = WellezoConstants.AppId, WellezoServiceUrl = Server.GameServer.Url + "/pbr/" }.Build();
+		int bonded = 0;
+		new GraphService(P15ServerTests.SignedInClient(other), settings).SendInvite(new Pid(SVGameManager.PlayerIDString), BondType.Friend).Callback(task => bonded++);
+		Assert.True(RunUntilAnswered(() => bonded == 1), "their invite got no answer");
+		new GraphService(P15ServerTests.SignedInClient(SVGameManager.PlayerIDString), settings).SendInvite(new Pid(other), BondType.Friend).Callback(task => bonded++);
+		Assert.True(RunUntilAnswered(() => bonded == 2), "the invite back got no answer");
+		Dictionary<string, object> zids = (Dictionary<string, object>)((Dictionary<string, object>)((List<object>)P15ServerTests.Dapi("{\"c\":[{\"m\":\"zids.map\",\"al\":{\"fromNetwork\":\"1\",\"uids\":[\"100000000005101\"]}}]}")["calls"])[0])["data"];
+		string fbZid = ((Dictionary<string, object>)zids["100000000005101"])["18"].ToString();
+		P15ServerTests.Dapi("{\"t\":{},\"c\":[{\"m\":\"PlayerId.assign\",\"al\":{\"networkId\":\"" + fbZid + "\",\"appId\":\"" + WellezoConstants.AppId + "\",\"playerId\":\"" + other + "\"}}]}");
+		CreateAlliance("Good Neighbours");
+
+		TapEntity(Entity("p06_beach_club"));
+		Transform myAlliance = Shown("AllianceV2ManagerDialog(Clone)").transform.Find("MyAlliance");
+		Assert.True(EngineLoop.RunUntil(() => myAlliance.gameObject.activeInHierarchy, kMaxFrames), "the player's alliance was not shown");
+		Tap(myAlliance.Find("InviteButton").gameObject);
+		Tap(Shown("FriendsConnectDialog(Clone)").transform.Find("FacebookButton").gameObject);
+		Assert.True(RunUntilAnswered(() => SocialManager.IsFacebookAuthenticated), "the Facebook connect did not sign in");
+		Tap(Shown("FriendsConnectDialog(Clone)").transform.Find("CloseButton").gameObject);
+		Tap(myAlliance.parent.Find("CloseButton").gameObject);
+		// The beach club's visit asks for push notifications: not now.
+		Tap(Shown("PushNotifSoftPrompt(Clone)").transform.Find("DeclineButton").gameObject);
+		Tap(OpenSocialCenter().transform.Find("CloseButton").gameObject);
+		// The game refreshes the friends it knows every ten minutes.
+		EngineLoop.RunSeconds((int)PelneVexDatabase.GetSetting("RefreshFriendBlobsPeriodSeconds") + 1);
+		RunUntilAnswered(() => SocialManager.Instance.SocialFriends.Count > 0);
+		TapEntity(Entity("p06_beach_club"));
+		myAlliance = Shown("AllianceV2ManagerDialog(Clone)").transform.Find("MyAlliance");
+		Assert.True(EngineLoop.RunUntil(() => myAlliance.gameObject.activeInHierarchy, kMaxFrames), "the player's alliance was not shown");
+		Tap(myAlliance.Find("InviteButton").gameObject);
+		Transform picker = Shown("MFSMainDialog(Clone)").transform;
+		Assert.True(RunUntilAnswered(() => picker.GetComponentInChildren<FriendCell>() != null), "no friend was listed");
+		Tap(picker.Find("SendButton").gameObject);
+
+		string read = "{\"c\":[{\"m\":\"Conversations.get\",\"al\":{\"conversationIds\":[\"allianceInvites_" + other + "\"],\"infoTypes\":[\"messages\"]}}]}";
+		Dictionary<string, object> messages = null;
+		Assert.True(RunUntilAnswered(() => (messages = ((Dictionary<string, object>)((List<object>)P15ServerTests.Dapi(read)["calls"])[0])["data"] is Dictionary<string, object> data && data.Count > 0 ? (Dictionary<string, object>)((Dictionary<string, object>)data["allianceInvites_" + other])["messages"] : null) != null && messages.Count > 0), "the invite did not arrive");
+		Dictionary<string, object> invite = (Dictionary<string, object>)messages.Values.Single();
+		Assert.Equal(AllianceInviteManager.InviteText, invite["text"]);
+		Assert.Equal("Good Neighbours", ((Dictionary<string, object>)Server.ServerJson.Parse((string)invite["meta"]))["allianceName"]);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	/// <summary>

@@ -152,7 +152,7 @@ public class P15ServerTests : IDisposable
 		return common.Client;
 	}
 
-	static Dictionary<string, object> Dapi(string payload)
+	internal static Dictionary<string, object> Dapi(string payload)
 	{
 		using (HttpClient http = new HttpClient())
 		{

@@ -8,9 +8,10 @@ namespace Legacy.Wellezo.Dravalin
 	/// <summary>
 	/// The Facebook channel of WellezoMiSocial, on the Facebook SDK: read access logs the player in
 	/// to Facebook; login makes the Facebook session (the user's zid, id and access token) while the
-	/// SDK is logged in.
+	/// SDK is logged in. Its friends are the user's Facebook friends; its requests are Facebook's
+	/// app requests.
 	/// </summary>
-	public class WellezoMiSocialFacebook : WellezoMiSocial.IConnectChannel
+	public class WellezoMiSocialFacebook : WellezoMiSocial.IFriendChannel, WellezoMiSocial.IInvitableFriendChannel, WellezoMiSocial.IRequestChannel
 	{
 		/// <summary>
 		/// The permission to read the player's friends list.
@@ -116,6 +117,90 @@ namespace Legacy.Wellezo.Dravalin
 			{
 				callback(FB.IsLoggedIn && token.Permissions.Contains(permission));
 			}
+		}
+
+		/// <summary>
+		/// Loads a page of the user's Facebook friends, each by its user id with its network id and
+		/// whether it plays the game ("installed"); a full page asks for the next.
+		/// </summary>
+		public void Friends(int offset, int limit, WellezoMiSocial.CacheFriendsCallback cacheFriends)
+		{
+			FB.API("/me/friends?fields=id,name,installed&offset=" + offset + "&limit=" + limit, HttpMethod.GET, result =>
+			{
+				if (!string.IsNullOrEmpty(result.Error))
+				{
+					if (FacebookFriendsError != null)
+					{
+						FacebookFriendsError(0, result.Error);
+					}
+					cacheFriends(ZDKSNID.Facebook, null, null);
+					return;
+				}
+				List<object> page = (List<object>)result.ResultDictionary["data"];
+				Dictionary<string, Dictionary<string, string>> data = new Dictionary<string, Dictionary<string, string>>();
+				foreach (Dictionary<string, object> friend in page)
+				{
+					string id = WellezoConvert.ToStringInvariant(friend["id"]);
+					data[id] = new Dictionary<string, string> { { "snUid", WellezoConvert.ToStringInvariant((int)ZDKSNID.Facebook) + ":" + id } };
+					if (friend.ContainsKey("name"))
+					{
+						data[id]["name"] = WellezoConvert.ToStringInvariant(friend["name"]);
+					}
+					if (friend.ContainsKey("installed"))
+					{
+						data[id]["installed"] = "true";
+					}
+				}
+				cacheFriends(ZDKSNID.Facebook, data, page.Count < limit ? (Action)null : () => Friends(offset + limit, limit, cacheFriends));
+			});
+		}
+
+		/// <summary>
+		/// Loads the user's Facebook friends who do not play, each by its id (the code an invite is
+		/// sent to) with its network id.
+		/// </summary>
+		public void InvitableFriends(int limit, WellezoMiSocial.CacheInvitableFriendsCallback cacheInvitableFriends)
+		{
+			FB.API("/me/invitable_friends?fields=id,name&limit=" + limit, HttpMethod.GET, result =>
+			{
+				Dictionary<string, Dictionary<string, string>> data = new Dictionary<string, Dictionary<string, string>>();
+				foreach (Dictionary<string, object> friend in string.IsNullOrEmpty(result.Error) ? (List<object>)result.ResultDictionary["data"] : new List<object>())
+				{
+					string id = WellezoConvert.ToStringInvariant(friend["id"]);
+					data[id] = new Dictionary<string, string> { { "snUid", WellezoConvert.ToStringInvariant((int)ZDKSNID.Facebook) + ":" + id }, { "inviteCode", id } };
+				}
+				cacheInvitableFriends(ZDKSNID.Facebook, data);
+			});
+		}
+
+		/// <summary>
+		/// Sends an app request to the friends (by user id); the callback gets those it went to.
+		/// </summary>
+		public void Request(string[] snuids, string title, string body, Dictionary<string, string> mapOfArgs, Action<List<string>> reqCb, Action errCb)
+		{
+			string data = mapOfArgs == null ? string.Empty : ZMiniJSON.Json.Serialize(mapOfArgs);
+			FB.AppRequest(body, snuids, null, null, null, data, title, result =>
+			{
+				if (result.Cancelled || !string.IsNullOrEmpty(result.Error))
+				{
+					errCb();
+					return;
+				}
+				reqCb(result.To.ToList());
+			});
+		}
+
+		/// <summary>
+		/// The app requests sent to the user.
+		/// </summary>
+		public void GetRequests(Action<List<object>> callback)
+		{
+			FB.API("/me/apprequests", HttpMethod.GET, result => callback(string.IsNullOrEmpty(result.Error) ? (List<object>)result.ResultDictionary["data"] : null));
+		}
+
+		public void DeleteRequest(string requestId)
+		{
+			FB.API("/" + requestId, HttpMethod.DELETE, null);
 		}
 	}
 }
