@@ -1352,8 +1352,10 @@ ENTRIES = [
     ('SVUIManagerListInfo@shared_dialogs', ui_manager_data([('OutOfResourceDialog', 'Prefabs/UI/OutOfResourceDialog'),
                                                        ('NetworkConnectingDialog', 'Prefabs/UI/NetworkConnectingDialog')])),
     # ---- end of the shell
-    # ---- Sign-in: the friends picker the Facebook requests open (MFSMainDialog, by type).
-    ('SVUIManagerListInfo@facebook_requests', ui_manager_data([('MFSMainDialog', 'Prefabs/UI/MFSMainDialog')])),
+    # ---- Sign-in: the friends picker the Facebook requests open (MFSMainDialog, by type) and the
+    # connect prompt without a Facebook session (FriendsConnectDialog, by type).
+    ('SVUIManagerListInfo@facebook_requests', ui_manager_data([('MFSMainDialog', 'Prefabs/UI/MFSMainDialog'),
+                                                               ('FriendsConnectDialog', 'Prefabs/UI/FriendsConnectDialog')])),
     # The account page's Facebook connect (ToggleActiveByExpression, negated) shows while signed out.
     ('FacebookAuthenticated', setting(expression=expr('0', 'isFacebookAuthenticated', '()'))),
     # ---- end of sign-in

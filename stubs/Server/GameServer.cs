@@ -129,6 +129,7 @@ namespace Server
 			WellezoConstants.PbrHostURI = url + "/pbr/";
 			SVZRuntime.ZRuntimeUrl = url + "/zruntime";
 			VilleRewardService.rewardServiceUrl = url + "/networkrewards/shared/v1/";
+			Facebook.Unity.FB.GraphUrl = url + "/facebook";
 			// The game data names two addresses in full (settings): they point here too.
 			Dictionary<string, string> fullUrls = new Dictionary<string, string>
 			{
@@ -156,6 +157,23 @@ namespace Server
 					return;
 				}
 				ThreadPool.QueueUserWorkItem(_ => Answer(context));
+			}
+		}
+
+		/// <summary>
+		/// The stories a Facebook user (by user id) posted: each action's path and its form; none
+		/// while stopped.
+		/// </summary>
+		public static List<KeyValuePair<string, Dictionary<string, string>>> FacebookPostsOf(string user)
+		{
+			ServerState state = s_state;
+			if (state == null)
+			{
+				return new List<KeyValuePair<string, Dictionary<string, string>>>();
+			}
+			lock (state)
+			{
+				return state.Facebook.PostsOf(user);
 			}
 		}
 

@@ -4,6 +4,7 @@ using System.Linq;
 using Legacy.Wellezo.Dravalin.MarketV2Entity;
 using UnityEngine;
 using Wellezo.Core.Net;
+using Wellezo.Core.Tasks;
 using Wellezo.Dravalin.Services.Common;
 using Wellezo.Dravalin.Services.Graph;
 using Xunit;
@@ -232,6 +233,60 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 51: another player, a friend of the player's (each invited the other), signs in with
+	/// Facebook. Without a Facebook session the Invite of the player's alliance (from the beach club)
+	/// offers the Facebook connect; connected, the game loads the player's Facebook friends, and the
+	/// Invite lists the other player in the friends picker, picked; the player sends, and the invite,
+	/// a private message naming the alliance, reaches their conversation.
+	/// </summary>
+	[Fact]
+	public void AllianceInviteReachesAFacebookFriend()
+	{
+		StartGame();
+		const string other = "5101";
+		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = WellezoConstants.AppId, WellezoServiceUrl = Server.GameServer.Url + "/pbr/" }.Build();
+		int bonded = 0;
+		new GraphService(GameTest.SignedInClient(other), settings).SendInvite(new Pid(SVGameManager.PlayerIDString), BondType.Friend).Callback(task => bonded++);
+		Assert.True(RunUntilAnswered(() => bonded == 1), "their invite got no answer");
+		new GraphService(GameTest.SignedInClient(SVGameManager.PlayerIDString), settings).SendInvite(new Pid(other), BondType.Friend).Callback(task => bonded++);
+		Assert.True(RunUntilAnswered(() => bonded == 2), "the invite back got no answer");
+		Dictionary<string, object> zids = (Dictionary<string, object>)((Dictionary<string, object>)((List<object>)GameTest.Dapi("{\"c\":[{\"m\":\"zids.map\",\"al\":{\"fromNetwork\":\"1\",\"uids\":[\"100000000005101\"]}}]}")["calls"])[0])["data"];
+		string fbZid = ((Dictionary<string, object>)zids["100000000005101"])["18"].ToString();
+		GameTest.Dapi("{\"t\":{},\"c\":[{\"m\":\"PlayerId.assign\",\"al\":{\"networkId\":\"" + fbZid + "\",\"appId\":\"" + WellezoConstants.AppId + "\",\"playerId\":\"" + other + "\"}}]}");
+		CreateAlliance("Good Neighbours");
+
+		TapEntity(Entity("beach_club"));
+		Transform myAlliance = Shown("AllianceV2ManagerDialog(Clone)").transform.Find("MyAlliance");
+		Assert.True(EngineLoop.RunUntil(() => myAlliance.gameObject.activeInHierarchy, kMaxFrames), "the player's alliance was not shown");
+		Tap(myAlliance.Find("InviteButton").gameObject);
+		Tap(Shown("FriendsConnectDialog(Clone)").transform.Find("FacebookButton").gameObject);
+		Assert.True(RunUntilAnswered(() => SocialManager.IsFacebookAuthenticated), "the Facebook connect did not sign in");
+		Tap(Shown("FriendsConnectDialog(Clone)").transform.Find("CloseButton").gameObject);
+		Tap(myAlliance.parent.Find("CloseButton").gameObject);
+		// The beach club's visit asks for push notifications: not now.
+		Tap(Shown("PushNotifSoftPrompt(Clone)").transform.Find("DeclineButton").gameObject);
+		Tap(OpenSocialCenter().transform.Find("CloseButton").gameObject);
+		// The game refreshes the friends it knows every ten minutes.
+		EngineLoop.RunSeconds((int)PelneVexDatabase.GetSetting("RefreshFriendBlobsPeriodSeconds") + 1);
+		RunUntilAnswered(() => SocialManager.Instance.SocialFriends.Count > 0);
+		TapEntity(Entity("beach_club"));
+		myAlliance = Shown("AllianceV2ManagerDialog(Clone)").transform.Find("MyAlliance");
+		Assert.True(EngineLoop.RunUntil(() => myAlliance.gameObject.activeInHierarchy, kMaxFrames), "the player's alliance was not shown");
+		Tap(myAlliance.Find("InviteButton").gameObject);
+		Transform picker = Shown("MFSMainDialog(Clone)").transform;
+		Assert.True(RunUntilAnswered(() => picker.GetComponentInChildren<FriendCell>() != null), "no friend was listed");
+		Tap(picker.Find("SendButton").gameObject);
+
+		string read = "{\"c\":[{\"m\":\"Conversations.get\",\"al\":{\"conversationIds\":[\"allianceInvites_" + other + "\"],\"infoTypes\":[\"messages\"]}}]}";
+		Dictionary<string, object> messages = null;
+		Assert.True(RunUntilAnswered(() => (messages = ((Dictionary<string, object>)((List<object>)GameTest.Dapi(read)["calls"])[0])["data"] is Dictionary<string, object> data && data.Count > 0 ? (Dictionary<string, object>)((Dictionary<string, object>)data["allianceInvites_" + other])["messages"] : null) != null && messages.Count > 0), "the invite did not arrive");
+		Dictionary<string, object> invite = (Dictionary<string, object>)messages.Values.Single();
+		Assert.Equal(AllianceInviteManager.InviteText, invite["text"]);
+		Assert.Equal("Good Neighbours", ((Dictionary<string, object>)Server.ServerJson.Parse((string)invite["meta"]))["allianceName"]);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// Job 55: the weekly board opens once the game has loaded, and refreshing it brings in the
 	/// score another player keeps on the server for the player's tier.
 	/// </summary>
@@ -348,11 +403,10 @@ public class P06JobTests : GameTest
 		Assert.True(RunUntilAnswered(() => SocialManager.IsFacebookAuthenticated), "no Facebook session");
 		Tap(Shown("GameSettingsDialog(Clone)").transform.Find("CloseButton").gameObject);
 		OpenBirdhouseTab();
-		int posted = Facebook.Unity.FB.Posts.Count;
+		string me = Facebook.Unity.AccessToken.CurrentAccessToken.UserId;
 		Tap(Shown("PostStoryButton"));
 
-		Assert.Equal(posted + 1, Facebook.Unity.FB.Posts.Count);
-		KeyValuePair<string, Dictionary<string, string>> story = Facebook.Unity.FB.Posts[posted];
+		KeyValuePair<string, Dictionary<string, string>> story = Assert.Single(Server.GameServer.FacebookPostsOf(me));
 		Assert.EndsWith(":visit", story.Key);
 		Assert.Contains("object%3DMisc_visit_farm", story.Value["farm"]);
 		Assert.Empty(EngineLoop.Exceptions);
