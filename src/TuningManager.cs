@@ -108,6 +108,17 @@ public sealed class TuningManager : MonoBehaviour, IUserBlobCallbacks2
 		{
 			playerStates[tuningValue.key] = tuningValue.value;
 		}
+		ProtoExpressionInit();
+	}
+
+	[ProtoExpressionMethodTableSetup]
+	private static void ProtoExpressionInit()
+	{
+		ProtoExpression.RegisterFunction("TuningValue", "valueId", TuningValue);
+		ProtoExpression.RegisterFunction("DynamicTuningValue", "valueId", DynamicTuningValue);
+		ProtoExpression.RegisterFunction("DynamicTuningValueAsFloat", "valueId", DynamicTuningValueAsFloat);
+		ProtoExpression.RegisterFunction("DTValueWithSettingsId", "settingId", DTValueWithSettingsId);
+		ProtoExpression.RegisterFunction("EvaluateTuning", "tuningId", EvaluateTuning);
 	}
 
 	void OnDestroy()

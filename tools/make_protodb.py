@@ -891,6 +891,9 @@ ENTRIES = [
     ('BackFortyLevelLock', setting('5')),
     ('BackFortyWebLevelLock', setting('5')),
     ('BackFortyOfferSlots', setting('3')),
+    # The welcome basket of a player who has a web farm: a unit of cash a web farm level (WebLevel,
+    # the tuning value the back forty sets before it reads this).
+    ('WelcomeWagonReward', tuning(expression=expr("'WebLevel", '1', 'TuningValue', '()'))),
     # The truck itself, fixed on the new farm (its entry there names it as the code finds it), and
     # the back forty's dialogs: the first-time intro, the send, the receive and the goods waiting.
     ('back_forty_truck', msg((218, msg((2, 'Buildings/back_forty_truck'), (8, 1))))),

@@ -648,8 +648,10 @@ public class P08JobTests : GameTest
 		EngineLoop.RunSeconds(1f);
 		Tap(Shown("GenericLockedPanel(Clone)").transform.Find("Social/Facebook").gameObject);
 		Assert.True(RunUntilAnswered(() => drive.IsArrived() && Shown("GenericLockedPanel(Clone)") == null), "the truck did not come");
-		// The web farm's first news: its welcome basket.
+		// The web farm's first news: its welcome basket, a cash a level of the web farm (level 5).
+		int cash = Currency.GetCount("cash");
 		Tap(Shown("WelcomeWagonDialog(Clone)").transform.Find("Button").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => Currency.GetCount("cash") == cash + 5, kMaxFrames), "the welcome basket paid no cash");
 		TapEntity(truck);
 		EngineLoop.RunSeconds(3f);
 		GameObject wheatCell = Shown("item_wheat");
