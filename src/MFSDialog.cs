@@ -561,7 +561,7 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
                     string zid = snuid; // Zombie invite, so the id is already a ZID
                     if (friendType != FriendType.NonAppUser) // Not Zombie 50, use zid
                     {
-                        zid = friend.ZID;
+                        zid = friend.ZID ?? snuid; // a friend who doesn't play has only the Facebook id
                     }
 
                     if (_requestType == SocialManager.RequestType.SendSpeedSeed) // Facebook gifting logic

@@ -360,7 +360,8 @@ namespace Server
 		}
 
 		/// <summary>
-		/// The social network's users whose zids hold the player id in the app.
+		/// The social network's users whose zids hold the player id in the app, or are the id (a user
+		/// with no player is in the player graph by its zid).
 		/// </summary>
 		public List<string> NetworkUsersOf(string network, string appId, string playerId)
 		{
@@ -368,7 +369,7 @@ namespace Server
 			foreach (KeyValuePair<string, User> networkUser in m_networkUsers)
 			{
 				string assigned;
-				if (networkUser.Key.StartsWith(network + ":", StringComparison.Ordinal) && PlayerIdsOf(networkUser.Value.Zid.ToString(CultureInfo.InvariantCulture)).TryGetValue(appId, out assigned) && assigned == playerId)
+				if (networkUser.Key.StartsWith(network + ":", StringComparison.Ordinal) && (PlayerIdsOf(networkUser.Value.Zid.ToString(CultureInfo.InvariantCulture)).TryGetValue(appId, out assigned) && assigned == playerId || networkUser.Value.Zid.ToString(CultureInfo.InvariantCulture) == playerId))
 				{
 					users.Add(networkUser.Key.Substring(network.Length + 1));
 				}
