@@ -95,7 +95,15 @@ namespace Legacy.Wellezo.Dravalin
 			{
 				permissions.Add("email");
 			}
-			FB.LogInWithReadPermissions(permissions, result =>
+			FB.LogInWithReadPermissions(permissions, LoginAnswer(callbackId));
+		}
+
+		/// <summary>
+		/// Completes the callback once the player logged in; a declined or failed login is an error.
+		/// </summary>
+		static FacebookDelegate<ILoginResult> LoginAnswer(string callbackId)
+		{
+			return result =>
 			{
 				if (result == null || result.Cancelled || !string.IsNullOrEmpty(result.Error) || result.AccessToken == null)
 				{
@@ -103,7 +111,7 @@ namespace Legacy.Wellezo.Dravalin
 					return;
 				}
 				DRAVALINComponent.Singleton.CallbackComplete(callbackId);
-			});
+			};
 		}
 
 		public void Logout(string callbackId)
@@ -123,15 +131,7 @@ namespace Legacy.Wellezo.Dravalin
 				DRAVALINComponent.Singleton.CallbackComplete(callbackId);
 				return;
 			}
-			FB.LogInWithPublishPermissions(new List<string> { FB_PUBLISH_PERMISSION }, result =>
-			{
-				if (result == null || result.Cancelled || !string.IsNullOrEmpty(result.Error) || result.AccessToken == null)
-				{
-					DRAVALINComponent.Singleton.CallbackError(callbackId);
-					return;
-				}
-				DRAVALINComponent.Singleton.CallbackComplete(callbackId);
-			});
+			FB.LogInWithPublishPermissions(new List<string> { FB_PUBLISH_PERMISSION }, LoginAnswer(callbackId));
 		}
 
 		/// <summary>
