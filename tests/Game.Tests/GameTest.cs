@@ -124,13 +124,15 @@ public abstract class GameTest : IDisposable
 
 	/// <summary>
 	/// As a new process would, the SDK's packages (the net package with its thread dispatcher, the
-	/// services clients) and its sessions, network zids and the social manager's friend cache (whose making starts the friends' refresh) in memory are made anew at the next start, not kept from an earlier test's engine.
+	/// services clients) and its sessions, network zids, the friends it loaded with the handlers that take them (an earlier test's social manager) and the social manager's friend cache (whose making starts the friends' refresh) in memory are made anew at the next start, not kept from an earlier test's engine.
 	/// </summary>
 	internal static void ForgetPackages()
 	{
 		typeof(Legacy.Wellezo.Dravalin.WellezoUsersessionManager).GetField("singleton", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		((System.Collections.IDictionary)typeof(Legacy.Wellezo.Dravalin.WellezoMiSocial).GetField("sZidMap", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 		typeof(SocialManager).GetField("_friendCache", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		Legacy.Wellezo.Dravalin.WellezoMiSocial.Reset();
+		Legacy.Wellezo.Dravalin.WellezoMiSocial.ProcessInvitableFriends = null;
 		foreach (FieldInfo field in typeof(DRAVALINPackageManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 		{
 			if (field.Name.StartsWith("_", StringComparison.Ordinal) && !field.IsInitOnly && !field.FieldType.IsValueType)

@@ -287,6 +287,47 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 53: signed in to Facebook on the account page, the invite dialog's Facebook invite lists
+	/// the Facebook friend who doesn't play, and Send sends them the app request.
+	/// </summary>
+	[Fact]
+	public void FacebookInviteReachesAFriendWhoDoesNotPlay()
+	{
+		StartGame();
+		const string friend = "100000000005301";
+		Dictionary<string, object> zids = (Dictionary<string, object>)((Dictionary<string, object>)((List<object>)GameTest.Dapi("{\"c\":[{\"m\":\"zids.map\",\"al\":{\"fromNetwork\":\"1\",\"uids\":[\"" + friend + "\"]}}]}")["calls"])[0])["data"];
+		string fbZid = ((Dictionary<string, object>)zids[friend])["18"].ToString();
+		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = WellezoConstants.AppId, WellezoServiceUrl = Server.GameServer.Url + "/pbr/" }.Build();
+		int bonded = 0;
+		new GraphService(GameTest.SignedInClient(fbZid), settings).SendInvite(new Pid(SVGameManager.PlayerIDString), BondType.Friend).Callback(task => bonded++);
+		Assert.True(RunUntilAnswered(() => bonded == 1), "their invite got no answer");
+		new GraphService(GameTest.SignedInClient(SVGameManager.PlayerIDString), settings).SendInvite(new Pid(fbZid), BondType.Friend).Callback(task => bonded++);
+		Assert.True(RunUntilAnswered(() => bonded == 2), "the invite back got no answer");
+		Tap(Shown("SettingsButton"));
+		Transform settingsDialog = Shown("GameSettingsDialog(Clone)").transform;
+		Tap(Shown("AccountButton"));
+		Tap(Shown("FacebookButton"));
+		Assert.True(RunUntilAnswered(() => SocialManager.IsFacebookAuthenticated), "the Facebook connect did not sign in");
+		Tap(settingsDialog.Find("CloseButton").gameObject);
+		OpenSocialCenter();
+		// The login's friends load ran before the server knew the player's Facebook account; the game
+		// refreshes the friends it knows every ten minutes.
+		EngineLoop.RunSeconds((int)PelneVexDatabase.GetSetting("RefreshFriendBlobsPeriodSeconds") + 1);
+		Assert.True(RunUntilAnswered(() => SocialManager.Instance.InvitableUserFriends.Count > 0), "the invitable friends were not loaded");
+		Tap(Shown("BuddiesTab"));
+		Tap(Shown("InviteFriendsButton"));
+		Tap(Shown("SocialCenterInviteFriendsDialog(Clone)").transform.Find("FacebookInviteButton").gameObject);
+		Transform picker = Shown("MFSMainDialog(Clone)").transform;
+		Assert.True(RunUntilAnswered(() => picker.GetComponentInChildren<FriendCell>() != null), "no friend was listed");
+		Tap(picker.Find("SendButton").gameObject);
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		{
+			Assert.True(RunUntilAnswered(() => http.GetStringAsync(Facebook.Unity.FB.GraphUrl.TrimEnd('/') + "/" + friend + "/apprequests").Result.Contains("\"to\":\"" + friend + "\"")), "the app request did not arrive");
+		}
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// Job 55: the weekly board opens once the game has loaded, and refreshing it brings in the
 	/// score another player keeps on the server for the player's tier.
 	/// </summary>
