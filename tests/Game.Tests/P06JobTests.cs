@@ -233,6 +233,19 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
+	/// The other player and the player become friends on the server: each invites the other.
+	/// </summary>
+	static void Befriend(string other)
+	{
+		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = WellezoConstants.AppId, WellezoServiceUrl = Server.GameServer.Url + "/pbr/" }.Build();
+		int bonded = 0;
+		new GraphService(GameTest.SignedInClient(other), settings).SendInvite(new Pid(SVGameManager.PlayerIDString), BondType.Friend).Callback(task => bonded++);
+		Assert.True(RunUntilAnswered(() => bonded == 1), "their invite got no answer");
+		new GraphService(GameTest.SignedInClient(SVGameManager.PlayerIDString), settings).SendInvite(new Pid(other), BondType.Friend).Callback(task => bonded++);
+		Assert.True(RunUntilAnswered(() => bonded == 2), "the invite back got no answer");
+	}
+
+	/// <summary>
 	/// Job 51: another player, a friend of the player's (each invited the other), signs in with
 	/// Facebook. Without a Facebook session the Invite of the player's alliance (from the beach club)
 	/// offers the Facebook connect; connected, the game loads the player's Facebook friends, and the
@@ -244,12 +257,7 @@ public class P06JobTests : GameTest
 	{
 		StartGame();
 		const string other = "5101";
-		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = WellezoConstants.AppId, WellezoServiceUrl = Server.GameServer.Url + "/pbr/" }.Build();
-		int bonded = 0;
-		new GraphService(GameTest.SignedInClient(other), settings).SendInvite(new Pid(SVGameManager.PlayerIDString), BondType.Friend).Callback(task => bonded++);
-		Assert.True(RunUntilAnswered(() => bonded == 1), "their invite got no answer");
-		new GraphService(GameTest.SignedInClient(SVGameManager.PlayerIDString), settings).SendInvite(new Pid(other), BondType.Friend).Callback(task => bonded++);
-		Assert.True(RunUntilAnswered(() => bonded == 2), "the invite back got no answer");
+		Befriend(other);
 		Dictionary<string, object> zids = (Dictionary<string, object>)((Dictionary<string, object>)((List<object>)GameTest.Dapi("{\"c\":[{\"m\":\"zids.map\",\"al\":{\"fromNetwork\":\"1\",\"uids\":[\"100000000005101\"]}}]}")["calls"])[0])["data"];
 		string fbZid = ((Dictionary<string, object>)zids["100000000005101"])["18"].ToString();
 		GameTest.Dapi("{\"t\":{},\"c\":[{\"m\":\"PlayerId.assign\",\"al\":{\"networkId\":\"" + fbZid + "\",\"appId\":\"" + WellezoConstants.AppId + "\",\"playerId\":\"" + other + "\"}}]}");
@@ -297,12 +305,7 @@ public class P06JobTests : GameTest
 		const string friend = "100000000005301";
 		Dictionary<string, object> zids = (Dictionary<string, object>)((Dictionary<string, object>)((List<object>)GameTest.Dapi("{\"c\":[{\"m\":\"zids.map\",\"al\":{\"fromNetwork\":\"1\",\"uids\":[\"" + friend + "\"]}}]}")["calls"])[0])["data"];
 		string fbZid = ((Dictionary<string, object>)zids[friend])["18"].ToString();
-		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = WellezoConstants.AppId, WellezoServiceUrl = Server.GameServer.Url + "/pbr/" }.Build();
-		int bonded = 0;
-		new GraphService(GameTest.SignedInClient(fbZid), settings).SendInvite(new Pid(SVGameManager.PlayerIDString), BondType.Friend).Callback(task => bonded++);
-		Assert.True(RunUntilAnswered(() => bonded == 1), "their invite got no answer");
-		new GraphService(GameTest.SignedInClient(SVGameManager.PlayerIDString), settings).SendInvite(new Pid(fbZid), BondType.Friend).Callback(task => bonded++);
-		Assert.True(RunUntilAnswered(() => bonded == 2), "the invite back got no answer");
+		Befriend(fbZid);
 		Tap(Shown("SettingsButton"));
 		Transform settingsDialog = Shown("GameSettingsDialog(Clone)").transform;
 		Tap(Shown("AccountButton"));
