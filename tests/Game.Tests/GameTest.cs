@@ -43,7 +43,8 @@ public abstract class GameTest : IDisposable
 
 	public void Dispose()
 	{
-		EngineLoop.Reset();
+		// The process ends: its net packages stop their checks before the next test, of any kind.
+		AsNewProcess();
 		SVQuestManager.IsFTUEDisabled = false;
 		// The test's thread goes back to the pool: it is no longer the engine's thread, so a late
 		// network callback that lands on it is queued (for no one), not run there.
@@ -123,8 +124,14 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
+	/// The net packages of the other players' clients the test signed in (SignedInClient).
+	/// </summary>
+	static readonly List<NetPackage> s_otherPlayersNets = new List<NetPackage>();
+
+	/// <summary>
 	/// As a new process would, the SDK's packages (the net package with its thread dispatcher, the
-	/// services clients) and its sessions, network zids, the friends it loaded with the handlers that take them (an earlier test's social manager) and the social manager's friend cache (whose making starts the friends' refresh) in memory are made anew at the next start, not kept from an earlier test's engine.
+	/// services clients) and its sessions, network zids, the friends it loaded with the handlers that take them (an earlier test's social manager) and the social manager's friend cache (whose making starts the friends' refresh) in memory are made anew at the next start, not kept from an earlier test's engine; the earlier
+	/// net packages, the other players' clients' too, end (their periodic connectivity checks stop).
 	/// </summary>
 	internal static void ForgetPackages()
 	{
@@ -133,10 +140,16 @@ public abstract class GameTest : IDisposable
 		typeof(SocialManager).GetField("_friendCache", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		Legacy.Wellezo.Dravalin.WellezoMiSocial.Reset();
 		Legacy.Wellezo.Dravalin.WellezoMiSocial.ProcessInvitableFriends = null;
+		foreach (NetPackage otherPlayersNet in s_otherPlayersNets)
+		{
+			otherPlayersNet.Dispose();
+		}
+		s_otherPlayersNets.Clear();
 		foreach (FieldInfo field in typeof(DRAVALINPackageManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 		{
 			if (field.Name.StartsWith("_", StringComparison.Ordinal) && !field.IsInitOnly && !field.FieldType.IsValueType)
 			{
+				(field.GetValue(null) as INetPackage)?.Dispose();
 				field.SetValue(null, null);
 			}
 		}
@@ -266,6 +279,7 @@ public abstract class GameTest : IDisposable
 		Dapi("{\"t\":{\"u\":\"" + issued["zid"] + "\"},\"c\":[{\"m\":\"PlayerId.assign\",\"al\":{\"appId\":\"5003\",\"playerId\":\"" + playerId + "\"}}]}");
 		NetSettings netSettings = new NetSettings { ActiveCheckPort = new Uri(GameServer.Url).Port };
 		NetPackage net = new NetPackage(new UnityWebClient(netSettings), new UnityThreadDispatcher(), netSettings);
+		s_otherPlayersNets.Add(net);
 		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = "5003", WellezoServiceUrl = GameServer.Url + "/pbr/" }.Build();
 		ServicesCommonPackage common = new ServicesCommonPackage(net, settings);
 		ServiceSession session = new ServiceSession("device-" + playerId, new Zid(issued["zid"].ToString()), Snid.Anonymous, new Snuid(playerId));

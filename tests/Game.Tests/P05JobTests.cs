@@ -356,9 +356,8 @@ public class P05JobTests : GameTest
 		Tap(Shown("CoopEventButton"));
 		Tap(Shown("CoopOpenButton"));
 		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open");
-		EngineLoop.Run(2);
+		Assert.True(RunUntilAnswered(() => ShownChild("CoopMain(Clone)", "Orders/Offer0/Points").GetComponent<UILabel>().text == "+10"), "the merchant's offer is worth " + ShownChild("CoopMain(Clone)", "Orders/Offer0/Points").GetComponent<UILabel>().text);
 		Assert.Equal("0/30", ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text);
-		Assert.Equal("+10", ShownChild("CoopMain(Clone)", "Orders/Offer0/Points").GetComponent<UILabel>().text);
 		Assert.False(ShownChild("CoopMain(Clone)", "Orders/Offer0/Sell").activeInHierarchy, "an offer sells without its goods");
 		string[] goods = { "wheat", "nails", "jam", "cheese" };
 		foreach (string good in goods)
@@ -399,9 +398,8 @@ public class P05JobTests : GameTest
 		Tap(Shown("CoopEventButton"));
 		Tap(Shown("CoopOpenButton"));
 		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open");
-		EngineLoop.Run(2);
+		Assert.True(RunUntilAnswered(() => ShownChild("CoopMain(Clone)", "Orders/Offer0/Points").GetComponent<UILabel>().text == "+10"), "the merchant's offer is worth " + ShownChild("CoopMain(Clone)", "Orders/Offer0/Points").GetComponent<UILabel>().text);
 		Assert.Equal("0/30", ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text);
-		Assert.Equal("+10", ShownChild("CoopMain(Clone)", "Orders/Offer0/Points").GetComponent<UILabel>().text);
 	}
 
 	/// <summary>
