@@ -6,8 +6,9 @@ using UnityEngine;
 /// <summary>
 /// Rewards shared with the maker's partner games: the rewards earned here to redeem, the partner
 /// games (their names, icons and whether they are installed), the install bonus of a partner game
-/// installed from here, and sending the player to the partner game. The partner games, their
-/// icons and store links come from the game settings.
+/// installed from here, and sending the player to the partner game. The rewards and installs come
+/// from the reward service (VilleRewardService); the partner games, their icons and store links
+/// come from the game settings.
 /// </summary>
 public class VilleRewardManager : MonoBehaviour, IUserBlobCallbacks2
 {
@@ -51,7 +52,9 @@ public class VilleRewardManager : MonoBehaviour, IUserBlobCallbacks2
 	}
 
 	/// <summary>
-	/// The rewards earned and not redeemed yet.
+	/// The rewards earned and not redeemed yet: those the reward service keeps for the player,
+	/// fetched once the game has loaded and when it comes back from the background (the saved ones
+	/// until it answers).
 	/// </summary>
 	public List<VilleReward> EarnedSharedRewards { get; private set; }
 
@@ -88,10 +91,12 @@ public class VilleRewardManager : MonoBehaviour, IUserBlobCallbacks2
 		Instance = this;
 		EarnedSharedRewards = new List<VilleReward>();
 		SVGameManager.Instance.RegisterComponentForUserBlob(this);
+		TormeVexNotifications.GameDidLoad += FetchSharedRewards;
 	}
 
 	private void OnDestroy()
 	{
+		TormeVexNotifications.GameDidLoad -= FetchSharedRewards;
 		if (Instance == this)
 		{
 			Instance = null;
@@ -111,21 +116,49 @@ public class VilleRewardManager : MonoBehaviour, IUserBlobCallbacks2
 		return EarnedSharedRewards.Count > 0;
 	}
 
+	private void OnApplicationPause(bool paused)
+	{
+		if (!paused && SVGameManager.Instance != null && SVGameManager.Instance.GameDidLoad)
+		{
+			FetchSharedRewards();
+		}
+	}
+
+	private void FetchSharedRewards()
+	{
+		VilleRewardService.Rewards.Fetch(delegate(VilleRewardService.CallbackArgs<RewardDataModel> args)
+		{
+			if (args.Result == VilleRewardService.Result.Success)
+			{
+				EarnedSharedRewards.Clear();
+				EarnedSharedRewards.AddRange(args.ResponseData.rewardsEarned);
+			}
+		});
+	}
+
 	/// <summary>
-	/// Finds which partner games are installed: a partner game counts as installed once an install
-	/// from here was registered.
+	/// Asks the reward service which partner games are installed (a partner game the service does
+	/// not name is not).
 	/// </summary>
 	public void FetchInstallData(Action<bool> callback)
 	{
-		InstallStatusForApp = new Dictionary<string, bool>();
-		foreach (string appKey in AppIcons.Keys)
+		VilleRewardService.Installs.Fetch(delegate(VilleRewardService.CallbackArgs<InstallDataModel> args)
 		{
-			InstallStatusForApp[appKey] = _registeredInstalls.Contains(appKey);
-		}
-		if (callback != null)
-		{
-			callback(true);
-		}
+			bool success = args.Result == VilleRewardService.Result.Success;
+			if (success)
+			{
+				InstallStatusForApp = new Dictionary<string, bool>();
+				foreach (string appKey in AppIcons.Keys)
+				{
+					bool installed;
+					InstallStatusForApp[appKey] = args.ResponseData.installStatusForApp.TryGetValue(appKey, out installed) && installed;
+				}
+			}
+			if (callback != null)
+			{
+				callback(success);
+			}
+		});
 	}
 
 	public bool CanSendToHS()
@@ -137,6 +170,7 @@ public class VilleRewardManager : MonoBehaviour, IUserBlobCallbacks2
 	public void RegisterInstall(string appKey)
 	{
 		_registeredInstalls.Add(appKey);
+		VilleRewardService.Installs.Register(appKey, null);
 		SVGameManager.RequestSaveUserBlob();
 	}
 

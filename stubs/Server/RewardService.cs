@@ -1,6 +1,6 @@
 // Stands in for the game's server: the shared rewards service ({rewardServiceUrl},
 // networkrewards/shared/v1/) that keeps the rewards the maker's other games share with a player,
-// each redeemed once.
+// each redeemed once, and the partner games a player installed from the game.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -8,15 +8,19 @@ using System.Globalization;
 namespace Server
 {
 	/// <summary>
-	/// The shared rewards kept for each player ({appKey, id, quantity}). POST rewards/redeem
-	/// {"items": [{appKey, id, quantity}]} answers {"data": {"results": [...]}}, one result per item
-	/// in order: "success" for an item that matches a reward kept for the caller (which is then
-	/// gone), "failure" otherwise.
+	/// The shared rewards kept for each player ({appKey, id, quantity}). GET rewards answers the
+	/// caller's rewards as {"data": {"queue": [{"item": reward, "sender": its appKey}]}}. POST
+	/// rewards/redeem {"items": [{appKey, id, quantity}]} answers {"data": {"results": [...]}}, one
+	/// result per item in order: "success" for an item that matches a reward kept for the caller
+	/// (which is then gone), "failure" otherwise. POST installs/register {appKey, platform} keeps the
+	/// partner game as installed by the caller; GET installs answers {"data": {"other": {appKey:
+	/// {"installed": true}}}} for each.
 	/// </summary>
 	public class RewardService
 	{
 		readonly DapiService m_dapi;
 		readonly Dictionary<string, List<Dictionary<string, object>>> m_rewards = new Dictionary<string, List<Dictionary<string, object>>>();
+		readonly Dictionary<string, HashSet<string>> m_installs = new Dictionary<string, HashSet<string>>();
 
 		public RewardService(DapiService dapi)
 		{
@@ -34,16 +38,11 @@ namespace Server
 
 		public void Answer(ServerExchange exchange)
 		{
-			// networkrewards/shared/v1/rewards/redeem
+			// networkrewards/shared/v1/{rewards[/redeem] | installs[/register]}
 			string caller = m_dapi.PlayerOf(exchange, null);
+			string call = exchange.Method + " " + exchange.Part(3) + "/" + exchange.Part(4);
 			Dictionary<string, object> body = exchange.Json() as Dictionary<string, object>;
 			object items = null;
-			if (exchange.Method != "POST" || exchange.Part(3) != "rewards" || exchange.Part(4) != "redeem" || body == null
-				|| !body.TryGetValue("items", out items) || !(items is List<object>))
-			{
-				exchange.ReplyError(404, "rewards/redeem takes a POST of {\"items\": [...]}");
-				return;
-			}
 			if (caller == null)
 			{
 				exchange.ReplyError(401, "not signed in");
@@ -51,6 +50,40 @@ namespace Server
 			}
 			List<Dictionary<string, object>> kept;
 			m_rewards.TryGetValue(caller, out kept);
+			HashSet<string> installs;
+			if (!m_installs.TryGetValue(caller, out installs))
+			{
+				installs = m_installs[caller] = new HashSet<string>();
+			}
+			if (call == "GET rewards/")
+			{
+				List<object> queue = new List<object>();
+				foreach (Dictionary<string, object> reward in kept ?? new List<Dictionary<string, object>>())
+				{
+					queue.Add(new Dictionary<string, object> { { "item", reward }, { "sender", reward["appKey"] } });
+				}
+				exchange.ReplyJson(200, new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "queue", queue } } } });
+				return;
+			}
+			if (call == "GET installs/" || (call == "POST installs/register" && body != null && body.ContainsKey("appKey")))
+			{
+				if (body != null)
+				{
+					installs.Add(Convert.ToString(body["appKey"], CultureInfo.InvariantCulture));
+				}
+				Dictionary<string, object> other = new Dictionary<string, object>();
+				foreach (string appKey in installs)
+				{
+					other[appKey] = new Dictionary<string, object> { { "installed", true } };
+				}
+				exchange.ReplyJson(200, new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "other", other } } } });
+				return;
+			}
+			if (call != "POST rewards/redeem" || body == null || !body.TryGetValue("items", out items) || !(items is List<object>))
+			{
+				exchange.ReplyError(404, "rewards takes a GET, rewards/redeem a POST of {\"items\": [...]}, installs a GET, installs/register a POST of {\"appKey\": ...}");
+				return;
+			}
 			List<object> results = new List<object>();
 			foreach (object item in (List<object>)items)
 			{

@@ -412,8 +412,9 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 40: a saved game with two shared rewards waiting (25 coins and 2 cash from the partner
-	/// game, which the reward service keeps for the player): the HUD's shared rewards button opens
+	/// Job 40: two shared rewards earned in the partner game while the game is in the background (25
+	/// coins and 2 cash), which the reward service keeps for the player, are fetched when it comes
+	/// back (not read from the saved game): the HUD's shared rewards button opens
 	/// their card, which asks for the Facebook sign-in the rewards need. The player first declines
 	/// Facebook's login (the collect stays hidden, nothing is granted), then connects; the card opened
 	/// again shows the collect, which opens the redeem dialog; its collect redeems both rewards at the
@@ -423,12 +424,14 @@ public class P12JobTests : GameTest
 	[Fact]
 	public void TheSharedRewardsCardCollectsTheRewardsOnceSignedInToFacebook()
 	{
-		SaveSharedRewards();
 		StartGame();
 		foreach (Dictionary<string, object> reward in SharedRewards())
 		{
 			Server.GameServer.ShareReward(SVGameManager.PlayerIDString, reward);
 		}
+		EngineLoop.Pause(true);
+		EngineLoop.Pause(false);
+		Assert.True(RunUntilAnswered(() => VilleRewardManager.Instance.EarnedSharedRewards.Count == 2), "the rewards were not fetched");
 		int coins = InventoryHelper.Currency.GetCount("coin");
 		int cash = InventoryHelper.Currency.GetCount("cash");
 		GameObject card = OpenSharedRewardsCard();
@@ -451,7 +454,7 @@ public class P12JobTests : GameTest
 		for (int i = 0; i < 2; i++)
 		{
 			GameObject dialog = null;
-			Assert.True(RunUntilAnswered(() => (dialog = Shown("SharedRewardGrantDialog(Clone)")) != null), "no grant dialog");
+			Assert.True(RunUntilAnswered(() => (dialog = Shown("SharedRewardGrantDialog(Clone)")) != null && Shown("SharedRewardGroup") != null), "no grant dialog");
 			EngineLoop.Run(2);
 			Tap(dialog.transform.Find("SharedRewardGroup/OneButton").gameObject);
 			Assert.True(EngineLoop.RunUntil(() => dialog == null, 60), "the grant dialog stayed");
@@ -477,25 +480,27 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 40's rule: the reward service redeems a shared reward once; the same rewards redeemed
-	/// again give nothing and stay waiting.
+	/// Job 40's rule: the reward service redeems a shared reward once; the same reward redeemed
+	/// again gives nothing and stays waiting.
 	/// </summary>
 	[Fact]
 	public void ASharedRewardIsRedeemedOnceAtTheRewardService()
 	{
-		SaveSharedRewards();
 		StartGame();
 		Server.GameServer.ShareReward(SVGameManager.PlayerIDString, (Dictionary<string, object>)SharedRewards()[0]);
+		EngineLoop.Pause(true);
+		EngineLoop.Pause(false);
+		Assert.True(RunUntilAnswered(() => VilleRewardManager.Instance.EarnedSharedRewards.Count == 1), "the reward was not fetched");
 		int coins = InventoryHelper.Currency.GetCount("coin");
 
 		Assert.True(Redeem());
-		Assert.Single(VilleRewardManager.Instance.EarnedSharedRewards);
+		Assert.Empty(VilleRewardManager.Instance.EarnedSharedRewards);
 		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
 		VilleRewardManager.Instance.EarnedSharedRewards.Add(VilleReward.FromJson((Dictionary<string, object>)SharedRewards()[0]));
 		Assert.True(Redeem());
 
 		Assert.Empty(EngineLoop.Exceptions);
-		Assert.Equal(2, VilleRewardManager.Instance.EarnedSharedRewards.Count);
+		Assert.Single(VilleRewardManager.Instance.EarnedSharedRewards);
 		Assert.Equal(coins + 25, InventoryHelper.Currency.GetCount("coin"));
 	}
 
@@ -518,16 +523,5 @@ public class P12JobTests : GameTest
 			new Dictionary<string, object> { { "appKey", "FVCE" }, { "id", "coin" }, { "quantity", 25L } },
 			new Dictionary<string, object> { { "appKey", "FVCE" }, { "id", "cash" }, { "quantity", 2L } },
 		};
-	}
-
-	/// <summary>
-	/// Writes a saved game whose shared rewards hold the partner game's rewards.
-	/// </summary>
-	static void SaveSharedRewards()
-	{
-		WriteSavedGame(new Dictionary<string, object>
-		{
-			{ "VilleRewardManager", new Dictionary<string, object> { { "earned", SharedRewards() } } },
-		});
 	}
 }
