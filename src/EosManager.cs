@@ -149,10 +149,22 @@ public sealed class EosManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Queues an event of the experiment to be sent.
+	/// Queues an event of the experiment and sends the queue to the track service, which sends it
+	/// in its batches: each event as a count "eos_experiment" of the experiment, the player's
+	/// variant and the event ("view", "result"). The queue waits while there is no track service.
 	/// </summary>
 	public void QueueExperimentEvent(string experimentName, EosEventType eventType)
 	{
 		_queuedEvents.Add(new KeyValuePair<string, EosEventType>(experimentName, eventType));
+		Wellezo.Dravalin.Services.Track.ITrackService track = DRAVALINPackageManager.TrackService;
+		if (track == null)
+		{
+			return;
+		}
+		foreach (KeyValuePair<string, EosEventType> queued in _queuedEvents)
+		{
+			track.LogCount("eos_experiment", 1, new Wellezo.Dravalin.Services.Track.Taxonomy(queued.Key, GetExperimentVariant(queued.Key), queued.Value.ToString().ToLowerInvariant()));
+		}
+		_queuedEvents.Clear();
 	}
 }

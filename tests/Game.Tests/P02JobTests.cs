@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -95,16 +96,22 @@ public class P02JobTests : GameTest
 	/// Job 61: at the start the game asks the server for the experiments its data names (both
 	/// kinds) and for its runtime settings; the variants and settings set up on the server are
 	/// those the game reads, and the notification settings the EOS experiment's variant 2 turns off
-	/// are not offered in the settings dialog.
+	/// are not offered in the settings dialog. A saved game whose likely-to-lapse flow ended long ago
+	/// sends the flow's experiment result, and the new flow its view, to the server's track service.
 	/// </summary>
 	[Fact]
 	public void TheStartReadsTheExperimentsAndRuntimeSettingsFromTheServer()
 	{
 		Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", "exp_server_test=2;tt_ln_customization=2");
 		Environment.SetEnvironmentVariable("GAME_SERVER_RUNTIME", "PlayerSupportURL=http://support.test/?id=");
+		WriteSavedGame(new Dictionary<string, object> { { "RUXManager", new Dictionary<string, object> { { "ltl", SVTime.CurrentUnix() - 30 * 86400 } } } });
 		try
 		{
-			StartGame(() => PelneVexDatabase.instance.datas["exp_server_test"] = new ProtoExperiment { id = "exp_server_test", fetchFromServer = true });
+			StartGame(() =>
+			{
+				PelneVexDatabase.instance.datas["exp_server_test"] = new ProtoExperiment { id = "exp_server_test", fetchFromServer = true };
+				PelneVexDatabase.instance.datas["RUXLikelyToLapseExpression"] = new ProtoSetting { id = "RUXLikelyToLapseExpression", expressionValue = new ProtoExpression { rpnStream = new[] { "1" } } };
+			});
 		}
 		finally
 		{
@@ -115,6 +122,11 @@ public class P02JobTests : GameTest
 		Assert.Equal(2, ExperimentManager.Instance.GetExperimentVariant("exp_server_test"));
 		Assert.Equal("Variant2", EosManager.Instance.GetExperimentVariant("tt_ln_customization"));
 		Assert.Equal("http://support.test/?id=", SVZRuntime.GetOrDefault("PlayerSupportURL", string.Empty));
+		foreach (string eosEvent in new[] { "result", "view" })
+		{
+			Assert.True(P02TrackTests.RunUntilTracked(call => P02TrackTests.Field(call, "counter") == "eos_experiment" && P02TrackTests.Field(call, "kingdom") == "tt_rux_ltl"
+				&& P02TrackTests.Field(call, "class") == eosEvent, 20), "the experiment's " + eosEvent + " never reached the server");
+		}
 
 		Tap(Shown("SettingsButton"));
 		Assert.True(Shown("SupportButton") != null, "the settings dialog did not open");

@@ -14,7 +14,7 @@ public class P02TrackTests : GameTest
 	/// The batcher waits in real time (its delay is in milliseconds of the clock), so the frame
 	/// loop runs with the clock going on.
 	/// </summary>
-	static bool RunUntilTracked(System.Predicate<Dictionary<string, object>> call, double seconds)
+	internal static bool RunUntilTracked(System.Predicate<Dictionary<string, object>> call, double seconds)
 	{
 		Stopwatch clock = Stopwatch.StartNew();
 		while (clock.Elapsed.TotalSeconds < seconds)
@@ -29,7 +29,7 @@ public class P02TrackTests : GameTest
 		return Server.GameServer.TrackCalls().Exists(call);
 	}
 
-	static string Field(Dictionary<string, object> call, string name)
+	internal static string Field(Dictionary<string, object> call, string name)
 	{
 		object value;
 		return call.TryGetValue(name, out value) && value != null ? value.ToString() : null;
