@@ -1,19 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using UnityEngine;
 
 /// <summary>
 /// Loads the game's assets by path from Resources, and the downloadable content (DLC): the newer
 /// game data and locale files a download leaves under the data folder, which replace the ones
 /// that ship. The content server's address is the ContentServerUrl setting (this machine unless
-/// set otherwise); no server is reached at start, so the download reports that nothing new came.
+/// set otherwise); the start downloads from it what is newer than what it downloaded before.
 /// </summary>
 public static class SVAssetManager
 {
 	const string kDlcFolder = "dlc";
 	const string kProtoDBFolder = "ProtoDB";
 	const string kLocaleFolder = "Locale";
+	const string kManifestFile = "manifest.json";
 
 	/// <summary>
 	/// What a content download did.
@@ -99,15 +101,70 @@ public static class SVAssetManager
 	}
 
 	/// <summary>
-	/// Asks the content server for newer content. It is out of reach here, so the callback hears at
-	/// once that the content is up to date.
+	/// Asks the content server for its manifest ({"files": {path: version}}) and downloads each file
+	/// whose version is newer than the one downloaded before (the versions kept in the data folder's
+	/// manifest) into the data folder, one after the other. The callback hears Downloaded once they
+	/// are there, UpToDate when none is newer, Failed when the manifest or a file can't be had.
 	/// </summary>
 	public static void DownloadLatestContentCore(DLCDownloaderOptions options, Action<DownloadResult> callback)
 	{
-		if (callback != null)
+		string keptPath = Path.Combine(Application.persistentDataPath, kDlcFolder, kManifestFile);
+		new HTTP.Request("GET", ContentServerUrl + "manifest").Send(request =>
 		{
-			callback(DownloadResult.UpToDate);
+			Dictionary<string, object> manifest = request.response != null && request.response.status == 200 ? Json.Deserialize(request.response.Text) as Dictionary<string, object> : null;
+			object files = null;
+			if (manifest == null || !manifest.TryGetValue("files", out files) || !(files is Dictionary<string, object>))
+			{
+				callback(DownloadResult.Failed);
+				return;
+			}
+			Dictionary<string, object> kept = (File.Exists(keptPath) ? Json.Deserialize(File.ReadAllText(keptPath)) as Dictionary<string, object> : null) ?? new Dictionary<string, object>();
+			List<string> newer = new List<string>();
+			foreach (KeyValuePair<string, object> file in (Dictionary<string, object>)files)
+			{
+				object version;
+				if (!kept.TryGetValue(file.Key, out version) || Convert.ToInt64(version) < Convert.ToInt64(file.Value))
+				{
+					newer.Add(file.Key);
+				}
+			}
+			Download(newer, 0, (Dictionary<string, object>)files, kept, keptPath, callback);
+		});
+	}
+
+	/// <summary>
+	/// Downloads the files from index on into the data folder, keeping each one's version in the
+	/// manifest there once it is written.
+	/// </summary>
+	static void Download(List<string> paths, int index, Dictionary<string, object> files, Dictionary<string, object> kept, string keptPath, Action<DownloadResult> callback)
+	{
+		if (index == paths.Count)
+		{
+			callback(paths.Count == 0 ? DownloadResult.UpToDate : DownloadResult.Downloaded);
+			return;
 		}
+		new HTTP.Request("GET", ContentServerUrl + paths[index]).Send(request =>
+		{
+			try
+			{
+				if (request.response == null || request.response.status != 200)
+				{
+					throw new IOException(paths[index] + " can't be had");
+				}
+				string target = Path.Combine(Path.GetDirectoryName(keptPath), paths[index]);
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.WriteAllBytes(target, request.response.bytes);
+				kept[paths[index]] = files[paths[index]];
+				File.WriteAllText(keptPath, Json.Serialize(kept));
+			}
+			catch (IOException e)
+			{
+				Debug.LogWarning("SVAssetManager: content download failed: " + e.Message);
+				callback(DownloadResult.Failed);
+				return;
+			}
+			Download(paths, index + 1, files, kept, keptPath, callback);
+		});
 	}
 
 	/// <summary>

@@ -129,6 +129,7 @@ namespace Server
 			WellezoConstants.PbrHostURI = url + "/pbr/";
 			SVZRuntime.ZRuntimeUrl = url + "/zruntime";
 			VilleRewardService.rewardServiceUrl = url + "/networkrewards/shared/v1/";
+			SVAssetManager.ContentServerUrl = url + "/content/";
 			Facebook.Unity.FB.GraphUrl = url + "/facebook";
 			// The game data names two addresses in full (settings): they point here too.
 			Dictionary<string, string> fullUrls = new Dictionary<string, string>

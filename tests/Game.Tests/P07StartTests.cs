@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -26,6 +27,39 @@ public class P07StartTests : GameTest
 		Assert.True(InPlayStateWithHud(), "the play state has no HUD");
 		Assert.NotNull(PelneVexDatabase.instance);
 		Assert.True(SVStartupManager.Finished);
+	}
+
+	/// <summary>
+	/// The start's content check (job 60's data): the content server holds newer game data (a copy
+	/// of the game's own), which the start downloads into the data folder and loads in place of the
+	/// data that ships; at the next start nothing is newer, so nothing is downloaded again.
+	/// </summary>
+	[Fact]
+	public void TheStartDownloadsNewerGameDataAndLoadsIt()
+	{
+		string content = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N"));
+		string served = Path.Combine(content, "ProtoDB", "ProtoDB.bytes");
+		Directory.CreateDirectory(Path.GetDirectoryName(served));
+		File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", "ProtoDB", "ProtoDB.bytes"), served);
+		Environment.SetEnvironmentVariable("GAME_SERVER_CONTENT", content);
+		try
+		{
+			StartGame();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_SERVER_CONTENT", null);
+		}
+		string downloaded = Assert.Single(SVAssetManager.DownloadedProtoDBPaths);
+		Assert.StartsWith(Application.persistentDataPath, downloaded);
+		Assert.Equal(File.ReadAllBytes(served), File.ReadAllBytes(downloaded));
+		DateTime written = File.GetLastWriteTimeUtc(downloaded);
+		Restart();
+
+		Assert.True(InPlayStateWithHud(), "the play state has no HUD");
+		Assert.Equal(downloaded, Assert.Single(SVAssetManager.DownloadedProtoDBPaths));
+		Assert.Equal(written, File.GetLastWriteTimeUtc(downloaded));
+		Directory.Delete(content, true);
 	}
 
 	/// <summary>
