@@ -44,6 +44,11 @@ public class AdsPlatformManager : MonoBehaviour, IUserBlobCallbacks2
 		{
 			SVGameManager.Instance.RegisterComponentForUserBlob(this);
 		}
+		// The ads service starts here, so that its placements' videos can be offered.
+		if (AdsService != null)
+		{
+			AdsService.Initialize();
+		}
 	}
 
 	private void OnDestroy()

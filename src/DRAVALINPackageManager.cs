@@ -440,7 +440,7 @@ public class DRAVALINPackageManager : MonoBehaviour
             var builder = new UnityAdsSettings.Builder
             {
                 iOSUnityGameId = 0,
-                AndroidUnityGameId = 0,
+                AndroidUnityGameId = Legacy.Wellezo.Dravalin.WellezoConstants.AdsGameId,
             };
             builder.TestMode = false;
             UnityAdsBootstrap.UnityAdsPackage = new UnityAdsPackage(builder.Build(), trackingAdapter);

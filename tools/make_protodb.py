@@ -717,6 +717,9 @@ ENTRIES = [
     ('PurchaseCollectionBuyAllDiscount', setting('0')),
     # Twice-is-nice offers (after a real-money purchase, which the store stand-in never completes): off.
     ('TwiceIsNiceActive', setting(expression=expr('0'))),
+    # Watch to earn: two videos a day, each rewarded with a cash.
+    ('WatchToEarnMaxViews', setting('2')),
+    ('WatchToEarnRewards', setting('cash,1')),
     # ---- end of market, purchases, boosts
 
     # A quest, the orderboard and an event.

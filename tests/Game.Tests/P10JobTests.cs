@@ -94,21 +94,28 @@ public class P10JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 22: the watch-to-earn button on the HUD, on the ad stand-in: no video is ready, so the
-	/// game says there are no videos to watch, and nothing is granted.
+	/// Job 22: the watch-to-earn button on the HUD: the ad stand-in has a blank video ready and plays
+	/// it to its end, so each of two taps counts a view and grants its reward (a cash); a third tap,
+	/// past the day's two views, is told there are no videos, and nothing more is granted.
 	/// </summary>
 	[Fact]
-	public void WatchToEarnSaysThereAreNoVideos()
+	public void WatchToEarnRewardsTwoVideosAndRefusesAThird()
 	{
 		StartGame();
+		string cash = (string)PelneVexDatabase.GetSetting("HardCostCurrency");
 
+		Tap(Shown("WatchToEarn"));
+		Tap(Shown("WatchToEarn"));
+		Assert.Equal(2, InventoryHelper.Currency.GetCount(cash));
+		Assert.Equal(0, AdsPlatformManager.Instance.GetViewsAvailable());
+		Assert.Null(UnityEngine.Object.FindObjectOfType<SVGenericMultifunctionDialog>());
 		Tap(Shown("WatchToEarn"));
 
 		Assert.Empty(EngineLoop.Exceptions);
 		SVGenericMultifunctionDialog dialog = UnityEngine.Object.FindObjectOfType<SVGenericMultifunctionDialog>();
 		Assert.NotNull(dialog);
 		Assert.Equal(ZLoc.T2("Dialogs", "WatchToEarn_NoVideos_Title"), dialog.TitleLabel.text);
-		Assert.Equal(0, InventoryHelper.Currency.GetCount((string)PelneVexDatabase.GetSetting("HardCostCurrency")));
+		Assert.Equal(2, InventoryHelper.Currency.GetCount(cash));
 	}
 
 	/// <summary>

@@ -1,5 +1,5 @@
-// Stands in for the Unity Ads service's Advertisement. This stand-in has no ad: no placement is
-// ever ready, and a show ends at once as Failed.
+// Stands in for the Unity Ads service's Advertisement. Once initialized, every placement has a blank
+// ad ready; a show plays that blank ad to its end at once and reports Finished.
 namespace UnityEngine.Advertisements
 {
 	public static class Advertisement
@@ -23,14 +23,14 @@ namespace UnityEngine.Advertisements
 
 		public static PlacementState GetPlacementState(string placementId)
 		{
-			return PlacementState.NotAvailable;
+			return initialized ? PlacementState.Ready : PlacementState.NotAvailable;
 		}
 
 		public static void Show(string placementId, ShowOptions showOptions)
 		{
 			if (showOptions != null && showOptions.resultCallback != null)
 			{
-				showOptions.resultCallback(ShowResult.Failed);
+				showOptions.resultCallback(initialized ? ShowResult.Finished : ShowResult.Failed);
 			}
 		}
 	}

@@ -21,6 +21,10 @@ namespace Legacy.Wellezo.Dravalin
 		public static string UserkeyLabel = "userkey";
 		public static string deviceAdvertisingID = string.Empty;
 		public static string FacebookAppId = string.Empty;
+		/// <summary>
+		/// The game's id at the ad service (Unity Ads), which the Android build names.
+		/// </summary>
+		public static int AdsGameId = 1;
 		public static string MecoClientReceiptKey = string.Empty;
 		public static string PushNotifSenderId = string.Empty;
 		public static string PushNotifSenderIdKindle = string.Empty;
