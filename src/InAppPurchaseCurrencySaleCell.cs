@@ -19,6 +19,10 @@ public class InAppPurchaseCurrencySaleCell : InAppPurchaseCell
 		{
 			nameLabel.text = protoPurchase.GetItemName();
 		}
+		if (currencyAmounts != null && protoPurchase != null)
+		{
+			currencyAmounts.text = protoPurchase.GetTotalCurrencyValue().ToString();
+		}
 		if (priceLabel != null && item != null)
 		{
 			priceLabel.text = item.DisplayPrice;

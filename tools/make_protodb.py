@@ -616,6 +616,13 @@ def prize_box_item(icon, prize_box_id):
     """ProtoInventoryItem (110) that opens as a prize box: 15 icon, 83 prizeBoxId."""
     return msg((110, msg((15, icon), (83, prize_box_id))))
 
+def in_app_purchase(item_code, amounts, card_type, icon):
+    """ProtoInAppPurchase (214), a real-money package shown and recommended on the buy page: 2 itemCode
+    (its product in the store's catalogue), 9 icon, 10 showToUser, 11 currencyAmounts, 24 recommend,
+    26 cardType (IAPCardType: Coins 0, Keys 1, the premium currency's page)."""
+    return msg((214, msg((2, item_code), (9, icon), (10, True), (11, [pair(k, v) for k, v in amounts]), (24, True),
+                         (26, card_type))))
+
 # --- the entries -------------------------------------------------------------------------------
 
 ENTRIES = [
@@ -720,6 +727,10 @@ ENTRIES = [
     # Watch to earn: two videos a day, each rewarded with a cash.
     ('WatchToEarnMaxViews', setting('2')),
     ('WatchToEarnRewards', setting('cash,1')),
+    # Real-money packages of cash (the buy page's cash page), sold through the store.
+    ('iap_cash_small', in_app_purchase('cash_small', [('cash', 10)], 1, 'icon_cash')),
+    ('iap_cash_medium', in_app_purchase('cash_medium', [('cash', 25)], 1, 'icon_cash')),
+    ('iap_cash_large', in_app_purchase('cash_large', [('cash', 60)], 1, 'icon_cash')),
     # ---- end of market, purchases, boosts
 
     # A quest, the orderboard and an event.

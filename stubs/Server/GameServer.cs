@@ -130,6 +130,7 @@ namespace Server
 			SVZRuntime.ZRuntimeUrl = url + "/zruntime";
 			VilleRewardService.rewardServiceUrl = url + "/networkrewards/shared/v1/";
 			Facebook.Unity.FB.GraphUrl = url + "/facebook";
+			Wellezo.Payments.IAP.InAppPurchaseSettings.CatalogUrlFormat = url + "/catalog/{0}/{1}-{2}.json";
 			// The game data names two addresses in full (settings): they point here too.
 			Dictionary<string, string> fullUrls = new Dictionary<string, string>
 			{

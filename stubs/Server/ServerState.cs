@@ -25,6 +25,7 @@ namespace Server
 		public readonly RewardService Rewards;
 		public readonly BackFortyService BackForty = new BackFortyService();
 		public readonly FacebookService Facebook;
+		public readonly StoreCatalogService Catalog = new StoreCatalogService();
 
 		/// <summary>
 		/// Runtime settings by name, as the service would send them: the back forty on, its service
@@ -141,6 +142,10 @@ namespace Server
 			else if (root == "facebook")
 			{
 				Facebook.Answer(exchange);
+			}
+			else if (root == "catalog")
+			{
+				Catalog.Answer(exchange);
 			}
 			else if (root == "zruntime")
 			{

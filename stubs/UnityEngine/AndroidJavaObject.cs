@@ -6,7 +6,8 @@
 // info plugin's manufacturer, model and system strings, which answer what a device's Build names
 // (SystemInfo's fixed device and this machine's system). A call or field whose answer is a Java object answers
 // such an object (the current activity, its context, ...), whose own calls answer defaults in turn,
-// as on a device those objects are there.
+// as on a device those objects are there. The payments SDK's billing bridge is its stand-in
+// (stubs/GooglePlayBilling).
 using System;
 using System.Globalization;
 
@@ -20,15 +21,24 @@ namespace UnityEngine
 
 		string className;
 		object[] args;
+		GooglePlayBilling.GooglePlayBillingService billing;
 
 		public AndroidJavaObject(string className, params object[] args)
 		{
 			this.className = className;
 			this.args = args;
+			if (className == GooglePlayBilling.GooglePlayBillingService.ClassName)
+			{
+				billing = new GooglePlayBilling.GooglePlayBillingService();
+			}
 		}
 
 		public void Call(string methodName, params object[] args)
 		{
+			if (billing != null)
+			{
+				billing.Call(methodName, args);
+			}
 		}
 
 		public T Call<T>(string methodName, params object[] args)
@@ -36,6 +46,10 @@ namespace UnityEngine
 			if (className == kLocaleClass && methodName == "toString" && typeof(T) == typeof(string))
 			{
 				return (T)this.args[0];
+			}
+			if (billing != null && typeof(T) == typeof(bool))
+			{
+				return (T)(object)billing.Call(methodName, args);
 			}
 			return Default<T>();
 		}

@@ -14,9 +14,9 @@ using Xunit;
 using Assert = Xunit.Assert;
 
 /// <summary>
-/// The purchase flow of the payments SDK on the store stand-in: the store's billing bridge never
-/// reports a purchase, so a purchase stays unpaid; only the store's purchase callback, called here
-/// by the test itself, makes it paid.
+/// The purchase flow of the payments SDK on the store stand-in: the store's billing bridge answers a
+/// purchase unpaid (the player declines it); only the store's purchase callback, called here by the
+/// test itself, makes it paid.
 /// </summary>
 public class P01PurchaseTests : IDisposable
 {
@@ -122,6 +122,8 @@ public class P01PurchaseTests : IDisposable
 			new TransactionQueue(settings, log, track), log, serializer, null, null);
 		var completed = new List<Transaction>();
 		var failed = new List<Transaction>();
+		var cancelled = new List<Transaction>();
+		purchaser.PurchaseCancelled += (sender, e) => cancelled.Add(e.Transaction);
 		purchaser.PurchaseCompleted += (sender, e) => completed.Add(e.Transaction);
 		purchaser.PurchaseFailed += (sender, e) => failed.Add(e.Transaction);
 
@@ -129,9 +131,10 @@ public class P01PurchaseTests : IDisposable
 		Task purchase = purchaser.Purchase("com.game.gems100");
 		EngineLoop.RunSeconds(5f);
 
-		// The billing bridge answers nothing: no transaction, paid or failed.
+		// The billing bridge answers unpaid: the purchase ends cancelled, neither paid nor failed.
 		Assert.IsType<GooglePlayStore>(purchaser.Store);
-		Assert.False(purchase.IsCompleted);
+		Assert.True(purchase.IsCompleted);
+		Assert.Single(cancelled);
 		Assert.Empty(completed);
 		Assert.Empty(failed);
 
@@ -147,6 +150,5 @@ public class P01PurchaseTests : IDisposable
 		Assert.Single(completed);
 		Assert.Equal("com.game.gems100", completed[0].ProductId);
 		Assert.Equal("GPA.1", completed[0].TransactionId);
-		Assert.True(purchase.IsCompleted);
 	}
 }

@@ -119,24 +119,37 @@ public class P10JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 18: the buy button beside the premium currency, on the store stand-in: the game is
-	/// online but the store sells nothing (billing answers unpaid, with no products), so the player
-	/// is told there is nothing to buy; no purchase dialog opens and nothing is paid or granted.
+	/// Job 18: the buy button beside the premium currency opens the buy page on the cash page: a cell
+	/// for each cash package of the catalogue (from the server) that the store lists, with its amount
+	/// and the store's price. A package's buy button asks the store to buy it; the store stand-in
+	/// answers unpaid (the player declines), so the waiting dialog closes and nothing is granted.
 	/// </summary>
 	[Fact]
-	public void ThePurchaseButtonFindsNothingToBuyOnTheStoreStandIn()
+	public void TwoCashPackagesAreTriedFromTheBuyPageAndDeclined()
 	{
 		StartGame();
-		Assert.True(RunUntilAnswered(SocialManager.FastConnectivityCheck), "the game never went online");
+		string cash = (string)PelneVexDatabase.GetSetting("HardCostCurrency");
+		Wellezo.Payments.IAP.InAppPurchaserBase purchaser = Wellezo.Payments.IAP.InAppPurchasePackage.Instance.InAppPurchaser;
+		Assert.True(RunUntilAnswered(() => purchaser.PurchasableItemsById.Count == 3), "the store listed no products");
 
 		Tap(Shown("ButtonOpenInAppPurchaseDialog"));
+		EngineLoop.Run(2);
+		Assert.True(IAPv2Dialog.IsDialogUp);
+		InAppPurchaseCell[] cells = UnityEngine.Object.FindObjectOfType<IAPv2Dialog>().transform.Find("Scroll/Pages/Grid/Cash").GetComponentsInChildren<InAppPurchaseCell>();
+		Assert.Equal(3, cells.Length);
+		Assert.Equal(new[] { "10", "60", "25" }, Array.ConvertAll(cells, cell => cell.currencyAmounts.text));
+		Assert.Equal("$0.99", cells[0].priceLabel.text);
+		foreach (InAppPurchaseCell cell in new[] { cells[0], cells[2] })
+		{
+			Tap(cell.purchaseButton.gameObject);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<SVGenericMultifunctionDialog>());
+			EngineLoop.RunSeconds(1f);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<SVGenericMultifunctionDialog>());
+		}
 
 		Assert.Empty(EngineLoop.Exceptions);
-		InfoToaster toaster = UnityEngine.Object.FindObjectOfType<InfoToaster>();
-		Assert.NotNull(toaster);
-		Assert.Equal(ZLoc.T2("Dialogs", "MECO_None_Item"), toaster.Description);
-		Assert.False(IAPv2Dialog.IsDialogUp);
-		Assert.Equal(0, InventoryHelper.Currency.GetCount((string)PelneVexDatabase.GetSetting("HardCostCurrency")));
+		Assert.True(IAPv2Dialog.IsDialogUp);
+		Assert.Equal(0, InventoryHelper.Currency.GetCount(cash));
 	}
 
 	/// <summary>

@@ -59,9 +59,10 @@ namespace Wellezo.Payments.IAP
 
         /// <summary>
         /// Placeholders are app id, then "&lt;os&gt;-&lt;store&gt;", then form factor, for example
-        /// "catalog/{app}/android-google_play-phone.json" after lowercasing.
+        /// "catalog/{app}/android-google_play-phone.json" after lowercasing. A setting: the game's
+        /// server points it at its own catalogue.
         /// </summary>
-        private const string CatalogUrlFormat = "https://catalog-assets.example/catalog/{0}/{1}-{2}.json";
+        public static string CatalogUrlFormat = "https://catalog-assets.example/catalog/{0}/{1}-{2}.json";
         /// <summary>
         /// OS, store name and form factor, for example "android-amazon-tablet".
         /// </summary>

@@ -112,7 +112,7 @@ namespace Wellezo.Payments.IAP.Impl
             long? generatedTimestampMs = json.GetNullableLong("generatedTimestamp");
             // With no generatedTimestamp, the local time of parsing stands in as the catalog's
             // generation time.
-            DateTime generatedDateTime = (generatedTimestampMs != null) ? TimeUtil.TimestampToDateTime(generatedTimestampMs.Value) : System.DateTime.Now;
+            DateTime generatedDateTime = (generatedTimestampMs != null) ? TimeUtil.TimestampToDateTime(generatedTimestampMs.Value / 1000.0) : System.DateTime.Now;
             
             List<object> catalogJson = json.GetListOrDefault("catalog");//to compute catalog hash
             
