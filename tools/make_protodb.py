@@ -731,6 +731,8 @@ ENTRIES = [
     ('iap_cash_small', in_app_purchase('cash_small', [('cash', 10)], 1, 'icon_cash')),
     ('iap_cash_medium', in_app_purchase('cash_medium', [('cash', 25)], 1, 'icon_cash')),
     ('iap_cash_large', in_app_purchase('cash_large', [('cash', 60)], 1, 'icon_cash')),
+    # A paid package's purchase (GameMECOManager) gives no gift to the alliance.
+    ('SocialBuyActive', setting(expression=expr('0'))),
     # ---- end of market, purchases, boosts
 
     # A quest, the orderboard and an event.

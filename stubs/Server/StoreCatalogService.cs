@@ -12,7 +12,7 @@ namespace Server
 	/// <summary>
 	/// GET catalog/... answers {"catalog": [...], "digest", "generatedTimestamp"}: one product per
 	/// purchase package of the game data (its item code as the id and as the store's product id, its
-	/// card type as the category), signed as the client checks it (HMAC-SHA256 of the catalogue's JSON
+	/// card type as the category, none on sale), signed as the client checks it (HMAC-SHA256 of the catalogue's JSON
 	/// with the client's shared key).
 	/// </summary>
 	public class StoreCatalogService
@@ -32,6 +32,7 @@ namespace Server
 						{
 							{ "id", package.itemCode }, { "product_id", package.itemCode }, { "name", package.id },
 							{ "category", package.cardType.ToString() }, { "priority", catalog.Count },
+							{ "metadata", new Dictionary<string, object> { { "on_sale", false } } },
 						});
 					}
 				}

@@ -122,7 +122,8 @@ public class P10JobTests : GameTest
 	/// Job 18: the buy button beside the premium currency opens the buy page on the cash page: a cell
 	/// for each cash package of the catalogue (from the server) that the store lists, with its amount
 	/// and the store's price. A package's buy button asks the store to buy it; the store stand-in
-	/// answers unpaid (the player declines), so the waiting dialog closes and nothing is granted.
+	/// answers unpaid (the player declines), so the waiting dialog closes and nothing is granted; a
+	/// purchase made paid by the test itself grants its cash.
 	/// </summary>
 	[Fact]
 	public void TwoCashPackagesAreTriedFromTheBuyPageAndDeclined()
@@ -150,6 +151,19 @@ public class P10JobTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(IAPv2Dialog.IsDialogUp);
 		Assert.Equal(0, InventoryHelper.Currency.GetCount(cash));
+
+		// Only the test makes a purchase paid: the purchaser reports the small package's purchase
+		// validated; the game grants its cash and finishes the purchase with the store.
+		Wellezo.Payments.IAP.InAppPurchaser store = (Wellezo.Payments.IAP.InAppPurchaser)purchaser;
+		Wellezo.Payments.IAP.Transaction paid = new Wellezo.Payments.IAP.Impl.GooglePlayTransaction(null, store, null, null, null, null);
+		paid.State = Wellezo.Payments.IAP.Transaction.TransactionState.Completed;
+		paid.TransactionId = "GPA.1";
+		paid.PurchasableItem = purchaser.PurchasableItemsById["cash_small"];
+		paid.ProductId = paid.PurchasableItem.ProductId;
+		store.OnPurchaseCompletedEvent(paid);
+		EngineLoop.RunSeconds(1f);
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(10, InventoryHelper.Currency.GetCount(cash));
 	}
 
 	/// <summary>
