@@ -1,8 +1,8 @@
 // Stands in for the payments SDK's Android billing bridge (com.wellezo.payments.GooglePlayBillingService,
-// the Java side of the Google Play store): it starts, lists each product asked for at the store's
-// lowest price tier (0.99 USD), and answers every purchase unpaid (the player declines it). It holds no
-// purchase. Its answers reach the game as the Java side's would, through the callback bridge's
-// InvokeCallback message, a frame later.
+// the Java side of the Google Play store): it starts, lists each product asked for at one price
+// (0.99 USD), and answers every purchase unpaid (the player declines it). It holds no purchase. Its
+// answers reach the game as the Java side's would, through the callback bridge's InvokeCallback
+// message, a frame later.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

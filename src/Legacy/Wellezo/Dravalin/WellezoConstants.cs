@@ -22,7 +22,7 @@ namespace Legacy.Wellezo.Dravalin
 		public static string deviceAdvertisingID = string.Empty;
 		public static string FacebookAppId = string.Empty;
 		/// <summary>
-		/// The game's id at the ad service (Unity Ads), which the Android build names.
+		/// The game's id at the ad service (Unity Ads), which the ads package starts with.
 		/// </summary>
 		public static int AdsGameId = 1;
 		public static string MecoClientReceiptKey = string.Empty;
