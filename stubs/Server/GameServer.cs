@@ -131,6 +131,7 @@ namespace Server
 			VilleRewardService.rewardServiceUrl = url + "/networkrewards/shared/v1/";
 			SVAssetManager.ContentServerUrl = url + "/content/";
 			Facebook.Unity.FB.GraphUrl = url + "/facebook";
+			Wellezo.Payments.IAP.InAppPurchaseSettings.CatalogUrlFormat = url + "/catalog/{0}/{1}-{2}.json";
 			// The game data names two addresses in full (settings): they point here too.
 			Dictionary<string, string> fullUrls = new Dictionary<string, string>
 			{

@@ -26,6 +26,7 @@ namespace Server
 		public readonly BackFortyService BackForty = new BackFortyService();
 		public readonly FacebookService Facebook;
 		public readonly ContentService Content = new ContentService();
+		public readonly StoreCatalogService Catalog = new StoreCatalogService();
 
 		/// <summary>
 		/// Runtime settings by name, as the service would send them: the back forty on, its service
@@ -146,6 +147,10 @@ namespace Server
 			else if (root == "content")
 			{
 				Content.Answer(exchange);
+			}
+			else if (root == "catalog")
+			{
+				Catalog.Answer(exchange);
 			}
 			else if (root == "zruntime")
 			{
