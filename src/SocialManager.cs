@@ -2659,10 +2659,8 @@ public sealed class SocialManager : MonoBehaviour, IUserBlobSummaryCallbacks, IU
             if (!string.IsNullOrEmpty(friend.PlayerID))
             {
                 _anonFriendCache.Remove (friend.PlayerID);
-                if (!_friendsByPid.ContainsKey(friend.PlayerID))
-                {
-                    _friendsByPid.Add(friend.PlayerID, friend);
-                }
+                // A network friend takes the place of the player's entry, so their summary reaches it.
+                _friendsByPid[friend.PlayerID] = friend;
             }
             else if (!string.IsNullOrEmpty(fbid))
             {

@@ -127,23 +127,38 @@ public class P06GiftTests : GameTest
 	}
 
 	/// <summary>
-	/// Another player who plays the game (their summary on the server, as their game saves it) has
-	/// asked the player for friendship; in the social center the player enters their friend code
-	/// (buddies tab, invite button), which makes them friends.
+	/// The other player's summary on the server, with their farm's name.
 	/// </summary>
-	internal static void Befriend(string other, string farmName)
+	internal static void PutSummary(string other, string farmName)
 	{
 		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
 		{
 			System.Net.Http.StringContent summary = new System.Net.Http.StringContent("{\"blob\": \"{\\\"SummaryData\\\": {\\\"FarmName\\\": \\\"" + farmName + "\\\"}}\"}");
 			Assert.True(http.PutAsync(WellezoConstants.DapiUrl.TrimEnd('/') + "/storage/summary/" + other, summary).Result.IsSuccessStatusCode);
 		}
+	}
+
+	/// <summary>
+	/// Another player who plays the game (their summary on the server, as their game saves it) asks
+	/// the player for friendship.
+	/// </summary>
+	internal static void AskedBy(string other, string farmName)
+	{
+		PutSummary(other, farmName);
 		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = WellezoConstants.AppId, WellezoServiceUrl = Server.GameServer.Url + "/pbr/" }.Build();
 		SendInviteResult invited = null;
 		new GraphService(GameTest.SignedInClient(other), settings).SendInvite(new Pid(SVGameManager.PlayerIDString), BondType.Friend).Callback(task => invited = task.Result);
 		Assert.True(RunUntilAnswered(() => invited != null), "their invite got no answer");
 		Assert.True(invited.IsSuccessful);
+	}
 
+	/// <summary>
+	/// Another player asks the player for friendship (AskedBy); in the social center the player
+	/// enters their friend code (buddies tab, invite button), which makes them friends.
+	/// </summary>
+	internal static void Befriend(string other, string farmName)
+	{
+		AskedBy(other, farmName);
 		Tap(Shown("BuddiesTab"));
 		Tap(Shown("InviteFriendsButton"));
 		GameObject dialog = Shown("SocialCenterInviteFriendsDialog(Clone)");

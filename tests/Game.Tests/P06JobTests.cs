@@ -257,6 +257,7 @@ public class P06JobTests : GameTest
 	{
 		StartGame();
 		const string other = "5101";
+		P06GiftTests.PutSummary(other, "Birch Farm");
 		Befriend(other);
 		Dictionary<string, object> zids = (Dictionary<string, object>)((Dictionary<string, object>)((List<object>)GameTest.Dapi("{\"c\":[{\"m\":\"zids.map\",\"al\":{\"fromNetwork\":\"1\",\"uids\":[\"100000000005101\"]}}]}")["calls"])[0])["data"];
 		string fbZid = ((Dictionary<string, object>)zids["100000000005101"])["18"].ToString();
@@ -283,6 +284,7 @@ public class P06JobTests : GameTest
 		Tap(myAlliance.Find("InviteButton").gameObject);
 		Transform picker = Shown("MFSMainDialog(Clone)").transform;
 		Assert.True(RunUntilAnswered(() => picker.GetComponentInChildren<FriendCell>() != null), "no friend was listed");
+		Assert.Equal("Birch Farm", picker.GetComponentInChildren<FriendCell>().transform.Find("Name").GetComponent<UILabel>().text);
 		Tap(picker.Find("SendButton").gameObject);
 
 		string read = "{\"c\":[{\"m\":\"Conversations.get\",\"al\":{\"conversationIds\":[\"allianceInvites_" + other + "\"],\"infoTypes\":[\"messages\"]}}]}";
