@@ -16,7 +16,7 @@ public class PlayerLeaderboardMember : BaseLeaderboardMember
 
     public override string GetDisplayName()
     {
-        return SocialManager.Instance.FarmName;
+        return SocialManager.Instance.PlayerAsFriend.FarmName;
     }
 
     public override string GetPlayerImage()

@@ -119,6 +119,8 @@ public class P06LeaderboardTests : GameTest
 			bool listed = RunUntilAnswered(() => grid.childCount == 2 && grid.GetChild(1).Find("Name").GetComponent<UILabel>().text == "Rival Farm");
 			Assert.True(listed, "the tournament's leaderboard lists " + grid.childCount + " members");
 			Assert.Equal(new[] { "#1 250 pts", "#2 40 pts" }, new[] { grid.GetChild(0), grid.GetChild(1) }.Select(cell => cell.Find("Rank").GetComponent<UILabel>().text + " " + cell.Find("Score").GetComponent<UILabel>().text));
+			// The player's row shows the farm's default name, as the co-op's board does.
+			Assert.Equal("Sunny Acres", grid.GetChild(0).Find("Name").GetComponent<UILabel>().text);
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 		finally
