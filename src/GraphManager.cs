@@ -371,13 +371,13 @@ public class GraphManager : MonoBehaviour
 		/// Gives each friend without game data the data the game keeps of that player, or asks for
 		/// it (the player's summary) when it keeps none; the friends list is told of its answer.
 		/// </summary>
-		private static void LoadFriendData(IEnumerable<GraphFriend> friends)
+		internal static void LoadFriendData(IEnumerable<GraphConnection> friends)
 		{
-			foreach (GraphFriend friend in friends)
+			foreach (GraphConnection friend in friends)
 			{
 				if (friend.FriendData == null && !friend.SetFriendData())
 				{
-					GraphFriend asked = friend;
+					GraphConnection asked = friend;
 					Action answered = null;
 					answered = delegate
 					{
@@ -440,6 +440,24 @@ public class GraphManager : MonoBehaviour
 		public bool HasInviteFrom(string pid)
 		{
 			return _incoming.Exists(i => i.PlayerId == pid);
+		}
+
+		/// <summary>
+		/// Takes the friend invites other players sent from the service, with their senders' data.
+		/// </summary>
+		public void Refresh()
+		{
+			_owner.Call(s => s.GetInvites(BondType.Friend, Direction.Incoming), delegate(CombinedInvitesResult result)
+			{
+				if (Succeeded(result))
+				{
+					foreach (IncomingInvite invite in result.IncomingInvites)
+					{
+						AddIncoming(new GraphIncomingInvite(invite));
+					}
+					FriendManager.LoadFriendData(_incoming);
+				}
+			});
 		}
 
 		public void AddIncoming(GraphIncomingInvite invite)

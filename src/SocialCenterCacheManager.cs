@@ -163,11 +163,16 @@ public class SocialCenterCacheManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Fetches the gifts and invite rewards sent to the player, then rebuilds the inbox.
+	/// Fetches the friend requests, gifts and invite rewards sent to the player, then rebuilds the
+	/// inbox.
 	/// </summary>
 	public void CheckUpdateInboxList()
 	{
 		RebuildInbox();
+		if (GraphManager.Instance != null)
+		{
+			GraphManager.Instance.Invites.Refresh();
+		}
 		if (SocialGiftManager.Instance == null)
 		{
 			return;

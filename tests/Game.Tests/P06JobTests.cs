@@ -175,6 +175,29 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 47: the friend requests two other players sent show in the social center's inbox tab as
+	/// cards with the senders' farm names; the player accepts one, who becomes a friend, and declines
+	/// the other, whose request is gone.
+	/// </summary>
+	[Fact]
+	public void FriendRequestsInTheInboxAreAcceptedOrDeclined()
+	{
+		StartGame();
+		P06GiftTests.AskedBy("4702", "Oak Farm");
+		P06GiftTests.AskedBy("4703", "Elm Farm");
+		Transform inbox = OpenSocialCenter().transform;
+		Tap(Shown("InboxTab"));
+		Func<string, GameObject> card = name => inbox.GetComponentsInChildren<SocialCenterFriendRequestCard>().Select(c => c.gameObject).FirstOrDefault(c => c.transform.Find("Name").GetComponent<UILabel>().text == name);
+		Assert.True(RunUntilAnswered(() => card("Oak Farm") != null && card("Elm Farm") != null), "the requests were not listed");
+		Tap(card("Oak Farm").transform.Find("AcceptButton").gameObject);
+		Assert.True(RunUntilAnswered(() => GraphManager.Instance.IsAlreadyFriend("4702") && card("Oak Farm") == null), "the accepted request made no friend");
+		Tap(card("Elm Farm").transform.Find("DeclineButton").gameObject);
+		Assert.True(RunUntilAnswered(() => !GraphManager.Instance.Invites.HasInviteFrom("4703") && card("Elm Farm") == null), "the declined request stayed");
+		Assert.False(GraphManager.Instance.IsAlreadyFriend("4703"));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// Job 48: a visit to a neighbour whose farm the server does not hold starts loading it, fails,
 	/// and leaves the player at home, free to visit again.
 	/// </summary>
