@@ -1315,6 +1315,10 @@ ENTRIES = [
     ('FetchSocialGiftsInterval', setting('300')),
     # The gift the social center's sunshine tab sends (the speed seed), to at most fifty friends a send.
     ('speedseed', item('icon_speedseed')),
+    # The mailbox's first tap from the gifting level opens the speed seed intro, whose close grants
+    # the starting speed seeds.
+    ('GiftingInitialSpeedSeedGrant', setting('3')),
+    ('SVUIManagerListInfo@speed_seed', ui_manager_data([('SpeedSeedIntroDialog', 'Prefabs/UI/SpeedSeedIntroDialog')])),
     ('MaxSimultaneousSocialGiftSends', setting('50')),
     # The players the game keeps data of (friends, and other players met: a gift's sender), and how
     # often the friends' data is read again.

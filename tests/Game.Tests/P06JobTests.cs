@@ -397,6 +397,26 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 53 from the gifting level (a saved game at level 6): the mailbox's first tap opens the
+	/// speed seed intro, whose close grants the starting speed seeds; the next tap opens the social
+	/// center.
+	/// </summary>
+	[Fact]
+	public void MailboxAtTheGiftingLevelIntroducesSpeedSeeds()
+	{
+		P08JobTests.SaveNewFarmAtLevel(FacebookGiftingManager.LevelGate);
+		StartGame();
+		int seeds = InventoryHelper.Currency.GetCount("speedseed");
+		TapEntity(Entity("mailbox"));
+		Tap(Shown("SpeedSeedIntroDialog(Clone)").transform.Find("CloseButton").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("speedseed") == seeds + 3, kMaxFrames), "the starting speed seeds were not granted");
+		TapEntity(Entity("mailbox"));
+		Assert.NotNull(Shown("SocialCenterDialog(Clone)"));
+		Assert.Null(Shown("SpeedSeedIntroDialog(Clone)"));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// Job 54: the HUD's camera button frames the farm: the screenshot state under an empty HUD; the
 	/// shutter takes the picture, which the share panel shows; its share saves the picture for the
 	/// device's share sheet, and closing it brings the play state and its HUD back.

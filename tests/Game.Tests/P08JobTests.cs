@@ -606,7 +606,7 @@ public class P08JobTests : GameTest
 	/// A saved game of a player at the level: the new farm as the game gives it, with the level and
 	/// its XP in the player's inventory.
 	/// </summary>
-	static void SaveNewFarmAtLevel(int level)
+	internal static void SaveNewFarmAtLevel(int level)
 	{
 		Dictionary<string, object> blob = (Dictionary<string, object>)Json.Deserialize(Resources.Load<TextAsset>("NewGame/NewFarm").text);
 		blob["SVInventory.currency"] = new Dictionary<string, object>
