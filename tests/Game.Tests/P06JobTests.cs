@@ -175,6 +175,29 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 47: the friend requests two other players sent show in the social center's inbox tab as
+	/// cards with the senders' farm names; the player accepts one, who becomes a friend, and declines
+	/// the other, whose request is gone.
+	/// </summary>
+	[Fact]
+	public void FriendRequestsInTheInboxAreAcceptedOrDeclined()
+	{
+		StartGame();
+		P06GiftTests.AskedBy("4702", "Oak Farm");
+		P06GiftTests.AskedBy("4703", "Elm Farm");
+		Transform inbox = OpenSocialCenter().transform;
+		Tap(Shown("InboxTab"));
+		Func<string, GameObject> card = name => inbox.GetComponentsInChildren<SocialCenterFriendRequestCard>().Select(c => c.gameObject).FirstOrDefault(c => c.transform.Find("Name").GetComponent<UILabel>().text == name);
+		Assert.True(RunUntilAnswered(() => card("Oak Farm") != null && card("Elm Farm") != null), "the requests were not listed");
+		Tap(card("Oak Farm").transform.Find("AcceptButton").gameObject);
+		Assert.True(RunUntilAnswered(() => GraphManager.Instance.IsAlreadyFriend("4702") && card("Oak Farm") == null), "the accepted request made no friend");
+		Tap(card("Elm Farm").transform.Find("DeclineButton").gameObject);
+		Assert.True(RunUntilAnswered(() => !GraphManager.Instance.Invites.HasInviteFrom("4703") && card("Elm Farm") == null), "the declined request stayed");
+		Assert.False(GraphManager.Instance.IsAlreadyFriend("4703"));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// Job 48: a visit to a neighbour whose farm the server does not hold starts loading it, fails,
 	/// and leaves the player at home, free to visit again.
 	/// </summary>
@@ -257,6 +280,7 @@ public class P06JobTests : GameTest
 	{
 		StartGame();
 		const string other = "5101";
+		P06GiftTests.PutSummary(other, "Birch Farm");
 		Befriend(other);
 		Dictionary<string, object> zids = (Dictionary<string, object>)((Dictionary<string, object>)((List<object>)GameTest.Dapi("{\"c\":[{\"m\":\"zids.map\",\"al\":{\"fromNetwork\":\"1\",\"uids\":[\"100000000005101\"]}}]}")["calls"])[0])["data"];
 		string fbZid = ((Dictionary<string, object>)zids["100000000005101"])["18"].ToString();
@@ -283,6 +307,7 @@ public class P06JobTests : GameTest
 		Tap(myAlliance.Find("InviteButton").gameObject);
 		Transform picker = Shown("MFSMainDialog(Clone)").transform;
 		Assert.True(RunUntilAnswered(() => picker.GetComponentInChildren<FriendCell>() != null), "no friend was listed");
+		Assert.Equal("Birch Farm", picker.GetComponentInChildren<FriendCell>().transform.Find("Name").GetComponent<UILabel>().text);
 		Tap(picker.Find("SendButton").gameObject);
 
 		string read = "{\"c\":[{\"m\":\"Conversations.get\",\"al\":{\"conversationIds\":[\"allianceInvites_" + other + "\"],\"infoTypes\":[\"messages\"]}}]}";
@@ -368,6 +393,26 @@ public class P06JobTests : GameTest
 		TapEntity(Entity("mailbox"));
 		Assert.NotNull(Shown("SocialCenterDialog(Clone)"));
 		Assert.Equal(3, ShownGiftCard().GetComponent<SocialCenterGiftCard>().GiftAmount);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 53 from the gifting level (a saved game at level 6): the mailbox's first tap opens the
+	/// speed seed intro, whose close grants the starting speed seeds; the next tap opens the social
+	/// center.
+	/// </summary>
+	[Fact]
+	public void MailboxAtTheGiftingLevelIntroducesSpeedSeeds()
+	{
+		P08JobTests.SaveNewFarmAtLevel(FacebookGiftingManager.LevelGate);
+		StartGame();
+		int seeds = InventoryHelper.Currency.GetCount("speedseed");
+		TapEntity(Entity("mailbox"));
+		Tap(Shown("SpeedSeedIntroDialog(Clone)").transform.Find("CloseButton").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("speedseed") == seeds + 3, kMaxFrames), "the starting speed seeds were not granted");
+		TapEntity(Entity("mailbox"));
+		Assert.NotNull(Shown("SocialCenterDialog(Clone)"));
+		Assert.Null(Shown("SpeedSeedIntroDialog(Clone)"));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
