@@ -985,10 +985,10 @@ ENTRIES = [
     # The achievements experiment: its default, variant 2, shows the castle keep's achievements tab
     # (variant 1, the control, hides it; variant 3 pays the achievements' other loot).
     ('tt_achievements', eos_experiment('Variant2', 'Variant1,Variant2,Variant3')),
-    ('ach_first_farm', achievement('farm', 0, expr('100'), 'ach_first_farm_loot', icon='icn-achvmnt-001', reward_item='coin', steps=1)),
+    ('ach_first_farm', achievement('farm', 1, expr('100'), 'ach_first_farm_loot', icon='icn-achvmnt-001', reward_item='coin', steps=1)),
     # The next achievement of the farm group, from level 3: 10 corn sold (none yet), and the
     # castle keep dialog (its achievements tab) that the HUD button and the castle keep open.
-    ('ach_corn_seller', achievement('farm', 1, expr('0'), 'ach_first_farm_loot', level_unlock=3, icon='icn-achvmnt-002',
+    ('ach_corn_seller', achievement('farm', 2, expr('0'), 'ach_first_farm_loot', level_unlock=3, icon='icn-achvmnt-002',
                                         reward_item='coin', steps=10)),
     # The order board that stands on the new farm (job 31): a building showing farm_orders's orders.
     ('building_orderboard', msg((218, msg((2, 'Buildings/building_orderboard'), (8, 1))))),
