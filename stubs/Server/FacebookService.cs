@@ -16,7 +16,8 @@ namespace Server
 	/// each named, answered {"request", "to"}; GET facebook/{uid}/apprequests answers {"data": [{"id",
 	/// "from": {"id"}, "message", "data"}]}, those sent to the user; DELETE facebook/{id} removes one.
 	/// POST facebook/{uid}/{action} (a story: the action on the object its form names) keeps it,
-	/// answered {"id"}.
+	/// answered {"id"}. GET facebook/{uid} answers the user's profile, {"id", "name"}: the stand-in's
+	/// users are this machine's, named as its user is.
 	/// </summary>
 	public class FacebookService
 	{
@@ -85,6 +86,10 @@ namespace Server
 			{
 				m_posts.Add(new KeyValuePair<string, Dictionary<string, string>>(user + "/" + edge, exchange.Form()));
 				exchange.ReplyJson(200, new Dictionary<string, object> { { "id", m_posts.Count.ToString(CultureInfo.InvariantCulture) } });
+			}
+			else if (edge == null && exchange.Method == "GET")
+			{
+				exchange.ReplyJson(200, new Dictionary<string, object> { { "id", user }, { "name", Environment.UserName } });
 			}
 			else if (edge == null && exchange.Method == "DELETE")
 			{

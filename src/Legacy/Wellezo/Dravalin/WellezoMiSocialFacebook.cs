@@ -79,6 +79,13 @@ namespace Legacy.Wellezo.Dravalin
 				session.Expires = WellezoConvert.ToStringInvariant(new DateTimeOffset(token.ExpirationTime).ToUnixTimeSeconds());
 				WellezoUsersessionManager.Singleton.AddSession(session);
 				FBFriendsPermission = token.Permissions.Contains(FB_FRIENDSLIST_PERMISSION);
+				FB.API("/me?fields=name", HttpMethod.GET, result =>
+				{
+					if (string.IsNullOrEmpty(result.Error) && result.ResultDictionary.ContainsKey("name"))
+					{
+						WellezoMiSocial.PlayerName = WellezoConvert.ToStringInvariant(result.ResultDictionary["name"]);
+					}
+				});
 				DRAVALINComponent.Singleton.CallbackComplete(callbackId);
 			},
 			() => DRAVALINComponent.Singleton.CallbackError(callbackId));
