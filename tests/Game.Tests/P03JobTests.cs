@@ -34,7 +34,8 @@ public class P03JobTests : GameTest
 
 	/// <summary>
 	/// Job 58: in the settings dialog the player switches the sound effects off, then picks French
-	/// in the language picker: the game's text is French from then on, the dialog's own labels too.
+	/// in the language picker: the game's text is French from then on, the dialog's own labels too,
+	/// none of them a raw key or an unfilled placeholder.
 	/// </summary>
 	[Fact]
 	public void TheSettingsDialogSwitchesTheSoundAndTheLanguage()
@@ -64,6 +65,10 @@ public class P03JobTests : GameTest
 		Assert.Equal("Erreur", ZLoc.T("Dialogs", "Error"));
 		Assert.Equal("Paramètres", dialog.transform.Find("Title").GetComponent<UILabel>().text);
 		Assert.Null(Shown("LanguagePicker(Clone)"));
+		foreach (UILabel label in dialog.GetComponentsInChildren<UILabel>(true))
+		{
+			Assert.DoesNotMatch(@"^\[\w+\]$|\{\w+\}", label.text ?? string.Empty);
+		}
 	}
 
 	/// <summary>
