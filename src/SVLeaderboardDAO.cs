@@ -108,21 +108,28 @@ public class SVLeaderboardDAO : IDisposable
 	}
 
 	/// <summary>
-	/// Keeps the player's score. The service has no call that stores a score, so the callback
-	/// hears false with the local entry.
+	/// Posts the player's score (with the extra data) to the board; the callback hears whether the
+	/// server kept it, with the entry it stored.
 	/// </summary>
 	public void SetScore(long score, Action<bool, LeaderboardPlayerData> callback, bool force = false)
 	{
 		LocalScore = score;
-		if (callback == null)
+		if (IsKilled)
 		{
+			if (callback != null)
+			{
+				callback(false, null);
+			}
 			return;
 		}
-		LeaderboardPlayerData data = new LeaderboardPlayerData();
-		data.PlayerId = SVGameManager.PlayerID.ToStringInvariant();
-		data.Score = score;
-		data.Extra = _extraDataPredicate != null ? _extraDataPredicate() : null;
-		callback(false, data);
+		LeaderboardsV2.PostScore(SVGameManager.PlayerID.ToStringInvariant(), LeaderboardName, score, _extraDataPredicate != null ? _extraDataPredicate() : null, 0, Tier, args =>
+		{
+			bool success = args.Result == LeaderboardsV2.Result.Ok && args.ResponseContainer != null && args.ResponseContainer.Data != null;
+			if (callback != null)
+			{
+				callback(success, success ? args.ResponseContainer.Data : null);
+			}
+		});
 	}
 
 	public void Dispose()

@@ -106,6 +106,8 @@ public class P06LeaderboardTests : GameTest
 			string tier = ((RealLeaderboard)context.Tournament.Leaderboard).GetCurrentTier();
 			Assert.True(http.PutAsync(url + "/leaderboards/weekly/scores/5555", new System.Net.Http.StringContent("{\"score\": \"40\", \"tier\": \"" + tier + "\"}")).Result.IsSuccessStatusCode);
 			Assert.True(http.PutAsync(url + "/storage/summary/5555", new System.Net.Http.StringContent("{\"blob\": \"{\\\"SummaryData\\\": {\\\"FarmName\\\": \\\"Rival Farm\\\"}}\"}")).Result.IsSuccessStatusCode);
+			// The player's points are posted to the board: another player's game reads them there.
+			Assert.True(RunUntilAnswered(() => http.GetStringAsync(url + "/leaderboards/weekly?tier=" + tier).Result.Contains("\"playerId\":\"" + SVGameManager.PlayerIDString + "\",\"score\":250")), "the player's score was not posted");
 		}
 		try
 		{

@@ -6,8 +6,8 @@ using Legacy.Wellezo.Dravalin.LeaderboardsV2Model;
 namespace Legacy.Wellezo.Dravalin
 {
 	/// <summary>
-	/// The leaderboard service at {DapiUrl}/leaderboards/{name}: GET reads a page of scores, DELETE
-	/// .../scores/{playerId} removes a player's score. Replies are ResponseContainers; every call
+	/// The leaderboard service at {DapiUrl}/leaderboards/{name}: GET reads a page of scores, POST
+	/// .../scores/{playerId} keeps a player's score, DELETE .../scores/{playerId} removes it. Replies are ResponseContainers; every call
 	/// reports only through its callback.
 	/// </summary>
 	public abstract class LeaderboardsV2 : RequestManager
@@ -67,6 +67,16 @@ namespace Legacy.Wellezo.Dravalin
 			query.Add("meta=" + (includeMetaData ? "true" : "false"));
 
 			Send(new Request("GET", Url(leaderboardName) + "?" + string.Join("&", query)), callback);
+		}
+
+		/// <summary>
+		/// Keeps the player's score (with its extra data) on the board in bucket and tier; the reply
+		/// holds the entry the server stored.
+		/// </summary>
+		public static void PostScore(string playerId, string leaderboardName, long score, string extra, int bucket, string tier, Callback<LeaderboardPlayerData> callback)
+		{
+			Dictionary<string, object> body = new Dictionary<string, object> { { "score", score }, { "extra", extra }, { "bucket", bucket }, { "tier", tier } };
+			Send(new Request("POST", Url(leaderboardName) + "/scores/" + Uri.EscapeDataString(playerId ?? string.Empty), System.Text.Encoding.UTF8.GetBytes(ZMiniJSON.Json.Serialize(body))), callback);
 		}
 
 		/// <summary>
