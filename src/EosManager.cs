@@ -73,8 +73,8 @@ public sealed class EosManager : MonoBehaviour
 
 	/// <summary>
 	/// Asks the server for the player's variants of the game data's experiments; false when there is
-	/// no session or no experiment to ask for. The server numbers the variants (2 is "Variant2"); 0
-	/// puts the player in none, so the data's default stands. The answer is kept in the preferences.
+	/// no session or no experiment to ask for. The server numbers the variants (2 is "Variant2") and
+	/// leaves out those the player is in none of, whose data default stands. The answer is kept in the preferences.
 	/// </summary>
 	bool PullVariants()
 	{
@@ -90,21 +90,14 @@ public sealed class EosManager : MonoBehaviour
 			{
 				if (data != null)
 				{
+					Array.ForEach(names, name => _variants.Remove(name));
 					foreach (KeyValuePair<string, object> pair in data)
 					{
 						Dictionary<string, object> answer = pair.Value as Dictionary<string, object>;
 						object variant;
 						if (answer != null && answer.TryGetValue("variant", out variant))
 						{
-							int number = Convert.ToInt32(variant, CultureInfo.InvariantCulture);
-							if (number > 0)
-							{
-								_variants[pair.Key] = kVariantPrefix + number.ToString(CultureInfo.InvariantCulture);
-							}
-							else
-							{
-								_variants.Remove(pair.Key);
-							}
+							_variants[pair.Key] = kVariantPrefix + Convert.ToInt32(variant, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
 						}
 					}
 					PlayerPrefs.SetString(kPrefsKey, Json.Serialize(_variants));

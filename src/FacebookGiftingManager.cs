@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using Legacy.Wellezo.Dravalin;
+using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
 
 /// <summary>
 /// Speed seed gifts between Facebook friends: the gifts and gift requests received, sending
 /// gifts, thanking with gifts, and the tripled ("3x") sends. Everything goes through the player's
-/// Facebook session; without one nothing is sent.
+/// Facebook session, as its app requests; without one nothing is sent.
 /// </summary>
 public class FacebookGiftingManager : MonoBehaviour
 {
@@ -67,6 +69,11 @@ public class FacebookGiftingManager : MonoBehaviour
 
 		public bool isSpecialFirstTime;
 
+		/// <summary>
+		/// The app request it came as.
+		/// </summary>
+		public string requestId;
+
 		public bool IsExpired(long expirySeconds)
 		{
 			return SVTime.CurrentUnix() > timestamp + expirySeconds;
@@ -87,6 +94,13 @@ public class FacebookGiftingManager : MonoBehaviour
 	/// </summary>
 	private readonly HashSet<string> _firstTimeFriends = new HashSet<string>();
 
+	/// <summary>
+	/// The app requests taken as gifts or requests, and how to delete one once it is dealt with.
+	/// </summary>
+	private readonly HashSet<string> _receivedRequestIds = new HashSet<string>();
+
+	private Action<string> _deleteRequest;
+
 	public static bool IsUnlocked
 	{
 		get { return SVLevelManager.Instance != null && SVLevelManager.Instance.Level >= LevelGate; }
@@ -95,10 +109,12 @@ public class FacebookGiftingManager : MonoBehaviour
 	private void Awake()
 	{
 		Instance = this;
+		TormeVexNotifications.FriendsDataUpdated += OnFriendsDataUpdated;
 	}
 
 	private void OnDestroy()
 	{
+		TormeVexNotifications.FriendsDataUpdated -= OnFriendsDataUpdated;
 		if (Instance == this)
 		{
 			Instance = null;
@@ -132,6 +148,46 @@ public class FacebookGiftingManager : MonoBehaviour
 			T swap = list[i];
 			list[i] = list[j];
 			list[j] = swap;
+		}
+	}
+
+	/// <summary>
+	/// Once the friends are known, the gifts and gift requests among the player's app requests are
+	/// received (each once).
+	/// </summary>
+	private void OnFriendsDataUpdated(bool error)
+	{
+		if (error || !SocialManager.IsFacebookAuthenticated)
+		{
+			return;
+		}
+		WellezoMiSocial.GetRequests((requests, delete) =>
+		{
+			_deleteRequest = delete;
+			foreach (Dictionary<string, object> request in requests)
+			{
+				Dictionary<string, object> data = Legacy.Wellezo.Dravalin.ZMiniJSON.Json.Deserialize(request.GetOrDefault("data", string.Empty)) as Dictionary<string, object>;
+				string type = data != null ? data.GetOrDefault("type", string.Empty) : string.Empty;
+				if ((type == "gift" || type == "welcome_gift" || type == "thanks_gift" || type == "gift_request") && _receivedRequestIds.Add(request.GetOrDefault("id", string.Empty)))
+				{
+					int count;
+					Receive(new Gift { requestId = request.GetOrDefault("id", string.Empty), fromId = ((Dictionary<string, object>)request["from"]).GetOrDefault("id", string.Empty), type = type, count = int.TryParse(data.GetOrDefault("count", "1"), out count) ? count : 1, timestamp = SVTime.CurrentUnix() });
+				}
+			}
+		});
+	}
+
+	/// <summary>
+	/// The app requests of these gifts or requests are dealt with: they are deleted.
+	/// </summary>
+	private void DeleteAppRequests(List<Gift> gifts)
+	{
+		foreach (Gift gift in gifts)
+		{
+			if (_deleteRequest != null && gift.requestId != null)
+			{
+				_deleteRequest(gift.requestId);
+			}
 		}
 	}
 
@@ -203,6 +259,7 @@ public class FacebookGiftingManager : MonoBehaviour
 		{
 			_gifts.Remove(gift);
 		}
+		DeleteAppRequests(gifts);
 		if (StatManager.Instance != null)
 		{
 			StatManager.Instance.TrackCount("gifting", "gift_accepted", source, gifts.Count);
@@ -215,6 +272,7 @@ public class FacebookGiftingManager : MonoBehaviour
 		{
 			_requests.Remove(request);
 		}
+		DeleteAppRequests(requests);
 	}
 
 	/// <summary>
@@ -224,6 +282,14 @@ public class FacebookGiftingManager : MonoBehaviour
 	public void SendGifts(List<string> userIds, Action<bool, List<string>> callback)
 	{
 		Send("gift", userIds, callback);
+	}
+
+	/// <summary>
+	/// Thanks the friend (Facebook user id) with a gift.
+	/// </summary>
+	public void SendThanksGift(string userId, Action<bool, List<string>> callback)
+	{
+		Send("thanks_gift", new List<string> { userId }, callback);
 	}
 
 	/// <summary>
@@ -244,12 +310,22 @@ public class FacebookGiftingManager : MonoBehaviour
 			}
 			return;
 		}
-		OnSentGifts(userIds, type == "welcome_gift");
-		GiftSentHandler(type, userIds.Count * giftCount);
-		if (callback != null)
+		Dictionary<string, string> args = new Dictionary<string, string> { { "type", type }, { "count", giftCount.ToStringInvariant() } };
+		WellezoMiSocial.SendRequestToFriendsWithSnuids(userIds, ZDKSNID.Facebook, ZLoc.T("Dialogs", "MFS_FB_SpeedSeedSend_Title", null), ZLoc.T("Dialogs", "MFS_FB_SpeedSeedSend_Msg", null), args, sentTo =>
 		{
-			callback(true, userIds);
-		}
+			OnSentGifts(sentTo, type == "welcome_gift");
+			GiftSentHandler(type, sentTo.Count * giftCount);
+			if (callback != null)
+			{
+				callback(true, sentTo);
+			}
+		}, () =>
+		{
+			if (callback != null)
+			{
+				callback(false, null);
+			}
+		});
 	}
 
 	/// <summary>
@@ -260,6 +336,7 @@ public class FacebookGiftingManager : MonoBehaviour
 	{
 		foreach (string userId in userIds)
 		{
+			DeleteAppRequests(_requests.FindAll(r => r.fromId == userId));
 			_requests.RemoveAll(r => r.fromId == userId);
 			_firstTimeFriends.Add(userId);
 		}

@@ -1375,6 +1375,9 @@ ENTRIES = [
     # ---- Experiments and analytics (P02): the EOS experiment that shows the notification settings
     # (variant 1, the control, shows them).
     ('tt_ln_customization', eos_experiment('Variant1', 'Variant1,Variant2')),
+    # The social center's gifts replace the Facebook gifting (variant 1, the default); players in
+    # variant 0 gift speed seeds to their Facebook friends (the mailbox's community dialog).
+    ('tt_social_trading_upgrade', eos_experiment('Variant1', 'Variant0,Variant1')),
 ]
 
 def database(entries):

@@ -49,7 +49,8 @@ namespace Server
 
 		/// <summary>
 		/// The experiments set up on the server come from the GAME_SERVER_EXPERIMENTS setting
-		/// ("name=variant;..."); every other experiment has every player in variant 0.
+		/// ("name=variant;..."); every other experiment has every player in variant 0 (and in none,
+		/// left out, when asked with the others).
 		/// </summary>
 		public DapiService()
 		{
@@ -297,14 +298,16 @@ namespace Server
 				}
 				case "experiment.logAndGetMultiWithVariantName":
 				{
-					// Each asked experiment with the player's variant: {name: {"variant": n}}.
+					// Each asked experiment the player is in, with the player's variant: {name: {"variant": n}}.
 					Dictionary<string, object> variants = new Dictionary<string, object>();
 					object names;
 					foreach (object name in args.TryGetValue("experiments", out names) && names is List<object> ? (List<object>)names : new List<object>())
 					{
 						long variant;
-						m_variants.TryGetValue(name.ToString(), out variant);
-						variants[name.ToString()] = new Dictionary<string, object> { { "variant", variant } };
+						if (m_variants.TryGetValue(name.ToString(), out variant))
+						{
+							variants[name.ToString()] = new Dictionary<string, object> { { "variant", variant } };
+						}
 					}
 					return Ok(variants);
 				}

@@ -222,4 +222,72 @@ public class P06GiftTests : GameTest
 		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
 		Assert.Empty(EngineLoop.Exceptions);
 	}
+
+	/// <summary>
+	/// The player signs in to Facebook on the settings' account page: the player's Facebook user id.
+	/// </summary>
+	internal static string ConnectFacebook()
+	{
+		Tap(Shown("SettingsButton"));
+		Transform settings = Shown("GameSettingsDialog(Clone)").transform;
+		Tap(Shown("AccountButton"));
+		Tap(Shown("FacebookButton"));
+		Assert.True(RunUntilAnswered(() => SocialManager.IsFacebookAuthenticated), "the Facebook connect did not sign in");
+		Tap(settings.Find("CloseButton").gameObject);
+		return Facebook.Unity.AccessToken.CurrentAccessToken.UserId;
+	}
+
+	/// <summary>
+	/// The app requests the Facebook user has received, as their game reads them.
+	/// </summary>
+	internal static string AppRequestsOf(string user)
+	{
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		{
+			return http.GetStringAsync(Facebook.Unity.FB.GraphUrl.TrimEnd('/') + "/" + user + "/apprequests").Result;
+		}
+	}
+
+	/// <summary>
+	/// Job 49 through Facebook, for a player the server has in variant 0 of tt_social_trading_upgrade:
+	/// a Facebook friend's gift request (their game's app request) is listed on the gift requests panel
+	/// of the community dialog the mailbox opens; Send sends the friend a speed seed gift, an app
+	/// request from the player that waits for them, and the answered request is deleted.
+	/// </summary>
+	[Fact]
+	public void AFacebookFriendsGiftRequestIsAnsweredFromTheGiftRequestsPanel()
+	{
+		Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", "tt_social_trading_upgrade=0");
+		try
+		{
+			StartGame();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", null);
+		}
+		string friend = P06JobTests.FacebookFriend("4921");
+		string me = ConnectFacebook();
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		{
+			Dictionary<string, string> request = new Dictionary<string, string> { { "to", me }, { "data", "{\"type\":\"gift_request\"}" } };
+			Assert.True(http.PostAsync(Facebook.Unity.FB.GraphUrl.TrimEnd('/') + "/" + friend + "/apprequests", new System.Net.Http.FormUrlEncodedContent(request)).Result.IsSuccessStatusCode);
+		}
+		// Once the social center has loaded the friends, the game refreshes them every ten minutes and
+		// reads its app requests then.
+		Tap(P06JobTests.OpenSocialCenter().transform.Find("CloseButton").gameObject);
+		EngineLoop.RunSeconds((int)PelneVexDatabase.GetSetting("RefreshFriendBlobsPeriodSeconds") + 1);
+		Assert.True(RunUntilAnswered(() => FacebookGiftingManager.Instance.AnyGiftRequests()), "the gift request was not received");
+
+		TapEntity(Entity("mailbox"));
+		Transform panel = Shown("CommunityDialog(Clone)").transform.Find("Contents/GiftingRequestContent");
+		Assert.Equal("4921", panel.GetComponentInChildren<FriendCell>().Friend.PlayerID);
+		Tap(panel.Find("SendButton").gameObject);
+		Assert.True(RunUntilAnswered(() => AppRequestsOf(friend).Contains(me)), "the gift did not reach the friend");
+		Dictionary<string, object> gift = (Dictionary<string, object>)Assert.Single((List<object>)((Dictionary<string, object>)Server.ServerJson.Parse(AppRequestsOf(friend)))["data"]);
+		Assert.Equal("gift", ((Dictionary<string, object>)Server.ServerJson.Parse((string)gift["data"]))["type"]);
+		// The answered request is gone.
+		Assert.DoesNotContain(friend, AppRequestsOf(me));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
 }

@@ -246,6 +246,19 @@ public class P06JobTests : GameTest
 	}
 
 	/// <summary>
+	/// The other player, a friend of the player's, signs in with Facebook: their Facebook user id.
+	/// </summary>
+	internal static string FacebookFriend(string other)
+	{
+		Befriend(other);
+		string user = "1000000000" + other.PadLeft(5, '0');
+		Dictionary<string, object> zids = (Dictionary<string, object>)((Dictionary<string, object>)((List<object>)GameTest.Dapi("{\"c\":[{\"m\":\"zids.map\",\"al\":{\"fromNetwork\":\"1\",\"uids\":[\"" + user + "\"]}}]}")["calls"])[0])["data"];
+		string fbZid = ((Dictionary<string, object>)zids[user])["18"].ToString();
+		GameTest.Dapi("{\"t\":{},\"c\":[{\"m\":\"PlayerId.assign\",\"al\":{\"networkId\":\"" + fbZid + "\",\"appId\":\"" + WellezoConstants.AppId + "\",\"playerId\":\"" + other + "\"}}]}");
+		return user;
+	}
+
+	/// <summary>
 	/// Job 51: another player, a friend of the player's (each invited the other), signs in with
 	/// Facebook. Without a Facebook session the Invite of the player's alliance (from the beach club)
 	/// offers the Facebook connect; connected, the game loads the player's Facebook friends, and the
@@ -257,10 +270,7 @@ public class P06JobTests : GameTest
 	{
 		StartGame();
 		const string other = "5101";
-		Befriend(other);
-		Dictionary<string, object> zids = (Dictionary<string, object>)((Dictionary<string, object>)((List<object>)GameTest.Dapi("{\"c\":[{\"m\":\"zids.map\",\"al\":{\"fromNetwork\":\"1\",\"uids\":[\"100000000005101\"]}}]}")["calls"])[0])["data"];
-		string fbZid = ((Dictionary<string, object>)zids["100000000005101"])["18"].ToString();
-		GameTest.Dapi("{\"t\":{},\"c\":[{\"m\":\"PlayerId.assign\",\"al\":{\"networkId\":\"" + fbZid + "\",\"appId\":\"" + WellezoConstants.AppId + "\",\"playerId\":\"" + other + "\"}}]}");
+		FacebookFriend(other);
 		CreateAlliance("Good Neighbours");
 
 		TapEntity(Entity("beach_club"));
