@@ -245,7 +245,8 @@ public class SocialHelpManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Thanks the helper of this slot with a gift.
+	/// Thanks the helper of this slot with a gift: a Facebook thanks gift, which the helper accepts
+	/// among their gifts.
 	/// </summary>
 	public void SendGift(string orderboardId, int index)
 	{
@@ -255,12 +256,11 @@ public class SocialHelpManager : MonoBehaviour
 			return;
 		}
 		record[kGift] = true;
-		string helper = record.GetOrDefault(kZid, string.Empty);
-		Dictionary<string, string> message = new Dictionary<string, string>
+		Friend helper = SocialManager.Instance.GetFriendByPID(record.GetOrDefault(kZid, string.Empty));
+		if (helper != null && FacebookGiftingManager.Instance != null)
 		{
-			{ "socialHelpThanks", SVGameManager.PlayerIDString }
-		};
-		FriendAppendBlobManager.Instance.SendMessage(helper, message, null, null);
+			FacebookGiftingManager.Instance.SendThanksGift(helper.UserId, null);
+		}
 		RaiseHelpRequestsChanged(SVGameManager.PlayerIDString);
 	}
 

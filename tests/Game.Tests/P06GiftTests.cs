@@ -20,12 +20,12 @@ using Xunit;
 public class P06GiftTests : GameTest
 {
 	/// <summary>
-	/// A request of the client, once answered.
+	/// A request of the client (with its session's token), once answered.
 	/// </summary>
 	internal static IWebResponse Request(ServiceClientBase client, string url, WebMethod method, Dictionary<string, object> payload)
 	{
 		IWebResponse response = null;
-		client.SimpleRequestString(url, method, payload, new Dictionary<string, string>()).Callback(task => response = task.Result.Response);
+		client.SimpleRequestString(url, method, payload, new Dictionary<string, string> { { "Authorization", "Token " + client.Session.Token } }).Callback(task => response = task.Result.Response);
 		Assert.True(RunUntilAnswered(() => response != null), "the request got no answer");
 		return response;
 	}
@@ -288,6 +288,49 @@ public class P06GiftTests : GameTest
 		Assert.Equal("gift", ((Dictionary<string, object>)Server.ServerJson.Parse((string)gift["data"]))["type"]);
 		// The answered request is gone.
 		Assert.DoesNotContain(friend, AppRequestsOf(me));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 50's help on an order, thanked: the player asks for help on a wholesaler order (its cell's
+	/// help button); a Facebook friend fills it (buys the request's offer and tells the player's game,
+	/// as the helper's game does); the player's game collects it, and the cell's gift button sends the
+	/// helper the thanks gift, a Facebook app request that waits for them.
+	/// </summary>
+	[Fact]
+	public void TheThanksForHelpOnAnOrderReachesTheHelper()
+	{
+		StartGame();
+		string helper = P06JobTests.FacebookFriend("4931");
+		string me = ConnectFacebook();
+		Tap(P06JobTests.OpenSocialCenter().transform.Find("CloseButton").gameObject);
+		EngineLoop.RunSeconds((int)PelneVexDatabase.GetSetting("RefreshFriendBlobsPeriodSeconds") + 1);
+		Assert.True(RunUntilAnswered(() => SocialManager.Instance.GetFriendByPID("4931") != null), "the friend was not loaded");
+		Assert.True(EngineLoop.RunUntil(() => OrderboardManager.Instance.GetOrderboard("wholesaler") is WholesaleOrderboard board && board.IsActive, kMaxFrames), "the wholesaler did not open");
+		TapEntity(Entity("wholesaler_dock"));
+		Tap(Shown("WholesalerInfoDialog(Clone)").transform.Find("Close").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => Shown("WholesalerDialog(Clone)") != null, kMaxFrames), "no orders");
+		EngineLoop.Run(2);
+		Transform cell = Shown("WholesalerDialog(Clone)").GetComponentInChildren<SingleTaskCellViewModel>().transform;
+		Tap(cell.Find("Help").gameObject);
+
+		ServiceClientBase client = GameTest.SignedInClient("4931");
+		string offers = WellezoConstants.PbrHostURI + "auction/v1/offers/";
+		Dictionary<string, object> found = null;
+		Assert.True(RunUntilAnswered(() => (found = (Dictionary<string, object>)((Dictionary<string, object>)Server.ServerJson.Parse(Request(client, offers + "random", WebMethod.Post, new Dictionary<string, object> { { "level", 100 } }).Text))["offers"]).Count == 1), "the request was not posted");
+		Assert.Equal(200, Request(client, offers + found.Keys.Single() + "/buy", WebMethod.Post, new Dictionary<string, object>()).Status);
+		string fulfilled = "socialHelpFulfilled:" + ((Dictionary<string, object>)((Dictionary<string, object>)found.Values.Single())["entity"])["reverseData"] + ";";
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		{
+			string dapi = WellezoConstants.DapiUrl.TrimEnd('/');
+			Assert.True(http.PostAsync(dapi + "/storage/friend_append_log/" + SVGameManager.PlayerIDString + "/append", new System.Net.Http.StringContent(Server.ServerJson.Write(new Dictionary<string, object> { { "blob", fulfilled } }))).Result.IsSuccessStatusCode);
+			Assert.True(http.PostAsync(dapi + "/zoom/4931/send", new System.Net.Http.StringContent("{\"to\": \"" + SVGameManager.PlayerIDString + "\", \"message\": \"checkappendblob\", \"chat\": true}")).Result.IsSuccessStatusCode);
+		}
+		Assert.True(RunUntilAnswered(() => cell.Find("Gift").gameObject.activeInHierarchy), "the help was not collected");
+		Tap(cell.Find("Gift").gameObject);
+		Assert.True(RunUntilAnswered(() => AppRequestsOf(helper).Contains(me)), "the thanks did not reach the helper");
+		Assert.Contains("thanks_gift", AppRequestsOf(helper));
+		Assert.False(cell.Find("Gift").gameObject.activeInHierarchy);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
