@@ -20,12 +20,12 @@ using Xunit;
 public class P06GiftTests : GameTest
 {
 	/// <summary>
-	/// A request of the client, once answered.
+	/// A request of the client (with its session's token), once answered.
 	/// </summary>
 	internal static IWebResponse Request(ServiceClientBase client, string url, WebMethod method, Dictionary<string, object> payload)
 	{
 		IWebResponse response = null;
-		client.SimpleRequestString(url, method, payload, new Dictionary<string, string>()).Callback(task => response = task.Result.Response);
+		client.SimpleRequestString(url, method, payload, new Dictionary<string, string> { { "Authorization", "Token " + client.Session.Token } }).Callback(task => response = task.Result.Response);
 		Assert.True(RunUntilAnswered(() => response != null), "the request got no answer");
 		return response;
 	}
@@ -235,6 +235,117 @@ public class P06GiftTests : GameTest
 		Assert.Equal("Sent today", OfferedCell(list, "4911").MFSStatusLabel.text);
 		// The sent gift's toast goes by itself.
 		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// The player signs in to Facebook on the settings' account page: the player's Facebook user id.
+	/// </summary>
+	internal static string ConnectFacebook()
+	{
+		Tap(Shown("SettingsButton"));
+		Transform settings = Shown("GameSettingsDialog(Clone)").transform;
+		Tap(Shown("AccountButton"));
+		Tap(Shown("FacebookButton"));
+		Assert.True(RunUntilAnswered(() => SocialManager.IsFacebookAuthenticated), "the Facebook connect did not sign in");
+		Tap(settings.Find("CloseButton").gameObject);
+		return Facebook.Unity.AccessToken.CurrentAccessToken.UserId;
+	}
+
+	/// <summary>
+	/// The app requests the Facebook user has received, as their game reads them.
+	/// </summary>
+	internal static string AppRequestsOf(string user)
+	{
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		{
+			return http.GetStringAsync(Facebook.Unity.FB.GraphUrl.TrimEnd('/') + "/" + user + "/apprequests").Result;
+		}
+	}
+
+	/// <summary>
+	/// Job 49 through Facebook, for a player the server has in variant 0 of tt_social_trading_upgrade:
+	/// a Facebook friend's gift request (their game's app request) is listed on the gift requests panel
+	/// of the community dialog the mailbox opens; Send sends the friend a speed seed gift, an app
+	/// request from the player that waits for them, and the answered request is deleted.
+	/// </summary>
+	[Fact]
+	public void AFacebookFriendsGiftRequestIsAnsweredFromTheGiftRequestsPanel()
+	{
+		Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", "tt_social_trading_upgrade=0");
+		try
+		{
+			StartGame();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", null);
+		}
+		string friend = P06JobTests.FacebookFriend("4921");
+		string me = ConnectFacebook();
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		{
+			Dictionary<string, string> request = new Dictionary<string, string> { { "to", me }, { "data", "{\"type\":\"gift_request\"}" } };
+			Assert.True(http.PostAsync(Facebook.Unity.FB.GraphUrl.TrimEnd('/') + "/" + friend + "/apprequests", new System.Net.Http.FormUrlEncodedContent(request)).Result.IsSuccessStatusCode);
+		}
+		// Once the social center has loaded the friends, the game refreshes them every ten minutes and
+		// reads its app requests then.
+		Tap(P06JobTests.OpenSocialCenter().transform.Find("CloseButton").gameObject);
+		EngineLoop.RunSeconds((int)PelneVexDatabase.GetSetting("RefreshFriendBlobsPeriodSeconds") + 1);
+		Assert.True(RunUntilAnswered(() => FacebookGiftingManager.Instance.AnyGiftRequests()), "the gift request was not received");
+
+		TapEntity(Entity("mailbox"));
+		Transform panel = Shown("CommunityDialog(Clone)").transform.Find("Contents/GiftingRequestContent");
+		Assert.Equal("4921", panel.GetComponentInChildren<FriendCell>().Friend.PlayerID);
+		Tap(panel.Find("SendButton").gameObject);
+		Assert.True(RunUntilAnswered(() => AppRequestsOf(friend).Contains(me)), "the gift did not reach the friend");
+		Dictionary<string, object> gift = (Dictionary<string, object>)Assert.Single((List<object>)((Dictionary<string, object>)Server.ServerJson.Parse(AppRequestsOf(friend)))["data"]);
+		Assert.Equal("gift", ((Dictionary<string, object>)Server.ServerJson.Parse((string)gift["data"]))["type"]);
+		// The answered request is gone.
+		Assert.DoesNotContain(friend, AppRequestsOf(me));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// Job 50's help on an order, thanked: the player asks for help on a wholesaler order (its cell's
+	/// help button); a Facebook friend fills it (buys the request's offer and tells the player's game,
+	/// as the helper's game does); the player's game collects it, and the cell's gift button sends the
+	/// helper the thanks gift, a Facebook app request that waits for them.
+	/// </summary>
+	[Fact]
+	public void TheThanksForHelpOnAnOrderReachesTheHelper()
+	{
+		StartGame();
+		string helper = P06JobTests.FacebookFriend("4931");
+		string me = ConnectFacebook();
+		Tap(P06JobTests.OpenSocialCenter().transform.Find("CloseButton").gameObject);
+		EngineLoop.RunSeconds((int)PelneVexDatabase.GetSetting("RefreshFriendBlobsPeriodSeconds") + 1);
+		Assert.True(RunUntilAnswered(() => SocialManager.Instance.GetFriendByPID("4931") != null), "the friend was not loaded");
+		Assert.True(EngineLoop.RunUntil(() => OrderboardManager.Instance.GetOrderboard("wholesaler") is WholesaleOrderboard board && board.IsActive, kMaxFrames), "the wholesaler did not open");
+		TapEntity(Entity("wholesaler_dock"));
+		Tap(Shown("WholesalerInfoDialog(Clone)").transform.Find("Close").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => Shown("WholesalerDialog(Clone)") != null, kMaxFrames), "no orders");
+		EngineLoop.Run(2);
+		Transform cell = Shown("WholesalerDialog(Clone)").GetComponentInChildren<SingleTaskCellViewModel>().transform;
+		Tap(cell.Find("Help").gameObject);
+
+		ServiceClientBase client = GameTest.SignedInClient("4931");
+		string offers = WellezoConstants.PbrHostURI + "auction/v1/offers/";
+		Dictionary<string, object> found = null;
+		Assert.True(RunUntilAnswered(() => (found = (Dictionary<string, object>)((Dictionary<string, object>)Server.ServerJson.Parse(Request(client, offers + "random", WebMethod.Post, new Dictionary<string, object> { { "level", 100 } }).Text))["offers"]).Count == 1), "the request was not posted");
+		Assert.Equal(200, Request(client, offers + found.Keys.Single() + "/buy", WebMethod.Post, new Dictionary<string, object>()).Status);
+		string fulfilled = "socialHelpFulfilled:" + ((Dictionary<string, object>)((Dictionary<string, object>)found.Values.Single())["entity"])["reverseData"] + ";";
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+		{
+			string dapi = WellezoConstants.DapiUrl.TrimEnd('/');
+			Assert.True(http.PostAsync(dapi + "/storage/friend_append_log/" + SVGameManager.PlayerIDString + "/append", new System.Net.Http.StringContent(Server.ServerJson.Write(new Dictionary<string, object> { { "blob", fulfilled } }))).Result.IsSuccessStatusCode);
+			Assert.True(http.PostAsync(dapi + "/zoom/4931/send", new System.Net.Http.StringContent("{\"to\": \"" + SVGameManager.PlayerIDString + "\", \"message\": \"checkappendblob\", \"chat\": true}")).Result.IsSuccessStatusCode);
+		}
+		Assert.True(RunUntilAnswered(() => cell.Find("Gift").gameObject.activeInHierarchy), "the help was not collected");
+		Tap(cell.Find("Gift").gameObject);
+		Assert.True(RunUntilAnswered(() => AppRequestsOf(helper).Contains(me)), "the thanks did not reach the helper");
+		Assert.Contains("thanks_gift", AppRequestsOf(helper));
+		Assert.False(cell.Find("Gift").gameObject.activeInHierarchy);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
