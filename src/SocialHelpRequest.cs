@@ -134,7 +134,7 @@ public class SocialHelpRequest
 
 				Dictionary<string, string> message = new Dictionary<string, string>();
 				message[SOCIAL_HELP_REQUEST_FULFILLED] = Serialize();
-				FriendAppendBlobManager.Instance.SendMessage(WellezoConvert.ToStringInvariant(SVGameManager.PlayerID), message, onAppendSuccess, onAppendError);
+				FriendAppendBlobManager.Instance.SendMessage(WellezoConvert.ToStringInvariant(_requesterId), message, onAppendSuccess, onAppendError);
 
 				if(callback != null)
 					callback();
