@@ -91,7 +91,7 @@ public class GenericCropStage : MillStage
 		{
 			return WaitTimeOverride;
 		}
-		return _protoCrop != null ? _protoCrop.waitTime : 0;
+		return _protoCrop != null ? BoostManager.ApplyBoost(_protoCrop.waitTime, BoostModifierType.GrowTime, _protoCrop.lootItem) : 0;
 	}
 
 	/// <summary>

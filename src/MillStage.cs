@@ -232,7 +232,7 @@ public class MillStage : MonoBehaviour, IToolInteractDelegate, IUserBlobCallback
 	}
 
 	/// <summary>
-	/// Seconds the active recipe takes (the override when set).
+	/// Seconds the active recipe takes under the running boosts (the override when set).
 	/// </summary>
 	protected virtual int GetTotalWaitTime()
 	{
@@ -241,7 +241,7 @@ public class MillStage : MonoBehaviour, IToolInteractDelegate, IUserBlobCallback
 			return _waitTimeOverride;
 		}
 		ProtoMillRecipe recipe = getActiveRecipe();
-		return recipe != null ? recipe.waitTime : 0;
+		return recipe != null ? BoostManager.ApplyBoost(recipe.waitTime, BoostModifierType.GrowTime, recipe.lootItem) : 0;
 	}
 
 	/// <summary>
@@ -380,6 +380,7 @@ public class MillStage : MonoBehaviour, IToolInteractDelegate, IUserBlobCallback
 	{
 		_recipeIndex = recipeIndex;
 		_startTime = SVTime.CurrentUnix();
+		_waitTimeOverride = GetTotalWaitTime();
 		SetState(MillStageState.Active);
 		OnWaitStarted();
 		if (_fastFinish != null)

@@ -30,7 +30,7 @@ public class P08JobTests : GameTest
 	/// <summary>
 	/// The tool of the tool window's cell at the anchor.
 	/// </summary>
-	static GameObject ToolAt(string anchor)
+	internal static GameObject ToolAt(string anchor)
 	{
 		GameObject shown = Shown(anchor);
 		Assert.True(shown != null, "no " + anchor + " shown");

@@ -70,7 +70,7 @@ public class P10JobTests : GameTest
 
 	/// <summary>
 	/// Job 20: the wheat boost's card on the market's boosts tab: its buy button asks to confirm,
-	/// the confirmation's buy button takes its premium price and starts it: wheat grows faster.
+	/// the confirmation's buy button takes its premium price and starts it: wheat planted grows faster.
 	/// </summary>
 	[Fact]
 	public void AWheatBoostIsBoughtFromTheMarketAndRuns()
@@ -88,9 +88,15 @@ public class P10JobTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(0, InventoryHelper.Currency.GetCount(price.Key));
 		Assert.NotNull(BoostManager.GetActiveBoostById(kWheatBoost));
-		Assert.Equal(96, BoostManager.ApplyBoost(120, BoostModifierType.GrowTime, "wheat"));
 		EngineLoop.RunSeconds(1f);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<Market>());
+
+		// Wheat planted under the boost grows in the boosted 96 s its seed cell shows, not 120 s.
+		InventoryHelper.Currency.Add("coin", 5, "test");
+		GameObject plot = Entity("plot");
+		TapEntity(plot);
+		DragOnto(P08JobTests.ToolAt("Anchor0"), plot);
+		Assert.InRange(plot.GetComponent<GenericCropStage>().GetWaitTime(), 95, 96);
 	}
 
 	/// <summary>
