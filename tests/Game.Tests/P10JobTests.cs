@@ -239,7 +239,7 @@ public class P10JobTests : GameTest
 	/// <summary>
 	/// Job 21, collecting: the player's offer put up with the seafarer is bought by another player
 	/// on the game's server; the player taps the seafarer's boat, the sale slot shows the offer, and
-	/// a tap on it collects the coins it was sold for and empties the slot.
+	/// a tap on it collects the coins it was sold for and empties the slot; the close button leaves.
 	/// </summary>
 	[Fact]
 	public void TheSellerCollectsASoldOfferFromItsSlot()
@@ -272,5 +272,8 @@ public class P10JobTests : GameTest
 		Assert.Equal(coins + 20, InventoryHelper.Currency.GetCount("coin"));
 		Assert.Equal(SeafarerOffer.STATUS_DELETED, mine.status);
 		Assert.True(slot.EmptyState.activeSelf);
+		Tap(dialog.transform.Find("CloseButton").gameObject);
+		EngineLoop.RunSeconds(1f);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<TradeSellDialog>());
 	}
 }

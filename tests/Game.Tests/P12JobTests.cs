@@ -206,9 +206,9 @@ public class P12JobTests : GameTest
 	/// <summary>
 	/// Job 36: the HUD's quests button opens the quest log, whose achievements button closes it and
 	/// opens the castle keep on its achievements tab, which lists the achievement reached at the
-	/// start as earned; a tap on its row collects it (10 coins), a second tap gives nothing. The
-	/// achievement progress the social layer keeps in static state is cleared first, as in a new
-	/// process.
+	/// start as earned; a tap on its row collects it (10 coins), a second tap gives nothing; its
+	/// close button leaves. The achievement progress the social layer keeps in static state is
+	/// cleared first, as in a new process.
 	/// </summary>
 	[Fact]
 	public void TheQuestLogsAchievementsButtonShowsAReachedAchievementAndATapCollectsIt()
@@ -228,6 +228,9 @@ public class P12JobTests : GameTest
 		EngineLoop.Run(30);
 		Tap(Shown("0000"));
 		EngineLoop.RunSeconds(5);
+		Tap(Shown("CastleKeepDialog(Clone)").transform.Find("CloseButton").gameObject);
+		EngineLoop.RunSeconds(1f);
+		Assert.Null(Shown("CastleKeepDialog(Clone)"));
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(SVAchievementManager.Instance.IsCollected("ach_first_farm"));
