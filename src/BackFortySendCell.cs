@@ -58,11 +58,6 @@ public class BackFortySendCell : MonoBehaviour
 
 	private void OnButton(SVButtonCallDelegate dispatchingComponent)
 	{
-		OnClick();
-	}
-
-	private void OnClick()
-	{
 		if (_onTap != null)
 		{
 			_onTap(_package, gameObject);

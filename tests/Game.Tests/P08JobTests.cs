@@ -619,10 +619,11 @@ public class P08JobTests : GameTest
 	/// <summary>
 	/// Job 7: at level 5 (the server turns the back forty on), a tap on the new farm's truck shows
 	/// the back forty's intro, then the locked panel, whose button connects the Facebook session the
-	/// web farm needs; the truck comes. Its tap opens the send dialog: with two wheat, three taps on
-	/// the wheat load two (the third is refused), one on the corn loads it, and send: the goods leave
-	/// once the web farm has them and the truck drives off. The web farm takes them and sends flour
-	/// and corn; the truck comes back with them, and a tap on each package unloads it into storage.
+	/// web farm needs; the truck comes. Its tap opens the send dialog: with two wheat, a tap on the
+	/// wheat loads one, three load two (the third is refused), one on the corn loads it, and send:
+	/// the goods leave once the web farm has them and the truck drives off. The web farm takes them
+	/// and sends flour and corn; the truck comes back with them, and a tap on each package unloads it
+	/// into storage.
 	/// </summary>
 	[Fact]
 	public void GoodsAreSentToAndReceivedFromTheBackForty()
@@ -656,10 +657,12 @@ public class P08JobTests : GameTest
 		EngineLoop.RunSeconds(3f);
 		GameObject wheatCell = Shown("item_wheat");
 		Assert.True(wheatCell != null, "the send dialog shows no wheat");
+		UILabel loaded = wheatCell.transform.Find("Amount").GetComponent<UILabel>();
+		Tap(wheatCell);
+		Assert.Equal("1", loaded.text);
 		Tap(wheatCell);
 		Tap(wheatCell);
-		Tap(wheatCell);
-		Assert.Equal("2", wheatCell.transform.Find("Amount").GetComponent<UILabel>().text);
+		Assert.Equal("2", loaded.text);
 		Tap(Shown("item_corn"));
 		Tap(Shown("btn-send"));
 		Assert.True(RunUntilAnswered(() => Currency.GetCount("wheat") == 0 && Currency.GetCount("corn") == 0), "the goods did not leave");
