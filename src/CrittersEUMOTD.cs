@@ -77,7 +77,8 @@ public class CrittersEUMOTD : ViewModelBase, IMotdData
     void OnDestroy()
     {
         // Close is also tracked from OnCloseClick, so a close by button is counted twice.
-        StatManager.Instance.TrackCount("hud_clicks", "dialog", "motd_critters_intro", "close", 1);
+        if (StatManager.Instance != null)
+            StatManager.Instance.TrackCount("hud_clicks", "dialog", "motd_critters_intro", "close", 1);
     }
 
     void Update()

@@ -94,11 +94,26 @@ public class OutOfResourceDialog : BuyThroughDialog
 	}
 
 	/// <summary>
-	/// Shows several items (item id to count), one cell each.
+	/// Shows several items (item id to count), one cell each, in place of the one item's icon and
+	/// amount; a single item shows in those.
 	/// </summary>
 	public void Setup(string title, string message, Dictionary<string, int> items, string buttonText, string cost, Action onBuy, Action onCancel)
 	{
+		if (items != null && items.Count == 1)
+		{
+			foreach (KeyValuePair<string, int> one in items)
+			{
+				ProtoInventoryItem only = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(one.Key);
+				Setup(title, message, only != null ? only.icon : string.Empty, WellezoConvert.ToStringInvariant(one.Value), buttonText, cost, onBuy, onCancel);
+			}
+			return;
+		}
 		Setup(title, message, buttonText, cost, onBuy, onCancel);
+		if (ItemIcon != null && AmountLabel != null)
+		{
+			ItemIcon.gameObject.SetActive(false);
+			AmountLabel.gameObject.SetActive(false);
+		}
 		if (ItemGrid == null || ItemCellPrefab == null || items == null)
 		{
 			return;

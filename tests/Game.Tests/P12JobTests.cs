@@ -372,7 +372,9 @@ public class P12JobTests : GameTest
 		Assert.Equal(0, InventoryHelper.Currency.GetCount("wheat"));
 		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coin"));
 		TapEntity(crate);
-		Assert.Equal("1", Shown("OutOfResourceDialog(Clone)").GetComponent<OutOfResourceDialog>().CostLabel.text);
+		OutOfResourceDialog missing = Shown("OutOfResourceDialog(Clone)").GetComponent<OutOfResourceDialog>();
+		Assert.Equal("1", missing.CostLabel.text);
+		Assert.Equal("1", missing.AmountLabel.text);
 	}
 
 	/// <summary>
