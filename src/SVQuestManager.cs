@@ -16,6 +16,7 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 	const string kStartKey = "start";
 	const string kVisibleKey = "visible";
 	const string kProgressKey = "progress";
+	const string kLogOpenedKey = "logOpened";
 
 	public delegate void RewardGrantHandler(ProtoQuest quest, ProtoQuestReward[] rewards);
 	public delegate int HistoryCallback(string subtype, string param);
@@ -372,6 +373,11 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 				CheckQuest(quest);
 			}
 		}
+		else if (quest.IsCountingDownToExpire() && quest.expired())
+		{
+			// A completed quest shown until it expires leaves once it has.
+			RemoveExpiredQuest(quest);
+		}
 	}
 
 	/// <summary>
@@ -690,6 +696,7 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 			state.Add(kStateKey, (int)quest.runtimeState);
 			state.Add(kStartKey, quest.runtimeStartTime);
 			state.Add(kVisibleKey, quest.visibleTime);
+			state.Add(kLogOpenedKey, quest.logOpenedSinceActivation);
 			BlobSaveList progress = new BlobSaveList();
 			if (quest.tasks != null)
 			{
@@ -745,6 +752,7 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 			quest.runtimeState = (ProtoQuestState)state.GetOrDefault(kStateKey, 0);
 			quest.runtimeStartTime = state.GetOrDefault(kStartKey, 0L);
 			quest.visibleTime = state.GetOrDefault(kVisibleKey, 0L);
+			quest.logOpenedSinceActivation = state.GetOrDefault(kLogOpenedKey, false);
 			List<object> progress = state.GetOrDefault(kProgressKey, null as List<object>);
 			if (progress != null && quest.tasks != null)
 			{

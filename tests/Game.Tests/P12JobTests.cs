@@ -307,30 +307,45 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 33: the series' quest asks for 2 eggs, which come one a day: the first egg brings it to
-	/// 1 of 2, which it keeps when the game is left and started again; the next day's egg completes
-	/// it, and it pays its loot.
+	/// Job 33: the series' quest (2 eggs) completes and pays its loot, and it stays shown for its
+	/// hour, kept over a restart; its hour does not start again when the log shows it after a
+	/// restart: an hour on, the next start retires it and the series gives its next quest.
 	/// </summary>
 	[Fact]
-	public void TheDynamicSeriesQuestKeepsItsProgressOverARestart()
+	public void TheDynamicSeriesGoesOnOverRestarts()
 	{
 		StartGame();
 		ProtoQuest seriesQuest = null;
 		Assert.True(EngineLoop.RunUntil(() => (seriesQuest = SeriesQuest()) != null, kMaxFrames), "the series built no quest");
-		InventoryHelper.Currency.Add("eggs", 1, "collect");
-		Assert.Equal(1, seriesQuest.tasks[0].runtimeProgress);
-		EngineLoop.Pause(true);
-
-		Restart();
-		Assert.Equal(1, SVQuestManager.Instance.GetQuest(seriesQuest.id).tasks[0].runtimeProgress);
-		Assert.Same(SVQuestManager.Instance.GetQuest(seriesQuest.id), SeriesQuest());
 		int coins = InventoryHelper.Currency.GetCount("coin");
-		InventoryHelper.Currency.Add("eggs", 1, "collect");
+		InventoryHelper.Currency.Add("eggs", 2, "collect");
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestComplete(Clone)") != null, 60), "the series' quest did not complete");
+		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
 		EngineLoop.RunSeconds(2);
-
-		Assert.Empty(EngineLoop.Exceptions);
-		Assert.True(SVQuestManager.isQuestCompleted(seriesQuest.id));
 		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coin"));
+		RestartSynced();
+
+		seriesQuest = SVQuestManager.Instance.GetQuest(seriesQuest.id);
+		Assert.True(SVQuestManager.isQuestCompleted(seriesQuest.id));
+		seriesQuest.runtimeStartTime -= 3660;
+		Tap(Shown("ButtonQuests"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestLogCell_00") != null, 60), "the quest log shows no quest");
+		RestartSynced();
+
+		Assert.True(EngineLoop.RunUntil(() => SeriesQuest() != null, kMaxFrames), "the series gave no next quest");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
+	/// The game goes to the background, its save synced, and starts again.
+	/// </summary>
+	static void RestartSynced()
+	{
+		bool uploaded = false;
+		SVGameManager.Instance.CloudSyncUploadedSuccessfully += () => uploaded = true;
+		EngineLoop.Pause(true);
+		Assert.True(RunUntilAnswered(() => uploaded), "the save was not uploaded");
+		Restart();
 	}
 
 	/// <summary>
