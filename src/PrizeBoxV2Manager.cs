@@ -77,6 +77,8 @@ public class PrizeBoxV2Manager : MonoBehaviour
 			}
 			info.AddBox(prizes);
 		}
+		// The boxes are opened into their prizes, so they leave the inventory.
+		InventoryHelper.Currency.Remove(itemName, delta, "Prize Box Opened");
 		if (isNew)
 		{
 			_waitingStacks.Add(info);

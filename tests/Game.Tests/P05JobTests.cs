@@ -50,8 +50,8 @@ public class P05JobTests : GameTest
 	/// Job 41: the HUD's Connect-4 button shows the event's intro card; its start button starts the
 	/// event and opens its board, whose offers show their item and sell only once the player holds
 	/// their goods. Selling the four offers of the top row takes the goods and solves the set, and
-	/// the first points end the event's tutorial; the set's prize box opens with a tap, and a tap on
-	/// each of its rewards collects it.
+	/// the first points end the event's tutorial; the set's prize box opens with a tap (it leaves the
+	/// inventory), and a tap on each of its rewards collects it.
 	/// </summary>
 	[Fact]
 	public void SellingARowOfOffersFromTheBoardSolvesTheConnect4Set()
@@ -102,6 +102,7 @@ public class P05JobTests : GameTest
 			Tap(reward.Button.gameObject);
 		}
 		Assert.True(EngineLoop.RunUntil(() => box == null, kMaxFrames), "the prize box dialog did not close");
+		Assert.Equal(0, InventoryHelper.Currency.GetCount("connect4_prize_box"));
 
 		// The board opens again from the HUD, and its close button closes it.
 		Tap(Shown("Connect4EventButton"));
