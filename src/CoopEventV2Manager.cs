@@ -321,6 +321,7 @@ public class CoopEventV2Manager : EventTypeV2Manager
 		context.EventPointsItemId = ((ProtoCoopEventV2)protoData).eventPointItemId;
 		context.EventV2MerchantComponent = gameObject.AddComponent<CoopEventV2MerchantComponent>();
 		context.EventV2MerchantComponent.Initialize(context);
+		SVGameManager.Instance.RegisterComponentForUserBlob(context.EventV2MerchantComponent);
 		// -1 means no challenge has started yet. CoolDown lifts this to the server's completed
 		// count.
 		context.ChallengeIndex = -1;

@@ -7,7 +7,7 @@ using System.Linq;
 /// Event merchant: builds item orders from per-event tuning values, pays event points, XP and
 /// coins, and can swap in jackpot offers.
 /// </summary>
-public class EventV2MerchantComponent : MerchantManagerComponent
+public class EventV2MerchantComponent : MerchantManagerComponent, IUserBlobCallbacksSimple
 {
     public const int SECONDS_PER_MINUTE = 60;
     public const string EVENT_MERCHANT_KEY = "EventMerchant";

@@ -29,6 +29,8 @@ public abstract class EventV2_OfferSlotViewModel : ViewModelBase
 	public override void Initialize(ViewModelBase parent, params object[] models)
 	{
 		base.Initialize(parent, models);
+		// A slot the merchant has no offer for is hidden.
+		gameObject.SetActive(models != null && models.Length > 0 && models[0] is ContextAndOffer);
 		if (models == null || models.Length == 0 || !(models[0] is ContextAndOffer))
 		{
 			LogError("Expecting 1 argument: [ContextAndOffer]");

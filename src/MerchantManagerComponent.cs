@@ -13,6 +13,8 @@ public class MerchantManagerComponent : MonoBehaviour
 	public const string WAIT_STATE = MerchantOffer.STATE_WAIT;
 
 	private const string OFFERS_KEY = "offers";
+	private const string POINTS_KEY = "points";
+	private const string MERCHANT_KEY = "merchantId";
 
 	/// <summary>
 	/// Any merchant's offers changed.
@@ -321,13 +323,18 @@ public class MerchantManagerComponent : MonoBehaviour
 	{
 		BlobSaveDictionary blob = new BlobSaveDictionary();
 		blob.Add(OFFERS_KEY, new BlobSaveList((from offer in _merchantOffers select MerchantManager.Instance.GetSaveDataForProtoOffer(offer)).GetEnumerator(), true));
+		blob.Add(POINTS_KEY, new BlobSaveList((from offer in _merchantOffers select offer.points).GetEnumerator(), true));
+		blob.Add(MERCHANT_KEY, merchantId);
 		return blob;
 	}
 
 	public virtual void RestoreFromBlobData(Dictionary<string, object> membersAndValues)
 	{
 		_merchantOffers = new List<MerchantOffer>();
+		merchantId = membersAndValues.GetOrDefault(MERCHANT_KEY, merchantId);
+		_merchantData = null;
 		List<object> offers = membersAndValues.GetOrDefault<List<object>>(OFFERS_KEY, null);
+		List<object> points = membersAndValues.GetOrDefault<List<object>>(POINTS_KEY, null);
 		if (offers == null)
 		{
 			return;
@@ -337,6 +344,7 @@ public class MerchantManagerComponent : MonoBehaviour
 			MerchantOffer offer = new MerchantOffer();
 			MerchantManager.Instance.RestoreProtoOffer(offer, offers[i] as Dictionary<string, object>);
 			offer.index = i;
+			offer.points = points != null && i < points.Count ? System.Convert.ToInt32(points[i]) : 0;
 			_merchantOffers.Add(offer);
 		}
 	}

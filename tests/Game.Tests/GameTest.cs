@@ -94,6 +94,18 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
+	/// The game goes to the background, its save synced, and starts again.
+	/// </summary>
+	protected static void RestartSynced()
+	{
+		bool uploaded = false;
+		SVGameManager.Instance.CloudSyncUploadedSuccessfully += () => uploaded = true;
+		EngineLoop.Pause(true);
+		Assert.True(RunUntilAnswered(() => uploaded), "the save was not uploaded");
+		Restart();
+	}
+
+	/// <summary>
 	/// Writes the saved game the next start loads, in the blob form SVGameManager saves.
 	/// </summary>
 	protected static void WriteSavedGame(Dictionary<string, object> blob)
@@ -168,6 +180,7 @@ public abstract class GameTest : IDisposable
 		typeof(AllianceManager).GetProperty("IsAllianceInitialized", kStatic).SetValue(null, false);
 		typeof(AllianceManager).GetField("_currentAllianceZaldeLin", kStatic).SetValue(null, AllianceZaldeLin.NotStarted);
 		AllianceManager.KnightsDonated = 0;
+		typeof(AllianceManager).GetField("_joiningForEvent", kStatic).SetValue(null, false);
 		((System.Collections.IDictionary)typeof(AllianceInfo).GetField("_cache", kStatic).GetValue(null)).Clear();
 		((System.Collections.IDictionary)typeof(SVConversationInfo).GetField("conversations", kStatic).GetValue(null)).Clear();
 		typeof(SocialHelpRequest).GetField("_waitingForFulfillRequest", kStatic).SetValue(null, false);

@@ -381,7 +381,7 @@ public class P05JobTests : GameTest
 	/// A co-op challenge the server names at the next start (the player joined a co-op and the
 	/// game went to the background before it answered) starts once the player's alliance is known:
 	/// its goal counts the co-op's member (3 days of 10 points), not 0, and the theme's merchant
-	/// deals its offers.
+	/// deals its offers (two: the third slot is hidden), which the next start keeps.
 	/// </summary>
 	[Fact]
 	public void AChallengeStartedAtTheNextStartTakesItsGoalFromTheCoop()
@@ -401,6 +401,15 @@ public class P05JobTests : GameTest
 		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open");
 		Assert.True(RunUntilAnswered(() => ShownChild("CoopMain(Clone)", "Orders/Offer0/Points").GetComponent<UILabel>().text == "+10"), "the merchant's offer is worth " + ShownChild("CoopMain(Clone)", "Orders/Offer0/Points").GetComponent<UILabel>().text);
 		Assert.Equal("0/30", ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text);
+		EngineLoop.Pause(true);
+		Restart();
+
+		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopOpenButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open");
+		Assert.Equal("+10", ShownChild("CoopMain(Clone)", "Orders/Offer0/Points").GetComponent<UILabel>().text);
+		Assert.False(ShownChild("CoopMain(Clone)", "Orders/Offer2").activeSelf, "the slot with no offer is shown");
 	}
 
 	/// <summary>
@@ -456,19 +465,25 @@ public class P05JobTests : GameTest
 
 	/// <summary>
 	/// A player who leaves their co-op resets the co-op event, which then waits quietly for the
-	/// next co-op (no trigger the reset can't take, frame after frame).
+	/// next co-op (no trigger the reset can't take, frame after frame); the co-op joined from the
+	/// event's card starts its challenge.
 	/// </summary>
 	[Fact]
 	public void LeavingTheCoopResetsTheEventWithoutErrors()
 	{
 		StartWithEvents();
 		RunToState(kCoopId, typeof(CoopEventV2ActiveForAllState));
-		CreateAlliance("Coop Farmers");
+		bool left = false;
+		CreateAlliance("Coop Farmers").Leave(result => left = true);
 
-		AllianceManager.SetCurrentAlliance(null);
+		Assert.True(EngineLoop.RunUntil(() => left, kMaxFrames), "the leave was not answered");
 		EngineLoop.Run(60);
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(typeof(CoopEventV2ResetState).Name, EventV2Manager.GetEventStateNameStatic(kCoopId));
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopJoinButton"));
+		CreateAlliance("Second Farmers");
+		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
 	}
 }

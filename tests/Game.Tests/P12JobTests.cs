@@ -337,18 +337,6 @@ public class P12JobTests : GameTest
 	}
 
 	/// <summary>
-	/// The game goes to the background, its save synced, and starts again.
-	/// </summary>
-	static void RestartSynced()
-	{
-		bool uploaded = false;
-		SVGameManager.Instance.CloudSyncUploadedSuccessfully += () => uploaded = true;
-		EngineLoop.Pause(true);
-		Assert.True(RunUntilAnswered(() => uploaded), "the save was not uploaded");
-		Restart();
-	}
-
-	/// <summary>
 	/// The farm series' quest the player has now (active or waiting), or null.
 	/// </summary>
 	static ProtoQuest SeriesQuest()
