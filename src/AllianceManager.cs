@@ -97,6 +97,8 @@ public class AllianceManager : MonoBehaviour
 
 	private static AllianceZaldeLin _currentAllianceZaldeLin;
 
+	private static bool _joiningForEvent;
+
 	/// <summary>
 	/// How far the player is in the alliance introduction; a change is announced.
 	/// </summary>
@@ -219,6 +221,12 @@ public class AllianceManager : MonoBehaviour
 		if (CurrentAllianceChanged != null)
 		{
 			CurrentAllianceChanged();
+		}
+		// A co-op joined from an event's flow starts the event.
+		if (alliance != null && _joiningForEvent)
+		{
+			_joiningForEvent = false;
+			RaiseStartEventV2();
 		}
 	}
 
@@ -515,6 +523,7 @@ public class AllianceManager : MonoBehaviour
 	/// </summary>
 	public static void JoinCoopForEventFlow()
 	{
+		_joiningForEvent = true;
 		OpenManagerOrLockedDialog(!InAlliance, null);
 	}
 
