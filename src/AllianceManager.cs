@@ -182,6 +182,8 @@ public class AllianceManager : MonoBehaviour
 				if (result.AllianceInfo != null)
 				{
 					SetCurrentAlliance(result.AllianceInfo);
+					// The members are named by their game data (the co-op's leaderboard shows them).
+					result.AllianceInfo.RefreshMemberSummaryBlobs(null);
 				}
 				FinishInitialization(done);
 			});

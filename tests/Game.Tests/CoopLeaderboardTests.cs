@@ -77,6 +77,17 @@ public class CoopLeaderboardTests : GameTest
 		Assert.Equal("#1", ShownText("Leaderboard/PlayerPosition"));
 		// The player's row shows the farm's default name.
 		Assert.Equal("Sunny Acres", grid.GetChild(0).Find("Name").GetComponent<UILabel>().text);
+
+		// After a restart the other member is named by their game data, loaded with the alliance.
+		GiftTests.PutSummary("5501", "Birch Farm");
+		RestartSynced();
+		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopOpenButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open after the restart");
+		grid = Shown("CoopMain(Clone)").transform.Find("Leaderboard/Members/ScrollView/Grid");
+		Assert.True(RunUntilAnswered(() => grid.childCount == 2), "the leaderboard tab lists " + grid.childCount + " members after the restart");
+		Assert.Equal("Birch Farm", grid.GetChild(1).Find("Name").GetComponent<UILabel>().text);
 	}
 
 	/// <summary>
