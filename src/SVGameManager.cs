@@ -475,7 +475,7 @@ public sealed class SVGameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Removes the world entities shown, at once, so no save sees them.
+	/// Removes the world entities shown and their construction sites, at once, so no save sees them.
 	/// </summary>
 	static void RemoveWorldEntities()
 	{
@@ -487,6 +487,11 @@ public sealed class SVGameManager : MonoBehaviour
 				{
 					DestroyImmediate(dataScript.gameObject);
 				}
+			}
+			// A building's construction site stands beside it, and goes with it.
+			foreach (MultiStageConstructionSite site in SVEntitiesManager.Instance.GetComponentsInChildren<MultiStageConstructionSite>(true))
+			{
+				DestroyImmediate(site.gameObject);
 			}
 		}
 	}

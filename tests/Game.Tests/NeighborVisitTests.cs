@@ -89,8 +89,8 @@ public class NeighborVisitTests : GameTest
 	/// <summary>
 	/// Job 48: the gift sender's profile (the gift card's picture) has a visit button that takes the
 	/// player to the neighbour's farm (visit mode, the visit state, their fence in place of the
-	/// player's farm); its like button keeps the like as the player's, its add-friend button sends
-	/// the neighbour a friend request.
+	/// player's farm and its construction sites); its like button keeps the like as the player's,
+	/// its add-friend button sends the neighbour a friend request.
 	/// </summary>
 	[Fact]
 	public void VisitFromAGiftSendersProfileShowsTheirFarm()
@@ -118,6 +118,7 @@ public class NeighborVisitTests : GameTest
 		Vector3 fence = Assert.Single(SVEntitiesManager.GetWorldEntitiesByProtoId("deco_fence")).transform.position;
 		Assert.Equal(new Vector3(7, 0, 3), fence);
 		Assert.Null(Entity("mailbox"));
+		Assert.Null(GameObject.Find("Construction_Farmhouse_01"));
 		// The friend request's toast goes by itself.
 		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
 		Assert.Empty(EngineLoop.Exceptions);

@@ -75,6 +75,8 @@ public class SaveAndSettingsTests : GameTest
 	/// Job 58, the account: the settings dialog's account page offers the social networks; the
 	/// Facebook button signs the player in (waiting in the connecting dialog) and hides, also after a
 	/// restart, which keeps the session; the Google Play button signs in and then offers to disconnect.
+	/// (The restart keeps one network: the kept networks sign in again at once, and a second one's
+	/// connect is refused while the first's runs.)
 	/// </summary>
 	[Fact]
 	public void TheAccountPageSignsInToFacebookAndGooglePlay()
@@ -90,11 +92,6 @@ public class SaveAndSettingsTests : GameTest
 		Assert.True(RunUntilAnswered(() => Shown("NetworkConnectingDialog(Clone)") == null), "the connect never ended");
 		Assert.True(RunUntilAnswered(() => Shown("FacebookButton") == null), "the page still offers the Facebook connect");
 
-		Tap(Shown("GooglePlayButton"));
-		Assert.True(RunUntilAnswered(() => SocialManager.IsGoogleGamesAuthenticated), "the Google Play connect did not sign in");
-		EngineLoop.Run(1);
-		Assert.Equal("Disconnect", Shown("GooglePlayButton").transform.Find("State").GetComponent<UILabel>().text);
-
 		// The game goes to the background (its save synced), then ends.
 		bool uploaded = false;
 		SVGameManager.Instance.CloudSyncUploadedSuccessfully += () => uploaded = true;
@@ -106,6 +103,10 @@ public class SaveAndSettingsTests : GameTest
 		Tap(Shown("AccountButton"));
 		EngineLoop.Run(1);
 		Assert.Null(Shown("FacebookButton"));
+
+		Tap(Shown("GooglePlayButton"));
+		Assert.True(RunUntilAnswered(() => SocialManager.IsGoogleGamesAuthenticated), "the Google Play connect did not sign in");
+		EngineLoop.Run(1);
 		Assert.Equal("Disconnect", Shown("GooglePlayButton").transform.Find("State").GetComponent<UILabel>().text);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
