@@ -265,11 +265,11 @@ def ruin(loot_table, seconds, ruin_type, level_unlock, mastery_levels=(), prefab
                                 (52, [msg((1, lvl), (2, points)) for lvl, points in mastery_levels])))),
                   None, [], level_unlock, show_in_market=False)
 
-def achievement(group, sequence, progress, loot, level_unlock=1, icon=None, reward_item=None, steps=None):
+def achievement(group, sequence, progress, loot, level_unlock=1, icon=None, reward_item=None, steps=None, alt_loot=None):
     """ProtoAchievement (125): 2 progress, 6 loot, 8 icon, 9 rewardItem, 10 steps, 11 levelUnlock,
-    12 group, 13 sequence."""
+    12 group, 13 sequence, 14 altLoot (the loot of the achievements experiment's variant 3)."""
     return msg((125, msg((2, progress), (6, loot), (8, icon), (9, reward_item), (10, steps), (11, level_unlock),
-                         (12, group), (13, sequence))))
+                         (12, group), (13, sequence), (14, alt_loot))))
 
 def dynamic_quest_task(categories, kind, param, amount_base, amount_multiplier=None, amount_cap=None):
     """ProtoDynamicQuestTask (257): 2 categories, 3 type, 8 param, 14 amountBaseExpression,
@@ -1001,11 +1001,12 @@ ENTRIES = [
     # The achievements experiment: its default, variant 2, shows the castle keep's achievements tab
     # (variant 1, the control, hides it; variant 3 pays the achievements' other loot).
     ('tt_achievements', eos_experiment('Variant2', 'Variant1,Variant2,Variant3')),
-    ('ach_first_farm', achievement('farm', 1, expr('100'), 'ach_first_farm_loot', icon='icn-achvmnt-001', reward_item='coin', steps=1)),
+    ('ach_first_farm', achievement('farm', 1, expr('100'), 'ach_first_farm_loot', icon='icn-achvmnt-001', reward_item='coin', steps=1,
+                                        alt_loot='ach_first_farm_alt_loot')),
     # The next achievement of the farm group, from level 3: 10 corn sold (none yet), and the
     # castle keep dialog (its achievements tab) that the HUD button and the castle keep open.
     ('ach_corn_seller', achievement('farm', 2, expr('0'), 'ach_first_farm_loot', level_unlock=3, icon='icn-achvmnt-002',
-                                        reward_item='coin', steps=10)),
+                                        reward_item='coin', steps=10, alt_loot='ach_first_farm_alt_loot')),
     # The order board that stands on the new farm (job 31): a building showing farm_orders's orders.
     ('building_orderboard', msg((218, msg((2, 'Buildings/building_orderboard'), (8, 1))))),
     # The farmhouse and the barn the tutorial builds (job 34), in ruins on the new farm: two hours'
@@ -1071,6 +1072,7 @@ ENTRIES = [
     ('mastery', item('icon_mastery')),
     ('MidLevelEncouragementTuning', setting('1')),
     ('ach_first_farm_loot', loot_table([fixed_drop('coin', 10)], [])),
+    ('ach_first_farm_alt_loot', loot_table([fixed_drop('coin', 20)], [])),
     # A dynamic quest series of farm quests: one story (its reward a loot table) over one task (3
     # wheat); the difficulty tuning under its prefix, the lengths of its quest and task histories
     # and its recent content's level range.

@@ -238,6 +238,38 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 36: a player the server has in variant 3 of tt_achievements taps the castle keep, which
+	/// opens on its achievements; a tap on the reached achievement's row pays its other loot (20
+	/// coins).
+	/// </summary>
+	[Fact]
+	public void TheCastleKeepsAchievementPaysItsOtherLootInVariantThree()
+	{
+		WellezoMiSocial.Reset();
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", "tt_achievements=3");
+		try
+		{
+			StartGame();
+		}
+		finally
+		{
+			System.Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", null);
+		}
+		Assert.True(EngineLoop.RunUntil(() => SVAchievementManager.FirstCollectable() == "ach_first_farm", kMaxFrames), "the achievement was not reached");
+		int coins = InventoryHelper.Currency.GetCount("coin");
+
+		TapEntity(Entity("castle_keep"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("0000") != null, 60), "the castle keep shows no achievement");
+		Tap(Shown("0000"));
+		EngineLoop.RunSeconds(5);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(3, CastleKeepDialog.AchievementVariant);
+		Assert.True(SVAchievementManager.Instance.IsCollected("ach_first_farm"));
+		Assert.Equal(coins + 20, InventoryHelper.Currency.GetCount("coin"));
+	}
+
+	/// <summary>
 	/// Job 32: the corn delivery quest completes by itself once 5 corn come in; its completion
 	/// dialog comes up, and collecting there pays its 25 coins, once.
 	/// </summary>
