@@ -343,7 +343,7 @@ public class QuestAndProgressionTests : GameTest
 
 	/// <summary>
 	/// Job 33: the series' quest (2 eggs) completes and pays its loot, and it stays shown for its
-	/// hour, kept over a restart; its hour does not start again when the log shows it after a
+	/// hour (its row in the quest log counts it down), kept over a restart; its hour does not start again when the log shows it after a
 	/// restart: an hour on, the next start retires it and the series gives its next quest.
 	/// </summary>
 	[Fact]
@@ -358,6 +358,19 @@ public class QuestAndProgressionTests : GameTest
 		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
 		EngineLoop.RunSeconds(2);
 		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coin"));
+		Tap(Shown("ButtonQuests"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestLogCell_00") != null, 60), "the quest log shows no quest");
+		UILabel countdown = null;
+		foreach (QuestLogCell cell in Shown("QuestLog(Clone)").GetComponentsInChildren<QuestLogCell>())
+		{
+			if (cell.Quest.id == seriesQuest.id)
+			{
+				countdown = cell.CountdownTimeLabel;
+			}
+		}
+		EngineLoop.Run(1);
+		Assert.True(countdown.gameObject.activeInHierarchy, "the completed quest's row shows no countdown");
+		Assert.NotEmpty(countdown.text);
 		RestartSynced();
 
 		seriesQuest = SVQuestManager.Instance.GetQuest(seriesQuest.id);
