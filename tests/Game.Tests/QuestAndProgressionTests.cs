@@ -238,6 +238,38 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 36: a player the server has in variant 3 of tt_achievements taps the castle keep, which
+	/// opens on its achievements; a tap on the reached achievement's row pays its other loot (20
+	/// coins).
+	/// </summary>
+	[Fact]
+	public void TheCastleKeepsAchievementPaysItsOtherLootInVariantThree()
+	{
+		WellezoMiSocial.Reset();
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", "tt_achievements=3");
+		try
+		{
+			StartGame();
+		}
+		finally
+		{
+			System.Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", null);
+		}
+		Assert.True(EngineLoop.RunUntil(() => SVAchievementManager.FirstCollectable() == "ach_first_farm", kMaxFrames), "the achievement was not reached");
+		int coins = InventoryHelper.Currency.GetCount("coin");
+
+		TapEntity(Entity("castle_keep"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("0000") != null, 60), "the castle keep shows no achievement");
+		Tap(Shown("0000"));
+		EngineLoop.RunSeconds(5);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(3, CastleKeepDialog.AchievementVariant);
+		Assert.True(SVAchievementManager.Instance.IsCollected("ach_first_farm"));
+		Assert.Equal(coins + 20, InventoryHelper.Currency.GetCount("coin"));
+	}
+
+	/// <summary>
 	/// Job 32: the corn delivery quest completes by itself once 5 corn come in; its completion
 	/// dialog comes up, and collecting there pays its 25 coins, once.
 	/// </summary>
@@ -311,7 +343,7 @@ public class QuestAndProgressionTests : GameTest
 
 	/// <summary>
 	/// Job 33: the series' quest (2 eggs) completes and pays its loot, and it stays shown for its
-	/// hour, kept over a restart; its hour does not start again when the log shows it after a
+	/// hour (its row in the quest log counts it down), kept over a restart; its hour does not start again when the log shows it after a
 	/// restart: an hour on, the next start retires it and the series gives its next quest.
 	/// </summary>
 	[Fact]
@@ -326,6 +358,19 @@ public class QuestAndProgressionTests : GameTest
 		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
 		EngineLoop.RunSeconds(2);
 		Assert.Equal(coins + 10, InventoryHelper.Currency.GetCount("coin"));
+		Tap(Shown("ButtonQuests"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestLogCell_00") != null, 60), "the quest log shows no quest");
+		UILabel countdown = null;
+		foreach (QuestLogCell cell in Shown("QuestLog(Clone)").GetComponentsInChildren<QuestLogCell>())
+		{
+			if (cell.Quest.id == seriesQuest.id)
+			{
+				countdown = cell.CountdownTimeLabel;
+			}
+		}
+		EngineLoop.Run(1);
+		Assert.True(countdown.gameObject.activeInHierarchy, "the completed quest's row shows no countdown");
+		Assert.NotEmpty(countdown.text);
 		RestartSynced();
 
 		seriesQuest = SVQuestManager.Instance.GetQuest(seriesQuest.id);
