@@ -727,6 +727,8 @@ ENTRIES = [
     # Watch to earn: two videos a day, each rewarded with a cash.
     ('WatchToEarnMaxViews', setting('2')),
     ('WatchToEarnRewards', setting('cash,1')),
+    # The dialog a watched video's reward is claimed in (opened by name).
+    ('SVUIManagerListInfo@watch_to_earn', ui_dialog_list(['Prefabs/UI/WatchToEarnRewardDialog'])),
     # Real-money packages of cash (the buy page's cash page), sold through the store.
     ('iap_cash_small', in_app_purchase('cash_small', [('cash', 10)], 1, 'icon_cash')),
     ('iap_cash_medium', in_app_purchase('cash_medium', [('cash', 25)], 1, 'icon_cash')),
