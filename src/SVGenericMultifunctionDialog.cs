@@ -47,12 +47,20 @@ public class SVGenericMultifunctionDialog : MonoBehaviour
 	SVDialog _dialog;
 
 	/// <summary>
-	/// A tap outside the dialog closes it.
+	/// A tap outside the dialog closes it (set once the dialog is open, as its callers do).
 	/// </summary>
 	public bool DismissOnFocusOutside
 	{
 		get { return Dialog.DismissOnFocusOutside; }
-		set { Dialog.DismissOnFocusOutside = value; }
+		set
+		{
+			Dialog.DismissOnFocusOutside = value;
+			if (value && Dialog.dialogScrim != null && Dialog.dialogScrim.GetComponent<SVDismissDialogOnTap>() == null)
+			{
+				SVUIManager.Instance.AddFullScreenCollider(Dialog);
+				SVUIManager.AddDismissDialogOnTap(Dialog.dialogScrim, gameObject, Dialog);
+			}
+		}
 	}
 
 	public bool ShowCloseButton
@@ -250,11 +258,13 @@ public class SVGenericMultifunctionDialog : MonoBehaviour
 
 	void OnButton(int index)
 	{
-		if (index < _callbacks.Length && _callbacks[index] != null)
+		bool hasCallback = index < _callbacks.Length && _callbacks[index] != null;
+		if (hasCallback)
 		{
 			_callbacks[index]();
 		}
-		if (DismissOnAnyButton)
+		// A button with no callback closes the dialog (a cancel).
+		if (DismissOnAnyButton || !hasCallback)
 		{
 			Close();
 		}

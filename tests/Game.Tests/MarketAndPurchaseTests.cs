@@ -101,8 +101,9 @@ public class MarketAndPurchaseTests : GameTest
 
 	/// <summary>
 	/// Job 22: the watch-to-earn button on the HUD: the ad stand-in has a blank video ready and plays
-	/// it to its end, so each of two taps counts a view and grants its reward (a cash); a third tap,
-	/// past the day's two views, is told there are no videos, and nothing more is granted.
+	/// it to its end, so each of two taps counts a view and shows its reward (a cash), which the
+	/// player claims; a third tap, past the day's two views, is told there are no videos, and nothing
+	/// more is granted; that dialog closes by its OK, and again by a tap outside it.
 	/// </summary>
 	[Fact]
 	public void WatchToEarnRewardsTwoVideosAndRefusesAThird()
@@ -110,17 +111,30 @@ public class MarketAndPurchaseTests : GameTest
 		StartGame();
 		string cash = (string)PelneVexDatabase.GetSetting("HardCostCurrency");
 
-		Tap(Shown("WatchToEarn"));
-		Tap(Shown("WatchToEarn"));
-		Assert.Equal(2, InventoryHelper.Currency.GetCount(cash));
+		for (int i = 1; i <= 2; i++)
+		{
+			Tap(Shown("WatchToEarn"));
+			WatchToEarnRewardDialog reward = UnityEngine.Object.FindObjectOfType<WatchToEarnRewardDialog>();
+			Assert.NotNull(reward);
+			Assert.Equal("x1", reward.rewardCountLabel.GetCurrentText());
+			Assert.Equal(i - 1, InventoryHelper.Currency.GetCount(cash));
+			Tap(reward.transform.Find("ClaimButton").gameObject);
+			Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<WatchToEarnRewardDialog>() == null, kMaxFrames), "the reward dialog stayed");
+			Assert.Equal(i, InventoryHelper.Currency.GetCount(cash));
+		}
 		Assert.Equal(0, AdsPlatformManager.Instance.GetViewsAvailable());
 		Assert.Null(UnityEngine.Object.FindObjectOfType<SVGenericMultifunctionDialog>());
-		Tap(Shown("WatchToEarn"));
 
+		foreach (Func<SVGenericMultifunctionDialog, GameObject> leave in new Func<SVGenericMultifunctionDialog, GameObject>[] { d => d.Buttons[0].gameObject, d => d.GetComponent<SVDialog>().dialogScrim })
+		{
+			Tap(Shown("WatchToEarn"));
+			SVGenericMultifunctionDialog dialog = UnityEngine.Object.FindObjectOfType<SVGenericMultifunctionDialog>();
+			Assert.NotNull(dialog);
+			Assert.Equal(ZLoc.T2("Dialogs", "WatchToEarn_NoVideos_Title"), dialog.TitleLabel.text);
+			Tap(leave(dialog));
+			Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<SVGenericMultifunctionDialog>() == null, kMaxFrames), "the dialog stayed");
+		}
 		Assert.Empty(EngineLoop.Exceptions);
-		SVGenericMultifunctionDialog dialog = UnityEngine.Object.FindObjectOfType<SVGenericMultifunctionDialog>();
-		Assert.NotNull(dialog);
-		Assert.Equal(ZLoc.T2("Dialogs", "WatchToEarn_NoVideos_Title"), dialog.TitleLabel.text);
 		Assert.Equal(2, InventoryHelper.Currency.GetCount(cash));
 	}
 
