@@ -3,7 +3,8 @@
 bundle and key (ZLoc calls, the dialogs' and locked panels' key arguments, keys put in a variable or
 a constant, SVLocLabel, UILocBinder and TooltipShower fields), the name of each item of the game data
 (tools/make_protodb.py), and for a locale other than en_US each text the English package holds.
-Each line: bundle, key, where it is asked for.
+Each line: bundle, key, where it is asked for. Then the prefabs' labels that hold a fixed text and
+take none by key (no SVLocLabel or UILocBinder, and no code sets their text): "Label", the text, where.
 
   python3 tools/localization/missing_texts.py [locale]     (from the project root; en_US by default)
 """
@@ -14,7 +15,7 @@ PKG = r'(?:"(\w+)"|ZString\.(Dialogs))'
 # ZLoc.T / T2 / TK / Exists / instance.T with a literal bundle and key
 DIRECT = re.compile(r'ZLoc\.(?:instance\.)?(T2|TK|T|Exists)\s*\(\s*' + PKG + r'\s*,\s*' + LIT + r'\s*(\)|,)')
 # helpers that take keys of the Dialogs bundle
-HELPERS = re.compile(r'(SpawnGenericLockedDialog|OpenLocalized(?:WithRedButton)?|FTUENotifDialog\.Show(?:Custom)?Dialog|\.SetText)\(([^;]*?)\)\s*;', re.S)
+HELPERS = re.compile(r'(SpawnGenericLockedDialog|OpenLocalized(?:WithRedButton)?|FTUENotifDialog\.Show(?:Custom)?Dialog|\.SetText|\.SetLocKeys)\(([^;]*?)\)\s*;', re.S)
 # a literal key put in a variable that a ZLoc call or a label's LocKey takes
 ASSIGNED = re.compile(r'\b(?:\w*(?:[Ll]oc_?[Kk]ey|KeyBtn|hintKey|bodyKey|okKey|languageKey|ToasterText|ButtonKey|expressionText)|description|text)\s*=\s*([^;=]+);')
 CONSTS = re.compile(r'const\s+string\s+(\w+)\s*=\s*' + LIT)
@@ -73,12 +74,28 @@ def scan_src(root):
                 add('Dialogs', k, line)
     return keys
 
+def load_prefab(path):
+    """a prefab's JSON without the comments and trailing commas the prefab format allows"""
+    text = open(path, encoding='utf-8').read()
+    return json.loads(re.sub(r'("(?:[^"\\]|\\.)*")|//[^\n]*|/\*.*?\*/|,(?=\s*[}\]])', lambda m: m.group(1) or '', text, flags=re.S))
+
+# the components that give a label its text by key
+LOC_TYPES = ('SVLocLabel', 'SVLocLabelWithReplacements', 'UILocBinder', 'UITooltipBinder')
+
 def scan_prefabs(root):
-    keys = {}
-    for path in glob.glob(os.path.join(root, 'Resources', '**', '*.prefab'), recursive=True):
+    keys, fixed = {}, []
+    code = '\n'.join(open(p, encoding='utf-8', errors='replace').read() for p in glob.glob(os.path.join(root, 'src', '**', '*.cs'), recursive=True))
+    for path in sorted(glob.glob(os.path.join(root, 'Resources', '**', '*.prefab'), recursive=True)):
         rel = os.path.relpath(path, root)
-        def walk(node):
+        labels, refs = [], {}    # labels: (object path, fixed text); refs: object path -> field names
+        def walk(node, at):
             if isinstance(node, dict):
+                if isinstance(node.get('components'), list):
+                    types = [c.get('type') for c in node['components'] if isinstance(c, dict)]
+                    for c in node['components']:
+                        text = isinstance(c, dict) and c.get('type') == 'UILabel' and (c.get('fields') or {}).get('text')
+                        if text and re.search(r'[^\W\d_]', text) and not set(types) & set(LOC_TYPES):
+                            labels.append((at, text))
                 t, f = node.get('type'), node.get('fields')
                 if isinstance(f, dict):
                     if t == 'SVLocLabel' and f.get('LocKey'):
@@ -87,16 +104,28 @@ def scan_prefabs(root):
                         keys.setdefault((f.get('locPackage'), f['locKey']), []).append(rel)
                     if t == 'TooltipShower' and f.get('Key'):
                         keys.setdefault((f.get('Package', 'Dialogs'), f['Key']), []).append(rel)
-                for v in node.values():
-                    walk(v)
+                    for name, v in f.items():
+                        for r in (v if isinstance(v, list) else [v]):
+                            if isinstance(r, dict) and isinstance(r.get('ref'), str):
+                                refs.setdefault(r['ref'], []).append(name)
+                for k, v in node.items():
+                    if k == 'children':
+                        for child in v:
+                            walk(child, (at + '/' if at else '') + child.get('name', ''))
+                    else:
+                        walk(v, at)
             elif isinstance(node, list):
                 for v in node:
-                    walk(v)
+                    walk(v, at)
         try:
-            walk(json.load(open(path, encoding='utf-8')))
+            walk(load_prefab(path), '')
         except ValueError:
             pass
-    return keys
+        for at, text in labels:
+            # a label a component's field names and the code sets (field.text = ...) is not fixed
+            if not any(re.search(r'\b%s(\[[^\]]*\])?\.text\s*=' % re.escape(n), code) for n in refs.get(at, [])):
+                fixed.append((text, '%s %s' % (rel, at or '(root)')))
+    return keys, fixed
 
 # the kinds (ProtoData field numbers) of the game data's items: inventory items, crops, buildings,
 # market items, foragers, habitats, critters
@@ -126,7 +155,8 @@ def main():
     wanted = scan_src(root)
     for k in item_ids(root):
         wanted.setdefault(('Item', k + '_name'), []).append('tools/make_protodb.py')
-    for k, v in scan_prefabs(root).items():
+    prefab_keys, fixed = scan_prefabs(root)
+    for k, v in prefab_keys.items():
         wanted.setdefault(k, []).extend(v)
     if locale != 'en_US':
         english = json.load(open(os.path.join(root, 'tools', 'localization', 'en_US.json'), encoding='utf-8'))
@@ -136,6 +166,8 @@ def main():
     for (b, k), where in sorted(wanted.items()):
         if (b, k) not in have:
             print('%s\t%s\t%s' % (b, k, ' '.join(sorted(set(where))[:3])))
+    for text, where in fixed:
+        print('Label\t%s\t%s' % (json.dumps(text, ensure_ascii=False), where))
 
 if __name__ == '__main__':
     main()
