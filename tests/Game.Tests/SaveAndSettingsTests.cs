@@ -69,6 +69,16 @@ public class SaveAndSettingsTests : GameTest
 		{
 			Assert.DoesNotMatch(@"^\[\w+\]$|\{\w+\}", label.text ?? string.Empty);
 		}
+
+		// The quest log and the castle keep its achievements button opens read French too.
+		Tap(dialog.transform.Find("CloseButton").gameObject);
+		Tap(Shown("ButtonQuests"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestLog(Clone)") != null, 60), "no quest log");
+		Transform achievements = Shown("QuestLog(Clone)").transform.Find("ButtonAchievements");
+		Assert.Equal("Succès", achievements.Find("Label").GetComponent<UILabel>().text);
+		Tap(achievements.gameObject);
+		Assert.True(EngineLoop.RunUntil(() => Shown("CastleKeepDialog(Clone)") != null, 60), "the achievements did not open");
+		Assert.Equal("Obtenus", Shown("CastleKeepDialog(Clone)").transform.Find("Contents/Achievements/Toggles/Earned/Label").GetComponent<UILabel>().text);
 	}
 
 	/// <summary>
