@@ -135,7 +135,7 @@ public class GiftRequestsPanel : MonoBehaviour
 		}
 		else
 		{
-			DescriptionLabel.text = ZLoc.T2("Dialogs", "FriendsGiftRequest_desc", "friendName", fromName, "count", _requests.Count - 1);
+			DescriptionLabel.text = ZLoc.T2("Dialogs", "FriendsGiftRequest_desc", "friendName", fromName, "count", _requests.Count - 1, "others", ZLoc.TK("Dialogs", "FriendsGiftRequest_desc_Other", string.Empty, _requests.Count - 1));
 		}
 		_friendCells = new List<FriendCell>();
 		foreach (FacebookGiftingManager.Gift _request in _requests)

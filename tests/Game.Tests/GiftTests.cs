@@ -265,9 +265,10 @@ public class GiftTests : GameTest
 
 	/// <summary>
 	/// Job 49 through Facebook, for a player the server has in variant 0 of tt_social_trading_upgrade:
-	/// a Facebook friend's gift request (their game's app request) is listed on the gift requests panel
-	/// of the community dialog the mailbox opens; Send sends the friend a speed seed gift, an app
-	/// request from the player that waits for them, and the answered request is deleted.
+	/// two Facebook friends' gift requests (their game's app requests) are listed on the gift requests
+	/// panel of the community dialog the mailbox opens, which names one and counts "1 other"; Send
+	/// sends the friend a speed seed gift, an app request from the player that waits for them, and the
+	/// answered request is deleted.
 	/// </summary>
 	[Fact]
 	public void AFacebookFriendsGiftRequestIsAnsweredFromTheGiftRequestsPanel()
@@ -282,21 +283,26 @@ public class GiftTests : GameTest
 			Environment.SetEnvironmentVariable("GAME_SERVER_EXPERIMENTS", null);
 		}
 		string friend = SocialTests.FacebookFriend("4921");
+		string second = SocialTests.FacebookFriend("4922");
 		string me = ConnectFacebook();
 		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
 		{
 			Dictionary<string, string> request = new Dictionary<string, string> { { "to", me }, { "data", "{\"type\":\"gift_request\"}" } };
-			Assert.True(http.PostAsync(Facebook.Unity.FB.GraphUrl.TrimEnd('/') + "/" + friend + "/apprequests", new System.Net.Http.FormUrlEncodedContent(request)).Result.IsSuccessStatusCode);
+			foreach (string from in new[] { friend, second })
+			{
+				Assert.True(http.PostAsync(Facebook.Unity.FB.GraphUrl.TrimEnd('/') + "/" + from + "/apprequests", new System.Net.Http.FormUrlEncodedContent(request)).Result.IsSuccessStatusCode);
+			}
 		}
 		// Once the social center has loaded the friends, the game refreshes them every ten minutes and
 		// reads its app requests then.
 		Tap(SocialTests.OpenSocialCenter().transform.Find("CloseButton").gameObject);
 		EngineLoop.RunSeconds((int)PelneVexDatabase.GetSetting("RefreshFriendBlobsPeriodSeconds") + 1);
-		Assert.True(RunUntilAnswered(() => FacebookGiftingManager.Instance.AnyGiftRequests()), "the gift request was not received");
+		Assert.True(RunUntilAnswered(() => FacebookGiftingManager.Instance.GetGiftRequests().Count == 2), "the gift requests were not received");
 
 		TapEntity(Entity("mailbox"));
 		Transform panel = Shown("CommunityDialog(Clone)").transform.Find("Contents/GiftingRequestContent");
-		Assert.Equal("4921", panel.GetComponentInChildren<FriendCell>().Friend.PlayerID);
+		Assert.EndsWith(" and 1 other asked you for help.", panel.Find("Description").GetComponent<UILabel>().text);
+		Assert.Contains(panel.GetComponentsInChildren<FriendCell>(), cell => cell.Friend.PlayerID == "4921");
 		Tap(panel.Find("SendButton").gameObject);
 		Assert.True(RunUntilAnswered(() => AppRequestsOf(friend).Contains(me)), "the gift did not reach the friend");
 		Dictionary<string, object> gift = (Dictionary<string, object>)Assert.Single((List<object>)((Dictionary<string, object>)Server.ServerJson.Parse(AppRequestsOf(friend)))["data"]);
