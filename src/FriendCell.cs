@@ -128,7 +128,7 @@ public class FriendCell : MonoBehaviour
 		{
 			if (nameLabel != null)
 			{
-				nameLabel.text = friend.FarmName;
+				nameLabel.text = friend.isAppUser ? friend.FarmName : friend.Name;
 			}
 			if (levelLabel != null)
 			{

@@ -11,13 +11,13 @@ namespace Server
 	/// <summary>
 	/// GET facebook/{uid}/friends (offset=, limit=) answers {"data": [{"id", "installed"}]}: the
 	/// Facebook users whose players are bonded with a player of the user, "installed" for those who play; GET facebook/{uid}/invitable_friends
-	/// (limit=) answers those who do not play, {"data": [{"id"}]}. POST
+	/// (limit=) answers those who do not play, {"data": [{"id", "name"}]}. POST
 	/// facebook/{uid}/apprequests (form to, message, title, data) keeps a request from the user to
 	/// each named, answered {"request", "to"}; GET facebook/{uid}/apprequests answers {"data": [{"id",
 	/// "from": {"id"}, "message", "data"}]}, those sent to the user; DELETE facebook/{id} removes one.
 	/// POST facebook/{uid}/{action} (a story: the action on the object its form names) keeps it,
 	/// answered {"id"}. GET facebook/{uid} answers the user's profile, {"id", "name"}: the stand-in's
-	/// users are this machine's, named as its user is.
+	/// users (the invitable friends too) are this machine's, named as its user is.
 	/// </summary>
 	public class FacebookService
 	{
@@ -65,7 +65,7 @@ namespace Server
 					limit = friends.Count;
 				}
 				bool invitable = edge == "invitable_friends";
-				exchange.ReplyJson(200, new Dictionary<string, object> { { "data", friends.Where(f => invitable != m_dapi.PlayerIdsOfNetworkUser(kFacebook, f).Any()).Skip(offset).Take(limit).Select(f => (object)(invitable ? new Dictionary<string, object> { { "id", f } } : new Dictionary<string, object> { { "id", f }, { "installed", true } })).ToList() } });
+				exchange.ReplyJson(200, new Dictionary<string, object> { { "data", friends.Where(f => invitable != m_dapi.PlayerIdsOfNetworkUser(kFacebook, f).Any()).Skip(offset).Take(limit).Select(f => (object)(invitable ? new Dictionary<string, object> { { "id", f }, { "name", Environment.UserName } } : new Dictionary<string, object> { { "id", f }, { "installed", true } })).ToList() } });
 			}
 			else if (edge == "apprequests" && exchange.Method == "POST")
 			{

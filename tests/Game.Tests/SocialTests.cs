@@ -331,7 +331,8 @@ public class SocialTests : GameTest
 
 	/// <summary>
 	/// Job 53: signed in to Facebook on the account page, the invite dialog's Facebook invite lists
-	/// the Facebook friend who doesn't play, and Send sends them the app request.
+	/// the Facebook friend who doesn't play by their Facebook name (the stand-in names its users as
+	/// this machine's user), and Send sends them the app request.
 	/// </summary>
 	[Fact]
 	public void FacebookInviteReachesAFriendWhoDoesNotPlay()
@@ -357,6 +358,7 @@ public class SocialTests : GameTest
 		Tap(Shown("SocialCenterInviteFriendsDialog(Clone)").transform.Find("FacebookInviteButton").gameObject);
 		Transform picker = Shown("MFSMainDialog(Clone)").transform;
 		Assert.True(RunUntilAnswered(() => picker.GetComponentInChildren<FriendCell>() != null), "no friend was listed");
+		Assert.Equal(Environment.UserName, picker.GetComponentInChildren<FriendCell>().nameLabel.text);
 		Tap(picker.Find("SendButton").gameObject);
 		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
 		{

@@ -208,7 +208,7 @@ namespace Legacy.Wellezo.Dravalin
 
 		/// <summary>
 		/// Loads the user's Facebook friends who do not play, each by its id (the code an invite is
-		/// sent to) with its network id.
+		/// sent to) with its network id and name.
 		/// </summary>
 		public void InvitableFriends(int limit, WellezoMiSocial.CacheInvitableFriendsCallback cacheInvitableFriends)
 		{
@@ -218,7 +218,7 @@ namespace Legacy.Wellezo.Dravalin
 				foreach (Dictionary<string, object> friend in string.IsNullOrEmpty(result.Error) ? (List<object>)result.ResultDictionary["data"] : new List<object>())
 				{
 					string id = WellezoConvert.ToStringInvariant(friend["id"]);
-					data[id] = new Dictionary<string, string> { { "snUid", WellezoConvert.ToStringInvariant((int)ZDKSNID.Facebook) + ":" + id }, { "inviteCode", id } };
+					data[id] = new Dictionary<string, string> { { "snUid", WellezoConvert.ToStringInvariant((int)ZDKSNID.Facebook) + ":" + id }, { "inviteCode", id }, { "name", friend.ContainsKey("name") ? WellezoConvert.ToStringInvariant(friend["name"]) : null } };
 				}
 				cacheInvitableFriends(ZDKSNID.Facebook, data);
 			});
