@@ -1,3 +1,5 @@
+using Legacy.Wellezo.Dravalin.ZLocalization;
+
 /// <summary>
 /// Inbox card of a friend request another player sent: the sender's farm name, and the accept and
 /// decline buttons. The answer goes to the friend graph, whose update rebuilds the inbox without
@@ -9,7 +11,7 @@ public class SocialCenterFriendRequestCard : SocialCenterBaseCard
 
 	public string Name
 	{
-		get { return _message != null && _message.Sender != null ? _message.Sender.FarmName : string.Empty; }
+		get { return _message != null && _message.Sender != null ? _message.Sender.FarmName : ZLoc.T("App", "Default_Farm_Name_1"); }
 	}
 
 	public override void Initialize(ViewModelBase parent, params object[] models)

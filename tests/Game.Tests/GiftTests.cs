@@ -139,12 +139,15 @@ public class GiftTests : GameTest
 	}
 
 	/// <summary>
-	/// Another player who plays the game (their summary on the server, as their game saves it) asks
-	/// the player for friendship.
+	/// Another player who plays the game (their summary on the server, as their game saves it; none
+	/// for a null farm name) asks the player for friendship.
 	/// </summary>
 	internal static void AskedBy(string other, string farmName)
 	{
-		PutSummary(other, farmName);
+		if (farmName != null)
+		{
+			PutSummary(other, farmName);
+		}
 		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = WellezoConstants.AppId, WellezoServiceUrl = Server.GameServer.Url + "/pbr/" }.Build();
 		SendInviteResult invited = null;
 		new GraphService(GameTest.SignedInClient(other), settings).SendInvite(new Pid(SVGameManager.PlayerIDString), BondType.Friend).Callback(task => invited = task.Result);

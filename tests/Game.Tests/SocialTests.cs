@@ -176,8 +176,8 @@ public class SocialTests : GameTest
 
 	/// <summary>
 	/// Job 47: the friend requests two other players sent show in the social center's inbox tab as
-	/// cards with the senders' farm names; the player accepts one, who becomes a friend, and declines
-	/// the other, whose request is gone.
+	/// cards with the senders' farm names (the default farm name for a third without game data); the
+	/// player accepts one, who becomes a friend, and declines the other, whose request is gone.
 	/// </summary>
 	[Fact]
 	public void FriendRequestsInTheInboxAreAcceptedOrDeclined()
@@ -185,10 +185,11 @@ public class SocialTests : GameTest
 		StartGame();
 		GiftTests.AskedBy("4702", "Oak Farm");
 		GiftTests.AskedBy("4703", "Elm Farm");
+		GiftTests.AskedBy("4704", null);
 		Transform inbox = OpenSocialCenter().transform;
 		Tap(Shown("InboxTab"));
 		Func<string, GameObject> card = name => inbox.GetComponentsInChildren<SocialCenterFriendRequestCard>().Select(c => c.gameObject).FirstOrDefault(c => c.transform.Find("Name").GetComponent<UILabel>().text == name);
-		Assert.True(RunUntilAnswered(() => card("Oak Farm") != null && card("Elm Farm") != null), "the requests were not listed");
+		Assert.True(RunUntilAnswered(() => card("Oak Farm") != null && card("Elm Farm") != null && card("Sunny Acres") != null), "the requests were not listed");
 		Tap(card("Oak Farm").transform.Find("AcceptButton").gameObject);
 		Assert.True(RunUntilAnswered(() => GraphManager.Instance.IsAlreadyFriend("4702") && card("Oak Farm") == null), "the accepted request made no friend");
 		Tap(card("Elm Farm").transform.Find("DeclineButton").gameObject);
