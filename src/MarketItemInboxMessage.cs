@@ -1,5 +1,6 @@
 using System;
 using Legacy.Wellezo.Dravalin.MarketV2Entity;
+using Legacy.Wellezo.Dravalin.ZLocalization;
 
 /// <summary>
 /// A gift in the inbox: a social market item sent to the player. Accepting it grants its item
@@ -28,7 +29,7 @@ public class MarketItemInboxMessage : BaseInboxMessage, IAcceptableGiftInboxMess
 
 	public string Reason
 	{
-		get { return "social_gift"; }
+		get { return ZLoc.T("Dialogs", "SocialCenter_Gift_Description"); }
 	}
 
 	public override Friend Sender

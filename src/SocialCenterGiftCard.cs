@@ -1,4 +1,5 @@
 using System;
+using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
 
 /// <summary>
@@ -35,7 +36,7 @@ public class SocialCenterGiftCard : SocialCenterBaseCard
 		{
 			if (_friend == null)
 			{
-				return string.Empty;
+				return ZLoc.T("App", "Default_Farm_Name_1");
 			}
 			return _friend.FarmName;
 		}

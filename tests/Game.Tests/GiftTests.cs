@@ -47,19 +47,24 @@ public class GiftTests : GameTest
 
 	/// <summary>
 	/// Job 49: another player's gift of wheat is listed in the social center's inbox (the HUD's
-	/// social button, the inbox tab); tapping its accept button grants the wheat and closes the gift
-	/// on the server; the button is gone, so it is accepted once.
+	/// social button, the inbox tab), its card showing the sender's farm name, the reason and the
+	/// amount; tapping its accept button grants the wheat and closes the gift on the server; the
+	/// button is gone, so it is accepted once.
 	/// </summary>
 	[Fact]
 	public void AGiftFromAnotherPlayerIsAcceptedOnceFromTheInbox()
 	{
 		StartGame();
 		string me = SVGameManager.PlayerIDString;
+		PutSummary("3401", "Birch Farm");
 		SocialTests.SendGift("3401", "wheat", 2);
 		int wheat = InventoryHelper.Currency.GetCount("wheat");
 		SocialTests.OpenSocialCenter();
 		GameObject card = SocialTests.ShownGiftCard();
-		Assert.Equal(2, card.GetComponent<SocialCenterGiftCard>().GiftAmount);
+		Func<string, string> label = name => card.transform.Find(name).GetComponent<UILabel>().text;
+		Assert.True(RunUntilAnswered(() => label("Name") == "Birch Farm"), "the card did not name the sender");
+		Assert.Equal("Sent you a gift!", label("Reason"));
+		Assert.Equal("x2", label("GiftAmount"));
 
 		GameObject accept = card.transform.Find("AcceptButton").gameObject;
 		Tap(accept);
