@@ -47,19 +47,24 @@ public class GiftTests : GameTest
 
 	/// <summary>
 	/// Job 49: another player's gift of wheat is listed in the social center's inbox (the HUD's
-	/// social button, the inbox tab); tapping its accept button grants the wheat and closes the gift
-	/// on the server; the button is gone, so it is accepted once.
+	/// social button, the inbox tab), its card showing the sender's farm name, the reason and the
+	/// amount; tapping its accept button grants the wheat and closes the gift on the server; the
+	/// button is gone, so it is accepted once.
 	/// </summary>
 	[Fact]
 	public void AGiftFromAnotherPlayerIsAcceptedOnceFromTheInbox()
 	{
 		StartGame();
 		string me = SVGameManager.PlayerIDString;
+		PutSummary("3401", "Birch Farm");
 		SocialTests.SendGift("3401", "wheat", 2);
 		int wheat = InventoryHelper.Currency.GetCount("wheat");
 		SocialTests.OpenSocialCenter();
 		GameObject card = SocialTests.ShownGiftCard();
-		Assert.Equal(2, card.GetComponent<SocialCenterGiftCard>().GiftAmount);
+		Func<string, string> label = name => card.transform.Find(name).GetComponent<UILabel>().text;
+		Assert.True(RunUntilAnswered(() => label("Name") == "Birch Farm"), "the card did not name the sender");
+		Assert.Equal("Sent you a gift!", label("Reason"));
+		Assert.Equal("x2", label("GiftAmount"));
 
 		GameObject accept = card.transform.Find("AcceptButton").gameObject;
 		Tap(accept);
@@ -139,12 +144,15 @@ public class GiftTests : GameTest
 	}
 
 	/// <summary>
-	/// Another player who plays the game (their summary on the server, as their game saves it) asks
-	/// the player for friendship.
+	/// Another player who plays the game (their summary on the server, as their game saves it; none
+	/// for a null farm name) asks the player for friendship.
 	/// </summary>
 	internal static void AskedBy(string other, string farmName)
 	{
-		PutSummary(other, farmName);
+		if (farmName != null)
+		{
+			PutSummary(other, farmName);
+		}
 		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = WellezoConstants.AppId, WellezoServiceUrl = Server.GameServer.Url + "/pbr/" }.Build();
 		SendInviteResult invited = null;
 		new GraphService(GameTest.SignedInClient(other), settings).SendInvite(new Pid(SVGameManager.PlayerIDString), BondType.Friend).Callback(task => invited = task.Result);
