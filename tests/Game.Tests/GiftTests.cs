@@ -65,6 +65,8 @@ public class GiftTests : GameTest
 		Assert.True(RunUntilAnswered(() => label("Name") == "Birch Farm"), "the card did not name the sender");
 		Assert.Equal("Sent you a gift!", label("Reason"));
 		Assert.Equal("x2", label("GiftAmount"));
+		Assert.StartsWith("Level ", label("Level"));
+		Assert.Matches(@"^Expires in [1-9]\d* s$", label("Expiry"));
 
 		GameObject accept = card.transform.Find("AcceptButton").gameObject;
 		Tap(accept);
