@@ -226,7 +226,8 @@ public class AdsPlatformManager : MonoBehaviour, IUserBlobCallbacks2
 	}
 
 	/// <summary>
-	/// Puts the reward of a watched video in the player's inventory.
+	/// Sprays the reward of a watched video to the HUD, whose doobers put it in the player's
+	/// inventory.
 	/// </summary>
 	public void ClaimReward(string platform, WatchToEarnRewards reward)
 	{
@@ -234,7 +235,7 @@ public class AdsPlatformManager : MonoBehaviour, IUserBlobCallbacks2
 		{
 			return;
 		}
-		InventoryHelper.Currency.Add(reward.RewardName, reward.Amount, "WatchToEarn", false, platform);
+		SVUIManager.Instance.SprayDoobersForResource(reward.RewardName, reward.Amount);
 		SVGameManager.RequestSaveUserBlob();
 	}
 

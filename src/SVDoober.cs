@@ -6,7 +6,8 @@ using UnityEngine;
 /// A reward drop (doober): it pops out where it was made, rests for PauseTime seconds, then flies
 /// to its target (the HUD counter or the storage that takes its resource, else the fallback) over
 /// CollectionTime seconds and grants its amount to the player's currency inventory on arrival
-/// (unless granted when made, or not to be granted), with its description. It takes its custom size
+/// (unless granted when made, or not to be granted), with its description; the HUD counter it reaches
+/// then shows the inventory's new total. It takes its custom size
 /// when that is enabled. The drop, collection and arrival are announced.
 /// </summary>
 public class SVDoober : MonoBehaviour
@@ -140,6 +141,11 @@ public class SVDoober : MonoBehaviour
 		RaiseDooberCollected(ResourceType);
 		if (toHud)
 		{
+			SVHudResourceDisplay display = SVUIManager.Instance != null && SVUIManager.Instance.CurrentHud != null ? SVUIManager.Instance.CurrentHud.GetHudDisplayForResourceName(ResourceType) : null;
+			if (display != null && InventoryHelper.Currency != null)
+			{
+				display.SetDisplayAmount(ResourceType, InventoryHelper.Currency.GetCount(ResourceType), Amount);
+			}
 			RaiseDooberToHUDTweenComplete(ResourceType);
 		}
 		else

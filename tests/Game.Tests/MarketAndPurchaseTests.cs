@@ -120,7 +120,9 @@ public class MarketAndPurchaseTests : GameTest
 			Assert.Equal(i - 1, InventoryHelper.Currency.GetCount(cash));
 			Tap(reward.transform.Find("ClaimButton").gameObject);
 			Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<WatchToEarnRewardDialog>() == null, kMaxFrames), "the reward dialog stayed");
-			Assert.Equal(i, InventoryHelper.Currency.GetCount(cash));
+			Assert.True(EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount(cash) == i, kMaxFrames), "the reward was not granted");
+			EngineLoop.Run(2);
+			Assert.Equal(i.ToString(), SVUIManager.Instance.CurrentHud.GetHudDisplayForResourceName(cash).AmountLabel.text);
 		}
 		Assert.Equal(0, AdsPlatformManager.Instance.GetViewsAvailable());
 		Assert.Null(UnityEngine.Object.FindObjectOfType<SVGenericMultifunctionDialog>());
