@@ -38,6 +38,7 @@ public abstract class EventV2_OfferSlotViewModel : ViewModelBase
 		}
 		_contextAndOffer = models[0] as ContextAndOffer;
 		_offer = _contextAndOffer.Offer;
+		NotifyAllPropertiesChanged();
 	}
 
 	protected abstract string getEventId { get; }

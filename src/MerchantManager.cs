@@ -110,7 +110,7 @@ public sealed class MerchantManager : MonoBehaviour, IUserBlobCallbacks2
         mo.dismissTime = ht.GetOrDefault("dismissTime", 0L);
         mo.index = ht.GetOrDefault("index", 0);
         mo.xp = ht.GetOrDefault("xp", 0);
-        mo.itemId = ht.GetOrDefault("itemId", (string)null);
+        mo.protoItem = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(mo.itemId);
     }
 
     public Dictionary<string, object> GetSaveDataForProtoOffer(MerchantOffer mo)

@@ -333,6 +333,7 @@ public class MerchantManagerComponent : MonoBehaviour
 		_merchantOffers = new List<MerchantOffer>();
 		merchantId = membersAndValues.GetOrDefault(MERCHANT_KEY, merchantId);
 		_merchantData = null;
+		GetMerchant(string.Empty);
 		List<object> offers = membersAndValues.GetOrDefault<List<object>>(OFFERS_KEY, null);
 		List<object> points = membersAndValues.GetOrDefault<List<object>>(POINTS_KEY, null);
 		if (offers == null)

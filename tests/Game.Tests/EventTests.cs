@@ -339,7 +339,8 @@ public class EventTests : GameTest
 	/// card's open button shows the event's main dialog with the co-op's points toward the
 	/// challenge's goal (days times points a day times members) and the challenge merchant's
 	/// offers: one sells once the player holds its goods, which it takes, and its points raise the
-	/// player's and the co-op's.
+	/// player's and the co-op's; an offer of another item takes its slot. After a restart the
+	/// offers show their items, and two more sales pay their points and refill their slots.
 	/// </summary>
 	[Fact]
 	public void JoiningACoopFromTheEventsCardStartsTheChallengeTheServerNames()
@@ -365,16 +366,48 @@ public class EventTests : GameTest
 		{
 			InventoryHelper.Currency.Add(good, 20, "test");
 		}
-		Assert.True(EngineLoop.RunUntil(() => ShownChild("CoopMain(Clone)", "Orders/Offer0/Sell").activeInHierarchy, kMaxFrames), "the offer's sell button did not show");
-		int amount = int.Parse(ShownChild("CoopMain(Clone)", "Orders/Offer0/Amount").GetComponent<UILabel>().text.Substring(1));
 
-		Tap(ShownChild("CoopMain(Clone)", "Orders/Offer0/Sell"));
+		SellOffer("10");
 
-		Assert.Equal(4 * 20 - amount, Array.ConvertAll(goods, good => InventoryHelper.Currency.GetCount(good)).Sum());
-		bool scored = EngineLoop.RunUntil(() => ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text == "10/30", kMaxFrames);
+		RestartSynced();
+		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopOpenButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open after the restart");
+		SellOffer("20");
+		SellOffer("30");
+	}
+
+	/// <summary>
+	/// Sells the main dialog's offer of the most goods (the first of equals): the goods its icon
+	/// shows go by the amount it shows, the player's and the co-op's points come to the points
+	/// given, and the slot shows its new offer, of another item. The new offer's random draws are
+	/// fixed so that it asks for another amount than the sold one (wheat's five or two).
+	/// </summary>
+	static void SellOffer(string points)
+	{
+		Func<int, int> amount = i => int.Parse(ShownChild("CoopMain(Clone)", "Orders/Offer" + i + "/Amount").GetComponent<UILabel>().text.Substring(1));
+		Assert.True(EngineLoop.RunUntil(() => ShownChild("CoopMain(Clone)", "Orders/Offer0/Sell").activeInHierarchy && ShownChild("CoopMain(Clone)", "Orders/Offer1/Sell").activeInHierarchy, kMaxFrames), "the offers' sell buttons did not show");
+		string slot = "Orders/Offer" + (amount(1) > amount(0) ? 1 : 0);
+		EventV2_OfferSlotViewModel offer = ShownChild("CoopMain(Clone)", slot).GetComponent<EventV2_OfferSlotViewModel>();
+		UILabel amountLabel = ShownChild("CoopMain(Clone)", slot + "/Amount").GetComponent<UILabel>();
+		// The icon its binder shows.
+		string sold = offer.getIcon;
+		string good = sold.Replace("icon_", "");
+		int held = InventoryHelper.Currency.GetCount(good);
+		int asked = int.Parse(amountLabel.text.Substring(1));
+		UnityEngine.Random.seed = 2;
+
+		Tap(ShownChild("CoopMain(Clone)", slot + "/Sell"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(held - asked == InventoryHelper.Currency.GetCount(good), "the offer's icon " + sold + " and amount x" + asked + " are not what it took");
+		bool scored = EngineLoop.RunUntil(() => ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text == points + "/30", kMaxFrames);
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(scored, "the co-op's points did not rise: " + ShownChild("CoopMain(Clone)", "Orders/CoopPoints").GetComponent<UILabel>().text);
-		Assert.Equal("10", ShownChild("CoopMain(Clone)", "Orders/MyPoints").GetComponent<UILabel>().text);
+		Assert.Equal(points, ShownChild("CoopMain(Clone)", "Orders/MyPoints").GetComponent<UILabel>().text);
+		Assert.NotEqual(sold, offer.getIcon);
+		Assert.Equal("x" + offer.getOfferAmount, amountLabel.text);
 	}
 
 	/// <summary>
