@@ -17,7 +17,13 @@ public class AllianceMemberInfo
 
 	public List<string> Roles { get; set; }
 
-	public long Stars { get; set; }
+	/// <summary>
+	/// The member's level, as their game data tells it (0 while it is not loaded).
+	/// </summary>
+	public long Stars
+	{
+		get { return FriendInfo != null ? FriendInfo.Level : 0; }
+	}
 
 	public long Achievements { get; set; }
 

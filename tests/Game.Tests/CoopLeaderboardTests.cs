@@ -33,7 +33,8 @@ public class CoopLeaderboardTests : GameTest
 	/// Job 55: the player joins another player's co-op from the beach club; in the running co-op
 	/// challenge the player sells an offer from the main dialog's order tab; opened again, its
 	/// leaderboard tab ranks both members by their points (the player first with the sale's points)
-	/// and shows the player's place.
+	/// and shows the player's place; after a restart it names the other member and shows both
+	/// members' levels.
 	/// </summary>
 	[Fact]
 	public void TheCoopsLeaderboardTabRanksItsMembers()
@@ -78,8 +79,9 @@ public class CoopLeaderboardTests : GameTest
 		// The player's row shows the farm's default name.
 		Assert.Equal("Sunny Acres", grid.GetChild(0).Find("Name").GetComponent<UILabel>().text);
 
-		// After a restart the other member is named by their game data, loaded with the alliance.
-		GiftTests.PutSummary("5501", "Birch Farm");
+		// After a restart the other member is named by their game data, loaded with the alliance, and
+		// the members show their levels.
+		GiftTests.PutSummary("5501", "Birch Farm", 7);
 		RestartSynced();
 		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
 		Tap(Shown("CoopEventButton"));
@@ -88,6 +90,7 @@ public class CoopLeaderboardTests : GameTest
 		grid = Shown("CoopMain(Clone)").transform.Find("Leaderboard/Members/ScrollView/Grid");
 		Assert.True(RunUntilAnswered(() => grid.childCount == 2), "the leaderboard tab lists " + grid.childCount + " members after the restart");
 		Assert.Equal("Birch Farm", grid.GetChild(1).Find("Name").GetComponent<UILabel>().text);
+		Assert.Equal(new[] { "Lv " + SVLevelManager.Instance.Level, "Lv 7" }, new[] { grid.GetChild(0), grid.GetChild(1) }.Select(cell => cell.Find("Level").GetComponent<UILabel>().text));
 	}
 
 	/// <summary>

@@ -127,13 +127,15 @@ public class GiftTests : GameTest
 	}
 
 	/// <summary>
-	/// The other player's summary on the server, with their farm's name.
+	/// The other player's summary on the server, with their farm's name (and level, when given).
 	/// </summary>
-	internal static void PutSummary(string other, string farmName)
+	internal static void PutSummary(string other, string farmName, int level = 0)
 	{
 		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
 		{
-			System.Net.Http.StringContent summary = new System.Net.Http.StringContent("{\"blob\": \"{\\\"SummaryData\\\": {\\\"FarmName\\\": \\\"" + farmName + "\\\"}}\"}");
+			// The level, when given, as the game saves it: an invariant string.
+			string levelData = level > 0 ? ", \\\"Level\\\": \\\"" + level + "\\\"" : "";
+			System.Net.Http.StringContent summary = new System.Net.Http.StringContent("{\"blob\": \"{\\\"SummaryData\\\": {\\\"FarmName\\\": \\\"" + farmName + "\\\"" + levelData + "}}\"}");
 			Assert.True(http.PutAsync(WellezoConstants.DapiUrl.TrimEnd('/') + "/storage/summary/" + other, summary).Result.IsSuccessStatusCode);
 		}
 	}
