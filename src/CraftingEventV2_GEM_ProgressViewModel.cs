@@ -148,6 +148,18 @@ public class CraftingEventV2_GEM_ProgressViewModel : EventV2_GEM_ProgressViewMod
         }
     }
     
+    /// <summary>
+    /// The time left until the event ends, formatted as the other events' dialogs show it.
+    /// </summary>
+    [Observe(ObserveFrequency.Second)]
+    public string getEventTimeLeftString
+    {
+        get 
+        { 
+            return SVTime.SecondsAsFormattedString(_eventContext != null ? _eventContext.EndTimestamp - SVTime.CurrentUnix() : 0, 2);
+        }
+    }
+    
     public List<CraftingEventV2Phase> getPhases
     {
         get 

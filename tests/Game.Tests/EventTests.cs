@@ -114,10 +114,11 @@ public class EventTests : GameTest
 
 	/// <summary>
 	/// Job 43: the HUD's crafting button shows the event's intro card, whose start button starts the
-	/// tutorial and opens the event's main dialog; the wheat the tutorial asks for opens the first
-	/// phase, the progress tab's buy-through pays the phase in cash, and the reward dialog's collect
-	/// pays the phase's reward (25 coins) and opens the second phase; the second, the last, goes
-	/// through the event's end sequence to its reward, whose collect completes the event.
+	/// tutorial and opens the event's main dialog (the phase's reward, the event's time left); the
+	/// wheat the tutorial asks for opens the first phase, the progress tab's buy-through pays the
+	/// phase in cash, and the reward dialog's collect pays the phase's reward (25 coins) and opens
+	/// the second phase; the second, the last, goes through the event's end sequence to its reward,
+	/// whose collect completes the event.
 	/// </summary>
 	[Fact]
 	public void BuyingThroughTheCraftingPhasesAndCollectingTheirRewardsCompletesTheEvent()
@@ -131,6 +132,7 @@ public class EventTests : GameTest
 		Tap(Shown("CraftingStartButton"));
 		Assert.Equal(typeof(CraftingEventV2TutorialState).Name, EventV2Manager.GetEventStateNameStatic(kCraftingId));
 		Assert.Equal("This phase's reward: 25 coins", ShownChild("CraftingMain(Clone)", "Progress/Phase").GetComponent<UILabel>().text);
+		Assert.Equal(SVTime.SecondsAsFormattedString(EventV2Manager.getEventV2EndTime(kCraftingId) - SVTime.CurrentUnix(), 2), ShownChild("CraftingMain(Clone)", "Progress/TimeLeft").GetComponent<UILabel>().text);
 		Assert.False(ShownChild("CraftingMain(Clone)", "Progress/PhaseBuyThrough").activeSelf, "the phase's buy-through shows in the tutorial");
 		InventoryHelper.Currency.Add("wheat", 1, "test");
 		RunToState(kCraftingId, typeof(CraftingEventV2ActiveState));
