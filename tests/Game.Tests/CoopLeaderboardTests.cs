@@ -33,8 +33,8 @@ public class CoopLeaderboardTests : GameTest
 	/// Job 55: the player joins another player's co-op from the beach club; in the running co-op
 	/// challenge the player sells an offer from the main dialog's order tab; opened again, its
 	/// leaderboard tab ranks both members by their points (the player first with the sale's points)
-	/// and shows the player's place; after a restart it names the other member and shows both
-	/// members' levels.
+	/// and shows the player's place and the members' count; after a restart it names the other
+	/// member and shows both members' levels.
 	/// </summary>
 	[Fact]
 	public void TheCoopsLeaderboardTabRanksItsMembers()
@@ -76,6 +76,7 @@ public class CoopLeaderboardTests : GameTest
 		Assert.True(listed, "the leaderboard tab lists " + grid.childCount + " members");
 		Assert.Equal(new[] { "#1 10 pts", "#2 0 pts" }, new[] { grid.GetChild(0), grid.GetChild(1) }.Select(cell => cell.Find("Rank").GetComponent<UILabel>().text + " " + cell.Find("Points").GetComponent<UILabel>().text));
 		Assert.Equal("#1", ShownText("Leaderboard/PlayerPosition"));
+		Assert.Equal("Members: 2", ShownText("Leaderboard/MemberCount"));
 		// The player's row shows the farm's default name.
 		Assert.Equal("Sunny Acres", grid.GetChild(0).Find("Name").GetComponent<UILabel>().text);
 
