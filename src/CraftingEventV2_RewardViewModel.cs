@@ -27,6 +27,7 @@ public class CraftingEventV2_RewardViewModel : ViewModelBase, IHardwareBackButto
 		}
 
 		_eventContext = models[0] as CraftingEventV2Manager.EventContext;
+		NotifyAllPropertiesChanged();
 	}
 
 	public KeyValuePair<string, int>[] rewardIds

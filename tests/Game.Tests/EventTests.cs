@@ -117,8 +117,8 @@ public class EventTests : GameTest
 	/// tutorial and opens the event's main dialog (the phase's reward, the event's time left); the
 	/// wheat the tutorial asks for opens the first phase, the progress tab's buy-through pays the
 	/// phase in cash, and the reward dialog's collect pays the phase's reward (25 coins) and opens
-	/// the second phase; the second, the last, goes through the event's end sequence to its reward,
-	/// whose collect completes the event.
+	/// the second phase; the second, the last, goes through the event's end sequence to its reward
+	/// (its name, told as the event's last), whose collect completes the event.
 	/// </summary>
 	[Fact]
 	public void BuyingThroughTheCraftingPhasesAndCollectingTheirRewardsCompletesTheEvent()
@@ -173,6 +173,8 @@ public class EventTests : GameTest
 			Tap(ShownChild("CraftingMain(Clone)", "Close"));
 		}
 		Assert.True(EngineLoop.RunUntil(() => Shown("CraftingCollect") != null, kMaxFrames), "the last phase's reward dialog did not open");
+		Assert.Equal("25 coins", Shown("RewardName").GetComponent<UILabel>().text);
+		Assert.True(Shown("LastPhase") != null, "the last phase's reward is not told as the event's last");
 		Tap(Shown("CraftingCollect"));
 		RunToState(kCraftingId, typeof(CraftingEventV2CompleteState));
 	}
