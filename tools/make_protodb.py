@@ -159,9 +159,10 @@ def motd(prefab, card_type, level_requirement, cooldown_seconds, requirements=No
     10 cardType."""
     return msg((216, msg((4, level_requirement), (5, requirements), (6, prefab), (7, cooldown_seconds), (10, card_type))))
 
-def fixed_drop(item_id, amount):
-    """ProtoFixedLootInfo: 1 item, 2 amount."""
-    return msg((1, item_id), (2, amount))
+def fixed_drop(item_id, amount, show_in_ui=False):
+    """ProtoFixedLootInfo: 1 item, 2 amount, 3 showInUI (the drop told in the UI, as a mill's recipe
+    tells what it makes)."""
+    return msg((1, item_id), (2, amount), (3, True if show_in_ui else None))
 
 def random_drop(item_id, amount, drop_rate):
     """ProtoRandomLootInfo: its message nests in ProtoBaseRandomLootInfo's (411), which nests in
@@ -689,7 +690,7 @@ ENTRIES = [
                                [([('wheat', 3)], 300, 'mill_flour_output', 'flour', 1)]),
                           'icon_mill_flour', [('coin', 50)], 2, category=MARKET_BUILDINGS)),
     ('flour', item('icon_flour', sell_price=12, show_in_barn=True, level_unlock=2, seafaring=(1, 10, 5, 15))),
-    ('mill_flour_output', loot_table([fixed_drop('flour', 1)], [])),
+    ('mill_flour_output', loot_table([fixed_drop('flour', 1, show_in_ui=True)], [])),
     ('workshop_kitchen', market(workshop('Workshops/workshop_kitchen', 'kitchen', 'icon_kitchen', 1, 2),
                                 'icon_kitchen', [('coin', 200)], 4, group='kitchen')),
     ('storage_barn_1', storage_level(1, 50, [], BARN)),

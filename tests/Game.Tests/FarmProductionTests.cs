@@ -169,9 +169,10 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 3: a tap on the new farm's idle mill opens its recipe picker; the wheat recipe dragged
-	/// onto the mill takes the wheat and starts the work; a tap on the working mill and its prompt's
-	/// button finish it, and a tap on the done mill harvests the flour.
+	/// Job 3: a tap on the new farm's idle mill opens its recipe picker, whose recipe tells what it
+	/// makes and in what time; the wheat recipe dragged onto the mill takes the wheat and starts the
+	/// work; a tap on the working mill and its prompt's button finish it, and a tap on the done mill
+	/// harvests the flour.
 	/// </summary>
 	[Fact]
 	public void AMillFedWheatFromItsPickerMakesFlour()
@@ -184,6 +185,7 @@ public class FarmProductionTests : GameTest
 		int flour = Currency.GetCount("flour");
 
 		TapEntity(mill);
+		Assert.Equal("Makes 1 flour. (5m)", ToolAt("Anchor0").transform.parent.Find("Info").GetComponent<UILabel>().text);
 		DragOnto(ToolAt("Anchor0"), mill);
 		Assert.Equal(0, Currency.GetCount("wheat"));
 		Assert.True(mill.GetComponent<MillStage>().GetWaitTime() > 0, "the mill is not working");
