@@ -61,7 +61,7 @@ public class CraftingQueueSlotViewModel : ViewModelBase
 	{
 		get
 		{
-			return _model.state;
+			return _model != null ? _model.state : CraftingQueueSlotModel.STATE.EMPTY;
 		}
 	}
 

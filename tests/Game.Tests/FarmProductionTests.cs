@@ -534,7 +534,7 @@ public class FarmProductionTests : GameTest
 	/// <summary>
 	/// Job 4: a tap on the new farm's kitchen opens its crafting dialog with its good selected; its
 	/// ingredient dragged onto the workshop takes the ingredients and queues the good, whose recipe
-	/// flies into the first queue slot, which then shows it working.
+	/// flies into the first queue slot, which then shows it working and its time left.
 	/// </summary>
 	[Fact]
 	public void AGoodCraftedFromTheKitchensDialogIsQueued()
@@ -550,6 +550,7 @@ public class FarmProductionTests : GameTest
 		EngineLoop.RunSeconds(2f);
 		CraftingQueueSlotViewModel slot = Shown("CraftingDialog(Clone)").transform.Find("Slots/Slot0").GetComponent<CraftingQueueSlotViewModel>();
 		Assert.Equal(CraftingQueueSlotModel.STATE.WORKING, slot.state);
+		Assert.Matches(@"^[1-9][0-9]* s$", slot.transform.Find("Time").GetComponent<UILabel>().text);
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(0, Currency.GetCount("wheat"));
@@ -574,7 +575,7 @@ public class FarmProductionTests : GameTest
 		TapEntity(Entity("workshop_kitchen"));
 		EngineLoop.RunSeconds(2f);
 		UICamera.Drag(Shown("CraftingIngredientCell(Clone)"), new Vector2(200f, 0f));
-		EngineLoop.RunSeconds(1f);
+		EngineLoop.RunSeconds(2f);
 		Tap(Shown("CraftingDialog(Clone)").transform.Find("Slots/Slot0/btn-rush").gameObject);
 		EngineLoop.RunSeconds(3f);
 
