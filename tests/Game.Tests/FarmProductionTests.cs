@@ -469,7 +469,7 @@ public class FarmProductionTests : GameTest
 
 	/// <summary>
 	/// Job 8, the treat shop: from a habitat's treat window the buy button opens the shop, whose
-	/// treat is bought for its coins and lands in the inventory.
+	/// treat is bought for its coins and lands in the inventory, the shop showing it held.
 	/// </summary>
 	[Fact]
 	public void ATreatBoughtInTheShopLandsInTheInventory()
@@ -486,6 +486,7 @@ public class FarmProductionTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(7, Currency.GetCount(coinsId));
 		Assert.Equal(1, Currency.GetCount("treat_seeds"));
+		Assert.Equal("x1", Shown("CritterBuyTreatsDialog(Clone)").transform.Find("Treat0/lbl-Quantity").GetComponent<UILabel>().text);
 	}
 
 	/// <summary>
