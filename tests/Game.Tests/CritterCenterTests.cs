@@ -11,7 +11,7 @@ public class CritterCenterTests : GameTest
 	/// <summary>
 	/// A saved farm whose idle meadow habitat has rescued the bunny once, beside the critter center:
 	/// a tap on the habitat opens its treat window, whose missions button opens the critter center;
-	/// its photo album shows the habitat's critters, the bunny found.
+	/// its photo album shows the habitat's critters, the bunny found, and counts it found.
 	/// </summary>
 	[Fact]
 	public void TheCritterCentersPhotoAlbumShowsTheHabitatsCritters()
@@ -45,6 +45,7 @@ public class CritterCenterTests : GameTest
 		Assert.Equal("critter_bunny", cell.model.critter.id);
 		Assert.False(cell.IsLocked, "the rescued bunny shows locked");
 		Assert.Equal("critter_bunny", Shown("Card").GetComponent<CritterCollectionCard>().critter.id);
+		Assert.Equal("Critters found: 1/1", Shown("lbl-Found").GetComponent<UILabel>().text);
 	}
 
 	/// <summary>
