@@ -177,7 +177,7 @@ public class ObstacleClearCell : ViewModelBase
 		if (itemName == _protoRecipe.costItem)
 		{
 			NotifyPropertyChanged("CropCount");
-			NotifyPropertyChanged("hasEnoughClearingParts");
+			NotifyPropertyChanged("HasEnoughClearingParts");
 		}
 	}
 
