@@ -576,7 +576,7 @@ public class FarmProductionTests : GameTest
 		TapEntity(Entity("workshop_kitchen"));
 		EngineLoop.RunSeconds(2f);
 		UICamera.Drag(Shown("CraftingIngredientCell(Clone)"), new Vector2(200f, 0f));
-		EngineLoop.RunSeconds(2f);
+		EngineLoop.RunSeconds(1f);
 		Tap(Shown("CraftingDialog(Clone)").transform.Find("Slots/Slot0/btn-rush").gameObject);
 		EngineLoop.RunSeconds(3f);
 
