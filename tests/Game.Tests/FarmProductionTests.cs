@@ -169,9 +169,10 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 3: a tap on the new farm's idle mill opens its recipe picker; the wheat recipe dragged
-	/// onto the mill takes the wheat and starts the work; a tap on the working mill and its prompt's
-	/// button finish it, and a tap on the done mill harvests the flour.
+	/// Job 3: a tap on the new farm's idle mill opens its recipe picker, whose recipe tells what it
+	/// makes and in what time; the wheat recipe dragged onto the mill takes the wheat and starts the
+	/// work; a tap on the working mill and its prompt's button finish it, and a tap on the done mill
+	/// harvests the flour.
 	/// </summary>
 	[Fact]
 	public void AMillFedWheatFromItsPickerMakesFlour()
@@ -184,6 +185,7 @@ public class FarmProductionTests : GameTest
 		int flour = Currency.GetCount("flour");
 
 		TapEntity(mill);
+		Assert.Equal("Makes 1 flour. (5m)", ToolAt("Anchor0").transform.parent.Find("Info").GetComponent<UILabel>().text);
 		DragOnto(ToolAt("Anchor0"), mill);
 		Assert.Equal(0, Currency.GetCount("wheat"));
 		Assert.True(mill.GetComponent<MillStage>().GetWaitTime() > 0, "the mill is not working");
@@ -467,7 +469,7 @@ public class FarmProductionTests : GameTest
 
 	/// <summary>
 	/// Job 8, the treat shop: from a habitat's treat window the buy button opens the shop, whose
-	/// treat is bought for its coins and lands in the inventory.
+	/// treat is bought for its coins and lands in the inventory, the shop showing it held.
 	/// </summary>
 	[Fact]
 	public void ATreatBoughtInTheShopLandsInTheInventory()
@@ -484,6 +486,7 @@ public class FarmProductionTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(7, Currency.GetCount(coinsId));
 		Assert.Equal(1, Currency.GetCount("treat_seeds"));
+		Assert.Equal("x1", Shown("CritterBuyTreatsDialog(Clone)").transform.Find("Treat0/lbl-Quantity").GetComponent<UILabel>().text);
 	}
 
 	/// <summary>
@@ -532,7 +535,7 @@ public class FarmProductionTests : GameTest
 	/// <summary>
 	/// Job 4: a tap on the new farm's kitchen opens its crafting dialog with its good selected; its
 	/// ingredient dragged onto the workshop takes the ingredients and queues the good, whose recipe
-	/// flies into the first queue slot, which then shows it working.
+	/// flies into the first queue slot, which then shows it working and its time left.
 	/// </summary>
 	[Fact]
 	public void AGoodCraftedFromTheKitchensDialogIsQueued()
@@ -548,6 +551,7 @@ public class FarmProductionTests : GameTest
 		EngineLoop.RunSeconds(2f);
 		CraftingQueueSlotViewModel slot = Shown("CraftingDialog(Clone)").transform.Find("Slots/Slot0").GetComponent<CraftingQueueSlotViewModel>();
 		Assert.Equal(CraftingQueueSlotModel.STATE.WORKING, slot.state);
+		Assert.Matches(@"^[1-9][0-9]* s$", slot.transform.Find("Time").GetComponent<UILabel>().text);
 
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(0, Currency.GetCount("wheat"));
