@@ -90,9 +90,7 @@ public class DynamicBoostConfigViewModel : ViewModelBase
     {
         get
         {
-            // Reads _boostConfig without a null check, so it must only be bound when a config is
-            // present.
-            ProtoData boostTarget = PelneVexDatabase.GetDataByID(_boostConfig.Data.target);
+            ProtoData boostTarget = (_boostConfig != null ? PelneVexDatabase.GetDataByID(_boostConfig.Data.target) : null);
             int growthTime = -1;
             if (boostTarget is ProtoCrop)
             {
