@@ -91,6 +91,8 @@ public class OrderDetailViewModel : ViewModelBase
         NotifyPropertyChanged(SKIPPED_PROPERTY);
         NotifyPropertyChanged(RUSHED_PROPERTY);
         NotifyPropertyChanged(COMPLETE_PROPERTY);
+        NotifyPropertyChanged(CAN_COMPLETE_PROPERTY);
+        NotifyPropertyChanged(BUYTHROUGH_PROPERTY);
     }
 
     private void HandleOrderUpdated()

@@ -398,7 +398,7 @@ public class QuestAndProgressionTests : GameTest
 	/// the 2 wheat of the first order harvested, a tap on the slot's crate delivers it: the wheat
 	/// goes, its 10 coins come. The slot's next order asks for wheat the player lacks: a tap then
 	/// opens the out-of-resource dialog, which prices the wheat in cash. A tap on the other slot's trash skips its order (corn,
-	/// which the player lacks): the slot waits a minute for its next, with nothing paid.
+	/// which the player lacks): the slot shows its wait of a minute for its next, with nothing paid.
 	/// </summary>
 	[Fact]
 	public void TappingAnOrdersCrateOnTheBoardDeliversItAndItsTrashSkipsIt()
@@ -409,6 +409,7 @@ public class QuestAndProgressionTests : GameTest
 		Order skipped = OrderboardManager.Instance.GetOrders("farm_orders")[1];
 		TapEntity(Entity("building_orderboard").transform.Find("Slot1/Trash").gameObject);
 		Assert.True(skipped.IsInSkipCooldown, "the trash did not skip the order");
+		Assert.Matches("^Next order in (59|60) s$", Entity("building_orderboard").transform.Find("Slot1/States/Skipped/TimeLeft").GetComponent<UILabel>().text);
 		Assert.Same(skipped, OrderboardManager.Instance.GetOrders("farm_orders")[1]);
 		InventoryHelper.Currency.Add("wheat", 2, "harvest");
 		int coins = InventoryHelper.Currency.GetCount("coin");
