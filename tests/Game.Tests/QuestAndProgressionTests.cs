@@ -172,7 +172,8 @@ public class QuestAndProgressionTests : GameTest
 	/// since a day and a half, the first day's reward collected then) returns: the game opens the
 	/// daily drip's card by itself; its close button closes it, and the HUD's daily drip button
 	/// opens it again; a tap on its collect button pays the second day's reward (2 of the premium
-	/// currency), once: the doobers that fly show it and pay nothing more.
+	/// currency), once: the doobers that fly show it and pay nothing more; the card then tells when
+	/// the next day's reward comes.
 	/// </summary>
 	[Fact]
 	public void ALapsedPlayersReturnShowsTheDailyDripWhoseCollectPaysTheDay()
@@ -201,6 +202,7 @@ public class QuestAndProgressionTests : GameTest
 		Assert.Equal(cash + 2, InventoryHelper.Currency.GetCount("cash"));
 		Assert.Equal(2, RUXManager.Instance.NumRewardsCollected);
 		Assert.False(collect.activeSelf);
+		Assert.Matches("^Next reward in (8639[0-9]|86400) s$", card.transform.Find("ScalerDummy/Content/NextReward/NextIn").GetComponent<UILabel>().text);
 	}
 
 	/// <summary>
