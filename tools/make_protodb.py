@@ -777,6 +777,7 @@ ENTRIES = [
     ('Map_Piece_01', item('icon_map_piece')),
     ('LHExtensionDuration', setting('3600')),
     ('LHExtensionCost', setting('5')),
+    ('LHCurrency', setting('stamp_gold')),
     ('LHFarmlandItemCards', tuning('3')),
     ('LHKeepsakeItemCards', tuning('3')),
     ('LHEasyItemCards', tuning('2')),
