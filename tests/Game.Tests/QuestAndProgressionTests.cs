@@ -172,7 +172,8 @@ public class QuestAndProgressionTests : GameTest
 	/// since a day and a half, the first day's reward collected then) returns: the game opens the
 	/// daily drip's card by itself; its close button closes it, and the HUD's daily drip button
 	/// opens it again; a tap on its collect button pays the second day's reward (2 of the premium
-	/// currency), once: the doobers that fly show it and pay nothing more.
+	/// currency), once: the doobers that fly show it and pay nothing more; the card then tells when
+	/// the next day's reward comes.
 	/// </summary>
 	[Fact]
 	public void ALapsedPlayersReturnShowsTheDailyDripWhoseCollectPaysTheDay()
@@ -201,6 +202,7 @@ public class QuestAndProgressionTests : GameTest
 		Assert.Equal(cash + 2, InventoryHelper.Currency.GetCount("cash"));
 		Assert.Equal(2, RUXManager.Instance.NumRewardsCollected);
 		Assert.False(collect.activeSelf);
+		Assert.Matches("^Next reward in (8639[0-9]|86400) s$", card.transform.Find("ScalerDummy/Content/NextReward/NextIn").GetComponent<UILabel>().text);
 	}
 
 	/// <summary>
@@ -398,7 +400,7 @@ public class QuestAndProgressionTests : GameTest
 	/// the 2 wheat of the first order harvested, a tap on the slot's crate delivers it: the wheat
 	/// goes, its 10 coins come. The slot's next order asks for wheat the player lacks: a tap then
 	/// opens the out-of-resource dialog, which prices the wheat in cash. A tap on the other slot's trash skips its order (corn,
-	/// which the player lacks): the slot waits a minute for its next, with nothing paid.
+	/// which the player lacks): the slot shows its wait of a minute for its next, with nothing paid.
 	/// </summary>
 	[Fact]
 	public void TappingAnOrdersCrateOnTheBoardDeliversItAndItsTrashSkipsIt()
@@ -409,6 +411,7 @@ public class QuestAndProgressionTests : GameTest
 		Order skipped = OrderboardManager.Instance.GetOrders("farm_orders")[1];
 		TapEntity(Entity("building_orderboard").transform.Find("Slot1/Trash").gameObject);
 		Assert.True(skipped.IsInSkipCooldown, "the trash did not skip the order");
+		Assert.Matches("^Next order in (59|60) s$", Entity("building_orderboard").transform.Find("Slot1/States/Skipped/TimeLeft").GetComponent<UILabel>().text);
 		Assert.Same(skipped, OrderboardManager.Instance.GetOrders("farm_orders")[1]);
 		InventoryHelper.Currency.Add("wheat", 2, "harvest");
 		int coins = InventoryHelper.Currency.GetCount("coin");
