@@ -516,9 +516,9 @@ def leaderboard_event(start, end, points_item, bonus_quests=None, stages=None, *
 
 def connect4_event(start, end, phases, offer_sets, points_item, sub_rewards, order_board_dialog=None, **base):
     """ProtoConnect4EventV2 (246 under ProtoEventV2): 1000 phases (ProtoConnect4EventV2Phase:
-    2 phaseId, 4 phaseQuestId), 1001 offerSets, 1002 eventPointsItem, 1003 OrderBoardDialog,
+    2 phaseId, 3 rewardsLootTableId, 4 phaseQuestId), 1001 offerSets, 1002 eventPointsItem, 1003 OrderBoardDialog,
     1010 subRewards (ProtoConnect4SubReward: 2 pointsId, 3 pointsAmount, 4 prizeBoxId)."""
-    return event_v2_of(246, msg((1000, [msg((2, p), (4, q)) for p, q in phases]), (1001, offer_sets),
+    return event_v2_of(246, msg((1000, [msg((2, p), (3, t), (4, q)) for p, q, t in phases]), (1001, offer_sets),
                                 (1002, points_item), (1003, order_board_dialog),
                                 (1010, [msg((2, i), (3, a), (4, b)) for i, a, b in sub_rewards])),
                        start, end, **base)
@@ -1163,7 +1163,7 @@ ENTRIES = [
                                show_in_market=False)),
     ('lb_bonus', paid_quest('leaderboard_bonus', [('lb_bonus_task', 'lb_bonus', RESOURCE_CHANGED, 'corn', 5, 0)], True)),
     ('lb_bonus_reward', loot_table([fixed_drop('coin', 30)], [])),
-    ('connect4', connect4_event(expr('0'), expr('2000000000'), [('c4_phase1', 'c4_phase1_quest')],
+    ('connect4', connect4_event(expr('0'), expr('2000000000'), [('c4_phase1', 'c4_phase1_quest', 'c4_phase1_reward')],
                                     ['c4_set1'], 'event_points',
                                     [('event_points', 50, 'connect4_prize_box'), ('event_points', 120, 'connect4_prize_box'),
                                      ('event_points', 200, 'connect4_prize_box')],
@@ -1182,6 +1182,8 @@ ENTRIES = [
     ('theme_phase1', paid_quest('theme', [('theme_task1', 'theme_phase1', RESOURCE_CHANGED, 'corn', 30, 6)], True)),
     ('c4_phase1_quest', quest('connect4', [('c4_phase1_task', 'c4_phase1_quest', RESOURCE_CHANGED, 'event_points', 500)],
                                   auto_start=False)),
+    # The Connect-4 phase's reward, shown on the board.
+    ('c4_phase1_reward', loot_table([fixed_drop('coin', 50)], [])),
     ('c4_set1', connect4_offer_set(20, 600, 10,
                                        [('c4_o%d' % n, 'wheat' if n % 2 == 0 else 'corn', 2, 5, 10, 2) for n in range(16)])),
     # A crafting event of two phases (wheat, then corn), its intro quest (gain a wheat) and a

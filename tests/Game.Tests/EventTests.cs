@@ -49,7 +49,8 @@ public class EventTests : GameTest
 	/// <summary>
 	/// Job 41: the HUD's Connect-4 button shows the event's intro card; its start button starts the
 	/// event and opens its board, whose offers show their item and sell only once the player holds
-	/// their goods. Selling the four offers of the top row takes the goods and solves the set, and
+	/// their goods. A sale's points count toward the phase's goal on the board. Selling the four
+	/// offers of the top row takes the goods and solves the set, and
 	/// the first points end the event's tutorial; the set's prize box opens with a tap (it leaves the
 	/// inventory), and a tap on each of its rewards collects it.
 	/// </summary>
@@ -76,6 +77,7 @@ public class EventTests : GameTest
 		Tap(ShownChild("Offer0", "Sell"));
 		RunToState(kConnect4Id, typeof(Connect4EventV2ActiveState));
 		Assert.Equal("5", ShownChild("Connect4Main(Clone)", "Board/Points").GetComponent<UILabel>().text);
+		Assert.Equal("5/500", ShownChild("Connect4Main(Clone)", "Board/Phase/Count").GetComponent<UILabel>().text);
 		for (int x = 1; x < Connect4OfferSet.GRID_SIZE; x++)
 		{
 			Tap(ShownChild("Offer" + x, "Sell"));
