@@ -98,7 +98,7 @@ public class CoopLeaderboardTests : GameTest
 	/// points on the week's tournament board; at the week's end a tap on the week's cart collects
 	/// its rewards and the next week starts, which opens the weekly challenge's main dialog on the
 	/// tournament's leaderboard: the board's members (the player and another player) by their
-	/// scores.
+	/// scores, the first place's row with its prize.
 	/// </summary>
 	[Fact]
 	public void TheWeeksCartOpensTheTournamentsLeaderboardWhenTheNextWeekStarts()
@@ -135,6 +135,7 @@ public class CoopLeaderboardTests : GameTest
 			bool listed = RunUntilAnswered(() => grid.childCount == 2 && grid.GetChild(1).Find("Name").GetComponent<UILabel>().text == "Rival Farm");
 			Assert.True(listed, "the tournament's leaderboard lists " + grid.childCount + " members");
 			Assert.Equal(new[] { "#1 250 pts", "#2 40 pts" }, new[] { grid.GetChild(0), grid.GetChild(1) }.Select(cell => cell.Find("Rank").GetComponent<UILabel>().text + " " + cell.Find("Score").GetComponent<UILabel>().text));
+			Assert.Equal("Prizes: 100 coins", grid.GetChild(0).Find("Prizes").GetComponent<UILabel>().text);
 			// The player's row shows the farm's default name, as the co-op's board does.
 			Assert.Equal("Sunny Acres", grid.GetChild(0).Find("Name").GetComponent<UILabel>().text);
 			Assert.Empty(EngineLoop.Exceptions);
