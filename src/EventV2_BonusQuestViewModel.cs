@@ -59,6 +59,8 @@ public class EventV2_BonusQuestViewModel : ViewModelBase
             NotifyPropertyChanged("hasCollectableBonusRewardsArray");
             NotifyPropertyChanged("getBonusRewardIcons");
             NotifyPropertyChanged("getBonusQuestProgress");
+            NotifyPropertyChanged("getBonusQuestRuntimePoints");
+            NotifyPropertyChanged("getBonusQuestGoalPoints");
             NotifyPropertyChanged("getVisibleBonusRewards");
         }
     }

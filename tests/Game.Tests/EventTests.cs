@@ -313,7 +313,8 @@ public class EventTests : GameTest
 
 	/// <summary>
 	/// Job 46: the leaderboard event's main dialog (a tap on its building) holds the event's bonus
-	/// chest; once its quest has counted the corn gained, a tap on the chest completes the quest and
+	/// chest; once its quest has counted the corn gained (the chest shows the points toward its
+	/// goal), a tap on the chest completes the quest and
 	/// its reward (30 coins) flies in.
 	/// </summary>
 	[Fact]
@@ -321,11 +322,12 @@ public class EventTests : GameTest
 	{
 		StartWithEvents();
 		Assert.True(EngineLoop.RunUntil(() => EventV2Manager.IsEventActiveForMeStatic("leaderboard_event"), kMaxFrames), "the leaderboard event did not start");
-		InventoryHelper.Currency.Add("corn", 5, "test");
 		int coins = InventoryHelper.Currency.GetCount("coin");
 		TapEntity(Entity("lb_building"));
 		Assert.True(EngineLoop.RunUntil(() => Shown("BonusCollect") != null, kMaxFrames), "the event's main dialog did not open");
+		InventoryHelper.Currency.Add("corn", 5, "test");
 		EngineLoop.Run(2);
+		Assert.Equal("5/5", ShownChild("LeaderboardMain(Clone)", "BonusChest/Points").GetComponent<UILabel>().text);
 
 		Tap(Shown("BonusCollect"));
 
