@@ -565,10 +565,12 @@ def paid_quest(quest_line, tasks, auto_start, completes_unseen=False, giver='gra
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a), (13, cash)) for t, q, kind, p, a, cash in tasks]),
                          (25, giver), (26, auto_start), (48, completes_unseen or None))))
 
-def event_board_event(event_id, start, stop, quest_id, milestones=None):
+def event_board_event(event_id, start, stop, quest_id, milestones=None, title_key=None, description_key=None, icon=None):
     """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId,
-    8 milestones (the quest's progress each milestone takes)."""
-    return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id), (8, milestones))))
+    8 milestones (the quest's progress each milestone takes), 12 descriptionTitleKey,
+    13 descriptionKey, 14 icon."""
+    return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id), (8, milestones),
+                         (12, title_key), (13, description_key), (14, icon))))
 
 def themed_content(name_key, start, end, phases):
     """ProtoThemedContent (272): 2 nameLocKey, 3 startTimeExpression, 4 endTimeExpression, 11 phases
@@ -1201,7 +1203,8 @@ ENTRIES = [
     ('cr_phase2_quest', paid_quest('crafting', [('cr_phase2_task', 'cr_phase2_quest', RESOURCE_CHANGED, 'corn', 20, 10)], False)),
     ('cr_bonus', paid_quest('crafting_bonus', [('cr_bonus_task', 'cr_bonus', RESOURCE_CHANGED, 'flour', 5, 0)], True)),
     ('cr_reward', loot_table([fixed_drop('coin', 25)], [])),
-    ('event_board_quests_event', event_board_event(1, expr('0'), expr('2000000000'), 'event_board_quests_quest', [10, 40, 50])),
+    ('event_board_quests_event', event_board_event(1, expr('0'), expr('2000000000'), 'event_board_quests_quest', [10, 40, 50],
+                                                   'EventBoard_CornTitle', 'EventBoard_CornDescription', 'icon_event_board')),
     # The event board on the farm (Resources/NewGame/NewFarm.json), which the HUD's event board
     # button pans to; its button shows while the expression holds.
     ('event_board', market(decoration('icon_event_board', 'Prefabs/Events/EventBoard'), 'icon_event_board', [], 1,
