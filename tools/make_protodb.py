@@ -556,14 +556,16 @@ def coop_merchant(max_offers, sources):
                                     (46, [msg((1, m), (2, i), (3, c), (6, p), (8, x)) for m, i, c, p, x in sources]),
                                     (49, 1.0))))))
 
-def paid_quest(quest_line, tasks, auto_start, completes_unseen=False, giver='granny'):
+def paid_quest(quest_line, tasks, auto_start, completes_unseen=False, giver='granny', rewards=()):
     """ProtoQuest (115) whose tasks can be bought through: 2 visible, 5 questLine, 12 tasks
     (ProtoQuestTask: 1 id, 2 quest, 3 type, 5 param, 6 amount, 13 hardCash), 25 giverName (the quest
-    log and the quest dialogs look the giver up), 26 autoStart, 48 invisibleAutoComplete (completes
-    by itself, without its dialog, once its tasks are done)."""
+    log and the quest dialogs look the giver up), 26 autoStart, 35 rewards (ProtoQuestReward: 1 item,
+    2 amount), 48 invisibleAutoComplete (completes by itself, without its dialog, once its tasks are
+    done)."""
     return msg((115, msg((2, True), (5, quest_line),
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a), (13, cash)) for t, q, kind, p, a, cash in tasks]),
-                         (25, giver), (26, auto_start), (48, completes_unseen or None))))
+                         (25, giver), (26, auto_start), (35, [msg((1, i), (2, a)) for i, a in rewards]),
+                         (48, completes_unseen or None))))
 
 def event_board_event(event_id, start, stop, quest_id, milestones=None, title_key=None, description_key=None, icon=None):
     """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId,
@@ -1179,9 +1181,10 @@ ENTRIES = [
                                                  'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog',
                                                  'Prefabs/UI/Events/LeaderboardMain', 'Prefabs/UI/Events/ThemedContentMain',
                                                  'Prefabs/UI/Events/CoopMain', 'Prefabs/UI/Events/PrizeBoxV2Connect4Dialog'])),
-    # A running theme of one phase (gain 30 corn, or complete it now for 6 cash), shown from the HUD.
+    # A running theme of one phase (gain 30 corn, or complete it now for 6 cash; it pays 20 coins), shown from the HUD.
     ('theme', themed_content('theme_name', expr('0'), expr('2000000000'), [('theme_phase1', 'icon_theme_phase1')])),
-    ('theme_phase1', paid_quest('theme', [('theme_task1', 'theme_phase1', RESOURCE_CHANGED, 'corn', 30, 6)], True)),
+    ('theme_phase1', paid_quest('theme', [('theme_task1', 'theme_phase1', RESOURCE_CHANGED, 'corn', 30, 6)], True,
+                                    rewards=[('coin', 20)])),
     ('c4_phase1_quest', quest('connect4', [('c4_phase1_task', 'c4_phase1_quest', RESOURCE_CHANGED, 'event_points', 500)],
                                   auto_start=False)),
     # The Connect-4 phase's reward, shown on the board.

@@ -289,7 +289,8 @@ public class EventTests : GameTest
 
 	/// <summary>
 	/// Job 46: the HUD's theme button opens the running theme's phases on its active phase, with its
-	/// title; the phase's buy button pays its price in cash (6) and finishes the phase's tasks.
+	/// title; the phase's buy button pays its price in cash (6) and finishes the phase's tasks, which
+	/// its task list shows.
 	/// </summary>
 	[Fact]
 	public void CompletingTheThemesPhaseFromItsDialogPaysCashAndFinishesItsTasks()
@@ -309,6 +310,7 @@ public class EventTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(44, InventoryHelper.Currency.GetCount(cash));
 		Assert.True(SVQuestManager.Instance.GetQuest("theme_phase1").AreTasksComplete());
+		Assert.Equal("30 / 30", Shown("ThemedContentMain(Clone)").transform.Find("Progress/Tasks/ScrollView/Grid").GetChild(0).Find("Progress").GetComponent<UILabel>().text);
 	}
 
 	/// <summary>
