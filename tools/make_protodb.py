@@ -517,9 +517,9 @@ def leaderboard_event(start, end, points_item, bonus_quests=None, stages=None, *
 
 def connect4_event(start, end, phases, offer_sets, points_item, sub_rewards, order_board_dialog=None, **base):
     """ProtoConnect4EventV2 (246 under ProtoEventV2): 1000 phases (ProtoConnect4EventV2Phase:
-    2 phaseId, 4 phaseQuestId), 1001 offerSets, 1002 eventPointsItem, 1003 OrderBoardDialog,
+    2 phaseId, 3 rewardsLootTableId, 4 phaseQuestId), 1001 offerSets, 1002 eventPointsItem, 1003 OrderBoardDialog,
     1010 subRewards (ProtoConnect4SubReward: 2 pointsId, 3 pointsAmount, 4 prizeBoxId)."""
-    return event_v2_of(246, msg((1000, [msg((2, p), (4, q)) for p, q in phases]), (1001, offer_sets),
+    return event_v2_of(246, msg((1000, [msg((2, p), (3, t), (4, q)) for p, q, t in phases]), (1001, offer_sets),
                                 (1002, points_item), (1003, order_board_dialog),
                                 (1010, [msg((2, i), (3, a), (4, b)) for i, a, b in sub_rewards])),
                        start, end, **base)
@@ -557,19 +557,23 @@ def coop_merchant(max_offers, sources):
                                     (46, [msg((1, m), (2, i), (3, c), (6, p), (8, x)) for m, i, c, p, x in sources]),
                                     (49, 1.0))))))
 
-def paid_quest(quest_line, tasks, auto_start, completes_unseen=False, giver='granny'):
+def paid_quest(quest_line, tasks, auto_start, completes_unseen=False, giver='granny', rewards=()):
     """ProtoQuest (115) whose tasks can be bought through: 2 visible, 5 questLine, 12 tasks
     (ProtoQuestTask: 1 id, 2 quest, 3 type, 5 param, 6 amount, 13 hardCash), 25 giverName (the quest
-    log and the quest dialogs look the giver up), 26 autoStart, 48 invisibleAutoComplete (completes
-    by itself, without its dialog, once its tasks are done)."""
+    log and the quest dialogs look the giver up), 26 autoStart, 35 rewards (ProtoQuestReward: 1 item,
+    2 amount), 48 invisibleAutoComplete (completes by itself, without its dialog, once its tasks are
+    done)."""
     return msg((115, msg((2, True), (5, quest_line),
                          (12, [msg((1, t), (2, q), (3, kind), (5, p), (6, a), (13, cash)) for t, q, kind, p, a, cash in tasks]),
-                         (25, giver), (26, auto_start), (48, completes_unseen or None))))
+                         (25, giver), (26, auto_start), (35, [msg((1, i), (2, a)) for i, a in rewards]),
+                         (48, completes_unseen or None))))
 
-def event_board_event(event_id, start, stop, quest_id, milestones=None):
+def event_board_event(event_id, start, stop, quest_id, milestones=None, title_key=None, description_key=None, icon=None):
     """ProtoEventBoardEvent (252): 2 eventID, 4 startTimestamp, 5 stopTimestamp, 7 questId,
-    8 milestones (the quest's progress each milestone takes)."""
-    return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id), (8, milestones))))
+    8 milestones (the quest's progress each milestone takes), 12 descriptionTitleKey,
+    13 descriptionKey, 14 icon."""
+    return msg((252, msg((2, event_id), (4, start), (5, stop), (7, quest_id), (8, milestones),
+                         (12, title_key), (13, description_key), (14, icon))))
 
 def themed_content(name_key, start, end, phases):
     """ProtoThemedContent (272): 2 nameLocKey, 3 startTimeExpression, 4 endTimeExpression, 11 phases
@@ -1165,7 +1169,7 @@ ENTRIES = [
                                show_in_market=False)),
     ('lb_bonus', paid_quest('leaderboard_bonus', [('lb_bonus_task', 'lb_bonus', RESOURCE_CHANGED, 'corn', 5, 0)], True)),
     ('lb_bonus_reward', loot_table([fixed_drop('coin', 30)], [])),
-    ('connect4', connect4_event(expr('0'), expr('2000000000'), [('c4_phase1', 'c4_phase1_quest')],
+    ('connect4', connect4_event(expr('0'), expr('2000000000'), [('c4_phase1', 'c4_phase1_quest', 'c4_phase1_reward')],
                                     ['c4_set1'], 'event_points',
                                     [('event_points', 50, 'connect4_prize_box'), ('event_points', 120, 'connect4_prize_box'),
                                      ('event_points', 200, 'connect4_prize_box')],
@@ -1179,11 +1183,14 @@ ENTRIES = [
                                                  'Prefabs/UI/Events/CraftingReward', 'Prefabs/UI/Events/EventBoardDialog',
                                                  'Prefabs/UI/Events/LeaderboardMain', 'Prefabs/UI/Events/ThemedContentMain',
                                                  'Prefabs/UI/Events/CoopMain', 'Prefabs/UI/Events/PrizeBoxV2Connect4Dialog'])),
-    # A running theme of one phase (gain 30 corn, or complete it now for 6 cash), shown from the HUD.
+    # A running theme of one phase (gain 30 corn, or complete it now for 6 cash; it pays 20 coins), shown from the HUD.
     ('theme', themed_content('theme_name', expr('0'), expr('2000000000'), [('theme_phase1', 'icon_theme_phase1')])),
-    ('theme_phase1', paid_quest('theme', [('theme_task1', 'theme_phase1', RESOURCE_CHANGED, 'corn', 30, 6)], True)),
+    ('theme_phase1', paid_quest('theme', [('theme_task1', 'theme_phase1', RESOURCE_CHANGED, 'corn', 30, 6)], True,
+                                    rewards=[('coin', 20)])),
     ('c4_phase1_quest', quest('connect4', [('c4_phase1_task', 'c4_phase1_quest', RESOURCE_CHANGED, 'event_points', 500)],
                                   auto_start=False)),
+    # The Connect-4 phase's reward, shown on the board.
+    ('c4_phase1_reward', loot_table([fixed_drop('coin', 50)], [])),
     ('c4_set1', connect4_offer_set(20, 600, 10,
                                        [('c4_o%d' % n, 'wheat' if n % 2 == 0 else 'corn', 2, 5, 10, 2) for n in range(16)])),
     # A crafting event of two phases (wheat, then corn), its intro quest (gain a wheat) and a
@@ -1201,7 +1208,8 @@ ENTRIES = [
     ('cr_phase2_quest', paid_quest('crafting', [('cr_phase2_task', 'cr_phase2_quest', RESOURCE_CHANGED, 'corn', 20, 10)], False)),
     ('cr_bonus', paid_quest('crafting_bonus', [('cr_bonus_task', 'cr_bonus', RESOURCE_CHANGED, 'flour', 5, 0)], True)),
     ('cr_reward', loot_table([fixed_drop('coin', 25)], [])),
-    ('event_board_quests_event', event_board_event(1, expr('0'), expr('2000000000'), 'event_board_quests_quest', [10, 40, 50])),
+    ('event_board_quests_event', event_board_event(1, expr('0'), expr('2000000000'), 'event_board_quests_quest', [10, 40, 50],
+                                                   'EventBoard_CornTitle', 'EventBoard_CornDescription', 'icon_event_board')),
     # The event board on the farm (Resources/NewGame/NewFarm.json), which the HUD's event board
     # button pans to; its button shows while the expression holds.
     ('event_board', market(decoration('icon_event_board', 'Prefabs/Events/EventBoard'), 'icon_event_board', [], 1,

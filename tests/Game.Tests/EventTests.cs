@@ -49,7 +49,8 @@ public class EventTests : GameTest
 	/// <summary>
 	/// Job 41: the HUD's Connect-4 button shows the event's intro card; its start button starts the
 	/// event and opens its board, whose offers show their item and sell only once the player holds
-	/// their goods. Selling the four offers of the top row takes the goods and solves the set, and
+	/// their goods. A sale's points count toward the phase's goal on the board. Selling the four
+	/// offers of the top row takes the goods and solves the set, and
 	/// the first points end the event's tutorial; the set's prize box opens with a tap (it leaves the
 	/// inventory), and a tap on each of its rewards collects it.
 	/// </summary>
@@ -76,6 +77,7 @@ public class EventTests : GameTest
 		Tap(ShownChild("Offer0", "Sell"));
 		RunToState(kConnect4Id, typeof(Connect4EventV2ActiveState));
 		Assert.Equal("5", ShownChild("Connect4Main(Clone)", "Board/Points").GetComponent<UILabel>().text);
+		Assert.Equal("5/500", ShownChild("Connect4Main(Clone)", "Board/Phase/Count").GetComponent<UILabel>().text);
 		for (int x = 1; x < Connect4OfferSet.GRID_SIZE; x++)
 		{
 			Tap(ShownChild("Offer" + x, "Sell"));
@@ -289,7 +291,8 @@ public class EventTests : GameTest
 
 	/// <summary>
 	/// Job 46: the HUD's theme button opens the running theme's phases on its active phase, with its
-	/// title; the phase's buy button pays its price in cash (6) and finishes the phase's tasks.
+	/// title; the phase's buy button pays its price in cash (6) and finishes the phase's tasks, which
+	/// its task list shows.
 	/// </summary>
 	[Fact]
 	public void CompletingTheThemesPhaseFromItsDialogPaysCashAndFinishesItsTasks()
@@ -309,11 +312,13 @@ public class EventTests : GameTest
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.Equal(44, InventoryHelper.Currency.GetCount(cash));
 		Assert.True(SVQuestManager.Instance.GetQuest("theme_phase1").AreTasksComplete());
+		Assert.Equal("30 / 30", Shown("ThemedContentMain(Clone)").transform.Find("Progress/Tasks/ScrollView/Grid").GetChild(0).Find("Progress").GetComponent<UILabel>().text);
 	}
 
 	/// <summary>
 	/// Job 46: the leaderboard event's main dialog (a tap on its building) holds the event's bonus
-	/// chest; once its quest has counted the corn gained, a tap on the chest completes the quest and
+	/// chest; once its quest has counted the corn gained (the chest shows the points toward its
+	/// goal), a tap on the chest completes the quest and
 	/// its reward (30 coins) flies in.
 	/// </summary>
 	[Fact]
@@ -321,11 +326,12 @@ public class EventTests : GameTest
 	{
 		StartWithEvents();
 		Assert.True(EngineLoop.RunUntil(() => EventV2Manager.IsEventActiveForMeStatic("leaderboard_event"), kMaxFrames), "the leaderboard event did not start");
-		InventoryHelper.Currency.Add("corn", 5, "test");
 		int coins = InventoryHelper.Currency.GetCount("coin");
 		TapEntity(Entity("lb_building"));
 		Assert.True(EngineLoop.RunUntil(() => Shown("BonusCollect") != null, kMaxFrames), "the event's main dialog did not open");
+		InventoryHelper.Currency.Add("corn", 5, "test");
 		EngineLoop.Run(2);
+		Assert.Equal("5/5", ShownChild("LeaderboardMain(Clone)", "BonusChest/Points").GetComponent<UILabel>().text);
 
 		Tap(Shown("BonusCollect"));
 
