@@ -133,7 +133,7 @@ public abstract class PelneVexDatabase : MonoBehaviour
     {
         ProtoData data = null;
 
-        if (instance != null && id != null)
+        if (instance != null)
         {
             instance.datas.TryGetValue(id, out data);
             if (data != null && data is T)
