@@ -90,7 +90,9 @@ public class DynamicBoostConfigViewModel : ViewModelBase
     {
         get
         {
-            ProtoData boostTarget = (_boostConfig != null ? PelneVexDatabase.GetDataByID(_boostConfig.Data.target) : null);
+            // Reads _boostConfig without a null check, so it must only be bound when a config is
+            // present.
+            ProtoData boostTarget = PelneVexDatabase.GetDataByID(_boostConfig.Data.target);
             int growthTime = -1;
             if (boostTarget is ProtoCrop)
             {
