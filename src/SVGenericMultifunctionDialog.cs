@@ -55,10 +55,10 @@ public class SVGenericMultifunctionDialog : MonoBehaviour
 		set
 		{
 			Dialog.DismissOnFocusOutside = value;
-			if (value && Dialog.dialogScrim != null && Dialog.dialogScrim.GetComponent<SVDismissDialogOnTap>() == null)
+			if (value && Dialog.dialogScrim != null)
 			{
 				SVUIManager.Instance.AddFullScreenCollider(Dialog);
-				SVUIManager.AddDismissDialogOnTap(Dialog.dialogScrim, gameObject, Dialog);
+				SVUIManager.SetTapOutside(Dialog, true);
 			}
 		}
 	}
