@@ -189,16 +189,27 @@ public class AchievementCell : MonoBehaviour
 						uISprite.width = (int)((float)uISprite.width * scale);
 						uISprite.height = (int)((float)uISprite.height * scale);
 					}
-					// These components are added on every Setup. A recycled cell therefore gathers
-					// extra colliders and message senders on the same sprite.
-					uISprite.gameObject.AddComponent<BoxCollider>();
-					UIButtonMessage uIButtonMessage = uISprite.gameObject.AddComponent<UIButtonMessage>();
+					// These components are added only once, so a recycled cell reuses the same
+					// collider and message sender on the sprite.
+					if (uISprite.gameObject.GetComponent<BoxCollider>() == null)
+					{
+						uISprite.gameObject.AddComponent<BoxCollider>();
+					}
+					UIButtonMessage uIButtonMessage = uISprite.gameObject.GetComponent<UIButtonMessage>();
+					if (uIButtonMessage == null)
+					{
+						uIButtonMessage = uISprite.gameObject.AddComponent<UIButtonMessage>();
+					}
 					uIButtonMessage.target = base.gameObject;
 					uIButtonMessage.functionName = "ShowIconTooltip";
 					uIButtonMessage.trigger = UIButtonMessage.Trigger.OnRelease;
 					// Press and drag are forwarded so that dragging on the icon still scrolls the
 					// list rather than being swallowed by the button.
-					UIForwardEvents uIForwardEvents = uISprite.gameObject.AddComponent<UIForwardEvents>();
+					UIForwardEvents uIForwardEvents = uISprite.gameObject.GetComponent<UIForwardEvents>();
+					if (uIForwardEvents == null)
+					{
+						uIForwardEvents = uISprite.gameObject.AddComponent<UIForwardEvents>();
+					}
 					bool forward = (uIForwardEvents.onPress = true);
 					uIForwardEvents.onDrag = forward;
 					uIForwardEvents.target = base.gameObject;
@@ -320,7 +331,11 @@ public class AchievementCell : MonoBehaviour
 		// Setup would add another handler.
 		TormeVexNotifications.AchievementProgress -= OnAchievementProgress;
 		TormeVexNotifications.AchievementProgress += OnAchievementProgress;
-		UIForwardEvents uIForwardEvents3 = base.gameObject.AddComponent<UIForwardEvents>();
+		UIForwardEvents uIForwardEvents3 = base.gameObject.GetComponent<UIForwardEvents>();
+		if (uIForwardEvents3 == null)
+		{
+			uIForwardEvents3 = base.gameObject.AddComponent<UIForwardEvents>();
+		}
 		bool forwardToPanel = (uIForwardEvents3.onPress = true);
 		uIForwardEvents3.onDrag = forwardToPanel;
 		// Forwarding to the drag panel lets a press-drag on the cell scroll the list.
