@@ -125,8 +125,8 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Joins the alliance; the page asks a second time (with no callback) while its join is on the
-	/// way, which is not sent again.
+	/// Joins the alliance; a second ask for the same alliance while its join is on the way is not
+	/// sent again.
 	/// </summary>
 	private void OnJoinClicked(AllianceInfo alliance, AllianceResultCallback callback)
 	{

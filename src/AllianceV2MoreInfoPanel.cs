@@ -221,12 +221,6 @@ public class AllianceV2MoreInfoPanel : AllianceV2CommonInfoPanel
 		else
 		{
 			JoinAlliance(alliance);
-			// JoinClicked is raised here a second time, with a null callback, after JoinAlliance
-			// has already raised it.
-			if (this.JoinClicked != null)
-			{
-				this.JoinClicked(alliance, null);
-			}
 		}
 	}
 
