@@ -8,10 +8,10 @@ public class AnimateMaterialAlpha : MonoBehaviour {
 	public float targetAlpha = 1f;
 
 	/// <summary>
-	/// Because this starts at 0 and targetAlpha defaults to 1, the first Update always writes the
+	/// Because this starts as NaN, which never equals targetAlpha, the first Update always writes the
 	/// colour once.
 	/// </summary>
-	float _lastTargetAlpha = 0f;
+	float _lastTargetAlpha = float.NaN;
 	float _originalAlpha = 1f;
 
 	MeshRenderer _meshRenderer;
