@@ -40,9 +40,10 @@ public class AnimationDelegate : MonoBehaviour
             Animation animation = GetComponent<Animation>();
             if (animation != null && animation[animName] != null)
             {
+                AnimationState playedState = null;
                 if (isQueued)
                 {
-                    animation.CrossFadeQueued(animName);
+                    playedState = animation.CrossFadeQueued(animName);
                 }
                 else {
                     animation.Play(animName);
@@ -59,10 +60,10 @@ public class AnimationDelegate : MonoBehaviour
                 }
                 if (callback != null)
                 {
-                    AnimationState animState = animation[animName];
+                    AnimationState animState = playedState != null ? playedState : animation[animName];
                     if (animState != null)
                     {
-                        StartCoroutine(Callback(animation[animName], callback));
+                        StartCoroutine(Callback(animState, callback));
                     }
                 }
                 return true;
