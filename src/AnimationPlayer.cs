@@ -285,6 +285,7 @@ public class AnimationPlayer : MonoBehaviour, ICustomUpdate {
 	/// One reason to call this is you don't want this component to continue to trigger the animator on update.
 	/// </summary>
 	public void Stop(bool doCallback = false){
+		CancelQueue ();
 		_updateType = UpdateType.NONE;
 		// Stopping twice does not overwrite the cached speed with 0.
 		if(_animator.speed > 0f){
@@ -331,7 +332,7 @@ public class AnimationPlayer : MonoBehaviour, ICustomUpdate {
 	public bool IsPlayingInterrupt(string animName = null){
 		bool ret = _updateType == UpdateType.INTERRUPT_BEGIN || _updateType == UpdateType.INTERRUPT_WAIT_FOR_FINISH;
 		if (ret && animName != null) {
-			ret = _cachedStateHash == GetStateHashForAnimation (animName);
+			ret = _cachedInterruptHash == GetStateHashForAnimation (animName);
 		}
 		return ret;
 	}
