@@ -138,7 +138,7 @@ public class AnimationRandomizer : MonoBehaviour {
 		if(loopAnimation != null){
 			// The loop's finish callback starts the random delay, so the loop plays through once
 			// before the wait.
-			target.Play(loopAnimation.name, true, Random.value, DelayLoopCallback);
+			target.Play(loopAnimation.name, true, Random.value, () => { if(target == _target) DelayLoopCallback(); });
 		}
 	}
 	
@@ -161,8 +161,8 @@ public class AnimationRandomizer : MonoBehaviour {
 		target.CrossFade(clipName, true, float.NegativeInfinity, 0.15f, 
 			() => {
 			if(loopAnimation != null){
-				target.Play(loopAnimation.name, true, float.NegativeInfinity, DelayLoopCallback);
-			} else {
+				target.Play(loopAnimation.name, true, float.NegativeInfinity, () => { if(target == _target) DelayLoopCallback(); });
+			} else if(target == _target) {
 				PlayRandomAnimation();
 			}
 		});
@@ -184,6 +184,7 @@ public class AnimationRandomizer : MonoBehaviour {
 	public void TriggerAnim(params string[] clipNames){
 		if(_running && clipNames.Length > 0){
 			_triggerPlaying = true;
+			StopAllCoroutines();
 			int i=0;
 			foreach(string clipName in clipNames){
 				// Only the first clip cancels the queue. The rest are queued behind it and start
