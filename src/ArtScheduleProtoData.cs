@@ -139,11 +139,7 @@ public class ArtScheduleProtoData : IArtSchedule
 					entityObj.transform.rotation = trackTrans.rotation;
 
 					//get the final position
-					while (null != trackTrans)
-					{
-						entityObj.transform.position += trackTrans.position;
-						trackTrans = trackTrans.parent;
-					}
+					entityObj.transform.position += trackTrans.position;
 				}
 			}
 
