@@ -68,7 +68,7 @@ public class AssetReferenceManager : MonoBehaviour
 
 	public void AddObject<T>(T newObject) where T : Object
 	{
-		if (_objectLookupDict == null)
+		if (_objectLookupDict == null || (_objectLookupDict.Count == 0 && lookupKeys != null && lookupObjects != null))
 		{
 			ConvertListsToDictionary();
 		}
