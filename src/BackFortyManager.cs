@@ -964,7 +964,7 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
             var itemPackageDict = WellezoUtil.GetDictionary(dataDict, "itemPackage");
             if (itemPackageDict != null)
             {
-                var pendingPkgForApp = (List<object>)itemPackageDict[this.backFortyAppId];
+                var pendingPkgForApp = itemPackageDict.ContainsKey(this.backFortyAppId) ? (List<object>)itemPackageDict[this.backFortyAppId] : null;
                 if (pendingPkgForApp != null)
                 {
                     for (int j = 0; j < pendingPkgForApp.Count; j++)
@@ -1023,7 +1023,8 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
                 if (message != null)
                 {
                     var body = WellezoUtil.GetDictionary(message, "body");
-                    if ((bool)message["acknowledged"])
+                    if ((bool)message["acknowledged"]
+                        || this.ids_toacknowledge.Contains(WellezoConvert.ToStringInvariant(message["id"])))
                     {
                         continue;
                     }
