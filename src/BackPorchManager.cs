@@ -315,13 +315,13 @@ public sealed class BackPorchManager : StorageTypeBase, IUserBlobCallbacks2
 					IProtoMarketItem itemProto2 = PelneVexDatabase.GetDataByTypeAndId<IProtoMarketItem>(itemName2);
 
 					// Replacement only happens between two workshops; later members compare
-					// against the original item's level, not the current pick.
+					// against the current pick's level.
 					if (itemProto2 != null &&
 					    itemProto2 != selectedItem && 
 					    itemProto2.groupName == selectedItem.groupName && 
 					    selectedItem is ProtoWorkshop && 
 					    itemProto2 is ProtoWorkshop &&
-					    WorkshopManager.Instance.GetUpgradeLevel(itemId) < 
+					    WorkshopManager.Instance.GetUpgradeLevel((selectedItem as ProtoData).id) < 
 					    WorkshopManager.Instance.GetUpgradeLevel(itemName2) )
 					{
 						selectedItem = itemProto2;
