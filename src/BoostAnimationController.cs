@@ -68,9 +68,9 @@ public class BoostAnimationController : MonoBehaviour
             {
                 OutroParticleFX.SetActive(true);
             }
-            // Compares time, not normalized time, against the clip length; e.g. a 1.5 s outro is
-            // destroyed on the first frame at or past 1.5 s.
-            if (animState.time >= OutroAnim.length)
+            // A finished outro stops and rewinds, so its time may never read the clip length; the
+            // object is also destroyed once the outro no longer plays.
+            if (animState.time >= OutroAnim.length || !Target.IsPlaying(OutroAnim.name))
             {
                 Cleanup();
             }
