@@ -23,7 +23,7 @@ public class BoostModInstantFinish : ProtoBoostModifier
 		{
 			string itemId = param as string;
 			
-			string[] items = this.itemId.Split(',');
+			string[] items = (this.itemId ?? string.Empty).Split(',');
 			// True if any parameter is a non-empty string matching a listed item.
 			if(!string.IsNullOrEmpty(itemId) && Array.IndexOf(items, itemId) >= 0)
 			{
