@@ -25,7 +25,7 @@ public class BoostModCraftingFrenzy : ProtoBoostModifier
 		// parameters[0] is the item being crafted.
 		string itemId = parameters[0] as string;
 		
-		string[] items = this.itemId.Split(',');
+		string[] items = this.itemId != null ? this.itemId.Split(',') : new string[0];
 		if(Array.IndexOf(items, itemId) >= 0)
 		{
 			switch (waitTimeType)

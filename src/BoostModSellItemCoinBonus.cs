@@ -21,7 +21,7 @@ public class BoostModSellItemCoinBonus : ProtoBoostModifier
 		string itemIdToTest = parameters[0] as string;
 		
 		// Check if itemId is valid to this modifier.
-		string[] itemIds = this.itemId.Split(',');
+		string[] itemIds = this.itemId != null ? this.itemId.Split(',') : new string[0];
 		for (var i = 0; i < itemIds.Length; ++i) {
 			if (itemIdToTest == itemIds[i]) {
 				// Apply bonus to sell price
