@@ -135,7 +135,7 @@ public class CastleKeepDialog : MonoBehaviour
     // Update is called once per frame
     void Update ()
     {
-        // Runs once per dialog: isLocked flips to false so the alliance contents are rebuilt only
+        // Runs once per fill: isLocked flips to false so the alliance contents are rebuilt only
         // on the first frame both conditions hold.
         if(AllianceManager.IsUnlocked && SocialManager.IsFacebookAuthenticated && isLocked)
         {
@@ -349,8 +349,8 @@ public class CastleKeepDialog : MonoBehaviour
         // cards without clearing.
         UIHelper.RemoveAllChildren(knightGrid.gameObject);
         
-        // Each branch returns, so the ShowAllianceContents call below is never reached from here;
-        // alliance contents are shown from Update or by a card.
+        // Each branch returns, so the ShowAllianceContents call below is never reached; players in
+        // an alliance are rebuilt in their branch, others from Update or by a card.
         if(!AllianceManager.IsUnlocked)
         {
             knightUnlockedPage.SetActive(false);
@@ -364,12 +364,15 @@ public class CastleKeepDialog : MonoBehaviour
             knightUnlockedPage.SetActive(false);
             knightLockedPage.SetActive(false);
             socialLockedContainer.SetActive(true);
+            isLocked = true;
             return;
         }
         else if(AllianceManager.IsUnlocked && AllianceManager.CurrentAlliance != null)
         {
             socialLockedContainer.SetActive(false);
             SetKnightsActive(true);
+            isLocked = false;
+            ShowAllianceContents();
             return;
         }
         
