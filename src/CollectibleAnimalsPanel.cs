@@ -22,8 +22,8 @@ public class CollectibleAnimalsPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// With no collectible heroes, the panel hides itself and becomes ready at once, but the ready
-    /// callback is never called on that path.
+    /// With no collectible heroes, the panel hides itself and becomes ready at once, and the ready
+    /// callback is called right away on that path.
     /// </summary>
     public void Setup(string poi, System.Action readyCallback = null)
     {
@@ -35,6 +35,10 @@ public class CollectibleAnimalsPanel : MonoBehaviour
         {
             gameObject.SetActive(false);
             _ready = true;
+            if (_readyCallback != null)
+            {
+                _readyCallback();
+            }
             return;
         }
 
