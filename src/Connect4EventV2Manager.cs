@@ -407,13 +407,21 @@ public class Connect4EventV2Manager : EventTypeV2Manager
     public override void Update()
     {
         base.Update();
-        // EndEvent fires every frame while the event is expiring. NotStarted, ActiveForAll,
-        // Tutorial, Active and Complete all accept EndEvent, but the remaining states do not and
-        // would trigger OnInvalidTrigger.
-        if(IsEventExpiring())
+        // EndEvent fires every frame while the event is expiring and the current state is one of
+        // NotStarted, ActiveForAll, Tutorial, Active or Complete, which all accept EndEvent. The
+        // remaining states do not and would trigger OnInvalidTrigger.
+        if(IsEventExpiring() && CanEndEvent())
         {
             _machine.Trigger(Trigger.EndEvent);
         }
+    }
+
+    private bool CanEndEvent()
+    {
+        object state = this._machine != null ? this._machine.CurrentState : null;
+        return state is Connect4EventV2NotStartedState || state is Connect4EventV2ActiveForAllState
+            || state is Connect4EventV2TutorialState || state is Connect4EventV2ActiveState
+            || state is Connect4EventV2CompleteState;
     }
 
     /// <summary>

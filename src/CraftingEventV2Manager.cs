@@ -115,13 +115,13 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 	}
 
 	/// <summary>
-	/// Every frame while expiring, EndEvent fires; states without an EndEvent transition go to
-	/// OnInvalidTrigger.
+	/// Every frame while expiring, EndEvent fires, except in EndSequence and Reward, which have no
+	/// EndEvent transition and would go to OnInvalidTrigger.
 	/// </summary>
 	public override void Update()
 	{
 		base.Update();
-		bool flag = base.IsEventExpiring();
+		bool flag = base.IsEventExpiring() && !(this._machine.CurrentState is CraftingEventV2EndSequenceState) && !(this._machine.CurrentState is CraftingEventV2RewardState);
 		if (flag)
 		{
 			this._machine.Trigger(CraftingEventV2Manager.Trigger.EndEvent);
