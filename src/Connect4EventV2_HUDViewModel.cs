@@ -19,7 +19,7 @@ public class Connect4EventV2_HUDViewModel : EventV2_HUDViewModel<Connect4EventV2
 	{
 		// Only quest events for the current phase's quest matter; others would refresh the phase
 		// bindings needlessly.
-		if (_eventContext == null || _eventContext.CurrentPhase.phaseQuestId != questId)
+		if (_eventContext == null || _eventContext.CurrentPhase == null || _eventContext.CurrentPhase.phaseQuestId != questId)
 		{
 			return;
 		}

@@ -53,7 +53,7 @@ public class Connect4EventV2_OrderBoardViewModel : ViewModelBase
 	
 	private void HandleQuestEvent(string questId, SVQuestEventType eventType)
 	{
-		if (_context == null || _context.CurrentPhase.phaseQuestId != questId)
+		if (_context == null || _context.CurrentPhase == null || _context.CurrentPhase.phaseQuestId != questId)
 		{
 			return;
 		}
