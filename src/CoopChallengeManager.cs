@@ -98,7 +98,7 @@ public class CoopChallenge : ICoopChallenge {
       List<AllianceMemberInfo> memberList = null;
 
       _currentCoop = AllianceManager.CurrentAlliance;
-      memberList = new List<AllianceMemberInfo>(_currentCoop.Members);
+      memberList = (null != _currentCoop) ? new List<AllianceMemberInfo>(_currentCoop.Members) : new List<AllianceMemberInfo>();
 
       EventPointsComparer comparer = new EventPointsComparer(this.id);
       memberList.Sort(comparer);
@@ -552,7 +552,9 @@ public class CoopChallengeManager : MonoBehaviour, IUserBlobCallbacks2 {
       if (challenge.challengeState == CoopChallenge.State.Ended) {
         // finishTime is stored as seconds elapsed since start, not as an absolute time; the goal
         // formula divides it by the duration.
-        challenge.finishTime = SVTime.CurrentUnix() - challenge.startTime;
+        if (challenge.finishTime == 0) {
+          challenge.finishTime = SVTime.CurrentUnix() - challenge.startTime;
+        }
 
         int prevStateValue = -1;
         _challengePreviousStates.TryGetValue(challenge.id, out prevStateValue);
@@ -638,8 +640,7 @@ public class CoopChallengeManager : MonoBehaviour, IUserBlobCallbacks2 {
                     challenge.lastFailedDelta = 0;
                   }
                 }
-                // busy is cleared in both the outer and inner callbacks; the outer one may clear
-                // it before the guild transaction answers.
+                // busy is cleared once the guild transaction answers.
                 busy = false;
               });
             } else {
@@ -647,8 +648,8 @@ public class CoopChallengeManager : MonoBehaviour, IUserBlobCallbacks2 {
                 CoopChallenge challenge = kvpair.Value as CoopChallenge;
                 challenge.lastFailedDelta = 0;
               }
+              busy = false;
             }
-            busy = false;
           });
         } else {
           busy = false;
