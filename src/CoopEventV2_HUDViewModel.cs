@@ -147,7 +147,7 @@ public class CoopEventV2_HUDViewModel : EventV2_HUDViewModel<CoopEventV2Manager.
 	{
 		get 
 		{ 
-			if(_eventContext != null)
+			if(_eventContext != null && _eventContext.EventV2MerchantComponent != null)
 			{
 				return _eventContext.EventV2MerchantComponent.IsOfferCompletable(0); 
 			}
@@ -159,7 +159,7 @@ public class CoopEventV2_HUDViewModel : EventV2_HUDViewModel<CoopEventV2Manager.
 	{
 		get 
 		{ 
-			if(_eventContext != null)
+			if(_eventContext != null && _eventContext.EventV2MerchantComponent != null)
 			{
 				return _eventContext.EventV2MerchantComponent.IsOfferCompletable(1); 
 			}
@@ -171,7 +171,7 @@ public class CoopEventV2_HUDViewModel : EventV2_HUDViewModel<CoopEventV2Manager.
 	{
 		get 
 		{ 
-			if(_eventContext != null)
+			if(_eventContext != null && _eventContext.EventV2MerchantComponent != null)
 			{
 				return _eventContext.EventV2MerchantComponent.IsOfferCompletable(2); 
 			}
