@@ -31,30 +31,31 @@ public class CoopEventV2_LeaderboardTabViewModel : ViewModelBase
 				return;
 			}
 			CoopChallengeManager.OnCoopMetaUpdated += UpdateLeaderboard;
-			_currentChallenge.GetMemberListSortedByChallengePoints((cba) =>
-			{
-				if (cba == null)
-				{
-					return;
-				}
-				foreach (AllianceMemberInfo memberInfo in cba)
-				{
-					if (!_memberInfo.Contains(memberInfo))
-					{
-						_memberInfo.Add(memberInfo);
-					}
-				}
-				
-				NotifyPropertyChanged("getAllianceMembersInfo");
-				NotifyPropertyChanged("getMemberCount");
-				NotifyPropertyChanged("getPlayerPosition");
-			});
+			UpdateLeaderboard();
 		}	
 	}
 
 	public void UpdateLeaderboard()
 	{
-		NotifyPropertyChanged("getAllianceMembersInfo");
+		_currentChallenge.GetMemberListSortedByChallengePoints((cba) =>
+		{
+			if (cba == null)
+			{
+				return;
+			}
+			_memberInfo.Clear();
+			foreach (AllianceMemberInfo memberInfo in cba)
+			{
+				if (!_memberInfo.Contains(memberInfo))
+				{
+					_memberInfo.Add(memberInfo);
+				}
+			}
+
+			NotifyPropertyChanged("getAllianceMembersInfo");
+			NotifyPropertyChanged("getMemberCount");
+			NotifyPropertyChanged("getPlayerPosition");
+		});
 	}
 
 	void OnDestroy()
