@@ -1430,10 +1430,12 @@ public class CraftingDialog : ViewModelBase, ICraftingDialog, IHardwareBackButto
         }
         if (TempHelpButton != null)
         {
+            TempHelpButton.Clicked -= OnHelpButtonClicked;
             TempHelpButton.Clicked += OnHelpButtonClicked;
         }
         if (IsPrizeTent())
         {
+            HelpButton.Clicked -= OnHelpButtonClicked;
             HelpButton.Clicked += OnHelpButtonClicked;
             if (InventoryHelper.GetFlag("prizeTentFTUE") == 0)
             {
