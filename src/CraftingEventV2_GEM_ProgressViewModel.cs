@@ -132,9 +132,9 @@ public class CraftingEventV2_GEM_ProgressViewModel : EventV2_GEM_ProgressViewMod
         get 
         { 
 			int nextPhaseIndex = _craftingEventContext.PhaseIndex + 1;
-			// Checks that a next phase exists, but the price is read from the current phase.
+			// Checks that a next phase exists before reading its price.
 			if (nextPhaseIndex < _craftingEventContext.Phases.Count())
-				return _craftingEventContext.CurrentPhase.unlockPrice;
+				return _craftingEventContext.Phases[nextPhaseIndex].unlockPrice;
 			else
 				return 0;
         }
