@@ -90,7 +90,7 @@ public class CraftingEventV2_GEM_RewardPhaseViewModel : ViewModelBase
 			{
 				// Starts from quest completion, but any market item reward then overrides it with
 				// its used flag; with several market items the last key enumerated decides.
-				isClaimed = _eventPhaseData.quest.runtimeState == ProtoQuestState.Complete; 
+				isClaimed = _eventPhaseData.quest != null && _eventPhaseData.quest.runtimeState == ProtoQuestState.Complete; 
 				
 				foreach (string key in _eventPhaseData.rewards.Keys)
 				{
@@ -147,7 +147,7 @@ public class CraftingEventV2_GEM_RewardPhaseViewModel : ViewModelBase
     {
         get
         {
-			if(_eventPhaseData != null)
+			if(_eventPhaseData != null && _eventPhaseData.tasks != null)
 			{
 				return _eventPhaseData.tasks.Select(phaseTasks =>
 				                                    {
@@ -206,12 +206,13 @@ public class CraftingEventV2_GEM_RewardPhaseViewModel : ViewModelBase
 	{
 		get
 		{
-			if(_eventPhaseData != null)
+			if(_eventPhaseData != null && _eventPhaseData.subPhases != null)
 			{
 				return _eventPhaseData.subPhases.Select(subphase =>
 				                                        {
-						// FirstOrDefault on the rewards gives the default value when the list is
-						// empty.
+						// A sub-phase quest without rewards gives a null icon.
+						if (!subphase.quest.rewards.Any())
+							return null;
 						var itemId = subphase.quest.rewards.FirstOrDefault().item;
 						var item = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(itemId);
 						return item == null ? null : item.Icon;    

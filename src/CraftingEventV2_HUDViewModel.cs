@@ -162,12 +162,14 @@ public class CraftingEventV2_HUDViewModel : EventV2_HUDViewModel<CraftingEventV2
 	{
 		get
 		{
-			if (currentPhase != null)
+			if (currentPhase != null && currentPhase.subPhases != null)
 			{
 				return currentPhase.subPhases.Select(subphase =>
 				{
-					// Uses only the first reward of each sub-phase quest; an unknown item id
-					// yields a null icon.
+					// Uses only the first reward of each sub-phase quest; no reward or an unknown
+					// item id yields a null icon.
+					if (!subphase.quest.rewards.Any())
+						return null;
 					string rewardId = subphase.quest.rewards.FirstOrDefault().item;
 					var itemDef = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(rewardId);
 					return itemDef == null ? null : itemDef.Icon;
