@@ -88,7 +88,7 @@ public class CraftingEventV2_GEM_RewardViewModel : ViewModelBase
     {
         get
         {
-             return _eventSource.ID;
+             return _eventSource != null ? _eventSource.ID : string.Empty;
         }
     }
     
