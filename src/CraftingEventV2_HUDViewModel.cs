@@ -104,7 +104,7 @@ public class CraftingEventV2_HUDViewModel : EventV2_HUDViewModel<CraftingEventV2
 	{
 		get
 		{
-			if (currentPhase != null)
+			if (currentPhase != null && currentPhase.subPhases != null)
 			{
 				// A sub-phase reward icon stays visible until its reward is granted.
 				return currentPhase.subPhases.Select(subphase => !subphase.IsRewardGranted)
@@ -184,8 +184,13 @@ public class CraftingEventV2_HUDViewModel : EventV2_HUDViewModel<CraftingEventV2
 	{
 		get
 		{
-			return currentPhase.subPhases.Select(subphase => subphase.IsFinished && !subphase.IsRewardGranted)
-				.ToArray();
+			if (currentPhase != null && currentPhase.subPhases != null)
+			{
+				return currentPhase.subPhases.Select(subphase => subphase.IsFinished && !subphase.IsRewardGranted)
+					.ToArray();
+			}
+
+			return null;
 		}
 	}
 
@@ -193,7 +198,7 @@ public class CraftingEventV2_HUDViewModel : EventV2_HUDViewModel<CraftingEventV2
 	{
 		get
 		{
-			if (currentPhase != null)
+			if (currentPhase != null && currentPhase.subPhases != null)
 			{
 				foreach (var subphase in currentPhase.subPhases)
 				{
