@@ -8,6 +8,7 @@ public class CritterCollectionCell : ViewModelBase
 {
 	[System.NonSerialized] public CritterCollectionCellModel model;
 	[System.NonSerialized] public CritterCollectionDialog dialog;
+	private System.Action unsubscribeNewCritters;
 
 	public override void Initialize(ViewModelBase parent, params object[] models)
 	{
@@ -23,14 +24,16 @@ public class CritterCollectionCell : ViewModelBase
 
 		NotifyAllPropertiesChanged();
 
-		// OnDestroy unsubscribes from whatever selectedHabitat is then, so it must be the same
-		// habitat as at Initialize.
-		dialog.selectedHabitat.NewCrittersChanged += OnNewCrittersChanged;
+		// OnDestroy unsubscribes from the habitat subscribed to here, even if selectedHabitat
+		// has changed since.
+		var habitat = dialog.selectedHabitat;
+		habitat.NewCrittersChanged += OnNewCrittersChanged;
+		unsubscribeNewCritters = () => habitat.NewCrittersChanged -= OnNewCrittersChanged;
 	}
 
 	public void OnDestroy()
 	{
-		dialog.selectedHabitat.NewCrittersChanged -= OnNewCrittersChanged;
+		unsubscribeNewCritters();
 	}
 
 	public string Name

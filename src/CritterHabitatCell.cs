@@ -6,6 +6,7 @@ public class CritterHabitatCell : ViewModelBase
 {
 	[NonSerialized] public CritterHabitatCellModel model;
 	[NonSerialized] public CritterCollectionDialog dialog;
+	private Action unsubscribeNewCritters;
 	
 	public override void Initialize(ViewModelBase parent, params object[] models)
 	{
@@ -20,13 +21,15 @@ public class CritterHabitatCell : ViewModelBase
 		dialog = parent as CritterCollectionDialog;
 			
 		// Subscribes to the selected habitat, not the one this cell shows; OnDestroy unsubscribes
-		// from whatever dialog.selectedHabitat is at that point.
-		dialog.selectedHabitat.NewCrittersChanged += OnNewCrittersChanged;
+		// from that same habitat, even if selectedHabitat has changed since.
+		var habitat = dialog.selectedHabitat;
+		habitat.NewCrittersChanged += OnNewCrittersChanged;
+		unsubscribeNewCritters = () => habitat.NewCrittersChanged -= OnNewCrittersChanged;
 	}
 	
 	public void OnDestroy()
 	{
-		dialog.selectedHabitat.NewCrittersChanged -= OnNewCrittersChanged;			
+		unsubscribeNewCritters();
 	}
 	
 	public bool Selected 
