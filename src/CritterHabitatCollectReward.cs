@@ -56,7 +56,7 @@ public class CritterHabitatCollectReward : MonoBehaviour
         _target = target;
 
         // Items with a 3D visual are shown through the photo cell instead of the flat icon sprite.
-        if (PhotoCell != null && !string.IsNullOrEmpty(Item.visual3D))
+        if (PhotoCell != null && Item != null && !string.IsNullOrEmpty(Item.visual3D))
         {
             PhotoCell.gameObject.SetActive(true);
             PhotoCell.Initialize(null, itemName, amount);
