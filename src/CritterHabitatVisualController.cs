@@ -252,7 +252,7 @@ public class CritterHabitatVisualController : ViewModelBase
 		{
 			SVDebugLog.SplunkLog("CritterHabitatVisualController.SpawnAnimalAndPath no critter set!  Setting to a tease critter", string.Empty, String.Empty);
 			SetCritter(_parentHabitat.GetTeaseCritter());
-			if (_controllerPrefab == null || _critterPrefab == null)
+			if (IsActive || _controllerPrefab == null || _critterPrefab == null)
 			{
 				return;
 			}
