@@ -27,6 +27,7 @@ public class CrittersActiveOrderboardViewModel : WholesalerActiveViewModel
 					if (genericSpecial == null)
 					{
 						genericSpecial = reward.GetGenericSpecial();
+						previewBulkRewards[i] = genericSpecial;
 					}
 					else
 					{
