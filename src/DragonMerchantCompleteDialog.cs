@@ -48,10 +48,10 @@ public class DragonMerchantCompleteDialog : MonoBehaviour, IHardwareBackButtonHa
 					UIEventListener.Get(RewardIcons[i].gameObject).onClick += RewardClickCallback;
 					CollectButton.OnActivateMethod = TapClickCallback;
 				}
-				if (i < RewardLabels.Length && RewardLabels[i] != null)
+				if (i < RewardLabels.Length && RewardLabels[i] != null && item != null)
 				{
 					int value = rewards[i].Value;
-					// item comes from the lookup above and is not checked for null here.
+					// item comes from the lookup above and is checked for null in the condition.
 					RewardLabels[i].text = ZLoc.T2("Dialogs", "Wholesaler_Reward", "amount", value, "itemName", item.GetItemNameToken(value));
 				}
 			}
