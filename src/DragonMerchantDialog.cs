@@ -296,9 +296,9 @@ public class DragonMerchantDialog : MonoBehaviour
 		float discount = 0.0f;	
 		ProtoTuning tuning = TuningManager.Instance.GetProtoTuning("WholesalerDiscount");
 		// The discount tuning may be a string or an evaluated value; the string form is parsed
-		// with the current culture.
+		// with the invariant culture.
 		if(tuning.stringValue != null) {
-			discount = float.Parse(tuning.stringValue);
+			discount = float.Parse(tuning.stringValue, System.Globalization.CultureInfo.InvariantCulture);
 		} else {
 			discount = TuningManager.Instance.EvaluateTuningValue(tuning);
 		}

@@ -27,7 +27,7 @@ public class ProtoTuning : ProtoData
 	{
 		if(d == null || string.IsNullOrEmpty(d.stringValue))
 			return 0f;
-		return float.Parse(d.stringValue);
+		return float.Parse(d.stringValue, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	/// <summary>
