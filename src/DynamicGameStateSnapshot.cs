@@ -366,8 +366,7 @@ public class DynamicGameStateSnapshot
         // The visible quest list is stored as returned, not copied.
         _currentQuestList = questList;
 
-        // With no visible quests, the task lists and the sorted quest list keep their previous
-        // values.
+        // With no visible quests, the task lists and the sorted quest list are reset to empty.
         if (questList.Count > 0)
         {
             _currentIncompleteQuestTasks = new List<ProtoQuestTask>();
@@ -395,6 +394,12 @@ public class DynamicGameStateSnapshot
             // Only incomplete tasks are in this list, so the clamp to zero never changes the
             // result; ascending puts the tasks nearest completion first.
             _tasksSortedByNumIncompleteActions.Sort((ProtoQuestTask a, ProtoQuestTask b) => { return Mathf.Max(a.amount - a.runtimeProgress, 0).CompareTo(Mathf.Max(b.amount - b.runtimeProgress, 0)); });
+        }
+        else
+        {
+            _currentIncompleteQuestTasks = new List<ProtoQuestTask>();
+            _questsSortedByNumIncompleteTaskActions = new List<ProtoQuest>();
+            _tasksSortedByNumIncompleteActions = new List<ProtoQuestTask>();
         }
 
         _isCalculatingQuestState = false;
