@@ -52,7 +52,7 @@ public class EACritterHUD : ViewModelBase
 	{
 		get{
 			// -1 signals that the early-unlock timer never started.
-			if (CritterCenter.Instance.EUTIMER_BEGAN_TIMESTAMP == 0)
+			if (CritterCenter.Instance == null || CritterCenter.Instance.EUTIMER_BEGAN_TIMESTAMP == 0)
 				return -1;
 			
 			return (float)timeeLeft;
@@ -65,7 +65,7 @@ public class EACritterHUD : ViewModelBase
 		get{
 			// Visible only while the experiment is on, the timer has started and not run out, and
 			// no paid unlock happened.
-			if(CritterCenter.IsFeatureExperimentOn && CritterCenter.Instance.EUTIMER_BEGAN_TIMESTAMP > 0 && timeeLeft > 0 && CritterCenter.Instance.paidUnlock!=true)
+			if(CritterCenter.IsFeatureExperimentOn && CritterCenter.Instance != null && CritterCenter.Instance.EUTIMER_BEGAN_TIMESTAMP > 0 && timeeLeft > 0 && CritterCenter.Instance.paidUnlock!=true)
 				return true;
 			else
 				return false;
