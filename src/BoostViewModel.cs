@@ -42,6 +42,7 @@ public class BoostViewModel : ViewModelBase
 	{
 		BoostManager.OnBoostActivated -= OnBoostsChanged;
 		BoostManager.OnBoostExpired -= OnBoostsChanged;				
+		base.OnDestroy();
 	}
 	
 	/// <summary>

@@ -57,6 +57,7 @@ public class Connect4EventV2_OrderBoardOfferViewModel : ViewModelBase
 		Connect4OfferSet.Connect4Solved -= OnConnect4Solved;
 		Connect4OfferSetManager.OfferSetInitialized -= OnOfferSetChanged;
 		Connect4OfferSetManager.OfferSetChanged -= OnOfferSetChanged;
+		base.OnDestroy();
 	}
 	
 	private void OnBoostUpdated(Boost boost)

@@ -49,6 +49,7 @@ public class Connect4EventV2_OrderBoardViewModel : ViewModelBase
 		
 		BoostManager.OnBoostActivated -=  OnBoostActivated;
 		BoostManager.OnBoostExpired -= OnBoostExpired;
+		base.OnDestroy();
 	}
 	
 	private void HandleQuestEvent(string questId, SVQuestEventType eventType)

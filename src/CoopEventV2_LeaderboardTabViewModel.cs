@@ -61,6 +61,7 @@ public class CoopEventV2_LeaderboardTabViewModel : ViewModelBase
 	void OnDestroy()
 	{
 		CoopChallengeManager.OnCoopMetaUpdated -= UpdateLeaderboard;
+		base.OnDestroy();
 	}
 
 	public IEventTypeV2Context getEventContext

@@ -54,6 +54,7 @@ public class CoopEventV2_OrderTabViewModel : ViewModelBase
 		BoostManager.OnBoostExpired 				-= OnBoostExpired;
 		
 		CoopChallengeManager.OnCoopMetaUpdated 		-= OnCoopMetaUpdated;
+		base.OnDestroy();
 	}
 
 	private void OnCoopMetaUpdated()

@@ -35,6 +35,7 @@ public class CraftingEventV2_EndMOTDViewModel : EventV2_MOTDViewModel<CraftingEv
 	{
 		if(_machine != null)
 			_machine.Transitioned -= OnStateTransition;
+		base.OnDestroy();
 	}
 	
 	private void OnStateTransition(object sender, Solid.State.TransitionedEventArgs e)

@@ -29,6 +29,7 @@ public class CraftingEventV2_GEM_ProgressViewModel : EventV2_GEM_ProgressViewMod
     {
         TormeVexNotifications.QuestEvent -= OnQuestEvent;
 		TormeVexNotifications.ResourceChanged -= OnResourceChanged;
+		base.OnDestroy();
     }
     
     private void OnQuestEvent(string questId, SVQuestEventType questEventType)

@@ -28,6 +28,7 @@ public class CraftingEventV2_GEM_RewardViewModel : ViewModelBase
     private void OnDestroy()
     {
         TormeVexNotifications.QuestEvent -= OnQuestEvent;
+        base.OnDestroy();
     }
     
     private void OnQuestEvent(string questId, SVQuestEventType eventType)

@@ -34,6 +34,7 @@ public class CritterCollectionCell : ViewModelBase
 	public void OnDestroy()
 	{
 		unsubscribeNewCritters();
+		base.OnDestroy();
 	}
 
 	public string Name

@@ -30,6 +30,7 @@ public class CritterHabitatCell : ViewModelBase
 	public void OnDestroy()
 	{
 		unsubscribeNewCritters();
+		base.OnDestroy();
 	}
 	
 	public bool Selected 

@@ -64,6 +64,7 @@ public class CritterHabitatFeedCell : ViewModelBase
 	void OnDestroy()
 	{
 		TormeVexNotifications.ResourceChanged -= HandleResourceChanged;
+		base.OnDestroy();
 	}
 
 	/// <summary>

@@ -79,6 +79,7 @@ public class CrittersEUMOTD : ViewModelBase, IMotdData
         // Close is also tracked from OnCloseClick, so a close by button is counted twice.
         if (StatManager.Instance != null)
             StatManager.Instance.TrackCount("hud_clicks", "dialog", "motd_critters_intro", "close", 1);
+        base.OnDestroy();
     }
 
     void Update()

@@ -76,6 +76,7 @@ public class CropSeedWindow : ViewModelBase
 		
 		if(CropSeedWindow.CropWindowDestroyed != null)
 			CropSeedWindow.CropWindowDestroyed();
+		base.OnDestroy();
 	}
 
 	void OnVisitModeChanging (bool visit)

@@ -68,7 +68,7 @@ public class EventBoardEventViewModel : ViewModelBase, IMotdData
     private void OnDestroy()
     {
         EventBoardManager.NewCurrentEvent -= OnNewCurrentEvent;
-
+        base.OnDestroy();
     }
 
     public override void Initialize(ViewModelBase parent, params object[] models)

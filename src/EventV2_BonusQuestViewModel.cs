@@ -48,6 +48,7 @@ public class EventV2_BonusQuestViewModel : ViewModelBase
     private void OnDestroy()
     {
         TormeVexNotifications.QuestEvent -= OnQuestEvent;
+        base.OnDestroy();
     }
 
     private void OnQuestEvent(string questId, SVQuestEventType questEventType)

@@ -53,6 +53,7 @@ public class ExplorerIntroDialog : ViewModelBase, IDataInitializer
         {
             GameProtoActions.ToggleHUD(true);
         }
+        base.OnDestroy();
     }
 
     public string coloredName

@@ -135,6 +135,7 @@ public class FarmSceneDialog : ViewModelBase
 		RuinBehavior.RuinBehaviorDestroyed -= OnRuinDestroyed;
 		HeroBehavior.TempHeroExpired -= OnTempHeroExpired;
 		GameProtoActions.ToggleHUD(true);
+		base.OnDestroy();
 	}
 
 	#region TWEEN_IN_OUT_CODE	

@@ -138,6 +138,7 @@ public class FarmSceneRewardCell : ViewModelBase
 			_tooltip.Hide();
 			_tooltip = null;
 		}
+		base.OnDestroy();
 	}
 
 	private void OnPress(bool pressed)

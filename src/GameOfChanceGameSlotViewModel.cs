@@ -46,6 +46,7 @@ public class GameOfChanceGameSlotViewModel : ViewModelBase
 	void OnDestroy(){
 		TormeVexNotifications.ResourceChanged -= HandleResourceChanged;
 		GameOfChanceManager.GamePlayed -= HandleGamePlayed;
+		base.OnDestroy();
 	}
 	
 	void HandleGamePlayed(string gameId){

@@ -117,6 +117,7 @@ public class GameOfChanceRewardViewModel : ViewModelBase {
         GameOfChanceModel.PickMoreRewardsEvent -= HandlePickMoreRewardsEvent;
         UIAnimationBinder.AnimationComplete -= HandleAnimationComplete;
         GameOfChanceSlotMachineViewModel.ShuffleButtonPressed -= HandleShuffleButtonPressed;
+        base.OnDestroy();
     }
 
     /// <summary>

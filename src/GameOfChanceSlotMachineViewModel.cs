@@ -100,6 +100,7 @@ public class GameOfChanceSlotMachineViewModel : ViewModelBase, IHardwareBackButt
 
         TormeVexNotifications.ResourceChanged -= OnResourceChanged;
         TreasureKeyPopUp.TreasureKeyPopUpOpened -= HandleTreasureKeyPopUpOpened;
+        base.OnDestroy();
     }
 
     private void OnResourceChanged(string inventoryName, string itemName, int amount, int delta, bool updateHud)

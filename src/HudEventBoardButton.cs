@@ -72,6 +72,7 @@ public class HudEventBoardButton : ViewModelBase
 		EventBoardManager.NewCurrentEvent -= OnNewCurrentEvent;
 		TormeVexNotifications.ResourceChanged -= OnResourceChanged;
 		HUDWidgetPriorityHandler.HudWidgetDisabled -= OnHudWidgetDisabled;
+		base.OnDestroy();
 	}
 
 	public void OnNewCurrentEvent(EventBoardEvent currentEvent, EventBoardEvent lastEvent)

@@ -144,6 +144,7 @@ public class MillRecipeCell : ViewModelBase
     void OnDestroy()
     {
         TormeVexNotifications.ResourceChanged -= new TormeVexNotifications.ResourceChangedHandler(HandleResourceChanged);
+        base.OnDestroy();
     }
 
     void HandleResourceChanged( string inventoryName, string itemName, int amount, int delta, bool updateHud = true )

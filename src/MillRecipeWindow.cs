@@ -75,6 +75,7 @@ public class MillRecipeWindow : ViewModelBase
         {
             MillWindowDestroyed();
         }
+        base.OnDestroy();
     }
 
 	void Update()

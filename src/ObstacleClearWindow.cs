@@ -42,6 +42,7 @@ public class ObstacleClearWindow : ViewModelBase
 		{
 			LockManager.Instance.Release(hudRegionLock);
 		}
+		base.OnDestroy();
 	}
 
 	public void Setup(GameObject target, HashSet<GameObject> worldEntitiesGroup, ProtoObstacles data)

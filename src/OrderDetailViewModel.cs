@@ -62,6 +62,7 @@ public class OrderDetailViewModel : ViewModelBase
         // Rewards still pending when the view closes are shown on destroy so the player still sees
         // them.
         FakeDoober();
+        base.OnDestroy();
     }
 
     protected virtual void RegisterCallbacks()

@@ -64,6 +64,7 @@ public class OrderboardViewModel : ViewModelBase
         AbstractOrderboard.OrderUpdated -= OnOrderUpdated;
         TormeVexNotifications.ResourceChanged -= OnResourceChanged;
         OrderCellViewModel.OrderSelected -= OnOrderSelected;
+        base.OnDestroy();
     }
 
     public override void Initialize(ViewModelBase parent, params object[] models)

@@ -29,6 +29,7 @@ public class PurchaseMOTDSlotViewModel : ViewModelBase {
     private void OnDestroy()
     {
         GameMECOManager.PurchaseSuccessful -= OnPurchaseSuccessful;
+        base.OnDestroy();
     }
 
 #region External Methods

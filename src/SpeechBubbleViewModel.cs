@@ -23,6 +23,7 @@ public class SpeechBubbleViewModel : ViewModelBase
 	
 	void OnDestroy()
 	{
+		base.OnDestroy();
 	}
 	
 	void OnBoostsChanged(Boost boost)

@@ -53,6 +53,7 @@ public class WCTournament_LeaguePromoteViewModel : ViewModelBase
     {
         Button.Clicked -= DooberRewards;
         GenericTouchListener.Instance.OnClick -= OnClickAnywhere;
+        base.OnDestroy();
     }
 
     public void SetCloseCallback(System.Action cb)

@@ -82,6 +82,7 @@ public class WCTournament_LeagueTabViewModel : ViewModelBase
 		{
 			_parent.PropertyChanged -= OnParentPropertyChanged;
 		}
+		base.OnDestroy();
 	}
 
 	private void OnQuestEvent(string questId, SVQuestEventType eventType)

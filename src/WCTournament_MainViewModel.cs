@@ -66,6 +66,7 @@ public class WCTournament_MainViewModel : ViewModelBase
 		LeaderboardManager.OnLeaderboardUnlocked -= LeaderboardManager_OnLeaderboardEnded;
 		LeaderboardManager.OnLeaderboardStarted -= LeaderboardManager_OnLeaderboardEnded;
 		WeeklyChallengeEventV2_GEM_MainViewModel.OnLeaderboardConnectionChanged -= OnLeaderboardConnectionChanged;
+		base.OnDestroy();
 	}
 
 	private void OnLeaderboardConnectionChanged(bool flag)

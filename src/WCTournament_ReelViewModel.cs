@@ -110,6 +110,7 @@ public class WCTournament_ReelViewModel : ViewModelBase
 
         OnSpinStart -= WCTournament_ReelViewModel_OnSpinStart;
         OnSpinComplete -= WCTournament_ReelViewModel_OnSpinComplete;
+        base.OnDestroy();
     }
 
     #region Spin Action

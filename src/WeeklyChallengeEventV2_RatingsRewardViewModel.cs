@@ -58,6 +58,7 @@ public class WeeklyChallengeEventV2_RatingsRewardViewModel : ViewModelBase
 	public void OnDestroy()
 	{
 		EventV2Manager.OnEventTransition -= onStateChange;
+		base.OnDestroy();
 	}
 
 	/// <summary>

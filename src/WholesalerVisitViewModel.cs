@@ -69,6 +69,7 @@ public class WholesalerVisitViewModel : ViewModelBase
             // Restores the visit HUD when the dialog goes away.
             VisitState.Instance.SetupHud();
         }
+        base.OnDestroy();
 	}
 
     public SocialHelpRequest[]  CurrentOrderModels
