@@ -4,8 +4,8 @@ public abstract class EventV2ActiveForAllState<TriggerType, ContextType> : Event
     where ContextType : class, IEventTypeV2Context
 {
     /// <summary>
-    /// Set by RegisterHandlers and never cleared here, so a later entry on the same instance skips
-    /// registration unless a subclass resets it in UnregisterHandlers.
+    /// Set by RegisterHandlers and cleared in DoExiting, so a later entry on the same instance
+    /// registers the handlers again.
     /// </summary>
     bool registeredHandlers = false;
 
@@ -53,6 +53,7 @@ public abstract class EventV2ActiveForAllState<TriggerType, ContextType> : Event
         Log("DoExiting()");
 
         UnregisterHandlers();
+        registeredHandlers = false;
     }
 
     protected virtual void RegisterHandlers()
