@@ -26,6 +26,7 @@ public class EventV2BonusQuestManager : IDisposable
         }
 
         _bonusQuests = bonusQuests;
+        HasBonusQuests = true;
         // The quest protos are looked up once here, so later reads use these references rather
         // than a fresh database lookup.
         _bonusProtoQuests = new ProtoQuest[_bonusQuests.Length];//store them aside so we dont have to deal with DB diffs
