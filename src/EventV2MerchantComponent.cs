@@ -320,6 +320,10 @@ public class EventV2MerchantComponent : MerchantManagerComponent, IUserBlobCallb
         // The replacement keeps the old slot's index; an out-of-range index still builds an offer
         // but it isn't stored in the list.
         MerchantOffer newOffer = GetNewOffer(oldOfferIndex);
+        if (newOffer == null)
+        {
+            return null;
+        }
         newOffer.index = oldOfferIndex;
         newOffer.state = isActiveImmediately ? string.Empty : WAIT_STATE;
         if (!isActiveImmediately)
