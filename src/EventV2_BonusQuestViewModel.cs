@@ -76,7 +76,7 @@ public class EventV2_BonusQuestViewModel : ViewModelBase
     {
         get
         {
-            if (_eventContext != null)
+            if (_eventContext != null && _eventContext.BonusQuestManager != null)
             {
                 ProtoQuest activeQuest = _eventContext.BonusQuestManager.CurrentBonusQuest;
                 if (activeQuest != null)
@@ -224,7 +224,7 @@ public class EventV2_BonusQuestViewModel : ViewModelBase
     {
         get
         {
-            if (_eventContext != null)
+            if (_eventContext != null && _eventContext.BonusQuestManager != null)
             {
                 ProtoQuest activeQuest = _eventContext.BonusQuestManager.CurrentBonusQuest;
                 if (activeQuest != null)
@@ -246,7 +246,7 @@ public class EventV2_BonusQuestViewModel : ViewModelBase
     {
         get
         {
-            if (_eventContext != null)
+            if (_eventContext != null && _eventContext.BonusQuestManager != null)
             {
                 ProtoQuest activeQuest = _eventContext.BonusQuestManager.CurrentBonusQuest;
                 if (activeQuest != null)
