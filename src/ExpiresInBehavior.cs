@@ -58,6 +58,10 @@ public class ExpiresInBehavior : SVTouchBehavior, IUserBlobCallbacks2
                 }
             }
         }
+        else if (autoExpire)
+        {
+            StartSchedulerProcess();
+        }
     }
 
     private void StartSchedulerProcess()
@@ -89,6 +93,7 @@ public class ExpiresInBehavior : SVTouchBehavior, IUserBlobCallbacks2
 
     void OnDestroy ()
     {
+        KillSchedulerProcess();
         MillStage.ObjectWaitStarted -= MillStage_ObjectWaitStarted;
         TuningManager.OnTuningTimestampChanged -= OnTuningTimestampChanged;
     }
@@ -113,6 +118,10 @@ public class ExpiresInBehavior : SVTouchBehavior, IUserBlobCallbacks2
             if (ExpirationTimestamp == 0)
             {
                 ResetExpiration();
+                if (autoExpire)
+                {
+                    StartSchedulerProcess();
+                }
             }
             MillStage.ObjectWaitStarted -= MillStage_ObjectWaitStarted;
         }
