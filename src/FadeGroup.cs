@@ -60,6 +60,11 @@ public class FadeGroup : MonoBehaviour
 
 	private void Color ( HashSet<UIWidget> done, float alpha )
 	{
+		if ( AlphaControlWidget != null )
+		{
+			done.Add(AlphaControlWidget);
+			if ( Alpha != AlphaControlWidget.alpha ) { Alpha = AlphaControlWidget.alpha; }
+		}
 		// Alphas multiply down nested groups, e.g. parent 0.5 and child 0.5 give 0.25.
 		alpha *= (this.AnimatedAlpha * this.Alpha);
 		if ( childFadeGroups == null ) {childFadeGroups = GetComponentsInChildren<FadeGroup>();}
@@ -102,6 +107,8 @@ public class FadeGroup : MonoBehaviour
 				foreach ( var i in childClipped3DModels )
 				{
 					if ( i == null ) { continue; }
+					var owner = NearestGroup ( i.transform );
+					if ( owner != null && owner != this && owner.include3D ) { continue; }
 					
 					i.tint.a = alpha;
 					if ( i.renderer != null )
@@ -121,6 +128,8 @@ public class FadeGroup : MonoBehaviour
 			if ( childMeshRenderers == null ) {childMeshRenderers = GetComponentsInChildren<MeshRenderer>();}
 			foreach ( var i in childMeshRenderers )
 			{
+				var owner = NearestGroup ( i.transform );
+				if ( owner != null && owner != this && owner.include3D ) { continue; }
 				var model = i.GetComponent<Clipped3DModel>();
 				if ( model == null )
 				{
@@ -133,6 +142,8 @@ public class FadeGroup : MonoBehaviour
 			if ( childSkinnedMeshRenderers == null ) {childSkinnedMeshRenderers = GetComponentsInChildren<SkinnedMeshRenderer>();}
 			foreach ( var i in childSkinnedMeshRenderers )
 			{
+				var owner = NearestGroup ( i.transform );
+				if ( owner != null && owner != this && owner.include3D ) { continue; }
 				var model = i.GetComponent<Clipped3DModel>();
 				if ( model == null )
 				{
@@ -140,6 +151,17 @@ public class FadeGroup : MonoBehaviour
 				}
 			}
 		}
+	}
+	
+	private FadeGroup NearestGroup ( Transform t )
+	{
+		while ( t != null )
+		{
+			var g = t.GetComponent<FadeGroup>();
+			if ( g != null ) { return g; }
+			t = t.parent;
+		}
+		return null;
 	}
 	
 	public static void ClearAlpha()
