@@ -261,6 +261,7 @@ public class FarmHandAnimController : MonoBehaviour
                 }
                 else
                 {
+                    _scaleTweener.Reset();
                     character.transform.localScale = _characterScale;
                     character.SetActive(_farmHand.RenderFlag);
                 }
