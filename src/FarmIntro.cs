@@ -24,6 +24,10 @@ public class FarmIntro : MonoBehaviour
     private void OnDestroy()
     {
         HUDTween.RaiseReset(HUDTweenType.disperse);
+        if (_ruinId != null && Camera.main != null)
+        {
+            PanCamera(false);
+        }
     }
 
     private void PanCamera(bool into)
