@@ -75,6 +75,7 @@ public class FarmSceneDialog : ViewModelBase
 	public GameObject PrevButton;
 	public GameObject NextButton;
 	
+	private Transform _hintArrowParent;
 	private float arrowTime = 0f;	//positive if the arrow needs to remain visible, negative if it's been visible and NOT holding.
 	private float heldTime = 0f;
 	private bool arrowHeld = false;
@@ -260,15 +261,13 @@ public class FarmSceneDialog : ViewModelBase
             if (_ruinObject.FarmHand_Positions != null)
             {
                 // Regular pedestals come first in the pedestal list, capped by the slot count.
-                // Unique pedestals follow after all regular positions.
+                // Unique pedestals follow after all regular slots.
                 UpdatePedastals(_ruinObject.FarmHand_Positions, 0, Mathf.Min(_ruinObject.NumHeroSlots, _ruinObject.FarmHand_Positions.Length));
             }
             if (_ruinObject.Unique_FarmHand_Positions != null)
             {
-                // The unique pedestals start at the length of the regular position array, which
-                // assumes that array exists and has as many entries as there are regular
-                // pedestals.
-                UpdatePedastals(_ruinObject.Unique_FarmHand_Positions, _ruinObject.FarmHand_Positions.Length, -1);
+                // The unique pedestals start after the regular pedestals, one per hero slot.
+                UpdatePedastals(_ruinObject.Unique_FarmHand_Positions, _ruinObject.NumHeroSlots, -1);
             }
         }
     }
@@ -598,10 +597,7 @@ public class FarmSceneDialog : ViewModelBase
 					}
 				}
 			}
-			if (expiring == false)
-			{
-				ExpiringGroup.SetActive(false);
-			}
+			ExpiringGroup.SetActive(expiring);
 			
 		}
 		
@@ -956,6 +952,12 @@ public class FarmSceneDialog : ViewModelBase
 	void ClearSpawnedObjects()
 	{
 		//Destroy Main Objects
+		if (_hintArrowParent != null)
+		{
+			hintArrow.transform.parent = _hintArrowParent;
+			hintArrow.transform.localPosition = originalHintArrowLocalPosition;
+			hintArrow.SetActive(false);
+		}
 		NGUITools.DestroyChildren(ScrollGrid.transform);
 		if (_currentRewards != null && _currentRewards.Count > 0)
 		{
@@ -1796,6 +1798,10 @@ public class FarmSceneDialog : ViewModelBase
         	_currentlySelectedHero = hero.ProtoHero.id;
             SetSilhouette(hero.ProtoHero);
             hintArrow.SetActive(true);
+            if (_hintArrowParent == null)
+            {
+                _hintArrowParent = hintArrow.transform.parent;
+            }
             hintArrow.transform.parent = hero.transform;
             hintArrow.transform.localScale = Vector3.one;
     		hintArrow.transform.localPosition = new Vector3(180f, 0f, 0f);    	    
@@ -1828,6 +1834,8 @@ public class FarmSceneDialog : ViewModelBase
         if (_ruinObject != null)
         {
             _ruinObject.FastFinish.OnDestroyDialog();
+            _ruinObject.SetFader(_ruinObject.IsExploring);
+            SVGameNotifications.RaiseAdventureDialogEvent(_ruinObject.ProtoData.id, "closed");
         }
 
         RuinBehavior previousPOI = this._ruinObject;
@@ -1851,6 +1859,8 @@ public class FarmSceneDialog : ViewModelBase
         if (_ruinObject != null)
         {
             _ruinObject.FastFinish.OnDestroyDialog();
+            _ruinObject.SetFader(_ruinObject.IsExploring);
+            SVGameNotifications.RaiseAdventureDialogEvent(_ruinObject.ProtoData.id, "closed");
         }
         RuinBehavior nextPOI = this._ruinObject;
         RuinBehavior[] availablePOIs = RuinBehavior.GetUnlockedRuinEntities();
