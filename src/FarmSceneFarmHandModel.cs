@@ -335,8 +335,7 @@ public class FarmSceneFarmHandModel : MonoBehaviour
 	
 	public void Hide()
 	{
-		_state = State.HIDDEN;
-		FreeHero();
+		SetState(State.HIDDEN);
 	}
 	
 	/// <summary>
