@@ -200,7 +200,7 @@ public class FarmSceneItemCell : MonoBehaviour
 					inventory.Add( itemToGive.Key, itemToGive.Value, "POIRequirements", false, _ruinObject.ProtoData != null ? _ruinObject.ProtoData.id : string.Empty, true );
 				}
 
-				RaiseAdventureRequirementsBuyout( hardCostCurrency, itemCost, _ruinObject.ProtoData.id, missingItems.Keys.ToArray(), missingItems.Values.ToArray() );
+				RaiseAdventureRequirementsBuyout( hardCostCurrency, itemCost, _ruinObject.ProtoData != null ? _ruinObject.ProtoData.id : string.Empty, missingItems.Keys.ToArray(), missingItems.Values.ToArray() );
 
 				string itemID = ( _ruinObject != null && _ruinObject.ProtoData != null ) ? "POI - " + _ruinObject.ProtoData.id : string.Empty;
 				inventory.Remove( hardCostCurrency, itemCost, "POIRequirements", itemID + " items- " + string.Join( ",", itemsNeeded.Keys.ToArray() ) );
