@@ -245,11 +245,10 @@ class FarmSceneSlots
         {
             if (!_allHeroes.Contains(heroCell))
             {
-                // When full, the hero at the found index in _allHeroes is evicted, which is not
-                // necessarily the one drawn in that slot.
+                // When full, the regular hero drawn in the found slot is evicted.
                 if (AllSlotsFilled())
                 {
-                    OnDrag(_allHeroes[slotIndex]);
+                    OnDrag(_heroes[slotIndex]);
                 }
 
                 if (_uniqueSlots.ContainsKey(heroCell.ProtoHero.id))
