@@ -889,7 +889,7 @@ public class FarmStorageManager : MonoBehaviour
 			typeToFetch = FarmStorageType.Barn;
 		else if (requestedType == "silo")
 			typeToFetch = FarmStorageType.Silo;
-		else if (requestedType == "backPorch")
+		else if (requestedType == "backporch")
 			typeToFetch = FarmStorageType.BackPorch;
 
 		return typeToFetch;
