@@ -114,7 +114,7 @@ public class FastFinish : SVFastFinish, ICustomUpdate
 		void Start()
 		{
 			_pollutedLayer = LayerMask.NameToLayer("Polluted");
-			_anchor = PickTargetOverride;
+			_anchor = PickTargetOverride != null ? PickTargetOverride : _anchor;
 			RegisterForUpdate();
 		}
 		
@@ -222,7 +222,7 @@ public class FastFinish : SVFastFinish, ICustomUpdate
 				// The setting is a ';'-separated list of floats. float.Parse throws on any entry
 				// it cannot read, and the array length follows the setting. Cost code reads
 				// indices 0 to 3, so non-default types need at least four entries.
-				_speedupCostCurveCoefficients = Array.ConvertAll(coeffStrings, float.Parse);
+				_speedupCostCurveCoefficients = Array.ConvertAll(coeffStrings, s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture));
 			}
 		}
 
@@ -288,8 +288,11 @@ public class FastFinish : SVFastFinish, ICustomUpdate
 						_pick = pickManager.SpawnPick(currentCountdownDuration, currentCountdownEndTime,
 								_anchor != null ? _anchor : transform, YOffset,
 								_pickIconName, pickClickTarget);
-						_pick.SetQueueItemIcons(_pickQueueIconNames);
-						_pick.forceAlwaysReady = _forcePickAlwaysReady;
+						if (_pick != null)
+						{
+							_pick.SetQueueItemIcons(_pickQueueIconNames);
+							_pick.forceAlwaysReady = _forcePickAlwaysReady;
+						}
 	
 						if (_pick != null)
 						{
@@ -531,7 +534,7 @@ public class FastFinish : SVFastFinish, ICustomUpdate
 		bool cleanUpSocialPicRef = false;
 		/// <summary>
 		/// Waits for the picture load, then gives up if the prompt was dismissed in the meantime.
-		/// Each texture it adds bumps the shared ref count once. cleanUpSocialPicRef lets OnDestroy
+		/// The first texture it adds bumps the shared ref count once. cleanUpSocialPicRef lets OnDestroy
 		/// release that count.
 		/// </summary>
 		IEnumerator setPic()
@@ -560,8 +563,11 @@ public class FastFinish : SVFastFinish, ICustomUpdate
 				tex.material = new Material(Shader.Find("Unlit/Transparent Colored"));
 				tex.material.mainTexture = imageHandle.Texture;
 				tex.transform.localScale = new Vector3(75f, 75f, 1f);
-				SVSocialPictureCache.Handle.TextureRefCount++;
-				cleanUpSocialPicRef = true;
+				if (!cleanUpSocialPicRef)
+				{
+					SVSocialPictureCache.Handle.TextureRefCount++;
+					cleanUpSocialPicRef = true;
+				}
 			}
 		}
 
