@@ -542,9 +542,9 @@ public class FauxLeaderboard : PeriodicLeaderboard
 			scores[i] = GetFinalScoreForThreshholdData(threshholds[i]);
 		}
 
-		if (useThreshholdData)
+		if (useThreshholdData && threshholds.Length > 0)
 		{
-			int minThreshManual = scores[numThreshholdScores - 1];
+			int minThreshManual = numThreshholdScores > 0 ? scores[numThreshholdScores - 1] : GetFinalScoreForThreshholdData(threshholds[0]);
 			int minThreshCheckpoint = GetFinalScoreForThreshholdData(threshholds[numThreshholdScores]);
 
 			//generate something below the end threshhold
