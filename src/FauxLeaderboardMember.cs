@@ -95,7 +95,7 @@ public class FauxLeaderboardMember : BaseLeaderboardMember
 		float maxSeen = 0;
 		float timeToSample = minTime;
 
-		for (int i = 0; i < NUM_SAMPLES_FOR_LOCAL_MAXIMA; i += 1)
+		for (int i = 0; i <= NUM_SAMPLES_FOR_LOCAL_MAXIMA; i += 1)
 		{
 			float candidateMax = _curveData.Evaluate(timeToSample);
 			if (candidateMax > maxSeen)
