@@ -30,7 +30,7 @@ public class FirstTimeIntroPanSequence : FirstTimeIntroSequence
 			IntroAutoContinue.Length);
 		
 		GameObject enabledOnPanObject = null;
-		TextingAudioSource = ChatTextAudio.GetComponent<AudioSource>();
+		TextingAudioSource = ChatTextAudio != null ? ChatTextAudio.GetComponent<AudioSource>() : null;
 		for (int i = 0; i < count; ++i)
 		{
 			bool panComplete = true;
