@@ -57,6 +57,7 @@ public class FiveMaxRewardsDialog : MonoBehaviour, IHardwareBackButtonHandler
 		_lootTableId = lootTableId;
 		_lootFlag = lootFlag;
 		_callback = callback;
+		CollectButton.OnActivateMethod = this.TapClickCallback;
 
 		if (_rewards != null)
 		{
