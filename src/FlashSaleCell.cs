@@ -130,11 +130,11 @@ public class FlashSaleCell : InAppPurchaseCurrencySaleCell
 		}
 
 		int percentOffValue = 0;
-		// The price label shows the percent off, not the returned cost.
+		// The price label shows the returned cost.
 		int cost = ItemManager.Instance.GetItemDiscount(marketItem, out percentOffValue);
 
 		//update the price label
-		priceLabel.text = percentOffValue.ToString();
+		priceLabel.text = cost.ToString();
 
 		return true;
 	}
