@@ -84,6 +84,9 @@ public sealed class ForcedMarketState : MarketState
 	
 	public override void OnExitState()
 	{
+		if (targetMarket != null)
+			toggleMarketCategoryTabEnable(true);
+
 		base.OnExitState();
 
 		if(_exitCallback != null)
