@@ -233,7 +233,11 @@ public class ForcedQuestZaldeLin : SVGameState
 	/// </summary>
 	private void OnDialogButtonAction(SVButtonAction button)
 	{		
-		if(button!= null && button.gameObject != null)
+		// handleDialog enables the colliders under the target too, so a button there counts.
+		Transform target = button != null ? button.transform : null;
+		while(target != null && !GameActionUtils.isValidPath(target.gameObject, validElement))
+			target = target.parent;
+		if(target != null)
         {
 			TormeVexNotifications.ButtonAction-= OnDialogButtonAction;
 			OnDialogButtonAction();
