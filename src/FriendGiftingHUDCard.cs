@@ -187,7 +187,7 @@ public class FriendGiftingHUDCard : MonoBehaviour
             }
 
             // An empty list shows the blank default each frame until friends are added.
-            while(_friends.Count == 0)
+            while(_friends != null && _friends.Count == 0)
             {
                 if (this == null)
                 {
@@ -196,6 +196,11 @@ public class FriendGiftingHUDCard : MonoBehaviour
                 
                 ProfilePicture.ShowDefault(null);
                 yield return null;
+            }
+
+            if (_friends == null)
+            {
+                continue;
             }
 
             if (null != _visualsAnchor)
