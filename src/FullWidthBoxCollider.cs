@@ -18,7 +18,7 @@ public class FullWidthBoxCollider : MonoBehaviour {
 			collider.size = new Vector3((Scale * fullScreenDimensions.x) / scale.x, Scale * collider.size.y, collider.size.z);
 			// Offsets the center by the object's local x so the collider stays screen-centred
 			// wherever the object sits.
-			collider.center = new Vector3(-localPosition.x, collider.center.y, collider.center.z);
+			collider.center = new Vector3(-localPosition.x / scale.x, collider.center.y, collider.center.z);
 		}
 		// One-shot: the size is computed only at Awake, so later screen changes are not followed.
 		Destroy(this);
