@@ -76,7 +76,7 @@ public class GameObjectOrderboardRecipientSwitch : MonoBehaviour
                     _isUnlocked = recipient.unlockExpression.EvaluateOrDefault(true);
                 }
             }
-            else
+            else if (string.IsNullOrEmpty(_orderboardRecipientId))
             {
                 // No recipient id means always unlocked. A missing orderboard keeps the previous
                 // value instead.
