@@ -34,7 +34,7 @@ public class GameObjectSwitch : MonoBehaviour
 				if (iconOverride.IsNotNullOrEmpty())
 				{
 					UIAtlas atlas = SVUIManager.Instance.GetAtlasForSpriteName(iconOverride);
-					UISprite sprite = pair.gameObject.GetComponentInChildren<UISprite>();
+					UISprite sprite = pair.gameObject.GetComponentInChildren<UISprite>(true);
 					sprite.atlas = atlas;
 					sprite.SetSprite(iconOverride, false);
 				}
