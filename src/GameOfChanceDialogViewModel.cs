@@ -60,6 +60,11 @@ public class GameOfChanceDialogViewModel : ViewModelBase
 		GameOfChanceManager.SocialDataUpdated -= HandleSocialDataUpdated;
 	}
 	
+	protected override void OnDestroy(){
+		Destroy();
+		base.OnDestroy();
+	}
+	
 	public ProtoGameOfChance[] getGames{
 		get{
 			if (_gocManager == null){
