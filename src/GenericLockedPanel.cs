@@ -71,6 +71,7 @@ public class GenericLockedPanel : MonoBehaviour
 	private bool _isFacebookOnly;
 	private int _unlockLevel;
 	private long _expireTime;
+	private bool _pushedMiniHud;
 	
 	public static event System.Action DialogClose;
 	
@@ -97,13 +98,14 @@ public class GenericLockedPanel : MonoBehaviour
 		// Add MiniHudState if it's not the current state
 		SVGameState state = SVGameStateManager.Instance.CurrentState();
 		MiniHudState miniHudState = MiniHudState.Instance;
-        // During the first-time tutorial the mini HUD is left untouched, yet OnDestroy still pops
-        // it.
+        // During the first-time tutorial the mini HUD is left untouched; OnDestroy pops it only if
+        // it was pushed here.
         if (!FTUEManager.IsFTUEActive()) {
             if (state == miniHudState) {
                 miniHudState.SetPosition(MiniHudState.MiniHudPosition.Left, true);
             } else {
                 SVGameStateManager.Instance.PushGameState(miniHudState);
+                _pushedMiniHud = true;
             }
         }
 	}
@@ -111,7 +113,7 @@ public class GenericLockedPanel : MonoBehaviour
 	private void OnDestroy() {
 		SVGameStateManager svgsm = SVGameStateManager.Instance;
 		MiniHudState miniHudState = MiniHudState.Instance;
-		if (svgsm != null && miniHudState != null) {
+		if (_pushedMiniHud && svgsm != null && miniHudState != null) {
 			svgsm.PopGameState(miniHudState);
 		}
 		
