@@ -250,7 +250,11 @@ public class HelpingHandDonateCell : MonoBehaviour
 			foreach(DropRate drop in _dropRates)
 			{
 				ProtoInventoryItem item = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(drop.Item);
-				// An item with no proto data would fail here, unlike the skip in the drop list.
+				// An item with no proto data is skipped, as in the drop list.
+				if(item == null)
+				{
+					continue;
+				}
 				parameters.Add("item" + i, item.GetItemNameToken());
 				i += 1;
 			}
