@@ -406,9 +406,9 @@ public class HeroHouse : SVTouchBehavior
                     }
                 }
             }
-            else if(visitingHeroes.Count >= freeIndex.Count)
+            else if(visitingHeroes.Count >= freeIndex.Count && lastLocation >= 0)
             {
-                freeIndex.Remove(lastLocation);
+                freeIndex.RemoveAt(lastLocation);
             }
         }
 		
