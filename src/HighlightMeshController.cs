@@ -10,7 +10,7 @@ public class HighlightMeshController : LandExpansionEffect
 {
 
     private HashSet<string> _lastHighlight;
-    private HashSet<string> _nextHighlight;
+    private HashSet<string> _nextHighlight = new HashSet<string>();
     private float _fade;
 
     [SerializeField] private Renderer _meshRenderer;
