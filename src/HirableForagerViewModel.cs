@@ -10,9 +10,9 @@ public class HirableForagerViewModel : ViewModelBase
 	{
 		base.Initialize(parent, models);
 
-		// A null model passes this check, and then the event subscriptions below throw on a null
+		// A null model fails this check, so the event subscriptions below are only made on a real
 		// reference.
-		if (models.Length != REQUIRED_ARGUMENT_COUNT || (!(models[0] is HirableForager) && models[0] != null))
+		if (models.Length != REQUIRED_ARGUMENT_COUNT || !(models[0] is HirableForager))
 		{
 			return;
 		}
