@@ -77,6 +77,7 @@ public class HudEventBoardButton : ViewModelBase
 
 	public void OnNewCurrentEvent(EventBoardEvent currentEvent, EventBoardEvent lastEvent)
 	{
+		_event = currentEvent;
 		NotifyPropertyChanged("isActive");
 	}
 
