@@ -59,7 +59,7 @@ public class IAPManager : MonoBehaviour, IUserBlobCallbacks2 {
 			ProtoInventoryItem currency = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(currency_names[i]);
 			if (currency != null)
 			{
-				if(min_level == 0 || currency.levelUnlock > min_level)
+				if(min_level == 0 || currency.levelUnlock < min_level)
 				{
 					min_level = currency.levelUnlock; 
 				}
