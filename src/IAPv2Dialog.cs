@@ -233,8 +233,8 @@ public class IAPv2Dialog : MonoBehaviour
 	{
 		_genericPages.Remove(page);
 		_specialPages.Remove(page);
-		// This destroys only the IAPPage component; the page's GameObject is left in place.
-		Destroy(page);
+		// This destroys the page's whole GameObject, not only the IAPPage component.
+		Destroy(page.gameObject);
 	}
 
 	/// <summary>
