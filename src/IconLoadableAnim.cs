@@ -58,7 +58,7 @@ public class IconLoadableAnim : MonoBehaviour
 		if(iconLocation.gameObject.transform.rotation.eulerAngles.y > 179 &&
 		   iconLocation.gameObject.transform.rotation.eulerAngles.y < 181)
 		{
-			RemoveIcon();		
+			iconLocation.transform.gameObject.SetActive(false);
 		}
 		else if(!_iconRemoved)
 		{
