@@ -165,11 +165,13 @@ public static class LambdaService
 
         commonHeaders.Add("app-id", WellezoConstants.AppId);
         commonHeaders.Add("network-id", "24");
-        // This line dereferences session even under app authentication, where session may be null.
-        // That throws before the try block starts.
-        commonHeaders.Add("network-player-id", WellezoConvert.ToStringInvariant(session.Zid));
-        commonHeaders.Add("zid", WellezoConvert.ToStringInvariant(session.Zid));
-        commonHeaders.Add("player-id", session.PlayerId);
+        // Under app authentication the session may be null; the session headers are then omitted.
+        if (session != null)
+        {
+            commonHeaders.Add("network-player-id", WellezoConvert.ToStringInvariant(session.Zid));
+            commonHeaders.Add("zid", WellezoConvert.ToStringInvariant(session.Zid));
+            commonHeaders.Add("player-id", session.PlayerId);
+        }
 
         try
         {
