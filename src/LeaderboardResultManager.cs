@@ -91,7 +91,7 @@ public class LeaderboardResultManager : MonoBehaviour
 											long startTime = meta.GetOrDefault<long>("start_time", 0);
 											long endTime = meta.GetOrDefault<long>("end_time", 0);
 
-											if (startTime != 0 && endTime != 0)
+											if (startTime != 0 && endTime != 0 && !_results.ContainsKey(leaderboardName))
 											{
 												var res = new LeaderboardResult();
 												res.RolloverTime = endTime;
@@ -264,6 +264,10 @@ public class LeaderboardResultManager : MonoBehaviour
 			{
 				float retry = (float)checkRewardsBlobRetry;
 				yield return new WaitForSeconds(retry);
+			}
+			else
+			{
+				yield return null;
 			}
 		}
 	}
