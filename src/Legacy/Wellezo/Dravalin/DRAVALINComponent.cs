@@ -189,7 +189,7 @@ namespace Legacy.Wellezo.Dravalin
 				{
 					callback.Invoke();
 				}
-				else if (error != null)
+				else if (!ok && error != null)
 				{
 					error.Invoke();
 				}
