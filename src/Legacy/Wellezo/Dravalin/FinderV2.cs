@@ -78,7 +78,7 @@ namespace Legacy.Wellezo.Dravalin
                 : base(result)
             {
                 ResponseContainer = rc;
-                Result = result.Response == null || rc == null
+                Result = result == null || result.Response == null || rc == null
                                  ? Result.NetworkFail
                                  : rc.Status != "success"
                                        ? Result.MethodFail

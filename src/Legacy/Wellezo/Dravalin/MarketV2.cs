@@ -50,10 +50,10 @@ namespace Legacy.Wellezo.Dravalin
         {
             protected CallbackArgs(ServiceClientResult<string> result)
             {
-                HttpResponse = result.Response;
+                HttpResponse = (result != null) ? result.Response : null;
                 // Only when a request was made and a response exists is the HTTP status taken
                 // here. Otherwise it stays 0.
-                HttpStatus = ((result.Request != null) && (HttpResponse != null)) ? HttpResponse.Status : default(int);
+                HttpStatus = ((result != null) && (result.Request != null) && (HttpResponse != null)) ? HttpResponse.Status : default(int);
             }
 
             public Result Result { get; protected set; }
@@ -78,7 +78,7 @@ namespace Legacy.Wellezo.Dravalin
                 // "0". A missing response always yields NetworkFail. A response with an empty body
                 // gets the placeholder container (StatusCode "1") from ParseResponseContainer and
                 // so yields MethodFail.
-                Result = ((result.Response != null) && (rc != null)) ? ((rc.StatusCode == "0") ? Result.Success : Result.MethodFail) : Result.NetworkFail;
+                Result = ((result != null) && (result.Response != null) && (rc != null)) ? ((rc.StatusCode == "0") ? Result.Success : Result.MethodFail) : Result.NetworkFail;
                 // The typed args recompute the status without the request check, so a response
                 // with no request still reports its status.
                 HttpStatus = (HttpResponse != null) ? HttpResponse.Status : default(int);
