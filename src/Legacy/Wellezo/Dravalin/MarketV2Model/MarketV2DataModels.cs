@@ -254,13 +254,13 @@ namespace Legacy.Wellezo.Dravalin.MarketV2Model
          int status_code = json.GetOrDefault("code", -1);
          List<object> dataArray = json.GetList<object>("data");
          // With a code other than 200 and empty or missing data, parsing goes on. A missing data
-         // list then makes the foreach throw.
+         // list is then read as empty.
          if (status_code != 200 && dataArray != null && dataArray.Count > 0)
          {
             return false;
          }
          
-         foreach (var jsonItem in dataArray)
+         foreach (var jsonItem in dataArray ?? new List<object>(0))
          {
             MarketDataModel item;
             if (DataModelHelpers.LoadJsonOrDefault(jsonItem, out item))
