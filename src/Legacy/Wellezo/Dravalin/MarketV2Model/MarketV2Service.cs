@@ -64,7 +64,7 @@ namespace Legacy.Wellezo.Dravalin.MarketV2Model
 
 		DELETE_NO_ROUND             = 2310,
 		DELETE_NOT_OWNED            = 2311,
-		DELETE_NOT_CLAIMED          = 312,
+		DELETE_NOT_CLAIMED          = 2312,
 
 		CLOSE_NOT_ACTIVE            = 2320,
 		CLOSE_NOT_OWNED             = 2321,
