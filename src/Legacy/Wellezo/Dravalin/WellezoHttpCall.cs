@@ -126,9 +126,9 @@ public delegate void WellezoHttpCallback(Request ZRequest);
 
 	public void ZGCallExternalEncodedPayload(string url, string payload=null, string method="GET", WellezoHttpCallback callback=null )
 	{
-		// Always passes true, so external calls also require a session and carry the Authorization
+		// Passes false, so external calls need no session and carry no Authorization
 		// header.
-		this.ZGCallEncodedPayload(url,payload,method,callback,true);
+		this.ZGCallEncodedPayload(url,payload,method,callback,false);
 	}
 
 	private void AddHeaderToWWWRequest(string name, string value, Request wwwRequest) {
