@@ -75,8 +75,8 @@ namespace Legacy.Wellezo.Dravalin
 
 
 			/// <summary>
-			/// timezone, repeatInterval, repeatCalendar, alertAction and applicationIconBadgeNumber
-			/// are never copied here, so setting them has no effect on the queued notification.
+			/// Copies the notification's fields into a dictionary keyed by LocalNotificationKeys
+			/// for the native side.
 			/// </summary>
 			public Dictionary<string, object> ToDictionary()
 			{
@@ -89,6 +89,31 @@ namespace Legacy.Wellezo.Dravalin
 				if(!string.IsNullOrEmpty(this.firedateunixts))
 				{
 					json.Add(LocalNotificationKeys.kFiredateunixts, this.firedateunixts);
+				}
+
+				if(!string.IsNullOrEmpty(this.timezone))
+				{
+					json.Add(LocalNotificationKeys.kTimezone, this.timezone);
+				}
+
+				if(!string.IsNullOrEmpty(this.repeatInterval))
+				{
+					json.Add(LocalNotificationKeys.kRepeatInterval, this.repeatInterval);
+				}
+
+				if(!string.IsNullOrEmpty(this.repeatCalendar))
+				{
+					json.Add(LocalNotificationKeys.kRepeatCalendar, this.repeatCalendar);
+				}
+
+				if(!string.IsNullOrEmpty(this.alertAction))
+				{
+					json.Add(LocalNotificationKeys.kAlertAction, this.alertAction);
+				}
+
+				if(!string.IsNullOrEmpty(this.applicationIconBadgeNumber))
+				{
+					json.Add(LocalNotificationKeys.kApplicationIconBadgeNumber, this.applicationIconBadgeNumber);
 				}
 
 				if(!string.IsNullOrEmpty(this.alertBody))
