@@ -555,6 +555,10 @@ namespace Legacy.Wellezo.Dravalin.ZLocalization {
 			{
 				resultString = "[" + key + "]";
 			}
+			if (resultString == null)
+			{
+				resultString = key;
+			}
 			return resultString;
 		}
 
@@ -589,8 +593,8 @@ namespace Legacy.Wellezo.Dravalin.ZLocalization {
 				// using the "defaultAttributes" as a key to see if this is a valid key
 				// will fault on nonsense messages.
 				object value;
-				// Only placeholders found in replacements move internalIndex forward. Non-token
-				// values add nothing to the hash but still take up an index.
+				// Every placeholder moves internalIndex forward. Non-token values add nothing to
+				// the hash but still take up an index.
 				if (replacements.TryGetValue(internalKey, out value)) {
 					LocalizerToken token = replacements[internalKey] as LocalizerToken;
 					if (token != null) {
@@ -615,8 +619,8 @@ namespace Legacy.Wellezo.Dravalin.ZLocalization {
 						}
 						tmpStringList.Add(token.Encode());
 					}
-					internalIndex++;
 				}
+				internalIndex++;
 			}
 			// The hash is the concatenated encodings of each token, in placeholder order. An empty
 			// hash means no tokens were found.
