@@ -89,8 +89,8 @@ namespace Legacy.Wellezo.Dravalin.ZLocalization
 				}
 
 				bool bAddSeperator = false;
-				attributeString.Capacity = 0;
 				attributeString.Length = 0;
+				attributeString.Capacity = 0;
 
 				foreach(string attribute in localAttributes)
 				{
@@ -161,7 +161,7 @@ namespace Legacy.Wellezo.Dravalin.ZLocalization
 			int counIndex = Array.IndexOf(COUNTS, plural);
 			int caseIndex = Array.IndexOf(CASES, cases);
 
-			if(genderIndex >= 0 || articleIndex >= 0 || counIndex >= 0 || caseIndex >= 0)
+			if(genderIndex >= 0 && articleIndex >= 0 && counIndex >= 0 && caseIndex >= 0)
 			{
 				// Example: "masc" (3) with "indefinite" (2) gives (3<<4)+2+48 = 98, the character
 				// 'b'.
