@@ -53,7 +53,7 @@ namespace Legacy.Wellezo.Dravalin.ZLocalization.Serializer
 						if(bundles[bundleName] is Dictionary<string, object>)
 						{
 							Dictionary<string, object> bundleObj = (Dictionary<string, object>)bundles[bundleName];
-							if(!(bundleObj["strings"] is Dictionary<string, object>))
+							if(!bundleObj.ContainsKey("strings") || !(bundleObj["strings"] is Dictionary<string, object>))
 							{
 								continue;
 							}
