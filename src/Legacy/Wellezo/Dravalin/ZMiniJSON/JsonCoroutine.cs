@@ -220,14 +220,15 @@ namespace Legacy.Wellezo.Dravalin.ZMiniJSON {
             }
 
             /// <summary>
-            /// Numbers without '.' come back as long, others as double: "42" gives 42L, "-0.5"
-            /// gives -0.5.
+            /// Integers without '.' that fit in a long come back as long, others as double: "42"
+            /// gives 42L, "-0.5" gives -0.5.
             /// </summary>
             object ParseNumber() {
                 string number = NextWord;
 
-                if (number.IndexOf( '.' ) == -1) {
-                    return Int64.Parse( number );
+                long parsedInt;
+                if (number.IndexOf( '.' ) == -1 && Int64.TryParse( number, NumberStyles.Integer, CultureInfo.InvariantCulture, out parsedInt )) {
+                    return parsedInt;
                 }
 
                 return Double.Parse( number, CultureInfo.InvariantCulture );
