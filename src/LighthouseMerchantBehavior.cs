@@ -177,8 +177,10 @@ public class LighthouseMerchantBehavior : SVTouchBehavior, IUserBlobCallbacks2 {
 
 	public static object GetMerchantLevel(ProtoExpressionEvalContext evalContext, object[] args)
 	{
-		// Throws if no lighthouse instance exists, unlike the open-state expression, which falls
-		// back.
+		// Falls back to level 0 if no lighthouse instance exists, like the open-state expression.
+		if (Instance == null) {
+			return 0;
+		}
 		return Instance.merchantLevel;
 	}
 
