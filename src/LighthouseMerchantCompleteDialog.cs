@@ -114,8 +114,9 @@ public class LighthouseMerchantCompleteDialog : MonoBehaviour, IHardwareBackButt
 				
 				StatManager.Instance.TrackEconomy(_rewards[i].Value, _rewards[i].Key, "inflow", "merchant", null, null, null);
 				// Doobers start at each reward icon's position, so the icon array must still be
-				// alive here.
-				var dooberGo = SVUIManager.Instance.CreateDooberForResource(_rewards[i].Key, _rewards[i].Value, RewardIcons[i].transform.position);
+				// alive here; an empty icon slot falls back to the dialog's position.
+				var iconTransform = RewardIcons[i] != null ? RewardIcons[i].transform : transform;
+				var dooberGo = SVUIManager.Instance.CreateDooberForResource(_rewards[i].Key, _rewards[i].Value, iconTransform.position);
 				
 				if(dooberGo != null)
 				{
@@ -124,11 +125,12 @@ public class LighthouseMerchantCompleteDialog : MonoBehaviour, IHardwareBackButt
 					
 					if(doober != null)
 					{
-						doober.transform.position = RewardIcons[i].transform.position;
+						doober.transform.position = iconTransform.position;
 						
 						// A doober is sized to a third of its icon's scale, so a 120 scale becomes
 						// 40.
-						doober.customSize = RewardIcons[i].transform.localScale.x / 3F;
+						if(RewardIcons[i] != null)
+							doober.customSize = RewardIcons[i].transform.localScale.x / 3F;
 						doober.PauseTime = 1F;
 						doober.DisperseOnMap = false;
 						doober.TextColor = new Color(0,0,0);
