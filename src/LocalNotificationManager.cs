@@ -562,10 +562,10 @@ public sealed class LocalNotificationManager : UnityEngine.MonoBehaviour
 		UpdateSettingsArray(this.tierFloors, "LocalNotifTierFloors");
 
 		string[] defaults = PelneVexDatabase.GetSettingAndSplit("DefaultBatchTimeBuckets", ',');
-		int[] localDefaults = new int[defaults.Length];
+		int[] localDefaults = new int[defaults != null ? defaults.Length : 0];
 		// With returnOnFailure, one unparsable entry makes the default bucket set invalid, so a
 		// "-" tier then keeps its current buckets.
-		bool bValidDefaults = UpdateSettingsArray(localDefaults, defaults, true);
+		bool bValidDefaults = defaults != null && UpdateSettingsArray(localDefaults, defaults, true);
 
 		// The setting holds one entry per tier separated by ';', each a comma list of seconds. "-"
 		// selects the default buckets.
@@ -835,7 +835,7 @@ public sealed class LocalNotificationManager : UnityEngine.MonoBehaviour
 			
 			// The day offset mod 7 is matched against cycle values, so the chosen slot repeats
 			// weekly. Example: with daysToExpand = 3, days 3, 10, 45 and so on get Expand.
-			if ((daysFromNow % 7) == daysToExpand)
+			if ((daysFromNow % 7) == daysToExpand && lastHasExpandableLand)
 			{
 				notifType = "Expand";
 				if (!ZLoc.Exists("App", "Reactivation_Expand" + exp_notifSuffix))
