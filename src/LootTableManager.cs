@@ -227,7 +227,7 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 			int num = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, value2 * args.Multiple, BoostModifierType.LootTable_DropAmount, dictionary3, args.LootTableName, item.Key);
 			num = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, num, BoostModifierType.LootTableGroup_DropMultiplier, dictionary3, args.LootTableName, item.Key);
 			string text = BoostManager.ApplyBoostOverride(args.BoostOverrides, item.Key, BoostModifierType.LootTable_BonusHeroDropRate, args.LootTableName, item.Key, args.Heroes);
-			text = BoostManager.ApplyBoostOverride(args.BoostOverrides, item.Key, BoostModifierType.AsymPartDrop, args.LootTableName, item.Key, args.Heroes);
+			text = BoostManager.ApplyBoostOverride(args.BoostOverrides, text, BoostModifierType.AsymPartDrop, args.LootTableName, item.Key, args.Heroes);
 			// Records how much of each item came from each boost. SpawnDoobersAt relies on this to
 			// split the boosted part off from the base spray.
 			if (lootBoostAmounts != null)
@@ -476,7 +476,7 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 			Boost key = new Boost();
 			foreach (KeyValuePair<string, int> bonuse in bonuses)
 			{
-				dictionary[key].AddWith(bonuse.Key, bonuse.Value);
+				combinedBoostLoot.AddWith(bonuse.Key, bonuse.Value);
 			}
 		}
 		Scheduler scheduler = SchedulerManager.Instance.Scheduler();
@@ -768,7 +768,7 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 		foreach (ProtoHeroLootInfo protoHeroLootInfo in heroDrops)
 		{
 			// A hero drop with an empty hero string counts for any party.
-			if (value.FilterDrop(protoHeroLootInfo, default(LootArgs)) && (protoHeroLootInfo.hero == string.Empty || heroes.Contains(protoHeroLootInfo.hero)))
+			if (protoHeroLootInfo.item == itemName && value.FilterDrop(protoHeroLootInfo, default(LootArgs)) && (protoHeroLootInfo.hero == string.Empty || heroes.Contains(protoHeroLootInfo.hero)))
 			{
 				return true;
 			}
