@@ -97,9 +97,11 @@ public class MarketCardBoost : MarketCard
 
 		if (buyButton != null)
 		{
-			// A new UIButtonMessage is added on every SetMarketItem call, so calling it again for
-			// the same card leaves more than one handler that sends OnClickBuyBoost.
-			UIButtonMessage btnMsg = buyButton.gameObject.AddComponent<UIButtonMessage>();
+			// The UIButtonMessage is reused across SetMarketItem calls, so the same card keeps a
+			// single handler that sends OnClickBuyBoost.
+			UIButtonMessage btnMsg = buyButton.gameObject.GetComponent<UIButtonMessage>();
+			if (btnMsg == null)
+				btnMsg = buyButton.gameObject.AddComponent<UIButtonMessage>();
 			if (btnMsg != null)
 			{
 				btnMsg.target = this.gameObject;
@@ -152,7 +154,7 @@ public class MarketCardBoost : MarketCard
 			{
 				TempBoostActivatedLabel.text = SVTime.SecondsAsFormattedString((int)SVTime.SecondsUntil(boost.endTime), 2, "dhms%");
 			}
-			else
+			else if (boost == null || boost.HasExpired())
 			{
 				// Once the boost is gone or its end time has passed, the activated text is cleared
 				// and the countdown label switches to the expired text.
@@ -323,8 +325,8 @@ public class MarketCardBoost : MarketCard
 		// Activate boost
 		BoostManager.ActivateBoost(ItemId);
 
-		// Unlike the close above, this line has no null check on market.
-		string categoryId = market.GetMarketCategoryForItem(Item).categoryId;
+		// Like the close above, this line checks market for null.
+		string categoryId = market != null ? market.GetMarketCategoryForItem(Item).categoryId : null;
 
 		SVGameNotifications.RaiseMarketBuyComplete(ItemId, Item, categoryId);
 	}
@@ -361,11 +363,11 @@ public class MarketCardBoost : MarketCard
 			}
 
 			_tooltip = SVTooltip.AddTooltip(toolTipContainer, prefabInUse, durationText);
-			// This line sets offset before the null check that follows.
-			_tooltip.offset = new Vector3(toolTipOffset, 0f);
-			
+			// The offset is set once the tooltip exists.
 			if (_tooltip != null)
 			{
+				_tooltip.offset = new Vector3(toolTipOffset, 0f);
+
 				// Add scroll forwarding
 				UIForwardEvents forwarding = _tooltip.gameObject.GetComponent<UIForwardEvents>();
 				// Forwarding drag, press and click to the market's draggable panel keeps the list

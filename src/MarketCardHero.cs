@@ -531,11 +531,11 @@ public class MarketCardHero : MarketCard
       market.CloseByGesture();
     }
 
-    // Market is closed first but is used again here for paid items, so a paid purchase needs a
-    // market reference.
+    // Market is closed first but is used again here for paid items; without a market the
+    // category is null.
     if (!Item.isGranted)
     {
-      string category = market.GetMarketCategoryForItem(Item).categoryId;
+      string category = market != null ? market.GetMarketCategoryForItem(Item).categoryId : null;
       SVGameNotifications.RaiseMarketBuyComplete(ItemId, Item,category);
     }
 
@@ -627,11 +627,11 @@ public class MarketCardHero : MarketCard
       }
 
       _tooltip = SVTooltip.AddTooltip(toolTipContainer, selectedPrefab, locstr);
-      _tooltip.offset = new Vector3(toolTipOffset, 0);
 
       //Add forward event script for dragging
       if (_tooltip != null)
       {
+        _tooltip.offset = new Vector3(toolTipOffset, 0);
         UIForwardEvents forwardEvent = _tooltip.gameObject.GetComponent<UIForwardEvents>();
         if (forwardEvent == null && market != null && market.draggablePanel != null)
         {

@@ -196,11 +196,11 @@ public class MarketCardSpecialAnimal : MarketCard
 				}
 			}
 			_tooltip = SVTooltip.AddTooltip(toolTipContainer, tooltipObject, tooltipText);
-			_tooltip.offset = new Vector3(toolTipOffset, 0);
 
 			// tooltip is drag/clickable if we're actually in the market
 			if (_tooltip != null)
 			{
+				_tooltip.offset = new Vector3(toolTipOffset, 0);
 				UIForwardEvents uiForwardEvents = _tooltip.gameObject.GetComponent<UIForwardEvents>();
 				// Events are forwarded to the market's draggable panel so pressing the tooltip
 				// still scrolls the market.
