@@ -153,7 +153,9 @@ public class MarketCardHero : MarketCard
     // Register a BuyHero callback for the buy button
     if(buyButton != null)
     {
-      UIButtonMessage messager = buyButton.gameObject.AddComponent<UIButtonMessage>();
+      UIButtonMessage messager = buyButton.gameObject.GetComponent<UIButtonMessage>();
+      if(messager == null)
+        messager = buyButton.gameObject.AddComponent<UIButtonMessage>();
       if(messager != null)
       {
         messager.target = gameObject;

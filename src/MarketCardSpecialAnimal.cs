@@ -110,9 +110,20 @@ public class MarketCardSpecialAnimal : MarketCard
 
 		if (buyButton != null)
 		{
-			// A UIButtonMessage is added on every call, so repeated calls stack extra buy
-			// handlers.
-			UIButtonMessage uibuttonmessage = buyButton.gameObject.AddComponent<UIButtonMessage>();
+			// The buy UIButtonMessage is added once and reused when the card is set again.
+			UIButtonMessage uibuttonmessage = null;
+			foreach (UIButtonMessage existing in buyButton.gameObject.GetComponents<UIButtonMessage>())
+			{
+				if (existing.target == this.gameObject && existing.functionName == "OnClickBuyAnimal")
+				{
+					uibuttonmessage = existing;
+					break;
+				}
+			}
+			if (uibuttonmessage == null)
+			{
+				uibuttonmessage = buyButton.gameObject.AddComponent<UIButtonMessage>();
+			}
 			if (uibuttonmessage != null)
 			{
 				uibuttonmessage.target = this.gameObject;
