@@ -244,8 +244,9 @@ public class MarketV2Manager : MonoBehaviour
    /// </summary>
    public void OnEntitiesLoaded()
    {
-      // The client is looked up every time entities finish loading, and MessageReceived is added
-      // again each time. Repeat loads can therefore deliver each message more than once.
+      // The client is looked up every time entities finish loading, and MessageReceived is moved
+      // from the previous client to this one, so each message is delivered once.
+      if (_zoomClient != null) { _zoomClient.MessageReceived -= OnZoomMessageReceived; }
       _zoomClient = SVZoomClient.Instance;
       if (_zoomClient != null)
       {
@@ -388,20 +389,30 @@ public class MarketV2Manager : MonoBehaviour
    public static void UnfollowPlayers(IEnumerable<string> playerIds, Action<bool> callback = null)
    {
       List<String> pidsToUnfollow = new List<string>(0);
+      List<String> pidsReduced = new List<string>(0);
       if (playerIds != null)
       {
          foreach (var pid in playerIds)
          {
-            if (!string.IsNullOrEmpty(pid) && !pidsToUnfollow.Contains(pid))
+            if (!string.IsNullOrEmpty(pid) && !pidsToUnfollow.Contains(pid) && !pidsReduced.Contains(pid))
             {
-               pidsToUnfollow.Add(pid);
+               // Ids used more than once only have their usage count reduced.
+               if (_followedPlayerCounts.ContainsKey(pid) && _followedPlayerCounts[pid] > 1)
+               {
+                  UnregisterFollowedPlayer(pid);
+                  pidsReduced.Add(pid);
+               }
+               else
+               {
+                  pidsToUnfollow.Add(pid);
+               }
             }
          }
       }
       
       if (pidsToUnfollow.Count <= 0)
       {
-         if (callback != null) { callback(false); }
+         if (callback != null) { callback(pidsReduced.Count > 0); }
          return;
       }
       
@@ -414,8 +425,7 @@ public class MarketV2Manager : MonoBehaviour
          {
             foreach (var pid in pidsToUnfollow)
             {
-               // A successful batch removes 1 for every id. An id with count 2 stays followed
-               // locally, even though the server no longer follows it.
+               // A successful batch removes 1 for every id sent, each of which had count 1.
                UnregisterFollowedPlayer(pid);
             }
          }
