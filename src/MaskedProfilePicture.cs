@@ -129,10 +129,15 @@ public class MaskedProfilePicture : MonoBehaviour
 		
 		if (loadOnly)
 		{
+			if (loadingSpinner != null)
+			{
+				loadingSpinner.SetActive(false);
+			}
 			this.DefaultSprite.enabled = true;
 			yield break;
 		}
 
+		CleanupLoadedPicture();
 		UITexture ut = NGUITools.AddWidget<UITexture>(gameObject);
 		ut.material = new Material(Shader.Find("Unlit/Transparent Masked"));
 		ut.material.mainTexture = imageHandle.Texture;
