@@ -209,6 +209,10 @@ public class MerchantDialog : MonoBehaviour, IHardwareBackButtonHandler
 		{
 			go = NGUITools.AddChild(BundleItemGrid, MerchantBundleOfferCellPrefab);
 		}
+		else
+		{
+			go = NGUITools.AddChild(ItemGrid, MerchantOfferCellPrefab);
+		}
 
 		MerchantOfferCell cell = go.GetComponent<MerchantOfferCell>();
 		cell.waitSeconds = _merchant.GetWaitSeconds();
