@@ -885,16 +885,17 @@ public sealed class MerchantManager : MonoBehaviour, IUserBlobCallbacks2
             }
 
             // Rerolls until it finds a treasure absent from the current order. With no saved
-            // order, the first roll is kept. An empty treasure list throws here, and the catch
-            // returns null.
+            // order, or when every treasure is already on it, the first roll is kept. An empty
+            // treasure list throws here, and the catch returns null.
+            bool allRareOffered = _merchantOffers.ContainsKey(merchantId) && rareTreasures.All(t => _merchantOffers[merchantId].Any(x => x.itemId == t.id));
             while (rareItem == null)
             {
                 //snag our rare treasure item, skipping any already offered
-                int rareIndex = UnityEngine.Random.Range(1, rareTreasureCount) - 1;
+                int rareIndex = UnityEngine.Random.Range(0, rareTreasureCount);
                 rareItem = rareTreasures[rareIndex];
                 if (_merchantOffers.ContainsKey(merchantId))
                 {
-                    if (_merchantOffers[merchantId].Any(x => x.itemId == rareItem.id))
+                    if (!allRareOffered && _merchantOffers[merchantId].Any(x => x.itemId == rareItem.id))
                     {
                         rareItem = null;
                     }
@@ -1104,6 +1105,11 @@ public sealed class MerchantManager : MonoBehaviour, IUserBlobCallbacks2
                 {
                      //since we have null protos we should nuke the offer and regenerate it
                     offer = GetNewOffer(merchantId);
+                    if (offer != null)
+                    {
+                        offer.index = i;
+                        _merchantOffers[merchantId][i] = offer;
+                    }
                     offersChanged = true;
                 }
             }
