@@ -328,7 +328,7 @@ public class MerchantOfferCell : SVTouchGridCell
 		Dictionary<string, int> buyThroughRequirements = new Dictionary<string, int>();
 		// Only the first slotCount items are priced, so an offer with more items than visible
 		// slots is priced on the visible ones only.
-		for(int index = 0; index < this.slotCount; index++) {
+		for(int index = 0; index < Math.Min(this.slotCount, _itemId.Length); index++) {
 			buyThroughRequirements[_itemId[index]] = _itemRequirement[index];
 		}
 
@@ -378,13 +378,13 @@ public class MerchantOfferCell : SVTouchGridCell
 
 			string resourceNames = string.Empty;
 
-			// The confirmation callback charges the currency, removes whatever stock the player
-			// holds for each slot, then sells as a buy-through. Sell then skips removing the full
-			// requirement.
+			// The confirmation callback charges the currency, removes the stock the player holds
+			// for each slot up to its requirement, then sells as a buy-through. Sell then skips
+			// removing the full requirement.
 			inventory.Remove(costCurrency, crownCost, "MerchantOfferBuyThrough", ("merchant id- " + this.MerchantId));
 
 			// loop through all items in the offer
-			for (int index = 0; index < this.slotCount; index++)
+			for (int index = 0; index < Math.Min(this.slotCount, _itemId.Length); index++)
 			{
 				// get the amounf of items filled in the offer
 				int amountFilled = data.amount - this._itemInventory[index];
@@ -392,7 +392,7 @@ public class MerchantOfferCell : SVTouchGridCell
 				// append the resource name and amount to be sent for stats
 				string tempAppend = resourceNames;
 				resourceNames = tempAppend + this._itemId[index] + "," + amountFilled + "/" + data.amount + ";";
-				inventory.Remove(this._itemId[index], this._itemInventory[index], "MerchantOfferBuyThrough", ("merchant id- " + this.MerchantId + ". Resource- " + resourceNames));
+				inventory.Remove(this._itemId[index], Math.Min(this._itemInventory[index], this._itemRequirement[index]), "MerchantOfferBuyThrough", ("merchant id- " + this.MerchantId + ". Resource- " + resourceNames));
 			}
 			RaiseMerchantItemBuyout(data, (string)PelneVexDatabase.GetSetting("HardCostCurrency"), this.buyThroughCost, this.MerchantId, resourceNames);
 
@@ -458,9 +458,10 @@ public class MerchantOfferCell : SVTouchGridCell
 
 		bool result = true;
 
-        int[] numItems = new int[slotCount];
+        int count = Math.Min(slotCount, Math.Min(_itemId.Length, _itemRequirement.Length));
+        int[] numItems = new int[count];
 
-        for (int i = 0; i < slotCount; ++i)
+        for (int i = 0; i < count; ++i)
         {
 			numItems[i] = inventory != null ? inventory.GetCount(_itemId[i]) : 0;
 			result = result && (numItems[i] >= _itemRequirement[i]);
