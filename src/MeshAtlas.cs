@@ -74,7 +74,7 @@ public class MeshAtlas : MonoBehaviour {
             // the top right corner, not the bottom left, so we need to correct
             // the origin of the UVs)
             int bottom = atlas.texture.height - (sprite.y + sprite.height);
-            int right = (atlas.texture.width - sprite.x);
+            int right = sprite.x;
             int width = sprite.width;
             int height = sprite.height;
 
