@@ -25,7 +25,7 @@ public class MidLevelItemCell : MonoBehaviour
         // An explicit tooltip text wins over the item name.
         _tooltipText = toolText ?? (proto != null ? proto.GetItemName() : null);
 
-        if (Icon != null && itemManager != null)
+        if (Icon != null && itemManager != null && proto != null)
         {
 			string spriteName = proto.Icon ;
 				
@@ -56,7 +56,7 @@ public class MidLevelItemCell : MonoBehaviour
 
         }
 
-        if (Label != null)
+        if (Label != null && proto != null)
         {
             Label.text = Legacy.Wellezo.Dravalin.ZLocalization.ZLoc.T2(ZString.Dialogs, "MidLevel_Reward", new object[] {
                     "amount", amount,
