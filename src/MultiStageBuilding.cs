@@ -23,6 +23,7 @@ public class MultiStageBuilding : SVConstructableBuilding, IUserBlobCallbacks2
     List<ConstructionStage> _constructionStages = new List<ConstructionStage>(0);
     Dictionary<string, object> _stageData = new Dictionary<string, object>();
     bool _restoredFromBlob = false;
+    bool _finishing = false;
     IProtoMultiStageBuilding _item;
     public void Awake()
 	{
@@ -294,6 +295,7 @@ public class MultiStageBuilding : SVConstructableBuilding, IUserBlobCallbacks2
     {
         // The building's components stay disabled until ChangeToCompletedStage re-enables them.
         SVComponentUtil.DisableAllComponents(this.gameObject);
+        _finishing = false;
 
         IProtoMultiStageBuilding constructed = item;
         
@@ -359,6 +361,7 @@ public class MultiStageBuilding : SVConstructableBuilding, IUserBlobCallbacks2
 
     public override void FinishConstruction()
     {
+        _finishing = true;
         MultiStageConstructionSite constructionSite = _constructionSite.GetComponent<MultiStageConstructionSite>();
         if (constructionSite != null)
         {
@@ -445,6 +448,11 @@ public class MultiStageBuilding : SVConstructableBuilding, IUserBlobCallbacks2
         if (delay > 0.0f)
         {
             yield return new WaitForSeconds(delay);
+        }
+
+        if (_finishing)
+        {
+            yield break;
         }
 
         // The building is hidden even when the site is gone, so the player sees only the site
