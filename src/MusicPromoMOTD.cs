@@ -195,9 +195,16 @@ public class MusicPromoMOTD : MonoBehaviour, IMotdData
 	{
 		// Waits while the clip loads; a load that fails also ends the loop and Play is still
 		// attempted.
-		while (_audioSource != null && _audioSource.clip.loadState == AudioDataLoadState.Loading)
+		while (_audioSource != null && _audioSource.clip != null && _audioSource.clip.loadState == AudioDataLoadState.Loading)
 		{
 			yield return null;
+		}
+
+		if (_audioSource != null && _audioSource.clip == null)
+		{
+			UpdatePlayButton(true);
+			RestoreMuteStates();
+			yield break;
 		}
 
 		// It can happen that the song is already playing because the user spam-clicked
