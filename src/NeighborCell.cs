@@ -319,7 +319,9 @@ public class NeighborCell : MonoBehaviour {
         msg.functionName = "DismissMenu";
 
         // move context group to be on top of the neighorbar
-        contextGroup.transform.parent = _parentNeighborBar.gameObject.transform;
+        if (_parentNeighborBar != null) {
+            contextGroup.transform.parent = _parentNeighborBar.gameObject.transform;
+        }
         contextGroup.transform.position = gameObject.transform.position;
 
         _myContextIsUp = this;
