@@ -218,6 +218,10 @@ public sealed class NeighborVisitManager : MonoBehaviour, IUserBlobCallbacks2
 					yield return new WaitForSeconds(0.1f);
 				}
 			}
+			else
+			{
+				yield return new WaitForSeconds(0.1f);
+			}
 		}
 
 		// Runs once a second for the life of this component, turning seeds that were used on a
