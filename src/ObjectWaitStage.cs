@@ -114,7 +114,7 @@ public class ObjectWaitStage:ObjectStage
 
 	protected override void OnActivated()
 	{
-        RaiseObjectWaitStarted(this, GetComponent<SVDataScript>().ProtoInstanceName);
+        RaiseObjectWaitStarted(this, _dataScript != null ? _dataScript.ProtoInstanceName : null);
 		
 		// Start time is in unix seconds. For example, a start of 1000 and a wait of 60 give an end
 		// of 1060.
@@ -203,7 +203,7 @@ public class ObjectWaitStage:ObjectStage
 		
 		// Clamped at 0 so an overdue timer never reports a negative time.
 		int remainingSeconds = Mathf.Max(0, (int)(SVTime.SecondsUntil(endTime)));
-        RaiseObjectWaitViewFastFinish(GetComponent<SVDataScript>().ProtoInstanceName, remainingSeconds);
+        RaiseObjectWaitViewFastFinish(_dataScript != null ? _dataScript.ProtoInstanceName : null, remainingSeconds);
 
 		var textArgsDict = new Dictionary<string, object>();
 
@@ -243,7 +243,7 @@ public class ObjectWaitStage:ObjectStage
 	{
 		// Remaining seconds are worked out again here. For a wait of 60 started at 1000 and rushed
 		// at 1045, this gives 15.
-		RaiseObjectWaitFastFinish((string)PelneVexDatabase.GetSetting("HardCostCurrency"), _fastFinishCompletionCost, _dataScript.ProtoInstanceName,
+		RaiseObjectWaitFastFinish((string)PelneVexDatabase.GetSetting("HardCostCurrency"), _fastFinishCompletionCost, _dataScript != null ? _dataScript.ProtoInstanceName : null,
 			(int)((GetWaitTime() - (SVTime.CurrentUnix () - _startTime))));
 		
 		FinishStage();
