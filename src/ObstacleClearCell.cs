@@ -203,7 +203,7 @@ public class ObstacleClearCell : ViewModelBase
 		_targetObject = (models[2] as GameObject);
 		_isGeode = (bool)models[3];
 		int cellIndex = (int)models[4];
-		_shouldDragFollow = obstacleClearWindow.useAllClearingParts;
+		_shouldDragFollow = null != obstacleClearWindow && obstacleClearWindow.useAllClearingParts;
 		_cellModel = GetComponentInChildren<ObstacleClearTool>();
 		if (_cellModel != null)
 		{
