@@ -45,7 +45,12 @@ public class ObstacleStage : MonoBehaviour
         if (gameObject.activeInHierarchy)
 	        StartCoroutine(DestroyAfter(transitionLength));
         else
-            StartCoroutine(DestroyAfter(0f));
+        {
+            var lootArgs = new LootArgs(ProtoData.clearingParts[0].multiRollLoottables[0].Key);
+            LootTableManager.Instance.SpawnDoobersAt(lootArgs, transform.position);
+            _completionCallback.Invoke();
+            Destroy(gameObject);
+        }
     }
 
     public void Setup(RemovableObstacle obstacle)
