@@ -30,9 +30,14 @@ public class OrderItemSourcePool
 
 	public void AddItemSource(ProtoOrderItemSource source)
 	{
-		// Re-evaluates the weight on every add, Clone included. An existing entry's weight is
-		// swapped rather than counted twice.
+		// Re-evaluates the weight on every public add, Clone included. An existing entry's weight
+		// is swapped rather than counted twice.
 		source.runtimeChooseWeight = source.chooseWeight.EvaluateOrDefault();
+		AddItemSourceWithCurrentWeight(source);
+	}
+
+	private void AddItemSourceWithCurrentWeight(ProtoOrderItemSource source)
+	{
 		if (_itemPool.ContainsKey(source.itemId))
 		{
 			_cachedWeight -= _itemPool[source.itemId].runtimeChooseWeight;
@@ -109,7 +114,7 @@ public class OrderItemSourcePool
 				{
 					buckets.Add(bucket, new OrderItemSourcePool());
 				}
-				buckets[bucket].AddItemSource(source);
+				buckets[bucket].AddItemSourceWithCurrentWeight(source);
 			}
 		}
 		return buckets;
