@@ -85,9 +85,9 @@ public sealed class PeepManager : MonoBehaviour
     [HideInInspector]
     public long PeepLoadEndTimeMS;
 
-    private List<PeepSpawner> _allSpawnLocations;
+    private List<PeepSpawner> _allSpawnLocations = new List<PeepSpawner>();
     
-    private List<PeepSpawner> _peepLocations;
+    private List<PeepSpawner> _peepLocations = new List<PeepSpawner>();
     private PeepState _state;
     
     /// <summary>
@@ -143,8 +143,8 @@ public sealed class PeepManager : MonoBehaviour
 
     public void Start() 
     {
-        _allSpawnLocations = new List<PeepSpawner>();
-        _peepLocations = new List<PeepSpawner>();
+        _allSpawnLocations = _allSpawnLocations ?? new List<PeepSpawner>();
+        _peepLocations = _peepLocations ?? new List<PeepSpawner>();
     }
 
     /// <summary>
@@ -415,12 +415,16 @@ public sealed class PeepManager : MonoBehaviour
                 yield return null;
             }
 
-            // The state becomes Added only when there are spawn locations. With none, it stays
-            // Adding and ClearPeeps keeps refusing.
+            // The state becomes Added only when there are spawn locations. With none, it goes
+            // back to Clear.
             this.PeepLoadEndTimeMS = SVTime.CurrentUnixMS();
             SVTimers.SetMilestone("Peep Loading Ended");
 
             this._state = PeepState.Added;
+        }
+        else
+        {
+            this._state = PeepState.Clear;
         }
     }
 
@@ -448,15 +452,15 @@ public sealed class PeepManager : MonoBehaviour
             {
                 ++randomMaxValue;
             }
-            // If only adventure is enabled, the range is 0 to 1, so the result is 1 and a
-            // Celebrity is picked.
+            // If only adventure is enabled, the range is 0 to 1, so a result of 1 picks
+            // Adventure.
             switch (UnityEngine.Random.Range(0, randomMaxValue))
             {
                 case 0:
                     peepType = PeepType.Regular;
                     break;
                 case 1:
-                    peepType = PeepType.Celebrity;
+                    peepType = (_celebrityGuaranteedCount != -1) ? PeepType.Celebrity : PeepType.Adventure;
                     break;
                 case 2:
                     peepType = PeepType.Adventure;
