@@ -179,7 +179,7 @@ public class PeepSpawner : MonoBehaviour
         bool optionsExist = (this._possiblePeepDefintions != null) && (this._possiblePeepDefintions.Count > 0);
         if (!optionsExist && PeepManager.Instance != null)
         {
-            int peepTypes = PeepManager.Instance.GetPeepTypesNeeded();
+            int peepTypes = PeepManager.Instance.GetPeepTypesNeeded() & this.PeepTypeValue;
 
             this._possiblePeepDefintions = new List<PeepDefinition>();
             foreach (PeepDefinition pd in PeepManager.Instance.All_Peeps)
