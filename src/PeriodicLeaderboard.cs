@@ -85,6 +85,10 @@ public abstract class PeriodicLeaderboard : AbstractLeaderboard
     {
         get
         {
+            if (SVTime.CurrentUnix() < PeriodicData.startDateTimestamp)
+            {
+                return PeriodicData.startDateTimestamp;
+            }
             return GetPeriodicStartTimeForTimestamp(StartTimestamp) + PeriodicData.periodSeconds;
         }
     }
@@ -148,7 +152,7 @@ public abstract class PeriodicLeaderboard : AbstractLeaderboard
             if (_lastUpdate > 0 && WasActiveAtTime(_lastUpdate)) //the last time we checked, it was active
             {
                 //Turnover based on the last update
-                TurnoverLeaderboardData(StartTimestamp);
+                TurnoverLeaderboardData(GetPeriodicStartTimeForTimestamp(_lastUpdate));
             }
 
             // While idle, the next wake-up is the start of the next period.
