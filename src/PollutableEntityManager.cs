@@ -226,11 +226,9 @@ public sealed class PollutableEntityManager : MonoBehaviour
 
         _entities[id].Add(go);
 
-        // On a repeat call the stored layer is overwritten with the current one, which by then may
-        // already be the polluted layer.
-        if (_polluted.ContainsKey(go))
-            _polluted[go] = go.layer;
-        else
+        // On a repeat call the stored layer is kept, since the current one may by then already be
+        // the polluted layer.
+        if (!_polluted.ContainsKey(go))
             _polluted.Add(go, go.layer);
             
         go.layer = pollutedLayer;
