@@ -178,7 +178,7 @@ public class PopOffDoober : MonoBehaviour
             group = sequence.AddGroup();
             // Runs only when targetIsHUD is set, which happens only in the second Create when a
             // HUD display exists.
-            foreach (GameObject fadeObj in this.hudFadeObjects)
+            foreach (GameObject fadeObj in this.hudFadeObjects ?? new GameObject[0])
             {
                 group.FadeTo(fadeObj, 0f, 0.3f, ZTween.Ease.EaseInOutCubic);
             }
