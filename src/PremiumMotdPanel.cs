@@ -67,6 +67,11 @@ public class PremiumMotdPanel : MonoBehaviour, IMotdData
 			{
 				foreach (SVLocLabel label in CustomLabels)
 				{
+					if(label == null)
+					{
+						continue;
+					}
+
 					// Cat variants are tried before gendered ones, so the masc suffix goes after
 					// any cats suffix.
 					string key = label.LocKey + "-cats";
