@@ -142,7 +142,11 @@ public class PrizeBoxManager : MonoBehaviour
                 var dialog = SVUIManager.Instance.GetCustomDialogPrefab(protoPrizeBox.prizeBoxDialogPrefab);
                 if (dialog != null)
                     OpenDialog(prizeBoxes, dialog);
+                else
+                    hasQueued = false;
             }
+            else
+                hasQueued = false;
         }
     }
 
@@ -362,7 +366,11 @@ public static class PrizeBoxUtilities
             {
                 ProtoRandomCard protoRandomCard = DecksOfCardsManager.Instance.GetNextRoll(lootTableId);
                 if (protoRandomCard != null)
-                    subItems.Add(protoRandomCard.item, protoRandomCard.amount);
+                {
+                    int existing;
+                    subItems.TryGetValue(protoRandomCard.item, out existing);
+                    subItems[protoRandomCard.item] = existing + protoRandomCard.amount;
+                }
             }
         }
         return subItems;
