@@ -425,7 +425,7 @@ public class OverrideMillWaitTimeAction : PelneVexActionController
 	public override void Start()
 	{
 		// Completes at once but stays subscribed; each handler removes itself after its first
-		// event of that kind.
+		// matching event of that kind.
 		MillStage.ObjectWaitStarted += ObjectWaitStartedHandler;
 		ObjectWaitStage.ObjectWaitStarted += ObjectWaitStartedHandler;
 		_isComplete = true;
@@ -438,8 +438,8 @@ public class OverrideMillWaitTimeAction : PelneVexActionController
 		ObjectWaitStage.ObjectWaitStarted -= ObjectWaitStartedHandler;
 	}
 	/// <summary>
-	/// Unsubscribes on the first MillStage wait even when that stage is outside the named object,
-	/// so only the first wait event is considered.
+	/// Unsubscribes on the first MillStage wait within the named object, so only that first
+	/// matching wait is overridden.
 	/// </summary>
 	void ObjectWaitStartedHandler(MillStage stage, string itemId)
 	{
@@ -450,7 +450,8 @@ public class OverrideMillWaitTimeAction : PelneVexActionController
 		}
 		
 		// unsubscribe from MillStage to ensure we only do this once
-		MillStage.ObjectWaitStarted -= ObjectWaitStartedHandler;
+		if (parent != null && stage.transform.IsChildOf(parent.transform))
+			MillStage.ObjectWaitStarted -= ObjectWaitStartedHandler;
 	}
 	/// <summary>
 	/// Same one-shot rule for ObjectWaitStage waits.
@@ -464,7 +465,8 @@ public class OverrideMillWaitTimeAction : PelneVexActionController
 		}
 
 		// unsubscribe from ObjectWaitStage to ensure we only do this once
-		ObjectWaitStage.ObjectWaitStarted -= ObjectWaitStartedHandler;
+		if (parent != null && stage.transform.IsChildOf(parent.transform))
+			ObjectWaitStage.ObjectWaitStarted -= ObjectWaitStartedHandler;
 	}
 }
 
