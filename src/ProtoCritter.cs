@@ -94,7 +94,11 @@ public class ProtoCritter : ProtoData
 		string result = null;
 		foreach (KeyValuePair<string, ProtoCritterHabitatFeed> keyValuePair in habitat.feeds)
 		{
-			// Looks up this critter by its id, so every feed in the habitat must list it; the
+			if (!keyValuePair.Value.CritterWeights.ContainsKey(this.id))
+			{
+				continue;
+			}
+			// Looks up this critter by its id, skipping feeds that do not list it; the
 			// share is its weight divided by the feed's total weight.
 			float num2 = keyValuePair.Value.CritterWeights[this.id] / keyValuePair.Value.getTotalWeights();
 			// The strict comparison means a tie keeps the feed found first, and a share of zero
