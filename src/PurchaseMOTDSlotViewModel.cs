@@ -57,7 +57,7 @@ public class PurchaseMOTDSlotViewModel : ViewModelBase {
         if (purchasedItemCode.Equals(_iapData.itemCode)) {
 
             // update state of the data
-            for (int i = 0; i < getItems.Length; i++) {
+            for (int i = 0; getItems != null && i < getItems.Length; i++) {
                 // Entries whose ID was not found are null and match neither branch.
                 if (getItems[i] is ProtoHero) {
                     var heroItem = getItems[i] as ProtoHero;
