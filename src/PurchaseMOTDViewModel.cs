@@ -39,8 +39,8 @@ public class PurchaseMOTDViewModel : GenericMOTDViewModel {
     public bool showTimer {
         get {
             int timeLeftInt = (int) getTimeLeft;
-            // True only once the time left is zero or below.
-            return timeLeftInt <= 0;
+            // True only while some time is left.
+            return timeLeftInt > 0;
         }
     }
 #endregion
