@@ -293,6 +293,8 @@ public class QuestLog : MonoBehaviour {
 				lastSelectedQuest = firstComplete;
 			else if (firstNew != null)
 				lastSelectedQuest = firstNew;
+			if (firstComplete != null || firstNew != null)
+				lastSelectedVisible = true;
 		}
 
 		// If the remembered quest is gone, picks the first listed quest that is not counting down
