@@ -162,6 +162,7 @@ public class QuestLogCell : SVTouchGridCell {
 		UIHelper.RemoveAllChildren(RewardIcon);
 		if (quest.rewards.Count() > 0)
 		{
+			RewardIcon.SetActive(true);
 			string icon = Quest.rewardIconOverride;
 			// While counting down, the reward icon and amount ignore the overrides and show the
 			// first reward item.
