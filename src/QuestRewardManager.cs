@@ -83,11 +83,11 @@ public class QuestRewardManager : MonoBehaviour
 						}
 						else if (inventoryItem is IProtoMarketItem)
 						{
-							// This loop calls Add amount times, each with the full amount, so an
-							// amount of 3 adds 3 three times.
+							// This loop calls Add amount times, each with a single item, so an
+							// amount of 3 adds one item three times.
 							for (int count = 0; count < reward.amount; count++)
 							{
-								marketItemInventory.Add(reward.item, reward.amount, "QuestReward- " + quest.id, reward.ignoreStorageLimit, null, true);
+								marketItemInventory.Add(reward.item, 1, "QuestReward- " + quest.id, reward.ignoreStorageLimit, null, true);
 							}
 							ItemManager.Instance.CheckForAndNotifyOfMarketUnlocks();
 						}
