@@ -212,12 +212,18 @@ public class QuestStatusDialog : SVQuestDialog
             
         }
 
-		// Hides unused reward slots. The condition uses ||, so both arrays are indexed up to the
-		// longer length.
+		// Hides unused reward slots. The condition uses ||, so the loop runs to the longer length
+		// and each array is indexed only within its own length.
 		for (; i < RewardLabels.Length || i < rewardContainers.Length; ++i)
 		{
-			rewardContainers[i].SetActive(false);
-            this.RewardLabels[i].gameObject.SetActive(false);
+			if (i < rewardContainers.Length && rewardContainers[i] != null)
+			{
+				rewardContainers[i].SetActive(false);
+			}
+            if (i < RewardLabels.Length)
+            {
+                this.RewardLabels[i].gameObject.SetActive(false);
+            }
 		}
 		
 		if (Quest.runtimeState == ProtoQuestState.Idle && Quest.durationSeconds <= 0)
