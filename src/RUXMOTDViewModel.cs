@@ -38,9 +38,9 @@ public class RUXMOTDViewModel : ViewModelBase, IMotdData
 	{
 		if(RUXManager.Instance == null)
 		{
-			// Closing does not return early, so the code below still uses RUXManager.Instance even
-			// when it is null.
+			// Closing returns early, so the code below only runs when RUXManager.Instance exists.
 			OnCloseClick();
+			return;
 		}
 
 		StatManager.Instance.TrackCount("oops_dialog", 
@@ -229,11 +229,14 @@ public class RUXMOTDViewModel : ViewModelBase, IMotdData
 
 	public void OnCloseClick()
 	{
-		StatManager.Instance.TrackCount("motd", 
-		                                "daily_drip_" + RUXManager.Instance.CurrentDailyDripFlow, 
-		                                "day_" + RUXManager.Instance.CurrentRUXDay, 
-		                                "close", 
-		                                1);
+		if (RUXManager.Instance != null)
+		{
+			StatManager.Instance.TrackCount("motd", 
+			                                "daily_drip_" + RUXManager.Instance.CurrentDailyDripFlow, 
+			                                "day_" + RUXManager.Instance.CurrentRUXDay, 
+			                                "close", 
+			                                1);
+		}
 
 		SVDialog dialog = GetComponent<SVDialog>();
 		// The dialog may be the MotdMainDialog host rather than this object.
