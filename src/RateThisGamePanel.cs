@@ -44,6 +44,11 @@ public class RateThisGamePanel : MonoBehaviour, IMotdData
 		{
 			NeverAskAgainButton.Clicked += this.OnNeverAskAgainButtonClicked;
 		}
+
+		if (PlusOneButton != null)
+		{
+			PlusOneButton.Clicked += this.PlusOneButton_Clicked;
+		}
 	}
 	
 	/// <summary>
