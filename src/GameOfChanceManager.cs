@@ -1094,17 +1094,16 @@ public class GameOfChanceManager  : MonoBehaviour, IUserBlobCallbacks2
 				gameName = GameOfChanceManager.Instance.GetGameName(_gameId);
 			}
 
-			// Values go into the JSON text without escaping, so a name containing a quote changes
-			// the resulting JSON.
+			// String values are JSON-escaped, so a name containing a quote keeps the JSON intact.
 			string extraString = string.Format(EXTRA_DATA_FORMAT, 
-				SocialManager.Instance.AnonymousPlayerName,
+				RealLeaderboardMember.EscapeJson(SocialManager.Instance.AnonymousPlayerName),
 				SVLevelManager.Instance.Level,
-				WellezoMiSocial.PictureURL,
-				AllianceManager.InAlliance ? AllianceManager.CurrentAlliance.Id : string.Empty,
-				rewardItemName,
+				RealLeaderboardMember.EscapeJson(WellezoMiSocial.PictureURL),
+				RealLeaderboardMember.EscapeJson(AllianceManager.InAlliance ? AllianceManager.CurrentAlliance.Id : string.Empty),
+				RealLeaderboardMember.EscapeJson(rewardItemName),
 				rewardAmount,
-				gameName,
-				_gameId);
+				RealLeaderboardMember.EscapeJson(gameName),
+				RealLeaderboardMember.EscapeJson(_gameId));
 
 			return extraString;
 		}

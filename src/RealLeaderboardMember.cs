@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text;
 
 public class RealLeaderboardMember : BaseLeaderboardMember
 {
@@ -21,8 +22,8 @@ public class RealLeaderboardMember : BaseLeaderboardMember
 	private const string BOOST3_KEY = "BoostId3";
 
 	/// <summary>
-	/// Placeholders are inserted without JSON escaping, so a quote or backslash in the farm name,
-	/// picture URL, guild id or a boost id yields malformed JSON. Level is unquoted and is read
+	/// String placeholders (farm name, picture URL, guild id and boost ids) are JSON-escaped
+	/// before insertion. Level is unquoted and is read
 	/// back as a number.
 	/// </summary>
 	private const string EXTRA_DATA_FORMAT = "{{\"name\":\"{0}\",\"Level\":{1},\"Picture\":\"{2}\",\"Guild\":\"{3}\",\"BoostId\":\"{4}\",\"BoostId2\":\"{5}\",\"BoostId3\":\"{6}\"}}";
@@ -117,12 +118,41 @@ public class RealLeaderboardMember : BaseLeaderboardMember
 		var boosts = PlayerLeaderboardMember.GetPlayerBoosts();
 
 		return string.Format(EXTRA_DATA_FORMAT,
-			SocialManager.Instance.FarmName,
+			EscapeJson(SocialManager.Instance.FarmName),
 			SVLevelManager.Instance.Level,
-			Legacy.Wellezo.Dravalin.WellezoMiSocial.PictureURL,
-			AllianceManager.InAlliance ? AllianceManager.CurrentAlliance.Id : string.Empty,
-			boosts[0],
-			boosts[1],
-			boosts[2]);
+			EscapeJson(Legacy.Wellezo.Dravalin.WellezoMiSocial.PictureURL),
+			EscapeJson(AllianceManager.InAlliance ? AllianceManager.CurrentAlliance.Id : string.Empty),
+			EscapeJson(boosts[0]),
+			EscapeJson(boosts[1]),
+			EscapeJson(boosts[2]));
+	}
+
+	internal static string EscapeJson(object value)
+	{
+		if (value == null)
+		{
+			return string.Empty;
+		}
+		string text = value.ToString();
+		var sb = new StringBuilder(text.Length);
+		foreach (char c in text)
+		{
+			switch (c)
+			{
+				case '"': sb.Append("\\\""); break;
+				case '\\': sb.Append("\\\\"); break;
+				default:
+					if (c < ' ')
+					{
+						sb.Append("\\u").Append(((int)c).ToString("x4"));
+					}
+					else
+					{
+						sb.Append(c);
+					}
+					break;
+			}
+		}
+		return sb.ToString();
 	}
 }
