@@ -293,10 +293,9 @@ public class ReceiveGiftsPanel : MonoBehaviour {
     if (AnyAcceptableGiftsRemaining()) {
       int speedSeeds = 0;
       var acceptedGifts = new List<FacebookGiftingManager.Gift>(0);
-      // Gifts are matched to cells by sender id, so a sender with two gifts maps both to the first
-      // matching cell.
+      // Cells are built in gift order, so each gift is matched to its own cell by index.
       foreach (var gift in _gifts) {
-        FriendCell friendCell = FindFriendCell(gift.fromId);
+        FriendCell friendCell = _friendCells[_gifts.IndexOf(gift)];
         if (friendCell == null || 
           gift.IsExpired(FacebookGiftingManager.GiftExpirySeconds) || 
           friendCell.AcceptButton.gameObject.activeSelf == false) {
@@ -314,9 +313,12 @@ public class ReceiveGiftsPanel : MonoBehaviour {
           var currency = SVPlayer.Instance.GetInventory("currency");
           if (currency.IsAtInventoryCap("speedseed") == true) { 
             SVUIManager.Instance.OpenCustomDialog<SpeedSeedInventoryCapDialog>(); 
-            // Hitting the cap aborts the whole loop; gifts already processed this call are shown
-            // as accepted but AcceptGifts is never called for them.
-            return; 
+            // Hitting the cap stops the loop; gifts already processed this call are still sent to
+            // AcceptGifts.
+            if (acceptedGifts.Count == 0) {
+              return;
+            }
+            break; 
           }
           speedSeeds += gift.count;
           // speedSeeds sums gifts tried so far, including ones skipped here; with 90 of 100 held,
@@ -346,7 +348,7 @@ public class ReceiveGiftsPanel : MonoBehaviour {
   /// </summary>
   private bool AnyAcceptableGiftsRemaining() {
     foreach(FriendCell friendCell in _friendCells) {
-      FacebookGiftingManager.Gift gift = FindGift(friendCell.Friend.UserId);
+      FacebookGiftingManager.Gift gift = _gifts[_friendCells.IndexOf(friendCell)];
       if (gift == null || !friendCell.AcceptButton.gameObject.activeSelf || gift.IsExpired(FacebookGiftingManager.GiftExpirySeconds)) {
         continue;
       }
@@ -363,7 +365,7 @@ public class ReceiveGiftsPanel : MonoBehaviour {
     if (button != null) {
       foreach (var friendCell in _friendCells) {
         if (button == friendCell.AcceptButton) {
-          FacebookGiftingManager.Gift gift = FindGift(friendCell.Friend.UserId);
+          FacebookGiftingManager.Gift gift = _gifts[_friendCells.IndexOf(friendCell)];
           if (gift == null || gift.IsExpired(FacebookGiftingManager.GiftExpirySeconds) || friendCell.AcceptButton.gameObject.activeSelf == false) {
             continue;
           }
