@@ -9,10 +9,13 @@ public class RemovableAnimatedObject : MonoBehaviour
     // Use this for initialization
     void Start ()
     {
-        // This writes into the shared mesh, so every renderer sharing that mesh gets the same
-        // vertex colors. A missing SkinnedMeshRenderer throws here.
+        if (!ColorShift)
+            return;
+        // This writes into a per-instance copy of the mesh, so other renderers sharing the
+        // original mesh keep their vertex colors. A missing SkinnedMeshRenderer throws here.
         SkinnedMeshRenderer renderer = gameObject.GetComponentInChildren<SkinnedMeshRenderer>();
-        Mesh mesh = renderer.sharedMesh;
+        Mesh mesh = Instantiate(renderer.sharedMesh);
+        renderer.sharedMesh = mesh;
         var verts = mesh.vertices;
         // One color per vertex; Unity requires mesh.colors to match the vertex count.
         Color[] colors = new Color[verts.Length];
