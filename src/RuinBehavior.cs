@@ -837,8 +837,11 @@ public class RuinBehavior : SVTouchBehavior, IUserBlobCallbacks2, IArtScheduleCa
     public List<KeyValuePair<string, int>> GetPotentialRewards()
     {
     	var lootArgs = new LootArgs(LootTableId);
-        boosts.Clear();
-        boosts.AddRange(BoostManager.Instance.ActiveBoosts);
+        if (state != State.Exploring)
+        {
+            boosts.Clear();
+            boosts.AddRange(BoostManager.Instance.ActiveBoosts);
+        }
 
         lootArgs.BoostOverrides = boosts;
 
