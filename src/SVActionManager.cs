@@ -114,7 +114,8 @@ public sealed class SVActionManager : MonoBehaviour
 
     void OnDestroy()
     {
-        Instance = null;
+        if(ReferenceEquals(Instance, this))
+            Instance = null;
 
 		SVEntityChunkManager.LoadAddedEntitiesComplete -= OnEntitiesLoaded;
     }
