@@ -126,7 +126,7 @@ public class SVActionSequence
 
     /// <summary>
     /// Starts actions from start onward until it reaches a blocking one. If none is blocking,
-    /// _index is left unchanged.
+    /// _index is set to the action count.
     /// </summary>
     protected void StartNextActions(int start)
     {
@@ -148,6 +148,8 @@ public class SVActionSequence
                 break;
             }
         }
+        if(i == _actions.Count)
+            _index = i;
     }
 
     /// <summary>
