@@ -53,7 +53,14 @@ public class SVAnimatedVisual : MonoBehaviour
 	{
 		if(_animation != null && !_animation.IsPlaying(animationName))
 		{
-			_animation.CrossFade(animationName);
+			if (frozen)
+			{
+				_animation.Play(animationName);
+			}
+			else
+			{
+				_animation.CrossFade(animationName);
+			}
 			// Frozen mode shows a single sampled pose: the clip is sampled at one 30 fps frame in,
 			// then stopped.
 			if (frozen)
