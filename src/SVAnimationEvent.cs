@@ -33,7 +33,14 @@ public class SVAnimationEvent : MonoBehaviour
 			{
 				// The name is captured when playback starts, because the delegate fires after the
 				// clip has stopped.
-				_animationName = _animation.clip.name;
+				foreach (AnimationState state in _animation)
+				{
+					if (_animation.IsPlaying(state.name))
+					{
+						_animationName = state.name;
+						break;
+					}
+				}
 			}
 		}
 	}
