@@ -646,6 +646,11 @@ public class SVBlobIO : ISVLocalBlobStorageImmediate, ISVLocalBlobStorageCorouti
 
 	protected void RemoveFileIfCorrupt(string fullPath)
 	{
+		if (SVGameManager.CorruptBlobDetected)
+		{
+			return;
+		}
+
 		if (GetBlobFileXP(fullPath) < 0)
 		{
 			File.Delete(fullPath);
@@ -984,7 +989,7 @@ public class SVBlobIO : ISVLocalBlobStorageImmediate, ISVLocalBlobStorageCorouti
 			{
 				errorDialogOpen = true;
 				Action errorDialogCloseHandler = () => errorDialogOpen = false;
-				SVGenericDialog.OpenLocalized("Error", "BlobIO_WriteError", "OK", errorDialogCloseHandler, null);
+				SVGenericDialog.OpenLocalized("Error", "BlobIO_WriteError", "OK", errorDialogCloseHandler, errorDialogCloseHandler);
 			}
 
 			LogError("SVBlobIO::WriteCompressedContents threw an IOException!", "IOException", e.ToString());
