@@ -432,16 +432,16 @@ public class SVConversationInfo
                                     ReceivedMessages.Add(msg);
                             }
                             
-                            // sort messages by creationTime, and remove duplicates based on timestamp
+                            // sort messages by creationTime, and remove duplicates based on message id
                             ReceivedMessages.Sort(delegate(SVConversationMessage a, SVConversationMessage b) {
-                                return a.CreationTime.CompareTo(b.CreationTime);
+                                int byTime = a.CreationTime.CompareTo(b.CreationTime);
+                                return byTime != 0 ? byTime : a.MessageID.CompareTo(b.MessageID);
                             });
-                            // Removes any message whose creation time equals its sorted
-                            // neighbour's. This is what drops re-fetched copies, but it also drops
-                            // distinct messages sharing a timestamp; for example times 5, 5, 7
-                            // keep only one at 5.
+                            // Removes any message whose id equals its sorted neighbour's. This
+                            // drops re-fetched copies while keeping distinct messages that share
+                            // a timestamp.
                             for (int i = 1; i < ReceivedMessages.Count; i++){
-                                if (ReceivedMessages[i].CreationTime == ReceivedMessages[i - 1].CreationTime) {
+                                if (ReceivedMessages[i].MessageID == ReceivedMessages[i - 1].MessageID) {
                                     ReceivedMessages.RemoveAt(i);
                                     i--;
                                 }
