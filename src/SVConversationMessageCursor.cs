@@ -104,22 +104,36 @@ public class SVMultiConversationMessageCursor : SVConversationMessageCursor
 	{
 		get
 		{
-			double nextNextTimestamp = -1;
-			SVConversationMessageCursor cursor = GetNextCursor(out nextNextTimestamp);
-			while (cursor != null)
+			// Peeking never advances the sub-cursors, so each one's pending messages are walked
+			// with its own enumerator and merged by earliest creation time; ties keep list order.
+			List<IEnumerator<SVConversationMessage>> heads = new List<IEnumerator<SVConversationMessage>>();
+			for (int i = 0; i < _cursors.Count; i++)
 			{
-				foreach (SVConversationMessage message in cursor.PeekMessages)
+				if (_cursors[i].PendingMessages > 0)
 				{
-					// Strict less-than against the chosen cursor's own head time stops at that
-					// head before anything is yielded; GetNextCursor then returns the same cursor,
-					// since peeking never advances.
-					if (message.CreationTime < nextNextTimestamp)
-						yield return message;
+					IEnumerator<SVConversationMessage> e = _cursors[i].PeekMessages.GetEnumerator();
+					if (e.MoveNext())
+						heads.Add(e);
 					else
-						break;
+						e.Dispose();
+				}
+			}
+			while (heads.Count > 0)
+			{
+				int best = 0;
+				for (int i = 1; i < heads.Count; i++)
+				{
+					if (heads[i].Current.CreationTime < heads[best].Current.CreationTime)
+						best = i;
 				}
 
-				cursor = GetNextCursor(out nextNextTimestamp);
+				yield return heads[best].Current;
+
+				if (!heads[best].MoveNext())
+				{
+					heads[best].Dispose();
+					heads.RemoveAt(best);
+				}
             }
 		}
 	}
