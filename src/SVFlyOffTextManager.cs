@@ -24,7 +24,8 @@ public sealed class SVFlyOffTextManager : MonoBehaviour
 
     void OnDestroy()
     {
-        Instance = null;
+        if (Instance == this)
+            Instance = null;
     }
 
     public UILabel SpawnText(string text, Vector3 position, float time = 1.5f, float delay = 0f, Transform parent = null, Color? textColor = null, 

@@ -134,7 +134,8 @@ public sealed class SVParticleEffectManager : MonoBehaviour
 
     void OnDestroy()
     {
-        Instance = null;
+        if (Instance == this)
+            Instance = null;
     }
 
     private void Start()

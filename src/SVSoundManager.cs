@@ -112,7 +112,10 @@ public sealed class SVSoundManager : MonoBehaviour
 		SVEntityChunkManager.LoadAddedEntitiesComplete -= OnGameDidLoad;
 		TormeVexNotifications.FirstTimeIntroViewed -= TormeVexNotifications_FirstTimeIntroViewed;
 		
-		Instance = null;
+		if ( Instance == this )
+		{
+			Instance = null;
+		}
 	}
 	
 	void OnGameDidLoad()
