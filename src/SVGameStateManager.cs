@@ -60,12 +60,15 @@ public sealed class SVGameStateManager : MonoBehaviour
 		{
 			return null;
 		}
-		// When the stack is empty, the default state goes underneath first. The pushed state then
-		// gets OnEnterState twice: once here and once below.
+		// When the stack is empty, the default state goes underneath first. It is entered here and
+		// exited below, before the pushed state is entered.
 		if( CurrentState() == null && defaultGameState != gameState )
 		{
 			_gameStates.Push( defaultGameState );
-			gameState.OnEnterState();
+			if( defaultGameState != null )
+			{
+				defaultGameState.OnEnterState();
+			}
 		}
 		SVGameState oldState = CurrentState();
 		if( oldState != null )
