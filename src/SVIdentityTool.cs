@@ -176,7 +176,8 @@ public class SVIdentityTool {
 
             Diag("GetNetworkIds:\n"+ZMiniJSON.Json.Serialize(data));
 
-            CreateGraphvizEdges_GetNetworkIds(data);
+            if (data != null)
+                CreateGraphvizEdges_GetNetworkIds(data);
 
             HashSet<Legacy.Wellezo.Dravalin.ZidSnid> zidSet = null;
             if (data != null) {
@@ -217,7 +218,8 @@ public class SVIdentityTool {
 
             Diag("PlayerIdGet:\n"+ZMiniJSON.Json.Serialize(data));
 
-            CreateGraphvizEdges_PlayerIdGet(data);
+            if (data != null)
+                CreateGraphvizEdges_PlayerIdGet(data);
 
             HashSet<Legacy.Wellezo.Dravalin.ZidSnid> zidSet = null;
             if (data != null) {
