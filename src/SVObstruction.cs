@@ -216,10 +216,11 @@ public class SVObstruction : MonoBehaviour
 			SVObstructionManager om = SVObstructionManager.Instance;
 			if (om != null)
 			{
+				_isObstructing = false;
 				if (om.IsAreaObstructed(transform.position, sizeX, sizeZ, obstructsTerrain))
 				{
 					// The area is still registered even when it overlaps; IsObstructing just flags
-					// it, and nothing here resets it to false.
+					// it, and is cleared at the start of each add.
 					_isObstructing = true;
 				}
 				
@@ -229,15 +230,17 @@ public class SVObstruction : MonoBehaviour
 					_isObstructing = true;
 				}
 
-				// Registers using the current transform position; RemoveObstruction uses the
-				// position at removal time, so moving in between releases a different area.
+				// Registers using the current transform position; RemoveObstruction releases
+				// the same registered position even if the object has moved since.
 				om.AddObstructedArea (transform.position, sizeX, sizeZ, obstructsTerrain);
+				_addedPosition = transform.position;
 				_added = true;
 			}
 		}
 	}
 	
 	bool _added = false;
+	Vector3 _addedPosition;
 	
 	public void RemoveObstruction()
 	{
@@ -247,7 +250,7 @@ public class SVObstruction : MonoBehaviour
 			if (om != null)
 			{
 				_added = false;
-				om.RemoveObstructedArea (transform.position, sizeX, sizeZ, obstructsTerrain);
+				om.RemoveObstructedArea (_addedPosition, sizeX, sizeZ, obstructsTerrain);
 			}
 		}
 	}
