@@ -402,9 +402,13 @@ public sealed class SVObstructionManager : MonoBehaviour {
       bool isObstructed = true;
 
       TerrainType terrain = TerrainType.None;
-      // A missing key and a None cell both count as unobstructed. A cell is blocked only when it
-      // shares at least one bit with the tested types.
-      if (this.blockers.TryGetValue(key, out terrain) == false || terrain == TerrainType.None)
+      // A missing key counts as obstructed and a None cell as unobstructed. Otherwise a cell is
+      // blocked only when it shares at least one bit with the tested types.
+      if (this.blockers.TryGetValue(key, out terrain) == false)
+      {
+        isObstructed = true;
+      }
+      else if (terrain == TerrainType.None)
       {
         isObstructed = false;
       }
@@ -427,7 +431,11 @@ public sealed class SVObstructionManager : MonoBehaviour {
   {
     bool isObstructed = true;
 
-    if (this.blockers.TryGetValue(key, out terrain) == false || terrain == TerrainType.None)
+    if (this.blockers.TryGetValue(key, out terrain) == false)
+    {
+      isObstructed = true;
+    }
+    else if (terrain == TerrainType.None)
     {
       isObstructed = false;
     }
