@@ -171,9 +171,10 @@ public class SVOopsManager : MonoBehaviour, IUserBlobCallbacks2
             // The downloaded oops file wasn't compressed
             catch
             {
+                oopsText = request.response.Text;
             }
 
-            // If decoding threw, oopsText may still be null. It is forced to empty here so an
+            // If no text was produced, oopsText may still be null. It is forced to empty here so an
             // arrival is still recorded.
             if (oopsText == null)
             {
