@@ -176,7 +176,7 @@ public class SVQuestHooks : MonoBehaviour
         {
             // A task parameter is a comma-separated list of item names, and any one of them
             // matches.
-            var parms = tasks[i].param.Split(',');
+            var parms = (tasks[i].param ?? string.Empty).Split(',');
 
 			if (!parms.Contains(itemName))
 			{
