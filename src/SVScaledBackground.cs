@@ -84,16 +84,16 @@ public class SVScaledBackground : MonoBehaviour {
     if (oldSize != newSize) {
       oldSize = newSize;
       if (widget != null) {
-        // Only the width is written to the widget; the computed height is used only in the change
-        // check.
+        // The width is always written to the widget; the height only when height scaling is on.
         widget.width = (int)newSize.x;
+        if (ScaleHeight) { widget.height = (int)newSize.y; }
       }
       if (CenterGroup != null) {
         //Apply the necessary position and scale to the sprite and its contents.
         UIWidget background = GetComponent<UIWidget>();
         if (background != null) {
-          float scalar = background.transform.localScale.x;
-          // Half of the x scale minus the x position; the group is put at this offset or its
+          float scalar = background.width;
+          // Half of the width minus the x position; the group is put at this offset or its
           // negative depending on the pivot side. Centre pivots leave the group where it is.
           float centerX = scalar / 2 - background.transform.localPosition.x;
           Vector3 localPos = CenterGroup.transform.localPosition;
