@@ -7,12 +7,17 @@ public class SVSnappedBigPanel : SVSnappedPanel
 
 	public float coeff = 2.5f;
 	/// <summary>
-	/// Cap is a quarter of the screen size, read when the component is created.
+	/// Cap is a quarter of the screen size, read on first use.
 	/// </summary>
-	public Vector2 cap = new Vector2(Screen.width, Screen.height) * 0.25f;
+	public Vector2 cap = Vector2.zero;
 
 	protected override void PickPoint(Vector3 worldPos)
 	{
+		if(cap == Vector2.zero)
+		{
+			cap = new Vector2(Screen.width, Screen.height) * 0.25f;
+		}
+
 		if(accumulateTouchDelta != Vector2.zero)
 		{
 			Vector3 posInNGUISpace = this._selected.InverseTransformPoint(worldPos);
