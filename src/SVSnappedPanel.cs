@@ -76,7 +76,7 @@ public class SVSnappedPanel : MonoBehaviour {
 				// Assigning a new item also pins it as forced, so the next PickPoint keeps it
 				// selected instead of the nearest item, until a press clears the pin.
 				_selected = _forced = value;
-				TormeVexNotifications.RaisePanelSnapped(Panel, _selected.gameObject);		
+				if(_selected != null) TormeVexNotifications.RaisePanelSnapped(Panel, _selected.gameObject);		
 			}
 			else if(_forced != value) {
 				_forced = value;
@@ -214,7 +214,7 @@ public class SVSnappedPanel : MonoBehaviour {
 		if(ClickToFocus) {			
 			var pre = _selected;
 			PickPoint(UICamera.lastHit.point);
-			if(pre != _selected) {
+			if(pre != _selected && _selected != null) {
 				_forced = _selected;
 				// Clicking an item other than the current one pins it as forced and raises the
 				// snap event immediately.
