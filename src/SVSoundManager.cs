@@ -229,8 +229,12 @@ public sealed class SVSoundManager : MonoBehaviour
 		
 		// Dynamic groups are keyed by GameObject name, so objects that share a name share one
 		// group and its slots.
-		if ( !_dynamicSoundGroupMap.TryGetValue( source.name, out soundGroup ) )
+		if ( !_dynamicSoundGroupMap.TryGetValue( source.name, out soundGroup ) || soundGroup.HasDestroyedSources() )
 		{
+			if ( soundGroup != null )
+			{
+				_dynamicSoundGroupList.Remove( soundGroup );
+			}
 			soundGroup = CreateSoundGroup( group, source );
 		}
 		
@@ -390,6 +394,7 @@ public sealed class SVSoundManager : MonoBehaviour
 			
 			for ( int i = 0; i < _dynamicSoundGroupList.Count; i++ )
 			{
+				_dynamicSoundGroupList[ i ].Update();
 				_dynamicSoundGroupList[ i ].Update3D();
 			}
 			
@@ -670,11 +675,13 @@ public sealed class SVSoundManager : MonoBehaviour
 		
 		if ( fxSoundGroup == null )
 		{
+			_processingStinger = false;
 			yield break;
 		}
 		
 		if ( fxSoundGroup.Mute )
 		{
+			_processingStinger = false;
 			yield break;
 		}
 		
@@ -688,6 +695,7 @@ public sealed class SVSoundManager : MonoBehaviour
 			
 			if ( soundGroup == null )
 			{
+				_processingStinger = false;
 				yield break;
 			}
 			
@@ -701,6 +709,7 @@ public sealed class SVSoundManager : MonoBehaviour
 		
 		if ( stingerSlot == -1 )
 		{
+			_processingStinger = false;
 			yield break;
 		}
 		
@@ -1169,7 +1178,7 @@ public sealed class SVSoundManager : MonoBehaviour
 					if
 					(
 						( item.audioSource != null ) && item.audioSource.isPlaying &&
-						item.soundData.is3D && ( item.sourceObject != null )
+						( item.soundData != null ) && item.soundData.is3D && ( item.sourceObject != null )
 					
 					)
 					{	
@@ -1247,7 +1256,10 @@ public sealed class SVSoundManager : MonoBehaviour
 					
 					// A fade-out ends by stopping the source, which frees its slot for
 					// GetFreeSlot.
-					item.audioSource.Stop();
+					if ( item.audioSource != null )
+					{
+						item.audioSource.Stop();
+					}
 					
 					continue;
 				}
@@ -1468,6 +1480,11 @@ public sealed class SVSoundManager : MonoBehaviour
 					_audioItems[ i ].reservedItem = false;
 				}
 			}
+		}
+		
+		public bool HasDestroyedSources()
+		{
+			return ( _audioItems.Length > 0 ) && ( _audioItems[ 0 ].audioSource == null );
 		}
 		
 		public ProtoSound[] GetLoopingSounds()
