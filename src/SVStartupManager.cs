@@ -208,6 +208,12 @@ public class SVStartupManager : MonoBehaviour {
 			yield return new WaitForFixedUpdate();
 		}
 
+		// Wait for coroutine initializers that are still running before reporting completion.
+		while (finishedInitializers.Count < progressTotal)
+		{
+			yield return null;
+		}
+
 		// This bit of jiggery-pokery right here is to ensure that any thrown exception gets bubbled out, rather than halting the game.
 		try
 		{
@@ -226,8 +232,8 @@ public class SVStartupManager : MonoBehaviour {
 
 		this.PercentProgress = 100;
 
-		// Finished turns true before all coroutines complete, so CallWhenComplete may then run
-		// actions while initializers are still running.
+		// Finished turns true only after all coroutines complete, so CallWhenComplete runs
+		// actions only once initializers are done.
 		Finished = true;
 
 		// Startup success is only saved once every initializer, coroutine ones included, has
