@@ -52,7 +52,7 @@ public class SVStreamingScrollPanel : MonoBehaviour {
 	}
 
 	void Start() {
-		if(invalidateOnStart) {
+		if(invalidateOnStart && CellRectInvalidated != null) {
 			// The whole window starts at offset zero, so this requests data for every position in
 			// it.
 			InvalidateVirtualRect(0,0,virtualGrid.GetLength(0), virtualGrid.GetLength(1)); // Force initial load
