@@ -58,6 +58,6 @@ public class SVTrimInput : MonoBehaviour
 	{
 		var str = inputField.value;
 		// Example: with MinimumLength 1, "ab " fails on trailing space while "a b" passes.
-		return str.Length >= MinimumLength && str.Length <= inputField.characterLimit && !invalidRegex.IsMatch(str);
+		return str.Length >= MinimumLength && (inputField.characterLimit <= 0 || str.Length <= inputField.characterLimit) && !invalidRegex.IsMatch(str);
 	}
 }
