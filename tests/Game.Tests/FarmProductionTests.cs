@@ -750,4 +750,36 @@ public class FarmProductionTests : GameTest
 		Assert.True(ruin.IsExploring, "the old mill's adventure does not run");
 		Assert.InRange(ruin.SecondsRemainingForExploration, 3500, 3600);
 	}
+
+	/// <summary>
+	/// The adventure dialog's next button: after Rosie's card is dragged at the old mill and the
+	/// dialog steps to the next site, pressing her card there shows the hint arrow again (the arrow
+	/// is not destroyed with the first site's cards).
+	/// </summary>
+	[Fact]
+	public void TheHintArrowShowsAgainAfterTheDialogStepsToTheNextSite()
+	{
+		WriteSavedGame(new Dictionary<string, object>
+		{
+			{ "Entities", new Dictionary<string, object> { { "static", new List<object>
+				{
+					new Dictionary<string, object> { { "id", "ruin_old_mill" }, { "x", -30f }, { "y", 0f }, { "z", -46f } },
+					new Dictionary<string, object> { { "id", "ruin_prized_cow" }, { "x", -40f }, { "y", 0f }, { "z", 10f } },
+				} } } },
+			{ "HeroManager", RosieOwned() },
+		});
+		StartGame();
+		TapEntity(Entity("ruin_old_mill"));
+		EngineLoop.RunSeconds(1f);
+		UICamera.Drag(Shown("FarmSceneFarmHandCell(Clone)").transform.Find("Model").gameObject, new Vector2(40f, 0f), Shown("pedastal1").transform.position);
+		EngineLoop.RunSeconds(2f);
+
+		Tap(Shown("Next"));
+		EngineLoop.RunSeconds(1f);
+		UICamera.Notify(Shown("FarmSceneFarmHandCell(Clone)").transform.Find("Model").gameObject, "OnPress", true);
+		EngineLoop.Run(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(Shown("HintArrow") != null, "the pressed card shows no hint arrow on the next site");
+	}
 }
