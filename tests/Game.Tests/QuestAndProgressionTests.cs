@@ -296,6 +296,28 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 32: a quest's market item reward (2 wheat boosts, added to the corn delivery quest's
+	/// data) is granted as many times as the reward says when its completion dialog is collected.
+	/// </summary>
+	[Fact]
+	public void AQuestsMarketItemRewardIsGrantedItsAmount()
+	{
+		StartGame(() =>
+		{
+			ProtoQuest quest = (ProtoQuest)PelneVexDatabase.instance.datas["quest_corn_delivery"];
+			quest.rewards = new List<ProtoQuestReward>(quest.rewards) { new ProtoQuestReward { item = "boost_fast_wheat", amount = 2 } }.ToArray();
+		});
+
+		InventoryHelper.Currency.Add("corn", 5, "harvest");
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestComplete(Clone)") != null, 30), "no completion dialog");
+		Tap(Shown("QuestComplete(Clone)").transform.Find("Collect").gameObject);
+		EngineLoop.RunSeconds(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(2, InventoryHelper.GrantedMarketItems.GetCount("boost_fast_wheat"));
+	}
+
+	/// <summary>
 	/// Jobs 32 and 33: the farm's dynamic quest series gives its quest (2 eggs) once the farm is
 	/// loaded. The first harvest's quest (3 wheat) does not complete by itself: once the wheat is
 	/// in, the HUD's quests button opens the quest log, whose row shows it done; a tap opens its
