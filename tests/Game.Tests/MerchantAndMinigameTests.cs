@@ -483,6 +483,34 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 30: a card the prize box's deck draws (2 eggs, a deck added to the daily box's data)
+	/// stacks with the egg its loot table gives: the box is opened into 3 eggs.
+	/// </summary>
+	[Fact]
+	public void APrizeBoxsDeckCardStacksWithItsLootTablesItem()
+	{
+		StartGame(() =>
+		{
+			Dictionary<string, ProtoData> datas = PelneVexDatabase.instance.datas;
+			datas["deck_eggs"] = new ProtoDeckOfCards { id = "deck_eggs", deckSize = 1, cards = new[] { new ProtoRandomCard { item = "eggs", chance = 1f, amount = 2 } } };
+			ProtoPrizeBox box = (ProtoPrizeBox)datas[((ProtoInventoryItem)datas["prizebox_daily"]).prizeBoxId];
+			box.lootOrDeckIds = box.lootOrDeckIds.Concat(new[] { "deck_eggs" }).ToArray();
+		});
+		GameObject chest = null;
+		Assert.True(EngineLoop.RunUntil(() => (chest = Shown("Hope_Chest_01(Clone)")) != null, 120), "no daily chest");
+		int eggs = Count("eggs");
+
+		EngineLoop.RunSeconds(1);
+		TapEntity(chest);
+		Assert.True(RunUntilAnswered(() => chest == null), "the chest did not open");
+		EngineLoop.RunSeconds(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(eggs + 3, Count("eggs"));
+		Assert.Equal(0, Count("prizebox_daily"));
+	}
+
+	/// <summary>
 	/// Job 30, the reward reel: the weekly challenge's main dialog (opened from the week's cart
 	/// when the next week starts) shows the tournament's reel with its spin's cost, 10 coins. A tap
 	/// on spin with too few coins spends nothing and asks for more; with the coins a tap spins it:
