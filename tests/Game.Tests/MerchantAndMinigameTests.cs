@@ -94,6 +94,37 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
+	/// A saved game whose visiting merchant offers a good the game data no longer has: once its
+	/// offers are read, a good of the game stands in that offer's place, in its dialog and in the
+	/// offers the game saves.
+	/// </summary>
+	[Fact]
+	public void AMerchantsSavedOfferOfAGoneGoodIsReplaced()
+	{
+		List<object> saved = new List<object>();
+		foreach (string item in new[] { "gone_good", "jam" })
+		{
+			saved.Add(new Dictionary<string, object> { { "id", "offer_" + item }, { "itemId", item }, { "amount", 2 }, { "price", 20 }, { "state", "" }, { "index", saved.Count } });
+		}
+		WriteSavedGame(new Dictionary<string, object>
+		{
+			{ "Entities", new Dictionary<string, object> { { "static", new List<object>
+				{
+					new Dictionary<string, object> { { "id", "merchant_visiting" }, { "x", 15L }, { "y", 0L }, { "z", 15L } },
+				} } } },
+			{ "MerchantManager", new Dictionary<string, object> { { "merchant_visiting_currentOffers", saved } } },
+		});
+		StartGame();
+
+		TapEntity(Entity("merchant_visiting"));
+		MerchantDialog dialog = Dialog<MerchantDialog>("MerchantDialog");
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Contains(dialog.OfferCells[0].data.itemId, new[] { "pie", "cheese", "cake" });
+		Assert.Same(dialog.OfferCells[0].data, MerchantManager.Instance.GetOffers("merchant_visiting")[0]);
+	}
+
+	/// <summary>
 	/// Job 24: with the journal's map pieces found, a tap on the lighthouse on the farm opens its
 	/// merchant's order of six goods; a tap on the sell button of an offer whose goods the player
 	/// has ships them, and the offer is kept complete.
