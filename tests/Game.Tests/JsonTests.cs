@@ -29,6 +29,14 @@ public class JsonTests
 	}
 
 	[Fact]
+	public void ANumberWrittenWithAnExponentReadsBackAsADouble()
+	{
+		var back = (Dictionary<string, object>)Json.Deserialize(Json.Serialize(new Dictionary<string, object> { { "rate", 1e-05 } }));
+
+		Assert.Equal(1e-05, back["rate"]);
+	}
+
+	[Fact]
 	public void TextThatIsNotJsonReadsAsNull()
 	{
 		Assert.Null(Json.Deserialize("{\"a\": 1"));
