@@ -95,6 +95,43 @@ public class CoopLeaderboardTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 55: with the main dialog open, a sale from its order tab moves the player up its
+	/// leaderboard tab once the points reach the co-op, past the member listed first.
+	/// </summary>
+	[Fact]
+	public void TheOpenLeaderboardTabRanksThePlayerUpAfterASale()
+	{
+		StartGame();
+		Assert.True(EngineLoop.RunUntil(() => SVEntityChunkManager.AllEntitiesLoaded, kMaxFrames), "the entities did not load");
+		RunToState(kCoopId, typeof(CoopEventV2ActiveForAllState));
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopStartButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("CoopIntroCard(Clone)") == null, kMaxFrames), "the intro card did not close");
+		SocialTests.AnotherPlayersAlliance("5501", "Coop Neighbours");
+		TapEntity(Entity("beach_club"));
+		GameObject dialog = SocialTests.JoinListedAlliance(Shown("AllianceV2ManagerDialog(Clone)"));
+		Assert.True(RunUntilAnswered(() => dialog.transform.Find("MyAlliance/Members/Grid").childCount == 2), "the members were not listed");
+		Tap(dialog.transform.Find("CloseButton").gameObject);
+		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
+		Tap(Shown("CoopEventButton"));
+		Tap(Shown("CoopOpenButton"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open");
+		Assert.True(RunUntilAnswered(() => ShownText("Leaderboard/MemberCount") == "Members: 2"), "the leaderboard tab did not list the members");
+		Assert.Equal("#2", ShownText("Leaderboard/PlayerPosition"));
+
+		foreach (string good in new[] { "wheat", "nails", "jam", "cheese" })
+		{
+			InventoryHelper.Currency.Add(good, 20, "test");
+		}
+		Transform sell = Shown("CoopMain(Clone)").transform.Find("Orders/Offer0/Sell");
+		Assert.True(EngineLoop.RunUntil(() => sell.gameObject.activeInHierarchy, kMaxFrames), "the offer's sell button did not show");
+		Tap(sell.gameObject);
+		bool moved = RunUntilAnswered(() => ShownText("Leaderboard/PlayerPosition") == "#1");
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(moved, "the player stays " + ShownText("Leaderboard/PlayerPosition") + " after the sale");
+	}
+
+	/// <summary>
 	/// Job 55, the tournament: the player starts the week from the HUD's weekly card and earns
 	/// points on the week's tournament board; at the week's end a tap on the week's cart collects
 	/// its rewards and the next week starts, which opens the weekly challenge's main dialog on the
