@@ -703,6 +703,33 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 7: goods the web farm sends come in once, also when the game comes back from the
+	/// background before it has told the web farm it got them.
+	/// </summary>
+	[Fact]
+	public void BackFortyGoodsComeInOnceWhenTheGameResumesBeforeAcknowledgingThem()
+	{
+		SaveNewFarmAtLevel(5);
+		StartGame();
+		GameObject truck = Entity("back_forty_truck");
+		TapEntity(truck);
+		Tap(Shown("ContinueButton"));
+		EngineLoop.RunSeconds(1f);
+		Tap(Shown("GenericLockedPanel(Clone)").transform.Find("Social/Facebook").gameObject);
+		Assert.True(RunUntilAnswered(() => truck.GetComponent<TapOpenBackForty>().IsArrived() && Shown("GenericLockedPanel(Clone)") == null), "the truck did not come");
+		string zid = Legacy.Wellezo.Dravalin.WellezoUsersessionManager.Singleton.GetSession(Legacy.Wellezo.Dravalin.ZDKSNID.Facebook, false).Zid.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		Server.GameServer.PutBackFortyPackage(zid, new Dictionary<string, int> { { "flour", 1 }, { "corn", 2 } });
+		Assert.True(RunUntilAnswered(() => BackFortyManager.Instance.GetIncomingPackages().Count == 2), "the package did not come in");
+
+		EngineLoop.Pause(true);
+		EngineLoop.Pause(false);
+		EngineLoop.RunSeconds(25f);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(2, BackFortyManager.Instance.GetIncomingPackages().Count);
+	}
+
+	/// <summary>
 	/// Job 10: a player who owns a farmhand (a saved game: the old mill on the farm, Rosie in the
 	/// hero manager's part) taps the idle old mill; its adventure dialog shows the site's two places
 	/// with the explore button locked. Rosie's card dragged onto the first place opens the explore
