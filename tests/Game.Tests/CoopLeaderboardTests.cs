@@ -30,14 +30,10 @@ public class CoopLeaderboardTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 55: the player joins another player's co-op from the beach club; in the running co-op
-	/// challenge the player sells an offer from the main dialog's order tab; opened again, its
-	/// leaderboard tab ranks both members by their points (the player first with the sale's points)
-	/// and shows the player's place and the members' count; after a restart it names the other
-	/// member and shows both members' levels.
+	/// The player starts the co-op event, joins another player's co-op from the beach club and, in
+	/// the running challenge, opens the co-op's main dialog.
 	/// </summary>
-	[Fact]
-	public void TheCoopsLeaderboardTabRanksItsMembers()
+	static void JoinTheCoopAndOpenItsMainDialog()
 	{
 		StartGame();
 		Assert.True(EngineLoop.RunUntil(() => SVEntityChunkManager.AllEntitiesLoaded, kMaxFrames), "the entities did not load");
@@ -55,6 +51,11 @@ public class CoopLeaderboardTests : GameTest
 		Tap(Shown("CoopEventButton"));
 		Tap(Shown("CoopOpenButton"));
 		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open");
+	}
+
+	/// <summary>With the goods in hand, a tap on the main dialog's first offer sells it.</summary>
+	static void SellTheFirstOffer()
+	{
 		foreach (string good in new[] { "wheat", "nails", "jam", "cheese" })
 		{
 			InventoryHelper.Currency.Add(good, 20, "test");
@@ -62,6 +63,20 @@ public class CoopLeaderboardTests : GameTest
 		Transform sell = Shown("CoopMain(Clone)").transform.Find("Orders/Offer0/Sell");
 		Assert.True(EngineLoop.RunUntil(() => sell.gameObject.activeInHierarchy, kMaxFrames), "the offer's sell button did not show");
 		Tap(sell.gameObject);
+	}
+
+	/// <summary>
+	/// Job 55: the player joins another player's co-op from the beach club; in the running co-op
+	/// challenge the player sells an offer from the main dialog's order tab; opened again, its
+	/// leaderboard tab ranks both members by their points (the player first with the sale's points)
+	/// and shows the player's place and the members' count; after a restart it names the other
+	/// member and shows both members' levels.
+	/// </summary>
+	[Fact]
+	public void TheCoopsLeaderboardTabRanksItsMembers()
+	{
+		JoinTheCoopAndOpenItsMainDialog();
+		SellTheFirstOffer();
 		Assert.True(EngineLoop.RunUntil(() => ShownText("Orders/MyPoints") == "10", kMaxFrames), "the sale brought no points");
 		Tap(Shown("CoopMain(Clone)").transform.Find("Close").gameObject);
 		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") == null, kMaxFrames), "the co-op's main dialog did not close");
@@ -101,31 +116,11 @@ public class CoopLeaderboardTests : GameTest
 	[Fact]
 	public void TheOpenLeaderboardTabRanksThePlayerUpAfterASale()
 	{
-		StartGame();
-		Assert.True(EngineLoop.RunUntil(() => SVEntityChunkManager.AllEntitiesLoaded, kMaxFrames), "the entities did not load");
-		RunToState(kCoopId, typeof(CoopEventV2ActiveForAllState));
-		Tap(Shown("CoopEventButton"));
-		Tap(Shown("CoopStartButton"));
-		Assert.True(EngineLoop.RunUntil(() => Shown("CoopIntroCard(Clone)") == null, kMaxFrames), "the intro card did not close");
-		SocialTests.AnotherPlayersAlliance("5501", "Coop Neighbours");
-		TapEntity(Entity("beach_club"));
-		GameObject dialog = SocialTests.JoinListedAlliance(Shown("AllianceV2ManagerDialog(Clone)"));
-		Assert.True(RunUntilAnswered(() => dialog.transform.Find("MyAlliance/Members/Grid").childCount == 2), "the members were not listed");
-		Tap(dialog.transform.Find("CloseButton").gameObject);
-		RunToState(kCoopId, typeof(CoopEventV2ChallengeActiveState));
-		Tap(Shown("CoopEventButton"));
-		Tap(Shown("CoopOpenButton"));
-		Assert.True(EngineLoop.RunUntil(() => Shown("CoopMain(Clone)") != null, kMaxFrames), "the co-op's main dialog did not open");
+		JoinTheCoopAndOpenItsMainDialog();
 		Assert.True(RunUntilAnswered(() => ShownText("Leaderboard/MemberCount") == "Members: 2"), "the leaderboard tab did not list the members");
 		Assert.Equal("#2", ShownText("Leaderboard/PlayerPosition"));
 
-		foreach (string good in new[] { "wheat", "nails", "jam", "cheese" })
-		{
-			InventoryHelper.Currency.Add(good, 20, "test");
-		}
-		Transform sell = Shown("CoopMain(Clone)").transform.Find("Orders/Offer0/Sell");
-		Assert.True(EngineLoop.RunUntil(() => sell.gameObject.activeInHierarchy, kMaxFrames), "the offer's sell button did not show");
-		Tap(sell.gameObject);
+		SellTheFirstOffer();
 		bool moved = RunUntilAnswered(() => ShownText("Leaderboard/PlayerPosition") == "#1");
 		Assert.Empty(EngineLoop.Exceptions);
 		Assert.True(moved, "the player stays " + ShownText("Leaderboard/PlayerPosition") + " after the sale");
