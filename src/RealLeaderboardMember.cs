@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Text;
 
 public class RealLeaderboardMember : BaseLeaderboardMember
 {
@@ -133,26 +132,8 @@ public class RealLeaderboardMember : BaseLeaderboardMember
 		{
 			return string.Empty;
 		}
-		string text = value.ToString();
-		var sb = new StringBuilder(text.Length);
-		foreach (char c in text)
-		{
-			switch (c)
-			{
-				case '"': sb.Append("\\\""); break;
-				case '\\': sb.Append("\\\\"); break;
-				default:
-					if (c < ' ')
-					{
-						sb.Append("\\u").Append(((int)c).ToString("x4"));
-					}
-					else
-					{
-						sb.Append(c);
-					}
-					break;
-			}
-		}
-		return sb.ToString();
+		// The project's JSON writer escapes the text; the format around it holds the quotes.
+		string quoted = Wellezo.Core.JsonUtil.Json.Serialize(value.ToString());
+		return quoted.Substring(1, quoted.Length - 2);
 	}
 }
