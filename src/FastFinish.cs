@@ -292,10 +292,6 @@ public class FastFinish : SVFastFinish, ICustomUpdate
 						{
 							_pick.SetQueueItemIcons(_pickQueueIconNames);
 							_pick.forceAlwaysReady = _forcePickAlwaysReady;
-						}
-	
-						if (_pick != null)
-						{
 							if (SVGameManager.VisitMode)
 							{
 								var pickFollow = _pick.GetComponent<SVUIFollowTarget>();
