@@ -45,12 +45,7 @@ public class ObstacleStage : MonoBehaviour
         if (gameObject.activeInHierarchy)
 	        StartCoroutine(DestroyAfter(transitionLength));
         else
-        {
-            var lootArgs = new LootArgs(ProtoData.clearingParts[0].multiRollLoottables[0].Key);
-            LootTableManager.Instance.SpawnDoobersAt(lootArgs, transform.position);
-            _completionCallback.Invoke();
-            Destroy(gameObject);
-        }
+            SpawnLootAndDestroy();
     }
 
     public void Setup(RemovableObstacle obstacle)
@@ -131,8 +126,14 @@ public class ObstacleStage : MonoBehaviour
     System.Collections.IEnumerator DestroyAfter(float time)
     {
         yield return new WaitForSeconds(time);
-        // Loot spawns only after the transition delay, from the first loot table of the first
-        // clearing part, the same table CheckOverflow peeks.
+        // Loot spawns only after the transition delay.
+        SpawnLootAndDestroy();
+    }
+
+    void SpawnLootAndDestroy()
+    {
+        // Loot comes from the first loot table of the first clearing part, the same table
+        // CheckOverflow peeks.
         var lootArgs = new LootArgs(ProtoData.clearingParts[0].multiRollLoottables[0].Key);
         LootTableManager.Instance.SpawnDoobersAt(lootArgs, transform.position);
         // Assumes ActivateStage ran first; a null callback throws here before Destroy.
