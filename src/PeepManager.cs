@@ -141,12 +141,6 @@ public sealed class PeepManager : MonoBehaviour
         SVGameManager.VisitModeChanged += OnVisitModeChanged;
     }
 
-    public void Start() 
-    {
-        _allSpawnLocations = _allSpawnLocations ?? new List<PeepSpawner>();
-        _peepLocations = _peepLocations ?? new List<PeepSpawner>();
-    }
-
     /// <summary>
     /// Peeps are destroyed on pause and only respawned on resume if the state is Clear. A spawn
     /// still running (Adding) is not cleared.
