@@ -197,7 +197,7 @@ public class SVUIFollowTarget : MonoBehaviour
 		// snap to an edge length if this is on screen
 		if(_stayOnScreen)
 		{
-			_position = _UICamera.WorldToViewportPoint(_position);
+			_position = _UICamera.WorldToViewportPoint(_transform.position);
 			
 			//temp hack because the bounds are slightly bigger then the mine
 			_position.x = Mathf.Clamp(_position.x, 0.05f, 0.95f);
