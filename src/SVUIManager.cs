@@ -460,9 +460,8 @@ public class SVUIManager : MonoBehaviour {
 		// plus 0.2 s per index, so index 0 waits 0.2 s and index 3 waits 0.8 s.
 		for (int i = 0; i < numPackages; ++i) {
 			GameObject doober = CreateDooberForResource(resourceName, packageAmount, position, uiOffset, grantImmediate, i + index, allowMaxOverflow, numPackages, amount);
-			// CreateDooberForResource can return null, and this line dereferences its result
-			// directly.
-			SVDoober dooberController = doober.GetComponent<SVDoober>();
+			// CreateDooberForResource can return null, in which case there is no controller to set up.
+			SVDoober dooberController = doober != null ? doober.GetComponent<SVDoober>() : null;
 			if (dooberController != null) {
 				dooberController.disableGrant = disableGrant;
 				dooberController.transform.position = position;
@@ -474,7 +473,7 @@ public class SVUIManager : MonoBehaviour {
 
 		if (remainder > 0) {
 			GameObject doober = CreateDooberForResource(resourceName, remainder, position, uiOffset, grantImmediate, numPackages + index, allowMaxOverflow, numPackages, amount);
-			SVDoober dooberController = doober.GetComponent<SVDoober>();
+			SVDoober dooberController = doober != null ? doober.GetComponent<SVDoober>() : null;
 			if (dooberController != null) {
 				dooberController.disableGrant = disableGrant;
 				dooberController.transform.position = position;
@@ -601,6 +600,8 @@ public class SVUIManager : MonoBehaviour {
 		var dialogList = Instance.GetOpenDialogs ();
 
 		bool result = false;
+		if (dialog == null)
+			return result;
 		foreach (var dialogTemp in dialogList) {
 			if(dialog.dialogIdentifier == dialogTemp.dialogIdentifier){
 				result = true;
@@ -615,6 +616,8 @@ public class SVUIManager : MonoBehaviour {
 	{
 		SVDialog dialog = GetCustomDialogPrefab (dialogName);
 		SVDialog svdialog = null;
+		if (dialog == null)
+			return svdialog;
 		var dialogList = Instance.GetOpenDialogs ();
 		
 		foreach (var dialogTemp in dialogList) {
@@ -1138,7 +1141,7 @@ public class SVUIManager : MonoBehaviour {
 		}
 
 		foreach (QueuedDialog dialog in _queuedDialogs) {
-			if (dialog.Prefab.GetComponent<T>() != null) {
+			if (dialog.Prefab != null && dialog.Prefab.GetComponent<T>() != null) {
 				return true;
 			}
 		}
@@ -1150,7 +1153,7 @@ public class SVUIManager : MonoBehaviour {
 		// Iterates over a copy so items can be removed during the loop. Removal compares struct
 		// fields, so an identical queued entry is removed along with it.
 		foreach (QueuedDialog dialog in _queuedDialogs.ToArray()) {
-			if (dialog.Prefab.GetComponent<T>() != null) {
+			if (dialog.Prefab != null && dialog.Prefab.GetComponent<T>() != null) {
 				_queuedDialogs.Remove(dialog);
 			}
 		}
@@ -1285,8 +1288,10 @@ public class SVUIManager : MonoBehaviour {
 			if( uiCam != null ) {
 				if( !isEnable ) {
 					// store touch/mouse enable states
-					_touchEnabled = uiCam.useTouch;
-					_mouseEnabled = uiCam.useMouse;
+					if (_uiEnabled) {
+						_touchEnabled = uiCam.useTouch;
+						_mouseEnabled = uiCam.useMouse;
+					}
 
 					// turn off
 					uiCam.useTouch = false;
@@ -1297,6 +1302,7 @@ public class SVUIManager : MonoBehaviour {
 					if (!_uiEnabled) {
 						uiCam.useTouch = _touchEnabled;
 						uiCam.useMouse = _mouseEnabled;
+						_uiEnabled = true;
 					}
 				}
 			}
