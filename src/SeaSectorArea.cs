@@ -13,7 +13,7 @@ public class SeaSectorArea : MonoBehaviour
 	private float _fade = 0;
 	private Renderer _meshRenderer;
 	private HashSet<string> _lastHighlight;
-	private HashSet<string> _nextHighlight;
+	private HashSet<string> _nextHighlight = new HashSet<string> ();
 	private List<TreasureHuntingManager.Sector> _lastHighlightedSectors;
 	private bool _started = false;
 	private int[] dummyTri = new int[] {0, 1, 2};
