@@ -140,7 +140,7 @@ public class SeaSectorHighlighter : MonoBehaviour
 		float time = 0.0f;
 		while( time <= adjDuration ){
 			time = Time.timeSinceLevelLoad - startTime;
-			fadeAlpha = Mathf.SmoothStep( currentAlpha, targetAlpha, time/adjDuration );
+			fadeAlpha = Mathf.SmoothStep( currentAlpha, targetAlpha, adjDuration > 0.0f ? time/adjDuration : 1.0f );
 			
 			//remove the small noise on the startup that would result in more then 1 in alpha
 			if( fadeAlpha > 1.0f ) {
