@@ -70,6 +70,7 @@ public class SelfDestructingItems : MonoBehaviour, IUserBlobCallbacks2, IUserBlo
   public void SetSelfDestructTime(string itemId, long time)
   {
     selfDestructTimes[itemId] = time;
+    UpdateLocalNotif(itemId, time);
   }
 
   private void RemoveSelfDestructTime(string itemId)
