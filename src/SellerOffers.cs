@@ -27,9 +27,9 @@ internal class SellerOffers
 			if( so.status != "available" )
 			{
 				// if its not available, then its either sold or deleted(sold back by seafarer).
-				if( tempOffers.Count > max )
+				if( this.offers.Count > max )
 				{
-					// temp offers exceeds max, remove entries that way.
+					// offers exceed max, remove entries that way.
 					this.offers.Remove( so );
 				}
 				else
@@ -49,7 +49,7 @@ internal class SellerOffers
 			// still applies.
 			if( offersToRemove != this.offers.Count )
 			{
-				foreach( SeafarerOffer so in tempOffers )
+				foreach( SeafarerOffer so in this.offers.ToArray() )
 				{
 					if( so.status != "available" )
 					{
