@@ -153,14 +153,17 @@ public class SharePanelScreenCapture : MonoBehaviour
         SVDebugLog.SplunkLog("Exception adding logo to screenshot: " + e.Message);
       }
     }
+    else
+    {
+      _screenshotTexture = tex;
+    }
 
     // Runs even after a logo failure, so a later capture is never blocked.
     _busyCapturingScreen = false;
 
     if (onComplete != null)
     {
-      // Without a logo the callback gets the previous screenshot texture, or null if none was
-      // made.
+      // Without a logo the callback gets the plain captured texture.
       onComplete.Invoke(_screenshotTexture);
     }
   }
