@@ -87,7 +87,7 @@ public class SharedRewardGrantDialog : MonoBehaviour
 						// With no donor install bonus, the two-slot layout is swapped for a single
 						// centered slot showing the reward alone.
 						VilleReward donorInstallReward = VilleRewardManager.Instance.DonorInstallReward;
-						if (donorInstallReward.GetAmount() > 0)
+						if (donorInstallReward != null && donorInstallReward.GetAmount() > 0)
 						{
 							SharedReward2.Setup(donorInstallReward, donorInstallReward.appKey, showAmount);
 						}
