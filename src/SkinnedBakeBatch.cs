@@ -192,6 +192,7 @@ public class SkinnedBakeBatch : MonoBehaviour
         // If for some reason, we didn't know about this renderer at all, we should add it.
         if (_allRenderers.Contains(renderer) == false && _renderersToAdd.Contains(renderer) == false)
         {
+            _disabledRenderers.Remove(renderer);
             Add(renderer);
             return;
         }
