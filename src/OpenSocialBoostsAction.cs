@@ -26,8 +26,8 @@ public class OpenSocialBoostsAction : PelneVexActionController
 	private void SocialBoostTabSelect()
 	{
 		_isComplete = true;
-		// Checks FarmClubTab but selects BoostTab.
-		if (CommunityDialog.Instance != null && CommunityDialog.Instance.FarmClubTab != null)
+		// Guards on BoostTab before selecting it.
+		if (CommunityDialog.Instance != null && CommunityDialog.Instance.BoostTab != null)
 		{
 			CommunityDialog.Instance.BoostTab.Select();
 		}

@@ -94,7 +94,7 @@ public class OutOfSpeedSeedDialog : MonoBehaviour, IMotdData
 
     void SpeedSeedTabSelect()
     {
-        if (CommunityDialog.Instance != null && CommunityDialog.Instance.FarmClubTab != null)
+        if (CommunityDialog.Instance != null && CommunityDialog.Instance.GiftingSendTab != null)
         {
             CommunityDialog.Instance.GiftingSendTab.Select();
         }

@@ -71,8 +71,8 @@ public class SocialBoostBarCellViewModel : SocialBoostSlotViewModel
 	
 	private void SocialBoostTabSelect()
 	{
-		// Guards on FarmClubTab but then selects BoostTab.
-		if (CommunityDialog.Instance != null && CommunityDialog.Instance.FarmClubTab != null)
+		// Guards on BoostTab before selecting it.
+		if (CommunityDialog.Instance != null && CommunityDialog.Instance.BoostTab != null)
 		{
 			CommunityDialog.Instance.BoostTab.Select();
 		}
