@@ -490,7 +490,7 @@ public class SocialBoostManager : MonoBehaviour, IUserBlobCallbacks2
         if (nextOldestBoost != null)
         {
             // Not sure this is necessary but it can indicate an out of sync clock
-            boostConfig.ActivateBoost(boostEntity.SecondsUntilExpired());
+            boostConfig.ActivateBoost(nextOldestBoost.SecondsUntilExpired());
             boostConfig.MarketItem = nextOldestBoost;
         }
         else
