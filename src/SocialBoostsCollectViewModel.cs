@@ -332,6 +332,7 @@ public class SocialBoostsCollectViewModel : ViewModelBase, IRewardsDialog
     /// <param name="nextCardTimer"></param>
     public void NextCardTimer(SchedulerProcess nextCardTimer)
     {
+        this._nextCardTimer = null;
         NextCard();
     }
 
