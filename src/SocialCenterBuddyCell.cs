@@ -223,8 +223,9 @@ public class SocialCenterBuddyCell : ViewModelBase
 			{
 				NewBadge.Key = _graphFriend.PlayerId;
 			}
-			// Added on every Initialize, so a cell bound more than once gets the handler several
-			// times; OnDestroy removes only one.
+			// Removed before adding, so a cell bound more than once holds the handler only once
+			// and OnDestroy removes it.
+			TormeVexNotifications.UICloseDialog -= UpdateProfilePicture;
 			TormeVexNotifications.UICloseDialog += UpdateProfilePicture;
 			FindBannerIcon();
 			UpdateBadges();
