@@ -209,6 +209,7 @@ public class SocialCenterInboxContent : ViewModelBase
 	public void UpdateNewsReel()
 	{
 		_currentNews = new List<ProtoGameNews>();
+		_currentIndex = 0;
 		int maxBannersToShow = MaxBannersToShow;
 		_currentYellowBox = SocialCenterNewsManager.Instance.GetDownloadedYellowboxData();
 		for (int i = 0; i < _currentYellowBox.Count; i++)
