@@ -24,13 +24,19 @@ public class SocialCenterNewsMOTDCard : SocialCenterNewsBaseCard
 
 	public override void OnButtonClick()
 	{
-		// A null model is accepted at bind, but a click then throws on GameNewsData.
-		StatManager.Instance.TrackCount("hud_clicks", "inbox", "yellow_box", "click", WellezoConvert.ToStringInvariant(base.GameNewsData.type), string.Empty, 1);
+		// A null model is accepted at bind, so the click is only tracked when GameNewsData is set.
+		if (base.GameNewsData != null)
+		{
+			StatManager.Instance.TrackCount("hud_clicks", "inbox", "yellow_box", "click", WellezoConvert.ToStringInvariant(base.GameNewsData.type), string.Empty, 1);
+		}
 		// All dialogs close first, so the MOTD dialog opens alone.
 		SVUIManager.Instance.CloseAllDialogs();
 		MotdMainDialog motdMainDialog = SVUIManager.Instance.OpenCustomDialog<MotdMainDialog>();
 		motdMainDialog.ManuallyOpened = true;
-		motdMainDialog.ManualCenterCardId = _motdNews.motdId;
+		if (_motdNews != null)
+		{
+			motdMainDialog.ManualCenterCardId = _motdNews.motdId;
+		}
 		motdMainDialog.PopulateMotdCards();
 	}
 }
