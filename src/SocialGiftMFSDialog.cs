@@ -704,7 +704,8 @@ public class SocialGiftMFSDialog : UIBinderBase, ISVStreamingScrollPanel
 				if (friend.PlayerID == SVGameManager.PlayerID.ToStringInvariant())
 					continue;
 
-				if (_searchString != string.Empty && friend.Name.IndexOf(_searchString, StringComparison.OrdinalIgnoreCase) < 0)
+				if (_searchString != string.Empty && friend.Name != null && friend.Name.IndexOf(_searchString, StringComparison.OrdinalIgnoreCase) < 0
+					&& (friend.FarmName == null || friend.FarmName.IndexOf(_searchString, StringComparison.OrdinalIgnoreCase) < 0))
 					continue;
 
 				if (!friend.PlayerID.IsNullOrEmpty() && CanSendToPID(friend.PlayerID, SVTime.CurrentUnix()))
