@@ -516,10 +516,11 @@ public class SocialGiftManager : MonoBehaviour, IUserBlobCallbacks2
 
     public bool EntityPassesGiftLimits(MarketV2EntitySocial entity)
     {
-        // This indexes with the raw destination, so it needs a valid destination tag; -1 or an
-        // out-of-range value throws here.
-        Dictionary<string, int> cache = _numGiftsAcceptedPerFriend[GetIntDestinationForEntity(entity)]; // old style Destination, no reqType yet.
-        if (cache.ContainsKey(entity.OwnerId) && cache[entity.OwnerId] >= FacebookGiftingManager.MaxGiftsAcceptablePerFriend)
+        // This indexes with the raw destination; -1 or an out-of-range value skips the per-friend
+        // check.
+        int destIndex = GetIntDestinationForEntity(entity);
+        Dictionary<string, int> cache = (destIndex >= 0 && destIndex < _numGiftsAcceptedPerFriend.Length) ? _numGiftsAcceptedPerFriend[destIndex] : null; // old style Destination, no reqType yet.
+        if (cache != null && cache.ContainsKey(entity.OwnerId) && cache[entity.OwnerId] >= FacebookGiftingManager.MaxGiftsAcceptablePerFriend)
         {
             return false;
         }
@@ -785,6 +786,7 @@ public class SocialGiftManager : MonoBehaviour, IUserBlobCallbacks2
             (MarketV2.CallbackArgs<FetchMultiPlayerItemsResult> results) =>
             {
                 // preprocess the results to remove things not matching our search criteria client side
+                if (results != null && results.ResponseContainer != null && results.ResponseContainer.Data != null && results.ResponseContainer.Data.AllItems != null)
                 results.ResponseContainer.Data.AllItems = results.ResponseContainer.Data.AllItems.Where(p =>
                 {
                     MarketV2EntitySocial entity = p.GetEntity<MarketV2EntitySocial>();
@@ -850,6 +852,11 @@ public class SocialGiftManager : MonoBehaviour, IUserBlobCallbacks2
 
     private void HandlePlayerSentResponse(MarketV2.CallbackArgs<FetchMultiPlayerItemsResult> results)
     {
+        if (results == null || results.ResponseContainer == null || results.ResponseContainer.Data == null || results.ResponseContainer.Data.AllItems == null)
+        {
+            _hasProcessedGifts = true;
+            return;
+        }
         foreach (MarketDataModel item in results.ResponseContainer.Data.AllItems)
         {
             if (item != null)
