@@ -2344,8 +2344,8 @@ public sealed class SocialManager : MonoBehaviour, IUserBlobSummaryCallbacks, IU
         int i;
         // The first batch holds at most GameDataBatchSize ids. For example, 25 ids with a batch
         // size of 10 give 10 now, and the other 15 are handled by the recursive call. When the
-        // loop breaks, i still points at the last added id, so that id is also copied into theRest
-        // and is requested twice.
+        // loop breaks, i still points at the last added id, so the copy into theRest starts just
+        // after it.
         for (i = 0; i < friendZidsRaw.Count; ++i)
         {
             friendZids.Add(friendZidsRaw[i]);
@@ -2354,7 +2354,7 @@ public sealed class SocialManager : MonoBehaviour, IUserBlobSummaryCallbacks, IU
                 break;
             }
         }
-        for (; i < friendZidsRaw.Count; ++i)
+        for (++i; i < friendZidsRaw.Count; ++i)
         {
             theRest.Add(friendZidsRaw[i]);
         }
