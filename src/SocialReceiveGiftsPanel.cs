@@ -175,7 +175,7 @@ public class SocialReceiveGiftsPanel : UIBinderBase
 	{
 		foreach (FriendCell cell in _friendCells)
 		{
-			if (cell.Friend.PlayerID == pid)
+			if (cell.Friend.PlayerID == pid && cell.AcceptButton.gameObject.activeSelf)
 				return cell;
 		}
 		return null;
@@ -184,6 +184,12 @@ public class SocialReceiveGiftsPanel : UIBinderBase
 	private void SetupFriends(bool error)
 	{
 		if (error)
+		{
+			return;
+		}
+
+		_gifts = _gifts ?? _parentController.GiftsCache;
+		if (_gifts == null)
 		{
 			return;
 		}
