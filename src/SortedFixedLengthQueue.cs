@@ -87,6 +87,8 @@ public class SortedFixedLengthQueue : FixedLengthQueue
 			node = node.Next;
 			n.DestroyLinks();
 		}
+		_head = null;
+		_tail = null;
 	}
 
 	private SortedNode GetNode(float value)
