@@ -61,14 +61,11 @@ public class SpawnTemporaryPrefab : PelneVexActionController
                     anchorPrefab = existingChild.gameObject; // Everything else uses this anchorPrefab var
                 }
             }
-            // With an anchor prefab the new object is offset by the anchor's position plus every
-            // ancestor's, and takes the anchor's rotation.
+            // With an anchor prefab the new object is offset by the anchor's world position,
+            // and takes the anchor's rotation.
             if (anchorPrefab != null)
             {
-                for (Transform acc = anchorPrefab.transform; null != acc; acc = acc.parent)
-                {
-                    newObject.transform.position += acc.position;
-                }
+                newObject.transform.position += anchorPrefab.transform.position;
                 newObject.transform.rotation = anchorPrefab.transform.rotation;
             }
         }
