@@ -239,6 +239,7 @@ public sealed class SVSpecialEventManager : MonoBehaviour, IGestureListener
 
 	private void UIFrozenCallback(bool frozen)
 	{
+		_frozen = frozen;
 		if (!frozen)
 		{
 			// Unfreezing pumps once on the next frame instead of waiting for the timed loop.
