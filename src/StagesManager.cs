@@ -18,6 +18,7 @@ public class StagesManager : SVTouchBehavior, IToolInteractDelegate, IUserBlobCa
 	[HideInInspector] public string uniqueId;
 	
 	private int _pendingStageIndex = -1; 
+	private Dictionary<string,object> _pendingLoadData;
 	
 	public void Awake ()
 	{
@@ -85,7 +86,7 @@ public class StagesManager : SVTouchBehavior, IToolInteractDelegate, IUserBlobCa
 	}
 	
 	/// <summary>
-	/// Throws if no stage has been created yet, because currentStage is read without a null check.
+	/// The current stage's data is saved only when a stage has been created.
 	/// </summary>
 	public BlobSaveDictionary GetBlobDataToSave()
 	{
@@ -94,9 +95,12 @@ public class StagesManager : SVTouchBehavior, IToolInteractDelegate, IUserBlobCa
 		ret.Add("uniqueId",uniqueId);
 		string key;
 		
-		BlobSaveDictionary stage = currentStage.Save(out key);
+		if(currentStage != null)
+		{
+			BlobSaveDictionary stage = currentStage.Save(out key);
 		
-		ret.Add(key, stage);
+			ret.Add(key, stage);
+		}
 		
 		return ret;
 	}
@@ -107,9 +111,8 @@ public class StagesManager : SVTouchBehavior, IToolInteractDelegate, IUserBlobCa
 		
 		// The stage is created and activated before Load, so the saved start time overwrites the
 		// one set by activation.
+		_pendingLoadData = membersAndValues;
 		SwitchStage(membersAndValues.GetOrDefault("CurrentStageIndex",  _currentStageIndex));
-
-		currentStage.Load(membersAndValues);
 	}
 	
 	public void SwitchNextStage()
@@ -165,6 +168,12 @@ public class StagesManager : SVTouchBehavior, IToolInteractDelegate, IUserBlobCa
 		if(currentStage)
 		{
 			currentStage.ActivateStage(new System.Action(OnStageComplete));
+			if(_pendingLoadData != null && currentStage)
+			{
+				var data = _pendingLoadData;
+				_pendingLoadData = null;
+				currentStage.Load(data);
+			}
 		}
 	}
 	
@@ -184,7 +193,7 @@ public class StagesManager : SVTouchBehavior, IToolInteractDelegate, IUserBlobCa
 
 	public override bool OnTouch(SVGestureEvent gesture)
 	{
-		if(gesture is SVTapEvent)
+		if(gesture is SVTapEvent && currentStage != null)
 		{
 			return currentStage.OnTap();
 		}
