@@ -13,8 +13,8 @@ public class StorageCard : SVTouchGridCell, IChoosableCell {
     public GameObject TooltipContainer;
 
     /// <summary>
-    /// Stays null on filler cards because SetItem returns before assigning it, so every Item check
-    /// below doubles as "is this a real good".
+    /// Null on filler cards because SetItem clears it for them, so every Item check below doubles
+    /// as "is this a real good".
     /// </summary>
     protected ProtoData Item {
         get;
@@ -123,8 +123,9 @@ public class StorageCard : SVTouchGridCell, IChoosableCell {
     }
 
     /// <summary>
-    /// Filler cells (itemInfo null) clear their labels, hide the delete button and fade every child
-    /// widget to alpha 0.5, then return without touching Item or the icon.
+    /// Filler cells (itemInfo null) clear Item and their labels, hide the delete button and fade
+    /// every child widget to alpha 0.5, then return without touching the icon. Real items restore
+    /// alpha 1.
     /// </summary>
     public virtual void SetItem(ProtoData itemInfo, int amount, FarmStorageType type) {
         _type = type;
@@ -135,6 +136,7 @@ public class StorageCard : SVTouchGridCell, IChoosableCell {
         }
         
         if (itemInfo == null) {
+            Item = null;
             if (TitleLabel != null) {
                 TitleLabel.text = string.Empty;
             }
@@ -158,6 +160,12 @@ public class StorageCard : SVTouchGridCell, IChoosableCell {
         }
         Item = itemInfo;
         _amount = amount;
+
+        foreach (UIWidget widget in gameObject.GetComponentsInChildren<UIWidget>()) {
+            Color c = widget.color;
+            c.a = 1f;
+            widget.color = c;
+        }
 
         // The delete button only appears once the storage is at least as full as the configured
         // ratio. For example, with a threshold of 0.9 and a fill of 45 / 50 = 0.9, it is shown.
