@@ -204,7 +204,10 @@ public class StorageDialog : MonoBehaviour, ISVStreamingScrollPanel {
         if (upgradeDialog != null && upgradeDialogDeployMarker != null) {
             upgradeDialog.Setup();
             // _upgradeDialogCollider is only assigned in Start for the back porch; other types
-            // with a deploy marker would reach this with it null.
+            // fetch it here on first deploy.
+            if (_upgradeDialogCollider == null) {
+                _upgradeDialogCollider = upgradeDialog.GetComponent<Collider>();
+            }
             _upgradeDialogCollider.enabled = true;
             ZTween.MoveTo(upgradeDialog.gameObject, upgradeDialogDeployMarker.position, 0.3f, ZTween.Ease.EaseOutQuad);
         }
@@ -219,7 +222,7 @@ public class StorageDialog : MonoBehaviour, ISVStreamingScrollPanel {
 
     private void OnCancelUpgradeButtonClick() {
         // An enabled collider stands for "panel deployed", so cancel only retracts an open panel.
-        if (upgradeDialog != null && _upgradeDialogCollider.enabled) {
+        if (upgradeDialog != null && _upgradeDialogCollider != null && _upgradeDialogCollider.enabled) {
             RetractUpgradeDialog();
         }
     }
@@ -423,9 +426,11 @@ public class StorageDialog : MonoBehaviour, ISVStreamingScrollPanel {
                 card.Dialog = dialog;
                 card.SetItem(null, 0, Type);
                 if (scrollableHitZone != null) {
-                    // Forwarders are added every time a recycled cell is populated, so a reused
-                    // cell can end up with several of them.
-                    UIForwardEvents forwarder = card.gameObject.AddComponent<UIForwardEvents>();
+                    // A recycled cell reuses the forwarder it already has.
+                    UIForwardEvents forwarder = card.gameObject.GetComponent<UIForwardEvents>();
+                    if (forwarder == null) {
+                        forwarder = card.gameObject.AddComponent<UIForwardEvents>();
+                    }
                     forwarder.onDrag = true;
                     forwarder.onPress = true;
                     forwarder.onClick = true;
@@ -467,13 +472,19 @@ public class StorageDialog : MonoBehaviour, ISVStreamingScrollPanel {
                     };
                 }
                 if (scrollableHitZone != null) {
-                    UIForwardEvents forwarder = card.gameObject.AddComponent<UIForwardEvents>();
+                    UIForwardEvents forwarder = card.gameObject.GetComponent<UIForwardEvents>();
+                    if (forwarder == null) {
+                        forwarder = card.gameObject.AddComponent<UIForwardEvents>();
+                    }
                     forwarder.onDrag = true;
                     forwarder.onPress = true;
                     forwarder.onClick = true;
                     forwarder.onScroll = true;
                     forwarder.target = scrollableHitZone;
-                    PlaySoundOnEvent playSoundOnEvent = card.gameObject.AddComponent<PlaySoundOnEvent>();
+                    PlaySoundOnEvent playSoundOnEvent = card.gameObject.GetComponent<PlaySoundOnEvent>();
+                    if (playSoundOnEvent == null) {
+                        playSoundOnEvent = card.gameObject.AddComponent<PlaySoundOnEvent>();
+                    }
                     playSoundOnEvent.eventID = PlaySoundOnEvent.EventID.OnClick;
                     playSoundOnEvent.soundID = "sndTap";
                 }
