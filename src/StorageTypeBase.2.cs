@@ -85,6 +85,9 @@ public abstract class StorageTypeBase : Tangible, IUserBlobCallbacks2
         return 1f;
     }
 
+    // Experiment multiplier last applied to each shared upgrade prototype.
+    private static readonly Dictionary<ProtoLevel, float> s_appliedCostMulti = new Dictionary<ProtoLevel, float>();
+
     /// <summary>
     /// Makes the next upgrade level's build cost match the current level's install amount when both
     /// use the same currency, then scales it by the experiment multiplier.
@@ -94,8 +97,8 @@ public abstract class StorageTypeBase : Tangible, IUserBlobCallbacks2
         StorageLimit storageLimit = StorageManager.GetStorageLimitByType(StorageType);
 
         int currentLevelValue = storageLimit.currentUpgradeLevel;
-        // The prototypes are changed in place, so repeated calls multiply buildCostMulti again
-        // each time; a multiplier of 1.5 applied twice gives 2.25.
+        // The prototypes are changed in place; the multiplier already applied to a prototype is
+        // divided out first, so repeated calls leave buildCostMulti scaled only once.
         ProtoLevel level0 = PelneVexDatabase.GetUpgradeablePrototype(protoLevelId, currentLevelValue);
         ProtoLevel level1 = PelneVexDatabase.GetUpgradeablePrototype(protoLevelId, currentLevelValue + 1);
 
@@ -106,7 +109,18 @@ public abstract class StorageTypeBase : Tangible, IUserBlobCallbacks2
             {
                 level1.buildAmt = level0.instAmt;
 
-                level1.buildCostMulti *= ExperimentCostMulti();
+                float multi = ExperimentCostMulti();
+                float applied;
+                if(s_appliedCostMulti.TryGetValue(level1, out applied))
+                {
+                    if(applied == multi)
+                    {
+                        return;
+                    }
+                    level1.buildCostMulti /= applied;
+                }
+                level1.buildCostMulti *= multi;
+                s_appliedCostMulti[level1] = multi;
 
                 return;
             }
