@@ -47,10 +47,10 @@ public abstract class StorageTypeBase : MonoBehaviour, IUserBlobCallbacks2
     {
         get
         {
-            // Zero is treated as unset and replaced with BaseStorage, so a placed but unbuilt
-            // storage also reports BaseStorage from here.
+            // Zero is treated as unset and reported as BaseStorage without being stored, so a placed
+            // but unbuilt storage also reports BaseStorage from here.
             if (_capacity == 0)
-                _capacity = BaseStorage;
+                return BaseStorage;
             return _capacity;
         }
     }
@@ -74,9 +74,13 @@ public abstract class StorageTypeBase : MonoBehaviour, IUserBlobCallbacks2
         }
     }
 
+    /// <summary>
+    /// Registered as not optional, so a game without a saved part (a new game) is restored through
+    /// LevelFixer and reports built; a zero capacity then only means placed but not built.
+    /// </summary>
     public void Awake()
     {
-        SVGameManager.Instance.RegisterComponentForUserBlob(this);
+        SVGameManager.Instance.RegisterComponentForUserBlob(this, null, false);
     }
 
     /// <summary>
@@ -180,7 +184,7 @@ public abstract class StorageTypeBase : MonoBehaviour, IUserBlobCallbacks2
                 }
             }
         }
-        else
+        else if (_capacity > 0)
         {
             int calculatedLevel = 0;
             int calculatedCapacity = 0;
@@ -201,7 +205,6 @@ public abstract class StorageTypeBase : MonoBehaviour, IUserBlobCallbacks2
                 if (calculatedCapacity > _capacity)
                 {
                     _capacity = calculatedCapacity;
-                    _level = calculatedLevel;
                 }
                 else
                 {
@@ -283,7 +286,7 @@ public abstract class StorageTypeBase : MonoBehaviour, IUserBlobCallbacks2
     protected bool isBuilt()
     {
         // Capacity 0 means placed but not finished, as set by OnBuildingPlaced.
-        return Capacity > 0;
+        return _capacity > 0;
     }
 
     protected bool isPlaced()
@@ -383,7 +386,7 @@ public abstract class StorageTypeBase : MonoBehaviour, IUserBlobCallbacks2
     {
         BlobSaveDictionary Data = new BlobSaveDictionary();
         Data.Add("level", Level);
-        Data.Add("cap", Capacity);
+        Data.Add("cap", _capacity);
         // Costs are saved only once computed, so a restore without "res" recomputes them.
         if (_upgradeResources != null)
         {
