@@ -209,7 +209,7 @@ public class SVStreamingScrollPanelDataManager : MonoBehaviour {
 				int cacheEntryPtr = i - _cacheOffset;
 				if (! (_cache[cacheEntryPtr].Fetching || _cache[cacheEntryPtr].Fetched)) {
 					// figure out which blocks we need to fetch
-					int cacheMapping = i / CacheBlockSize;
+					int cacheMapping = cacheEntryPtr / CacheBlockSize;
 
 					if (fetchCellIndex == -1) {
 						// get the first cell that needs fetching
@@ -230,7 +230,7 @@ public class SVStreamingScrollPanelDataManager : MonoBehaviour {
 				int fetchOffset = _cacheOffset + firstCacheBlock * CacheBlockSize;
 				int fetchSize = numCacheBlocks * CacheBlockSize;
 				
-				ResetCellsForFetch(fetchOffset - _cacheOffset, fetchSize);
+				ResetCellsForFetch(fetchOffset - _cacheOffset, fetchOffset - _cacheOffset + fetchSize);
 				// the spinner needs to go at the first cell being fetched
 				AddSpinner(fetchCellIndex);
 				DoFetch(fetchOffset, fetchSize);
@@ -242,7 +242,7 @@ public class SVStreamingScrollPanelDataManager : MonoBehaviour {
 			// in order to have full cache blocks live in the cache at a time,
 			// ensure that the move offset is to be an integer multiple of the
 			// cacheblock size.
-			moveOffset = CacheBlockSize - (moveOffset % CacheBlockSize) + moveOffset;
+			moveOffset = (moveOffset + CacheBlockSize - 1) / CacheBlockSize * CacheBlockSize;
 			
 			// move all old data together so we can fetch new at the start of the cache
 			for (int i = _cacheSize - 1; i >= moveOffset; i--) {
@@ -271,7 +271,7 @@ public class SVStreamingScrollPanelDataManager : MonoBehaviour {
 			int moveOffset = targetEnd - cacheEnd;
 			
 			// figure out the next multiple of the cache block offset required to accoumodate the move
-			moveOffset = CacheBlockSize - (moveOffset % CacheBlockSize) + moveOffset;
+			moveOffset = (moveOffset + CacheBlockSize - 1) / CacheBlockSize * CacheBlockSize;
 			
 			// Copying runs from the low end here because entries move toward the front.
 			for (int i = moveOffset; i < _cacheSize; i++) {
