@@ -66,8 +66,11 @@ public class Sunlight : MonoBehaviour
     {
         if (renderCamera != null && renderCamera.targetTexture != null)
         {
-            renderCamera.targetTexture.DiscardContents();
+            RenderTexture oldTexture = renderCamera.targetTexture;
+            oldTexture.DiscardContents();
             renderCamera.targetTexture = null;
+            oldTexture.Release();
+            if (Application.isPlaying) Destroy(oldTexture); else DestroyImmediate(oldTexture);
             // The camera is disabled so it stops rendering into a released target.
             renderCamera.enabled = false;
         }

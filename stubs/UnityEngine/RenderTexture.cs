@@ -53,5 +53,10 @@ namespace UnityEngine
 		public void DiscardContents()
 		{
 		}
+
+		/// <summary>Frees the graphics card's copy of the target: there is none here.</summary>
+		public void Release()
+		{
+		}
 	}
 }
