@@ -115,6 +115,12 @@ namespace System.Threading
 
 		internal void Register(System.Action callback)
 		{
+			if (cancelled)
+			{
+				callback();
+				return;
+			}
+
 			if (callbacks == null)
 			{
 				callbacks = new List<System.Action>() { callback };
