@@ -77,7 +77,7 @@ public class TargetValueOrderBuilder : DefaultOrderBuilder
 		int maxDeviation = (int)PelneVexDatabase.GetSetting(MAX_TASK_QTY_DEVIATION_SETTING);
 		if (count > 0)
 		{
-			if (count == tasks.Count || maxQuantity - minCappedQuantity > maxDeviation)
+			if (count == tasks.Count || maxQuantity - minCappedQuantity <= maxDeviation)
 			{
 				list.Sort(delegate(OrderTask x, OrderTask y)
 				{
