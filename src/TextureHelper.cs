@@ -184,6 +184,7 @@ public class TextureHelper : MonoBehaviour {
 				m.sharedMaterial = targetMaterial;
 				_tintedMaterial[m] = targetMaterial;		
 			}
+			m.sharedMaterial = targetMaterial;
 			Color tintColor = Color.white;
 			// Renderers whose GameObject has no entry in newColors get white.
 			if(!newColors.TryGetValue(m.gameObject, out tintColor)){
@@ -254,7 +255,10 @@ public class TextureHelper : MonoBehaviour {
 			}
 			
 			mesh.colors = colors;
-			_originalMeshes[mesh] = oldMesh;
+			if (!_originalMeshes.ContainsKey(mesh))
+			{
+				_originalMeshes[mesh] = oldMesh;
+			}
 		}
 		
 		SkinnedMeshRenderer[] skinnedList = target.GetComponentsInChildren<SkinnedMeshRenderer>();
