@@ -296,8 +296,11 @@ public class ThemedContentManager : MonoBehaviour, IUserBlobCallbacks2
     public void CheckQueueSocialGiftLoots()
     {
         string activeThemeId = GetActiveThemeId();
-        // This assumes a theme is active. With an empty id, the lookup result is dereferenced
-        // without a check.
+        // Nothing is queued when no theme is active.
+        if (string.IsNullOrEmpty(activeThemeId))
+        {
+            return;
+        }
         ProtoThemedContent theme = PelneVexDatabase.GetDataByTypeAndId<ProtoThemedContent>(activeThemeId);
 
         // The check for [quest Tasks] is done on server, just look to see if we have the correct currency and wut wut, progress for next loot!
