@@ -22,8 +22,8 @@ public class TimeLimitedOrderBuilder : DefaultOrderBuilder
 		index = Mathf.Min(index, _schema.taskBuilders.Length - 1);
 		ProtoOrderTaskBuilder protoOrderTaskBuilder = _schema.taskBuilders[index];
 		// Writes the override into the shared schema entry, capping each task by the crafting time
-		// still left.
-		protoOrderTaskBuilder.maxCraftingTimeSecondsOverride = Mathf.Min(protoOrderTaskBuilder.maxCraftingTimeSeconds, _craftTimeLeft);
+		// still left; a spent budget counts as one second, because zero or less reads as unset.
+		protoOrderTaskBuilder.maxCraftingTimeSecondsOverride = Mathf.Min(protoOrderTaskBuilder.maxCraftingTimeSeconds, Mathf.Max(1, _craftTimeLeft));
 		return AbstractOrderTaskBuilder.InitializeTaskBuilderFromData(protoOrderTaskBuilder);
 	}
 
