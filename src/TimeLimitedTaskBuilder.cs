@@ -25,7 +25,9 @@ public class TimeLimitedTaskBuilder : RandomWeightedTaskBuilder
             if (itemData != null)
             {
                 // Integer division: e.g. a 300 s budget and 70 s items give 4.
-                int optQuantity = _maxCreationTimeSeconds / itemData.creationTimeSeconds;
+                int optQuantity = itemData.creationTimeSeconds > 0
+                                ? _maxCreationTimeSeconds / itemData.creationTimeSeconds
+                                : _builderData.quantityWeights.Length;
 
                 int[] optQuantityWeights = _builderData.quantityWeights;
 
