@@ -29,8 +29,13 @@ public class TooltipComponent : MonoBehaviour
 
     void ShowTooltip()
     {
-        // Only one tooltip per component; a hidden one is reused, not rebuilt, so TooltipText
-        // changes later are not shown.
+        // Only one tooltip per component; an existing one is destroyed and rebuilt, so the
+        // current TooltipText is shown.
+        if (_tooltip != null)
+        {
+            _tooltip.Destroy();
+            _tooltip = null;
+        }
         if (_tooltip == null && TooltipPrefab != null)
         {
             GameObject anchor = TooltipAnchor == null ? this.gameObject : TooltipAnchor;
