@@ -57,9 +57,9 @@ public class TooltipShower : MonoBehaviour
 		{
 			_anchor = new GameObject("Tooltip Anchor");
 			_anchor.transform.parent = base.gameObject.transform;
-			// The anchor is parented to this object, yet its local position is built from this
-			// object's world position plus YOffset.
-			_anchor.transform.localPosition = new Vector3(base.transform.position.x, base.transform.position.y + YOffset, base.transform.position.z);
+			// The anchor is parented to this object and placed YOffset above this object's
+			// world position.
+			_anchor.transform.position = new Vector3(base.transform.position.x, base.transform.position.y + YOffset, base.transform.position.z);
 		}
 		// A second press before release replaces the reference without destroying the earlier
 		// tooltip.
