@@ -71,9 +71,6 @@ public class TreasureChestController : SVTouchBehavior, IArtScheduleCallbacks
 	private void Update()
 	{
 		long unix = SVTime.CurrentUnix();
-		// Throttles the body to run at most once every two seconds of wall-clock time, so the wait
-		// timer below advances by only one frame's deltaTime per throttled pass.
-		if (unix < _updateTime + 2) return;
 		_updateTime = unix;
 
 		// Harvest runs only once the Open animation has finished playing after a successful
