@@ -118,7 +118,7 @@ public class TreasureHuntingBoat : SVTouchBehavior
 			_tweener.Custom(gameObject, 0.5f, duration, (go, to) => { return _progress; }, ProgressUpdate, ZTween.Ease.EaseInOutQuad, 0, (data) => {
 				SVGameNotifications.RaiseTreasureHuntingSearch("placed", sector);
 			});
-			_tweener.Custom(gameObject, 0.5f, duration, (go, to) => { return _progress; }, ProgressUpdate, ZTween.Ease.EaseInOutQuad, 0, (data) => {
+			_tweener.Custom(gameObject, 1.0f, duration, (go, to) => { return _progress; }, ProgressUpdate, ZTween.Ease.EaseInOutQuad, 0, (data) => {
 				_splinePath = null;
 				_searching = false;
 				PollQueue();
