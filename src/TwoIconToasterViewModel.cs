@@ -72,7 +72,7 @@ public class TwoIconToasterViewModel : ViewModelBase
 	{
 		base.Initialize(parent, models);
 
-		if (models.Length != REQUIRED_ARGUMENT_COUNT || !(models[0] is TwoIconToasterModel) && models[0] != null)
+		if (models.Length != REQUIRED_ARGUMENT_COUNT || !(models[0] is TwoIconToasterModel) || models[0] == null)
 		{
 			return;
 		}
