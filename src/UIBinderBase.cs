@@ -138,7 +138,7 @@ public class UIBinderBase : SVTouchBehavior, IHardwareBackButtonHandler
 
 		foreach(BindableVariable variable in bindableExp.variables)
 		{
-			bindableExp.evalContext.Variables[variable.varString] = 
+			context.Variables[variable.varString] = 
 				GetPropertyValue<object>(variable.property, -1);
 		}
 
