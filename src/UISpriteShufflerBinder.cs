@@ -85,9 +85,9 @@ public class UISpriteShufflerBinder : UIBinderBase
 
 		if (bindingData != null && bindingData is System.Collections.Generic.IEnumerable<string>)
 		{
-			// The as-cast yields null for any IEnumerable<string> that is not an array, so only
-			// string arrays are expected here.
-			sprites = bindingData as string[];
+			// String arrays are used as they are; any other IEnumerable<string> is copied into a
+			// new array.
+			sprites = bindingData as string[] ?? ((System.Collections.Generic.IEnumerable<string>)bindingData).ToArray();
 			
 			if (randomize)
 			{
@@ -97,7 +97,7 @@ public class UISpriteShufflerBinder : UIBinderBase
 
 		if (bindingDataColor != null && bindingDataColor is System.Collections.Generic.IEnumerable<Color>)
 		{
-			colors = bindingDataColor as Color[];
+			colors = bindingDataColor as Color[] ?? ((System.Collections.Generic.IEnumerable<Color>)bindingDataColor).ToArray();
 		}
 
 		// An empty sprite array and an empty colour array both mean nothing runs and the sprite
