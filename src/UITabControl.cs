@@ -63,8 +63,8 @@ public class UITabControl : MonoBehaviour
 				// rebuilt.
 				entry.tab.ActivateTab -= SelectTab;
 				Destroy(entry.content);
-				// This removes only the tab component; the tab GameObject stays under the grid.
-				Destroy(entry.tab);
+				// This removes the whole tab GameObject from the grid.
+				Destroy(entry.tab.gameObject);
 			}
 			tabEntriesList.Clear();
 		}
@@ -95,6 +95,11 @@ public class UITabControl : MonoBehaviour
 				// This assumes tabEntriesList already exists, because Setup never creates it.
 				tabEntriesList.Add(entry);
 			}
+		}
+		
+		if(defaultTab >= 0 && defaultTab < tabEntriesList.Count)
+		{
+			SelectTab(tabEntriesList[defaultTab].tab);
 		}
 	}
 	
