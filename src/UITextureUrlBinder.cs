@@ -33,7 +33,7 @@ public class UITextureUrlBinder : UIBinderBase
 	/// </summary>
 	protected override void OnBind()
 	{
-		if (gameObject.activeSelf)
+		if (gameObject.activeInHierarchy)
 		{
 			StartSetPic();
 		}
@@ -63,7 +63,7 @@ public class UITextureUrlBinder : UIBinderBase
 		System.Object bindingData = Invoke(this.hostViewModel, bindProperty);
 		if (bindingData != null && _target != null)
 		{
-			if (gameObject.activeSelf)
+			if (gameObject.activeInHierarchy)
 			{
 				StartCoroutine(setPic(bindingData.ToString(), _target));
 			}
