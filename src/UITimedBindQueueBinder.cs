@@ -33,6 +33,12 @@ public class UITimedBindQueueBinder : UIBinderBase
 		}
 	}
 	
+	private void OnDisable()
+	{
+		// Deactivation stops the running coroutine, so the run is no longer in progress.
+		_isPlaying = false;
+	}
+
 	protected override void OnBind()
 	{
 		// _isPlaying blocks a second run from starting; while a run is in progress, further binds
