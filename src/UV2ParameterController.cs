@@ -38,10 +38,12 @@ public class UV2ParameterController : BaseShaderParameterController
             try
             {
                 _meshUv2s = GetMeshUv2s(_mesh);
+                _isInitialized = true;
                 SetValues( true );
             }
             catch( System.Exception )
             {
+                _isInitialized = false;
                 _mesh = null;
                 _meshUv2s = null;
                 return;
