@@ -8,12 +8,17 @@ using UnityEngine;
 public class UpdateDelegate : MonoBehaviour
 {
   event System.Action UpdateEvent;
+  bool removeWhenIdle;
 
   private void Update()
   {
     if (UpdateEvent != null)
     {
       UpdateEvent.Invoke();
+    }
+    else if (removeWhenIdle)
+    {
+      UnityEngine.Object.Destroy(this);
     }
   }
 
@@ -40,11 +45,11 @@ public class UpdateDelegate : MonoBehaviour
 
     updateDelegate.UpdateEvent -= handler;
 
-    // The component is removed once the last handler is gone, so a later registration adds it
-    // again.
+    // The component is removed on its next update if no handler is registered by then, so a
+    // registration made before that keeps it.
     if (updateDelegate.UpdateEvent == null)
     {
-      UnityEngine.Object.Destroy(updateDelegate);
+      updateDelegate.removeWhenIdle = true;
     }
   }
 }
