@@ -49,7 +49,7 @@ public static class UriExtensions
    /// x=1&y=2&foo=bar
    ///  ^    ^    ^
    /// </summary>
-   static char[] queryArgDelimiters = new [] { '&', ':'};
+   static char[] queryArgDelimiters = new [] { '&' };
    /// <summary>
    /// The query strings translate to parameters using an '=' sign.
    /// x=1&y=2&foo=bar
