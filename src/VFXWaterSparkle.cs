@@ -104,7 +104,7 @@ public class VFXWaterSparkle : MonoBehaviour
         float fPartial = Mathf.Floor(fSparkleCount);
         // Fractional rates emit stochastically. Example: 2.3 expected sparkles gives 2, plus a
         // third about 30% of the time.
-        int sparkleCount = (int)fPartial + ((fSparkleCount - fPartial) < UnityEngine.Random.value ? 1 : 0);
+        int sparkleCount = (int)fPartial + (UnityEngine.Random.value < (fSparkleCount - fPartial) ? 1 : 0);
         if (sparkleCount > 0)
         {
             Vector3 camPos;
