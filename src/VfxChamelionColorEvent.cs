@@ -77,6 +77,16 @@ public class VfxChamelionColorEvent : MonoBehaviour
         }
     }
 
+    void OnEnable()
+    {
+        // Disabling the object stops the tween coroutine; resume an unfinished tween here.
+        if (_mat != null && transitionTimer > 0f)
+        {
+            StopAllCoroutines();
+            StartCoroutine(UpdateTween());
+        }
+    }
+
     void OnDestroy()
     {
         if (_mat != null)
