@@ -100,6 +100,7 @@ public class VfxNGUIDepth : MonoBehaviour
 				//this is not synonymous with material = material; material is the ONLY
 				//way to break from the shared material...
 				newMaterial = (Material)Material.Instantiate(rend.sharedMaterial);
+				newMaterial.name = rend.sharedMaterial.name;
 				materialList[materialName] = newMaterial;
 			}
 
