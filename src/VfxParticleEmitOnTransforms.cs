@@ -46,7 +46,11 @@ public class VfxParticleEmitOnTransforms : MonoBehaviour
 		
 		if(_pSystem.loop == false)
 		{
-			EmitSearch(searchRoot);
+			foreach(Transform emitTransform in emitTransforms)
+			{
+				if(emitTransform != null)
+					EmitOnPoint(emitTransform.position);
+			}
 		}
 		else
 		{
