@@ -80,6 +80,7 @@ public class VfxSplashEmitFromCharacter : MonoBehaviour, ITargetSetup
 		Vector3 targetPosition = target.position;
 		
 		//check to enable/disable the particle emitter
+		if(splashParticle != null)
 		if((!emitUnderWater && targetPosition.y < waterY-waterLayerHalfHeight) || (!emitAboveWater && targetPosition.y > waterY+waterLayerHalfHeight))
 		{
 			_emission.enabled = false;
