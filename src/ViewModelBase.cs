@@ -54,6 +54,8 @@ public class ViewModelBase : MonoBehaviour, INotifyPropertyChanged
 
 	protected bool observersActive;
 	
+	private int _observerGeneration;
+	
 	private bool _hasFrameObservers;
 	private bool _hasSecondObservers;
 	private bool _hasMinuteObservers;
@@ -180,6 +182,7 @@ public class ViewModelBase : MonoBehaviour, INotifyPropertyChanged
 			// Set before starting coroutines so a second call while active does not start
 			// duplicate loops.
 			observersActive = true;
+			++_observerGeneration;
 
 			if(_hasFrameObservers)
 			{
@@ -235,9 +238,13 @@ public class ViewModelBase : MonoBehaviour, INotifyPropertyChanged
 	{
 		// Clearing observersActive ends the loop only after the current wait finishes and the
 		// check comes round again.
-		while(observersActive)
+		int generation = _observerGeneration;
+		while(observersActive && generation == _observerGeneration)
 		{			
 			yield return new WaitForSeconds(frequencyInSeconds);
+
+			if(generation != _observerGeneration)
+				yield break;
 
 			// A null list skips the pass but keeps the loop waiting.
 			if(null == observedProperties)
