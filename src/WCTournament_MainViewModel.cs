@@ -144,8 +144,12 @@ public class WCTournament_MainViewModel : ViewModelBase
 	{
 		get
 		{
-			// Unlike the end countdown this does not check IsActive, so _tournament must be set
-			// before bindings read it.
+			// Unlike the end countdown this does not check IsActive; without a tournament it
+			// returns 0.
+			if(_tournament == null)
+			{
+				return 0;
+			}
 			if(_cachedStartTimestamp == 0)
 			{
 				_cachedStartTimestamp = _tournament.NextTournamentStartTimestamp;
