@@ -81,6 +81,7 @@ public class WCTournament_ReelSlotViewModel : ViewModelBase
 		{
 			// The active slot takes the reel's rolled reward after every spin.
 			_rewardItem = _reelView.GetActiveReward;
+			_buffedItem = null;
 
 			if (IsBoost)
 			{
