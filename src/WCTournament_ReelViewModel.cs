@@ -252,7 +252,7 @@ public class WCTournament_ReelViewModel : ViewModelBase
 
     private IEnumerator DoSpinRewards()
     {
-        if (PlayerCanSpin)
+        if (PlayerCanSpin && !_isSpinLoading)
         {
             //  Set a delay so that sound is played for atleast one frame, after the user starts the spin
             _isSpinLoading = true;
