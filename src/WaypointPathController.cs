@@ -347,15 +347,15 @@ public class WaypointPathController : MonoBehaviour
 
         UpdateObjectsOnEnd();
         
-        if(_callback != null)
-        {
-            _callback();
-            // Cleared after the call so a later stop or restart cannot invoke the same callback
-            // twice.
-            _callback = null;
-        }
-        
+        System.Action callback = _callback;
         isPathing = false;
+        if(callback != null)
+        {
+            // Cleared before the call so a later stop or restart cannot invoke the same callback
+            // twice, and a path started from the callback keeps its own.
+            _callback = null;
+            callback();
+        }
     }
     
     // Hermite curve version of the path mover
@@ -385,10 +385,11 @@ public class WaypointPathController : MonoBehaviour
             RaiseCheckForWaypointTriggers(i);
             // Marks the last _independentlyRotateLastN segments, counted from the far end of
             // travel, to take their rotation from the curve ends instead.
-            bool shouldStartIndependentRotation = _playInReverse ? i < _independentlyRotateLastN : i >= _curves.Length - _independentlyRotateLastN;
+            bool shouldStartIndependentRotation = i >= _curves.Length - _independentlyRotateLastN;
 
-            // NOTE: playInReverse is specified in the Inspector and it expects that the hermite curves are defined in reverse order
-            int indexToUse = _playInReverse ? _curves.Length - 1 - i : i;
+            // In reverse play CalculateCurves has already stored the curves back to front, so they
+            // are walked in stored order.
+            int indexToUse = i;
             // Each segment gets a share of the total time in proportion to its length; e.g. 100 of
             // 400 units in 8 seconds gives 2 seconds.
             float timeForSegment = _distances[indexToUse] / _totalDistance * _secondsToCompletePath;
