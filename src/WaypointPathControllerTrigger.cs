@@ -39,11 +39,12 @@ public class WaypointPathControllerTrigger : MonoBehaviour
     }
     public void EndPathing()
     {
+        bool wasPathing = _currentControllerIndex >= 0;
         if (_pathControllers != null && _pathControllers.Length > 0 && _target != null && _currentControllerIndex >= 0)
         {
             SkipControllers(true);
         }
-        if (OnPathingComplete != null)
+        if (wasPathing && OnPathingComplete != null)
         {
             OnPathingComplete();
         }
@@ -96,12 +97,12 @@ public class WaypointPathControllerTrigger : MonoBehaviour
         else
         {
             _currentControllerIndex = -1;
-            if (!isEnd)
+            if (!isEnd && OnPathingComplete != null)
             {
-                EndPathing();
+                OnPathingComplete();
             }
             // A loop restarts only while this object is active, so disabling it ends the chain.
-            if (_loop && this.gameObject.activeSelf && this.gameObject.activeInHierarchy)
+            if (!isEnd && _loop && this.gameObject.activeSelf && this.gameObject.activeInHierarchy)
             {
                 BeginPathing();
             }
@@ -114,7 +115,10 @@ public class WaypointPathControllerTrigger : MonoBehaviour
         // ends this loop.
         while (_currentControllerIndex >= 0)
         {
-            _pathControllers[_currentControllerIndex].StopObjectPathing();
+            if (_pathControllers[_currentControllerIndex] != null)
+            {
+                _pathControllers[_currentControllerIndex].StopObjectPathing();
+            }
             PlayNextController(isEnding);
         }
     }
