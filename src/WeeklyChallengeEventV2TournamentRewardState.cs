@@ -63,8 +63,9 @@ public class WeeklyChallengeEventV2TournamentRewardState : EventV2State<WeeklyCh
     private void OnTournamentRewardCollected(string id, System.Collections.Generic.List<BaseReward> rolledRewards)
     {
         // Runs either after collection completes or directly, so it assigns the next leaderboard
-        // in both cases.
-        _context.Tournament.AssignLeaderboard();
+        // in both cases when a tournament exists.
+        if (_context.Tournament != null)
+            _context.Tournament.AssignLeaderboard();
 
         // The week is recorded only when at least three thresholds exist, since the tier is
         // derived from them.
