@@ -130,6 +130,8 @@ public class WeeklyChallengeEventV2_ProgressViewModel : ViewModelBase
 			this._tierSize = this._weeklyEventContext.getTierAttained() + 1;
 			base.NotifyPropertyChanged("getTierAttained");
 			base.NotifyPropertyChanged("showTier1Effect");
+			base.NotifyPropertyChanged("showTier2Effect");
+			base.NotifyPropertyChanged("showTier3Effect");
 			base.NotifyPropertyChanged("getPointsSlider");
 			base.NotifyPropertyChanged("getCurrentEventPoints");
 		}
