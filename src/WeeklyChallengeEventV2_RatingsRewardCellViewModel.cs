@@ -286,9 +286,9 @@ public class WeeklyChallengeEventV2_RatingsRewardCellViewModel : ViewModelBase
 			{
 				// Children land 100 units to the right per index and 100 down, with drops 0.2 s
 				// apart.
-				Vector3 endPosition = this.AnimTransform.position + new Vector3(100f * (float)(i + 1), -100f, 0f);
+				Vector3 endPosition = dooberSpawnPosition + new Vector3(100f * (float)(i + 1), -100f, 0f);
 				KeyValuePair<string, int> keyValuePair = prizeBoxRewards[i];
-				WeeklyChallengeEventV2_RatingsRewardCellViewModel weeklyChallengeEventV2_RatingsRewardCellViewModel = controller.CreateAndAddReward(wrapper, this.AnimTransform.position, keyValuePair.Key, keyValuePair.Value);
+				WeeklyChallengeEventV2_RatingsRewardCellViewModel weeklyChallengeEventV2_RatingsRewardCellViewModel = controller.CreateAndAddReward(wrapper, dooberSpawnPosition, keyValuePair.Key, keyValuePair.Value);
 				weeklyChallengeEventV2_RatingsRewardCellViewModel.Drop(endPosition, num, dooberSpawnPosition);
 				num += 0.2f;
 			}
