@@ -37,6 +37,8 @@ namespace Wellezo.Core.Net
                 webClient.OnSuccess -= HandleOnSuccess;
                 webClient.OnRequestStarted -= HandleOnRequestStarted;
             }
+
+            base.Dispose(disposing);
         }
 
         private void HandleOnRequestStarted(object sender, WebRequestEventArgs args)
@@ -133,14 +135,21 @@ namespace Wellezo.Core.Net
         {
             TaskCompletionSource<bool> src = new TaskCompletionSource<bool>();
 
-            // A new TcpClient is made for each check and is never closed here.
+            // A new TcpClient is made for each check and is closed once the connect attempt ends.
             TcpClient client = new TcpClient();
             client.BeginConnect(host, port, (connectResult) =>
             {
                 threadDispatcher.Invoke(() =>
                 {
-                    client.EndConnect(connectResult);
-                    src.SetResult(true);
+                    try
+                    {
+                        client.EndConnect(connectResult);
+                        src.SetResult(true);
+                    }
+                    finally
+                    {
+                        client.Close();
+                    }
                 });
             }, null);
 
