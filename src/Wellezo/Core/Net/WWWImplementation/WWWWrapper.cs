@@ -191,6 +191,7 @@ namespace Wellezo.Core.Net.WWWImplementation
 
         public void Dispose()
         {
+            www.Dispose();
         }
 
         public void FakeResponse(string error, Dictionary<string, string> responseHeaders, string text)
