@@ -42,7 +42,17 @@ namespace Wellezo.Core.Tasks
 			Action next = null;
 			next = () =>
 			       {
-				       var task = taskCreator();
+				       Task<T> task;
+				       try
+				       {
+					       task = taskCreator();
+				       }
+				       catch (Exception ex)
+				       {
+					       var failed = new TaskCompletionSource<T>();
+					       failed.SetException(ex);
+					       task = failed.Task;
+				       }
 			       	task.Callback(antecedent =>
 			       	              {
 				       	result.MarshalResults(antecedent);	
