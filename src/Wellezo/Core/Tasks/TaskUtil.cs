@@ -407,7 +407,7 @@ namespace Wellezo.Core.Tasks
 			var exceptions = new List<Exception> ();
 			var canceled = false;
 			// finishedCount, exceptions and canceled are shared by every continuation below
-			// without locking.
+			// and are guarded by a lock on exceptions.
 			var finishedCount = 0;
 
 			for (int i = 0; i < outTasksLength; ++i) 
@@ -420,6 +420,7 @@ namespace Wellezo.Core.Tasks
 							throw new Exception("WhenAll TaskCompletionSource already completed");
 						}
 
+						lock (exceptions) {
 						// for WhenAll we want to wait for all of the tasks to complete before starting
 						// the "continuation" (that is, completing the task we just handed back)
 						if (inner.IsFaulted) {
@@ -443,6 +444,7 @@ namespace Wellezo.Core.Tasks
 							} else {
 								whenAllSource.SetResult(true);
 							}
+						}
 						}
 					},
 					TaskContinuationOptions.ExecuteSynchronously
@@ -542,6 +544,7 @@ namespace Wellezo.Core.Tasks
 							throw new Exception("WhenAll TaskCompletionSource already completed");
 						}
 
+						lock (exceptions) {
 						if (inner.IsFaulted) {
 							exceptions.Add(inner.Exception.InnerException);
 						} else if (inner.IsCanceled) {
@@ -566,6 +569,7 @@ namespace Wellezo.Core.Tasks
 								}
 								whenAllSource.SetResult(allResult);
 							}
+						}
 						}
 					},
 					TaskContinuationOptions.ExecuteSynchronously
@@ -651,24 +655,22 @@ namespace Wellezo.Core.Tasks
 			var delayTask = Task.Delay(delay, cancellationToken);
             var delayTaskWrapper = new TaskCompletionSource<bool>();
 
-			// A dispatcher passed here replaces the cached one for this call and for every later
-			// call that passes none. A UnityThreadDispatcher is created only while nothing is
-			// cached.
-			if (threadDispatcher != null) 
+			// A dispatcher passed here is used for this call only. Calls that pass none use the
+			// cached UnityThreadDispatcher, which is created only while nothing is cached.
+			if (threadDispatcher == null) 
 			{
-				cachedThreadDispatcher = threadDispatcher;
-			}
-
-            if (cachedThreadDispatcher == null)
-            {
-				cachedThreadDispatcher = new UnityThreadDispatcher ();
+	            if (cachedThreadDispatcher == null)
+	            {
+					cachedThreadDispatcher = new UnityThreadDispatcher ();
+				}
+				threadDispatcher = cachedThreadDispatcher;
 			}
 
 			// The wrapper is completed from inside the dispatcher's Invoke, not on the thread
 			// where the delay finished.
 			delayTask.Callback(antecedent => 
 			{
-					cachedThreadDispatcher.Invoke(() => delayTaskWrapper.MarshalResults(antecedent));
+					threadDispatcher.Invoke(() => delayTaskWrapper.MarshalResults(antecedent));
 			});
 
 			return delayTaskWrapper.Task;
