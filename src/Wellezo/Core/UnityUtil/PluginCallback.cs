@@ -101,11 +101,13 @@ namespace Wellezo.Core.UnityUtil
 		}
 		
 		/// <summary>
-		/// Clears the static so the next access to Instance makes a new bridge.
+		/// When this is the live bridge, clears the static so the next access to Instance makes a new bridge.
 		/// </summary>
 		void OnDestroy ()
 		{
-			instance = null;
+			if(instance == this) {
+				instance = null;
+			}
 		}
 		
 		/// <summary>
