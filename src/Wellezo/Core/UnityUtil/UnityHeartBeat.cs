@@ -23,8 +23,9 @@ namespace Wellezo.Core.UnityUtil
 		
 		public void Dispose ()
 		{
+			var stopping = coroutine;
 			script.Invoke(() => {
-				script.StopCoroutine(coroutine);
+				script.StopCoroutine(stopping);
 			});
 			
 			coroutine = null;
