@@ -88,9 +88,9 @@ namespace Wellezo.Core.ZLogger
 			string method = "POST";
 			
 			StringBuilder builder = new StringBuilder(string.Empty, 256);
-			builder.Append("logName=").Append(Uri.EscapeUriString(splunkMessage.LogMessage.Name));
+			builder.Append("logName=").Append(Uri.EscapeDataString(splunkMessage.LogMessage.Name));
 			builder.Append("&logLevel=").Append(splunkMessage.LogMessage.Level);
-			builder.Append("&message=").Append(Uri.EscapeUriString(splunkMessage.LogMessage.Message));
+			builder.Append("&message=").Append(Uri.EscapeDataString(splunkMessage.LogMessage.Message));
 			
 			long zid = DapiClientV2.Singleton.CurrentSessionObject.Zid;
 			int snid = (int)DapiClientV2.Singleton.CurrentSessionObject.SnId;
@@ -102,16 +102,16 @@ namespace Wellezo.Core.ZLogger
 			
 			long occurredAtTs = (long)(splunkMessage.LogMessage.TimeOccurred - new DateTime(1970, 1, 1).ToLocalTime()).TotalSeconds;
 			string occurredAtTime = splunkMessage.LogMessage.TimeOccurred.ToStringInvariant("yyyy-MM-dd HH:mm:sszzz");
-			builder.Append("&occurredAtTime=").Append(Uri.EscapeUriString(occurredAtTime));
+			builder.Append("&occurredAtTime=").Append(Uri.EscapeDataString(occurredAtTime));
 			builder.Append("&occurredAtTs=").Append(occurredAtTs);
 			
 			if (splunkMessage.LogMessage.Exception != null)
 			{
 				builder.Append("&exceptionType=").Append(splunkMessage.LogMessage.Exception.GetType().Name);
-				builder.Append("&exceptionMessage=").Append(splunkMessage.LogMessage.Exception.Message);
+				builder.Append("&exceptionMessage=").Append(Uri.EscapeDataString(splunkMessage.LogMessage.Exception.Message));
 				// Newlines are replaced so each trace stays on one line in its form field.
-				builder.Append("&stackTrace=").Append(Uri.EscapeUriString(splunkMessage.LogMessage.Exception.StackTrace.Replace("\n", "  --->")));
-				builder.Append("&logStackTrace=").Append(Uri.EscapeUriString(splunkMessage.LogMessage.LogStackTrace.ToStringInvariant().Replace("\n", "  --->")));
+				builder.Append("&stackTrace=").Append(Uri.EscapeDataString(splunkMessage.LogMessage.Exception.StackTrace.Replace("\n", "  --->")));
+				builder.Append("&logStackTrace=").Append(Uri.EscapeDataString(splunkMessage.LogMessage.LogStackTrace.ToStringInvariant().Replace("\n", "  --->")));
 			}
 
 			var w = DRAVALINComponent.Singleton.gameObject.AddComponent<WellezoHttpCall>();
