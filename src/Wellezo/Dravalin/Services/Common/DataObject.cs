@@ -35,8 +35,8 @@ namespace Wellezo.Dravalin.Services.Common {
             while(enumerator2.MoveNext()) enumerator2Count++;
 
             if(enumerator1Count != enumerator2Count) return false;
-            enumerator1.Reset();
-            enumerator2.Reset();
+            enumerator1 = a.GetEnumerator();
+            enumerator2 = b.GetEnumerator();
 
             while (enumerator1.MoveNext() && enumerator2.MoveNext())
             {
