@@ -113,7 +113,7 @@ namespace Wellezo.Dravalin.Services.Common
 				else if (task.IsCanceled)
 				{
 
-					src.SetResult(new ServiceClientResult<string>(TransportError.Unknown, request, task.Result.Response, "Web request canceled.", null, false));
+					src.SetResult(new ServiceClientResult<string>(TransportError.Unknown, request, null, "Web request canceled.", null, false));
 				}
 				else if (!task.Result.IsSuccessful)
 				{
