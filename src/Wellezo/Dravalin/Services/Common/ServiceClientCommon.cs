@@ -77,9 +77,12 @@ namespace Wellezo.Dravalin.Services.Common
 
 			// The handler is attached to every session passed in, and earlier sessions keep their
 			// handlers, so a token set on an older session still triggers a readiness check.
-			this.session.TokenSet += (sender, e) => {
-				BroadcastIfReady();
-			};
+			if (this.session != null)
+			{
+				this.session.TokenSet += (sender, e) => {
+					BroadcastIfReady();
+				};
+			}
 		}
 
 		/// <summary>
