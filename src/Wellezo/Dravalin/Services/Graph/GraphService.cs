@@ -75,9 +75,9 @@ namespace Wellezo.Dravalin.Services.Graph
 			{
 				var first = true;
 
-				// Types are not passed here, so a link filter's Types never reaches the query
+				// Types are passed as link types, so a link filter's Types reaches the query
 				// string, including the single type set by GetLinks(type, direction).
-				var builder = AppendFilterParameters(new StringBuilder(url), ref first, filter, filter.Age, filter.Page, filter.Limit, filter.To, filter.From, filter.ViewedStatus, filter.Direction);
+				var builder = AppendFilterParameters(new StringBuilder(url), ref first, filter, filter.Age, filter.Page, filter.Limit, filter.To, filter.From, filter.ViewedStatus, filter.Direction, linkTypes: filter.Types);
 				url = builder.ToString();
 			}
 
@@ -115,9 +115,9 @@ namespace Wellezo.Dravalin.Services.Graph
 			{
 				var first = true;
 
-				// Direction and Types are not sent for bonds; only age, paging, limit, "to" and
-				// viewed status are.
-				var builder = AppendFilterParameters(new StringBuilder(url), ref first, filter, filter.Age, filter.Page, filter.Limit, filter.To, viewedStatus: filter.ViewedStatus);
+				// Direction is not sent for bonds; only age, paging, limit, "to", viewed status
+				// and bond types are.
+				var builder = AppendFilterParameters(new StringBuilder(url), ref first, filter, filter.Age, filter.Page, filter.Limit, filter.To, viewedStatus: filter.ViewedStatus, bondTypes: filter.Types);
 				url = builder.ToString();
 			}
 
