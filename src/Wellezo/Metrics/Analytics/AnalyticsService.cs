@@ -586,9 +586,9 @@ namespace Wellezo.Metrics.Analytics
             DateTime nowUtcDateTime = mSharedState.UtcNow;
 
             // Visits are logged at most once per BetweenVisitLogTimeSpan (12 hours by default).
-            // mLastDAUTimeUtc starts at the zero value, so the first call always logs. The time is
-            // kept in memory only, so each app start can log again.
-            if ((mLastDAUTimeUtc.Add(BetweenVisitLogTimeSpan)) <= nowUtcDateTime)
+            // mLastDAUTimeUtc starts at the zero value, so the first authenticated call always
+            // logs. The time is kept in memory only, so each app start can log again.
+            if (mAuthenticatedSnid != null && (mLastDAUTimeUtc.Add(BetweenVisitLogTimeSpan)) <= nowUtcDateTime)
             {
                 mSharedState.TrackServiceFacade.LogVisit(mAuthenticatedSnid.ToString(), mAfterStartInteractive, null);
                 mLastDAUTimeUtc = nowUtcDateTime;
