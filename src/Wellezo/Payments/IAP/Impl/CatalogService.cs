@@ -253,17 +253,27 @@ namespace Wellezo.Payments.IAP.Impl
             request.TimeoutTimeSpan = timeout;
             
             request.Send().CallbackOrLogErrors<Wellezo.Core.Net.WebResult, Wellezo.Core.Net.WebResult>(Log<CatalogService>.Instance, "FetchCatalogAndRetry"
-                , fetchCompletionSource, sendTask =>
+                , sendTask =>
                     {
-                        if (retryCount == CatalogService.MaxRetries)
-                        {
-                            return sendTask.Result;
-                        }
-                        if (sendTask.Result.ErrorInfo != null && sendTask.Result.ErrorInfo.Error.ErrorType == WebError.Timeout)
+                        if (retryCount < CatalogService.MaxRetries && sendTask.Result.ErrorInfo != null && sendTask.Result.ErrorInfo.Error.ErrorType == WebError.Timeout)
                         {
                             this.FetchCatalogAndRetry(fetchCompletionSource, retryCount + 1);
                         }
+                        else
+                        {
+                            fetchCompletionSource.SetResult(sendTask.Result);
+                        }
                         return sendTask.Result;
+                    }).ContinueWith(callbackTask =>
+                    {
+                        if (callbackTask.IsFaulted)
+                        {
+                            fetchCompletionSource.TrySetException(callbackTask.Exception.InnerExceptions);
+                        }
+                        else if (callbackTask.IsCanceled)
+                        {
+                            fetchCompletionSource.TrySetCanceled();
+                        }
                     });
         }
         
