@@ -105,7 +105,7 @@ namespace Wellezo.Payments.IAP.Impl
 			{
 				// Repeated calls share one pending task until the callback clears it, so
 				// bindService is not called again while a bind is in flight.
-				if (initializationCompletionSource != null)
+				if (initializationCompletionSource != null && !initializationCompletionSource.Task.IsCompleted)
 				{
 					return initializationCompletionSource.Task;
 				}
