@@ -25,6 +25,7 @@ namespace Wellezo.Payments.IAP.Impl
 		private readonly ILogService logService;
 		private ITrackService trackService;
 		private bool isRunning;
+		private int runGeneration;
 		private object lockObject = new object();
 		#endregion
 		
@@ -44,12 +45,17 @@ namespace Wellezo.Payments.IAP.Impl
 			if(!isRunning)
 			{
 				isRunning = true;
+				runGeneration++;
+				int generation = runGeneration;
 				// Processing starts only after the initial delay, and calling Start again while
 				// running does nothing.
 				TaskUtil.Delay(settings.TransactionRetryInitialDelay, settings.ThreadDispatcher).Callback(delayTask => 
 				{
 					// Start processing the queue after customer-provided interval
-					Process();
+					if(generation == runGeneration)
+					{
+						Process();
+					}
 				});
 			}
 		}
@@ -114,10 +120,14 @@ namespace Wellezo.Payments.IAP.Impl
 
 			RetryTransactionsInQueue();
 			
+			int generation = runGeneration;
 			//trigger process after delay
 			TaskUtil.Delay(settings.TransactionRetryInterval, settings.ThreadDispatcher).Callback(delayTask => 
 			{
-				Process();
+				if(generation == runGeneration)
+				{
+					Process();
+				}
 			});
 		}
 
