@@ -146,8 +146,8 @@ namespace Wellezo.Payments.IAP
             {
                 return false;
             }
-            // The null checks only cover the case where both sides are null; when exactly one side
-            // is null, the comparison below is reached with that null.
+            // Collections match when both sides are null, or when both are non-null with equal
+            // contents.
             return Id == item.Id
                 && GameSkuId == item.GameSkuId
                 && Name == item.Name
@@ -156,9 +156,9 @@ namespace Wellezo.Payments.IAP
                 && Currency == item.Currency
                 && ProductId == item.ProductId
                 && Priority == item.Priority
-                && ((Tags == null && item.Tags == null) || Tags.SequenceEqual(item.Tags))
-                && ((Metadata == null && item.Metadata == null) || Metadata.SequenceEqual(item.Metadata))
-                && ((Adjustments == null && item.Adjustments == null) || Adjustments.SequenceEqual(item.Adjustments));
+                && ((Tags == null && item.Tags == null) || (Tags != null && item.Tags != null && Tags.SequenceEqual(item.Tags)))
+                && ((Metadata == null && item.Metadata == null) || (Metadata != null && item.Metadata != null && Metadata.SequenceEqual(item.Metadata)))
+                && ((Adjustments == null && item.Adjustments == null) || (Adjustments != null && item.Adjustments != null && Adjustments.SequenceEqual(item.Adjustments)));
         }
 
         /// <summary>
