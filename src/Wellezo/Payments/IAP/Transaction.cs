@@ -292,8 +292,8 @@ namespace Wellezo.Payments.IAP
             {
                 return false;
             }
-            // The id on this side must not be null.
-            return this.TransactionId.Equals(other.TransactionId);
+            // Ids are compared by value, and two null ids are equal.
+            return string.Equals(this.TransactionId, other.TransactionId);
         }
 
         public override string ToString()
