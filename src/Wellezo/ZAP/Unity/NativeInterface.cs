@@ -130,7 +130,7 @@ namespace Wellezo.ZAP.Unity
 		{
 			// The flag keeps a second receiver from being created, so Android messages sent by
 			// name reach exactly one object. The flag is static and never reset. The object is
-			// created outside any scene root, and nothing here marks it to survive scene loads.
+			// created outside any scene root; the receiver's Awake marks it to survive scene loads.
 			if (!NativeInterface.createdMessageReceiver)
 			{
 				// Instantiate clones the new GameObject, leaving the original empty object in the

@@ -9,7 +9,7 @@ namespace Wellezo.ZAP.Unity
     // This class is instantiated by the native library, and does not appear in
     // any C# source.  It must be present to load, though, so do not remove.
     internal class NativeMessageReceiver : MonoBehaviour {
-        private void OnAwake() {
+        private void Awake() {
             DontDestroyOnLoad(gameObject);
         }
 
