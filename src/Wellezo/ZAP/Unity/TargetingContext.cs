@@ -123,7 +123,7 @@ public class TargetingContext {
 	/// </summary>
 	public String GwfToken {
 		set {
-			NativeInterface.SetGwfId(Handle, value);
+			NativeInterface.SetGwfToken(Handle, value);
 		}
 	}
 
