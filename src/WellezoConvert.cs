@@ -35,7 +35,7 @@ public static class WellezoConvert
 
 		if (
 			float.TryParse(s,
-				NumberStyles.Any,
+				NumberStyles.Any & ~NumberStyles.AllowThousands,
 				CultureInfo.InvariantCulture,
 				out result))
 			return true;
@@ -65,7 +65,7 @@ public static class WellezoConvert
 
 		if (
 			double.TryParse(s,
-				NumberStyles.Any,
+				NumberStyles.Any & ~NumberStyles.AllowThousands,
 				CultureInfo.InvariantCulture,
 				out result))
 			return true;
