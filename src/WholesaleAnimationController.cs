@@ -247,8 +247,8 @@ public class WholesaleAnimationController : UIBinderBase
 
 		if(callback != null)
 		{
-			// Starting a new path replaces _currentPath, so an earlier coroutine then waits on the
-			// new path and may also run its own callback.
+			// Starting a new path replaces _currentPath, so an earlier coroutine then stops without
+			// running its own callback.
 			_currentPath = trigger;
 			StartCoroutine(CallbackAfterDonePathing(callback));
 		}
@@ -256,13 +256,14 @@ public class WholesaleAnimationController : UIBinderBase
 
 	IEnumerator CallbackAfterDonePathing(System.Action callback)
 	{
+		WaypointPathControllerTrigger path = _currentPath;
 		do
 		{
 			// Waits at least one frame before checking, so a path that has only just started is
 			// not taken as finished.
 			yield return null;
 
-			if(_currentPath == null)
+			if(_currentPath == null || _currentPath != path)
 			yield break;
 		}
 		while(_currentPath.IsPathing());
