@@ -23,7 +23,7 @@ public class WholesalerBaseViewModel : ViewModelBase
 		{
 			// Picks which list backs the binding; the plain list is cast to object[] so both
 			// branches share one type.
-			return _useRealOrderModels ? _currentOrdersAsModels.ToArray() : (object[])_currentOrders.ToArray();
+			return _useRealOrderModels ? (_currentOrdersAsModels != null ? _currentOrdersAsModels.ToArray() : new object[0]) : (object[])_currentOrders.ToArray();
 		}
 	}
 
