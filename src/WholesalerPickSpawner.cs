@@ -120,6 +120,9 @@ public class WholesalerPickSpawner : MonoBehaviour {
     /// completable order; otherwise it is removed.
     /// </summary>
     private void CheckSpawnReadyPick() {
+        if (null == _orderboard && null != _wholesalerModel) {
+            _orderboard = OrderboardManager.Instance.GetOrderboard(_wholesalerModel._autoOrderboardId) as TimedOrderboard;
+        }
         if (null != _orderboard && _orderboard.IsActive && _orderboard.HasCompletableOrder() && !SVGameManager.VisitMode) {
                 SpawnReadyPick(_readyPickPrefab);
         }
