@@ -9,8 +9,12 @@ public class WholesalerWaitViewModel : WholesalerBaseViewModel
 	public OrderTask[] TasksNeeded
 	{
 		// Takes MaxNumTasksToShow tasks ending one before the last. For example, with 6 tasks and
-		// 3 to show it takes 2, 3 and 4. It needs Count > MaxNumTasksToShow.
-		get { return _currentTasks.GetRange(_currentTasks.Count - MaxNumTasksToShow - 1, MaxNumTasksToShow).ToArray(); }
+		// 3 to show it takes 2, 3 and 4. With fewer tasks it takes all but the last.
+		get
+		{
+			int count = System.Math.Min(MaxNumTasksToShow, System.Math.Max(0, _currentTasks.Count - 1));
+			return _currentTasks.GetRange(System.Math.Max(0, _currentTasks.Count - count - 1), count).ToArray();
+		}
 	}
 
 	[Observe(ObserveFrequency.Frame)]
@@ -117,8 +121,8 @@ public class WholesalerWaitViewModel : WholesalerBaseViewModel
 		List<Order> orders = OrderboardManager.Instance.GetOrders(OrderboardId);
 		HashSet<string> utilizedItemIds = new HashSet<string>();
 
-		// Assumes GetOrders returns a list here, and keeps only the first task for each item id.
-		foreach (Order order in orders)
+		// A null result from GetOrders yields no tasks; keeps only the first task for each item id.
+		foreach (Order order in orders ?? new List<Order>())
 		{
 			foreach (OrderTask task in order.Tasks)
 			{
