@@ -102,7 +102,7 @@ public class XPLevelUpInfoDialog : MonoBehaviour
 		{
 			string bodyLabelText = midData != null
 				? ZLoc.T2("Dialogs", "XPLevelUpInfo_MidLevel", new object[] { "amount", LocaleFormatter.formatNumber(currentXp - SVLevelManager.Instance.XP) })
-					: ZLoc.T2("Dialogs", "XPLevelUpInfo_LevelUp", new object[] { "amount", nextLevelProto.xpRequirement - SVLevelManager.Instance.XP });
+					: (nextLevelProto != null ? ZLoc.T2("Dialogs", "XPLevelUpInfo_LevelUp", new object[] { "amount", nextLevelProto.xpRequirement - SVLevelManager.Instance.XP }) : string.Empty);
 			if (bodyLabelText == null) {
 				bodyLabelText = string.Empty;
 			}
