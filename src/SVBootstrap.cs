@@ -34,7 +34,7 @@ public class SVBootstrap : MonoBehaviour
         TormeVexNotifications.FirstTimeIntroViewed += OnFirstTimeIntroComplete; // in case the fti paused
         
         string defaultLocale = SVPlugin.GetDefaultLocale();
-        SVUIHelper.SetOptimalResolutionForLocale(defaultLocale.ToLower());
+        SVUIHelper.SetOptimalResolutionForLocale((defaultLocale ?? string.Empty).ToLower());
         DefconController.InitializeStaticDefcon();
     }
 

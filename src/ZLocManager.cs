@@ -137,7 +137,7 @@ public sealed class ZLocManager : MonoBehaviour
       {
         // The result is cached for the process, so a later change of the device locale is not seen
         // here.
-        _defaultLocale = DeviceLocale.ToLower();
+        _defaultLocale = (DeviceLocale ?? string.Empty).ToLower();
 
         bool found = false;
         // Dictionary order decides which key wins; "en" is checked against "en_us" and matches
@@ -476,10 +476,11 @@ public sealed class ZLocManager : MonoBehaviour
 
         // Only the pattern "_" + digit + digit before the suffix qualifies, and level 1 keys
         // already match so they are left alone.
-        if (index >= 2 && Char.IsDigit(key[index]) && key[index] != '1' && Char.IsDigit(key[index - 1]) && key[index - 2] == '_')
+        if (index >= 2 && Char.IsDigit(key[index]) && !(key[index] == '1' && key[index - 1] == '0') && Char.IsDigit(key[index - 1]) && key[index - 2] == '_')
         {
           // Replace the level of the item with a 1.
           var charArray = key.ToCharArray();
+          charArray[index - 1] = '0';
           charArray[index] = '1';
 
           return new string(charArray);
