@@ -574,6 +574,8 @@ public partial class ZTween : MonoBehaviour
 		protected override void FinishNodeAddition(CollectionNode node)
 		{
 			// The count covers every node added, including ones added while the group is running.
+			if ( node == _firstNode)
+				_tweenCount = 0;
 			++_tweenCount;
 			if ( _autoStart) {
 				_started = true;
@@ -1021,10 +1023,10 @@ public partial class ZTween : MonoBehaviour
 		float EaseBezierCubic( float start, float end, float ratio )
 		{
 			float P0 = start;
-			// P1 and P2 are relative to zero, not to start, so this only reaches an S-curve
-			// between start and end when start is 0. Example: start 0, end 10, ratio 0.5 gives 5.
-			float P1 = 0.55f * (end - start);
-			float P2 = 0.45f * (end - start);
+			// P1 and P2 are offsets from start, so the curve runs between start and end.
+			// Example: start 0, end 10, ratio 0.5 gives 5.
+			float P1 = start + 0.55f * (end - start);
+			float P2 = start + 0.45f * (end - start);
 			float P3 = end;
 
 			float result = Mathf.Pow((1 - ratio), 3) * P0 + 3 * Mathf.Pow((1 - ratio), 2) * ratio * P1 + 3 * (1 - ratio) * Mathf.Pow(ratio, 2) * P2 + Mathf.Pow(ratio, 3) * P3;
