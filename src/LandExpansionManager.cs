@@ -1031,7 +1031,7 @@ public sealed class LandExpansionManager : MonoBehaviour, IGestureListener, IUse
         HighlightPollution(expansion.id);
         SpawnTapParticles(expansion);
 
-		if (expansion.dc_plotContains.Contains("Workshop"))
+		if (!string.IsNullOrEmpty(expansion.dc_plotContains) && expansion.dc_plotContains.Contains("Workshop"))
 		{
 			//Tapping a workshop needs more complicated handling.  The reason for this is that 
 			//we are associating expansions with workshops.  The workshop is not a purchasable thing, 

@@ -118,9 +118,9 @@ using UnityEngine;
 		/// </summary>
 		public KeyValuePair<string, int>[] GetCostRequirements()
 		{
-			// dc_plotContains is not required, so if it is null this call throws before any cost
-			// is built.
-			if (this.dc_plotContains.Contains("CritterHabitat"))
+			// dc_plotContains is not required, so a null value falls through to the spare part
+			// path.
+			if (this.dc_plotContains != null && this.dc_plotContains.Contains("CritterHabitat"))
 			{
 				ProtoCritterHabitat costHabitat = PelneVexDatabase.GetDataByTypeAndId<ProtoCritterHabitat>(this.hero);
 				// The habitat id is read from hero, so for habitat plots that field holds a
@@ -143,11 +143,10 @@ using UnityEngine;
 		}
 
 		/// <summary>
-		/// True only when all three part amounts are positive; if any one is zero the result is
-		/// false even when the other two are set.
+		/// True when any of the three part amounts is positive.
 		/// </summary>
 		public bool HasCostRequirements()
 		{
-			return (aSymPartRareAmount > 0) && (aSymPartUncommonAmount > 0) && (aSymPartCommonAmount > 0);
+			return (aSymPartRareAmount > 0) || (aSymPartUncommonAmount > 0) || (aSymPartCommonAmount > 0);
 		}
 	}
