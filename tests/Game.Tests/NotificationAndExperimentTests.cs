@@ -71,6 +71,24 @@ public class NotificationAndExperimentTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 57: an item that self-destructs two hours after it is gained gets its reminder
+	/// scheduled for the hour before it goes.
+	/// </summary>
+	[Fact]
+	public void AGainedSelfDestructingItemSchedulesItsReminderAnHourBeforeItGoes()
+	{
+		StartGame(() => PelneVexDatabase.instance.datas["melting_snowman"] = new ProtoInventoryItem { id = "melting_snowman", selfDestructSeconds = 7200 });
+		long before = SVTime.CurrentUnix();
+		InventoryHelper.Currency.Add("melting_snowman", 1, "test");
+		long after = SVTime.CurrentUnix();
+		EngineLoop.Pause(true);
+
+		LocalNotif reminder = Assert.Single(LocalNotificationManager.CurrentlyScheduledNotifs.FindAll(notif => notif.UniqueId == "SelfDestruct_Notif_melting_snowman"));
+		Assert.InRange(reminder.TriggerTimeSeconds, before + 3600, after + 3600);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// Job 57, push: joining an alliance asks the player (the soft prompt) to take push
 	/// notifications; declined, it closes and is not asked again for the same reason.
 	/// </summary>
