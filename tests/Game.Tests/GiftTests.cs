@@ -209,6 +209,27 @@ public class GiftTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 49: a friend found on the sunshine tab by a search for their farm name, and sent to,
+	/// gets the gift.
+	/// </summary>
+	[Fact]
+	public void AFriendFoundByTheirFarmNameIsSentTheGift()
+	{
+		StartGame();
+		GameObject center = SocialTests.OpenSocialCenter();
+		Befriend("4914", "Pond Farm");
+		Tap(Shown("SunshineTab"));
+		Transform panel = center.transform.Find("Contents/SunshineContent/SendGifts");
+		panel.Find("Search").GetComponent<UIInput>().value = "Pond";
+		Tap(panel.Find("Search/SearchButton").gameObject);
+		Assert.True(EngineLoop.RunUntil(() => OfferedCell(panel.Find("FriendList/ScrollView/Grid"), "4914") != null, kMaxFrames), "the search did not find the friend");
+		Tap(panel.Find("SendButton").gameObject);
+		Assert.True(RunUntilAnswered(() => GiftsOnTheServerFor(GameTest.SignedInClient("4914"), "4914").Count == 1), "the gift did not reach the server");
+		Assert.True(EngineLoop.RunUntil(() => SVToaster.ActiveToaster == null, kMaxFrames), "the toast stayed");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// Job 49, the sending: the social center's sunshine tab lists the player's two friends; the
 	/// player unpicks one and taps send: the speed seed gift waits on the server for the picked
 	/// friend only, and the list, drawn again, no longer offers the friend who is now in the gift's
