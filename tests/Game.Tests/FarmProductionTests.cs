@@ -533,6 +533,25 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
+	/// A saved game whose silo was upgraded to level 3 but whose saved room is still the first
+	/// level's (50, siloLevel01's): the start keeps the level and gives the silo that level's room.
+	/// </summary>
+	[Fact]
+	public void ARestoredSiloKeepsItsSavedLevel()
+	{
+		WriteSavedGame(new Dictionary<string, object>
+		{
+			{ "SiloManager", new Dictionary<string, object> { { "level", 3L }, { "cap", 50L } } },
+		});
+		StartGame();
+		FarmStorageManager storage = FarmStorageManager.Instance;
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.Equal(3, storage.CurrentLevel(FarmStorageType.Silo));
+		Assert.Equal(SiloManager.Instance.BaseStorage + 2 * SiloManager.Instance.StorageIncrementLow, storage.CurrentItemLimit(FarmStorageType.Silo));
+	}
+
+	/// <summary>
 	/// Job 4: a tap on the new farm's kitchen opens its crafting dialog with its good selected; its
 	/// ingredient dragged onto the workshop takes the ingredients and queues the good, whose recipe
 	/// flies into the first queue slot, which then shows it working and its time left.
