@@ -373,6 +373,32 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
+	/// A tap on the net of a sea sector sends the boat out to the sector and, once the trip is
+	/// over, back to where it lay.
+	/// </summary>
+	[Fact]
+	public void TheBoatSailsBackHomeAfterASearch()
+	{
+		StartGame();
+		GameObject boat = Entity("treasure_boat");
+		Assert.NotNull(boat);
+		Vector3 home = boat.transform.position;
+		InventoryHelper.Currency.Add("Net_01", 1, "test");
+
+		TapEntity(boat);
+		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is TreasureHuntingMode, kMaxFrames),
+			"treasure hunting did not start");
+		TreasureHuntingManager.Sector sector = TreasureHuntingManager.Instance.GetSector(1, 0);
+		TapAt(sector.position);
+		Tap(Dialog<TreasureHuntingSearch>("TreasureHuntingSearch").transform.Find("Net_01").gameObject);
+
+		Assert.True(EngineLoop.RunUntil(() => Vector3.Distance(boat.transform.position, home) > 10f, kMaxFrames), "the boat did not sail out");
+		EngineLoop.RunSeconds(20);
+		Assert.True(Vector3.Distance(boat.transform.position, home) < 1f, "the boat did not come back home");
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// The HUD's lighthouse button takes the camera to the lighthouse, where treasure hunting
 	/// starts; a tap on the farm off the sea leaves it, the camera still zoomed out, and a tap on
 	/// an entity then brings the camera in on it (it opens its dialog and stands at the screen's
