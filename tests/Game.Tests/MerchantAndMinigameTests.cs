@@ -640,6 +640,58 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 30, the reward reel tapped twice in quick succession (the second tap a frame after the
+	/// first, while the spin is still loading): the reel spins once, for its 10 coins, and the
+	/// cash respin is not bought with the second tap.
+	/// </summary>
+	[Fact]
+	public void TheRewardReelTappedTwiceQuicklySpinsAndChargesOnce()
+	{
+		StartGame();
+		const string weekly = "WeeklyChallenge_1";
+		System.Func<string, bool> inState = state => EngineLoop.RunUntil(() => EventV2Manager.GetEventStateNameStatic(weekly) == state, kMaxFrames);
+		Assert.True(inState("WeeklyChallengeEventV2ActiveForMeState"), "the week did not open");
+		Tap(Shown("WeeklyEventButton"));
+		Tap(Shown("WeeklyStartButton"));
+		InventoryHelper.Currency.Add("wc_points", 50, "test");
+		Assert.True(inState("WeeklyChallengeEventV2ActiveState"), "the week did not start");
+		WeeklyChallengeEventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(weekly) as WeeklyChallengeEventV2Manager.EventContext;
+		Assert.True(EngineLoop.RunUntil(() => context.Tournament.IsActive, kMaxFrames), "the week's tournament did not open");
+		InventoryHelper.Currency.Add("wc_points", 200, "test");
+		GameObject main = null;
+		try
+		{
+			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 8 * SVTime.SECONDS_PER_DAY);
+			Assert.True(inState("WeeklyChallengeEventV2RewardState"), "the week did not end");
+			TapEntity(Entity("wc_cart"));
+			Assert.True(EngineLoop.RunUntil(() => (main = Shown("WeeklyChallengeMain(Clone)")) != null, kMaxFrames), "no main dialog");
+		}
+		finally
+		{
+			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 0);
+		}
+		Transform reel = main.transform.Find("Tournament/Buffs/Reel");
+		GameObject spin = reel.Find("Spin").gameObject;
+		Assert.True(EngineLoop.RunUntil(() => reel.Find("Spin/Cost").GetComponent<UILabel>().text == "Spin: 10", kMaxFrames), "no spin cost");
+		InventoryHelper.Currency.Remove(Coins, Count(Coins), "test");
+		InventoryHelper.Currency.Add(Coins, 20, "test");
+		InventoryHelper.Currency.Add("cash", 1, "test");
+		int cash = Count("cash");
+
+		UICamera.Tap(spin);
+		EngineLoop.Run(1);
+		Tap(spin);
+		Assert.True(EngineLoop.RunUntil(() => reel.Find("Teasers").gameObject.activeSelf && !spin.activeSelf, kMaxFrames), "the reel did not spin");
+		Assert.True(EngineLoop.RunUntil(() => spin.activeSelf, kMaxFrames), "the reel did not stop");
+		EngineLoop.RunSeconds(1);
+
+		Assert.Equal(10, Count(Coins));
+		Assert.Equal(cash, Count("cash"));
+		Assert.Equal("Spin: 1", reel.Find("Spin/Cost").GetComponent<UILabel>().text);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// An offer dismissed with its cell's dismiss button waits the merchant's offer wait (600
 	/// seconds) behind the cell's timer; once the wait is over the merchant shows an offer there
 	/// again.
