@@ -175,6 +175,33 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 47: a player bonded to the player as family, not as a friend, is not listed in the
+	/// buddies tab; a friend made by their code is.
+	/// </summary>
+	[Fact]
+	public void AFamilyBondIsNotListedAsAFriendInTheBuddiesTab()
+	{
+		StartGame();
+		GiftTests.PutSummary("4705", "Vale Farm");
+		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = WellezoConstants.AppId, WellezoServiceUrl = Server.GameServer.Url + "/pbr/" }.Build();
+		int bonded = 0;
+		new GraphService(GameTest.SignedInClient("4705"), settings).SendInvite(new Pid(SVGameManager.PlayerIDString), BondType.Family).Callback(task => bonded++);
+		Assert.True(RunUntilAnswered(() => bonded == 1), "their invite got no answer");
+		new GraphService(GameTest.SignedInClient(SVGameManager.PlayerIDString), settings).SendInvite(new Pid("4705"), BondType.Family).Callback(task => bonded++);
+		Assert.True(RunUntilAnswered(() => bonded == 2), "the invite back got no answer");
+
+		GameObject center = OpenSocialCenter();
+		GiftTests.Befriend("4706", "Hill Farm");
+		Transform buddies = center.transform.Find("Contents/BuddiesContent");
+		Func<string, bool> listed = pid => buddies.GetComponentsInChildren<SocialCenterBuddyCell>().Any(c => c.Friend != null && c.Friend.PlayerID == pid);
+		Assert.True(RunUntilAnswered(() => listed("4706")), "no buddy row showed");
+		Assert.False(listed("4705"));
+		Assert.False(GraphManager.Instance.IsAlreadyFriend("4705"));
+		Assert.Equal("Friends: 1/" + GraphManager.MaxNumFriends, buddies.Find("FriendCount").GetComponent<UILabel>().text);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	/// <summary>
 	/// Job 47: the friend requests two other players sent show in the social center's inbox tab as
 	/// cards with the senders' farm names (the default farm name for a third without game data); the
 	/// player accepts one, who becomes a friend, and declines the other, whose request is gone.
