@@ -292,6 +292,36 @@ public class WorldTests : GameTest
 	}
 
 	/// <summary>
+	/// Job 13: the plot beside the home plot, whose data asks only stakes (no deed, no mallet) and
+	/// leaves out what the plot holds, opens its expansion dialog on a tap, as a plot asking every
+	/// kind of part does.
+	/// </summary>
+	[Fact]
+	public void APlotAskingOnlySomePartsOpensItsExpansionDialog()
+	{
+		StartGame(() =>
+		{
+			ProtoLandExpansion data = (ProtoLandExpansion)PelneVexDatabase.instance.datas["1,-1"];
+			data.aSymPartRareAmount = 0;
+			data.aSymPartUncommonAmount = 0;
+			data.dc_plotContains = null;
+		});
+		string coin = (string)PelneVexDatabase.GetSetting("SoftCostCurrency");
+		InventoryHelper.Currency.Add("xp", 100, "test");
+		InventoryHelper.Currency.Add(coin, 10, "test");
+		InventoryHelper.Currency.Add("stake", 2, "test");
+		EngineLoop.Run(2);
+		ProtoLandExpansion plot = LandExpansionManager.Instance.GetLandExpansion("1,-1");
+
+		DragFarm(new Vector2(1000f, 320f), new Vector2(300f, 320f));
+		TapGround(plot.position + new Vector3(-30f, 0f, 20f));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(Shown("ExpandButton") != null, "the tap opened no expansion dialog");
+		Assert.False(LandExpansionManager.Instance.IsPurchased(plot.id));
+	}
+
+	/// <summary>
 	/// The new farm's shed in ruins, as its construction site shows it (after the site's start),
 	/// rebuilt by the player's tap on the site; the shed is given back.
 	/// </summary>
