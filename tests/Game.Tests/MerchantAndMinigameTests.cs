@@ -568,24 +568,20 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 30, the reward reel: the weekly challenge's main dialog (opened from the week's cart
-	/// when the next week starts) shows the tournament's reel with its spin's cost, 10 coins. A tap
-	/// on spin with too few coins spends nothing and asks for more; with the coins a tap spins it:
-	/// the coins go, the teasers run, and once it stops it shows the reward it granted and offers a
-	/// respin for a cash.
+	/// Starts the game, plays the week's challenge to its end and opens its main dialog from the
+	/// week's cart, where the tournament's reel shows its spin's cost, 10 coins.
 	/// </summary>
-	[Fact]
-	public void TheTournamentsRewardReelIsSpunWithATap()
+	static Transform OpenTheWeeksRewardReel()
 	{
 		StartGame();
-		const string weekly = "WeeklyChallenge_1";
-		System.Func<string, bool> inState = state => EngineLoop.RunUntil(() => EventV2Manager.GetEventStateNameStatic(weekly) == state, kMaxFrames);
+		const string week = "WeeklyChallenge_1";
+		System.Func<string, bool> inState = state => EngineLoop.RunUntil(() => EventV2Manager.GetEventStateNameStatic(week) == state, kMaxFrames);
 		Assert.True(inState("WeeklyChallengeEventV2ActiveForMeState"), "the week did not open");
 		Tap(Shown("WeeklyEventButton"));
 		Tap(Shown("WeeklyStartButton"));
 		InventoryHelper.Currency.Add("wc_points", 50, "test");
 		Assert.True(inState("WeeklyChallengeEventV2ActiveState"), "the week did not start");
-		WeeklyChallengeEventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(weekly) as WeeklyChallengeEventV2Manager.EventContext;
+		WeeklyChallengeEventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(week) as WeeklyChallengeEventV2Manager.EventContext;
 		Assert.True(EngineLoop.RunUntil(() => context.Tournament.IsActive, kMaxFrames), "the week's tournament did not open");
 		InventoryHelper.Currency.Add("wc_points", 200, "test");
 		GameObject main = null;
@@ -601,8 +597,22 @@ public class MerchantAndMinigameTests : GameTest
 			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 0);
 		}
 		Transform reel = main.transform.Find("Tournament/Buffs/Reel");
-		GameObject spin = reel.Find("Spin").gameObject;
 		Assert.True(EngineLoop.RunUntil(() => reel.Find("Spin/Cost").GetComponent<UILabel>().text == "Spin: 10", kMaxFrames), "no spin cost");
+		return reel;
+	}
+
+	/// <summary>
+	/// Job 30, the reward reel: the weekly challenge's main dialog (opened from the week's cart
+	/// when the next week starts) shows the tournament's reel with its spin's cost, 10 coins. A tap
+	/// on spin with too few coins spends nothing and asks for more; with the coins a tap spins it:
+	/// the coins go, the teasers run, and once it stops it shows the reward it granted and offers a
+	/// respin for a cash.
+	/// </summary>
+	[Fact]
+	public void TheTournamentsRewardReelIsSpunWithATap()
+	{
+		Transform reel = OpenTheWeeksRewardReel();
+		GameObject spin = reel.Find("Spin").gameObject;
 		InventoryHelper.Currency.Remove(Coins, Count(Coins), "test");
 		Dictionary<string, int> goods = new[] { "wheat", "jam", "cheese" }.ToDictionary(good => good, Count);
 		List<int> asked = new List<int>();
@@ -635,7 +645,7 @@ public class MerchantAndMinigameTests : GameTest
 		// The spun reel is kept with the week.
 		SVGameManager.Instance.SaveUserBlob(true);
 		Restart();
-		context = EventV2Manager.GetEventContextStatic(weekly) as WeeklyChallengeEventV2Manager.EventContext;
+		WeeklyChallengeEventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic("WeeklyChallenge_1") as WeeklyChallengeEventV2Manager.EventContext;
 		Assert.True(context.Tournament.Reels[0].IsActive, "the restart lost the spun reel");
 	}
 
@@ -647,32 +657,8 @@ public class MerchantAndMinigameTests : GameTest
 	[Fact]
 	public void TheRewardReelTappedTwiceQuicklySpinsAndChargesOnce()
 	{
-		StartGame();
-		const string weekly = "WeeklyChallenge_1";
-		System.Func<string, bool> inState = state => EngineLoop.RunUntil(() => EventV2Manager.GetEventStateNameStatic(weekly) == state, kMaxFrames);
-		Assert.True(inState("WeeklyChallengeEventV2ActiveForMeState"), "the week did not open");
-		Tap(Shown("WeeklyEventButton"));
-		Tap(Shown("WeeklyStartButton"));
-		InventoryHelper.Currency.Add("wc_points", 50, "test");
-		Assert.True(inState("WeeklyChallengeEventV2ActiveState"), "the week did not start");
-		WeeklyChallengeEventV2Manager.EventContext context = EventV2Manager.GetEventContextStatic(weekly) as WeeklyChallengeEventV2Manager.EventContext;
-		Assert.True(EngineLoop.RunUntil(() => context.Tournament.IsActive, kMaxFrames), "the week's tournament did not open");
-		InventoryHelper.Currency.Add("wc_points", 200, "test");
-		GameObject main = null;
-		try
-		{
-			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 8 * SVTime.SECONDS_PER_DAY);
-			Assert.True(inState("WeeklyChallengeEventV2RewardState"), "the week did not end");
-			TapEntity(Entity("wc_cart"));
-			Assert.True(EngineLoop.RunUntil(() => (main = Shown("WeeklyChallengeMain(Clone)")) != null, kMaxFrames), "no main dialog");
-		}
-		finally
-		{
-			SVTime.SetFeatureOffset(WeeklyChallengeEventV2Manager.FEATURE_TIME, 0);
-		}
-		Transform reel = main.transform.Find("Tournament/Buffs/Reel");
+		Transform reel = OpenTheWeeksRewardReel();
 		GameObject spin = reel.Find("Spin").gameObject;
-		Assert.True(EngineLoop.RunUntil(() => reel.Find("Spin/Cost").GetComponent<UILabel>().text == "Spin: 10", kMaxFrames), "no spin cost");
 		InventoryHelper.Currency.Remove(Coins, Count(Coins), "test");
 		InventoryHelper.Currency.Add(Coins, 20, "test");
 		InventoryHelper.Currency.Add("cash", 1, "test");
