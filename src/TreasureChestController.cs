@@ -36,8 +36,6 @@ public class TreasureChestController : SVTouchBehavior, IArtScheduleCallbacks
 	private DooberBatch _dooberBatch;
 	private Material _originalMaterial;
 
-	long _updateTime = 0;
-
 	private void Start()
 	{
 		if (pointOfNoReturn > 1.0f)
@@ -70,9 +68,6 @@ public class TreasureChestController : SVTouchBehavior, IArtScheduleCallbacks
 
 	private void Update()
 	{
-		long unix = SVTime.CurrentUnix();
-		_updateTime = unix;
-
 		// Harvest runs only once the Open animation has finished playing after a successful
 		// BeginOpening.
 		if (_isActivated && !treasureChestAnimation.isPlaying)

@@ -48,8 +48,6 @@ public class UV2ParameterController : BaseShaderParameterController
                 _meshUv2s = null;
                 return;
             }
-            
-            _isInitialized = true;
         }
     }
 
