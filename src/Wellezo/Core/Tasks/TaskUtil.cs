@@ -659,8 +659,8 @@ namespace Wellezo.Core.Tasks
 			// cached UnityThreadDispatcher, which is created only while nothing is cached.
 			if (threadDispatcher == null) 
 			{
-	            if (cachedThreadDispatcher == null)
-	            {
+				if (cachedThreadDispatcher == null)
+				{
 					cachedThreadDispatcher = new UnityThreadDispatcher ();
 				}
 				threadDispatcher = cachedThreadDispatcher;
