@@ -336,7 +336,7 @@ public class MerchantAndMinigameTests : GameTest
 	/// Job 27: a tap on the boat enters treasure hunting; a tap on a sea sector opens its search,
 	/// a tap on the net there sends the boat out to search it; once the search is over a tap on
 	/// the sector pays the net's loot (a map piece and coins), the sector is searched, and the
-	/// loot's chest opens with a tap.
+	/// loot's chest opens with a tap. The boat, sent out to the sector, sails back to where it lay.
 	/// </summary>
 	[Fact]
 	public void ASearchedSeaSectorPaysTheNetsLoot()
@@ -344,6 +344,7 @@ public class MerchantAndMinigameTests : GameTest
 		StartGame();
 		GameObject boat = Entity("treasure_boat");
 		Assert.NotNull(boat);
+		Vector3 home = boat.transform.position;
 		InventoryHelper.Currency.Add("Net_01", 1, "test");
 
 		TapEntity(boat);
@@ -357,6 +358,7 @@ public class MerchantAndMinigameTests : GameTest
 
 		Assert.Equal(TreasureHuntingManager.SearchState.SEARCHING, sector.searchState);
 		Assert.Equal(0, Count("Net_01"));
+		Assert.True(EngineLoop.RunUntil(() => Vector3.Distance(boat.transform.position, home) > 10f, kMaxFrames), "the boat did not sail out");
 		Assert.True(RunUntilAnswered(() => !sector.waitForBoat && !sector.isSearching), "the search did not end");
 		int pieces = Count("Map_Piece_01");
 		int coins = Count(Coins);
@@ -369,30 +371,6 @@ public class MerchantAndMinigameTests : GameTest
 		Tap(chest.PrizeBoxAnchor.GetComponentInChildren<PrizeBoxClick>().gameObject);
 		Assert.True(EngineLoop.RunUntil(() => chest.LabelCollectRewards.activeSelf, kMaxFrames), "the loot was not shown");
 		Assert.Equal(2, chest.RewardContainer.GetComponentsInChildren<FarmSceneCollectReward>().Length);
-		Assert.Empty(EngineLoop.Exceptions);
-	}
-
-	/// <summary>
-	/// A tap on the net of a sea sector sends the boat out to the sector and, once the trip is
-	/// over, back to where it lay.
-	/// </summary>
-	[Fact]
-	public void TheBoatSailsBackHomeAfterASearch()
-	{
-		StartGame();
-		GameObject boat = Entity("treasure_boat");
-		Assert.NotNull(boat);
-		Vector3 home = boat.transform.position;
-		InventoryHelper.Currency.Add("Net_01", 1, "test");
-
-		TapEntity(boat);
-		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is TreasureHuntingMode, kMaxFrames),
-			"treasure hunting did not start");
-		TreasureHuntingManager.Sector sector = TreasureHuntingManager.Instance.GetSector(1, 0);
-		TapAt(sector.position);
-		Tap(Dialog<TreasureHuntingSearch>("TreasureHuntingSearch").transform.Find("Net_01").gameObject);
-
-		Assert.True(EngineLoop.RunUntil(() => Vector3.Distance(boat.transform.position, home) > 10f, kMaxFrames), "the boat did not sail out");
 		EngineLoop.RunSeconds(20);
 		Assert.True(Vector3.Distance(boat.transform.position, home) < 1f, "the boat did not come back home");
 		Assert.Empty(EngineLoop.Exceptions);
