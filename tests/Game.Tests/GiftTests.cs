@@ -157,10 +157,18 @@ public class GiftTests : GameTest
 		{
 			PutSummary(other, farmName);
 		}
+		Invites(other, SVGameManager.PlayerIDString, BondType.Friend);
+	}
+
+	/// <summary>
+	/// One player, signed in on their own, invites another to the given bond.
+	/// </summary>
+	internal static void Invites(string from, string to, BondType bond)
+	{
 		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = WellezoConstants.AppId, WellezoServiceUrl = Server.GameServer.Url + "/pbr/" }.Build();
 		SendInviteResult invited = null;
-		new GraphService(GameTest.SignedInClient(other), settings).SendInvite(new Pid(SVGameManager.PlayerIDString), BondType.Friend).Callback(task => invited = task.Result);
-		Assert.True(RunUntilAnswered(() => invited != null), "their invite got no answer");
+		new GraphService(GameTest.SignedInClient(from), settings).SendInvite(new Pid(to), bond).Callback(task => invited = task.Result);
+		Assert.True(RunUntilAnswered(() => invited != null), "the invite got no answer");
 		Assert.True(invited.IsSuccessful);
 	}
 

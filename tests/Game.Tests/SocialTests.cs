@@ -183,12 +183,8 @@ public class SocialTests : GameTest
 	{
 		StartGame();
 		GiftTests.PutSummary("4705", "Vale Farm");
-		ServicesSettings settings = new ServicesSettings.Builder { WellezoAppId = WellezoConstants.AppId, WellezoServiceUrl = Server.GameServer.Url + "/pbr/" }.Build();
-		int bonded = 0;
-		new GraphService(GameTest.SignedInClient("4705"), settings).SendInvite(new Pid(SVGameManager.PlayerIDString), BondType.Family).Callback(task => bonded++);
-		Assert.True(RunUntilAnswered(() => bonded == 1), "their invite got no answer");
-		new GraphService(GameTest.SignedInClient(SVGameManager.PlayerIDString), settings).SendInvite(new Pid("4705"), BondType.Family).Callback(task => bonded++);
-		Assert.True(RunUntilAnswered(() => bonded == 2), "the invite back got no answer");
+		GiftTests.Invites("4705", SVGameManager.PlayerIDString, BondType.Family);
+		GiftTests.Invites(SVGameManager.PlayerIDString, "4705", BondType.Family);
 
 		GameObject center = OpenSocialCenter();
 		GiftTests.Befriend("4706", "Hill Farm");
