@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 8's critter center and its photo album, and the farmhands' house (job 10's farmhand), from
+/// The critter center and its photo album, and the farmhands' house (its farmhand), from
 /// the player's taps in the started game.
 /// </summary>
 public class CritterCenterTests : GameTest
@@ -89,7 +89,7 @@ public class CritterCenterTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 10's farmhand got by play: on a new farm a tap on the farmhands' house, which has none,
+	/// A farmhand got by play: on a new farm a tap on the farmhands' house, which has none,
 	/// opens the market on its special items, where Rosie's card shows her price. Its buy button asks
 	/// to confirm; closed, nothing is bought; confirmed, her price is paid and she is the player's.
 	/// </summary>

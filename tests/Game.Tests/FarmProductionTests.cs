@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Farm production and creatures (jobs 1-11) from the start, as host/ starts the game: the player
+/// Farm production and creatures from the start, as host/ starts the game: the player
 /// taps the entity of the new farm (or a HUD button), acts in the window or dialog that opens, and
 /// the result lands in the game's state.
 /// </summary>
@@ -39,7 +39,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 1: a tap on an empty plot of the new farm opens the seed picker; the wheat seed dragged
+	/// A tap on an empty plot of the new farm opens the seed picker; the wheat seed dragged
 	/// onto the plot pays the crop's cost and starts it growing.
 	/// </summary>
 	[Fact]
@@ -86,7 +86,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 2: a tap on a plot whose wheat has grown (a saved game) opens the harvest picker; the
+	/// A tap on a plot whose wheat has grown (a saved game) opens the harvest picker; the
 	/// sickle dragged over the plot pays the crop's loot into the inventory and empties the plot.
 	/// </summary>
 	[Fact]
@@ -113,7 +113,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 5: wheat planted, a tap on its plot opens the fast-finish prompt; its button pays the
+	/// Wheat planted, a tap on its plot opens the fast-finish prompt; its button pays the
 	/// premium currency the time left costs (the speed-up curve) and the crop is grown at once.
 	/// </summary>
 	[Fact]
@@ -141,7 +141,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 5 on an adventure: the old mill's adventure has some 30 minutes left (a saved game); a tap on
+	/// A fast finish on an adventure: the old mill's adventure has some 30 minutes left (a saved game); a tap on
 	/// the site opens its dialog on the timer, whose button pays the adventures' speed-up curve
 	/// (10 * 0.5^0.6 hours rounds to 7) and ends the adventure.
 	/// </summary>
@@ -169,7 +169,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 3: a tap on the new farm's idle mill opens its recipe picker, whose recipe tells what it
+	/// A tap on the new farm's idle mill opens its recipe picker, whose recipe tells what it
 	/// makes and in what time; the wheat recipe dragged onto the mill takes the wheat and starts the
 	/// work; a tap on the working mill and its prompt's button finish it, and a tap on the done mill
 	/// harvests the flour.
@@ -201,7 +201,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 6: a tap on the new farm's silo opens its storage dialog; with what the upgrade takes
+	/// A tap on the new farm's silo opens its storage dialog; with what the upgrade takes
 	/// in hand, its upgrade button pays it and raises the silo's level and room.
 	/// </summary>
 	[Fact]
@@ -231,7 +231,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 8: a tap on the new farm's idle habitat opens its treat window; the treat dragged onto
+	/// A tap on the new farm's idle habitat opens its treat window; the treat dragged onto
 	/// the habitat is used and brings its critter.
 	/// </summary>
 	[Fact]
@@ -252,7 +252,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 8, the collect: the bunny brought by a treat has come (a saved game, its ten minutes
+	/// The collect: the bunny brought by a treat has come (a saved game, its ten minutes
 	/// up); a tap on the habitat collects it and shows its loot in the collect dialog, whose
 	/// rewards a tap each sends home; the loot lands and the habitat is idle again.
 	/// </summary>
@@ -290,7 +290,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 9: a tap on the new farm's forager opens its dialog, whose free trial hires it; tapped
+	/// A tap on the new farm's forager opens its dialog, whose free trial hires it; tapped
 	/// again, the dialog offers the goods to search for, and the search button sends it searching.
 	/// </summary>
 	[Fact]
@@ -314,7 +314,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 9, the collect: the hired forager was gathering the berries it found and its time is up
+	/// The collect: the hired forager was gathering the berries it found and its time is up
 	/// (a saved game); its gathering ends, a tap on the forager collects them into the inventory
 	/// and it rests.
 	/// </summary>
@@ -342,7 +342,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 11 from the idle pen: a player who owns Rosie (a saved game, the cow's mastery at level 1
+	/// A prized animal from the idle pen: a player who owns Rosie (a saved game, the cow's mastery at level 1
 	/// with 100 points) taps the pen; its dialog's help shows the cow's mastery; the locked tend
 	/// button does nothing with no farmhand placed; Rosie's card dragged onto the first place opens
 	/// it and its tap starts the tend (the push prompt that follows declined). A tap on the tending pen
@@ -423,7 +423,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 10, the collect: the old mill's adventure is over (a saved game); a tap on the site opens
+	/// The collect: the old mill's adventure is over (a saved game); a tap on the site opens
 	/// the adventure's collect dialog, whose rewards a tap each collects into the inventory.
 	/// </summary>
 	[Fact]
@@ -468,7 +468,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 8, the treat shop: from a habitat's treat window the buy button opens the shop, whose
+	/// The treat shop: from a habitat's treat window the buy button opens the shop, whose
 	/// treat is bought for its coins and lands in the inventory, the shop showing it held.
 	/// </summary>
 	[Fact]
@@ -552,7 +552,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 4: a tap on the new farm's kitchen opens its crafting dialog with its good selected; its
+	/// A tap on the new farm's kitchen opens its crafting dialog with its good selected; its
 	/// ingredient dragged onto the workshop takes the ingredients and queues the good, whose recipe
 	/// flies into the first queue slot, which then shows it working and its time left.
 	/// </summary>
@@ -579,7 +579,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 4, the collect: bread queued from the kitchen's dialog, the working queue slot's rush
+	/// The collect: bread queued from the kitchen's dialog, the working queue slot's rush
 	/// button pays the premium currency and finishes it; the dialog collects the bread into the
 	/// inventory and the kitchen is idle again.
 	/// </summary>
@@ -606,7 +606,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 4, the workshop's upgrade: with the nail the next level takes, a tap on the kitchen's
+	/// The workshop's upgrade: with the nail the next level takes, a tap on the kitchen's
 	/// last queue slot (the purchase of the next level) pays it and raises the kitchen's level.
 	/// </summary>
 	[Fact]
@@ -640,7 +640,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 7: at level 5 (the server turns the back forty on), a tap on the new farm's truck shows
+	/// At level 5 (the server turns the back forty on), a tap on the new farm's truck shows
 	/// the back forty's intro, then the locked panel, whose button connects the Facebook session the
 	/// web farm needs; the truck comes. Its tap opens the send dialog: with two wheat, a tap on the
 	/// wheat loads one, three load two (the third is refused), one on the corn loads it, and send:
@@ -722,7 +722,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 7: goods the web farm sends come in once, also when the game comes back from the
+	/// Goods the web farm sends come in once, also when the game comes back from the
 	/// background before it has told the web farm it got them.
 	/// </summary>
 	[Fact]
@@ -749,7 +749,7 @@ public class FarmProductionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 10: a player who owns a farmhand (a saved game: the old mill on the farm, Rosie in the
+	/// A player who owns a farmhand (a saved game: the old mill on the farm, Rosie in the
 	/// hero manager's part) taps the idle old mill; its adventure dialog shows the site's two places
 	/// with the explore button locked. Rosie's card dragged onto the first place opens the explore
 	/// button; its tap sends her away and the site's adventure runs on its timer.

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Market, purchases, boosts, trading and ads (jobs 17-22), each from the player's tap on the HUD.
+/// Market, purchases, boosts, trading and ads, each from the player's tap on the HUD.
 /// </summary>
 public class MarketAndPurchaseTests : GameTest
 {
@@ -41,7 +41,7 @@ public class MarketAndPurchaseTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 17: the market button opens the market; the fence's card dragged out of the decorations
+	/// The market button opens the market; the fence's card dragged out of the decorations
 	/// places a fence on the farm; the placement's confirm button takes its price, and the fence
 	/// stands on the farm.
 	/// </summary>
@@ -69,7 +69,7 @@ public class MarketAndPurchaseTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 20: the wheat boost's card on the market's boosts tab: its buy button asks to confirm,
+	/// The wheat boost's card on the market's boosts tab: its buy button asks to confirm,
 	/// the confirmation's buy button takes its premium price and starts it: wheat planted grows faster.
 	/// </summary>
 	[Fact]
@@ -100,7 +100,7 @@ public class MarketAndPurchaseTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 22: the watch-to-earn button on the HUD: the ad stand-in has a blank video ready and plays
+	/// The watch-to-earn button on the HUD: the ad stand-in has a blank video ready and plays
 	/// it to its end, so each of two taps counts a view and shows its reward (a cash), which the
 	/// player claims; a third tap, past the day's two views, is told there are no videos, and nothing
 	/// more is granted; that dialog closes by its OK, and again by a tap outside it.
@@ -141,7 +141,7 @@ public class MarketAndPurchaseTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 18: the buy button beside the premium currency opens the buy page on the cash page: a cell
+	/// The buy button beside the premium currency opens the buy page on the cash page: a cell
 	/// for each cash package of the catalogue (from the server) that the store lists, with its amount
 	/// and the store's price. A package's buy button asks the store to buy it; the store stand-in
 	/// answers unpaid (the player declines), so the waiting dialog closes and nothing is granted; a
@@ -189,7 +189,7 @@ public class MarketAndPurchaseTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 19: the purchase collection's HUD button opens its pack; a card's buy button takes the
+	/// The purchase collection's HUD button opens its pack; a card's buy button takes the
 	/// scarecrow's price and grants it (the card shows it bought); the scarecrow is then placed from
 	/// the market for free.
 	/// </summary>
@@ -260,7 +260,7 @@ public class MarketAndPurchaseTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 21, buying: another player's offer is posted on the game's server; the player taps the
+	/// Buying: another player's offer is posted on the game's server; the player taps the
 	/// seafarer's boat, the sell dialog's buy tab shows the advertised offers, and a tap on the
 	/// offer's buy button takes its price in coins and brings its goods; the server has it sold to
 	/// the player.
@@ -287,7 +287,7 @@ public class MarketAndPurchaseTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 21, collecting: the player's offer put up with the seafarer is bought by another player
+	/// Collecting: the player's offer put up with the seafarer is bought by another player
 	/// on the game's server; the player taps the seafarer's boat, the sale slot shows the offer, and
 	/// a tap on it collects the coins it was sold for and empties the slot; the close button leaves.
 	/// </summary>

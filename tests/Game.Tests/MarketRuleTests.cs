@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules the market, boost and trading jobs (17, 20, 21) rest on: a locked card, a placement
+/// The rules the market, boosts and trading rest on: a locked card, a placement
 /// the player can't pay for, saved boosts, the boost breakdown, a trading offer posted on the
 /// game's server, another player's offer the player can't pay for and an unsold offer's slot.
 /// </summary>
@@ -75,7 +75,7 @@ public class MarketRuleTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 20 with too little cash: the confirmation's buy takes nothing and starts no boost; the
+	/// A boost bought with too little cash: the confirmation's buy takes nothing and starts no boost; the
 	/// player is taken to the buy page's cash page (which the store stand-in leaves empty).
 	/// </summary>
 	[Fact]

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Merchants, minigames and rewards (jobs 23-30), each from the start as host/ starts the game,
+/// Merchants, minigames and rewards, each from the start as host/ starts the game,
 /// with the part's game data (tools/make_protodb.py).
 /// </summary>
 public class MerchantAndMinigameTests : GameTest
@@ -62,7 +62,7 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 23: a tap on the visiting merchant on the farm opens its offers; with the goods of an
+	/// A tap on the visiting merchant on the farm opens its offers; with the goods of an
 	/// offer in the barn its sell button shows, and a tap on it takes the goods, pays the offer's
 	/// coins and puts a fresh offer in its place.
 	/// </summary>
@@ -125,7 +125,7 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 24: with the journal's map pieces found, a tap on the lighthouse on the farm opens its
+	/// With the journal's map pieces found, a tap on the lighthouse on the farm opens its
 	/// merchant's order of six goods; a tap on the sell button of an offer whose goods the player
 	/// has ships them, and the offer is kept complete.
 	/// </summary>
@@ -155,7 +155,7 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 25: at level 3 a tap on the dragon merchant on the farm opens its visit's order; with
+	/// At level 3 a tap on the dragon merchant on the farm opens its visit's order; with
 	/// the goods in the barn a tap on each offer's sell button fills it, the order's bonus (half its
 	/// offers' xp) is collected on the complete dialog, and the merchant departs: the next tap shows
 	/// the wait with its next order, which asks for none of the last's goods.
@@ -200,7 +200,7 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 25's other ways out of a visit: a skipped order is dropped and the merchant departs (the
+	/// The dragon merchant's other ways out of a visit: a skipped order is dropped and the merchant departs (the
 	/// tap shows the wait, with the next order, none of the skipped goods); paying on the wait
 	/// brings it back with that order; a restart keeps its departure.
 	/// </summary>
@@ -239,7 +239,7 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
-	/// The dragon merchant's order (job 25's rule): at a level whose crate holds three, one quick,
+	/// The dragon merchant's order: at a level whose crate holds three, one quick,
 	/// one middling and one slow good, each as many as its work time (10, 30 and 240 minutes) makes
 	/// over the good's make time, at most half the storage (the cap's base tuning, 50%).
 	/// </summary>
@@ -269,7 +269,7 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 26: a tap on the seafarer's boat opens trading (granting the free extra slot at its
+	/// A tap on the seafarer's boat opens trading (granting the free extra slot at its
 	/// level); a tap on an empty sale slot shows the sale popup, a tap on wheat in the silo's panel
 	/// picks it, the arrows set its amount (at most what the silo holds) and its unit price (within
 	/// wheat's seafaring prices, 1 to 4 coins; a tap past the top changes nothing), and a tap on the
@@ -333,7 +333,7 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 27: a tap on the boat enters treasure hunting; a tap on a sea sector opens its search,
+	/// A tap on the boat enters treasure hunting; a tap on a sea sector opens its search,
 	/// a tap on the net there sends the boat out to search it; once the search is over a tap on
 	/// the sector pays the net's loot (a map piece and coins), the sector is searched, and the
 	/// loot's chest opens with a tap. The boat, sent out to the sector, sails back to where it lay.
@@ -407,7 +407,7 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 29: a tap on the game of chance on the farm opens its dialog; the game slot's play
+	/// A tap on the game of chance on the farm opens its dialog; the game slot's play
 	/// button starts the slot machine, which deals its cards open in chests; once they have dropped
 	/// the shuffle button shows, a tap shuffles the closed chests; a tap on a chest opens it with
 	/// the free pick and grants its card, and a tap on the card collects it. The next pick costs a
@@ -482,7 +482,7 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 30: a day after the last daily chest the chest stands on the farm; a tap opens it and
+	/// A day after the last daily chest the chest stands on the farm; a tap opens it and
 	/// its goods come to the player, among them a prize box, whose dialog opens: the box is opened
 	/// into its rewards (granted with it, the box leaves the inventory), a tap on the box reveals
 	/// them, and a tap on each collects it.
@@ -518,7 +518,7 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 30: a card the prize box's deck draws (2 eggs, a deck added to the daily box's data)
+	/// A card the prize box's deck draws (2 eggs, a deck added to the daily box's data)
 	/// stacks with the egg its loot table gives: the box is opened into 3 eggs.
 	/// </summary>
 	[Fact]
@@ -580,7 +580,7 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 30, the reward reel: the weekly challenge's main dialog (opened from the week's cart
+	/// The reward reel: the weekly challenge's main dialog (opened from the week's cart
 	/// when the next week starts) shows the tournament's reel with its spin's cost, 10 coins. A tap
 	/// on spin with too few coins spends nothing and asks for more; with the coins a tap spins it:
 	/// the coins go, the teasers run, and once it stops it shows the reward it granted and offers a
@@ -628,7 +628,7 @@ public class MerchantAndMinigameTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 30, the reward reel tapped twice in quick succession (the second tap a frame after the
+	/// The reward reel tapped twice in quick succession (the second tap a frame after the
 	/// first, while the spin is still loading): the reel spins once, for its 10 coins, and the
 	/// cash respin is not bought with the second tap.
 	/// </summary>

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules the rewards of jobs 23-30 rest on, from the start as host/ starts the game: the loot
+/// The rules the rewards rest on, from the start as host/ starts the game: the loot
 /// tables that pay prize boxes, chests and orders, each test's table added to the game data.
 /// </summary>
 public class RewardTests : GameTest

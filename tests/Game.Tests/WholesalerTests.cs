@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 28, the wholesaler's timed set of orders (game data wholesaler: 2 wheat for 10 coins and
+/// The wholesaler's timed set of orders (game data wholesaler: 2 wheat for 10 coins and
 /// 3 xp, 1 corn for 5 coins, a bulk reward of 50 coins). The board's active time and rest are
 /// its tunings; a board that opens with none spends its scripted set at once, so they are set
 /// before the boards initialize (once SVEntityChunkManager.AllEntitiesLoaded).
@@ -31,7 +31,7 @@ public class WholesalerTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 28: a tap on the wholesaler's dock on the farm shows its introduction; once it is
+	/// A tap on the wholesaler's dock on the farm shows its introduction; once it is
 	/// closed the wholesaler's orders show, and a tap on an order's sell button with its goods in
 	/// the barn fills it: the goods go, the order is done and its cell shows it filled, with no
 	/// sell button to take the goods again.

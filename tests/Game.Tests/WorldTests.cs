@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The world's jobs (12-16) from the start, as host/ starts the game and a player plays it: the
+/// The world from the start, as host/ starts the game and a player plays it: the
 /// new farm's hay bale held into edit mode, its rocks cleared with the tool their window offers, land
 /// expanded from a tap on the plot, a building built in stages, the gloom vacuumed off a plot.
 /// </summary>
@@ -61,7 +61,7 @@ public class WorldTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 12: holding the new farm's hay bale enters edit mode with it selected; the placement
+	/// Holding the new farm's hay bale enters edit mode with it selected; the placement
 	/// HUD's store button sends it to the back porch (its data's market category) and play comes back.
 	/// </summary>
 	[Fact]
@@ -84,7 +84,7 @@ public class WorldTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 12, moving: in edit mode the held hay bale follows a drag to a free spot, and the
+	/// Moving: in edit mode the held hay bale follows a drag to a free spot, and the
 	/// placement HUD's confirm button leaves it there.
 	/// </summary>
 	[Fact]
@@ -108,7 +108,7 @@ public class WorldTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 12 after a restart: the hay bale dragged onto a rock the saved game loaded is obstructed;
+	/// After a restart: the hay bale dragged onto a rock the saved game loaded is obstructed;
 	/// the confirm button is disabled and the bale goes back where it stood.
 	/// </summary>
 	[Fact]
@@ -133,7 +133,7 @@ public class WorldTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 12, selling: the placement HUD's sell button asks first; yes removes the hay bale and pays
+	/// Selling: the placement HUD's sell button asks first; yes removes the hay bale and pays
 	/// its sell price.
 	/// </summary>
 	[Fact]
@@ -156,7 +156,7 @@ public class WorldTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 14: a tap on a rock of the new farm opens its clear window; its axe dragged onto the rock
+	/// A tap on a rock of the new farm opens its clear window; its axe dragged onto the rock
 	/// spends the axe, pays out the rock's loot and removes the rock.
 	/// </summary>
 	[Fact]
@@ -179,7 +179,7 @@ public class WorldTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 14: without an axe the tool clears nothing and the rock stays.
+	/// Without an axe the tool clears nothing and the rock stays.
 	/// </summary>
 	[Fact]
 	public void ARockStaysWithoutAnAxe()
@@ -222,7 +222,7 @@ public class WorldTests : GameTest
 	}
 
 	/// <summary>
-	/// Jobs 13 and 16: a tap on the plot beside the home plot opens its expansion dialog; its expand
+	/// A tap on the plot beside the home plot opens its expansion dialog; its expand
 	/// button brings the gloom vacuum over the plot, and a drag over the plot's gloom buys it with
 	/// its parts; the plot's loot (5 XP) arrives and the rock its data sets stands on it.
 	/// </summary>
@@ -250,7 +250,7 @@ public class WorldTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 16: a tap elsewhere than the plot's gloom ends the vacuum; the plot stays as it was and
+	/// A tap elsewhere than the plot's gloom ends the vacuum; the plot stays as it was and
 	/// the parts stay with the player.
 	/// </summary>
 	[Fact]
@@ -269,7 +269,7 @@ public class WorldTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 13: a tap on a plot that borders none of the player's land shows the land expansion
+	/// A tap on a plot that borders none of the player's land shows the land expansion
 	/// toaster's adjacency error, and no dialog.
 	/// </summary>
 	[Fact]
@@ -292,7 +292,7 @@ public class WorldTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 13: the plot beside the home plot, whose data asks only stakes (no deed, no mallet) and
+	/// The plot beside the home plot, whose data asks only stakes (no deed, no mallet) and
 	/// leaves out what the plot holds, opens its expansion dialog on a tap, as a plot asking every
 	/// kind of part does.
 	/// </summary>
@@ -340,7 +340,7 @@ public class WorldTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 15: the new farm's shed in ruins stands as its construction site; a tap on the site
+	/// The new farm's shed in ruins stands as its construction site; a tap on the site
 	/// rebuilds it: the shed stands complete, is reported built, and its construction loot (3 XP)
 	/// arrives.
 	/// </summary>
