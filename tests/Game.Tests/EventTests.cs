@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Events and leaderboards (jobs 41 to 46) from the start, as host/ starts the game: the event
+/// Events and leaderboards from the start, as host/ starts the game: the event
 /// managers EventV2Manager creates from the game data (tools/make_protodb.py), reached
 /// by the player's taps on the HUD's event buttons and the dialogs they open.
 /// </summary>
@@ -47,7 +47,7 @@ public class EventTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 41: the HUD's Connect-4 button shows the event's intro card; its start button starts the
+	/// The HUD's Connect-4 button shows the event's intro card; its start button starts the
 	/// event and opens its board, whose offers show their item and sell only once the player holds
 	/// their goods. A sale's points count toward the phase's goal on the board. Selling the four
 	/// offers of the top row takes the goods and solves the set, and
@@ -115,7 +115,7 @@ public class EventTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 43: the HUD's crafting button shows the event's intro card, whose start button starts the
+	/// The HUD's crafting button shows the event's intro card, whose start button starts the
 	/// tutorial and opens the event's main dialog (the phase's reward, the event's time left); the
 	/// wheat the tutorial asks for opens the first phase, the progress tab's buy-through pays the
 	/// phase in cash, and the reward dialog's collect pays the phase's reward (25 coins) and opens
@@ -182,7 +182,7 @@ public class EventTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 46: the event board stands on the new farm; the HUD's event board button pans the camera
+	/// The event board stands on the new farm; the HUD's event board button pans the camera
 	/// to it and opens its dialog on the running event, which shows the corn gained against the
 	/// milestone being worked on (the first, 10, passed: 12 of 50); its close button closes it. A
 	/// tap on the board itself opens the dialog too.
@@ -209,7 +209,7 @@ public class EventTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 45: the HUD's weekly challenge button shows the week's intro card; its start button starts
+	/// The HUD's weekly challenge button shows the week's intro card; its start button starts
 	/// the player's week (its tutorial ends with the first points, which come with bread made in the
 	/// kitchen), whose tiers the week's points
 	/// reach, and the points are the player's score on the week's tournament board (the weekly
@@ -270,7 +270,7 @@ public class EventTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 44: the leaderboard event's building stands on the new farm and shows the stage the
+	/// The leaderboard event's building stands on the new farm and shows the stage the
 	/// player takes part in (its stage's leaderboard, the weekly board, once that board runs); a tap
 	/// on it opens the event's main dialog.
 	/// </summary>
@@ -290,7 +290,7 @@ public class EventTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 46: the HUD's theme button opens the running theme's phases on its active phase, with its
+	/// The HUD's theme button opens the running theme's phases on its active phase, with its
 	/// title; the phase's buy button pays its price in cash (6) and finishes the phase's tasks, which
 	/// its task list shows.
 	/// </summary>
@@ -316,7 +316,7 @@ public class EventTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 46: the leaderboard event's main dialog (a tap on its building) holds the event's bonus
+	/// The leaderboard event's main dialog (a tap on its building) holds the event's bonus
 	/// chest; once its quest has counted the corn gained (the chest shows the points toward its
 	/// goal), a tap on the chest completes the quest and
 	/// its reward (30 coins) flies in.
@@ -342,7 +342,7 @@ public class EventTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 42: the HUD's co-op button shows the event's intro card, whose start button starts its
+	/// The HUD's co-op button shows the event's intro card, whose start button starts its
 	/// tutorial (join a co-op); once the player is in a co-op, the server names the challenge the
 	/// co-op is on (the runtime settings, asked again when the alliance changes), and the first
 	/// starts. The

@@ -2,8 +2,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The game data: job 60 (load the game data at start, then look entries up by type and
-/// id), and the settings snapshot taken at load that the settings' conversions rest on.
+/// The game data: loading the game data at start, then looking entries up by type and
+/// id, and the settings snapshot taken at load that the settings' conversions rest on.
 /// </summary>
 [Collection("Engine")]
 public class GameDataTests
@@ -20,7 +20,7 @@ public class GameDataTests
 	}
 
 	[Fact]
-	public void Job60_LoadsTheGameDataAtStartAndLooksEntriesUpByTypeAndId()
+	public void LoadsTheGameDataAtStartAndLooksEntriesUpByTypeAndId()
 	{
 		StartGameData();
 

@@ -2,7 +2,7 @@ using System;
 using Xunit;
 
 /// <summary>
-/// The rules order generation rests on (job 31): the task builders' quantities, caps and ranges.
+/// The rules order generation rests on: the task builders' quantities, caps and ranges.
 /// </summary>
 public class OrderGenerationTests
 {

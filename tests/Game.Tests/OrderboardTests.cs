@@ -6,7 +6,7 @@ using Legacy.Wellezo.Dravalin.ZMiniJSON;
 using Xunit;
 
 /// <summary>
-/// The orderboard's rules (job 31), once the entities are loaded
+/// The orderboard's rules, once the entities are loaded
 /// (SVEntityChunkManager.LoadAddedEntitiesComplete): filling and skipping orders, and the board's
 /// orders in the save.
 /// </summary>
@@ -28,7 +28,7 @@ public class OrderboardTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 31, skipping: the order leaves play until the skip wait ends, and can't be filled.
+	/// Skipping: the order leaves play until the skip wait ends, and can't be filled.
 	/// </summary>
 	[Fact]
 	public void SkippingAnOrderEmptiesItsSlotForTheSkipWait()
@@ -69,7 +69,7 @@ public class OrderboardTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 31, generated orders: once the board's scripted orders are used up (the first slot gets
+	/// Generated orders: once the board's scripted orders are used up (the first slot gets
 	/// the third), the slot filled gets an order of the board's schema: one wheat task (corn is
 	/// locked at level 1) of 1 to 3, for the order loot's 2 xp besides its coins.
 	/// </summary>

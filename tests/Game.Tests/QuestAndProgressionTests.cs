@@ -4,14 +4,14 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Quests and progression (jobs 31-40) from the start, as host/ starts the game: the player taps
+/// Quests and progression from the start, as host/ starts the game: the player taps
 /// the order board on the farm or a HUD button, or the game's own flow opens a dialog, and the
 /// result lands in the game's state; and the daily drip's rule.
 /// </summary>
 public class QuestAndProgressionTests : GameTest
 {
 	/// <summary>
-	/// Job 37: xp enough for level 2 raises the level, and the level-up dialog of level 2 comes up
+	/// Enough xp for level 2 raises the level, and the level-up dialog of level 2 comes up
 	/// by itself (its data; a new player sees the one with the terms of service's notice),
 	/// announces the level to the game's level-up listeners and awards its loot; its button closes
 	/// it.
@@ -40,7 +40,7 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 37: a player with 57 xp delivers the board's first order (3 xp): the 60 xp mark on the
+	/// A player with 57 xp delivers the board's first order (3 xp): the 60 xp mark on the
 	/// way to level 2 brings up the mid-level dialog by itself, with its reward (4 corn); its
 	/// button closes it and the reward comes into the barn.
 	/// </summary>
@@ -67,7 +67,7 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 37: a new player's level bar on the HUD (level 1, 0 of its 100 xp, a notch for the
+	/// A new player's level bar on the HUD (level 1, 0 of its 100 xp, a notch for the
 	/// mid-level mark); a tap on it opens the next level's preview, over which the
 	/// bar stays shown; it tells of level 2, of the 60 xp to its mid-level mark (which comes first),
 	/// shows what level 2 awards (5 wheat) beside the mark's reward (4 corn); its button closes it
@@ -106,7 +106,7 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 37, mastery: the prized cow's tend is over (a saved game, its pen on the farm); a tap on
+	/// Mastery: the prized cow's tend is over (a saved game, its pen on the farm); a tap on
 	/// the pen opens the collect dialog, whose rewards a tap each collects (its 100 mastery points
 	/// fly to the stars). The tend raises the cow to mastery level 1 (of 2), so the mastery
 	/// level-up dialog shows it: one star full; its button closes it and the collect dialog, and
@@ -149,7 +149,7 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
-	/// The daily drip (job 38, whose MOTD a new game does not show): its collect grants the day's
+	/// The daily drip (whose MOTD a new game does not show): its collect grants the day's
 	/// loot once a day.
 	/// </summary>
 	[Fact]
@@ -168,7 +168,7 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 38: a lapsed player who came back yesterday (a saved game: in the returning-user flow
+	/// A lapsed player who came back yesterday (a saved game: in the returning-user flow
 	/// since a day and a half, the first day's reward collected then) returns: the game opens the
 	/// daily drip's card by itself; its close button closes it, and the HUD's daily drip button
 	/// opens it again; a tap on its collect button pays the second day's reward (2 of the premium
@@ -206,7 +206,7 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 36: the HUD's quests button opens the quest log, whose achievements button closes it and
+	/// The HUD's quests button opens the quest log, whose achievements button closes it and
 	/// opens the castle keep on its achievements tab, which lists the achievement reached at the
 	/// start as earned; a tap on its row collects it (10 coins), a second tap gives nothing; its
 	/// close button leaves. The achievement progress the social layer keeps in static state is
@@ -240,7 +240,7 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 36: a player the server has in variant 3 of tt_achievements taps the castle keep, which
+	/// A player the server has in variant 3 of tt_achievements taps the castle keep, which
 	/// opens on its achievements; a tap on the reached achievement's row pays its other loot (20
 	/// coins).
 	/// </summary>
@@ -272,7 +272,7 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 32: the corn delivery quest completes by itself once 5 corn come in; its completion
+	/// The corn delivery quest completes by itself once 5 corn come in; its completion
 	/// dialog comes up, and collecting there pays its 25 coins, once.
 	/// </summary>
 	[Fact]
@@ -296,7 +296,7 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 32: a quest's market item reward (2 wheat boosts, added to the corn delivery quest's
+	/// A quest's market item reward (2 wheat boosts, added to the corn delivery quest's
 	/// data) is granted as many times as the reward says when its completion dialog is collected.
 	/// </summary>
 	[Fact]
@@ -318,7 +318,7 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
-	/// Jobs 32 and 33: the farm's dynamic quest series gives its quest (2 eggs) once the farm is
+	/// The farm's dynamic quest series gives its quest (2 eggs) once the farm is
 	/// loaded. The first harvest's quest (3 wheat) does not complete by itself: once the wheat is
 	/// in, the HUD's quests button opens the quest log, whose row shows it done; a tap opens its
 	/// completion dialog, and collecting there completes it, and its action opens the series'
@@ -366,7 +366,7 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 33: the series' quest (2 eggs) completes and pays its loot, and it stays shown for its
+	/// The series' quest (2 eggs) completes and pays its loot, and it stays shown for its
 	/// hour (its row in the quest log counts it down), kept over a restart; its hour does not start again when the log shows it after a
 	/// restart: an hour on, the next start retires it and the series gives its next quest.
 	/// </summary>
@@ -418,7 +418,7 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 31: the order board stands on the new farm with the board's orders in its slots; with
+	/// The order board stands on the new farm with the board's orders in its slots; with
 	/// the 2 wheat of the first order harvested, a tap on the slot's crate delivers it: the wheat
 	/// goes, its 10 coins come. The slot's next order asks for wheat the player lacks: a tap then
 	/// opens the out-of-resource dialog, which prices the wheat in cash. A tap on the other slot's trash skips its order (corn,
@@ -451,7 +451,7 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 39: a player past the tutorial's quests (its phases) whose farmhouse is still in ruins (a saved game;
+	/// A player past the tutorial's quests (its phases) whose farmhouse is still in ruins (a saved game;
 	/// the tutorial on, as for a real player) sees it being rebuilt (two hours): a guitar pick
 	/// counting down floats over its construction site; a tap on the pick offers the fast finish,
 	/// whose button pays the premium currency and finishes the farmhouse.
@@ -490,7 +490,7 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 40: two shared rewards earned in the partner game while the game is in the background (25
+	/// Two shared rewards earned in the partner game while the game is in the background (25
 	/// coins and 2 cash), which the reward service keeps for the player, are fetched when it comes
 	/// back (not read from the saved game): the HUD's shared rewards button opens
 	/// their card, which asks for the Facebook sign-in the rewards need. The player first declines
@@ -558,7 +558,7 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 40's rule: the reward service redeems a shared reward once; the same reward redeemed
+	/// The shared rewards' rule: the reward service redeems a shared reward once; the same reward redeemed
 	/// again gives nothing and stays waiting.
 	/// </summary>
 	[Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The start (job 0) and the first-time intro (job 35), from the bootstrap scene as host/ starts it.
+/// The start and the first-time intro, from the bootstrap scene as host/ starts it.
 /// </summary>
 public class StartTests : GameTest
 {
@@ -16,7 +16,7 @@ public class StartTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 0: from the bootstrap scene, through the game data, the start-up initializers and the
+	/// From the bootstrap scene, through the game data, the start-up initializers and the
 	/// player's game, to the play state with its HUD.
 	/// </summary>
 	[Fact]
@@ -30,7 +30,7 @@ public class StartTests : GameTest
 	}
 
 	/// <summary>
-	/// The start's content check (job 60's data): the content server holds newer game data (a copy
+	/// The start's content check of the game data: the content server holds newer game data (a copy
 	/// of the game's own), which the start downloads into the data folder and loads in place of the
 	/// data that ships; at the next start nothing is newer, so nothing is downloaded again.
 	/// </summary>
@@ -63,7 +63,7 @@ public class StartTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 35: on a fresh install the preference says the intro was not seen, so the intro plays
+	/// On a fresh install the preference says the intro was not seen, so the intro plays
 	/// after the loading screen; its end is recorded, and the game goes on to play.
 	/// </summary>
 	[Fact]

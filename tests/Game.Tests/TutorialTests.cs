@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The tutorial (job 34) as a new player meets it: the tests of this class start with the tutorial
+/// The tutorial as a new player meets it: the tests of this class start with the tutorial
 /// on (the game's switch SVQuestManager.IsFTUEDisabled off), a new game as host/ starts it.
 /// </summary>
 public class TutorialTests : GameTest
@@ -61,7 +61,7 @@ public class TutorialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 34: a new game starts the tutorial in the forced flow, with its message (welcoming the
+	/// A new game starts the tutorial in the forced flow, with its message (welcoming the
 	/// farm by its name). A tap off the forced plot does nothing, the HUD takes none; the player's
 	/// taps follow the steps: wheat
 	/// planted on both plots, (grown at once) harvested, the farmhouse's and the barn's construction
