@@ -9,13 +9,13 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Alliances (jobs 50 and 51) from the start: creating one, its chat, and the alliance rules they
+/// Alliances from the start: creating one, its chat, and the alliance rules they
 /// rest on, through the alliance manager and the guild service of the server stand-in.
 /// </summary>
 public class AllianceTests : GameTest
 {
 	/// <summary>
-	/// Job 50/51: a player in no alliance has no alliance chat: below the alliances' level the club
+	/// A player in no alliance has no alliance chat: below the alliances' level the club
 	/// tab shows them locked; a message to the alliance reports it.
 	/// </summary>
 	[Fact]
@@ -36,7 +36,7 @@ public class AllianceTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 50: an alliance the player creates becomes theirs, and the server knows them as its
+	/// An alliance the player creates becomes theirs, and the server knows them as its
 	/// member when the game asks it again.
 	/// </summary>
 	[Fact]
@@ -64,7 +64,7 @@ public class AllianceTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 50 (manage): leaving the alliance (what the leave button's yes does) takes the player
+	/// Leaving the alliance (what the leave button's yes does) takes the player
 	/// out of it on the server too, so the game asking again finds the player in none.
 	/// </summary>
 	[Fact]
@@ -89,7 +89,7 @@ public class AllianceTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 50 (manage): the leader ejects a member (the guild service's removal, which the member
+	/// The leader ejects a member (the guild service's removal, which the member
 	/// card's eject asks for); the member list fetched afterwards no longer holds them.
 	/// </summary>
 	[Fact]
@@ -117,7 +117,7 @@ public class AllianceTests : GameTest
 	}
 
 	/// <summary>
-	/// Jobs 51 and 50 (donate) from the HUD: in another player's alliance, whose leader asked the
+	/// Alliance chat and help from the HUD: in another player's alliance, whose leader asked the
 	/// alliance for help, the player opens the community dialog (the boost bar's add cell) and taps
 	/// the club tab: the chat shows the leader's request; the player types and sends a message,
 	/// which the server keeps and the chat shows; the request's help button opens the helping-hand

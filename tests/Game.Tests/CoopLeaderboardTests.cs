@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 55 from the player's taps: the co-op event's main dialog (the HUD's co-op button, its card's
+/// The leaderboards from the player's taps: the co-op event's main dialog (the HUD's co-op button, its card's
 /// open button) holds the co-op's leaderboard tab, the co-op's members ranked by their points in
 /// the running challenge; the weekly challenge's main dialog holds the week's tournament board.
 /// </summary>
@@ -66,7 +66,7 @@ public class CoopLeaderboardTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 55: the player joins another player's co-op from the beach club; in the running co-op
+	/// The player joins another player's co-op from the beach club; in the running co-op
 	/// challenge the player sells an offer from the main dialog's order tab; opened again, its
 	/// leaderboard tab ranks both members by their points (the player first with the sale's points)
 	/// and shows the player's place and the members' count; after a restart it names the other
@@ -110,7 +110,7 @@ public class CoopLeaderboardTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 55: with the main dialog open, a sale from its order tab moves the player up its
+	/// With the main dialog open, a sale from its order tab moves the player up its
 	/// leaderboard tab once the points reach the co-op, past the member listed first.
 	/// </summary>
 	[Fact]
@@ -127,7 +127,7 @@ public class CoopLeaderboardTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 55, the tournament: the player starts the week from the HUD's weekly card and earns
+	/// The tournament: the player starts the week from the HUD's weekly card and earns
 	/// points on the week's tournament board; at the week's end a tap on the week's cart collects
 	/// its rewards and the next week starts, which opens the weekly challenge's main dialog on the
 	/// tournament's leaderboard: the board's members (the player and another player) by their

@@ -11,7 +11,7 @@ using Wellezo.Dravalin.Services.Graph;
 using Xunit;
 
 /// <summary>
-/// Job 49 from the start: social gifts are market items on the game's server. A gift another
+/// Social gifts from the start: they are market items on the game's server. A gift another
 /// player sends reaches the player's inbox through the game's gift query and is accepted from its
 /// card in the social center; a gift the player sends waits on the server for its receiver, and
 /// the same player can be sent no second one until the cooldown has passed. The player sends the
@@ -46,7 +46,7 @@ public class GiftTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 49: another player's gift of wheat is listed in the social center's inbox (the HUD's
+	/// Another player's gift of wheat is listed in the social center's inbox (the HUD's
 	/// social button, the inbox tab), its card showing the sender's farm name, the reason and the
 	/// amount; tapping its accept button grants the wheat and closes the gift on the server; the
 	/// button is gone, so it is accepted once.
@@ -78,7 +78,7 @@ public class GiftTests : GameTest
 	}
 
 	/// <summary>
-	/// Jobs 49 and 53: the inbox asked for again after a gift was accepted lists a gift that
+	/// The inbox asked for again after a gift was accepted lists a gift that
 	/// arrived since (5 corn from another player), and not the accepted one.
 	/// </summary>
 	[Fact]
@@ -103,7 +103,7 @@ public class GiftTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 49: a gift the player sends (the send dialog's bulk send) waits on the server for its
+	/// A gift the player sends (the send dialog's bulk send) waits on the server for its
 	/// receiver, and the receiver is then in cooldown: a second gift to them is refused until the
 	/// cooldown has passed, while another player can still be sent one.
 	/// </summary>
@@ -200,7 +200,7 @@ public class GiftTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 49: the sunshine tab shows the friend ticked, and Send, tapped at once, sends them the gift.
+	/// The sunshine tab shows the friend ticked, and Send, tapped at once, sends them the gift.
 	/// </summary>
 	[Fact]
 	public void SendTappedAtOnceReachesTheFriendsTickedByDefault()
@@ -217,7 +217,7 @@ public class GiftTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 49: a friend found on the sunshine tab by a search for their farm name, and sent to,
+	/// A friend found on the sunshine tab by a search for their farm name, and sent to,
 	/// gets the gift.
 	/// </summary>
 	[Fact]
@@ -238,7 +238,7 @@ public class GiftTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 49, the sending: the social center's sunshine tab lists the player's two friends; the
+	/// The sending: the social center's sunshine tab lists the player's two friends; the
 	/// player unpicks one and taps send: the speed seed gift waits on the server for the picked
 	/// friend only, and the list, drawn again, no longer offers the friend who is now in the gift's
 	/// cooldown while it still offers the other; searched for, that friend shows as sent today,
@@ -305,7 +305,7 @@ public class GiftTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 49 through Facebook, for a player the server has in variant 0 of tt_social_trading_upgrade:
+	/// Gifts through Facebook, for a player the server has in variant 0 of tt_social_trading_upgrade:
 	/// two Facebook friends' gift requests (their game's app requests) are listed on the gift requests
 	/// panel of the community dialog the mailbox opens, which names one and counts "1 other"; Send
 	/// sends the friend a speed seed gift, an app request from the player that waits for them, and the
@@ -354,7 +354,7 @@ public class GiftTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 50's help on an order, thanked: the player asks for help on a wholesaler order (its cell's
+	/// Help on an order, thanked: the player asks for help on a wholesaler order (its cell's
 	/// help button); a Facebook friend fills it (buys the request's offer and tells the player's game,
 	/// as the helper's game does); the player's game collects it, and the cell's gift button sends the
 	/// helper the thanks gift, a Facebook app request that waits for them.

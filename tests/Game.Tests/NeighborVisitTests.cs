@@ -5,11 +5,11 @@ using Xunit;
 using WellezoConstants = Legacy.Wellezo.Dravalin.WellezoConstants;
 
 /// <summary>
-/// Job 48, a visit that succeeds: a neighbour whose farm and summary the server holds (saved
+/// A visit that succeeds: a neighbour whose farm and summary the server holds (saved
 /// there as that player's game would) sends the player a gift; from the gift card in the social
 /// center's inbox the player opens the neighbour's profile and taps visit: the game shows their
 /// farm in the visit state; the profile's like is kept as the player's and its friend request
-/// sent (job 47).
+/// sent.
 /// </summary>
 public class NeighborVisitTests : GameTest
 {
@@ -39,7 +39,7 @@ public class NeighborVisitTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 48: a friend's row in the social center's buddies tab visits their farm, whose HUD shows
+	/// A friend's row in the social center's buddies tab visits their farm, whose HUD shows
 	/// them; a tap on their card opens their profile, whose like counts on the card; a speed seed
 	/// used from the pick of their growing wheat grows it; the player's own row takes the player home.
 	/// </summary>
@@ -87,7 +87,7 @@ public class NeighborVisitTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 48: the gift sender's profile (the gift card's picture) has a visit button that takes the
+	/// The gift sender's profile (the gift card's picture) has a visit button that takes the
 	/// player to the neighbour's farm (visit mode, the visit state, their fence in place of the
 	/// player's farm and its construction sites); its like button keeps the like as the player's,
 	/// its add-friend button sends the neighbour a friend request.

@@ -46,7 +46,7 @@ public class SocialBoostTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 52: with too few coins the boosts shop's bottle offers the buy-through dialog, whose close
+	/// With too few coins the boosts shop's bottle offers the buy-through dialog, whose close
 	/// spends nothing; its buy pays the missing coins in cash and the bottle is bought, and once the boosts panel is closed the bottle
 	/// opens in the collect dialog (a tap shows its scroll, the next takes it, done closes it); the
 	/// shop then shows the bottle's buy cooldown in place of its buy button.

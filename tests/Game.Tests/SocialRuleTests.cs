@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules the social jobs rest on, on the parts of the social code in the build: the tweet
+/// The rules the social features rest on, on the parts of the social code in the build: the tweet
 /// order of the birdhouse (each tweet once a round, the same order for the same seed), the
 /// profile picture cache (one download a picture, kept while shown), and the pushed chat messages
 /// (one entry a message id, another game's kept out).
@@ -36,7 +36,7 @@ public class SocialRuleTests : IDisposable
 	}
 
 	/// <summary>
-	/// Job 54 (the birdhouse tweets in turn): a round gives every tweet once, and the same seed and
+	/// The birdhouse tweets in turn: a round gives every tweet once, and the same seed and
 	/// position give the same next tweet, so the order survives a restart.
 	/// </summary>
 	[Fact]
@@ -63,7 +63,7 @@ public class SocialRuleTests : IDisposable
 	}
 
 	/// <summary>
-	/// Job 47/48 (friends' pictures in the lists and the visit HUD): one handle a picture, shared by
+	/// Friends' pictures in the lists and the visit HUD: one handle a picture, shared by
 	/// every view showing it; an empty address has none.
 	/// </summary>
 	[Fact]
@@ -89,7 +89,7 @@ public class SocialRuleTests : IDisposable
 	}
 
 	/// <summary>
-	/// Job 51 (alliance chat, messages pushed while it is open): a message is kept once a message
+	/// Alliance chat, messages pushed while it is open: a message is kept once a message
 	/// id; pushed again (a help request answered) only its meta changes and it is announced as
 	/// updated, not received; a message of another game stays out of the conversation.
 	/// </summary>

@@ -11,7 +11,7 @@ using Xunit;
 using WellezoConstants = Legacy.Wellezo.Dravalin.WellezoConstants;
 
 /// <summary>
-/// The social jobs (47-55) from the start: the game starts the way host/ starts it, reaches the
+/// The social features from the start: the game starts the way host/ starts it, reaches the
 /// play state, and the player taps the HUD's social and camera buttons, the farm's mailbox and
 /// castle keep, and the dialogs they open; the server stand-in answers the requests.
 /// </summary>
@@ -115,7 +115,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 47: the friend code the player enters in the invite dialog (social button, buddies tab,
+	/// The friend code the player enters in the invite dialog (social button, buddies tab,
 	/// invite button) sends a friend invite to the player it names; the player's own code sends none.
 	/// </summary>
 	[Fact]
@@ -130,7 +130,7 @@ public class SocialTests : GameTest
 		GraphManager graph = GraphManager.Instance;
 		string pid = SVGameManager.PlayerIDString;
 
-		// The dialog shows the player's own code to share (job 53).
+		// The dialog shows the player's own code to share.
 		Assert.Equal("Your friend code: " + graph.FriendCodes.GetMyDisplayFriendCode(), entry.parent.Find("FriendCode").GetComponent<UILabel>().text);
 		code.value = graph.FriendCodes.GetMyDisplayFriendCode();
 		Tap(entry.Find("SendButton").gameObject);
@@ -147,7 +147,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 47: a friend made by their code shows in the buddies tab (the count, their row with their
+	/// A friend made by their code shows in the buddies tab (the count, their row with their
 	/// farm's name); the row's picture opens their profile (name, level), whose remove button, once
 	/// confirmed, ends the friendship.
 	/// </summary>
@@ -175,7 +175,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 47: a player bonded to the player as family, not as a friend, is not listed in the
+	/// A player bonded to the player as family, not as a friend, is not listed in the
 	/// buddies tab; a friend made by their code is.
 	/// </summary>
 	[Fact]
@@ -198,7 +198,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 47: the friend requests two other players sent show in the social center's inbox tab as
+	/// The friend requests two other players sent show in the social center's inbox tab as
 	/// cards with the senders' farm names (the default farm name for a third without game data); the
 	/// player accepts one, who becomes a friend, and declines the other, whose request is gone.
 	/// </summary>
@@ -222,7 +222,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 48: a visit to a neighbour whose farm the server does not hold starts loading it, fails,
+	/// A visit to a neighbour whose farm the server does not hold starts loading it, fails,
 	/// and leaves the player at home, free to visit again.
 	/// </summary>
 	[Fact]
@@ -239,7 +239,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 49: without a Facebook session no gift is sent and none waits to be accepted.
+	/// Without a Facebook session no gift is sent and none waits to be accepted.
 	/// </summary>
 	[Fact]
 	public void GiftsNeedAFacebookSession()
@@ -252,7 +252,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 51: a private message sent to a player's conversation reaches the server, and the
+	/// A private message sent to a player's conversation reaches the server, and the
 	/// messenger reading that conversation gets it back; the player's own message counts as read.
 	/// </summary>
 	[Fact]
@@ -306,7 +306,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 51: another player, a friend of the player's (each invited the other), signs in with
+	/// Another player, a friend of the player's (each invited the other), signs in with
 	/// Facebook. Without a Facebook session the Invite of the player's alliance (from the beach club)
 	/// offers the Facebook connect; connected, the game loads the player's Facebook friends, and the
 	/// Invite lists the other player in the friends picker, picked; the player sends, and the invite,
@@ -354,7 +354,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 53: signed in to Facebook on the account page, the invite dialog's Facebook invite lists
+	/// Signed in to Facebook on the account page, the invite dialog's Facebook invite lists
 	/// the Facebook friend who doesn't play by their Facebook name (the stand-in names its users as
 	/// this machine's user), and Send sends them the app request.
 	/// </summary>
@@ -392,7 +392,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 55: the weekly board opens once the game has loaded, and refreshing it brings in the
+	/// The weekly board opens once the game has loaded, and refreshing it brings in the
 	/// score another player keeps on the server for the player's tier.
 	/// </summary>
 	[Fact]
@@ -418,7 +418,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 53: a tap on the farm's mailbox opens the social center; its inbox tab lists the gift
+	/// A tap on the farm's mailbox opens the social center; its inbox tab lists the gift
 	/// another player sent as a card with the gift's amount.
 	/// </summary>
 	[Fact]
@@ -433,7 +433,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 53 from the gifting level (a saved game at level 6): the mailbox's first tap opens the
+	/// From the gifting level (a saved game at level 6): the mailbox's first tap opens the
 	/// speed seed intro, whose close grants the starting speed seeds; the next tap opens the social
 	/// center.
 	/// </summary>
@@ -453,7 +453,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 54: the HUD's camera button frames the farm: the screenshot state under an empty HUD; the
+	/// The HUD's camera button frames the farm: the screenshot state under an empty HUD; the
 	/// shutter takes the picture, which the share panel shows; its share saves the picture for the
 	/// device's share sheet, and closing it brings the play state and its HUD back.
 	/// </summary>
@@ -482,7 +482,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 54, the tweet: at level 9 the farm's birdhouse shows; the community dialog's birdhouse tab
+	/// The tweet: at level 9 the farm's birdhouse shows; the community dialog's birdhouse tab
 	/// (the HUD's boost bar) tweets the package's tweet from the linked Twitter account.
 	/// </summary>
 	[Fact]
@@ -515,7 +515,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 54, the story: signed in to Facebook on the settings' account page, the player taps the
+	/// The story: signed in to Facebook on the settings' account page, the player taps the
 	/// birdhouse tab's story button, which posts the package's story to the player's feed.
 	/// </summary>
 	[Fact]
@@ -538,7 +538,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 50 (the castle keep): a tap on the farm's castle keep is announced as the keep's tap,
+	/// The castle keep: a tap on the farm's castle keep is announced as the keep's tap,
 	/// which opens the castle keep dialog once that dialog is in the game data.
 	/// </summary>
 	[Fact]
@@ -555,7 +555,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 55: the open league's reward follows the player's placement (ranks counted from 0
+	/// The open league's reward follows the player's placement (ranks counted from 0
 	/// against the rewards' ranks from 1); a placement the league names no reward for gets the
 	/// last place's.
 	/// </summary>
@@ -573,7 +573,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 50: a tap on the farm's beach club opens the alliance dialog on the alliances to join;
+	/// A tap on the farm's beach club opens the alliance dialog on the alliances to join;
 	/// the player taps another player's alliance and joins it (once: no error follows), and the
 	/// dialog shows the player's alliance with both members.
 	/// </summary>
@@ -592,7 +592,7 @@ public class SocialTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 52: from the HUD's boost bar (its add-boost cell) the community dialog opens on its
+	/// From the HUD's boost bar (its add-boost cell) the community dialog opens on its
 	/// boosts panel; its shop sells a bottle of scrolls for coins (card, then confirm), the bottle
 	/// opens into a scroll, and the scroll sent to the alliance raises wheat's sell price.
 	/// </summary>

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The weekly board of the tournament (job 45) from the start: a board the player has never
+/// The weekly board of the tournament from the start: a board the player has never
 /// played opens its week once, and the game saves the week with it.
 /// </summary>
 public class TournamentBoardTests : GameTest
