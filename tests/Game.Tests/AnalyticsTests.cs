@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 61, analytics: the game's events go through StatManager to the track service the SDK's
+/// Analytics: the game's events go through StatManager to the track service the SDK's
 /// track package gives (DRAVALINPackageManager), which sends them in batches to the server.
 /// </summary>
 public class AnalyticsTests : GameTest

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 56, the cloud side: the started game syncs the player's save to the server when it saves
+/// The cloud side: the started game syncs the player's save to the server when it saves
 /// and when it goes to the background; another install of the same player (the game's sync with a
 /// store of its own) gets it back, or moves it on so that the game's next sync meets a conflict,
 /// which the player settles in the resolve dialog.
@@ -60,7 +60,7 @@ public class CloudSyncTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 56: the game's save reaches the server as it goes to the background; a second install of
+	/// The game's save reaches the server as it goes to the background; a second install of
 	/// the player downloads it, with the coins the player had.
 	/// </summary>
 	[Fact]
@@ -81,7 +81,7 @@ public class CloudSyncTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 56, a restart: the game saved and synced, then ended as a backgrounded app ends (no
+	/// A restart: the game saved and synced, then ended as a backgrounded app ends (no
 	/// quit); the next run's syncs go on from its own upload, with no question to the player.
 	/// </summary>
 	[Fact]
@@ -108,7 +108,7 @@ public class CloudSyncTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 56, a conflict: the other install moved the server's copy on with more XP; the game's next
+	/// A conflict: the other install moved the server's copy on with more XP; the game's next
 	/// sync (as it goes to the background) meets it and asks, once; the player keeps the online farm,
 	/// and the game plays it whole (its inventories, its farm, the merchants and quests, as loaded at
 	/// a start) and saves it from then on.

@@ -4,8 +4,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The platform jobs from the start, as host/ starts the game: notifications and their settings
-/// (job 57), experiments and runtime settings (job 61).
+/// The platform services from the start, as host/ starts the game: notifications and their settings,
+/// experiments and runtime settings.
 /// </summary>
 public class NotificationAndExperimentTests : GameTest
 {
@@ -16,7 +16,7 @@ public class NotificationAndExperimentTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 57: the settings dialog opens the notification settings; the player switches the
+	/// The settings dialog opens the notification settings; the player switches the
 	/// "ready to collect" card off, which disables its tiers, so the game's tier-4 notification is
 	/// not scheduled when the game goes to the background; switched on again, it is.
 	/// </summary>
@@ -71,7 +71,7 @@ public class NotificationAndExperimentTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 57: an item that self-destructs two hours after it is gained gets its reminder
+	/// An item that self-destructs two hours after it is gained gets its reminder
 	/// scheduled for the hour before it goes.
 	/// </summary>
 	[Fact]
@@ -89,7 +89,7 @@ public class NotificationAndExperimentTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 57, push: joining an alliance asks the player (the soft prompt) to take push
+	/// Push: joining an alliance asks the player (the soft prompt) to take push
 	/// notifications; declined, it closes and is not asked again for the same reason.
 	/// </summary>
 	[Fact]
@@ -111,7 +111,7 @@ public class NotificationAndExperimentTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 61: at the start the game asks the server for the experiments its data names (both
+	/// At the start the game asks the server for the experiments its data names (both
 	/// kinds) and for its runtime settings; the variants and settings set up on the server are
 	/// those the game reads, and the notification settings the EOS experiment's variant 2 turns off
 	/// are not offered in the settings dialog. A saved game whose likely-to-lapse flow ended long ago

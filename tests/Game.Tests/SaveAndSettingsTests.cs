@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 56 (the save on the device), 58 (settings, language, account) and 59 (localize text), in
+/// The save on the device, the settings (language, account) and the localized text, in
 /// the started game: the HUD's settings button opens the settings dialog, and the player's taps
 /// there switch the sound, the language and start a social network's sign-in.
 /// </summary>
@@ -19,7 +19,7 @@ public class SaveAndSettingsTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 59: the started game's text comes from the locale's package, counted nouns included.
+	/// The started game's text comes from the locale's package, counted nouns included.
 	/// </summary>
 	[Fact]
 	public void TextIsLocalizedFromThePackageTheGameLoads()
@@ -33,7 +33,7 @@ public class SaveAndSettingsTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 58: in the settings dialog the player switches the sound effects off, then picks French
+	/// In the settings dialog the player switches the sound effects off, then picks French
 	/// in the language picker: the game's text is French from then on, the dialog's own labels too,
 	/// none of them a raw key or an unfilled placeholder.
 	/// </summary>
@@ -82,7 +82,7 @@ public class SaveAndSettingsTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 58, the account: the settings dialog's account page offers the social networks; the
+	/// The account: the settings dialog's account page offers the social networks; the
 	/// Facebook button signs the player in (waiting in the connecting dialog) and hides, also after a
 	/// restart, which keeps the session; the Google Play button signs in and then offers to disconnect.
 	/// (The restart keeps one network: the kept networks sign in again at once, and a second one's
@@ -122,7 +122,7 @@ public class SaveAndSettingsTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 58, a declined sign-in: the player cancels Facebook's login; the connect ends in the
+	/// A declined sign-in: the player cancels Facebook's login; the connect ends in the
 	/// error dialog, in English, and the game goes on unconnected.
 	/// </summary>
 	[Fact]
@@ -142,7 +142,7 @@ public class SaveAndSettingsTests : GameTest
 	}
 
 	/// <summary>
-	/// Job 56, the device's save: each save also goes to a backup (A and B in turn); when the main
+	/// The device's save: each save also goes to a backup (A and B in turn); when the main
 	/// file is lost, the next start loads the backup with the most progress.
 	/// </summary>
 	[Fact]
