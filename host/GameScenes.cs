@@ -111,7 +111,7 @@ public static class GameScenes
 		new SceneObject("PlayerManager").With("PlayerManager"),
 		new SceneObject("DialogManager").With("DialogManager"),
 		new SceneObject("LootTableManager").With("LootTableManager"),
-		// The player values the scene sets: the wholesaler's active and rest seconds (P11 data).
+		// The player values the scene sets: the wholesaler's active and rest seconds.
 		new SceneObject("TuningManager").With("TuningManager", "initialTuning", new List<TuningKeyValues>
 		{
 			new TuningKeyValues { key = "wholesaler_tuning_D", value = 3600f },
@@ -160,7 +160,7 @@ public static class GameScenes
 		new SceneObject("Main Camera") { Tag = "MainCamera" }
 			.With("Camera")
 			.With("SVRtsCameraController"),
-		// The SDK's packages (net, track, purchase), built before the initializers need them (P02).
+		// The SDK's packages (net, track, purchase), built before the initializers need them.
 		new SceneObject("DRAVALINPackageManager").With("DRAVALINPackageManager"),
 		// The start-up initializers (each registers with SVStartupManager when it wakes).
 		new SceneObject("SVZDKInitializer").With("SVZDKInitializer"),
@@ -168,8 +168,8 @@ public static class GameScenes
 		new SceneObject("SVZRuntime").With("SVZRuntime"),
 		new SceneObject("EosManager").With("EosManager"),
 		new SceneObject("ExperimentManager").With("ExperimentManager"),
-		// ---- SDK services and platform managers (P02), after the experiments they read; and the
-		// legacy SDK's player storage and messages (P03).
+		// ---- SDK services and platform managers, after the experiments they read; and the
+		// legacy SDK's player storage and messages.
 		new SceneObject("DRAVALINConfigManager").With("DRAVALINConfigManager"),
 		new SceneObject("LocalNotificationManager").With("LocalNotificationManager"),
 		new SceneObject("PushNotificationManager").With("PushNotificationManager"),
@@ -178,7 +178,7 @@ public static class GameScenes
 		new SceneObject("MobileStorageManager").With("MobileStorageManager"),
 		new SceneObject("SVZoomClient").With("SVZoomClient"),
 		// ---- end of SDK services
-		// ---- World and effects (P09): the shared updater, the world's managers, the edit state.
+		// ---- World and effects: the shared updater, the world's managers, the edit state.
 		// The placement controller is a child of "Entities" (EntityPlacement below).
 		new SceneObject("GameUpdateBehaviour").With("GameUpdateBehaviour"),
 		new SceneObject("SVObstructionManager").With("SVObstructionManager"),
@@ -195,7 +195,7 @@ public static class GameScenes
 			.With("MeshRenderer", "sharedMaterials", new[] { new Material(Shader.Find("Unlit/Transparent")) })
 			.With("HighlightMeshController", "_meshRenderer", new SceneRef("LandExpansionHighlight", "MeshRenderer")),
 		// ---- end of world and effects
-		// Quests and progression (P12): scripted actions, orderboards, quest hooks and rewards,
+		// Quests and progression: scripted actions, orderboards, quest hooks and rewards,
 		// dynamic quests, achievements, mid-level rewards, returning users, welcome wagon, the
 		// tutorial, messages of the day, guitar picks, cross-promo and news.
 		new SceneObject("SVActionManager").With("SVActionManager"),
@@ -213,7 +213,7 @@ public static class GameScenes
 		new SceneObject("XPromoHooks").With("XPromoHooks"),
 		new SceneObject("GameNewsManager").With("GameNewsManager"),
 		new SceneObject("TwiceIsNiceManager").With("TwiceIsNiceManager"),
-		// ---- Market, purchases, boosts (P10): the running boosts, watch-to-earn ads and its wheel,
+		// ---- Market, purchases, boosts: the running boosts, watch-to-earn ads and its wheel,
 		// the market's buy flow, real-money purchases, trading, storage and expiring items.
 		new SceneObject("BoostManager").With("BoostManager"),
 		new SceneObject("AdsPlatformManager").With("AdsPlatformManager"),
@@ -231,7 +231,7 @@ public static class GameScenes
 		new SceneObject("VaultManager").With("VaultManager"),
 		new SceneObject("BackPorchManager").With("BackPorchManager"),
 		// ---- end of market, purchases, boosts
-		// Social (part P06): friends, visits, gifts, alliances, boosts, invites, sharing.
+		// Social: friends, visits, gifts, alliances, boosts, invites, sharing.
 		new SceneObject("SocialManager").With("SocialManager"),
 		new SceneObject("GraphManager").With("GraphManager"),
 		new SceneObject("NeighborVisitManager").With("NeighborVisitManager"),
@@ -259,8 +259,8 @@ public static class GameScenes
 		new SceneObject("ScreenshotState").With("ScreenshotState", "HudPrefab", new SceneAsset("Prefabs/UI/ScreenshotHUD"), "isPersistent", true),
 		// The screenshot's capture for the share panel.
 		new SceneObject("SharePanelScreenCapture").With("SharePanelScreenCapture"),
-		// End of social (part P06).
-		// ---- Farm production and creatures (P08): storage, crafting and workshops, item mastery,
+		// End of social.
+		// ---- Farm production and creatures: storage, crafting and workshops, item mastery,
 		// heroes and their adventures, the back forty truck.
 		new SceneObject("FarmStorageManager").With("FarmStorageManager"),
 		new SceneObject("CraftingManager").With("CraftingManager"),
@@ -271,7 +271,7 @@ public static class GameScenes
 		// The visit-shown data of the farm's buildings (the farmhands' house keeps its look there).
 		new SceneObject("MiscVisitDataManager").With("MiscVisitDataManager"),
 		// ---- end of farm production and creatures
-		// ---- Events and leaderboards (P05): the event V2 managers' holder, leaderboards and their
+		// ---- Events and leaderboards: the event V2 managers' holder, leaderboards and their
 		// results, co-op challenges, decks of cards, themed content, the event board, art schedules.
 		new SceneObject("EventV2Manager").With("EventV2Manager"),
 		new SceneObject("LeaderboardManager").With("LeaderboardManager"),
@@ -282,7 +282,7 @@ public static class GameScenes
 		new SceneObject("EventBoardManager").With("EventBoardManager"),
 		new SceneObject("ArtScheduleManager").With("ArtScheduleManager"),
 		// ---- end of events and leaderboards
-		// ---- Merchants, minigames, rewards (P11): the merchants' offers, the seafarer, prize
+		// ---- Merchants, minigames, rewards: the merchants' offers, the seafarer, prize
 		// boxes (both kinds) and the game of chance.
 		new SceneObject("MerchantManager").With("MerchantManager"),
 		new SceneObject("SeafarerManager").With("SeafarerManager"),
@@ -293,7 +293,7 @@ public static class GameScenes
 	};
 
 	/// <summary>
-	/// World and effects (P09): the controller that moves an entity in edit mode, reached as a
+	/// World and effects: the controller that moves an entity in edit mode, reached as a
 	/// child of the entities manager and by its name "EntityPlacement" (MarketController), with
 	/// its slam object, footprint and placement HUDs.
 	/// </summary>
