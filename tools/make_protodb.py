@@ -151,7 +151,7 @@ def boost(type_id, icon, currency, price, duration, mods, prefabs=None):
 # MotdCardType.RateThisGame, BonoCollection (src/MotdCardType.cs, counted from 0)
 RATE_THIS_GAME = 3
 BONO_COLLECTION = 30
-# MotdCardType.GenericIntro (the daily drip's card, P12)
+# MotdCardType.GenericIntro (the daily drip's card)
 GENERIC_INTRO = 42
 
 def motd(prefab, card_type, level_requirement, cooldown_seconds, requirements=None):
@@ -364,7 +364,7 @@ def backporch_decoration(icon, prefab, costs, level_unlock, sell_price):
     return msg((1001, decoration(icon, prefab) + msg((102, icon), (103, [pair(k, v) for k, v in costs]),
                                                      (104, level_unlock), (114, sell_price), (116, BACKPORCH))))
 
-# --- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of chance,
+# --- merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of chance,
 # prize boxes ------------------------------------------------------------------------------------
 
 def goods_item(icon, source=None, offer_price=0, offer_xp=0, make_seconds=0, level_unlock=None,
@@ -474,7 +474,7 @@ def game_of_chance_settings(search_range, special_items, credit_packages):
                          (2, [msg((1, i), (2, msg((1, m), (2, v)))) for i, m, v in special_items]),
                          (3, [msg((1, [msg((1, k), (2, a)) for k, a in price]), (2, c)) for price, c in credit_packages]))))
 
-# --- events and leaderboards (P05) -------------------------------------------------------------
+# --- events and leaderboards -------------------------------------------------------------------
 
 def event_v2_of(kind, fields, start, end, level_unlock=None, intro_quest=None, bonus_quests=None,
                 end_quest=None, temp_buildings=None, gem_dialog=None, reward_dialog=None):
@@ -594,7 +594,7 @@ def real_leaderboard(server_key, no_leagues_id, start, period_seconds, duration_
     return msg((262, msg((263, msg((270, msg((200, server_key), (203, no_leagues_id))), (100, period_seconds))),
                          (2, duration_seconds), (3, start), (4, update_seconds))))
 
-# --- social boosts (P06) -----------------------------------------------------------------------
+# --- social boosts -----------------------------------------------------------------------------
 
 # ProtoBoostConfig.Group.SOCIAL_BOOST; BoostModifierType.BonusSellCoins (src/BoostModifierType.cs)
 SOCIAL_BOOST, SELL_COINS = 1, 4
@@ -653,7 +653,7 @@ ENTRIES = [
     ('BuyPage_NewLayout', setting(expression=expr('0'))),
     ('BuyPage_ShowThemePack', setting(expression=expr('0'))),
     ('ConsumablesAvailable', setting(expression=expr('0'))),
-    # The entity chunks (SVLoadingCoords): bins of tilesPerExpansion tiles (P09), walked in rings
+    # The entity chunks (SVLoadingCoords): bins of tilesPerExpansion tiles, walked in rings
     # from the bin at 0,0.
     ('mapChunkCenterX', setting('0')),
     ('mapChunkCenterZ', setting('0')),
@@ -706,7 +706,7 @@ ENTRIES = [
                                       prefabs='Boosts/boost_fast_wheat'),
                                 'icon_boost_grow', [('cash', 5)], 1, category=MARKET_SPECIAL)),
     ('motd_rate_game', motd('Dialogs/RateThisGame', RATE_THIS_GAME, 5, 86400)),
-    # ---- Market, purchases, boosts (P10): the market's dialog (by its component, for the
+    # ---- Market, purchases, boosts: the market's dialog (by its component, for the
     # market's openers) and how many decorations may stand on the farm.
     ('SVUIManagerListInfo@market', ui_manager_data([('Market', 'Prefabs/UI/Market/Market'),
                                                         ('MarketBoostPurchaseConfirm', 'Prefabs/UI/Market/MarketBoostPurchaseConfirm'),
@@ -715,7 +715,7 @@ ENTRIES = [
     ('MarketDecoPlacedLimit', setting('20')),
     # The buy page (IAPManager, ButtonOpenInAppPurchaseDialog): the plain purchase dialog.
     ('BuyPage_NewDialog', setting(expression=expr('0'))),
-    # The purchase collection (a pack MOTD, job 19): a scarecrow and a bench bought with coins from its
+    # The purchase collection (a pack MOTD): a scarecrow and a bench bought with coins from its
     # cards, opened by its HUD button until the end time; then placed from the market for free.
     ('deco_scarecrow', market(decoration('icon_scarecrow', 'Decorations/deco_scarecrow'), 'icon_scarecrow',
                                   [('coin', 15)], 1, priority=2, sell_price=3, category=MARKET_DECORATION)),
@@ -747,7 +747,7 @@ ENTRIES = [
                                   giver='granny', on_complete_actions=[('OpenDynamicQuestSeriesActiveQuest', 'dq_farm_series', 'true')])),
     ('orderboard_main', orderboard([('wheat', SOURCE_CROP), ('corn', SOURCE_CROP)], 1.0, expr('3'), ['order_schema'])),
     ('event_spring', event_v2(expr('0'), expr('2000000000'), 5)),
-    # ---- P11: merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of
+    # ---- Merchants, lighthouse, dragon merchant, treasure hunting, wholesaler, game of
     # chance, prize boxes.
     # Goods the merchants ask for: made at two workshops, quick (jam), middling (pie), slow (cake);
     # a pearl, a shell and a coral are the lighthouse's rare treasures (the next order takes one the
@@ -874,7 +874,7 @@ ENTRIES = [
     ('chest_loot', loot_table([fixed_drop('coin', 20), fixed_drop('eggs', 1)], [])),
     # An order's loot bonus.
     ('bonus_loot', loot_table([fixed_drop('corn', 4)], [])),
-    # The views P11's code opens by their component type.
+    # The views the merchants' and minigames' code opens by their component type.
     ('SVUIManagerListInfo@merchants', dialogs_by_component([('LighthouseMerchantDialog', 'Prefabs/UI/LighthouseMerchantDialog'),
                                                 ('WholesalerInfoDialog', 'Prefabs/UI/WholesalerInfoDialog'),
                                                 ('DragonMerchantCompleteDialog', 'Prefabs/UI/DragonMerchantCompleteDialog'),
@@ -885,9 +885,9 @@ ENTRIES = [
     # The weekly tournament's reward reel (TOURNAMENT_REEL): its goods and its free spin.
     ('tournament_reel_loot', loot_table([], [reel_drop('wheat', 5), reel_drop('jam', 2), reel_drop('cheese', 2)])),
     ('tournament_reel_free_spin', item('icon_free_spin')),
-    # ---- end of P11
+    # ---- end of merchants, minigames and rewards
 
-    # P08, farm production: the silo's and the barn's base levels and growth, what an upgrade
+    # Farm production: the silo's and the barn's base levels and growth, what an upgrade
     # takes, the kitchen's levels (ids "<group>,<level>").
     ('nails', item('icon_nails', sell_price=10, show_in_barn=True, seafaring=(1, 5, 5, 15))),
     ('siloLevel01', storage_level(1, 50, [('nails', 2)], SILO)),
@@ -957,7 +957,7 @@ ENTRIES = [
                                              ('PrizedAnimalDialog', 'Prefabs/UI/PrizedAnimalDialog'),
                                              ('PrizedAnimalHelp', 'Prefabs/UI/PrizedAnimalHelp')])),
     ('ruin_prized_cow_loot', loot_table([fixed_drop('coin', 30), fixed_drop('mastery', 100)], [])),
-    # P08: the crop plot (the FarmPlot setting's 'plot'): a mill of the crops' group, on the new
+    # The crop plot (the FarmPlot setting's 'plot'): a mill of the crops' group, on the new
     # farm; the fast finish's cost curve over the minutes left (a * minutes^m + b, 1 up to the cap).
     ('plot', market(mill('Plots/plot', 'icon_plot', []), 'icon_plot', [('coin', 10)], 1, show_in_market=False,
                     group='Crop_Group')),
@@ -990,7 +990,7 @@ ENTRIES = [
     # the ingredients; 15 icon; 16 showInBarn; 19 source1, the workshop; 22 creationTimeSeconds).
     ('bread', msg((110, msg((3, pair('wheat', 2)), (15, 'icon_bread'), (16, True), (19, 'workshop_kitchen'), (22, 600),
                                 (26, 'weekly_challenge_crafting_loot'))))),
-    # P12: quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
+    # Quests and progression. A board of two slots whose first orders are scripted (2 wheat for 10 coins and 3 xp, then 1 corn, then 1 wheat), skips waiting a
     # minute; a quest that completes itself once 5 corn come in; an
     # achievement reached from the start; the returning-user daily drip (its settings and the
     # loot of the first band's days); the cross-promo reward's loot table.
@@ -1015,13 +1015,13 @@ ENTRIES = [
     # castle keep dialog (its achievements tab) that the HUD button and the castle keep open.
     ('ach_corn_seller', achievement('farm', 2, expr('0'), 'ach_first_farm_loot', level_unlock=3, icon='icn-achvmnt-002',
                                         reward_item='coin', steps=10, alt_loot='ach_first_farm_alt_loot')),
-    # The order board that stands on the new farm (job 31): a building showing farm_orders's orders.
+    # The order board that stands on the new farm: a building showing farm_orders's orders.
     ('building_orderboard', msg((218, msg((2, 'Buildings/building_orderboard'), (8, 1))))),
-    # The farmhouse and the barn the tutorial builds (job 34), in ruins on the new farm: two hours'
+    # The farmhouse and the barn the tutorial builds, in ruins on the new farm: two hours'
     # construction each, rushed for premium currency on the construction speed-up curve.
     ('Farmhouse_01', building('Buildings/Farmhouse_01', 1, 7200)),
     ('Barn_01', building('Buildings/Barn_01', 1, 7200)),
-    # The tutorial (job 34), in three phases, each an FTUE quest whose start actions are its own
+    # The tutorial, in three phases, each an FTUE quest whose start actions are its own
     # steps and whose task is its result, the next starting once it completes (spawnsFrom): a
     # tutorial left mid-way (the quit saves) goes on at the next start from its running phase's
     # first step. A new game starts the first (isFTUE, autoStart), and the forced flow
@@ -1064,18 +1064,18 @@ ENTRIES = [
                                                  ('WelcomeWagonDialog', 'Prefabs/UI/WelcomeWagonDialog'),
                                                  ('MidLevelDialog', 'Prefabs/UI/MidLevelDialog')],
                                                 ['Prefabs/UI/LevelUpPopup', 'Prefabs/UI/TOSLevelUpPopup'])),
-    # The level-up dialog of level 2 (job 37): what the level unlocks, and 5 wheat awarded.
+    # The level-up dialog of level 2: what the level unlocks, and 5 wheat awarded.
     ('levelup_2', custom_level_up_dialog(2, 'levelup_2_loot')),
     ('levelup_2_loot', loot_table([fixed_drop('wheat', 5)], [])),
-    # The mid-level dialog (job 37): 60 xp on the way to level 2 awards 4 corn
+    # The mid-level dialog: 60 xp on the way to level 2 awards 4 corn
     # (ProtoCustomMidLevelDialog 233: 2 xpRequirement, 3 lootTableId; the encouragement tuning 1
     # takes the first loot table).
     ('midlevel_60', msg((233, msg((2, 60), (3, 'midlevel_60_loot'))))),
     ('midlevel_60_loot', loot_table([fixed_drop('corn', 4)], [])),
-    # The next level's preview (job 37), opened by a tap on the HUD's level bar.
+    # The next level's preview, opened by a tap on the HUD's level bar.
     ('SVUIManagerListInfo@levelup', ui_manager_data([('XPLevelUpInfoDialog', 'Prefabs/UI/XPLevelUpInfoDialog'),
                                                         ('MasteryLevelUp', 'Prefabs/UI/MasteryLevelUp')])),
-    # Mastery (job 37): the item of the mastery points a prized animal's tend gives (the cow's
+    # Mastery: the item of the mastery points a prized animal's tend gives (the cow's
     # collect dialog shows it).
     ('mastery', item('icon_mastery')),
     ('MidLevelEncouragementTuning', setting('1')),
@@ -1117,18 +1117,18 @@ ENTRIES = [
     ('RUXOrderboardReplacementRatio', setting('0.5')),
     ('RUX_level_1_to_9_day1', loot_table([fixed_drop('coin', 30)], [])),
     ('RUX_level_1_to_9_day2', loot_table([fixed_drop('cash', 2)], [])),
-    # The daily drip's card (job 38): the returning player's message of the day, opened by the
+    # The daily drip's card: the returning player's message of the day, opened by the
     # game on the next day's return (RUXManager); shown among the cards only to the RUX experiment.
     ('MOTD_RUX', msg((216, msg((2, 'tt_rux_onoff'), (3, [1]), (4, 1), (6, 'Prefabs/UI/Motd/RUXMOTD'), (10, GENERIC_INTRO))))),
     ('fvce_xpromo_reward', setting('xpromo_reward')),
     ('xpromo_reward', loot_table([fixed_drop('cash', 3)], [])),
-    # Cross-promo rewards (job 40): the shared rewards' card (MotdCardType.VilleRewards, 43), opened by
+    # Cross-promo rewards: the shared rewards' card (MotdCardType.VilleRewards, 43), opened by
     # the HUD's shared rewards button; the redeem, grant and cross-promotion reward dialogs.
     ('motd_ville_rewards', motd('Prefabs/UI/Motd/SharedRewardOnBoard', 43, 1, 0)),
     ('SVUIManagerListInfo@xpromo', ui_manager_data([('SharedRewardRedeemDialog', 'Prefabs/UI/SharedRewards/SharedRewardRedeemDialog'),
                                                         ('SharedRewardGrantDialog', 'Prefabs/UI/SharedRewards/SharedRewardGrantDialog'),
                                                         ('XPromoRewardDialogViewModel', 'Prefabs/UI/SharedRewards/XPromoRewardDialog')])),
-    # P07: settings the start reads. The level cap (PlayerManager, SVLevelManager): the highest of
+    # Settings the start reads. The level cap (PlayerManager, SVLevelManager): the highest of
     # the levels above. The local notifications' tier limits and floors and their batch time
     # buckets (every tier takes the default buckets), as LocalNotificationManager's own starting values.
     ('MaxLevel', setting('9')),
@@ -1137,7 +1137,7 @@ ENTRIES = [
     ('DefaultBatchTimeBuckets', setting('1800,5400,10800')),
     ('LocalNotifBatchTimeBuckets', setting('-;-;-;-;-;-;-;-;-;-')),
 
-    # ---- Events and leaderboards (P05): a weekly challenge (tiers 100/200/300 points a week), a
+    # ---- Events and leaderboards: a weekly challenge (tiers 100/200/300 points a week), a
     # leaderboard event, and a Connect-4 event with one phase and one 4x4 offer set of wheat and corn.
     ('wc_points', item('icon_wc_points')),
     ('event_points', item('icon_event_points')),
@@ -1255,7 +1255,7 @@ ENTRIES = [
     ('coop_reward', loot_table([fixed_drop('coin', 40)], [])),
     ('coop_intro', paid_quest('coop', [('coop_intro_task', 'coop_intro', JOIN_ALLIANCE, None, 1, 0)], False, True)),
     # ---- end of events and leaderboards
-    # P09: the world grid (eight cells of tileSize (P11, above) to a plot), land expansion and its
+    # The world grid (eight cells of tileSize (above) to a plot), land expansion and its
     # parts.
     ('tilesPerExpansion', setting('8')),
     # The world's one map zone (ProtoMapZone 119: 4 isActive, 5/6 the first cell's x and y, 7/8 its
@@ -1291,11 +1291,11 @@ ENTRIES = [
     ('shed_loot', loot_table([fixed_drop('xp', 3)], [])),
     # A hay bale on the new farm, a decoration edit mode stores on the back porch.
     ('deco_haybale', backporch_decoration('icon_haybale', 'Decorations/deco_haybale', [('coin', 20)], 1, 4)),
-    # ---- Social (P06): the leaderboards are on from the start, with one weekly board of players
+    # ---- Social: the leaderboards are on from the start, with one weekly board of players
     # (leagues stay off: every player is in the open league).
     ('Leaderboard_OnOff', setting('1', expr('1'))),
     ('Leaderboard_UnlockLevel', setting('0')),
-    # The league's rewards by placement (P05, job 45: the week's reward; the save of the week's
+    # The league's rewards by placement (the week's reward; the save of the week's
     # period reads them): the first place's, and the last place's for every other placement.
     ('weekly_first_loot', loot_table([fixed_drop('coin', 100)], [])),
     ('weekly_rest_loot', loot_table([fixed_drop('coin', 10)], [])),
@@ -1304,7 +1304,7 @@ ENTRIES = [
     ('weekly_tournament', real_leaderboard('weekly', 'open_league', 1, 7 * 86400, 7 * 86400, 60)),
     # The weekly challenge's main dialog (its GemDialog, opened by name): the week's tournament board.
     ('SVUIManagerListInfo@tournament', event_ui([], ['Prefabs/UI/Events/WeeklyChallengeMain'])),
-    # ---- Social boosts (P06): one scroll that raises wheat's sell price for the alliance, the
+    # ---- Social boosts: one scroll that raises wheat's sell price for the alliance, the
     # bottle of scrolls the boosts panel sells (a prize box that opens into the scroll, shown by the
     # boosts' collect dialog) and the
     # manager's data; the feature switch tt_socialboosts_onoff reads as on (the control variant).
@@ -1323,7 +1323,7 @@ ENTRIES = [
                                                        ('SocialBoostBuyViewModel', 'Prefabs/UI/SocialBoostBuy'),
                                                        ('BuyThroughDialog', 'Prefabs/UI/BuyThroughDialog')],
                                                       ['Prefabs/UI/SocialBoostBuy', 'Prefabs/UI/SocialBoostsCollect'])),
-    # The social dialogs (P06): the social center (the HUD's social button, the mailbox), a player's
+    # The social dialogs: the social center (the HUD's social button, the mailbox), a player's
     # profile, the invite dialogs (friend codes), the screenshot dialog (the HUD's camera button), the
     # community dialog (the castle keep's chat, the boosts' and co-op's openers).
     ('SVUIManagerListInfo@social', ui_manager_data([('SocialCenterDialog', 'Prefabs/UI/SocialCenterDialog'),
@@ -1335,9 +1335,9 @@ ENTRIES = [
                                                        ('PostTweetDialog', 'Prefabs/UI/PostTweetDialog'),
                                                        ('CommunityDialog', 'Prefabs/UI/CommunityDialog'),
                                                        ('AllianceV2ManagerDialog', 'Prefabs/UI/AllianceV2ManagerDialog')])),
-    # The alliance chat's helping-hand dialog (P06): a help request's help button opens it by type.
+    # The alliance chat's helping-hand dialog: a help request's help button opens it by type.
     ('SVUIManagerListInfo@chat', ui_manager_data([('HelpingHandDialog', 'Prefabs/UI/HelpingHandDialog')])),
-    # ---- Social gifts (P06): a gift waits a week unseen and three days once seen; a
+    # ---- Social gifts: a gift waits a week unseen and three days once seen; a
     # player sends the same player one gift a day; the game asks for its gifts every five minutes.
     ('SocialGift_UnseenExpirySeconds', setting('604800')),
     ('GiftingExpirySeconds', setting('259200')),
@@ -1357,16 +1357,16 @@ ENTRIES = [
     ('RefreshFriendBlobsPeriodSeconds', setting('600')),
     # Other players' summaries (name, level, picture) are read fifty a request.
     ('GetGameDataBatchSize', setting('50')),
-    # The social buildings on the new farm (P06): the mailbox, the castle keep, the birdhouse.
+    # The social buildings on the new farm: the mailbox, the castle keep, the birdhouse.
     ('mailbox', market(decoration('icon_mailbox', 'Social/mailbox'), 'icon_mailbox', [], 1, show_in_market=False)),
     ('castle_keep', market(decoration('icon_castle_keep', 'Social/castle_keep'), 'icon_castle_keep', [], 1, show_in_market=False)),
     ('twitter_birdhouse', market(decoration('icon_birdhouse', 'Social/twitter_birdhouse'), 'icon_birdhouse', [], 1, show_in_market=False)),
     # The beach club, the alliance's club house (the boosts panel's way to the club pans to it).
     ('beach_club', market(decoration('icon_beach_club', 'Social/beach_club'), 'icon_beach_club', [], 1, show_in_market=False)),
-    # The screenshot's share panel (P06): on; the picture is saved as screenshot.png before it is shared.
+    # The screenshot's share panel: on; the picture is saved as screenshot.png before it is shared.
     ('sharePanelEnabled', setting(expression=expr('1'))),
     ('ScreenshotSaveFileName', setting('screenshot')),
-    # The birdhouse's tweets (P06): the package of no experiment, one tweet; Twitter opens at level 9.
+    # The birdhouse's tweets: the package of no experiment, one tweet; Twitter opens at level 9.
     # Its story button posts the package's Facebook story (FacebookStoryManager), up to five a day.
     ('twitter_package', twitter_package([('Tweet_VisitMyFarm', 'https://social.example/farm', 'tweet_farm.png')], cogs='Misc_visit_farm')),
     ('Misc_visit_farm', facebook_object('visit', 'farm', 'story_farm.png')),
@@ -1376,7 +1376,7 @@ ENTRIES = [
     ('level_8', level(8, 2800, 5)),
     ('level_9', level(9, 3600, 5)),
     # ---- end of social
-    # ---- Visits (P06): the speed seeds a player uses on neighbours' farms (up to three, refilled
+    # ---- Visits: the speed seeds a player uses on neighbours' farms (up to three, refilled
     # after the cooldown) and what each used seed pays out back home, more for the last one.
     ('speedseedvisit', msg((110, msg((15, 'icon_speedseed'), (49, 3))))),
     ('SpeedSeedVisitAward1', setting('speedseed_award')),
@@ -1384,7 +1384,7 @@ ENTRIES = [
     ('speedseed_award', loot_table([fixed_drop('coin', 5)], [])),
     ('speedseed_award_last', loot_table([fixed_drop('coin', 20)], [])),
     # ---- end of visits
-    # ---- The shell (P23): the shared dialogs the jobs open (the out-of-resource buy-through, the
+    # ---- The shell: the shared dialogs the game's features open (the out-of-resource buy-through, the
     # social network connect wait).
     ('SVUIManagerListInfo@shared_dialogs', ui_manager_data([('OutOfResourceDialog', 'Prefabs/UI/OutOfResourceDialog'),
                                                        ('NetworkConnectingDialog', 'Prefabs/UI/NetworkConnectingDialog')])),
@@ -1396,9 +1396,9 @@ ENTRIES = [
     # The account page's Facebook connect (ToggleActiveByExpression, negated) shows while signed out.
     ('FacebookAuthenticated', setting(expression=expr('0', 'isFacebookAuthenticated', '()'))),
     # ---- end of sign-in
-    # ---- Save and cloud sync (P03): the dialog a sync's conflict opens by name.
+    # ---- Save and cloud sync: the dialog a sync's conflict opens by name.
     ('SVUIManagerListInfo@cloudsync', ui_manager_data([], ['Prefabs/UI/Farm2CloudSyncResolveDialog'])),
-    # ---- Settings and notifications (P02, P03): the settings dialog (the HUD's settings button) and the
+    # ---- Settings and notifications: the settings dialog (the HUD's settings button) and the
     # notification settings it opens. The local notifications' caps: a day's notifications and those
     # scheduled at once (without them nothing past the first, lowest tier, is scheduled).
     ('SVUIManagerListInfo@settings', ui_manager_data([('GameSettingsDialog', 'Prefabs/UI/GameSettingsDialog'),
@@ -1406,7 +1406,7 @@ ENTRIES = [
                                                           ('PushNotifSoftPrompt', 'Prefabs/UI/PushNotifSoftPrompt')])),
     ('MaxLocalNotifsPerDay', setting('6')),
     ('MaxScheduledLocalNotifs', setting('24')),
-    # ---- Experiments and analytics (P02): the EOS experiment that shows the notification settings
+    # ---- Experiments and analytics: the EOS experiment that shows the notification settings
     # (variant 1, the control, shows them).
     ('tt_ln_customization', eos_experiment('Variant1', 'Variant1,Variant2')),
     # The social center's gifts replace the Facebook gifting (variant 1, the default); players in
