@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The shell: what every job stands on. A new game's farm holds the fixed buildings of
+/// The shell: what every feature stands on. A new game's farm holds the fixed buildings of
 /// Resources/NewGame/NewFarm.json; the saved game keeps the player's coins and farm across a
 /// restart, and does not get the new farm's buildings again.
 /// </summary>
