@@ -342,8 +342,7 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 		}
 		Dictionary<string, int> dictionary = RollDoobers(new LootArgs(lootTableName));
 		LootTable value;
-		bool flag = runtimeTables.TryGetValue(lootTableName, out value);
-		if (flag)
+		if (runtimeTables.TryGetValue(lootTableName, out value))
 		{
 			// Only items that are fixed drops of this table go into the chest. The id, amount and
 			// doober amount lists are appended together, so they stay index-aligned.
@@ -428,8 +427,7 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 		}
 		Dictionary<string, int> combinedBoostLoot = GetCombinedBoostLoot(dictionary);
 		int index = 0;
-		bool flag = runtimeTables.TryGetValue(args.LootTableName, out value);
-		if (flag)
+		if (runtimeTables.TryGetValue(args.LootTableName, out value))
 		{
 			foreach (KeyValuePair<string, int> resource in dictionary2)
 			{
