@@ -224,10 +224,10 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 			// amount of 3 and Multiple 2, the boosts start from 6. The drop-amount boost is
 			// applied first and the group multiplier second, so changing the order changes the
 			// result.
-			int num = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, value2 * args.Multiple, BoostModifierType.LootTable_DropAmount, dictionary3, args.LootTableName, item.Key);
-			num = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, num, BoostModifierType.LootTableGroup_DropMultiplier, dictionary3, args.LootTableName, item.Key);
-			string text = BoostManager.ApplyBoostOverride(args.BoostOverrides, item.Key, BoostModifierType.LootTable_BonusHeroDropRate, args.LootTableName, item.Key, args.Heroes);
-			text = BoostManager.ApplyBoostOverride(args.BoostOverrides, text, BoostModifierType.AsymPartDrop, args.LootTableName, item.Key, args.Heroes);
+			int boostedAmount = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, value2 * args.Multiple, BoostModifierType.LootTable_DropAmount, dictionary3, args.LootTableName, item.Key);
+			boostedAmount = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, boostedAmount, BoostModifierType.LootTableGroup_DropMultiplier, dictionary3, args.LootTableName, item.Key);
+			string boostedItemId = BoostManager.ApplyBoostOverride(args.BoostOverrides, item.Key, BoostModifierType.LootTable_BonusHeroDropRate, args.LootTableName, item.Key, args.Heroes);
+			boostedItemId = BoostManager.ApplyBoostOverride(args.BoostOverrides, boostedItemId, BoostModifierType.AsymPartDrop, args.LootTableName, item.Key, args.Heroes);
 			// Records how much of each item came from each boost. SpawnDoobersAt relies on this to
 			// split the boosted part off from the base spray.
 			if (lootBoostAmounts != null)
@@ -246,7 +246,7 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 				}
 			}
 
-			dictionary.AddWith(text, num);
+			dictionary.AddWith(boostedItemId, boostedAmount);
 		}
 		RaiseModifyResults(ref dictionary);
 		return dictionary;
@@ -270,10 +270,10 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 
 	public KeyValuePair<string, int> RollSingleRandom(string lootTableId)
 	{
-		int num = 0;
+		int attempts = 0;
 		string key = "coin";
-		int num2 = -1;
-		while (num2 == -1)
+		int amount = -1;
+		while (amount == -1)
 		{
 			if (RollDoobers(lootTableId) is Dictionary<string, int> dictionary && dictionary.Count > 0)
 			{
@@ -281,16 +281,16 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 				// that single item's amount, not the total.
 				int index = UnityEngine.Random.Range(0, dictionary.Count);
 				key = dictionary.Keys.ElementAtOrDefault(index);
-				num2 = dictionary[key];
+				amount = dictionary[key];
 			}
-			num++;
-			if (num > 20)
+			attempts++;
+			if (attempts > 20)
 			{
-				num2 = 100;
+				amount = 100;
 				break;
 			}
 		}
-		return new KeyValuePair<string, int>(key, num2);
+		return new KeyValuePair<string, int>(key, amount);
 	}
 
 	public Dictionary<string, int> RollDoobers(LootArgs args, Dictionary<Boost, Dictionary<string, int>> lootBoostAmounts = null)
@@ -322,15 +322,15 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 		{
 			return null;
 		}
-		GameObject obj = UnityEngine.Object.Instantiate(SVAssetManager.Load<GameObject>("Prefabs/Props/Hope_Chest_01"));
-		if (obj == null || string.IsNullOrEmpty(lootTableName))
+		GameObject chestObject = UnityEngine.Object.Instantiate(SVAssetManager.Load<GameObject>("Prefabs/Props/Hope_Chest_01"));
+		if (chestObject == null || string.IsNullOrEmpty(lootTableName))
 		{
 			return null;
 		}
-		obj.transform.parent = SVEntitiesManager.Instance.transform;
-		obj.transform.localScale = Vector3.one;
-		obj.transform.position = Vector3.zero;
-		TreasureChestController component = obj.GetComponent<TreasureChestController>();
+		chestObject.transform.parent = SVEntitiesManager.Instance.transform;
+		chestObject.transform.localScale = Vector3.one;
+		chestObject.transform.position = Vector3.zero;
+		TreasureChestController component = chestObject.GetComponent<TreasureChestController>();
 		if (component == null)
 		{
 			return null;
@@ -523,13 +523,13 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 	{
 		LootArgs args = new LootArgs(lootTableName);
 		Dictionary<string, int> dictionary = RollDoobers(args);
-		int num = 0;
+		int staggerIndex = 0;
 		foreach (KeyValuePair<string, int> resource in dictionary)
 		{
-			SVUIManager.Instance.SprayDoobersForResource(resource.Key, resource.Value, packSize, spawnLocation, uiOffset, isImmediate, num);
+			SVUIManager.Instance.SprayDoobersForResource(resource.Key, resource.Value, packSize, spawnLocation, uiOffset, isImmediate, staggerIndex);
 			// Each resource's stagger offset moves forward by its pack count; 25 with a pack size
 			// of 10 moves it by 3.
-			num += Mathf.CeilToInt((float)resource.Value / (float)packSize);
+			staggerIndex += Mathf.CeilToInt((float)resource.Value / (float)packSize);
 		}
 		return dictionary;
 	}
@@ -550,8 +550,8 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 			if (!dictionary.ContainsKey(protoFixedLootInfo.item) && protoFixedLootInfo.showInUI && value.FilterDrop(protoFixedLootInfo, args))
 			{
 				Dictionary<Boost, int> dictionary2 = new Dictionary<Boost, int>();
-				int num = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, protoFixedLootInfo.GetAmount(), BoostModifierType.LootTable_DropAmount, dictionary2, args.LootTableName, protoFixedLootInfo.item);
-				num = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, num, BoostModifierType.LootTableGroup_DropMultiplier, dictionary2, args.LootTableName, protoFixedLootInfo.item);
+				int fixedAmount = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, protoFixedLootInfo.GetAmount(), BoostModifierType.LootTable_DropAmount, dictionary2, args.LootTableName, protoFixedLootInfo.item);
+				fixedAmount = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, fixedAmount, BoostModifierType.LootTableGroup_DropMultiplier, dictionary2, args.LootTableName, protoFixedLootInfo.item);
 				if (lootBoostAmounts != null)
 				{
 					foreach (KeyValuePair<Boost, int> item in dictionary2)
@@ -564,9 +564,9 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 						value2.AddWith(protoFixedLootInfo.item, item.Value);
 					}
 				}
-				if (num > 0)
+				if (fixedAmount > 0)
 				{
-					dictionary.Add(protoFixedLootInfo.item, num);
+					dictionary.Add(protoFixedLootInfo.item, fixedAmount);
 				}
 			}
 		}
@@ -584,8 +584,8 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 						dictionary3[activeBoostById] = protoRandomLootInfo.GetAmount();
 					}
 				}
-				int num2 = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, protoRandomLootInfo.GetAmount(), BoostModifierType.LootTable_DropAmount, dictionary3, args.LootTableName, protoRandomLootInfo.item);
-				num2 = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, num2, BoostModifierType.LootTableGroup_DropMultiplier, dictionary3, args.LootTableName, protoRandomLootInfo.item);
+				int randomAmount = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, protoRandomLootInfo.GetAmount(), BoostModifierType.LootTable_DropAmount, dictionary3, args.LootTableName, protoRandomLootInfo.item);
+				randomAmount = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, randomAmount, BoostModifierType.LootTableGroup_DropMultiplier, dictionary3, args.LootTableName, protoRandomLootInfo.item);
 				if (lootBoostAmounts != null)
 				{
 					foreach (KeyValuePair<Boost, int> item2 in dictionary3)
@@ -600,11 +600,11 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 				}
 				if (dictionary.ContainsKey(protoRandomLootInfo.item))
 				{
-					dictionary[protoRandomLootInfo.item] += num2;
+					dictionary[protoRandomLootInfo.item] += randomAmount;
 				}
-				else if (num2 > 0)
+				else if (randomAmount > 0)
 				{
-					dictionary.Add(protoRandomLootInfo.item, num2);
+					dictionary.Add(protoRandomLootInfo.item, randomAmount);
 				}
 			}
 		}
@@ -614,8 +614,8 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 			if (!dictionary.ContainsKey(protoHeroLootInfo.item) && protoHeroLootInfo.showInUI && value.FilterDrop(protoHeroLootInfo, args))
 			{
 				Dictionary<Boost, int> dictionary4 = new Dictionary<Boost, int>();
-				int num3 = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, protoHeroLootInfo.GetAmount(), BoostModifierType.LootTable_DropAmount, dictionary4, args.LootTableName, protoHeroLootInfo.item);
-				num3 = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, num3, BoostModifierType.LootTableGroup_DropMultiplier, dictionary4, args.LootTableName, protoHeroLootInfo.item);
+				int heroAmount = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, protoHeroLootInfo.GetAmount(), BoostModifierType.LootTable_DropAmount, dictionary4, args.LootTableName, protoHeroLootInfo.item);
+				heroAmount = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, heroAmount, BoostModifierType.LootTableGroup_DropMultiplier, dictionary4, args.LootTableName, protoHeroLootInfo.item);
 				if (lootBoostAmounts != null)
 				{
 					foreach (KeyValuePair<Boost, int> item3 in dictionary4)
@@ -631,7 +631,7 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 				// Dictionary.Add here throws if a hero drop's item was already added by an earlier
 				// hero entry that passed the filter. The ContainsKey check only sees entries that
 				// existed before this one.
-				dictionary.Add(protoHeroLootInfo.item, num3);
+				dictionary.Add(protoHeroLootInfo.item, heroAmount);
 			}
 		}
 		List<string> list = new List<string>();
@@ -639,12 +639,12 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 		// Nested table ids are replaced by the potential rewards of those tables, counted once per
 		// unit of amount, and merged in. The nested ids themselves are removed after the loop so
 		// the dictionary is not changed while it is being enumerated.
-		foreach (KeyValuePair<string, int> item4 in dictionary)
+		foreach (KeyValuePair<string, int> reward in dictionary)
 		{
-			ProtoLootTable dataByTypeAndId = PelneVexDatabase.GetDataByTypeAndId<ProtoLootTable>(item4.Key);
+			ProtoLootTable dataByTypeAndId = PelneVexDatabase.GetDataByTypeAndId<ProtoLootTable>(reward.Key);
 			if (dataByTypeAndId != null)
 			{
-				for (int k = 0; k < item4.Value; k++)
+				for (int k = 0; k < reward.Value; k++)
 				{
 					Dictionary<string, int> potentialRewards = GetPotentialRewards(new LootArgs(dataByTypeAndId.id), lootBoostAmounts);
 					foreach (KeyValuePair<string, int> item5 in potentialRewards)
@@ -652,12 +652,12 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 						dictionary5.AddWith(item5.Key, item5.Value);
 					}
 				}
-				list.Add(item4.Key);
+				list.Add(reward.Key);
 			}
 		}
-		foreach (string item6 in list)
+		foreach (string nestedTableId in list)
 		{
-			dictionary.Remove(item6);
+			dictionary.Remove(nestedTableId);
 		}
 		dictionary.AddWith(dictionary5);
 		return dictionary;
@@ -669,7 +669,7 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 		{
 			throw new KeyNotFoundException("Loot table not found: " + args.LootTableName);
 		}
-		int num = 0;
+		int potentialAmount = 0;
 		ProtoFixedLootInfo protoFixedLootInfo = value.FindDrop(itemName, true);
 		if (protoFixedLootInfo != null)
 		{
@@ -679,7 +679,7 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 				// used. For example, amounts 5, 0 and 3 give 3.
 				if (args.Heroes != null && args.Heroes.Count() > 0)
 				{
-					num = value.ComputeHeroAmount(itemName, args.Heroes);
+					potentialAmount = value.ComputeHeroAmount(itemName, args.Heroes);
 				}
 				else
 				{
@@ -691,13 +691,13 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 							int amount = protoHeroLootInfo.GetAmount();
 							if (amount > 0)
 							{
-								if (num > 0)
+								if (potentialAmount > 0)
 								{
-									num = Mathf.Min(num, amount);
+									potentialAmount = Mathf.Min(potentialAmount, amount);
 								}
 								else
 								{
-									num = amount;
+									potentialAmount = amount;
 								}
 							}
 						}
@@ -706,7 +706,7 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 			}
 			else
 			{
-				num = protoFixedLootInfo.GetAmount();
+				potentialAmount = protoFixedLootInfo.GetAmount();
 			}
 		}
 		else
@@ -715,9 +715,9 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 			string logMessage = "LootTableManager.GetPotentialAmount table=" + args.LootTableName + " itemName=" + itemName + " NOT FOUND";
 			SVDebugLog.SplunkLog(logMessage, string.Empty, string.Empty);
 		}
-		num = BoostManager.ApplyBoostOverride(args.BoostOverrides, num, BoostModifierType.LootTable_DropAmount, args.LootTableName, itemName);
-		num = BoostManager.ApplyBoostOverride(args.BoostOverrides, num, BoostModifierType.LootTableGroup_DropMultiplier, args.LootTableName, itemName);
-		return num;
+		potentialAmount = BoostManager.ApplyBoostOverride(args.BoostOverrides, potentialAmount, BoostModifierType.LootTable_DropAmount, args.LootTableName, itemName);
+		potentialAmount = BoostManager.ApplyBoostOverride(args.BoostOverrides, potentialAmount, BoostModifierType.LootTableGroup_DropMultiplier, args.LootTableName, itemName);
+		return potentialAmount;
 	}
 
 	public float GetDropRateRequired(LootArgs args, string itemName)
@@ -842,16 +842,16 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 	/// </summary>
 	private int GetDefaultRandomSeed(LootTable table)
 	{
-		int num = 0;
+		int seed = 0;
 		if (table != null && table.ProtoTable != null && table.ProtoTable.randomDrops != null && table.ProtoTable.randomDrops.Length > 0)
 		{
 			if (playerIdUsedForSeed < 0)
 			{
 				playerIdUsedForSeed = SVGameManager.PlayerID;
 			}
-			num = (int)(playerIdUsedForSeed % table.ProtoTable.randomDrops.Length);
+			seed = (int)(playerIdUsedForSeed % table.ProtoTable.randomDrops.Length);
 		}
-		return num;
+		return seed;
 	}
 
 	/// <summary>
