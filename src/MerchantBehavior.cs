@@ -248,7 +248,7 @@ public class MerchantBehavior : SVTouchBehavior, IPollutableCallbacks
 	/// </summary>
 	public static MerchantBehavior GetInstanceByIdHashSet(HashSet<string> ids)
 	{
-		int num = 0;
+		int bestScore = 0;
 		MerchantBehavior result = null;
 		foreach (MerchantBehavior merchantInstance in _merchantInstances)
 		{
@@ -256,10 +256,10 @@ public class MerchantBehavior : SVTouchBehavior, IPollutableCallbacks
 			{
 				// Every match scores 1, so the first match found in set order is returned, or null
 				// when none matches.
-				int num2 = 1;
-				if (num2 < num || result == null)
+				int score = 1;
+				if (score < bestScore || result == null)
 				{
-					num = num2;
+					bestScore = score;
 					result = merchantInstance;
 				}
 			}

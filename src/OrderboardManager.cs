@@ -315,20 +315,20 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
 
   public bool ForceReplaceOrderAt(string orderboardId, int orderIndex, Order order)
   {
-    bool flag = false;
+    bool replaced = false;
     AbstractOrderboard orderboardInternal = this.GetOrderboardInternal(orderboardId);
     if (orderboardInternal != null)
     {
       // A save is requested whenever the board exists, whether or not the replacement succeeded.
-      flag = orderboardInternal.ReplaceOrderAt(orderIndex, order);
+      replaced = orderboardInternal.ReplaceOrderAt(orderIndex, order);
       SVGameManager.RequestSaveUserBlob();
     }
-    return flag;
+    return replaced;
   }
 
   public bool FillOrder(string orderboardId, int orderIndex)
   {
-    bool flag = false;
+    bool filled = false;
     AbstractOrderboard orderboardInternal = this.GetOrderboardInternal(orderboardId);
     if (orderboardInternal != null)
     {
@@ -338,10 +338,10 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
       {
         Order order = currentOrders[orderIndex];
         Dictionary<string, int> taskCostDictionary = order.GetTaskCostDictionary();
-        flag = this.FillOrderInternal(orderboardInternal, orderIndex, taskCostDictionary);
+        filled = this.FillOrderInternal(orderboardInternal, orderIndex, taskCostDictionary);
       }
     }
-    return flag;
+    return filled;
   }
 
   private bool FillOrderInternal(AbstractOrderboard orderboard, int orderIndex, Dictionary<string, int> requiredItems)
@@ -486,24 +486,24 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
 
   public bool IsUnlocked(string orderboardId)
   {
-    bool flag = false;
+    bool unlocked = false;
     AbstractOrderboard orderboardInternal = this.GetOrderboardInternal(orderboardId);
     if (orderboardInternal != null)
-      flag = orderboardInternal.IsUnlocked;
-    return flag;
+      unlocked = orderboardInternal.IsUnlocked;
+    return unlocked;
   }
 
   public int GetNumOrdersCompletedRecently(long secondsBack, string itemName = "ANY")
   {
-    int num = 0;
+    int completedCount = 0;
     foreach (string orderboardId in this._orderboards.Keys)
-      num += this.GetNumOrdersCompletedRecently(orderboardId, secondsBack, itemName);
-    return num;
+      completedCount += this.GetNumOrdersCompletedRecently(orderboardId, secondsBack, itemName);
+    return completedCount;
   }
 
   public int GetNumOrdersCompletedRecently(string orderboardId, long secondsBack, string itemName = "ANY")
   {
-    int num = 0;
+    int completedCount = 0;
     AbstractOrderboard orderboardInternal = this.GetOrderboardInternal(orderboardId);
     if (orderboardInternal != null)
     {
@@ -512,7 +512,7 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
       // tasks matches the item, even if several do.
       if (itemName == "ANY")
       {
-        num = orderHistory.Count;
+        completedCount = orderHistory.Count;
       }
       else
       {
@@ -527,7 +527,7 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
               {
                 if (taskEnumerator.Current.ItemId == itemName)
                 {
-                  ++num;
+                  ++completedCount;
                   break;
                 }
               }
@@ -536,24 +536,24 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
         }
       }
     }
-    return num;
+    return completedCount;
   }
 
   public int GetNumItemsSoldRecently(long secondsBack, string itemName = "ANY")
   {
-    int num = 0;
+    int soldCount = 0;
     foreach (string orderboardId in this._orderboards.Keys)
-      num += this.GetNumItemsSoldRecently(orderboardId, secondsBack, itemName);
-    return num;
+      soldCount += this.GetNumItemsSoldRecently(orderboardId, secondsBack, itemName);
+    return soldCount;
   }
 
   public int GetNumItemsSoldRecently(string orderboardId, long secondsBack, string itemName = "ANY")
   {
-    int num = 0;
+    int soldCount = 0;
     AbstractOrderboard orderboardInternal = this.GetOrderboardInternal(orderboardId);
     if (orderboardInternal != null)
     {
-      bool flag = itemName == "ANY";
+      bool anyItem = itemName == "ANY";
       List<KeyValuePair<long, Order>> prunedOrderHistory = orderboardInternal.GetPrunedOrderHistory(secondsBack);
       using (List<KeyValuePair<long, Order>>.Enumerator historyEnumerator = prunedOrderHistory.GetEnumerator())
       {
@@ -567,9 +567,9 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
               OrderTask task = taskEnumerator.Current;
               // Only the first matching task in each order adds its quantity because of the break.
               // With "ANY", that means just the first task's quantity per order.
-              if (flag || task.ItemId == itemName)
+              if (anyItem || task.ItemId == itemName)
               {
-                num += task.Quantity;
+                soldCount += task.Quantity;
                 break;
               }
             }
@@ -577,7 +577,7 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
         }
       }
     }
-    return num;
+    return soldCount;
   }
 
   public void OnOrdersUpdated(string orderboardId)
@@ -712,7 +712,7 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
         List<Order> currentOrders = whOrderboard.GetCurrentOrders();
         // This caps the fills at the number of orders not yet completed. Example: 5 orders with 2
         // already completed allows at most 3 fills, even if more are flagged active.
-        int num = currentOrders.Count - whOrderboard.NumCompletedOrders;
+        int fillLimit = currentOrders.Count - whOrderboard.NumCompletedOrders;
         int fillCount = 0;
         for (int index = 0; index < currentOrders.Count; ++index)
         {
@@ -730,7 +730,7 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
             }
             SVGameNotifications.RaiseMarketSell("ANY", 1, orderboard.Id);
             ++fillCount;
-            if (fillCount >= num)
+            if (fillCount >= fillLimit)
               break;
           }
         }
@@ -746,11 +746,11 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
   public long GetExpirationTimestampForWholesale(string orderboardId)
   {
     // Any board that is missing or not wholesale reports 0.
-    long num = 0;
+    long expirationTimestamp = 0;
     AbstractOrderboard orderboardInternal = this.GetOrderboardInternal(orderboardId);
     if (orderboardInternal != null && orderboardInternal is WholesaleOrderboard)
-      num = (orderboardInternal as WholesaleOrderboard).ExpirationTimestamp;
-    return num;
+      expirationTimestamp = (orderboardInternal as WholesaleOrderboard).ExpirationTimestamp;
+    return expirationTimestamp;
   }
 
   public BlobSaveDictionary GetBlobDataToSave()
@@ -807,13 +807,13 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
     AbstractOrderboard orderboardInternal = OrderboardManager.Instance.GetOrderboardInternal(orderboardId);
     if (orderboardInternal == null)
       return (object) 0;
-    int num = 0;
+    int orderCount = 0;
     for (int index = 1; index < args.Length; ++index)
     {
       string schemaId = args[index] as string;
-      num += orderboardInternal.GetNumOrdersWithSchemaId(schemaId);
+      orderCount += orderboardInternal.GetNumOrdersWithSchemaId(schemaId);
     }
-    return (object) num;
+    return (object) orderCount;
   }
 
   public static object ItemsSoldRecently(ProtoExpressionEvalContext evalContext, object[] args)
