@@ -296,8 +296,8 @@ public sealed class MerchantManager : MonoBehaviour, IUserBlobCallbacks2
         MerchantOffer dragonOffer = new MerchantOffer();
         dragonOffer.itemId = item.id;
         dragonOffer.sourceType = sourceType;
-        dragonOffer.xp = Mathf.RoundToInt((float)GetMerchant(merchantId).xpBonusMultiplier * (float)item.offerXp);
-        dragonOffer.coinPrice = Mathf.RoundToInt((float)GetMerchant(merchantId).goldBonusMultiplier * (float)item.value());
+        dragonOffer.xp = Mathf.RoundToInt(GetMerchant(merchantId).xpBonusMultiplier * (float)item.offerXp);
+        dragonOffer.coinPrice = Mathf.RoundToInt(GetMerchant(merchantId).goldBonusMultiplier * (float)item.value());
         dragonOffer.protoItem = item;
 
         int sourceEntityCountForThisItem = SVEntitiesManager.GetWorldEntitiesByProtoId(dragonOffer.itemId).Count;
@@ -359,8 +359,8 @@ public sealed class MerchantManager : MonoBehaviour, IUserBlobCallbacks2
         MerchantOffer lightHouseOffer = new MerchantOffer();
         lightHouseOffer.itemId = item.id;
         lightHouseOffer.sourceType = sourceType;
-        lightHouseOffer.xp = Mathf.RoundToInt((float)GetMerchant(merchantId).xpBonusMultiplier * (float)item.offerXp);
-        lightHouseOffer.coinPrice = Mathf.RoundToInt((float)GetMerchant(merchantId).goldBonusMultiplier * (float)item.value());
+        lightHouseOffer.xp = Mathf.RoundToInt(GetMerchant(merchantId).xpBonusMultiplier * (float)item.offerXp);
+        lightHouseOffer.coinPrice = Mathf.RoundToInt(GetMerchant(merchantId).goldBonusMultiplier * (float)item.value());
         lightHouseOffer.protoItem = item;
 
         lightHouseOffer.sourceCount = 1;
@@ -911,8 +911,8 @@ public sealed class MerchantManager : MonoBehaviour, IUserBlobCallbacks2
                 MerchantOffer rareOffer = new MerchantOffer();
                 rareOffer.itemId = rareItem.id;
                 rareOffer.sourceType = SourceType.mill;
-                rareOffer.xp = Mathf.RoundToInt((float)GetMerchant(merchantId).xpBonusMultiplier * (float)rareItem.offerXp);
-                rareOffer.coinPrice = Mathf.RoundToInt((float)GetMerchant(merchantId).goldBonusMultiplier * (float)rareItem.value());
+                rareOffer.xp = Mathf.RoundToInt(GetMerchant(merchantId).xpBonusMultiplier * (float)rareItem.offerXp);
+                rareOffer.coinPrice = Mathf.RoundToInt(GetMerchant(merchantId).goldBonusMultiplier * (float)rareItem.value());
                 rareOffer.protoItem = rareItem;
                 rareOffer.sourceCount = 1;
                 rareOffer.chances = 1f;
