@@ -463,8 +463,8 @@ public class LighthouseMerchantDialog : MonoBehaviour
 
     public void AddOfferCell(MerchantOffer data = null, GameObject tooltipPrefabOverride = null)
     {
-       GameObject obj = NGUITools.AddChild(this.ItemGrid, this.MerchantOfferCellPrefab);
-       MerchantOfferCell itemCell = obj.GetComponent<MerchantOfferCell>();
+       GameObject cellObject = NGUITools.AddChild(this.ItemGrid, this.MerchantOfferCellPrefab);
+       MerchantOfferCell itemCell = cellObject.GetComponent<MerchantOfferCell>();
        itemCell.MerchantId = _merchantId;
        itemCell.Setup(data);
        // The dialog subscribes to each cell's Sold event. Cells are never unsubscribed here, so

@@ -195,7 +195,7 @@ public class LocalNotifBatch
 	
 	private int GetNotifRange(long minTimestamp, long maxTimestamp, out BatchedNotif first, out BatchedNotif last)
 	{
-		int num = 0;
+		int count = 0;
 		first = null;
 		last = null;
 		for (BatchedNotif n = _soonestNotif; n != null && (maxTimestamp < 0 || n.ItemTriggerTime < maxTimestamp); n = n.NextNotif)
@@ -209,10 +209,10 @@ public class LocalNotifBatch
 					first = n;
 				}
 				last = n;
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 	
 	private string[] GetUniqueItemsFromRange(BatchedNotif first, BatchedNotif last, bool reverse = true)

@@ -302,8 +302,8 @@ public sealed class LocalNotificationManager : UnityEngine.MonoBehaviour
 		long now = SVTime.CurrentUnix();
 		foreach (KeyValuePair<string, object> kv in previousNotifSave)
 		{
-			Dictionary<string, object> obj = (Dictionary<string, object>)kv.Value;
-			LocalNotif notif = LocalNotif.GetLocalNotifFromSummaryObject(obj);
+			Dictionary<string, object> summary = (Dictionary<string, object>)kv.Value;
+			LocalNotif notif = LocalNotif.GetLocalNotifFromSummaryObject(summary);
 			if (notif.TriggerTimeSeconds < now)
 			{
 				lastTriggeredNotifs.Add(notif);

@@ -105,9 +105,9 @@ public class PremiumMotdPanel : MonoBehaviour, IMotdData
 			
 			if (CustomLabels != null && CustomLabels.Length > 1 && CustomLabels[1] != null && hero.isTemp && !hero.limitedTimeDuration.IsNullOrEmpty())
 			{
-				long num = hero.limitedTimeDuration.EvaluateOrDefault(0);
+				long duration = hero.limitedTimeDuration.EvaluateOrDefault(0);
 				// Seconds over a whole day round down, for example 200000 seconds gives 2 days.
-				int dayCount = (int)num / 24 / 3600;	// num is in seconds
+				int dayCount = (int)duration / 24 / 3600;	// duration is in seconds
 				CustomLabels[1].Localize("daysCount", dayCount.ToString());
 			}
 			

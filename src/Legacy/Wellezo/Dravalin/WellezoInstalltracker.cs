@@ -306,9 +306,9 @@ namespace Legacy.Wellezo.Dravalin
 							}
 							
 							// Add native provided params
-							foreach (KeyValuePair<string, object> obj in hash)
+							foreach (KeyValuePair<string, object> entry in hash)
 							{
-								arguments[obj.Key] = obj.Value;
+								arguments[entry.Key] = entry.Value;
 							}
 						}
 						catch(Exception)

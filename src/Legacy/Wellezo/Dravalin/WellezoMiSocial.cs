@@ -1231,13 +1231,13 @@ namespace Legacy.Wellezo.Dravalin
         foreach (KeyValuePair<string, object> kvp in dictionary)
         {
           string key = kvp.Key;
-          Dictionary<string, object> obj = kvp.Value as Dictionary<string, object>;
-          if (obj == null)
+          Dictionary<string, object> networkIds = kvp.Value as Dictionary<string, object>;
+          if (networkIds == null)
           {
             continue;
           }
           object zid; ;
-          if (obj.TryGetValue(WellezoConvert.ToStringInvariant((int)ZDKSNID.Wellezo), out zid))
+          if (networkIds.TryGetValue(WellezoConvert.ToStringInvariant((int)ZDKSNID.Wellezo), out zid))
           {
             // Only string or long zids are accepted, and the other value types in the response are
             // ignored.
