@@ -40,8 +40,7 @@ namespace Legacy.Wellezo.Dravalin.ZMiniJSON {
             }
 
             public object Parse() {
-                object obj = ParseValue();
-                return obj;
+                return ParseValue();
             }
 
             /// <summary>
