@@ -43,15 +43,15 @@ namespace Legacy.Wellezo.Dravalin.GuildsModelV2 {
 			var jsonDict = new Dictionary<string, object>();
 
 			if (!string.IsNullOrEmpty(Name)) {
-				jsonDict["name"] = (object)Name;
+				jsonDict["name"] = Name;
 			}
 			if (Amount.HasValue) {
 				// Amount is always set by the constructor, so it is always sent, even when it is
 				// zero.
-				jsonDict["amount"] = (object)Amount.Value;
+				jsonDict["amount"] = Amount.Value;
 			}
 			if (!string.IsNullOrEmpty(Description)) {
-				jsonDict["description"] = (object)Description;
+				jsonDict["description"] = Description;
 			}
 			return jsonDict;
 		}

@@ -82,30 +82,30 @@ namespace Legacy.Wellezo.Dravalin.GuildsModelV2 {
 			// This key is written in lowercase, "appid", while LoadJson reads "appId", so loading
 			// what ToJson produces would not restore AppId.
 			if (AppId != null) {
-				jsonDict["appid"] = (object)AppId;
+				jsonDict["appid"] = AppId;
 			}
 			if (RequireUniqueGuildNames != null) {
-				jsonDict["requireUniqueGuildNames"] = (object)RequireUniqueGuildNames.Value;
+				jsonDict["requireUniqueGuildNames"] = RequireUniqueGuildNames.Value;
 			}
 			if (UserGuildRules != null) {
-				jsonDict["userGuildRules"] = (object)UserGuildRules;
+				jsonDict["userGuildRules"] = UserGuildRules;
 			}
 			if (GuildRules != null) {
-				jsonDict["guildRules"] = (object)GuildRules;
+				jsonDict["guildRules"] = GuildRules;
 			}
 			if (MaxMembersPerLevel != null) {
 				// The int keys are sent as they are; the serializer must be able to handle a map
 				// that is not keyed by string.
-				jsonDict["maxMembersPerLevel"] = (object)MaxMembersPerLevel;
+				jsonDict["maxMembersPerLevel"] = MaxMembersPerLevel;
 			}
 			if (AdministrativeRank != null) {
-				jsonDict["administrativeRank"] = (object)AdministrativeRank.Value;
+				jsonDict["administrativeRank"] = AdministrativeRank.Value;
 			}
 			if (UserRules != null) {
-				jsonDict["userRules"] = (object)UserRules;
+				jsonDict["userRules"] = UserRules;
 			}
 			if (Conversations != null) {
-				jsonDict["conversations"] = (object)Conversations;
+				jsonDict["conversations"] = Conversations;
 			}
 			return jsonDict;
 		}

@@ -70,23 +70,23 @@ namespace Legacy.Wellezo.Dravalin.GuildsModelV2 {
 			var jsonDict = new Dictionary<string, object>();
 
 			if (Description != null) {
-				jsonDict["description"] = (object)Description;
+				jsonDict["description"] = Description;
 			}
 			if (Name != null) {
-				jsonDict["name"] = (object)Name;
+				jsonDict["name"] = Name;
 			}
 			if (CreatorPlayerId != null) {
-				jsonDict["creatorPlayerId"] = (object)CreatorPlayerId;
+				jsonDict["creatorPlayerId"] = CreatorPlayerId;
 			}
 			if (AdditionalMaxMembers.HasValue) {
-				jsonDict["additionalMaxMembers"] = (object)AdditionalMaxMembers.Value;
+				jsonDict["additionalMaxMembers"] = AdditionalMaxMembers.Value;
 			}
 			if (Meta != null) {
-				jsonDict["meta"] = (object)Meta;
+				jsonDict["meta"] = Meta;
 			}
 			if (InviteStatus.HasValue) {
 				// The status is sent as its enum name, which is the same form LoadJson parses.
-				jsonDict["inviteStatus"] = (object)WellezoConvert.ToStringInvariant(InviteStatus);
+				jsonDict["inviteStatus"] = WellezoConvert.ToStringInvariant(InviteStatus);
 			}
 			return jsonDict;
 		}
