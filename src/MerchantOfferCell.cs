@@ -366,7 +366,7 @@ public class MerchantOfferCell : SVTouchGridCell
 		// if the players does not have the sufficient funds, early out
                 if(inventory.GetCount(costCurrency) < this.buyThroughCost) 
                 {
-                    TormeVexNotifications.RaiseNeedMorePremiumCurrency("merchant", (string)this._itemId[0], this.buyThroughCost);
+                    TormeVexNotifications.RaiseNeedMorePremiumCurrency("merchant", this._itemId[0], this.buyThroughCost);
                     return;
                 }
 

@@ -806,14 +806,14 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
     string orderboardId = args[0] as string;
     AbstractOrderboard orderboardInternal = OrderboardManager.Instance.GetOrderboardInternal(orderboardId);
     if (orderboardInternal == null)
-      return (object) 0;
+      return 0;
     int orderCount = 0;
     for (int index = 1; index < args.Length; ++index)
     {
       string schemaId = args[index] as string;
       orderCount += orderboardInternal.GetNumOrdersWithSchemaId(schemaId);
     }
-    return (object) orderCount;
+    return orderCount;
   }
 
   public static object ItemsSoldRecently(ProtoExpressionEvalContext evalContext, object[] args)
