@@ -186,9 +186,9 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 		Dictionary<string, int> dictionary = new Dictionary<string, int>();
 		foreach (KeyValuePair<string, int> item in sampler(value))
 		{
-			int value2 = item.Value;
+			int amount = item.Value;
 			// Zero or negative amounts are dropped before any boost or nested expansion.
-			if (value2 <= 0)
+			if (amount <= 0)
 			{
 				continue;
 			}
@@ -198,7 +198,7 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 				// A key that is itself a loot table id is expanded by rolling that table as many
 				// times as the amount. An amount of 3 gives three separate nested rolls, each of
 				// which dequeues from the nested table, even when this call is only a peek.
-				for (int i = 0; i < value2; i++)
+				for (int i = 0; i < amount; i++)
 				{
 					Dictionary<string, int> dictionary2 = RollDoobers(dataByTypeAndId.id, lootBoostAmounts);
 					foreach (KeyValuePair<string, int> item2 in dictionary2)
@@ -217,14 +217,14 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 				Boost activeBoostById = BoostManager.GetActiveBoostById(protoRandomLootInfo.ownerBoostId);
 				if (activeBoostById != null)
 				{
-					dictionary3[activeBoostById] = value2;
+					dictionary3[activeBoostById] = amount;
 				}
 			}
 			// The base amount is scaled by args.Multiple before either boost is applied. With an
 			// amount of 3 and Multiple 2, the boosts start from 6. The drop-amount boost is
 			// applied first and the group multiplier second, so changing the order changes the
 			// result.
-			int boostedAmount = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, value2 * args.Multiple, BoostModifierType.LootTable_DropAmount, dictionary3, args.LootTableName, item.Key);
+			int boostedAmount = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, amount * args.Multiple, BoostModifierType.LootTable_DropAmount, dictionary3, args.LootTableName, item.Key);
 			boostedAmount = BoostManager.ApplyBoostOverrideBreakdown(args.BoostOverrides, boostedAmount, BoostModifierType.LootTableGroup_DropMultiplier, dictionary3, args.LootTableName, item.Key);
 			string boostedItemId = BoostManager.ApplyBoostOverride(args.BoostOverrides, item.Key, BoostModifierType.LootTable_BonusHeroDropRate, args.LootTableName, item.Key, args.Heroes);
 			boostedItemId = BoostManager.ApplyBoostOverride(args.BoostOverrides, boostedItemId, BoostModifierType.AsymPartDrop, args.LootTableName, item.Key, args.Heroes);
@@ -236,12 +236,12 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 				{
 					if (item3.Value > 0)
 					{
-						if (!lootBoostAmounts.TryGetValue(item3.Key, out var value3))
+						if (!lootBoostAmounts.TryGetValue(item3.Key, out var boostItemAmounts))
 						{
-							value3 = new Dictionary<string, int>();
-							lootBoostAmounts[item3.Key] = value3;
+							boostItemAmounts = new Dictionary<string, int>();
+							lootBoostAmounts[item3.Key] = boostItemAmounts;
 						}
-						value3.AddWith(item.Key, item3.Value);
+						boostItemAmounts.AddWith(item.Key, item3.Value);
 					}
 				}
 			}
@@ -431,7 +431,7 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 		{
 			foreach (KeyValuePair<string, int> resource in dictionary2)
 			{
-				int value2 = 0;
+				int packageAmount = 0;
 				bool allowMaxOverflow = false;
 				ProtoFixedLootInfo protoFixedLootInfo = null;
 				if (value != null)
@@ -439,7 +439,7 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 					protoFixedLootInfo = value.FindDrop(resource.Key, false);
 					if (protoFixedLootInfo != null)
 					{
-						value2 = protoFixedLootInfo.dooberAmount;
+						packageAmount = protoFixedLootInfo.dooberAmount;
 						allowMaxOverflow = protoFixedLootInfo.allowMaxOverflow;
 					}
 				}
@@ -454,13 +454,13 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 				{
 					continue;
 				}
-				if (value2 > 0)
+				if (packageAmount > 0)
 				{
-					SVUIManager.Instance.SprayDoobersForResource(resource.Key, doobersToSpray, value2, spawnLocation, uiOffset, grantImmediate, index, allowMaxOverflow);
+					SVUIManager.Instance.SprayDoobersForResource(resource.Key, doobersToSpray, packageAmount, spawnLocation, uiOffset, grantImmediate, index, allowMaxOverflow);
 					// The stagger index moves forward by the number of packs plus one. With an
 					// amount of 25 and a doober amount of 10, that is ceil(2.5) = 3, plus 1, so 4.
 					// The index is counted from the full amount, not from the reduced spray.
-					index += Mathf.CeilToInt((float)resource.Value / (float)value2);
+					index += Mathf.CeilToInt((float)resource.Value / (float)packageAmount);
 				}
 				else
 				{
@@ -485,7 +485,7 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 			index = 0;
 			foreach (KeyValuePair<string, int> item2 in combinedBoostLoot)
 			{
-				int value3 = 0;
+				int packageAmount = 0;
 				bool allowMaxOverflow2 = false;
 				ProtoFixedLootInfo protoFixedLootInfo2 = null;
 				if (value != null)
@@ -493,20 +493,20 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 					protoFixedLootInfo2 = value.FindDrop(item2.Key, false);
 					if (protoFixedLootInfo2 != null)
 					{
-						value3 = protoFixedLootInfo2.dooberAmount;
+						packageAmount = protoFixedLootInfo2.dooberAmount;
 						allowMaxOverflow2 = protoFixedLootInfo2.allowMaxOverflow;
 					}
 				}
-				int value4 = item2.Value;
+				int amount = item2.Value;
 				string overrideProtoToKeyOn = null;
-				if (value3 > 0)
+				if (packageAmount > 0)
 				{
-					SVUIManager.Instance.SprayDoobersForResource(item2.Key, value4, value3, spawnLocation, uiOffset, index, allowMaxOverflow2);
-					index += Mathf.CeilToInt((float)item2.Value / (float)value3);
+					SVUIManager.Instance.SprayDoobersForResource(item2.Key, amount, packageAmount, spawnLocation, uiOffset, index, allowMaxOverflow2);
+					index += Mathf.CeilToInt((float)item2.Value / (float)packageAmount);
 				}
 				else
 				{
-					SVUIManager.Instance.CreateDooberForResource(item2.Key, value4, spawnLocation, uiOffset, index, true, overrideProtoToKeyOn);
+					SVUIManager.Instance.CreateDooberForResource(item2.Key, amount, spawnLocation, uiOffset, index, true, overrideProtoToKeyOn);
 				}
 				index++;
 			}
@@ -556,12 +556,12 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 				{
 					foreach (KeyValuePair<Boost, int> item in dictionary2)
 					{
-						if (!lootBoostAmounts.TryGetValue(item.Key, out var value2))
+						if (!lootBoostAmounts.TryGetValue(item.Key, out var boostItemAmounts))
 						{
-							value2 = new Dictionary<string, int>();
-							lootBoostAmounts[item.Key] = value2;
+							boostItemAmounts = new Dictionary<string, int>();
+							lootBoostAmounts[item.Key] = boostItemAmounts;
 						}
-						value2.AddWith(protoFixedLootInfo.item, item.Value);
+						boostItemAmounts.AddWith(protoFixedLootInfo.item, item.Value);
 					}
 				}
 				if (fixedAmount > 0)
@@ -590,12 +590,12 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 				{
 					foreach (KeyValuePair<Boost, int> item2 in dictionary3)
 					{
-						if (!lootBoostAmounts.TryGetValue(item2.Key, out var value3))
+						if (!lootBoostAmounts.TryGetValue(item2.Key, out var boostItemAmounts))
 						{
-							value3 = new Dictionary<string, int>();
-							lootBoostAmounts[item2.Key] = value3;
+							boostItemAmounts = new Dictionary<string, int>();
+							lootBoostAmounts[item2.Key] = boostItemAmounts;
 						}
-						value3.AddWith(protoRandomLootInfo.item, item2.Value);
+						boostItemAmounts.AddWith(protoRandomLootInfo.item, item2.Value);
 					}
 				}
 				if (dictionary.ContainsKey(protoRandomLootInfo.item))
@@ -620,12 +620,12 @@ public sealed class LootTableManager : MonoBehaviour, IUserBlobCallbacks2, IUser
 				{
 					foreach (KeyValuePair<Boost, int> item3 in dictionary4)
 					{
-						if (!lootBoostAmounts.TryGetValue(item3.Key, out var value4))
+						if (!lootBoostAmounts.TryGetValue(item3.Key, out var boostItemAmounts))
 						{
-							value4 = new Dictionary<string, int>();
-							lootBoostAmounts[item3.Key] = value4;
+							boostItemAmounts = new Dictionary<string, int>();
+							lootBoostAmounts[item3.Key] = boostItemAmounts;
 						}
-						value4.AddWith(protoHeroLootInfo.item, item3.Value);
+						boostItemAmounts.AddWith(protoHeroLootInfo.item, item3.Value);
 					}
 				}
 				// Dictionary.Add here throws if a hero drop's item was already added by an earlier
