@@ -103,16 +103,16 @@ public class MerchantBehavior : SVTouchBehavior, IPollutableCallbacks
 			PopDragonMerchantDialog();
 			return;
 		}
-		GameObject gameObject = DialogManager.Instance.OpenDialog(prefab);
+		GameObject dialogObject = DialogManager.Instance.OpenDialog(prefab);
 		MerchantManagerComponent component = base.gameObject.GetComponent<MerchantManagerComponent>();
-		if ((bool)gameObject && (bool)component)
+		if ((bool)dialogObject && (bool)component)
 		{
-			MerchantDialog component2 = gameObject.GetComponent<MerchantDialog>();
-			component2.Setup(component);
+			MerchantDialog merchantDialog = dialogObject.GetComponent<MerchantDialog>();
+			merchantDialog.Setup(component);
 			if (_visual != null)
 			{
 				// The visual refreshes whenever the dialog reports a changed offer.
-				component2.OfferChanged += _visual.CheckAndUpdateVisual;
+				merchantDialog.OfferChanged += _visual.CheckAndUpdateVisual;
 			}
 		}
 	}

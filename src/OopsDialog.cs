@@ -64,14 +64,14 @@ public class OopsDialog : MonoBehaviour
 		{
 			buttonLabel.text = GetLocalizedString(locale, config.Button);
 		}
-		ItemManager instance2 = ItemManager.Instance;
-		if (instance2 == null)
+		ItemManager itemManager = ItemManager.Instance;
+		if (itemManager == null)
 		{
 			// Without an item manager or a known currency item, the reward label and icon keep
 			// their prefab values.
 			return;
 		}
-		ProtoInventoryItem item = instance2.GetItem(config.Currency);
+		ProtoInventoryItem item = itemManager.GetItem(config.Currency);
 		if (item == null)
 		{
 			return;

@@ -618,10 +618,10 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
         List<Order> currentOrders = current.GetCurrentOrders();
         if (currentOrders != null)
         {
-          using (List<Order>.Enumerator enumerator2 = currentOrders.GetEnumerator())
+          using (List<Order>.Enumerator orderEnumerator = currentOrders.GetEnumerator())
           {
-            while (enumerator2.MoveNext())
-              enumerator2.Current.UpdateRewardBoosts(boost);
+            while (orderEnumerator.MoveNext())
+              orderEnumerator.Current.UpdateRewardBoosts(boost);
           }
         }
       }

@@ -840,20 +840,20 @@ namespace Legacy.Wellezo.Dravalin.ZLocalization {
 				}
 			}
 
-			string str1 = str.Substring(0, limit);
+			string truncated = str.Substring(0, limit);
 			
 			//
 			// trim extra space at the end: "abc def " --> "abc def..."
-			string str2 = "...";
-			// Takes four characters from limit-1, so str3[1] is the character at limit, the first
+			string ellipsis = "...";
+			// Takes four characters from limit-1, so aroundLimit[1] is the character at limit, the first
 			// one cut off. If it is a space, " ..." is appended rather than "...". This needs at
 			// least three characters after limit, or Substring throws.
-			string str3 = str.Substring(limit - 1, (limit + 3) - (limit - 1));
-			if (str3.Length > 0 && str3[1] == ' ')
+			string aroundLimit = str.Substring(limit - 1, (limit + 3) - (limit - 1));
+			if (aroundLimit.Length > 0 && aroundLimit[1] == ' ')
 			{
-				str2 = " ...";
+				ellipsis = " ...";
 			}
-			return str1 + str2;
+			return truncated + ellipsis;
 		}
 
 		#endregion
