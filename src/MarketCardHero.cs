@@ -139,9 +139,9 @@ public class MarketCardHero : MarketCard
         {
           "item", (Item as ProtoHero).GetItemName(),
           "time", _duration.SecondsAsFormattedString(2, "dhms%"),
-          "days", _duration/86400,
-          "hours", _duration/3600,
-          "minutes", _duration/60
+          "days", _duration/SVTime.SECONDS_PER_DAY,
+          "hours", _duration/SVTime.SECONDS_PER_HOUR,
+          "minutes", _duration/SVTime.SECONDS_PER_MINUTE
         });
       }
       else
@@ -599,9 +599,9 @@ public class MarketCardHero : MarketCard
       {
         "item", (Item as ProtoHero).GetItemName(),
         "time", _duration.SecondsAsFormattedString(2, "dhms%"),
-        "days", _duration/86400,
-        "hours", _duration/3600,
-        "minutes", _duration/60
+        "days", _duration/SVTime.SECONDS_PER_DAY,
+        "hours", _duration/SVTime.SECONDS_PER_HOUR,
+        "minutes", _duration/SVTime.SECONDS_PER_MINUTE
       });
 
       // Falls back to the generic tooltip when there is no per-hero text; a result that contains
@@ -612,9 +612,9 @@ public class MarketCardHero : MarketCard
           {
             "item", (Item as ProtoHero).GetItemName(),
             "time", _duration.SecondsAsFormattedString(2, "dhms%"),
-            "days", _duration/86400,
-            "hours", _duration/3600,
-            "minutes", _duration/60
+            "days", _duration/SVTime.SECONDS_PER_DAY,
+            "hours", _duration/SVTime.SECONDS_PER_HOUR,
+            "minutes", _duration/SVTime.SECONDS_PER_MINUTE
           });
       }
 

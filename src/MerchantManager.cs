@@ -1836,12 +1836,12 @@ public sealed class MerchantManager : MonoBehaviour, IUserBlobCallbacks2
 	
 	public void LogSale1h(string item, int amount)
 	{
-		LogSale(ref _soldItems1h, 3600, item, amount);
+		LogSale(ref _soldItems1h, SVTime.SECONDS_PER_HOUR, item, amount);
 	}
 	
 	public void LogSale1d(string item, int amount)
 	{
-		LogSale(ref _soldItems1d, 86400, item, amount);
+		LogSale(ref _soldItems1d, SVTime.SECONDS_PER_DAY, item, amount);
 	}
 	
 	/// <summary>
