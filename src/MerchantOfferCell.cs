@@ -794,13 +794,13 @@ public class MerchantOfferCell : SVTouchGridCell
 			else if (data.state == "wait")
 			{
 				long waitTime = SVTime.CurrentUnix() - data.dismissTime;
-				// Despite the name, the value is in seconds: waitSeconds minus the Unix seconds
+				// The value is in seconds: waitSeconds minus the Unix seconds
 				// elapsed since the dismiss.
-				int timeRemainingMs = waitSeconds - (int)waitTime;
+				int secondsRemaining = waitSeconds - (int)waitTime;
 
-				WaitTimeLabel.text = SVTime.SecondsAsFormattedString(timeRemainingMs, 2, "dhms%");
+				WaitTimeLabel.text = SVTime.SecondsAsFormattedString(secondsRemaining, 2, "dhms%");
 
-				buyThroughWaitCost = SVFastFinish.GetFastFinishCost(timeRemainingMs);
+				buyThroughWaitCost = SVFastFinish.GetFastFinishCost(secondsRemaining);
 				BuyThroughCost.text = "" + this.buyThroughWaitCost;
 			}
 
