@@ -40,17 +40,17 @@ public class ProtoBlobEntityTransformsUpgrade
 						}
 						else
 						{
-							float num;
-							float num2;
-							float num3;
+							float angleX;
+							float angleY;
+							float angleZ;
 							// propertyValue must hold three comma-separated floats as Euler
 							// angles, for example "0,90,0"; any other form leaves the rotation as
 							// it was.
-							string[] array = proto.propertyValue.Split(new char[]
+							string[] parts = proto.propertyValue.Split(new char[]
 							{
 								','
 							});
-							if (array != null && array.Length == 3 && float.TryParse(array[0], out num) && float.TryParse(array[1], out num2) && float.TryParse(array[2], out num3))
+							if (parts != null && parts.Length == 3 && float.TryParse(parts[0], out angleX) && float.TryParse(parts[1], out angleY) && float.TryParse(parts[2], out angleZ))
 							{
 								foreach (GameObject gameObject in list)
 								{
@@ -58,7 +58,7 @@ public class ProtoBlobEntityTransformsUpgrade
 									// rotation, so "0,90,0" gives a 90-degree turn about Y.
 									gameObject.transform.localRotation = new Quaternion
 									{
-										eulerAngles = new Vector3(num, num2, num3)
+										eulerAngles = new Vector3(angleX, angleY, angleZ)
 									};
 								}
 							}

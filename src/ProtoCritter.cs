@@ -90,7 +90,7 @@ public class ProtoCritter : ProtoData
 		{
 			habitat = this.GetHabitat();
 		}
-		float num = 0f;
+		float bestShare = 0f;
 		string result = null;
 		foreach (KeyValuePair<string, ProtoCritterHabitatFeed> keyValuePair in habitat.feeds)
 		{
@@ -100,12 +100,12 @@ public class ProtoCritter : ProtoData
 			}
 			// Looks up this critter by its id, skipping feeds that do not list it; the
 			// share is its weight divided by the feed's total weight.
-			float num2 = keyValuePair.Value.CritterWeights[this.id] / keyValuePair.Value.getTotalWeights();
+			float share = keyValuePair.Value.CritterWeights[this.id] / keyValuePair.Value.getTotalWeights();
 			// The strict comparison means a tie keeps the feed found first, and a share of zero
 			// never selects a feed, leaving null.
-			if (num2 > num)
+			if (share > bestShare)
 			{
-				num = num2;
+				bestShare = share;
 				result = keyValuePair.Key;
 			}
 		}

@@ -102,31 +102,31 @@ public class SVAlertManager : UnityEngine.MonoBehaviour, IUserBlobCallbacks2
 
 	public int NumForCategory(string category)
 	{
-		int num = 0;
+		int count = 0;
 		foreach (var alert in _alerts.Values)
 		{
 			if (alert == category)
 			{
-				num++;
+				count++;
 			}
 		}
 
-		return num;
+		return count;
 	}
 
 	public int NumForClassName(string className)
 	{
-		int num = 0;
+		int count = 0;
 		foreach (var alert in _alerts.Keys)
 		{
 			// Only ids that resolve to proto data are counted; other alert ids are skipped.
 			var data = PelneVexDatabase.GetDataByTypeAndId<ProtoData>(alert);
 			if (data != null && SVClassHelper.IsOfTypeRepresentedByString(data, className))
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 	
 	public bool ExistsForId(string id)

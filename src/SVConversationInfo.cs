@@ -637,7 +637,7 @@ public class SVConversationInfo
 		
 		// A new cursor each call, so draining it here does not move any other cursor.
 		SVConversationMessageCursor messageCursor = new SVSingleConversationMessageCursor(this);
-		int num = 0;
+		int newCount = 0;
 		
 		string sessionZid = WellezoConvert.ToStringInvariant(DapiClientV2.Singleton.CurrentSessionObject.Zid);
 		string playerID = WellezoConvert.ToStringInvariant(SVGameManager.PlayerID);
@@ -650,10 +650,10 @@ public class SVConversationInfo
 			}
 			if (conversationMessage.MessageID > this.MarkedReadMessageID && conversationMessage.FromZid != playerID && conversationMessage.FromZid != sessionZid)
 			{
-				num++;
+				newCount++;
 			}
 		}
 		
-		return num;
+		return newCount;
     }
 }

@@ -145,10 +145,10 @@ public class SVIdentityTool {
 
                     if (zidSet.Count > 0) {
                         Diag("Found "+zidSet.Count+" more... repeating the process.");
-                        var list2 = new List<string>();
+                        var newZids = new List<string>();
                         foreach (var zidSnid in zidSet)
-                            list2.Add(zidSnid.Zid.ToStringInvariant());
-                        this.RecursiveIdentityScan(list2, callback);
+                            newZids.Add(zidSnid.Zid.ToStringInvariant());
+                        this.RecursiveIdentityScan(newZids, callback);
                     } else {
                         if (callback != null)
                             callback(success);
