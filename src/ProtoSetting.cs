@@ -98,7 +98,7 @@ public class ProtoSetting : ProtoData
     /// </summary>
     public static implicit operator string(ProtoSetting d)
     {
-        return d == null ? (string)null : d.stringValue;
+        return d == null ? null : d.stringValue;
     }
 
     public static implicit operator ProtoExpression(ProtoSetting d)

@@ -29,7 +29,7 @@ public class RentalHeroTimerLabelComponent : MonoBehaviour
 		}
 		
 		// Negative or missing durations become zero before formatting.
-		int heroHasForSeconds = (int)heroOfferedThroughQuest.limitedTimeDuration.EvaluateOrDefault(0);
+		int heroHasForSeconds = heroOfferedThroughQuest.limitedTimeDuration.EvaluateOrDefault(0);
 		heroHasForSeconds = Math.Max(heroHasForSeconds, 0);
 		
 		string timeString = SVTime.SecondsAsFormattedString(heroHasForSeconds, 2, "dhm%");

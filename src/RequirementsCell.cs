@@ -186,7 +186,7 @@ public class RequirementsCell : MonoBehaviour
 		// Amount is set before Price, so the buy button first gets the previous price and is not
 		// updated again here.
 		Amount = amountPlayerHave;
-		Price = itemManager.GetItemCost(item.id, (int)Math.Max(1, amountNeeded - amountPlayerHave));
+		Price = itemManager.GetItemCost(item.id, Math.Max(1, amountNeeded - amountPlayerHave));
 	
 		if (Button != null)
 		{

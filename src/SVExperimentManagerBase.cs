@@ -273,7 +273,7 @@ public abstract class SVExperimentManagerBase : MonoBehaviour, IUserBlobCallback
 	private void SetPollTimer()
 	{
 		// The setting is in minutes, default 30, so the timer starts at 1800 seconds.
-		pollTimer = (int)SVZRuntime.GetOrDefault(kPullRateKey, 30) * 60;
+		pollTimer = SVZRuntime.GetOrDefault(kPullRateKey, 30) * 60;
 	}
 
 	public void Update()

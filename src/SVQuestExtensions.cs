@@ -488,7 +488,7 @@ public static class SVQuestExtensions
         {
             t.dynamicTaskId = WellezoUtil.GetOrDefault(ht, QUEST_DYNAMIC_TASK_ID_KEY, string.Empty);
 			t.isDynamic = true;
-            t.type = (QuestTaskType)WellezoUtil.GetOrDefault(ht, QUEST_TASK_TYPE_KEY, (int)0);
+            t.type = (QuestTaskType)WellezoUtil.GetOrDefault(ht, QUEST_TASK_TYPE_KEY, 0);
             t.subtype = WellezoUtil.GetOrDefault(ht, QUEST_TASK_SUBTYPE_KEY, string.Empty);
             t.param = WellezoUtil.GetOrDefault(ht, QUEST_TASK_PARAM_KEY, string.Empty);
             t.param2 = WellezoUtil.GetOrDefault(ht, QUEST_TASK_PARAM_2_KEY, string.Empty);
@@ -496,7 +496,7 @@ public static class SVQuestExtensions
         }
         else
         {
-            t.type = (QuestTaskType)WellezoUtil.GetOrDefault(ht, QUEST_TASK_TYPE_KEY, (int)0);
+            t.type = (QuestTaskType)WellezoUtil.GetOrDefault(ht, QUEST_TASK_TYPE_KEY, 0);
             t.subtype = WellezoUtil.GetOrDefault(ht, QUEST_TASK_SUBTYPE_KEY, string.Empty);
             t.param = WellezoUtil.GetOrDefault(ht, QUEST_TASK_PARAM_KEY, string.Empty);
             t.param2 = WellezoUtil.GetOrDefault(ht, QUEST_TASK_PARAM_2_KEY, string.Empty);

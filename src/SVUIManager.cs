@@ -231,7 +231,7 @@ public class SVUIManager : MonoBehaviour {
 			// Forces the doober panel above tooltips (100) and toasters (101).
 			_dooberPanel.depth = DOOBER_DEPTH_OFFSET;
 			GameObject doober = (GameObject) Instantiate(dooberPrefab, new Vector3(0, 0, DOOBER_GLOBAL_Z_DEPTH), Quaternion.identity);
-			doober.name = "Doober_" + resourceName + "_" + ((int) amount).ToStringInvariant();
+			doober.name = "Doober_" + resourceName + "_" + amount.ToStringInvariant();
 
 			// Add follow target script, and set its target to the marker
 			SVUIFollowTarget followTarget = doober.GetComponent<SVUIFollowTarget>();
@@ -338,7 +338,7 @@ public class SVUIManager : MonoBehaviour {
 		if (packageAmount <= 0)
 			packageAmount = 1;
 
-		int numPackages = (int) (amount / packageAmount);
+		int numPackages = amount / packageAmount;
 		int remainder = amount % packageAmount;
 
 		// coin_rainbow is limited to 10 packages. With amount 50 and packageAmount 2 (25
@@ -346,7 +346,7 @@ public class SVUIManager : MonoBehaviour {
 		// 10 guarantees amount / 10 is at least 1.
 		if (resourceName == "coin_rainbow" && numPackages > 10) {
 			packageAmount = amount / 10;
-			numPackages = (int) (amount / packageAmount);
+			numPackages = amount / packageAmount;
 			remainder = amount % packageAmount;
 		}
 		// General cap. With amount 500, packageAmount 1 and maxDooberPackages 20, packageAmount
@@ -354,7 +354,7 @@ public class SVUIManager : MonoBehaviour {
 		// never yields 0.
 		if (numPackages > maxDooberPackages) {
 			packageAmount = amount / maxDooberPackages;
-			numPackages = (int) (amount / packageAmount);
+			numPackages = amount / packageAmount;
 			remainder = amount % packageAmount;
 		}
 
@@ -381,7 +381,7 @@ public class SVUIManager : MonoBehaviour {
 
 			// The remainder doober takes the index after the last full package, which keeps it
 			// silent under the fly-off rule.
-			CreateDooberForResource(resourceName, (int) remainder, position, uiOffset, grantImmediate, numPackages + index, allowMaxOverflow, numPackages, amount, isBoosted, overridePath);
+			CreateDooberForResource(resourceName, remainder, position, uiOffset, grantImmediate, numPackages + index, allowMaxOverflow, numPackages, amount, isBoosted, overridePath);
 		}
 	}
 
@@ -446,13 +446,13 @@ public class SVUIManager : MonoBehaviour {
 		if (packageAmount <= 0)
 			packageAmount = 1;
 
-		int numPackages = (int) (amount / packageAmount);
+		int numPackages = amount / packageAmount;
 		int remainder = amount % packageAmount;
 
 		// Cap the maximum number of doober packages
 		if (numPackages > maxDooberPackages) {
 			packageAmount = amount / maxDooberPackages;
-			numPackages = (int) (amount / packageAmount);
+			numPackages = amount / packageAmount;
 			remainder = amount % packageAmount;
 		}
 
