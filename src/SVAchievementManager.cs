@@ -202,8 +202,7 @@ public sealed class SVAchievementManager
 			// See if the achievement is even active for this situation.
 			if(protoAchievement.active != null)
 			{
-				bool returnValue = protoAchievement.active.EvaluateOrDefault(true);
-				if(!returnValue)
+				if(!protoAchievement.active.EvaluateOrDefault(true))
 				{
 					continue;
 				}

@@ -147,8 +147,7 @@ public class SVBlobIO : ISVLocalBlobStorageImmediate, ISVLocalBlobStorageCorouti
 				{
 					androidController.RequestPermissions(permissionArray, permissionsResult =>
                     {
-                        bool isOk1 = AndroidPermissionsHelper.ValidatePermissions(permissionsResult);
-                        if (isOk1)
+                        if (AndroidPermissionsHelper.ValidatePermissions(permissionsResult))
                         {
                             Log("SVBlobIO WRITE_EXTERNAL_STORAGE is granted!");
                             ioPermissionGranted = true;
@@ -623,9 +622,7 @@ public class SVBlobIO : ISVLocalBlobStorageImmediate, ISVLocalBlobStorageCorouti
 
 		// The cast assumes the JSON parser returns integer numbers as long; another numeric type
 		// would throw here.
-		long cash = (long)cashAsObject;
-
-		return cash;
+		return (long)cashAsObject;
 	}
 
 	/// <summary>
