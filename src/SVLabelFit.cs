@@ -8,8 +8,8 @@ using UnityEngine;
 public class   SVLabelFit : MonoBehaviour 
 {
     public      bool        ContinuousUpdate = false;
-    public      float       MaxWidth = 200;
-    public      float       MaxHeight = 100; 
+    public      float       MaxWidth = kDefaultMaxWidth;
+    public      float       MaxHeight = kDefaultMaxHeight; 
     public      float       DesiredFontSize = 60;
     private const  int         kMinFontSize    =   1;
     private const  int         kDefaultMaxWidth    =   200;

@@ -8,8 +8,8 @@ using UnityEngine;
 public class SVLabelFloatFit : MonoBehaviour 
 {
     public      bool        ContinuousUpdate = false;
-    public      float       MaxWidth = 200;
-    public      float       MaxHeight = 100; 
+    public      float       MaxWidth = kDefaultMaxWidth;
+    public      float       MaxHeight = kDefaultMaxHeight; 
     public      float       DesiredFontSize = 60;
     public      float       MinFontSize = 10;
     private     const  int         kDefaultMaxWidth    =   200;
