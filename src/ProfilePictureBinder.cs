@@ -30,9 +30,9 @@ public class ProfilePictureBinder : UIBinderBase {
 		if (_target == null)
 			_target = GetComponent<MaskedProfilePicture>();
 
-		Friend obj = GetPropertyValue<Friend>(stateProperty, -1);
+		Friend friend = GetPropertyValue<Friend>(stateProperty, -1);
 
-		if (obj != null && _target != null)
+		if (friend != null && _target != null)
 		{
 			// Clears the previous picture first so a reused tile does not keep the last friend's
 			// image.
@@ -40,14 +40,14 @@ public class ProfilePictureBinder : UIBinderBase {
 
 			// overrideCustomAvatar forces the real picture even when the friend uses a custom
 			// avatar.
-			bool customAvatar = obj.IsUsingCustomAvatar() && overrideCustomAvatar == false;
-			string fallback = obj.GetMappedDefaultPictureIcon();
+			bool customAvatar = friend.IsUsingCustomAvatar() && overrideCustomAvatar == false;
+			string fallback = friend.GetMappedDefaultPictureIcon();
 
-			_target.StartLoadPicture(obj.Picture, customAvatar);
+			_target.StartLoadPicture(friend.Picture, customAvatar);
 			_target.ShowDefault(fallback);
 			// Uses the friend's own setting, not the override, so the avatar background still
 			// shows when the override is on.
-			if (obj.IsUsingCustomAvatar())
+			if (friend.IsUsingCustomAvatar())
 			{
 				_target.SetBackgroundSprite("avatar_bg_01");
 			}

@@ -130,10 +130,10 @@ public class SVInitializerGraph {
     /// Coroutine dependencies are null when the dependency was given as a Type; skipping nulls
     /// keeps them out of the graph.
     /// </summary>
-    private void AddEdge(object obj,object dependency) {
-        if (dependency == null || obj == null)
+    private void AddEdge(object node,object dependency) {
+        if (dependency == null || node == null)
             return;
-        graph.AddEdge(obj, dependency);
+        graph.AddEdge(node, dependency);
     }
 
     /// <summary>

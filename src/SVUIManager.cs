@@ -1201,10 +1201,10 @@ public class SVUIManager : MonoBehaviour {
 			GameObject prefabObj = SVAssetManager.Load<GameObject>(slidePrefabs[slideIndex]);
 			if(prefabObj != null) {
 				// show slide
-				GameObject obj = NGUITools.AddChild(gameObject, prefabObj);
+				GameObject slide = NGUITools.AddChild(gameObject, prefabObj);
 
 				// let the slide manage the state of its intro sequence, so barks can be played and an exit event can be registered
-				IPhaseFinished firstTimeSequencePhase = obj.GetComponent<IPhaseFinished>();
+				IPhaseFinished firstTimeSequencePhase = slide.GetComponent<IPhaseFinished>();
 
 				bool sequenceFinished = false;
 				if(firstTimeSequencePhase != null) {
