@@ -103,7 +103,7 @@ public class ProtoSetting : ProtoData
 
     public static implicit operator ProtoExpression(ProtoSetting d)
     {
-        return d == null ? (ProtoExpression)null : d.expressionValue;
+        return d == null ? null : d.expressionValue;
     }
 
 	/// <summary>

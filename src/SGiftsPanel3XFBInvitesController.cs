@@ -107,6 +107,6 @@ public class SGiftsPanel3XFBInvitesController : GiftsPanel3XController
   {
     if (_panel.OnRequestSent == null)
       return;
-    _panel.OnRequestSent(false, (List<Friend>) null);
+    _panel.OnRequestSent(false, null);
   }
 }
