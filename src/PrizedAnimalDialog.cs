@@ -516,9 +516,9 @@ public class PrizedAnimalDialog : MonoBehaviour
         }
 
         BoxCollider collider = SVUIManager.Instance.AddFullScreenCollider(GetComponent<SVDialog>());
-        UIButtonMessage button2 = collider.gameObject.AddComponent<UIButtonMessage>();
-        button2.target = gameObject;
-        button2.functionName = "OnTapOutside";
+        UIButtonMessage tapOutsideMessage = collider.gameObject.AddComponent<UIButtonMessage>();
+        tapOutsideMessage.target = gameObject;
+        tapOutsideMessage.functionName = "OnTapOutside";
 
         if (ScrollGrid != null) 
 		{
@@ -727,9 +727,9 @@ public class PrizedAnimalDialog : MonoBehaviour
 
         if (ExploreUnlockedButton != null)
         {
-			UIButtonMessage button1 = ExploreUnlockedButton.gameObject.AddComponent<UIButtonMessage>();
-            button1.target = gameObject;
-            button1.functionName = "OnTapExplore";
+			UIButtonMessage exploreMessage = ExploreUnlockedButton.gameObject.AddComponent<UIButtonMessage>();
+            exploreMessage.target = gameObject;
+            exploreMessage.functionName = "OnTapExplore";
         }
         
 		PanCamera(true);

@@ -409,8 +409,7 @@ public class SVOopsManager : MonoBehaviour, IUserBlobCallbacks2
         {
             return null;
         }
-        string oopsString2 = oopsConfFromEOS.stringValue;
-        Dictionary<string, object> newOopsConf = Json.Deserialize(oopsString2) as Dictionary<string, object>;
+        Dictionary<string, object> newOopsConf = Json.Deserialize(oopsConfFromEOS.stringValue) as Dictionary<string, object>;
         if (newOopsConf != null)
         {
             // When the setting is valid JSON, both keys are always added. A key missing from the
