@@ -274,12 +274,12 @@ public class RuinBehavior : SVTouchBehavior, IUserBlobCallbacks2, IArtScheduleCa
             SetFader(IsExploring);
         }
     }
-    public void SetFader(bool flag)
+    public void SetFader(bool faded)
     {
         GeoFader fader = GetComponent<GeoFader>();
         if(fader != null)
         {
-            fader.isFaded = flag;
+            fader.isFaded = faded;
         }
     }
     private int _levelUnlock;

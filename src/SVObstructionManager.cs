@@ -862,9 +862,9 @@ public sealed class SVObstructionManager : MonoBehaviour {
     }
     else
     {
-      // Despite its name, this flag is true after the first name, and it decides when a separator
+      // This flag is true once a name has been written, and it decides when a separator
       // is written.
-      bool first = false;   
+      bool nameWritten = false;   
       // This starts at index 1 to skip None, whose zero value would match every input. Combined
       // values such as AllWater are also listed whenever all their bits are set.
       for (int i = 1, count = values.Length; i < count; ++i)
@@ -872,12 +872,12 @@ public sealed class SVObstructionManager : MonoBehaviour {
         var flag = (TerrainType)values.GetValue(i);
         if ((data & flag) == flag)
         {
-            if (first)
+            if (nameWritten)
             {
                 result += "|";
             }
             result += flag.ToString();
-            first = true;
+            nameWritten = true;
         }
       }
     }

@@ -102,9 +102,9 @@ public class SVUIFollowTarget : MonoBehaviour
 		}
 	}
 
-	public void SetContinuousUpdate(bool flag)
+	public void SetContinuousUpdate(bool continuousUpdate)
 	{
-		_continousUpdate = flag;	
+		_continousUpdate = continuousUpdate;	
 	}
 	
 	void LateUpdate()
