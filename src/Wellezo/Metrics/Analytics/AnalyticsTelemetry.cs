@@ -86,20 +86,20 @@ namespace Wellezo.Metrics.Analytics
 			{
 				// Subtracting the enum values orders keys by phase first, then by the three
 				// strings in turn.
-				int num = Phase - other.Phase;
-				if (num != 0)
+				int phaseOrder = Phase - other.Phase;
+				if (phaseOrder != 0)
 				{
-					return num;
+					return phaseOrder;
 				}
-				int num2 = UserData.CompareTo(other.UserData);
-				if (num2 != 0)
+				int userDataOrder = UserData.CompareTo(other.UserData);
+				if (userDataOrder != 0)
 				{
-					return num2;
+					return userDataOrder;
 				}
-				int num3 = EventName.CompareTo(other.EventName);
-				if (num3 != 0)
+				int eventNameOrder = EventName.CompareTo(other.EventName);
+				if (eventNameOrder != 0)
 				{
-					return num3;
+					return eventNameOrder;
 				}
 				return EventUserData.CompareTo(other.EventUserData);
 			}
@@ -168,20 +168,20 @@ namespace Wellezo.Metrics.Analytics
 
 			public int CompareTo(CodeFlowKey other)
 			{
-				int num = Phase - other.Phase;
-				if (num != 0)
+				int phaseOrder = Phase - other.Phase;
+				if (phaseOrder != 0)
 				{
-					return num;
+					return phaseOrder;
 				}
-				int num2 = UserData.CompareTo(other.UserData);
-				if (num2 != 0)
+				int userDataOrder = UserData.CompareTo(other.UserData);
+				if (userDataOrder != 0)
 				{
-					return num2;
+					return userDataOrder;
 				}
-				int num3 = CodeFlowName.CompareTo(other.CodeFlowName);
-				if (num3 != 0)
+				int codeFlowNameOrder = CodeFlowName.CompareTo(other.CodeFlowName);
+				if (codeFlowNameOrder != 0)
 				{
-					return num3;
+					return codeFlowNameOrder;
 				}
 				return CodeFlowUserData.CompareTo(other.CodeFlowUserData);
 			}
@@ -546,12 +546,12 @@ namespace Wellezo.Metrics.Analytics
 		/// </summary>
 		private void SendCodeFlow(CodeFlowKey key, CodeFlowRecords records)
 		{
-			int num = 0;
+			int totalCount = 0;
 			foreach (int value in records.Counts.Values)
 			{
-				num += value;
+				totalCount += value;
 			}
-			if (num == 0)
+			if (totalCount == 0)
 			{
 				return;
 			}
@@ -565,7 +565,7 @@ namespace Wellezo.Metrics.Analytics
 				{
 					logPerformanceBuilder.GamePhase = logPerformanceBuilder.GamePhase + "-" + codeFlowUserData;
 				}
-				logPerformanceBuilder.NumberOfSamples = num;
+				logPerformanceBuilder.NumberOfSamples = totalCount;
 				mSharedState.LogServiceFacade.StartBatch();
 				foreach (KeyValuePair<CodeFlowRecords.RecordKey, int> count in records.Counts)
 				{
@@ -580,7 +580,7 @@ namespace Wellezo.Metrics.Analytics
 			}
 			else
 			{
-				string numberOfSamples = WellezoConvert.ToStringInvariant(num);
+				string numberOfSamples = WellezoConvert.ToStringInvariant(totalCount);
 				string currentGamePhase = mSharedState.GetCurrentGamePhase(key.Phase, key.UserData);
 				// Empty user data is passed as null to the Taxonomy, so no empty parameter is
 				// sent.
@@ -592,13 +592,12 @@ namespace Wellezo.Metrics.Analytics
 				{
 					CodeFlowRecords.RecordKey key3 = count2.Key;
 					int value2 = count2.Value;
-					string text2 = key3.State.ToString();
+					string stateAndInfo = key3.State.ToString();
 					if (!string.IsNullOrEmpty(key3.Info))
 					{
-						text2 = text2 + "_" + key3.Info;
+						stateAndInfo = stateAndInfo + "_" + key3.Info;
 					}
-					string parameter = codeFlowName;
-					Taxonomy param = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters, parameter, currentGamePhase, text2, numberOfSamples, codeFlowUserData);
+					Taxonomy param = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters, codeFlowName, currentGamePhase, stateAndInfo, numberOfSamples, codeFlowUserData);
 					mSharedState.TrackServiceFacade.LogCount("code_flow", value2, param, mSharedState.SessionId);
 				}
 			}
@@ -619,10 +618,10 @@ namespace Wellezo.Metrics.Analytics
 			}
 			double sanitizedNumber;
 			int recordedEventBucketIndex = GetRecordedEventBucketIndex(duration, out sanitizedNumber);
-			ushort num = value.Buckets[recordedEventBucketIndex];
+			ushort bucketCount = value.Buckets[recordedEventBucketIndex];
 			// A bucket at the ushort limit would overflow to 0. Every bucket and total is halved
 			// first, which keeps the proportions between buckets while freeing room.
-			if (num == ushort.MaxValue)
+			if (bucketCount == ushort.MaxValue)
 			{
 				for (int i = 0; i < RecordedEventBucketSize; i++)
 				{
@@ -656,43 +655,42 @@ namespace Wellezo.Metrics.Analytics
 		/// </summary>
 		private void CalculateRecordedEventTimesAndSend(RecordedEventKey key, RecordedEventSamples eventSamples)
 		{
-			int num = 0;
-			float num2 = 0f;
+			int sampleCount = 0;
+			float totalTime = 0f;
 			for (int i = 0; i < RecordedEventBucketSize; i++)
 			{
-				int num3 = eventSamples.Buckets[i];
-				num += num3;
-				num2 += eventSamples.TotalPerBucket[i];
+				sampleCount += eventSamples.Buckets[i];
+				totalTime += eventSamples.TotalPerBucket[i];
 			}
-			if (num == 0)
+			if (sampleCount == 0)
 			{
 				return;
 			}
-			// Ranks are zero-based and truncated. For example, with num = 20 the ranks are p50 =
-			// 10, p90 = 18, p95 = 19 and p99 = 19.
-			int num4 = num / 2;
-			int num5 = num * 9 / 10;
-			int num6 = num * 95 / 100;
-			int num7 = num * 99 / 100;
-			int num8 = 0;
-			double num9 = -1.0;
-			double num10 = -1.0;
-			double num11 = -1.0;
-			double num12 = -1.0;
+			// Ranks are zero-based and truncated. For example, with sampleCount = 20 the ranks are
+			// p50 = 10, p90 = 18, p95 = 19 and p99 = 19.
+			int p50Rank = sampleCount / 2;
+			int p90Rank = sampleCount * 9 / 10;
+			int p95Rank = sampleCount * 95 / 100;
+			int p99Rank = sampleCount * 99 / 100;
+			int rankStart = 0;
+			double p50 = -1.0;
+			double p90 = -1.0;
+			double p95 = -1.0;
+			double p99 = -1.0;
 			// With one sample every rank is 0, so the only non-empty bucket gives all four
 			// percentiles.
-			if (num == 1)
+			if (sampleCount == 1)
 			{
 				for (int j = 0; j < RecordedEventBucketSize; j++)
 				{
-					int num13 = eventSamples.Buckets[j];
-					if (num13 != 0)
+					int bucketCount = eventSamples.Buckets[j];
+					if (bucketCount != 0)
 					{
-						double num14 = eventSamples.TotalPerBucket[j] / (float)num13;
-						num12 = num14;
-						num11 = num14;
-						num10 = num14;
-						num9 = num14;
+						double bucketMean = eventSamples.TotalPerBucket[j] / (float)bucketCount;
+						p99 = bucketMean;
+						p95 = bucketMean;
+						p90 = bucketMean;
+						p50 = bucketMean;
 						break;
 					}
 				}
@@ -701,92 +699,86 @@ namespace Wellezo.Metrics.Analytics
 			{
 				for (int k = 0; k < RecordedEventBucketSize; k++)
 				{
-					int num15 = eventSamples.Buckets[k];
-					int num16 = num8 + num15;
-					// The rank falls in bucket k when it lies in [num8, num16). Empty buckets
-					// never match, because then num8 equals num16, so the division by num15 never
-					// divides by zero.
-					if (num9 == -1.0 && num8 <= num4 && num4 < num16)
+					int bucketCount = eventSamples.Buckets[k];
+					int rankEnd = rankStart + bucketCount;
+					// The rank falls in bucket k when it lies in [rankStart, rankEnd). Empty buckets
+					// never match, because then rankStart equals rankEnd, so the division by
+					// bucketCount never divides by zero.
+					if (p50 == -1.0 && rankStart <= p50Rank && p50Rank < rankEnd)
 					{
-						num9 = eventSamples.TotalPerBucket[k] / (float)num15;
+						p50 = eventSamples.TotalPerBucket[k] / (float)bucketCount;
 					}
-					if (num10 == -1.0 && num8 <= num5 && num5 < num16)
+					if (p90 == -1.0 && rankStart <= p90Rank && p90Rank < rankEnd)
 					{
-						num10 = eventSamples.TotalPerBucket[k] / (float)num15;
+						p90 = eventSamples.TotalPerBucket[k] / (float)bucketCount;
 					}
-					if (num11 == -1.0 && num8 <= num6 && num6 < num16)
+					if (p95 == -1.0 && rankStart <= p95Rank && p95Rank < rankEnd)
 					{
-						num11 = eventSamples.TotalPerBucket[k] / (float)num15;
+						p95 = eventSamples.TotalPerBucket[k] / (float)bucketCount;
 					}
-					if (num12 == -1.0 && num8 <= num7 && num7 < num16)
+					if (p99 == -1.0 && rankStart <= p99Rank && p99Rank < rankEnd)
 					{
-						num12 = eventSamples.TotalPerBucket[k] / (float)num15;
+						p99 = eventSamples.TotalPerBucket[k] / (float)bucketCount;
 					}
-					num8 = num16;
+					rankStart = rankEnd;
 				}
 			}
-			int num17 = (int)(num2 / (float)num);
-			string text = key.EventName;
-			string text2 = key.EventUserData;
+			int average = (int)(totalTime / (float)sampleCount);
+			string eventName = key.EventName;
+			string eventUserData = key.EventUserData;
 			// The maximum is rounded to the nearest millisecond. It is the raw duration, not
 			// clamped to MaxRecordedEventTime.
-			int num18 = (int)((double)eventSamples.MaxTime + 0.5);
+			int maximum = (int)((double)eventSamples.MaxTime + 0.5);
 			if (mSharedState.LogServiceFacade != null)
 			{
 				LogPerformanceBuilder logPerformanceBuilder = new LogPerformanceBuilder();
 				mSharedState.FillBuilder(logPerformanceBuilder);
-				if (!string.IsNullOrEmpty(text2))
+				if (!string.IsNullOrEmpty(eventUserData))
 				{
-					logPerformanceBuilder.GamePhase = logPerformanceBuilder.GamePhase + "-" + text2;
+					logPerformanceBuilder.GamePhase = logPerformanceBuilder.GamePhase + "-" + eventUserData;
 				}
-				logPerformanceBuilder.NumberOfSamples = num;
+				logPerformanceBuilder.NumberOfSamples = sampleCount;
 				mSharedState.LogServiceFacade.StartBatch();
-				logPerformanceBuilder.Category = "event_" + text + "_average";
-				logPerformanceBuilder.FrameTime = num17;
+				logPerformanceBuilder.Category = "event_" + eventName + "_average";
+				logPerformanceBuilder.FrameTime = average;
 				mSharedState.LogServiceFacade.LogPerformance(logPerformanceBuilder);
-				logPerformanceBuilder.Category = "event_" + text + "_p50";
-				logPerformanceBuilder.FrameTime = num9;
+				logPerformanceBuilder.Category = "event_" + eventName + "_p50";
+				logPerformanceBuilder.FrameTime = p50;
 				mSharedState.LogServiceFacade.LogPerformance(logPerformanceBuilder);
-				logPerformanceBuilder.Category = "event_" + text + "_p90";
-				logPerformanceBuilder.FrameTime = num10;
+				logPerformanceBuilder.Category = "event_" + eventName + "_p90";
+				logPerformanceBuilder.FrameTime = p90;
 				mSharedState.LogServiceFacade.LogPerformance(logPerformanceBuilder);
-				logPerformanceBuilder.Category = "event_" + text + "_p95";
-				logPerformanceBuilder.FrameTime = num11;
+				logPerformanceBuilder.Category = "event_" + eventName + "_p95";
+				logPerformanceBuilder.FrameTime = p95;
 				mSharedState.LogServiceFacade.LogPerformance(logPerformanceBuilder);
-				logPerformanceBuilder.Category = "event_" + text + "_p99";
-				logPerformanceBuilder.FrameTime = num12;
+				logPerformanceBuilder.Category = "event_" + eventName + "_p99";
+				logPerformanceBuilder.FrameTime = p99;
 				mSharedState.LogServiceFacade.LogPerformance(logPerformanceBuilder);
-				logPerformanceBuilder.Category = "event_" + text + "_p100";
-				logPerformanceBuilder.FrameTime = num18;
+				logPerformanceBuilder.Category = "event_" + eventName + "_p100";
+				logPerformanceBuilder.FrameTime = maximum;
 				mSharedState.LogServiceFacade.LogPerformance(logPerformanceBuilder);
 				mSharedState.LogServiceFacade.EndBatch();
 			}
 			else
 			{
-				string numberOfSamples = WellezoConvert.ToStringInvariant(num);
+				string numberOfSamples = WellezoConvert.ToStringInvariant(sampleCount);
 				string currentGamePhase = mSharedState.GetCurrentGamePhase(key.Phase, key.UserData);
-				if (text2 == string.Empty)
+				if (eventUserData == string.Empty)
 				{
-					text2 = null;
+					eventUserData = null;
 				}
-				string parameter = text;
-				Taxonomy param = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters, parameter, currentGamePhase, "average", numberOfSamples, text2);
-				mSharedState.TrackServiceFacade.LogCount("event", num17, param, mSharedState.SessionId);
-				string parameter2 = text;
-				param = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters, parameter2, currentGamePhase, "p50", numberOfSamples, text2);
-				mSharedState.TrackServiceFacade.LogCount("event", (int)num9, param, mSharedState.SessionId);
-				string parameter3 = text;
-				param = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters, parameter3, currentGamePhase, "p90", numberOfSamples, text2);
-				mSharedState.TrackServiceFacade.LogCount("event", (int)num10, param, mSharedState.SessionId);
-				string parameter4 = text;
-				param = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters, parameter4, currentGamePhase, "p95", numberOfSamples, text2);
-				mSharedState.TrackServiceFacade.LogCount("event", (int)num11, param, mSharedState.SessionId);
-				string parameter5 = text;
-				param = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters, parameter5, currentGamePhase, "p99", numberOfSamples, text2);
-				mSharedState.TrackServiceFacade.LogCount("event", (int)num12, param, mSharedState.SessionId);
-				string parameter6 = text;
-				param = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters, parameter6, currentGamePhase, "p100", numberOfSamples, text2);
-				mSharedState.TrackServiceFacade.LogCount("event", num18, param, mSharedState.SessionId);
+				Taxonomy param = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters, eventName, currentGamePhase, "average", numberOfSamples, eventUserData);
+				mSharedState.TrackServiceFacade.LogCount("event", average, param, mSharedState.SessionId);
+				param = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters, eventName, currentGamePhase, "p50", numberOfSamples, eventUserData);
+				mSharedState.TrackServiceFacade.LogCount("event", (int)p50, param, mSharedState.SessionId);
+				param = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters, eventName, currentGamePhase, "p90", numberOfSamples, eventUserData);
+				mSharedState.TrackServiceFacade.LogCount("event", (int)p90, param, mSharedState.SessionId);
+				param = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters, eventName, currentGamePhase, "p95", numberOfSamples, eventUserData);
+				mSharedState.TrackServiceFacade.LogCount("event", (int)p95, param, mSharedState.SessionId);
+				param = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters, eventName, currentGamePhase, "p99", numberOfSamples, eventUserData);
+				mSharedState.TrackServiceFacade.LogCount("event", (int)p99, param, mSharedState.SessionId);
+				param = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters, eventName, currentGamePhase, "p100", numberOfSamples, eventUserData);
+				mSharedState.TrackServiceFacade.LogCount("event", maximum, param, mSharedState.SessionId);
 			}
 			for (int l = 0; l < RecordedEventBucketSize; l++)
 			{
@@ -837,7 +829,7 @@ namespace Wellezo.Metrics.Analytics
 		{
 			if (mBegunRecordedEvents.Count != 0)
 			{
-				List<KeyValuePair<RecordedEventId, InitialRecordedEvent>> list = null;
+				List<KeyValuePair<RecordedEventId, InitialRecordedEvent>> expiredEvents = null;
 				foreach (KeyValuePair<RecordedEventId, InitialRecordedEvent> mBegunRecordedEvent in mBegunRecordedEvents)
 				{
 					// The scan stops at the first entry that has not expired. This assumes that
@@ -846,20 +838,20 @@ namespace Wellezo.Metrics.Analytics
 					{
 						break;
 					}
-					if (list == null)
+					if (expiredEvents == null)
 					{
-						list = new List<KeyValuePair<RecordedEventId, InitialRecordedEvent>>();
+						expiredEvents = new List<KeyValuePair<RecordedEventId, InitialRecordedEvent>>();
 					}
 					// Expired entries are collected first and removed afterwards, because a
 					// SortedDictionary cannot be changed while it is being enumerated.
-					list.Add(mBegunRecordedEvent);
+					expiredEvents.Add(mBegunRecordedEvent);
 				}
-				if (list != null)
+				if (expiredEvents != null)
 				{
-					foreach (KeyValuePair<RecordedEventId, InitialRecordedEvent> item in list)
+					foreach (KeyValuePair<RecordedEventId, InitialRecordedEvent> expiredEvent in expiredEvents)
 					{
-						mBegunRecordedEvents.Remove(item.Key);
-						mHooks.RaiseDiscardedRecordedEvent(item.Value.Phase, item.Value.UserData, item.Value.EventName, item.Value.EventUserData);
+						mBegunRecordedEvents.Remove(expiredEvent.Key);
+						mHooks.RaiseDiscardedRecordedEvent(expiredEvent.Value.Phase, expiredEvent.Value.UserData, expiredEvent.Value.EventName, expiredEvent.Value.EventUserData);
 					}
 				}
 			}
@@ -867,33 +859,33 @@ namespace Wellezo.Metrics.Analytics
 			{
 				return;
 			}
-			List<KeyValuePair<CodeFlowId, InitialCodeFlow>> list2 = null;
+			List<KeyValuePair<CodeFlowId, InitialCodeFlow>> missingFlows = null;
 			foreach (KeyValuePair<CodeFlowId, InitialCodeFlow> mBegunCodeFlow in mBegunCodeFlows)
 			{
 				if (mBegunCodeFlow.Value.BeginTime.Add(MissingCodeFlowTimeSpan) > ElapsedTime)
 				{
 					break;
 				}
-				if (list2 == null)
+				if (missingFlows == null)
 				{
-					list2 = new List<KeyValuePair<CodeFlowId, InitialCodeFlow>>();
+					missingFlows = new List<KeyValuePair<CodeFlowId, InitialCodeFlow>>();
 				}
-				list2.Add(mBegunCodeFlow);
+				missingFlows.Add(mBegunCodeFlow);
 			}
-			if (list2 == null)
+			if (missingFlows == null)
 			{
 				return;
 			}
-			int num = 0;
-			foreach (KeyValuePair<CodeFlowId, InitialCodeFlow> item2 in list2)
+			int index = 0;
+			foreach (KeyValuePair<CodeFlowId, InitialCodeFlow> missingFlow in missingFlows)
 			{
-				mBegunCodeFlows.Remove(item2.Key);
+				mBegunCodeFlows.Remove(missingFlow.Key);
 				// Only the last missing flow in the batch may trigger a send, so the whole batch
 				// is counted before any flush.
-				bool canSend = num >= list2.Count - 1;
-				AddCodeFlow(new CodeFlowKey(item2.Value), CodeZaldeLin.Missing, null, canSend);
-				mHooks.RaiseMissingCodeFlow(item2.Value.Phase, item2.Value.UserData, item2.Value.CodeFlowName, item2.Value.CodeFlowUserData);
-				num++;
+				bool canSend = index >= missingFlows.Count - 1;
+				AddCodeFlow(new CodeFlowKey(missingFlow.Value), CodeZaldeLin.Missing, null, canSend);
+				mHooks.RaiseMissingCodeFlow(missingFlow.Value.Phase, missingFlow.Value.UserData, missingFlow.Value.CodeFlowName, missingFlow.Value.CodeFlowUserData);
+				index++;
 			}
 		}
 	}
