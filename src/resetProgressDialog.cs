@@ -30,7 +30,7 @@ public class ResetProgressDialog : MonoBehaviour
 
 	private bool resetRequested;
 
-	private string test;
+	private string resetWord;
 
 	private string NormalColor => (string)PelneVexDatabase.GetSetting("ResetProgressNormalColor");
 
@@ -46,37 +46,36 @@ public class ResetProgressDialog : MonoBehaviour
 		string boldColor = BoldColor;
 		// Kept in a field because Update and the click handler compare the typed input against
 		// this localized word, so it changes with the language.
-		test = ZLoc.T2("Dialogs", "ResetProgress_Reset");
-		string text = ZLoc.T2("Dialogs", "ResetProgress_OK");
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary.Add("color1", normalColor);
-		dictionary.Add("color2", boldColor);
-		dictionary.Add("reset", test);
-		dictionary.Add("ok", text);
-		Dictionary<string, object> parms = dictionary;
-		string text2 = ZLoc.T("Dialogs", "ResetProgress_Title", parms);
-		string text3 = ZLoc.T("Dialogs", "ResetProgress_Desc1", parms);
-		string text4 = ZLoc.T("Dialogs", "ResetProgress_Desc2", parms);
-		string text5 = ZLoc.T("Dialogs", "ResetProgress_Desc3", parms);
+		resetWord = ZLoc.T2("Dialogs", "ResetProgress_Reset");
+		string okText = ZLoc.T2("Dialogs", "ResetProgress_OK");
+		Dictionary<string, object> parms = new Dictionary<string, object>();
+		parms.Add("color1", normalColor);
+		parms.Add("color2", boldColor);
+		parms.Add("reset", resetWord);
+		parms.Add("ok", okText);
+		string title = ZLoc.T("Dialogs", "ResetProgress_Title", parms);
+		string desc1 = ZLoc.T("Dialogs", "ResetProgress_Desc1", parms);
+		string desc2 = ZLoc.T("Dialogs", "ResetProgress_Desc2", parms);
+		string desc3 = ZLoc.T("Dialogs", "ResetProgress_Desc3", parms);
 		if (TitleLabel != null)
 		{
-			TitleLabel.text = text2;
+			TitleLabel.text = title;
 		}
 		if (Desc1Label != null)
 		{
-			Desc1Label.text = text3;
+			Desc1Label.text = desc1;
 		}
 		if (Desc2Label != null)
 		{
-			Desc2Label.text = text4;
+			Desc2Label.text = desc2;
 		}
 		if (Desc3Label != null)
 		{
-			Desc3Label.text = text5;
+			Desc3Label.text = desc3;
 		}
 		if (OkLabel != null)
 		{
-			OkLabel.text = text;
+			OkLabel.text = okText;
 		}
 		if (Button != null)
 		{
@@ -119,7 +118,7 @@ public class ResetProgressDialog : MonoBehaviour
 		}
 		else if (Input != null)
 		{
-			if (Input.value == test)
+			if (Input.value == resetWord)
 			{
 				// The full reset is only flagged here and started on the next Update, not inside
 				// the click callback.
@@ -143,7 +142,7 @@ public class ResetProgressDialog : MonoBehaviour
 		{
 			// The button is enabled only while the input exactly equals one of the two accepted
 			// words; comparison is case-sensitive.
-			this.UIButton.isEnabled = (Input.value == test || Input.value == "LOCALIDRESET");
+			this.UIButton.isEnabled = (Input.value == resetWord || Input.value == "LOCALIDRESET");
 		}
 		// Cleared before the chain starts, so each click triggers the reset at most once.
 		if (resetRequested)
@@ -182,12 +181,11 @@ public class ResetProgressDialog : MonoBehaviour
 		{
 			// Logs out of every value in ZDKSNID without waiting for results, since the same no-op
 			// action is passed for success and failure.
-			ZDKSNID[] array = (ZDKSNID[])Enum.GetValues(typeof(ZDKSNID));
+			ZDKSNID[] externalNetworks = (ZDKSNID[])Enum.GetValues(typeof(ZDKSNID));
 			Action action = delegate
 			{
 			};
-			ZDKSNID[] array2 = array;
-			foreach (ZDKSNID externalNetwork in array2)
+			foreach (ZDKSNID externalNetwork in externalNetworks)
 			{
 				WellezoMiSocial.Logout(externalNetwork, action, action, false);
 			}
@@ -238,8 +236,7 @@ public class ResetProgressDialog : MonoBehaviour
 					});
 				}
 			};
-			ZDKSNID[] array = externalNetworks;
-			foreach (ZDKSNID externalNetwork in array)
+			foreach (ZDKSNID externalNetwork in externalNetworks)
 			{
 				WellezoMiSocial.Logout(externalNetwork, reportDone, reportDone, false);
 			}

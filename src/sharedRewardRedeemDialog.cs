@@ -50,14 +50,14 @@ public class SharedRewardRedeemDialog : MonoBehaviour
 			return;
 		}
 		// Item ids and amounts are joined with ';' in the same order, e.g. "a;b" and "5;2".
-		string text = earnedSharedRewards[0].ItemId;
-		string text2 = earnedSharedRewards[0].GetAmount().ToString();
+		string itemIds = earnedSharedRewards[0].ItemId;
+		string amounts = earnedSharedRewards[0].GetAmount().ToString();
 		for (int i = 1; i < earnedSharedRewards.Count; i++)
 		{
-			text = text + ";" + earnedSharedRewards[i].ItemId;
-			text2 = text2 + ";" + earnedSharedRewards[i].GetAmount();
+			itemIds = itemIds + ";" + earnedSharedRewards[i].ItemId;
+			amounts = amounts + ";" + earnedSharedRewards[i].GetAmount();
 		}
-		StatManager.Instance.TrackCount("game_actions", "social_dailybonus", "RedemptionDialog", "click", text, text2, 1);
+		StatManager.Instance.TrackCount("game_actions", "social_dailybonus", "RedemptionDialog", "click", itemIds, amounts, 1);
 		SpinGroup.SetActive(value: true);
 		RewardGroup.SetActive(value: false);
 		VilleRewardManager.Instance.RedeemAllSharedRewards(delegate(bool success)
