@@ -613,11 +613,11 @@ namespace Wellezo.Core.Net.UnityWebRequestImplementation
 		/// </summary>
 		private static NSURLError ParseiOSErrorCodeFromErrorString(string error)
 		{
-			var num = 0;
+			var errorCode = 0;
 			var errorParts = error.Split(new[]{','}, 2);
-			if (errorParts.Length >= 2 && int.TryParse(errorParts[0], out num))
+			if (errorParts.Length >= 2 && int.TryParse(errorParts[0], out errorCode))
 			{
-				return (NSURLError)num;
+				return (NSURLError)errorCode;
 			}
 			return NSURLError.NSURLErrorUnknown;
 		}

@@ -554,17 +554,17 @@ namespace Wellezo.Core.Net.WWWImplementation
             }
 
             // Transient network errors that normally would be encountered during development and testing.
-            NSURLError moniker = ParseiOSErrorCodeFromErrorString(error);
+            NSURLError nsError = ParseiOSErrorCodeFromErrorString(error);
             // Strings with no numeric code before a comma fall back to exact text matches for iOS
             // and prefix matches for Android.
-            if (moniker == NSURLError.NSURLErrorUnknown)
+            if (nsError == NSURLError.NSURLErrorUnknown)
             {
                 // Not an NSURLError code; fall back to the known error strings.
                 return error == ConnectionLost || error == SslHandshakeErrorIos
                     || error.StartsWith(SslHandshakeErrorAndroid1) || error.StartsWith(SslHandshakeErrorAndroid2);
             }
             
-            switch (moniker)
+            switch (nsError)
             {
                 // using this switch is safer because it doesn't mandate definition of a quantity of NSURLError codes which need covering
                 case NSURLError.NSURLErrorUserAuthenticationRequired:
@@ -593,15 +593,15 @@ namespace Wellezo.Core.Net.WWWImplementation
          */
         private static NSURLError ParseiOSErrorCodeFromErrorString(string error)
         {
-            int moniker = 0;
+            int errorCode = 0;
             // Splits at the first comma only, so a description containing commas stays whole in
             // the second token.
             string[] tokens = error.Split(new char[]{ ',' }, 2);
             // A string with no comma or a non-numeric first token gives NSURLErrorUnknown, which
             // callers treat as not a code.
-            if (tokens.Length >= 2 && int.TryParse(tokens[0], out moniker))
+            if (tokens.Length >= 2 && int.TryParse(tokens[0], out errorCode))
             {
-                return (NSURLError)moniker;
+                return (NSURLError)errorCode;
             }
             return NSURLError.NSURLErrorUnknown;
         }
@@ -614,8 +614,8 @@ namespace Wellezo.Core.Net.WWWImplementation
             }
 
             // Iff the native errors string is actually the native platform error code key (NSURLError on iOS).
-            NSURLError moniker = ParseiOSErrorCodeFromErrorString(request.error);
-            switch (moniker)
+            NSURLError nsError = ParseiOSErrorCodeFromErrorString(request.error);
+            switch (nsError)
             {
                 case NSURLError.NSURLErrorTimedOut:
                 return WebError.Timeout;
@@ -666,7 +666,7 @@ namespace Wellezo.Core.Net.WWWImplementation
                 default:
                 // Codes that parse but are not listed here are classified by sign: negative values
                 // are UnknownError, others fall through to string matching.
-                if (moniker != NSURLError.NSURLErrorUnknown && (int)moniker < 0)
+                if (nsError != NSURLError.NSURLErrorUnknown && (int)nsError < 0)
                 {
                     return WebError.UnknownError; // Fallback for error driven by NSURLError, but not otherwise covered.
                 }
