@@ -265,11 +265,11 @@ public class WeeklyChallengeEventV2_RatingsRewardViewModel : ViewModelBase
 			}
 		}
 
-		GameObject obj = GameObject.Instantiate(r) as GameObject;
-		obj.transform.parent = parent.transform;
-		obj.transform.localPosition = Vector3.zero;
-		obj.transform.localScale = Vector3.one;
-		WeeklyChallengeEventV2_RatingsRewardCellViewModel rewardViewModel = obj.GetComponent<WeeklyChallengeEventV2_RatingsRewardCellViewModel>();
+		GameObject cellObject = GameObject.Instantiate(r) as GameObject;
+		cellObject.transform.parent = parent.transform;
+		cellObject.transform.localPosition = Vector3.zero;
+		cellObject.transform.localScale = Vector3.one;
+		WeeklyChallengeEventV2_RatingsRewardCellViewModel rewardViewModel = cellObject.GetComponent<WeeklyChallengeEventV2_RatingsRewardCellViewModel>();
 		rewardViewModel.Initialize(this);
 
 		bool render = false;

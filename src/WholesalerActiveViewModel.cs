@@ -58,7 +58,7 @@ public class WholesalerActiveViewModel : WholesalerBaseViewModel
 		}
 	}
 
-	private void SocialHelpManager_HelpRequestsChanged(string obj)
+	private void SocialHelpManager_HelpRequestsChanged(string playerId)
 	{
 		NotifyPropertyChanged(NUM_REQUESTED_PROPERTY);
 	}

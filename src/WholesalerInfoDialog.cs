@@ -55,10 +55,10 @@ public class WholesalerInfoDialog : MonoBehaviour
     /// </summary>
     void CreateDooberFor(string resourceName, int amount, Vector3 position, float uiOffset, int index = 0)
     {
-        GameObject obj = SVUIManager.Instance.CreateDooberForResource(resourceName, amount, position, uiOffset, 0, false, null);
-        if (obj != null)
+        GameObject dooberObject = SVUIManager.Instance.CreateDooberForResource(resourceName, amount, position, uiOffset, 0, false, null);
+        if (dooberObject != null)
         {
-            SVDoober doober = obj.GetComponent<SVDoober>();
+            SVDoober doober = dooberObject.GetComponent<SVDoober>();
             if (doober != null)
             {
                 // Every pickup is moved to the gold slot and sized from its x scale, so the

@@ -66,7 +66,7 @@ public class WholesalerPickSpawner : MonoBehaviour {
         TimedOrderboard.CooldownEnded -= TimedOrderboard_OrderDismissedOrCollected;
     }
 
-    void SocialHelpManager_HelpRequestsChanged(string obj) {
+    void SocialHelpManager_HelpRequestsChanged(string playerId) {
         UpdateBadging();
     }
 

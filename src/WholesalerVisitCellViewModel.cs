@@ -146,7 +146,7 @@ public class WholesalerVisitCellViewModel : ViewModelBase
 		NotifyPropertyChanged(REQUEST_STATE);
 	}
 
-	private void SocialHelpManager_HelpRequestsChanged(string obj)
+	private void SocialHelpManager_HelpRequestsChanged(string playerId)
 	{
 		NotifyAllPropertiesChanged();
 	}
