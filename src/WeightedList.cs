@@ -136,7 +136,7 @@ public class WeightedList<T>
 				// Using <= means that among equal lowest weights, the last one in the list wins.
 				if (entry._weight <= chosenweight) {
 					entryMatch = entry;
-					chosenweight = (float)entry._weight;
+					chosenweight = entry._weight;
 				}
 			}
 		}

@@ -179,7 +179,7 @@ public class XPromoBrandedHudProp : SVTouchBehavior
 
 			// Offset uses the unscaled height of 100, so the image sits half a box above its
 			// anchor.
-			theTexture.transform.localPosition = new Vector3(0.0f, (float)imgAdjustedHeight/2);
+			theTexture.transform.localPosition = new Vector3(0.0f, imgAdjustedHeight/2);
 			// Fits the image into a 100x100 box keeping aspect: a 200x100 texture gives 100x50, a
 			// 100x200 gives 200x100, widening rather than shrinking tall images.
 			if (textureWidth > textureHeight)

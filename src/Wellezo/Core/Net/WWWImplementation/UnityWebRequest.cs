@@ -421,7 +421,7 @@ namespace Wellezo.Core.Net.WWWImplementation
                         // Non-string data is serialized back to JSON so text always holds the
                         // payload as a JSON string; string data is used as is to avoid quoting it
                         // twice.
-                        text = (string)Json.Serialize(dataObject);
+                        text = Json.Serialize(dataObject);
                     }
                 }
                 else
