@@ -509,19 +509,19 @@ namespace Wellezo.Metrics.Analytics
 
 		private void AddCodeFlow(CodeFlowKey key, CodeZaldeLin state, string codeFlowInfo, bool canSend = true)
 		{
-			CodeFlowRecords value;
-			if (!mCodeFlowCounts.TryGetValue(key, out value))
+			CodeFlowRecords records;
+			if (!mCodeFlowCounts.TryGetValue(key, out records))
 			{
-				value = new CodeFlowRecords();
-				mCodeFlowCounts.Add(key, value);
+				records = new CodeFlowRecords();
+				mCodeFlowCounts.Add(key, records);
 			}
-			CodeFlowRecords.RecordKey key2 = new CodeFlowRecords.RecordKey(state, codeFlowInfo);
-			int value2;
-			// If the key is absent, TryGetValue leaves value2 at 0, so the first occurrence stores
+			CodeFlowRecords.RecordKey recordKey = new CodeFlowRecords.RecordKey(state, codeFlowInfo);
+			int count;
+			// If the key is absent, TryGetValue leaves count at 0, so the first occurrence stores
 			// 1.
-			value.Counts.TryGetValue(key2, out value2);
-			value2++;
-			value.Counts[key2] = value2;
+			records.Counts.TryGetValue(recordKey, out count);
+			count++;
+			records.Counts[recordKey] = count;
 			TimeSpan timeSpan = TimeSpan.FromSeconds(SendCodeFlowEveryTimeSpan.TotalSeconds * (double)CurrentSentCodeFlowLimiter);
 			if (canSend && mLastTimeSentCodeFlowUtc.Add(timeSpan) <= mSharedState.UtcNow)
 			{
@@ -567,13 +567,13 @@ namespace Wellezo.Metrics.Analytics
 				}
 				logPerformanceBuilder.NumberOfSamples = totalCount;
 				mSharedState.LogServiceFacade.StartBatch();
-				foreach (KeyValuePair<CodeFlowRecords.RecordKey, int> count in records.Counts)
+				foreach (KeyValuePair<CodeFlowRecords.RecordKey, int> entry in records.Counts)
 				{
-					CodeFlowRecords.RecordKey key2 = count.Key;
-					int value = count.Value;
-					string text = "_" + key2.State + "_";
-					logPerformanceBuilder.Category = "codeFlow_" + codeFlowName + text + key2.Info;
-					logPerformanceBuilder.FrameTime = value;
+					CodeFlowRecords.RecordKey recordKey = entry.Key;
+					int count = entry.Value;
+					string text = "_" + recordKey.State + "_";
+					logPerformanceBuilder.Category = "codeFlow_" + codeFlowName + text + recordKey.Info;
+					logPerformanceBuilder.FrameTime = count;
 					mSharedState.LogServiceFacade.LogPerformance(logPerformanceBuilder);
 				}
 				mSharedState.LogServiceFacade.EndBatch();
@@ -588,17 +588,17 @@ namespace Wellezo.Metrics.Analytics
 				{
 					codeFlowUserData = null;
 				}
-				foreach (KeyValuePair<CodeFlowRecords.RecordKey, int> count2 in records.Counts)
+				foreach (KeyValuePair<CodeFlowRecords.RecordKey, int> entry in records.Counts)
 				{
-					CodeFlowRecords.RecordKey key3 = count2.Key;
-					int value2 = count2.Value;
-					string stateAndInfo = key3.State.ToString();
-					if (!string.IsNullOrEmpty(key3.Info))
+					CodeFlowRecords.RecordKey recordKey = entry.Key;
+					int count = entry.Value;
+					string stateAndInfo = recordKey.State.ToString();
+					if (!string.IsNullOrEmpty(recordKey.Info))
 					{
-						stateAndInfo = stateAndInfo + "_" + key3.Info;
+						stateAndInfo = stateAndInfo + "_" + recordKey.Info;
 					}
 					Taxonomy param = new Taxonomy(Taxonomy.ParamEnforcer.UseNamedParameters, codeFlowName, currentGamePhase, stateAndInfo, numberOfSamples, codeFlowUserData);
-					mSharedState.TrackServiceFacade.LogCount("code_flow", value2, param, mSharedState.SessionId);
+					mSharedState.TrackServiceFacade.LogCount("code_flow", count, param, mSharedState.SessionId);
 				}
 			}
 			records.Counts.Clear();
@@ -606,31 +606,31 @@ namespace Wellezo.Metrics.Analytics
 
 		private void AddRecordedEvent(RecordedEventKey key, double duration)
 		{
-			RecordedEventSamples value;
-			if (!mRecordedEventSamples.TryGetValue(key, out value))
+			RecordedEventSamples samples;
+			if (!mRecordedEventSamples.TryGetValue(key, out samples))
 			{
-				value = new RecordedEventSamples(RecordedEventBucketSize);
-				mRecordedEventSamples.Add(key, value);
+				samples = new RecordedEventSamples(RecordedEventBucketSize);
+				mRecordedEventSamples.Add(key, samples);
 			}
-			if (duration > (double)value.MaxTime)
+			if (duration > (double)samples.MaxTime)
 			{
-				value.MaxTime = (float)duration;
+				samples.MaxTime = (float)duration;
 			}
 			double sanitizedNumber;
 			int recordedEventBucketIndex = GetRecordedEventBucketIndex(duration, out sanitizedNumber);
-			ushort bucketCount = value.Buckets[recordedEventBucketIndex];
+			ushort bucketCount = samples.Buckets[recordedEventBucketIndex];
 			// A bucket at the ushort limit would overflow to 0. Every bucket and total is halved
 			// first, which keeps the proportions between buckets while freeing room.
 			if (bucketCount == ushort.MaxValue)
 			{
 				for (int i = 0; i < RecordedEventBucketSize; i++)
 				{
-					value.Buckets[i] = (ushort)(value.Buckets[i] >> 1);
-					value.TotalPerBucket[i] /= 2f;
+					samples.Buckets[i] = (ushort)(samples.Buckets[i] >> 1);
+					samples.TotalPerBucket[i] /= 2f;
 				}
 			}
-			value.Buckets[recordedEventBucketIndex]++;
-			value.TotalPerBucket[recordedEventBucketIndex] += (float)duration;
+			samples.Buckets[recordedEventBucketIndex]++;
+			samples.TotalPerBucket[recordedEventBucketIndex] += (float)duration;
 			TimeSpan timeSpan = TimeSpan.FromSeconds(SendRecordedEventEveryTimeSpan.TotalSeconds * (double)CurrentSentRecordedEventLimiter);
 			if (mLastTimeSentRecordedEventUtc.Add(timeSpan) <= mSharedState.UtcNow)
 			{
