@@ -533,9 +533,9 @@ namespace Wellezo.Metrics.Analytics
 
 		private void SendCodeFlows()
 		{
-			foreach (KeyValuePair<CodeFlowKey, CodeFlowRecords> mCodeFlowCount in mCodeFlowCounts)
+			foreach (KeyValuePair<CodeFlowKey, CodeFlowRecords> entry in mCodeFlowCounts)
 			{
-				SendCodeFlow(mCodeFlowCount.Key, mCodeFlowCount.Value);
+				SendCodeFlow(entry.Key, entry.Value);
 			}
 			mCodeFlowCounts.Clear();
 		}
@@ -642,9 +642,9 @@ namespace Wellezo.Metrics.Analytics
 
 		private void CalculateRecordedEventsAndSend()
 		{
-			foreach (KeyValuePair<RecordedEventKey, RecordedEventSamples> mRecordedEventSample in mRecordedEventSamples)
+			foreach (KeyValuePair<RecordedEventKey, RecordedEventSamples> entry in mRecordedEventSamples)
 			{
-				CalculateRecordedEventTimesAndSend(mRecordedEventSample.Key, mRecordedEventSample.Value);
+				CalculateRecordedEventTimesAndSend(entry.Key, entry.Value);
 			}
 		}
 
@@ -830,11 +830,11 @@ namespace Wellezo.Metrics.Analytics
 			if (mBegunRecordedEvents.Count != 0)
 			{
 				List<KeyValuePair<RecordedEventId, InitialRecordedEvent>> expiredEvents = null;
-				foreach (KeyValuePair<RecordedEventId, InitialRecordedEvent> mBegunRecordedEvent in mBegunRecordedEvents)
+				foreach (KeyValuePair<RecordedEventId, InitialRecordedEvent> begunEvent in mBegunRecordedEvents)
 				{
 					// The scan stops at the first entry that has not expired. This assumes that
 					// ascending id order matches begin order, which holds until an id wraps.
-					if (mBegunRecordedEvent.Value.BeginTime.Add(DiscardRecordedEventTimeSpan) > ElapsedTime)
+					if (begunEvent.Value.BeginTime.Add(DiscardRecordedEventTimeSpan) > ElapsedTime)
 					{
 						break;
 					}
@@ -844,7 +844,7 @@ namespace Wellezo.Metrics.Analytics
 					}
 					// Expired entries are collected first and removed afterwards, because a
 					// SortedDictionary cannot be changed while it is being enumerated.
-					expiredEvents.Add(mBegunRecordedEvent);
+					expiredEvents.Add(begunEvent);
 				}
 				if (expiredEvents != null)
 				{
@@ -860,9 +860,9 @@ namespace Wellezo.Metrics.Analytics
 				return;
 			}
 			List<KeyValuePair<CodeFlowId, InitialCodeFlow>> missingFlows = null;
-			foreach (KeyValuePair<CodeFlowId, InitialCodeFlow> mBegunCodeFlow in mBegunCodeFlows)
+			foreach (KeyValuePair<CodeFlowId, InitialCodeFlow> begunFlow in mBegunCodeFlows)
 			{
-				if (mBegunCodeFlow.Value.BeginTime.Add(MissingCodeFlowTimeSpan) > ElapsedTime)
+				if (begunFlow.Value.BeginTime.Add(MissingCodeFlowTimeSpan) > ElapsedTime)
 				{
 					break;
 				}
@@ -870,7 +870,7 @@ namespace Wellezo.Metrics.Analytics
 				{
 					missingFlows = new List<KeyValuePair<CodeFlowId, InitialCodeFlow>>();
 				}
-				missingFlows.Add(mBegunCodeFlow);
+				missingFlows.Add(begunFlow);
 			}
 			if (missingFlows == null)
 			{
