@@ -230,9 +230,9 @@ public class GiftRequestsPanel : MonoBehaviour
 		UpdatedSendButton();
 		// The timeout is a runtime setting in seconds, default 60; the scheduler takes
 		// milliseconds, so 60 becomes 60000.
-		int num = SVZRuntime.GetOrDefault("GiftRequestsPanelSendTimeoutSeconds", 60);
-		sendTimeoutSchedulerProcess = SchedulerManager.Instance.Scheduler().CancellableOneTimeCallbackRelative(1000 * num, OnSendTimeout);
-		StatManager.Instance.TrackSocialGifting("gift_send", "click_send", string.Empty + num);
+		int sendTimeoutSeconds = SVZRuntime.GetOrDefault("GiftRequestsPanelSendTimeoutSeconds", 60);
+		sendTimeoutSchedulerProcess = SchedulerManager.Instance.Scheduler().CancellableOneTimeCallbackRelative(1000 * sendTimeoutSeconds, OnSendTimeout);
+		StatManager.Instance.TrackSocialGifting("gift_send", "click_send", string.Empty + sendTimeoutSeconds);
 		sendStartedTimestamp = SVTime.CurrentUnix();
 		_giftingManager.SendGifts(checkedFBIDs, delegate(bool success, List<string> fbids)
 		{
@@ -398,31 +398,31 @@ public class GiftRequestsPanel : MonoBehaviour
 
 	private void UpdatedSendButton()
 	{
-		bool flag = false;
-		bool flag2 = false;
+		bool anyChecked = false;
+		bool anyUnchecked = false;
 		foreach (FriendCell _friendCell in _friendCells)
 		{
 			if (!(_friendCell == null) && !(_friendCell.GiftingCheckBox == null))
 			{
 				if (_friendCell.GiftingCheckBox.value)
 				{
-					flag = true;
+					anyChecked = true;
 				}
 				else
 				{
-					flag2 = true;
+					anyUnchecked = true;
 				}
 			}
 		}
-		AcceptButton.isEnabled = (flag && !_waitingForSend);
-		DeleteButton.isEnabled = flag;
+		AcceptButton.isEnabled = (anyChecked && !_waitingForSend);
+		DeleteButton.isEnabled = anyChecked;
 		if (SelectAllButton != null && SelectAllButton.gameObject != null)
 		{
-			SelectAllButton.gameObject.SetActive(flag2);
+			SelectAllButton.gameObject.SetActive(anyUnchecked);
 		}
 		if (DeselectAllButton != null && DeselectAllButton.gameObject != null)
 		{
-			DeselectAllButton.gameObject.SetActive(!flag2);
+			DeselectAllButton.gameObject.SetActive(!anyUnchecked);
 		}
 	}
 }
