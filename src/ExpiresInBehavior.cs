@@ -208,8 +208,8 @@ public class ExpiresInBehavior : SVTouchBehavior, IUserBlobCallbacks2
 
         if ( OnExpiredDialog != null )
         {
-            GameObject obj = SVUIManager.Instance.OpenDialog(OnExpiredDialog);
-            ExpiredDialog expired = obj.GetComponent<ExpiredDialog>();
+            GameObject dialogObject = SVUIManager.Instance.OpenDialog(OnExpiredDialog);
+            ExpiredDialog expired = dialogObject.GetComponent<ExpiredDialog>();
             if( null != expired && null != _millStage )
             {
                 expired.Initialize( null, _millStage.ProtoId );

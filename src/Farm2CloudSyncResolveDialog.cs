@@ -455,11 +455,11 @@ public class Farm2CloudSyncResolveDialog : MonoBehaviour, IHardwareBackButtonHan
 		xpBetweenLevels = (curLevel != null && nextLevel != null) ? (nextLevel.xpRequirement - curLevel.xpRequirement) : 0;
 	}
 
-	private string ColorizeDiff(long v1, long v2, object obj)
+	private string ColorizeDiff(long v1, long v2, object shownValue)
 	{
 		var diff = v1 - v2;
 		// The NGUI colour tag is only added when v1 is strictly larger; an equal or lower value
 		// stays uncoloured.
-		return diff > 0 ? "[00AF00]" + obj : obj.ToStringInvariant();
+		return diff > 0 ? "[00AF00]" + shownValue : shownValue.ToStringInvariant();
 	}
 }

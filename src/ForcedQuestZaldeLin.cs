@@ -731,8 +731,8 @@ public class ForceGameBoardFlow : IGestureListener
 	/// </summary>
 	private bool isHoverEnd(SVGestureEvent g){
 		if(g is SVFingerHoverEvent && (g as SVFingerHoverEvent).hoverPhase == HoverPhase.Exit){
-			GameObject obj = (g as SVFingerHoverEvent).eventSource.Selection;
-			if(obj!=null)return GameActionUtils.isValidPath(obj, ForcedQuestZaldeLin.validElement);
+			GameObject selection = (g as SVFingerHoverEvent).eventSource.Selection;
+			if(selection!=null)return GameActionUtils.isValidPath(selection, ForcedQuestZaldeLin.validElement);
 			else return true;
 		}
 		return false;

@@ -34,11 +34,11 @@ public class ForwardEventsBinder : UIBinderBase
 			_eventForwarder = GetComponent<UIForwardEvents>();
 		}
 
-		GameObject obj = GetPropertyValue<GameObject>(targetProperty);
+		GameObject target = GetPropertyValue<GameObject>(targetProperty);
 		// A null property value keeps the previous target rather than clearing it.
-		if (obj != null && _eventForwarder != null )
+		if (target != null && _eventForwarder != null )
 		{
-			_eventForwarder.target = obj;
+			_eventForwarder.target = target;
 		}
 	}
 } // class ForwardEventsBinder

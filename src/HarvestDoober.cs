@@ -235,8 +235,8 @@ public class HarvestDoober : MonoBehaviour
 		// safeguard
 		if (doober == null)
 		{
-			GameObject obj = SVUIManager.Instance.CreateUIElement(null);
-			doober = obj.AddComponent<HarvestDoober>();
+			GameObject uiElement = SVUIManager.Instance.CreateUIElement(null);
+			doober = uiElement.AddComponent<HarvestDoober>();
 		}
 
 		// Start and target are both pinned to z = 1 on the doober layer.

@@ -83,10 +83,10 @@ public class ItemNotifyDialog : MonoBehaviour
         ItemNotifyDialog notifyDlg = null;
         if (!string.IsNullOrEmpty(item.customNotifyPrefab))
         {
-            GameObject obj = SVUIManager.Instance.OpenDialogByName(item.customNotifyPrefab);
-            if (obj != null)
+            GameObject dialogObject = SVUIManager.Instance.OpenDialogByName(item.customNotifyPrefab);
+            if (dialogObject != null)
             {
-                notifyDlg = obj.GetComponent<ItemNotifyDialog>();
+                notifyDlg = dialogObject.GetComponent<ItemNotifyDialog>();
             }
         }
 

@@ -210,9 +210,9 @@ public class LandExpansionObstacles
 			return 0;
     	}
     	int count = 0;
-    	foreach (int num in obstacles.Values)
+    	foreach (int obstacleCount in obstacles.Values)
     	{
-    		count += num;
+    		count += obstacleCount;
     	}
     	return count;
     }
