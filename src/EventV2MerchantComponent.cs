@@ -437,7 +437,7 @@ public class EventV2MerchantComponent : MerchantManagerComponent, IUserBlobCallb
         
         // Each eventPointsToVMedianRatio points raises the median by 1, capped at vMedian; for
         // example 5000 points with a ratio of 100 gives 50. A ratio of 0 would divide by zero.
-        int totalThresholds = (int)totalPoints / eventPointsToVMedianRatio;
+        int totalThresholds = totalPoints / eventPointsToVMedianRatio;
         int median = Math.Min(totalThresholds, vMedian);
         // The cap is the smaller of the stack cap and a percentage of barn space; for example a
         // 200-item barn at 25% gives 50.

@@ -15,7 +15,7 @@ public class EventV2_GEM_ProgressTaskViewModel : ViewModelBase
 
 	public int getTaskProgress
 	{
-		get { return _task != null ? (int)_task.runtimeProgress : 0; }
+		get { return _task != null ? _task.runtimeProgress : 0; }
 	}
 
 	public int getTaskAmount

@@ -44,7 +44,7 @@ public class GameOfChanceCreditCellViewModel : ViewModelBase
 			// Only the first entry of the price dictionary is shown; a pack priced in several
 			// items shows one amount.
 			foreach(KeyValuePair<string, int> item in _package.price){
-				return (int)item.Value;
+				return item.Value;
 			}
 			return 0;
 		}

@@ -117,7 +117,7 @@ public class GameOfChanceGameSlotViewModel : ViewModelBase
 			// Only the first cost entry is shown, matching getPurchaseItem and the loop in
 			// OnOutOfCurrencyClicked when the cost has one entry.
 			foreach(KeyValuePair<string, int> kvp in _purchaseCost){
-				return (int)kvp.Value;
+				return kvp.Value;
 			}
 			return 0;
 		}

@@ -138,8 +138,8 @@ public class GrayscaleEffect : MonoBehaviour
 			// The new fade replaces any running one and always starts from the current Amount.
 			ge._Tweener.Reset();
 			ge._Tweener.Custom(ge.gameObject, target, time,
-			                           (g, t) => (float)ge.Amount,
-			                           (g, f, t, e, r) => { if (ge != null) ge.Amount = (float)e((float)f, (float)t, r); },
+			                           (g, t) => ge.Amount,
+			                           (g, f, t, e, r) => { if (ge != null) ge.Amount = e((float)f, (float)t, r); },
 			                           Ease.EaseOutExpo);
 		}
 	}

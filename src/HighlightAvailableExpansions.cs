@@ -333,7 +333,7 @@ public class HighlightAvailableExpansions : MonoBehaviour
         var ray = new Ray(pos + new Vector3(0, 500, 0), Vector3.down);
         var landHits =
             Physics.RaycastAll(ray, Mathf.Infinity,
-                (int)((1 << LayerMask.NameToLayer("Interactive"))));
+                1 << LayerMask.NameToLayer("Interactive"));
         if (landHits.Count() > 0)
         {
             // RaycastAll does not order its hits, so the first hit is not guaranteed to be the

@@ -31,12 +31,12 @@ public class IconLoadableAnim : MonoBehaviour
 		MeshFilter tempMeshFilter = iconLocation.GetComponent<MeshFilter>();
 		// The sprite is still drawn by the UI, and this object's own mesh is removed so it does
 		// not also show up in the 3D world.
-		if ((bool)tempMeshFilter)
+		if (tempMeshFilter)
 		{
 			Destroy(tempMeshFilter);
 		}
 		MeshRenderer tempMeshRenderer = iconLocation.GetComponent<MeshRenderer>();
-		if ((bool)tempMeshRenderer)
+		if (tempMeshRenderer)
 		{
 			Destroy(tempMeshRenderer);
 		}

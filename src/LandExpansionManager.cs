@@ -321,10 +321,10 @@ public sealed class LandExpansionManager : MonoBehaviour, IGestureListener, IUse
 
         // Sentinels for the min/max scan. With no plots at all, the edges end up as 100000 *
         // _cellsPerTile for the minimum and -99999 * _cellsPerTile for the maximum.
-        int mnx = (int)(100000);
-        int mxx = (int)(-100000);
-        int mny = (int)(100000);
-        int mxy = (int)(-100000);
+        int mnx = 100000;
+        int mxx = -100000;
+        int mny = 100000;
+        int mxy = -100000;
 
         foreach (KeyValuePair<string, object> item in _expansionData)
         {

@@ -62,7 +62,7 @@ public class LandExpansionObstacles
     	float sum = 0;
     	foreach(int cost in costs)
     	{
-    		sum += (int) cost;
+    		sum += cost;
     	}
     	float avg = sum / costs.Count;
     	float v = 0;
