@@ -124,7 +124,7 @@ public class FTUENotifDialog : MonoBehaviour, IHardwareBackButtonHandler
 		if (proto.isTemp && !proto.limitedTimeDuration.IsNullOrEmpty())
 		{
 			var durationInSec = proto.limitedTimeDuration.EvaluateOrDefault(0);
-			var days = (int)durationInSec / (24 * 60 * 60);
+			var days = durationInSec / SVTime.SECONDS_PER_DAY;
 			Instance.SetText(locPackage, locKey, "daysCount", days.ToString());
 		}
 	}

@@ -30,7 +30,7 @@ public class FastFinish_ReadyIn_ExpiresIn : FastFinish
 
             // At a day or more only the largest unit is shown; under a day two units are shown,
             // e.g. 3725 seconds gives hours and minutes.
-            int maxComponents = (secondsLeft >= 86400L) ? 1 : 2;
+            int maxComponents = (secondsLeft >= SVTime.SECONDS_PER_DAY) ? 1 : 2;
             // The key "timeToLive" must match the placeholder in the body text, and it is
             // refreshed on every widget update.
             _bodyTextReplacements ["timeToLive"] = SVTime.SecondsAsFormattedString ((int) secondsLeft, maxComponents, "dhms%");

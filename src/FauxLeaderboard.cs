@@ -408,7 +408,7 @@ public class FauxLeaderboard : PeriodicLeaderboard
 		if (nextMember != null)
 		{
 			//this done conservatively- it just tries to take 50 samples of the curve then returns the first positive value.
-			float sampleInterval = (float)(EndTimestamp - SVTime.CurrentUnix()) / (float)_fauxData.durationSeconds / 50.0f; //num passing samples
+			float sampleInterval = (float)(EndTimestamp - SVTime.CurrentUnix()) / (float)_fauxData.durationSeconds / kNumPassingSamples; //num passing samples
 
 			float timeToSample = GetTValue(SVTime.CurrentUnix());
 
