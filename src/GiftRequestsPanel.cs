@@ -138,9 +138,9 @@ public class GiftRequestsPanel : MonoBehaviour
 			DescriptionLabel.text = ZLoc.T2("Dialogs", "FriendsGiftRequest_desc", "friendName", fromName, "count", _requests.Count - 1, "others", ZLoc.TK("Dialogs", "FriendsGiftRequest_desc_Other", string.Empty, _requests.Count - 1));
 		}
 		_friendCells = new List<FriendCell>();
-		foreach (FacebookGiftingManager.Gift _request in _requests)
+		foreach (FacebookGiftingManager.Gift request in _requests)
 		{
-			Friend friendByFBId = _giftingManager.GetFriend(_request.fromId);
+			Friend friendByFBId = _giftingManager.GetFriend(request.fromId);
 			// Requests from senders not in the friend list get no cell, and Send and Delete skip
 			// them too.
 			if (friendByFBId == null)
@@ -181,11 +181,11 @@ public class GiftRequestsPanel : MonoBehaviour
 
 	private FriendCell FindFriendCell(string fbid)
 	{
-		foreach (FriendCell _friendCell in _friendCells)
+		foreach (FriendCell friendCell in _friendCells)
 		{
-			if (_friendCell.Friend.UserId == fbid)
+			if (friendCell.Friend.UserId == fbid)
 			{
-				return _friendCell;
+				return friendCell;
 			}
 		}
 		return null;
@@ -205,21 +205,21 @@ public class GiftRequestsPanel : MonoBehaviour
 			SVDebugLog.SplunkLogDynamicSampled("GiftRequestsPanel.OnClickSend sendTimeoutSchedulerProcess!=null, killed", string.Empty, string.Empty, SVDebugLog.SplunkSampleId.GiftRequestPanel_OnClickSend_TimeoutRunning);
 		}
 		List<string> checkedFBIDs = new List<string>();
-		List<FacebookGiftingManager.Gift> list = new List<FacebookGiftingManager.Gift>();
-		foreach (FacebookGiftingManager.Gift _request in _requests)
+		List<FacebookGiftingManager.Gift> uncheckedRequests = new List<FacebookGiftingManager.Gift>();
+		foreach (FacebookGiftingManager.Gift request in _requests)
 		{
-			FriendCell friendCell = FindFriendCell(_request.fromId);
+			FriendCell friendCell = FindFriendCell(request.fromId);
 			if (friendCell == null)
 			{
 				continue;
 			}
 			if (friendCell.GiftingCheckBox.value)
 			{
-				checkedFBIDs.Add(_request.fromId);
+				checkedFBIDs.Add(request.fromId);
 			}
 			else
 			{
-				list.Add(_request);
+				uncheckedRequests.Add(request);
 			}
 		}
 		if (checkedFBIDs.Count == 0)
@@ -256,15 +256,15 @@ public class GiftRequestsPanel : MonoBehaviour
 				if (success)
 				{
 					// Whole seconds from click to reply, both stamps from SVTime.CurrentUnix.
-					long key = SVTime.CurrentUnix() - sendStartedTimestamp;
-					StatManager.Instance.TrackSocialGifting("gift_send", "time_to_send", string.Empty + key);
-					foreach (string item in checkedFBIDs)
+					long secondsToSend = SVTime.CurrentUnix() - sendStartedTimestamp;
+					StatManager.Instance.TrackSocialGifting("gift_send", "time_to_send", string.Empty + secondsToSend);
+					foreach (string fbid in checkedFBIDs)
 					{
-						FriendCell friendCell2 = FindFriendCell(item);
-						if (!(friendCell2 == null))
+						FriendCell sentCell = FindFriendCell(fbid);
+						if (!(sentCell == null))
 						{
-							friendCell2.SetState(FriendCell.State.SENT_GIFT);
-							friendCell2.GiftingCheckBox.value = false;
+							sentCell.SetState(FriendCell.State.SENT_GIFT);
+							sentCell.GiftingCheckBox.value = false;
 						}
 					}
 					// Setting this first makes a timeout firing during the close delay do nothing.
@@ -323,26 +323,26 @@ public class GiftRequestsPanel : MonoBehaviour
 
 	private void OnClickDelete(GameObject target)
 	{
-		List<FacebookGiftingManager.Gift> list = new List<FacebookGiftingManager.Gift>();
-		foreach (FacebookGiftingManager.Gift _request in _requests)
+		List<FacebookGiftingManager.Gift> checkedRequests = new List<FacebookGiftingManager.Gift>();
+		foreach (FacebookGiftingManager.Gift request in _requests)
 		{
-			FriendCell friendCell = FindFriendCell(_request.fromId);
+			FriendCell friendCell = FindFriendCell(request.fromId);
 			// Unchecking here keeps the shared checkboxes consistent before SetupFriends rebuilds
 			// the cells.
 			if (!(friendCell == null) && friendCell.GiftingCheckBox.value)
 			{
 				friendCell.GiftingCheckBox.value = false;
-				list.Add(_request);
+				checkedRequests.Add(request);
 			}
 		}
-		if (list.Count == 0)
+		if (checkedRequests.Count == 0)
 		{
 			return;
 		}
-		_giftingManager.DeleteRequests(list);
-		foreach (FacebookGiftingManager.Gift item in list)
+		_giftingManager.DeleteRequests(checkedRequests);
+		foreach (FacebookGiftingManager.Gift request in checkedRequests)
 		{
-			_requests.Remove(item);
+			_requests.Remove(request);
 		}
 		SetupFriends();
 		// With no requests left the panel has nothing to show, so it moves on to the next tab.
@@ -378,11 +378,11 @@ public class GiftRequestsPanel : MonoBehaviour
 
 	private void SelectAll(bool enabled)
 	{
-		foreach (FriendCell _friendCell in _friendCells)
+		foreach (FriendCell friendCell in _friendCells)
 		{
-			if (_friendCell != null && _friendCell.GiftingCheckBox != null)
+			if (friendCell != null && friendCell.GiftingCheckBox != null)
 			{
-				_friendCell.GiftingCheckBox.value = enabled;
+				friendCell.GiftingCheckBox.value = enabled;
 			}
 		}
 		if (SelectAllButton != null && SelectAllButton.gameObject != null)
@@ -400,11 +400,11 @@ public class GiftRequestsPanel : MonoBehaviour
 	{
 		bool anyChecked = false;
 		bool anyUnchecked = false;
-		foreach (FriendCell _friendCell in _friendCells)
+		foreach (FriendCell friendCell in _friendCells)
 		{
-			if (!(_friendCell == null) && !(_friendCell.GiftingCheckBox == null))
+			if (!(friendCell == null) && !(friendCell.GiftingCheckBox == null))
 			{
-				if (_friendCell.GiftingCheckBox.value)
+				if (friendCell.GiftingCheckBox.value)
 				{
 					anyChecked = true;
 				}
