@@ -18,13 +18,13 @@ public static class HeroItemExtensions
         if (protoData is ProtoMill)
         {
             ProtoMill protoMill = protoData as ProtoMill;
-            string text = protoMill.id;
+            string millKey = protoMill.id;
             // A missing expression, or one that cannot be evaluated, keeps the plain mill name.
             if (protoMill.altVisualExpression != null && protoMill.altVisualExpression.EvaluateOrDefault(false))
             {
-                text += "_alt";
+                millKey += "_alt";
             }
-            return ZLoc.TK("Item", text + "_name", "", count);
+            return ZLoc.TK("Item", millKey + "_name", "", count);
         }
         return ZLoc.TK("Item", protoData.id + "_name", "", count);
     }
