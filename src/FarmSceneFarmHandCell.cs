@@ -101,7 +101,7 @@ public class FarmSceneFarmHandCell : MonoBehaviour
 
             if (headPrefab != null && HeadContainer != null)
             {
-                GameObject clonedHead = (GameObject)Instantiate(headPrefab);
+                GameObject clonedHead = Instantiate(headPrefab);
                 clonedHead.transform.parent = HeadContainer.transform;
                 clonedHead.transform.localPosition = headPrefab.transform.localPosition;
                 clonedHead.transform.localRotation = headPrefab.transform.localRotation;

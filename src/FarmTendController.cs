@@ -39,8 +39,8 @@ public class FarmTendController : MonoBehaviour
         {
             var pHero = PelneVexDatabase.GetDataByTypeAndId<ProtoHero>(autoHero);
             var heroVisual = pHero.GetVisual();
-            var prefab = (GameObject)SVAssetManager.Load<GameObject>(heroVisual);
-            var heroGameObject = (GameObject)GameObject.Instantiate(prefab);
+            var prefab = SVAssetManager.Load<GameObject>(heroVisual);
+            var heroGameObject = GameObject.Instantiate(prefab);
             heroGameObject.transform.parent = transform;
             heroGameObject.transform.localPosition = Vector3.zero;
             heroGameObject.transform.localRotation = Quaternion.Euler(Vector3.zero);

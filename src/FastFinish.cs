@@ -365,12 +365,12 @@ public class FastFinish : SVFastFinish, ICustomUpdate
 		
 		public override void ShowFastFinishPrompt(string prefab = "UIPrefabFolder/PickWindowFastFinish")
 		{
-			ShowFastFinishPrompt( () => { return (GameObject)Instantiate(SVAssetManager.Load<GameObject>(prefab)); } );
+			ShowFastFinishPrompt( () => { return Instantiate(SVAssetManager.Load<GameObject>(prefab)); } );
 		}
 
 		public virtual void ShowFastFinishPrompt(GameObject prefab)
 		{
-			ShowFastFinishPrompt( () => { return (GameObject)Instantiate(prefab); } );
+			ShowFastFinishPrompt( () => { return Instantiate(prefab); } );
 		}
 
 		//Show the panel without the guitar pick

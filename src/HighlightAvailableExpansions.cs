@@ -375,7 +375,7 @@ public class HighlightAvailableExpansions : MonoBehaviour
         : (isSand) ? AnimInstructionsSand
         : AnimInstructionsGrass;
 
-        var goat = (GameObject)Instantiate(
+        var goat = Instantiate(
             GoatPrefab, startPos, Quaternion.identity);
 
         var gd = new GoatData();
@@ -706,7 +706,7 @@ public class HighlightAvailableExpansions : MonoBehaviour
                     Destroy(_largeDebris[expData]);
                 }
 
-                var clone = (GameObject)Instantiate(
+                var clone = Instantiate(
                     debrisPrefab, Vector3.zero, debrisPrefab.transform.localRotation);
                 clone.transform.parent = Anchor != null ? Anchor.transform : SVEntitiesManager.Instance.transform;
                 clone.transform.localScale = Vector3.one;

@@ -123,7 +123,7 @@ public class HudXpDisplay : SVHudResourceDisplay {
 							float pct = (float)(protoData.xpRequirement - xpPerMidlevelThreshold) / (float)(xpPerThresholdLast - xpPerMidlevelThreshold);
 							float xPos = pct * NotchWidth;
 		
-							GameObject newNotch = (GameObject)Instantiate(NotchPrefab);
+							GameObject newNotch = Instantiate(NotchPrefab);
 							newNotch.transform.parent = NotchContainer.transform;
 							newNotch.transform.localScale = Vector3.one;
 							newNotch.transform.localPosition = new Vector3(xPos, 0.0f, -1.0f);
