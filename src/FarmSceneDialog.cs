@@ -640,13 +640,13 @@ public class FarmSceneDialog : ViewModelBase
                 
 	            GameObject HeroCell = NGUITools.AddChild(ScrollGrid, HeroPrefab);
 
-				FarmSceneFarmHandCell farmhand2 = HeroCell.GetComponent<FarmSceneFarmHandCell>();
-				farmhand2.Setup(farmhand, protoHero);
-				farmhand2.Model.DropHero += DropHandler;
-				farmhand2.Model.ShowArrow += ShowArrow;
-				farmhand2.Model.PickupHero += PickupHero;
-				farmhand2.SetScrollTarget(SnappedPanel.gameObject);
-				farmhand2.DisableTooltip = ForcedFlow;
+				FarmSceneFarmHandCell farmhandCell = HeroCell.GetComponent<FarmSceneFarmHandCell>();
+				farmhandCell.Setup(farmhand, protoHero);
+				farmhandCell.Model.DropHero += DropHandler;
+				farmhandCell.Model.ShowArrow += ShowArrow;
+				farmhandCell.Model.PickupHero += PickupHero;
+				farmhandCell.SetScrollTarget(SnappedPanel.gameObject);
+				farmhandCell.DisableTooltip = ForcedFlow;
 			}
 			
 

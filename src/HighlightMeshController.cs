@@ -21,7 +21,7 @@ public class HighlightMeshController : LandExpansionEffect
 
     private void LandExpansionHighlightCallback(HashSet<string> ids)
     {
-        var ids2 = new List<string>();
+        var emptyPlotIds = new List<string>();
         if (ids != null && ids.Count > 0)
         {
             // Remove based on targeting.
@@ -30,11 +30,11 @@ public class HighlightMeshController : LandExpansionEffect
                 var exp = LandExpansionManager.Instance.GetLandExpansion(id);
                 // Every id must resolve to a land expansion. A null result would throw here.
                 if(string.IsNullOrEmpty(exp.dc_plotContains))
-                    ids2.Add(id);
+                    emptyPlotIds.Add(id);
             }
         }
 
-        if (ids2.Count == 0)
+        if (emptyPlotIds.Count == 0)
         {
             // Turn it off instead of having it sit there in its dim state.
             if (_meshRenderer != null)
@@ -60,7 +60,7 @@ public class HighlightMeshController : LandExpansionEffect
             _lastHighlight = null;
         }
 
-        foreach (var v in ids2)
+        foreach (var v in emptyPlotIds)
         {
             PaintVerts(v, 255); // turns verts on
             // The new ids are staged here. LateUpdate promotes them to the last set once the old
