@@ -12,8 +12,7 @@ public static class HeroItemExtensions
         if (protoData is ProtoHero)
         {
             ProtoHero protoHero = protoData as ProtoHero;
-            ProtoData key = protoHero;
-            return ZLoc.TN(key.GetItemName(), protoHero.gender);
+            return ZLoc.TN(protoHero.GetItemName(), protoHero.gender);
         }
         if (protoData is ProtoMill)
         {
