@@ -198,9 +198,9 @@ public class HudDPDisplay : MonoBehaviour, ISVHudResourceDisplay
 					// destroyed from touching the label.
 					if (this != null)
 					{
-						float fromInt = (float)from;
-						float toInt = (float)to;
-						tweenedAmount = (int)ease(fromInt, toInt, ratio);
+						float fromAmount = (float)from;
+						float toAmount = (float)to;
+						tweenedAmount = (int)ease(fromAmount, toAmount, ratio);
 					}
 				},
 				ZTween.Ease.Linear, 0f, FinishTween);
