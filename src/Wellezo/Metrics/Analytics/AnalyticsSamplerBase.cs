@@ -281,13 +281,14 @@ namespace Wellezo.Metrics.Analytics
     /// <summary>
     /// Analytics sampler base.
     /// </summary>
-    public abstract class AnalyticsSamplerBase : IDisposable
+    public abstract partial class AnalyticsSamplerBase : IDisposable
     {
         #region API
 
         /// <summary>
         /// Gets or sets the default track non critical.
         /// </summary>
+        /// <remarks>Default for non-critical events when no per-event choice is made.</remarks>
         /// <value>The default track non critical.</value>
         public abstract bool DefaultTrackNonCritical { get; set; }
 
