@@ -80,9 +80,9 @@ public class SendReceiveGiftsPanel : MFSDialog
 	{
 		// Today's count is clamped to 50, so with 73 requests today the label reads "50/50" and
 		// the bar is full rather than past its end.
-		int num = Math.Min(SocialManager.Instance.GetRequestedFriendCount(SVTime.DayStartSeconds(), SVTime.DayEndSeconds(), _requestType), 50);
-		ProgressLabel.text = num + "/" + 50 + " " + _progressActionString;
-		ProgressBar.value = (float)num / 50f;
+		int requestedCount = Math.Min(SocialManager.Instance.GetRequestedFriendCount(SVTime.DayStartSeconds(), SVTime.DayEndSeconds(), _requestType), maxProgressNum);
+		ProgressLabel.text = requestedCount + "/" + maxProgressNum + " " + _progressActionString;
+		ProgressBar.value = (float)requestedCount / maxProgressNum;
 	}
 
 	/// <summary>
