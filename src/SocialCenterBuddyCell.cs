@@ -264,8 +264,7 @@ public class SocialCenterBuddyCell : ViewModelBase
 					// closed cell is ignored.
 					if (!(this == null))
 					{
-						bool flag = info != null;
-						if (flag)
+						if (info != null)
 						{
 							_alliance = info;
 							_bannerIcon = _alliance.BannerIcon;
