@@ -87,49 +87,49 @@ public class SeafarerScrollCell : MonoBehaviour
 	/// </summary>
 	private void CallDelegate()
 	{
-		int num = currentValue;
-		int num2 = num;
+		int oldValue = currentValue;
+		int newValue = oldValue;
 		if (CheckValue != null)
 		{
-			CheckValue(num, out num2);
+			CheckValue(oldValue, out newValue);
 			if (DisableButtons && !DontDisableUpButton && UpArrow != null)
 			{
-				// If CheckValue leaves num2 + 1 unchanged, the value can rise, so the up arrow
+				// If CheckValue leaves newValue + 1 unchanged, the value can rise, so the up arrow
 				// stays enabled; otherwise it is disabled or hidden.
-				CheckValue(num2 + 1, out var newValue2);
+				CheckValue(newValue + 1, out var valueAbove);
 				UIButton component = UpArrow.GetComponent<UIButton>();
 				if (component != null)
 				{
-					UpArrow.setEnabled(newValue2 != num2 + 1);
+					UpArrow.setEnabled(valueAbove != newValue + 1);
 					// Only this second call takes effect, since it overwrites the first.
-					UpArrow.setEnabled(newValue2 == num2 + 1);
+					UpArrow.setEnabled(valueAbove == newValue + 1);
 				}
 				else
 				{
-					UpArrow.gameObject.SetActive(newValue2 == num2 + 1);
+					UpArrow.gameObject.SetActive(valueAbove == newValue + 1);
 				}
 			}
 			if (DisableButtons && DownArrow != null)
 			{
-				CheckValue(num2 - 1, out var newValue3);
+				CheckValue(newValue - 1, out var valueBelow);
 				UIButton component2 = DownArrow.GetComponent<UIButton>();
 				if (component2 != null)
 				{
-					DownArrow.setEnabled(newValue3 != num2 - 1);
-					DownArrow.setEnabled(newValue3 == num2 - 1);
+					DownArrow.setEnabled(valueBelow != newValue - 1);
+					DownArrow.setEnabled(valueBelow == newValue - 1);
 				}
 				else
 				{
-					DownArrow.gameObject.SetActive(newValue3 == num2 - 1);
+					DownArrow.gameObject.SetActive(valueBelow == newValue - 1);
 				}
 			}
 		}
 		// The stored value is always the clamped one, even when no delegate is set, in which case
 		// it passes through unchanged.
-		currentValue = num2;
+		currentValue = newValue;
 		if (CommitValue != null)
 		{
-			CommitValue(num, num2);
+			CommitValue(oldValue, newValue);
 		}
 		UpdateLabel();
 	}
@@ -167,17 +167,17 @@ public class SeafarerScrollCell : MonoBehaviour
 	/// </summary>
 	private void OnUpArrowActivate(int deltaIn, out int deltaOut)
 	{
-		int num = currentValue;
+		int previousValue = currentValue;
 		currentValue += deltaIn;
 		CallDelegate();
-		deltaOut = currentValue - num;
+		deltaOut = currentValue - previousValue;
 	}
 
 	private void OnDownArrowActivate(int deltaIn, out int deltaOut)
 	{
-		int num = currentValue;
+		int previousValue = currentValue;
 		currentValue -= deltaIn;
 		CallDelegate();
-		deltaOut = currentValue - num;
+		deltaOut = currentValue - previousValue;
 	}
 }

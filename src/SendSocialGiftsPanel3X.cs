@@ -251,16 +251,16 @@ public class SendSocialGiftsPanel3X : SendSocialGiftsPanel
 	{
 		// A friend counts as lapsed when whole days since last play are at or above this setting;
 		// for 7, six days and 23 hours is still active.
-		int num = (int)PelneVexDatabase.GetSetting("SendGiftsDaysLapsedSetting");
+		int lapsedDays = (int)PelneVexDatabase.GetSetting("SendGiftsDaysLapsedSetting");
 		List<Friend> list = new List<Friend>();
 		SVDateTime.UpdateNow();
 		System.DateTime dateTime = SVDateTime.Now.ToUniversalTime();
-		List<Friend> list2 = base.GetFriendsToShow(ignoreCanSend);
-		if (list2 != null)
+		List<Friend> candidates = base.GetFriendsToShow(ignoreCanSend);
+		if (candidates != null)
 		{
 			// Sorted by TotalSpent, highest first, so the biggest spenders head the list.
-			list2 = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderByDescending(list2, (Friend f) => f.TotalSpent));
-			foreach (Friend item in list2)
+			candidates = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderByDescending(candidates, (Friend f) => f.TotalSpent));
+			foreach (Friend item in candidates)
 			{
 				// Friends without a PlayerID never appear in either list.
 				if (item.PlayerID != null && !list.Contains(item))
@@ -268,12 +268,12 @@ public class SendSocialGiftsPanel3X : SendSocialGiftsPanel
 					System.TimeSpan timeSpan = dateTime.Subtract(SocialManager.GetLastPlayedSeen(item));
 					if (lapsedFriends)
 					{
-						if (timeSpan.Days >= num)
+						if (timeSpan.Days >= lapsedDays)
 						{
 							list.Add(item);
 						}
 					}
-					else if (timeSpan.Days < num)
+					else if (timeSpan.Days < lapsedDays)
 					{
 						list.Add(item);
 					}

@@ -26,13 +26,13 @@ public class SiloHelpDialog : MonoBehaviour
 			}
 			if (!string.IsNullOrEmpty(value.forEventId))
 			{
-				bool flag = false;
+				bool eventActive = false;
 				EventTypeV2Manager eventManagerStatic = EventV2Manager.GetEventManagerStatic(value.forEventId);
 				if (eventManagerStatic != null && eventManagerStatic.IsActiveForAll())
 				{
-					flag = true;
+					eventActive = true;
 				}
-				if (!flag)
+				if (!eventActive)
 				{
 					continue;
 				}
@@ -45,7 +45,7 @@ public class SiloHelpDialog : MonoBehaviour
 			// enumeration.
 			list.Insert(0, value);
 		}
-		foreach (ProtoInventoryItem item2 in list)
+		foreach (ProtoInventoryItem siloItem in list)
 		{
 			GameObject gameObject = NGUITools.AddChild(ItemGrid.gameObject, CardPrefab.gameObject);
 			// Input on the cards is forwarded to the grid's hit zone so dragging over a card still
@@ -56,7 +56,7 @@ public class SiloHelpDialog : MonoBehaviour
 			uIForwardEvents.onClick = true;
 			uIForwardEvents.onScroll = true;
 			uIForwardEvents.target = ItemGridHitZone;
-			gameObject.GetComponent<SiloHelpDialogCard>().Setup(item2);
+			gameObject.GetComponent<SiloHelpDialogCard>().Setup(siloItem);
 		}
 		ItemGrid.Reposition();
 	}

@@ -130,7 +130,7 @@ public class SocialCenterDialog : ViewModelBase
 	public override void Initialize(ViewModelBase parent, params object[] models)
 	{
 		base.Initialize(parent, models);
-		bool flag = false;
+		bool tabSelected = false;
 		BuddiesTab.Selected += OnTabSelected;
 		SunshineTab.Selected += OnTabSelected;
 		RecommendedTab.Selected += OnTabSelected;
@@ -157,11 +157,11 @@ public class SocialCenterDialog : ViewModelBase
 					SunshineTab.Select();
 					break;
 				}
-				flag = true;
+				tabSelected = true;
 				currentTab = text;
 			}
 		}
-		if (!flag)
+		if (!tabSelected)
 		{
 			SetDefaultTab();
 		}

@@ -92,11 +92,11 @@ public class TapOpenSeafarer : SVTouchBehavior
 			{
 				return false;
 			}
-			string text = "seen_seafarerMoreInfo";
-			string text2 = "given_seafarerFreeSlot";
+			string seenMoreInfoFlagName = "seen_seafarerMoreInfo";
+			string freeSlotFlagName = "given_seafarerFreeSlot";
 			// This value is computed before the lock check but is overwritten with false before
 			// use, so the more-info page is never opened from a tap.
-			bool flag = instance.Level >= 10 && inventory.GetCount(text) < 1;
+			bool directToMoreInfo = instance.Level >= 10 && inventory.GetCount(seenMoreInfoFlagName) < 1;
 			// Trading being closed shows the locked panel even to players above the unlock level;
 			// the closed message takes priority over the level message.
 			if (instance.Level < this.UnlockLevel || SeafarerManager.Instance.IsTradingClosed())
@@ -116,21 +116,21 @@ public class TapOpenSeafarer : SVTouchBehavior
 			{
 				return false;
 			}
-			flag = false;
+			directToMoreInfo = false;
 			// The free extra slot flag is granted once; after it is set the count check keeps it
 			// from being set again.
-			if (instance.Level >= (int)PelneVexDatabase.GetSetting("SeafarerExtraSlotUnlockLevel") && inventory.GetCount(text2) < 1)
+			if (instance.Level >= (int)PelneVexDatabase.GetSetting("SeafarerExtraSlotUnlockLevel") && inventory.GetCount(freeSlotFlagName) < 1)
 			{
-				InventoryHelper.SetFlag(text2, 1);
+				InventoryHelper.SetFlag(freeSlotFlagName, 1);
 			}
-			if (flag)
+			if (directToMoreInfo)
 			{
-				InventoryHelper.SetFlag(text, 1);
+				InventoryHelper.SetFlag(seenMoreInfoFlagName, 1);
 			}
 			// The arrow is removed before the dialog opens so it does not stay over the boat
 			// behind the dialog.
 			BouncyArrow.DetachArrow(base.gameObject);
-			TapOpenSeafarer.PopSeafarerDialog(flag);
+			TapOpenSeafarer.PopSeafarerDialog(directToMoreInfo);
 			return true;
 		}
 		return false;
