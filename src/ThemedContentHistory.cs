@@ -43,10 +43,10 @@ public class ThemedContentHistory
 			this.Rewards = new List<KeyValuePair<string, int>>();
 			// Each saved reward is a one-entry dictionary of item id to amount, so a list keeps
 			// order and duplicate ids; a dictionary holding several entries restores them all.
-			List<Dictionary<string, object>> list2 = data.GetList("rewardsV2");
-			if (list2 != null)
+			List<Dictionary<string, object>> savedRewards = data.GetList("rewardsV2");
+			if (savedRewards != null)
 			{
-				foreach (Dictionary<string, object> current in list2)
+				foreach (Dictionary<string, object> current in savedRewards)
 				{
 					foreach (KeyValuePair<string, object> current2 in current)
 					{
@@ -259,10 +259,9 @@ public class ThemedContentHistory
 		}
 		this._phaseHistory[phaseIdx].Timestamp = SVTime.CurrentUnix();
 		this._phaseHistory[phaseIdx].Rewards = new List<KeyValuePair<string, int>>();
-		ProtoQuestReward[] array = rewards;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < rewards.Length; i++)
 		{
-			ProtoQuestReward protoQuestReward = array[i];
+			ProtoQuestReward protoQuestReward = rewards[i];
 			if (!string.IsNullOrEmpty(protoQuestReward.item))
 			{
                 KeyValuePair<string, int> item = new KeyValuePair<string, int>(protoQuestReward.item, protoQuestReward.amount);
@@ -276,8 +275,8 @@ public class ThemedContentHistory
 				List<BaseReward> list = LootTableManager.Instance.BuildRewardsFromDictionary(dictionary);
 				foreach (BaseReward current in list)
 				{
-                    KeyValuePair<string, int> item2 = new KeyValuePair<string, int>(current.ProtoItem.id, current.Quantity);
-					this._phaseHistory[phaseIdx].Rewards.Add(item2);
+                    KeyValuePair<string, int> lootReward = new KeyValuePair<string, int>(current.ProtoItem.id, current.Quantity);
+					this._phaseHistory[phaseIdx].Rewards.Add(lootReward);
 				}
 			}
 		}

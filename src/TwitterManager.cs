@@ -320,17 +320,17 @@ public sealed class TwitterManager : MonoBehaviour, IUserBlobCallbacks2, IUserBl
 			ProtoTwitterTweet protoTwitterTweet = package.tweets[tweetIndex];
 			if (protoTwitterTweet != null)
 			{
-				string text = ZLoc.T("Dialogs", protoTwitterTweet.message, null);
-				if (text != null)
+				string localizedMessage = ZLoc.T("Dialogs", protoTwitterTweet.message, null);
+				if (localizedMessage != null)
 				{
-					string text2 = protoTwitterTweet.url.Trim();
-					if (string.IsNullOrEmpty(text2))
+					string tweetUrl = protoTwitterTweet.url.Trim();
+					if (string.IsNullOrEmpty(tweetUrl))
 					{
-						text2 = null;
+						tweetUrl = null;
 					}
 					imageUrl = GetImageURL(protoTwitterTweet.icon);
-					message = text;
-					url = text2;
+					message = localizedMessage;
+					url = tweetUrl;
 					return true;
 				}
 			}
