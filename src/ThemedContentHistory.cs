@@ -175,7 +175,7 @@ public class ThemedContentHistory
 	public ThemedContentHistory(string themeId)
 	{
 		this.Id = themeId;
-		this.Status = 0;
+		this.Status = ThemedContentHistory.ACTIVE;
 		this.Social = 0;
 		this._phaseHistory = new List<ThemedContentHistory.ThemedContentHistoryRewards>();
 		this._socialHistory = new List<ThemedContentHistory.ThemedContentHistoryRewards>();
@@ -192,12 +192,12 @@ public class ThemedContentHistory
 
 	public void SetSocialLootPending(int lootIdx)
 	{
-		this.SetSocialLootStatus(lootIdx, 1);
+		this.SetSocialLootStatus(lootIdx, (int)ThemedContentHistory.SocialGiftStatus.Pending);
 	}
 
 	public void SetSocialLootClaimed(int lootIdx)
 	{
-		this.SetSocialLootStatus(lootIdx, 2);
+		this.SetSocialLootStatus(lootIdx, (int)ThemedContentHistory.SocialGiftStatus.Claimed);
 	}
 
 	/// <summary>
