@@ -85,10 +85,10 @@ public class UITooltipBinder : UILocBinder
 			{
 				if (!string.IsNullOrEmpty (enabledProperty)) 
 				{
-					object obj = GetPropertyValue<object> (enabledProperty, -1);
-					if (obj != null && obj is bool) 
+					object enabledValue = GetPropertyValue<object> (enabledProperty, -1);
+					if (enabledValue != null && enabledValue is bool) 
 					{
-						bool value = (bool)obj;
+						bool value = (bool)enabledValue;
 						// With invertEnabled false a false value blocks the tooltip, and with it
 						// true a true value blocks it. A missing or non-bool value never blocks.
 						if (value == invertEnabled) 
@@ -126,10 +126,10 @@ public class UITooltipBinder : UILocBinder
 	{
 		if (!string.IsNullOrEmpty (enabledProperty)) 
 		{
-			object obj = GetPropertyValue<object> (enabledProperty, -1);
-			if (obj != null && obj is bool) 
+			object enabledValue = GetPropertyValue<object> (enabledProperty, -1);
+			if (enabledValue != null && enabledValue is bool) 
 			{
-				bool value = (bool)obj;
+				bool value = (bool)enabledValue;
 				if (value == invertEnabled) 
 				{
 					return;

@@ -132,14 +132,14 @@ public class VfxChamelionColorEvent : MonoBehaviour
                 return;
             }
 
-            var obj = DelegateSupport.FastInvoke(propInfo, vbe);
+            var stateValue = DelegateSupport.FastInvoke(propInfo, vbe);
 
-            if (obj == null)
+            if (stateValue == null)
             {
                 return;
             }
 
-            var state = obj.ToString();
+            var state = stateValue.ToString();
 
             foreach (StateColorPair scp in propColors)
             {

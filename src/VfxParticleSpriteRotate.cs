@@ -33,14 +33,14 @@ public class VfxParticleSpriteRotate : MonoBehaviour
 		{
 			_updateTimer = updateInterval;
 			
-			int num = _particleSystem.GetParticles(_particles);
+			int particleCount = _particleSystem.GetParticles(_particles);
 			
 			bool updateParticles = false;
 			
 			// For example, turnChance 0.4 and interval 0.5 give each particle a 0.2 chance per
 			// check. A product of 1 or more flips every particle.
 			float changePerFrame = turnChance * updateInterval;
-			for(int i = 0; i < num; i++)
+			for(int i = 0; i < particleCount; i++)
 			{
 				if(Random.value < changePerFrame)
 				{
@@ -56,7 +56,7 @@ public class VfxParticleSpriteRotate : MonoBehaviour
 			// Write back only when at least one particle changed.
 			if(updateParticles)
 			{
-				_particleSystem.SetParticles(_particles, num);
+				_particleSystem.SetParticles(_particles, particleCount);
 			}
 			
 		}
