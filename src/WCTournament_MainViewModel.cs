@@ -69,7 +69,7 @@ public class WCTournament_MainViewModel : ViewModelBase
 		base.OnDestroy();
 	}
 
-	private void OnLeaderboardConnectionChanged(bool flag)
+	private void OnLeaderboardConnectionChanged(bool connected)
 	{
 		NotifyPropertyChanged("isCheckingLeaderboardConnection");
 		NotifyPropertyChanged("isLeaderboardConnected");

@@ -94,24 +94,24 @@ public class WeeklyChallengeEventV2_ProgressMOTDViewModel : EventV2_MOTDViewMode
 	{
 		get
 		{
-			long num = SVTime.CurrentUnix();
+			long now = SVTime.CurrentUnix();
 			// The stored timestamp only moves forward. If the clock goes backwards, the last seen
 			// time is used so the countdown never grows. Example: now 1000, last 1200, end 1500
 			// gives 300, not 500.
-			if (num > this._weeklyEventContext.ChallengeLastTimestamp)
+			if (now > this._weeklyEventContext.ChallengeLastTimestamp)
 			{
-				this._weeklyEventContext.ChallengeLastTimestamp = num;
+				this._weeklyEventContext.ChallengeLastTimestamp = now;
 			}
 			else
 			{
-				num = this._weeklyEventContext.ChallengeLastTimestamp;
+				now = this._weeklyEventContext.ChallengeLastTimestamp;
 			}
 			// An end timestamp of zero or less means no end is set, so the time left shows as 0.
 			if (this._weeklyEventContext.ChallengeEndTimestamp <= 0L)
 			{
 				return 0L;
 			}
-			return this._weeklyEventContext.ChallengeEndTimestamp - num;
+			return this._weeklyEventContext.ChallengeEndTimestamp - now;
 		}
 	}
 

@@ -202,20 +202,20 @@ public class WeeklyChallengeEventV2_ProgressViewModel : ViewModelBase
 	{
 		get
 		{
-			long num = SVTime.CurrentUnix();
-			if (num > this._weeklyEventContext.ChallengeLastTimestamp)
+			long now = SVTime.CurrentUnix();
+			if (now > this._weeklyEventContext.ChallengeLastTimestamp)
 			{
-				this._weeklyEventContext.ChallengeLastTimestamp = num;
+				this._weeklyEventContext.ChallengeLastTimestamp = now;
 			}
 			else
 			{
-				num = this._weeklyEventContext.ChallengeLastTimestamp;
+				now = this._weeklyEventContext.ChallengeLastTimestamp;
 			}
 			if (this._weeklyEventContext.ChallengeEndTimestamp <= 0L)
 			{
 				return 0L;
 			}
-			return this._weeklyEventContext.ChallengeEndTimestamp - num;
+			return this._weeklyEventContext.ChallengeEndTimestamp - now;
 		}
 	}
 
@@ -241,12 +241,12 @@ public class WeeklyChallengeEventV2_ProgressViewModel : ViewModelBase
 		{
 			// The bar animates from the previous points. When that maps to 0 or less, it starts at
 			// the current progress so there is no jump from empty.
-			float num = this._weeklyEventContext.getTierNormalizedPointsForValue(this._weeklyEventContext.PrevEventPoints);
-			if (num <= 0f)
+			float startProgress = this._weeklyEventContext.getTierNormalizedPointsForValue(this._weeklyEventContext.PrevEventPoints);
+			if (startProgress <= 0f)
 			{
-				num = this._weeklyEventContext.getTierNormalizedProgress();
+				startProgress = this._weeklyEventContext.getTierNormalizedProgress();
 			}
-			return num;
+			return startProgress;
 		}
 	}
 
@@ -254,12 +254,11 @@ public class WeeklyChallengeEventV2_ProgressViewModel : ViewModelBase
 	{
 		get
 		{
-			int[] getRewardThresholdFromSaveData = this._weeklyEventContext.GetRewardThresholdFromSaveData;
-			return (getRewardThresholdFromSaveData != null) ? getRewardThresholdFromSaveData : null;
+			return this._weeklyEventContext.GetRewardThresholdFromSaveData;
 		}
 	}
 
-	private void OnLeaderboardConnectionChanged(bool flag)
+	private void OnLeaderboardConnectionChanged(bool connected)
 	{
 		base.NotifyPropertyChanged("isCheckingLeaderboardConnection");
 		base.NotifyPropertyChanged("isLeaderboardConnected");
@@ -284,7 +283,7 @@ public class WeeklyChallengeEventV2_ProgressViewModel : ViewModelBase
 		}
 	}
 
-	private void OnStartNewChallengeChanged(bool flag)
+	private void OnStartNewChallengeChanged(bool startNew)
 	{
 		base.NotifyPropertyChanged("startNewChallenge");
 		// When the new-challenge state changes, the spin stops without the stop sound.
@@ -476,9 +475,9 @@ public class WeeklyChallengeEventV2_ProgressViewModel : ViewModelBase
 
 	public void UpdateLastEffectSeen()
 	{
-		int num = WeeklyChallengeEventV2_ProgressViewModel.lastSeenEffect + 1;
-		WeeklyChallengeEventV2_ProgressViewModel.lastSeenEffect = num;
-		InventoryHelper.SetFlag("wpc_star_effect", num);
+		int nextEffect = WeeklyChallengeEventV2_ProgressViewModel.lastSeenEffect + 1;
+		WeeklyChallengeEventV2_ProgressViewModel.lastSeenEffect = nextEffect;
+		InventoryHelper.SetFlag("wpc_star_effect", nextEffect);
 	}
 
 	public void OnProgressBarUpdated(string bindProperty, float finalValue)
@@ -502,24 +501,24 @@ public class WeeklyChallengeEventV2_ProgressViewModel : ViewModelBase
 				string possibleRewardForRank = this._weeklyEventContext.Tournament.Leaderboard.GetPossibleRewardForRank(0);
 				if (possibleRewardForRank != null)
 				{
-					List<BaseReward> list2 = LootTableManager.Instance.PeekRewards(possibleRewardForRank, null);
-					bool flag = false;
+					List<BaseReward> possibleRewards = LootTableManager.Instance.PeekRewards(possibleRewardForRank, null);
+					bool hasPrizeBox = false;
 					BaseReward bonusReward = null;
-					foreach (BaseReward rewardData in list2)
+					foreach (BaseReward rewardData in possibleRewards)
 					{
-						if (!flag)
+						if (!hasPrizeBox)
 						{
 							ProtoInventoryItem protoInventoryItem = rewardData.ProtoItem as ProtoInventoryItem;
 							if (protoInventoryItem != null && !string.IsNullOrEmpty(protoInventoryItem.prizeBoxId))
 							{
-								flag = true;
+								hasPrizeBox = true;
 							}
 						}
 					}
-					foreach (BaseReward baseReward in list2)
+					foreach (BaseReward baseReward in possibleRewards)
 					{
 						// If any reward is a prize box, coin rewards are left out of the list.
-						if (!flag || !(baseReward.ItemId == "coin"))
+						if (!hasPrizeBox || !(baseReward.ItemId == "coin"))
 						{
 							list.Add(new WCTournament_LeaderboardMember_RewardViewModel.RewardInfo(1, baseReward, baseReward == bonusReward));
 						}

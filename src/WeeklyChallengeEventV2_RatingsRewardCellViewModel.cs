@@ -281,7 +281,7 @@ public class WeeklyChallengeEventV2_RatingsRewardCellViewModel : ViewModelBase
 		if (controller != null)
 		{
 			GameObject wrapper = base.transform.parent.gameObject;
-			float num = 0f;
+			float dropDelay = 0f;
 			for (int i = 0; i < rewardCount; i++)
 			{
 				// Children land 100 units to the right per index and 100 down, with drops 0.2 s
@@ -289,8 +289,8 @@ public class WeeklyChallengeEventV2_RatingsRewardCellViewModel : ViewModelBase
 				Vector3 endPosition = dooberSpawnPosition + new Vector3(100f * (float)(i + 1), -100f, 0f);
 				KeyValuePair<string, int> keyValuePair = prizeBoxRewards[i];
 				WeeklyChallengeEventV2_RatingsRewardCellViewModel weeklyChallengeEventV2_RatingsRewardCellViewModel = controller.CreateAndAddReward(wrapper, dooberSpawnPosition, keyValuePair.Key, keyValuePair.Value);
-				weeklyChallengeEventV2_RatingsRewardCellViewModel.Drop(endPosition, num, dooberSpawnPosition);
-				num += 0.2f;
+				weeklyChallengeEventV2_RatingsRewardCellViewModel.Drop(endPosition, dropDelay, dooberSpawnPosition);
+				dropDelay += 0.2f;
 			}
 			// The box cell removes itself after spawning its children. This only happens under the
 			// rewards controller, so without it no children spawn.
