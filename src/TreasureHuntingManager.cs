@@ -337,9 +337,9 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 		if (instance != null)
 		{
 			string text = "treasure_hunting_completed_" + itemName + "_notif";
-			long num = starttime + duration;
+			long triggerTime = starttime + duration;
 			string mess = ZLoc.T("App", text);
-			LocalNotif notif = new LocalNotif(text, 5, mess, num);
+			LocalNotif notif = new LocalNotif(text, 5, mess, triggerTime);
 			instance.SetLocalNotification(notif);
 		}
 	}
@@ -482,10 +482,10 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 	private void LoadData()
 	{
 		// These sentinels keep the bounds valid as long as sector coordinates stay within ±100000.
-		int num = 100000;
-		int num2 = -100000;
-		int num3 = 100000;
-		int num4 = -100000;
+		int minX = 100000;
+		int maxX = -100000;
+		int minY = 100000;
+		int maxY = -100000;
 		foreach (string key in _sectorData.Keys)
 		{
 			int x;
@@ -496,17 +496,17 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 			// Each sector is centred in world space. For example, x = 2 with tileSize 10 and 4
 			// tiles per sector gives (2 + 0.5) * 40 = 100.
 			_sectorData[key].position = new Vector3(((float)x + 0.5f) * _tileSize * (float)_tilesPerSector, seaLevel, ((float)y + 0.5f) * _tileSize * (float)_tilesPerSector);
-			num = Mathf.Min(num, x);
-			num2 = Mathf.Max(num2, x);
-			num3 = Mathf.Min(num3, y);
-			num4 = Mathf.Max(num4, y);
+			minX = Mathf.Min(minX, x);
+			maxX = Mathf.Max(maxX, x);
+			minY = Mathf.Min(minY, y);
+			maxY = Mathf.Max(maxY, y);
 		}
 		// The edges are in tiles. Max is exclusive, hence the +1: sectors -1..3 with 4 tiles each
 		// give edges -4 and 16.
-		SEA_MIN_EDGE_X = num * _tilesPerSector;
-		SEA_MIN_EDGE_Y = num3 * _tilesPerSector;
-		SEA_MAX_EDGE_X = (num2 + 1) * _tilesPerSector;
-		SEA_MAX_EDGE_Y = (num4 + 1) * _tilesPerSector;
+		SEA_MIN_EDGE_X = minX * _tilesPerSector;
+		SEA_MIN_EDGE_Y = minY * _tilesPerSector;
+		SEA_MAX_EDGE_X = (maxX + 1) * _tilesPerSector;
+		SEA_MAX_EDGE_Y = (maxY + 1) * _tilesPerSector;
 	}
 
 	public static string BuildKey(int x, int y)
@@ -518,10 +518,10 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 
 	public static void DecodeKey(string key, out int x, out int y)
 	{
-		string[] array = key.Split(',');
+		string[] parts = key.Split(',');
 		// A malformed coordinate leaves its value at 0. A key with no comma throws.
-		int.TryParse(array[0], out x);
-		int.TryParse(array[1], out y);
+		int.TryParse(parts[0], out x);
+		int.TryParse(parts[1], out y);
 	}
 
 	public static int IsoToTileX(float x)
@@ -587,8 +587,8 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 
 	public void AltModeHightlight()
 	{
-		List<Sector> list = new List<Sector>();
-		List<Sector> list2 = new List<Sector>();
+		List<Sector> searching = new List<Sector>();
+		List<Sector> searched = new List<Sector>();
 		foreach (Sector value in _sectorData.Values)
 		{
 			switch (value.searchState)
@@ -600,11 +600,11 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 				}
 				if (value.isSearching)
 				{
-					list.Add(value);
+					searching.Add(value);
 				}
 				else
 				{
-					list2.Add(value);
+					searched.Add(value);
 				}
 				break;
 			default:
@@ -613,16 +613,16 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 		}
 		if (_highlighter != null)
 		{
-			_highlighter.SetupAltMode(list, list2);
+			_highlighter.SetupAltMode(searching, searched);
 		}
 	}
 
 	public void HighlightSector()
 	{
-		bool flag = false;
-		List<Sector> list = new List<Sector>();
-		List<Sector> list2 = new List<Sector>();
-		List<Sector> list3 = new List<Sector>();
+		bool boatInTransit = false;
+		List<Sector> remaining = new List<Sector>();
+		List<Sector> searching = new List<Sector>();
+		List<Sector> searched = new List<Sector>();
 		foreach (Sector value in _sectorData.Values)
 		{
 			// Rush widgets are shown only while a search timer is actually running, and are
@@ -638,23 +638,23 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 			switch (value.searchState)
 			{
 			case SearchState.IDLE:
-				list.Add(value);
+				remaining.Add(value);
 				break;
 			case SearchState.SEARCHING:
 				if (!value.waitForBoat)
 				{
 					if (value.isSearching)
 					{
-						list2.Add(value);
+						searching.Add(value);
 					}
 					else
 					{
-						list3.Add(value);
+						searched.Add(value);
 					}
 				}
 				else
 				{
-					flag = true;
+					boatInTransit = true;
 				}
 				break;
 			case SearchState.SEARCHED:
@@ -663,12 +663,12 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 		}
 		if (_highlighter != null)
 		{
-			_highlighter.Setup(list, list2, list3, _selected);
+			_highlighter.Setup(remaining, searching, searched, _selected);
 		}
 		// The map resets only when no sector is idle, searching or ready, no boat is in transit,
 		// and the reset effect is not already playing. If dialogs are queued, _checkForFinish
 		// defers the reset to PeriodicUpdate so it does not overlap them.
-		if (!flag && list.Count == 0 && list2.Count == 0 && list3.Count == 0 && !_playingAllSearchedEffect)
+		if (!boatInTransit && remaining.Count == 0 && searching.Count == 0 && searched.Count == 0 && !_playingAllSearchedEffect)
 		{
 			if (!DialogManager.Instance.AnyQueuedDialogs())
 			{
@@ -1284,7 +1284,7 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 
 	private void DelayedTransition()
 	{
-		bool flag = false;
+		bool poppedForcedQuest = false;
 		if (IsFtueActive() || LighthouseMerchantBehavior.IsFtueActive())
 		{
 			// The forced quest state is popped so treasure-hunting mode can be pushed under it,
@@ -1292,11 +1292,11 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 			if (SVGameStateManager.Instance.CurrentState() == ForcedQuestZaldeLin.Instance)
 			{
 				SVGameStateManager.Instance.PopGameState();
-				flag = true;
+				poppedForcedQuest = true;
 			}
 		}
 		SVGameStateManager.Instance.PushGameState(TreasureHuntingMode.Instance);
-		if (flag)
+		if (poppedForcedQuest)
 		{
 			SVGameStateManager.Instance.PushGameState(ForcedQuestZaldeLin.Instance);
 			ForcedQuestZaldeLin.switchHud("TreasureHuntingMode");
@@ -1382,11 +1382,11 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 		{
 			// The list is walked backwards so RemoveAt does not skip elements. Destroyed Unity
 			// objects compare equal to null.
-			for (int num = BuoyAnims.Count - 1; num >= 0; num--)
+			for (int i = BuoyAnims.Count - 1; i >= 0; i--)
 			{
-				if (BuoyAnims[num] == null)
+				if (BuoyAnims[i] == null)
 				{
-					BuoyAnims.RemoveAt(num);
+					BuoyAnims.RemoveAt(i);
 				}
 			}
 		}
@@ -1400,18 +1400,18 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 			return;
 		}
 		HashSet<string> hashSet = new HashSet<string>();
-		// flag stays true only when the helper exists and is idle. A busy helper is treated as
+		// Each *Free flag stays true only when its helper exists and is idle. A busy helper is treated as
 		// unavailable, and its groups are added to the blocked set.
-		bool flag = LighthouseAnims != null;
-		if (flag && LighthouseAnims.HasAnimation())
+		bool lighthouseFree = LighthouseAnims != null;
+		if (lighthouseFree && LighthouseAnims.HasAnimation())
 		{
-			flag = false;
+			lighthouseFree = false;
 			hashSet.UnionWith(LighthouseAnims.GetGroups());
 		}
-		bool flag2 = BoatAnims != null;
-		if (flag2 && BoatAnims.HasAnimation())
+		bool boatFree = BoatAnims != null;
+		if (boatFree && BoatAnims.HasAnimation())
 		{
-			flag2 = false;
+			boatFree = false;
 			hashSet.UnionWith(BoatAnims.GetGroups());
 		}
 		foreach (TreasureHuntingAnimHelper BuoyAnim in BuoyAnims)
@@ -1421,8 +1421,8 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 				hashSet.UnionWith(BuoyAnim.GetGroups());
 			}
 		}
-		bool flag3 = ActiveBuoyAnim != null;
-		if (flag3)
+		bool buoyFree = ActiveBuoyAnim != null;
+		if (buoyFree)
 		{
 			string name = ActiveBuoyAnim.gameObject.name;
 			Sector sector = GetSector(name);
@@ -1431,36 +1431,36 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 			// so an animation does not outlast the search it decorates.
 			if (sector == null || SVTime.SecondsUntil(sector.searchTime + sector.searchDuration) < 60f)
 			{
-				flag3 = false;
+				buoyFree = false;
 			}
 		}
 		List<ProtoTreasureHuntAnim> list = new List<ProtoTreasureHuntAnim>(0);
-		int num = 0;
+		int totalPriority = 0;
 		ProtoTreasureHuntAnim[] searchAnims = ProtoData.searchAnims;
 		foreach (ProtoTreasureHuntAnim protoTreasureHuntAnim in searchAnims)
 		{
 			// Candidates are filtered out when their parent is missing or already animating, or
 			// when their multiGroup is already playing anywhere, so two animations from the same
 			// group never run at once.
-			if ((!flag && protoTreasureHuntAnim.parent == "Lighthouse") || (!flag2 && protoTreasureHuntAnim.parent == "Boat") || (!flag3 && protoTreasureHuntAnim.parent == "Buoy") || (!string.IsNullOrEmpty(protoTreasureHuntAnim.multiGroup) && hashSet.Contains(protoTreasureHuntAnim.multiGroup)))
+			if ((!lighthouseFree && protoTreasureHuntAnim.parent == "Lighthouse") || (!boatFree && protoTreasureHuntAnim.parent == "Boat") || (!buoyFree && protoTreasureHuntAnim.parent == "Buoy") || (!string.IsNullOrEmpty(protoTreasureHuntAnim.multiGroup) && hashSet.Contains(protoTreasureHuntAnim.multiGroup)))
 			{
 				continue;
 			}
 			list.Add(protoTreasureHuntAnim);
-			num += protoTreasureHuntAnim.priority;
+			totalPriority += protoTreasureHuntAnim.priority;
 		}
-		if (num >= 1)
+		if (totalPriority >= 1)
 		{
 			// This is a weighted pick. With priorities 3 and 1 the total is 4 and the roll is
 			// 1..4: rolls 1 to 3 pick the first animation and 4 picks the second. A priority of 0
 			// is never picked, and if the total is below 1 nothing plays.
-			int num2 = UnityEngine.Random.Range(1, num + 1);
-			int num3 = 0;
+			int roll = UnityEngine.Random.Range(1, totalPriority + 1);
+			int cumulativePriority = 0;
 			ProtoTreasureHuntAnim protoTreasureHuntAnim2 = null;
 			foreach (ProtoTreasureHuntAnim item in list)
 			{
-				num3 += item.priority;
-				if (num2 <= num3)
+				cumulativePriority += item.priority;
+				if (roll <= cumulativePriority)
 				{
 					protoTreasureHuntAnim2 = item;
 					break;
