@@ -1776,8 +1776,8 @@ public sealed class SocialManager : MonoBehaviour, IUserBlobSummaryCallbacks, IU
 
                         var zidList = appToZids.Value as List<object>;
 
-                        foreach (var obj in zidList) {
-                            var zid = obj as string;
+                        foreach (var zidEntry in zidList) {
+                            var zid = zidEntry as string;
 
                             Friend friend = null;
                             if (friendsIndexedByZid.ContainsKey (zid)) {
@@ -2462,14 +2462,14 @@ public sealed class SocialManager : MonoBehaviour, IUserBlobSummaryCallbacks, IU
 
     void ParseSummaryBlobForFriend(string friendPID, string jsonString, bool isAnon = false)
     {
-        var obj = Json.Deserialize(jsonString) as Dictionary<string, object>;
-        if (obj == null || !obj.ContainsKey("SummaryData"))
+        var blob = Json.Deserialize(jsonString) as Dictionary<string, object>;
+        if (blob == null || !blob.ContainsKey("SummaryData"))
         {
             return;
         }
 
-        var country = WellezoUtil.GetDictionary(obj, "SummaryData");
-        if (country == null)
+        var summaryData = WellezoUtil.GetDictionary(blob, "SummaryData");
+        if (summaryData == null)
         {
             return;
         }
@@ -2488,7 +2488,7 @@ public sealed class SocialManager : MonoBehaviour, IUserBlobSummaryCallbacks, IU
 
         if (friend != null)
         {
-            friend.UpdateFromSummaryData(country);
+            friend.UpdateFromSummaryData(summaryData);
         }
     }
 
