@@ -147,11 +147,11 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacksSimple
 		{
 			return;
 		}
-		SVUIManager.Instance.QueueDialog(prefab, (obj, data) =>
+		SVUIManager.Instance.QueueDialog(prefab, (dialog, data) =>
 		{
-			if (directToMoreInfo && obj != null)
+			if (directToMoreInfo && dialog != null)
 			{
-				TradingSellMoreInfo moreInfo = obj.GetComponentInChildren<TradingSellMoreInfo>(true);
+				TradingSellMoreInfo moreInfo = dialog.GetComponentInChildren<TradingSellMoreInfo>(true);
 				if (moreInfo != null)
 				{
 					moreInfo.gameObject.SetActive(true);

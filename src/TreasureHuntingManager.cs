@@ -1021,11 +1021,11 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 		SVDialog sVDialog = SVAssetManager.Load<SVDialog>("UI-Prefabs-F2M/LighthouseFeature/TreasureHunting_PrizeBoxDialog");
 		if (sVDialog != null)
 		{
-			SVUIManager.Instance.QueueDialog(sVDialog, delegate(GameObject obj, object data)
+			SVUIManager.Instance.QueueDialog(sVDialog, delegate(GameObject dialog, object data)
 			{
-				if (obj != null)
+				if (dialog != null)
 				{
-					TreasureHuntingPrizeBoxDialog component = obj.GetComponent<TreasureHuntingPrizeBoxDialog>();
+					TreasureHuntingPrizeBoxDialog component = dialog.GetComponent<TreasureHuntingPrizeBoxDialog>();
 					if (component != null)
 					{
 						component.Setup(1, null, searchTool, loot.ToList());
@@ -1053,20 +1053,20 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 		SVDialog sVDialog = SVAssetManager.Load<SVDialog>("UI-Prefabs-F2M/LighthouseFeature/Speech-bubble-parchement-left");
 		if (sVDialog != null)
 		{
-			SVUIManager.Instance.QueueDialog(sVDialog, delegate(GameObject obj, object data)
+			SVUIManager.Instance.QueueDialog(sVDialog, delegate(GameObject dialog, object data)
 			{
-				if (obj != null)
+				if (dialog != null)
 				{
 					// The text key is chosen by how many pieces the player owns after this reward.
 					int count = InventoryHelper.Currency.GetCount(journalName);
-					FTUENotifDialog component2 = obj.GetComponent<FTUENotifDialog>();
+					FTUENotifDialog component2 = dialog.GetComponent<FTUENotifDialog>();
 					component2.SetText("Dialogs", "th_lost_journal_0" + count);
 					if (component2.HeroIcon != null)
 					{
 						UIHelper.SetIcon("Message_In_A_Bottle_01_icon", component2.HeroIcon);
 					}
 					GameProtoActions.ToggleHUD(false);
-					_rewardDialog = obj;
+					_rewardDialog = dialog;
 				}
 			});
 		}

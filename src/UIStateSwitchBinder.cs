@@ -132,12 +132,12 @@ public class UIStateSwitchBinder : UIBinderBase
 		}
 	}
 
-	void ProcessSetActive(GameObject sprite, bool flag)
+	void ProcessSetActive(GameObject sprite, bool active)
 	{
 		if (sprite != null)
 		{
-			sprite.SetActive(flag);
-			if (flag && enableMeshRenderer)
+			sprite.SetActive(active);
+			if (active && enableMeshRenderer)
 			{
 				// Turns the MeshRenderer back on for objects that were shown again.
 				MeshRenderer renderer = sprite.GetComponent<MeshRenderer>();

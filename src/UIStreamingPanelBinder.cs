@@ -27,18 +27,18 @@ public class UIStreamingPanelBinder : UIBinderBase, ISVStreamingScrollPanel
 
 		if (!string.IsNullOrEmpty(bindProperty))
 		{
-			var array = Invoke(this.hostViewModel, bindProperty) as object[];
+			var boundModels = Invoke(this.hostViewModel, bindProperty) as object[];
 
-			// A non-array result leaves the old models in place, but the panel is still reset.
-			if (array != null)
+			// A non-boundModels result leaves the old models in place, but the panel is still reset.
+			if (boundModels != null)
 			{
 				currentModels.Clear();
-				currentModels.Capacity = array.Length;
+				currentModels.Capacity = boundModels.Length;
 
-				for (var i = 0; i < array.Length; ++i)
+				for (var i = 0; i < boundModels.Length; ++i)
 				{
 					var wrapper = new StreamingDataWrapper();
-					wrapper.Data = array[i];
+					wrapper.Data = boundModels[i];
 					wrapper.Index = i;
 					currentModels.Add(wrapper);
 				}
