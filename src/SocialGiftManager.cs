@@ -674,7 +674,7 @@ public class SocialGiftManager : MonoBehaviour, IUserBlobCallbacks2
                 {
                     continue;
                 }
-                String key = (String)(entity.ParentItem.MarketId);
+                String key = entity.ParentItem.MarketId;
                 if (String.IsNullOrEmpty(key))
                 {
                     continue;
@@ -950,7 +950,7 @@ public class SocialGiftManager : MonoBehaviour, IUserBlobCallbacks2
                     cba.ResponseContainer != null &&
                     cba.ResponseContainer.Data != null)
                 {
-                    MarketDataModel data = (MarketDataModel)cba.ResponseContainer.Data;
+                    MarketDataModel data = cba.ResponseContainer.Data;
                     entity.ParentItem.LoadJson(data.SaveJson());
                     result = entity;
                 }
@@ -1116,7 +1116,7 @@ public class SocialGiftManager : MonoBehaviour, IUserBlobCallbacks2
             cba.ResponseContainer.Data != null)
         {
             success = true;
-            MarketDataModel item = (MarketDataModel)cba.ResponseContainer.Data;
+            MarketDataModel item = cba.ResponseContainer.Data;
             if (item != null)
             {
                 CachePlayerSentTimestamp(item.GetEntity<MarketV2EntitySocial>());

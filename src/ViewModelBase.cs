@@ -106,7 +106,7 @@ public class ViewModelBase : MonoBehaviour, INotifyPropertyChanged
 					if(o is Observe)
 					{
 						Observe observeAttrib = o as Observe;
-						ObserveFrequency freq = (observeAttrib as Observe).frequency;
+						ObserveFrequency freq = observeAttrib.frequency;
 						
 						switch(freq)
 						{

@@ -27,7 +27,7 @@ public class Vignette: MonoBehaviour
 			return;
 		}
 
-		Vignette vignette = dialog.GetComponent<Vignette>() as Vignette;
+		Vignette vignette = dialog.GetComponent<Vignette>();
 
 		if(vignette == null)
 		{
@@ -79,7 +79,7 @@ public class Vignette: MonoBehaviour
 			return;
 		}
 
-		Vignette vignette = dialog.GetComponent<Vignette>() as Vignette;
+		Vignette vignette = dialog.GetComponent<Vignette>();
 
 		if(vignette == null)
 		{
@@ -99,7 +99,7 @@ public class Vignette: MonoBehaviour
 			return;
 		}
 
-		UIPanel panel = GetComponent<UIPanel>() as UIPanel;
+		UIPanel panel = GetComponent<UIPanel>();
 
 		if(null != panel)
 		{
@@ -115,7 +115,7 @@ public class Vignette: MonoBehaviour
 			}
 
 			//apply the vignette's material renderqueue to render before our material's that have the vignette
-			Renderer renderer = _vignette.GetComponentInChildren<Renderer>() as Renderer;
+			Renderer renderer = _vignette.GetComponentInChildren<Renderer>();
 			if(null != renderer)
 			{
 				// One below the lowest panel queue, so the backdrop draws behind all of the
