@@ -66,7 +66,7 @@ public class WeeklyChallengeEventV2_RatingsRewardCellViewModel : ViewModelBase
 		// XP icons are enlarged by 1.25, but line 784 later resets the scale to one.
 		if (this.ProtoItem.id == "xp")
 		{
-			this.AnimTransform.localScale *= 1.25f;
+			this.AnimTransform.localScale *= XPScale;
 		}
 		if (this.BoostSwitch != null)
 		{
