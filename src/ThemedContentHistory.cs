@@ -48,12 +48,12 @@ public class ThemedContentHistory
 			{
 				foreach (Dictionary<string, object> current in savedRewards)
 				{
-					foreach (KeyValuePair<string, object> current2 in current)
+					foreach (KeyValuePair<string, object> savedReward in current)
 					{
-						key = current2.Key;
+						key = savedReward.Key;
 						// Convert.ToInt32 is used because numbers restored from the blob need not
 						// be boxed as int.
-						value = Convert.ToInt32(current2.Value);
+						value = Convert.ToInt32(savedReward.Value);
 						this.Rewards.Add(new KeyValuePair<string, int>(key, value));
 					}
 				}
@@ -66,12 +66,12 @@ public class ThemedContentHistory
 			blobSaveDictionary.Add("ts", this.Timestamp);
 			blobSaveDictionary.Add("status", this.Status);
 			BlobSaveList blobSaveList = new BlobSaveList();
-			BlobSaveDictionary blobSaveDictionary2 = null;
+			BlobSaveDictionary rewardBlob = null;
 			foreach (KeyValuePair<string, int> current in this.Rewards)
 			{
-				blobSaveDictionary2 = new BlobSaveDictionary();
-				blobSaveDictionary2.Add(current.Key, current.Value);
-				blobSaveList.Add(blobSaveDictionary2);
+				rewardBlob = new BlobSaveDictionary();
+				rewardBlob.Add(current.Key, current.Value);
+				blobSaveList.Add(rewardBlob);
 			}
 			blobSaveDictionary.Add("rewardsV2", blobSaveList);
 			return blobSaveDictionary;
@@ -330,18 +330,18 @@ public class ThemedContentHistory
 		blobSaveDictionary.Add("id", this.Id);
 		blobSaveDictionary.Add("status", this.Status);
 		blobSaveDictionary.Add("amt", this.Social);
-		BlobSaveList blobSaveList = new BlobSaveList();
-		foreach (ThemedContentHistory.ThemedContentHistoryRewards current in this._phaseHistory)
+		BlobSaveList phaseBlobList = new BlobSaveList();
+		foreach (ThemedContentHistory.ThemedContentHistoryRewards phaseRewards in this._phaseHistory)
 		{
-			blobSaveList.Add(current.GetBlobDataToSave());
+			phaseBlobList.Add(phaseRewards.GetBlobDataToSave());
 		}
-		BlobSaveList blobSaveList2 = new BlobSaveList();
-		foreach (ThemedContentHistory.ThemedContentHistoryRewards current2 in this._socialHistory)
+		BlobSaveList socialBlobList = new BlobSaveList();
+		foreach (ThemedContentHistory.ThemedContentHistoryRewards socialRewards in this._socialHistory)
 		{
-			blobSaveList2.Add(current2.GetBlobDataToSave());
+			socialBlobList.Add(socialRewards.GetBlobDataToSave());
 		}
-		blobSaveDictionary.Add("qst", blobSaveList);
-		blobSaveDictionary.Add("socials", blobSaveList2);
+		blobSaveDictionary.Add("qst", phaseBlobList);
+		blobSaveDictionary.Add("socials", socialBlobList);
 		return blobSaveDictionary;
 	}
 }

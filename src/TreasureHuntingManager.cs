@@ -371,21 +371,21 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 		if (ProtoData != null)
 		{
 			blobSaveDictionary.Add("searchId", ProtoData.id);
-			BlobSaveDictionary blobSaveDictionary2 = new BlobSaveDictionary();
-			blobSaveDictionary.Add("sectors", blobSaveDictionary2);
+			BlobSaveDictionary sectorsBlob = new BlobSaveDictionary();
+			blobSaveDictionary.Add("sectors", sectorsBlob);
 			foreach (Sector value in _sectorData.Values)
 			{
 				if (value != null)
 				{
-					BlobSaveDictionary blobSaveDictionary3 = new BlobSaveDictionary();
-					blobSaveDictionary2.Add(value.ProtoData.id, blobSaveDictionary3);
-					blobSaveDictionary3.Add("ss", (int)value.searchState);
+					BlobSaveDictionary sectorBlob = new BlobSaveDictionary();
+					sectorsBlob.Add(value.ProtoData.id, sectorBlob);
+					sectorBlob.Add("ss", (int)value.searchState);
 					// Only searching sectors store a start time and tool. Idle and searched
 					// sectors need the state alone.
 					if (value.searchState == SearchState.SEARCHING)
 					{
-						blobSaveDictionary3.Add("st", value.searchTime);
-						blobSaveDictionary3.Add("so", value.searchTool);
+						sectorBlob.Add("st", value.searchTime);
+						sectorBlob.Add("so", value.searchTool);
 					}
 				}
 			}
@@ -401,26 +401,26 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 		// searchId defaults to the current id and is accepted.
 		if (ProtoData != null && WellezoUtil.GetOrDefault(dict, "searchId", ProtoData.id) == ProtoData.id)
 		{
-			Dictionary<string, object> dictionary = WellezoUtil.GetDictionary(dict, "sectors");
-			if (dictionary == null)
+			Dictionary<string, object> savedSectors = WellezoUtil.GetDictionary(dict, "sectors");
+			if (savedSectors == null)
 			{
 				return;
 			}
-			foreach (KeyValuePair<string, object> item in dictionary)
+			foreach (KeyValuePair<string, object> item in savedSectors)
 			{
 				Sector sector = GetSector(item.Key);
 				if (sector == null)
 				{
 					continue;
 				}
-				Dictionary<string, object> dictionary2 = item.Value as Dictionary<string, object>;
-				if (dictionary2 != null)
+				Dictionary<string, object> savedSector = item.Value as Dictionary<string, object>;
+				if (savedSector != null)
 				{
-					sector.searchState = (SearchState)WellezoUtil.GetOrDefault(dictionary2, "ss", (int)sector.searchState);
+					sector.searchState = (SearchState)WellezoUtil.GetOrDefault(savedSector, "ss", (int)sector.searchState);
 					if (sector.searchState == SearchState.SEARCHING)
 					{
-						sector.searchTime = WellezoUtil.GetOrDefault(dictionary2, "st", sector.searchTime);
-						sector.searchTool = WellezoUtil.GetOrDefault(dictionary2, "so", sector.searchTool);
+						sector.searchTime = WellezoUtil.GetOrDefault(savedSector, "st", sector.searchTime);
+						sector.searchTool = WellezoUtil.GetOrDefault(savedSector, "so", sector.searchTool);
 						// The duration is not saved. It is recomputed from the tool, so changing a
 						// tool's time also changes searches already running.
 						sector.searchDuration = GetSearchToolDuration(sector.searchTool);
@@ -1059,11 +1059,11 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 				{
 					// The text key is chosen by how many pieces the player owns after this reward.
 					int count = InventoryHelper.Currency.GetCount(journalName);
-					FTUENotifDialog component2 = dialog.GetComponent<FTUENotifDialog>();
-					component2.SetText("Dialogs", "th_lost_journal_0" + count);
-					if (component2.HeroIcon != null)
+					FTUENotifDialog notifDialog = dialog.GetComponent<FTUENotifDialog>();
+					notifDialog.SetText("Dialogs", "th_lost_journal_0" + count);
+					if (notifDialog.HeroIcon != null)
 					{
-						UIHelper.SetIcon("Message_In_A_Bottle_01_icon", component2.HeroIcon);
+						UIHelper.SetIcon("Message_In_A_Bottle_01_icon", notifDialog.HeroIcon);
 					}
 					GameProtoActions.ToggleHUD(false);
 					_rewardDialog = dialog;
