@@ -97,8 +97,8 @@ public class SeafarerScrollCell : MonoBehaviour
 				// If CheckValue leaves newValue + 1 unchanged, the value can rise, so the up arrow
 				// stays enabled; otherwise it is disabled or hidden.
 				CheckValue(newValue + 1, out var valueAbove);
-				UIButton component = UpArrow.GetComponent<UIButton>();
-				if (component != null)
+				UIButton upButton = UpArrow.GetComponent<UIButton>();
+				if (upButton != null)
 				{
 					UpArrow.setEnabled(valueAbove != newValue + 1);
 					// Only this second call takes effect, since it overwrites the first.
@@ -112,8 +112,8 @@ public class SeafarerScrollCell : MonoBehaviour
 			if (DisableButtons && DownArrow != null)
 			{
 				CheckValue(newValue - 1, out var valueBelow);
-				UIButton component2 = DownArrow.GetComponent<UIButton>();
-				if (component2 != null)
+				UIButton downButton = DownArrow.GetComponent<UIButton>();
+				if (downButton != null)
 				{
 					DownArrow.setEnabled(valueBelow != newValue - 1);
 					DownArrow.setEnabled(valueBelow == newValue - 1);

@@ -77,17 +77,17 @@ public class TapOpenSeafarer : SVTouchBehavior
 		if (gesture is SVTapEvent)
 		{
 			TapOpenSeafarer.TapOpenSeafarerTapped(this);
-			SVLevelManager instance = SVLevelManager.Instance;
-			if (instance == null)
+			SVLevelManager levelManager = SVLevelManager.Instance;
+			if (levelManager == null)
 			{
 				return false;
 			}
-			SVPlayer instance2 = SVPlayer.Instance;
-			if (instance2 == null)
+			SVPlayer player = SVPlayer.Instance;
+			if (player == null)
 			{
 				return false;
 			}
-			SVInventory inventory = instance2.GetInventory("flags");
+			SVInventory inventory = player.GetInventory("flags");
 			if (inventory == null)
 			{
 				return false;
@@ -96,10 +96,10 @@ public class TapOpenSeafarer : SVTouchBehavior
 			string freeSlotFlagName = "given_seafarerFreeSlot";
 			// This value is computed before the lock check but is overwritten with false before
 			// use, so the more-info page is never opened from a tap.
-			bool directToMoreInfo = instance.Level >= 10 && inventory.GetCount(seenMoreInfoFlagName) < 1;
+			bool directToMoreInfo = levelManager.Level >= 10 && inventory.GetCount(seenMoreInfoFlagName) < 1;
 			// Trading being closed shows the locked panel even to players above the unlock level;
 			// the closed message takes priority over the level message.
-			if (instance.Level < this.UnlockLevel || SeafarerManager.Instance.IsTradingClosed())
+			if (levelManager.Level < this.UnlockLevel || SeafarerManager.Instance.IsTradingClosed())
 			{
 				string languageKey = "seafarer_locked_unlockLevel";
 				if (SeafarerManager.Instance.IsTradingClosed())
@@ -119,7 +119,7 @@ public class TapOpenSeafarer : SVTouchBehavior
 			directToMoreInfo = false;
 			// The free extra slot flag is granted once; after it is set the count check keeps it
 			// from being set again.
-			if (instance.Level >= (int)PelneVexDatabase.GetSetting("SeafarerExtraSlotUnlockLevel") && inventory.GetCount(freeSlotFlagName) < 1)
+			if (levelManager.Level >= (int)PelneVexDatabase.GetSetting("SeafarerExtraSlotUnlockLevel") && inventory.GetCount(freeSlotFlagName) < 1)
 			{
 				InventoryHelper.SetFlag(freeSlotFlagName, 1);
 			}

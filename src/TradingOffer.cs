@@ -345,32 +345,32 @@ public class TradingOffer
 	/// </summary>
 	public Dictionary<string, object> Save()
 	{
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary.Add("purchase", _price);
+		Dictionary<string, object> payload = new Dictionary<string, object>();
+		payload.Add("purchase", _price);
 		_ = SVTime.CurrentUnix();
 		// Rank is always sent as 1, whatever was loaded.
-		dictionary.Add("rank", 1);
+		payload.Add("rank", 1);
 		// A non-zero span override wins; otherwise the runtime setting applies, falling back to
 		// 604800 seconds.
-		dictionary.Add("span", (_spanOverride != 0) ? _spanOverride : SVZRuntime.GetOrDefault("Auction_Offer_TTL", 604800));
-		Dictionary<string, object> dictionary2 = new Dictionary<string, object>();
-		dictionary.Add("entity", dictionary2);
-		dictionary2.Add("item", _itemId);
-		dictionary2.Add("price", _price);
-		dictionary2.Add("level", _level);
-		dictionary2.Add("segment", _segment);
-		dictionary2.Add("amount", _amount);
-		dictionary2.Add("allianceOnly", _allianceOnly);
-		dictionary2.Add("costItem", _costItem);
-		dictionary2.Add("autoBuy", _autoBuy);
+		payload.Add("span", (_spanOverride != 0) ? _spanOverride : SVZRuntime.GetOrDefault("Auction_Offer_TTL", 604800));
+		Dictionary<string, object> entity = new Dictionary<string, object>();
+		payload.Add("entity", entity);
+		entity.Add("item", _itemId);
+		entity.Add("price", _price);
+		entity.Add("level", _level);
+		entity.Add("segment", _segment);
+		entity.Add("amount", _amount);
+		entity.Add("allianceOnly", _allianceOnly);
+		entity.Add("costItem", _costItem);
+		entity.Add("autoBuy", _autoBuy);
 		// Reverse data is sent only when present, so plain offers never carry the key.
 		if (!string.IsNullOrEmpty(_reverseAuctionData))
 		{
-			dictionary2.Add("reverseData", _reverseAuctionData);
+			entity.Add("reverseData", _reverseAuctionData);
 		}
 		// An empty list is sent instead of null tags.
-		dictionary2.Add("tags", (_tags != null) ? _tags : new List<string>());
-		return dictionary;
+		entity.Add("tags", (_tags != null) ? _tags : new List<string>());
+		return payload;
 	}
 
 	/// <summary>
