@@ -296,13 +296,13 @@ public class SendSocialGiftsPanel3X : SendSocialGiftsPanel
 		foreach (Friend item in _friendsToShow)
 		{
 			bool value;
-			string text = item.PlayerID;
-			if (string.IsNullOrEmpty(text))
+			string friendId = item.PlayerID;
+			if (string.IsNullOrEmpty(friendId))
 			{
-				text = item.UserId;
+				friendId = item.UserId;
 			}
 			// A friend never toggled takes the panel's default selection.
-			if (!_state.TryGetValue(text, out value))
+			if (!_state.TryGetValue(friendId, out value))
 			{
 				value = _defaultState;
 			}

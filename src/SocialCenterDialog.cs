@@ -138,11 +138,11 @@ public class SocialCenterDialog : ViewModelBase
 		OnNotifyChanges = NotifyAllPropertiesChanged;
 		if (models != null && models.Length > 0)
 		{
-			string text = models[0] as string;
-			if (!SVExtensions.IsNullOrEmpty(text))
+			string tabName = models[0] as string;
+			if (!SVExtensions.IsNullOrEmpty(tabName))
 			{
 				// An unknown tab name falls to Buddies but is still stored as currentTab.
-				switch (text)
+				switch (tabName)
 				{
 				default:
 					BuddiesTab.Select();
@@ -158,7 +158,7 @@ public class SocialCenterDialog : ViewModelBase
 					break;
 				}
 				tabSelected = true;
-				currentTab = text;
+				currentTab = tabName;
 			}
 		}
 		if (!tabSelected)

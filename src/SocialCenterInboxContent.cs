@@ -62,11 +62,11 @@ public class SocialCenterInboxContent : ViewModelBase
 	{
 		get
 		{
-			string text = (string)PelneVexDatabase.GetSetting("YellowBoxAlerts");
-			if (text.IsNotNullOrEmpty())
+			string setting = (string)PelneVexDatabase.GetSetting("YellowBoxAlerts");
+			if (setting.IsNotNullOrEmpty())
 			{
 				// Spaces are stripped before the comma split, so "a, b" gives ["a","b"].
-				return text.Replace(" ", string.Empty).Split(',');
+				return setting.Replace(" ", string.Empty).Split(',');
 			}
 			return null;
 		}
@@ -76,10 +76,10 @@ public class SocialCenterInboxContent : ViewModelBase
 	{
 		get
 		{
-			string text = (string)PelneVexDatabase.GetSetting("YellowBoxAlertOverrides");
-			if (text.IsNotNullOrEmpty())
+			string setting = (string)PelneVexDatabase.GetSetting("YellowBoxAlertOverrides");
+			if (setting.IsNotNullOrEmpty())
 			{
-				return text.Replace(" ", string.Empty).Split(',');
+				return setting.Replace(" ", string.Empty).Split(',');
 			}
 			return null;
 		}

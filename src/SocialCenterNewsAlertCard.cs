@@ -24,8 +24,8 @@ public class SocialCenterNewsAlertCard : SocialCenterNewsBaseCard
 			}
 			// Unity's overloaded == treats a destroyed config as null, so the news data is used
 			// instead.
-			string text = (!(_config == null)) ? _config.ExternalUrl : _alertNews.externalURL;
-			return text.IsNotNullOrEmpty();
+			string url = (!(_config == null)) ? _config.ExternalUrl : _alertNews.externalURL;
+			return url.IsNotNullOrEmpty();
 		}
 	}
 
@@ -79,8 +79,8 @@ public class SocialCenterNewsAlertCard : SocialCenterNewsBaseCard
 	{
 		// Opens whichever URL ShowButton checked; the button is shown only when that URL is
 		// non-empty.
-		string text = (!(_config == null)) ? _config.ExternalUrl : _alertNews.externalURL;
+		string url = (!(_config == null)) ? _config.ExternalUrl : _alertNews.externalURL;
 		StatManager.Instance.TrackCount("hud_clicks", "inbox", "yellow_box", "click", WellezoConvert.ToStringInvariant(ProtoGameNews.NEWSTYPE.YELLOWBOX), string.Empty, 1);
-		Application.OpenURL(text);
+		Application.OpenURL(url);
 	}
 }

@@ -336,10 +336,10 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 		LocalNotificationManager instance = LocalNotificationManager.Instance;
 		if (instance != null)
 		{
-			string text = "treasure_hunting_completed_" + itemName + "_notif";
+			string notifId = "treasure_hunting_completed_" + itemName + "_notif";
 			long triggerTime = starttime + duration;
-			string mess = ZLoc.T("App", text);
-			LocalNotif notif = new LocalNotif(text, 5, mess, triggerTime);
+			string mess = ZLoc.T("App", notifId);
+			LocalNotif notif = new LocalNotif(notifId, 5, mess, triggerTime);
 			instance.SetLocalNotification(notif);
 		}
 	}
@@ -1456,22 +1456,22 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 			// is never picked, and if the total is below 1 nothing plays.
 			int roll = UnityEngine.Random.Range(1, totalPriority + 1);
 			int cumulativePriority = 0;
-			ProtoTreasureHuntAnim protoTreasureHuntAnim2 = null;
+			ProtoTreasureHuntAnim chosenAnim = null;
 			foreach (ProtoTreasureHuntAnim item in list)
 			{
 				cumulativePriority += item.priority;
 				if (roll <= cumulativePriority)
 				{
-					protoTreasureHuntAnim2 = item;
+					chosenAnim = item;
 					break;
 				}
 			}
-			if (protoTreasureHuntAnim2 == null)
+			if (chosenAnim == null)
 			{
 				return;
 			}
 			TreasureHuntingAnimHelper treasureHuntingAnimHelper = null;
-			switch (protoTreasureHuntAnim2.parent)
+			switch (chosenAnim.parent)
 			{
 			case "Lighthouse":
 				treasureHuntingAnimHelper = LighthouseAnims;
@@ -1485,7 +1485,7 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 			}
 			if (treasureHuntingAnimHelper != null)
 			{
-				treasureHuntingAnimHelper.AttachObject(protoTreasureHuntAnim2);
+				treasureHuntingAnimHelper.AttachObject(chosenAnim);
 			}
 		}
 	}

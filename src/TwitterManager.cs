@@ -404,10 +404,10 @@ public sealed class TwitterManager : MonoBehaviour, IUserBlobCallbacks2, IUserBl
 	
 	private string GetImageURL(string icon)
 	{
-        string text = SVZRuntime.GetOrDefault("TwitterImageUrl", "http://cdn.example/twitter/");
+        string url = SVZRuntime.GetOrDefault("TwitterImageUrl", "http://cdn.example/twitter/");
         // The timestamp query string makes each image URL unique.
-        text = System.IO.Path.Combine(text, icon) + "?v=" + DateTime.Now.ToString("yyyyMMddHHmmssffff");
-		return text;
+        url = System.IO.Path.Combine(url, icon) + "?v=" + DateTime.Now.ToString("yyyyMMddHHmmssffff");
+		return url;
 	}
 	
 	public BlobSaveDictionary GetBlobDataToSave()

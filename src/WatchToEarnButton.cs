@@ -38,8 +38,8 @@ public class WatchToEarnButton : SVButtonAction
       }
       else if (ButtonText != null)
       {
-        string text = (canShow ? "WatchToEarn_Button" : "WatchToEarn_Button_Disabled");
-        ButtonText.text = ZLoc.T("Dialogs", text);
+        string locKey = (canShow ? "WatchToEarn_Button" : "WatchToEarn_Button_Disabled");
+        ButtonText.text = ZLoc.T("Dialogs", locKey);
       }
     }
     else
