@@ -294,8 +294,8 @@ public class SelfDestructingItems : MonoBehaviour, IUserBlobCallbacks2, IUserBlo
     ProtoInventoryItem item = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(itemId);
     if (item != null)
     {
-      string text = Legacy.Wellezo.Dravalin.ZLocalization.ZLoc.T2("App", notifText, "itemName", item.GetItemName());
-      LocalNotif notif = new LocalNotif(GetLocalNotifId(itemId), 2, text, notifTime, "timer_expiring", "self_destructing_item", itemId, null, null);
+      string message = Legacy.Wellezo.Dravalin.ZLocalization.ZLoc.T2("App", notifText, "itemName", item.GetItemName());
+      LocalNotif notif = new LocalNotif(GetLocalNotifId(itemId), 2, message, notifTime, "timer_expiring", "self_destructing_item", itemId, null, null);
       LocalNotificationManager.Instance.SetLocalNotification(notif);
     }
   }

@@ -438,8 +438,8 @@ public class SocialBoostsCollectViewModel : ViewModelBase, IRewardsDialog
 				// cards than there are rewards.
 				if (itemConfig == null)
 				{
-					string text = "SocialBoostsCollectViewModel.refreshSummaryCards item=" + rewards[i].Key + " NOT boost config!";
-					SVDebugLog.SplunkLog(text, string.Empty, string.Empty);
+					string logMessage = "SocialBoostsCollectViewModel.refreshSummaryCards item=" + rewards[i].Key + " NOT boost config!";
+					SVDebugLog.SplunkLog(logMessage, string.Empty, string.Empty);
 				}
 				else
 				{

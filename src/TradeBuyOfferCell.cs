@@ -44,16 +44,16 @@ public class TradeBuyOfferCell : MonoBehaviour
 
 		// Add ability for scrollpanel to work when reaching extremes.
 		{
-			var item = BuyButton.gameObject.AddComponent<UIForwardEvents>();
-			item.onPress = item.onDrag = true;
-			item.target = panel.DragPanel;
+			var forwardEvents = BuyButton.gameObject.AddComponent<UIForwardEvents>();
+			forwardEvents.onPress = forwardEvents.onDrag = true;
+			forwardEvents.target = panel.DragPanel;
 		}
 
 		// Add ability for scrollpanel to work when reaching extremes.
 		{
-			var item = IconContainer.gameObject.AddComponent<UIForwardEvents>();
-			item.onPress = item.onDrag = true;
-			item.target = panel.DragPanel;
+			var forwardEvents = IconContainer.gameObject.AddComponent<UIForwardEvents>();
+			forwardEvents.onPress = forwardEvents.onDrag = true;
+			forwardEvents.target = panel.DragPanel;
 		}
 		// FinalizeOffer runs first because its HideAll resets Price, Count and Lock;
 		// SetupCoopOnlyOffer must come after so its coop overrides are not undone.

@@ -268,8 +268,8 @@ public class WeeklyChallengeEventV2_ProgressViewModel : ViewModelBase
 	{
 		get
 		{
-			WeeklyChallengeEventV2_GEM_MainViewModel weeklyChallengeEventV2_GEM_MainViewModel = this._parent as WeeklyChallengeEventV2_GEM_MainViewModel;
-			return weeklyChallengeEventV2_GEM_MainViewModel != null && weeklyChallengeEventV2_GEM_MainViewModel.isCheckingLeaderboardConnection;
+			WeeklyChallengeEventV2_GEM_MainViewModel mainViewModel = this._parent as WeeklyChallengeEventV2_GEM_MainViewModel;
+			return mainViewModel != null && mainViewModel.isCheckingLeaderboardConnection;
 		}
 	}
 
@@ -277,9 +277,9 @@ public class WeeklyChallengeEventV2_ProgressViewModel : ViewModelBase
 	{
 		get
 		{
-			WeeklyChallengeEventV2_GEM_MainViewModel weeklyChallengeEventV2_GEM_MainViewModel = this._parent as WeeklyChallengeEventV2_GEM_MainViewModel;
+			WeeklyChallengeEventV2_GEM_MainViewModel mainViewModel = this._parent as WeeklyChallengeEventV2_GEM_MainViewModel;
 			// With no main dialog as parent, the view counts as connected.
-			return weeklyChallengeEventV2_GEM_MainViewModel == null || weeklyChallengeEventV2_GEM_MainViewModel.isLeaderboardConnected;
+			return mainViewModel == null || mainViewModel.isLeaderboardConnected;
 		}
 	}
 
@@ -428,10 +428,10 @@ public class WeeklyChallengeEventV2_ProgressViewModel : ViewModelBase
 		// depth.
 		for (Transform transform = base.transform.parent; transform != null; transform = transform.parent)
 		{
-			WeeklyChallengeEventV2_GEM_MainViewModel weeklyChallengeEventV2_GEM_MainViewModel = this._parent as WeeklyChallengeEventV2_GEM_MainViewModel;
-			if (weeklyChallengeEventV2_GEM_MainViewModel != null)
+			WeeklyChallengeEventV2_GEM_MainViewModel mainViewModel = this._parent as WeeklyChallengeEventV2_GEM_MainViewModel;
+			if (mainViewModel != null)
 			{
-				weeklyChallengeEventV2_GEM_MainViewModel.SelectBonusTab();
+				mainViewModel.SelectBonusTab();
 				break;
 			}
 		}

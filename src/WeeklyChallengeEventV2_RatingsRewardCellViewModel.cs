@@ -287,9 +287,9 @@ public class WeeklyChallengeEventV2_RatingsRewardCellViewModel : ViewModelBase
 				// Children land 100 units to the right per index and 100 down, with drops 0.2 s
 				// apart.
 				Vector3 endPosition = dooberSpawnPosition + new Vector3(100f * (float)(i + 1), -100f, 0f);
-				KeyValuePair<string, int> keyValuePair = prizeBoxRewards[i];
-				WeeklyChallengeEventV2_RatingsRewardCellViewModel weeklyChallengeEventV2_RatingsRewardCellViewModel = controller.CreateAndAddReward(wrapper, dooberSpawnPosition, keyValuePair.Key, keyValuePair.Value);
-				weeklyChallengeEventV2_RatingsRewardCellViewModel.Drop(endPosition, dropDelay, dooberSpawnPosition);
+				KeyValuePair<string, int> prizeBoxReward = prizeBoxRewards[i];
+				WeeklyChallengeEventV2_RatingsRewardCellViewModel rewardCell = controller.CreateAndAddReward(wrapper, dooberSpawnPosition, prizeBoxReward.Key, prizeBoxReward.Value);
+				rewardCell.Drop(endPosition, dropDelay, dooberSpawnPosition);
 				dropDelay += 0.2f;
 			}
 			// The box cell removes itself after spawning its children. This only happens under the
