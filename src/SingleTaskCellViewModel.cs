@@ -94,7 +94,7 @@ public class SingleTaskCellViewModel : OrderTaskCellViewModel
 		NotifyPropertyChanged(REQUEST_BACKGROUND_STATE);
 	}
 
-	private void SocialHelpManager_HelpRequestsChanged (string obj)
+	private void SocialHelpManager_HelpRequestsChanged (string playerId)
 	{
 		NotifyAllPropertiesChanged();
 	}

@@ -169,7 +169,7 @@ public class SocialCenterDialog : ViewModelBase
 		SocialCenterCacheManager.Instance.CheckUpdateInboxList();
 	}
 
-	private void OnTabSelected(ToggleTab obj)
+	private void OnTabSelected(ToggleTab tab)
 	{
 		// Send the old tab first so the inbox can mark its messages read when it loses focus.
 		RaiseSocialCenterDialogTabChange(currentTab);

@@ -257,7 +257,7 @@ public class WeeklyChallengeEventV2BuildingViewModel : EventV2BuildingViewModel
 		SVDialog gemPrefab = SVUIManager.Instance.GetCustomDialogPrefab(gemDialogName);
 		// The dialog is built later by the queue, so the view model is initialized in the
 		// callback, only if a dialog was made.
-		SVUIManager.Instance.QueueDialog(gemPrefab, delegate(GameObject dialog, object obj)
+		SVUIManager.Instance.QueueDialog(gemPrefab, delegate(GameObject dialog, object data)
 		{
 			if (dialog != null)
 			{
