@@ -15,24 +15,21 @@ public class CraftingEventV2BuildingViewModel : EventV2BuildingViewModel
 		get
 		{
 			CraftingEventV2Manager.EventContext craftingEventV2Manager = this._eventContext as CraftingEventV2Manager.EventContext;
-			bool flag = craftingEventV2Manager == null;
 			string result;
-			if (flag)
+			if (craftingEventV2Manager == null)
 			{
 				result = string.Empty;
 			}
 			else
 			{
-				bool flag2 = craftingEventV2Manager.CurrentPhase != null && craftingEventV2Manager.CurrentPhase.data != null;
-				if (flag2)
+				if (craftingEventV2Manager.CurrentPhase != null && craftingEventV2Manager.CurrentPhase.data != null)
 				{
 					result = craftingEventV2Manager.CurrentPhase.phaseId;
 				}
 				else
 				{
 					ProtoCraftingEventV2 protoCraftingEventV = craftingEventV2Manager.ProtoEventV2 as ProtoCraftingEventV2;
-					bool flag3 = protoCraftingEventV != null && protoCraftingEventV.phases != null && protoCraftingEventV.phases.Length > 0;
-					if (flag3)
+					if (protoCraftingEventV != null && protoCraftingEventV.phases != null && protoCraftingEventV.phases.Length > 0)
 					{
 						result = protoCraftingEventV.phases[protoCraftingEventV.phases.Length - 1].phaseId;
 					}

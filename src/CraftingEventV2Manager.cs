@@ -31,9 +31,8 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 
 	public override EventV2StateBase GetState()
 	{
-		bool flag = this._machine == null;
 		EventV2StateBase result;
-		if (flag)
+		if (this._machine == null)
 		{
 			result = null;
 		}
@@ -46,9 +45,8 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 
 	public override string GetStateName()
 	{
-		bool flag = this._machine == null || this._machine.CurrentState == null;
 		string result;
-		if (flag)
+		if (this._machine == null || this._machine.CurrentState == null)
 		{
 			result = string.Empty;
 		}
@@ -75,8 +73,7 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 		base.OnDestroy();
 		SVEntityChunkManager.LoadAddedEntitiesComplete -= this.OnEntitiesLoaded;
 		TormeVexNotifications.ResourceChanged -= this.OnResourceChanged;
-		bool flag = this._machine != null;
-		if (flag)
+		if (this._machine != null)
 		{
 			this._machine.Stop();
 		}
@@ -90,8 +87,7 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 		bool visitMode = SVGameManager.VisitMode;
 		if (!visitMode)
 		{
-			bool flag = this._machine != null;
-			if (flag)
+			if (this._machine != null)
 			{
 				this._machine.Start();
 			}
@@ -136,8 +132,7 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 	{
 		base.Initialize(protoData);
 		CraftingEventV2Manager.EventContext context = this.GetContext();
-		bool flag = context == null;
-		if (!flag)
+		if (context != null)
 		{
 			foreach (ProtoCraftingEventV2Phase data in (protoData as ProtoCraftingEventV2).phases)
 			{
@@ -180,8 +175,7 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 	private void StateMachineOnTransitioned(object sender, TransitionedEventArgs eventArgs)
 	{
 		SolidMachine<CraftingEventV2Manager.Trigger> solidMachine = sender as SolidMachine<CraftingEventV2Manager.Trigger>;
-		bool flag = solidMachine == null;
-		if (!flag)
+		if (solidMachine != null)
 		{
 			EventV2Manager.Instance.RaiseEventTransition(this.Context, solidMachine.CurrentState as EventV2StateBase);
 		}
@@ -194,9 +188,8 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 	public override BlobSaveDictionary GetBlobDataToSave()
 	{
 		CraftingEventV2Manager.EventContext context = this.GetContext();
-		bool flag = context == null || this._machine == null || this._machine.CurrentState == null;
 		BlobSaveDictionary result;
-		if (flag)
+		if (context == null || this._machine == null || this._machine.CurrentState == null)
 		{
 			result = null;
 		}
@@ -224,13 +217,11 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 	public override void RestoreFromBlobData(Dictionary<string, object> savedData)
 	{
 		CraftingEventV2Manager.EventContext context = this.GetContext();
-		bool flag = context == null;
-		if (!flag)
+		if (context != null)
 		{
 			context.RestoreFromBlobData(savedData.GetDictionary("Context"));
 			string orDefault = savedData.GetOrDefault("State", string.Empty);
-			bool flag2 = !string.IsNullOrEmpty(orDefault);
-			if (flag2)
+			if (!string.IsNullOrEmpty(orDefault))
 			{
 				this._machine.SetStateFromStorage(orDefault);
 			}
@@ -246,14 +237,12 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 
 	public static bool IsValidPhaseQuest(IEventTypeV2Context context, string questId)
 	{
-		bool flag = context != null && context is CraftingEventV2Manager.EventContext;
-		if (flag)
+		if (context != null && context is CraftingEventV2Manager.EventContext)
 		{
 			CraftingEventV2Manager.EventContext eventContext = context as CraftingEventV2Manager.EventContext;
 			foreach (CraftingEventV2Phase craftingEventV2Phase in eventContext.Phases)
 			{
-				bool flag2 = craftingEventV2Phase.quest != null && craftingEventV2Phase.quest.id == questId;
-				if (flag2)
+				if (craftingEventV2Phase.quest != null && craftingEventV2Phase.quest.id == questId)
 				{
 					return true;
 				}
@@ -264,19 +253,16 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 
 	public static bool IsValidSubPhaseQuest(IEventTypeV2Context context, string questId)
 	{
-		bool flag = context != null && context is CraftingEventV2Manager.EventContext;
-		if (flag)
+		if (context != null && context is CraftingEventV2Manager.EventContext)
 		{
 			CraftingEventV2Manager.EventContext eventContext = context as CraftingEventV2Manager.EventContext;
 			foreach (CraftingEventV2Phase craftingEventV2Phase in eventContext.Phases)
 			{
-				bool flag2 = craftingEventV2Phase.subPhases == null;
-				if (!flag2)
+				if (craftingEventV2Phase.subPhases != null)
 				{
 					foreach (CraftingEventV2SubPhase craftingEventV2SubPhase in craftingEventV2Phase.subPhases)
 					{
-						bool flag3 = craftingEventV2SubPhase.quest != null && craftingEventV2SubPhase.quest.id == questId;
-						if (flag3)
+						if (craftingEventV2SubPhase.quest != null && craftingEventV2SubPhase.quest.id == questId)
 						{
 							return true;
 						}
@@ -304,16 +290,14 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 	{
 		string eventId = args[0] as string;
 		string phaseName = args[1] as string;
-		bool flag = string.IsNullOrEmpty(eventId);
 		object result;
-		if (flag)
+		if (string.IsNullOrEmpty(eventId))
 		{
 			result = false;
 		}
 		else
 		{
-			bool flag2 = string.IsNullOrEmpty(phaseName);
-			if (flag2)
+			if (string.IsNullOrEmpty(phaseName))
 			{
 				result = false;
 			}
@@ -331,17 +315,14 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 	public static bool IsCraftingEventPhaseActive(string eventId, string phaseName)
 	{
 		IEventTypeV2Context eventContextStatic = EventV2Manager.GetEventContextStatic(eventId);
-		bool flag = eventContextStatic != null && eventContextStatic is CraftingEventV2Manager.EventContext;
-		if (flag)
+		if (eventContextStatic != null && eventContextStatic is CraftingEventV2Manager.EventContext)
 		{
 			CraftingEventV2Manager.EventContext eventContext = eventContextStatic as CraftingEventV2Manager.EventContext;
-			bool flag2 = eventContext != null && eventContext.Phases != null;
-			if (flag2)
+			if (eventContext != null && eventContext.Phases != null)
 			{
 				foreach (CraftingEventV2Phase craftingEventV2Phase in eventContext.Phases)
 				{
-					bool flag3 = craftingEventV2Phase.phaseId == phaseName;
-					if (flag3)
+					if (craftingEventV2Phase.phaseId == phaseName)
 					{
 						return SVQuestManager.Instance.GetState(craftingEventV2Phase.phaseQuestId) == ProtoQuestState.Active;
 					}
@@ -355,16 +336,14 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 	{
 		string eventId = args[0] as string;
 		string phaseName = args[1] as string;
-		bool flag = string.IsNullOrEmpty(eventId);
 		object result;
-		if (flag)
+		if (string.IsNullOrEmpty(eventId))
 		{
 			result = false;
 		}
 		else
 		{
-			bool flag2 = string.IsNullOrEmpty(phaseName);
-			if (flag2)
+			if (string.IsNullOrEmpty(phaseName))
 			{
 				result = false;
 			}
@@ -379,17 +358,14 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 	public static bool IsCraftingEventPhaseComplete(string eventId, string phaseName)
 	{
 		IEventTypeV2Context eventContextStatic = EventV2Manager.GetEventContextStatic(eventId);
-		bool flag = eventContextStatic != null && eventContextStatic is CraftingEventV2Manager.EventContext;
-		if (flag)
+		if (eventContextStatic != null && eventContextStatic is CraftingEventV2Manager.EventContext)
 		{
 			CraftingEventV2Manager.EventContext eventContext = eventContextStatic as CraftingEventV2Manager.EventContext;
-			bool flag2 = eventContext != null && eventContext.Phases != null;
-			if (flag2)
+			if (eventContext != null && eventContext.Phases != null)
 			{
 				foreach (CraftingEventV2Phase craftingEventV2Phase in eventContext.Phases)
 				{
-					bool flag3 = craftingEventV2Phase.phaseId == phaseName;
-					if (flag3)
+					if (craftingEventV2Phase.phaseId == phaseName)
 					{
 						return SVQuestManager.Instance.GetState(craftingEventV2Phase.phaseQuestId) == ProtoQuestState.Complete;
 					}
@@ -403,16 +379,14 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 	{
 		string eventId = args[0] as string;
 		string phaseName = args[1] as string;
-		bool flag = string.IsNullOrEmpty(eventId);
 		object result;
-		if (flag)
+		if (string.IsNullOrEmpty(eventId))
 		{
 			result = false;
 		}
 		else
 		{
-			bool flag2 = string.IsNullOrEmpty(phaseName);
-			if (flag2)
+			if (string.IsNullOrEmpty(phaseName))
 			{
 				result = false;
 			}
@@ -430,17 +404,14 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 	public static bool IsCraftingEventPhaseLocked(string eventId, string phaseName)
 	{
 		IEventTypeV2Context eventContextStatic = EventV2Manager.GetEventContextStatic(eventId);
-		bool flag = eventContextStatic != null && eventContextStatic is CraftingEventV2Manager.EventContext;
-		if (flag)
+		if (eventContextStatic != null && eventContextStatic is CraftingEventV2Manager.EventContext)
 		{
 			CraftingEventV2Manager.EventContext eventContext = eventContextStatic as CraftingEventV2Manager.EventContext;
-			bool flag2 = eventContext != null && eventContext.Phases != null;
-			if (flag2)
+			if (eventContext != null && eventContext.Phases != null)
 			{
 				foreach (CraftingEventV2Phase craftingEventV2Phase in eventContext.Phases)
 				{
-					bool flag3 = craftingEventV2Phase.phaseId == phaseName;
-					if (flag3)
+					if (craftingEventV2Phase.phaseId == phaseName)
 					{
 						return craftingEventV2Phase.isPhaseLocked;
 					}
@@ -505,16 +476,14 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 		{
 			get
 			{
-				bool flag = this.PhaseIndex >= this.Phases.Count;
 				CraftingEventV2Phase result;
-				if (flag)
+				if (this.PhaseIndex >= this.Phases.Count)
 				{
 					result = null;
 				}
 				else
 				{
-					bool flag2 = this.PhaseIndex < 0 || this.Phases.Count == 0;
-					if (flag2)
+					if (this.PhaseIndex < 0 || this.Phases.Count == 0)
 					{
 						result = null;
 					}
@@ -537,9 +506,8 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 
 		public CraftingEventV2Phase GetFinalPhase()
 		{
-			bool flag = this.Phases == null || this.Phases.Count == 0;
 			CraftingEventV2Phase result;
-			if (flag)
+			if (this.Phases == null || this.Phases.Count == 0)
 			{
 				result = null;
 			}
@@ -554,8 +522,7 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 		{
 			for (int i = 0; i < this.Phases.Count; i++)
 			{
-				bool flag = this.Phases[i] == phase;
-				if (flag)
+				if (this.Phases[i] == phase)
 				{
 					return i;
 				}
@@ -604,9 +571,8 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 
 		public override string GetStatsGenus()
 		{
-			bool flag = this.CurrentPhase != null && !string.IsNullOrEmpty(this.CurrentPhase.phaseId);
 			string result;
-			if (flag)
+			if (this.CurrentPhase != null && !string.IsNullOrEmpty(this.CurrentPhase.phaseId))
 			{
 				result = this.CurrentPhase.phaseId;
 			}
@@ -630,13 +596,11 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 			}
 			blobSaveDictionary.Add("won", this.DidWinEvent);
 			// The last chance end time is saved only while in LastChanceState.
-			bool flag = this.SupportsLastChance() && this.CraftingMachine.CurrentState.GetType() == typeof(CraftingEventV2LastChanceState);
-			if (flag)
+			if (this.SupportsLastChance() && this.CraftingMachine.CurrentState.GetType() == typeof(CraftingEventV2LastChanceState))
 			{
 				blobSaveDictionary.Add("lcet", this.LastChanceEndTime);
 			}
-			bool flag2 = this.AdaptiveTuningManager != null;
-			if (flag2)
+			if (this.AdaptiveTuningManager != null)
 			{
 				blobSaveDictionary.Add("atm", this.AdaptiveTuningManager.GetSaveData());
 			}
@@ -652,26 +616,22 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 			for (int i = 0; i < this.Phases.Count; i++)
 			{
 				this.Phases[i].state = (PhaseStates)savedData.GetOrDefault(this.Phases[i].phaseId, 1);
-				bool flag = this.Phases[i].state == PhaseStates.InProgress || this.Phases[i].state == PhaseStates.Complete;
-				if (flag)
+				if (this.Phases[i].state == PhaseStates.InProgress || this.Phases[i].state == PhaseStates.Complete)
 				{
 					this.PhaseIndex = i;
 				}
 			}
 			this.DidWinEvent = savedData.GetOrDefault("won", false);
-			bool flag2 = this.SupportsLastChance();
-			if (flag2)
+			if (this.SupportsLastChance())
 			{
 				// The default 0 is an int, so the cast to long only works if the stored value is
 				// an int, not a boxed long.
 				this.LastChanceEndTime = (long)savedData.GetOrDefault("lcet", 0);
 			}
-			bool flag3 = this.AdaptiveTuningManager != null;
-			if (flag3)
+			if (this.AdaptiveTuningManager != null)
 			{
 				Dictionary<string, object> dictionary = savedData.GetDictionary("atm");
-				bool flag4 = dictionary != null;
-				if (flag4)
+				if (dictionary != null)
 				{
 					this.AdaptiveTuningManager.LoadSaveData(dictionary);
 				}
