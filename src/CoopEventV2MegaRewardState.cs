@@ -49,12 +49,10 @@ public class CoopEventV2MegaRewardState : EventV2State<CoopEventV2Manager.Trigge
 		this.Log("DoExiting()");
 		// The loot is granted on exit, not on entry, so it drops only once the dialog has moved
 		// the machine on to EndEvent.
-		bool flag = this._context != null && this._context.ProtoEventV2 is ProtoCoopEventV2;
-		if (flag)
+		if (this._context != null && this._context.ProtoEventV2 is ProtoCoopEventV2)
 		{
 			ProtoLootTable dataByTypeAndId = PelneVexDatabase.GetDataByTypeAndId<ProtoLootTable>((this._context.ProtoEventV2 as ProtoCoopEventV2).megaRewardLootTableId);
-			bool flag2 = dataByTypeAndId != null && LootTableManager.Instance != null;
-			if (flag2)
+			if (dataByTypeAndId != null && LootTableManager.Instance != null)
 			{
 				LootArgs lootArgs = new LootArgs(dataByTypeAndId.id);
 				// The doobers spawn at the centre of the main camera's view, 10 units in front of
@@ -74,14 +72,12 @@ public class CoopEventV2MegaRewardState : EventV2State<CoopEventV2Manager.Trigge
 	/// </summary>
 	protected void OpenRewardDialog()
 	{
-		bool flag = this._context != null && this._context.ProtoEventV2 is ProtoCoopEventV2;
-		if (flag)
+		if (this._context != null && this._context.ProtoEventV2 is ProtoCoopEventV2)
 		{
 			string rewardDialog = (this._context.ProtoEventV2 as ProtoCoopEventV2).RewardDialog;
 			GameObject gameObject = SVUIManager.Instance.OpenDialogByName(rewardDialog);
 			CoopEventV2_MegaRewardViewModel coopEventV2_MegaRewardViewModel = (gameObject != null) ? gameObject.GetComponent<CoopEventV2_MegaRewardViewModel>() : null;
-			bool flag2 = coopEventV2_MegaRewardViewModel != null;
-			if (flag2)
+			if (coopEventV2_MegaRewardViewModel != null)
 			{
 				coopEventV2_MegaRewardViewModel.Setup(this._context, delegate
 				{
@@ -101,8 +97,7 @@ public class CoopEventV2MegaRewardState : EventV2State<CoopEventV2Manager.Trigge
 
 	private void TrackExitingStats(Dictionary<string, int> rewards)
 	{
-		bool flag = this._context == null;
-		if (!flag)
+		if (this._context != null)
 		{
 			StringBuilder stringBuilder = new StringBuilder();
 			// Builds a string like "coins(50);gems(2);" for the stats calls.

@@ -9,8 +9,7 @@ public class CraftingEventV2AdaptiveTuningManager
 	public CraftingEventV2AdaptiveTuningManager(CraftingEventV2Manager manager)
 	{
 		this._manager = manager;
-		bool flag = this._manager != null;
-		if (flag)
+		if (this._manager != null)
 		{
 			this._context = (this._manager.Context as CraftingEventV2Manager.EventContext);
 		}
@@ -18,9 +17,8 @@ public class CraftingEventV2AdaptiveTuningManager
 
 	public int GetPPPHistory(string item)
 	{
-		bool flag = this._pppResourceCounts != null && this._pppResourceCounts.ContainsKey(item);
 		int result;
-		if (flag)
+		if (this._pppResourceCounts != null && this._pppResourceCounts.ContainsKey(item))
 		{
 			result = this._pppResourceCounts[item];
 		}
@@ -36,8 +34,7 @@ public class CraftingEventV2AdaptiveTuningManager
 	/// </summary>
 	private void InitPPPHistory(bool reset = false)
 	{
-		bool flag = this._pppResourceCounts == null;
-		if (flag)
+		if (this._pppResourceCounts == null)
 		{
 			this._pppResourceCounts = new SODictionary<int>();
 		}
@@ -50,12 +47,10 @@ public class CraftingEventV2AdaptiveTuningManager
 	public void UpdatePPPHistory(string inventoryName, string item, int delta)
 	{
 		// Only gains in the currency inventory count; spends and other inventories are ignored.
-		bool flag = inventoryName != InventoryHelper.Currency.GetName() || delta <= 0;
-		if (!flag)
+		if (inventoryName == InventoryHelper.Currency.GetName() && delta > 0)
 		{
 			this.InitPPPHistory(false);
-			bool flag2 = this._pppResourceCounts.ContainsKey(item);
-			if (flag2)
+			if (this._pppResourceCounts.ContainsKey(item))
 			{
 				this._pppResourceCounts[item] += delta;
 			}
@@ -68,13 +63,11 @@ public class CraftingEventV2AdaptiveTuningManager
 				if (!isGranting)
 				{
 					ProtoInventoryItem dataByTypeAndId = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(item);
-					bool flag3 = dataByTypeAndId != null && dataByTypeAndId.purchaseCosts != null;
-					if (flag3)
+					if (dataByTypeAndId != null && dataByTypeAndId.purchaseCosts != null)
 					{
 						foreach (KeyValuePair<string, int> keyValuePair in dataByTypeAndId.purchaseCosts)
 						{
-							bool flag4 = this._pppResourceCounts.ContainsKey(keyValuePair.Key);
-							if (flag4)
+							if (this._pppResourceCounts.ContainsKey(keyValuePair.Key))
 							{
 								this._pppResourceCounts[keyValuePair.Key] += keyValuePair.Value * delta;
 							}
@@ -103,13 +96,11 @@ public class CraftingEventV2AdaptiveTuningManager
 
 	public void LoadSaveData(Dictionary<string, object> pppResourceHistory)
 	{
-		bool flag = pppResourceHistory == null;
-		if (!flag)
+		if (pppResourceHistory != null)
 		{
 			// An empty saved history leaves the current counts untouched; a non-empty one replaces
 			// them.
-			bool flag2 = pppResourceHistory != null && pppResourceHistory.Count > 0;
-			if (flag2)
+			if (pppResourceHistory != null && pppResourceHistory.Count > 0)
 			{
 				this.InitPPPHistory(true);
 				foreach (KeyValuePair<string, object> keyValuePair in pppResourceHistory)
