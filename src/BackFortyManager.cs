@@ -336,22 +336,22 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
         BackFortyCongratsDialog backFortyCongratsDialog = SVUIManager.Instance.OpenCustomDialog<BackFortyCongratsDialog>();
         if (backFortyCongratsDialog != null)
         {
-            string text = string.Empty;
-            string text2 = string.Empty;
+            string itemIds = string.Empty;
+            string amounts = string.Empty;
             // Builds matching comma-separated lists. For example, items a and b with amounts 3 and
             // 5 give "a,b" and "3,5".
             for (int i = 0; i < this.incomingPackages.Count; i++)
             {
                 BackFortyPackage backFortyPackage = this.incomingPackages[i];
-                text += backFortyPackage.itemId;
-                text2 += backFortyPackage.amount;
+                itemIds += backFortyPackage.itemId;
+                amounts += backFortyPackage.amount;
                 if (i + 1 < this.incomingPackages.Count)
                 {
-                    text += ",";
-                    text2 += ",";
+                    itemIds += ",";
+                    amounts += ",";
                 }
             }
-            StatManager.Instance.TrackCount("game_actions", "web_truck", "truck_received", "item_received_dialog", text, text2, 1);
+            StatManager.Instance.TrackCount("game_actions", "web_truck", "truck_received", "item_received_dialog", itemIds, amounts, 1);
             backFortyCongratsDialog.Setup(this.incomingPackages);
         }
     }
@@ -393,8 +393,7 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 
 								packetOut = true;
 								this.GetBackFortyInit (delegate(HTTP.Request r) {
-									bool flag = r.response != null && r.response.status < 400;
-									if (flag && this.ProcessResponse (r.response.Text) && this.ProcessInitData (r.response.Text)) {
+									if (r.response != null && r.response.status < 400 && this.ProcessResponse (r.response.Text) && this.ProcessInitData (r.response.Text)) {
                                         this.CheckWelcomeBasketEligibility();
                                         if (this.backFortyTruck != null)
 										{
@@ -432,8 +431,7 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 						else if (this.ids_toacknowledge.Count > 0) {
 							packetOut = true;    
 							this.AcknowledgeMessagesById (this.ids_toacknowledge, delegate(HTTP.Request r) {
-								bool flag = r.response != null && r.response.status < 400;
-								if (flag && this.ProcessResponse (r.response.Text)) {
+								if (r.response != null && r.response.status < 400 && this.ProcessResponse (r.response.Text)) {
 									// The ids are cleared only after the server accepts them, and
 									// the blob is saved so the cleared list persists. On failure
 									// they stay and are sent again on a later pass.
@@ -449,8 +447,7 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 							packetOut = true;
 							this.GetPendingOutgoingMessages (delegate (HTTP.Request r)
 							{
-								bool flag = r.response != null && r.response.status < 400;
-                                if (flag && this.ProcessResponse(r.response.Text))
+                                if (r.response != null && r.response.status < 400 && this.ProcessResponse(r.response.Text))
 								{
                                     this.ProcessPendingOutgoingMessages(r.response.Text);
                                 }
@@ -462,8 +459,7 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 						else {
 							packetOut = true;
 							this.GetFromBackForty (delegate(HTTP.Request r) {
-								bool flag = r.response != null && r.response.status < 400;
-								if (flag && this.ProcessResponse (r.response.Text)) {
+								if (r.response != null && r.response.status < 400 && this.ProcessResponse (r.response.Text)) {
 									this.ProcessLoadedBackFortyTruck (r.response.Text);
 								}
 								packetOut = false;
@@ -648,15 +644,15 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
     /// </summary>
     public int GetOutgoingCount(string id)
     {
-        int num = 0;
+        int count = 0;
         foreach (BackFortyPackage current in this.outgoingPackages)
         {
             if (id == current.itemId)
             {
-                num += current.amount;
+                count += current.amount;
             }
         }
-        return num;
+        return count;
     }
     /// <summary>
     /// Does nothing unless enabled. The body is {"items":[{"name":id,"quantity":n},...]} with one
@@ -670,25 +666,24 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
         }
         var dict = new Dictionary<string, object>();
         var items_list = new List<object>(0);
-        int num = 0; //track count of packed items
+        int packedCount = 0; //track count of packed items
         foreach (BackFortyPackage current in this.outgoingPackages)
         {
             var dict_bfed = new Dictionary<string, object>();
             dict_bfed.Add("name", current.itemId);
             dict_bfed.Add("quantity", current.amount);
             items_list.Add(dict_bfed);
-            num++;
+            packedCount++;
         }
         dict.Add("items", items_list);
         string body_string = Json.Serialize(dict);
-        StatManager.Instance.TrackCount("game_actions", "web_truck", "truck_send", "send_truck", WellezoConvert.ToStringInvariant(num), 1);
+        StatManager.Instance.TrackCount("game_actions", "web_truck", "truck_send", "send_truck", WellezoConvert.ToStringInvariant(packedCount), 1);
 
         // Items leave the inventory only after the server accepts the send, so a failed request
         // costs the player nothing.
         this.SendToBackForty(body_string, delegate(HTTP.Request r)
         {
-            bool flag = r.response != null && r.response.status < 400;
-            if (flag && this.ProcessResponse(r.response.Text))
+            if (r.response != null && r.response.status < 400 && this.ProcessResponse(r.response.Text))
             {
                 // The cooldown restarts from the configured length. For example, 64800 seconds
                 // puts nextSendTime 18 hours after now.
@@ -878,17 +873,17 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
     /// </summary>
     public int GetBarnFullSellPrice()
     {
-        int num = 0;
+        int price = 0;
         for (int i = 0; i < this.incomingPackages.Count; i++)
         {
             BackFortyPackage backFortyPackage = this.incomingPackages[i];
             ProtoInventoryItem item = ItemManager.Instance.GetItem(backFortyPackage.itemId);
             if (item != null)
             {
-                num += item.value() * backFortyPackage.amount;
+                price += item.value() * backFortyPackage.amount;
             }
         }
-        return num;
+        return price;
     }
     /// <summary>
     /// Sale value is item value times amount plus the mastery bonus. For example, value 10 and
@@ -901,15 +896,14 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
             string data = string.Empty;
             string itemIds = string.Empty;
             string amounts = string.Empty;
-            int num2 = 0;
+            int coins = 0;
             for (int i = 0; i < incomingPackages.Count; i++)
             {
                 var backFortyPackage = this.incomingPackages[i];
                 ProtoInventoryItem item = ItemManager.Instance.GetItem(backFortyPackage.itemId);
                 if (item != null)
                 {                    
-                    string _data = data;
-                    data = _data + backFortyPackage.itemId + "_" + backFortyPackage.amount;
+                    data = data + backFortyPackage.itemId + "_" + backFortyPackage.amount;
                     itemIds += backFortyPackage.itemId;
                     amounts += WellezoConvert.ToStringInvariant(backFortyPackage.amount);
                     if (i + 1 < incomingPackages.Count)
@@ -918,17 +912,17 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
                         amounts += ",";
                         data += ",";
                     }
-                    num2 += item.value() * backFortyPackage.amount;
-                    num2 += MasteryManager.CalculateBonusCoins(item.id, item.value() * backFortyPackage.amount);
+                    coins += item.value() * backFortyPackage.amount;
+                    coins += MasteryManager.CalculateBonusCoins(item.id, item.value() * backFortyPackage.amount);
                 }
             }
 
-            StatManager.Instance.TrackEconomy((long) num2, "coin", "inflow", "web_truck", itemIds, amounts);
-            StatManager.Instance.TrackCount("game_actions", "web_truck", "truck_received", "inventory_full", "item_sell", data, num2);
+            StatManager.Instance.TrackEconomy((long) coins, "coin", "inflow", "web_truck", itemIds, amounts);
+            StatManager.Instance.TrackCount("game_actions", "web_truck", "truck_received", "inventory_full", "item_sell", data, coins);
             // The list is cleared before the coins are added and the blob is saved, so the goods
             // cannot be sold twice.
             incomingPackages.Clear();
-            InventoryHelper.Currency.Add("coin", num2, "backfortypackage", false, null, true);
+            InventoryHelper.Currency.Add("coin", coins, "backfortypackage", false, null, true);
             if (this.backFortyTruck != null)
             {
                 this.backFortyTruck.HidePackages();
@@ -1090,20 +1084,20 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
     {
         // Restored packages are appended through CreateIncomingPackage, so they add to the list
         // rather than replace it.
-        List<string> list = WellezoUtil.GetList<string>(membersAndValues, "incoming_items") ?? new List<string>(0);
-        List<string> list2 = WellezoUtil.GetList<string>(membersAndValues, "incoming_amounts") ?? new List<string>(0);
-        for (int i = 0; i < list.Count; i++)
+        List<string> itemIds = WellezoUtil.GetList<string>(membersAndValues, "incoming_items") ?? new List<string>(0);
+        List<string> amounts = WellezoUtil.GetList<string>(membersAndValues, "incoming_amounts") ?? new List<string>(0);
+        for (int i = 0; i < itemIds.Count; i++)
         {
-            this.CreateIncomingPackage(list[i], Convert.ToInt32(list2[i]));
+            this.CreateIncomingPackage(itemIds[i], Convert.ToInt32(amounts[i]));
         }
-        List<string> list3 = WellezoUtil.GetList<string>(membersAndValues, "ids_toacknowledge");
+        List<string> idsToAcknowledge = WellezoUtil.GetList<string>(membersAndValues, "ids_toacknowledge");
         // The saved acknowledgement list replaces the current one only if the blob holds it.
-        if (list3 != null)
+        if (idsToAcknowledge != null)
         {
             this.ids_toacknowledge.Clear();
-            for (int i = 0; i < list3.Count; i++)
+            for (int i = 0; i < idsToAcknowledge.Count; i++)
             {
-                this.ids_toacknowledge.Add(list3[i]);
+                this.ids_toacknowledge.Add(idsToAcknowledge[i]);
             }
         }
     }
