@@ -82,8 +82,7 @@ public class CraftingEventV2AdaptiveTuningManager
 	{
 		BlobSaveDictionary blobSaveDictionary = null;
 		// Returns null when the player is not in the event, so no history is saved for them.
-		bool flag = this._pppResourceCounts != null && this._context != null && this._manager != null && this._manager.IsActiveForMe();
-		if (flag)
+		if (this._pppResourceCounts != null && this._context != null && this._manager != null && this._manager.IsActiveForMe())
 		{
 			blobSaveDictionary = new BlobSaveDictionary();
 			foreach (KeyValuePair<string, object> keyValuePair in this._pppResourceCounts)

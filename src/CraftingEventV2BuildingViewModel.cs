@@ -14,24 +14,24 @@ public class CraftingEventV2BuildingViewModel : EventV2BuildingViewModel
 	{
 		get
 		{
-			CraftingEventV2Manager.EventContext craftingEventV2Manager = this._eventContext as CraftingEventV2Manager.EventContext;
+			CraftingEventV2Manager.EventContext craftingContext = this._eventContext as CraftingEventV2Manager.EventContext;
 			string result;
-			if (craftingEventV2Manager == null)
+			if (craftingContext == null)
 			{
 				result = string.Empty;
 			}
 			else
 			{
-				if (craftingEventV2Manager.CurrentPhase != null && craftingEventV2Manager.CurrentPhase.data != null)
+				if (craftingContext.CurrentPhase != null && craftingContext.CurrentPhase.data != null)
 				{
-					result = craftingEventV2Manager.CurrentPhase.phaseId;
+					result = craftingContext.CurrentPhase.phaseId;
 				}
 				else
 				{
-					ProtoCraftingEventV2 protoCraftingEventV = craftingEventV2Manager.ProtoEventV2 as ProtoCraftingEventV2;
-					if (protoCraftingEventV != null && protoCraftingEventV.phases != null && protoCraftingEventV.phases.Length > 0)
+					ProtoCraftingEventV2 protoCraftingEvent = craftingContext.ProtoEventV2 as ProtoCraftingEventV2;
+					if (protoCraftingEvent != null && protoCraftingEvent.phases != null && protoCraftingEvent.phases.Length > 0)
 					{
-						result = protoCraftingEventV.phases[protoCraftingEventV.phases.Length - 1].phaseId;
+						result = protoCraftingEvent.phases[protoCraftingEvent.phases.Length - 1].phaseId;
 					}
 					else
 					{

@@ -25,8 +25,7 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 
 	public CraftingEventV2Manager.EventContext GetContext()
 	{
-		CraftingEventV2Manager.EventContext craftingEventV2Manager = this.Context as CraftingEventV2Manager.EventContext;
-		return craftingEventV2Manager;
+		return this.Context as CraftingEventV2Manager.EventContext;
 	}
 
 	public override EventV2StateBase GetState()
@@ -103,8 +102,7 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 	public void OnResourceChanged(string inventoryName, string itemName, int amount, int delta, bool updateHud = true)
 	{
 		CraftingEventV2Manager.EventContext context = this.GetContext();
-		bool flag = context == null || !this.IsActiveForMe() || context.AdaptiveTuningManager == null;
-		if (!flag)
+		if (context != null && this.IsActiveForMe() && context.AdaptiveTuningManager != null)
 		{
 			context.AdaptiveTuningManager.UpdatePPPHistory(inventoryName, itemName, delta);
 		}
