@@ -17,22 +17,22 @@ public class BundleMerchantComponent : MerchantManagerComponent
 		List<MerchantOffer> offerPool = BuildOfferPool(whiteList: true);
 		// Both lists are snapshots taken before trimming or filling, so later removals do not
 		// change their counts.
-		List<MerchantOffer> list = _merchantOffers.FindAll((MerchantOffer n) => n.sourceType == MerchantManager.SourceType.bundle);
-		List<MerchantOffer> list2 = _merchantOffers.FindAll((MerchantOffer n) => n.sourceType != MerchantManager.SourceType.bundle);
-		if (list.Count >= maxBundleItems)
+		List<MerchantOffer> bundleOffers = _merchantOffers.FindAll((MerchantOffer n) => n.sourceType == MerchantManager.SourceType.bundle);
+		List<MerchantOffer> singleOffers = _merchantOffers.FindAll((MerchantOffer n) => n.sourceType != MerchantManager.SourceType.bundle);
+		if (bundleOffers.Count >= maxBundleItems)
 		{
 			// Surplus to drop, e.g. 4 bundles with maxBundleItems 2 removes 2; the pick is random,
 			// and may choose an offer already removed.
-			int num = list.Count - maxBundleItems;
-			for (int i = 0; i < num; i++)
+			int bundleSurplus = bundleOffers.Count - maxBundleItems;
+			for (int i = 0; i < bundleSurplus; i++)
 			{
-				_merchantOffers.Remove(list.ElementAt(UnityEngine.Random.Range(0, list.Count - 1)));
+				_merchantOffers.Remove(bundleOffers.ElementAt(UnityEngine.Random.Range(0, bundleOffers.Count - 1)));
 			}
 		}
 		else
 		{
-			int num2 = maxBundleItems - list.Count;
-			for (int j = 0; j < num2; j++)
+			int bundlesMissing = maxBundleItems - bundleOffers.Count;
+			for (int j = 0; j < bundlesMissing; j++)
 			{
 				// Returns the first pool bundle whose id is not already offered; null when the
 				// pool has none left, which leaves the shop short.
@@ -43,18 +43,18 @@ public class BundleMerchantComponent : MerchantManagerComponent
 				}
 			}
 		}
-		if (list2.Count >= maxSingleItems)
+		if (singleOffers.Count >= maxSingleItems)
 		{
-			int num3 = list2.Count - maxSingleItems;
-			for (int k = 0; k < num3; k++)
+			int singleSurplus = singleOffers.Count - maxSingleItems;
+			for (int k = 0; k < singleSurplus; k++)
 			{
-				_merchantOffers.Remove(list2.ElementAt(UnityEngine.Random.Range(0, list2.Count - 1)));
+				_merchantOffers.Remove(singleOffers.ElementAt(UnityEngine.Random.Range(0, singleOffers.Count - 1)));
 			}
 		}
 		else
 		{
-			int num4 = maxSingleItems - list2.Count;
-			for (int l = 0; l < num4; l++)
+			int singlesMissing = maxSingleItems - singleOffers.Count;
+			for (int l = 0; l < singlesMissing; l++)
 			{
 				// ValidateOffer rejects a repeated id, so the shop can end up with fewer than
 				// maxSingleItems.
@@ -113,22 +113,22 @@ public class BundleMerchantComponent : MerchantManagerComponent
 
 	protected override void SortOffers()
 	{
-		List<MerchantOffer> list = new List<MerchantOffer>(0);
-		List<MerchantOffer> list2 = new List<MerchantOffer>(0);
+		List<MerchantOffer> singleItemOffers = new List<MerchantOffer>(0);
+		List<MerchantOffer> multiItemOffers = new List<MerchantOffer>(0);
 		foreach (MerchantOffer merchantOffer in _merchantOffers)
 		{
 			// Offers with zero or one item go first, multi-item offers after, each group in its
 			// previous order.
 			if (merchantOffer.items.Length <= 1)
 			{
-				list.Add(merchantOffer);
+				singleItemOffers.Add(merchantOffer);
 			}
 			else
 			{
-				list2.Add(merchantOffer);
+				multiItemOffers.Add(merchantOffer);
 			}
 		}
-		_merchantOffers = list.Concat(list2).ToList();
+		_merchantOffers = singleItemOffers.Concat(multiItemOffers).ToList();
 	}
 
 	protected override MerchantOffer BuildSingleOffer(ProtoInventoryItem item, ProtoMerchantSource source)

@@ -56,7 +56,7 @@ public class DooberBatch
 				dictionary[text] = value + 1;
 			}
 		}
-		bool flag = false;
+		bool itemsDiscarded = false;
 		switch (OverflowMode)
 		{
 		case StorageOverflowMode.Abort:
@@ -66,7 +66,7 @@ public class DooberBatch
 			}
 			break;
 		case StorageOverflowMode.Discard:
-			flag = DiscardOverflow(potentialDoobers, showDialogsOnFailure);
+			itemsDiscarded = DiscardOverflow(potentialDoobers, showDialogsOnFailure);
 			// Discarding everything counts as a failure, so nothing is spawned.
 			if (potentialDoobers.Count == 0)
 			{
@@ -74,7 +74,7 @@ public class DooberBatch
 			}
 			break;
 		}
-		return (!flag) ? DooberBatch.Result.Success : DooberBatch.Result.SomeItemsDiscarded;
+		return (!itemsDiscarded) ? DooberBatch.Result.Success : DooberBatch.Result.SomeItemsDiscarded;
 	}
 
 	public DooberBatch.Result TestDooberAttempt(bool showDialogsOnFailure, IEnumerable<string> heroes = null, float poiSkip = 0f)
@@ -219,17 +219,17 @@ public class DooberBatch
 		StorageCheckResult storageCheckResult = FarmStorageManager.Instance.CheckForOverflow(potentialDroppedItems);
 		if (!storageCheckResult.success)
 		{
-			// Removes per-item overflow first; what is left in num is overflow that no single item
-			// accounts for.
-			int num = storageCheckResult.totalOverflow;
+			// Removes per-item overflow first; what is left in overflowLeft is overflow that no
+			// single item accounts for.
+			int overflowLeft = storageCheckResult.totalOverflow;
 			foreach (KeyValuePair<string, int> keyValuePair in storageCheckResult.itemOverflow)
 			{
 				potentialDoobers[keyValuePair.Key] -= keyValuePair.Value;
-				num -= keyValuePair.Value;
+				overflowLeft -= keyValuePair.Value;
 			}
-			int num2 = potentialDoobers.Select((KeyValuePair<string, int> x) => x.Value).Sum();
+			int remainingTotal = potentialDoobers.Select((KeyValuePair<string, int> x) => x.Value).Sum();
 			// If that overflow is at least the remaining total, everything is dropped.
-			if (num >= num2)
+			if (overflowLeft >= remainingTotal)
 			{
 				potentialDoobers.Clear();
 			}
@@ -237,22 +237,22 @@ public class DooberBatch
 			{
 				foreach (KeyValuePair<string, int> keyValuePair2 in potentialDoobers.ToArray<KeyValuePair<string, int>>())
 				{
-					if (num <= 0)
+					if (overflowLeft <= 0)
 					{
 						break;
 					}
 					// Trims each entry in proportion to its share of the remaining total, e.g. 30
 					// of 60 with 20 over removes 10, rounded down by integer division.
-					int num3 = keyValuePair2.Value * num / num2;
-					potentialDoobers[keyValuePair2.Key] -= num3;
-					num -= num3;
+					int trimmed = keyValuePair2.Value * overflowLeft / remainingTotal;
+					potentialDoobers[keyValuePair2.Key] -= trimmed;
+					overflowLeft -= trimmed;
 					if (potentialDoobers[keyValuePair2.Key] <= 0)
 					{
 						potentialDoobers.Remove(keyValuePair2.Key);
 					}
 					// Shrinks the total by the untrimmed value so later shares are measured
 					// against the entries still left.
-					num2 -= keyValuePair2.Value;
+					remainingTotal -= keyValuePair2.Value;
 				}
 			}
 			if (showDialogOnFailure)
