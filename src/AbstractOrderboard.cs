@@ -382,15 +382,15 @@ public abstract class AbstractOrderboard
 
 	public int GetNumOrdersWithSchemaId(string schemaId)
 	{
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < _currentOrders.Count; i++)
 		{
 			if (_currentOrders[i].IsActive && _currentOrders[i].SchemaId == schemaId)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	private void PruneOrderHistory()

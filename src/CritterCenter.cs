@@ -58,10 +58,10 @@ public class CritterCenter : SVTouchBehavior, IUserBlobCallbacks2
 		{
 			if(m_instance == null)
 			{
-				CritterCenter obj = (CritterCenter) UnityEngine.Object.FindObjectOfType(typeof(CritterCenter));
-				if(obj != null)
+				CritterCenter found = (CritterCenter) UnityEngine.Object.FindObjectOfType(typeof(CritterCenter));
+				if(found != null)
 				{
-					m_instance = obj;
+					m_instance = found;
 				}
 			}
 

@@ -186,14 +186,14 @@ public class DebugMenu : MonoBehaviour
 	{
 		// Same target-to-delta step as SetCurrency, but a negative delta is passed to Remove
 		// without a cap.
-		int num = amount - InventoryHelper.GrantedMarketItems.GetCount(name);
-		if (num < 0)
+		int delta = amount - InventoryHelper.GrantedMarketItems.GetCount(name);
+		if (delta < 0)
 		{
-			InventoryHelper.GrantedMarketItems.Remove(name, -num, "DebugMenuManipulation");
+			InventoryHelper.GrantedMarketItems.Remove(name, -delta, "DebugMenuManipulation");
 		}
 		else
 		{
-			InventoryHelper.GrantedMarketItems.Add(name, num, "DebugMenuManipulation", silent: false);
+			InventoryHelper.GrantedMarketItems.Add(name, delta, "DebugMenuManipulation", silent: false);
 		}
 	}
 }

@@ -92,16 +92,16 @@ public class DefaultOrderBuilder : AbstractOrderBuilder
 		int result = 1;
 		if (_schema.numTasksWeights != null && _schema.numTasksWeights.Length > 0)
 		{
-			int[] array = _schema.numTasksWeights;
+			int[] weights = _schema.numTasksWeights;
 			if (_schema.maxTaskOverride > 0 && _schema.numTasksWeights.Length > _schema.maxTaskOverride)
 			{
-				array = new int[_schema.maxTaskOverride];
-				for (int i = 0; i < array.Length; i++)
+				weights = new int[_schema.maxTaskOverride];
+				for (int i = 0; i < weights.Length; i++)
 				{
-					array[i] = _schema.numTasksWeights[i];
+					weights[i] = _schema.numTasksWeights[i];
 				}
 			}
-			result = OrderboardHelpers.GetRandomWeightedIndexFromArray(array, -1) + 1;
+			result = OrderboardHelpers.GetRandomWeightedIndexFromArray(weights, -1) + 1;
 		}
 		else
 		{

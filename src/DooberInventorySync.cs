@@ -16,18 +16,18 @@ public class DooberInventorySync : MonoBehaviour
 		TormeVexNotifications.GameDidLoad -= OnGameDidLoad;
 		if (InventoryHelper.Doobers != null)
 		{
-			List<string> list = new List<string>();
+			List<string> keys = new List<string>();
 			// Moves every saved doober into currency under the reason "dooberInventorySync".
 			foreach (KeyValuePair<string, int> item in InventoryHelper.Doobers.Items)
 			{
 				InventoryHelper.Currency.Add(item.Key, item.Value, "dooberInventorySync", false, null, true);
-				list.Add(item.Key);
+				keys.Add(item.Key);
 			}
 			// Keys are removed in a second pass because changing the list while enumerating Items
 			// could break the loop.
-			foreach (string item2 in list)
+			foreach (string key in keys)
 			{
-				InventoryHelper.Doobers.GetInventoryList().Remove(item2);
+				InventoryHelper.Doobers.GetInventoryList().Remove(key);
 			}
 		}
 		Object.Destroy(this);

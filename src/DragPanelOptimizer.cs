@@ -25,9 +25,9 @@ public class DragPanelOptimizer : MonoBehaviour
 	{
 		Bounds a = NGUIMath.CalculateRelativeWidgetBounds(draggablePanel.transform.parent, cellTransform);
 		Vector4 baseClipRegion = draggablePanel.panel.baseClipRegion;
-		float num = draggablePanel.transform.localPosition.y + baseClipRegion.y;
-		_scrollAreaTop = num + baseClipRegion.w / 2f;
-		_scrollAreaBottom = num - baseClipRegion.w / 2f;
+		float clipCenterY = draggablePanel.transform.localPosition.y + baseClipRegion.y;
+		_scrollAreaTop = clipCenterY + baseClipRegion.w / 2f;
+		_scrollAreaBottom = clipCenterY - baseClipRegion.w / 2f;
 		// A stored size is replaced only by one larger on both axes, unless the refresh is forced.
 		if (forceRefresh || (_cellSize.x < a.size.x && _cellSize.y < a.size.y))
 		{
@@ -44,38 +44,38 @@ public class DragPanelOptimizer : MonoBehaviour
 		{
 			return;
 		}
-		long num = SVTime.CurrentUnix();
-		if (_lastBoundsUpdateTime == -1 || num - _lastBoundsUpdateTime >= 5)
+		long now = SVTime.CurrentUnix();
+		if (_lastBoundsUpdateTime == -1 || now - _lastBoundsUpdateTime >= 5)
 		{
-			_lastBoundsUpdateTime = num;
+			_lastBoundsUpdateTime = now;
 			Transform cellTransform = uiGrid.transform.GetChild(0);
 			CalculateCellAndScrollAreaBounds(cellTransform);
 		}
-		Transform transform = null;
-		Transform transform2 = null;
+		Transform topCell = null;
+		Transform bottomCell = null;
 		for (int i = 0; i < childCount; i++)
 		{
 			Transform child = uiGrid.transform.GetChild(i);
 			if (i == 0)
 			{
-				transform = child;
-				transform2 = child;
+				topCell = child;
+				bottomCell = child;
 			}
 			// Tracks the top and bottom cells so that both stay active after culling.
-			if (child.localPosition.y > transform.localPosition.y)
+			if (child.localPosition.y > topCell.localPosition.y)
 			{
-				transform = child;
+				topCell = child;
 			}
-			if (child.localPosition.y < transform2.localPosition.y)
+			if (child.localPosition.y < bottomCell.localPosition.y)
 			{
-				transform2 = child;
+				bottomCell = child;
 			}
 			Vector3 vector = draggablePanel.transform.parent.InverseTransformPoint(child.position) + _cellCenterOffset;
-			float num2 = vector.y + _cellSize.y / 2f;
-			float num3 = vector.y - _cellSize.y / 2f;
+			float cellTop = vector.y + _cellSize.y / 2f;
+			float cellBottom = vector.y - _cellSize.y / 2f;
 			// A cell is hidden only when it lies wholly above the top edge or below the bottom
 			// edge of the clip region.
-			if (num3 > _scrollAreaTop || num2 < _scrollAreaBottom)
+			if (cellBottom > _scrollAreaTop || cellTop < _scrollAreaBottom)
 			{
 				child.gameObject.SetActive(value: false);
 			}
@@ -84,7 +84,7 @@ public class DragPanelOptimizer : MonoBehaviour
 				child.gameObject.SetActive(value: true);
 			}
 		}
-		transform.gameObject.SetActive(value: true);
-		transform2.gameObject.SetActive(value: true);
+		topCell.gameObject.SetActive(value: true);
+		bottomCell.gameObject.SetActive(value: true);
 	}
 }
