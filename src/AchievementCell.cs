@@ -117,7 +117,7 @@ public class AchievementCell : MonoBehaviour
 			UILabel[] name = Name;
 			foreach (UILabel uILabel in name)
 			{
-				if ((bool)uILabel)
+				if (uILabel)
 				{
 					uILabel.text = ZLoc.T("Dialogs", "Achievements_Title_" + a.id);
 				}
@@ -128,7 +128,7 @@ public class AchievementCell : MonoBehaviour
 			UILabel[] description = Description;
 			foreach (UILabel uILabel2 in description)
 			{
-				if ((bool)uILabel2)
+				if (uILabel2)
 				{
 					uILabel2.text = ZLoc.T("Dialogs", "Achievements_Description_" + a.id);
 				}
@@ -154,7 +154,7 @@ public class AchievementCell : MonoBehaviour
 			UILabel[] rewardLabel = RewardLabel;
 			foreach (UILabel uILabel3 in rewardLabel)
 			{
-				if ((bool)uILabel3)
+				if (uILabel3)
 				{
 					uILabel3.text = ZLoc.T("Dialogs", "Achievements_RewardDescriptions", tokens);
 				}
@@ -166,9 +166,9 @@ public class AchievementCell : MonoBehaviour
 			UISprite[] icon = Icon;
 			foreach (UISprite uISprite in icon)
 			{
-				if ((bool)uISprite)
+				if (uISprite)
 				{
-					if ((bool)atlasForSpriteName)
+					if (atlasForSpriteName)
 					{
 						uISprite.atlas = atlasForSpriteName;
 						uISprite.spriteName = a.icon;
@@ -219,12 +219,12 @@ public class AchievementCell : MonoBehaviour
 		if (RewardIcon != null)
 		{
 			UIAtlas atlasForSpriteName2 = SVUIManager.Instance.GetAtlasForSpriteName(item.Icon);
-			if ((bool)atlasForSpriteName2)
+			if (atlasForSpriteName2)
 			{
 				UISprite[] rewardIcon = RewardIcon;
 				foreach (UISprite uISprite2 in rewardIcon)
 				{
-					if ((bool)uISprite2)
+					if (uISprite2)
 					{
 						uISprite2.atlas = atlasForSpriteName2;
 						uISprite2.spriteName = item.Icon;
@@ -238,7 +238,7 @@ public class AchievementCell : MonoBehaviour
 			UISprite[] gameCenterIcon = GameCenterIcon;
 			foreach (UISprite uISprite3 in gameCenterIcon)
 			{
-				if ((bool)uISprite3)
+				if (uISprite3)
 				{
 					uISprite3.gameObject.SetActive(false);
 				}
@@ -249,7 +249,7 @@ public class AchievementCell : MonoBehaviour
 			UISprite[] googlePlayIcon = GooglePlayIcon;
 			foreach (UISprite uISprite4 in googlePlayIcon)
 			{
-				if ((bool)uISprite4)
+				if (uISprite4)
 				{
 					// Shown only for system achievements, and never on the Kindle client.
 					uISprite4.gameObject.SetActive(SVAchievementManager.IsSystem(a.id) && WellezoConstants.ClientId != DRAVALINClientID.Kindle);
@@ -261,7 +261,7 @@ public class AchievementCell : MonoBehaviour
 			UISprite[] platformBackground = PlatformBackground;
 			foreach (UISprite uISprite5 in platformBackground)
 			{
-				if ((bool)uISprite5)
+				if (uISprite5)
 				{
 					uISprite5.gameObject.SetActive(SVAchievementManager.IsSystem(a.id) && WellezoConstants.ClientId != DRAVALINClientID.Kindle);
 					BoxCollider boxCollider = uISprite5.gameObject.AddComponent<BoxCollider>();
@@ -285,7 +285,7 @@ public class AchievementCell : MonoBehaviour
 			UISlider[] meter = Meter;
 			foreach (UISlider uISlider in meter)
 			{
-				if ((bool)uISlider)
+				if (uISlider)
 				{
 					uISlider.value = targetMeterValue;
 				}
@@ -296,7 +296,7 @@ public class AchievementCell : MonoBehaviour
 			UIWidget[] banners = Banners;
 			foreach (UIWidget uIWidget in banners)
 			{
-				if ((bool)uIWidget)
+				if (uIWidget)
 				{
 					uIWidget.alpha = bannerAlpha;
 				}
@@ -307,7 +307,7 @@ public class AchievementCell : MonoBehaviour
 			UIWidget[] groups = Groups;
 			foreach (UIWidget uIWidget2 in groups)
 			{
-				if ((bool)uIWidget2)
+				if (uIWidget2)
 				{
 					uIWidget2.color = GroupColor();
 				}
@@ -318,7 +318,7 @@ public class AchievementCell : MonoBehaviour
 			UILabel[] groupLabels = GroupLabels;
 			foreach (UILabel uILabel4 in groupLabels)
 			{
-				if ((bool)uILabel4)
+				if (uILabel4)
 				{
 					uILabel4.text = ZLoc.T2("Dialogs", "Achievements_Group_Label_" + achievement.group, new object[]
 					{
@@ -374,7 +374,7 @@ public class AchievementCell : MonoBehaviour
 				UISlider[] meter = Meter;
 				foreach (UISlider uISlider in meter)
 				{
-					if ((bool)uISlider)
+					if (uISlider)
 					{
 						uISlider.value = meterValue;
 					}
@@ -396,7 +396,7 @@ public class AchievementCell : MonoBehaviour
 				UIWidget[] banners = Banners;
 				foreach (UIWidget uIWidget in banners)
 				{
-					if ((bool)uIWidget)
+					if (uIWidget)
 					{
 						uIWidget.alpha = alpha;
 					}
@@ -410,7 +410,7 @@ public class AchievementCell : MonoBehaviour
 		float progress = SVAchievementManager.GetProgress(achievement.id);
 		// Progress runs from 0 to 100 and is mapped to rounded steps. At 37.5% of 8 steps, 3.0 +
 		// 0.5 gives 3.
-		int currentSteps = Mathf.Clamp((int)(progress * (float)(int)achievement.steps * 0.01f + 0.5f), 0, achievement.steps);
+		int currentSteps = Mathf.Clamp((int)(progress * (float)achievement.steps * 0.01f + 0.5f), 0, achievement.steps);
 		// The percent is capped at 99 so an incomplete label never reads 100.
 		int percent = Mathf.Clamp((int)(progress + 0.5f), 0, 99);
 		if (Progress != null)
@@ -418,7 +418,7 @@ public class AchievementCell : MonoBehaviour
 			UILabel[] progress2 = Progress;
 			foreach (UILabel uILabel in progress2)
 			{
-				if ((bool)uILabel)
+				if (uILabel)
 				{
 					uILabel.text = ZLoc.T2("Dialogs", "Achievements_Progress_" + achievement.id, new object[]
 					{
@@ -440,76 +440,76 @@ public class AchievementCell : MonoBehaviour
 		// and collected shows earned, and complete but uncollected shows ready.
 		if (!instance.IsUnlocked(achievement.id))
 		{
-			if ((bool)Locked)
+			if (Locked)
 			{
 				Locked.SetActive(true);
 			}
-			if ((bool)InProgress)
+			if (InProgress)
 			{
 				InProgress.SetActive(false);
 			}
-			if ((bool)Ready)
+			if (Ready)
 			{
 				Ready.SetActive(false);
 			}
-			if ((bool)Earned)
+			if (Earned)
 			{
 				Earned.SetActive(false);
 			}
 		}
 		else if (!instance.IsComplete(achievement.id))
 		{
-			if ((bool)Locked)
+			if (Locked)
 			{
 				Locked.SetActive(false);
 			}
-			if ((bool)InProgress)
+			if (InProgress)
 			{
 				InProgress.SetActive(true);
 			}
-			if ((bool)Ready)
+			if (Ready)
 			{
 				Ready.SetActive(false);
 			}
-			if ((bool)Earned)
+			if (Earned)
 			{
 				Earned.SetActive(false);
 			}
 		}
 		else if (instance.IsCollected(achievement.id))
 		{
-			if ((bool)Locked)
+			if (Locked)
 			{
 				Locked.SetActive(false);
 			}
-			if ((bool)InProgress)
+			if (InProgress)
 			{
 				InProgress.SetActive(false);
 			}
-			if ((bool)Ready)
+			if (Ready)
 			{
 				Ready.SetActive(false);
 			}
-			if ((bool)Earned)
+			if (Earned)
 			{
 				Earned.SetActive(true);
 			}
 		}
 		else
 		{
-			if ((bool)Locked)
+			if (Locked)
 			{
 				Locked.SetActive(false);
 			}
-			if ((bool)InProgress)
+			if (InProgress)
 			{
 				InProgress.SetActive(false);
 			}
-			if ((bool)Ready)
+			if (Ready)
 			{
 				Ready.SetActive(true);
 			}
-			if ((bool)Earned)
+			if (Earned)
 			{
 				Earned.SetActive(false);
 			}
@@ -546,7 +546,7 @@ public class AchievementCell : MonoBehaviour
 		UISprite[] rewardIcon = RewardIcon;
 		foreach (UISprite uISprite in rewardIcon)
 		{
-			if ((bool)uISprite && uISprite.gameObject.activeInHierarchy)
+			if (uISprite && uISprite.gameObject.activeInHierarchy)
 			{
 				transform = uISprite.transform;
 			}
@@ -565,10 +565,10 @@ public class AchievementCell : MonoBehaviour
 			for (int j = 0; j < item.Value; j++)
 			{
 				GameObject gameObject = SVUIManager.Instance.CreateDooberForResource(item.Key, 1, transform.position);
-				if ((bool)gameObject)
+				if (gameObject)
 				{
 					SVDoober component = gameObject.GetComponent<SVDoober>();
-					if ((bool)component)
+					if (component)
 					{
 						component.transform.position = transform.position;
 						component.customSize = transform.localScale.x;
@@ -613,7 +613,7 @@ public class AchievementCell : MonoBehaviour
 		DropDoober();
 		FinalizeAchievement();
 		Animation component = GetComponent<Animation>();
-		if ((bool)component)
+		if (component)
 		{
 			component.Play();
 		}
@@ -669,7 +669,7 @@ public class AchievementCell : MonoBehaviour
 
 	public void HideTooltip()
 	{
-		if ((bool)_tooltip)
+		if (_tooltip)
 		{
 			_tooltip.Hide();
 			_tooltip = null;

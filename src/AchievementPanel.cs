@@ -49,10 +49,10 @@ public class AchievementPanel : MonoBehaviour, ISVStreamingScrollPanel
 
 	private void Start()
 	{
-		if ((bool)SpinnerPrefab)
+		if (SpinnerPrefab)
 		{
 			_spinner = NGUITools.AddChild(SpinnerAnchor, SpinnerPrefab);
-			if ((bool)_spinner)
+			if (_spinner)
 			{
 				if (_spinner.GetComponent<FadeGroup>() == null)
 				{
@@ -121,11 +121,11 @@ public class AchievementPanel : MonoBehaviour, ISVStreamingScrollPanel
 
 	private void Populate()
 	{
-		if ((bool)_spinner)
+		if (_spinner)
 		{
 			_spinner.GetComponent<FadeGroup>().Alpha = 1f;
 		}
-		if ((bool)emptyLabel)
+		if (emptyLabel)
 		{
 			emptyLabel.gameObject.SetActive(false);
 		}
@@ -133,15 +133,15 @@ public class AchievementPanel : MonoBehaviour, ISVStreamingScrollPanel
 		bool showUnlocked = true;
 		bool showLocked = false;
 		bool showEarned = false;
-		if ((bool)unlockedToggle)
+		if (unlockedToggle)
 		{
 			showUnlocked = unlockedToggle.value;
 		}
-		if ((bool)lockedToggle)
+		if (lockedToggle)
 		{
 			showLocked = lockedToggle.value;
 		}
-		if ((bool)earnedToggle)
+		if (earnedToggle)
 		{
 			showEarned = earnedToggle.value;
 		}
@@ -226,7 +226,7 @@ public class AchievementPanel : MonoBehaviour, ISVStreamingScrollPanel
 			}
 			achievements.Add(item);
 		}
-		if ((bool)DraggablePanel.panel)
+		if (DraggablePanel.panel)
 		{
 			StartCoroutine(ResetPosition());
 		}
@@ -255,19 +255,19 @@ public class AchievementPanel : MonoBehaviour, ISVStreamingScrollPanel
 			{
 				callback(fetchOffset, fetchLimit, achievements.GetRangeSafe(fetchOffset, fetchLimit));
 			}
-			if ((bool)_spinner)
+			if (_spinner)
 			{
 				_spinner.GetComponent<FadeGroup>().Alpha = 0f;
 			}
-			if ((bool)emptyLabel)
+			if (emptyLabel)
 			{
 				bool showUnlocked = true;
 				bool showLocked = false;
-				if ((bool)unlockedToggle)
+				if (unlockedToggle)
 				{
 					showUnlocked = unlockedToggle.value;
 				}
-				if ((bool)lockedToggle)
+				if (lockedToggle)
 				{
 					showLocked = lockedToggle.value;
 				}
@@ -309,7 +309,7 @@ public class AchievementPanel : MonoBehaviour, ISVStreamingScrollPanel
 	private void SetTab(UIToggle toggle, bool value)
 	{
 		SVTab component = toggle.gameObject.GetComponent<SVTab>();
-		if ((bool)component)
+		if (component)
 		{
 			component.IsActive = value;
 			// Keeps the active sprite opaque, which the toggle would otherwise fade.

@@ -184,7 +184,7 @@ public class AllianceV2MemberCard : AllianceV2CommonPlayerCard
 			return;
 		}
 		AllianceV2MemberCardAdmin component = _dialog.GetComponent<AllianceV2MemberCardAdmin>();
-		if ((bool)component)
+		if (component)
 		{
 			component.Setup(_alliance, PlayerName, PlayerId, IsLeader, CancelledMoreOptions, RefreshManager);
 			MoreOptionsButton.gameObject.SetActive(value: false);
@@ -212,7 +212,7 @@ public class AllianceV2MemberCard : AllianceV2CommonPlayerCard
 		{
 			_visitpanel = NGUITools.AddChild(MiniContextAnchor.gameObject, MiniContextPrefab);
 			AllianceV2MemberCardVisit component = _visitpanel.GetComponent<AllianceV2MemberCardVisit>();
-			if ((bool)component)
+			if (component)
 			{
 				component.Setup(PlayerName, PlayerId, PlayersThatLikeMe, PlayerPictureUrl, Stars, _alliance.Id, CloseVisit);
 			}

@@ -50,7 +50,7 @@ public class AllianceV2RequesterCard : AllianceV2CommonPlayerCard
 					name
 				});
 			}
-			if ((bool)DenyButtonLabel)
+			if (DenyButtonLabel)
 			{
 				DenyButtonLabel.LocKey = "AllianceMemberTile_DenyRequest";
 				DenyButtonLabel.Localize();
@@ -67,7 +67,7 @@ public class AllianceV2RequesterCard : AllianceV2CommonPlayerCard
 					name
 				});
 			}
-			if ((bool)DenyButtonLabel)
+			if (DenyButtonLabel)
 			{
 				DenyButtonLabel.LocKey = "AllianceMemberTile_DeleteInvite";
 				DenyButtonLabel.Localize();

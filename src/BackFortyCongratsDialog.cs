@@ -87,7 +87,7 @@ public class BackFortyCongratsDialog : MonoBehaviour
 			SVUIManager.Instance.CloseDialog(base.gameObject, false);
 			GameObject dialogObject = SVUIManager.Instance.OpenDialog(InventoryFullPrefab, -1);
 			BackFortyInventoryFullDialog component = dialogObject.GetComponent<BackFortyInventoryFullDialog>();
-			if ((bool)component)
+			if (component)
 			{
 				StatManager.Instance.TrackCount("game_actions", "web_truck", "truck_received", "inventory_full", "view_dialog", 1);
 			}
