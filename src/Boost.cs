@@ -320,9 +320,7 @@ public class Boost
         {
             if (modifier.type == type)
             {
-                // The cast needs the modifier to return a boxed int for int input; a different
-                // boxed type throws.
-                valueToBoost = (int)modifier.ApplyModifier(valueToBoost, parameters);
+                valueToBoost = modifier.ApplyModifier(valueToBoost, parameters);
             }
         }
 
@@ -340,7 +338,7 @@ public class Boost
         {
             if (modifier.type == type)
             {
-                valueToBoost = (float)modifier.ApplyModifier(valueToBoost, parameters);
+                valueToBoost = modifier.ApplyModifier(valueToBoost, parameters);
             }
         }
 
@@ -358,7 +356,7 @@ public class Boost
         {
             if (modifier.type == type)
             {
-                valueToBoost = (string)modifier.ApplyModifier(valueToBoost, parameters);
+                valueToBoost = modifier.ApplyModifier(valueToBoost, parameters);
             }
         }
 

@@ -62,7 +62,7 @@ public class EventBoardEvent
 		{
 			foreach (ProtoQuestTask task in quest.tasks)
 			{
-				progress += (int)task.runtimeProgress;
+				progress += task.runtimeProgress;
 			}
 		}
 		return progress;
