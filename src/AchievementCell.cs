@@ -114,23 +114,21 @@ public class AchievementCell : MonoBehaviour
 		achievement = a;
 		if (Name != null)
 		{
-			UILabel[] name = Name;
-			foreach (UILabel uILabel in name)
+			foreach (UILabel label in Name)
 			{
-				if (uILabel)
+				if (label)
 				{
-					uILabel.text = ZLoc.T("Dialogs", "Achievements_Title_" + a.id);
+					label.text = ZLoc.T("Dialogs", "Achievements_Title_" + a.id);
 				}
 			}
 		}
 		if (Description != null)
 		{
-			UILabel[] description = Description;
-			foreach (UILabel uILabel2 in description)
+			foreach (UILabel label in Description)
 			{
-				if (uILabel2)
+				if (label)
 				{
-					uILabel2.text = ZLoc.T("Dialogs", "Achievements_Description_" + a.id);
+					label.text = ZLoc.T("Dialogs", "Achievements_Description_" + a.id);
 				}
 			}
 		}
@@ -151,30 +149,28 @@ public class AchievementCell : MonoBehaviour
 			// When the peek yields no count, int.MinValue goes to the name token in place of the
 			// count.
 			tokens["itemName"] = item.GetItemNameToken((count <= 0) ? int.MinValue : count);
-			UILabel[] rewardLabel = RewardLabel;
-			foreach (UILabel uILabel3 in rewardLabel)
+			foreach (UILabel label in RewardLabel)
 			{
-				if (uILabel3)
+				if (label)
 				{
-					uILabel3.text = ZLoc.T("Dialogs", "Achievements_RewardDescriptions", tokens);
+					label.text = ZLoc.T("Dialogs", "Achievements_RewardDescriptions", tokens);
 				}
 			}
 		}
 		if (Icon != null)
 		{
-			UIAtlas atlasForSpriteName = SVUIManager.Instance.GetAtlasForSpriteName(a.icon);
-			UISprite[] icon = Icon;
-			foreach (UISprite uISprite in icon)
+			UIAtlas iconAtlas = SVUIManager.Instance.GetAtlasForSpriteName(a.icon);
+			foreach (UISprite sprite in Icon)
 			{
-				if (uISprite)
+				if (sprite)
 				{
-					if (atlasForSpriteName)
+					if (iconAtlas)
 					{
-						uISprite.atlas = atlasForSpriteName;
-						uISprite.spriteName = a.icon;
-						uISprite.MakePixelPerfect();
+						sprite.atlas = iconAtlas;
+						sprite.spriteName = a.icon;
+						sprite.MakePixelPerfect();
 						Vector2 targetSize = new Vector2(128f, 128f);
-						Vector2 localSize = uISprite.localSize;
+						Vector2 localSize = sprite.localSize;
 						float scale = 1f;
 						// Scale to fit a 128x128 box while keeping aspect ratio. A 256x64 sprite
 						// is wider than square, so the scale is 128/256 = 0.5, giving 128x32.
@@ -186,141 +182,133 @@ public class AchievementCell : MonoBehaviour
 						{
 							scale = targetSize.y / localSize.y;
 						}
-						uISprite.width = (int)((float)uISprite.width * scale);
-						uISprite.height = (int)((float)uISprite.height * scale);
+						sprite.width = (int)((float)sprite.width * scale);
+						sprite.height = (int)((float)sprite.height * scale);
 					}
 					// These components are added only once, so a recycled cell reuses the same
 					// collider and message sender on the sprite.
-					if (uISprite.gameObject.GetComponent<BoxCollider>() == null)
+					if (sprite.gameObject.GetComponent<BoxCollider>() == null)
 					{
-						uISprite.gameObject.AddComponent<BoxCollider>();
+						sprite.gameObject.AddComponent<BoxCollider>();
 					}
-					UIButtonMessage uIButtonMessage = uISprite.gameObject.GetComponent<UIButtonMessage>();
-					if (uIButtonMessage == null)
+					UIButtonMessage buttonMessage = sprite.gameObject.GetComponent<UIButtonMessage>();
+					if (buttonMessage == null)
 					{
-						uIButtonMessage = uISprite.gameObject.AddComponent<UIButtonMessage>();
+						buttonMessage = sprite.gameObject.AddComponent<UIButtonMessage>();
 					}
-					uIButtonMessage.target = base.gameObject;
-					uIButtonMessage.functionName = "ShowIconTooltip";
-					uIButtonMessage.trigger = UIButtonMessage.Trigger.OnRelease;
+					buttonMessage.target = base.gameObject;
+					buttonMessage.functionName = "ShowIconTooltip";
+					buttonMessage.trigger = UIButtonMessage.Trigger.OnRelease;
 					// Press and drag are forwarded so that dragging on the icon still scrolls the
 					// list rather than being swallowed by the button.
-					UIForwardEvents uIForwardEvents = uISprite.gameObject.GetComponent<UIForwardEvents>();
-					if (uIForwardEvents == null)
+					UIForwardEvents forwardEvents = sprite.gameObject.GetComponent<UIForwardEvents>();
+					if (forwardEvents == null)
 					{
-						uIForwardEvents = uISprite.gameObject.AddComponent<UIForwardEvents>();
+						forwardEvents = sprite.gameObject.AddComponent<UIForwardEvents>();
 					}
-					bool forward = (uIForwardEvents.onPress = true);
-					uIForwardEvents.onDrag = forward;
-					uIForwardEvents.target = base.gameObject;
+					bool forward = (forwardEvents.onPress = true);
+					forwardEvents.onDrag = forward;
+					forwardEvents.target = base.gameObject;
 				}
 			}
 		}
 		if (RewardIcon != null)
 		{
-			UIAtlas atlasForSpriteName2 = SVUIManager.Instance.GetAtlasForSpriteName(item.Icon);
-			if (atlasForSpriteName2)
+			UIAtlas rewardAtlas = SVUIManager.Instance.GetAtlasForSpriteName(item.Icon);
+			if (rewardAtlas)
 			{
-				UISprite[] rewardIcon = RewardIcon;
-				foreach (UISprite uISprite2 in rewardIcon)
+				foreach (UISprite sprite in RewardIcon)
 				{
-					if (uISprite2)
+					if (sprite)
 					{
-						uISprite2.atlas = atlasForSpriteName2;
-						uISprite2.spriteName = item.Icon;
-						uISprite2.MakePixelPerfect();
+						sprite.atlas = rewardAtlas;
+						sprite.spriteName = item.Icon;
+						sprite.MakePixelPerfect();
 					}
 				}
 			}
 		}
 		if (GameCenterIcon != null)
 		{
-			UISprite[] gameCenterIcon = GameCenterIcon;
-			foreach (UISprite uISprite3 in gameCenterIcon)
+			foreach (UISprite sprite in GameCenterIcon)
 			{
-				if (uISprite3)
+				if (sprite)
 				{
-					uISprite3.gameObject.SetActive(false);
+					sprite.gameObject.SetActive(false);
 				}
 			}
 		}
 		if (GooglePlayIcon != null)
 		{
-			UISprite[] googlePlayIcon = GooglePlayIcon;
-			foreach (UISprite uISprite4 in googlePlayIcon)
+			foreach (UISprite sprite in GooglePlayIcon)
 			{
-				if (uISprite4)
+				if (sprite)
 				{
 					// Shown only for system achievements, and never on the Kindle client.
-					uISprite4.gameObject.SetActive(SVAchievementManager.IsSystem(a.id) && WellezoConstants.ClientId != DRAVALINClientID.Kindle);
+					sprite.gameObject.SetActive(SVAchievementManager.IsSystem(a.id) && WellezoConstants.ClientId != DRAVALINClientID.Kindle);
 				}
 			}
 		}
 		if (PlatformBackground != null)
 		{
-			UISprite[] platformBackground = PlatformBackground;
-			foreach (UISprite uISprite5 in platformBackground)
+			foreach (UISprite sprite in PlatformBackground)
 			{
-				if (uISprite5)
+				if (sprite)
 				{
-					uISprite5.gameObject.SetActive(SVAchievementManager.IsSystem(a.id) && WellezoConstants.ClientId != DRAVALINClientID.Kindle);
-					BoxCollider boxCollider = uISprite5.gameObject.AddComponent<BoxCollider>();
+					sprite.gameObject.SetActive(SVAchievementManager.IsSystem(a.id) && WellezoConstants.ClientId != DRAVALINClientID.Kindle);
+					BoxCollider boxCollider = sprite.gameObject.AddComponent<BoxCollider>();
 					// The collider is offset and enlarged so the tap area extends below the badge
 					// sprite.
 					boxCollider.center = new Vector3(0f, -0.5f, 0f);
 					boxCollider.size = new Vector3(1.28f, 1.45f, 1f);
-					UIButtonMessage uIButtonMessage2 = uISprite5.gameObject.AddComponent<UIButtonMessage>();
-					uIButtonMessage2.target = base.gameObject;
-					uIButtonMessage2.functionName = "ShowPlatformTooltip";
-					uIButtonMessage2.trigger = UIButtonMessage.Trigger.OnRelease;
-					UIForwardEvents uIForwardEvents2 = uISprite5.gameObject.AddComponent<UIForwardEvents>();
-					bool forward = (uIForwardEvents2.onPress = true);
-					uIForwardEvents2.onDrag = forward;
-					uIForwardEvents2.target = base.gameObject;
+					UIButtonMessage buttonMessage = sprite.gameObject.AddComponent<UIButtonMessage>();
+					buttonMessage.target = base.gameObject;
+					buttonMessage.functionName = "ShowPlatformTooltip";
+					buttonMessage.trigger = UIButtonMessage.Trigger.OnRelease;
+					UIForwardEvents forwardEvents = sprite.gameObject.AddComponent<UIForwardEvents>();
+					bool forward = (forwardEvents.onPress = true);
+					forwardEvents.onDrag = forward;
+					forwardEvents.target = base.gameObject;
 				}
 			}
 		}
 		if (Meter != null)
 		{
-			UISlider[] meter = Meter;
-			foreach (UISlider uISlider in meter)
+			foreach (UISlider slider in Meter)
 			{
-				if (uISlider)
+				if (slider)
 				{
-					uISlider.value = targetMeterValue;
+					slider.value = targetMeterValue;
 				}
 			}
 		}
 		if (Banners != null)
 		{
-			UIWidget[] banners = Banners;
-			foreach (UIWidget uIWidget in banners)
+			foreach (UIWidget widget in Banners)
 			{
-				if (uIWidget)
+				if (widget)
 				{
-					uIWidget.alpha = bannerAlpha;
+					widget.alpha = bannerAlpha;
 				}
 			}
 		}
 		if (Groups != null)
 		{
-			UIWidget[] groups = Groups;
-			foreach (UIWidget uIWidget2 in groups)
+			foreach (UIWidget widget in Groups)
 			{
-				if (uIWidget2)
+				if (widget)
 				{
-					uIWidget2.color = GroupColor();
+					widget.color = GroupColor();
 				}
 			}
 		}
 		if (GroupLabels != null)
 		{
-			UILabel[] groupLabels = GroupLabels;
-			foreach (UILabel uILabel4 in groupLabels)
+			foreach (UILabel label in GroupLabels)
 			{
-				if (uILabel4)
+				if (label)
 				{
-					uILabel4.text = ZLoc.T2("Dialogs", "Achievements_Group_Label_" + achievement.group, new object[]
+					label.text = ZLoc.T2("Dialogs", "Achievements_Group_Label_" + achievement.group, new object[]
 					{
 						"num", achievement.sequence
 					});
@@ -371,12 +359,11 @@ public class AchievementCell : MonoBehaviour
 				float maxStep = (1f - targetMeterValue) * Time.deltaTime / 2f;
 				meterDelta = Mathf.Clamp(meterDelta, 0f - maxStep, maxStep);
 				meterValue = meterDelta + meterValue;
-				UISlider[] meter = Meter;
-				foreach (UISlider uISlider in meter)
+				foreach (UISlider slider in Meter)
 				{
-					if (uISlider)
+					if (slider)
 					{
-						uISlider.value = meterValue;
+						slider.value = meterValue;
 					}
 				}
 			}
@@ -393,12 +380,11 @@ public class AchievementCell : MonoBehaviour
 				alphaDelta = Mathf.Clamp(alphaDelta, 0f - alphaStep, alphaStep);
 				bannerAlpha = alphaDelta + bannerAlpha;
 				float alpha = Mathf.Max(0f, bannerAlpha);
-				UIWidget[] banners = Banners;
-				foreach (UIWidget uIWidget in banners)
+				foreach (UIWidget widget in Banners)
 				{
-					if (uIWidget)
+					if (widget)
 					{
-						uIWidget.alpha = alpha;
+						widget.alpha = alpha;
 					}
 				}
 			}
@@ -415,12 +401,11 @@ public class AchievementCell : MonoBehaviour
 		int percent = Mathf.Clamp((int)(progress + 0.5f), 0, 99);
 		if (Progress != null)
 		{
-			UILabel[] progress2 = Progress;
-			foreach (UILabel uILabel in progress2)
+			foreach (UILabel label in Progress)
 			{
-				if (uILabel)
+				if (label)
 				{
-					uILabel.text = ZLoc.T2("Dialogs", "Achievements_Progress_" + achievement.id, new object[]
+					label.text = ZLoc.T2("Dialogs", "Achievements_Progress_" + achievement.id, new object[]
 					{
 						"current", currentSteps,
 						"max", achievement.steps,
@@ -540,18 +525,17 @@ public class AchievementCell : MonoBehaviour
 
 	private void DropDoober()
 	{
-		Transform transform = null;
+		Transform origin = null;
 		// The last active reward icon is the origin for the flying doobers. If none is active,
 		// nothing is rolled.
-		UISprite[] rewardIcon = RewardIcon;
-		foreach (UISprite uISprite in rewardIcon)
+		foreach (UISprite sprite in RewardIcon)
 		{
-			if (uISprite && uISprite.gameObject.activeInHierarchy)
+			if (sprite && sprite.gameObject.activeInHierarchy)
 			{
-				transform = uISprite.transform;
+				origin = sprite.transform;
 			}
 		}
-		if (transform == null)
+		if (origin == null)
 		{
 			return;
 		}
@@ -564,19 +548,19 @@ public class AchievementCell : MonoBehaviour
 		{
 			for (int j = 0; j < item.Value; j++)
 			{
-				GameObject gameObject = SVUIManager.Instance.CreateDooberForResource(item.Key, 1, transform.position);
-				if (gameObject)
+				GameObject dooberObject = SVUIManager.Instance.CreateDooberForResource(item.Key, 1, origin.position);
+				if (dooberObject)
 				{
-					SVDoober component = gameObject.GetComponent<SVDoober>();
-					if (component)
+					SVDoober doober = dooberObject.GetComponent<SVDoober>();
+					if (doober)
 					{
-						component.transform.position = transform.position;
-						component.customSize = transform.localScale.x;
+						doober.transform.position = origin.position;
+						doober.customSize = origin.localScale.x;
 						// Each unit of a resource waits 0.2 s longer than the one before (0.5,
 						// 0.7, 0.9 s) so they fly out one after another.
-						component.PauseTime = 0.5f + (float)j * 0.2f;
-						component.DisperseOnMap = false;
-						component.TextColor = new Color(0f, 0f, 0f);
+						doober.PauseTime = 0.5f + (float)j * 0.2f;
+						doober.DisperseOnMap = false;
+						doober.TextColor = new Color(0f, 0f, 0f);
 					}
 				}
 			}
@@ -612,10 +596,10 @@ public class AchievementCell : MonoBehaviour
 		TormeVexNotifications.RaiseSound("sndCollectAchievement");
 		DropDoober();
 		FinalizeAchievement();
-		Animation component = GetComponent<Animation>();
-		if (component)
+		Animation cellAnimation = GetComponent<Animation>();
+		if (cellAnimation)
 		{
-			component.Play();
+			cellAnimation.Play();
 		}
 	}
 

@@ -297,8 +297,8 @@ public class AchievementPanel : MonoBehaviour, ISVStreamingScrollPanel
 	public void PopulateCell(GameObject cell, object data)
 	{
 		ProtoAchievement achievement = data as ProtoAchievement;
-		AchievementCell component = cell.GetComponent<AchievementCell>();
-		component.Setup(DragPanel, achievement);
+		AchievementCell achievementCell = cell.GetComponent<AchievementCell>();
+		achievementCell.Setup(DragPanel, achievement);
 	}
 
 	public void Select(string id)
@@ -308,10 +308,10 @@ public class AchievementPanel : MonoBehaviour, ISVStreamingScrollPanel
 
 	private void SetTab(UIToggle toggle, bool value)
 	{
-		SVTab component = toggle.gameObject.GetComponent<SVTab>();
-		if (component)
+		SVTab tab = toggle.gameObject.GetComponent<SVTab>();
+		if (tab)
 		{
-			component.IsActive = value;
+			tab.IsActive = value;
 			// Keeps the active sprite opaque, which the toggle would otherwise fade.
 			toggle.activeSprite.alpha = 1f;
 		}
