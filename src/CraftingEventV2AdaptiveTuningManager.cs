@@ -59,8 +59,7 @@ public class CraftingEventV2AdaptiveTuningManager
 				// An item not yet tracked counts through its purchase costs, and only when the
 				// gain is not a prize box grant. With costs {gems: 5} and delta 2, gems grows by
 				// 10, but only if gems is already a key.
-				bool isGranting = PrizeBoxManager.IsGranting;
-				if (!isGranting)
+				if (!PrizeBoxManager.IsGranting)
 				{
 					ProtoInventoryItem dataByTypeAndId = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(item);
 					if (dataByTypeAndId != null && dataByTypeAndId.purchaseCosts != null)

@@ -83,8 +83,7 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 	/// </summary>
 	public void OnEntitiesLoaded()
 	{
-		bool visitMode = SVGameManager.VisitMode;
-		if (!visitMode)
+		if (!SVGameManager.VisitMode)
 		{
 			if (this._machine != null)
 			{
@@ -535,8 +534,7 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 		{
 			for (int i = this.PhaseIndex; i < this.Phases.Count; i++)
 			{
-				bool isPhaseLocked = this.Phases[i].isPhaseLocked;
-				if (isPhaseLocked)
+				if (this.Phases[i].isPhaseLocked)
 				{
 					return this.Phases[i];
 				}
