@@ -731,70 +731,70 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
     /// </summary>
     private bool ProcessInitData(string text)
     {
-        Dictionary<string, object> dictionary = (Dictionary<string, object>)Json.Deserialize(text);
-        Dictionary<string, object> dictionary2 = WellezoUtil.GetDictionary(dictionary, "data");
-        if (dictionary2 != null)
+        Dictionary<string, object> response = (Dictionary<string, object>)Json.Deserialize(text);
+        Dictionary<string, object> data = WellezoUtil.GetDictionary(response, "data");
+        if (data != null)
         {
-            Dictionary<string, object> dictionary3 = WellezoUtil.GetDictionary(dictionary2, "config");
-            if (dictionary3 != null)
+            Dictionary<string, object> config = WellezoUtil.GetDictionary(data, "config");
+            if (config != null)
             {
 				// The experiment gate changes only if "active" is present; otherwise the previous
 				// value stays.
-				if(dictionary3.ContainsKey("active"))
-					this.passesExperimentChecks = (bool)dictionary3["active"];
-                Dictionary<string, object> dictionary4 = WellezoUtil.GetDictionary(dictionary3, "itemMap");
-                if (dictionary4 != null)
+				if(config.ContainsKey("active"))
+					this.passesExperimentChecks = (bool)config["active"];
+                Dictionary<string, object> itemMap = WellezoUtil.GetDictionary(config, "itemMap");
+                if (itemMap != null)
                 {
-                    foreach (string current in dictionary4.Keys)
+                    foreach (string itemId in itemMap.Keys)
                     {
-                        this.itemLimits[current] = Convert.ToInt32(WellezoConvert.ToStringInvariant(dictionary4[current]));
+                        this.itemLimits[itemId] = Convert.ToInt32(WellezoConvert.ToStringInvariant(itemMap[itemId]));
                     }
                 }
                 // A cooldown from the server overrides the runtime setting read in Start.
-                this.cooldowntime = WellezoUtil.GetOrDefault(dictionary3, "cooldown", this.cooldowntime);
-                Dictionary<string, object> dictionary5 = WellezoUtil.GetDictionary(dictionary3, "itemLevels");
-                if (dictionary5 != null)
+                this.cooldowntime = WellezoUtil.GetOrDefault(config, "cooldown", this.cooldowntime);
+                Dictionary<string, object> itemLevelMap = WellezoUtil.GetDictionary(config, "itemLevels");
+                if (itemLevelMap != null)
                 {
-                    foreach (string current2 in dictionary5.Keys)
+                    foreach (string itemId in itemLevelMap.Keys)
                     {
-                        Dictionary<string, object> dictionary6 = WellezoUtil.GetDictionary(dictionary5, current2);
-                        if (dictionary6 != null && dictionary6.ContainsKey("web"))
+                        Dictionary<string, object> levels = WellezoUtil.GetDictionary(itemLevelMap, itemId);
+                        if (levels != null && levels.ContainsKey("web"))
                         {
-                            this.itemLevels[current2] = Convert.ToInt32(WellezoConvert.ToStringInvariant(dictionary6["web"]));
+                            this.itemLevels[itemId] = Convert.ToInt32(WellezoConvert.ToStringInvariant(levels["web"]));
                         }
                     }
                 }
             }
-            List<string> list = WellezoUtil.GetList<string>(dictionary2, "installedApps");
+            List<string> installedApps = WellezoUtil.GetList<string>(data, "installedApps");
             // A web farm counts only if the companion app id appears in installedApps.
             // webFarmLevel is read only in that case.
-            this.hasWebFarm = (list != null && list.Contains(this.backFortyAppId));
+            this.hasWebFarm = (installedApps != null && installedApps.Contains(this.backFortyAppId));
             if (this.hasWebFarm)
             {
-                Dictionary<string, object> dictionary7 = WellezoUtil.GetDictionary(dictionary2, "appLevels");
-                if (dictionary7 != null)
+                Dictionary<string, object> appLevels = WellezoUtil.GetDictionary(data, "appLevels");
+                if (appLevels != null)
                 {
-                    this.webFarmLevel = WellezoUtil.GetOrDefault(dictionary7, this.backFortyAppId, 0); 
+                    this.webFarmLevel = WellezoUtil.GetOrDefault(appLevels, this.backFortyAppId, 0); 
                 }
             }
-            Dictionary<string, object> dictionary8 = WellezoUtil.GetDictionary(dictionary2, "pendingOutgoingMessages");
+            Dictionary<string, object> pendingOutgoing = WellezoUtil.GetDictionary(data, "pendingOutgoingMessages");
             // Any non-empty pendingOutgoingMessages object counts as goods still waiting at the
             // web farm.
-            this.packagesWaitingAtBF = (dictionary8 != null && dictionary8.Count > 0);
-            if (dictionary2.ContainsKey("webFarmName"))
+            this.packagesWaitingAtBF = (pendingOutgoing != null && pendingOutgoing.Count > 0);
+            if (data.ContainsKey("webFarmName"))
             {
-                this.webFarmName = WellezoConvert.ToStringInvariant(dictionary2["webFarmName"]);
+                this.webFarmName = WellezoConvert.ToStringInvariant(data["webFarmName"]);
             }
-            Dictionary<string, object> dictionary9 = WellezoUtil.GetDictionary(dictionary2, "cooldowns");
-            if (dictionary9 != null)
+            Dictionary<string, object> cooldowns = WellezoUtil.GetDictionary(data, "cooldowns");
+            if (cooldowns != null)
             {
-                Dictionary<string, object> dictionary10 = WellezoUtil.GetDictionary(dictionary9, "itemPackage");
-                if (dictionary10 != null)
+                Dictionary<string, object> itemPackage = WellezoUtil.GetDictionary(cooldowns, "itemPackage");
+                if (itemPackage != null)
                 {
-                    Dictionary<string, object> dictionary11 = WellezoUtil.GetDictionary(dictionary10, WellezoConvert.ToStringInvariant(WellezoConstants.AppId));
-                    if (dictionary11 != null && dictionary11.ContainsKey("timeRemaining"))
+                    Dictionary<string, object> appCooldown = WellezoUtil.GetDictionary(itemPackage, WellezoConvert.ToStringInvariant(WellezoConstants.AppId));
+                    if (appCooldown != null && appCooldown.ContainsKey("timeRemaining"))
                     {
-                        string s = dictionary11["timeRemaining"].ToString();
+                        string s = appCooldown["timeRemaining"].ToString();
                         // The server's remaining seconds take precedence over any cooldown counted
                         // locally.
                         this.ProcessCooldownTime(Convert.ToInt32(s));
