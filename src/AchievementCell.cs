@@ -319,15 +319,15 @@ public class AchievementCell : MonoBehaviour
 		// Setup would add another handler.
 		TormeVexNotifications.AchievementProgress -= OnAchievementProgress;
 		TormeVexNotifications.AchievementProgress += OnAchievementProgress;
-		UIForwardEvents uIForwardEvents3 = base.gameObject.GetComponent<UIForwardEvents>();
-		if (uIForwardEvents3 == null)
+		UIForwardEvents cellForwardEvents = base.gameObject.GetComponent<UIForwardEvents>();
+		if (cellForwardEvents == null)
 		{
-			uIForwardEvents3 = base.gameObject.AddComponent<UIForwardEvents>();
+			cellForwardEvents = base.gameObject.AddComponent<UIForwardEvents>();
 		}
-		bool forwardToPanel = (uIForwardEvents3.onPress = true);
-		uIForwardEvents3.onDrag = forwardToPanel;
+		bool forwardToPanel = (cellForwardEvents.onPress = true);
+		cellForwardEvents.onDrag = forwardToPanel;
 		// Forwarding to the drag panel lets a press-drag on the cell scroll the list.
-		uIForwardEvents3.target = panel;
+		cellForwardEvents.target = panel;
 		FinalizeAchievement();
 	}
 

@@ -107,20 +107,20 @@ public class AllianceV2MemberCard : AllianceV2CommonPlayerCard
 		{
 			MoreOptionsButton.gameObject.SetActive(value: false);
 			LikeButton.gameObject.SetActive(value: false);
-			BoxCollider component = PicButton.GetComponent<BoxCollider>();
-			if (component != null)
+			BoxCollider picCollider = PicButton.GetComponent<BoxCollider>();
+			if (picCollider != null)
 			{
-				component.enabled = false;
+				picCollider.enabled = false;
 			}
 			return;
 		}
 		// A member with zero stars cannot be visited, so the picture stops taking clicks.
 		if (Stars == 0L)
 		{
-			BoxCollider component2 = PicButton.GetComponent<BoxCollider>();
-			if (component2 != null)
+			BoxCollider picCollider = PicButton.GetComponent<BoxCollider>();
+			if (picCollider != null)
 			{
-				component2.enabled = false;
+				picCollider.enabled = false;
 			}
 		}
 		SocialManager instance = SocialManager.Instance;

@@ -50,24 +50,24 @@ public class DebugMenu : MonoBehaviour
 	/// </summary>
 	private void PlaceItemOnBoard(string itemName, double xCoord, double yCoord, string cropType = "")
 	{
-		ProtoData dataByTypeAndId = PelneVexDatabase.GetDataByTypeAndId<ProtoData>(itemName);
-		string prefab = (dataByTypeAndId as IProtoPrefab).prefab;
+		ProtoData itemData = PelneVexDatabase.GetDataByTypeAndId<ProtoData>(itemName);
+		string prefab = (itemData as IProtoPrefab).prefab;
 		GameObject original = SVAssetManager.Load<GameObject>(prefab);
-		GameObject gameObject = SVEntitiesManager.CreateEntity(original, Vector3.zero, 1f);
-		SVObstruction component = gameObject.GetComponent<SVObstruction>();
+		GameObject entity = SVEntitiesManager.CreateEntity(original, Vector3.zero, 1f);
+		SVObstruction obstruction = entity.GetComponent<SVObstruction>();
 		Vector3 localPosition = new Vector3((float)xCoord, 0f, (float)yCoord);
-		gameObject.transform.localPosition = localPosition;
-		SVComponentUtil.EnableAllComponents(gameObject);
-		component.Add();
-		SVEntitiesManager.Instance.MoveEntity(gameObject);
+		entity.transform.localPosition = localPosition;
+		SVComponentUtil.EnableAllComponents(entity);
+		obstruction.Add();
+		SVEntitiesManager.Instance.MoveEntity(entity);
 		if (cropType != string.Empty)
 		{
-			GenericCropStage component2 = gameObject.GetComponent<GenericCropStage>();
-			ProtoCrop dataByTypeAndId2 = PelneVexDatabase.GetDataByTypeAndId<ProtoCrop>(cropType);
-			if (dataByTypeAndId2 != null)
+			GenericCropStage cropStage = entity.GetComponent<GenericCropStage>();
+			ProtoCrop protoCrop = PelneVexDatabase.GetDataByTypeAndId<ProtoCrop>(cropType);
+			if (protoCrop != null)
 			{
-				component2.SetProtoCrop(dataByTypeAndId2, true);
-				component2.CompleteMill();
+				cropStage.SetProtoCrop(protoCrop, true);
+				cropStage.CompleteMill();
 			}
 		}
 	}

@@ -222,10 +222,10 @@ public class DooberBatch
 			// Removes per-item overflow first; what is left in overflowLeft is overflow that no
 			// single item accounts for.
 			int overflowLeft = storageCheckResult.totalOverflow;
-			foreach (KeyValuePair<string, int> keyValuePair in storageCheckResult.itemOverflow)
+			foreach (KeyValuePair<string, int> overflow in storageCheckResult.itemOverflow)
 			{
-				potentialDoobers[keyValuePair.Key] -= keyValuePair.Value;
-				overflowLeft -= keyValuePair.Value;
+				potentialDoobers[overflow.Key] -= overflow.Value;
+				overflowLeft -= overflow.Value;
 			}
 			int remainingTotal = potentialDoobers.Select((KeyValuePair<string, int> x) => x.Value).Sum();
 			// If that overflow is at least the remaining total, everything is dropped.
@@ -235,7 +235,7 @@ public class DooberBatch
 			}
 			else
 			{
-				foreach (KeyValuePair<string, int> keyValuePair2 in potentialDoobers.ToArray<KeyValuePair<string, int>>())
+				foreach (KeyValuePair<string, int> entry in potentialDoobers.ToArray<KeyValuePair<string, int>>())
 				{
 					if (overflowLeft <= 0)
 					{
@@ -243,16 +243,16 @@ public class DooberBatch
 					}
 					// Trims each entry in proportion to its share of the remaining total, e.g. 30
 					// of 60 with 20 over removes 10, rounded down by integer division.
-					int trimmed = keyValuePair2.Value * overflowLeft / remainingTotal;
-					potentialDoobers[keyValuePair2.Key] -= trimmed;
+					int trimmed = entry.Value * overflowLeft / remainingTotal;
+					potentialDoobers[entry.Key] -= trimmed;
 					overflowLeft -= trimmed;
-					if (potentialDoobers[keyValuePair2.Key] <= 0)
+					if (potentialDoobers[entry.Key] <= 0)
 					{
-						potentialDoobers.Remove(keyValuePair2.Key);
+						potentialDoobers.Remove(entry.Key);
 					}
 					// Shrinks the total by the untrimmed value so later shares are measured
 					// against the entries still left.
-					remainingTotal -= keyValuePair2.Value;
+					remainingTotal -= entry.Value;
 				}
 			}
 			if (showDialogOnFailure)

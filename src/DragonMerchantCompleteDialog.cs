@@ -83,10 +83,10 @@ public class DragonMerchantCompleteDialog : MonoBehaviour, IHardwareBackButtonHa
 		{
 			return;
 		}
-		HUD component = SVUIManager.Instance.CurrentHud.GetComponent<HUD>();
-		if (component != null)
+		HUD hud = SVUIManager.Instance.CurrentHud.GetComponent<HUD>();
+		if (hud != null)
 		{
-			component.SetDPExpanded(expand: true);
+			hud.SetDPExpanded(expand: true);
 		}
 		// Rewards with an icon slot fly as doobers from that icon. The rest go straight to
 		// currency, and every reward is tracked and added to its flag.
@@ -95,17 +95,17 @@ public class DragonMerchantCompleteDialog : MonoBehaviour, IHardwareBackButtonHa
 			StatManager.Instance.TrackEconomy(_rewards[i].Value, _rewards[i].Key, "inflow", "merchant");
 			if (i < RewardIcons.Length)
 			{
-				GameObject gameObject = SVUIManager.Instance.CreateDooberForResource(_rewards[i].Key, _rewards[i].Value, RewardIcons[i].transform.position);
-				if (gameObject != null)
+				GameObject dooberObject = SVUIManager.Instance.CreateDooberForResource(_rewards[i].Key, _rewards[i].Value, RewardIcons[i].transform.position);
+				if (dooberObject != null)
 				{
-					SVDoober component2 = gameObject.GetComponent<SVDoober>();
-					if (component2 != null)
+					SVDoober doober = dooberObject.GetComponent<SVDoober>();
+					if (doober != null)
 					{
-						component2.transform.position = RewardIcons[i].transform.position;
-						component2.customSize = RewardIcons[i].transform.localScale.x;
-						component2.PauseTime = 1f;
-						component2.DisperseOnMap = false;
-						component2.TextColor = new Color(0f, 0f, 0f);
+						doober.transform.position = RewardIcons[i].transform.position;
+						doober.customSize = RewardIcons[i].transform.localScale.x;
+						doober.PauseTime = 1f;
+						doober.DisperseOnMap = false;
+						doober.TextColor = new Color(0f, 0f, 0f);
 					}
 				}
 			}
