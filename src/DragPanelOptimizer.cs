@@ -45,7 +45,7 @@ public class DragPanelOptimizer : MonoBehaviour
 			return;
 		}
 		long now = SVTime.CurrentUnix();
-		if (_lastBoundsUpdateTime == -1 || now - _lastBoundsUpdateTime >= 5)
+		if (_lastBoundsUpdateTime == -1 || now - _lastBoundsUpdateTime >= BOUNDS_UPDATE_SECONDS)
 		{
 			_lastBoundsUpdateTime = now;
 			Transform cellTransform = uiGrid.transform.GetChild(0);
