@@ -180,11 +180,11 @@ public class CropSeedWindow : ViewModelBase
 			cells.RemoveAt(0);
 		}
 		
-		const int numberOfPages = NUMBER_OF_CROP_CELLS;
-		int index = (currentIndex * numberOfPages);
+		const int cellsPerPage = NUMBER_OF_CROP_CELLS;
+		int index = (currentIndex * cellsPerPage);
 		int cropCount = crops.Count;
 		
-		for (int i = 0; i < numberOfPages; ++i)
+		for (int i = 0; i < cellsPerPage; ++i)
 		{
 			int cropIndex = i+index;
 			if (cropIndex < cropCount)
