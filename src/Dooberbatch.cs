@@ -34,26 +34,26 @@ public class DooberBatch
 		// Starts from a copy so the fixed Doobers are never changed by adding loot or trimming
 		// overflow.
 		potentialDoobers = new Dictionary<string, int>(Doobers);
-		Dictionary<string, int> dictionary = new Dictionary<string, int>();
-		foreach (string text in LootTables)
+		Dictionary<string, int> timesListed = new Dictionary<string, int>();
+		foreach (string lootTable in LootTables)
 		{
-			if (text != null)
+			if (lootTable != null)
 			{
 				// Dist counts repeats of the same table: the first listing peeks with 1, the
 				// second with 2, and so on.
-				int value = 0;
-				dictionary.TryGetValue(text, out value);
-				LootArgs lootArg = new LootArgs(text)
+				int previousListings = 0;
+				timesListed.TryGetValue(lootTable, out previousListings);
+				LootArgs lootArg = new LootArgs(lootTable)
 				{
 					Heroes = heroes,
 					POISkip = poiSkip,
 					BoostOverrides = boostOverrides,
-					Dist = value + 1
+					Dist = previousListings + 1
 				};
 				// Peeks only; the real rolls happen in RollDoobers once the result is not a
 				// failure.
 				potentialDoobers.AddWith(LootTableManager.Instance.PeekDoobers(lootArg, lootBoostAmounts));
-				dictionary[text] = value + 1;
+				timesListed[lootTable] = previousListings + 1;
 			}
 		}
 		bool itemsDiscarded = false;
@@ -79,8 +79,8 @@ public class DooberBatch
 
 	public DooberBatch.Result TestDooberAttempt(bool showDialogsOnFailure, IEnumerable<string> heroes = null, float poiSkip = 0f)
 	{
-		Dictionary<string, int> dictionary;
-		return CommonDooberAttempt(out dictionary, showDialogsOnFailure, heroes, poiSkip, null, null);
+		Dictionary<string, int> potentialDoobers;
+		return CommonDooberAttempt(out potentialDoobers, showDialogsOnFailure, heroes, poiSkip, null, null);
 	}
 
 	public DooberBatch.Result MakeDooberAttempt(Vector3 position, string reason)
@@ -123,26 +123,25 @@ public class DooberBatch
 
 	public DooberBatch.Result RollDoobers(bool showDialogsOnFailure, IEnumerable<string> heroes, float poiSkip = 0f, List<Boost> boostOverrides = null, Dictionary<Boost, Dictionary<string, int>> lootBoostAmounts = null)
 	{
-		Dictionary<string, int> dictionary;
-		DooberBatch.Result result = CommonDooberAttempt(out dictionary, showDialogsOnFailure, heroes, poiSkip, boostOverrides, lootBoostAmounts);
+		Dictionary<string, int> potentialDoobers;
+		DooberBatch.Result result = CommonDooberAttempt(out potentialDoobers, showDialogsOnFailure, heroes, poiSkip, boostOverrides, lootBoostAmounts);
 		if (result == DooberBatch.Result.UtterFailure)
 		{
 			DroppedDoobers = new Dictionary<string, int>();
 			return DooberBatch.Result.UtterFailure;
 		}
 		// Keeps the peeked set, so what spawns matches what passed the storage check.
-		DroppedDoobers = dictionary;
-		foreach (string text in LootTables)
+		DroppedDoobers = potentialDoobers;
+		foreach (string lootTable in LootTables)
 		{
-			if (text != null)
+			if (lootTable != null)
 			{
-				LootArgs lootArgs = new LootArgs(text);
+				LootArgs lootArgs = new LootArgs(lootTable);
 				lootArgs.Heroes = heroes;
 				lootArgs.POISkip = poiSkip;
 				lootArgs.BoostOverrides = boostOverrides;
-				LootArgs args = lootArgs;
 				// Commits the rolls with no Dist or boost amounts, unlike the peek.
-				LootTableManager.Instance.RollDoobers(args, null);
+				LootTableManager.Instance.RollDoobers(lootArgs, null);
 			}
 		}
 		return result;
@@ -204,8 +203,8 @@ public class DooberBatch
 
 	public static void SpawnBuildDoober(GameObject obj, float UIOffset = 0f)
 	{
-		SVDataScript component = obj.GetComponent<SVDataScript>();
-		ProtoData data = PelneVexDatabase.GetDataByTypeAndId<ProtoData>(component.ProtoInstanceName);
+		SVDataScript dataScript = obj.GetComponent<SVDataScript>();
+		ProtoData data = PelneVexDatabase.GetDataByTypeAndId<ProtoData>(dataScript.ProtoInstanceName);
 		IProtoMarketItem protoMarketItem = data as IProtoMarketItem;
 		if (protoMarketItem != null && !string.IsNullOrEmpty(protoMarketItem.buildItem))
 		{
