@@ -55,30 +55,30 @@ public class DefaultOrderBuilder : AbstractOrderBuilder
 		// level-locked sources.
 		itemPool.FilterItems(PreFilterItemSource);
 		int numTasks = RollForTaskNum();
-		List<OrderTask> list = BuildDefaultTasks(itemPool, numTasks);
-		if (list == null || list.Count == 0)
+		List<OrderTask> tasks = BuildDefaultTasks(itemPool, numTasks);
+		if (tasks == null || tasks.Count == 0)
 		{
 			return null;
 		}
 		// Walks backwards so RemoveAt does not shift entries that have not been visited yet.
-		for (int i = list.Count - 1; i >= 0; i--)
+		for (int i = tasks.Count - 1; i >= 0; i--)
 		{
-			OrderTask orderTask = list[i];
+			OrderTask orderTask = tasks[i];
 			if (orderTask.Quantity == 0)
 			{
-				list.RemoveAt(i);
+				tasks.RemoveAt(i);
 			}
 		}
-		if (list.Count == 0)
+		if (tasks.Count == 0)
 		{
 			return null;
 		}
-		List<ItemReward> rewards = GetRewards(list);
+		List<ItemReward> rewards = GetRewards(tasks);
 		if (rewards == null || rewards.Count == 0)
 		{
 			return null;
 		}
-		Order order = new Order(list, rewards, _schema.id, _schema.rushedTimeSeconds);
+		Order order = new Order(tasks, rewards, _schema.id, _schema.rushedTimeSeconds);
 		TryRandomizeOrderTasks(order);
 		return order;
 	}
@@ -123,7 +123,7 @@ public class DefaultOrderBuilder : AbstractOrderBuilder
 	/// </summary>
 	protected List<OrderTask> BuildDefaultTasks(OrderItemSourcePool itemPool, int numTasks)
 	{
-		List<OrderTask> list = new List<OrderTask>(numTasks);
+		List<OrderTask> tasks = new List<OrderTask>(numTasks);
 		int skippedBuilders = 0;
 		for (int i = 0; i < numTasks; i++)
 		{
@@ -151,9 +151,9 @@ public class DefaultOrderBuilder : AbstractOrderBuilder
 				AddChosenItemToState(itemPool.GetItemSource(orderTask.ItemId), orderTask.Quantity, taskBuilderForIndex.ShouldCountAgainstSystemLimits);
 				itemPool.FilterItems(CanStillIncludeSource);
 			}
-			list.Add(orderTask);
+			tasks.Add(orderTask);
 		}
-		return list;
+		return tasks;
 	}
 
 	protected List<ItemReward> GetRewards(List<OrderTask> tasks)
