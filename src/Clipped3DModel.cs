@@ -272,12 +272,11 @@ public class Clipped3DModel : MonoBehaviour
                         // Centre is the clip space's offset from this model in the XY plane,
                         // expressed in the model's local space.
                         Vector3 adjustedCenter = cachedTransform.InverseTransformVector(positionDiff);
-                        // Despite its name this is half of RectSize, so _Size becomes the widget
-                        // size times half of RectSize.
-                        Vector2 invHalfRectSize = RectSize * 0.5f;
+                        // _Size becomes the widget size times half of RectSize.
+                        Vector2 halfRectSize = RectSize * 0.5f;
                         
                         _materials[i].SetVector("_Center", adjustedCenter);
-                        _materials[i].SetVector("_Size", Vector2.Scale(_clipSpaceWidget.localSize, invHalfRectSize));
+                        _materials[i].SetVector("_Size", Vector2.Scale(_clipSpaceWidget.localSize, halfRectSize));
                     }
                 }
             }

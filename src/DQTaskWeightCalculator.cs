@@ -134,17 +134,16 @@ public class DQTaskWeightCalculator {
   private bool IsTaskImmediatelyDoable(ProtoDynamicQuestTask taskData) {
     var result = false;
     if (SVLevelManager.Instance != null) {
-      var locked = true;
-      // Although named locked, these hold whether each param is usable. An empty param counts as
-      // usable, and with no level manager the task is not doable.
+      var paramUsable = true;
+      // An empty param counts as usable, and with no level manager the task is not doable.
       if (!string.IsNullOrEmpty(taskData.param)) {
-        locked = DynamicQuestHelpers.IsParamUseable(taskData.param, taskData.paramLocClass);
+        paramUsable = DynamicQuestHelpers.IsParamUseable(taskData.param, taskData.paramLocClass);
       }
-      var locked2 = true;
+      var param2Usable = true;
       if (!string.IsNullOrEmpty(taskData.param2)) {
-        locked2 = DynamicQuestHelpers.IsParamUseable(taskData.param2, taskData.param2LocClass);
+        param2Usable = DynamicQuestHelpers.IsParamUseable(taskData.param2, taskData.param2LocClass);
       }
-      result = locked && locked2;
+      result = paramUsable && param2Usable;
     }
     return result;
   }

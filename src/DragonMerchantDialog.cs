@@ -185,11 +185,11 @@ public class DragonMerchantDialog : MonoBehaviour
 			ExtendCostLabel.text = _extendCost.ToStringInvariant();
 		}
 		
-		// Despite the name, this is the remaining visit time in seconds; e.g. active 3600, opened
-		// 600 seconds after the timestamp, gives 3000.
-		int offerCount = activeSeconds - (int)(SVTime.CurrentUnix() - timestamp);
+		// The remaining visit time in seconds; e.g. active 3600, opened 600 seconds after the
+		// timestamp, gives 3000.
+		int remainingSeconds = activeSeconds - (int)(SVTime.CurrentUnix() - timestamp);
 		StatManager.Instance.TrackCount("game_actions", "wholesaler", "view_dialog",
-			activeSeconds.ToStringInvariant(), offerCount.ToStringInvariant(), string.Empty, 1);
+			activeSeconds.ToStringInvariant(), remainingSeconds.ToStringInvariant(), string.Empty, 1);
 	
 		int n=0;
 		foreach (var o in _offers)
@@ -353,10 +353,10 @@ public class DragonMerchantDialog : MonoBehaviour
 				inventory.Remove(costCurrency, _extendCost, "WholesalerExtend", "current offers- " + MerchantManager.GenerateIdAndQuantityString(_offers, ";", ";"));
 							
 				StatManager.Instance.TrackEconomy(-_extendCost, "key", "outflow", "timer_delay", "wholesaler", null, (_merchantTimestamp - SVTime.CurrentUnix()).ToStringInvariant());
-				int offerCount = _activeSeconds - (int)(SVTime.CurrentUnix() - _merchantTimestamp);
+				int remainingSeconds = _activeSeconds - (int)(SVTime.CurrentUnix() - _merchantTimestamp);
 				
 				StatManager.Instance.TrackCount("game_actions", "wholesaler", "timer_delay",
-				                                TuningManager.Instance.GetTuningValue("E3D").ToStringInvariant(), offerCount.ToStringInvariant(), MerchantManager.GenerateIdAndQuantityString(_offers, ";", ";"), 1);
+				                                TuningManager.Instance.GetTuningValue("E3D").ToStringInvariant(), remainingSeconds.ToStringInvariant(), MerchantManager.GenerateIdAndQuantityString(_offers, ";", ";"), 1);
 				
 				// Pushing the start timestamp forward lengthens the remaining time by the extend
 				// duration.

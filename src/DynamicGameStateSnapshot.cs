@@ -258,14 +258,13 @@ public class DynamicGameStateSnapshot
         _currentOrderItemDeficits = new Dictionary<string, int>();
         foreach (var kvp in _currentOrderItems)
         {
-            // Despite its name, this holds the current inventory count, not a deficit.
-            var deficit = InventoryHelper.Currency.GetCount(kvp.Key);
-            _currentOrderItemInventoryAmounts.Add(kvp.Key, deficit);
+            var inventoryCount = InventoryHelper.Currency.GetCount(kvp.Key);
+            _currentOrderItemInventoryAmounts.Add(kvp.Key, inventoryCount);
             // Only items with a shortfall are recorded; with 8 wanted and 5 owned the deficit is
             // 3, while owning 8 or more leaves the item out.
-            if (deficit < kvp.Value)
+            if (inventoryCount < kvp.Value)
             {
-                _currentOrderItemDeficits.Add(kvp.Key, kvp.Value - deficit);
+                _currentOrderItemDeficits.Add(kvp.Key, kvp.Value - inventoryCount);
             }
         }
 
