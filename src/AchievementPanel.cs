@@ -170,23 +170,23 @@ public class AchievementPanel : MonoBehaviour, ISVStreamingScrollPanel
 		}
 		// Uncollected achievements come first and collected ones last. The order within each group
 		// is the dictionary's.
-		List<ProtoAchievement> list = new List<ProtoAchievement>();
-		foreach (ProtoAchievement value in dataByType.Values)
+		List<ProtoAchievement> ordered = new List<ProtoAchievement>();
+		foreach (ProtoAchievement achievement in dataByType.Values)
 		{
-			if (!instance.IsCollected(value.id))
+			if (!instance.IsCollected(achievement.id))
 			{
-				list.Add(value);
+				ordered.Add(achievement);
 			}
 		}
-		foreach (ProtoAchievement value2 in dataByType.Values)
+		foreach (ProtoAchievement achievement in dataByType.Values)
 		{
-			if (instance.IsCollected(value2.id))
+			if (instance.IsCollected(achievement.id))
 			{
-				list.Add(value2);
+				ordered.Add(achievement);
 			}
 		}
 		achievements.Clear();
-		foreach (ProtoAchievement item in list)
+		foreach (ProtoAchievement item in ordered)
 		{
 			bool complete = instance.IsComplete(item.id);
 			bool unlocked = instance.IsUnlocked(item.id);

@@ -1061,15 +1061,15 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
         BlobSaveDictionary blobSaveDictionary = new BlobSaveDictionary();
         if (this.incomingPackages.Count > 0)
         {
-            BlobSaveList blobSaveList = new BlobSaveList();
-            BlobSaveList blobSaveList2 = new BlobSaveList();
+            BlobSaveList itemIds = new BlobSaveList();
+            BlobSaveList amounts = new BlobSaveList();
             for (int i = 0; i < this.incomingPackages.Count; i++)
             {
-                blobSaveList.Add(this.incomingPackages[i].itemId);
-                blobSaveList2.Add(WellezoConvert.ToStringInvariant(this.incomingPackages[i].amount));
+                itemIds.Add(this.incomingPackages[i].itemId);
+                amounts.Add(WellezoConvert.ToStringInvariant(this.incomingPackages[i].amount));
             }
-            blobSaveDictionary.Add("incoming_items", blobSaveList);
-            blobSaveDictionary.Add("incoming_amounts", blobSaveList2);
+            blobSaveDictionary.Add("incoming_items", itemIds);
+            blobSaveDictionary.Add("incoming_amounts", amounts);
         }
         // Pending acknowledgement ids are saved even when the list is empty. After a restart the
         // loop then acknowledges them instead of losing track of them.

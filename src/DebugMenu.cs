@@ -143,11 +143,11 @@ public class DebugMenu : MonoBehaviour
 
 	private void AdjustCurrency(string name, int amount)
 	{
-		ItemManager instance = ItemManager.Instance;
-		SVPlayer instance2 = SVPlayer.Instance;
-		if (instance != null && instance2 != null)
+		ItemManager itemManager = ItemManager.Instance;
+		SVPlayer player = SVPlayer.Instance;
+		if (itemManager != null && player != null)
 		{
-			SVInventory inventory = instance2.GetInventory("currency");
+			SVInventory inventory = player.GetInventory("currency");
 			if (inventory != null)
 			{
 				if (amount < 0)
@@ -167,17 +167,17 @@ public class DebugMenu : MonoBehaviour
 
 	private void SetCurrency(string name, int amount)
 	{
-		ItemManager instance = ItemManager.Instance;
-		SVPlayer instance2 = SVPlayer.Instance;
-		if (instance != null && instance2 != null)
+		ItemManager itemManager = ItemManager.Instance;
+		SVPlayer player = SVPlayer.Instance;
+		if (itemManager != null && player != null)
 		{
-			SVInventory inventory = instance2.GetInventory("currency");
+			SVInventory inventory = player.GetInventory("currency");
 			if (inventory != null)
 			{
 				// Converts a target balance into a delta: target 100 with 30 held adds 70, and
 				// target 10 removes 20.
-				int amount2 = amount - inventory.GetCount(name);
-				AdjustCurrency(name, amount2);
+				int delta = amount - inventory.GetCount(name);
+				AdjustCurrency(name, delta);
 			}
 		}
 	}

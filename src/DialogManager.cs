@@ -70,13 +70,13 @@ public sealed class DialogManager : MonoBehaviour
 		while (!SVUIManager.Instance.AnyOpenDialogs())
 		{
 			OpenAction openAction = null;
-			foreach (OpenAction openAction2 in openActions)
+			foreach (OpenAction candidate in openActions)
 			{
 				// The first entry whose requirements pass (or that has none) wins, so a blocked
 				// entry does not hold back later ones.
-				if (openAction2.requirements == null || openAction2.requirements())
+				if (candidate.requirements == null || candidate.requirements())
 				{
-					openAction = openAction2;
+					openAction = candidate;
 					break;
 				}
 			}

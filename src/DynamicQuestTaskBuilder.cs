@@ -71,22 +71,22 @@ public class DynamicQuestTaskBuilder
       switch (taskData.paramLocClass)
       {
         case ParamLocClass.ProtoCrop:
-          ProtoCrop dataByTypeAndId1 = PelneVexDatabase.GetDataByTypeAndId<ProtoCrop>(task.param);
-          if (dataByTypeAndId1 == null)
+          ProtoCrop crop = PelneVexDatabase.GetDataByTypeAndId<ProtoCrop>(task.param);
+          if (crop == null)
             break;
-          task.icon = dataByTypeAndId1.icon;
+          task.icon = crop.icon;
           break;
         case ParamLocClass.ProtoInventoryItem:
-          ProtoInventoryItem dataByTypeAndId2 = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(task.param);
-          if (dataByTypeAndId2 == null)
+          ProtoInventoryItem item = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(task.param);
+          if (item == null)
             break;
-          task.icon = dataByTypeAndId2.icon;
+          task.icon = item.icon;
           break;
         case ParamLocClass.ProtoRuin:
-          ProtoRuin dataByTypeAndId3 = PelneVexDatabase.GetDataByTypeAndId<ProtoRuin>(task.param);
-          if (dataByTypeAndId3 == null)
+          ProtoRuin ruin = PelneVexDatabase.GetDataByTypeAndId<ProtoRuin>(task.param);
+          if (ruin == null)
             break;
-          task.icon = dataByTypeAndId3.icon;
+          task.icon = ruin.icon;
           break;
       }
     }
