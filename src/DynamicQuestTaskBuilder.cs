@@ -120,25 +120,25 @@ public class DynamicQuestTaskBuilder
 
   private string ChooseParam(ProtoDynamicQuestTask taskData)
   {
-    string str = (string) null;
+    string chosenParam = null;
     switch (taskData.paramChoiceType)
     {
       // The weight array is index-aligned with possibleParams, so the chosen index maps straight
       // back.
       case ParamChoiceType.RandomWeightedList:
-        str = taskData.possibleParams[OrderboardHelpers.GetRandomWeightedIndexFromArray(this.GetParamWeightArray(taskData.possibleParams), -1)].param;
+        chosenParam = taskData.possibleParams[OrderboardHelpers.GetRandomWeightedIndexFromArray(this.GetParamWeightArray(taskData.possibleParams), -1)].param;
         break;
       case ParamChoiceType.InventoryDensity:
         // Returns null when the snapshot has no inventory items, and also for any other choice
         // type.
         if (this._snapshot.TopCombinedInventoryItems.Count > 0)
         {
-          str = this._snapshot.TopCombinedInventoryItems[0];
+          chosenParam = this._snapshot.TopCombinedInventoryItems[0];
           break;
         }
         break;
     }
-    return str;
+    return chosenParam;
   }
 
   private int[] GetParamWeightArray(ProtoDynamicQuestTaskParam[] possibleParams)
