@@ -34,8 +34,7 @@ public class DialogSpeechBubble : MonoBehaviour
 	/// </summary>
 	public void SetSpeechBubbleText(string locKey, string locPackage)
 	{
-		string text = ZLoc.T2(locPackage, locKey);
-		SetSpeechBubbleText(text);
+		SetSpeechBubbleText(ZLoc.T2(locPackage, locKey));
 		ShowSpeechBubble();
 	}
 }
