@@ -86,8 +86,8 @@ public class BackFortyCongratsDialog : MonoBehaviour
 			_closedByNonX = true;
 			SVUIManager.Instance.CloseDialog(base.gameObject, false);
 			GameObject dialogObject = SVUIManager.Instance.OpenDialog(InventoryFullPrefab, -1);
-			BackFortyInventoryFullDialog component = dialogObject.GetComponent<BackFortyInventoryFullDialog>();
-			if (component)
+			BackFortyInventoryFullDialog inventoryFullDialog = dialogObject.GetComponent<BackFortyInventoryFullDialog>();
+			if (inventoryFullDialog)
 			{
 				StatManager.Instance.TrackCount("game_actions", "web_truck", "truck_received", "inventory_full", "view_dialog", 1);
 			}

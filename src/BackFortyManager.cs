@@ -302,9 +302,9 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
         {
             float num = -125f;
             float num2 = 125f;
-            Vector3 vector = new Vector3(num + num2, 0f, -num + num2);
+            Vector3 offset = new Vector3(num + num2, 0f, -num + num2);
             float nonNormalizedDistance = SVRtsCameraController.GetNonNormalizedDistance(0f);
-            SVRtsCameraController.FocusCameraAt(this.backFortyTruck.gameObject.transform.position + vector, nonNormalizedDistance, callback, 2f, false);
+            SVRtsCameraController.FocusCameraAt(this.backFortyTruck.gameObject.transform.position + offset, nonNormalizedDistance, callback, 2f, false);
         }
         else
         {

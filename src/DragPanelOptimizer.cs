@@ -23,17 +23,17 @@ public class DragPanelOptimizer : MonoBehaviour
 
 	private void CalculateCellAndScrollAreaBounds(Transform cellTransform, bool forceRefresh = false)
 	{
-		Bounds a = NGUIMath.CalculateRelativeWidgetBounds(draggablePanel.transform.parent, cellTransform);
+		Bounds cellBounds = NGUIMath.CalculateRelativeWidgetBounds(draggablePanel.transform.parent, cellTransform);
 		Vector4 baseClipRegion = draggablePanel.panel.baseClipRegion;
 		float clipCenterY = draggablePanel.transform.localPosition.y + baseClipRegion.y;
 		_scrollAreaTop = clipCenterY + baseClipRegion.w / 2f;
 		_scrollAreaBottom = clipCenterY - baseClipRegion.w / 2f;
 		// A stored size is replaced only by one larger on both axes, unless the refresh is forced.
-		if (forceRefresh || (_cellSize.x < a.size.x && _cellSize.y < a.size.y))
+		if (forceRefresh || (_cellSize.x < cellBounds.size.x && _cellSize.y < cellBounds.size.y))
 		{
-			_cellSize = a.size;
-			Vector3 a2 = draggablePanel.transform.parent.InverseTransformPoint(cellTransform.position);
-			_cellCenterOffset = a.center - a2;
+			_cellSize = cellBounds.size;
+			Vector3 cellPosition = draggablePanel.transform.parent.InverseTransformPoint(cellTransform.position);
+			_cellCenterOffset = cellBounds.center - cellPosition;
 		}
 	}
 
