@@ -92,7 +92,7 @@ public class AllianceV2MyAlliancePanel : AllianceV2CommonInfoPanel
 		if (!busy && Manager.Alliance != null)
 		{
 			// Leaders never get the more-options button; it is hidden once and stays hidden.
-			if (Manager.Alliance.LocalPlayerIsLeader && (UnityEngine.Object)MoreOptionsButton != (UnityEngine.Object)null && MoreOptionsButton.gameObject.activeSelf)
+			if (Manager.Alliance.LocalPlayerIsLeader && MoreOptionsButton != null && MoreOptionsButton.gameObject.activeSelf)
 			{
 				MoreOptionsButton.gameObject.SetActive(value: false);
 			}
@@ -107,14 +107,14 @@ public class AllianceV2MyAlliancePanel : AllianceV2CommonInfoPanel
 				// The panel may be destroyed before the reply arrives; Unity's null check skips it
 				// then. A fatal error also skips counting, so the count never reaches 3 and busy
 				// stays true.
-				if ((UnityEngine.Object)this != (UnityEngine.Object)null && !Manager.HandleFatalError(result))
+				if (this != null && !Manager.HandleFatalError(result))
 				{
 					RefreshIfReady();
 				}
 			});
 			Manager.Alliance.RefreshMembers(delegate(CallbackArgs result)
 			{
-				if ((UnityEngine.Object)this != (UnityEngine.Object)null && !Manager.HandleFatalError(result))
+				if (this != null && !Manager.HandleFatalError(result))
 				{
 					RefreshIfReady();
 				}
@@ -133,14 +133,14 @@ public class AllianceV2MyAlliancePanel : AllianceV2CommonInfoPanel
 		{
 			// Checked again because the panel or club may be gone by the time the last reply
 			// lands.
-			if ((UnityEngine.Object)this == (UnityEngine.Object)null || Manager.Alliance == null)
+			if (this == null || Manager.Alliance == null)
 			{
 				return;
 			}
 			busy = false;
 			Spinner.SetActive(value: false);
 			Populate(Manager.Alliance);
-			if ((UnityEngine.Object)BannerIcon != (UnityEngine.Object)null)
+			if (BannerIcon != null)
 			{
 				BannerIcon.SetSprite(Manager.Alliance.BannerIcon);
 			}

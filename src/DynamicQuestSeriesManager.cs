@@ -68,15 +68,15 @@ public class DynamicQuestSeriesManager : MonoBehaviour, IUserBlobCallbacks2, IUs
 
   public void Awake()
   {
-    SVGameManager.Instance.RegisterComponentForUserBlob((IUserBlobCallbacksSimple) this, (object) null, false);
+    SVGameManager.Instance.RegisterComponentForUserBlob(this, null, false);
     SVStartupManager.AddInitializer(new SVInitializerCoroutine(this.StartupInitializer), new object[2]
     {
-      (object) typeof (EosManager),
-      (object) typeof (ExperimentManager)
+      typeof (EosManager),
+      typeof (ExperimentManager)
     });
     // Only the exact type claims the singleton, and only the first instance does, so subclasses
     // never replace it.
-    if (this.GetType() == typeof (DynamicQuestSeriesManager) && (UnityEngine.Object) DynamicQuestSeriesManager._instance == (UnityEngine.Object) null)
+    if (this.GetType() == typeof (DynamicQuestSeriesManager) && DynamicQuestSeriesManager._instance == null)
       DynamicQuestSeriesManager._instance = this;
     RUXManager.RUXInitialized += new Action(this.RUXManager_RUXInitialized);
   }
