@@ -112,11 +112,11 @@ public class BoostConfig
 
 	private Dictionary<string, object> GetTemplateWithReplacements(ProtoBoostConfig config)
 	{
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
+		Dictionary<string, object> values = new Dictionary<string, object>();
 		if (config.template != null)
 		{
-			ProtoBoostTemplate dataByTypeAndId = PelneVexDatabase.GetDataByTypeAndId<ProtoBoostTemplate>(config.template);
-			using (Dictionary<string, string>.Enumerator enumerator = dataByTypeAndId.template.GetEnumerator())
+			ProtoBoostTemplate boostTemplate = PelneVexDatabase.GetDataByTypeAndId<ProtoBoostTemplate>(config.template);
+			using (Dictionary<string, string>.Enumerator enumerator = boostTemplate.template.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
@@ -128,35 +128,35 @@ public class BoostConfig
 						// built from partial values.
 						return null;
 					}
-					dictionary.Add(current.Key, replacementForString);
+					values.Add(current.Key, replacementForString);
 				}
 			}
 		}
 		if (config.templateParams != null)
 		{
-			using (Dictionary<string, string>.Enumerator enumerator2 = config.templateParams.GetEnumerator())
+			using (Dictionary<string, string>.Enumerator enumerator = config.templateParams.GetEnumerator())
 			{
-				while (enumerator2.MoveNext())
+				while (enumerator.MoveNext())
 				{
-					KeyValuePair<string, string> current2 = enumerator2.Current;
-					object replacementForString2 = this.GetReplacementForString(current2.Value, config);
-					if (replacementForString2 == null)
+					KeyValuePair<string, string> current = enumerator.Current;
+					object replacementForString = this.GetReplacementForString(current.Value, config);
+					if (replacementForString == null)
 					{
 						return null;
 					}
 					// Per-config parameters override template entries with the same key.
-					if (dictionary.ContainsKey(current2.Key))
+					if (values.ContainsKey(current.Key))
 					{
-						dictionary[current2.Key] = replacementForString2;
+						values[current.Key] = replacementForString;
 					}
 					else
 					{
-						dictionary.Add(current2.Key, replacementForString2);
+						values.Add(current.Key, replacementForString);
 					}
 				}
 			}
 		}
-		return dictionary;
+		return values;
 	}
 
 	private void InitializeCachedBoost()
