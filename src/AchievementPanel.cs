@@ -158,8 +158,8 @@ public class AchievementPanel : MonoBehaviour, ISVStreamingScrollPanel
 			subaction = "earned_tab";
 		}
 		StatManager.Instance.TrackCount("hud_clicks", "farm_house", "achievements", "view", subaction, 1);
-		Dictionary<string, ProtoAchievement> dataByType = PelneVexDatabase.GetDataByType<ProtoAchievement>(true);
-		if (dataByType == null)
+		Dictionary<string, ProtoAchievement> achievementsById = PelneVexDatabase.GetDataByType<ProtoAchievement>(true);
+		if (achievementsById == null)
 		{
 			return;
 		}
@@ -171,14 +171,14 @@ public class AchievementPanel : MonoBehaviour, ISVStreamingScrollPanel
 		// Uncollected achievements come first and collected ones last. The order within each group
 		// is the dictionary's.
 		List<ProtoAchievement> ordered = new List<ProtoAchievement>();
-		foreach (ProtoAchievement achievement in dataByType.Values)
+		foreach (ProtoAchievement achievement in achievementsById.Values)
 		{
 			if (!instance.IsCollected(achievement.id))
 			{
 				ordered.Add(achievement);
 			}
 		}
-		foreach (ProtoAchievement achievement in dataByType.Values)
+		foreach (ProtoAchievement achievement in achievementsById.Values)
 		{
 			if (instance.IsCollected(achievement.id))
 			{

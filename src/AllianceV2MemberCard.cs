@@ -257,14 +257,13 @@ public class AllianceV2MemberCard : AllianceV2CommonPlayerCard
 		{
 			return;
 		}
-		BoxCollider[] componentsInChildren = GetComponentsInChildren<BoxCollider>();
-		foreach (BoxCollider boxCollider in componentsInChildren)
+		foreach (BoxCollider boxCollider in GetComponentsInChildren<BoxCollider>())
 		{
 			// Every collider on the card forwards press and drag to the hit zone so dragging on a
 			// card still scrolls the list.
-			UIForwardEvents uIForwardEvents = boxCollider.gameObject.AddComponent<UIForwardEvents>();
-			uIForwardEvents.onPress = (uIForwardEvents.onDrag = true);
-			uIForwardEvents.target = hitZone;
+			UIForwardEvents forwardEvents = boxCollider.gameObject.AddComponent<UIForwardEvents>();
+			forwardEvents.onPress = (forwardEvents.onDrag = true);
+			forwardEvents.target = hitZone;
 		}
 	}
 

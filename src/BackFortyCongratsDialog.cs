@@ -37,7 +37,7 @@ public class BackFortyCongratsDialog : MonoBehaviour
 			Transform child = ItemGrid.transform.GetChild(0);
 			NGUITools.Destroy(child.gameObject);
 		}
-		Dictionary<string, ProtoInventoryItem> dataByType = PelneVexDatabase.GetDataByType<ProtoInventoryItem>(true);
+		Dictionary<string, ProtoInventoryItem> itemsById = PelneVexDatabase.GetDataByType<ProtoInventoryItem>(true);
 		int slotCount = (int)PelneVexDatabase.GetSetting("BackFortyOfferSlots");
 		// At most BackFortyOfferSlots cells are shown. Packages beyond that, or with an unknown
 		// item, get no cell.
@@ -49,7 +49,7 @@ public class BackFortyCongratsDialog : MonoBehaviour
 			}
 			BackFortyPackage backFortyPackage = packages[i];
 			ProtoInventoryItem inventoryItem;
-			if (!dataByType.TryGetValue(backFortyPackage.itemId, out inventoryItem))
+			if (!itemsById.TryGetValue(backFortyPackage.itemId, out inventoryItem))
 			{
 				continue;
 			}

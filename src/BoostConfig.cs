@@ -181,14 +181,14 @@ public class BoostConfig
 				templateWithReplacements["amount"] = 0;
 			}
 		}
-		ProtoBoostTemplate dataByTypeAndId = PelneVexDatabase.GetDataByTypeAndId<ProtoBoostTemplate>(this.Data.template);
-		ProtoBoostModifier protoBoostModifier = ProtoBoostModifier.CreateBoostModWithConfig(dataByTypeAndId.type, templateWithReplacements);
+		ProtoBoostTemplate boostTemplate = PelneVexDatabase.GetDataByTypeAndId<ProtoBoostTemplate>(this.Data.template);
+		ProtoBoostModifier protoBoostModifier = ProtoBoostModifier.CreateBoostModWithConfig(boostTemplate.type, templateWithReplacements);
 		if (protoBoostModifier == null)
 		{
 			DynamicBoostManager.Error("{0}: Failed to create modifer for type {1} - double check that it is supported. {2}", new object[]
 			{
 				this.Data.id,
-				dataByTypeAndId.type,
+				boostTemplate.type,
 				ZMiniJSON.Json.SerializeHumanReadable(templateWithReplacements)
 			});
 			return;
@@ -199,7 +199,7 @@ public class BoostConfig
 		this._cachedBoost.boostCategory = BoostCategory.Transient;
 		this._cachedBoost.prefabs = string.Empty;
 		this._cachedBoost.mods = new ProtoBoostModifier[1];
-		this._cachedBoost.applyOrder = dataByTypeAndId.applyOrder;
+		this._cachedBoost.applyOrder = boostTemplate.applyOrder;
 		protoBoostModifier.boostId = this.Data.id;
 		protoBoostModifier.id = protoBoostModifier.boostId + "_modifier";
 		this._cachedBoost.mods[0] = protoBoostModifier;

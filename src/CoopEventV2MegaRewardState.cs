@@ -51,10 +51,10 @@ public class CoopEventV2MegaRewardState : EventV2State<CoopEventV2Manager.Trigge
 		// the machine on to EndEvent.
 		if (this._context != null && this._context.ProtoEventV2 is ProtoCoopEventV2)
 		{
-			ProtoLootTable dataByTypeAndId = PelneVexDatabase.GetDataByTypeAndId<ProtoLootTable>((this._context.ProtoEventV2 as ProtoCoopEventV2).megaRewardLootTableId);
-			if (dataByTypeAndId != null && LootTableManager.Instance != null)
+			ProtoLootTable lootTable = PelneVexDatabase.GetDataByTypeAndId<ProtoLootTable>((this._context.ProtoEventV2 as ProtoCoopEventV2).megaRewardLootTableId);
+			if (lootTable != null && LootTableManager.Instance != null)
 			{
-				LootArgs lootArgs = new LootArgs(dataByTypeAndId.id);
+				LootArgs lootArgs = new LootArgs(lootTable.id);
 				// The doobers spawn at the centre of the main camera's view, 10 units in front of
 				// it.
 				Dictionary<string, int> rewards = LootTableManager.Instance.SpawnDoobersAt(lootArgs, Camera.main.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, 10f)), 0f, null, false, null);

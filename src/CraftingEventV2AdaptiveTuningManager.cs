@@ -61,10 +61,10 @@ public class CraftingEventV2AdaptiveTuningManager
 				// 10, but only if gems is already a key.
 				if (!PrizeBoxManager.IsGranting)
 				{
-					ProtoInventoryItem dataByTypeAndId = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(item);
-					if (dataByTypeAndId != null && dataByTypeAndId.purchaseCosts != null)
+					ProtoInventoryItem itemProto = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(item);
+					if (itemProto != null && itemProto.purchaseCosts != null)
 					{
-						foreach (KeyValuePair<string, int> keyValuePair in dataByTypeAndId.purchaseCosts)
+						foreach (KeyValuePair<string, int> keyValuePair in itemProto.purchaseCosts)
 						{
 							if (this._pppResourceCounts.ContainsKey(keyValuePair.Key))
 							{

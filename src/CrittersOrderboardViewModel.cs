@@ -109,11 +109,11 @@ public class CrittersOrderboardViewModel : WholesalerPhysicalViewModel
 		if (!_grantingRewards)
 		{
 			_grantingRewards = true;
-			ItemRewardCellViewModel[] componentsInChildren = GetComponentsInChildren<ItemRewardCellViewModel>();
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			ItemRewardCellViewModel[] rewardCells = GetComponentsInChildren<ItemRewardCellViewModel>();
+			for (int i = 0; i < rewardCells.Length; i++)
 			{
 				// Doobers here are visual only; the grant comes from the silent call that follows.
-				componentsInChildren[i].DropDoober(false, true);
+				rewardCells[i].DropDoober(false, true);
 			}
 			OrderboardManager.Instance.GrantPendingRewardsSilently(_orderboard.Id);
 			// Delayed half a second so the doobers appear before the cell hides.

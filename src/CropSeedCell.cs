@@ -94,10 +94,10 @@ public class CropSeedCell : ViewModelBase
 
 	private void Awake()
 	{
-		UILabel componentInChildren = CropCountObject.gameObject.GetComponentInChildren<UILabel>();
-		if (null != componentInChildren)
+		UILabel countLabel = CropCountObject.gameObject.GetComponentInChildren<UILabel>();
+		if (null != countLabel)
 		{
-			_defaultLabelColor = componentInChildren.color;
+			_defaultLabelColor = countLabel.color;
 		}
 	}
 
@@ -161,17 +161,17 @@ public class CropSeedCell : ViewModelBase
 
 	private void UpdateCropLabelColor(int count)
 	{
-		UILabel componentInChildren = CropCountObject.gameObject.GetComponentInChildren<UILabel>();
-		if (null != componentInChildren)
+		UILabel countLabel = CropCountObject.gameObject.GetComponentInChildren<UILabel>();
+		if (null != countLabel)
 		{
 			// A zero count turns red; any other count gets back the colour captured in Awake.
 			if (count == 0)
 			{
-				componentInChildren.color = Color.red;
+				countLabel.color = Color.red;
 			}
 			else
 			{
-				componentInChildren.color = _defaultLabelColor;
+				countLabel.color = _defaultLabelColor;
 			}
 		}
 	}

@@ -203,7 +203,7 @@ public class DefaultOrderBuilder : AbstractOrderBuilder
 	protected virtual void AddChosenItemToState(ProtoOrderItemSource itemSource, int quantity, bool shouldAffectTypeCounts)
 	{
 		_mostRecentItemId = itemSource.itemId;
-		ProtoInventoryItem dataByTypeAndId = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(itemSource.itemId);
+		ProtoInventoryItem itemProto = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(itemSource.itemId);
 		switch (itemSource.type)
 		{
 		case OrderItemSourceType.animal:
@@ -242,11 +242,11 @@ public class DefaultOrderBuilder : AbstractOrderBuilder
 			// is the most recent pick.
 			if (!_schema.allowCraftsFromSameSource)
 			{
-				_mostRecentCraftItemProducer = dataByTypeAndId.source1;
+				_mostRecentCraftItemProducer = itemProto.source1;
 			}
 			if (!_schema.allowNestedCrafts)
 			{
-				_mostRecentCraftItem = dataByTypeAndId;
+				_mostRecentCraftItem = itemProto;
 			}
 			break;
 		case OrderItemSourceType.poiCraft:
@@ -256,11 +256,11 @@ public class DefaultOrderBuilder : AbstractOrderBuilder
 			}
 			if (!_schema.allowCraftsFromSameSource)
 			{
-				_mostRecentCraftItemProducer = dataByTypeAndId.source1;
+				_mostRecentCraftItemProducer = itemProto.source1;
 			}
 			if (!_schema.allowNestedCrafts)
 			{
-				_mostRecentCraftItem = dataByTypeAndId;
+				_mostRecentCraftItem = itemProto;
 			}
 			break;
 		case OrderItemSourceType.poi:
@@ -287,12 +287,12 @@ public class DefaultOrderBuilder : AbstractOrderBuilder
 		}
 		if (!_schema.allowLevelLockedItems)
 		{
-			ProtoInventoryItem dataByTypeAndId = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(source.itemId);
-			if (dataByTypeAndId == null)
+			ProtoInventoryItem itemProto = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(source.itemId);
+			if (itemProto == null)
 			{
 				return false;
 			}
-			if (dataByTypeAndId.levelUnlock > level)
+			if (itemProto.levelUnlock > level)
 			{
 				return false;
 			}
@@ -314,12 +314,12 @@ public class DefaultOrderBuilder : AbstractOrderBuilder
 		}
 		if (source.type == OrderItemSourceType.craft)
 		{
-			ProtoInventoryItem dataByTypeAndId = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(source.itemId);
-			if (_mostRecentCraftItemProducer != null && dataByTypeAndId.source1 == _mostRecentCraftItemProducer)
+			ProtoInventoryItem itemProto = PelneVexDatabase.GetDataByTypeAndId<ProtoInventoryItem>(source.itemId);
+			if (_mostRecentCraftItemProducer != null && itemProto.source1 == _mostRecentCraftItemProducer)
 			{
 				return false;
 			}
-			if (_mostRecentCraftItem != null && (dataByTypeAndId.IsIngredientFor(_mostRecentCraftItem) || _mostRecentCraftItem.IsIngredientFor(dataByTypeAndId)))
+			if (_mostRecentCraftItem != null && (itemProto.IsIngredientFor(_mostRecentCraftItem) || _mostRecentCraftItem.IsIngredientFor(itemProto)))
 			{
 				return false;
 			}

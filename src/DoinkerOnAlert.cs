@@ -95,8 +95,8 @@ public class DoinkerOnAlert : MonoBehaviour
 		{
 			// The id is always looked up as a quest, even for category matches; no quest means no
 			// arrow.
-			ProtoQuest dataByTypeAndId = PelneVexDatabase.GetDataByTypeAndId<ProtoQuest>(id);
-			if (dataByTypeAndId != null && dataByTypeAndId.visible && dataByTypeAndId.showInUI.EvaluateOrDefault(true))
+			ProtoQuest quest = PelneVexDatabase.GetDataByTypeAndId<ProtoQuest>(id);
+			if (quest != null && quest.visible && quest.showInUI.EvaluateOrDefault(true))
 			{
 				ShowAlert();
 			}

@@ -36,11 +36,11 @@ public class DragonMerchantCompleteDialog : MonoBehaviour, IHardwareBackButtonHa
 				if (i < RewardIcons.Length && RewardIcons[i] != null && item != null)
 				{
 					string icon = item.Icon;
-					UIAtlas atlasForSpriteName = SVUIManager.Instance.GetAtlasForSpriteName(icon);
+					UIAtlas atlas = SVUIManager.Instance.GetAtlasForSpriteName(icon);
 					Vector3 localScale = RewardIcons[i].transform.localScale;
-					if (atlasForSpriteName != null)
+					if (atlas != null)
 					{
-						RewardIcons[i].atlas = atlasForSpriteName;
+						RewardIcons[i].atlas = atlas;
 						RewardIcons[i].spriteName = icon;
 						RewardIcons[i].MakePixelPerfect();
 						RewardIcons[i].transform.localScale = localScale;
