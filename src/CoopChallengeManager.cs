@@ -825,7 +825,7 @@ public class CoopChallengeManager : MonoBehaviour, IUserBlobCallbacks2 {
       // finishTime used, then adjusted. Example: goal 1000, finishTime 129600 of a 259200 duration
       // gives 1000 / 0.5 = 2000, and with GoalAdjustment 0.1 gives 2200. The 3-day default applies
       // only when the duration expression does not evaluate; a finishTime of 0 divides by zero.
-      return (long)((event1.goalScore / ((double)event1.finishTime / (double)(event1.protoData.duration.EvaluateOrDefault(3 * 24 * 3600)))) * (1 + GoalAdjustment));
+      return (long)((event1.goalScore / ((double)event1.finishTime / (double)(event1.protoData.duration.EvaluateOrDefault(3 * SVTime.SECONDS_PER_DAY)))) * (1 + GoalAdjustment));
     }
   }
 
