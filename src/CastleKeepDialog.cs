@@ -160,9 +160,8 @@ public class CastleKeepDialog : MonoBehaviour
     
     private void PositionTabs(){
         bool ppEnabled = PowerPinsEnabled;
-        // The name is inverted: true means achievements are off, so the achievements tab is hidden
-        // when this is set.
-        bool achievementsEnabled = !AchievementsEnabled;
+        // When achievements are off, the achievements tab is hidden.
+        bool achievementsDisabled = !AchievementsEnabled;
         float offset = 0;
 
         List<GameSettingsTab> curTabList = GetComponentsInChildren<GameSettingsTab>(true).ToList();
@@ -173,7 +172,7 @@ public class CastleKeepDialog : MonoBehaviour
         for (int i = 0; i < curTabList.Count; i++)
         {
             bool disableOverride = false;
-            if(curTabList[i] == achievementsTab && achievementsEnabled){
+            if(curTabList[i] == achievementsTab && achievementsDisabled){
                 disableOverride = true;
             }
             if(curTabList[i] == powerpinsTab && !ppEnabled){
