@@ -820,21 +820,21 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
         {
             return false;
         }
-        Dictionary<string, object> dictionary = (Dictionary<string, object>)Json.Deserialize(response);
-        if (dictionary == null)
+        Dictionary<string, object> json = (Dictionary<string, object>)Json.Deserialize(response);
+        if (json == null)
         {
             return false;
         }
-        if (dictionary.ContainsKey("error"))
+        if (json.ContainsKey("error"))
         {
-            string text = WellezoConvert.ToStringInvariant(dictionary["error"]);
-            if (text.Contains("Cooldown"))
+            string error = WellezoConvert.ToStringInvariant(json["error"]);
+            if (error.Contains("Cooldown"))
             {
                 SVGenericDialog.Open("Back Forty Error", "Cooldown has not expired!", "Please Wait", null, null);
             }
             else
             {
-                SVGenericDialog.Open("Back Forty Error", "An error occurred : " + text, "Doh!", null, null);
+                SVGenericDialog.Open("Back Forty Error", "An error occurred : " + error, "Doh!", null, null);
             }
             return false;
         }
@@ -939,9 +939,9 @@ public class BackFortyManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
     /// </summary>
     public bool CheckStorage(BackFortyPackage package)
     {
-        Dictionary<string, int> dictionary = new Dictionary<string, int>();
-        dictionary[package.itemId] = package.amount;
-        StorageCheckResult storageCheckResult = FarmStorageManager.Instance.CheckForOverflow(dictionary);
+        Dictionary<string, int> packageItems = new Dictionary<string, int>();
+        packageItems[package.itemId] = package.amount;
+        StorageCheckResult storageCheckResult = FarmStorageManager.Instance.CheckForOverflow(packageItems);
         return storageCheckResult.success;
     }
     /// <summary>
