@@ -183,10 +183,10 @@ public class AllianceV2MemberCard : AllianceV2CommonPlayerCard
 		{
 			return;
 		}
-		AllianceV2MemberCardAdmin component = _dialog.GetComponent<AllianceV2MemberCardAdmin>();
-		if (component)
+		AllianceV2MemberCardAdmin adminCard = _dialog.GetComponent<AllianceV2MemberCardAdmin>();
+		if (adminCard)
 		{
-			component.Setup(_alliance, PlayerName, PlayerId, IsLeader, CancelledMoreOptions, RefreshManager);
+			adminCard.Setup(_alliance, PlayerName, PlayerId, IsLeader, CancelledMoreOptions, RefreshManager);
 			MoreOptionsButton.gameObject.SetActive(value: false);
 		}
 	}
@@ -211,10 +211,10 @@ public class AllianceV2MemberCard : AllianceV2CommonPlayerCard
 		if (_visitpanel == null)
 		{
 			_visitpanel = NGUITools.AddChild(MiniContextAnchor.gameObject, MiniContextPrefab);
-			AllianceV2MemberCardVisit component = _visitpanel.GetComponent<AllianceV2MemberCardVisit>();
-			if (component)
+			AllianceV2MemberCardVisit visitCard = _visitpanel.GetComponent<AllianceV2MemberCardVisit>();
+			if (visitCard)
 			{
-				component.Setup(PlayerName, PlayerId, PlayersThatLikeMe, PlayerPictureUrl, Stars, _alliance.Id, CloseVisit);
+				visitCard.Setup(PlayerName, PlayerId, PlayersThatLikeMe, PlayerPictureUrl, Stars, _alliance.Id, CloseVisit);
 			}
 		}
 	}

@@ -175,8 +175,8 @@ public class AllianceV2MoreInfoPanel : AllianceV2CommonInfoPanel
 		if (Manager.Alliance != null)
 		{
 			GameObject chooserDialog = SVUIManager.Instance.OpenDialogByName("AllianceV2ChooseCoop");
-			AllianceV2ChooseCoop component = chooserDialog.GetComponent<AllianceV2ChooseCoop>();
-			if (component == null)
+			AllianceV2ChooseCoop chooser = chooserDialog.GetComponent<AllianceV2ChooseCoop>();
+			if (chooser == null)
 			{
 				return;
 			}
@@ -185,7 +185,7 @@ public class AllianceV2MoreInfoPanel : AllianceV2CommonInfoPanel
 				Manager.Alliance,
 				alliance
 			};
-			component.Setup(allianceToChoose, delegate(AllianceV2AllianceCard chosenAlliance)
+			chooser.Setup(allianceToChoose, delegate(AllianceV2AllianceCard chosenAlliance)
 			{
 				SVUIManager.Instance.CloseDialog(chooserDialog);
 				if (!(chosenAlliance == null) && chosenAlliance.AllianceInfo != null && (object)chosenAlliance.AllianceInfo != Manager.Alliance)
@@ -290,10 +290,10 @@ public class AllianceV2MoreInfoPanel : AllianceV2CommonInfoPanel
 	/// </summary>
 	protected override void CreateTileForMember(GameObject cell, AllianceMemberInfo player)
 	{
-		AllianceV2MemberCard component = cell.GetComponent<AllianceV2MemberCard>();
-		component.SetScrollableHitZone(ScrollableHitZone);
-		component.Manager = Manager;
-		component.SetPlayerInfo(player, alliance);
+		AllianceV2MemberCard memberCard = cell.GetComponent<AllianceV2MemberCard>();
+		memberCard.SetScrollableHitZone(ScrollableHitZone);
+		memberCard.Manager = Manager;
+		memberCard.SetPlayerInfo(player, alliance);
 	}
 
 	private void OnMemberMoreOptionsClicked(AllianceV2CommonPlayerCard sender, Transform buttonTransform)

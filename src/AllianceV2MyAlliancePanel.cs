@@ -166,13 +166,13 @@ public class AllianceV2MyAlliancePanel : AllianceV2CommonInfoPanel
 
 	protected override void CreateTileForMember(GameObject cell, AllianceMemberInfo player)
 	{
-		AllianceV2MemberCard component = cell.GetComponent<AllianceV2MemberCard>();
-		component.SetScrollableHitZone(ScrollableHitZone);
-		component.Manager = Manager;
-		component.SetPlayerInfo(player, Manager.Alliance);
+		AllianceV2MemberCard memberCard = cell.GetComponent<AllianceV2MemberCard>();
+		memberCard.SetScrollableHitZone(ScrollableHitZone);
+		memberCard.Manager = Manager;
+		memberCard.SetPlayerInfo(player, Manager.Alliance);
 		// Closing a member's options asks the owner to refresh members, since the member may have
 		// been promoted or ejected.
-		component.MoreOptionsClosed += OnPlayerMoreOptionsClosed;
+		memberCard.MoreOptionsClosed += OnPlayerMoreOptionsClosed;
 	}
 
 	private void OnPlayerMoreOptionsClosed()

@@ -75,11 +75,11 @@ public class CoopEventV2MegaRewardState : EventV2State<CoopEventV2Manager.Trigge
 		if (this._context != null && this._context.ProtoEventV2 is ProtoCoopEventV2)
 		{
 			string rewardDialog = (this._context.ProtoEventV2 as ProtoCoopEventV2).RewardDialog;
-			GameObject gameObject = SVUIManager.Instance.OpenDialogByName(rewardDialog);
-			CoopEventV2_MegaRewardViewModel coopEventV2_MegaRewardViewModel = (gameObject != null) ? gameObject.GetComponent<CoopEventV2_MegaRewardViewModel>() : null;
-			if (coopEventV2_MegaRewardViewModel != null)
+			GameObject dialogObject = SVUIManager.Instance.OpenDialogByName(rewardDialog);
+			CoopEventV2_MegaRewardViewModel rewardViewModel = (dialogObject != null) ? dialogObject.GetComponent<CoopEventV2_MegaRewardViewModel>() : null;
+			if (rewardViewModel != null)
 			{
-				coopEventV2_MegaRewardViewModel.Setup(this._context, delegate
+				rewardViewModel.Setup(this._context, delegate
 				{
 					this._machine.Trigger(CoopEventV2Manager.Trigger.EndEvent);
 				});

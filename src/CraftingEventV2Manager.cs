@@ -626,10 +626,10 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 			}
 			if (this.AdaptiveTuningManager != null)
 			{
-				Dictionary<string, object> dictionary = savedData.GetDictionary("atm");
-				if (dictionary != null)
+				Dictionary<string, object> adaptiveTuningData = savedData.GetDictionary("atm");
+				if (adaptiveTuningData != null)
 				{
-					this.AdaptiveTuningManager.LoadSaveData(dictionary);
+					this.AdaptiveTuningManager.LoadSaveData(adaptiveTuningData);
 				}
 			}
 		}
