@@ -31,9 +31,9 @@ public class EnsureHeroSpawned : PelneVexActionController
 
     private bool SpawnHero()
     {
-        GameObject gameObject =  GameActionUtils.FindObjectByName(gameObjectName); 
+        GameObject anchor =  GameActionUtils.FindObjectByName(gameObjectName); 
         
-        if(gameObject == null)
+        if(anchor == null)
         {
             GameProtoActions.LogError("can't find target"); 
             return false;
@@ -45,7 +45,7 @@ public class EnsureHeroSpawned : PelneVexActionController
 
         if(HeroObject != null)
         {
-            HeroObject.transform.position = gameObject.transform.position;
+            HeroObject.transform.position = anchor.transform.position;
             HeroObject.transform.rotation = Quaternion.Euler(0, y, 0);
             AnimationPlayer animComponent = HeroObject.GetComponent<AnimationPlayer>();
             animComponent.CrossFade( "idle_01" );
