@@ -125,7 +125,7 @@ public class DynamicQuestSeriesManager : MonoBehaviour, IUserBlobCallbacks2, IUs
       {
         // A null series makes RemoveQuest look it up by questLine. This happens before _series is
         // cleared, so the series still retires the quest.
-        this.RemoveQuest(questList[index], (DynamicQuestSeries) null);
+        this.RemoveQuest(questList[index], null);
         SVQuestManager.Instance.RemoveDynamicQuest(questList[index]);
       }
     }
@@ -196,7 +196,7 @@ public class DynamicQuestSeriesManager : MonoBehaviour, IUserBlobCallbacks2, IUs
     ProtoQuest quest;
     if (!this.EverythingLoaded || eventType != SVQuestEventType.EXPIRED || !this._currentDynamicQuests.TryGetValueOfType<ProtoQuest>(questId, out quest))
       return;
-    this.RemoveQuest(quest, (DynamicQuestSeries) null);
+    this.RemoveQuest(quest, null);
   }
 
   /// <summary>
@@ -213,14 +213,14 @@ public class DynamicQuestSeriesManager : MonoBehaviour, IUserBlobCallbacks2, IUs
 
   public ProtoQuest GetQuestWithId(string id)
   {
-    ProtoQuest protoQuest = (ProtoQuest) null;
+    ProtoQuest protoQuest = null;
     this._currentDynamicQuests.TryGetValue(id, out protoQuest);
     return protoQuest;
   }
 
   public DynamicQuestSeries GetQuestSeriesWithId(string id)
   {
-    DynamicQuestSeries series = (DynamicQuestSeries) null;
+    DynamicQuestSeries series = null;
     this._series.TryGetValue(id, out series);
     return series;
   }
@@ -245,7 +245,7 @@ public class DynamicQuestSeriesManager : MonoBehaviour, IUserBlobCallbacks2, IUs
     // snapshot list and never on the dictionary.
     while (questList.Count > 0)
     {
-      this.RemoveQuest(questList[0], (DynamicQuestSeries) null);
+      this.RemoveQuest(questList[0], null);
       questList.Remove(questList[0]);
     }
   }
@@ -320,7 +320,7 @@ public class DynamicQuestSeriesManager : MonoBehaviour, IUserBlobCallbacks2, IUs
 
   public bool HasQuestBeenSeenRecently(string seriesId, string questId)
   {
-    DynamicQuestSeries series = (DynamicQuestSeries) null;
+    DynamicQuestSeries series = null;
     if (this._series.TryGetValue(seriesId, out series))
       return series.HasQuestBeenSeenRecently(questId);
     return false;
