@@ -350,14 +350,12 @@ public class ThemedContentPhases_ProgressViewModel : ViewModelBase
 
             // Not the first phase, so check if the previous phase is completed
             ProtoThemedContentPhase previousPhase = _theme.phases[selectedPhaseIndex - 1];
-            bool canStartPhase = false;
+            bool previousPhaseNotStarted = false;
             if (previousPhase != null)
             {
-                // Despite its name, canStartPhase is true when the previous phase is neither
-                // completed nor active.
-                canStartPhase = (!SVQuestManager.isQuestCompleted(previousPhase.questId) && !SVQuestManager.isQuestActive(previousPhase.questId));
+                previousPhaseNotStarted = (!SVQuestManager.isQuestCompleted(previousPhase.questId) && !SVQuestManager.isQuestActive(previousPhase.questId));
             }
-            return (!canStartPhase);
+            return (!previousPhaseNotStarted);
         }
     }
 
