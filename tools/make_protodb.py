@@ -861,7 +861,7 @@ ENTRIES = [
     # A prize box: an item whose box rolls the chest's loot table once.
     ('prizebox_daily', goods_item('icon_prizebox', prize_box='prizebox_daily_def', show_in_barn=False,
                               hide_in_merchant=None, hide_in_dragon=None)),
-    ('prizebox_daily_def', prize_box(['chest_loot'], [1], dialog='PrizeBoxDialog', prefab='Prefabs/UI/PrizeBox_p11')),
+    ('prizebox_daily_def', prize_box(['chest_loot'], [1], dialog='PrizeBoxDialog', prefab='Prefabs/UI/PrizeBox_Daily')),
     # The daily treasure chest's spot on the farm and the chest's goods (its fixed drops).
     ('daily_chest', market(decoration('icon_chest', 'Props/DailyTreasureChest'), 'icon_chest', [], 1,
                                show_in_market=False)),
