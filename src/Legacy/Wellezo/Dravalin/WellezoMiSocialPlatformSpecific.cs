@@ -825,7 +825,8 @@ namespace Legacy.Wellezo.Dravalin
 		public void Login(CallbackFailBackId callbackId)
 		{
 			
-            // Get stored email and password
+            // Get stored email and password. No password is kept on the device, so this login
+            // fails; from EnsureRead the sign-in dialog then asks for it.
             string email = Preferences.GetString("wfnEmail", string.Empty);
 			string password = Preferences.GetString("wfnPassword", string.Empty);
 			
@@ -906,7 +907,8 @@ namespace Legacy.Wellezo.Dravalin
 					WellezoUsersessionManager.Singleton.AddSession(session);
 
                     Preferences.SetString("wfnEmail", email);
-					Preferences.SetString("wfnPassword", password);
+					// The password is not kept on the device; one kept before is removed.
+					Preferences.DeleteKey("wfnPassword");
 					Preferences.Save();
 
                     DRAVALINComponent.Singleton.CallbackComplete(callbackId);
