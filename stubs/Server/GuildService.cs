@@ -404,7 +404,7 @@ namespace Server
 				running[name] = balance + amount;
 				Dictionary<string, object> transaction = new Dictionary<string, object>
 				{
-					{ "TransactionId", "t" + (++m_lastTransaction).ToString(CultureInfo.InvariantCulture) },
+					{ "transactionId", "t" + (++m_lastTransaction).ToString(CultureInfo.InvariantCulture) },
 					{ "name", name },
 					{ "amount", amount },
 					{ "comment", ServerJson.Text(action, "description") },

@@ -166,6 +166,23 @@ public class AllianceTests : GameTest
 	}
 
 	/// <summary>
+	/// Points added to the alliance's currencies come back as the server's transactions, each
+	/// with its amount and the id the server gave it.
+	/// </summary>
+	[Fact]
+	public void AllianceCurrencyTransactionsComeBackWithTheirIds()
+	{
+		StartGame();
+		CreateAlliance("Sunny Shore");
+		GuildsV2.CallbackArgs posted = null;
+		AllianceManager.PerformGuildCurrencyTransactions(new List<Legacy.Wellezo.Dravalin.GuildsModelV2.CurrencyActionParameters> { new Legacy.Wellezo.Dravalin.GuildsModelV2.CurrencyActionParameters("coop_points", 5, "Update") }, result => posted = result);
+		Assert.True(EngineLoop.RunUntil(() => posted != null, kMaxFrames), "the transaction was not answered");
+		var transaction = ((GuildsV2.CallbackArgs<Legacy.Wellezo.Dravalin.GuildsModelV2.MultipleGuildCurrencyTransactionDataModel>)posted).ResponseContainer.SingleItem.Transactions[0];
+		Assert.Equal(5L, transaction.Amount);
+		Assert.NotNull(transaction.TransactionId);
+	}
+
+	/// <summary>
 	/// Another player's game calls the server's conversations (as that player); the call's answer.
 	/// </summary>
 	static Dictionary<string, object> MemberCalls(string memberId, string method, string conversationId, Dictionary<string, object> arguments)

@@ -38,9 +38,7 @@ namespace Legacy.Wellezo.Dravalin.GuildsModelV2 {
 
 			Amount = values.GetNullableInt64("amount", default(long?));
 			TargetPlayerId = values.GetOrDefault("targetPlayerId", TargetPlayerId);
-			// This key is read with a capital "T", unlike the camelCase keys around it, so the
-			// reply must use exactly that spelling.
-			TransactionId = values.GetOrDefault("TransactionId", TransactionId);
+			TransactionId = values.GetOrDefault("transactionId", TransactionId);
 			TargetGuildId = values.GetOrDefault("targetGuildId", TargetGuildId);
 			TargetScope = values.GetOrDefault("targetScope", TargetScope);
 			// A null Applied means the reply said nothing either way; it does not mean false.
