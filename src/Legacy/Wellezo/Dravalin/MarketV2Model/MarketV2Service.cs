@@ -113,7 +113,7 @@ namespace Legacy.Wellezo.Dravalin.MarketV2Model
 
 		UNRANK_NOOP                 = 2420,
 		UNRANK_NO_START             = 2421,
-		UNRANK_UNKNOWN_CODE         = 2410,
+		UNRANK_UNKNOWN_CODE         = 2422,
 
 		WATCH_TOO_MANY              = 2500,
 		WATCH_UNKNOWN_CODE          = 2501,
