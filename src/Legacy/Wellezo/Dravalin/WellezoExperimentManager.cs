@@ -315,9 +315,8 @@ namespace Legacy.Wellezo.Dravalin
 				parameters.Add("zid", zid);
 			}
 			if (valueOfTheGoal != String.Empty) {
-				// The goal value is sent under the key "The"; the request key is whatever this
-				// string says, so changing it changes what the backend receives.
-				parameters.Add("The", valueOfTheGoal);
+				// The request key is "value", not the parameter name.
+				parameters.Add("value", valueOfTheGoal);
 			}
 			if (overrideAppId != String.Empty) {
 				parameters.Add("overrideAppId", overrideAppId);
