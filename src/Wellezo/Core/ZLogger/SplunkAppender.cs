@@ -111,7 +111,7 @@ namespace Wellezo.Core.ZLogger
 				builder.Append("&exceptionMessage=").Append(Uri.EscapeDataString(splunkMessage.LogMessage.Exception.Message));
 				// Newlines are replaced so each trace stays on one line in its form field.
 				builder.Append("&stackTrace=").Append(Uri.EscapeDataString(splunkMessage.LogMessage.Exception.StackTrace.Replace("\n", "  --->")));
-				builder.Append("&logStackTrace=").Append(Uri.EscapeDataString(splunkMessage.LogMessage.LogStackTrace.ToStringInvariant().Replace("\n", "  --->")));
+				builder.Append("&logStackTrace=").Append(Uri.EscapeDataString(splunkMessage.LogMessage.LogStackTraceAsString.Replace("\n", "  --->")));
 			}
 
 			var w = DRAVALINComponent.Singleton.gameObject.AddComponent<WellezoHttpCall>();
