@@ -110,11 +110,11 @@ public class AchievementPanel : MonoBehaviour, ISVStreamingScrollPanel
 		}
 		else if (SVAchievementManager.Instance.IsUnlocked(forcedId))
 		{
-			lockedToggle.value = true;
+			unlockedToggle.value = true;
 		}
 		else
 		{
-			unlockedToggle.value = true;
+			lockedToggle.value = true;
 		}
 		forcedId = null;
 	}
