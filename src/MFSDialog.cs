@@ -192,8 +192,8 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
             SendButton.isEnabled = false;
             SelectButton.isEnabled = false;
         }
-        else if (WellezoMiSocial.isLoadingFriends.ContainsKey((int)ZDKSNID.Facebook) &&
-                 !WellezoMiSocial.isLoadingFriends[(int)ZDKSNID.Facebook] &&
+        else if (!(WellezoMiSocial.isLoadingFriends.ContainsKey((int)ZDKSNID.Facebook) &&
+                   WellezoMiSocial.isLoadingFriends[(int)ZDKSNID.Facebook]) &&
                  !SocialManager.IsRetrievingFriendBlobs &&
                  SocialManager.Instance != null &&
                  SocialManager.Instance.ReceivedInvitableFriends)
