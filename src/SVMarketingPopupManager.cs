@@ -54,9 +54,8 @@ public class SVMarketingPopupManager : MonoBehaviour {
             manager.Add(lamid, SVSpecialEventPriority.MARKETING, ticker,
                 delegate(out SVSpecialEventDoubleCheckResult result)
                 {
-                    // The double-check never lets the event run directly: eligible popups are
-                    // rescheduled, the rest dropped.
-                    result = motd != null && motd.eligible() ? SVSpecialEventDoubleCheckResult.CanceledReschedule : SVSpecialEventDoubleCheckResult.Canceled;
+                    // Eligible popups run; the rest are dropped.
+                    result = motd != null && motd.eligible() ? SVSpecialEventDoubleCheckResult.VALID : SVSpecialEventDoubleCheckResult.Canceled;
                 }, 
                 delegate()
                 {
