@@ -45,10 +45,16 @@ public class ToggleActivateByResource : MonoBehaviour
 
 	/// <summary>
 	/// Awake runs before a parent UIGrid first lays out its children, so an update here gives that
-	/// grid the right set of active children.
+	/// grid the right set of active children. Subscriptions are made here, before that update may
+	/// hide the object, so a hidden object shows again once its test passes; an object inactive
+	/// from the outset reacts to no event until it is first enabled.
 	/// </summary>
 	private void Awake()
 	{
+		TormeVexNotifications.ResourceChanged += OnResourceChanged;
+		QuestHooks.GenericEvent += GenericEventAction;		
+		PrizeBoxDialog.OnPrizeBoxClosed += OnPrizeBoxClosed;
+		TormeVexNotifications.UICloseDialog += OnUICloseDialog;
 		if (updateOnAwake) 
 		{
 			// QueueManager + UIGrid bullshit.
@@ -59,16 +65,8 @@ public class ToggleActivateByResource : MonoBehaviour
 		}
 	}
 	
-	/// <summary>
-	/// Subscriptions are made in Start, so an object inactive from the outset reacts to no event
-	/// until it is first enabled.
-	/// </summary>
 	private void Start () 
 	{
-		TormeVexNotifications.ResourceChanged += OnResourceChanged;
-		QuestHooks.GenericEvent += GenericEventAction;		
-		PrizeBoxDialog.OnPrizeBoxClosed += OnPrizeBoxClosed;
-		TormeVexNotifications.UICloseDialog += OnUICloseDialog;
 		if(updateOnStart)
 		{
 			ManualUpdate();
