@@ -188,8 +188,8 @@ public class MultiStageBuilding : SVConstructableBuilding, IUserBlobCallbacks2
     }
 
     /// <summary>
-    /// Rebuilds the stage list in run order: expansion alone, or timed then tap or swipe. Stages
-    /// already complete after Load are left out.
+    /// Rebuilds the stage list in run order: expansion (for an expansion pad), then timed, then tap
+    /// or swipe. Stages already complete after Load are left out.
     /// </summary>
     void Setup(IProtoMultiStageBuilding item, GameObject constructionSite)
     {
@@ -216,10 +216,6 @@ public class MultiStageBuilding : SVConstructableBuilding, IUserBlobCallbacks2
                 {
                     _constructionStages.Add(expansionStage);
                 }
-
-                // An expansion pad uses only the expansion stage; later stages are never added on
-                // this path.
-                return;
             }
             else
             {
