@@ -51,9 +51,8 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
     // This board's item list is reversed, and each order uses its reversed task string.
     if (orderboardId == "One_Eyed_Jack_Wholesaler")
     {
-      List<Order> orders = OrderboardManager.Instance.GetOrders(orderboardId);
-      // GetOrders hands back the board's own list, so reversing it reorders that list in place.
-      // Any later read of the same list sees the reversed order.
+      // A copy is reversed, so the board's own list keeps its order.
+      List<Order> orders = new List<Order>(OrderboardManager.Instance.GetOrders(orderboardId));
       orders.Reverse();
       using (List<Order>.Enumerator enumerator = orders.GetEnumerator())
       {
@@ -214,9 +213,8 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
     AbstractOrderboard orderboardInternal = this.GetOrderboardInternal(orderboardId);
     if (orderboardInternal != null)
     {
-      List<Order> currentOrders = orderboardInternal.GetCurrentOrders();
-      // GetCurrentOrders returns the board's own list, so Reverse here reorders it in place rather
-      // than working on a copy.
+      // A copy is reversed, so the board's own list keeps its order.
+      List<Order> currentOrders = new List<Order>(orderboardInternal.GetCurrentOrders());
       currentOrders.Reverse();
       using (List<Order>.Enumerator enumerator = currentOrders.GetEnumerator())
       {

@@ -122,7 +122,7 @@ public class WholesalerTests : GameTest
 
 	/// <summary>
 	/// A set is not replaced while its rewards wait; an order filled keeps its slot (no new order
-	/// comes in its place).
+	/// comes in its place), also after its items are reported in reverse.
 	/// </summary>
 	[Fact]
 	public void AFilledWholesaleOrderKeepsItsSlot()
@@ -132,6 +132,7 @@ public class WholesalerTests : GameTest
 
 		Assert.True(OrderboardManager.Instance.FillOrder(kWholesalerId, 0));
 		EngineLoop.Step();
+		Assert.Equal("corn;wheat;", OrderboardManager.Instance.GetReversedOrderItemsStatString(kWholesalerId));
 
 		List<Order> orders = board.GetCurrentOrders();
 		Assert.Equal(2, orders.Count);
