@@ -381,9 +381,8 @@ public class Connect4EventV2_OrderBoardViewModel : ViewModelBase
 	{
 		get
 		{
-			// Input is blocked once the active set is complete or after DisableInput; this assumes
-			// an active set exists.
-			return  (this._context.OfferSetManager.ActiveOfferSet.IsComplete) || !this._inputEnabled;
+			// Input is blocked once the active set is complete or after DisableInput.
+			return  (this._context.OfferSetManager.ActiveOfferSet != null && this._context.OfferSetManager.ActiveOfferSet.IsComplete) || !this._inputEnabled;
 		}
 	}
 	

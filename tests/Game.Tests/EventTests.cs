@@ -115,6 +115,23 @@ public class EventTests : GameTest
 	}
 
 	/// <summary>
+	/// A player below the level of every Connect-4 offer set opens the board from the HUD: it
+	/// shows, with no set on it.
+	/// </summary>
+	[Fact]
+	public void TheConnect4BoardOpensWhileNoOfferSetIsForThePlayersLevel()
+	{
+		StartGame(() => ((ProtoConnect4OfferSet)PelneVexDatabase.instance.datas["c4_set1"]).minLevel = 2);
+		RunToState(kConnect4Id, typeof(Connect4EventV2ActiveForAllState));
+
+		Tap(Shown("Connect4EventButton"));
+		Tap(Shown("Connect4StartButton"));
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.NotNull(Shown("Connect4Main(Clone)"));
+	}
+
+	/// <summary>
 	/// The HUD's crafting button shows the event's intro card, whose start button starts the
 	/// tutorial and opens the event's main dialog (the phase's reward, the event's time left); the
 	/// wheat the tutorial asks for opens the first phase, the progress tab's buy-through pays the
