@@ -1236,10 +1236,10 @@ public sealed class TreasureHuntingManager : MonoBehaviour, IGestureListener, IU
 			return;
 		}
 		_checkForFinish = false;
-		_active = true;
-		transition = true;
 		if (!SVGameManager.VisitMode && ProtoData != null)
 		{
+			_active = true;
+			transition = true;
 			CheckAndStartTreasureHunting();
 			// During the first FTUE quest step all progress is wiped so the tutorial starts from a
 			// clean map.
