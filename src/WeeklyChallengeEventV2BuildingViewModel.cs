@@ -16,12 +16,11 @@ public class WeeklyChallengeEventV2BuildingViewModel : EventV2BuildingViewModel
 	{
 		base.Initialize(parent, models);
 		_wcContext = _eventContext as WeeklyChallengeEventV2Manager.EventContext;
-		// Dereferences _wcContext before the null check below, so a context of another type throws
-		// here rather than leaving the view model half set up.
-		_tierAttained = _wcContext.getTierAttained();	
-
+		// The tier and tournament are read only from a weekly challenge context; a missing context
+		// or one of another type leaves them unset.
 		if (_wcContext != null)
 		{
+			_tierAttained = _wcContext.getTierAttained();
 			_tournamentContext = _wcContext.Tournament;
 		}
 	}
@@ -147,7 +146,7 @@ public class WeeklyChallengeEventV2BuildingViewModel : EventV2BuildingViewModel
 	/// </summary>
 	private bool HasFreeSpin()
 	{
-		WeeklyChallengeEventV2Manager.WeeklyChallengeTournamentContext tournament= _wcContext.Tournament;
+		WeeklyChallengeEventV2Manager.WeeklyChallengeTournamentContext tournament= _wcContext != null ? _wcContext.Tournament : null;
 		
 		if (tournament != null)
 		{
