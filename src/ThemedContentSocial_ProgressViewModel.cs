@@ -66,10 +66,10 @@ public class ThemedContentSocial_ProgressViewModel : ViewModelBase
     {
         if (itemName.Equals(_theme.socialGiftItemId))
         {
+            updateProgressSlider();
             NotifyPropertyChanged("getCurrentEventPoints");
             NotifyPropertyChanged("getPointsToNextMilestone");
             NotifyPropertyChanged("getPointsSlider");
-            updateProgressSlider();
         }
     }
 
