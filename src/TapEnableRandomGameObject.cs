@@ -156,7 +156,7 @@ public class TapEnableRandomGameObject : TapReactionBehaviour, IUserBlobCallback
 	{
 		if (!SVGameManager.VisitMode && saveCoolDownToBlob)
 		{
-			return new BlobSaveDictionary() { { "startTime", startTime } };
+			return new BlobSaveDictionary() { { "startTime", startTime }, { "cooldown", cooldown } };
 		}
 		return null;
 	}
@@ -166,6 +166,7 @@ public class TapEnableRandomGameObject : TapReactionBehaviour, IUserBlobCallback
 		if (!SVGameManager.VisitMode && saveCoolDownToBlob)
 		{
 			startTime = dict.GetOrDefault("startTime", 0L);
+			cooldown = dict.GetOrDefault("cooldown", 0);
 		}
 	}
 }
