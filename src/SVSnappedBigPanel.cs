@@ -13,6 +13,12 @@ public class SVSnappedBigPanel : SVSnappedPanel
 
 	protected override void PickPoint(Vector3 worldPos)
 	{
+		// The base pick sets the range GetTarget clamps to; its selection is put back, as this
+		// panel picks its own below.
+		Transform picked = _selected;
+		base.PickPoint(worldPos);
+		_selected = picked;
+
 		if(cap == Vector2.zero)
 		{
 			cap = new Vector2(Screen.width, Screen.height) * 0.25f;
