@@ -132,9 +132,12 @@ public class DQTaskQuantityCalculator {
 		
     int targetCount = GetTargetNumSessions();
     
-    // Integer Random.Range excludes the max and returns min when max <= min. With 2 mills and 3
-    // sessions an amount of 4 becomes 4 or 5, and an amount of 10 stays 10.
-    amount = Random.Range(amount, mills.Count * targetCount);
+    // Integer Random.Range excludes the max, and the amount is only raised when mills times
+    // sessions is above it. With 2 mills and 3 sessions an amount of 4 becomes 4 or 5, and an
+    // amount of 10 stays 10.
+    if (amount < mills.Count * targetCount) {
+      amount = Random.Range(amount, mills.Count * targetCount);
+    }
     return amount;
   }
   
@@ -256,9 +259,10 @@ public class DQTaskQuantityCalculator {
     
     var bestOptionForPlayer = Mathf.Min(roundsCapacity, cropTaskCap);
     
-    // When the capacity is at or below the amount, Range returns the amount unchanged, so the
-    // amount never decreases here.
-    amount = Random.Range(amount, bestOptionForPlayer);
+    // The amount is only raised when the capacity is above it, so it never decreases here.
+    if (amount < bestOptionForPlayer) {
+      amount = Random.Range(amount, bestOptionForPlayer);
+    }
     return amount;
   }
 
