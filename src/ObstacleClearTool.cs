@@ -33,7 +33,7 @@ public class ObstacleClearTool : CropToolBase
 	private void OnDestroy()
 	{
 		TormeVexNotifications.ResourceChanged -= HandleResourceChanged;
-		MillRecipeWindow.MillWindowDestroyed -= HandleObstacleClearWindowDestroyed;
+		ObstacleClearWindow.ObstacleClearWindowDestroyed -= HandleObstacleClearWindowDestroyed;
 	}
 
 	public void Setup(ProtoObstacleClearingPart recipe, ObstacleClearCell cropCell, Transform parent, HashSet<GameObject> mapObjects, GameObject targetObject, bool forceHideArrow)
@@ -46,8 +46,8 @@ public class ObstacleClearTool : CropToolBase
 		{
 			UIHelper.SetIcon(dataByTypeAndId.icon, ModelSprite);
 		}
-		// Subscribes to the mill window's destroyed event; OnDestroy removes the same handler.
-		MillRecipeWindow.MillWindowDestroyed += HandleObstacleClearWindowDestroyed;
+		// Subscribes to the obstacle clear window's destroyed event; OnDestroy removes the same handler.
+		ObstacleClearWindow.ObstacleClearWindowDestroyed += HandleObstacleClearWindowDestroyed;
 		UpdateCropLabelColor(_parentClearingCell.CropCount);
 	}
 
