@@ -183,10 +183,9 @@ public class RequirementsCell : MonoBehaviour
                 amountPlayerHave = inventory.GetCount(item.id);
             }
         }
-		// Amount is set before Price, so the buy button first gets the previous price and is not
-		// updated again here.
-		Amount = amountPlayerHave;
+		// Price is set before Amount, so the buy button gets this price.
 		Price = itemManager.GetItemCost(item.id, Math.Max(1, amountNeeded - amountPlayerHave));
+		Amount = amountPlayerHave;
 	
 		if (Button != null)
 		{
