@@ -209,7 +209,7 @@ public class FarmSceneItemCell : MonoBehaviour
 		}
 		else
 		{
-			TormeVexNotifications.RaiseNeedMorePremiumCurrency( _ruinObject.ProtoData.TrackType, _ruinObject.ProtoData.id, itemCost );
+			TormeVexNotifications.RaiseNeedMorePremiumCurrency( _ruinObject.ProtoData != null ? _ruinObject.ProtoData.TrackType : string.Empty, _ruinObject.ProtoData != null ? _ruinObject.ProtoData.id : string.Empty, itemCost );
 		}
 	}
 
