@@ -131,12 +131,13 @@ public class DQTaskQuantityCalculator {
 		HashSet<GameObject> mills = SVEntitiesManager.GetWorldEntitiesByGroupName(millGroup);
 		
     int targetCount = GetTargetNumSessions();
+    var targetAmount = mills.Count * targetCount;
     
     // Integer Random.Range excludes the max, and the amount is only raised when mills times
     // sessions is above it. With 2 mills and 3 sessions an amount of 4 becomes 4 or 5, and an
     // amount of 10 stays 10.
-    if (amount < mills.Count * targetCount) {
-      amount = Random.Range(amount, mills.Count * targetCount);
+    if (amount < targetAmount) {
+      amount = Random.Range(amount, targetAmount);
     }
     return amount;
   }
