@@ -38,7 +38,11 @@ public class WeeklyChallengeEventV2ScoreHistory
     public int BronzeTier { get { return _tiers[0]; } }
     public int SilverTier { get { return _tiers[1]; } }
     public int GoldTier { get { return _tiers[2]; } }
-    public int AverageScore { get { return _totalScore; } }
+    /// <summary>
+    /// The score total over the weeks counted in a tier (no other count of weeks is kept); 0
+    /// before any.
+    /// </summary>
+    public int AverageScore { get { int weeks = _tiers[0] + _tiers[1] + _tiers[2]; return weeks > 0 ? _totalScore / weeks : 0; } }
     public int FirstPlaceCount { get { return _tournamentTopRankCounts[0]; } }
     public int SecondPlaceCount { get { return _tournamentTopRankCounts[1]; } }
     public int ThirdPlaceCount { get { return _tournamentTopRankCounts[2]; } }
@@ -50,7 +54,7 @@ public class WeeklyChallengeEventV2ScoreHistory
         _totalScore += score;
         _maxScore = _maxScore >= score ? _maxScore : score;
         // Out-of-range indices, such as -1, still add to the score totals but count toward no
-        // tier.
+        // tier, so neither toward the weeks the average is taken over.
         if (tierIdx >= 0 && tierIdx < _tiers.Length)
             _tiers[tierIdx]++;
     }

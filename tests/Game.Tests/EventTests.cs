@@ -279,6 +279,12 @@ public class EventTests : GameTest
 			Assert.True(EngineLoop.RunUntil(() => InventoryHelper.Currency.GetCount("coin") == coins + 100, kMaxFrames),
 				"the tournament's first place paid no 100 coins: " + (InventoryHelper.Currency.GetCount("coin") - coins) + ", " + EventV2Manager.GetEventStateNameStatic(kWeeklyId));
 			Assert.Empty(EngineLoop.Exceptions);
+
+			// The week's 250 points are kept in the score history; with a next week of 150 points
+			// (a bronze week) the average score is that of the two weeks.
+			Assert.Equal(250, context.GetWeeklyHistory().TotalScore);
+			context.AddWeeklyHistory(150, 0);
+			Assert.Equal(200, context.GetWeeklyHistory().AverageScore);
 		}
 		finally
 		{
