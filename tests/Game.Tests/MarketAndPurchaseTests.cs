@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using Legacy.Wellezo.Dravalin.ZLocalization;
 using UnityEngine;
+using Wellezo.Core.Net;
+using Wellezo.Core.Tasks;
+using Wellezo.Dravalin.Services.Common;
 using Xunit;
 
 /// <summary>
@@ -325,5 +328,28 @@ public class MarketAndPurchaseTests : GameTest
 		Tap(dialog.transform.Find("CloseButton").gameObject);
 		EngineLoop.RunSeconds(1f);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<TradeSellDialog>());
+	}
+
+	/// <summary>
+	/// Headers set once on a services client are kept for its next requests: a client without a
+	/// session that sets the player's token as an additional header has two trading calls in a row
+	/// answered as the player.
+	/// </summary>
+	[Fact]
+	public void HeadersSetOnceOnTheServicesClientGoWithEachRequest()
+	{
+		StartGame();
+		ServiceClientBase client = GameTest.SignedInClient("3202");
+		string token = client.Session.Token;
+		client.SetSession(null);
+		client.SetAdditionnalHeaders(new Dictionary<string, string> { { "Authorization", "token " + token } });
+
+		for (int i = 0; i < 2; i++)
+		{
+			ServiceClientResult<Dictionary<string, object>> released = null;
+			client.RequestJson("auction/v1/sellers/3202/release", WebMethod.Post, new Dictionary<string, object>()).Callback(task => released = task.Result);
+			Assert.True(RunUntilAnswered(() => released != null), "the call got no answer");
+			Assert.True(released.IsSuccessful, "call " + (i + 1) + " was not answered as the player");
+		}
 	}
 }

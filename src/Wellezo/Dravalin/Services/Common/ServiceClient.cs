@@ -45,9 +45,6 @@ namespace Wellezo.Dravalin.Services.Common
 				{   
 					headers[entry.Key] = entry.Value;
 				}
-				// Extra headers apply to one request only; they are cleared after being copied so
-				// the next request does not resend them.
-				additionalHeaders = null;
 			}
 
 			// An explicit session overrides the client's current session for this single call.

@@ -194,9 +194,6 @@ namespace Wellezo.Dravalin.Services.Common
 				serialized = Json.Serialize(requestParams);
 				if (serialized == null)
 				{
-					// Pending extra headers are cleared here too, so a failed serialization does
-					// not leak them into the next request.
-					additionalHeaders = null;
 					return Task.FromResult(new ServiceClientResult<string>(TransportError.CouldNotSerializeRequest, null, null, null, null, false));
 				}
 			}
