@@ -563,12 +563,10 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
             while (taskEnumerator.MoveNext())
             {
               OrderTask task = taskEnumerator.Current;
-              // Only the first matching task in each order adds its quantity because of the break.
-              // With "ANY", that means just the first task's quantity per order.
+              // Every matching task adds its quantity; with "ANY", every task of the order.
               if (anyItem || task.ItemId == itemName)
               {
                 soldCount += task.Quantity;
-                break;
               }
             }
           }
