@@ -674,8 +674,6 @@ namespace Legacy.Wellezo.Dravalin
 			    }
 
                 Preferences.SetInt( kLoginState, 2 );
-                
-                DRAVALINComponent.Singleton.CallbackComplete(callbackId);
 
                 WellezoUsersession session = WellezoUsersessionManager.Singleton.GetSession(ZDKSNID.Google, true);
 
