@@ -10,10 +10,11 @@ public class OpenSocialCenterAction : PelneVexActionController
 	
 	public override void Start()
 	{
-		// When offline a toaster is shown and the action returns without setting completion.
+		// When offline a toaster is shown instead of the dialog, and the step completes.
 		if (!SocialManager.FastConnectivityCheck())
 		{
 			ToasterHelper.ShowMDSToaster(5f, null);
+			_isComplete = true;
 			return;
 		}
 		// The default tab is set on the prefab's component before the dialog is queued or opened.
@@ -25,5 +26,6 @@ public class OpenSocialCenterAction : PelneVexActionController
 			SVUIManager.Instance.QueueOrOpenDialog(dialogPrefab, true) ;
 
 		}
+		_isComplete = true;
 	}  
 }
