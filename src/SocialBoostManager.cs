@@ -805,6 +805,13 @@ public class SocialBoostManager : MonoBehaviour, IUserBlobCallbacks2
                                 }
                             });
                     }
+                    else
+                    {
+                        if (callback != null)
+                        {
+                            callback(ActivationResult.OutOfResources);
+                        }
+                    }
                 }, "social_boost", itemId);
         }
         else
