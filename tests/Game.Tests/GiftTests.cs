@@ -103,6 +103,24 @@ public class GiftTests : GameTest
 	}
 
 	/// <summary>
+	/// The gift query asks for the gifts of the player it names: the player's query lists the
+	/// gift another player sent, that other player's query does not.
+	/// </summary>
+	[Fact]
+	public void TheGiftQueryListsTheGiftsOfThePlayerItNames()
+	{
+		StartGame();
+		SocialTests.SendGift("3406", "wheat", 2);
+		int? mine = null, theirs = null;
+		int kGift = (int)SocialGiftManager.RequestType.SendGift;
+		Legacy.Wellezo.Dravalin.MarketV2.Search.SocialEntityQuery(SVGameManager.PlayerIDString, kGift, r => mine = r.ResponseContainer.Data.Items.Count);
+		Legacy.Wellezo.Dravalin.MarketV2.Search.SocialEntityQuery("3406", kGift, r => theirs = r.ResponseContainer.Data.Items.Count);
+		Assert.True(RunUntilAnswered(() => mine != null && theirs != null), "the gift query got no answer");
+		Assert.Equal(1, mine);
+		Assert.Equal(0, theirs);
+	}
+
+	/// <summary>
 	/// A gift the player sends (the send dialog's bulk send) waits on the server for its
 	/// receiver, and the receiver is then in cooldown: a second gift to them is refused until the
 	/// cooldown has passed, while another player can still be sent one.

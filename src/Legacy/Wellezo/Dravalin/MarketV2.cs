@@ -746,9 +746,7 @@ namespace Legacy.Wellezo.Dravalin
             public static void SocialEntityQuery(string playerId, int entityType, Callback<SearchItemsResult> callback)
             {
                 Dictionary<string, object> queryParams = new Dictionary<string, object>();
-                // As in the feed query, the playerId parameter is always the game manager's player
-                // ID. The playerId argument is not the value sent.
-                queryParams["playerId"] = WellezoConvert.ToStringInvariant(SVGameManager.PlayerID);
+                queryParams["playerId"] = playerId;
                 queryParams["entityType"] = entityType;
                 queryParams["state"] = 2;
                 queryParams["size"] = 50; // Max 50 results
