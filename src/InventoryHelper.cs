@@ -670,7 +670,12 @@ public class InventoryHelper
             }
             else
             {
-                OutOfResourceDialog.Open(remainingCost, () => PremiumBuyForBuyFlow(costs, remainingCost, completeCallback, trackInfo, trackInfo2),()=>{});
+                OutOfResourceDialog.Open(remainingCost, () => PremiumBuyForBuyFlow(costs, remainingCost, completeCallback, trackInfo, trackInfo2),()=>{
+                    if(completeCallback != null)
+                    {
+                        completeCallback(false);
+                    }
+                });
             }
         }
         else
@@ -718,7 +723,13 @@ public class InventoryHelper
                         completeCallback(success);
                     }
                 },
-                null);
+                delegate()
+                {
+                    if (completeCallback != null)
+                    {
+                        completeCallback(false);
+                    }
+                });
         }
         else
         {
