@@ -16,10 +16,10 @@ public class TouchDelightEvent : EntityEvent
     /// <param name="value">delightStateValue name</param>
     public static TouchDelightEvent CreateEvent(string value)
     {
-        // Name and Value are both set to the delight state value name.
+        // Named TOUCH_DELIGHT, carrying the delight state value name.
         return new TouchDelightEvent()
         {
-            Name = value,
+            Name = TOUCH_DELIGHT,
             Value = value
         };
     }
