@@ -18,9 +18,6 @@ public class HUDWidgetPriority : MonoBehaviour
 
     private void Awake()
     {
-        // Every widget starts hidden; only activating its GameObject shows it and raises
-        // VisibilityChanged.
-        gameObject.SetActive(false);
     }
 
     private void Update()
