@@ -58,6 +58,12 @@ public class ForceHarvestAllPlots : CropGameActions
 		}
 	}
 
+	public override void ForceComplete()
+	{
+		base.ForceComplete();
+		SeedDragController.OnEndInteractionMode -= HandleOnEndInteractionMode;
+	}
+
 	private void ForceInteraction(string goname)
 	{
 		GameObject go = GameActionUtils.FindObjectByName(goname);		

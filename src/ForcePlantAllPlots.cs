@@ -71,6 +71,11 @@ public class ForcePlantAllPlots : CropGameActions
 		SeedDragController.OnEndInteractionMode -= HandleOnEndInteractionMode;
 	}
 
+	public override void ForceComplete()
+	{
+		CompleteAction();
+	}
+
 	private void ForceInteraction(string goname)
 	{
 		GameObject go = GameActionUtils.FindObjectByName(goname);		

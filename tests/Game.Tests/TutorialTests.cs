@@ -184,4 +184,22 @@ public class TutorialTests : GameTest
 		Assert.True(Entity("Barn_01").GetComponent<MultiStageBuilding>().Complete);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
+
+	/// <summary>
+	/// With the game's steps on auto play (each completes itself after a second), the planting step
+	/// and the harvest step complete with their plots still to work: once the player harvests the
+	/// forced plot, no completed step leads his taps any more, the game is back in play.
+	/// </summary>
+	[Fact]
+	public void AutoCompletedPlotStepsLeadNoMoreTaps()
+	{
+		PlayerPrefs.SetInt(SVActionManager.kActionAuto, 1);
+		PlayerPrefs.Save();
+		StartNewGame();
+		Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Plot_01").GetComponent<GenericCropStage>().CurrentState == GenericCropState.Grown, kMaxFrames), "the plots were not planted");
+		EngineLoop.RunSeconds(2f);
+		WorkPlot("Plot_01", "SoloAnchor");
+		Assert.True(EngineLoop.RunUntil(() => SVGameStateManager.Instance.CurrentState() is PlayState, 60), "a completed step still leads to " + ForcedQuestZaldeLin.validElement);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
 }
