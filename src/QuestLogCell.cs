@@ -298,7 +298,7 @@ public class QuestLogCell : SVTouchGridCell {
 
             if(expired)
             {
-                text = Quest.isDynamic ? ZLoc.T2("Dialogs", "QuestLogCell_Expired", new object[0]) : ZLoc.T2("Dialogs", "QuestLogCell_ComingSoon", new object[0]);
+                text = Quest.isDynamic ? ZLoc.T2("Dialogs", "QuestLogCell_ComingSoon", new object[0]) : ZLoc.T2("Dialogs", "QuestLogCell_Expired", new object[0]);
             }
             else
             {

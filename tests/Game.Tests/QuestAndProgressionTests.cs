@@ -409,6 +409,34 @@ public class QuestAndProgressionTests : GameTest
 	}
 
 	/// <summary>
+	/// The series' quest, not done, runs out of time while the quest log shows it: its row's timer
+	/// tells that the next one comes soon, as its notice does.
+	/// </summary>
+	[Fact]
+	public void ADynamicQuestRunOutInTheLogSaysComingSoon()
+	{
+		StartGame();
+		ProtoQuest seriesQuest = null;
+		Assert.True(EngineLoop.RunUntil(() => (seriesQuest = SeriesQuest()) != null, kMaxFrames), "the series built no quest");
+		Tap(Shown("ButtonQuests"));
+		Assert.True(EngineLoop.RunUntil(() => Shown("QuestLogCell_00") != null, 60), "the quest log shows no quest");
+		QuestLogCell row = null;
+		foreach (QuestLogCell cell in Shown("QuestLog(Clone)").GetComponentsInChildren<QuestLogCell>())
+		{
+			if (cell.Quest.id == seriesQuest.id)
+			{
+				row = cell;
+			}
+		}
+		seriesQuest.runtimeStartTime -= seriesQuest.durationSeconds + 1;
+		EngineLoop.Run(2);
+
+		Assert.Empty(EngineLoop.Exceptions);
+		Assert.True(row.transform.Find("Scale/ComingSoon").gameObject.activeSelf, "the row shows no coming-soon notice");
+		Assert.Equal("Coming soon", row.TimerTimeLabel.text);
+	}
+
+	/// <summary>
 	/// The farm series' quest the player has now (active or waiting), or null.
 	/// </summary>
 	static ProtoQuest SeriesQuest()
